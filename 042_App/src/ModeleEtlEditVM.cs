@@ -547,7 +547,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                     DelimiteurCSV = GalroVik.FW.Helper.FichierCSVHelper.SeparateurFormatCsv.PointVirgule.GetCaractereSeparateur();
                     IsInclureLibelleCSV = false;
                     CheminDestinationCSV = string.Empty;
-                    SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimale;
+                    SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimal;
                     SeparateurMillier = MyTranslation.FW.Traduction.rs_SeparateurMillier;
                     SeparateurDate = MyTranslation.FW.Traduction.rs_SeparateurDate;
                     FormatDate = MyTranslation.FW.Traduction.rs_FormatDate;
@@ -1298,7 +1298,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                 IsInclureLibelleCSV = false;
                 DelimiteurTexte = FichierCSVHelper.SeparateurFormatCsv.Guillemet.GetCaractereSeparateur();
                 DelimiteurCSV = FichierCSVHelper.SeparateurFormatCsv.PointVirgule.GetCaractereSeparateur();
-                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimale;
+                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimal;
                 SeparateurMillier = MyTranslation.FW.Traduction.rs_SeparateurMillier;
                 SeparateurDate = MyTranslation.FW.Traduction.rs_SeparateurDate;
                 FormatDate = MyTranslation.FW.Traduction.rs_FormatDate;
@@ -1348,7 +1348,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                 IsInclureLibelleCSV = false;
                 DelimiteurTexte = FichierCSVHelper.SeparateurFormatCsv.Guillemet.GetCaractereSeparateur();
                 DelimiteurCSV = FichierCSVHelper.SeparateurFormatCsv.PointVirgule.GetCaractereSeparateur();
-                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimale;
+                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimal;
                 SeparateurMillier = MyTranslation.FW.Traduction.rs_SeparateurMillier;
                 SeparateurDate = MyTranslation.FW.Traduction.rs_SeparateurDate;
                 FormatDate = MyTranslation.FW.Traduction.rs_FormatDate;

@@ -84,11 +84,11 @@ namespace App.Views {
         /// </summary>
         /// <param name="e"></param>
         protected override async void OnClosing(CancelEventArgs e) {
-            // A finished job is still cancelled on close so that its state goes back to not
+            // A queued job is cancelled on close so that its state goes back to not
             // started.
-            bool annuler_etl = executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.Terminee;
-            if (executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.Encours || executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.Suspends) {
-                bool est_en_cours = executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.Encours;
+            bool annuler_etl = executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.EnAttente;
+            if (executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.EnCours || executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.EnPause) {
+                bool est_en_cours = executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.EnCours;
                 if (est_en_cours) {
                     // A running job is paused while the question is shown and resumed if the user
                     // answers no; a suspended one stays suspended.
@@ -97,7 +97,7 @@ namespace App.Views {
                 if (GalroVik.FW.Classe.Prompt.ShowMessage(MyTranslation.FW.Traduction.rs_FermerFenetreArreteETL, GalroVik.FW.MyEnum.EnumCustomDialogIcons.Interrogation, GalroVik.FW.MyEnum.EnumBoutonsDialog.OuiNon) == GalroVik.FW.MyEnum.EnumDialogResult.Oui) {
                     annuler_etl = true;
                 } else if (est_en_cours) {
-                    executionEtl.LancerExecute();
+                    executionEtl.LancerExecute(false);
                 }
             }
             if (annuler_etl) {
@@ -111,7 +111,7 @@ namespace App.Views {
             }
             // The window closes only when the job is back to not started; otherwise closing is
             // cancelled.
-            if (executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.NonDemarree) {
+            if (executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.PasLanced) {
                 executionEtl.Fermer();
                 // Because the method is async, e.Cancel is set after the first await; WPF may have
                 // already read it by then.

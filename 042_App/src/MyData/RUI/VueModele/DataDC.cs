@@ -237,7 +237,7 @@ namespace MyData.RUI.VueModele
                 OnPropertyChanged(etatVisualisationPropertyName);
                 // IsAfficherMapping depends on the state, so it is notified together with it.
                 OnPropertyChanged(isAfficherMappingPropertyName);
-                SelectedProjetData?.iff();
+                SelectedProjetData?.NotifierEtatCommandes();
             }
         }
 
@@ -258,9 +258,9 @@ namespace MyData.RUI.VueModele
             internal set
             {
                 // si on deselectionne le projet data on doit fermer la fenetre du projetDC
-                if (value == null && selectedProjetData?.kfd() != null)
+                if (value == null && selectedProjetData?.GetExecutionETL() != null)
                 {
-                    WindowManager.CloseWindow(selectedProjetData.kfd(), false);
+                    WindowManager.CloseWindow(selectedProjetData.GetExecutionETL(), false);
                 }
 
                 selectedProjetData = value;
@@ -487,7 +487,7 @@ namespace MyData.RUI.VueModele
                 // locks it holds.
                 if (isLibererProjet)
                 {
-                    SelectedProjetData.kff().Deselectionner(true);
+                    SelectedProjetData.GetSelecteurItems().Deselectionner(true);
                     SelectedProjetData.VerrouillageProjet.SetPublicationModificationEtVerrouillage(false);
                     SelectedProjetData.VerrouillageProjet.SetTablesCorrespondanceVerrouillageForOther(false);
                     SelectedProjetData.VerrouillageProjet.SetGestionETLVerrouillageForOther(false);
@@ -516,8 +516,8 @@ namespace MyData.RUI.VueModele
             // The server list is saved after the disconnect so that the new connection settings
             // are persisted.
             ManagerConfigurationDataVM.hud().EnregistrerServeursProjets();
-            SelectedProjetData?.ifd();
-            SelectedProjetData?.iev();
+            SelectedProjetData?.FermerExplorateurDonnees();
+            SelectedProjetData?.FermerFenetreElementObsoletes();
             // The selection is cleared before the state is set to VueInitiale; that setter clears
             // it again, which does nothing by then, and no window is closed twice.
             SelectedProjetData = null;
@@ -541,13 +541,13 @@ namespace MyData.RUI.VueModele
         /// <summary>
         /// Permet de rafraichir le libellé du menu de debug pour "creer une table a vide dans le datawarehouse".
         /// </summary>
-        public void RafraichirLibelleMenuCreerTableAVide() => MenuDebugItemCreerTableAVideLibelle = $"{Traduction.rs_CreerTableAVideDansDatawarehouse}{(SelectedProjetData?.kfz() ?? false ? $" : {Traduction.rs_Active}" : string.Empty)}";
+        public void RafraichirLibelleMenuCreerTableAVide() => MenuDebugItemCreerTableAVideLibelle = $"{Traduction.rs_CreerTableAVideDansDatawarehouse}{(SelectedProjetData?.IsCreerTableAVide ?? false ? $" : {Traduction.rs_Active}" : string.Empty)}";
 
         /// <summary>
         /// This runs when an undo item is created, and needs a selected project, because
         /// SelectedProjetData is read without a null check.
         /// </summary>
-        private UndoRedoIModifiable CreerUndoRedoItem(UndoRedoBase undoRedo) => new RetirerPublicationUndo(undoRedo, true, SelectedProjetData.SelectedItemProjet);
+        private UndoRedoIModifiable CreerUndoRedoItem(UndoRedoBase undoRedo) => new UndoRedoIModifiable(undoRedo, true, SelectedProjetData.SelectedItemProjet);
 
         /// <summary>
         /// The cast assumes the preference manager always holds a PreferenceData; any other type
@@ -573,7 +573,7 @@ namespace MyData.RUI.VueModele
         {
             // This needs a selected project; the command is guarded by CanEnregistrerProjet, but
             // ConfirmerEnregistrementModifications calls it directly after its own null check.
-            SelectedProjetData.ife();
+            SelectedProjetData.EnregistrerElementsProjet();
             StatusMessage = Traduction.rs_EnregistrementTermine;
         }
 
@@ -586,7 +586,7 @@ namespace MyData.RUI.VueModele
             {
                 // The list is copied with ToList before the loop, so reloading a model cannot
                 // change the collection being enumerated.
-                foreach (var itemModele in SelectedProjetData.kfh().OfType<ItemModeleDataVM>().ToList())
+                foreach (var itemModele in ItemProjetHelper2.EnumererItems(SelectedProjetData.Liste).OfType<ItemModeleDataVM>().ToList())
                 {
                     var retour = SelectedProjetData.GetSourceProjetClient().ChargerModeleEtConnexion(itemModele.ObjetBinded, true);
                     if (!retour.IsOperationReussie)

@@ -196,7 +196,7 @@ public sealed class GestionETLVM : GestionEtlBaseVM<ProgrammeEtlVM>, IGestionPro
     }
     private void OnSupprimer(ProgrammeEtlVM ProgrammeETL)
     {
-        if (Prompt.ShowQuestion(string.Format(Traduction.rs_VVSupprimerETL, ProgrammeETL.ObjetBinded.Nom)) == EnumDialogResult.yes)
+        if (Prompt.ShowQuestion(string.Format(Traduction.rs_VVSupprimerETL, ProgrammeETL.ObjetBinded.Nom)) == EnumDialogResult.Yes)
         {
             this._ETLs.Remove(ProgrammeETL);
             LastUndoRedoBaseS.Add(new SuppressionProgrammeEtlUndo(_Projet, ProgrammeETL.ObjetBinded, Persistance));
@@ -253,7 +253,7 @@ public sealed class GestionETLVM : GestionEtlBaseVM<ProgrammeEtlVM>, IGestionPro
     {
         EtlModificationUndoRedo action = new EtlModificationUndoRedo(this , LastUndoRedoBaseS);
         undoRedoManager.AjouterEtDo(action);
-	    WindowManager.CloseWindow(this);
+	    WindowManager.CloseWindow(this, true);
     }
 
     public ICommand AnnulerCommand
@@ -281,7 +281,7 @@ public sealed class GestionETLVM : GestionEtlBaseVM<ProgrammeEtlVM>, IGestionPro
 		{
 			try
 			{
-                foreach (ProgrammeEtlVM eTLVM in this._ETLs.Where(e => e.IsEnregistrable))
+                foreach (ProgrammeEtlVM eTLVM in this._ETLs.Where(e => e.HasPendingChanges()))
                 {
                     var retour = Persistance.EnregistrerETL(eTLVM.ObjetBinded, _Projet.Liste.EnumererArbreModele());
                     if (!retour.IsOperationReussie)
@@ -307,7 +307,7 @@ public sealed class GestionETLVM : GestionEtlBaseVM<ProgrammeEtlVM>, IGestionPro
 							}
 							// The edited frequency is copied into the schedule before it is saved,
 							// whether the schedule is new or existing.
-							programmation.Frequence.Copy(eTLVM.Frequences.ObjetBinded);
+							programmation.Frequence.Copy(eTLVM.Frequences.ObjetBinded, new CopyArgs());
 							RetourAvecErreur retourProgrammation = ((PersistanceMySystemClientProgramation)Persistance).EnregistrerProgrammation(programmation, isAjout);
 							
 							if (!retourProgrammation.IsOperationReussie)

@@ -120,7 +120,7 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
 
     #region IGestionProgrammeVM
 
-    public IGestionProgrammeVM GestionETLVM => _GestionETLVM;
+    public IGestionProgrammeVM GestionETLVM => (IGestionProgrammeVM)_GestionETLVM;
 
     #endregion
 
@@ -400,9 +400,9 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
     {
         // The run uses the local parallelisation value, so an unsaved choice takes effect. Its
         // refresh callback reloads the models with up-to-date identifiers once it ends.
-        var execution = new ExecutionETLDC(_Projet, ModelesACharger, _Source, sessionECS: false, isExecutionAutomatique: false,
-            nomETL: ObjetBinded.Nom, typeParallelisation: _parallelisation, standardUserId: -1, programmeEtl: ObjetBinded,
-            refreshProgrammeVM:()=>_projetDataDc.RechargerModelesAvecIdentifiantsAJour(),_projetDataDc.GetRequestModeleProgrammeRefresh(), false);
+        var execution = new ExecutionETLDC(_Projet, ModelesACharger, _Source, isModelesVisible: false, isSimulation: false,
+            nom: ObjetBinded.Nom, parallelisation: _parallelisation, nbLigneALire: -1, etl: ObjetBinded,
+            enregistrerProjet: () => _projetDataDc.RechargerModelesAvecIdentifiantsAJour(), _projetDataDc.IsCreerTableAVide, false);
         WindowManager.ShowWindow(new EtlExecutionWindow(execution, false), execution, true, true);
     }
 
@@ -451,12 +451,12 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
     internal void InitialiserProgrammation(UndoRedoManager undoRedoManager)
     {
         ItemsProjet = new MyObservableItemProjetCollection(_Projet.Liste, undoRedoManager,
-            _projetDataDc, _Source, isReplication: null, _Projet,
+            _projetDataDc, _Source, dossierParent: null, _Projet,
             new SelecteurMultiple<IItemProjetVM<ItemProjetBase>>(nameof(MyObservableItemProjetCollection)), false);
 
         //On place le modèle de données en premier de la liste des items du projet
         //afin que ce soit une source affiché en haut de liste dans le choix des dépendances
-        var itemModeleRoot = ItemsProjet.OfType<ConnexionItemVM>().FirstOrDefault(m => m.IsSource);
+        var itemModeleRoot = ItemsProjet.OfType<ConnexionItemVM>().FirstOrDefault(m => !m.IsDatawarehouse);
         if (itemModeleRoot != null)
         {
             var indexInRoot = ItemsProjet.IndexOf(itemModeleRoot);
@@ -514,7 +514,7 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
     }
 
     /// <summary>
-    /// Follows the Dependance chain of a model only when IsInclureSourceETL is set. A dependency is
+    /// Follows the models that a model uses (ModelesUtilised) only when IsInclureSourceETL is set. A dependency is
     /// added, and then walked in turn, only if the user has not explicitly unticked it (null or
     /// true), it is not already present and it can be ticked. The Contains check also stops the
     /// recursion on a cycle, because a model already in the list is never walked again.
@@ -523,7 +523,7 @@ public sealed class ProgrammeEtlVM : ProgrammeEtlBaseVM, IProgrammationVM, IItem
     {
         if (modele.IsInclureSourceETL)
         {
-            foreach (var modeleItemProjet in ItemsProjet.EnumerateItems().OfType<ItemModeleDataVM>().Where(item => item.Identifiant == modele.Dependance))
+            foreach (var modeleItemProjet in ItemsProjet.EnumerateItems().OfType<ItemModeleDataVM>().Where(item => modele.ModelesUtilised.Any(m => m.Identifiant == item.Identifiant)))
             {
                 if (modeleItemProjet.IsCheckedForEtl != false && !ModelesACharger.Contains(modeleItemProjet) &&
                     modeleItemProjet.IsCheckableForEtl)

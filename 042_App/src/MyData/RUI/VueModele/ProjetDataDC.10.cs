@@ -552,7 +552,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
 
         this.DossiersPublied = new MyObservableDossierHierarchieCollectionBase(this.ObjetBinded.DossierPublies, this, this.GetUndoRedoManager(), this.hierarchieSelector);
-        DossierPubliedSorter.Trier(this.DossiersPublied);
+        this.DossiersPublied.TrierDossiers();
 
         if (selectedHierarchie != null)
         {

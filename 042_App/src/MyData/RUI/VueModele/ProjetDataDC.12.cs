@@ -105,7 +105,7 @@ public sealed partial class ProjetDataDC :
         var connexion = modele.ObjetBinded.GetConnexionBaseDeDonneeParent();
         if (connexion != null)
         {
-            GetConnexionItem(connexion.Identifiant)?.RefreshState();
+            GetItemFichierData(connexion.Identifiant)?.RefreshState();
         }
 
         // Each quality field points to a range model that must be copied into the workspace too.
@@ -113,7 +113,7 @@ public sealed partial class ProjetDataDC :
         // with that result.
         foreach (var champQualite in modele.ObjetBinded.EnumererChampQualites)
         {
-            var modeleEnfant = GetItemModele(champQualite.QualitePlageModeleId);
+            var modeleEnfant = GetItemModeleDataVM(champQualite.QualitePlageModeleId);
             if (modeleEnfant is null)
             {
                 continue;

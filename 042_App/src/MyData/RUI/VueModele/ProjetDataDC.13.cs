@@ -96,7 +96,7 @@ namespace MyData.RUI.VueModele
             {
                 // The check runs on a thread-pool thread so the UI stays responsive during an
                 // operation the user was warned may take several minutes.
-                var result = await Task.Run(this.kfo);
+                var result = await Task.Run(this.RecenserLesProblemesAsync);
                 if (!result.IsOperationReussie)
                 {
                     // Error titles are separated by a blank line, e.g. two errors "A" and "B" give
@@ -125,8 +125,8 @@ namespace MyData.RUI.VueModele
             WindowHelper.SetCursorWait();
 
             // Awaits the task stored by ChargerProjet. If ChargerProjet has not yet reached that
-            // assignment, this awaits whatever hyf holds at that moment.
-            await hyf;
+            // assignment, this awaits whatever tacheChargementModeles holds at that moment.
+            await tacheChargementModeles;
 
             WindowHelper.SetCursorNull();
 
@@ -173,7 +173,7 @@ namespace MyData.RUI.VueModele
 
             this.OnHierarchieSelectionChanged();
 
-            this.idl();
+            this.ChargerModelesCyritiaETMiseAJourModelesObsoletes();
 
             // itemsProjet starts as a new empty list wrapped in its own collection, replacing any earlier
             // contents.
@@ -182,21 +182,21 @@ namespace MyData.RUI.VueModele
 
             this.DossiersPublied = new MyObservableDossierHierarchieCollectionBase(this.ObjetBinded.DossierPublies, this, this.GetUndoRedoManager(), this.hierarchieSelector);
             // Published folders are sorted once, right after they are wrapped.
-            DossierPubliedSorter.cls(this.DossiersPublied);
+            this.DossiersPublied.TrierDossiers();
 
             this.ListeSourceItemsProjet = new ListeSourceProjet(this);
 
-            this.ido();
+            this.ReinitialiserChargementModelesDatawarehouse();
 
             AsyncHelper.CallAndWait(() => this.kiz(clientLecture));
 
-            this.idq();
+            this.ChargerLanguesProjet();
 
-            // The task is stored before kfa is awaited, so AfficherElementsObsoletes can wait on
-            // it.
-            this.hyf = this.key();
+            // The task is stored before ChargerModele awaits it, so AfficherElementsObsoletes can wait
+            // on it.
+            this.tacheChargementModeles = this.ChargerModelesAsync();
 
-            await this.kfa();
+            await this.ChargerModele();
         }
 
         #endregion Methodes

@@ -63,7 +63,7 @@ namespace MyData.RUI.VueModele
             // only place that updates the loaded/total counters and the progress label.
             orchestratorModeles.LancerTache += orchestratrorModele_LancerTache;
 
-            GalroVik.FW.Diagnostics.ChronometreManager.Lancer(this, nameof(ItemProjetDataDC));
+            GalroVik.FW.Diagnostics.ChronometreManager.Lancer(this, nameof(ProjetDataDC));
 
             // t.Result rethrows, wrapped in an AggregateException, if the orchestrator task
             // faulted or was cancelled. This is the "OU LEVE UNE EXCEPTION" case in the summary.
@@ -194,7 +194,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         private async Task ChargerModele()
         {
-            System.Collections.Generic.List<MyException.FW.Interface.IRetourAvecErreur> ret = await this.ChargerModelesAsync();
+            System.Collections.Generic.List<MyException.FW.Interface.IRetourAvecErreur> ret = await (this.tacheChargementModeles ?? this.ChargerModelesAsync());
 
             // Network and loading results count as errors only when the operation failed.
             System.Collections.Generic.List<IRetourAvecErreur> lsHasNetwork = ret.OfType<RetourAvecAccesAuReseau>().Where(r =>!r.IsOperationReussie).ToList<IRetourAvecErreur>();
@@ -567,9 +567,9 @@ namespace MyData.RUI.VueModele
                     this.isOngletSourcesSelected = value;
                     if (value)
                     {
-                        // When the tab becomes selected, the model returned by kfp is reselected
+                        // When the tab becomes selected, the model open in the editor is reselected
                         // if there is one.
-                        ItemModeleDataVM m = kfp();
+                        ItemModeleDataVM m = this.currentModele;
                         if (m is not null)
                         {
                             m.IsSelected = true;
@@ -600,7 +600,7 @@ namespace MyData.RUI.VueModele
                     this.GetSelecteurItemsProjet().Deselectionner(true);
                     if (value)
                     {
-                        ItemModeleDataVM m = kfp();
+                        ItemModeleDataVM m = this.currentModele;
                         if (m is not null)
                         {
                             m.IsSelected = true;
@@ -849,11 +849,11 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iai;
+                return isShowModification;
             }
             set
             {
-                iai = value;
+                isShowModification = value;
             }
         }
 
@@ -861,11 +861,11 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iaj;
+                return isShowWarnings;
             }
             set
             {
-                iaj = value;
+                isShowWarnings = value;
             }
         }
 
@@ -873,11 +873,11 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return iak;
+                return isVisible;
             }
             set
             {
-                iak = value;
+                isVisible = value;
             }
         }
 
@@ -895,11 +895,11 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                return ial;
+                return toolTipSiActivie;
             }
             set
             {
-                ial = value;
+                toolTipSiActivie = value;
             }
         }
 
@@ -1055,7 +1055,7 @@ namespace MyData.RUI.VueModele
                         {
                             return MyTranslation.FW.Traduction.rs_ModelesNonSerializedNonUtilisablesEditionStarter;
                         }
-                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.WebService,MyKernel.BI.BI.MyEnum.EnumTypeModele.TableWebService))
+                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.WebService,MyKernel.BI.BI.MyEnum.EnumTypeModele.WebServiceClient))
                         {
                             return MyTranslation.FW.Traduction.rs_ModelesWebServiceNonUtilisablesEditionStarter;
                         }
@@ -1099,7 +1099,7 @@ namespace MyData.RUI.VueModele
                         {
                             return true;
                         }
-                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.WebService, MyKernel.BI.BI.MyEnum.EnumTypeModele.TableWebService))
+                        if (!MyIdentity.BI.MyEnum.EnumEditionProduitHelper.IsAutoriseModelesWebService(this.GetEdition()) && mdc.ObjetBinded.GetTypeModele().IsIn(MyKernel.BI.BI.MyEnum.EnumTypeModele.WebService, MyKernel.BI.BI.MyEnum.EnumTypeModele.WebServiceClient))
                         {
                             return true;
                         }

@@ -203,14 +203,14 @@ namespace MyData.RUI.VueModele
 			// The folder deletion and one withdrawal per contained hierarchy are grouped as
 			// sub-actions, so a single undo restores the folder together with all its
 			// publications.
-			var sousActions = new DeleteDossierPubliedUndo(DossiersPublied, dossierPubliedSupprime, this);
+			var sousActions = new RemoveDossierPublishedUndoRedo(DossiersPublied, dossierPubliedSupprime, this);
 			// The cast above yields null when nothing is selected; the folder action is still
 			// registered, just with no sub-actions.
 			if (dossierPubliedSupprime != null)
 			{
 				foreach (var hierarchie in dossierPubliedSupprime.Hierarchies)
 				{
-					sousActions.AddSousAction(new RetirerPublicationUndo(new HierarchieRemover(hierarchie, this), true, hierarchie.Modele));
+					sousActions.AddSousAction(new UndoRedoIModifiable(new PublicationRemovalUndoRedo(hierarchie, this), true, hierarchie.Modele));
 				}
 			}
 
@@ -254,7 +254,7 @@ namespace MyData.RUI.VueModele
 			// the withdrawal.
 			if (SelectedHierarchie.GetParent().Hierarchies.Count(item => item.IsSelectionne) > 1)
 			{
-				GetUndoRedoManager().AjouterEtDo(new RetirerPublicationUndo(new HierarchieRemover(SelectedHierarchie, this), true,
+				GetUndoRedoManager().AjouterEtDo(new UndoRedoIModifiable(new PublicationRemovalUndoRedo(SelectedHierarchie, this), true,
 					SelectedHierarchie.Modele));
 
 			}
@@ -262,12 +262,12 @@ namespace MyData.RUI.VueModele
 			{
 				var dossierPublied = SelectedHierarchie.GetParent();
 
-				GetUndoRedoManager().AjouterEtDo(new RetirerPublicationUndo(new HierarchieRemover(SelectedHierarchie, this), true,
+				GetUndoRedoManager().AjouterEtDo(new UndoRedoIModifiable(new PublicationRemovalUndoRedo(SelectedHierarchie, this), true,
 					SelectedHierarchie.Modele));
 
 				// This runs after the withdrawal so the folder is removed only once its hierarchy
 				// is gone; undoing it restores the folder before the hierarchy.
-				GetUndoRedoManager().AjouterEtDo(new DeleteDossierPubliedUndo(DossiersPublied, dossierPublied, this));
+				GetUndoRedoManager().AjouterEtDo(new RemoveDossierPublishedUndoRedo(DossiersPublied, dossierPublied, this));
 			}
 		}
 

@@ -526,7 +526,7 @@ namespace MyData.RUI.VueModele
                 // for connection-based and file-based models.
                 var isCouche = ItemProjetHelper2.cxp((IItemProjetVM)item) != null;
 
-                var infoExtensions = kfn();
+                var infoExtensions = GetInfoExtensionsSelection();
 
                 bool autorise = isCouche
                     ? GetSourceProjetClient().LicenceLogged.IsAutoriseCreerModeleConnexion(infoExtensions, IsOngletDatawareHouseSelected)

@@ -65,16 +65,16 @@ namespace MyData.RUI.VueModele
 
         #region "----- ICommand -----"
 
-        public ICommand ImporterCommand => _cmdImporter ?? (_cmdImporter = new DelegateCommand(CmdImporter, IsCmdImporterExecuter));
-        public ICommand ProprieteModeleCommand => _cmdProprieteModele ?? (_cmdProprieteModele = new DelegateCommand(CmdProprieteModele, IsCmdProprieteModeleExecuter));
-        public ICommand IsAfficherMappingCommand => _cmdAfficherMapping ?? (_cmdAfficherMapping = new DelegateCommand(CmdAfficherMapping));
-        public ICommand IsAfficherDocumentationCommand => _cmdAfficherDoc ?? (_cmdAfficherDoc = new DelegateCommand(CmdAfficherDoc));
-        public ICommand CorrespondanceCommand => _cmdCorrespondance ?? (_cmdCorrespondance = new DelegateCommand(CmdCorrespondance, IsCmdCorrespondanceExecuter));
-        public ICommand VoirDonnneesModeleCommand => _cmdVoirDonnneesModele ?? (_cmdVoirDonnneesModele = new DelegateCommand(CmdVoirDonneesModele, IsCmdVoirDonneesModeleExecuter));
-        public ICommand AnalyserImpactsModeleCommand => _cmdAnalyserImpactsModele ?? (_cmdAnalyserImpactsModele = new DelegateCommand(CmdAnalyserImpactsModele, IsCmdAnalyserImpactsModeleExecuter));
-        public ICommand AnalyserDependancesModeleCommand => _cmdAnalyserDependancesModele ?? (_cmdAnalyserDependancesModele = new DelegateCommand(CmdAnalyserDependancesModele, IsCmdAnalyserDependancesModeleExecuter));
-        public ICommand VoirTablesCommand => _cmdVoirTables ?? (_cmdVoirTables = new DelegateCommand(CmdVoirTables, IsCmdVoirTablesExecuter));
-        public ICommand ExplorateurDonneesCommand => _cmdExplorateurDonnees ?? (_cmdExplorateurDonnees = new DelegateCommand(DemarrerExplorateurDonnees));
+        public ICommand ImporterCommand => commande22 ?? (commande22 = new DelegateCommand(CmdImporter, IsCmdImporterExecuter));
+        public ICommand ProprieteModeleCommand => commande23 ?? (commande23 = new DelegateCommand(CmdProprieteModele, IsCmdProprieteModeleExecuter));
+        public ICommand IsAfficherMappingCommand => commande24 ?? (commande24 = new DelegateCommand(CmdAfficherMapping));
+        public ICommand IsAfficherDocumentationCommand => commande25 ?? (commande25 = new DelegateCommand(CmdAfficherDoc));
+        public ICommand CorrespondanceCommand => commande26 ?? (commande26 = new DelegateCommand(CmdCorrespondance, IsCmdCorrespondanceExecuter));
+        public ICommand VoirDonnneesModeleCommand => commande27 ?? (commande27 = new DelegateCommand(CmdVoirDonneesModele, IsCmdVoirDonneesModeleExecuter));
+        public ICommand AnalyserImpactsModeleCommand => commande28 ?? (commande28 = new DelegateCommand(CmdAnalyserImpactsModele, IsCmdAnalyserImpactsModeleExecuter));
+        public ICommand AnalyserDependancesModeleCommand => commande29 ?? (commande29 = new DelegateCommand(CmdAnalyserDependancesModele, IsCmdAnalyserDependancesModeleExecuter));
+        public ICommand VoirTablesCommand => commande30 ?? (commande30 = new DelegateCommand(CmdVoirTables, IsCmdVoirTablesExecuter));
+        public ICommand ExplorateurDonneesCommand => commande31 ?? (commande31 = new DelegateCommand(DemarrerExplorateurDonnees));
 
         private bool IsCmdImporterExecuter()
         {
@@ -337,13 +337,13 @@ namespace MyData.RUI.VueModele
             columnsGridWindow?.Close();
         }
 
-        public ICommand FermerProprietesChampsCommand => _cmdFermerProprietesChamps ?? (_cmdFermerProprietesChamps = new DelegateCommand(CmdFermerProprietesChamps));
+        public ICommand FermerProprietesChampsCommand => commande32 ?? (commande32 = new DelegateCommand(CmdFermerProprietesChamps));
         private void CmdFermerProprietesChamps()
         {
             IsProprietesChampsOuvert = false;
         }
 
-        public ICommand VoirDicoCommand => _cmdVoirDico ?? (_cmdVoirDico = new DelegateCommand(CmdVoirDico));
+        public ICommand VoirDicoCommand => commande33 ?? (commande33 = new DelegateCommand(CmdVoirDico));
         private void CmdVoirDico()
         {
             IsProprietesChampsOuvert = false;
@@ -356,7 +356,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         public bool IsModeleFichierSelected => SelectedItemProjet is ItemModeleDataVM && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele && ((ItemModeleDataVM)SelectedItemProjet).ObjetBinded is ModeleFichier;
 
-        public ICommand ConfigurerModeleLocalCommand => _cmdConfigurerModeleLocal ?? (_cmdConfigurerModeleLocal = new DelegateCommand(CmdConfigurerModeleLocal, CanCmdConfigurerModeleLocal));
+        public ICommand ConfigurerModeleLocalCommand => commande34 ?? (commande34 = new DelegateCommand(CmdConfigurerModeleLocal, CanCmdConfigurerModeleLocal));
 
         private bool CanCmdConfigurerModeleLocal()
         {

@@ -211,11 +211,11 @@ namespace MyData.RUI.VueModele
         private void ExecuterGestionETL()
         {
             // The ETL lock is raised for others before the window opens and released after it
-            // closes; wait: true makes ShowWindow block so the release only runs once the dialog
+            // closes; a dialog makes ShowWindow block so the release only runs once the dialog
             // is closed.
             VerrouillageProjet.SetGestionETLVerrouillageForOther(true);
-            GestionETLVM vmFormEtl = new(this, GetListConnexion(), GetListModele());
-            WindowManager.ShowWindow(new FormGestionETL(vmFormEtl), vmFormEtl, wait: true, parentIsMain: true);
+            GestionETLVM vmFormEtl = new(this, GetSourceProjetClient(), GetUndoRedoManager());
+            WindowManager.ShowWindow(new FormGestionETL(vmFormEtl), vmFormEtl, true, true);
             VerrouillageProjet.SetGestionETLVerrouillageForOther(false);
         }
 
@@ -473,7 +473,7 @@ namespace MyData.RUI.VueModele
             {
                 // Picks the first model in the tree, searched recursively, that matches the
                 // selected hierarchy, then selects it and expands its parents so it is visible.
-                itemModeleDataVM = ItemProjetHelper2.EnumererRecursif(Liste).OfType<ItemModeleDataVM>().FirstOrDefault(IsModeleDeLaHierarchieSelectionnee);
+                itemModeleDataVM = ItemProjetHelper2.EnumererRecursif(Liste).OfType<ItemModeleDataVM>().FirstOrDefault(EstModeleSelectionneVisible);
 
                 if (itemModeleDataVM != null)
                 {
@@ -626,19 +626,19 @@ namespace MyData.RUI.VueModele
 
         public bool IsInEdition
         {
-            get => idc;
+            get => isInEdition;
             set
             {
-                idc = value;
+                isInEdition = value;
             }
         }
 
         public string NomEnCoursRenommage
         {
-            get => idd;
+            get => nomEnCoursRenommage;
             set
             {
-                idd = value;
+                nomEnCoursRenommage = value;
             }
         }
 

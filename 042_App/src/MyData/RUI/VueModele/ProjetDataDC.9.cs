@@ -275,8 +275,8 @@ namespace MyData.RUI.VueModele
         {
             // Set while dragging, so it keeps the last point even after the cursor leaves the
             // control.
-            get { return idg; }
-            set { idg = value; }
+            get { return positionDrop; }
+            set { positionDrop = value; }
         }
 
         #endregion

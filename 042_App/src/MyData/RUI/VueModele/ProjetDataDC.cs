@@ -294,7 +294,7 @@ namespace MyData.RUI.VueModele
 			
 			// The collection starts empty and is filled later when the project is loaded. This
 			// view model is passed twice, once as the owning composite and once as the edit
-			// context, along with the same item selector that LoadProjet listens to.
+			// context, along with the same item selector that OnItemProjetSelectionChanged listens to.
 			Liste = new MyObservableItemProjetCollection(new List<ItemProjetBase>(), GetModeEdition(), this, GetContexteProjet(), this, projetData, GetSelecteurItems(), true); 
 			// Mapping display is on by default. It is set through the property rather than the
 			// field so that the usual change notification is raised.
@@ -311,10 +311,10 @@ namespace MyData.RUI.VueModele
 			// The handlers are attached only after Liste and the table view models exist, so a
 			// selection event raised at once never finds them unset.
 			hierarchieSelector.SelectionChanged += OnHierarchieSelectionChanged;
-			// Every change in the item selection triggers LoadProjet. The handler is never
+			// Every change in the item selection triggers OnItemProjetSelectionChanged. The handler is never
 			// detached here, so the selector keeps a reference to this view model for as long as
 			// the selector lives.
-			GetSelecteurItems().SelectionChanged += LoadProjet;
+			GetSelecteurItems().SelectionChanged += OnItemProjetSelectionChanged;
 			
 			// The project lock is created last and works on the same project context that was
 			// given to Liste.

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using App.Views;
+using IxbeRix.RUI.VueModele;
+using GalroVik.RUI.Vue;
+using MyData.RUI.VueModele.Interface;
+using MyKernel.BI.BI.MyEnum;
+using MyTranslation.FW;
+
+namespace MyData.RUI.VueModele;
+
+public sealed partial class ProjetDataDC
+{
+    private bool isShowModification;
+    private bool isShowWarnings;
+    private bool isVisible;
+    private string toolTipSiActivie;
+    private bool isInEdition;
+    private string nomEnCoursRenommage;
+
+    /// <summary>The ETL runs create their tables empty in the datawarehouse (the debug menu's switch).</summary>
+    internal bool IsCreerTableAVide { get; set; }
+
+    /// <summary>The ETL run that the project started last; its window closes with the project.</summary>
+    internal ExecutionETLDC GetExecutionETL() => executionETL;
+
+    /// <summary>The datawarehouse's connection in the project's tree.</summary>
+    internal ConnexionItemVM GetConnexionDatawarehouse() => ItemProjetHelper2.EnumererItems(Liste).OfType<ConnexionItemVM>().FirstOrDefault(c => c.IsDatawarehouse);
+
+    /// <summary>
+    /// The models chosen: the selected models of the project's tree, those under a selected folder or
+    /// connection, and the model of the selected published hierarchy.
+    /// </summary>
+    internal List<ItemModeleDataVM> GetModeleSelectionnesHierarchie()
+    {
+        IEnumerable<ItemModeleDataVM> modeles = GetSelectedItemsProjet()
+            .SelectMany(item => item is IDossierVM<MyKernel.BI.BI.Classe.Dossier> dossier ? ItemProjetHelper2.EnumererItems(dossier) : new IItemProjetVM[] { item })
+            .OfType<ItemModeleDataVM>();
+        if (SelectedHierarchie?.Modele != null)
+            modeles = modeles.Append(SelectedHierarchie.Modele);
+        return modeles.Distinct().ToList();
+    }
+
+    /// <summary>The project's models that use the model with this identifier.</summary>
+    internal IEnumerable<ItemModeleDataVM> GetModeleUtilisantVM(string identifiant) =>
+        ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>().Where(m => m.ObjetBinded.ModelesUtilised.Any(u => u.Identifiant == identifiant));
+
+    /// <summary>Runs the ETL of the given models in the execution window; a simulation writes nothing.</summary>
+    private void EtlSurOrdre(bool isSimulation, List<ItemModeleDataVM> modeles)
+    {
+        executionETL = new ExecutionETLDC(ObjetBinded, modeles, GetSourceProjetClient(), true, isSimulation, ObjetBinded.Nom, EnumParallelisation.Sequentiel,
+            enregistrerProjet: EnregistrerElementsProjet, isCreerTablesAVide: IsCreerTableAVide, areModelesLoading: AreModelesLoading);
+        WindowManager.ShowWindow(new EtlExecutionWindow(executionETL, true), executionETL, false, false);
+    }
+
+    /// <summary>Runs the ETL of every model of the project.</summary>
+    private void EtlProjet(bool isSimulation) => EtlSurOrdre(isSimulation, ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>().ToList());
+
+    /// <summary>Runs the ETL of the given models and of every model that uses them, directly or not.</summary>
+    private void EtlModeleUtilisant(bool isSimulation, List<ItemModeleDataVM> modeles) =>
+        EtlSurOrdre(isSimulation, modeles.Concat(modeles.SelectMany(GetModeleUtilisantRecursif)).Distinct().ToList());
+
+    /// <summary>Reloads every model and its connection from the server, with the identifiers that an ETL run gave them.</summary>
+    internal void RechargerModelesAvecIdentifiantsAJour()
+    {
+        foreach (ItemModeleDataVM itemModele in ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>().ToList())
+        {
+            var retour = GetSourceProjetClient().ChargerModeleEtConnexion(itemModele.ObjetBinded, true);
+            if (!retour.IsOperationReussie)
+                GalroVik.FW.Classe.Prompt.ShowRetourAvecErreur(retour);
+        }
+    }
+}
