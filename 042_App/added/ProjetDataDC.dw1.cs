@@ -70,4 +70,19 @@ public sealed partial class ProjetDataDC
                 GalroVik.FW.Classe.Prompt.ShowRetourAvecErreur(retour);
         }
     }
+
+    /// <summary>Opens the selected models' properties (name, description, the ETL's load and destination) for editing.</summary>
+    private void CmdProprieteModele()
+    {
+        var proprietes = new ModeleEtlEditVM(this, GetUndoRedoManager(), GetSourceProjetClient().Configuration);
+        WindowManager.ShowWindow(new FormulaParameterWindow(proprietes), proprietes, true, true);
+    }
+
+    /// <summary>Deletes the project item after the user confirms; a deletion is not undone.</summary>
+    private void SupprimerItemProjet(IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase> itemProjetVM)
+    {
+        if (GalroVik.FW.Classe.Prompt.ShowQuestion(Traduction.rs_VoulezVousSupprimerEltsSelected) != GalroVik.FW.MyEnum.EnumDialogResult.Yes)
+            return;
+        GetUndoRedoManager().AjouterEtDo(new DeleteProjectItemAction(this, itemProjetVM, itemProjetVM.Parent, itemProjetVM.Nom, (MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture)GetPersistanceClient(), true));
+    }
 }

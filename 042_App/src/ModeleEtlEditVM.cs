@@ -1166,7 +1166,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
 
         // Only selected items of type ItemModeleDataVM are edited; the constructor and many
         // setters call First() on this list, so at least one must be selected.
-        m_ListModele = m_ObjetBinded.GetModelesSelected().OfType<ItemModeleDataVM>().ToList();
+        m_ListModele = m_ObjetBinded.GetSelectedItemsProjet().OfType<ItemModeleDataVM>().ToList();
         //Traite la liste des modèles avec le service du undoredoManager
         foreach (var itemModele in m_ListModele)
         {
@@ -1571,9 +1571,9 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
 
         // Table renaming is only supported for database connections whose type allows it;
         // otherwise the flag keeps its default false.
-        if (m_ObjetBinded.Connexion.ObjetBinded.IsConnexionDatabase)
+        if (m_ObjetBinded.GetConnexion().ObjetBinded.IsConnexionDatabase)
         {
-            m_IsSupporteRenommageTable = ((ConnexionBaseDeDonnee)m_ObjetBinded.Connexion.ObjetBinded).ConnexionType.IsSupporteRenommage();
+            m_IsSupporteRenommageTable = ((ConnexionBaseDeDonnee)m_ObjetBinded.GetConnexion().ObjetBinded).ConnexionType.IsSupporteRenommage();
         }
 
         // A model locked itself or locked through inheritance locks the dialog.

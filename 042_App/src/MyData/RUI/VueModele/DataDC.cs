@@ -602,7 +602,7 @@ namespace MyData.RUI.VueModele
                     {
                         // The model open in the viewer is rebuilt from the reloaded item, so the
                         // viewer does not keep showing the old data.
-                        SelectedProjetData.ConstructionModele = itemModele.hry(true);
+                        SelectedProjetData.ConstructionModele = itemModele.GetOrCreateConstructionModele(true);
                     }
                 }
             }

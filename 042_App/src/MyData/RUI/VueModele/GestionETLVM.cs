@@ -25,6 +25,7 @@ using GalroVik.FW.MyEnum;
 using GalroVik.RUI.Helper;
 using GalroVik.RUI.Vue;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.Correspondance;
 using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.Commun;

@@ -82,7 +82,7 @@ public sealed partial class ProjetDataDC :
         }
 
         // Ouvrir le modele en mode non inside
-        if (!modele.EstOuvert())
+        if (!modele.IsModeleCharged())
         {
             // A model that is not yet open is opened first through the orchestrator. On failure,
             // its result is returned before any inside properties are applied.
@@ -97,7 +97,7 @@ public sealed partial class ProjetDataDC :
         // When the extension is not inside, false and empty values are written, which clears any
         // earlier inside state.
         modele.ObjetBinded.InfoExtension.SetProprietesInside(isInside, cleEditeurInside, libelleEditeurInside);
-        modele.ChargerModeleQualite(false);
+        modele.GetOrCreateConstructionModele(false);
         modele.MettreAJourIconeModele();
 
         // Refreshing the parent connection after the quality model is built keeps its displayed
@@ -119,7 +119,7 @@ public sealed partial class ProjetDataDC :
                 continue;
             }
 
-            var retour = await CopierModeleWorkspace(modeleEnfant);
+            var retour = await ConstruireModeleQualiteAsync(modeleEnfant);
             if (!retour.IsOperationReussie)
             {
                 return retour;
@@ -138,7 +138,7 @@ public sealed partial class ProjetDataDC :
     {
         // A construction that is already loaded is reused directly, with no connection load and no
         // workspace copy.
-        if (modele.IsConstructionChargee())
+        if (modele.HasConstructionModele())
         {
             ConstructionModele = modele.GetConstructionModele();
             return;
@@ -149,7 +149,7 @@ public sealed partial class ProjetDataDC :
         {
             // A failed connection load deselects the item but does not stop the method: the
             // workspace copy below still runs.
-            var retourConnexion = GetGestionnaireConnexion().ChargerConnexion(connexion, true, false);
+            var retourConnexion = GetPersistanceClient().ChargerConnexion(connexion, true, false);
             if (!retourConnexion.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourConnexion, string.Empty);
@@ -164,7 +164,7 @@ public sealed partial class ProjetDataDC :
             }
         }
 
-        var retour = await CopierModeleWorkspace(modele);
+        var retour = await ConstruireModeleQualiteAsync(modele);
         if (!retour.IsOperationReussie)
         {
             Prompt.ShowRetourAvecErreur(retour, string.Empty);
@@ -172,7 +172,7 @@ public sealed partial class ProjetDataDC :
             return;
         }
 
-        ConstructionModele = modele.ChargerModeleQualite(false);
+        ConstructionModele = modele.GetOrCreateConstructionModele(false);
     }
     #endregion
 

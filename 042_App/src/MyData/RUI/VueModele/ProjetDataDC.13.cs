@@ -99,10 +99,10 @@ namespace MyData.RUI.VueModele
                 var result = await Task.Run(this.RecenserLesProblemesAsync);
                 if (!result.IsOperationReussie)
                 {
-                    // Error titles are separated by a blank line, e.g. two errors "A" and "B" give
-                    // "A", empty line, "B" in the message's text box.
-                    var full = string.Join(Environment.NewLine + Environment.NewLine, result.Erreurs.Select(p => p.Titre));
-                    Prompt.ShowMessage(Traduction.rs_ElementsSuivantsOntProblemes, EnumCustomDialogIcons.Warning, textBox: full);
+                    // Error messages are separated by a blank line, e.g. two errors "A" and "B" give
+                    // "A", empty line, "B" in the message's detail.
+                    var full = string.Join(Environment.NewLine + Environment.NewLine, result.Erreurs.Select(p => p.MessageErreur));
+                    Prompt.ShowMessage(Traduction.rs_ElementsSuivantsOntProblemes, EnumCustomDialogIcons.Warning, detail: full);
                 }
                 else
                 {
@@ -171,7 +171,7 @@ namespace MyData.RUI.VueModele
 
             this.GetConnexion().IsOuvert = true;
 
-            this.OnHierarchieSelectionChanged();
+            this.OnHierarchieSelectionChanged(null, null);
 
             this.ChargerModelesCyritiaETMiseAJourModelesObsoletes();
 

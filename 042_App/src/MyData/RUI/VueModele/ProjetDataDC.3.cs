@@ -110,7 +110,7 @@ namespace MyData.RUI.VueModele
 		private void NouveauDossierPublied()
 		{
 			// Picks a default name that does not collide with the existing published folder names.
-			var nom = NomHelper.NouveauNom(DossiersPublied.Select(item => item.Nom), Traduction.rs_NouveauDossier);
+			var nom = NomHelper.NouveauNom(DossiersPublied.Select(item => item.Nom), Traduction.rs_NouveauDossier, false);
 
 			var dossierPublied = new DossierPublied(ObjetBinded, nom);
             var dossierPubliedHierarchieVM = new DossierPubliedHierarchieVM(dossierPublied, this, GetUndoRedoManager(), hierarchieSelector);
@@ -118,7 +118,7 @@ namespace MyData.RUI.VueModele
 			// The folder is added through the undo manager, then the list is re-sorted and the
 			// publication elements saved, in that order, so the saved state matches the sorted
 			// list.
-			GetUndoRedoManager().AjouterEtDo(new CreateDossierPubliedUndo(DossiersPublied, dossierPubliedHierarchieVM, this));
+			GetUndoRedoManager().AjouterEtDo(new AddPublicationFolderUndoRedo(DossiersPublied, dossierPubliedHierarchieVM, this));
 			DossiersPublied.TrierDossiers();
             EnregistrerElementsPublication();
 
@@ -173,7 +173,7 @@ namespace MyData.RUI.VueModele
                     return;
                 }
 
-                GetUndoRedoManager().AjouterEtDo(new RenameDossierPubliedUndo(dossierPublied, dossierPublied.NomEnCoursRenommage, this, (PersistanceMySystemClientLectureEcriture)GetPersistance()));
+                GetUndoRedoManager().AjouterEtDo(new DossierRenameUndo(dossierPublied, dossierPublied.NomEnCoursRenommage, this, (PersistanceMySystemClientLectureEcriture)GetPersistance()));
                 DossiersPublied.TrierDossiers();
                 EnregistrerElementsPublication();
             }
@@ -252,7 +252,7 @@ namespace MyData.RUI.VueModele
 			// When other hierarchies in the same published folder are still selected, only this
 			// one is withdrawn; otherwise the folder is deleted too, as a separate undo step after
 			// the withdrawal.
-			if (SelectedHierarchie.GetParent().Hierarchies.Count(item => item.IsSelectionne) > 1)
+			if (SelectedHierarchie.GetParent().Hierarchies.Count(item => item.IsSelected) > 1)
 			{
 				GetUndoRedoManager().AjouterEtDo(new UndoRedoIModifiable(new PublicationRemovalUndoRedo(SelectedHierarchie, this), true,
 					SelectedHierarchie.Modele));
@@ -391,7 +391,7 @@ namespace MyData.RUI.VueModele
 
 		public ICommand SupprimerItemProjetCommand
 		{
-			get { return commande09 ?? (commande09 = new DelegateCommand(SupprimerItemProjet, CanSupprimerItemProjet)); }
+			get { return commande09 ?? (commande09 = new DelegateCommand<IItemProjetVM<ItemProjetBase>>(SupprimerItemProjet, CanSupprimerItemProjet)); }
 		}
 
 		private bool CanSupprimerItemProjet(IItemProjetVM<ItemProjetBase> itemProjetVM)
@@ -421,7 +421,7 @@ namespace MyData.RUI.VueModele
 
 					// In folder mode a model that appears in any published hierarchy cannot be
 					// deleted, so a publication never points at a missing model.
-					if(isPublicationVerrouilled && DossiersPublied.Any(dossierPublied => dossierPublied.Hierarchies.Any(hierarchie => hierarchie.Modele == modele)))
+					if(isPublicationVerrouilled && DossiersPublied.Any(dossierPublied => dossierPublied.Hierarchies.Any(hierarchie => hierarchie.Modele.ObjetBinded == modele)))
 						return false;
 
 					break;
@@ -606,7 +606,7 @@ namespace MyData.RUI.VueModele
 				if (SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele)
 				{
 					var modele = (Modele)SelectedItemProjet.ObjetBinded;
-					if (DossiersPublied.Any(item => item.Hierarchies.Any(elem => elem.IdModele == modele.Identifiant)))
+					if (DossiersPublied.Any(item => item.Hierarchies.Any(elem => elem.Modele.Identifiant == modele.Identifiant)))
 						return false;
 				}
 				else
@@ -642,7 +642,7 @@ namespace MyData.RUI.VueModele
 
         internal UndoRedoBase GetRenommerItemProjetAction(IItemProjetVM<ItemProjetBase> itemProjetVM, string nom)
         {
-            return new RenameItemProjetUndo(itemProjetVM, nom, GetSourceProjetClient(), this, true);
+            return new RenommageUndo(itemProjetVM, nom, GetSourceProjetClient(), this, true);
         }
 
 		/// <summary>

@@ -61,7 +61,7 @@ namespace MyData.RUI.VueModele
 
             // The rename goes through the history manager so it can be undone; the project items
             // are saved only after it has been applied.
-            GetHistoryManager().AjouterEtDo(CreerActionRenommer(element, value));
+            GetHistoryManager().AjouterEtDo(GetRenommerItemProjetAction(element, value));
             EnregistrerElementsProjet();
         }
 

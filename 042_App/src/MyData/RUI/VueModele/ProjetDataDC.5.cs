@@ -220,9 +220,9 @@ namespace MyData.RUI.VueModele
             }
             string nom;
             if (SelectedItemProjet == null)
-                nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)ObjetBinded, MyTranslation.FW.Traduction.rs_NouvelleConnexion);
+                nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)ObjetBinded, MyTranslation.FW.Traduction.rs_NouvelleConnexion, false);
             else
-                nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)(Dossier)SelectedItemProjet.ObjetBinded, MyTranslation.FW.Traduction.rs_NouvelleConnexion);
+                nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)(Dossier)SelectedItemProjet.ObjetBinded, MyTranslation.FW.Traduction.rs_NouvelleConnexion, false);
 
             // Without a selection the project itself is the parent; the name above is chosen among
             // the same parent's children so it stays unique there.
@@ -415,7 +415,7 @@ namespace MyData.RUI.VueModele
 
             #endregion
 
-            var nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)vmItemProjetParent.ObjetBinded, MyTranslation.FW.Traduction.rs_Dossier);
+            var nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)vmItemProjetParent.ObjetBinded, MyTranslation.FW.Traduction.rs_Dossier, false);
 
             MyObservableItemProjetCollection objetBindedParentListe;
             if (vmItemProjetParent != null && vmItemProjetParent != this)

@@ -46,7 +46,7 @@ namespace MyData.RUI.VueModele
             if (objet is IList liste)
                 return liste.OfType<IItemProjetVM<ItemProjetBase>>().All(OnHierarchieSelectionChanged);
             else if (objet is HierarchieVM hierarchie)
-                return IsAllowDragHierarchie(hierarchie);
+                return CanDragHierarchie(hierarchie);
             return false;
         }
         public DragDropEffects IsAllowDrop(object objet)

@@ -1,0 +1,20 @@
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.RUI.VueModele;
+
+internal sealed partial class ModeleEtlEditVM
+{
+    private bool IsTypeDonneeRestSelectionne(ItemListeVM<EnumFormatDonneeREST> item) => item.Item == m_TypeDonneeREST;
+
+    private bool IsTypePaginationSelectionne(ItemListeVM<EnumPaginationCData> item) => item.Item == m_TypePaginationCData;
+
+    /// <summary>Adds an empty extra parameter to the REST model's connection string.</summary>
+    private void AjouterParametreCommandExecute() => ParametreSupplementaire.Add(new ParametreSupplementaireCDataVM(new ParametreSupplementaireCData()));
+
+    private void SupprimerParametreCommandExecute(ParametreSupplementaireCDataVM parametre) => ParametreSupplementaire.Remove(parametre);
+
+    /// <summary>Adds an empty parameter to the REST model's custom pagination.</summary>
+    private void AjouterParametrePaginationCommandExecute() => ParametrePaginationPersonnalise.Add(new ParametreSupplementaireCDataVM(new ParametreSupplementaireCData()));
+
+    private void SupprimerParametrePaginationCommandExecute(ParametreSupplementaireCDataVM parametre) => ParametrePaginationPersonnalise.Remove(parametre);
+}
