@@ -155,7 +155,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     }
 
     /// <summary>
-    /// Saves all loaded project elements with the session token. On failure, nothing is reset: the
+    /// Saves all loaded project elements, with the published folders when they changed. On failure, nothing is reset: the
     /// cursor is restored, the error is shown, and the modified flags stay set so the user can
     /// retry.
     /// </summary>
@@ -165,7 +165,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
         var persistanceClientLectureEcriture = (PersistanceMySystemClientLectureEcriture)this.GetPersistanceClient();
 
-        var isEnregistrer = persistanceClientLectureEcriture.EnregistrerElementsCharged(this.ObjetBinded, this.GetJetonSession());
+        var isEnregistrer = persistanceClientLectureEcriture.EnregistrerElementsCharged(this.ObjetBinded, this.VerrouillageProjet.IsPublicationModified);
 
         if (!isEnregistrer.IsOperationReussie)
         {
@@ -354,9 +354,9 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
                             // The tables view is only retargeted when it is already open. Calling
                             // it otherwise would touch a window that is not shown.
-                            if (WindowManager.IsWindowOpened(this.GetVueTablesConnexion()))
+                            if (WindowManager.IsWindowOpened(this.GetProjetTablesBis()))
                             {
-                                this.GetVueTablesConnexion().SetConnexion(connexionBaseDeDonnee);
+                                this.GetProjetTablesBis().SetConnexion(connexionBaseDeDonnee);
                             }
                         }
                     }
@@ -367,9 +367,9 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                         this.previousModele = itemModeleDataTemp;
                     }
 
-                    if (WindowManager.IsWindowOpened(this.GetVueRequetesConnexion()))
+                    if (WindowManager.IsWindowOpened(this.GetProjetTables()))
                     {
-                        this.GetVueRequetesConnexion().SetConnexion(connexionBaseDeDonnee);
+                        this.GetProjetTables().SetConnexion(connexionBaseDeDonnee);
                     }
 
                     if (this.detailWindow is { IsVisible: true })
@@ -426,8 +426,8 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 // Any selection other than a model clears the model construction and detaches both
                 // connection views, so they do not keep showing the last model.
                 this.ConstructionModele = null;
-                this.GetVueTablesConnexion().SetConnexion((ConnexionBaseDeDonnee)null);
-                this.GetVueRequetesConnexion().SetConnexion((ConnexionBaseDeDonnee)null);
+                this.GetProjetTablesBis().SetConnexion((ConnexionBaseDeDonnee)null);
+                this.GetProjetTables().SetConnexion((ConnexionBaseDeDonnee)null);
                 this.NotifierEtatCommandes();
             }
 
@@ -488,7 +488,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     /// </summary>
     private bool PeutChangerSelection()
     {
-        var listeForeatchableOuRUClient = this.GetItemsSelectionnes();
+        var listeForeatchableOuRUClient = this.GetSelectedItemsProjet();
 
         var listModele = listeForeatchableOuRUClient?.OfType<ItemModeleDataVM>().ToList();
 

@@ -246,14 +246,14 @@ namespace MyData.RUI.VueModele
         {
             // If the tables window is already open it is brought forward, without refreshing or
             // running the connection checks.
-            if (WindowManager.IsWindowOpened(ItemModele))
+            if (WindowManager.IsWindowOpened(projetTablesConnecteur))
             {
-                ItemModele.ShowWindow();
+                projetTablesConnecteur.ShowWindow();
                 return;
             }
 
             ConnexionBaseDeDonnee connexion = this.SelectedItemProjet?.ObjetBinded.GetConnexionBaseDeDonneeParent();
-            ItemModele.UpdateDataHasChanged(connexion);
+            projetTablesConnecteur.UpdateDataHasChanged(connexion);
 
             if (connexion != null)
             {
@@ -278,7 +278,7 @@ namespace MyData.RUI.VueModele
             
 
             Window fenetreParent = Application.Current.MainWindow;
-            WindowManager.ShowWindow(new TablePersoWindow(fenetreParent, ItemModele), ItemModele, true, false);
+            WindowManager.ShowWindow(new TablePersoWindow(fenetreParent, projetTablesConnecteur), projetTablesConnecteur, true, false);
         }
 
         internal void RafraichirItemProjetSelectable(ProjetTablesViewModel projetTables)
