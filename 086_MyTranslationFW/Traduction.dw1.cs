@@ -31,6 +31,8 @@ namespace MyTranslation.FW
 
         public static string rs_Treeview4 => GetRessource("rs_Treeview4", ResourceStrings.Cult());
 
+        public static string rs_VeuillezSaisirNomNonExistant => GetRessource("rs_VeuillezSaisirNomNonExistant", ResourceStrings.Cult());
+
         public static string rs_VVSupprimerETL => GetRessource("rs_VVSupprimerETL", ResourceStrings.Cult());
     }
 }

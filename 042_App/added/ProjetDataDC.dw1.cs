@@ -4,6 +4,7 @@ using App.Views;
 using IxbeRix.RUI.VueModele;
 using GalroVik.RUI.Vue;
 using MyData.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyTranslation.FW;
 
@@ -84,5 +85,22 @@ public sealed partial class ProjetDataDC
         if (GalroVik.FW.Classe.Prompt.ShowQuestion(Traduction.rs_VoulezVousSupprimerEltsSelected) != GalroVik.FW.MyEnum.EnumDialogResult.Yes)
             return;
         GetUndoRedoManager().AjouterEtDo(new DeleteProjectItemAction(this, itemProjetVM, itemProjetVM.Parent, itemProjetVM.Nom, (MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture)GetPersistanceClient(), true));
+    }
+
+    /// <summary>
+    /// Creates an empty model in the selected folder or connection (the datawarehouse on its tab, the project
+    /// itself without selection), through one undo step, and selects it.
+    /// </summary>
+    private void NouveauModele()
+    {
+        IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase> item = SelectedItemProjet ?? (IsOngletDatawareHouseSelected ? GetConnexion() : null);
+        IDossierVM<MyKernel.BI.BI.Classe.Dossier> dossierVM = item as IDossierVM<MyKernel.BI.BI.Classe.Dossier> ?? item?.Parent ?? this;
+        var nom = MyKernel.BI.BI.Helper.NomHelper.NouveauNom((IEnumerable<MyKernel.BI.BI.Classe.ItemProjetBase>)dossierVM.ObjetBinded, Traduction.rs_NouveauModele, false);
+        var modele = new MyKernel.BI.BI.Classe.Modele(nom, dossierVM.ObjetBinded, false) { IsCharged = true };
+        ((MyKernel.BI.BI.Classe.Projet)ObjetBinded).GenererEtModifierId<MyKernel.BI.BI.Classe.ItemProjetBase>(modele, false, modele.Nom);
+        GetSelecteurItemsProjet().Deselectionner(true);
+        var undo = new AddItemProjetUndoRedo(this, modele, dossierVM, false, true);
+        GetUndoRedoManager().AjouterEtDo(undo);
+        undo.GetItemAjoute().IsSelected = true;
     }
 }

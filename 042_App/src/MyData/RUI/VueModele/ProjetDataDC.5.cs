@@ -249,7 +249,7 @@ namespace MyData.RUI.VueModele
                 // fetched.
                 cwb.IsCharged = true;
 
-                ((Projet)ObjetBinded).GenererEtModifierId(cwb);
+                ((Projet)ObjetBinded).GenererEtModifierId<ItemProjetBase>(cwb, false, cwb.Nom);
 
                 var vm = new ConnexionItemVM(cwb, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
                 // The creator of a new connection edits it with administrator rights.
@@ -275,7 +275,7 @@ namespace MyData.RUI.VueModele
 
                 connexionBaseDeDonnee = cbd;
 
-                ((Projet)ObjetBinded).GenererEtModifierId(connexionBaseDeDonnee);
+                ((Projet)ObjetBinded).GenererEtModifierId<ItemProjetBase>(connexionBaseDeDonnee, false, connexionBaseDeDonnee.Nom);
 
                 connexionBaseDeDonnee.ConnexionType = win.jwp();
 
@@ -430,8 +430,8 @@ namespace MyData.RUI.VueModele
             var projetParentListe = objetBindedParentListe.Where(a => a.ItemProjetType == EnumItemProjetType.Projet || a.ItemProjetType == EnumItemProjetType.Dossier).Select(a => a.Nom).ToList();
             IRetourAvecErreur Unicite(string i_nom)
             {
-                if (i_nom.IsDansLaListe(projetParentListe))
-                    return new RetourAvecErreur<EnumRetourAvecErreur>(EnumRetourAvecErreur.VeuillezSaisirNomNonExistant);
+                if (projetParentListe.Contains(i_nom))
+                    return new RetourAvecErreur(MyTranslation.FW.Traduction.rs_VeuillezSaisirNomNonExistant);
 
                 return null;
             }
@@ -450,14 +450,14 @@ namespace MyData.RUI.VueModele
                 {
                     Nom = a_nom
                 };
-                ((Projet)ObjetBinded).GenererEtModifierId(dossierData);
+                ((Projet)ObjetBinded).GenererEtModifierId<ItemProjetBase>(dossierData, false, dossierData.Nom);
                 // Clears the previous selection before the undoable add, so the new folder can be
                 // the only selected item afterwards.
                 GetSelecteurItemsProjet().Deselectionner(true);
 
                 var undo = new AddItemProjetUndoRedo(this, dossierData, vmItemProjetParent, false, true);
 
-                ((ISelectable)undo.avb()).IsVisible = true;
+                ((ISelectable)undo.GetItemAjoute()).IsVisible = true;
 
                 // Adding through the undo stack lets the creation be undone; the item is made
                 // visible first so it appears at once.
@@ -476,7 +476,7 @@ namespace MyData.RUI.VueModele
                     ((ISelectable)item).IsSelected = false;
                 }
 
-                ((ISelectable)undo.avb()).IsSelected = true;
+                ((ISelectable)undo.GetItemAjoute()).IsSelected = true;
             }
         }
 

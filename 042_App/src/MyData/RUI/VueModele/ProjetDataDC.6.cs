@@ -115,7 +115,7 @@ namespace MyData.RUI.VueModele
         
         private bool IsCmdCorrespondanceExecuter()
         {
-            return !IsLockedInDossier();
+            return !IsModificationTablesCorrespondanceVerrouillee();
         }
         
         private void CmdCorrespondance()
@@ -455,7 +455,7 @@ namespace MyData.RUI.VueModele
                 // The composite is only registered when it has at least one sub-action, so a
                 // cancelled wizard with no token change leaves no empty undo entry.
                 if(actionUndo.HasSousAction())
-                    UndoRedoManager.AjouterEtDo(actionUndo);
+                    GetUndoRedoManager().AjouterEtDo(actionUndo);
 
                 // Warnings and rules are checked again whether or not anything changed, so the
                 // item's state matches the configuration after the wizard closes.

@@ -57,7 +57,7 @@ namespace MyData.RUI.VueModele
 
             // With no receiver, or when the destination is the project itself, clashes are checked
             // against the project root list.
-            var listeItemProjetDestination = parentDestination != null && parentDestination != this ? parentDestination.Liste.ToList() : this.Liste.ToList();
+            var listeItemProjetDestination = parentDestination != null && parentDestination != this ? parentDestination.Liste.OfType<IItemProjetVM<ItemProjetBase>>().ToList() : this.Liste.ToList();
             // Rights are only checked when a destination folder exists; a drop at the root skips
             // this check.
             if (parentDestination != null && !DroitChecker.IsPrioritaireDroit(((IPartageVM)parentDestination).DroitUtilisateurLogued, null)) return DragDropEffects.None;
