@@ -25,9 +25,6 @@ public sealed partial class ProjetDataDC
     /// <summary>The ETL run that the project started last; its window closes with the project.</summary>
     internal ExecutionETLDC GetExecutionETL() => executionETL;
 
-    /// <summary>The datawarehouse's connection in the project's tree.</summary>
-    internal ConnexionItemVM GetConnexionDatawarehouse() => ItemProjetHelper2.EnumererItems(Liste).OfType<ConnexionItemVM>().FirstOrDefault(c => c.IsDatawarehouse);
-
     /// <summary>
     /// The models chosen: the selected models of the project's tree, those under a selected folder or
     /// connection, and the model of the selected published hierarchy.

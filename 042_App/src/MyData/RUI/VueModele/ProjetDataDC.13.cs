@@ -165,9 +165,9 @@ namespace MyData.RUI.VueModele
             this.DroitUtilisateurLogued = DroitChecker.cwh(this.Droit, this.GetSourceProjetClient().UtilisateurLogged, this.ObjetBinded);
 
             this.Liste = new MyObservableItemProjetCollection(this.ObjetBinded.Liste, this.GetUndoRedoManager(), this, this.GetSourceProjetClient(), this, this.ObjetBinded, this.GetSelecteurItemsProjet(), true);
-            // First throws if the project has no item with the main connection type, which aborts
+            // First throws if the project has no datawarehouse connection, which aborts
             // loading in this async void method.
-            this.SetConnexion(this.Liste.OfType<ConnexionItemVM>().First(p => p.TypeConnexion == EnumTypeDossierConnection.ConnectionPrincipale));
+            this.SetConnexion(this.Liste.OfType<ConnexionItemVM>().First(p => p.IsDatawarehouse));
 
             this.GetConnexion().IsOuvert = true;
 

@@ -298,7 +298,7 @@ namespace MyData.RUI.VueModele
 
 		private void TraduireLibelle()
 		{
-			var traductionLangueGenealogieVM = new TraductionViewModel(this, GetUndoRedoManager());
+			var traductionLangueGenealogieVM = new TraductionsEditorVM(this, GetUndoRedoManager());
 
 			// A hierarchy's short model name is preferred; the published folder name is used only
 			// when no hierarchy name is available.
@@ -338,7 +338,7 @@ namespace MyData.RUI.VueModele
 
 		private void TraduireDescription()
 		{
-			var traductionLangueGenealogieVM = new TraductionViewModel(this, GetUndoRedoManager());
+			var traductionLangueGenealogieVM = new TraductionsEditorVM(this, GetUndoRedoManager());
 
 			var hierarchieVM = ((HierarchieVM)hierarchieSelector.SelectedItem);
 			traductionLangueGenealogieVM.SetLangueParDefautPapa(traductionLangueGenealogieVM.SelectedTraductionLangue.Identifiant, hierarchieVM.Modele.Description);
@@ -371,7 +371,7 @@ namespace MyData.RUI.VueModele
 				// The wait cursor is reset in finally so a failed export does not leave it
 				// showing.
 				WindowHelper.SetCursorWait();
-				var traductionLangueGenealogieVM = new TraductionViewModel(this, GetUndoRedoManager());
+				var traductionLangueGenealogieVM = new TraductionsEditorVM(this, GetUndoRedoManager());
 
 				// The cast relies on the can-execute check, which requires a hierarchy to be
 				// selected.

@@ -109,7 +109,7 @@ namespace MyData.RUI.VueModele
 
         void OuvrirTraductionFromRuban()
         {
-            var vm = new TraductionViewModel(this, GetUndoRedoManager());
+            var vm = new TraductionsEditorVM(this, GetUndoRedoManager());
             var win = new TraductionWindow(vm);
 
             WindowManager.ShowWindow(win, vm, true, true);

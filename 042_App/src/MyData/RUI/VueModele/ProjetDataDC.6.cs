@@ -49,7 +49,7 @@ namespace MyData.RUI.VueModele
             // datawarehouse connection is used instead.
             ConnexionItemVM connexion;
             if (IsOngletDatawareHouseSelected)
-                connexion = GetConnexionDatawarehouse();
+                connexion = GetConnexion();
             else
                 connexion = ItemProjetHelper2.GetConnexionParent(SelectedItemProjet);
 
