@@ -100,4 +100,10 @@ public sealed partial class ProjetDataDC
         GetUndoRedoManager().AjouterEtDo(undo);
         undo.GetItemAjoute().IsSelected = true;
     }
+
+    /// <summary>The folder that a paste goes into: the selected folder or connection, else the folder of the selected item.</summary>
+    private IDossierVM<MyKernel.BI.BI.Classe.Dossier> GetSelectedDossier() => SelectedItemProjet as IDossierVM<MyKernel.BI.BI.Classe.Dossier> ?? SelectedItemProjet?.Parent;
+
+    /// <summary>A pending rename is applied only to an item that the user may rename.</summary>
+    private bool CanApplyRenommageItemProjetCommand_Execute(IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase> e) => e != null && CanRenommerItemProjet();
 }

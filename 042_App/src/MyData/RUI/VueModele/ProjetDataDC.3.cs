@@ -611,7 +611,7 @@ namespace MyData.RUI.VueModele
 				}
 				else
 				{
-					if (SelectedItemProjet.ObjetBinded is Dossier dossier && ItemProjetHelper.EnumererArbreModele(dossier).Any(IsUtilisationOeuvre))
+					if (SelectedItemProjet.ObjetBinded is Dossier dossier && ItemProjetHelper.EnumererArbreModele(dossier).Any(EstDansDossierPublie))
 						return false;
 				}
 			}

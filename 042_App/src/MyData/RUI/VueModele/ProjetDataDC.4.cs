@@ -41,7 +41,7 @@ namespace MyData.RUI.VueModele
                 return;
             }
 
-            var retour = NomFichierValide.VerifierNom(value);
+            var retour = NomFichierValide.VerifierNom(value, false);
             if (!retour.IsOperationReussie)
             {
                 element.NomEnCoursRenommage = string.Empty;
@@ -161,7 +161,7 @@ namespace MyData.RUI.VueModele
             // the same format and keys.
             Clipboard.SetData(CLIP_FORMAT, clip);
 
-            AppendRetour(string.Format(MyTranslation.FW.Traduction.rs_Modele0Copier, SelectedItemProjet.Nom));
+            SetStatusMessage(string.Format(MyTranslation.FW.Traduction.rs_Modele0Copier, SelectedItemProjet.Nom));
         }
 
         private bool CopierItemProjetCommand_CanExecute()
@@ -341,7 +341,7 @@ namespace MyData.RUI.VueModele
             // The tree of the visible tab is collapsed: the warehouse list when that tab is open,
             // else the main list.
             if (IsOngletDatawareHouseSelected)
-                ItemProjetRegistry.ReplierTout(GetSourceItemsProjetDataWareHouse().Liste);
+                ItemProjetRegistry.ReplierTout(GetConnexion().Liste);
             else
                 ItemProjetRegistry.ReplierTout(Liste);
 
