@@ -129,7 +129,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 return;
             }
 
-            DossierPresenter dossier = GetDossierProjetData(idItem);
+            DossierPresenter dossier = GetDossierDataVM(idItem) as DossierPresenter;
 
             if (dossier != null)
             {
@@ -191,7 +191,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 return;
             }
 
-            DossierPresenter dossier = GetDossierProjetData(idItem);
+            DossierPresenter dossier = GetDossierDataVM(idItem) as DossierPresenter;
 
             if (dossier != null)
             {
@@ -291,22 +291,22 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
     public void CallBack_DeverrouillerTablesCorrespondances(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerTablesCorresp(false, jetonModificateur);
+        SetAcceptationVerrouillageTransverse(false, jetonModificateur);
     }
 
     public void CallBack_VerrouillerTablesCorrespondances(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerTablesCorresp(true, jetonModificateur);
+        SetAcceptationVerrouillageTransverse(true, jetonModificateur);
     }
 
     public void CallBack_DeverrouillerGestionETL(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerGestionETL(false, jetonModificateur);
+        SetIsModificationGestionETLVerrouillee(false, jetonModificateur);
     }
 
     public void CallBack_VerrouillerGestionETL(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerGestionETL(true, jetonModificateur);
+        SetIsModificationGestionETLVerrouillee(true, jetonModificateur);
     }
 
     /// <summary>

@@ -169,7 +169,7 @@ namespace MyData.RUI.VueModele
                 return false;
 
             if (SelectedItemProjet != null && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele)
-                return CanExecuteProprietesItemProjetModele();
+                return IsCmdProprieteModeleExecuter();
 
             if (SelectedItemProjet != null && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Connexion)
                 return true;
@@ -241,7 +241,7 @@ namespace MyData.RUI.VueModele
             RetourAvecListErreur retour = await RecenserLesProblemesAsync();
             if (retour.IsOperationReussie)
             {
-                this.RaiseAutoException(new MessageException(Traduction.rs_AucunProblemeTrouve));
+                Prompt.ShowInformation(Traduction.rs_AucunProblemeTrouve);
             }
         }
 
@@ -259,7 +259,7 @@ namespace MyData.RUI.VueModele
                 RetourAvecErreur retour1 = RecenserLesProblemes(data);
                 if (!retour1.IsOperationReussie)
                 {
-                    retour.AjouterResultat(retour1);
+                    retour.Add(retour1);
                 }
             }
 
@@ -268,7 +268,7 @@ namespace MyData.RUI.VueModele
                 RetourAvecErreur retour1 = RecenserLesProblemes(connexion);
                 if (!retour1.IsOperationReussie)
                 {
-                    retour.AjouterResultat(retour1);
+                    retour.Add(retour1);
                 }
             }
 
@@ -372,7 +372,7 @@ namespace MyData.RUI.VueModele
                 }
                 else
                 {
-                    this.RaiseAutoException(new MessageException(Traduction.rs_AucunProblemeTrouve));
+                    Prompt.ShowInformation(Traduction.rs_AucunProblemeTrouve);
                 }
             }
         }
@@ -387,7 +387,7 @@ namespace MyData.RUI.VueModele
             }
             else
             {
-                this.RaiseException(retour);
+                Prompt.ShowRetourAvecErreur(retour);
             }
         }
 
