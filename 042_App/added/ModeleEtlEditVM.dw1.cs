@@ -1,3 +1,4 @@
+using System.Linq;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.VueModele;
@@ -17,4 +18,12 @@ internal sealed partial class ModeleEtlEditVM
     private void AjouterParametrePaginationCommandExecute() => ParametrePaginationPersonnalise.Add(new ParametreSupplementaireCDataVM(new ParametreSupplementaireCData()));
 
     private void SupprimerParametrePaginationCommandExecute(ParametreSupplementaireCDataVM parametre) => ParametrePaginationPersonnalise.Remove(parametre);
+
+    /// <summary>Copies the edited model's full name; with several models there is no single name to copy.</summary>
+    private void CopierNomCompletCommandExecute() => System.Windows.Clipboard.SetText(m_ListModele.First().NomComplet);
+
+    private bool CopierNomCompletCommandCanExecute() => !IsPlusieursModelesSelected;
+
+    /// <summary>Removes the insertion mode's filter.</summary>
+    private void SupprimerFiltreCommandExecute() => FiltreModeInsertion = null;
 }

@@ -106,4 +106,7 @@ public sealed partial class ProjetDataDC
 
     /// <summary>A pending rename is applied only to an item that the user may rename.</summary>
     private bool CanApplyRenommageItemProjetCommand_Execute(IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase> e) => e != null && CanRenommerItemProjet();
+
+    /// <summary>The logged user administers the project (sharing of its items is offered to admins only).</summary>
+    internal bool IsAdmin => ObjetBinded.GestionUtilisateurs.IsUtilisateurAdmin(GetSourceProjetClient().UtilisateurLogged);
 }

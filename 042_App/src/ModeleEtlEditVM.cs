@@ -1213,9 +1213,9 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
         // and these fields stay null, hence the null-conditional calls in the Nom setter.
         if (!IsPlusieursModelesSelected)
         {
-            m_RegleNomNonValide = new NomInterdit(() => Nom);
+            m_RegleNomNonValide = new NomInterdit(() => Nom, m_ListModele.First().Parent.Liste.Where(item => !ReferenceEquals(item, m_ListModele.First())).Select(item => item.Nom).ToList(), true);
             Regles.Add(m_RegleNomNonValide);
-            m_RegleNomFichierValide = new NomFichierValide(() => Nom);
+            m_RegleNomFichierValide = new NomFichierValide(() => Nom, false);
             Regles.Add(m_RegleNomFichierValide);
             m_RegleNomFichierValide.Verifier();
         }
@@ -1229,7 +1229,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             Nom = IsPlusieursModelesSelected ? null : modele.Nom;
             Description = IsPlusieursModelesSelected ? null : modele.Description;
 
-            m_TimeoutVM = new TimeoutVM(GetTimeout()) { };
+            m_TimeoutVM = new TimeoutVM(modele) { };
             //Si les modeles initiaux n'ont pas tous la même option "inclure les données de la source"
             if (modeles.Any(o => o.IsInclureSourceETL != modele.IsInclureSourceETL))
             {
