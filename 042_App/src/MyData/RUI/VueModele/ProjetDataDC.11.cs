@@ -169,7 +169,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 item.Collaboratif.SetModificateur(GetJeton());
                 // Validation happens after the local token is restored and before dependants are
                 // released, so dependants see the already-accepted state.
-                item.Collaboratif.ValiderModifsFrontaleNouvelIdSansRetourCallBackHote(jetonModificateur);
+                item.Collaboratif.RemoveBlocker(jetonModificateur);
 
                 DeverrouillerModelesUtlisants(item.ObjetBinded, jetonModificateur);
 
@@ -424,7 +424,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     {
         try
         {
-            Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.YourData)));
+            Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.Data, true)));
         }
         catch (Exception ex)
         {
@@ -467,7 +467,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         {
             if (!isDeconnexionDemandee)
                 Prompt.ShowInformation(Traduction.rs_DecoAutomatiqueProjetQueDataEstUtiliseConnexionPerdue);
-            CloserProjet();
+            DataDC.DeconnecterProjet(false, false, false);
         }, DispatcherPriority.ContextIdle);
     }
 
@@ -493,7 +493,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 item.Collaboratif.SetModificateur(jetonModificateur);
                 // Changes are locked only on the front end; no call goes back to the host, which
                 // would otherwise echo the lock callback.
-                item.Collaboratif.VerrouillerModifsFrontaleSansRetourCallBackHote(jetonModificateur);
+                item.Collaboratif.AddBlocker(jetonModificateur);
                 item.GetHierarchieVM()?.MettreAJourHierarchie_();
             }
 
@@ -513,7 +513,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
             if (dossierData != null)
             {
-                dossierData.Collaboratif.VerrouillerModifsFrontaleSansRetourCallBackHote(jetonModificateur);
+                dossierData.Collaboratif.AddBlocker(jetonModificateur);
                 dossierData.Collaboratif.SetModificateur(jetonModificateur);
                 dossierData.GetHierarchieVM()?.MettreAJourHierarchie_();
                 VerrouillerDossiersEnAmont(modeleInRelation, jetonModificateur);
@@ -593,7 +593,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
             {
                 item.Collaboratif.IsUtilised = false;
                 item.Collaboratif.SetModificateur(GetJeton());
-                item.Collaboratif.ValiderModifsFrontaleNouvelIdSansRetourCallBackHote(jetonModificateur);
+                item.Collaboratif.RemoveBlocker(jetonModificateur);
                 item.GetHierarchieVM()?.MettreAJourHierarchie_();
             }
 
@@ -614,7 +614,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
             if (dossierData != null)
             {
-                dossierData.Collaboratif.ValiderModifsFrontaleNouvelIdSansRetourCallBackHote(jetonModificateur);
+                dossierData.Collaboratif.RemoveBlocker(jetonModificateur);
                 dossierData.GetHierarchieVM()?.MettreAJourHierarchie_();
             }
         }
@@ -747,7 +747,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         if (nomProjet != ObjetBinded.Nom)
             return;
         
-        Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.YourDataCenter, jetonModificateur));
+        Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Data, jetonModificateur));
 
         if ((origineModification == EnumProjetOrigineModification.SaveAlwaysOn) ||
             (origineModification == EnumProjetOrigineModification.SaveClassique) ||
