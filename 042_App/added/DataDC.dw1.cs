@@ -5,6 +5,9 @@ namespace MyData.RUI.VueModele
 {
     public sealed partial class DataDC
     {
+        /// <summary>Tells the user, in the scrolling banner, what another session did to the project.</summary>
+        internal void NotifierSessionAutreUtilisateur(string message) => ManagerConfigurationDataVM.BandeauOscillant.AjouterElement(message, 3);
+
         private sealed partial class DelegateCache
         {
             /// <summary>The project's items that hold unsaved changes.</summary>

@@ -407,7 +407,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 ObjetBinded.ContraintesModifiees = false;
                 ObjetBinded.NonSauveModification = false;
                 // The message names the locally connected user, not the one who renamed.
-                DataDC.NotifierSessionAutreUtilisateur(string.Format(Traduction.rs_ProjetRenommeParX, UtilisateurConnecteDossier.Nom));
+                DataDC.NotifierSessionAutreUtilisateur(string.Format(Traduction.rs_ProjetRenommeParX, DataDC.NomUtilisateurLogged));
             }, DispatcherPriority.ContextIdle);
         }
         catch (Exception ex)
@@ -866,20 +866,20 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
     /// <summary>
     /// Ends a publication run: clears flags, stops timing and detaches the task handler so a later
-    /// run does not handle tasks twice. Only results that are non-null and not Success are
+    /// run does not handle tasks twice. Only results that are non-null and failed are
     /// returned.
     /// </summary>
     private List<IRetourAvecErreur> ModificationPublicationTermine(Task<IRetourAvecErreur[]> retours)
     {
         PublicationIsEnCours = false;
         ChronometreManager.Arreter(this, StringResolver.GetText(-1034678091));
-        orchestratorModeles.LancerTache -= OnLancerTache_ModeleData;
-        chargementTermine?.Invoke(this, EventArgs.Empty);
+        orchestratorModeles.LancerTache -= orchestratrorModele_LancerTache;
+        chargementHandler?.Invoke(this, EventArgs.Empty);
         AreModelesLoading = false;
         RefreshDossiersPublied();
 
         // Result is read on a task expected to have completed; reading it earlier would block.
-        return retours.Result.Where(r => r != null && r.TypeIRetourAvecErreur != TypeIRetourAvecErreur.Succes).ToList();
+        return retours.Result.Where(r => r != null && !r.IsOperationReussie).ToList();
     }
 
     private void LancerPublicationDataHierarchie()
