@@ -2,8 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Views;
 using IxbeRix.RUI.VueModele;
+using GalroVik.FW.Classe;
+using GalroVik.FW.MyEnum;
 using GalroVik.RUI.Vue;
+using MyData.BI.Persistance.Classe;
 using MyData.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyTranslation.FW;
@@ -32,7 +36,7 @@ public sealed partial class ProjetDataDC
     internal List<ItemModeleDataVM> GetModeleSelectionnesHierarchie()
     {
         IEnumerable<ItemModeleDataVM> modeles = GetSelectedItemsProjet()
-            .SelectMany(item => item is IDossierVM<MyKernel.BI.BI.Classe.Dossier> dossier ? ItemProjetHelper2.EnumererItems(dossier) : new IItemProjetVM[] { item })
+            .SelectMany(item => item is IDossierVM<Dossier> dossier ? ItemProjetHelper2.EnumererItems(dossier) : new IItemProjetVM[] { item })
             .OfType<ItemModeleDataVM>();
         if (SelectedHierarchie?.Modele != null)
             modeles = modeles.Append(SelectedHierarchie.Modele);
@@ -65,7 +69,7 @@ public sealed partial class ProjetDataDC
         {
             var retour = GetSourceProjetClient().ChargerModeleEtConnexion(itemModele.ObjetBinded, true);
             if (!retour.IsOperationReussie)
-                GalroVik.FW.Classe.Prompt.ShowRetourAvecErreur(retour);
+                Prompt.ShowRetourAvecErreur(retour);
         }
     }
 
@@ -77,11 +81,11 @@ public sealed partial class ProjetDataDC
     }
 
     /// <summary>Deletes the project item after the user confirms; a deletion is not undone.</summary>
-    private void SupprimerItemProjet(IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase> itemProjetVM)
+    private void SupprimerItemProjet(IItemProjetVM<ItemProjetBase> itemProjetVM)
     {
-        if (GalroVik.FW.Classe.Prompt.ShowQuestion(Traduction.rs_VoulezVousSupprimerEltsSelected) != GalroVik.FW.MyEnum.EnumDialogResult.Yes)
+        if (Prompt.ShowQuestion(Traduction.rs_VoulezVousSupprimerEltsSelected) != EnumDialogResult.Yes)
             return;
-        GetUndoRedoManager().AjouterEtDo(new DeleteProjectItemAction(this, itemProjetVM, itemProjetVM.Parent, itemProjetVM.Nom, (MyData.BI.Persistance.Classe.PersistanceMySystemClientLectureEcriture)GetPersistanceClient(), true));
+        GetUndoRedoManager().AjouterEtDo(new DeleteProjectItemAction(this, itemProjetVM, itemProjetVM.Parent, itemProjetVM.Nom, (PersistanceMySystemClientLectureEcriture)GetPersistanceClient(), true));
     }
 
     /// <summary>
@@ -90,11 +94,11 @@ public sealed partial class ProjetDataDC
     /// </summary>
     private void NouveauModele()
     {
-        IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase> item = SelectedItemProjet ?? (IsOngletDatawareHouseSelected ? GetConnexion() : null);
-        IDossierVM<MyKernel.BI.BI.Classe.Dossier> dossierVM = item as IDossierVM<MyKernel.BI.BI.Classe.Dossier> ?? item?.Parent ?? this;
-        var nom = MyKernel.BI.BI.Helper.NomHelper.NouveauNom((IEnumerable<MyKernel.BI.BI.Classe.ItemProjetBase>)dossierVM.ObjetBinded, Traduction.rs_NouveauModele, false);
-        var modele = new MyKernel.BI.BI.Classe.Modele(nom, dossierVM.ObjetBinded, false) { IsCharged = true };
-        ((MyKernel.BI.BI.Classe.Projet)ObjetBinded).GenererEtModifierId<MyKernel.BI.BI.Classe.ItemProjetBase>(modele, false, modele.Nom);
+        IItemProjetVM<ItemProjetBase> item = SelectedItemProjet ?? (IsOngletDatawareHouseSelected ? GetConnexion() : null);
+        IDossierVM<Dossier> dossierVM = item as IDossierVM<Dossier> ?? item?.Parent ?? this;
+        var nom = NomHelper.NouveauNom((IEnumerable<ItemProjetBase>)dossierVM.ObjetBinded, Traduction.rs_NouveauModele, false);
+        var modele = new Modele(nom, dossierVM.ObjetBinded, false) { IsCharged = true };
+        ((Projet)ObjetBinded).GenererEtModifierId<ItemProjetBase>(modele, false, modele.Nom);
         GetSelecteurItemsProjet().Deselectionner(true);
         var undo = new AddItemProjetUndoRedo(this, modele, dossierVM, false, true);
         GetUndoRedoManager().AjouterEtDo(undo);
@@ -102,10 +106,10 @@ public sealed partial class ProjetDataDC
     }
 
     /// <summary>The folder that a paste goes into: the selected folder or connection, else the folder of the selected item.</summary>
-    private IDossierVM<MyKernel.BI.BI.Classe.Dossier> GetSelectedDossier() => SelectedItemProjet as IDossierVM<MyKernel.BI.BI.Classe.Dossier> ?? SelectedItemProjet?.Parent;
+    private IDossierVM<Dossier> GetSelectedDossier() => SelectedItemProjet as IDossierVM<Dossier> ?? SelectedItemProjet?.Parent;
 
     /// <summary>A pending rename is applied only to an item that the user may rename.</summary>
-    private bool CanApplyRenommageItemProjetCommand_Execute(IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase> e) => e != null && CanRenommerItemProjet();
+    private bool CanApplyRenommageItemProjetCommand_Execute(IItemProjetVM<ItemProjetBase> e) => e != null && CanRenommerItemProjet();
 
     /// <summary>The logged user administers the project (sharing of its items is offered to admins only).</summary>
     internal bool IsAdmin => ObjetBinded.GestionUtilisateurs.IsUtilisateurAdmin(GetSourceProjetClient().UtilisateurLogged);
