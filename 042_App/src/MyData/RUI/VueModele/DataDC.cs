@@ -266,6 +266,9 @@ namespace MyData.RUI.VueModele
                 selectedProjetData = value;
                 OnPropertyChanged(selectedProjetDataPropertyName);
 
+                // A newly selected project loads its tree, its published folders and its models.
+                value?.ChargerProjet();
+
                 // The window title depends on the selected project, so it is refreshed on every
                 // change, including a change to null.
                 ManagerConfigurationDataVM?.OnTitreChanged();

@@ -141,7 +141,7 @@ namespace MyData.RUI.VueModele
         /// <summary>
         /// ChargerProjet
         /// </summary>
-        private async void ChargerProjet()
+        internal async void ChargerProjet()
         {
             this.DataDC.ManagerConfigurationDataVM.LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
             // One read client serves all three blocking calls below, so they share the same
