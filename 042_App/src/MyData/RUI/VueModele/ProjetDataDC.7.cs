@@ -119,7 +119,7 @@ namespace MyData.RUI.VueModele
                             // The formula is reinterpreted against the source model to list the
                             // fields it references. A formula that fails to interpret is treated
                             // like one that depends on a removed field and is marked too.
-                            IRetourAvecErreur<FormuleBase> retour = Interpreteur.Interpreter(champ.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(modeleSource), modeleSource, modeleSource.GetProjet());
+                            IRetourAvecErreur<FormuleBase> retour = Interpreteur.Interpreter(champ.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(modeleSource), modeleSource, modeleSource.GetProjet(), null, null);
                             if (retour.IsOperationReussie && !retour.Retour.EnumererFormulesChamp().Any(x => champID.Contains(x.Champ.Identifiant)))
                             {
                                 continue;
@@ -334,7 +334,7 @@ namespace MyData.RUI.VueModele
                 return RetourAvecErreur.OperationReussie;
             }
 
-            IEnumerable<string> regles = connexion.Regles.Where(static x => !x.IsRespected && x is not RegleCorrecte).Select(static x => x.Message);
+            IEnumerable<string> regles = connexion.Regles.Where(static x => !x.IsRespected && x is not MyKernel.RUI.VueModele.Regle.RegleInformation).Select(static x => x.Description);
             string rs = string.Join(Environment.NewLine, regles);
 
             string message = Environment.NewLine + string.Format(Traduction.rs_Connexion0Invalide, connexion.Nom) + ")︴" + Environment.NewLine + Environment.NewLine + rs;
@@ -383,7 +383,7 @@ namespace MyData.RUI.VueModele
             IRetourAvecErreur retour = await CreerModeleBIViaDocumentTemporaireVMAsync(modeleSelectionne);
             if (retour.IsOperationReussie)
             {
-                NotifyPropertyChanged(nameof(DataDC.Liste));
+                OnPropertyChanged(ListePropertyName);
             }
             else
             {
@@ -671,7 +671,7 @@ namespace MyData.RUI.VueModele
 
         public IEnumerable<IItemProjetVM> Enumerer()
         {
-            return EnumererItemProjet(((IMyGroupe)this).Liste, false);
+            return Liste;
         }
 
         #endregion IReadOnlyCollection
