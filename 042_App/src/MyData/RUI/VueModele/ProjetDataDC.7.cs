@@ -429,7 +429,7 @@ namespace MyData.RUI.VueModele
             }
             catch (Exception exception)
             {
-                return new RetourAvecErreur(exception.GetExceptionMessage());
+                return new RetourAvecErreur(exception.Message);
             }
 
             #region Ajoute un champ Date de Saisie si il n'existe pas
