@@ -274,7 +274,7 @@ namespace MyData.RUI.VueModele
                 modele.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>(ObjetBinded.GenererNomTableSQL(modele, null)));
 
             // The model gets its own new id after all its children have new ids.
-            ObjetBinded.GenererEtModifierId(modele, true);
+            ObjetBinded.GenererEtModifierId<ItemProjetBase>(modele, true, modele.Nom);
             modele.IsCharged = true;
 
             // Générer un nouveau nom index des champs destinations pour le projet
@@ -319,7 +319,7 @@ namespace MyData.RUI.VueModele
 
             // The pasted model is added unlocked as a sub-action, so undo restores the lock flag
             // along with the add.
-            action.AddSousAction(new ChangerPropriete<ItemModeleDataVM, bool>(action.GetItemAjoute() as ItemModeleDataVM, (r, valeur) => r.IsVerrouilled = valeur, false, true));
+            action.AddSousAction(new ChangerPropriete<ItemModeleDataVM, bool>(action.GetItemAjoute() as ItemModeleDataVM, (r, valeur) => r.ObjetBinded.IsVerrouilled = valeur, false, true, string.Empty));
             if (connexionParent != null)
             {
                 // Under a consolidation database connection the model is marked modified; under
