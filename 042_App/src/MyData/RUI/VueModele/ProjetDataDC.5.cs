@@ -282,7 +282,7 @@ namespace MyData.RUI.VueModele
                 // This cloud connection type takes the database configured in the dialog, renamed
                 // to the connection name; other types get a default database built from the
                 // connection type.
-                if (connexionBaseDeDonnee.ConnexionType == EnumConnexion.BaseDeDonneeCDataConnectCloud)
+                if (connexionBaseDeDonnee.ConnexionType == EnumConnexion.CDataConnectCloud)
                 {
                     var baseDeDonneeCDataConnectCloud = win.BaseDeDonneeCDataConnectCloud;
                     baseDeDonneeCDataConnectCloud.Nom = nom;

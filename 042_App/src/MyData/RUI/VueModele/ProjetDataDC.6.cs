@@ -258,7 +258,7 @@ namespace MyData.RUI.VueModele
             if (connexion != null)
             {
                 // For SAP HANA this is only a notice; the window still opens.
-                if (connexion.ConnexionType == EnumConnexion.SapHana)
+                if (connexion.ConnexionType == EnumConnexion.ODBCSAPHana)
                 {
                     Prompt.ShowInformation(Traduction.rs_TypeColonnesSAPHanaIndisponibles);
                 }
@@ -414,7 +414,7 @@ namespace MyData.RUI.VueModele
                 else
                 {
                     connexionWebService = modeleFichier.GetConnexionWebServiceParent();
-                    if (connexionWebService != null && connexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth)
+                    if (connexionWebService != null && connexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth20)
                     {
                         // For an OAuth web service the current token reference is kept as the undo
                         // value; nothing is cloned here, unlike the OneDrive branch.
