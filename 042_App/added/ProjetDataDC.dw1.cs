@@ -113,4 +113,21 @@ public sealed partial class ProjetDataDC
 
     /// <summary>The logged user administers the project (sharing of its items is offered to admins only).</summary>
     internal bool IsAdmin => ObjetBinded.GestionUtilisateurs.IsUtilisateurAdmin(GetSourceProjetClient().UtilisateurLogged);
+
+    /// <summary>
+    /// Publishes the selected model into the selected published folder (the folder of the selected hierarchy), or into
+    /// a new folder named after the model when none is selected, through one undo step, then saves the publication.
+    /// </summary>
+    private void Publier()
+    {
+        var modele = (ItemModeleDataVM)SelectedItemProjet;
+        var dossier = hierarchieSelector.SelectedItem as DossierPubliedHierarchieVM ?? (hierarchieSelector.SelectedItem as HierarchieVM)?.GetParent();
+        bool isNouveauDossier = dossier == null;
+        if (isNouveauDossier)
+            dossier = new DossierPubliedHierarchieVM(new DossierPublied(ObjetBinded, NomHelper.NouveauNom(DossiersPublied.Select(d => d.Nom), modele.Nom, false)), this, GetUndoRedoManager(), hierarchieSelector);
+        GetUndoRedoManager().AjouterEtDo(new PublicationDossierAction(this, DossiersPublied, dossier, new HierarchieVM(modele, dossier, hierarchieSelector), isNouveauDossier));
+        EnregistrerElementsPublication();
+    }
+
+    private bool CanPublier() => !isPublicationVerrouilled && SelectedItemProjet is ItemModeleDataVM modele && CheckIsPublicationEnabled(modele);
 }
