@@ -26,4 +26,16 @@ internal sealed partial class ModeleEtlEditVM
 
     /// <summary>Removes the insertion mode's filter.</summary>
     private void SupprimerFiltreCommandExecute() => FiltreModeInsertion = null;
+
+    /// <summary>
+    /// The ETL table's SQL name proposed for a model: its name made unique among the other models' ETL tables of the
+    /// project and cut to the datawarehouse's SQL name size.
+    /// </summary>
+    private string GetNomTableSQLInitial(string nom)
+    {
+        var projet = m_ObjetBinded.ObjetBinded;
+        var modele = m_ListModele.First().ObjetBinded;
+        var noms = projet.GetModeles().Where(m => m != modele).Select(m => m.ConfigurationETL?.GetNomTableSQL()).Where(n => !string.IsNullOrEmpty(n)).ToList();
+        return GenerateurNomSQL.GenererNomSQL(nom, noms, projet.GetDatawarehouse().GetTailleNomSQL());
+    }
 }
