@@ -234,11 +234,11 @@ namespace MyData.RUI.VueModele
 
                 if (illegalLicences.Any())
                 {
-                    message += string.Format(MyTranslation.FW.Traduction.rs_ErreurDeLicencePourLeModele, MyKernel.RUI.MyConfiguration.APPNAMEDATA) + System.Environment.NewLine;
+                    message += string.Format(MyTranslation.FW.Traduction.rs_ErreurDeLicencePourLeModele, MyIdentity.BI.MyEditeur.Editeur.GetNomProduit(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Data, true)) + System.Environment.NewLine;
                 }
 
                 // The message is shown asynchronously, so this method does not wait for the user.
-                MyKernel.MyConstante.DisplayAsyncMessage(message);
+                MyAppDispatcherHelper.BeginInvoquer(() => GalroVik.FW.Classe.Prompt.ShowWarning(message), System.Windows.Threading.DispatcherPriority.ContextIdle);
             }
         }
 
