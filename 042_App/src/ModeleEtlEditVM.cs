@@ -547,7 +547,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                     DelimiteurCSV = GalroVik.FW.Helper.FichierCSVHelper.SeparateurFormatCsv.PointVirgule.GetCaractereSeparateur();
                     IsInclureLibelleCSV = false;
                     CheminDestinationCSV = string.Empty;
-                    SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimale;
+                    SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimal;
                     SeparateurMillier = MyTranslation.FW.Traduction.rs_SeparateurMillier;
                     SeparateurDate = MyTranslation.FW.Traduction.rs_SeparateurDate;
                     FormatDate = MyTranslation.FW.Traduction.rs_FormatDate;
@@ -1166,7 +1166,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
 
         // Only selected items of type ItemModeleDataVM are edited; the constructor and many
         // setters call First() on this list, so at least one must be selected.
-        m_ListModele = m_ObjetBinded.GetModelesSelected().OfType<ItemModeleDataVM>().ToList();
+        m_ListModele = m_ObjetBinded.GetSelectedItemsProjet().OfType<ItemModeleDataVM>().ToList();
         //Traite la liste des modèles avec le service du undoredoManager
         foreach (var itemModele in m_ListModele)
         {
@@ -1213,9 +1213,9 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
         // and these fields stay null, hence the null-conditional calls in the Nom setter.
         if (!IsPlusieursModelesSelected)
         {
-            m_RegleNomNonValide = new NomInterdit(() => Nom);
+            m_RegleNomNonValide = new NomInterdit(() => Nom, m_ListModele.First().Parent.Liste.Where(item => !ReferenceEquals(item, m_ListModele.First())).Select(item => item.Nom).ToList(), true);
             Regles.Add(m_RegleNomNonValide);
-            m_RegleNomFichierValide = new NomFichierValide(() => Nom);
+            m_RegleNomFichierValide = new NomFichierValide(() => Nom, false);
             Regles.Add(m_RegleNomFichierValide);
             m_RegleNomFichierValide.Verifier();
         }
@@ -1229,7 +1229,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             Nom = IsPlusieursModelesSelected ? null : modele.Nom;
             Description = IsPlusieursModelesSelected ? null : modele.Description;
 
-            m_TimeoutVM = new TimeoutVM(GetTimeout()) { };
+            m_TimeoutVM = new TimeoutVM(modele) { };
             //Si les modeles initiaux n'ont pas tous la même option "inclure les données de la source"
             if (modeles.Any(o => o.IsInclureSourceETL != modele.IsInclureSourceETL))
             {
@@ -1298,7 +1298,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                 IsInclureLibelleCSV = false;
                 DelimiteurTexte = FichierCSVHelper.SeparateurFormatCsv.Guillemet.GetCaractereSeparateur();
                 DelimiteurCSV = FichierCSVHelper.SeparateurFormatCsv.PointVirgule.GetCaractereSeparateur();
-                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimale;
+                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimal;
                 SeparateurMillier = MyTranslation.FW.Traduction.rs_SeparateurMillier;
                 SeparateurDate = MyTranslation.FW.Traduction.rs_SeparateurDate;
                 FormatDate = MyTranslation.FW.Traduction.rs_FormatDate;
@@ -1348,7 +1348,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                 IsInclureLibelleCSV = false;
                 DelimiteurTexte = FichierCSVHelper.SeparateurFormatCsv.Guillemet.GetCaractereSeparateur();
                 DelimiteurCSV = FichierCSVHelper.SeparateurFormatCsv.PointVirgule.GetCaractereSeparateur();
-                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimale;
+                SeparateurDecimale = MyTranslation.FW.Traduction.rs_SeparateurDecimal;
                 SeparateurMillier = MyTranslation.FW.Traduction.rs_SeparateurMillier;
                 SeparateurDate = MyTranslation.FW.Traduction.rs_SeparateurDate;
                 FormatDate = MyTranslation.FW.Traduction.rs_FormatDate;
@@ -1571,9 +1571,9 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
 
         // Table renaming is only supported for database connections whose type allows it;
         // otherwise the flag keeps its default false.
-        if (m_ObjetBinded.Connexion.ObjetBinded.IsConnexionDatabase)
+        if (m_ObjetBinded.GetConnexion().ObjetBinded.IsConnexionDatabase)
         {
-            m_IsSupporteRenommageTable = ((ConnexionBaseDeDonnee)m_ObjetBinded.Connexion.ObjetBinded).ConnexionType.IsSupporteRenommage();
+            m_IsSupporteRenommageTable = ((ConnexionBaseDeDonnee)m_ObjetBinded.GetConnexion().ObjetBinded).ConnexionType.IsSupporteRenommage();
         }
 
         // A model locked itself or locked through inheritance locks the dialog.

@@ -129,7 +129,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 return;
             }
 
-            DossierPresenter dossier = GetDossierProjetData(idItem);
+            DossierPresenter dossier = GetDossierDataVM(idItem) as DossierPresenter;
 
             if (dossier != null)
             {
@@ -169,7 +169,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 item.Collaboratif.SetModificateur(GetJeton());
                 // Validation happens after the local token is restored and before dependants are
                 // released, so dependants see the already-accepted state.
-                item.Collaboratif.ValiderModifsFrontaleNouvelIdSansRetourCallBackHote(jetonModificateur);
+                item.Collaboratif.RemoveBlocker(jetonModificateur);
 
                 DeverrouillerModelesUtlisants(item.ObjetBinded, jetonModificateur);
 
@@ -191,7 +191,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 return;
             }
 
-            DossierPresenter dossier = GetDossierProjetData(idItem);
+            DossierPresenter dossier = GetDossierDataVM(idItem) as DossierPresenter;
 
             if (dossier != null)
             {
@@ -291,22 +291,22 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
     public void CallBack_DeverrouillerTablesCorrespondances(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerTablesCorresp(false, jetonModificateur);
+        SetAcceptationVerrouillageTransverse(false, jetonModificateur);
     }
 
     public void CallBack_VerrouillerTablesCorrespondances(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerTablesCorresp(true, jetonModificateur);
+        SetAcceptationVerrouillageTransverse(true, jetonModificateur);
     }
 
     public void CallBack_DeverrouillerGestionETL(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerGestionETL(false, jetonModificateur);
+        SetIsModificationGestionETLVerrouillee(false, jetonModificateur);
     }
 
     public void CallBack_VerrouillerGestionETL(Jeton jetonModificateur)
     {
-        VerrouillerDeverrouillerGestionETL(true, jetonModificateur);
+        SetIsModificationGestionETLVerrouillee(true, jetonModificateur);
     }
 
     /// <summary>
@@ -407,7 +407,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 ObjetBinded.ContraintesModifiees = false;
                 ObjetBinded.NonSauveModification = false;
                 // The message names the locally connected user, not the one who renamed.
-                DataDC.NotifierSessionAutreUtilisateur(string.Format(Traduction.rs_ProjetRenommeParX, UtilisateurConnecteDossier.Nom));
+                DataDC.NotifierSessionAutreUtilisateur(string.Format(Traduction.rs_ProjetRenommeParX, DataDC.NomUtilisateurLogged));
             }, DispatcherPriority.ContextIdle);
         }
         catch (Exception ex)
@@ -424,7 +424,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     {
         try
         {
-            Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.YourData)));
+            Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.Data, true)));
         }
         catch (Exception ex)
         {
@@ -467,7 +467,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         {
             if (!isDeconnexionDemandee)
                 Prompt.ShowInformation(Traduction.rs_DecoAutomatiqueProjetQueDataEstUtiliseConnexionPerdue);
-            CloserProjet();
+            DataDC.DeconnecterProjet(false, false, false);
         }, DispatcherPriority.ContextIdle);
     }
 
@@ -493,7 +493,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 item.Collaboratif.SetModificateur(jetonModificateur);
                 // Changes are locked only on the front end; no call goes back to the host, which
                 // would otherwise echo the lock callback.
-                item.Collaboratif.VerrouillerModifsFrontaleSansRetourCallBackHote(jetonModificateur);
+                item.Collaboratif.AddBlocker(jetonModificateur);
                 item.GetHierarchieVM()?.MettreAJourHierarchie_();
             }
 
@@ -513,7 +513,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
             if (dossierData != null)
             {
-                dossierData.Collaboratif.VerrouillerModifsFrontaleSansRetourCallBackHote(jetonModificateur);
+                dossierData.Collaboratif.AddBlocker(jetonModificateur);
                 dossierData.Collaboratif.SetModificateur(jetonModificateur);
                 dossierData.GetHierarchieVM()?.MettreAJourHierarchie_();
                 VerrouillerDossiersEnAmont(modeleInRelation, jetonModificateur);
@@ -593,7 +593,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
             {
                 item.Collaboratif.IsUtilised = false;
                 item.Collaboratif.SetModificateur(GetJeton());
-                item.Collaboratif.ValiderModifsFrontaleNouvelIdSansRetourCallBackHote(jetonModificateur);
+                item.Collaboratif.RemoveBlocker(jetonModificateur);
                 item.GetHierarchieVM()?.MettreAJourHierarchie_();
             }
 
@@ -614,7 +614,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
             if (dossierData != null)
             {
-                dossierData.Collaboratif.ValiderModifsFrontaleNouvelIdSansRetourCallBackHote(jetonModificateur);
+                dossierData.Collaboratif.RemoveBlocker(jetonModificateur);
                 dossierData.GetHierarchieVM()?.MettreAJourHierarchie_();
             }
         }
@@ -747,7 +747,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         if (nomProjet != ObjetBinded.Nom)
             return;
         
-        Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.YourDataCenter, jetonModificateur));
+        Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Data, jetonModificateur));
 
         if ((origineModification == EnumProjetOrigineModification.SaveAlwaysOn) ||
             (origineModification == EnumProjetOrigineModification.SaveClassique) ||
@@ -866,20 +866,20 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
     /// <summary>
     /// Ends a publication run: clears flags, stops timing and detaches the task handler so a later
-    /// run does not handle tasks twice. Only results that are non-null and not Success are
+    /// run does not handle tasks twice. Only results that are non-null and failed are
     /// returned.
     /// </summary>
     private List<IRetourAvecErreur> ModificationPublicationTermine(Task<IRetourAvecErreur[]> retours)
     {
         PublicationIsEnCours = false;
         ChronometreManager.Arreter(this, StringResolver.GetText(-1034678091));
-        orchestratorModeles.LancerTache -= OnLancerTache_ModeleData;
-        chargementTermine?.Invoke(this, EventArgs.Empty);
+        orchestratorModeles.LancerTache -= orchestratrorModele_LancerTache;
+        chargementHandler?.Invoke(this, EventArgs.Empty);
         AreModelesLoading = false;
         RefreshDossiersPublied();
 
         // Result is read on a task expected to have completed; reading it earlier would block.
-        return retours.Result.Where(r => r != null && r.TypeIRetourAvecErreur != TypeIRetourAvecErreur.Succes).ToList();
+        return retours.Result.Where(r => r != null && !r.IsOperationReussie).ToList();
     }
 
     private void LancerPublicationDataHierarchie()

@@ -96,13 +96,13 @@ namespace MyData.RUI.VueModele
             {
                 // The check runs on a thread-pool thread so the UI stays responsive during an
                 // operation the user was warned may take several minutes.
-                var result = await Task.Run(this.kfo);
+                var result = await Task.Run(this.RecenserLesProblemesAsync);
                 if (!result.IsOperationReussie)
                 {
-                    // Error titles are separated by a blank line, e.g. two errors "A" and "B" give
-                    // "A", empty line, "B" in the message's text box.
-                    var full = string.Join(Environment.NewLine + Environment.NewLine, result.Erreurs.Select(p => p.Titre));
-                    Prompt.ShowMessage(Traduction.rs_ElementsSuivantsOntProblemes, EnumCustomDialogIcons.Warning, textBox: full);
+                    // Error messages are separated by a blank line, e.g. two errors "A" and "B" give
+                    // "A", empty line, "B" in the message's detail.
+                    var full = string.Join(Environment.NewLine + Environment.NewLine, result.Erreurs.Select(p => p.MessageErreur));
+                    Prompt.ShowMessage(Traduction.rs_ElementsSuivantsOntProblemes, EnumCustomDialogIcons.Warning, detail: full);
                 }
                 else
                 {
@@ -125,8 +125,8 @@ namespace MyData.RUI.VueModele
             WindowHelper.SetCursorWait();
 
             // Awaits the task stored by ChargerProjet. If ChargerProjet has not yet reached that
-            // assignment, this awaits whatever hyf holds at that moment.
-            await hyf;
+            // assignment, this awaits whatever tacheChargementModeles holds at that moment.
+            await tacheChargementModeles;
 
             WindowHelper.SetCursorNull();
 
@@ -141,7 +141,7 @@ namespace MyData.RUI.VueModele
         /// <summary>
         /// ChargerProjet
         /// </summary>
-        private async void ChargerProjet()
+        internal async void ChargerProjet()
         {
             this.DataDC.ManagerConfigurationDataVM.LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
             // One read client serves all three blocking calls below, so they share the same
@@ -165,15 +165,15 @@ namespace MyData.RUI.VueModele
             this.DroitUtilisateurLogued = DroitChecker.cwh(this.Droit, this.GetSourceProjetClient().UtilisateurLogged, this.ObjetBinded);
 
             this.Liste = new MyObservableItemProjetCollection(this.ObjetBinded.Liste, this.GetUndoRedoManager(), this, this.GetSourceProjetClient(), this, this.ObjetBinded, this.GetSelecteurItemsProjet(), true);
-            // First throws if the project has no item with the main connection type, which aborts
+            // First throws if the project has no datawarehouse connection, which aborts
             // loading in this async void method.
-            this.SetConnexion(this.Liste.OfType<ConnexionItemVM>().First(p => p.TypeConnexion == EnumTypeDossierConnection.ConnectionPrincipale));
+            this.SetConnexion(this.Liste.OfType<ConnexionItemVM>().First(p => p.IsDatawarehouse));
 
             this.GetConnexion().IsOuvert = true;
 
-            this.OnHierarchieSelectionChanged();
+            this.OnHierarchieSelectionChanged(null, null);
 
-            this.idl();
+            this.ChargerModelesCyritiaETMiseAJourModelesObsoletes();
 
             // itemsProjet starts as a new empty list wrapped in its own collection, replacing any earlier
             // contents.
@@ -182,21 +182,21 @@ namespace MyData.RUI.VueModele
 
             this.DossiersPublied = new MyObservableDossierHierarchieCollectionBase(this.ObjetBinded.DossierPublies, this, this.GetUndoRedoManager(), this.hierarchieSelector);
             // Published folders are sorted once, right after they are wrapped.
-            DossierPubliedSorter.cls(this.DossiersPublied);
+            this.DossiersPublied.TrierDossiers();
 
             this.ListeSourceItemsProjet = new ListeSourceProjet(this);
 
-            this.ido();
+            this.ReinitialiserChargementModelesDatawarehouse();
 
             AsyncHelper.CallAndWait(() => this.kiz(clientLecture));
 
-            this.idq();
+            this.ChargerLanguesProjet();
 
-            // The task is stored before kfa is awaited, so AfficherElementsObsoletes can wait on
-            // it.
-            this.hyf = this.key();
+            // The task is stored before ChargerModele awaits it, so AfficherElementsObsoletes can wait
+            // on it.
+            this.tacheChargementModeles = this.ChargerModelesAsync();
 
-            await this.kfa();
+            await this.ChargerModele();
         }
 
         #endregion Methodes

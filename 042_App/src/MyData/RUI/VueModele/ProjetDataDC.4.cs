@@ -41,7 +41,7 @@ namespace MyData.RUI.VueModele
                 return;
             }
 
-            var retour = NomFichierValide.VerifierNom(value);
+            var retour = NomFichierValide.VerifierNom(value, false);
             if (!retour.IsOperationReussie)
             {
                 element.NomEnCoursRenommage = string.Empty;
@@ -61,7 +61,7 @@ namespace MyData.RUI.VueModele
 
             // The rename goes through the history manager so it can be undone; the project items
             // are saved only after it has been applied.
-            GetHistoryManager().AjouterEtDo(CreerActionRenommer(element, value));
+            GetHistoryManager().AjouterEtDo(GetRenommerItemProjetAction(element, value));
             EnregistrerElementsProjet();
         }
 
@@ -161,7 +161,7 @@ namespace MyData.RUI.VueModele
             // the same format and keys.
             Clipboard.SetData(CLIP_FORMAT, clip);
 
-            AppendRetour(string.Format(MyTranslation.FW.Traduction.rs_Modele0Copier, SelectedItemProjet.Nom));
+            SetStatusMessage(string.Format(MyTranslation.FW.Traduction.rs_Modele0Copier, SelectedItemProjet.Nom));
         }
 
         private bool CopierItemProjetCommand_CanExecute()
@@ -274,7 +274,7 @@ namespace MyData.RUI.VueModele
                 modele.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>(ObjetBinded.GenererNomTableSQL(modele, null)));
 
             // The model gets its own new id after all its children have new ids.
-            ObjetBinded.GenererEtModifierId(modele, true);
+            ObjetBinded.GenererEtModifierId<ItemProjetBase>(modele, true, modele.Nom);
             modele.IsCharged = true;
 
             // Générer un nouveau nom index des champs destinations pour le projet
@@ -319,7 +319,7 @@ namespace MyData.RUI.VueModele
 
             // The pasted model is added unlocked as a sub-action, so undo restores the lock flag
             // along with the add.
-            action.AddSousAction(new ChangerPropriete<ItemModeleDataVM, bool>(action.GetItemAjoute() as ItemModeleDataVM, (r, valeur) => r.IsVerrouilled = valeur, false, true));
+            action.AddSousAction(new ChangerPropriete<ItemModeleDataVM, bool>(action.GetItemAjoute() as ItemModeleDataVM, (r, valeur) => r.ObjetBinded.IsVerrouilled = valeur, false, true, string.Empty));
             if (connexionParent != null)
             {
                 // Under a consolidation database connection the model is marked modified; under
@@ -341,7 +341,7 @@ namespace MyData.RUI.VueModele
             // The tree of the visible tab is collapsed: the warehouse list when that tab is open,
             // else the main list.
             if (IsOngletDatawareHouseSelected)
-                ItemProjetRegistry.ReplierTout(GetSourceItemsProjetDataWareHouse().Liste);
+                ItemProjetRegistry.ReplierTout(GetConnexion().Liste);
             else
                 ItemProjetRegistry.ReplierTout(Liste);
 

@@ -49,7 +49,7 @@ namespace MyData.RUI.VueModele
             // datawarehouse connection is used instead.
             ConnexionItemVM connexion;
             if (IsOngletDatawareHouseSelected)
-                connexion = GetConnexionDatawarehouse();
+                connexion = GetConnexion();
             else
                 connexion = ItemProjetHelper2.GetConnexionParent(SelectedItemProjet);
 
@@ -65,16 +65,16 @@ namespace MyData.RUI.VueModele
 
         #region "----- ICommand -----"
 
-        public ICommand ImporterCommand => _cmdImporter ?? (_cmdImporter = new DelegateCommand(CmdImporter, IsCmdImporterExecuter));
-        public ICommand ProprieteModeleCommand => _cmdProprieteModele ?? (_cmdProprieteModele = new DelegateCommand(CmdProprieteModele, IsCmdProprieteModeleExecuter));
-        public ICommand IsAfficherMappingCommand => _cmdAfficherMapping ?? (_cmdAfficherMapping = new DelegateCommand(CmdAfficherMapping));
-        public ICommand IsAfficherDocumentationCommand => _cmdAfficherDoc ?? (_cmdAfficherDoc = new DelegateCommand(CmdAfficherDoc));
-        public ICommand CorrespondanceCommand => _cmdCorrespondance ?? (_cmdCorrespondance = new DelegateCommand(CmdCorrespondance, IsCmdCorrespondanceExecuter));
-        public ICommand VoirDonnneesModeleCommand => _cmdVoirDonnneesModele ?? (_cmdVoirDonnneesModele = new DelegateCommand(CmdVoirDonneesModele, IsCmdVoirDonneesModeleExecuter));
-        public ICommand AnalyserImpactsModeleCommand => _cmdAnalyserImpactsModele ?? (_cmdAnalyserImpactsModele = new DelegateCommand(CmdAnalyserImpactsModele, IsCmdAnalyserImpactsModeleExecuter));
-        public ICommand AnalyserDependancesModeleCommand => _cmdAnalyserDependancesModele ?? (_cmdAnalyserDependancesModele = new DelegateCommand(CmdAnalyserDependancesModele, IsCmdAnalyserDependancesModeleExecuter));
-        public ICommand VoirTablesCommand => _cmdVoirTables ?? (_cmdVoirTables = new DelegateCommand(CmdVoirTables, IsCmdVoirTablesExecuter));
-        public ICommand ExplorateurDonneesCommand => _cmdExplorateurDonnees ?? (_cmdExplorateurDonnees = new DelegateCommand(DemarrerExplorateurDonnees));
+        public ICommand ImporterCommand => commande22 ?? (commande22 = new DelegateCommand(CmdImporter, IsCmdImporterExecuter));
+        public ICommand ProprieteModeleCommand => commande23 ?? (commande23 = new DelegateCommand(CmdProprieteModele, IsCmdProprieteModeleExecuter));
+        public ICommand IsAfficherMappingCommand => commande24 ?? (commande24 = new DelegateCommand(CmdAfficherMapping));
+        public ICommand IsAfficherDocumentationCommand => commande25 ?? (commande25 = new DelegateCommand(CmdAfficherDoc));
+        public ICommand CorrespondanceCommand => commande26 ?? (commande26 = new DelegateCommand(CmdCorrespondance, IsCmdCorrespondanceExecuter));
+        public ICommand VoirDonnneesModeleCommand => commande27 ?? (commande27 = new DelegateCommand(CmdVoirDonneesModele, IsCmdVoirDonneesModeleExecuter));
+        public ICommand AnalyserImpactsModeleCommand => commande28 ?? (commande28 = new DelegateCommand(CmdAnalyserImpactsModele, IsCmdAnalyserImpactsModeleExecuter));
+        public ICommand AnalyserDependancesModeleCommand => commande29 ?? (commande29 = new DelegateCommand(CmdAnalyserDependancesModele, IsCmdAnalyserDependancesModeleExecuter));
+        public ICommand VoirTablesCommand => commande30 ?? (commande30 = new DelegateCommand(CmdVoirTables, IsCmdVoirTablesExecuter));
+        public ICommand ExplorateurDonneesCommand => commande31 ?? (commande31 = new DelegateCommand(DemarrerExplorateurDonnees));
 
         private bool IsCmdImporterExecuter()
         {
@@ -115,7 +115,7 @@ namespace MyData.RUI.VueModele
         
         private bool IsCmdCorrespondanceExecuter()
         {
-            return !IsLockedInDossier();
+            return !IsModificationTablesCorrespondanceVerrouillee();
         }
         
         private void CmdCorrespondance()
@@ -246,19 +246,19 @@ namespace MyData.RUI.VueModele
         {
             // If the tables window is already open it is brought forward, without refreshing or
             // running the connection checks.
-            if (WindowManager.IsWindowOpened(ItemModele))
+            if (WindowManager.IsWindowOpened(projetTablesConnecteur))
             {
-                ItemModele.ShowWindow();
+                projetTablesConnecteur.ShowWindow();
                 return;
             }
 
             ConnexionBaseDeDonnee connexion = this.SelectedItemProjet?.ObjetBinded.GetConnexionBaseDeDonneeParent();
-            ItemModele.UpdateDataHasChanged(connexion);
+            projetTablesConnecteur.UpdateDataHasChanged(connexion);
 
             if (connexion != null)
             {
                 // For SAP HANA this is only a notice; the window still opens.
-                if (connexion.ConnexionType == EnumConnexion.SapHana)
+                if (connexion.ConnexionType == EnumConnexion.ODBCSAPHana)
                 {
                     Prompt.ShowInformation(Traduction.rs_TypeColonnesSAPHanaIndisponibles);
                 }
@@ -278,7 +278,7 @@ namespace MyData.RUI.VueModele
             
 
             Window fenetreParent = Application.Current.MainWindow;
-            WindowManager.ShowWindow(new TablePersoWindow(fenetreParent, ItemModele), ItemModele, true, false);
+            WindowManager.ShowWindow(new TablePersoWindow(fenetreParent, projetTablesConnecteur), projetTablesConnecteur, true, false);
         }
 
         internal void RafraichirItemProjetSelectable(ProjetTablesViewModel projetTables)
@@ -337,13 +337,13 @@ namespace MyData.RUI.VueModele
             columnsGridWindow?.Close();
         }
 
-        public ICommand FermerProprietesChampsCommand => _cmdFermerProprietesChamps ?? (_cmdFermerProprietesChamps = new DelegateCommand(CmdFermerProprietesChamps));
+        public ICommand FermerProprietesChampsCommand => commande32 ?? (commande32 = new DelegateCommand(CmdFermerProprietesChamps));
         private void CmdFermerProprietesChamps()
         {
             IsProprietesChampsOuvert = false;
         }
 
-        public ICommand VoirDicoCommand => _cmdVoirDico ?? (_cmdVoirDico = new DelegateCommand(CmdVoirDico));
+        public ICommand VoirDicoCommand => commande33 ?? (commande33 = new DelegateCommand(CmdVoirDico));
         private void CmdVoirDico()
         {
             IsProprietesChampsOuvert = false;
@@ -356,7 +356,7 @@ namespace MyData.RUI.VueModele
         /// </summary>
         public bool IsModeleFichierSelected => SelectedItemProjet is ItemModeleDataVM && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele && ((ItemModeleDataVM)SelectedItemProjet).ObjetBinded is ModeleFichier;
 
-        public ICommand ConfigurerModeleLocalCommand => _cmdConfigurerModeleLocal ?? (_cmdConfigurerModeleLocal = new DelegateCommand(CmdConfigurerModeleLocal, CanCmdConfigurerModeleLocal));
+        public ICommand ConfigurerModeleLocalCommand => commande34 ?? (commande34 = new DelegateCommand(CmdConfigurerModeleLocal, CanCmdConfigurerModeleLocal));
 
         private bool CanCmdConfigurerModeleLocal()
         {
@@ -414,7 +414,7 @@ namespace MyData.RUI.VueModele
                 else
                 {
                     connexionWebService = modeleFichier.GetConnexionWebServiceParent();
-                    if (connexionWebService != null && connexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth)
+                    if (connexionWebService != null && connexionWebService.TypeAuthentification == EnumTypeAuthentification.OAuth20)
                     {
                         // For an OAuth web service the current token reference is kept as the undo
                         // value; nothing is cloned here, unlike the OneDrive branch.
@@ -455,7 +455,7 @@ namespace MyData.RUI.VueModele
                 // The composite is only registered when it has at least one sub-action, so a
                 // cancelled wizard with no token change leaves no empty undo entry.
                 if(actionUndo.HasSousAction())
-                    UndoRedoManager.AjouterEtDo(actionUndo);
+                    GetUndoRedoManager().AjouterEtDo(actionUndo);
 
                 // Warnings and rules are checked again whether or not anything changed, so the
                 // item's state matches the configuration after the wizard closes.

@@ -119,7 +119,7 @@ namespace MyData.RUI.VueModele
                             // The formula is reinterpreted against the source model to list the
                             // fields it references. A formula that fails to interpret is treated
                             // like one that depends on a removed field and is marked too.
-                            IRetourAvecErreur<FormuleBase> retour = Interpreteur.Interpreter(champ.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(modeleSource), modeleSource, modeleSource.GetProjet());
+                            IRetourAvecErreur<FormuleBase> retour = Interpreteur.Interpreter(champ.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(modeleSource), modeleSource, modeleSource.GetProjet(), null, null);
                             if (retour.IsOperationReussie && !retour.Retour.EnumererFormulesChamp().Any(x => champID.Contains(x.Champ.Identifiant)))
                             {
                                 continue;
@@ -169,7 +169,7 @@ namespace MyData.RUI.VueModele
                 return false;
 
             if (SelectedItemProjet != null && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele)
-                return CanExecuteProprietesItemProjetModele();
+                return IsCmdProprieteModeleExecuter();
 
             if (SelectedItemProjet != null && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Connexion)
                 return true;
@@ -211,11 +211,11 @@ namespace MyData.RUI.VueModele
         private void ExecuterGestionETL()
         {
             // The ETL lock is raised for others before the window opens and released after it
-            // closes; wait: true makes ShowWindow block so the release only runs once the dialog
+            // closes; a dialog makes ShowWindow block so the release only runs once the dialog
             // is closed.
             VerrouillageProjet.SetGestionETLVerrouillageForOther(true);
-            GestionETLVM vmFormEtl = new(this, GetListConnexion(), GetListModele());
-            WindowManager.ShowWindow(new FormGestionETL(vmFormEtl), vmFormEtl, wait: true, parentIsMain: true);
+            GestionETLVM vmFormEtl = new(this, GetSourceProjetClient(), GetUndoRedoManager());
+            WindowManager.ShowWindow(new FormGestionETL(vmFormEtl), vmFormEtl, true, true);
             VerrouillageProjet.SetGestionETLVerrouillageForOther(false);
         }
 
@@ -241,7 +241,7 @@ namespace MyData.RUI.VueModele
             RetourAvecListErreur retour = await RecenserLesProblemesAsync();
             if (retour.IsOperationReussie)
             {
-                this.RaiseAutoException(new MessageException(Traduction.rs_AucunProblemeTrouve));
+                Prompt.ShowInformation(Traduction.rs_AucunProblemeTrouve);
             }
         }
 
@@ -259,7 +259,7 @@ namespace MyData.RUI.VueModele
                 RetourAvecErreur retour1 = RecenserLesProblemes(data);
                 if (!retour1.IsOperationReussie)
                 {
-                    retour.AjouterResultat(retour1);
+                    retour.Add(retour1);
                 }
             }
 
@@ -268,7 +268,7 @@ namespace MyData.RUI.VueModele
                 RetourAvecErreur retour1 = RecenserLesProblemes(connexion);
                 if (!retour1.IsOperationReussie)
                 {
-                    retour.AjouterResultat(retour1);
+                    retour.Add(retour1);
                 }
             }
 
@@ -334,7 +334,7 @@ namespace MyData.RUI.VueModele
                 return RetourAvecErreur.OperationReussie;
             }
 
-            IEnumerable<string> regles = connexion.Regles.Where(static x => !x.IsRespected && x is not RegleCorrecte).Select(static x => x.Message);
+            IEnumerable<string> regles = connexion.Regles.Where(static x => !x.IsRespected && x is not MyKernel.RUI.VueModele.Regle.RegleInformation).Select(static x => x.Description);
             string rs = string.Join(Environment.NewLine, regles);
 
             string message = Environment.NewLine + string.Format(Traduction.rs_Connexion0Invalide, connexion.Nom) + ")︴" + Environment.NewLine + Environment.NewLine + rs;
@@ -372,7 +372,7 @@ namespace MyData.RUI.VueModele
                 }
                 else
                 {
-                    this.RaiseAutoException(new MessageException(Traduction.rs_AucunProblemeTrouve));
+                    Prompt.ShowInformation(Traduction.rs_AucunProblemeTrouve);
                 }
             }
         }
@@ -383,11 +383,11 @@ namespace MyData.RUI.VueModele
             IRetourAvecErreur retour = await CreerModeleBIViaDocumentTemporaireVMAsync(modeleSelectionne);
             if (retour.IsOperationReussie)
             {
-                NotifyPropertyChanged(nameof(DataDC.Liste));
+                OnPropertyChanged(ListePropertyName);
             }
             else
             {
-                this.RaiseException(retour);
+                Prompt.ShowRetourAvecErreur(retour);
             }
         }
 
@@ -429,7 +429,7 @@ namespace MyData.RUI.VueModele
             }
             catch (Exception exception)
             {
-                return new RetourAvecErreur(exception.GetExceptionMessage());
+                return new RetourAvecErreur(exception.Message);
             }
 
             #region Ajoute un champ Date de Saisie si il n'existe pas
@@ -473,7 +473,7 @@ namespace MyData.RUI.VueModele
             {
                 // Picks the first model in the tree, searched recursively, that matches the
                 // selected hierarchy, then selects it and expands its parents so it is visible.
-                itemModeleDataVM = ItemProjetHelper2.EnumererRecursif(Liste).OfType<ItemModeleDataVM>().FirstOrDefault(IsModeleDeLaHierarchieSelectionnee);
+                itemModeleDataVM = ItemProjetHelper2.EnumererRecursif(Liste).OfType<ItemModeleDataVM>().FirstOrDefault(EstModeleSelectionneVisible);
 
                 if (itemModeleDataVM != null)
                 {
@@ -626,19 +626,19 @@ namespace MyData.RUI.VueModele
 
         public bool IsInEdition
         {
-            get => idc;
+            get => isInEdition;
             set
             {
-                idc = value;
+                isInEdition = value;
             }
         }
 
         public string NomEnCoursRenommage
         {
-            get => idd;
+            get => nomEnCoursRenommage;
             set
             {
-                idd = value;
+                nomEnCoursRenommage = value;
             }
         }
 
@@ -671,7 +671,7 @@ namespace MyData.RUI.VueModele
 
         public IEnumerable<IItemProjetVM> Enumerer()
         {
-            return EnumererItemProjet(((IMyGroupe)this).Liste, false);
+            return Liste;
         }
 
         #endregion IReadOnlyCollection

@@ -57,7 +57,7 @@ namespace MyData.RUI.VueModele
 
             // With no receiver, or when the destination is the project itself, clashes are checked
             // against the project root list.
-            var listeItemProjetDestination = parentDestination != null && parentDestination != this ? parentDestination.Liste.ToList() : this.Liste.ToList();
+            var listeItemProjetDestination = parentDestination != null && parentDestination != this ? parentDestination.Liste.OfType<IItemProjetVM<ItemProjetBase>>().ToList() : this.Liste.ToList();
             // Rights are only checked when a destination folder exists; a drop at the root skips
             // this check.
             if (parentDestination != null && !DroitChecker.IsPrioritaireDroit(((IPartageVM)parentDestination).DroitUtilisateurLogued, null)) return DragDropEffects.None;
@@ -275,8 +275,8 @@ namespace MyData.RUI.VueModele
         {
             // Set while dragging, so it keeps the last point even after the cursor leaves the
             // control.
-            get { return idg; }
-            set { idg = value; }
+            get { return positionDrop; }
+            set { positionDrop = value; }
         }
 
         #endregion
