@@ -53,5 +53,8 @@ public enum EnumTypeReport : int
     Page,
     // The kinds that the workbook update draws with their chart from the command line.
     Matrice,
-    TableauSurfaceMontee
+    TableauSurfaceMontee,
+    // The dynamic and book kinds that get a named zone when copied for PowerPoint or Word.
+    Dynamique,
+    Livre
 }

@@ -16,7 +16,7 @@ namespace MyBuilder.BI.BI.Classe
     /// Declares the persistence key and that post-load processing is expected for this type.
     /// </summary>
     [MyKernel.BI.Attribut.ClasseAutomatizedAttribute(Cle = "FilterReport", HasPostCharger = true)]
-    public sealed class FiltreReport : MyKernel.BI.BI.Classe.Filtre, MyKernel.BI.BI.Interface.ICopyable, MyPersistance.FW.Persistance.Interface.IEnregistrable
+    public sealed partial class FiltreReport : MyKernel.BI.BI.Classe.Filtre, MyKernel.BI.BI.Interface.ICopyable, MyPersistance.FW.Persistance.Interface.IEnregistrable
     {
         private bool isNouvelleCondition1Execution;
         private string titreNouvelleCondition1Execution;

@@ -40,7 +40,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 		/// </summary>
 		private static IRetourAvecErreur CopierSelection(IManagerReport manager, OfficeTarget cible)
 		{
-			RetourAvecErreurDisposable<TableurBase> retourAvecErreurDisposable = FabriqueTableur.SeConnecter(EnumTableur.ExcelOpen, EnumFiger.FigerTout, true, true);
+			RetourAvecErreurDisposable<TableurBase> retourAvecErreurDisposable = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.Figer, true, true);
 			try
 			{
 				if (!retourAvecErreurDisposable.IsOperationReussie)
@@ -149,7 +149,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 						// Any existing file is deleted first so that saving under the chosen name
 						// cannot stop on an overwrite conflict.
 						FileHelper.SupprimerFichier(cheminClasseur);
-						tableur.EnregistrerSous(cheminClasseur);
+						tableur.EnregistrerSous(cheminClasseur, EnumFormat.Normal, null);
 					}
 					else if (enumDialogResult == EnumDialogResult.No)
 					{
@@ -214,7 +214,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 				{
 					IMyRange myRange = feuilleCellule.Cellules.First();
 					string commentaire = myRange.Commentaire;
-					RetourAvecErreur<ReportBuilder> retourAvecErreur = CreerFromCommentaire(commentaire, manager);
+					RetourAvecErreur<ReportBuilder> retourAvecErreur = CreerFromCommentaire(commentaire, manager, string.Empty);
 					if (!((RetourAvecErreurBase)retourAvecErreur).IsOperationReussie)
 					{
 						return retourAvecErreur;
@@ -222,7 +222,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 					// A report with a break (HasRupture) is rejected and nothing is stored.
 					if (((ReportExecutableBase)((RetourAvecErreurBase<ReportBuilder>)retourAvecErreur).Retour).HasRupture)
 					{
-						return new RetourAvecErreur(bSucces: false, Traduction.rs_UnReportEnRupturePeutPasEtreCopier);
+						return new RetourAvecErreur(isOperationReussie: false, Traduction.rs_UnReportEnRupturePeutPasEtreCopier);
 					}
 					// Dynamic, chart and book reports that have no zone get one here, and the
 					// updated report is written back into the cell comment so the zone is kept.
@@ -247,7 +247,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 					}
 					// This reads back the zone created just above, or the one the report already
 					// had.
-					rangeSelectionBasique = tableur.GetRangeByZone(((ReportExecutableBase)((RetourAvecErreurBase<ReportBuilder>)retourAvecErreur).Retour).ProprieteGenerale.NomZoneReport);
+					rangeSelectionBasique = tableur.GetRangeByZone(((ReportExecutableBase)((RetourAvecErreurBase<ReportBuilder>)retourAvecErreur).Retour).ProprieteGenerale.NomZoneReport, feuilleCellule.Worksheet.Nom);
 					cheminClasseur = tableur.CheminClasseur;
 					text = feuilleCellule.Worksheet.Nom;
 					flag = true;
@@ -286,13 +286,13 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 		{
 			if (string.IsNullOrEmpty(contenu))
 			{
-				return new RetourAvecErreur(bSucces: false, Traduction.rs_VeuillezCopierUnEltDansExcel);
+				return new RetourAvecErreur(isOperationReussie: false, Traduction.rs_VeuillezCopierUnEltDansExcel);
 			}
 			if (!LireContenu(contenu, out var chemin, out var feuille, out var adresse, out var isGraphique, cible))
 			{
-				return new RetourAvecErreur(bSucces: false, Traduction.rs_VeuillezCopierUnEltDansExcel);
+				return new RetourAvecErreur(isOperationReussie: false, Traduction.rs_VeuillezCopierUnEltDansExcel);
 			}
-			RetourAvecErreurDisposable<TableurBase> retourAvecErreurDisposable = FabriqueTableur.SeConnecter(EnumTableur.ExcelOpen, EnumFiger.FigerTout, true, true);
+			RetourAvecErreurDisposable<TableurBase> retourAvecErreurDisposable = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.Figer, true, true);
 			try
 			{
 				RetourAvecErreur retourAvecErreur;
@@ -304,7 +304,7 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 				{
 					if (!string.Equals(retourAvecErreurDisposable.Retour.CheminClasseur, chemin, StringComparison.OrdinalIgnoreCase))
 					{
-						retourAvecErreur = new RetourAvecErreur(bSucces: false, string.Format(Traduction.rs_VeuillezOuvrirClasseur0PourCopierSelection, chemin));
+						retourAvecErreur = new RetourAvecErreur(isOperationReussie: false, string.Format(Traduction.rs_VeuillezOuvrirClasseur0PourCopierSelection, chemin));
 					}
 					else
 					{
@@ -431,13 +431,23 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
 			}
 			catch (Exception)
 			{
-				return new RetourAvecErreur(bSucces: false, string.Format(Traduction.rs_LaFeuilleOuZoneXNExistePas, nomFeuille));
+				return new RetourAvecErreur(isOperationReussie: false, string.Format(Traduction.rs_LaFeuilleOuZoneXNExistePas, nomFeuille));
 			}
 			PositionShape positionShape = export.TrouverPosition(true);
 			// The paste is wrapped in a callback so that RedimensionnerEtDo can run it while the
 			// range has the shape's size. Note that the size is passed as height then width, the
 			// reverse of the chart routine.
-			Func<RetourAvecErreur> func = () => export.CollerDepuisExcel(cible == OfficeTarget.PowerPoint, tableur.CheminClasseur, tableur.NomClasseur, new TableurHeaderHelper(tableur.GetRowHeader(rangeFeuille), tableur.GetColumnHeader(rangeFeuille), iRemoveFirstColumnHeader: false), cheminClasseur, nomFeuille, adresse, RetourAvecErreur.OperationReussie);
+			Func<RetourAvecErreur> func = () =>
+			{
+				using RetourAvecErreurDisposable<GalroVik.FW.Classe.FichierTemporaire> image = tableur.ExporterLaRange(rangeFeuille);
+				if (!image.IsOperationReussie)
+				{
+					return ((IRetourAvecErreur)image).ToRetourAvecErreur();
+				}
+				// The picture carries the same link as a chart, with the sheet name, so the Office side refreshes it from its range.
+				XElement lien = new XElement(ClipboardStrings.al(1471820226), new XAttribute(ClipboardStrings.al(1471820240), cheminClasseur), new XAttribute(ClipboardStrings.al(1471820199), nomFeuille), new XAttribute(ClipboardStrings.al(1471820215), adresse), new XAttribute(ClipboardStrings.al(1471820161), false), new XAttribute(ClipboardStrings.al(1471820179), isRedim));
+				return export.CollerDepuisExcel(new XElement(ClipboardStrings.al((cible == OfficeTarget.PowerPoint) ? 1471820269 : 1471820262), lien).ToString(), isRedim, positionShape, image.Retour.Fichier);
+			};
 			try
 			{
 				tableur.Figer();

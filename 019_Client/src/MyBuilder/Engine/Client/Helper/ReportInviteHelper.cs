@@ -33,8 +33,9 @@ public static class ReportInviteHelper
     {
         var inviteUtilises = new List<ReportInviteEntry>();
         // Defined-name lookups are memoised so that a name shared by many filters is read from the
-        // workbook only once per call.
-        var filtresUtilises = MemoiseurHelper.Memoiser<string, System.Tuple<string, string>>(item => tableur.GetValueNomDefini(item, tout: true).ToTuple(item, tableur.Path));
+        // workbook only once per call. The name points at the invite's cell: its comment holds the
+        // report and its text the values selected.
+        var filtresUtilises = MemoiseurHelper.Memoiser<string, System.Tuple<string, string>>(item => tableur.GetRangeByZone(item, null) is { } zone ? System.Tuple.Create(zone.Commentaire, zone.Texte) : null);
         foreach (var report in reports)
         {
             if (report.ReportCharged.TypeReport == EnumTypeReport.Invite)
