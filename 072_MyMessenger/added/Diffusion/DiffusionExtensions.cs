@@ -14,12 +14,6 @@ internal static class DiffusionExtensions
     /// </summary>
     internal static Tuple<string, string> GetAsTuple(this TraductionLangue langue) => Tuple.Create(langue.Identifiant, langue.Langue);
 
-    /// <summary>
-    /// The program of the project that sends the given item, if any.
-    /// </summary>
-    internal static Programmation? GetProgrammationContenant(this Projet projet, IProgrammable programme) =>
-        projet.Programmations.FirstOrDefault(p => p.Programmes.Contains(programme));
-
     internal static string GetLibelle(this EnumEtapeAssistantDiffusionCenter etape) => etape switch
     {
         EnumEtapeAssistantDiffusionCenter.ConfigurationDiffusion => Traduction.rs_ConfigurationDiffusion,
