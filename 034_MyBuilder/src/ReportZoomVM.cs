@@ -178,7 +178,7 @@ internal sealed partial class ReportZoomVM : ZoomBaseVM
       lMessage = (string.IsNullOrEmpty(lNomFeuille) ? Traduction.rs_VeuillezSpecifierNomFeuille : TableurHelper.IsNomFeuilleOuGraphiqueCompatibleTableur(lNomFeuille));
     }
     while (!string.IsNullOrEmpty(lMessage));
-    using TableurBase lTableur = InitialiserClasseur();
+    using TableurBase lTableur = InitialiserClasseur(lNomFeuille);
     if (lTableur == null)
     {
       return;
