@@ -1559,12 +1559,12 @@ namespace MyBuilder.RUI
         }
 
         /// <summary>
-        /// Looks up a server first by identifier, then by name after a reload. If no project is
+        /// Looks up a server by its name (its address), again after a reload. If no project is
         /// found, the server projects are refreshed once before giving up.
         /// </summary>
         private static async Task<MyException.FW.Classe.RetourAvecErreur> SelectionnerSourceAsync(string serveur, int idCompte, string login, string identifiantProjet, bool afficherFenetre)
         {
-            ServeurProjetVM? sp = _produitVM.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(s => s.Identifiant == serveur);
+            ServeurProjetVM? sp = _produitVM.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(s => s.NomServeur == serveur);
             if (sp == null)
             {
                 MyException.FW.Classe.RetourAvecErreur r = _produitVM.ManagerConfigurationVM.ChargerServeursProjets();
