@@ -337,17 +337,17 @@ internal sealed partial class ChampMaskEditorVM : AssistantSourceLocaleDC, INomU
     {
         base.EtapeSuivanteExecute();
 
-        // The spreadsheet elements are rebuilt each time the wizard moves to header detection, so
-        // they follow the current configuration.
-        if (this.EtapeConfiguration == EnumEtapeConfigurationFichier.DetectionEntete)
+        // The spreadsheet elements are rebuilt each time the wizard moves to the preview, where the
+        // header is set, so they follow the current configuration.
+        if (this.EtapeConfiguration == EnumEtapeConfigurationFichier.ApercuFichier)
         {
-            // A fixed structure takes its zones from each sheet of the spreadsheet configuration;
-            // every other structure uses the shared empty set.
-            if (this._ModeleFichier.Configuration.TypeStructure == MyKernel.BI.BI.Classe.EnumStructure.Reglee)
+            // A spreadsheet takes its zones from each sheet of its configuration; every other
+            // structure uses the shared empty set.
+            if (this._ModeleFichier.Configuration.TypeStructure == MyKernel.BI.BI.Classe.EnumStructure.Excel)
             {
                 this.m_elementsTableur = new ElementsTableur(string.Empty, true);
-                // Sheets without a zone are left out, so only non-null zones are added.
-                this.m_elementsTableur.Zones.AddRange(((ConfigurationExcelVM)this.ConfigurationVM).FeuillesEtZones.Select((item) => item.Zone).Where((item) => item != null)!);
+                // Each sheet's and range's zone is added.
+                this.m_elementsTableur.Zones.AddRange(((ConfigurationExcelVM)this.ConfigurationVM).FeuillesEtZones.Select((item) => item.Valeur));
             }
             else
                 this.m_elementsTableur = ElementsTableur.Vide;

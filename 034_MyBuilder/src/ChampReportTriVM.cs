@@ -84,16 +84,15 @@ internal sealed partial class ChampReportTriVM : ProprieteVueModeleDCBase<ChampR
         IsLoading = true;
         SelecteurValeur.Deselectionner(true);
         Valeurs.Clear();
-        // The source file is opened and the values read on a worker thread to keep the UI
-        // responsive; only MyException is turned into an error result, others propagate.
+        // The values are read on a worker thread to keep the UI responsive; only the project's
+        // InterneException is turned into an error result, others propagate.
         var retourAvecErreur = await Task.Run(() =>
         {
             try
             {
-                FichierGererVM.OuvrirFichierSource();
-                return RetourAvecErreurHelper<IEnumerable<RetourAvecListErreur<MyKernel.BI.Execution.Classe.Enregistrement>>>.Factory(TriDC.ObtenirLesValeursIndexees(), true);
+                return LireValeursIndexees();
             }
-            catch (MyException.FW.Classe.MyException exception)
+            catch (InterneException exception)
             {
                 return new RetourAvecErreur<IEnumerable<RetourAvecListErreur<MyKernel.BI.Execution.Classe.Enregistrement>>>(exception);
             }
@@ -104,16 +103,16 @@ internal sealed partial class ChampReportTriVM : ProprieteVueModeleDCBase<ChampR
         if (retourAvecErreur.IsOperationReussie)
         {
             var valeurs = retourAvecErreur.Retour.ToList();
-            // If any record reports PasDexecution, only the first such record is shown and no
-            // values are added, even from successful records.
-            if (valeurs.Any(o => o.Retour == EnumCodeRetour.PasDexecution))
+            // If any record reports an error, only the first such record is shown and no values
+            // are added, even from successful records.
+            if (valeurs.Any(o => !o.IsOperationReussie))
             {
-                Prompt.ShowRetourAvecErreur(valeurs.First(o => o.Retour == EnumCodeRetour.PasDexecution), string.Empty);
+                Prompt.ShowRetourAvecErreur(valeurs.First(o => !o.IsOperationReussie), string.Empty);
                 return;
             }
             // The list is refilled from TriDC.Actualiser, not from the raw records, so the sort
             // object decides the final values and their order.
-            Valeurs.AddRange(TriDC.Actualiser(valeurs.Select(o => o.Resultat)));
+            Valeurs.AddRange(TriDC.Actualiser(valeurs.Select(o => o.Retour)));
         }
         else
         {

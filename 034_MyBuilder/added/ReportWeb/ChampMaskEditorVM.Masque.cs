@@ -33,6 +33,7 @@ internal sealed partial class ChampMaskEditorVM
         {
             champ.Masque = masque;
         }
+        this.UpdateMasqueListes();
         this.OnPropertyChanged(ChampMaskEditorVM.NomCategorieMasque);
         this.OnPropertyChanged(ChampMaskEditorVM.NomDecimaleMasque);
         this.OnPropertyChanged(ChampMaskEditorVM.NomDeviseMasque);
