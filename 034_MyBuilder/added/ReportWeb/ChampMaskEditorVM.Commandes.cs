@@ -1,12 +1,15 @@
 using System;
 using System.Linq;
 using GalroVik.FW.Helper;
+using GalroVik.FW.Interface;
 using GalroVik.RUI.Vue;
 using GalroVik.RUI.VueModele;
 using MyCore.FW.Helper;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.Interface;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.RUI.Commun;
 using MyKernel.RUI.Commun.Regle;
@@ -109,7 +112,9 @@ internal sealed partial class ChampMaskEditorVM
     private void AjouterWhereExecute()
     {
         var (groupe, index) = GetPositionInsertion();
-        var champ = new Champ(null, null, Champ.NomParDefaut, groupe?.ObjetBinded, _ModeleFichier);
+        var nom = ChampVMHelper.EnumererArbreChamp<ChampBaseLocalBaseVM>(ConfigurationVM.ChampsDestinations).OfType<ChampLocalVM>().NouveauNom(Champ.NomParDefaut, false);
+        var champ = new Champ(null, null, nom, groupe?.ObjetBinded, _ModeleFichier);
+        GenerateurIdentifiant.GenererEtModifierId((IGenerateurIdentifiant<IChampBase>)_ModeleFichier, champ, true, nom);
         var champVM = new ChampLocalVM(champ, _ModeleFichier.GetProjet(), ConfigurationVM, _SelecteurChampsDestination, EnumTypeExecution.AvecTableuir, groupe);
         var dataContext = new CalculatedFieldDC(VoirValeursChamp, champVM, _ModeleFichier, m_elementsTableur!, _SelecteurChampsDestination, groupe!, ConfigurationVM, index);
         if (WindowManager.ShowWindow(new FormChampCalculed(dataContext), dataContext))

@@ -10,15 +10,22 @@ using MyTranslation.FW;
 internal sealed partial class ChampReportTriVM
 {
     /// <summary>
-    /// The sorted field's values in the report's data, one record a value, with no filter so that
-    /// the order covers every value.
+    /// The sorted field's values in the report's data, one record a value, under the report's
+    /// where filter when the dialog asks for it.
     /// </summary>
     private RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> LireValeursIndexees()
     {
         var report = _Parent!.ObjetBinded;
         var source = report.Source;
+        var gestionUtilisateurs = source.GetGestionUtilisateurs();
+        var utilisateur = source.GetUtilisateurLogged();
+        var filtre = new FiltreGroupe(Traduction.rs_Filtre, null);
+        if (IsPrendreEnCompteFiltrePourActualiser)
+        {
+            report.RemplirFiltreWherePourExecution(filtre, true, gestionUtilisateurs, utilisateur);
+        }
         var sourceProjet = (source as SourceReportProjetBuilder)?.SourceProjet;
-        return GenerateurRafraichirValeurChampBuilder.RafraichirValeursChamp(new RecuperateurValeurs(), report, _Element.ObjetBinded, new FiltreGroupe(Traduction.rs_Filtre, null), false,
-            sourceProjet?.PersistanceProjet != null ? sourceProjet.Configuration : null, source.GetGestionUtilisateurs(), source.GetUtilisateurLogged(), _Parent.GetPreferenceBuilder().MaxAllowedMemory);
+        return GenerateurRafraichirValeurChampBuilder.RafraichirValeursChamp(new RecuperateurValeurs(), report, _Element.ObjetBinded, filtre, false,
+            sourceProjet?.PersistanceProjet != null ? sourceProjet.Configuration : null, gestionUtilisateurs, utilisateur, _Parent.GetPreferenceBuilder().MaxAllowedMemory);
     }
 }
