@@ -12,7 +12,7 @@ namespace MyIdentity.BI.DTO
     /// changing a constant breaks existing clients.
     /// </summary>
     [DataContract(Namespace = "TelbeZa.DataContract", Name = "AuthLicenceDTO")]
-    public sealed class AuthLicenceDTO : ILocatif, IAuthLicencePermissions
+    public sealed partial class AuthLicenceDTO : ILocatif, IAuthLicencePermissions
     {
         public const string ID = "Id";
         public const string ID_LICENCE = "IdLicence";

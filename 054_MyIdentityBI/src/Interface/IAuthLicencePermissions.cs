@@ -48,6 +48,16 @@ public interface IAuthLicencePermissions
     DateTime? DateDebutOffline { get; }
 
     /// <summary>
+    /// Licence limitée au Builder : une licence qui n'en dit rien ne l'est pas
+    /// </summary>
+    bool IsBuilderOnly => false;
+
+    /// <summary>
+    /// Droit d'une licence limitée au Builder
+    /// </summary>
+    EnumPermissionBuilder PermissionBuilder => default;
+
+    /// <summary>
     /// Licence des produits BI : un droit de la gamme (manager, viewer, center, embedded) hors Inside
     /// </summary>
     bool IsForBI => Inside == EnumInside.Non && Type is EnumLicence.Manager or EnumLicence.Viewer or EnumLicence.Center or EnumLicence.Embedded;
