@@ -492,14 +492,14 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
     {
         base.InternalPostDo();
         // Bound views of the model under construction refresh after the change.
-        this._projet.ConstructionModele?.RaisePropertyChanged(true);
+        this._projet.ConstructionModele?.Actualiser(true);
         this.NotifierModifications();
     }
 
     protected override void InternalPostUnDo()
     {
         base.InternalPostDo();
-        this._projet.ConstructionModele?.RaisePropertyChanged(true);
+        this._projet.ConstructionModele?.Actualiser(true);
         this.NotifierModifications();
     }
 

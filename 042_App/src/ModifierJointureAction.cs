@@ -54,7 +54,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
 
       // Tables are matched by alias; if no alias matches, Table1 or Table2 keeps its current
       // value. Because of the else-if, one table can fill only one side per pass.
-      foreach (var v_Table in _ModeleVM.ListTableFromModele())
+      foreach (var v_Table in _ModeleVM.Tables)
       {
          if (v_Table.Alias == _Edition.GetAlias1())
          {
@@ -76,7 +76,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
 
       // The join field list is rebuilt after both fields change and before the operator and
       // formulas are applied.
-      _ModeleVM.UpdateListChampJointure();
+      _ModeleVM.ActualiserJointures();
 
       _Jointure.ObjetBinded.Operateur = _Edition.GetOperateurSelecteur().SelectedItem.Valeur;
       var l_ChampContainer = new ContainerGenerateurIdentifiantChamp(_ModeleVM.ObjetBinded);
@@ -105,7 +105,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
 
       RegleHelper.VerifierAsync(_Jointure.Regles);
 
-      _ModeleVM?.GetModeleVMParent()?.SetFormuleChange(true);
+      _ModeleVM.ItemModeleDataVM.IsModified = true;
       _ModeleVM.ItemModeleDataVM.ProjetDataDC.AfterPropertyChanged(_ModeleVM.ItemModeleDataVM,
                                                                     _Jointure.ObjetBinded);
    }
@@ -126,7 +126,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
 
       _Jointure.CopierFiltres(_Jointure_Old.FiltresSupp);
 
-      foreach (var v_Table in _ModeleVM.ListTableFromModele())
+      foreach (var v_Table in _ModeleVM.Tables)
       {
          // The old table ids are compared with aliases, the same key that InternalDo matches on.
          if (v_Table.Alias == _Jointure_Old.Table1Id)
@@ -144,7 +144,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
 
       _Jointure.OnChamp1Changed(_Jointure_Old.Champ1);
       _Jointure.OnChamp2Changed(_Jointure_Old.Champ2);
-      _ModeleVM.UpdateListChampJointure();
+      _ModeleVM.ActualiserJointures();
       _Jointure.ObjetBinded.Operateur = _Jointure_Old.Operateur;
 
       // TexteOrigine is restored as it stands, with no GETNOM conversion, unlike the text that
@@ -165,7 +165,7 @@ internal sealed class ModifierJointureAction : UndoRedoBase
 
       RegleHelper.VerifierAsync(_Jointure.Regles);
       
-      _ModeleVM?.GetModeleVMParent()?.SetFormuleChange(true);
+      _ModeleVM.ItemModeleDataVM.IsModified = true;
 
       _ModeleVM.ItemModeleDataVM.ProjetDataDC.AfterPropertyChanged(_ModeleVM.ItemModeleDataVM,
                                             _Jointure_Old);

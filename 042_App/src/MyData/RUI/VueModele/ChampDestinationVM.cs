@@ -60,10 +60,8 @@ namespace MyData.RUI.VueModele
             // setters would fail on their unguarded Verifier calls.
             if (constructionModele != null)
             {
-                // The lambda counts how many entries of the SQL name list are this same view
-                // model, so the rule reads the model's current list each time it is checked, not a
-                // copy taken here.
-                regleNomSqlValide = new RegleNomSQLValide(this, () => constructionModele.ChampsDestinationsNomSQL.Count(x => x == this), constructionModele);
+                // The lambda reads the warehouse's longest SQL name each time the rule is checked.
+                regleNomSqlValide = new RegleNomSQLValide(this, () => constructionModele.ProjetDataDC.ObjetBinded.GetDatawarehouse().GetTailleNomSQL(), constructionModele);
                 this.Regles.Add(RegleNomSQL);
                 regleIndex = new MyKernel.RUI.VueModele.RegleLambda(() =>
                 //erreur si IsIndex est vrai et NomIndex est nul ou vide
@@ -73,7 +71,7 @@ namespace MyData.RUI.VueModele
                 this.Regles.Add(regleTailleVarcharValide);
                 regleLambdaSecondaire = new RegleLambda(ValiderIdentifiantUnique, EnumRegleIcone.Erreur);
                 this.Regles.Add(GetRegleLambdaSecondaire());
-                regleNomChampUnique = new RegleNomChampUnique(this, () => constructionModele.ChampsDestinations.EnumererArbreChamp(), () => constructionModele.BuildChampDestinationParNom());
+                regleNomChampUnique = new RegleNomChampUnique(this, () => constructionModele.ChampsDestinations.EnumererArbreChamp().OfType<IChampAvecRegleNomVM>(), () => constructionModele.regleChampsByName);
                 this.Regles.Add(RegleNom);
                 regleMultiRequete = new MyKernel.RUI.VueModele.Regle.RegleChampCalculedMultiRequete(ObjetBinded, champOwner as Modele);
                 this.Regles.Add(GetRegleMultiRequete());
@@ -86,9 +84,7 @@ namespace MyData.RUI.VueModele
                 if (RegleFormuleValide != null) { this.Regles.Add(RegleFormuleValide); }
                 regleLambdaTertiaire = new MyKernel.RUI.VueModele.RegleLambda(() => ValiderChampConso(), EnumRegleIcone.Erreur);
                 this.Regles.Add(GetRegleLambdaTertiaire());
-                // RefreshChampsObsoletes is called once per obsolescence rule, so each rule gets
-                // the list as it stands when that rule is built.
-                regleChampObsolete = new RegleChampObsolete(ObjetBinded, this, constructionModele.RefreshChampsObsoletes());
+                regleChampObsolete = new RegleChampObsolete(ObjetBinded, this, constructionModele.GetGestionnaireUndoRedo());
                 // Checked right away so the obsolescence warning shows as soon as the field is
                 // loaded, before any edit triggers a check.
                 GetRegleChampObsolete().Verifier();
@@ -97,7 +93,7 @@ namespace MyData.RUI.VueModele
                 this.Avertissements.Add(GetRegleElementObsoleteInvisible());
                 // Same list source as the rule above; the last argument true differs from the
                 // false passed when the replacement dialog is opened.
-                regleUtiliseChampObsolete = new RegleUtiliseChampObsolete(ObjetBinded, this, constructionModele.RefreshChampsObsoletes(), true);
+                regleUtiliseChampObsolete = new RegleUtiliseChampObsolete(ObjetBinded, this, constructionModele.GetGestionnaireUndoRedo(), true);
                 GetRegleUtiliseChampObsolete().Verifier();
                 this.Avertissements.Add(GetRegleUtiliseChampObsolete());
                 regleNomChampValide = new RegleNomChampValide(() => this.Nom);
@@ -479,7 +475,7 @@ namespace MyData.RUI.VueModele
             get
             {
                 ConstructionModeleVM vmModele = ConstructionModeleDataVM;
-                EnumLangue langue = vmModele != null ? vmModele.GetLangueFormule() : ObjetBinded.TexteFormule.Langue;
+                EnumLangue langue = vmModele != null ? vmModele.SelecteurProprieteLangue.ObjetBinded : ObjetBinded.TexteFormule.Langue;
                 // Reading the property can translate the stored formula into the model's formula
                 // language and raise change notifications. The notification runs only if the
                 // translation succeeds.
@@ -528,7 +524,7 @@ namespace MyData.RUI.VueModele
         {
             // Takes identifiers as they are, with no translation, unlike SetFormuleAvecNomChamp.
             // The same rules are then checked again.
-            ChampFormuleHelper.SetFormule(ObjetBinded, formule, langue);
+            ObjetBinded.TexteFormule.SetTexte(formule, langue, ObjetBinded.Owner);
             RegleFormuleValide?.Verifier();
             GetRegleMultiRequete()?.Verifier();
             ConstructionModeleDataVM?.ItemModeleDataVM.IsModified = true;
@@ -706,7 +702,7 @@ namespace MyData.RUI.VueModele
         {
             // The false argument is the one difference from the rule built in the constructor,
             // which passes true.
-            RemplacerChampObsoleteDC dataObsoleteContext = new RemplacerChampObsoleteDC(ObjetBinded, this, ConstructionModeleDataVM.RefreshChampsObsoletes(), false);
+            RemplacerChampObsoleteDC dataObsoleteContext = new RemplacerChampObsoleteDC(ObjetBinded, this, ConstructionModeleDataVM.GetGestionnaireUndoRedo(), false);
             // Uses ConstructionModeleDataVM without a null check, so the command needs a
             // construction model.
             WindowManager.ShowWindow(new FormRemplacerElementObsolete(dataObsoleteContext), dataObsoleteContext, true, true);

@@ -341,10 +341,10 @@ namespace MyData.RUI.VueModele
             filtreSelector = new SelecteurUnique<IFiltreBaseVM>(string.Empty);
             filtreSelector.SelectionChanged += SelecteurFiltres_SelectionChanged;
             // Two filter managers share one filter selector, so only one filter is selected across
-            // both of them. They differ only in isGestionChampsLignes: false for the first, true
+            // both of them. They differ only in isFiltreHaving: false for the first, true
             // for the second.
-            filtreGestionData = new FiltreGestionDataDC(modele, this, _UndoRedoManagerData, isGestionChampsLignes: false, filtreSelector);
-            filtreGestionDataSecond = new FiltreGestionDataDC(modele, this, _UndoRedoManagerData, isGestionChampsLignes: true, filtreSelector);
+            filtreGestionData = new FiltreGestionDataDC(modele, this, _UndoRedoManagerData, isFiltreHaving: false, filtreSelector);
+            filtreGestionDataSecond = new FiltreGestionDataDC(modele, this, _UndoRedoManagerData, isFiltreHaving: true, filtreSelector);
             droppableChampManager = new DroppableChampManager(this);
             draggableChampManager = new DraggableChampManager(this);
             sourceChampHandler = new ChampSourceHandler(this);

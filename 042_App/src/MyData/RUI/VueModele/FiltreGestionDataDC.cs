@@ -102,7 +102,7 @@ namespace MyData.RUI.VueModele
             // Field filtering is enabled only when the model is not consolidated; the insertion
             // group and index computed above are handed over so the filter is placed on
             // validation.
-            var filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, FabriqueFiltreVM.CreerFiltreVM(filtre, _Manager, _UndoRedoManager, SelecteurFiltre, () => this.UpdateListesFiltresEtVerifier(), null, _Projet, true), champ, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._Owner.IsOngletFiltreHavingSelected, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, true, groupeParent, indexInsertion, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
+            var filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, FabriqueFiltreVM.CreerFiltreVM(filtre, _Manager, _UndoRedoManager, SelecteurFiltre, () => this.UpdateListesFiltresEtVerifier(), null, _Projet, true), champ, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._IsFiltreHaving, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, true, groupeParent, indexInsertion, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
             //On prévient les tables retelier que le modele patron a changé.
             if (this._Owner.ObjetBinded is ModeleConso)
             {
@@ -188,7 +188,7 @@ namespace MyData.RUI.VueModele
                     var index = groupeParent.Liste.IndexOf((IFiltreBaseVM<FiltreBase>)this.SelectedFiltre);
                     // No field is preset, unlike creation, because the existing filter already
                     // carries its field.
-                    FiltreChampsVM filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, (FiltreVM)this.SelectedFiltre, null, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._Owner.IsOngletFiltreHavingSelected, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, false, groupeParent, index, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
+                    FiltreChampsVM filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, (FiltreVM)this.SelectedFiltre, null, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._IsFiltreHaving, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, false, groupeParent, index, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
 
                     //On prévient les tables conso que le modele patron a changé.
                     if (this._Owner.ObjetBinded is ModeleConso)

@@ -91,7 +91,7 @@ namespace MyData.RUI.VueModele
             // identifiers below.
             FiltreVM main = FabriqueFiltreVM.CreerFiltreVM(new Filtre(constructionModele.ObjetBinded, this.ObjetBinded.GenererIdentifiant(false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut, true, null, 6), elt.ObjetBinded), _Manager, _UndoRedoManager, SelecteurFiltre, UpdateListesFiltresEtVerifier, null, _Projet);
             // Field picking is disabled when the model type is OLAP.
-            FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, main, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.OLAP, false, true, elt, index, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
+            FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, main, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, false, true, elt, index, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
             WindowManager.ShowWindow(new FilterWindow(nouveaufiltre), nouveaufiltre, true);
 
             // Rules are rechecked after the modal window closes, so they see the filter as the
@@ -115,7 +115,7 @@ namespace MyData.RUI.VueModele
                 // same place.
                 num = p.Liste.IndexOf((IFiltreBaseVM<FiltreBase>)SelectedFiltre);
 
-                FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, filtre, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.OLAP, false, false, p, num, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
+                FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, filtre, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, false, false, p, num, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
                 WindowManager.ShowWindow(new FilterWindow(nouveaufiltre), nouveaufiltre, true);
 
                 RegleHelper.Verifier(Regles);

@@ -224,9 +224,8 @@ namespace MyData.RUI.VueModele
                 bool result;
                 switch (typeModele)
                 {
-                    case EnumTypeModele.Fichier:
-                    case EnumTypeModele.FichierDsn:
-                    case EnumTypeModele.Fec:
+                    case EnumTypeModele.Excel:
+                    case EnumTypeModele.Texte:
                     {
                         result = true;
                         break;
@@ -651,17 +650,17 @@ namespace MyData.RUI.VueModele
                 if (!isAlreadyOdinized)
                     ObjetBinded.ActiverOptimisationChargement();
 
-                // Dw, Standard and Api each get a dedicated editor. Every other type, such as
-                // Fichier, FichierDsn or Fec, gets the file editor.
+                // Conso, Simple and Rest each get a dedicated editor. Every other type, such as
+                // Excel or Texte, gets the file editor.
                 switch (TypeModele)
                 {
-                    case EnumTypeModele.Dw:
+                    case EnumTypeModele.Conso:
                         this._ConstructionModeleVM = new ConstructionModeleConsoVM(this, ObjetBinded, ProjetDataDC, _UndoRedoManager);
                         break;
-                    case EnumTypeModele.Standard:
+                    case EnumTypeModele.Simple:
                         this._ConstructionModeleVM = new ConstructionModeleVM(this, ObjetBinded, ProjetDataDC, _UndoRedoManager);
                         break;
-                    case EnumTypeModele.Api:
+                    case EnumTypeModele.Rest:
                         this._ConstructionModeleVM = new DestinationConstructionVM(this, ObjetBinded, ProjetDataDC, _UndoRedoManager);
                         break;
                     default:

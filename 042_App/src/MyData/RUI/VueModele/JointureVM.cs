@@ -274,7 +274,7 @@ namespace MyData.RUI.VueModele
 				// The filter group is rendered as formula text, translated to the consultation
 				// language, then its field identifiers are turned into technical names.
 				var texte = new TexteFormule(GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltreGroupe(this.ObjetBinded.FiltresSupp));
-				texte.SetLangueEtTraduire(this.modeleVM.GetLangueDeConsultation());
+				texte.SetLangueEtTraduire(this.modeleVM.SelecteurProprieteLangue.ObjetBinded);
 
 				return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(texte, new ContainerGenerateurIdentifiantChamp(this.modeleVM.ObjetBinded), EnumSensTraductionChamp.IdentifiantVersNom, this.modeleVM.ObjetBinded.GetProjet());
 			}
@@ -341,7 +341,7 @@ namespace MyData.RUI.VueModele
 				this.OnPropertyChanged(IsExterne1Name);
 				this.OnPropertyChanged(IsExterne2Name);
 				// Lets the model view model react to the new join kind.
-				this.modeleVM.IsGeneratingJointures();
+				this.modeleVM.ActualiserJointures();
 			}
 		}
 

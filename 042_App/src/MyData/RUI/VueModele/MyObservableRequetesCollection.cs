@@ -17,7 +17,7 @@ public sealed class MyObservableRequetesCollection : MyObservableVueModeleCollec
     }
 
     public override RequeteVM Convertir(Requete objet) {
-        // jzy() is called again for each query converted.
-        return new RequeteVM(_constructionModele, objet, _constructionModele.jzy());
+        // Every query converted shares the editor's query selector.
+        return new RequeteVM(_constructionModele, objet, _constructionModele.GetSelecteurRequetes());
     }
 }

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using App.Views;
+using GalroVik.RUI.Vue;
+using GalroVik.RUI.VueModele;
+using MyKernel.BI.BI.Classe;
+using MyKernel.RUI.UndoRedo;
+using MyKernel.RUI.VueModele;
+
+namespace MyData.RUI.VueModele
+{
+    /// <summary>
+    /// The model editor's joins, table lists, rule checks and the refreshes that the undo actions ask for.
+    /// </summary>
+    public partial class ConstructionModeleVM
+    {
+        private ICommand proprieteJointureLienCommand;
+
+        /// <summary>The bound views read every property again.</summary>
+        public void Actualiser(bool isTout)
+        {
+            OnPropertyChanged(string.Empty);
+            if (isTout) CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>The join lists and the join type commands are read again.</summary>
+        public void ActualiserJointures()
+        {
+            OnPropertyChanged(nameof(Jointures));
+            OnPropertyChanged(nameof(LiensVirtuels));
+            OnPropertyChanged(nameof(AreJointuresSimples));
+            OnPropertyChanged(nameof(AreJointuresGauche));
+            OnPropertyChanged(nameof(AreJointuresDroite));
+            OnPropertyChanged(nameof(AreJointuresTotale));
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        public void SupprimerJointureDansBi(JointureVM jointure) => ObjetBinded.RetirerJointure(jointure.ObjetBinded);
+
+        public void SupprimerLienVirtuelDansBi(JointureVM lien) => ObjetBinded.RetirerLienVirtuel(lien.ObjetBinded);
+
+        /// <summary>Joins run on the database only for a model read from tables: a file model has no index to warn about.</summary>
+        public bool AfficherAvertissement() => !IsModeleFichier;
+
+        /// <summary>The model is built from the database's tables, not from a file.</summary>
+        public bool IsModeTables() => !IsModeleFichier;
+
+        /// <summary>Opens the properties of the given join.</summary>
+        public void EncapsulerJointureVM(JointureVM jointure)
+        {
+            jointureSelector.Deselectionner(null);
+            jointureSelector.AjouterSelection(jointure);
+            if (ProprieteJointureLienCommand.CanExecute(null)) ProprieteJointureLienCommand.Execute(null);
+        }
+
+        /// <summary>Opens the properties window of the one selected join or virtual link.</summary>
+        public ICommand ProprieteJointureLienCommand => proprieteJointureLienCommand ??= new DelegateCommand(OuvrirProprieteJointure, () => JointuresVM.Count() == 1);
+
+        private void OuvrirProprieteJointure()
+        {
+            JointureVM jointure = JointuresVM.First();
+            ProprieteJointureDC proprieteJointure = new ProprieteJointureDC(jointure, this, _UndoRedoManagerData, jointure.IsLienVirtuel, IsVerrouilled);
+            WindowManager.ShowWindow(new JointurePropertyWindow(proprieteJointure), proprieteJointure, true, true);
+        }
+
+        /// <summary>Each join's index rule is checked again.</summary>
+        public void TestIndexationJointures()
+        {
+            foreach (JointureVM jointure in jointures.Concat(liensVirtuels))
+                jointure.RegleIndexJointure?.VerifierAsync();
+        }
+
+        /// <summary>Each query's rules are checked again.</summary>
+        public void TestIndexationRequetes()
+        {
+            foreach (RequeteVM requete in requetes)
+                RegleHelper.VerifierAsync(requete.Regles);
+        }
+
+        /// <summary>The model's rules, which cover its queries, are checked again.</summary>
+        public void TestErreursRequetes() => RegleHelper.VerifierAsync(Regles);
+
+        /// <summary>The tables under their own name: the first use of each table, not its aliases.</summary>
+        public IEnumerable<TableVM> TablesNonAlias => tables.Where(t => t.ObjetBinded.Alias == t.ObjetBinded.Nom);
+
+        /// <summary>The tables of a consolidation model, read from other models of the warehouse.</summary>
+        public IEnumerable<TableVM> TablesConsos => tables.Where(t => t.ObjetBinded is TableDW);
+
+        public UndoRedoManager GetUndoRedo() => _UndoRedoManagerData;
+
+        public UndoRedoManager UndoStack => _UndoRedoManagerData;
+
+        /// <summary>Whether the model's tables are emptied at its next ETL load.</summary>
+        public bool IsReinitialiserETL
+        {
+            get => ObjetBinded.IsReinitialiserETL;
+            set
+            {
+                ObjetBinded.IsReinitialiserETL = value;
+                itemModeleData.IsModified = true;
+                OnPropertyChanged(nameof(IsReinitialiserETL));
+            }
+        }
+
+        /// <summary>The fields' properties can't be edited while the model is locked or is a file model.</summary>
+        public bool IsProprietesChampsVerrouilled => IsVerrouilled || IsModeleFichier;
+
+        public void RaiseProprietesChampsVerrouillesPropertyChanged() => OnPropertyChanged(nameof(IsProprietesChampsVerrouilled));
+
+        /// <summary>The tables list and the diagram's links are read again after tables are added or removed.</summary>
+        public void Rafraichir()
+        {
+            OnPropertyChanged(nameof(ListeTablesVM));
+            ActualiserJointures();
+        }
+
+        public void MiseAJourElementsVisuels(bool isTout) => Actualiser(isTout);
+    }
+}
