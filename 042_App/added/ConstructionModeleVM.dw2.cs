@@ -4,6 +4,7 @@ using System.Windows.Input;
 using App.Views;
 using GalroVik.RUI.Vue;
 using GalroVik.RUI.VueModele;
+using IxbeRix.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
@@ -116,5 +117,8 @@ namespace MyData.RUI.VueModele
         }
 
         public void MiseAJourElementsVisuels(bool isTout) => Actualiser(isTout);
+
+        /// <summary>The warning that the model uses obsolete fields.</summary>
+        internal RegleModeleContientChampObsolete GetRegleChampObsolete() => regleChampObsolete;
     }
 }

@@ -58,9 +58,9 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         preparationMoteurSQL.AddIndexChampDestDansRequete(-1);
         preparationMoteurSQL.AjouterTable(tableSource);
         preparationMoteurSQL.AjouterTable(tableDest);
-        // The only selected field is a count-distinct. The query therefore returns one value, the
-        // number of distinct rows the join yields.
-        Champ champCountDistinct = ChampHelper.CreerChampCount(StringExt.TextCalculerCount, EnumCalcul.countDistinct, null);
+        // The only selected field is a SQL count. The query therefore returns one value, the
+        // number of rows the join yields.
+        Champ champCountDistinct = ChampHelper.CreerChampCount(GenerateurIdentifiant.GenererIdentifiant<IChampBase>(ObjetBinded, true, "Count", true, null, 6), EnumCalcul.SQL, null);
         // The field is given this model as owner before its formulas are generated below.
         champCountDistinct.ChangeOwner(ObjetBinded, false);
 
@@ -177,7 +177,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
             bool dontShowAgain = false;
             // dontShowAgain is kept only when the user answers Yes. A No leaves the preference
             // unchanged.
-            isConfirmation = EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(message, EnumCustomDialogIcons.Confirmation, ref dontShowAgain, rs_NePlusAfficherCeMessage);
+            isConfirmation = EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(message, EnumCustomDialogIcons.Question, ref dontShowAgain, rs_NePlusAfficherCeMessage);
             if (isConfirmation && dontShowAgain)
             {
                 // The new preference is saved right away, so it lasts beyond this session.
@@ -328,7 +328,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         // The undo description uses the plural message when more than one join is changed.
         string description = listeJointure.Count > 1 ? messageMultiple : messageUn;
         // Each join keeps its own previous type, so undo restores mixed types one by one.
-        UndoRedoComposite undoRedoComposite = new(listeJointure.Select(jointure => new ChangerPropriete<JointureVM, EnumJointure>(jointure, (j, p) => j.Type = p, jointure.Type, typeJointure)), description);
+        UndoRedoComposite undoRedoComposite = new(listeJointure.Select(jointure => new ChangerPropriete<JointureVM, EnumJointure>(jointure, (j, p) => j.Type = p, jointure.Type, typeJointure, description)), description);
         _UndoRedoManagerData.AjouterEtDo(undoRedoComposite);
     }
 
@@ -349,7 +349,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
 
         // Needs an editable model (not a file model and not locked), at least one join that is not
         // simple, and modify rights that take sharing into account.
-        return !IsModeleFichier && !IsVerrouilled && JointuresVM.Any(j => j.Type != EnumJointure.Simple) && DroitChecker.PeutModifier(ObtenirDroits(), ProjetDataDC.ObtenirPartages(this));
+        return !IsModeleFichier && !IsVerrouilled && JointuresVM.Any(j => j.Type != EnumJointure.Simple) && DroitChecker.PeutModifier(ItemModeleDataVM.DroitUtilisateurLogued, ProjetDataDC.ObtenirPartages(this));
     }
 
     /// <summary>
@@ -471,7 +471,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
     /// </summary>
     public ICommand RenommerCommand
     {
-        get { return EditRequeteCommand ??= new DelegateCommand(DebuterRenommage, CanExecuterRenommerCommand); }
+        get { return EditRequeteCommand ??= new DelegateCommand(DebuterRenommage, () => BesoinChampsSelectedCanExecute(true)); }
     }
 
     /// <summary>
@@ -481,7 +481,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
     {
         // Only the first selected destination field enters edit mode. If none is selected, nothing
         // happens.
-        ChampBaseDestinationBaseVM champ = ChampSelectedDestinationVM.FirstOrDefault();
+        ChampBaseDestinationBaseVM champ = SelecteurChamps.SelectedItems.FirstOrDefault();
         if (champ != null)
         {
             champ.IsInEdition = true;
@@ -527,7 +527,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         {
             // If any selected table is anchored, this pass only clears anchors; the dimension flag
             // is left for a later run of the command.
-            undos.AddRange(TablesVMSelected.Where(t => t.IsAncree).Select(t => new ChangerPropriete<TableVM, bool>(t, (tableVM, isAncree) => tableVM.IsAncree = isAncree, t.IsAncree, false)));
+            undos.AddRange(TablesVMSelected.Where(t => t.IsAncree).Select(t => new ChangerPropriete<TableVM, bool>(t, (tableVM, isAncree) => tableVM.IsAncree = isAncree, t.IsAncree, false, LibererLibelle)));
         }
         else
         {
@@ -535,7 +535,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
             // IsDimension set to true.
             foreach (TableVM table in TablesVMSelected.Where(t => !t.IsDimension))
             {
-                undos.Add(new ChangerPropriete<TableVM, bool>(table, static (tableVM, isDimension) => tableVM.IsDimension = isDimension, table.IsDimension, true));
+                undos.Add(new ChangerPropriete<TableVM, bool>(table, static (tableVM, isDimension) => tableVM.IsDimension = isDimension, table.IsDimension, true, LibererLibelle));
             }
         }
         // The label counts tables whose IsDimension is true after the changes have run. Example:
@@ -583,7 +583,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         // are handled only when every selected table is already a dimension.
         if (TablesVMSelected.Any(t => !t.IsDimension))
         {
-            undos.AddRange(TablesVMSelected.Where(t => !t.IsDimension).Select(t => new ChangerPropriete<TableVM, bool>(t, (tableVM, isDimension) => tableVM.IsDimension = isDimension, t.IsDimension, true)));
+            undos.AddRange(TablesVMSelected.Where(t => !t.IsDimension).Select(t => new ChangerPropriete<TableVM, bool>(t, (tableVM, isDimension) => tableVM.IsDimension = isDimension, t.IsDimension, true, AncrerLibelle)));
         }
         else
         {
@@ -591,7 +591,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
             // new one.
             foreach (TableVM table in TablesVMSelected.Where(t => !t.IsAncree))
             {
-                undos.Add(new ChangerPropriete<TableVM, bool>(table, static (tableVM, isAncee) => tableVM.IsAncree = isAncee, table.IsAncree, false));
+                undos.Add(new ChangerPropriete<TableVM, bool>(table, static (tableVM, isAncee) => tableVM.IsAncree = isAncee, table.IsAncree, false, AncrerLibelle));
             }
         }
         // The label counts anchored tables after the changes have run. With exactly one, it is

@@ -196,7 +196,7 @@ namespace MyData.RUI.VueModele
         #region IsAutorisedToDeleteDuplicate
 
         /// <inheritdoc />
-        public bool IsAutorisedToDeleteDuplicate => this.IsHeritageVerrouilled() || this.IsVerrouilled || (this.GetConstructionModele() != null && !DroitChecker.EstAutoriseEdition(this.GetConstructionModele().GetDroit(), null));
+        public bool IsAutorisedToDeleteDuplicate => this.IsHeritageVerrouilled() || this.IsVerrouilled || (this.GetConstructionModele() != null && !DroitChecker.EstAutoriseEdition(this.DroitUtilisateurLogued, null));
 
         /// <summary>
         /// This is true when the model's inheritance extension is locked. It feeds
@@ -668,12 +668,12 @@ namespace MyData.RUI.VueModele
                         break;
                 }
 
-                // The key validation rule and its warning are registered only when the built
+                // The model's verification rule and its obsolete fields warning are registered only when the built
                 // editor is a ConstructionModeleVM.
                 if (GetConstructionModele() != null)
                 {
-                    this.Regles.Add(GetConstructionModele().GetRegleValidationCle());
-                    this.Avertissements.Add(GetConstructionModele().GetRegleAvertissement());
+                    this.Regles.Add(GetConstructionModele().GetRegleVerifier());
+                    this.Avertissements.Add(GetConstructionModele().GetRegleChampObsolete());
                 }
                 if (!isAlreadyOdinized)
                     ObjetBinded.DesactiverOptimisationChargement();
@@ -836,7 +836,7 @@ namespace MyData.RUI.VueModele
             // In show-invalid-models mode, the search text is ignored and only models that fail
             // key validation match. Models with no built editor fall through to the text match.
             if (this.GetConstructionModele() != null && ProjetDataDC.ListeSourceItemsProjet.IsAfficherModelesInvalides)
-                return !this.GetConstructionModele().GetRegleValidationCle().IsRespected;
+                return !this.GetConstructionModele().GetRegleVerifier().IsRespected;
 
             // An empty or whitespace-only search matches every model.
             if (string.IsNullOrWhiteSpace(valeurRecherched))
