@@ -53,7 +53,7 @@ internal sealed partial class TriChampVM : ProprieteVueModeleDCBase, IProprieteT
         // Only these four sort kinds are offered, in this order, with their descriptions as
         // display names.
         List<EnumTri> lListeEnum = new() {EnumTri.Croissant, EnumTri.Decroissant, EnumTri.Aucun, EnumTri.FixerValeur};
-        _TypesTri = new MyObservableNommableValeurCollection<EnumTri>(lListeEnum, pEnumTypeTri => pEnumTypeTri.ToDescription(), this.SelecteurTypeTri);
+        _TypesTri = new MyObservableNommableValeurCollection<EnumTri>(lListeEnum, pEnumTypeTri => pEnumTypeTri.GetLibelle(false), this.SelecteurTypeTri);
         // Ascending is preselected so the selector is never empty when the dialog opens.
         this.TypesTri.First(nvlVM => nvlVM.Valeur == EnumTri.Croissant).IsSelected = true;
         // Runs before the SelectionChanged handler is attached, so the initial selection is
