@@ -29,16 +29,16 @@ internal sealed partial class JointureIndexAction : UndoRedoBase
         _ListeIndexAvantAction = _ConstructionModeleVM.ProjetDataDC.ObjetBinded.RecuperNomsIndexProjet().ToList();
 
         //Champ 1
-        var lIsOldKey1 = (pJointureIndexationDialogVM.SelectedIndex1.Valeur == EnumIndexChamp.IsKey1);
+        var lIsOldKey1 = (pJointureIndexationDialogVM.SelectedIndex1.Valeur == EnumIndexChamp.Index);
         // Each joined field gets its own key choice from the dialog: the first selection applies
         // to Champ1, the second to Champ2.
-        var lIsOldKey2 = (pJointureIndexationDialogVM.SelectedIndex1.Valeur == EnumIndexChamp.IsKey2);
+        var lIsOldKey2 = (pJointureIndexationDialogVM.SelectedIndex1.Valeur == EnumIndexChamp.ClePrimaire);
 
         AjouterActionsIndexChamp(_JointureVM.Champ1, lIsOldKey1, lIsOldKey2);
 
         //Champ 2
-        var lIsOldKey3 = (pJointureIndexationDialogVM.SelectedIndex2.Valeur == EnumIndexChamp.IsKey1);
-        var lIsOldKey4 = (pJointureIndexationDialogVM.SelectedIndex2.Valeur == EnumIndexChamp.IsKey2);
+        var lIsOldKey3 = (pJointureIndexationDialogVM.SelectedIndex2.Valeur == EnumIndexChamp.Index);
+        var lIsOldKey4 = (pJointureIndexationDialogVM.SelectedIndex2.Valeur == EnumIndexChamp.ClePrimaire);
 
         AjouterActionsIndexChamp(_JointureVM.Champ2, lIsOldKey3, lIsOldKey4);
 

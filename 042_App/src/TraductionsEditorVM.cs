@@ -215,8 +215,8 @@ internal sealed partial class TraductionsEditorVM : ProprieteVueModeleDCBase, IG
     protected override void AnnulerExecute()
     {
         // Cancelling asks for confirmation, because unsaved translation edits are lost. Anything
-        // other than OUI keeps the edits.
-        if (Prompt.ShowMessage(Traduction.rs_PerteModificationVVContinuer, EnumCustomDialogIcons.DANGER, EnumBoutonsDialog.OUINON) == EnumDialogResult.OUI)
+        // other than Yes keeps the edits.
+        if (Prompt.ShowMessage(Traduction.rs_PerteModificationVVContinuer, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.YesNo) == EnumDialogResult.Yes)
         {
             base.AnnulerExecute();
         }

@@ -317,7 +317,7 @@ namespace MyData.RUI.VueModele
 				// "B.Id".
 				var nomTable1 = this.Table1 is not null && this.Champ1 is not null && !this.ObjetBinded.IsFormule1Perso ? this.Table1.Alias + "." + this.Champ1.Nom
 																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised1, containerGenerateur, EnumSensTraductionChamp.IdentifiantVersNom, projetModele);
-				var operateur = OperateurVMHelper.GetLibellePourRUI(this.ObjetBinded.Operateur);
+				var operateur = this.ObjetBinded.Operateur.GetLibelle(true, true);
 				var nomTable2 = this.Table2 is not null && this.Champ2 is not null && !this.ObjetBinded.IsFormule2Perso ? this.Table2.Alias + "." + this.Champ2.Nom
 																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised2, containerGenerateur, EnumSensTraductionChamp.IdentifiantVersNom, projetModele);
 

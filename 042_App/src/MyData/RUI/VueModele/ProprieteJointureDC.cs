@@ -95,8 +95,8 @@ namespace MyData.RUI.VueModele
          CouleurColorPicker = Color.FromArgb ( 255 , lJointure.Couleur.R , lJointure.Couleur.G , lJointure.Couleur.B ) ;
 
          mSelecteurOperateurJointure = new SelecteurUnique<NommableValeurVM<EnumOperateur>> ( string.Empty ) ;
-         mOperateursJointures = new MyObservableNommableValeurCollection<EnumOperateur> (OperateurVMHelper.OperateursJointures , x=> EnumHelper.GetDescription(x), mSelecteurOperateurJointure ) ;
-         // First throws if the join's operator is not in OperateurVMHelper.OperateursJointures.
+         mOperateursJointures = new MyObservableNommableValeurCollection<EnumOperateur> (new[] { EnumOperateur.EgalA, EnumOperateur.DifferentDe, EnumOperateur.SuperieurStrictA, EnumOperateur.SuperieurEgalA, EnumOperateur.InferieurStrictA, EnumOperateur.InferieurEgalA }, x => x.GetLibelle(false, true), mSelecteurOperateurJointure ) ;
+         // First throws if the join's operator is not one of these comparisons.
          OperateursJointures.First ( fn => fn.Valeur == lJointure.Operateur ).IsSelected = true ;
 
          mSelecteurTypeJointure = new SelecteurUnique<NommableValeurVM<EnumJointure>> ( string.Empty ) ;
@@ -112,11 +112,11 @@ namespace MyData.RUI.VueModele
 
          foreach ( var lTypeJointure in lTypesJointures )
          {
-            TypesJointures.Add ( new NommableValeurVM<EnumJointure> ( lTypeJointure , x => EnumHelper.GetDescription ( x ) , SelecteurTypeJointure ) ) ;
+            TypesJointures.Add ( new NommableValeurVM<EnumJointure> ( lTypeJointure , x => x.GetLibelle ( ) , SelecteurTypeJointure ) ) ;
          }
          // First throws if the join's current type was filtered out above, or is missing from the
          // enum values.
-         TypesJointures.First ( fn => fn.Valeur == lJointure.TypeJointure ).IsSelected = true ;
+         TypesJointures.First ( fn => fn.Valeur == lJointure.Type ).IsSelected = true ;
 
          mSelecteurChampTable1 = new SelecteurUnique<ISelectable>(string.Empty);
          mSelecteurChampTable1.SelectionChanged += ChampTable1_SelectionChanged;

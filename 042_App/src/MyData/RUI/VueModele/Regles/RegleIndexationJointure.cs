@@ -95,12 +95,12 @@ namespace MyData.RUI.VueModele.Regles
             else if (this._proprieteJointureLienVM != null)
             {
                 // The edit screen reads its indexing from the selected combo values rather than
-                // from the fields. A selection other than Index or CleUnique counts as not
+                // from the fields. A selection other than Index or ClePrimaire counts as not
                 // indexed.
                 champ1EstIndexe = this._proprieteJointureLienVM.SelectedIndex1.Valeur == EnumIndexChamp.Index;
-                champ1EstCle = this._proprieteJointureLienVM.SelectedIndex1.Valeur == EnumIndexChamp.CleUnique;
+                champ1EstCle = this._proprieteJointureLienVM.SelectedIndex1.Valeur == EnumIndexChamp.ClePrimaire;
                 champ2EstIndexe = this._proprieteJointureLienVM.SelectedIndex2.Valeur == EnumIndexChamp.Index;
-                champ2EstCle = this._proprieteJointureLienVM.SelectedIndex2.Valeur == EnumIndexChamp.CleUnique;
+                champ2EstCle = this._proprieteJointureLienVM.SelectedIndex2.Valeur == EnumIndexChamp.ClePrimaire;
             }
 
             // On vérifie que les deux champs soient bien indexés.
