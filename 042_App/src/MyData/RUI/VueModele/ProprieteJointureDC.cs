@@ -165,11 +165,11 @@ namespace MyData.RUI.VueModele
          // Stored formulas hold internal identifiers and are translated before they are shown for
          // editing.
          string traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(lJointure.FormulePersonnalised1, container, EnumSensTraductionChamp.IdentifiantVersNom, projet);
-         // The first formula names fields through c.Nom, while the second uses c.Alias.
-         FormulePersonnalised1 = new FormuleLightDC(new TexteFormule(traduction, lJointure.FormulePersonnalised1.Langue), EnumFormulesAllowed.ChampOnly, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IReadOnlyTableCorrespondanceOwner) this.mConstructionModeleVM.ObjetBinded.GetProjet(), new Func<List<MyKernel.BI.BI.Classe.Champ>>(GetListeChampFormule1), (Action<string, string>) null, false, c => c.Nom);
+         // Both formulas name fields through c.Nom.
+         FormulePersonnalised1 = new FormuleLightDC(new TexteFormule(traduction, lJointure.FormulePersonnalised1.Langue), EnumFormulesAllowed.SQL, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IReadOnlyTableCorrespondanceOwner) this.mConstructionModeleVM.ObjetBinded.GetProjet(), new Func<List<MyKernel.BI.BI.Classe.Champ>>(GetListeChampFormule1), (Action<string, string>) null, false, c => c.Nom);
 
          traduction = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(lJointure.FormulePersonnalised2, container, EnumSensTraductionChamp.IdentifiantVersNom, projet);
-         FormulePersonnalised2 = new FormuleLightDC(new TexteFormule(traduction, lJointure.FormulePersonnalised2.Langue), EnumFormulesAllowed.ChampOnly, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IReadOnlyTableCorrespondanceOwner) this.mConstructionModeleVM.ObjetBinded.GetProjet(), new Func<List<Champ>>(GetListeChampFormule2), (Action<string, string>) null, false, c => c.Alias);
+         FormulePersonnalised2 = new FormuleLightDC(new TexteFormule(traduction, lJointure.FormulePersonnalised2.Langue), EnumFormulesAllowed.SQL, new ContainerGenerateurIdentifiantChamp((IChampOwner) this.mConstructionModeleVM.ObjetBinded), (IReadOnlyTableCorrespondanceOwner) this.mConstructionModeleVM.ObjetBinded.GetProjet(), new Func<List<Champ>>(GetListeChampFormule2), (Action<string, string>) null, false, c => c.Nom);
 
          FormulePersonnalised1.FormuleChanged += ChampFormule1_SelectionChanged;
          FormulePersonnalised2.FormuleChanged += ChampFormule2_SelectionChanged;
@@ -676,8 +676,8 @@ namespace MyData.RUI.VueModele
          var lChampTable1 = ChampTableFilters.CreateChampVM ( this.mConstructionModeleVM.Tables.First ( fn => fn.Champs.OfType<ChampTableVM>().Any ( chfn => chfn.ObjetBinded == lChamp1 ) ).Champs , false ).OfType<ChampTableVM>().FirstOrDefault ( fn => fn.ObjetBinded == lChamp1 ) ;
          var lChampTable2 = ChampTableFilters.CreateChampVM ( this.mConstructionModeleVM.Tables.First ( fn => fn.Champs.OfType<ChampTableVM>().Any ( chfn => chfn.ObjetBinded == lChamp2 ) ).Champs , false ).OfType<ChampTableVM>().FirstOrDefault ( fn => fn.ObjetBinded == lChamp2 ) ;
 
-         // The new join takes the next free join code from the model.
-         var lNewJointure = new JointureVM ( new Jointure ( lChampTable1 ?.ObjetBinded , lChampTable2?.ObjetBinded ) , lChampTable1?.Table as TableVM , lChampTable2?.Table as TableVM , this.mConstructionModeleVM , this.mConstructionModeleVM.GetProchainCodeJointure ( ) , mLienVirtuel ) ;
+         // The new join shares the editor's join selector.
+         var lNewJointure = new JointureVM ( new Jointure ( lChampTable1 ?.ObjetBinded , lChampTable2?.ObjetBinded ) , lChampTable1?.Table as TableVM , lChampTable2?.Table as TableVM , this.mConstructionModeleVM , this.mConstructionModeleVM.GetSelecteurJointures ( ) , mLienVirtuel ) ;
 
          AddJointureUndoRedo lCreerJointureUndoRedo = new AddJointureUndoRedo ( lNewJointure , this.mConstructionModeleVM ) ;
          // The sub-action copies this panel's settings onto the new join, so one undo removes both
@@ -709,13 +709,13 @@ namespace MyData.RUI.VueModele
          {
             // The group is tied to the selector of the list being filled, so a pick in one list
             // never changes the other.
-            var lGroupTable = new SelectedChampGroupeVM(new ChampGroupe(string.Empty , table.Alias , null , null) , pTable1? mSelecteurChampTable1 : mSelecteurChampTable2 , null , null , c => c.IsCompatible)
+            var lGroupTable = new SelectedChampGroupeVM(new ChampGroupe(string.Empty , table.Alias , null , null) , pTable1? mSelecteurChampTable1 : mSelecteurChampTable2 , null , null , c => !c.IsBlob)
                               {
                                  IsTable = true
                               };
             foreach (ChampBaseTableBaseVM champ in table.Champs)
             {
-               var lChamp = SelectedChampBaseVMHelper.ConvertirChampBaseVM(champ.ObjetBinded, pTable1 ? mSelecteurChampTable1 : mSelecteurChampTable2, lGroupTable, lGroupTable, c => c.IsCompatible);
+               var lChamp = SelectedChampBaseVMHelper.ConvertirChampBaseVM(champ.ObjetBinded, pTable1 ? mSelecteurChampTable1 : mSelecteurChampTable2, lGroupTable, lGroupTable, c => !c.IsBlob);
                // Fields the helper cannot convert return null and are left out of the group.
                if (lChamp != null )
                {
@@ -727,7 +727,7 @@ namespace MyData.RUI.VueModele
       }
 
       /// <summary>
-      /// Returns NonTraite when no field is selected. In formula mode, the parsed formula's return
+      /// Returns Vide when no field is selected. In formula mode, the parsed formula's return
       /// type replaces the field's own type, and a formula that fails to parse falls back to the
       /// field's type.
       /// </summary>
@@ -735,7 +735,7 @@ namespace MyData.RUI.VueModele
       {
          if (this.GetChamp12() == null)
          {
-            return EnumChamp.NonTraite;
+            return EnumChamp.Vide;
          }
 
          var lType = this.GetChamp12().Type;
@@ -762,7 +762,7 @@ namespace MyData.RUI.VueModele
       {
          if (this.GetChamp22() == null)
          {
-            return EnumChamp.NonTraite;
+            return EnumChamp.Vide;
          }
 
          var lType = this.GetChamp22().Type;
