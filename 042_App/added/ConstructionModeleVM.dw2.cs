@@ -118,6 +118,9 @@ namespace MyData.RUI.VueModele
 
         public void MiseAJourElementsVisuels(bool isTout) => Actualiser(isTout);
 
+        /// <summary>The removal of the given tables, with the joins and fields that read them.</summary>
+        internal DeleteTablesAction CreerActionSupprimerTables(List<TableVM> tablesASupprimer) => new DeleteTablesAction(this, tablesASupprimer, null, null);
+
         /// <summary>The warning that the model uses obsolete fields.</summary>
         internal RegleModeleContientChampObsolete GetRegleChampObsolete() => regleChampObsolete;
     }

@@ -31,6 +31,7 @@ using MyKernel.RUI.VueModele.Interface;
 using MyKernel.RUI.VueModele.Message;
 using MyFile.Data.Client.Enum;
 using GalroVik.FW;
+using GalroVik.RUI.Helper;
 
 /// <summary>
 /// Undoable removal of tables together with everything that would dangle without them: joins and
@@ -233,15 +234,15 @@ internal sealed class DeleteTablesAction : UndoRedoBase
     {
         base.InternalPostDo();
 
-        // Table locations are read again only when tables were actually removed.
+        // The tables and links are read again only when tables were actually removed.
         if (_TableSupprimer.Count > 0)
         {
-            _ConstructionModeleVM.ReleverTableLocationPendantReinitialisation();
+            _ConstructionModeleVM.Rafraichir();
         }
 
         _ConstructionModeleVM.Dessin?.EffectuerOperationMiseAJourDesConnections(true);
         _ConstructionModeleVM.MiseAJourElementsVisuels(true);
-        _ConstructionModeleVM.MiseAJourVisibilitePublicationSelection();
+        CommandHelper.MettreAJourCanExecute();
     }
 
     protected override void InternalUnDo()
@@ -277,12 +278,12 @@ internal sealed class DeleteTablesAction : UndoRedoBase
 
         if (_TableSupprimer.Count > 0)
         {
-            _ConstructionModeleVM.ReleverTableLocationPendantReinitialisation();
+            _ConstructionModeleVM.Rafraichir();
         }
 
         _ConstructionModeleVM.Dessin?.EffectuerOperationMiseAJourDesConnections(true);
         _ConstructionModeleVM.MiseAJourElementsVisuels(true);
-        _ConstructionModeleVM.MiseAJourVisibilitePublicationSelection();
+        CommandHelper.MettreAJourCanExecute();
     }
 
     protected override bool InternalIsUtile()

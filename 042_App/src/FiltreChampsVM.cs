@@ -84,7 +84,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
         UndoRedoManager undoRedoManager, bool isModeCreation, ManagerProjetClient managerProjetClient, EnumModeEdition modeEdition,
         bool isChampsTables, bool isAfficherAjouterFiltre, bool isReadOnlyEdition, FiltreGroupeVM parent, int indexFiltre, SelecteurUnique<IFiltreBaseVM> selecteurFitre, Action updateNbreFiltres, bool isAjoutTraductionInRegle = true)
         : base(managerProjetClient.Preference, filtre, parent, indexFiltre, isModeCreation, isReadOnlyEdition, undoRedoManager,
-        new ContainerGenerateurIdentifiantChamp(elementSrc.ObjetBinded), source.PersistanceProjet.Projet, new GalroVik.RUI.VueModele.WorkerManager(), managerProjetClient, source, updateNbreFiltres, EnumTypeExecution.ETL, isAjoutTraductionInRegle, elementSrc.GetEnsembleSourceDonneeParent())
+        new ContainerGenerateurIdentifiantChamp(elementSrc.ObjetBinded), source.PersistanceProjet.Projet, new GalroVik.RUI.VueModele.WorkerManager(), managerProjetClient, source, updateNbreFiltres, EnumTypeExecution.ETL, isAjoutTraductionInRegle, elementSrc.GetFilterUpdateAction())
     {
         _ItemModeleData = elementSrc;
         _ModeEdition = modeEdition;
@@ -462,7 +462,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
         }
 
         // An empty name is used when no field is selected.
-        var modifierfiltreUndo = new ModifierFiltreVM(element, this, SelectedChamp != null ? SelectedChamp.Nom : string.Empty, _UpdateNbreFiltres, GetItemModeleData().GetEnsembleSourceDonneeParent());
+        var modifierfiltreUndo = new ModifierFiltreVM(element, this, SelectedChamp != null ? SelectedChamp.Nom : string.Empty, _UpdateNbreFiltres, GetItemModeleData().GetFilterUpdateAction());
 
         undoRedos.Add(modifierfiltreUndo);
 

@@ -64,7 +64,7 @@ internal sealed class JointureLinkAction : UndoRedoBase
         }
 
         // Refreshed after the change in both directions, so operands reflect the current links.
-        m_destination.RafraichirOperandeDde();
+        m_destination.ActualiserJointures();
     }
 
     /// <summary>
@@ -85,7 +85,7 @@ internal sealed class JointureLinkAction : UndoRedoBase
             m_destination.ObjetBinded.AjouterJointure(m_data.ObjetBinded);
         }
 
-        m_destination.RafraichirOperandeDde();
+        m_destination.ActualiserJointures();
     }
 
     /// <summary>

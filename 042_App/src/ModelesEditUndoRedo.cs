@@ -57,7 +57,7 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
         }
         // Only DW-destination models are passed in. The command is kept only when it reports that
         // it has something to change.
-        ModelesPropertyAction command = new ModelesPropertyAction(projet, pListeModele.Where(item => item.IsDestinationDW).ToList(), () => this._modeleOrigine.SelectorPrincipal == this._modeleOrigine.SelectorPrincipalDW);
+        ModelesPropertyAction command = new ModelesPropertyAction(projet, pListeModele.Where(item => item.ObjetBinded.IsDestinationDW).ToList(), () => this._modeleOrigine.SelectorPrincipal == this._modeleOrigine.SelectorPrincipalDW);
         if (command.IsUtile())
         {
             this.AddSousAction(command);
@@ -295,7 +295,7 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
                 modelerest2.Pagesizeparam = this._modeleOrigine.Pagesizeparam;
                 modelerest2.Pagesize = this._modeleOrigine.Pagesize;
                 modelerest2.Pageurlpath = this._modeleOrigine.PageUrlPath;
-                (modelevm.GetConstructionVM() as DestinationConstructionVM).ActualiserDestination();
+                (modelevm.GetConstructionModele() as DestinationConstructionVM).ActualiserDestination();
 
             }
 

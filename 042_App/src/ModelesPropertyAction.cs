@@ -74,7 +74,7 @@ partial class ModelesPropertyAction : UndoRedoBase
             List<ItemTable> itemTables = connexion.GetTables(false);
             // The build view must be loaded before its tables can be compared with the reloaded
             // ones.
-            itemModeleDataVM.ChargerConstruction(false);
+            itemModeleDataVM.CreerConstructionModele(false);
 
             // Tables are split three ways: gone from the source, still present, or new.
             List<TableVM> tablesASupprimer = itemModeleDataVM.GetConstructionModele().GetTableVMs().Where(tableVM => IsTableAbsente(itemTables, tableVM)).ToList();

@@ -61,7 +61,7 @@ internal partial class SupprimerChampsDestination : UndoRedoBase
 		{
 			if (_ListChampsVM.Any(p => Equals(p.ObjetBinded, filtre.Champ_IOData)))
 			{
-				AddSousAction(new SupprimerFiltre(filtre, new List<IFiltreGestion> { _ModeleVM.FiltreGestionWhereData }, true, null, _ModeleVM.ItemModeleDataVM.RetournerProjet()));
+				AddSousAction(new SupprimerFiltre(filtre, new List<IFiltreGestion> { _ModeleVM.FiltreGestionWhereData }, true, null, _ModeleVM.ItemModeleDataVM.GetFilterUpdateAction()));
 			}
 		}
 	}

@@ -301,7 +301,7 @@ namespace MyData.RUI.VueModele
         /// <param name="filtreVM">Filtre a supprimer</param>
         private UndoRedoBase creerSuppressionFiltreUndoRedo(IFiltreBaseVM<FiltreBase> filtreVM)
         {
-            SupprimerFiltre supprimerFiltre = new SupprimerFiltre(filtreVM, new List<IFiltreGestion>() { this }, true, null, this.GetItemModeleDataVM().GetItemModeleDataVMParent());
+            SupprimerFiltre supprimerFiltre = new SupprimerFiltre(filtreVM, new List<IFiltreGestion>() { this }, true, null, this.GetItemModeleDataVM().GetFilterUpdateAction());
             // The reset question only applies to WHERE filters; HAVING deletions never ask it.
             if (!this._IsFiltreHaving && this.ObjetBinded.CanHasToReset())
             {

@@ -147,17 +147,17 @@ namespace MyData.RUI.VueModele
                 // An ordinary filter node is removed on its own through the undo stack.
                 if (filtre is IFiltreBaseVM<FiltreBase>)
                 {
-                    constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre((IFiltreBaseVM<FiltreBase>)filtre, null, true, null, constructionModele.ItemModeleDataVM.kef()));
+                    constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre((IFiltreBaseVM<FiltreBase>)filtre, null, true, null, constructionModele.ItemModeleDataVM.GetFilterUpdateAction()));
                 }
                 else if (filtre is FiltreAfficheVM)
                 {
                     IFiltreBaseVM<FiltreBase> f1 = filtre.Precedent() as IFiltreBaseVM<FiltreBase>;
                     IFiltreBaseVM<FiltreBase> f2 = filtre.Suivant() as IFiltreBaseVM<FiltreBase>;
                     if (f1 != null)
-                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f1, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.kef()));
+                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f1, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.GetFilterUpdateAction()));
 
                     if (f2 != null)
-                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f2, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.kef()));
+                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f2, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.GetFilterUpdateAction()));
                 }
 
                 // Clears the selection so nothing still points at a removed node.
