@@ -107,7 +107,7 @@ internal sealed class DeleteTablesAction : UndoRedoBase
                     champConso.ChampSources.Count > 0)
                 {
                     List<ChampTableVM> listeChampTableChampSource = listeChampTableDesTablesASupprimer
-                        .Where(champ => champConso.ChampSources.Exists(source => source.IdChamp == champ.ObjetBinded.Id))
+                        .Where(champ => champConso.ChampSources.Exists(source => source.IdChamp == champ.ObjetBinded.Identifiant))
                         .ToList();
 
                     //Si tous les champs de source de la destinationVM seront supprimes alors l'action sera de supprimer le champ destination
@@ -129,20 +129,12 @@ internal sealed class DeleteTablesAction : UndoRedoBase
         }
         else
         {
-            // Outside the conso case, an output field is removed as soon as any of its sources
-            // matches the removed table's alias and original field name; a field can be added more
-            // than once.
+            // Outside the conso case, an output field is removed as soon as its source is a field
+            // of a removed table.
             foreach (var tableVM in _TableSupprimer)
             {
-                var lNomTable = tableVM.Alias;
-                var lChampTableVM = ChampTableFilters.CreateChampVM(tableVM.Champs, true).OfType<ChampTableVM>();
-                foreach (var lChampdeTAble in lChampTableVM)
-                {
-                    listeChampDestinationASupprimer.AddRange(listeChampDestinationVMs.Where(champDestinationVM =>
-                        champDestinationVM.ListeSourcesUniques.Any(ch => ch.TableInfo.Table == lNomTable &&
-                                                                         ch.NomChampSource == lChampdeTAble.NomChampOriginal)));
-
-                }
+                listeChampDestinationASupprimer.AddRange(listeChampDestinationVMs.Where(champDestinationVM =>
+                    champDestinationVM.ObjetBinded.ChampSource?.Owner == tableVM.ObjetBinded));
             }
         }
 
@@ -155,7 +147,7 @@ internal sealed class DeleteTablesAction : UndoRedoBase
         // group and recorded so undo can check its rule again.
         foreach (var lFiltreExistant in _ConstructionModeleVM.FiltreGestionWhereData.FiltreGroupe.Enumerer().OfType<FiltreVM>())
         {
-            if (lListChamp.Any(item => item.IsEqualContenuABase(lFiltreExistant.Champ.Champ)))
+            if (lListChamp.Any(item => item.ObjetBinded.Identifiant == lFiltreExistant.ObjetBinded.Champ?.Identifiant))
             {
                 _ListeFiltresSupprimes.Add(lFiltreExistant);
                 AddSousAction(new SupprimerFiltre(lFiltreExistant, new List<IFiltreGestion>() { _ConstructionModeleVM.FiltreGestionWhereData }, true, null));
@@ -164,7 +156,7 @@ internal sealed class DeleteTablesAction : UndoRedoBase
 
         foreach (var lFiltreExistant in _ConstructionModeleVM.FiltreGestionHavingData.FiltreGroupe.Enumerer().OfType<FiltreVM>())
         {
-            if (lListChamp.Any(item => item.IsEqualContenuABase(lFiltreExistant.Champ.Champ)))
+            if (lListChamp.Any(item => item.ObjetBinded.Identifiant == lFiltreExistant.ObjetBinded.Champ?.Identifiant))
             {
                 _ListeFiltresSupprimes.Add(lFiltreExistant);
                 AddSousAction(new SupprimerFiltre(lFiltreExistant, new List<IFiltreGestion>() { _ConstructionModeleVM.FiltreGestionHavingData }, true, null));
@@ -198,7 +190,7 @@ internal sealed class DeleteTablesAction : UndoRedoBase
 
         foreach (var rqVM in _TableSupprimer)
         {
-            _RequetesATraiter.ForEach(r => r.ObjetBinded.Selection.Remove(t => t == rqVM.ObjetBinded));
+            _RequetesATraiter.ForEach(r => r.ObjetBinded.Tables.Remove(rqVM.ObjetBinded));
             _ModeleFrom.RetirerTable(rqVM.ObjetBinded);
         }
 
@@ -258,7 +250,7 @@ internal sealed class DeleteTablesAction : UndoRedoBase
 
         foreach (var rqVM in _TableSupprimer)
         {
-            _RequetesATraiter.ForEach(r => r.ObjetBinded.Selection.Add(t => t == rqVM.ObjetBinded));
+            _RequetesATraiter.ForEach(r => r.ObjetBinded.Tables.Add(rqVM.ObjetBinded));
             _ModeleFrom.AjouterTable(rqVM.ObjetBinded);
         }
 
