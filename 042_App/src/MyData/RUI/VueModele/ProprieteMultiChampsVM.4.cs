@@ -52,7 +52,7 @@ namespace MyData.RUI.VueModele
             // silently.
             if (constructionModele.ObjetBinded.CanHasToReset())
             {
-                undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true));
+                undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
             }
 
             // typeFinal is captured and reassigned inside the loop. Once one field yields a
@@ -66,7 +66,7 @@ namespace MyData.RUI.VueModele
                     // type. If no field differs, typeFinal stays null and nothing is retyped.
                     if (agregation.Value != champ.Agregation)
                     {
-                        var resultatInterpreter = Interpreteur.Interpreter(champ.ObjetBinded.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(constructionModele.ObjetBinded), constructionModele.ObjetBinded, projetData.ObjetBinded);
+                        var resultatInterpreter = Interpreteur.Interpreter(champ.ObjetBinded.TexteFormule, true, new ContainerGenerateurIdentifiantChamp(constructionModele.ObjetBinded), constructionModele.ObjetBinded, projetData.ObjetBinded, null, null, null);
 
                         // A formula that fails to interpret leaves typeFinal unchanged, so that
                         // field is silently skipped unless an earlier field already set the type.
@@ -92,7 +92,7 @@ namespace MyData.RUI.VueModele
 
 
 
-                    var undoRedoBaseChangerTypeChamp = new ChampTypeChangeAction(champ, typeChampVM, typeCibleVM, "", constructionModele);
+                    var undoRedoBaseChangerTypeChamp = new ChampTypeChangeAction(champ, typeCibleVM, typeChampVM, "", constructionModele, true);
 
                     // Formula conversion is attached only when createUndoRedo is true. The type
                     // change itself is queued either way.
@@ -224,10 +224,10 @@ namespace MyData.RUI.VueModele
                 // Both the reset flag and the modified flag go through undoable property changes
                 // that store their previous values, so undo restores the earlier state rather than
                 // clearing it.
-                undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true));
-                undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true));
+                undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
+                undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
             }
-            undoRedoComposite.AddRange(champs.Select(p => new ModifierTailleChampAction(p, taille)));
+            undoRedoComposite.AddRange(champs.Select(p => new ModifierTailleChampAction(p, taille, p.ObjetBinded.Taille.Valeur, p.Nom, constructionModele, false)));
 
             AddChangeUndoItems(undoRedoComposite, false, false, false, false, false, false);
 
@@ -273,14 +273,14 @@ namespace MyData.RUI.VueModele
                 {
                     return null;
                 }
-                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true));
-                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true));
+                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
+                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
             }
             // The flag change must come before the label actions. Those capture GetChampLabel at
             // build time, while the flag is still the old value, so the label shown before the
             // switch is kept.
-            liste.AddRange(GetChampsDestination().Select(p => new ModifierTypePersonnaliseChamp(p, typePersonnalised)));
-            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, GetChampLabel(p))));
+            liste.AddRange(GetChampsDestination().Select(p => new ModifierTypePersonnaliseChamp(p, static (c, valeur) => c.ObjetBinded.IsTypePersonnalised = valeur, typePersonnalised, p.ObjetBinded.IsTypePersonnalised, p.Nom, constructionModele, false)));
+            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, GetChampLabel(p), p.ObjetBinded.TypePersonnalised, p.Nom, constructionModele, false)));
             AddChangeUndoItems(liste, false, false, false, false, true, false);
             return new UndoRedoComposite(liste, IsUnSeulChampSelected ? string.Format(Traduction.rs_ApplicationTypePersonnalisedSurChampX, SelectedChampUnique.Nom) : Traduction.rs_ApplicationTypePersonnalisedSurPlusieursChamps);
         }
@@ -359,10 +359,10 @@ namespace MyData.RUI.VueModele
                 {
                     return null;
                 }
-                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true));
-                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true));
+                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
+                liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
             }
-            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, texteTypePersonnalise)));
+            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, texteTypePersonnalise, p.ObjetBinded.TypePersonnalised, p.Nom, constructionModele, false)));
             AddChangeUndoItems(liste, false, false, false, false, true, false);
 
             // A formula-aware composite is used here so the custom-type label can be scoped across
@@ -408,7 +408,7 @@ namespace MyData.RUI.VueModele
 
         internal UndoRedoBase BuildQualificationUndo(EnumQualification value, bool recreerTable)
         {
-            var composite = new List<UndoRedoBase>(GetChampsDestination().Select(p => new ModifierQualificationChamp(p, value)));
+            var composite = new List<UndoRedoBase>(GetChampsDestination().Select(p => new ModifierQualificationChamp(p, value, p.Qualification, p.Nom, constructionModele, false)));
 
             if (recreerTable)
             {
