@@ -92,7 +92,7 @@ namespace MyData.RUI.VueModele
 
 
 
-                    var undoRedoBaseChangerTypeChamp = new ChampTypeChangeAction(champ, typeCibleVM, typeChampVM, "", constructionModele, true);
+                    var undoRedoBaseChangerTypeChamp = new ChampTypeChangeAction(champ, typeChampVM, typeCibleVM, "", constructionModele, true);
 
                     // Formula conversion is attached only when createUndoRedo is true. The type
                     // change itself is queued either way.
@@ -227,7 +227,7 @@ namespace MyData.RUI.VueModele
                 undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
                 undoRedoComposite.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
             }
-            undoRedoComposite.AddRange(champs.Select(p => new ModifierTailleChampAction(p, taille, p.ObjetBinded.Taille.Valeur, p.Nom, constructionModele, false)));
+            undoRedoComposite.AddRange(champs.Select(p => new ModifierTailleChampAction(p, p.ObjetBinded.Taille.Valeur, taille, p.Nom, constructionModele, false)));
 
             AddChangeUndoItems(undoRedoComposite, false, false, false, false, false, false);
 
@@ -279,8 +279,8 @@ namespace MyData.RUI.VueModele
             // The flag change must come before the label actions. Those capture GetChampLabel at
             // build time, while the flag is still the old value, so the label shown before the
             // switch is kept.
-            liste.AddRange(GetChampsDestination().Select(p => new ModifierTypePersonnaliseChamp(p, static (c, valeur) => c.ObjetBinded.IsTypePersonnalised = valeur, typePersonnalised, p.ObjetBinded.IsTypePersonnalised, p.Nom, constructionModele, false)));
-            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, GetChampLabel(p), p.ObjetBinded.TypePersonnalised, p.Nom, constructionModele, false)));
+            liste.AddRange(GetChampsDestination().Select(p => new ModifierTypePersonnaliseChamp(p, static (c, valeur) => c.ObjetBinded.IsTypePersonnalised = valeur, p.ObjetBinded.IsTypePersonnalised, typePersonnalised, p.Nom, constructionModele, false)));
+            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, p.ObjetBinded.TypePersonnalised, GetChampLabel(p), p.Nom, constructionModele, false)));
             AddChangeUndoItems(liste, false, false, false, false, true, false);
             return new UndoRedoComposite(liste, IsUnSeulChampSelected ? string.Format(Traduction.rs_ApplicationTypePersonnalisedSurChampX, SelectedChampUnique.Nom) : Traduction.rs_ApplicationTypePersonnalisedSurPlusieursChamps);
         }
@@ -362,7 +362,7 @@ namespace MyData.RUI.VueModele
                 liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.IsReinitialiserETL = valeur, constructionModele.ObjetBinded.IsReinitialiserETL, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
                 liste.Add(new ChangerPropriete<ConstructionModeleVM, bool>(constructionModele, (p, valeur) => p.ItemModeleDataVM.IsModified = valeur, constructionModele.ItemModeleDataVM.IsModified, true, Traduction.rs_LaModificationTypeChampRecreeraTableDWProchainETL));
             }
-            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, texteTypePersonnalise, p.ObjetBinded.TypePersonnalised, p.Nom, constructionModele, false)));
+            liste.AddRange(GetChampsDestination().Select(p => new CustomTypeChangeAction(p, p.ObjetBinded.TypePersonnalised, texteTypePersonnalise, p.Nom, constructionModele, false)));
             AddChangeUndoItems(liste, false, false, false, false, true, false);
 
             // A formula-aware composite is used here so the custom-type label can be scoped across
@@ -408,7 +408,7 @@ namespace MyData.RUI.VueModele
 
         internal UndoRedoBase BuildQualificationUndo(EnumQualification value, bool recreerTable)
         {
-            var composite = new List<UndoRedoBase>(GetChampsDestination().Select(p => new ModifierQualificationChamp(p, value, p.Qualification, p.Nom, constructionModele, false)));
+            var composite = new List<UndoRedoBase>(GetChampsDestination().Select(p => new ModifierQualificationChamp(p, p.Qualification, value, p.Nom, constructionModele, false)));
 
             if (recreerTable)
             {

@@ -23,7 +23,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 {
     internal UndoRedoBase CreateFormuleUndo(string p_description, bool p_isMajNom)
     {
-        var undos = GetChampsDestination().Select(x => new ModifierDescriptionChampAction(x.ObjetBinded, p_description)).OfType<UndoRedoBase>().ToList();
+        var undos = GetChampsDestination().Select(x => new ModifierDescriptionChampAction(x, x.Description, p_description, x.Nom, constructionModele, false)).OfType<UndoRedoBase>().ToList();
         if (p_isMajNom)
         {
             // Fields whose mask carries an alert are left out of the name batch, so only their
@@ -66,7 +66,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 
     internal UndoRedoBase CreateMasqueAffichageUndo(MasqueAffichage p_masque, bool p_isMajNom)
     {
-        var undos = GetChampsDestination().Select(x => new MasqueAffichageChangeAction(x.ObjetBinded, p_masque)).ToList<UndoRedoBase>();
+        var undos = GetChampsDestination().Select(x => new MasqueAffichageChangeAction(x, x.ObjetBinded.Masque, p_masque, x.Nom, constructionModele, false)).ToList<UndoRedoBase>();
         if (p_isMajNom)
         {
             var champs = GetChampsDestination().Where(x => !x.ObjetBinded.Masque.IsAvecAlerte).ToList();
@@ -264,7 +264,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 
     private UndoRedoComposite BuildActionNonConformeUndo(ItemListeVM<EnumTri> p_tri)
     {
-        var undos = new List<UndoRedoBase>(GetChampsDestination().Select(p_champ => new TriModifier(p_champ.ObjetBinded, p_tri.Item)));
+        var undos = new List<UndoRedoBase>(GetChampsDestination().Select(p_champ => new TriModifier(p_champ, p_champ.ObjetBinded.Tri, p_champ.ObjetBinded.InstancierTri(p_tri.Item), p_champ.Nom, constructionModele, false)));
         AddChangeUndoItems(undos, false, false, false, false, false, false);
         var composite = new UndoRedoComposite(undos, IsUnSeulChampSelected ? string.Format(Traduction.rs_ModificationTriSurChampX, SelectedChampUnique.Nom) : Traduction.rs_ModificationTriSurPlusieursChamps, (System.Action)null!);
         // The composite raises this property again on do and undo, so the view follows the sort
@@ -300,7 +300,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
     {
         // The builder sort is written to every destination field, including those that were left
         // out when reading the shared value.
-        var undos = GetChampsDestination().Select(p_champ => new ChampSortModifier(p_champ.ObjetBinded, p_tri)).ToList<UndoRedoBase>();
+        var undos = GetChampsDestination().Select(p_champ => new ChampSortModifier(p_champ, p_champ.ObjetBinded.TriPourBuilder.TypeTri, p_tri, p_champ.Nom, constructionModele, false)).ToList<UndoRedoBase>();
         AddChangeUndoItems(undos, false, false, false, false, false, false);
         var composite = new UndoRedoComposite(undos, IsUnSeulChampSelected ? string.Format(Traduction.rs_ModificationTriSurChampX, SelectedChampUnique.Nom) : Traduction.rs_ModificationTriSurPlusieursChamps, (System.Action)null!);
         composite.AjouterPropertyChanged(this, labelSortOrder);
