@@ -136,10 +136,10 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
         {
             // The "none" entry comes first so a reference can be cleared; the list is filled only
             // for a single selection, otherwise it stays empty.
-            ChampsReferencesLocalisation.Add(new NommableChampVM(null, e => GalroVik.FW.Classe.ConvertisseurSetting.AucunText));
+            ChampsReferencesLocalisation.Add(new NommableChampVM(null, e => GalroVik.FW.Classe.ConvertisseurSetting.AucunText, null));
             foreach (Champ champ in constructionModele.ObjetBinded.ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(IsChampEligible))
             {
-                ChampsReferencesLocalisation.Add(new NommableChampVM(champ, e => e.Nom));
+                ChampsReferencesLocalisation.Add(new NommableChampVM(champ, e => e.Nom, null));
             }
         }
         // Both the list and the selected item are re-raised because Clear drops the combo's
@@ -273,7 +273,7 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
 
     private UndoRedoComposite BuildAgregationUndo(EnumAgregation enumAgregation)
     {
-        List<UndoRedoBase> undosParam = GetChampsDestination().Select(p => new ModifierAgregationChamp(p, enumAgregation, constructionModele) as UndoRedoBase).ToList();
+        List<UndoRedoBase> undosParam = GetChampsDestination().Select(p => new ModifierAgregationChamp(p, p.Agregation, enumAgregation, p.Nom, constructionModele) as UndoRedoBase).ToList();
         // The type-change step is built against the new aggregation; when it returns null the
         // whole aggregation change is dropped, so per-field changes are never applied alone.
         UndoRedoBase? undoEtapeConso = CreateTypeChangeUndo(GetChampsDestination(), null, SelecteurTypeChamp.SelectedItem.Item, false, false, enumAgregation);

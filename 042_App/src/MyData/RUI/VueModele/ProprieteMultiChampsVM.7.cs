@@ -217,9 +217,9 @@ namespace MyData.RUI.VueModele
         
         public bool IsVisible
         {
-            // The selection counts as visible only if no selected field is deleted; an empty
+            // The selection counts as visible only if every selected field is visible; an empty
             // selection reads as visible.
-            get => GetChampsDestination().All(x => !x.IsSupprime);
+            get => GetChampsDestination().All(x => x.IsChampVisible);
             set
             {
                 UndoRedoComposite undoRedo = BuildVisibilityUndo(GetChampsDestination(), value);
@@ -235,8 +235,8 @@ namespace MyData.RUI.VueModele
         //enleve les champs non utilisés ou le régénère comme non supprimé
         internal UndoRedoComposite BuildVisibilityUndo(List<ChampDestinationVM> destinations, bool value)
         {
-            // One visibility action per field, each holding its previous deleted state for undo.
-            var lstUndoRedo = destinations.Select(x => (UndoRedoBase) new ChampVisibilityAction(x, x.IsSupprime, value, string.Empty, constructionModele)).ToList();
+            // One visibility action per field, each holding its previous visibility for undo.
+            var lstUndoRedo = destinations.Select(x => (UndoRedoBase) new ChampVisibilityAction(x, x.IsChampVisible, value, string.Empty, constructionModele, false)).ToList();
 
             //retirer références utilisation
             if (value == false) 
@@ -416,7 +416,7 @@ namespace MyData.RUI.VueModele
             // Null when no language is selected or the source text is empty. The setter above uses
             // an empty string instead, so bindings may see either value.
             if (selectedLangue != null && !string.IsNullOrEmpty(Nom))
-                NomTraduit = selectedLangue.Valeur.GetTraduction(Nom);
+                NomTraduit = selectedLangue.Valeur.GetTraduction(Nom, string.Empty);
             else
                 NomTraduit = null;
         }
@@ -424,7 +424,7 @@ namespace MyData.RUI.VueModele
         internal void UpdateDescriptionTraduite()
         {
             if (SelectedLangueProjet != null && !string.IsNullOrEmpty(Description))
-                DescriptionTraduite = selectedLangue.Valeur.GetTraduction(Description);
+                DescriptionTraduite = selectedLangue.Valeur.GetTraduction(Description, string.Empty);
             else
                 DescriptionTraduite = null;
         }
@@ -484,7 +484,7 @@ namespace MyData.RUI.VueModele
         {
             // The chosen action is applied to every selected field, although the getter shows only
             // a single field's value.
-            var lstUndoRedo = GetChampsDestination().Select(chow => new NonConformiteActionChange(chow, item, SetChampActionNonConforme)).Cast<UndoRedoBase>().ToList();
+            var lstUndoRedo = GetChampsDestination().Select(chow => new NonConformiteActionChange(chow, SetChampActionNonConforme, chow.ObjetBinded.QualiteActionNonConforme, item.Item, item.Libelle, constructionModele)).Cast<UndoRedoBase>().ToList();
 
             //Valider l'index et la formule
             //---------------------------------
@@ -524,7 +524,7 @@ namespace MyData.RUI.VueModele
 
         private UndoRedoComposite BuildValeurParDefautUndo(string value)
         {
-            var lstUndoRedo = GetChampsDestination().Select(item => (UndoRedoBase) new DefaultValuePropertyAction(item, value, SetChampValeurParDefaut)).ToList();
+            var lstUndoRedo = GetChampsDestination().Select(item => (UndoRedoBase) new DefaultValuePropertyAction(item, SetChampValeurParDefaut, item.ObjetBinded.ValeurParDefautSiNonConforme, value, Traduction.rs_SetValeurParDefautSiNonConforme, constructionModele)).ToList();
             AddChangeUndoItems(lstUndoRedo, true, true, true, true, true, true);
             return new UndoRedoComposite(lstUndoRedo, Traduction.rs_SetValeurParDefautSiNonConforme);
         }
@@ -549,7 +549,7 @@ namespace MyData.RUI.VueModele
 
         private UndoRedoComposite BuildQualiteUniqueUndo(bool value)
         {
-            var lstUndoRedo = GetChampsDestination().Select(item => (UndoRedoBase)new ChampDestinationQualiteUniqueChange(item, value, SetChampQualiteUnique)).ToList();
+            var lstUndoRedo = GetChampsDestination().Select(item => (UndoRedoBase)new ChampDestinationQualiteUniqueChange(item, SetChampQualiteUnique, item.ObjetBinded.QualiteIsUnique, value, Traduction.rs_SetQualiteIsUnique, constructionModele)).ToList();
             
             AddChangeUndoItems(lstUndoRedo, false, false, false, false, false, false);
 

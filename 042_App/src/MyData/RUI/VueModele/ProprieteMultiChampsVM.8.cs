@@ -375,7 +375,7 @@ namespace MyData.RUI.VueModele
 
         private void OpenSelectionChampQualite()
         {
-            var form = new MultiChampEditorVM(SelectedChampUnique, constructionModele);
+            var form = new MultiChampEditorVM(SelectedChampUnique, constructionModele, projetData);
 
             WindowManager.ShowWindow(form, form);
         }
