@@ -136,7 +136,7 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
         {
             // The "none" entry comes first so a reference can be cleared; the list is filled only
             // for a single selection, otherwise it stays empty.
-            ChampsReferencesLocalisation.Add(new NommableChampVM(null, e => GalroVik.FW.Classe.ConvertisseurSetting.AucunText, null));
+            ChampsReferencesLocalisation.Add(new NommableChampVM(null, e => Traduction.rs_Aucun, null));
             foreach (Champ champ in constructionModele.ObjetBinded.ChampDestinations.EnumererArbreChamp().OfType<Champ>().Where(IsChampEligible))
             {
                 ChampsReferencesLocalisation.Add(new NommableChampVM(champ, e => e.Nom, null));
@@ -194,18 +194,18 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
     private void RefreshAgregations()
     {
         Agregations.Clear();
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Aucune, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Aucune)));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Aucune, e => EnumAgregation.Aucune.GetLibelle()));
         // Average and median are offered only when every selected field is numeric or boolean; an
         // empty selection passes All and gets them too.
-        if (GetChampsDestination().All(p => p.IsTypeNumericOrBool))
+        if (GetChampsDestination().All(p => p.ObjetBinded.Type.IsNumerique() || p.ObjetBinded.Type == EnumChamp.Booleen))
         {
-            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Moyenne, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Moyenne)));
-            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Mediane, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Mediane)));
+            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Moyenne, e => EnumAgregation.Moyenne.GetLibelle()));
+            Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Mediane, e => EnumAgregation.Mediane.GetLibelle()));
         }
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Somme, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Somme)));
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_SommeDistinct, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.EnumAgregation_SommeDistinct)));
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Minimum, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Minimum)));
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Maximum, e => GalroVik.FW.Classe.ConvertisseurEnum.ToStringTraduit(EnumAgregation.Maximum)));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Somme, e => EnumAgregation.Somme.GetLibelle()));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_SommeDistinct, e => EnumAgregation.EnumAgregation_SommeDistinct.GetLibelle()));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Minimum, e => EnumAgregation.Minimum.GetLibelle()));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Maximum, e => EnumAgregation.Maximum.GetLibelle()));
         OnPropertyChanged(MasquePropertyName);
     }
 
@@ -290,7 +290,7 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
         get
         {
             // Any() guards the empty case, where All would otherwise return true.
-            return GetChampsDestination().Any() && GetChampsDestination().All(p => !p.EstDansUneCle());
+            return GetChampsDestination().Any() && GetChampsDestination().All(p => !p.IsClePrimaire && !p.IsIndex);
         }
         set
         {
@@ -312,7 +312,7 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
         List<UndoRedoBase> undos = [];
         // Removing a key from a model that may need a reset asks first; answering No cancels the
         // whole operation and records nothing.
-        if (GetChampsDestination().Any(e => e.EstDansUneCle()) &&
+        if (GetChampsDestination().Any(e => e.IsClePrimaire || e.IsIndex) &&
              constructionModele.ObjetBinded.CanHasToReset())
         {
             if (Prompt.ShowQuestion(Traduction.rs_LaSuppressionUneClePrimaireRecreeraTableDWprochainETL + Environment.NewLine + Traduction.rs_VoulezVousContinuer, null) == EnumDialogResult.No)
