@@ -195,7 +195,7 @@ namespace MyData.RUI.VueModele
 				{
 					ApplyTypeChamp(list.First());
 				}
-				formulaLight = new FormuleLightDC(SelectedChampUnique.ObjetBinded.QualiteTexteFormuleValidation, EnumFormulesAllowed.FormuleBooleenne, new ContainerGenerateurIdentifiantChamp(constructionModele.ObjetBinded), constructionModele.ObjetBinded.GetProjet(), ListChampsFromTree, ChangeFormuleValidation, false, null, null, null);
+				formulaLight = new FormuleLightDC(SelectedChampUnique.ObjetBinded.QualiteTexteFormuleValidation, EnumFormulesAllowed.Interne, new ContainerGenerateurIdentifiantChamp(constructionModele.ObjetBinded), constructionModele.ObjetBinded.GetProjet(), ListChampsFromTree, ChangeFormuleValidation, false, null, null, null);
                 formulaLight.FormuleChanged += OnChampsChanged ;
 				NotifyQualiteChanged(true);
 				OnPropertyChanged(FormulaPropertyName);
@@ -397,7 +397,7 @@ namespace MyData.RUI.VueModele
 		{
 			get
 			{
-				return GetChampsDestination().Any(n => n.ObjetBinded.IsDatabaseName);
+				return GetChampsDestination().Any(n => n.ObjetBinded.IsDataBaseName);
 			}
 		}
 
@@ -499,7 +499,7 @@ namespace MyData.RUI.VueModele
 			{
 				if (value != Nom && !string.IsNullOrWhiteSpace(value))
 				{
-					if (StringHelper.DebuteEtFiniParCrochet(value))
+					if (MyCore.FW.Helper.StringHelper.DebuteEtFiniParCrochet(value))
 					{
 						Prompt.ShowRetourAvecErreur(new RetourAvecErreur(false, Traduction.rs_NomChampInvalide, null, false, null), string.Empty);
 					}

@@ -508,7 +508,7 @@ namespace MyData.RUI.VueModele
         /// Reads ActionSiNonConforme.Item without a null check, so it depends on the list holding
         /// an item for the current value.
         /// </summary>
-        public bool IsCanSetValeurParDefaut => IsCanSetActionSiNonConforme && ActionSiNonConforme.Item == EnumActionNonConforme.ValeurParDefaut;
+        public bool IsCanSetValeurParDefaut => IsCanSetActionSiNonConforme && ActionSiNonConforme.Item == EnumActionNonConforme.MiseDefaut;
 
         public string ValeurParDefautSiNonConforme
         {

@@ -86,7 +86,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 		maxLongueur = 0;
 		// Only records whose first value is neither null nor empty count toward the maximum; if
 		// none qualify the result stays 0.
-		foreach (RetourAvecListErreur<Enregistrement> retourEnregistrement in retourValeurs.Retour.Where(retour => !retour.Retour[0].IsNullOrEmpty()))
+		foreach (RetourAvecListErreur<Enregistrement> retourEnregistrement in retourValeurs.Retour.Where(retour => !string.IsNullOrEmpty(retour.Retour[0].ToSecureString())))
 		{
 			maxLongueur = Math.Max(retourEnregistrement.Retour[0].ToSecureString().Length, maxLongueur);
 			// Cancellation is checked after each record, so a cancelled run returns the maximum
@@ -191,7 +191,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 	{
 		// The change is recorded with both values so undo restores the old formula; AjouterEtDo
 		// also applies it at once.
-		var changement = new ChangerPropriete<ProprieteMultiChampsVM, String>(this, (o, p) => o.FormuleValidation = p, nouvelleValeur, ancienneValeur, Traduction.rs_ModificationFormuleValidation, true);
+		var changement = new ChangerPropriete<ProprieteMultiChampsVM, String>(this, (o, p) => o.FormuleValidation.SetEffectifTextFormule(p), ancienneValeur, nouvelleValeur, Traduction.rs_ModificationFormuleValidation, true);
 		undoRedoManager.AjouterEtDo(changement);
 	}
 

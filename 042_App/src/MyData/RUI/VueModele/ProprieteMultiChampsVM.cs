@@ -136,7 +136,7 @@ namespace MyData.RUI.VueModele
             {
                 // Geolocation items are labelled through their translation, unlike the country
                 // items below.
-                ReferentielsLocalisations.Add(new NommableValeurTraduisibleVM<EnumGeolocalisation>(value, (item) => item.EnTraduction));
+                ReferentielsLocalisations.Add(new NommableValeurTraduisibleVM<EnumGeolocalisation>(value, (item) => item.GetLibelle()));
             }
 
             paysItems = new MyObservableCollectionSimple<NommableValeurTraduisibleVM<EnumPays>>();
@@ -153,14 +153,14 @@ namespace MyData.RUI.VueModele
             // The information rule gets GetChampsLabel as a delegate, so the label is computed
             // each time it is needed, not once here.
             informationRule = new(this, GetChampsLabel);
-            databaseInformationRule = new(Traduction.rs_AideDatabaseName);
+            databaseInformationRule = new(() => Traduction.rs_AideDatabaseName);
             // The type selector must exist before the items are built, because each
             // ItemListeSelectableVM receives it as its selector.
             SelecteurTypeChamp = new SelecteurUnique<ItemListeSelectableVM<EnumTypeComposeChampVM>>(string.Empty);
             // One selectable item is made per EnumTypeComposeChampVM value. Each label reads as
             // "value: description".
             selectableTypeChamps = [.. from items in EnumHelper.GetValeurs<EnumTypeComposeChampVM>()
-                                 select new ItemListeSelectableVM<EnumTypeComposeChampVM>(items, () => $"{items}: {items.GetDescription()}", SelecteurTypeChamp)];
+                                 select new ItemListeSelectableVM<EnumTypeComposeChampVM>(items, () => $"{items}: {MyKernel.RUI.VueModele.Helper.TypeComposeChampVMHelper.GetLibelle(items)}", SelecteurTypeChamp)];
 
             // The handler is attached last, so building the selector and its items cannot raise
             // OnTypeSelectionChanged while other fields are still unset.
