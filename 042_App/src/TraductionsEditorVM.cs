@@ -266,7 +266,7 @@ internal sealed partial class TraductionsEditorVM : ProprieteVueModeleDCBase, IG
 
             // The default file name joins the translation label, a separator and the project name,
             // and it defaults to xlsx. The filter has no xls entry, unlike the import filter.
-            var resultDeDialogue = Prompt.ShowSaveFileDialog(Traduction.rs_Export, Traduction.rs_Traduction + MyKernel.BI.BI.Constante.UNDERSCORE + this.data.GetById().Nom, FichierExcelHelper.EXTENSION_XLSX, FichierExcelHelper.FiltreExcelSansXls, false, out var chemin);
+            var resultDeDialogue = Prompt.ShowSaveFileDialog(Traduction.rs_Export, Traduction.rs_Traduction + MyKernel.BI.BI.Constante.UNDERSCORE + this.data.ObjetBinded.Nom, FichierExcelHelper.EXTENSION_XLSX, FichierExcelHelper.FiltreExcelSansXls, false, out var chemin);
             if (resultDeDialogue == EnumDialogResult.OK)
             {
                 this.LibelleTravail = Traduction.rs_ChargementEnCours;
@@ -427,7 +427,7 @@ internal sealed partial class TraductionsEditorVM : ProprieteVueModeleDCBase, IG
         {
             // A language in the file that the editor does not yet have is created. Existing
             // languages are matched by their Langue value.
-            var traductionLangueVm = this.TraductionLangues.GetByNomOrDefault(traductionLangue.Langue, t => t.Langue) ??
+            var traductionLangueVm = this.TraductionLangues.GetByNomOrDefault(traductionLangue.Langue, t => t.NomLangue) ??
                                      this.CreerTraductionLangue(traductionLangue.Langue);
 
             foreach (var keyValuePair in traductionLangue.GetTraductions())
@@ -496,6 +496,6 @@ internal sealed partial class TraductionsEditorVM : ProprieteVueModeleDCBase, IG
     {
         // Every language identifier shares the TraductionLangue prefix, whatever item is passed
         // in.
-        return TraductionLangue.IdentifiantPrefix;
+        return InternationalisationProjet.PREFIXE_IDENTIFIANT;
     }
 }
