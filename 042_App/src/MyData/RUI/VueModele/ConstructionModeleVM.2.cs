@@ -177,7 +177,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
             bool dontShowAgain = false;
             // dontShowAgain is kept only when the user answers Yes. A No leaves the preference
             // unchanged.
-            isConfirmation = EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(message, EnumCustomDialogIcons.Question, ref dontShowAgain, rs_NePlusAfficherCeMessage);
+            isConfirmation = EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(message, EnumCustomDialogIcons.Question, ref dontShowAgain, rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YesNo);
             if (isConfirmation && dontShowAgain)
             {
                 // The new preference is saved right away, so it lasts beyond this session.

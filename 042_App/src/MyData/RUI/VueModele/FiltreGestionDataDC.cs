@@ -283,7 +283,7 @@ namespace MyData.RUI.VueModele
                 }
 
                 // Deselection comes last so the deleted items are no longer the current selection.
-                this.SelecteurFiltre.Deselectionner(ignorerPourChangementEditeurSQL: true);
+                this.SelecteurFiltre.Deselectionner(true);
             }
         }
 
@@ -328,7 +328,7 @@ namespace MyData.RUI.VueModele
 
             // Groups get identifiers from the same model-wide generator as filters, only with the
             // group default prefix.
-            return GenerateurIdentifiant.GenererIdentifiant(this._Owner.ObjetBinded, false, FiltreGroupe.IdentifiantParDefaut, true);
+            return GenerateurIdentifiant.GenererIdentifiant(this._Owner.ObjetBinded, false, MyKernel.BI.BI.Classe.FiltreGroupe.IdentifiantParDefaut, true);
         }
         protected override EnumTypeExecution GetTypeExecution()
         {

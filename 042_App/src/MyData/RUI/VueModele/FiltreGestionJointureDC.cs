@@ -53,7 +53,7 @@ namespace MyData.RUI.VueModele
                 _Manager,
                 _UndoRedoManager,
                 SelecteurFiltre,
-                UpdateListesFiltresEtVerifier, _Projet, true, this.GetIsFonctionSQLPossible());
+                UpdateListesFiltresEtVerifier, _Projet, true, this.GetIsFonctionSQLPossible(), this.GetTypeExecution());
         }
 
         #endregion
@@ -142,7 +142,7 @@ namespace MyData.RUI.VueModele
             IFiltreBaseVM filtre = SelectedFiltre;
             bool isChecked = false;
             // isChecked receives the "do not show again" box state but is not read afterwards.
-            if (filtre != null && EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(rs_VoulezVousSupprimerLeFiltre, Question, ref isChecked, rs_NePlusAfficherCeMessage, ButtonsYesNo, rs_SupprimerFiltre))
+            if (filtre != null && EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(rs_VoulezVousSupprimerLeFiltre, Question, ref isChecked, rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YesNo, rs_SupprimerFiltre))
             {
                 // An ordinary filter node is removed on its own through the undo stack.
                 if (filtre is IFiltreBaseVM<FiltreBase>)
@@ -173,9 +173,9 @@ namespace MyData.RUI.VueModele
 
         protected override bool SupprimerToutFiltreCanExecute()
         {
-            // Delete-all is enabled only when the tree holds something other than "Et" operator
-            // nodes, so an empty tree or one made only of "Et" separators leaves it disabled.
-            return FiltreGroupe.Enumerer().Any(p => !(p is FiltreAfficheVM && ((FiltreAfficheVM)p).ObjetBinded.IdentifiantOperateur == "Et"));
+            // Delete-all is enabled only when the tree holds something other than operator nodes, so
+            // an empty tree or one made only of separators leaves it disabled.
+            return FiltreGroupe.Enumerer().Any(p => p is not FiltreAfficheVM);
         }
 
         #endregion

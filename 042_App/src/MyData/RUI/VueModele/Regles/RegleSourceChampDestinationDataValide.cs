@@ -35,7 +35,7 @@ public sealed class RegleSourceChampDestinationDataValide : RegleBase
         {
             if (this._parent.ChampSource.Owner is Table tableSource)
             {
-                TableVM? tableVM = this._constructionModeleVM.GetTableVMs().FirstOrDefault(x => x.Identifiant == tableSource.Identifiant);
+                TableVM? tableVM = this._constructionModeleVM.GetTableVMs().FirstOrDefault(x => x.ObjetBinded.Identifiant == tableSource.Identifiant);
                 if (tableVM != null)
                 {
                     // The lookup uses the SQL name and not the identifier, so a field that was
