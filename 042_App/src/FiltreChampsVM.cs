@@ -120,7 +120,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
             // Source mode builds no destination list, so ChampsDestinations stays null here; only
             // this mode creates the formula validity rule.
             case EnumModeEdition.Source:
-                _FormuleValideRegle = new FormuleValideRegle(() => true, GetFormule, Langue, GetModeleSource());
+                _FormuleValideRegle = new FormuleValideRegle(() => true, GetTexteFormule, Langue, GetModeleSource());
                 break;
         }
 
@@ -161,7 +161,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
 
         // Opens the destinations tab (1) when the current field is one of the destination fields,
         // then the tables tab (0) if tables are shown, and otherwise falls back to tab 1.
-        if (champ != null && IsChampsDest && ChampsDestinations.EnumererArbre().OfType<SelectedChampVM>().Any(selChamp => selChamp.ChampClasse == champ))
+        if (champ != null && IsChampsDest && ChampsDestinations.EnumererArbre().OfType<SelectedChampVM>().Any(selChamp => selChamp.ObjetBinded == champ))
         {
             SelectedOngletChamps = 1;
         }
@@ -367,7 +367,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
         var parent = _Element.ObjetBinded.Parent;
         // The new filter gets a generated identifier and the same owner and parent as the current
         // one, so the editor is reset to a blank sibling.
-        var filtre = new Filtre(_Element.ObjetBinded.Owner, GenerateurIdentifiant.GenererIdentifiant<IChampBase>(GetModeleSource(), false, Filtre.IdentifiantParDefaut, true, null, 6), parent);
+        var filtre = new Filtre(_Element.ObjetBinded.Owner, MyKernel.BI.BI.Helper.GenerateurIdentifiant.GenererIdentifiant<IChampBase>(GetModeleSource(), false, Filtre.IdentifiantParDefaut, true, null, 6), parent);
 
         _Element = FabriqueFiltreVM.CreerFiltreVM(filtre, _Manager, _UndoRedoManager, _SelecteurFiltre, _UpdateNbreFiltres, null, _Projet);
         NettoyerFiltreValeur();
@@ -387,9 +387,9 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
     /// </summary>
     protected override void Appliquer()
     {
-        // In Create insertion mode, answering No to the recreate question cancels the whole apply;
+        // In the table-dropping insertion mode, answering No to the recreate question cancels the whole apply;
         // Yes marks the table to be reset at the next ETL run, recorded later in the undo group.
-        if (GetModeleSource().ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.Create && GetModeleSource().CanHasToReset())
+        if (GetModeleSource().ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.SuppressionTable && GetModeleSource().CanHasToReset())
         {
             var result = Prompt.ShowMessage(string.Format(MyTranslation.FW.Traduction.rs_VoulezVousRecreerTableDWExistanteProchainETLSupprLigne, ModeInsertionHelper.GetLibelle(GetModeleSource().ConfigurationETL.ModeInsertion.Valeur.ModeInsertion)), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo);
             if (result == EnumDialogResult.No)
@@ -470,7 +470,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
         // flag that was set.
         if (_IsReinitialiserETLIfCreate)
         {
-            undoRedos.Add(new ChangerPropriete<FiltreChampsVM, bool>(this, (vm, valeur) => vm.GetModeleSource().IsReinitialiserETL = valeur, GetModeleSource().IsReinitialiserETL, true));
+            undoRedos.Add(new ChangerPropriete<FiltreChampsVM, bool>(this, (vm, valeur) => vm.GetModeleSource().IsReinitialiserETL = valeur, GetModeleSource().IsReinitialiserETL, true, modifierfiltreUndo.GetLibelle()));
         }
 
         // The composite takes its label from the filter modification step.

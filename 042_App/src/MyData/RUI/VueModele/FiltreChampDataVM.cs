@@ -152,10 +152,10 @@ namespace MyData.RUI.VueModele
                 // The collection is created and assigned through the property first, so the change
                 // is raised before the parent fills it through the backing field.
                 ChampsTables1 = new ObservableCollection<SelectedChampBaseVM>();
-                ((FiltreChampsVM)Parent).ayn(_ChampsTables1, base.SelecteurChamp1);
+                ((FiltreChampsVM)Parent).FillChampsTables(_ChampsTables1, base.SelecteurChamp1);
 
                 ChampsTables2 = new ObservableCollection<SelectedChampBaseVM>();
-                ((FiltreChampsVM)Parent).ayn(_ChampsTables2, base.SelecteurChamp2);
+                ((FiltreChampsVM)Parent).FillChampsTables(_ChampsTables2, base.SelecteurChamp2);
             }
             // Pre-selection runs after all lists are rebuilt, because it looks fields up in the
             // new collections. An empty or null identifier skips it.
