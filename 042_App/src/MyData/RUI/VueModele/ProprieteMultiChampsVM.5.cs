@@ -98,14 +98,14 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
         // mask changes; callers must pass a non-null mask.
         var categorie = p_masque.ToEnumMasqueCategorie(EditeurRUI.Produit);
         DecimaleMasques.Clear();
-        DecimaleMasques.AddRange(categorie.GetMasqueDecimales().Select(x => new NommableValeurVM<EnumMasqueDecimale>(x)));
+        DecimaleMasques.AddRange(categorie.GetMasqueDecimales().Select(x => new NommableValeurVM<EnumMasqueDecimale>(x, d => d.GetStringValue(valeurParDefaut: d.ToString()), null)));
 
         DeviseMasques.Clear();
-        DeviseMasques.AddRange(categorie.GetMasqueDevises().Select(x => new NommableValeurVM<EnumMasqueDevise>(x)));
+        DeviseMasques.AddRange(categorie.GetMasqueDevises().Select(x => new NommableValeurVM<EnumMasqueDevise>(x, d => d.GetStringValue(valeurParDefaut: d.ToString()), null)));
     }
 
     private void ApplyMasqueFromParts(EnumMasqueCategorie p_categorie, EnumMasqueDecimale? p_decimale, EnumMasqueDevise? p_devise)
-         => ApplyMasqueAffichage(p_categorie.GetMasqueCorrespondant(p_decimale, p_devise));
+         => ApplyMasqueAffichage(ConversionMasqueAffichageHelper.GetMasqueCorrespondant(p_categorie, p_decimale, p_devise, null));
 
     public NommableValeurVM<EnumMasqueCategorie>? CategorieMasque
     {
@@ -182,7 +182,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
             // When the formula's stored language differs from the user's language, it is
             // translated in place before being shown, and the related properties are raised again
             // only if that translation succeeded.
-            var langue = constructionModele.kad();
+            var langue = constructionModele.SelecteurProprieteLangue.ObjetBinded;
 
             if (langue != SelectedChampUnique.ObjetBinded.TexteFormule.Langue && SelectedChampUnique.ObjetBinded.TexteFormule.SetLangueEtTraduire(langue).IsOperationReussie)
             {
@@ -217,7 +217,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
             if (champ.IsChampCalcule()) { if (!constructionModele.ChampsTransformed.Contains(champ)) { constructionModele.ChampsTransformed.Add(champ); } }
             else { constructionModele.ChampsTransformed.Remove(champ); }
         }
-        constructionModele.gxd();
+        constructionModele.RafraichirChampsTransformed();
     }
 
     public bool IsFormuleSQL

@@ -73,7 +73,7 @@ namespace MyData.RUI.VueModele
                 lstUndoRedo.Add(new ModifierIndexChamp(champSelected, champSelected.IsIndex, true, string.Empty, constructionModele, false));
                 lstUndoRedo.Add(new ModifierClePrimaireAction(champSelected, champSelected.IsClePrimaire, false, string.Empty, constructionModele, false));
                 
-                var nomIndex = constructionModele.gxc(lstNomDestinationDejaUtilisePlace);
+                var nomIndex = MyKernel.BI.BI.Helper.ChampHelper.GetNomIndex(projetData.ObjetBinded, constructionModele.ObjetBinded, lstNomDestinationDejaUtilisePlace, projetData.ObjetBinded.GetDatawarehouse().GetTailleNomSQL());
                 lstUndoRedo.Add(new ModifierNomIndexAction(champSelected, champSelected.NomIndex, nomIndex, string.Empty, constructionModele));
 
                 // The generated name is added to the taken list before the next field is handled,
@@ -582,7 +582,7 @@ namespace MyData.RUI.VueModele
 
             // The construction model is refreshed only when the quality setting was not deleted.
             if (isDelete == false)
-                constructionModele.kbt(true);
+                constructionModele.Actualiser(true);
         }
 
         
