@@ -1,3 +1,4 @@
+using MyCore.FW.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Classe.ChampOwner;
 using MyKernel.BI.BI.Helper;
