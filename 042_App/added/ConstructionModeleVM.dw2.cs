@@ -5,6 +5,8 @@ using App.Views;
 using GalroVik.RUI.Vue;
 using GalroVik.RUI.VueModele;
 using IxbeRix.RUI.VueModele;
+using MyData.RUI.MyPreference;
+using MyData.RUI.Vue.Events;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
@@ -120,6 +122,39 @@ namespace MyData.RUI.VueModele
 
         /// <summary>The removal of the given tables, with the joins and fields that read them.</summary>
         internal DeleteTablesAction CreerActionSupprimerTables(List<TableVM> tablesASupprimer) => new DeleteTablesAction(this, tablesASupprimer, null, null);
+
+        /// <summary>
+        /// New destination fields go into the group (or the model's list) at the index, through one undo step; the
+        /// move flag and the two anchors of a drop are not used for a creation.
+        /// </summary>
+        internal UndoRedoBase CreerActionAjouterChampDestinationOuGroupe(List<ChampBaseDestinationBaseVM> champs, bool isDeplacement, object ancrage, ChampGroupeDestinationVM groupe, int index, object cible)
+            => new AddChampsToGroupAction(champs, groupe, this, index);
+
+        private double zoom = 1;
+
+        /// <summary>The zoom of the mapping view.</summary>
+        public double Zoom => zoom;
+
+        /// <summary>The mapping view takes the new zoom; its handlers get the previous and the new one.</summary>
+        public void ChangerZoom(double nouveauZoom)
+        {
+            ZoomChangeEventArgs args = new();
+            args.SetPreviousZoom(zoom);
+            args.SetNewZoom(nouveauZoom);
+            zoom = nouveauZoom;
+            OnPropertyChanged(nameof(Zoom));
+            zoomChangeHandler?.Invoke(this, args);
+        }
+
+        /// <summary>The queries are shown side by side when the user's preference asks for it.</summary>
+        public bool IsAfficherMultiRequete => (_ProjetDataDC.DataDC.ManagerConfigurationDataVM.GetConfigurationInterface().Preference as PreferenceData)?.IsAffichageMultiRequete == true;
+
+        /// <summary>The queries' display follows a change of the preference.</summary>
+        public void RefreshChampDansAction()
+        {
+            OnPropertyChanged(nameof(IsAfficherMultiRequete));
+            OnPropertyChanged(nameof(Requetes));
+        }
 
         /// <summary>The warning that the model uses obsolete fields.</summary>
         internal RegleModeleContientChampObsolete GetRegleChampObsolete() => regleChampObsolete;
