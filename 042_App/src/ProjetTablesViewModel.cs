@@ -2,6 +2,8 @@ using MyCore.FW.Helper;
 using MyData.RUI.VueModele;
 using MyData.RUI.VueModele.Interface;
 using GalroVik.FW.Classe;
+using GalroVik.RUI.Composant.Interface;
+using GalroVik.RUI.Helper;
 using GalroVik.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
@@ -372,8 +374,8 @@ internal sealed partial class ProjetTablesViewModel : VueModeleBaseDC, IProjectI
             // the displayed list are filtered with the same text.
             NettoyeSelection();
             m_texteRechercheItemProjet = value;
-            ChampFilter.Filtrer(m_listeItemsProjet, m_texteRechercheItemProjet);
-            ChampFilter.Filtrer(ListeAAfficher, m_texteRechercheItemProjet);
+            m_listeItemsProjet?.OfType<IElementArborscentRecherchable>().Rechercher(m_texteRechercheItemProjet);
+            ListeAAfficher?.OfType<IElementArborscentRecherchable>().Rechercher(m_texteRechercheItemProjet);
             OnPropertyChanged(s_proprieteTexteRechercheItemProjet);
             }
         }

@@ -151,7 +151,7 @@ namespace MyData.RUI.VueModele
             if (ReapplyFormule && typeFinal.HasValue)
             {
                 var chapmsPersonnalises = champs.Where(p => p.ObjetBinded.IsTypePersonnalised).ToList();
-                var listeEtiquettes = chapmsPersonnalises.Select(p => p.Etiquette).ToList();
+                var listeEtiquettes = chapmsPersonnalises.Select(p => p.Nom).ToList();
                 undoRedoComposite.AddRange(PropertyBatchFactory<EnumChamp>.CreateBatch(listeEtiquettes, EnumTypeModifictation.Type, chapmsPersonnalises.Select(p => TypeComposeChampVMHelper.ConvertTypeToBI(typeFinal.Value)).ToList(), projetData));
             }
 
@@ -415,7 +415,7 @@ namespace MyData.RUI.VueModele
                 // As with the type, only custom-typed fields get the batch. The list passes the
                 // same qualification once per field.
                 var lesChampsRecrer = GetChampsDestination().Where(p => p.ObjetBinded.IsTypePersonnalised).ToList();
-                var listeEtiquettesSelectionnees = lesChampsRecrer.Select(p => p.Etiquette).ToList();
+                var listeEtiquettesSelectionnees = lesChampsRecrer.Select(p => p.Nom).ToList();
                 composite.AddRange(PropertyBatchFactory<EnumQualification>.CreateBatch(listeEtiquettesSelectionnees, EnumTypeModifictation.Qualification, lesChampsRecrer.Select(p => value).ToList(), projetData));
             }
 
