@@ -29,7 +29,7 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
         // The snapshot is taken before any sub-action is added or run, so it holds the settings as
         // they were before the edit. Undo pairs it with _modeles by index, so both lists must keep
         // the same order and count.
-        this.modelesavant = this._modeles.Select(item => item.Clone()).ToList();
+        this.modelesavant = this._modeles.Select(item => MyKernel.BI.BI.Helper.Cloneur.Cloner(item.ObjetBinded)).ToList();
         // mise à jour le nom si besoins.
         if (!this._modeleOrigine.IsPlusieursModelesSelected)
         {
@@ -203,11 +203,11 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
                         // this one. Each dependent model is loaded with its connection before its
                         // TableDW entries are renamed, and it is then flagged modified so it gets
                         // saved.
-                        foreach (ItemModeleDataVM modeleenglobe in ItemProjetHelper2.GetTousLesItems(this._projet.ListModele).OfType<ItemModeleDataVM>())
+                        foreach (ItemModeleDataVM modeleenglobe in ItemProjetHelper2.GetTousLesItems(this._projet.Liste).OfType<ItemModeleDataVM>())
                         {
-                            if (modeleenglobe.ObjetBinded.Tables.Any(item => item.SourceBase == SourceBase && ((ModeleDataDW)item.ModeleSource).AliasName == modele.AliasName))
+                            if (modeleenglobe.ObjetBinded.Tables.OfType<TableDW>().Any(tableDW => tableDW.ModeleSource == modele))
                             {
-                                this._projet.SourceBase.ChargerModeleEtConnexion(modeleenglobe.ObjetBinded, false);
+                                this._projet.GetCurrentProjetClient().ChargerModeleEtConnexion(modeleenglobe.ObjetBinded, false);
                                 foreach (TableDW tableDW in modeleenglobe.ObjetBinded.Tables.OfType<TableDW>())
                                 {
                                     if (tableDW.ModeleSource == modele)
@@ -227,10 +227,10 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
                 DestinationETLCSV destinationCSV = (DestinationETLCSV)modele.ConfigurationETL.DestinationETL;
                 string chemin = this._modeleOrigine.CheminDestinationCSV;
                 // The extension check ignores case, so a path already ending in it in any case is
-                // kept. A path like "out" becomes "out" followed by FichierHelper.Extension.
-                if (!chemin.EndsWith(FichierHelper.Extension, StringComparison.InvariantCultureIgnoreCase))
+                // kept. A path like "out" becomes "out" followed by the CSV extension.
+                if (!chemin.EndsWith(MyKernel.BI.BI.Constante.EXTENSION_CSV, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    chemin += FichierHelper.Extension;
+                    chemin += MyKernel.BI.BI.Constante.EXTENSION_CSV;
                 }
                 destinationCSV.CheminDestinationCSV = chemin;
                 destinationCSV.GestionFichierExistant = this._modeleOrigine.NommableGestionFichierExistant.Valeur;
@@ -244,12 +244,12 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
             // The edited filter is copied only for a non-internal load to a CSV destination whose
             // insertion mode is not CreationNouvelleTable. Otherwise the filter is reset, but only
             // when the insertion mode differs from the snapshot, so an unchanged mode keeps its
-            // filter. First throws if no snapshot has the model's AliasName.
+            // filter. First throws if no snapshot has the model's identifier.
             if (this._modeleOrigine.NommableChargementETL.Valeur != EnumChargementETL.Interne && modele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.CSV && modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion != EnumModeInsertion.CreationNouvelleTable && this._modeleOrigine.FiltreModeInsertion != null)
             {
                 modeinsertion.FiltreETL.Copy(this._modeleOrigine.FiltreModeInsertion, CopyArgs.Defaut);
             }
-            else if (this.modelesavant.First(item => item.AliasName == modele.AliasName).ConfigurationETL.ModeInsertion.Valeur.ModeInsertion != modeinsertion.ModeInsertion)
+            else if (this.modelesavant.First(item => item.Identifiant == modele.Identifiant).ConfigurationETL.ModeInsertion.Valeur.ModeInsertion != modeinsertion.ModeInsertion)
             {
                 modeinsertion.FiltreETL.ReInitialiser();
             }
@@ -262,8 +262,8 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
                     // IsJourReinitETL is true when any day is checked, and the first checked day
                     // wins. With no day checked, the flag is cleared and the stored day is left as
                     // it was.
-                    modSupInsert.IsJourReinitETL = this._modeleOrigine.ListJourSemaine.Any(item => item.IsCheck);
-                    NommableValeurVM<DayOfWeek>? jourSelection = this._modeleOrigine.ListJourSemaine.FirstOrDefault(item => item.IsCheck);
+                    modSupInsert.IsJourReinitETL = this._modeleOrigine.ListJourSemaine.Any(item => item.IsSelected);
+                    NommableValeurVM<DayOfWeek>? jourSelection = this._modeleOrigine.ListJourSemaine.FirstOrDefault(item => item.IsSelected);
                     if (jourSelection != null && modSupInsert.JourReinitETL != jourSelection.Valeur)
                     {
                         modSupInsert.JourReinitETL = jourSelection.Valeur;
@@ -428,11 +428,11 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
                     modele.ConfigurationETL.SetNomTableSQL(((DestinationETLDW)modelebackup.ConfigurationETL.DestinationETL).NomTableSQL);
                     // Mirror of the forward propagation: dependent models get the snapshot's table
                     // name back and are flagged modified.
-                    foreach (ItemModeleDataVM modeleenglobe in ItemProjetHelper2.GetTousLesItems(this._projet.ListModele).OfType<ItemModeleDataVM>())
+                    foreach (ItemModeleDataVM modeleenglobe in ItemProjetHelper2.GetTousLesItems(this._projet.Liste).OfType<ItemModeleDataVM>())
                     {
-                        if (modeleenglobe.ObjetBinded.Tables.Any(item => item.SourceBase == this.SourceBase && ((ModeleDataDW)item.ModeleSource).AliasName == modele.AliasName))
+                        if (modeleenglobe.ObjetBinded.Tables.OfType<TableDW>().Any(tableDW => tableDW.ModeleSource == modele))
                         {
-                            this._projet.SourceBase.ChargerModeleEtConnexion(modeleenglobe.ObjetBinded, false);
+                            this._projet.GetCurrentProjetClient().ChargerModeleEtConnexion(modeleenglobe.ObjetBinded, false);
                             foreach (TableDW tableDW in modeleenglobe.ObjetBinded.Tables.OfType<TableDW>())
                             {
                                 if (tableDW.ModeleSource == modele)
