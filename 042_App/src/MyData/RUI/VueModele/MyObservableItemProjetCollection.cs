@@ -18,7 +18,7 @@ namespace MyData.RUI.VueModele;
 /// Wraps each project item (model, folder or connection) in a view item that carries the logged-in
 /// user's right on it.
 /// </summary>
-public sealed class MyObservableItemProjetCollection : MyObservableVueModeleCollectionSimpleBase<IItemProjetVM<ItemProjetBase>, ItemProjetBase> {
+public sealed partial class MyObservableItemProjetCollection : MyObservableVueModeleCollectionSimpleBase<IItemProjetVM<ItemProjetBase>, ItemProjetBase> {
     private readonly UndoRedoManager _undoRedoManager;
     private readonly ProjetDataDC _projetDataDC;
     private readonly SourceProjetClient _sourceProjetClient;
@@ -49,7 +49,7 @@ public sealed class MyObservableItemProjetCollection : MyObservableVueModeleColl
     public override IItemProjetVM<ItemProjetBase> Convertir(ItemProjetBase objet) {
         //BINDING MConverter :  ItemProjet -> ItemProjetVM
         IItemProjetVM<ItemProjetBase> rslt = objet.ItemProjetType switch {
-            EnumItemProjetType.Modele => ModeleVMBuilder.ccn((Modele)objet, _projetDataDC, _undoRedoManager, _dossierParent, _selecteur, _option),
+            EnumItemProjetType.Modele => new ItemModeleDataVM((Modele)objet, _projetDataDC, _undoRedoManager, _dossierParent, _selecteur),
             EnumItemProjetType.Dossier => new DossierPresenter((Dossier)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur),
             EnumItemProjetType.Connexion => ((ConnexionBase)objet).IsConnexionDatabase ? new ConnexionItemVM((ConnexionBaseDeDonnee)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur) : new ConnexionItemVM((ConnexionWebService)objet, _projetDataDC, _sourceProjetClient, _undoRedoManager, _dossierParent, _projetData, _selecteur),
             _ => throw new ArgumentOutOfRangeException()
@@ -59,7 +59,7 @@ public sealed class MyObservableItemProjetCollection : MyObservableVueModeleColl
         rslt.DroitUtilisateurLogued = DroitChecker.cwh(rslt.Droit, _sourceProjetClient, (MyKernel.BI.BI.Classe.Projet)_projetData);
         // An item on which the user has no right (Aucun) stays in the collection but is hidden,
         // not removed.
-        rslt.IsVisible = rslt.DroitUtilisateurLogued != EnumDroitPartage.Aucun;
+        rslt.IsVisible = rslt.DroitUtilisateurLogued != EnumDroit.Aucun;
         return rslt;
     }
 }
