@@ -156,6 +156,22 @@ namespace MyData.RUI.VueModele
             OnPropertyChanged(nameof(Requetes));
         }
 
+        /// <summary>Tables are added to a model read from the database that isn't locked.</summary>
+        public bool EstAutoriseAAjouterTable(Table table) => !IsVerrouilled && !IsModeleFichier;
+
+        /// <summary>The values of a field of one of the model's tables are shown.</summary>
+        public void VoirValeurChampsPreview(Champ champ) => tables.FirstOrDefault(table => table.ObjetBinded == champ.Owner)?.VoirValeursDuChamp(champ);
+
+        /// <summary>Nothing stays selected in the editor when the project's selection changes.</summary>
+        public void Reinitialiser()
+        {
+            champSelector.Deselectionner(true);
+            tableSelector.Deselectionner(true);
+            jointureSelector.Deselectionner(true);
+            requeteSelector.Deselectionner(true);
+            filtreSelector.Deselectionner(true);
+        }
+
         /// <summary>The warning that the model uses obsolete fields.</summary>
         internal RegleModeleContientChampObsolete GetRegleChampObsolete() => regleChampObsolete;
     }
