@@ -86,7 +86,7 @@ internal sealed class RegleFormuleChampSourceModeleConso : RegleBase
             {
                 texteFormuleChamp = _proprieteMultiChampsVM.SelectedChampUnique.ObjetBinded.TexteFormule;
             }
-            MyException.FW.Interface.IRetourAvecErreur<MyKernel.BI.Execution.Formule.FormuleBase> interpretation = MyKernel.BI.Execution.Interpreteur.Interpreter(texteFormuleChamp, true, new ContainerGenerateurIdentifiantChamp(_modele), null);
+            MyException.FW.Interface.IRetourAvecErreur<MyKernel.BI.Execution.Formule.FormuleBase> interpretation = MyKernel.BI.Execution.Interpreteur.Interpreter(texteFormuleChamp, true, new ContainerGenerateurIdentifiantChamp(_modele), null, null, null, null, null);
             // A formula that is a single field reference is not checked, and neither is a formula
             // that failed to interpret. Only composite formulas must be built from source fields.
             if (interpretation.IsOperationReussie && !(interpretation.Retour is MyKernel.BI.Execution.Formule.FormuleChamp))
@@ -233,11 +233,11 @@ internal sealed partial class InterpreteurFormuleChampConsoVM : InterpreteurForm
         // Preview fields (Champs2) come first in the list, then source fields (Champs1). Only
         // entries whose owner is a Champ are described.
         List<ChampDescriptionNommed> champs = this.Champs2.EnumererArbre().Where(_ => _ is SelectedChampVM champ
-                        && champ.ObjetBinded.Owner is Champ).Select(_ => (ChampBase)_.ObjetBinded).OfType<Champ>().Select(_ => new ChampDescriptionNommed(_)).ToList();
+                        && champ.ObjetBinded.Owner is Champ).Select(_ => (ChampBase)_.ObjetBinded).OfType<Champ>().Select(_ => new ChampDescriptionNommed(_, new ContainerGenerateurIdentifiantChamp(_model.ObjetBinded), _model.ObjetBinded.GetProjet())).ToList();
         champs.AddRange(this.Champs1.EnumererArbre().Where(_ =>
                     _ is SelectedChampVM champ
                     && champ.ObjetBinded.Owner is Champ).Select(_ => (ChampBase)_.ObjetBinded).OfType<Champ>().
-                    Select(_ => new ChampDescriptionNommed(_)).ToList());
+                    Select(_ => new ChampDescriptionNommed(_, new ContainerGenerateurIdentifiantChamp(_model.ObjetBinded), _model.ObjetBinded.GetProjet())).ToList());
 
         return champs;
     }
