@@ -248,7 +248,7 @@ namespace MyData.RUI.VueModele
 
                     // Scans every data model in the project for models that read the model owning
                     // this field. Only SQL models that are not origin tables count as a use.
-                    foreach (var itTmp in ItemProjetHelper2.cxp(projetData.kfj()).OfType<ItemModeleDataVM>().ToList())
+                    foreach (var itTmp in ItemProjetHelper2.EnumererItems(projetData.Liste).OfType<ItemModeleDataVM>().ToList())
                     {
                         if(itTmp.ObjetBinded.ModelesUtilised.Where(x => x is ModeleSql and not ModeleTableOrigine).Select(x => x.Identifiant).Contains(modelesConcernantsDs.Identifiant))
                         {
