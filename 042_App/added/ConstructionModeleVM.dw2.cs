@@ -7,7 +7,11 @@ using GalroVik.RUI.VueModele;
 using IxbeRix.RUI.VueModele;
 using MyData.RUI.MyPreference;
 using MyData.RUI.Vue.Events;
+using MyDatabase.Interface;
+using MyException.FW.Classe;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Service.Requeteur;
+using GalroVik.FW.Classe;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 
@@ -170,6 +174,25 @@ namespace MyData.RUI.VueModele
             jointureSelector.Deselectionner(true);
             requeteSelector.Deselectionner(true);
             filtreSelector.Deselectionner(true);
+        }
+
+        /// <summary>
+        /// Each table of the source becomes a table of the model with the fields that the database describes, at the
+        /// given place, as sub-steps of the parent action; a table whose fields can't be read stops the additions.
+        /// </summary>
+        internal void AjouterTables(List<ItemTable> tablesAAjouter, int? x, int? y, ConnexionBaseDeDonnee connexion, UndoRedoBase parent)
+        {
+            using RequeteurClientSQL requeteur = new RequeteurClientSQL(_ProjetDataDC.GetSourceProjetClient().Configuration);
+            foreach (ItemTable itemTable in tablesAAjouter)
+            {
+                RetourAvecErreur<List<MetaChamp>> metaChamps = requeteur.GetMetaChamps(itemTable.Nom, true, true, connexion, connexion.BaseDeDonnees.First());
+                if (!metaChamps.IsOperationReussie)
+                {
+                    Prompt.ShowRetourAvecErreur(metaChamps);
+                    return;
+                }
+                parent.AddSousAction(new CreateTableAction(itemTable.Nom, itemTable.Nom, metaChamps.Retour, this, tableSelector, x, y));
+            }
         }
 
         /// <summary>The warning that the model uses obsolete fields.</summary>
