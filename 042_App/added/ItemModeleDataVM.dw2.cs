@@ -13,6 +13,9 @@ namespace MyData.RUI.VueModele
         /// <summary>The model reads one of its own tables from itself, through the warehouse.</summary>
         internal bool IsAutoDependance() => ObjetBinded.Tables.OfType<TableDW>().Any(table => table.ModeleSource == ObjetBinded);
 
+        /// <summary>Every rule of the model is respected.</summary>
+        internal bool IsRegleValide => Regles.All(regle => regle.IsRespected);
+
         /// <summary>The tables of the model's editor show their state again, once the model is loaded.</summary>
         internal void MettreAJourIconesTables(bool isTout) => GetConstructionModele()?.Actualiser(isTout);
     }
