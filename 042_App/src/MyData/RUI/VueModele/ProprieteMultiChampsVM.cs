@@ -115,13 +115,13 @@ namespace MyData.RUI.VueModele
             champVerifier = new RegleFormuleChampSourceModeleConso(this, ((VueModeleBase<Modele>)constructionModeleVM).ObjetBinded);
             actionItems =
             [
-                new(EnumActionNonConforme.Signaler, () => Traduction.rs_ActionNonConformeSignaler),
-                new(EnumActionNonConforme.Rejeter, () => Traduction.rs_ActionNonConformeRejeter),
+                new(EnumActionNonConforme.MiseDefaut, () => EnumActionNonConforme.MiseDefaut.GetLibelle()),
+                new(EnumActionNonConforme.LigneIgnoree, () => EnumActionNonConforme.LigneIgnoree.GetLibelle()),
             ];
             qualiteSourcePlagesItems =
             [
-                new(EnumQualiteSourcePlage.Valeur, () => Traduction.rs_QualiteSourcePlageValeur),
-                new(EnumQualiteSourcePlage.Longueur, () => Traduction.rs_QualiteSourcePlageLongueur),
+                new(EnumQualiteSourcePlage.Source, () => EnumQualiteSourcePlage.Source.GetLibelle()),
+                new(EnumQualiteSourcePlage.Datawarehouse, () => EnumQualiteSourcePlage.Datawarehouse.GetLibelle()),
             ];
             // The quality rule needs the project both as its data object and cast to Projet. A
             // project bound to any other type makes this cast throw.
