@@ -10,4 +10,10 @@ public sealed partial class ProprieteMultiChampsVM
 
     /// <summary>The location field's values are checked by its normalising validation formula.</summary>
     public bool IsFormuleNormalize => IsQualiteChampLocalisationActive;
+
+    /// <summary>The panel reads every property of the selected fields again.</summary>
+    internal void InitialiserProprietes() => OnPropertyChanged(string.Empty);
+
+    /// <summary>The formula is shown again, in the formula language now chosen.</summary>
+    internal void ReinitialiserChampCalculable() => RefreshFormuleProperties();
 }
