@@ -151,7 +151,10 @@ namespace MyData.RUI.VueModele
         }
 
         /// <summary>The queries are shown side by side when the user's preference asks for it.</summary>
-        public bool IsAfficherMultiRequete => (_ProjetDataDC.DataDC.ManagerConfigurationDataVM.GetConfigurationInterface().Preference as PreferenceData)?.IsAffichageMultiRequete == true;
+        public bool IsAfficherMultiRequete => GetPreferenceData()?.IsAffichageMultiRequete == true;
+
+        /// <summary>The user's preferences of the data editor (prompts, display).</summary>
+        internal PreferenceData GetPreferenceData() => _ProjetDataDC.DataDC.ManagerConfigurationDataVM.GetConfigurationInterface().Preference as PreferenceData;
 
         /// <summary>The queries' display follows a change of the preference.</summary>
         public void RefreshChampDansAction()

@@ -100,7 +100,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
             return null;
         }
 
-        using RequeteurClientSQL requeteurClientSql = new(_ProjetDataDC.TraitementsDataVM.Configuration, null);
+        using RequeteurClientSQL requeteurClientSql = new(_ProjetDataDC.GetSourceProjetClient().Configuration, null);
         // The timeout comes from the bound model. Whether to stop on a select error is decided by
         // the execution type.
         RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> retourDonnee = GenerateurListeEnregistrementKernel.GenererListeEnregistrementUneRequeteSansCalculateur(retour.Retour, connexion, baseDeDonnee, requeteurClientSql, ObjetBinded.GetTimeOut(), typeExecution.IsArreterSelectSiErreur());
@@ -155,7 +155,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         List<JointureVM> filtreJointure = JointuresVM.Where(j => IsLienVirtuelOuJointureSimple(j, isLienVirtuel)).ToList();
         // The preference flag skips the prompt. When it is set, the deletion goes ahead with no
         // confirmation.
-        bool isConfirmation = !ProjetDataDC.DataDC.PreferenceModeleIhmInfoExtension.IsMessageSuppressionElement;
+        bool isConfirmation = !GetPreferenceData().IsMessageSuppressionElement;
 
         if (!isConfirmation)
         {
@@ -181,7 +181,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
             if (isConfirmation && dontShowAgain)
             {
                 // The new preference is saved right away, so it lasts beyond this session.
-                ProjetDataDC.DataDC.PreferenceModeleIhmInfoExtension.IsMessageSuppressionElement = false;
+                GetPreferenceData().IsMessageSuppressionElement = false;
                 ProjetDataDC.DataDC.ManagerConfigurationDataVM.PreferenceModeleIhmConfiguration.EnregistrerPreference();
             }
         }

@@ -129,7 +129,7 @@ namespace MyData.RUI.VueModele
                         {
 
 
-                            ItemModeleDataVM itemModeleSource = this._Owner.ProjetDataDC.GetItemVM(modeleSource.Identifiant);
+                            ItemModeleDataVM itemModeleSource = this._Owner.ProjetDataDC.GetItemModeleDataVM(modeleSource.Identifiant);
                             // Icons of the source model and its tables are refreshed after
                             // loading, since loading can change their displayed state.
                             itemModeleSource.MettreAJourIconeModele();
@@ -214,7 +214,7 @@ namespace MyData.RUI.VueModele
                                 }
                                 else
                                 {
-                                    var itemModeleSource = this._Owner.ProjetDataDC.GetItemVM(modeleSource.Identifiant);
+                                    var itemModeleSource = this._Owner.ProjetDataDC.GetItemModeleDataVM(modeleSource.Identifiant);
                                     itemModeleSource.MettreAJourIconeModele();
                                     itemModeleSource.MettreAJourIconesTables(false);
                                 }
@@ -234,7 +234,7 @@ namespace MyData.RUI.VueModele
         {
             var currentFiltreVM = this.SelectedFiltre;
             // Confirmation is asked only while the user preference still requests it.
-            Boolean isValid = !this._Owner.ProjetDataDC.DataDC.GetSuppressionElementParam().IsMessageSuppressionElement;
+            Boolean isValid = !this._Owner.GetPreferenceData().IsMessageSuppressionElement;
             if (!isValid)
             {
                 Boolean supprimerMessage = false;
@@ -243,7 +243,7 @@ namespace MyData.RUI.VueModele
                 // saved right away; a No answer leaves the preference unchanged.
                 if (isValid && supprimerMessage)
                 {
-                    this._Owner.ProjetDataDC.DataDC.GetSuppressionElementParam().IsMessageSuppressionElement = false;
+                    this._Owner.GetPreferenceData().IsMessageSuppressionElement = false;
                     this._Owner.ProjetDataDC.DataDC.ManagerConfigurationDataVM.GetConfigurationInterface().EnregistrerPreference();
                 }
             }
