@@ -53,7 +53,7 @@ namespace MyData.RUI.VueModele
                 _Manager,
                 _UndoRedoManager,
                 SelecteurFiltre,
-                UpdateListesFiltresEtVerifier, _Projet, true, this.GetIsFonctionSQLPossible());
+                UpdateListesFiltresEtVerifier, _Projet, true, this.GetIsFonctionSQLPossible(), this.GetTypeExecution());
         }
 
         #endregion
@@ -91,7 +91,7 @@ namespace MyData.RUI.VueModele
             // identifiers below.
             FiltreVM main = FabriqueFiltreVM.CreerFiltreVM(new Filtre(constructionModele.ObjetBinded, this.ObjetBinded.GenererIdentifiant(false, MyKernel.BI.BI.Classe.Filtre.IdentifiantParDefaut, true, null, 6), elt.ObjetBinded), _Manager, _UndoRedoManager, SelecteurFiltre, UpdateListesFiltresEtVerifier, null, _Projet);
             // Field picking is disabled when the model type is OLAP.
-            FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, main, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.OLAP, false, true, elt, index, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
+            FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, main, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, false, true, elt, index, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
             WindowManager.ShowWindow(new FilterWindow(nouveaufiltre), nouveaufiltre, true);
 
             // Rules are rechecked after the modal window closes, so they see the filter as the
@@ -115,7 +115,7 @@ namespace MyData.RUI.VueModele
                 // same place.
                 num = p.Liste.IndexOf((IFiltreBaseVM<FiltreBase>)SelectedFiltre);
 
-                FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, filtre, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.OLAP, false, false, p, num, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
+                FiltreChampsVM nouveaufiltre = new FiltreChampsVM(constructionModele.ItemModeleDataVM, filtre, null, constructionModele.ProjetDataDC.GetSourceProjetClient(), _UndoRedoManager, false, _Manager, EnumModeEdition.ChampVariable, constructionModele.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, false, false, p, num, SelecteurFiltre, UpdateListesFiltresEtVerifier, false);
                 WindowManager.ShowWindow(new FilterWindow(nouveaufiltre), nouveaufiltre, true);
 
                 RegleHelper.Verifier(Regles);
@@ -142,22 +142,22 @@ namespace MyData.RUI.VueModele
             IFiltreBaseVM filtre = SelectedFiltre;
             bool isChecked = false;
             // isChecked receives the "do not show again" box state but is not read afterwards.
-            if (filtre != null && EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(rs_VoulezVousSupprimerLeFiltre, Question, ref isChecked, rs_NePlusAfficherCeMessage, ButtonsYesNo, rs_SupprimerFiltre))
+            if (filtre != null && EnumDialogResult.Yes == Prompt.ShowMessageWithCheckBox(rs_VoulezVousSupprimerLeFiltre, Question, ref isChecked, rs_NePlusAfficherCeMessage, EnumBoutonsDialog.YesNo, rs_SupprimerFiltre))
             {
                 // An ordinary filter node is removed on its own through the undo stack.
                 if (filtre is IFiltreBaseVM<FiltreBase>)
                 {
-                    constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre((IFiltreBaseVM<FiltreBase>)filtre, null, true, null, constructionModele.ItemModeleDataVM.kef()));
+                    constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre((IFiltreBaseVM<FiltreBase>)filtre, null, true, null, constructionModele.ItemModeleDataVM.GetFilterUpdateAction()));
                 }
                 else if (filtre is FiltreAfficheVM)
                 {
                     IFiltreBaseVM<FiltreBase> f1 = filtre.Precedent() as IFiltreBaseVM<FiltreBase>;
                     IFiltreBaseVM<FiltreBase> f2 = filtre.Suivant() as IFiltreBaseVM<FiltreBase>;
                     if (f1 != null)
-                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f1, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.kef()));
+                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f1, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.GetFilterUpdateAction()));
 
                     if (f2 != null)
-                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f2, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.kef()));
+                        constructionModele.GetGestionnaireUndoRedo().AjouterEtDo(new SupprimerFiltre(f2, new List<IFiltreGestion>() { this }, true, null, constructionModele.ItemModeleDataVM.GetFilterUpdateAction()));
                 }
 
                 // Clears the selection so nothing still points at a removed node.
@@ -173,9 +173,9 @@ namespace MyData.RUI.VueModele
 
         protected override bool SupprimerToutFiltreCanExecute()
         {
-            // Delete-all is enabled only when the tree holds something other than "Et" operator
-            // nodes, so an empty tree or one made only of "Et" separators leaves it disabled.
-            return FiltreGroupe.Enumerer().Any(p => !(p is FiltreAfficheVM && ((FiltreAfficheVM)p).ObjetBinded.IdentifiantOperateur == "Et"));
+            // Delete-all is enabled only when the tree holds something other than operator nodes, so
+            // an empty tree or one made only of separators leaves it disabled.
+            return FiltreGroupe.Enumerer().Any(p => p is not FiltreAfficheVM);
         }
 
         #endregion
