@@ -5,8 +5,6 @@ namespace MyTranslation.FW
     /// </summary>
     public static partial class Traduction
     {
-        public static string rs_FonctionNonSupporte => GetRessource("rs_FonctionNonSupporte", ResourceStrings.Cult());
-
         public static string rs_IndexSansNomIndex => GetRessource("rs_IndexSansNomIndex", ResourceStrings.Cult());
 
         public static string rs_TriAlphabetiqueCroissant => GetRessource("rs_TriAlphabetiqueCroissant", ResourceStrings.Cult());
