@@ -31,7 +31,7 @@ internal sealed partial class ModeleEtlEditVM
     /// The ETL table's SQL name proposed for a model: its name made unique among the other models' ETL tables of the
     /// project and cut to the datawarehouse's SQL name size.
     /// </summary>
-    private string GetNomTableSQLInitial(string nom)
+    internal string GetNomTableSQLPAtern(string nom)
     {
         var projet = m_ObjetBinded.ObjetBinded;
         var modele = m_ListModele.First().ObjetBinded;

@@ -30,7 +30,7 @@ using System.Windows.Input;
 
 internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelectionAnnulable
 {
-    private static readonly string ProprieteBiseautageOptions = MyTranslation.FW.Traduction.rs_FichierCSV + ChaineVBCR.GetCaractereSeparateur();
+    private static readonly string ProprieteBiseautageOptions = MyTranslation.FW.Traduction.rs_FichierCSV + FichierCSVHelper.SeparateurFormatCsv.ChaineVBCR.GetCaractereSeparateur();
     private readonly ProjetDataDC m_ObjetBinded;
     private readonly List<ItemModeleDataVM> m_ListModele;
     private readonly bool m_IsProjetModele;
@@ -438,7 +438,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             {
                 if (string.IsNullOrEmpty((modele.ObjetBinded.ConfigurationETL.DestinationETL as DestinationETLDW)?.NomTableSQL?.Valeur))
                 {
-                    NomTableSQL = GetNomTableSQLInitial(modele.Nom);
+                    NomTableSQL = GetNomTableSQLPAtern(modele.Nom);
                 }
             }
         }
@@ -486,7 +486,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             m_IsNomTableSQLDynamique = value;
             if (!IsPlusieursModelesSelected && value)
             {
-                NomTableSQL = GetNomTableSQLInitial(m_ListModele.First().Nom);
+                NomTableSQL = GetNomTableSQLPAtern(m_ListModele.First().Nom);
             }
             OnPropertyChanged(IsNomTableSQLDynamiqueProperty);
         }
@@ -1312,7 +1312,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                 var destinationDW = (DestinationETLDW)modele.ConfigurationETL.DestinationETL;
 
                 //Nom de la table 
-                if (modeles.Any(o => o.ConfigurationETL.DestinationETL.IsNomTableSQLDynamique.Valeur != destinationDW.IsNomTableSQLDynamique.Valeur))
+                if (modeles.Any(o => ((DestinationETLDW)o.ConfigurationETL.DestinationETL).IsNomTableSQLDynamique.Valeur != destinationDW.IsNomTableSQLDynamique.Valeur))
                 {
                     IsNomTableSQLDynamique = false;
                 }
@@ -1325,7 +1325,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
                 NomTableSQL = IsPlusieursModelesSelected ? string.Empty : modele.ConfigurationETL.GetNomTableSQL();
 
                 //Gestion Conserver les index
-                if (modeles.Any(o => o.ConfigurationETL.DestinationETL.IsConserverIndex.Valeur != destinationDW.IsConserverIndex.Valeur))
+                if (modeles.Any(o => ((DestinationETLDW)o.ConfigurationETL.DestinationETL).IsConserverIndex.Valeur != destinationDW.IsConserverIndex.Valeur))
                 {
                     IsConserverIndex = null;
                     IsThreeStateConserverIndex = true;
@@ -1587,7 +1587,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             m_ModeleBinded = OModeleRest;
             IsModeleRest = true;
             // True as soon as the parent connection has a base other than OAuth2.
-            IsNotOAuth2 = OModeleRest.GetConnexionBaseDeDonneeParent().BaseDeDonnees.Any(o => o != CBaseDeDonnee.sBASEOAUTH2);
+            IsNotOAuth2 = OModeleRest.GetConnexionBaseDeDonneeParent().BaseDeDonnees.Any(o => o is not BaseDeDonneeCDataBase { IsOAuth2: true });
             m_ComplementURL = OModeleRest.ComplementURL;
             m_ConnectionString = ConnectionStringHelper.ToConnexionString(OModeleRest.ParametresConnexionsString);
             m_ParametreSupplementaire = new ObservableCollection<ParametreSupplementaireCDataVM>(OModeleRest.ParametreSupplementaireConnecString.Select(o => new ParametreSupplementaireCDataVM(o)));
@@ -1607,8 +1607,8 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
             m_Pagesize = OModeleRest.Pagesize;
             m_PageUrlPath = OModeleRest.Pageurlpath;
 
-            this.TypeDonneeRest = new ObservableCollection<ItemListeVM<EnumFormatDonneeREST>>(EnumFormatDonneeRESTHelper.GetTypePaginations().Select(o => new ItemListeVM<EnumFormatDonneeREST>(o)));
-            this.TypePaginationsCData = new ObservableCollection<ItemListeVM<EnumPaginationCData>>(EnumTypePaginationCDataHelper.GetTypePaginations().Select(o => new ItemListeVM<EnumPaginationCData>(o)));
+            this.TypeDonneeRest = new ObservableCollection<ItemListeVM<EnumFormatDonneeREST>>(EnumFormatDonneeRESTHelper.GetTypePaginations().Select(o => new ItemListeVM<EnumFormatDonneeREST>(o, () => o.GetLibelle())));
+            this.TypePaginationsCData = new ObservableCollection<ItemListeVM<EnumPaginationCData>>(EnumTypePaginationCDataHelper.GetTypePaginations().Select(o => new ItemListeVM<EnumPaginationCData>(o, () => o.GetLibelle())));
 
             m_ReglePageoffsetparam = new RegleLambda(VerifierPageoffsetparam);
             m_ReglePagenumberparam = new RegleLambda(VerifierPagenumberparam);
@@ -1650,7 +1650,7 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
         if (eValue.IsIn(EnumModeInsertion.Selection, EnumModeInsertion.MAJ))
         {
             //Si l'un des modele n'a pas d'option
-            if (!list.All(o => o.ListMappageSortie.Champ.Any(o => o.EstUtilisePourCle)))
+            if (!list.All(o => o.ChampsDestinations().OfType<Champ>().Any(c => c.IsClePrimaire)))
             {
                 GalroVik.FW.Classe.Prompt.ShowInformation(MyTranslation.FW.Traduction.rs_AucuneClPrimairePresenteDansChampsDestinations);
                 return true;

@@ -20,6 +20,11 @@ namespace GalroVik.FW.Helper
             return string.IsNullOrEmpty(libelle) ? libelle : char.ToUpper(libelle[0], CultureInfo.CurrentCulture) + libelle.Substring(1);
         }
 
+        /// <summary>
+        /// La première lettre du libellé (cases à cocher des jours d'une programmation).
+        /// </summary>
+        public static string GetInitiale(DayOfWeek jour) => GetLibelleMaj(jour).Substring(0, 1);
+
         public static IEnumerable<DayOfWeek> GetJours()
         {
             for (int i = 1; i <= 7; i++)
