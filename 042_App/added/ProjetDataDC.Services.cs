@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using MyData.RUI.VueModele.Interface;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Persistance.Classe;
+using MyKernel.BI.Securite.Classe;
+using MyKernel.RUI.UndoRedo;
+using MyKernel.RUI.VueModele;
+
+namespace MyData.RUI.VueModele;
+
+/// <summary>
+/// The project's selection, source, persistence, history and logged user under the names that its screens and actions call.
+/// </summary>
+public sealed partial class ProjetDataDC
+{
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> SelectionProjetVM => itemsSelector;
+
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetSelecteur() => itemsSelector;
+
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetItemsSelecteur() => itemsSelector;
+
+    internal SelecteurMultiple<IItemProjetVM<ItemProjetBase>> GetListe() => itemsSelector;
+
+    internal MyObservableItemProjetCollection Items => GetItems();
+
+    internal IEnumerable<ItemModeleDataVM> EnumererTousModelesDataItem() => ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>();
+
+    internal SourceProjetClient SourceBase => sourceProjetClient;
+
+    internal SourceProjetClient GetIdentite() => sourceProjetClient;
+
+    internal SourceProjetClient GetUtilisateurLoggedVM() => sourceProjetClient;
+
+    internal Utilisateur UtilisateurLogged => sourceProjetClient.UtilisateurLogged;
+
+    /// <summary>The server's item locks, taken and freed through the project's persistence.</summary>
+    internal PersistanceMySystemClientLecture VerrouillageData => GetPersistanceClient();
+
+    internal PersistanceMySystemClientLecture GetVerrousManager() => GetPersistanceClient();
+
+    internal PersistanceMySystemClientLecture GetHistoFichier() => GetPersistanceClient();
+
+    /// <summary>A dialog of the project records its changes in the project's history.</summary>
+    internal UndoRedoManager CreerUndoRedo() => undoRedoManager;
+}
