@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using MyData.BI.Classe;
 using MyData.RUI.VueModele.Interface;
+using MyException.FW.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Persistance.Classe;
 using MyKernel.BI.Securite.Classe;
@@ -40,6 +42,22 @@ public sealed partial class ProjetDataDC
     internal PersistanceMySystemClientLecture GetVerrousManager() => GetPersistanceClient();
 
     internal PersistanceMySystemClientLecture GetHistoFichier() => GetPersistanceClient();
+
+    internal ProjetData GetById() => ObjetBinded;
+
+    internal IRetourAvecErreur ChargerItem(IItemProjetVM<ItemProjetBase> itemProjetVM, bool isCharger) => ChargerItemProjet(itemProjetVM, isCharger);
+
+    internal UndoRedoBase CreerRenommerUndo(IItemProjetVM<ItemProjetBase> itemProjetVM, string nom) => GetRenommerItemProjetAction(itemProjetVM, nom);
+
+    internal UndoRedoBase CreerUndoRedoModificationNom(IItemProjetVM<ItemProjetBase> itemProjetVM, string nom) => GetRenommerItemProjetAction(itemProjetVM, nom);
+
+    internal UndoRedoBase RenommerModeleCmd(IItemProjetVM<ItemProjetBase> itemProjetVM, string nom) => GetRenommerItemProjetAction(itemProjetVM, nom);
+
+    /// <summary>The published folders are edited in the publication tab.</summary>
+    internal bool IsEditeurDossierPublie() => IsAfficherOngletPublication;
+
+    /// <summary>The project's items can be edited once it is loaded.</summary>
+    internal bool IsAvailable() => !IsLoading;
 
     /// <summary>A dialog of the project records its changes in the project's history.</summary>
     internal UndoRedoManager CreerUndoRedo() => undoRedoManager;
