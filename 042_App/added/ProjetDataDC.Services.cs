@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using App.Views;
 using MyData.BI.Classe;
 using MyData.RUI.VueModele.Interface;
 using MyException.FW.Interface;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Classe;
 using MyKernel.BI.Persistance.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.RUI.UndoRedo;
@@ -31,6 +33,17 @@ public sealed partial class ProjetDataDC
     internal SourceProjetClient SourceBase => sourceProjetClient;
 
     internal SourceProjetClient GetIdentite() => sourceProjetClient;
+
+    internal SourceProjetClient TraitementsDataVM => sourceProjetClient;
+
+    /// <summary>The project's datawarehouse connection.</summary>
+    internal ConnexionItemVM ConnexionBaseDeDonnees => GetConnexion();
+
+    /// <summary>The project receives the drops on its tree.</summary>
+    internal ProjetDataDC KDataVM => this;
+
+    /// <summary>The logged user's token, named as the holder of the locks that this session takes.</summary>
+    internal Jeton CurrentDossierCommunicationPublic => GetJeton();
 
     internal SourceProjetClient GetUtilisateurLoggedVM() => sourceProjetClient;
 
