@@ -87,7 +87,7 @@ internal abstract class ChampsGroupeUndoRedo<T0, T1, T2>: UndoRedoBase
                     // The field is added to the model or data work table only when no field with
                     // the same identifier is already there. This way, a redo or a field that is
                     // already present does not create a duplicate.
-                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant(champ.ObjetBinded.Identifiant) == null)
+                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant<IChampBase>(champ.ObjetBinded.Identifiant) == null)
                     {
                         this._modeleEtTableDWVM.GetModeleEtTableDW().AjouterChampBase(champ.ObjetBinded, null, -1);
                     }
@@ -95,7 +95,7 @@ internal abstract class ChampsGroupeUndoRedo<T0, T1, T2>: UndoRedoBase
                 else
                 {
                     this.AjouterChampALaPosition(i, champ);
-                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant(champ.ObjetBinded.Identifiant) == null)
+                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant<IChampBase>(champ.ObjetBinded.Identifiant) == null)
                     {
                         this._modeleEtTableDWVM.GetModeleEtTableDW().AjouterChampBase(champ.ObjetBinded, null, i);
                     }

@@ -49,7 +49,7 @@ internal partial class ConnectionSettingsVM : VueModeleBaseDC
 
 		// Offers every value of the enum; the stored choice is kept apart and matched back in
 		// SelectedCasseChampsTables.
-		_CasseChampsTables = new ObservableCollection<NommableValeurVM<EnumCasseTablesChamps>>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumCasseTablesChamps>().Select(e => new NommableValeurVM<EnumCasseTablesChamps>(e)));
+		_CasseChampsTables = new ObservableCollection<NommableValeurVM<EnumCasseTablesChamps>>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumCasseTablesChamps>().Select(e => new NommableValeurVM<EnumCasseTablesChamps>(e, c => c.ToString())));
 		_CasseChampsTables2 = ((ConnexionBaseDeDonnee)vueModeleBase.ObjetBinded).CasseChampsTables;
 		// Fixed choices; any format string stored on the connection must match one of these to
 		// appear selected.

@@ -44,11 +44,11 @@ internal sealed partial class CreateModelVM : ItemModeleDataVM, IVueModeleBaseDC
         ListeTypeModele = InitialiserListeTypeModele(modele);
         // First throws if no item matches the model's current kind, so the list must contain that
         // kind.
-        SelectedTypeModele = ListeTypeModele.First(x => x.Element == ((IModeleBI)_objet).TypeModele);
+        SelectedTypeModele = ListeTypeModele.First(x => x.Item == ((IModeleBI)_objet).TypeModele);
 
         // The extension is read through a delegate, so the file-name check always uses the kind
         // selected at that moment.
-        _nomFichierValide = new NomFichierValide(() => SelectedTypeModele.Element.Extension, false);
+        _nomFichierValide = new NomFichierValide(() => SelectedTypeModele.Item.Extension, false);
 
         Regles.Add(GetRegleModeleNonVide());
 

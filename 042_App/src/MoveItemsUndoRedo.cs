@@ -35,7 +35,7 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
     {
         foreach (var itemProjet in _ItemProjets)
         {
-            var retour = _Persistance.SupprimerItemProjet(itemProjet.ObjetBinded, itemProjet.Nom);
+            var retour = _Persistance.SupprimerItemProjet(itemProjet.ObjetBinded, itemProjet.Nom, false);
             if (!retour.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retour);
@@ -114,7 +114,7 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
     {
         foreach (var itemProjet in _ItemProjets)
         {
-            var retour = _Persistance.SupprimerItemProjet(itemProjet.ObjetBinded, itemProjet.Nom);
+            var retour = _Persistance.SupprimerItemProjet(itemProjet.ObjetBinded, itemProjet.Nom, false);
             if (!retour.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retour);

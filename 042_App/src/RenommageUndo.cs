@@ -51,7 +51,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
             case EnumItemProjetType.Modele:
                 {
                     _libelle = string.Format(MyTranslation.FW.Traduction.rs_RenommageDuModeleX, _itemProjetVM.Nom);
-                    foreach (Modele item in ItemProjetHelper.EnumererArbreModele(sourceProjetClient.PersistanceProjet.Projet).Where((Modele l) => ((INomModifiable)l).IsModified))
+                    foreach (Modele item in ItemProjetHelper.EnumererArbreModele(sourceProjetClient.PersistanceProjet.Projet).Where((Modele l) => l.IsModified))
                     {
                         IRetourAvecErreur retourAvecErreur = sourceProjetClient.ChargerModeleEtConnexion(item, false);
                         if (!retourAvecErreur.IsOperationReussie)
@@ -121,7 +121,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                     if (hierarchieVM != null)
                     {
                         hierarchieVM.RaiseNomModeleCourtChanged();
-                        _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModification: true);
+                        _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                     }
                     break;
                 }
@@ -139,13 +139,13 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                 }
                 if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chg))
                 {
-                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModification: true);
+                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
                 break;
             case EnumItemProjetType.Dossier:
                 if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chh))
                 {
-                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModification: true);
+                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
                 break;
         }
@@ -180,7 +180,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                     if (hierarchieVM != null)
                     {
                         hierarchieVM.RaiseNomModeleCourtChanged();
-                        _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModification: true);
+                        _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                     }
                     break;
                 }
@@ -198,13 +198,13 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                 }
                 if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chi))
                 {
-                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModification: true);
+                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
                 break;
             case EnumItemProjetType.Dossier:
                 if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chj))
                 {
-                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModification: true);
+                    _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
                 break;
         }

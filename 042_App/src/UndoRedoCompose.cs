@@ -193,7 +193,7 @@ class AddTableAction : UndoRedoBase
             table.IsSelected = false;
         }
         this.ConstructionModeleVM.ObjetBinded.AjouterTable(this.tableVM.ObjetBinded);
-        this.ConstructionModeleVM.GetTableVMs().Add(this.tableVM);
+        this.ConstructionModeleVM.Tables.Add(this.tableVM);
         this.ConstructionModeleVM.Rafraichir();
     }
 
@@ -202,7 +202,7 @@ class AddTableAction : UndoRedoBase
         ConstructionModeleVM.ItemModeleDataVM.IsModified = true;
 
         // Undo runs in the reverse order of Do: view list first, then the model.
-        this.ConstructionModeleVM.GetTableVMs().Remove(this.tableVM);
+        this.ConstructionModeleVM.Tables.Remove(this.tableVM);
         this.ConstructionModeleVM.ObjetBinded.RetirerTable(this.tableVM.ObjetBinded);
         this.ConstructionModeleVM.Rafraichir();
     }

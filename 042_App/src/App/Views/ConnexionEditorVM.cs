@@ -119,7 +119,7 @@ namespace App.Views
 
             // A datawarehouse connection may only choose among the types compatible with it. The
             // list is sorted by display name.
-            IEnumerable<NommableValeurVM<EnumConnexion>> l_NommableValeurVMs = (GetConnexion().ObjetBinded.IsDatawarehouse ? EnumConnexionHelper.GetConnexionsCompatiblesDW() : EnumConnexionHelper.GetConnexionsConfigurables()).Select(_ => new NommableValeurVM<EnumConnexion>(_));
+            IEnumerable<NommableValeurVM<EnumConnexion>> l_NommableValeurVMs = (GetConnexion().ObjetBinded.IsDatawarehouse ? EnumConnexionHelper.GetConnexionsCompatiblesDW() : EnumConnexionHelper.GetConnexionsConfigurables()).Select(_ => new NommableValeurVM<EnumConnexion>(_, EnumConnexionHelper.GetLibelle));
             connexions = new ObservableCollection<NommableValeurVM<EnumConnexion>>(l_NommableValeurVMs.OrderBy(_ => _.Nom));
 
             connexionType = ((ConnexionBaseDeDonnee)p_Connexion.ObjetBinded).ConnexionType;

@@ -100,9 +100,9 @@ namespace App.Views
             mPasswordCrypted = Connexion.PasswordCrypted;
             mIsOAuth2AuthNavDefaut = Connexion.IsOAuth2AuthNavDefaut;
             
-            mTypeAuthentifications = new ObservableCollection<ItemListeVM<EnumTypeAuthentification>>(ConnexionWebService.GetTypeAuthentifications().Select(e => new ItemListeVM<EnumTypeAuthentification>(e)));
-            mMethodeWebServices = new ObservableCollection<ItemListeVM<EnumMethodeWebService>>(EnumMethodeWebServiceHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeWebService>(e)));
-            mMethodeHttpUrlDonnee = new ObservableCollection<ItemListeVM<EnumMethodeHttp>>(EnumMethodeHttpHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeHttp>(e)));
+            mTypeAuthentifications = new ObservableCollection<ItemListeVM<EnumTypeAuthentification>>(ConnexionWebService.GetTypeAuthentifications().Select(e => new ItemListeVM<EnumTypeAuthentification>(e, e.GetLibelle)));
+            mMethodeWebServices = new ObservableCollection<ItemListeVM<EnumMethodeWebService>>(EnumMethodeWebServiceHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeWebService>(e, e.GetLibelle)));
+            mMethodeHttpUrlDonnee = new ObservableCollection<ItemListeVM<EnumMethodeHttp>>(EnumMethodeHttpHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeHttp>(e, e.GetLibelle)));
 
             mParametres = new ObservableCollection<ParametreWebServiceEditionVM>(Connexion.BaseURLDonnees.Parametres.Select(ChargerWebServiceParametre));
             mParametresAuthentification = new ObservableCollection<ParametreWebServiceEditionVM>(Connexion.URLAuthentification.Parametres.Select(e => new ParametreWebServiceEditionVM(e)));
@@ -646,7 +646,7 @@ namespace App.Views
 
         private Boolean CanTesterConnexion()
         {
-            return this.Regles.All(x => x.IsValide);
+            return this.Regles.All(x => x.IsRespected);
         }
 
         private void TesterConnexion()
@@ -804,7 +804,7 @@ namespace App.Views
             {
                 if (itsRequeteurClientWebService != null) { itsRequeteurClientWebService.Dispose(); itsRequeteurClientWebService = null; }
 
-                if (this.Regles.All(x => x.IsValide))
+                if (this.Regles.All(x => x.IsRespected))
                 {
                     itsRequeteurClientWebService = new RequeteurClientWebService(itsConfigurationServeur, Connexion.GetTimeOut());
 

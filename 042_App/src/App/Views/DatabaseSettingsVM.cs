@@ -573,7 +573,7 @@ namespace App.Views
                 ICommand result;
                 if ((result = this.testerConnexionCommand) == null)
                 {
-                    result = (this.testerConnexionCommand = new DelegateCommand(new Action(this.TesterConnexion), () => this.CanTesterConnexion(), null));
+                    result = (this.testerConnexionCommand = new DelegateCommand(new Action(this.TesterConnexion), () => this.CanTesterConnexion()));
                 }
                 return result;
             }
@@ -587,7 +587,7 @@ namespace App.Views
             {
                 return this.connexionEditor.Avertissements.Where((RegleBase k) => k.RegleLocale).All((RegleBase k) => k.PasDeRegle());
             }
-            return this.connexionEditor.Regles.All((RegleBase k) => k.RegleValide());
+            return this.connexionEditor.Regles.All((RegleBase k) => k.IsRespected);
         }
 
         public string OAuthSettingsLocation
@@ -834,7 +834,7 @@ namespace App.Views
                 ICommand result;
                 if ((result = this.supprimerBaseCommand) == null)
                 {
-                    result = (this.supprimerBaseCommand = new DelegateCommand(new Action(this.SupprimerBase), () => this.CanSupprimerBase(), null));
+                    result = (this.supprimerBaseCommand = new DelegateCommand(new Action(this.SupprimerBase), () => this.CanSupprimerBase()));
                 }
                 return result;
             }

@@ -58,8 +58,8 @@ namespace App.Views
         /// </summary>
         private void EffaceSelection()
         {
-            this.FirstTree.UnselectAll();
-            this.SecondTree.UnselectAll();
+            this.FirstTree.UnselectAll(null);
+            this.SecondTree.UnselectAll(null);
             this.MonVueModele?.NettoyeSelection();
         }
 
@@ -112,7 +112,7 @@ namespace App.Views
             // Initialise le drag manager le premier coup, puis le passe à jour ensuite
             if (_dragManager is null)
             {
-                _dragManager = FabriqueDragManager.Create(this.FirstTree, monProjet, EnumComposant.TreeView);          // draggable
+                _dragManager = FabriqueDragManager.Create<IItemProjetVM<ItemProjetBase>>(this.FirstTree, monProjet, EnumComposant.TreeView);          // draggable
                 _dropManager = new DropManagerPreview<ListViewItem>(this.FirstTree, monProjet);               // droppable
             }
             else
@@ -132,7 +132,7 @@ namespace App.Views
             // Initialise le drag manager le premier coup, puis le passe à jour ensuite
             if (_dragManager2 is null)
             {
-                _dragManager2 = FabriqueDragManager.Create(this.SecondTree, monProjet, EnumComposant.TreeView);          // draggable
+                _dragManager2 = FabriqueDragManager.Create<IItemProjetVM<ItemProjetBase>>(this.SecondTree, monProjet, EnumComposant.TreeView);          // draggable
                 _dropManager2 = new DropManagerPreview<ListViewItem>(this.SecondTree, monProjet);               // droppable
             }
             else
