@@ -80,9 +80,17 @@ namespace MyData.RUI.VueModele
 
         #region Proprietes
 
-        public string Nom => this.ObjetBinded.Nom;
+        public string Nom
+        {
+            get => this.ObjetBinded.Nom;
+            set => this.ObjetBinded.Nom = value;
+        }
 
-        public string Alias => this.ObjetBinded.Alias;
+        public string Alias
+        {
+            get => this.ObjetBinded.Alias;
+            set => this.ObjetBinded.Alias = value;
+        }
 
         public string Titre => this.ObjetBinded.Alias == this.ObjetBinded.Nom ? this.ObjetBinded.Nom : this.ObjetBinded.Alias + " (" + this.ObjetBinded.Nom + ")";
 
@@ -413,6 +421,16 @@ namespace MyData.RUI.VueModele
         /// <summary>
         /// The box's top changed: the box and the joins drawn to its fields move.
         /// </summary>
+        /// <summary>
+        /// Shows the table's name, alias and title again after a rename.
+        /// </summary>
+        public void MiseAJourAffichageTableau()
+        {
+            this.OnPropertyChanged(nameof(Nom));
+            this.OnPropertyChanged(nameof(Alias));
+            this.OnPropertyChanged(TitreName);
+        }
+
         public void SetChampPosition() => this.OnPropertyChanged(TopName);
 
         public void SetChampPositionGauche() => this.OnPropertyChanged(LeftName);

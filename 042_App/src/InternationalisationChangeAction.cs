@@ -40,7 +40,7 @@ internal sealed class InternationalisationChangeAction : MyKernel.RUI.UndoRedo.U
         foreach (var lng in langues)
         {
             // ToDictionary throws if two translations share a key within one language.
-            this._NouvelleInternationalisation.AjouterLangue(lng.Identifiant, lng.NomLangue, System.Linq.Enumerable.ToDictionary(lng.Traductions, traduction => traduction.ClePersonnalisationLibelle, traduction => traduction.Libelle));
+            this._NouvelleInternationalisation.AjouterLangue(lng.Identifiant, lng.NomLangue, System.Linq.Enumerable.ToDictionary(lng.Traductions, traduction => traduction.Cle, traduction => traduction.Valeur));
         }
 
         // A clone of the current translations is kept so that undo can restore them whatever Do
@@ -56,7 +56,7 @@ internal sealed class InternationalisationChangeAction : MyKernel.RUI.UndoRedo.U
         ((MyKernel.BI.BI.Classe.Projet)this._ProjetDC.ObjetBinded).InternationalisationProjet = this._NouvelleInternationalisation;
         // After the project's translations are swapped, the project view model is notified so it
         // can update.
-        this._ProjetDC.idq();
+        this._ProjetDC.ChargerLanguesProjet();
     }
 
     /// <summary>
@@ -66,7 +66,7 @@ internal sealed class InternationalisationChangeAction : MyKernel.RUI.UndoRedo.U
     {
         ((MyKernel.BI.BI.Classe.Projet)this._ProjetDC.ObjetBinded).InternationalisationProjet = this._AncienneInternationalisation;
         // The same notification runs on undo, so the screen shows the restored translations.
-        this._ProjetDC.idq();
+        this._ProjetDC.ChargerLanguesProjet();
     }
 
     /// <summary>

@@ -58,8 +58,7 @@ internal sealed class MoveTablesUndo : UndoRedoBase
                 // merged step.
                 if (_Tables2DepSourceDest.ContainsKey(item.Key))
                 {
-                    _Tables2DepSourceDest[item.Key].PositionSource = item.Value.PositionSource;
-                    _Tables2DepSourceDest[item.Key].PositionDest = item.Value.PositionDest;
+                    _Tables2DepSourceDest[item.Key] = item.Value;
                 }
                 else
                 {

@@ -59,7 +59,7 @@ namespace MyKernel.BI.BI.Classe
 
         public IReadOnlyList<TableCorrespondance> ReadOnlyTablesCorrespondance => TablesCorrespondance;
 
-        public InternationalisationProjet InternationalisationProjet { get; } = new InternationalisationProjet();
+        public InternationalisationProjet InternationalisationProjet { get; set; } = new InternationalisationProjet();
 
         public IdentifiantConnexion IdentifiantConnexion { get; set; } = new IdentifiantConnexion();
 
