@@ -24,13 +24,13 @@ internal sealed class AppliquerDictionnaireAction : UndoRedoBase
     {
         // The selection is copied before it is cleared, so that it can be restored after both Do
         // and UnDo.
-        this._listeItemSelectionner = projetDataDC.SelectionProjetVM.SelectedItems.ToList();
-        projetDataDC.SelectionProjetVM.Deselectionner(true);
+        this._listeItemSelectionner = projetDataDC.GetSelecteurItemsProjet().SelectedItems.ToList();
+        projetDataDC.GetSelecteurItemsProjet().Deselectionner(true);
         projetDataDC.IsProprietesChampsOuvert = false;
 
         foreach (var (itemModeleDataVM, value) in dictionnairePourSauvegardeRUI)
         {
-            var proprieteMultiChamp = itemModeleDataVM.Propriete.ProprieteMultiChamps;
+            var proprieteMultiChamp = itemModeleDataVM.GetOrCreateConstructionModele(false).ProprieteMultiChamps;
             foreach (var (champDestinationVM, valeurDictionnaire) in value)
             {
                 // Applique le dictionnaire

@@ -107,12 +107,12 @@ internal abstract class ChampsGroupeUndoRedo<T0, T1, T2>: UndoRedoBase
                 {
                     // Inside a group, the bound list and the view model list are updated together,
                     // at the same index.
-                    this.Groupe.ObjetBinded.Liste.Add(champ.ObjetBinded);
+                    ((ChampGroupe)this.Groupe.ObjetBinded).Liste.Add(champ.ObjetBinded);
                     this.Groupe.Liste.Add(champ);
                 }
                 else
                 {
-                    this.Groupe.ObjetBinded.Liste.Insert(i, champ.ObjetBinded);
+                    ((ChampGroupe)this.Groupe.ObjetBinded).Liste.Insert(i, champ.ObjetBinded);
                     this.Groupe.Liste.Insert(i, champ);
                 }
             }

@@ -47,15 +47,14 @@ internal sealed partial class CircularReferenceRule : RegleBase
         if (_selecteur is SelecteurUnique<IItemProjetVM<ItemProjetBase>> selecteurUnique
             && selecteurUnique.SelectedItem is ItemModeleDataVM modeleSelect)
         {
-            modeles.AddRange(GetModeleLies(_projetDataDC.GetModeleById(modeleSelect.Identifiant)));
+            modeles.AddRange(GetModeleLies(modeleSelect));
         }
         else if (_selecteur is SelecteurMultiple<IItemProjetVM<ItemProjetBase>> selecteurMultiple)
         {
             // Items in a multiple selection that are not data models are skipped by OfType.
             foreach (ItemModeleDataVM itemModeleDataVM in selecteurMultiple.SelectedItems.OfType<ItemModeleDataVM>())
             {
-                ItemModeleDataVM modele = _projetDataDC.GetModeleById(itemModeleDataVM.Identifiant)!;
-                modeles.AddRange(GetModeleLies(modele));
+                modeles.AddRange(GetModeleLies(itemModeleDataVM));
             }
         }
 

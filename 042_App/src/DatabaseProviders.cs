@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Lists the database kinds the tool supports and the connection driver kinds each one accepts.
 /// </summary>
-internal static class DatabaseProviders
+internal static partial class DatabaseProviders
 {
     /// <summary>
     /// Yields in a fixed display order. restricted drops every kind outside Firebird, MySQL,

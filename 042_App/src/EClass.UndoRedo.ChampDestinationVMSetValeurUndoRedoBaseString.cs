@@ -23,7 +23,7 @@ internal sealed partial class ChampDestinationFormuleUndo : ModifierProprieteCha
         MettreAJourListeChampSource();
         _ChampDestinationVM.MettreAJourTexteFormuleAvecNomChamp();
         // Changing the formula can affect other models, so those are refreshed too.
-        _ConstructionModeleVM.ItemModeleDataVM.GetProjetDataDC().RefreshMontrerNomSQLItemModeleData(_ConstructionModeleVM.ItemModeleDataVM, _ChampDestinationVM.ObjetBinded, EnumActionDeMiseAJour.MiseAJourModelesImpactes);
+        _ConstructionModeleVM.ItemModeleDataVM.ProjetDataDC.RefreshMontrerNomSQLItemModeleData(_ConstructionModeleVM.ItemModeleDataVM, _ChampDestinationVM.ObjetBinded, EnumActionDeMiseAJour.MiseAJourModelesImpactes);
     }
     protected override string GetPropriete()
     {

@@ -132,7 +132,7 @@ internal sealed partial class ConnexionCDataVM : GalroVik.RUI.VueModele.VueModel
 
         // The allowed authentication types depend on the editor's connection kind. A missing
         // connection falls back to EnumConnexion.Simple.
-        _TypeAuthentificationsCData = new ObservableCollection<MyKernel.RUI.VueModele.ItemListeVM<MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData>>(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCDataHelper.ToTypesAuthentificationCData(eOptionCreateDataTable.Connexion?.Valeur ?? MyDatabase.Interface.MyEnum.EnumConnexion.Simple).Select(eS=>new ItemListeVM<EnumTypeAuthentificationCData>(eS, eS.GetLibelle)));
+        _TypeAuthentificationsCData = new ObservableCollection<MyKernel.RUI.VueModele.ItemListeVM<MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData>>(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCDataHelper.ToTypesAuthentificationCData(eOptionCreateDataTable.Connexion?.Valeur ?? MyDatabase.Interface.MyEnum.EnumConnexion.Simple).Select(eS=>new ItemListeVM<EnumTypeAuthentificationCData>(eS, () => eS.GetLibelle())));
 
         // Each rule returns OK when its authentication mode does not apply, so switching modes
         // clears errors on fields that are no longer shown.

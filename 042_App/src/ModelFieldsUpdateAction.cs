@@ -34,7 +34,7 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
 
             #region "Logique Changement"
 
-            var constructionModeleVM = itemModeleVM.GetConstructionModeleDataOuThrow(false);
+            var constructionModeleVM = itemModeleVM.GetOrCreateConstructionModele(false);
             itemModeleVM.IsModified = true;
 
             var listTableVMAChanger = new List<ChampBaseTableBaseVM>();

@@ -13,6 +13,7 @@ using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.RUI.UndoRedo;
+using MyPersistance.FW.Persistance.Interface;
 using MyTranslation.FW;
 
 internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
@@ -61,7 +62,7 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
 
             // The item is flagged as modified before saving so that the save writes it.
             itemProjetVM.ObjetBinded.IsModified = true;
-            var retour = _Persistance.AjouterItemProjet(itemProjetVM.ObjetBinded);
+            var retour = _Persistance.EnregistrerItemProjet(itemProjetVM.ObjetBinded, true, false, EnumEnregistrerArgs.CreationItemProjet);
             if (!retour.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retour);
@@ -136,7 +137,7 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
 
             itemProjetVM.ObjetBinded.IsModified = true;
 
-            var retour = _Persistance.AjouterItemProjet(itemProjetVM.ObjetBinded);
+            var retour = _Persistance.EnregistrerItemProjet(itemProjetVM.ObjetBinded, true, false, EnumEnregistrerArgs.CreationItemProjet);
             if (!retour.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retour);
@@ -149,7 +150,7 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
                 var rebuildModelMngt = ((Dossier)itemProjetVM.ObjetBinded)
                     .EnumererArbreItemProjet()
                     .OfType<Modele>()
-                    .Any(DoitReconstruireModeleAnnulation);
+                    .Any(DoitReconstruireModele);
                 if (rebuildModelMngt)
                 {
                     var projet = (Projet)_Projet.ObjetBinded;

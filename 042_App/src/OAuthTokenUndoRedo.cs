@@ -64,7 +64,7 @@ internal sealed class OAuthTokenUndoRedo : UndoRedoBase
 
          // First throws if no connection item is bound to this connection; the item is only marked
          // as modified when a token is set.
-         ItemProjetHelper2.EnumererItems(_ProjetDataDC.Liste).OfType<ConnexionItemVM>().First(g => g.IsItemBinded(connexionWebService)).IsModified = true;
+         ItemProjetHelper2.EnumererItems(_ProjetDataDC.Liste).OfType<ConnexionItemVM>().First(g => g.ObjetBinded == connexionWebService).IsModified = true;
       }
       else
       {

@@ -211,7 +211,7 @@ internal sealed partial class ObsolescenceViewModel : ProprieteVueModeleDCBase
     {
       string chemin = ((ItemProjetBase)_projetDataDC.ObjetBinded).Nom;
       if (_item is App.Views.AnalyseItem analyseItem)
-        chemin = chemin + StringDecoder.GetText(-1034651423) + ((ItemProjetBase)analyseItem.GetTableParente()).Nom
+        chemin = chemin + StringDecoder.GetText(-1034651423) + ((ItemProjetBase)analyseItem.GetModele()).Nom
                  + StringDecoder.GetText(-1034651423) + _item.Nom;
       else
         chemin = chemin + StringDecoder.GetText(-1034651423) + _item.Nom;
@@ -282,7 +282,7 @@ internal sealed partial class ObsolescenceViewModel : ProprieteVueModeleDCBase
     return new ObsolescenceChangeAction(
       _getItem,
       _champSubstitution,
-      _projetDataDC.GetIdentite().UtilisateurLogged.Login,
+      _projetDataDC.GetSourceProjetClient().UtilisateurLogged.Login,
       DateSelected,
       SelectedUtilisateursEnvoiObsolecence.Select(GetLoginUtilisateur).ToList(),
       Message,

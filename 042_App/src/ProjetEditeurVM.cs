@@ -3,6 +3,7 @@ using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using MyData.BI.Classe;
 using MyData.BI.Persistance.Classe;
+using MyData.RUI;
 using MyData.RUI.VueModele;
 using MyException.FW.Classe;
 using GalroVik.FW.Classe;
@@ -162,7 +163,7 @@ internal sealed partial class ProjetEditeurVM : ProprieteVueModeleDCBase, IJourn
 	}
 
 	internal ProjetEditeurVM(ProjetDataDC projet, PersistanceProjetClient persistanceProjetModeleClient, LogCategory selectedOnglet)
-		: base(false, projet.CreerUndoRedo(), true)
+		: base(false, projet.GetUndoRedoManager(), true)
 	{
 		_ProjetDataDC = projet;
 		// The cast with as yields null if the persistence is not a read-write client; later calls
@@ -181,7 +182,7 @@ internal sealed partial class ProjetEditeurVM : ProprieteVueModeleDCBase, IJourn
 		nodeMap = new Dictionary<NommableValeurArbreVM<ItemProjetBase>, ConnexionEditorVM>();
 		((Projet)projet.ObjetBinded).Attributs.Sort((Attribut a, Attribut a1) => StringComparer.Ordinal.Compare(a.NomSysteme, a1.NomSysteme));
 		_Attributs = new ObservableCollection<AttributVM>(from a in ((Projet)projet.ObjetBinded).Attributs
-			select new AttributVM((ProjetData)base.ObjetBinded, a, _UndoRedoManager));
+			select new AttributVM(a));
 		// First throws if no system attribute exists, so a project must always contain one; that
 		// attribute is locked against editing.
 		Attributs.First((AttributVM a) => a.LAttributC.IsSystemAttribut).IsEditable = false;
@@ -203,7 +204,8 @@ internal sealed partial class ProjetEditeurVM : ProprieteVueModeleDCBase, IJourn
 		{
 			// Cleared before the await so a reload never appends to stale entries.
 			HistoriqueLancements.Clear();
-			RetourAvecErreur<List<LogHistoriqueLancement>> retourAvecErreur = await _PersistanceClient.GetHistoriqueLancementsFromLogAsync(EnumTypeLog.Chargement, _ProjetDataDC.GetProjet().UtilisateurLogged.Identifiant);
+			string idUtilisateur = _ProjetDataDC.GetProjet().UtilisateurLogged.Identifiant;
+			RetourAvecErreur<List<LogHistoriqueLancement>> retourAvecErreur = await _PersistanceClient.GetHistoriqueLancementsFromLogAsync(EnumTypeLog.ETL, idUtilisateur);
 			if (!retourAvecErreur.IsOperationReussie)
 			{
 				// A failed operation only shows the returned error; the list stays empty.
@@ -212,7 +214,7 @@ internal sealed partial class ProjetEditeurVM : ProprieteVueModeleDCBase, IJourn
 			else
 			{
 				HistoriqueLancements.AddRange(from h in retourAvecErreur.Retour
-					select new LogHistoriqueLancementVM(h));
+					select new LogHistoriqueLancementVM(h, _SelecteurHistorique, EnumTypeLog.ETL, idUtilisateur, _PersistanceClient, false, IsCSVBOM));
 			}
 		}
 		catch (CommunicationException e)

@@ -271,11 +271,11 @@ internal abstract class ProjetItemVM<T> : SelectedBaseVM<T>, IItemExtensionVM, I
     {
 	    // Takes the lock only when a user is logged in, this item has not already locked it, the
 	    // item is not locked itself, and the user's rights allow edits; otherwise it does nothing.
-	    if (ProjetDataDC.UtilisateurLogged == null || IsVerrouilleForOthers || IsVerrouilled || !DroitChecker.PeutModifier(DroitUtilisateurLogued, null))
+	    if (ProjetDataDC.GetSourceProjetClient().UtilisateurLogged == null || IsVerrouilleForOthers || IsVerrouilled || !DroitChecker.PeutModifier(DroitUtilisateurLogued, null))
 			return;
 
-	    ProjetDataDC.VerrouillageData.VerrouillerItem(ObjetBinded);
-		Collaboratif.SetModificateur(ProjetDataDC.CurrentDossierCommunicationPublic);
+	    ProjetDataDC.GetPersistanceClient().VerrouillerItem(ObjetBinded);
+		Collaboratif.SetModificateur(ProjetDataDC.GetUtilisateurCourant());
 		// Records that this view-model holds the lock so repeated calls are no-ops and release is
 		// allowed.
 		IsVerrouilleForOthers = true;
@@ -287,7 +287,7 @@ internal abstract class ProjetItemVM<T> : SelectedBaseVM<T>, IItemExtensionVM, I
 	    if (!IsVerrouilleForOthers || IsVerrouilled)
 			return;
 
-	    ProjetDataDC.VerrouillageData.DeverrouillerItem(ObjetBinded);
+	    ProjetDataDC.GetPersistanceClient().DeverrouillerItem(ObjetBinded);
 		IsVerrouilleForOthers = false;
     }
 

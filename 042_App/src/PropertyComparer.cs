@@ -17,19 +17,19 @@ sealed class PropertyComparer : IComparer<DictionaryValueViewModel>, IComparer
     {
         _direction = direction;
         if (propertyName == DictionaryValueViewModel.IsActifPropertyName)
-            _getPropertyValue = t => t.Clef.Nom;
+            _getPropertyValue = t => t.IsActif;
         else if (propertyName == DictionaryValueViewModel.ClefNomPropertyPath)
-            _getPropertyValue = t => t.Clef.Libelle;
+            _getPropertyValue = t => t.Clef.Nom;
         else if (propertyName == DictionaryValueViewModel.LibelleNomPropertyPath)
-            _getPropertyValue = t => t.Clef.Ordre;
+            _getPropertyValue = t => t.Libelle.Nom;
         else if (propertyName == DictionaryValueViewModel.DescriptionNomPropertyPath)
-            _getPropertyValue = t => t.Clef.ProprieteChampBi;
+            _getPropertyValue = t => t.Description.Nom;
         else if (propertyName == DictionaryValueViewModel.QualificationPropertyName)
-            _getPropertyValue = t => t.Clef.VoletChamp;
+            _getPropertyValue = t => t.Qualification?.Nom;
         else if (propertyName == DictionaryValueViewModel.TypePropertyName)
-            _getPropertyValue = t => t.Clef.Position;
+            _getPropertyValue = t => t.Type?.Nom;
         else if (propertyName == DictionaryValueViewModel.MasquePropertyName)
-            _getPropertyValue = t => t.Clef.FormatCalcule;
+            _getPropertyValue = t => t.Masque?.ToString();
 
         // A column name with no selector fails here rather than later during the sort.
         if (_getPropertyValue == null)

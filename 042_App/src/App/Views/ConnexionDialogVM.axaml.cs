@@ -63,13 +63,13 @@ namespace App.Views
             _isAfficherConnectCloud = isAfficherConnectCloud;
             _titreFenetre = isAfficherConnectCloud ? Traduction.rs_NouvelleConnexion : Traduction.rs_TypeDeConnexion;
             _libelleBoutonFermerSuivant = isAfficherConnectCloud ? Traduction.rs_Suivant : Traduction.rs_Fermer;
-            List<DatabaseType> typesConnexions = DatabaseProviders.GetTypesConnexions(isConnecter, isAfficherConnectCloud).ToList();
+            List<DatabaseType> typesConnexions = DatabaseProviders.GetDatabaseTypes(isConnecter, isAfficherConnectCloud).ToList();
 
             // The cloud connector is removed from the standard list because cloud sources are
             // added separately below, one entry per source.
             typesConnexions.Remove(DatabaseType.CDataConnectCloud);
             _selecteurTypesConnexion = new SelecteurUnique<NommableValeurVM<ConnectionSearchItem>>(StringDecoder.GetText(-1034653057));
-            _typesConnexions = typesConnexions.Select(typeConnexion => new NommableValeurVM<ConnectionSearchItem>(new ConnectionSearchItem(typeConnexion), _ => GetTexte(typeConnexion), SelecteurTypesConnexion))
+            _typesConnexions = typesConnexions.Select(typeConnexion => new NommableValeurVM<ConnectionSearchItem>(new ConnectionSearchItem(typeConnexion), _ => DatabaseProviders.GetNomEtableFromEnum(typeConnexion), SelecteurTypesConnexion))
                                     .ToList();
             if (isAfficherConnectCloud)
             {
@@ -77,7 +77,7 @@ namespace App.Views
                 // Autodetect is dropped so that every cloud entry names one concrete source.
                 typesConnexionsConnectCloud.Remove(EnumTypeConnexionConnectCloud.Autodetect);
 
-                _typesConnexions.AddRange(typesConnexionsConnectCloud.Select(en => new NommableValeurVM<ConnectionSearchItem>(new ConnectionSearchItem(en), _ => GetTexte(en), SelecteurTypesConnexion)).ToList());
+                _typesConnexions.AddRange(typesConnexionsConnectCloud.Select(en => new NommableValeurVM<ConnectionSearchItem>(new ConnectionSearchItem(en), _ => en.GetLibelle(), SelecteurTypesConnexion)).ToList());
             }
 
             _specsTypesConnexions = new MyObservableNommableValeurCollection<DataProviderKind>(new List<DataProviderKind>(), sel => sel.ToDetail(false, false, false).Nom);
@@ -189,9 +189,9 @@ namespace App.Views
         /// <summary>
         /// The null check keeps any null entry in both lists.
         /// </summary>
-        public IEnumerable<NommableValeurVM<ConnectionSearchItem>> TypesConnexionsClassique => _typesConnexions.Where(nommableValeurVM => nommableValeurVM is { Valeur.IsClassique: true } || nommableValeurVM == null);
+        public IEnumerable<NommableValeurVM<ConnectionSearchItem>> TypesConnexionsClassique => _typesConnexions.Where(nommableValeurVM => nommableValeurVM is { Valeur.IsConnectCloud: false } || nommableValeurVM == null);
 
-        public IEnumerable<NommableValeurVM<ConnectionSearchItem>> TypesConnexionsConnectCloud => _typesConnexions.Where(nommableValeurVM => nommableValeurVM is { Valeur.IsClassique: false } || nommableValeurVM == null);
+        public IEnumerable<NommableValeurVM<ConnectionSearchItem>> TypesConnexionsConnectCloud => _typesConnexions.Where(nommableValeurVM => nommableValeurVM is { Valeur.IsConnectCloud: true } || nommableValeurVM == null);
 
         public RegleLambda RegleSelectionValide => _regleSelectionValide;
 
@@ -334,7 +334,7 @@ namespace App.Views
                 return;
             }
 
-            var specsTypesConnexions = DatabaseProviders.GetSpecificationsTypesConnexions(SelectedTypeConnexion.Valeur.EnumTypeConnexion);
+            var specsTypesConnexions = DatabaseProviders.GetProviderKinds(SelectedTypeConnexion.Valeur.EnumTypeConnexion);
 
             SpecsTypesConnexions.Clear();
 
@@ -351,7 +351,7 @@ namespace App.Views
 
         internal void SetTypeConnexion(EnumConnexion enumTypeConnexion)
         {
-            var (enumTypeConnexionParam, typeFournisseurSpecifique) = DatabaseProviders.ToEnumTypeConnexionParams(enumTypeConnexion);
+            var (enumTypeConnexionParam, typeFournisseurSpecifique) = DatabaseProviders.GetProviderInfo(enumTypeConnexion);
 
             // The provider is set through the selector, and the rebuild of the variant list is
             // expected to happen through the bound SelectedTypeConnexion. If no variant matches,

@@ -602,7 +602,7 @@ namespace App.Views
                     foreach (DatabaseSettingsVM l_Item in BaseDeDonnees.ToList())
                     {
                         BaseDeDonnee l_BaseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion(l_Item.Nom, connexionType);
-                        l_Item.Variables.ForEach(p => l_BaseDeDonnee.Parametre.Add(p.Nom, p.Valeur));
+                        l_Item.Variables.ForEach(p => l_BaseDeDonnee.Parametre.Add(p.Clef, p.Valeur));
 
                         DatabaseSettingsVM l_NouvelleBdd = new DatabaseSettingsVM(l_BaseDeDonnee, this);
                         BaseDeDonnees.Remove(l_Item);
@@ -716,7 +716,7 @@ namespace App.Views
             // applied as typed.
             GetConnexion().Nom = Nom.Trim();
 
-            GetProjetData().GetItemsSelecteur().Deselectionner(true);
+            GetProjetData().GetSelecteurItemsProjet().Deselectionner(true);
 
             AddItemProjetUndoRedo l_SupprimerDataCommande = new AddItemProjetUndoRedo(GetProjetData(), GetConnexion().ObjetBinded, dossierVM, false, true);
             if (TimeOut != null)
@@ -731,7 +731,7 @@ namespace App.Views
             }
             // The item view model comes from the add action and gets write rights. The
             // modification sub-action built just below uses it as its target.
-            connexionModifiable = (ConnexionItemVM)l_SupprimerDataCommande.GetItemVM();
+            connexionModifiable = (ConnexionItemVM)l_SupprimerDataCommande.GetItemAjoute();
             connexionModifiable.DroitUtilisateurLogued = EnumDroit.Modification;
             connexionModifiable.IsVisible = true;
 
@@ -746,7 +746,7 @@ namespace App.Views
             // changes.
             if (!GetConnexion().Nom.Equals(Nom, StringComparison.Ordinal))
             {
-                l_ListeUndo.Add(GetProjetData().CreerRenommerUndo(GetConnexion(), Nom));
+                l_ListeUndo.Add(new RenommageUndo(GetConnexion(), Nom, GetProjetData().GetSourceProjetClient(), GetProjetData(), true));
             }
 
             ConnexionEditUndoRedo l_UndoModifierCommande = new ConnexionEditUndoRedo(GetProjetData(), this, connexionModifiable);
@@ -764,7 +764,7 @@ namespace App.Views
         #region Key
         private List<string> GetVariableNoms()
         {
-            return BaseDeDonnees.First().Variables.Select(x => x.Nom).ToList();
+            return BaseDeDonnees.First().Variables.Select(x => x.Clef).ToList();
         }
         #endregion
 

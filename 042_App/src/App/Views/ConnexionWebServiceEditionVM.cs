@@ -100,9 +100,9 @@ namespace App.Views
             mPasswordCrypted = Connexion.PasswordCrypted;
             mIsOAuth2AuthNavDefaut = Connexion.IsOAuth2AuthNavDefaut;
             
-            mTypeAuthentifications = new ObservableCollection<ItemListeVM<EnumTypeAuthentification>>(ConnexionWebService.GetTypeAuthentifications().Select(e => new ItemListeVM<EnumTypeAuthentification>(e, e.GetLibelle)));
-            mMethodeWebServices = new ObservableCollection<ItemListeVM<EnumMethodeWebService>>(EnumMethodeWebServiceHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeWebService>(e, e.GetLibelle)));
-            mMethodeHttpUrlDonnee = new ObservableCollection<ItemListeVM<EnumMethodeHttp>>(EnumMethodeHttpHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeHttp>(e, e.GetLibelle)));
+            mTypeAuthentifications = new ObservableCollection<ItemListeVM<EnumTypeAuthentification>>(ConnexionWebService.GetTypeAuthentifications().Select(e => new ItemListeVM<EnumTypeAuthentification>(e, () => e.GetLibelle())));
+            mMethodeWebServices = new ObservableCollection<ItemListeVM<EnumMethodeWebService>>(EnumMethodeWebServiceHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeWebService>(e, () => e.GetLibelle())));
+            mMethodeHttpUrlDonnee = new ObservableCollection<ItemListeVM<EnumMethodeHttp>>(EnumMethodeHttpHelper.GetMethodes().Select(e => new ItemListeVM<EnumMethodeHttp>(e, () => e.GetLibelle())));
 
             mParametres = new ObservableCollection<ParametreWebServiceEditionVM>(Connexion.BaseURLDonnees.Parametres.Select(ChargerWebServiceParametre));
             mParametresAuthentification = new ObservableCollection<ParametreWebServiceEditionVM>(Connexion.URLAuthentification.Parametres.Select(e => new ParametreWebServiceEditionVM(e)));
@@ -733,13 +733,13 @@ namespace App.Views
             ConnexionVM.Nom = Nom;
 
             // Désélectionner les objets qui sont sélectionnés actuellement
-            ((SelecteurBase<MyData.RUI.VueModele.Interface.IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase>>)ItsProjetDataDC.GetListe()).Deselectionner(true);
+            ItsProjetDataDC.GetSelecteurItemsProjet().Deselectionner(true);
 
             //création de la commande undoredo pour créer l'objet à partir du type zero (= selectedElement)
             AddItemProjetUndoRedo undoCreation = new(ItsProjetDataDC, ((VueModeleBase<ConnexionBase>)ConnexionVM).ObjetBinded, itsDossierParentVM, false, true);
 
             //associe à nouveau l'objetCréé avec l'ui (afin de pouvoir faire un undo sur la propriétés modifiées)
-            itsModele = (ConnexionItemVM)undoCreation.GetObjetCopieVM();
+            itsModele = (ConnexionItemVM)undoCreation.GetItemAjoute();
 
             // On surcharge les propriétés orientées utilisateurs qui viennent du modèle mais qu'on souhaite voir appliquées à notre fichier
             itsModele.DroitUtilisateurLogued = EnumDroit.Proprietaire;
@@ -759,7 +759,7 @@ namespace App.Views
 
             if (Nom != ConnexionVM.Nom)
             {
-                vListUndosACreer.Add(ItsProjetDataDC.CreerUndoRedoModificationNom(ConnexionVM, Nom));
+                vListUndosACreer.Add(new RenommageUndo(ConnexionVM, Nom, ItsProjetDataDC.GetSourceProjetClient(), ItsProjetDataDC, true));
             }
 
             WebServiceConnectionEditUndo vUndoModification = new(ItsProjetDataDC, this, itsModele);
@@ -782,7 +782,7 @@ namespace App.Views
         {
             if (!String.IsNullOrEmpty(pPParametreWebService.Valeur.TexteOrigine))
             {
-                IRetourAvecErreur<FormuleBase> vRetourAvecErreur = Interpreteur.Interpreter(pPParametreWebService.Valeur, false, new ContainerGenerateurIdentifiantChamp(Array.Empty<IChampOwner>()));
+                IRetourAvecErreur<FormuleBase> vRetourAvecErreur = Interpreteur.Interpreter(pPParametreWebService.Valeur, false, new ContainerGenerateurIdentifiantChamp(Array.Empty<IChampOwner>()), null, null, null, null);
 
                 if (!vRetourAvecErreur.IsOperationReussie)
                 {
@@ -924,7 +924,7 @@ namespace App.Views
 
                             vConnexionWebService.TokenOAuth.RefreshToken = vRetourAvecErreur2.Retour.RefreshToken;
 
-                            PersistanceMySystemClientProgramation vPersistance = (PersistanceMySystemClientProgramation)this.ItsProjetDataDC.GetHistoFichier();
+                            PersistanceMySystemClientProgramation vPersistance = (PersistanceMySystemClientProgramation)this.ItsProjetDataDC.GetPersistanceClient();
 
                             TokenOAuth vTokenOAuth = (TokenOAuth)((Projet) ItsProjetDataDC.ObjetBinded).Tokens.GetByIdentifiant(vConnexionWebService.TokenOAuth.Identifiant);
 

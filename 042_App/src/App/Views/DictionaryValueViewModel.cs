@@ -97,19 +97,19 @@ internal sealed class DictionaryValueViewModel : VueModeleBase<ValeurDictionnair
         : base(n)
     {
         dico = e;
-        Clef = new ValeurTexteModifiableVM(ObjetBinded.Clef);
+        Clef = new ValeurTexteModifiableVM(ObjetBinded.Clef, null);
         Clef.NomChanged += OnClefNomChanged;
-        Libelle = new ValeurTexteModifiableVM(ObjetBinded.Libelle);
+        Libelle = new ValeurTexteModifiableVM(ObjetBinded.Libelle, null);
         Libelle.NomChanged += OnLibelleNomChanged;
-        Description = new ValeurTexteModifiableVM(ObjetBinded.Description);
+        Description = new ValeurTexteModifiableVM(ObjetBinded.Description, null);
         Description.NomChanged += OnDescriptionNomChanged;
         List<EnumQualification> y = new List<EnumQualification>
         {
             EnumQualification.Principal,
             EnumQualification.Temporaire
         };
-        qualificationsPossibles = new MyObservableNommableValeurCollection<EnumQualification>(y, (EnumQualification enu) => enu.EnumQualificationToString());
-        typesPossibles = new MyObservableNommableValeurCollection<EnumChamp>(EnumChampHelper.GetAllEnumChamp().ToList(), (EnumChamp enu) => enu.EnumChampToString());
+        qualificationsPossibles = new MyObservableNommableValeurCollection<EnumQualification>(y, (EnumQualification enu) => enu.GetLibelle());
+        typesPossibles = new MyObservableNommableValeurCollection<EnumChamp>(EnumChampHelper.GetAllEnumChamp().ToList(), (EnumChamp enu) => enu.GetLibelle());
         // Fills the decimal and currency lists from the stored mask, so the mask combo boxes show
         // valid choices before any edit.
         OnMasqueChanged(ObjetBinded.Masque);
@@ -280,9 +280,9 @@ internal sealed class DictionaryValueViewModel : VueModeleBase<ValeurDictionnair
         DecimaleMasques.Clear();
         // The decimal choices depend on the category; an option that exists only for the old
         // category disappears here, and DecimaleMasque then reads null.
-        DecimaleMasques.AddRange(enumMasqueCategorie.GetMasqueDecimales().Select((EnumMasqueDecimale enu) => enu.ToNommableValeurVM()));
+        DecimaleMasques.AddRange(enumMasqueCategorie.GetMasqueDecimales().Select((EnumMasqueDecimale enu) => new NommableValeurVM<EnumMasqueDecimale>(enu, d => d.GetStringValue(d.ToString()))));
         DeviseMasques.Clear();
-        DeviseMasques.AddRange(enumMasqueCategorie.GetMasqueDevises().Select((EnumMasqueDevise enu) => enu.ToNommableValeurVM()));
+        DeviseMasques.AddRange(enumMasqueCategorie.GetMasqueDevises().Select((EnumMasqueDevise enu) => new NommableValeurVM<EnumMasqueDevise>(enu, d => d.GetStringValue(d.ToString()))));
     }
 
     private void ApplyMasque(EnumMasqueCategorie e, EnumMasqueDecimale? n, EnumMasqueDevise? y)

@@ -62,7 +62,7 @@ namespace App.Views
             // the clicked element; clicks on an item keep the selection.
             if (ControlHelper.FindAncestor<ListViewItem>(args.OriginalSource as DependencyObject) is null)
             {
-                GetViewModel().jzy().Deselectionner(true);
+                GetViewModel().SelecteurRequetes.Deselectionner(true);
             }
         }
         #endregion

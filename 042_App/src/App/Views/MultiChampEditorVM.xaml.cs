@@ -65,9 +65,9 @@ namespace App.Views
 			_constructionModeleVM = constructionModeleVM;
 			_projetDataDC = projetDataDC;
 			ItemProjetSelector = new SelecteurUnique<IItemProjetVM<MyKernel.BI.BI.Classe.ItemProjetBase>>();
-			ItemProjetSelector.SelectedItemChanged += ItemProjetSelecteur_SelectedItemChanged;
+			ItemProjetSelector.SelectionChanged += ItemProjetSelecteur_SelectedItemChanged;
 			ChampSelector = new SelecteurUnique<ChampBaseDestinationBaseVM>();
-			ChampSelector.SelectedItemChanged += ChampSelecteur_SelectedItemChanged;
+			ChampSelector.SelectionChanged += ChampSelecteur_SelectedItemChanged;
 			RegleQualite = new RegleQualite();
 			ItemsProjetFiltred = new ObservableCollection<IItemProjetVM>();
 			ItemsProjet = new MyObservableItemProjetCollection(EnumItemProjetType.Modele, EnumItemProjetType.Dossier);
@@ -175,7 +175,7 @@ namespace App.Views
 				ItemsProjetFiltred.Clear();
 				if (IsItemsProjetFiltred)
 				{
-					IEnumerable<IItemProjetVM> enumerable = ItemsProjet.EnumererArbreItemDataProjet();
+					IEnumerable<IItemProjetVM> enumerable = ItemsProjet.EnumerateItems();
                     // Contains is case-sensitive and ordinal, so "Client" does not match a search
                     // for "client"; items with no name never match.
                     ItemsProjetFiltred.AddRange(enumerable.Where((IItemProjetVM i) => !String.IsNullOrEmpty(i.Nom) && i.Nom.Contains(value)));
@@ -259,7 +259,7 @@ namespace App.Views
 			// This walks the whole project tree, not only the items listed in the dialog. A Modele
 			// item must be an ItemModeleDataVM and a Dossier item a ConnexionItemVM, or the cast
 			// throws.
-			foreach (IItemProjetVM fileDataSystemVM in _projetDataDC.Liste.EnumererArbreItemDataProjet())
+			foreach (IItemProjetVM fileDataSystemVM in _projetDataDC.Liste.EnumerateItems())
 			{
 				switch (fileDataSystemVM.ItemProjetType)
 				{

@@ -23,7 +23,7 @@ namespace App.Views
             // The selector must exist before Tables is built, because the collection is given
             // SelecteurTable.
             selecteurTable = new SelecteurUnique<NommableValeurVM<Table>>(string.Empty);
-            Tables = new MyObservableNommableValeurCollection<Table>(e, static e =>e.NomPourEtiquette, SelecteurTable);
+            Tables = new MyObservableNommableValeurCollection<Table>(e, static e => e.Alias, SelecteurTable);
             // First() throws if the list is empty, so callers must pass at least one table. The
             // dialog then opens with one selected.
             Tables.First().IsSelected = true;

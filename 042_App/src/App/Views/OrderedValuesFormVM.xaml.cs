@@ -136,7 +136,7 @@ namespace App.Views
         {
             // The new order is applied through the model's undo/redo stack as a list of aliases,
             // so it can be undone. Tables with errors are not in this list.
-            OrdreExecutionUndoRedo action = new OrdreExecutionUndoRedo((ModeleConso)_ConstructionModeleVm.ObjetBinded, ListOrdonne.Select(valeurTexte => valeurTexte.Texte).ToList());
+            OrdreExecutionUndoRedo action = new OrdreExecutionUndoRedo((ModeleConso)_ConstructionModeleVm.ObjetBinded, ListOrdonne.Select(valeurTexte => valeurTexte.Nom).ToList());
             _ConstructionModeleVm.GetUndoRedo().AjouterEtDo(action);
             WindowManager.CloseWindow(this, true, true);
         }

@@ -113,7 +113,7 @@ namespace MyData.RUI.UndoRedo
 
       // On parcours les modèles, on ne peut pas se contenter de ceux ouverts
       // Parce que dans le cas d'un modèle Dw, si le modèle conso BI cible n'est pas ouvert, il faut l'ouvrir
-      foreach (ItemModeleDataVM itemModele in _ProjetData.Liste.GetTousLesModeles().OfType<ItemModeleDataVM>().ToList())
+      foreach (ItemModeleDataVM itemModele in ItemProjetHelper2.EnumererItems(_ProjetData.Liste).OfType<ItemModeleDataVM>().ToList())
       {
         // On vérifie que le modèle en cours utilise le modèle DW dans lequel le champ mondifié est.
         if (itemModele.ObjetBinded.ModelesUtilised.Where(e => e != null).Select(e => e.Identifiant).Contains(modeleSource.Identifiant))
@@ -135,7 +135,7 @@ namespace MyData.RUI.UndoRedo
             return;
           }
 
-          var constructionModeleVM = itemModele.GetConstructionModeleVM(false);
+          var constructionModeleVM = itemModele.GetOrCreateConstructionModele(false);
 
           //On récupère les tables
           var tables =
@@ -243,7 +243,7 @@ namespace MyData.RUI.UndoRedo
       // model validation is skipped.
       var owner = ((ChampBase)_Champ.ObjetBinded).Owner as Modele;
 
-      var item = _ProjetData.Liste.GetTousLesModeles().OfType<ItemModeleDataVM>().FirstOrDefault(e => e.ObjetBinded == owner);
+      var item = ItemProjetHelper2.EnumererItems(_ProjetData.Liste).OfType<ItemModeleDataVM>().FirstOrDefault(e => e.ObjetBinded == owner);
 
       if (item == null)
         return;
