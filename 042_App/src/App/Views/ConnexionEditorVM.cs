@@ -284,9 +284,9 @@ namespace App.Views
             get => Connexions.FirstOrDefault(IsConnexionSelectionnee);
             set
             {
-                // Choosing null stores EnumConnexion.None. Every database's parameters are then
+                // Choosing null stores EnumConnexion.Undefined. Every database's parameters are then
                 // reset to the defaults of the new type, so values already entered are lost.
-                connexionType = value?.Valeur ?? EnumConnexion.None;
+                connexionType = value?.Valeur ?? EnumConnexion.Undefined;
 
                 foreach (DatabaseSettingsVM l_Configuration in BaseDeDonnees)
                 {
@@ -308,7 +308,7 @@ namespace App.Views
                 NommableValeurVM<EnumConnexion> l_TypeDeConnexion = Connexion;
                 // Connect Cloud connections add the data source label of the first database to the
                 // type name.
-                if (l_TypeDeConnexion?.Valeur == EnumConnexion.BaseDeDonneesCDataConnectCloud)
+                if (l_TypeDeConnexion?.Valeur == EnumConnexion.CDataConnectCloud)
                 {
                     DatabaseSettingsVM l_SelectedBaseDeDonnee = BaseDeDonnees.First();
                     if (l_SelectedBaseDeDonnee.BaseDeDonnee is BaseDeDonneeCDataConnectCloud l_BaseDeDonneeCDataConnectCloud)
@@ -465,12 +465,12 @@ namespace App.Views
             get
             {
                 NommableValeurVM<EnumConnexion> l_TypeDeConnexion = Connexion;
-                return l_TypeDeConnexion is null ? false : l_TypeDeConnexion.Valeur == EnumConnexion.DataRetrieveProtocol;
+                return l_TypeDeConnexion is null ? false : l_TypeDeConnexion.Valeur == EnumConnexion.CDataOData;
             }
         }
         #endregion
 
-        public bool IsAfficherMultiConnexion => connexionType != EnumConnexion.BaseDeDonneesCDataConnectCloud;
+        public bool IsAfficherMultiConnexion => connexionType != EnumConnexion.CDataConnectCloud;
 
         public bool IsBddSupprimable => BaseDeDonnees.Count > 1;
         #endregion
@@ -585,7 +585,7 @@ namespace App.Views
 
             if (Connexion != null)
             {
-                l_Vue.SetConnexion(Connexion.Valeur);
+                l_Vue.SetTypeConnexion(Connexion.Valeur);
             }
 
             if (GalroVik.RUI.Vue.WindowManager.ShowWindow(l_Vue, l_Vue, true, true))
@@ -595,7 +595,7 @@ namespace App.Views
                 // to be changed inside the loop. Rebuilt databases end up at the end of the list
                 // in their original order. Every other type change goes through the Connexion
                 // setter.
-                if (IsOData || l_Vue.GetTypeConnexion() == EnumConnexion.DataRetrieveProtocol)
+                if (IsOData || l_Vue.GetTypeConnexion() == EnumConnexion.CDataOData)
                 {
                     connexionType = l_Vue.GetTypeConnexion();
 
