@@ -1,0 +1,17 @@
+using MyDatabase.Interface.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
+using MyKernel.RUI.VueModele;
+
+/// <summary>The SQL syntax put back to the defaults of the connection kind chosen in the editor.</summary>
+internal partial class ConnectionSettingsVM
+{
+	private void ReinitialiserSyntaxeTypage()
+	{
+		_SyntaxeSQL.Clear();
+		foreach (var syntaxe in ParametreParDefautConnexionBdd.GetSyntaxeParDefaut(GenericConstruction.Connexion?.Valeur ?? EnumConnexion.Undefined))
+			_SyntaxeSQL.Add(new MyTypedItemVM<EnumSyntaxeSQL>(syntaxe.Key, syntaxe.Value));
+	}
+
+	private void ExecuterReinitSyntaxe() => ReinitialiserSyntaxeTypage();
+}
