@@ -131,8 +131,8 @@ internal sealed partial class ConnexionCDataVM : GalroVik.RUI.VueModele.VueModel
         _ParametreSupplementaireOAuthParams = new ObservableCollection<ParametreSupplementaireCDataVM>(eBaseDeDonneeCData.ParametreSupplementaireOAuthParams.Select(eParametre=>new ParametreSupplementaireCDataVM(eParametre)));
 
         // The allowed authentication types depend on the editor's connection kind. A missing
-        // connection falls back to EnumConnexion.Simple.
-        _TypeAuthentificationsCData = new ObservableCollection<MyKernel.RUI.VueModele.ItemListeVM<MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData>>(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCDataHelper.ToTypesAuthentificationCData(eOptionCreateDataTable.Connexion?.Valeur ?? MyDatabase.Interface.MyEnum.EnumConnexion.Simple).Select(eS=>new ItemListeVM<EnumTypeAuthentificationCData>(eS, () => eS.GetLibelle())));
+        // connection falls back to EnumConnexion.Undefined.
+        _TypeAuthentificationsCData = new ObservableCollection<MyKernel.RUI.VueModele.ItemListeVM<MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData>>(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCDataHelper.ToTypesAuthentificationCData(eOptionCreateDataTable.Connexion?.Valeur ?? MyDatabase.Interface.MyEnum.EnumConnexion.Undefined).Select(eS=>new ItemListeVM<EnumTypeAuthentificationCData>(eS, () => eS.GetLibelle())));
 
         // Each rule returns OK when its authentication mode does not apply, so switching modes
         // clears errors on fields that are no longer shown.
@@ -419,7 +419,7 @@ internal sealed partial class ConnexionCDataVM : GalroVik.RUI.VueModele.VueModel
     /// AuthCode counts as OAuth2 too, so the client id, secret and refresh URL rules also apply in
     /// authorization-code mode.
     /// </summary>
-    public bool IsOAuth2 => SelectedTypeAuthentification.Item.IsIn(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuth2, MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuthAuthCode);
+    public bool IsOAuth2 => SelectedTypeAuthentification.Item.IsIn(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuth20, MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuthAuthCode);
 
     public bool IsAuthCode => SelectedTypeAuthentification.Item == MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuthAuthCode;
 
