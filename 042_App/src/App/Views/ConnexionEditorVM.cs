@@ -119,7 +119,7 @@ namespace App.Views
 
             // A datawarehouse connection may only choose among the types compatible with it. The
             // list is sorted by display name.
-            IEnumerable<NommableValeurVM<EnumConnexion>> l_NommableValeurVMs = (GetConnexion().ObjetBinded.IsDatawarehouse ? EnumConnexionHelper.GetConnexionsCompatiblesDW() : EnumConnexionHelper.GetConnexionsConfigurables()).Select(_ => new NommableValeurVM<EnumConnexion>(_));
+            IEnumerable<NommableValeurVM<EnumConnexion>> l_NommableValeurVMs = (GetConnexion().ObjetBinded.IsDatawarehouse ? EnumConnexionHelper.GetConnexionsCompatiblesDW() : EnumConnexionHelper.GetConnexionsConfigurables()).Select(_ => new NommableValeurVM<EnumConnexion>(_, EnumConnexionHelper.GetLibelle));
             connexions = new ObservableCollection<NommableValeurVM<EnumConnexion>>(l_NommableValeurVMs.OrderBy(_ => _.Nom));
 
             connexionType = ((ConnexionBaseDeDonnee)p_Connexion.ObjetBinded).ConnexionType;
@@ -284,9 +284,9 @@ namespace App.Views
             get => Connexions.FirstOrDefault(IsConnexionSelectionnee);
             set
             {
-                // Choosing null stores EnumConnexion.None. Every database's parameters are then
+                // Choosing null stores EnumConnexion.Undefined. Every database's parameters are then
                 // reset to the defaults of the new type, so values already entered are lost.
-                connexionType = value?.Valeur ?? EnumConnexion.None;
+                connexionType = value?.Valeur ?? EnumConnexion.Undefined;
 
                 foreach (DatabaseSettingsVM l_Configuration in BaseDeDonnees)
                 {
@@ -308,7 +308,7 @@ namespace App.Views
                 NommableValeurVM<EnumConnexion> l_TypeDeConnexion = Connexion;
                 // Connect Cloud connections add the data source label of the first database to the
                 // type name.
-                if (l_TypeDeConnexion?.Valeur == EnumConnexion.BaseDeDonneesCDataConnectCloud)
+                if (l_TypeDeConnexion?.Valeur == EnumConnexion.CDataConnectCloud)
                 {
                     DatabaseSettingsVM l_SelectedBaseDeDonnee = BaseDeDonnees.First();
                     if (l_SelectedBaseDeDonnee.BaseDeDonnee is BaseDeDonneeCDataConnectCloud l_BaseDeDonneeCDataConnectCloud)
@@ -465,12 +465,12 @@ namespace App.Views
             get
             {
                 NommableValeurVM<EnumConnexion> l_TypeDeConnexion = Connexion;
-                return l_TypeDeConnexion is null ? false : l_TypeDeConnexion.Valeur == EnumConnexion.DataRetrieveProtocol;
+                return l_TypeDeConnexion is null ? false : l_TypeDeConnexion.Valeur == EnumConnexion.CDataOData;
             }
         }
         #endregion
 
-        public bool IsAfficherMultiConnexion => connexionType != EnumConnexion.BaseDeDonneesCDataConnectCloud;
+        public bool IsAfficherMultiConnexion => connexionType != EnumConnexion.CDataConnectCloud;
 
         public bool IsBddSupprimable => BaseDeDonnees.Count > 1;
         #endregion
@@ -585,7 +585,7 @@ namespace App.Views
 
             if (Connexion != null)
             {
-                l_Vue.SetConnexion(Connexion.Valeur);
+                l_Vue.SetTypeConnexion(Connexion.Valeur);
             }
 
             if (GalroVik.RUI.Vue.WindowManager.ShowWindow(l_Vue, l_Vue, true, true))
@@ -595,14 +595,14 @@ namespace App.Views
                 // to be changed inside the loop. Rebuilt databases end up at the end of the list
                 // in their original order. Every other type change goes through the Connexion
                 // setter.
-                if (IsOData || l_Vue.GetTypeConnexion() == EnumConnexion.DataRetrieveProtocol)
+                if (IsOData || l_Vue.GetTypeConnexion() == EnumConnexion.CDataOData)
                 {
                     connexionType = l_Vue.GetTypeConnexion();
 
                     foreach (DatabaseSettingsVM l_Item in BaseDeDonnees.ToList())
                     {
                         BaseDeDonnee l_BaseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion(l_Item.Nom, connexionType);
-                        l_Item.Variables.ForEach(p => l_BaseDeDonnee.Parametre.Add(p.Nom, p.Valeur));
+                        l_Item.Variables.ForEach(p => l_BaseDeDonnee.Parametre.Add(p.Clef, p.Valeur));
 
                         DatabaseSettingsVM l_NouvelleBdd = new DatabaseSettingsVM(l_BaseDeDonnee, this);
                         BaseDeDonnees.Remove(l_Item);
@@ -716,7 +716,7 @@ namespace App.Views
             // applied as typed.
             GetConnexion().Nom = Nom.Trim();
 
-            GetProjetData().GetItemsSelecteur().Deselectionner(true);
+            GetProjetData().GetSelecteurItemsProjet().Deselectionner(true);
 
             AddItemProjetUndoRedo l_SupprimerDataCommande = new AddItemProjetUndoRedo(GetProjetData(), GetConnexion().ObjetBinded, dossierVM, false, true);
             if (TimeOut != null)
@@ -731,7 +731,7 @@ namespace App.Views
             }
             // The item view model comes from the add action and gets write rights. The
             // modification sub-action built just below uses it as its target.
-            connexionModifiable = (ConnexionItemVM)l_SupprimerDataCommande.GetItemVM();
+            connexionModifiable = (ConnexionItemVM)l_SupprimerDataCommande.GetItemAjoute();
             connexionModifiable.DroitUtilisateurLogued = EnumDroit.Modification;
             connexionModifiable.IsVisible = true;
 
@@ -746,7 +746,7 @@ namespace App.Views
             // changes.
             if (!GetConnexion().Nom.Equals(Nom, StringComparison.Ordinal))
             {
-                l_ListeUndo.Add(GetProjetData().CreerRenommerUndo(GetConnexion(), Nom));
+                l_ListeUndo.Add(new RenommageUndo(GetConnexion(), Nom, GetProjetData().GetSourceProjetClient(), GetProjetData(), true));
             }
 
             ConnexionEditUndoRedo l_UndoModifierCommande = new ConnexionEditUndoRedo(GetProjetData(), this, connexionModifiable);
@@ -764,7 +764,7 @@ namespace App.Views
         #region Key
         private List<string> GetVariableNoms()
         {
-            return BaseDeDonnees.First().Variables.Select(x => x.Nom).ToList();
+            return BaseDeDonnees.First().Variables.Select(x => x.Clef).ToList();
         }
         #endregion
 
