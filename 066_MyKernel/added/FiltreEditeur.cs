@@ -12,12 +12,12 @@ namespace MyKernel.RUI.VueModele
     /// <summary>
     /// Builds the view model of a filter for the filter lists and the filter editor.
     /// </summary>
-    public static class FabriqueFiltreVM
+    public static partial class FabriqueFiltreVM
     {
         public static FiltreVM CreerFiltreVM(Filtre filtre, ManagerProjetClient manager, UndoRedoManager undoRedoManager, ISelecteur selecteur,
             Action updateNbreFiltres, Func<RegleBase> getObsolescenceAVerifier, Projet projet, bool isAutoriserPreviousRecord = false)
         {
-            return new FiltreVM(filtre, manager, undoRedoManager, selecteur, updateNbreFiltres, getObsolescenceAVerifier, projet, isAutoriserPreviousRecord);
+            return creer(filtre, manager, undoRedoManager, selecteur, updateNbreFiltres, getObsolescenceAVerifier, projet, isAutoriserPreviousRecord);
         }
     }
 }

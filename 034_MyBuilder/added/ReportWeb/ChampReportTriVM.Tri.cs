@@ -51,7 +51,7 @@ internal sealed partial class ChampReportTriVM
     /// <summary>
     /// In a listing the sort reads another field; elsewhere it reads an indicator.
     /// </summary>
-    private bool IsTriSurChamp() => _Parent.IsListing;
+    internal bool IsTriSurChamp() => _Parent.IsListing;
 
     private void SupprimerValeur(ValeurTexteModifiableVM valeur)
     {

@@ -41,7 +41,7 @@ namespace App.Views {
         }
 
         private void OnDataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e) {
-            if (this.vueModele.aje()) {
+            if (this.vueModele.IsTriSurChamp()) {
                 _ = this.ColumnsGridView.Columns.Remove(this.RemovableColumn);
             }
         }

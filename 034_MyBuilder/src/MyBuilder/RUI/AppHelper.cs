@@ -529,7 +529,7 @@ namespace MyBuilder.RUI
                 MainApplication.Deactivated += App_Deactivated;
                 FabriqueFiltreVM.Initialiser((filtre, manager, undoRedoManager, selecteur, promptSelection,
                     prototypeRegleVmFunc, projet, isSousComposant) =>
-                    new FiltreVM((Filtre)filtre, (ManagerProjetClient)manager, undoRedoManager, selecteur,
+                    new FiltreReportVM((Filtre)filtre, (ManagerProjetClient)manager, undoRedoManager, selecteur,
                         promptSelection, prototypeRegleVmFunc, (ProjetBuilder)projet, isSousComposant));
             }
 
@@ -1350,10 +1350,10 @@ namespace MyBuilder.RUI
                     // Ajour des propriétés dans la liste des propriétés chargées.
                     CollectionProprieteChamp.ResynchroniserMasquesAffichagePersonnalised(dm.MasquesAffichage);
 
-                    // The spreadsheet is write-locked only when some custom mask is not the plain
-                    // code/label kind.
+                    // The spreadsheet is write-locked only when some custom mask is of the custom
+                    // category, whose display the spreadsheet translates.
                     if (CollectionProprieteChamp.MasquesAffichagePersonnalised.Any(
-                            m => m.EnumTypeGeneriqueChampMasqueAffichage != EnumTypeMasqueAffichage.CodeLibelle))
+                            m => m.TypeMasqueEnum == MyKernel.RUI.VueModele.MyEnum.EnumMasqueCategorie.Personnalised))
                     {
                         using MyException.FW.Classe.RetourAvecErreurDisposable<MyTableur.FW.FW.Classe.TableurBase> r1 = MyTableur.FW.FW.Classe.FabriqueTableur.SeConnecter(MyKernel.RUI.Commun.TableurRUI.TableurPourExecution, EnumFiger.XEcritureSeule,
                             true, false);
