@@ -1463,8 +1463,8 @@ namespace App.Views
                         // the loop. The copy target therefore depends on that shared range, not on
                         // the loop item.
                         IMyRange iMyRange = (IMyRange)await range.DecalerDeAsync(0, 1);
-                        // Only values are copied, without the comment, from the colored cell to
-                        // the shifted range.
+                        // Values and formats (a formula as its value) are copied, without the
+                        // comment, from the colored cell to the shifted range.
                         obj.CopierCelluleCommeAsync(iMyRange, EnumCopierCellule.Copier_Tout, EnumFormuleCopierCellule.CopierValeur, EnumComplementCopierCellule.Aucun, estCopierCommentaire: false);
                     }
                     catch (Exception ex)
