@@ -27,16 +27,18 @@ internal sealed partial class ChampMaskEditorVM
 
     /// <summary>
     /// The wizard of a local source of the Builder: a file on this computer, so no server
-    /// persistence, configuration or project.
+    /// persistence, configuration or project; the report's worker runs its reads, and the
+    /// source's name must stay unique among the other local sources.
     /// </summary>
     internal ChampMaskEditorVM(ReportVM? reportVM, ManagerProjetBuilder manager, SourceLocale source, EnumLangue langue, bool isCreation)
         : base(source.ModeleFichier, null!, langue, null!, null!, isCreation)
     {
         m_reportVM = reportVM;
-        m_worker = new WorkerManager();
+        m_worker = reportVM?.BuilderDC.GetContexteExecution() ?? new WorkerManager();
         m_managerProjetBuilder = manager;
         m_sourceLocale = source;
         NomUnique = new NomUniqueDansListe(() => ConfigurationVM.Nom, manager.ServeurSourcesLocales.SourceLocales.Where(s => s != source).Select(s => s.Nom));
+        Regles.Add(NomUnique);
         m_decimaleMasques = new();
         m_deviseMasques = new();
         UpdateMasqueListes();
