@@ -23,6 +23,10 @@ namespace MyKernel.BI.BI.MyEnum
         Kpi = 16,
         MesureAgregeeParListes = 32,
         Item1 = 64,
-        Item2 = 128
+        Item2 = 128,
+        // a formula's type that follows its function, from which ConvertisseurFormuleVM unwraps or wraps a Fonction_vers_ conversion
+        En_fonction,
+        // an amount, that ConvertisseurFormuleVM reaches through Formater_montant or a _vers_montant conversion
+        Montant
     }
 }

@@ -332,5 +332,43 @@ namespace MyKernel.BI.BI.MyEnum
         #endregion
         // An SQL query inlaid in a formula (the formula editor shows its parameters as pairs)
         IncrustationSqlRequeteSql,
+        // ConvertisseurFormuleVM's conversion of a real rounded to an integer
+        Arrondir_en_entier,
+        // ConvertisseurFormuleVM's conversion of a formula turned into a boolean
+        Boolean,
+        // ConvertisseurFormuleVM's conversion of a boolean to a date
+        Boolean_vers_date,
+        // ConvertisseurFormuleVM's conversion of a boolean to a date and time
+        Boolean_vers_date_heure,
+        // ConvertisseurFormuleVM's conversion of a formula turned into a date and time
+        Date_heure,
+        // ConvertisseurFormuleVM's conversion of a date and time to a boolean
+        Date_heure_vers_boolean,
+        // ConvertisseurFormuleVM's conversion of a date to a boolean
+        Date_vers_boolean,
+        // ConvertisseurFormuleVM's conversion of a date to an integer
+        Date_vers_entier,
+        // ConvertisseurFormuleVM's conversion of a date to an amount
+        Date_vers_montant,
+        // ConvertisseurFormuleVM's conversion of a date to a real
+        Date_vers_reel,
+        // ConvertisseurFormuleVM's conversion of a formula's function result to a boolean
+        Fonction_vers_boolean,
+        // ConvertisseurFormuleVM's conversion of a formula's function result to a date
+        Fonction_vers_date,
+        // ConvertisseurFormuleVM's conversion of a formula's function result to a date and time
+        Fonction_vers_date_heure,
+        // ConvertisseurFormuleVM's conversion of a formula's function result to an integer
+        Fonction_vers_entier,
+        // ConvertisseurFormuleVM's conversion of a formula's function result to an amount
+        Fonction_vers_montant,
+        // ConvertisseurFormuleVM's conversion of a formula's function result to a real
+        Fonction_vers_reel,
+        // ConvertisseurFormuleVM's conversion of a real formatted as an amount
+        Formater_montant,
+        // ConvertisseurFormuleVM's conversion of a formula turned into a real
+        Reel,
+        // ConvertisseurFormuleVM's conversion of a real to a date
+        Reel_vers_date,
     }
 }

@@ -57,5 +57,9 @@ namespace MyKernel.BI.Moteur.MyEnum
         /// A report cell's zoom: the source rows behind the cell, read to be shown.
         /// </summary>
         Affichage,
+        /// <summary>
+        /// A calculated field's formula rewritten in a form (its type changed in the mask editor).
+        /// </summary>
+        Formulaire,
     }
 }

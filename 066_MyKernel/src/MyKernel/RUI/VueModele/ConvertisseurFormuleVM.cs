@@ -73,7 +73,7 @@ namespace MyKernel.RUI.VueModele
                             if (formuleSrc.Formule == EnumFormule.Date)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Date, langue), string.Empty, gestionnaire, execution);
                             return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date, langue), gestionnaire, execution);
-                        case EnumChamp.Date_heure:
+                        case EnumChamp.DateHeure:
                             if (formuleSrc.Formule == EnumFormule.Date_heure)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Date_heure, langue), string.Empty, gestionnaire, execution);
                             return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), gestionnaire, execution);
@@ -102,7 +102,7 @@ namespace MyKernel.RUI.VueModele
                             if (EnumFormule.Fonction_vers_boolean == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_boolean, langue), string.Empty, gestionnaire, execution);
                             return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Boolean, langue), gestionnaire, execution);
-                        case EnumChamp.Date_heure:
+                        case EnumChamp.DateHeure:
                             if (EnumFormule.Date_heure_vers_boolean == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Date_heure_vers_boolean, langue), string.Empty, gestionnaire, execution);
                             return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Boolean_vers_date_heure, langue), gestionnaire, execution);
@@ -145,7 +145,7 @@ namespace MyKernel.RUI.VueModele
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Reel_vers_date, langue), string.Empty, gestionnaire, execution);
                             // A date formula going to Reel is wrapped in Date_vers_entier.
                             return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Date_vers_entier, langue), gestionnaire, execution);
-                        case EnumChamp.Date_heure:
+                        case EnumChamp.DateHeure:
                             if (EnumFormule.Fonction_vers_date == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), gestionnaire, execution);
                             // A date formula that is not wrapped in Fonction_vers_date falls
@@ -154,7 +154,7 @@ namespace MyKernel.RUI.VueModele
                     }
                     break;
 
-                case EnumChamp.Date_heure:
+                case EnumChamp.DateHeure:
                     switch (type)
                     {
                         case EnumChamp.Boolean:
@@ -208,7 +208,7 @@ namespace MyKernel.RUI.VueModele
                             // An integer formula going to Date with no recognised wrapper is left
                             // unchanged, and success is reported.
                             break;
-                        case EnumChamp.Date_heure:
+                        case EnumChamp.DateHeure:
                             if (EnumFormule.Fonction_vers_entier == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_entier, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), gestionnaire, execution);
                             if (EnumFormule.Date_vers_entier == formuleSrc.Formule)
@@ -245,7 +245,7 @@ namespace MyKernel.RUI.VueModele
                             if (EnumFormule.Date_vers_montant == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Date_vers_montant, langue), string.Empty, gestionnaire, execution);
                             break;
-                        case EnumChamp.Date_heure:
+                        case EnumChamp.DateHeure:
                             if (EnumFormule.Fonction_vers_montant == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_montant, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), gestionnaire, execution);
                             if (EnumFormule.Date_vers_montant == formuleSrc.Formule)
@@ -282,7 +282,7 @@ namespace MyKernel.RUI.VueModele
                             if (EnumFormule.Date_vers_reel == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Date_vers_reel, langue), string.Empty, gestionnaire, execution);
                             return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Reel_vers_date, langue), gestionnaire, execution);
-                        case EnumChamp.Date_heure:
+                        case EnumChamp.DateHeure:
                             if (EnumFormule.Fonction_vers_reel == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_reel, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), gestionnaire, execution);
                             if (EnumFormule.Date_vers_reel == formuleSrc.Formule)
@@ -317,6 +317,12 @@ namespace MyKernel.RUI.VueModele
         /// </summary>
         private static RetourAvecErreur ModifierFormule(IProprieteChampCalculedVM<Champ> champ, string remplacee, string nouvelle, IGestionnaireChamp gestionnaire, EnumTypeExecution execution)
         {
+            // A conversion function that the formula engine does not name (no text for it) cannot be written.
+            if (string.IsNullOrEmpty(remplacee) && string.IsNullOrEmpty(nouvelle))
+            {
+                return new RetourAvecErreur(false, Traduction.rs_FormuleInvalide);
+            }
+
             string s = champ.TexteFormuleAvecIdentifiant;
             if (!string.IsNullOrEmpty(remplacee))
             {
@@ -360,9 +366,9 @@ namespace MyKernel.RUI.VueModele
             }
 
             // A source link is kept only when the re-parsed formula is a bare field reference
-            // whose element source is Aucun. Any other shape of formula clears the link.
-            if (retour.Retour!.Formule == EnumFormule.Champ &&
-                GestionnaireElementSourceChampHelper.RetrouverElementSource(((FormuleChamp)retour.Retour).Champ, execution) == EnumElementSource.Aucun)
+            // whose field is read as is (LuiMeme). Any other shape of formula clears the link.
+            if (retour.Retour!.Formule == EnumFormule.FormuleChamp &&
+                GestionnaireElementSourceChampHelper.RetrouverElementSource(((FormuleChamp)retour.Retour).Champ, execution) == EnumElementSource.LuiMeme)
             {
                 champ.ObjetBinded.ChampSource = ((FormuleChamp)retour.Retour).Champ;
             }
