@@ -112,19 +112,14 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
         //IsVisible des cellules concernées à false
         if (proprieteJaugeDc.GetSuspendProportion())
         {
-            // A cell is hidden only when its own gauge selector differs from the new gauge type
-            // and its address is among the cells the report's gauge currently uses.
+            // A cell is hidden only when its gauge's type differs from the new gauge type and it is
+            // among the cells that the report's gauge uses.
             var listeCellulesAModifier = m_ReportVM.ListeChampsCellules.Where(_ =>
             {
-                // The selector identifier is compared with the enum name, so an identifier has to
-                // match the gauge type name exactly to count as the same selector.
-                var sameSelecteur = _.ProprieteJauge.SelecteurTypeGraphique.Identifiant ==
-                    m_NewTypeJauge.ToString();
-                // The cell header is turned into a formula address and compared with the gauge's
-                // cell addresses, so the header text must parse as an address for a cell to be
-                // matched.
-                var isCellExistInG = m_ReportVM.ObjetBinded.ProprieteJauge.GetCellulesUtilisees()
-                    .Select(cell => cell.GetAdress()).ToList().Contains(new FormuleAdresse(_.Header.ToString()));
+                // A cell keeps its gauge when that gauge already has the new type.
+                var sameSelecteur = _.ProprieteJauge.TypeJauge == m_NewTypeJauge;
+                // The report's gauge uses its active cells.
+                var isCellExistInG = _.IsActif;
 
                 // With an empty result nothing is added, and the step then carries no visibility
                 // sub-actions.
