@@ -6,7 +6,7 @@ using MyTranslation.FW;
 using System;
 using System.Linq;
 
-internal sealed class EtlTableNameRule : RegleBase
+internal sealed partial class EtlTableNameRule : RegleBase
 {
     private readonly Modele modele;
     private readonly ConnexionBaseDeDonnee connexionDb;
@@ -52,7 +52,7 @@ internal sealed class EtlTableNameRule : RegleBase
 
             // The duplicate test runs only when the name is valid, and excludes this model's own
             // table name so the model does not clash with itself; it uses the name captured at
-            // construction, not the current one.
+            // construction or last given by SetNomTableSQL.
             if (IsRespected && EnumerableHelper.Sauf(projet.GetNomTableSQLUtilised(), modele.ConfigurationETL.GetNomTableSQL()).Contains(nomModeleEncoreMemeNom))
             {
                 IsRespected = false;

@@ -277,7 +277,7 @@ namespace MyData.RUI.VueModele
 
                 ((Projet)ObjetBinded).GenererEtModifierId<ItemProjetBase>(connexionBaseDeDonnee, false, connexionBaseDeDonnee.Nom);
 
-                connexionBaseDeDonnee.ConnexionType = win.jwp();
+                connexionBaseDeDonnee.ConnexionType = win.GetTypeConnexion();
 
                 // This cloud connection type takes the database configured in the dialog, renamed
                 // to the connection name; other types get a default database built from the
