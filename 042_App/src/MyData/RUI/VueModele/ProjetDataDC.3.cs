@@ -53,7 +53,7 @@ namespace MyData.RUI.VueModele
 			LanguesProjet.Clear();
 			// Languages are ordered by identifier, ignoring case, so the list order is stable
 			// whatever order the project returns them in.
-			var languesProjet = ((Projet)ObjetBinded).InternationalisationProjet.GetLangues().OrderBy(item => item.Id, StringComparer.OrdinalIgnoreCase);
+			var languesProjet = ((Projet)ObjetBinded).InternationalisationProjet.GetLangues().OrderBy(item => item.Identifiant, StringComparer.OrdinalIgnoreCase);
 			// Each entry's action switches the project from its current data language to this
 			// language.
 			LanguesProjet.AddRange(languesProjet.Select(langue => new NommableValeurVM<TraductionLangue>(() => ((Projet)ObjetBinded).InternationalisationProjet.ChangerLangue(((Projet)ObjetBinded).DonneeProjetData.Langue,  langue),
