@@ -78,6 +78,9 @@ namespace MyData.RUI.VueModele
                 jointure.RegleIndexJointure?.VerifierAsync();
         }
 
+        /// <summary>A destination field's rules, its index's among them, are checked again.</summary>
+        public void TestIndexationChamp(ChampBaseDestinationBaseVM champ) => RegleHelper.VerifierAsync(champ.Regles);
+
         /// <summary>Each query's rules are checked again.</summary>
         public void TestIndexationRequetes()
         {
@@ -121,6 +124,16 @@ namespace MyData.RUI.VueModele
             OnPropertyChanged(nameof(ListeTablesVM));
             ActualiserJointures();
         }
+
+        /// <summary>The queries' list is read again and the model's rules, which cover its queries, checked again.</summary>
+        public void Update()
+        {
+            OnPropertyChanged(nameof(Requetes));
+            TestErreursRequetes();
+        }
+
+        /// <summary>The diagram's links between the tables are drawn again.</summary>
+        public void RefreshRayons() => ActualiserJointures();
 
         public void MiseAJourElementsVisuels(bool isTout) => Actualiser(isTout);
 

@@ -92,7 +92,7 @@ internal partial class ActualiserChampsTableAction : UndoRedoBase
 
         // The synchronisation runs before UpdateData so the view model is rebuilt from the updated
         // model.
-        _ConstructionModeleVM.ObjetBinded.SychroniserChampsTable(_TableVM.ObjetBinded, _AncienChamps.Select(x => x.ObjetBinded).ToList(), _NouveauChamps);
+        ModeleHelper.SychroniserChampsTable(_ConstructionModeleVM.ObjetBinded, _TableVM.ObjetBinded, _AncienChamps.Select(x => x.ObjetBinded).ToList(), _NouveauChamps);
         _TableVM.UpdateData();
 
         var list = ChampTableFilters.CreateChampVM(_TableVM.Champs, false).OfType<ChampGroupeTableVM>();

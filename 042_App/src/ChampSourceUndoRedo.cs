@@ -58,7 +58,7 @@ internal sealed class ChampSourceUndoRedo : UndoRedoBase
         // change the result of any of them.
         _ConstructeurModeleVM.ChampsDestinations.EnumererArbreChamp().ForEach(x =>
                                                                   {
-                                                                      x.ConstructeurModeleVM.TestIndexationChamp(x);
+                                                                      _ConstructeurModeleVM.TestIndexationChamp(x);
                                                                   });
         // On a locked inherited field, changing the sources in either direction marks them as
         // overridden. Undo never clears this flag.
@@ -73,7 +73,7 @@ internal sealed class ChampSourceUndoRedo : UndoRedoBase
         _Champ.ChampSources.Add(_ChampSource.ObjetBinded);
         _ConstructeurModeleVM.ChampsDestinations.EnumererArbreChamp().ForEach(x =>
         {
-            x.ConstructeurModeleVM.TestIndexationChamp(x);
+            _ConstructeurModeleVM.TestIndexationChamp(x);
         });
         if (_Champ.Heritage.IsItemVerrouilled)
         {
