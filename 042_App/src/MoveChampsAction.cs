@@ -44,7 +44,7 @@ internal sealed partial class MoveChampsAction : MyKernel.RUI.UndoRedo.UndoRedoB
         // Inserting each field at the same destination index then leaves them in ascending order
         // at that spot.
         this._TableVM = tableVM;
-        this._Champs = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Reverse(System.Linq.Enumerable.OrderBy<MyData.RUI.VueModele.ChampBaseTableBaseVM, int>(champs, this.alg)));
+        this._Champs = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Reverse(System.Linq.Enumerable.OrderBy<MyData.RUI.VueModele.ChampBaseTableBaseVM, int>(champs, this.TrouverPositionsChamp)));
         this._PositionsInitiales = new System.Collections.Generic.Dictionary<MyData.RUI.VueModele.ChampBaseTableBaseVM, System.Tuple<MyData.RUI.VueModele.ChampGroupeTableVM, int>>();
         this._PositionsFinales = new System.Collections.Generic.Dictionary<MyData.RUI.VueModele.ChampBaseTableBaseVM, System.Tuple<MyData.RUI.VueModele.ChampGroupeTableVM, int>>();
 
@@ -57,14 +57,14 @@ internal sealed partial class MoveChampsAction : MyKernel.RUI.UndoRedo.UndoRedoB
         }
         else
         {
-            indexDestination = this.ale(groupeDestination, index);
+            indexDestination = this.TrouverPositionsChamp(groupeDestination, index);
         }
 
         foreach (var champ in this._Champs)
         {
             // Each field's starting parent and index are recorded before anything moves, so undo
             // can put it back.
-            this._PositionsInitiales.Add(champ, System.Tuple.Create(champ.Parent, this.ale(champ)));
+            this._PositionsInitiales.Add(champ, System.Tuple.Create(champ.Parent, this.TrouverPositionsChamp(champ)));
             // Every field gets the same destination index, which relies on the reversed order
             // above to keep them in sequence.
             this._PositionsFinales.Add(champ, System.Tuple.Create(groupeDestination, indexDestination));

@@ -261,7 +261,7 @@ namespace MyData.RUI.VueModele
                                 Prompt.ShowRetourAvecErreur(result, string.Empty);
                                 return null;
                             }
-                            var modeleFileOrigine = itTmp.hry(false);
+                            var modeleFileOrigine = itTmp.GetOrCreateConstructionModele(false);
 
                             // The matching field in the using model is the one bound to the same
                             // underlying field object. Models without one are skipped.
