@@ -127,11 +127,11 @@ internal sealed partial class JointureEditVM : MyKernel.RUI.VueModele.ProprieteV
 
         // An inherited field is recorded at construction so the view can treat it differently.
         this._IsChamp1Herite = jointureVM.Champ1.IsItemLocked();
-        this._SelectedIndex1 = this.amt(jointureVM.Champ1);
+        this._SelectedIndex1 = this.GetIndexChamp(jointureVM.Champ1);
         this._Alias1 = jointureVM.Table1.Alias;
         this._Champ1 = jointureVM.Champ1.Nom;
         this._IsChamp2Herite = jointureVM.Champ2.IsItemLocked();
-        this._SelectedIndex2 = this.amt(jointureVM.Champ2);
+        this._SelectedIndex2 = this.GetIndexChamp(jointureVM.Champ2);
         this._Alias2 = jointureVM.Table2.Alias;
         this._Champ2 = jointureVM.Champ2.Nom;
         this._IsMasquerAvertissement = ((MyKernel.RUI.VueModele.VueModeleBase<MyKernel.BI.BI.Classe.Jointure>)jointureVM).ObjetBinded.IsMasquerAvertissement;
