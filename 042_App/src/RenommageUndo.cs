@@ -111,13 +111,12 @@ internal sealed partial class RenommageUndo : UndoRedoBase
             case EnumItemProjetType.Modele:
                 {
                     Modele modele = (Modele)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded;
-                    chg(modele.NomComplet);
                     if (modele.IsDestinationDW && ((DestinationETLDW)(object)modele.ConfigurationETL.DestinationETL).IsNomTableSQLDynamique.Valeur)
                     {
                         string nomTable = ((Projet)_projetDataDC.ObjetBinded).GenererNomTableSQL(modele, null);
                         modele.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>(nomTable));
                     }
-                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.hut().FirstOrDefault<HierarchieVM>(chg);
+                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.hut().FirstOrDefault<HierarchieVM>(h => h.Modele?.ObjetBinded == modele);
                     if (hierarchieVM != null)
                     {
                         hierarchieVM.RaiseNomModeleCourtChanged();
@@ -137,19 +136,24 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                     }
                     _baseDeDonnee.Nom = _nouveauNom;
                 }
-                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chg))
+                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(IsModelePublie))
                 {
                     _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
                 break;
             case EnumItemProjetType.Dossier:
-                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chh))
+                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(IsModelePublie))
                 {
                     _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
                 break;
         }
         ItemProjetRegistry.eaj(_projetDataDC.Liste);
+    }
+
+    private bool IsModelePublie(Modele modele)
+    {
+        return _projetDataDC.DossiersPublied.hut().Any(h => h.Modele?.ObjetBinded == modele);
     }
 
     protected override void InternalUnDo()
@@ -171,12 +175,11 @@ internal sealed partial class RenommageUndo : UndoRedoBase
             case EnumItemProjetType.Modele:
                 {
                     Modele modele = (Modele)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded;
-                    chg(modele.NomComplet);
                     if (!string.IsNullOrEmpty(_ancienNomTableSQL) && modele.IsDestinationDW && ((DestinationETLDW)(object)modele.ConfigurationETL.DestinationETL).IsNomTableSQLDynamique.Valeur)
                     {
                         modele.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>(_ancienNomTableSQL));
                     }
-                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.hut().FirstOrDefault<HierarchieVM>(chh);
+                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.hut().FirstOrDefault<HierarchieVM>(h => h.Modele?.ObjetBinded == modele);
                     if (hierarchieVM != null)
                     {
                         hierarchieVM.RaiseNomModeleCourtChanged();
@@ -196,13 +199,13 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                     }
                     _baseDeDonnee.Nom = _ancienNomBaseDeDonnee;
                 }
-                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chi))
+                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(IsModelePublie))
                 {
                     _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
                 break;
             case EnumItemProjetType.Dossier:
-                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(chj))
+                if (ItemProjetHelper.EnumererArbreItemProjet((Dossier)(object)((IVueModeleBase<ItemProjetBase>)_itemProjetVM).ObjetBinded).OfType<Modele>().Any<Modele>(IsModelePublie))
                 {
                     _projetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(isModified: true);
                 }
