@@ -89,9 +89,9 @@ internal sealed partial class RequeteEditVM : ProprieteVueModeleDCBase
         // Checked right away so the initial state shows any error before the user edits anything.
         _RegleRequeteValide.Verifier();
 
-        // The name must differ from those of queries that pass ContainsTable; the Nom getter is
+        // The name must differ from those of the model's other queries; the Nom getter is
         // read lazily so each check uses the current name.
-        _NomUniqueDansListe = new NomUniqueDansListe(() => Nom, _ConstructionModeleVM.Requetes.Where(ContainsTable).Select(d => d.Nom), null);
+        _NomUniqueDansListe = new NomUniqueDansListe(() => Nom, _ConstructionModeleVM.Requetes.Where(requete => requete != _Requete).Select(d => d.Nom), null);
         Regles.Add(_NomUniqueDansListe);
         _NomUniqueDansListe.Verifier();
     }

@@ -10,10 +10,10 @@ namespace App.Views
         /// </summary>
         public static IEnumerable<DateRangeOption> GetAll()
         {
-            yield return new DateRangeOption(DateRangeKind.In);
-            yield return new DateRangeOption(DateRangeKind.Entity_relation);
-            yield return new DateRangeOption(DateRangeKind.Entity_relation_IdentityTable);
-            yield return new DateRangeOption(DateRangeKind.Recursive);
+            yield return new DateRangeOption(DateRangeKind.Depuis1Mois);
+            yield return new DateRangeOption(DateRangeKind.Depuis3Mois);
+            yield return new DateRangeOption(DateRangeKind.Depuis6Mois);
+            yield return new DateRangeOption(DateRangeKind.Depuis1An);
         }
     }
 }
