@@ -1,5 +1,5 @@
 using IxbeRix.RUI.VueModele.Interface;
-using MyData.RUI.VueModele;
+using MyData.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.VueModele.Interface;
 
