@@ -43,15 +43,16 @@ namespace App.Views
             {
                 // Creating the managers only once keeps repeated DataContext changes from
                 // attaching a second set of drag and drop handlers to the same ListView.
+                ConteneurRequetesDraggable conteneurRequetes = new ConteneurRequetesDraggable(GetViewModel());
                 if ((object)dragManager is null)
                 {
-                    this.dragManager = FabriqueDragManager.Create(this.ListView, GetViewModel().jzw(), EnumComposant.ListView);
-                    this.dropManager = new DropItemsControlManager<ListViewItem>(this.ListView, GetViewModel().jzv());
+                    this.dragManager = FabriqueDragManager.Create(this.ListView, conteneurRequetes, EnumComposant.ListView);
+                    this.dropManager = new DropItemsControlManager<ListViewItem>(this.ListView, conteneurRequetes);
                 }
                 else
                 {
-                    this.dragManager.Draggable = GetViewModel().jzw();
-                    this.dropManager.SetDroppable(GetViewModel().jzv());
+                    this.dragManager.Draggable = conteneurRequetes;
+                    this.dropManager.SetDroppable(conteneurRequetes);
                 }
             }
         }

@@ -71,13 +71,13 @@ namespace App.Views
             if (mCurrentDragSourceTablesList == null)
             {
                 mCurrentDragSourceTablesList = FabriqueDragManager.Create<NomTablesAvecInfosVM>(this.ListBoxSourceProjetTabs, this.GetSelectionTablesVM(), EnumComposant.ListBox);
-                mCurrentDragSourceProjetTree = FabriqueDragManager.Create<IItemProjetVM<ItemProjetBase>>(this.projectTree.fnt, this.GetSelectionTablesVM().boa(), EnumComposant.MultipleSelectionTreeView);
+                mCurrentDragSourceProjetTree = FabriqueDragManager.Create<IItemProjetVM<ItemProjetBase>>(this.projectTree.fnt, this.GetSelectionTablesVM().GetConteneurItemProjetDraggable(), EnumComposant.MultipleSelectionTreeView);
                 mCurrentDragSourceTablesTreePersonnel = FabriqueDragManager.Create<NomTablesAvecInfosVM>(this.ListBoxTablesPerso, this.GetSelectionTablesVM(), EnumComposant.ListBox);
             }
             else
             {
                 mCurrentDragSourceTablesList.Draggable = this.GetSelectionTablesVM();
-                mCurrentDragSourceProjetTree.Draggable = this.GetSelectionTablesVM().boa();
+                mCurrentDragSourceProjetTree.Draggable = this.GetSelectionTablesVM().GetConteneurItemProjetDraggable();
                 mCurrentDragSourceTablesTreePersonnel.Draggable = this.GetSelectionTablesVM();
             }
         }
