@@ -129,7 +129,7 @@ namespace App.Views
             // Without Ctrl the event stays unhandled, so normal scrolling still applies.
             if ((Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control)
             {
-                GetDropTarget().ZoomMouseWheel(sender, e);
+                GetDropTarget().OnGridMouseWheel(sender, e);
                 // Marking the event handled stops the wheel from also scrolling the view while it
                 // zooms.
                 e.Handled = true;
@@ -256,7 +256,7 @@ namespace App.Views
             // refreshed.
             foreach (var table in this.Items.OfType<TableVM>())
             {
-                table.Rafraichir();
+                table.UpdateData();
             }
         }
     }

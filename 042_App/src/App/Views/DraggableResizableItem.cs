@@ -47,7 +47,7 @@ namespace App.Views
     [TemplatePart(Name = "PART_ThumbB", Type = typeof(Thumb))]
     [TemplatePart(Name = "PART_ThumbBD", Type = typeof(Thumb))]
     [TemplatePart(Name = "PART_MenuSandwich", Type = typeof(MenuSandwich))]
-    internal sealed class DraggableResizableItem : MultipleSelectionListBoxItem, INotifyPropertyChanged
+    internal sealed partial class DraggableResizableItem : MultipleSelectionListBoxItem, INotifyPropertyChanged
     {
         private readonly DraggableListBox parentListBox;
 

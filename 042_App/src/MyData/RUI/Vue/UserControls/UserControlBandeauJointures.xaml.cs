@@ -29,7 +29,7 @@ public sealed partial class UserControlBandeauJointures
         // si on a cliqué sur le listview on désélectionne les jointures qui peuvent l'être
         if (tv == null)
         {
-            ((ConstructionModeleVM)DataContext).MyConstructionModeleBandeau.Deselectionner(true);
+            ((ConstructionModeleVM)DataContext).GetSelecteurJointures().Deselectionner(true);
         }
     }
 }
