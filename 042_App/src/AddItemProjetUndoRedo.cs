@@ -64,9 +64,9 @@ internal sealed partial class AddItemProjetUndoRedo : UndoRedoBase
             }
 
 
-            // The visible state comes from the smallest right the logged user has on the item;
+            // The visible state comes from the logged user's right on the item;
             // with no right at all the item is hidden.
-            _ItemProjetVm.DroitUtilisateurLogued = (_ItemProjetVm.Droit.GetMinDroit(projetDataDC.PersistanceProjetDataDC.UtilisateurLogged, _ProjetDataDC.PersistanceProjetDataDC.PersistanceProjet.Projet));
+            _ItemProjetVm.DroitUtilisateurLogued = DroitChecker.GetDroit(_ItemProjetVm.Droit, projetDataDC.PersistanceProjetDataDC.UtilisateurLogged, _ProjetDataDC.PersistanceProjetDataDC.PersistanceProjet.Projet);
             _ItemProjetVm.IsVisible = (_ItemProjetVm.DroitUtilisateurLogued != EnumDroit.Aucun);
         }
         // The cast gives null if the persistence is of another type, and the save calls below

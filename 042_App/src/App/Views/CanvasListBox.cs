@@ -215,7 +215,7 @@ namespace App.Views
         {
             var tableMappings = this.GetHost().GetDragCanvas().Items.OfType<ITableMapping>();
 
-            var result = tableMappings.FirstOrDefault(x => x.ChampExiste(champ));
+            var result = tableMappings.FirstOrDefault(x => ReferenceEquals(x, champ.TableMapping));
             if (result is not null)
             {
                 // ContainerFromItem can still return null when the container has not been
