@@ -107,7 +107,7 @@ namespace App.Views
                 var lItemVM = (ItemModeleDataVM)_lObjetBinded.SelectedItemProjet;
                 IsTravailEnCours = true;
                 Message = string.Format(Traduction.rs_MiseAJourIndexesModele0EnCours, lItemVM.Nom);
-                var lRetour = await Task.Run(() => RunModele(lItemVM._lObjetBinded));
+                var lRetour = await Task.Run(() => RunModele(lItemVM.ObjetBinded));
                 if (!lRetour.IsOperationReussie)
                 {
                     Prompt.ShowRetourAvecErreur(lRetour);
@@ -131,7 +131,7 @@ namespace App.Views
             string pLibelle = Traduction.rs_ETLSurOrdre;
             var jeton = new Jeton(_lObjetBinded.GetSourceProjetClient().Nom, GestionUtilisateursHelper.GetNomAffiched(lUtilisateur), MyKernel.RUI.Commun.EditeurRUI.Produit);
             _lClientService = new ServiceETLClient(this, _lObjetBinded.GetSourceProjetClient().Configuration, jeton);
-            var lRetourListeETL = MyETL.Engine.Moteur.LanceurETL.PreparerMiseAJourIndex(new List<Modele>() { pModele }, _lObjetBinded.GetSourceProjetClient(), _lClientService, false, -1, EnumParallelisation.CPU, (ConnexionBaseDeDonnee)_lObjetBinded.ConnexionBaseDeDonnees.ObjetBinded, pLogin, pPwd, pLibelle, String.Empty, string.Empty, null, string.Empty, jeton,_lObjetBinded.ObjetBinded.DossierDestinationServeur);
+            var lRetourListeETL = MyETL.Engine.Moteur.LanceurETL.PreparerMiseAJourIndex(new List<Modele>() { pModele }, _lObjetBinded.GetSourceProjetClient(), _lClientService, false, -1, EnumParallelisation.Task, (ConnexionBaseDeDonnee)_lObjetBinded.ConnexionBaseDeDonnees.ObjetBinded, pLogin, pPwd, pLibelle, String.Empty, string.Empty, null, string.Empty, jeton,_lObjetBinded.ObjetBinded.DossierDestinationServeur);
             if (!lRetourListeETL.IsOperationReussie)
             {
                 return lRetourListeETL;
