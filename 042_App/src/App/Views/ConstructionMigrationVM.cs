@@ -18,7 +18,7 @@ GetSelecteur().SelectionChanged += new global::System.EventHandler<global::MyKer
 global::System.Collections.Generic.List<global::MyData.RUI.VueModele.ChampBaseTableBaseVM> champVMs = new global::System.Collections.Generic.List<global::MyData.RUI.VueModele.ChampBaseTableBaseVM>();
 MyData.RUI.VueModele.ChampBaseTableBaseVM champVM;
 foreach (global::MyKernel.BI.BI.Classe.ChampBase champ in base.ObjetBinded.Champs) {
-champVM = ChampTableFilters.CreateChampVM(modele, champ, this, default(global::MyData.RUI.VueModele.ChampGroupeTableVM), GetSelecteur());
+champVM = global::MyData.RUI.VueModele.ChampTableFilters.CreateChampVM(modele, champ, this, default(global::MyData.RUI.VueModele.ChampGroupeTableVM), GetSelecteur());
 champVMs.Add(champVM);
 }
 champs = new global::MyKernel.RUI.VueModele.ObservableCollectionAddRange<global::MyData.RUI.VueModele.ChampBaseTableBaseVM>(champVMs);
@@ -46,9 +46,9 @@ public System.Boolean HasChampSelected {
 get {
 // The second argument asks for the field list without the group-opening behaviour of construction;
 // the property is true as soon as any listed field is selected.
-return global::System.Linq.Enumerable.Any<global::MyData.RUI.VueModele.ChampBaseTableBaseVM>(ChampTableFilters.CreateChampVM(Champs, false), 
+return global::System.Linq.Enumerable.Any<global::MyData.RUI.VueModele.ChampBaseTableBaseVM>(global::MyData.RUI.VueModele.ChampTableFilters.CreateChampVM(Champs, false), 
 static t => {
-return t.Selected;
+return t.IsSelected;
 });
 }
 }
@@ -123,7 +123,7 @@ lignes.Add(new ChampNameContext {
 ChampDestination = champDestination,
 NommableChamps = new global::MyKernel.RUI.VueModele.MyObservableCollectionSimple<global::MyKernel.RUI.VueModele.NommableChampVM>(champsSources.Select(
 static c => {
-return new global::MyKernel.RUI.VueModele.NommableChampVM(c);
+return new global::MyKernel.RUI.VueModele.NommableChampVM(c, static champ => champ?.Nom, null);
 }))
 });
 }
