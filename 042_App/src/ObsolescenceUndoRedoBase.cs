@@ -74,7 +74,7 @@ internal abstract partial class ObsolescenceUndoRedoBase : UndoRedoBase
       }
       else if (elementObsolete is Modele)
       {
-         _ItemModele = ItemProjetHelper2.EnumererItems(projetDataDC.Liste).OfType<ItemModeleDataVM>().First(m => m.ModeleVM.ObjetBinded == elementObsolete);
+         _ItemModele = ItemProjetHelper2.EnumererItems(projetDataDC.Liste).OfType<ItemModeleDataVM>().First(m => m.ObjetBinded == elementObsolete);
       }
 
       _Obsolescence = elementObsolete.Obsolescence;
