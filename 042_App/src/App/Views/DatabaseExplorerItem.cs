@@ -113,7 +113,7 @@ namespace App.Views
             this._visualisationRecordVM.IsLoading = true;
 
             // Cannot be cancelled: the handlers below always run and reset IsLoading.
-            System.ComponentModel.BackgroundWorker workerSave = new GalroVik.RUI.VueModele.AbortableBackgroundWorker(this._visualisationRecordVM.WorkerManager, Traduction.rs_MiseAJourListeTables, canCancel: false);
+            System.ComponentModel.BackgroundWorker workerSave = new GalroVik.RUI.VueModele.AbortableBackgroundWorker(this._visualisationRecordVM.WorkerManager, Traduction.rs_MiseAJourListeTables, false, true);
             workerSave.DoWork += this.RafraichirListeTables;
             workerSave.RunWorkerCompleted += this.RafraichirListeTables;
             workerSave.RunWorkerAsync();
