@@ -5,7 +5,6 @@ using MyBuilder.Engine.MyEnum;
 using MyKernel.RUI.Vue.DragAndDropManager;
 using MyPage.RUI.Vue.Interfaces;
 using System.Windows.Controls;
-using CandidatDeplacement = MyKernel.RUI.Vue.DragAndDropManager.CandidatDeplacement;
 using UserControl = System.Windows.Controls.UserControl;
 using DependencyPropertyChangedEventArgs = System.Windows.DependencyPropertyChangedEventArgs;
 
