@@ -311,7 +311,7 @@ internal sealed partial class ColorScaleViewModel : ProprieteVueModeleDCBase
 
     internal ColorScaleViewModel(ChampReportCenter champCoroplethe, ChampReportCenter champMarqueur, ThemeDashboard theme,
                                        UndoRedoManager undoRedoManager)
-        : base(false, undoRedoManager, isGestionUndoRedoActive: true)
+        : base(false, undoRedoManager, true)
     {
         _champCoroplethe = champCoroplethe;
         _champMarqueur = champMarqueur;

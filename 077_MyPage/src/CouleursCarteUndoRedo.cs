@@ -72,7 +72,7 @@ internal sealed class CouleursCarteUndoRedo : UndoRedoBase
             _newIsSeuilPource = carteVM.IsSeuilPourcent;
             // The last row is excluded and only non-editable rows are kept. The colour list keeps
             // every row, so it can hold more entries than the threshold list.
-            _newLesSeuils = carteVM.SeuilsCouleurs.SaufDernier().Where(x => !x.IsEditable).Select(x => x.Seuil).ToList();
+            _newLesSeuils = carteVM.SeuilsCouleurs.SaufDernier().Where(x => !x.IsEditable).Select(x => x.Seuil.GetValueOrDefault()).ToList();
         }
 
         if (oldChampTailleChampCarte != null)
@@ -81,8 +81,8 @@ internal sealed class CouleursCarteUndoRedo : UndoRedoBase
             _oldRepresentationCarte = _oldProprieteTailleChampCarte.RepresentationCarte;
             _oldCouleurMarqueur = _oldProprieteTailleChampCarte.CouleurMarqueur;
 
-            // Any non-bubble choice is stored as Badge.
-            _newRepresentationCarte = carteVM.IsBulle ? EnumRepresentationCarte.Bulle : EnumRepresentationCarte.Badge;
+            // Any non-bubble choice is stored as a marker.
+            _newRepresentationCarte = carteVM.IsBulle ? EnumRepresentationCarte.Bulle : EnumRepresentationCarte.Marqueur;
             _newCouleurMarqueur = Cloneur.Cloner(carteVM.CouleurMarqueur.ObjetBinded);
         }
     }
@@ -153,7 +153,7 @@ internal sealed class CouleursCarteUndoRedo : UndoRedoBase
                 return true;
             }
 
-            if (!_oldLesCouleurs.Select(x => x.IdentifiantCouleur).ToList().AreListPareil(_newLesCouleurs.Select(x => x.IdentifiantCouleur).ToList()))
+            if (!_oldLesCouleurs.Select(x => x.Identifiant).ToList().AreListPareil(_newLesCouleurs.Select(x => x.Identifiant).ToList()))
             {
                 return true;
             }

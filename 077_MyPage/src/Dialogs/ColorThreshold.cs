@@ -18,13 +18,13 @@ namespace Dialogs;
 /// One step of a color scale; its position in colorScale.SeuilsCouleurs decides its lower bound,
 /// display and validation.
 /// </summary>
-internal sealed class ColorThreshold : SelectedEnabledBaseVM
+internal sealed partial class ColorThreshold : SelectedEnabledBaseVM
 {
 	internal ColorThreshold(ColorScaleViewModel colorScale, GalroVik.RUI.VueModele.Interface.ISelecteur selecteur)
 		: base(selecteur)
 	{
 		this.colorScale = colorScale;
-		regleSeuil = new RegleLambda(VerifierSeuil, MyEnum.EnumRegleIcone.None);
+		regleSeuil = new RegleLambda(VerifierSeuil, MyKernel.RUI.VueModele.MyEnum.EnumRegleIcone.Aucun);
 	}
 
 	public RegleLambda RegleSeuil => regleSeuil;

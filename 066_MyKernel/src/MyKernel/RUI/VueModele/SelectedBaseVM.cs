@@ -105,7 +105,7 @@ namespace MyKernel.RUI.VueModele
         /// Generic variant bound to an object; its setters are virtual so subclasses can add
         /// behaviour.
         /// </summary>
-        public readonly ISelecteur? Selecteur;
+        public ISelecteur? Selecteur;
 
         protected SelectedBaseVM(T objetbinded, ISelecteur? selecteur) : base(objetbinded)
         {
