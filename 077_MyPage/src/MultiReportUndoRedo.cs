@@ -35,7 +35,7 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 			_KPIAvant = builderPageDc.ReportKPIDC.ObjetBinded;
 			// The clone is the one that receives the multi-report, so _KPIAvant stays unchanged
 			// for undo.
-			_KPIApres = _KPIAvant.ClonerKPI(builderPageDc.GetManagerClonage());
+			_KPIApres = _KPIAvant.ClonerKPI(builderPageDc.GetConstructionDashboard());
 			// The slot that holds the report decides where the multi-report goes on redo. A report
 			// found in none of the three slots throws here, at construction.
 			if (reportAvant == builderPageDc.ReportKPIDC.GetReportPrincipal())

@@ -431,7 +431,7 @@ internal sealed class MoveToReportUndo : MyBuilder.RUI.UndoRedo.PasserEnReport
         {
             _kpiInitial = builderPageDC.ReportKPIDC.ObjetBinded;
             // Working on a clone leaves _kpiInitial untouched, so UnDo can reapply it directly.
-            _kpiFinal = _kpiInitial.ClonerKPI(builderPageDC.dup());
+            _kpiFinal = _kpiInitial.ClonerKPI(builderPageDC.GetConstructionDashboard());
             // Only the slot the source report came from, principal or secondary, is replaced in
             // the clone; the other slot is kept.
             if ((object)reportSource == ((MyKernel.RUI.VueModele.VueModeleBase<MyBuilder.BI.BI.Classe.ReportExecutableBase>)(object)builderPageDC.ReportKPIDC.GetReportPrincipal()).ObjetBinded)
@@ -447,7 +447,7 @@ internal sealed class MoveToReportUndo : MyBuilder.RUI.UndoRedo.PasserEnReport
         {
             // For a non-KPI report, the selected report receives a newly generated id here, at
             // construction, so every redo reuses that same id.
-            MyKernel.BI.BI.Helper.GenerateurIdentifiant.GenererEtModifierId<MyBuilder.BI.BI.Classe.ReportBase>(builderPageDC.dup(), (MyBuilder.BI.BI.Classe.ReportBase)_SelectedReport, true, string.Empty, true, null);
+            MyKernel.BI.BI.Helper.GenerateurIdentifiant.GenererEtModifierId<MyBuilder.BI.BI.Classe.ReportBase>(builderPageDC.GetConstructionDashboard(), (MyBuilder.BI.BI.Classe.ReportBase)_SelectedReport, true, string.Empty, true, null);
         }
     }
 

@@ -238,7 +238,7 @@ namespace MyPage.RUI.VueModele
 
                 if (ObjetBinded.Report is ReportTexte)
                 {
-                    return EnumTypeReportVM.Texte;
+                    return EnumTypeReportVM.Titre;
                 }
 
                 return null;

@@ -81,7 +81,7 @@ namespace MyPage.RUI.VueModele
         {
             // The dashboard filter manager is created before the dashboard filters are refreshed
             // below, because FiltreDashboard returns this field.
-            _filtreGestionDashboardDC = new FiltreGestionDashboardDC(this.GetReportCenter(), builderPageDC.GetProjet(), undoRedoManager);
+            _filtreGestionDashboardDC = new FiltreGestionDashboardDC(this.GetReportCenter(), builderPageDC.GetConstructionDashboard().Conditions, undoRedoManager);
             // The refresh runs only when a published model is already selected. Later model
             // selections refresh it through IsSelectionModeleValide.
             if (base.SelectedModelePubliedVM != null)
@@ -91,7 +91,7 @@ namespace MyPage.RUI.VueModele
 
             // The graphic properties get the current report kind at construction time. Later kind
             // changes reach them through OnTypeReportChanged in SetTypeReportEtProprietes.
-            _proprieteGraphiqueCenterVM = new ProprieteGraphiqueCenterVM(this.GetReportCenter().ProprieteGraphiqueCenter, builderPageDC.MakeDc().Theme, undoRedoManager, this.SelectedTypeReportVM, base.RegleChampsNecessaires);
+            _proprieteGraphiqueCenterVM = new ProprieteGraphiqueCenterVM(this.GetReportCenter().ProprieteGraphiqueCenter, builderPageDC.GetConstructionDashboard().Theme, undoRedoManager, this.SelectedTypeReportVM, base.RegleChampsNecessaires);
             // The target-value rule of the graphic properties joins this report's rule list. It is
             // checked with the report's own rules.
             Regles.Add(ProprieteGraphiqueCenter.RegleValeurCible);
@@ -102,7 +102,7 @@ namespace MyPage.RUI.VueModele
             // Calling the getter first would add a null entry.
             _regleSupplementaire = new ReportKpiRule(this);
             Regles.Add(GetRegleSupplementaire());
-            _tendanceKPIVM = new TendanceKPIVM(base.RegleChampsNecessaires, reportCenter.TendanceKPI, builderPageDC.MakeDc().Theme, undoRedoManager);
+            _tendanceKPIVM = new TendanceKPIVM(base.RegleChampsNecessaires, reportCenter.TendanceKPI, builderPageDC.GetConstructionDashboard().Theme, undoRedoManager);
 
             _proprieteCarteVM = new ProprieteCarteVM(this, undoRedoManager);
             _proprietesConditionVM = new ProprietesConditionVM(this, undoRedoManager, GetBuilderPageDC().ElementsTableur);
@@ -112,7 +112,7 @@ namespace MyPage.RUI.VueModele
             Regles.AddRange(ProprietesConditionVM.Regles);
             // The map rule takes a delegate rather than the report itself. Each check therefore
             // reads the report bound at that moment.
-            _regleCarte = new RegleReportCarte(ReportCenterBinded, GetBuilderPageDC().MakeDc());
+            _regleCarte = new RegleReportCarte(ReportCenterBinded, GetBuilderPageDC().GetConstructionDashboard());
             // The map rule is checked once here, so its state is valid before the first change.
             // MettreAJourProprietesCarteCenter runs the check again after map settings change.
             _regleCarte.Verifier();
@@ -132,7 +132,7 @@ namespace MyPage.RUI.VueModele
             Action<string, string> titreFormuleValueChanged = SetTitreReportChangeHistorique;
             // Condition report names are passed as reserved references. A title formula can then
             // refer to them without clashing with field identifiers.
-            List<string> nomConditions = builderPageDC.MakeDc().Conditions.Select(r => r.NomReport).ToList();
+            List<string> nomConditions = builderPageDC.GetConstructionDashboard().Conditions.Select(r => r.NomReport).ToList();
             var titreFormuleCenterDC = new FormuleLightDC(this.ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.GetConstanteEtChamp,
                                                            new ContainerGenerateurIdentifiantChamp(this.ObjetBinded), this.ObjetBinded.GetProjet(),
                                                            GetListeChampsRupture, titreFormuleValueChanged, displayRapport: true, enableRuleController: null, reservedReferences: nomConditions);
@@ -142,7 +142,7 @@ namespace MyPage.RUI.VueModele
 
             // FormatTitreReportVM is set through its property, so bindings receive a change
             // notification. A null is passed as the last argument.
-            this.FormatTitreReportVM = new FormatTitreVM(this.GetReportCenter().FormatTitre, GetBuilderPageDC().MakeDc().Theme, GetBuilderPageDC().UndoRedoManager, null);
+            this.FormatTitreReportVM = new FormatTitreVM(this.GetReportCenter().FormatTitre, GetBuilderPageDC().GetConstructionDashboard().Theme, GetBuilderPageDC().UndoRedoManager, null);
         }
 
 
@@ -1396,7 +1396,7 @@ namespace MyPage.RUI.VueModele
         {
             // The alert list is initialised before the window opens, so the dialog shows existing
             // alerts.
-            ChampReportAlertesDC alerteDC = new ChampReportAlertesDC(parametre, UndoRedoManager, this.GetBuilderPageDC().ElementsTableur, GetBuilderPageDC().MakeDc().Theme);
+            ChampReportAlertesDC alerteDC = new ChampReportAlertesDC(parametre, UndoRedoManager, this.GetBuilderPageDC().ElementsTableur, GetBuilderPageDC().GetConstructionDashboard().Theme);
             alerteDC.InitialiserListeAlertes();
             WindowManager.ShowWindow(new GestionAlertesWindow(alerteDC), alerteDC, true, true);
         }
@@ -1404,7 +1404,7 @@ namespace MyPage.RUI.VueModele
 
         protected override ProprietePodiumDC CreerProprietePodiumDC(ChampReportVM champReportVM)
         {
-            return new PodiumPropertiesDC(champReportVM, this, this.BuilderDC.ElementsTableur, GetBuilderPageDC().MakeDc().Theme);
+            return new PodiumPropertiesDC(champReportVM, this, this.BuilderDC.ElementsTableur, GetBuilderPageDC().GetConstructionDashboard().Theme);
         }
 
         protected override System.Windows.Controls.UserControl CreerUserControlFormatPodium()
@@ -1497,7 +1497,7 @@ namespace MyPage.RUI.VueModele
             // Waterfall is checked first. It edits its own theme rather than the chart palette.
             if (IsWaterfall)
             {
-                var proprieteWaterfall = new WaterfallColorsVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeWaterfall, GetBuilderPageDC().MakeDc().Theme, UndoRedoManager);
+                var proprieteWaterfall = new WaterfallColorsVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeWaterfall, GetBuilderPageDC().GetConstructionDashboard().Theme, UndoRedoManager);
                 WindowManager.ShowWindow(new WaterfallThemeWindow(proprieteWaterfall), proprieteWaterfall, true, true);
             }
             else
@@ -1508,12 +1508,12 @@ namespace MyPage.RUI.VueModele
                     // exists.
                     var proprieteCarteCouleurDC = new ColorScaleViewModel(GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choropleth),
                                                                           GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marker, EnumRepresentationCarte.MarkerPie),
-                                                                          GetBuilderPageDC().MakeDc().Theme, UndoRedoManager);
+                                                                          GetBuilderPageDC().GetConstructionDashboard().Theme, UndoRedoManager);
                     WindowManager.ShowWindow(new CarteThemeWindow(proprieteCarteCouleurDC), proprieteCarteCouleurDC, true, true);
                 }
                 else
                 {
-                    var proprieteGraphiqueDC = new ThemePaletteEditorVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeGraphique, GetBuilderPageDC().MakeDc().Theme, UndoRedoManager);
+                    var proprieteGraphiqueDC = new ThemePaletteEditorVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeGraphique, GetBuilderPageDC().GetConstructionDashboard().Theme, UndoRedoManager);
                     WindowManager.ShowWindow(new NuancierWindow(proprieteGraphiqueDC), proprieteGraphiqueDC, true, true);
                 }
             }
