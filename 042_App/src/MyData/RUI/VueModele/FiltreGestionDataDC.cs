@@ -102,7 +102,7 @@ namespace MyData.RUI.VueModele
             // Field filtering is enabled only when the model is not consolidated; the insertion
             // group and index computed above are handed over so the filter is placed on
             // validation.
-            var filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, FabriqueFiltreVM.CreerFiltreVM(filtre, _Manager, _UndoRedoManager, SelecteurFiltre, () => this.UpdateListesFiltresEtVerifier(), null, _Projet, true), champ, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._Owner.IsOngletFiltreHavingSelected, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, true, groupeParent, indexInsertion, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
+            var filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, FabriqueFiltreVM.CreerFiltreVM(filtre, _Manager, _UndoRedoManager, SelecteurFiltre, () => this.UpdateListesFiltresEtVerifier(), null, _Projet, true), champ, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._IsFiltreHaving, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, true, groupeParent, indexInsertion, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
             //On prévient les tables retelier que le modele patron a changé.
             if (this._Owner.ObjetBinded is ModeleConso)
             {
@@ -129,7 +129,7 @@ namespace MyData.RUI.VueModele
                         {
 
 
-                            ItemModeleDataVM itemModeleSource = this._Owner.ProjetDataDC.GetItemVM(modeleSource.Identifiant);
+                            ItemModeleDataVM itemModeleSource = this._Owner.ProjetDataDC.GetItemModeleDataVM(modeleSource.Identifiant);
                             // Icons of the source model and its tables are refreshed after
                             // loading, since loading can change their displayed state.
                             itemModeleSource.MettreAJourIconeModele();
@@ -188,7 +188,7 @@ namespace MyData.RUI.VueModele
                     var index = groupeParent.Liste.IndexOf((IFiltreBaseVM<FiltreBase>)this.SelectedFiltre);
                     // No field is preset, unlike creation, because the existing filter already
                     // carries its field.
-                    FiltreChampsVM filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, (FiltreVM)this.SelectedFiltre, null, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._Owner.IsOngletFiltreHavingSelected, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, false, groupeParent, index, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
+                    FiltreChampsVM filtreVM = new FiltreChampsVM(this._Owner.ItemModeleDataVM, (FiltreVM)this.SelectedFiltre, null, this._Owner.ProjetDataDC.GetCurrentProjetClient(), this._UndoRedoManager, this._IsFiltreHaving, this._Manager, EnumModeEdition.Filtre, this._Owner.ObjetBinded.GetTypeModele() != EnumTypeModele.Conso, true, false, groupeParent, index, this.SelecteurFiltre, this.UpdateListesFiltresEtVerifier, true);
 
                     //On prévient les tables conso que le modele patron a changé.
                     if (this._Owner.ObjetBinded is ModeleConso)
@@ -214,7 +214,7 @@ namespace MyData.RUI.VueModele
                                 }
                                 else
                                 {
-                                    var itemModeleSource = this._Owner.ProjetDataDC.GetItemVM(modeleSource.Identifiant);
+                                    var itemModeleSource = this._Owner.ProjetDataDC.GetItemModeleDataVM(modeleSource.Identifiant);
                                     itemModeleSource.MettreAJourIconeModele();
                                     itemModeleSource.MettreAJourIconesTables(false);
                                 }
@@ -234,7 +234,7 @@ namespace MyData.RUI.VueModele
         {
             var currentFiltreVM = this.SelectedFiltre;
             // Confirmation is asked only while the user preference still requests it.
-            Boolean isValid = !this._Owner.ProjetDataDC.DataDC.GetSuppressionElementParam().IsMessageSuppressionElement;
+            Boolean isValid = !this._Owner.GetPreferenceData().IsMessageSuppressionElement;
             if (!isValid)
             {
                 Boolean supprimerMessage = false;
@@ -243,7 +243,7 @@ namespace MyData.RUI.VueModele
                 // saved right away; a No answer leaves the preference unchanged.
                 if (isValid && supprimerMessage)
                 {
-                    this._Owner.ProjetDataDC.DataDC.GetSuppressionElementParam().IsMessageSuppressionElement = false;
+                    this._Owner.GetPreferenceData().IsMessageSuppressionElement = false;
                     this._Owner.ProjetDataDC.DataDC.ManagerConfigurationDataVM.GetConfigurationInterface().EnregistrerPreference();
                 }
             }
@@ -283,7 +283,7 @@ namespace MyData.RUI.VueModele
                 }
 
                 // Deselection comes last so the deleted items are no longer the current selection.
-                this.SelecteurFiltre.Deselectionner(ignorerPourChangementEditeurSQL: true);
+                this.SelecteurFiltre.Deselectionner(true);
             }
         }
 
@@ -301,7 +301,7 @@ namespace MyData.RUI.VueModele
         /// <param name="filtreVM">Filtre a supprimer</param>
         private UndoRedoBase creerSuppressionFiltreUndoRedo(IFiltreBaseVM<FiltreBase> filtreVM)
         {
-            SupprimerFiltre supprimerFiltre = new SupprimerFiltre(filtreVM, new List<IFiltreGestion>() { this }, true, null, this.GetItemModeleDataVM().GetItemModeleDataVMParent());
+            SupprimerFiltre supprimerFiltre = new SupprimerFiltre(filtreVM, new List<IFiltreGestion>() { this }, true, null, this.GetItemModeleDataVM().GetFilterUpdateAction());
             // The reset question only applies to WHERE filters; HAVING deletions never ask it.
             if (!this._IsFiltreHaving && this.ObjetBinded.CanHasToReset())
             {
@@ -328,7 +328,7 @@ namespace MyData.RUI.VueModele
 
             // Groups get identifiers from the same model-wide generator as filters, only with the
             // group default prefix.
-            return GenerateurIdentifiant.GenererIdentifiant(this._Owner.ObjetBinded, false, FiltreGroupe.IdentifiantParDefaut, true);
+            return GenerateurIdentifiant.GenererIdentifiant(this._Owner.ObjetBinded, false, MyKernel.BI.BI.Classe.FiltreGroupe.IdentifiantParDefaut, true);
         }
         protected override EnumTypeExecution GetTypeExecution()
         {

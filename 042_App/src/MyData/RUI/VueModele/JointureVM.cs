@@ -274,7 +274,7 @@ namespace MyData.RUI.VueModele
 				// The filter group is rendered as formula text, translated to the consultation
 				// language, then its field identifiers are turned into technical names.
 				var texte = new TexteFormule(GenerateurTexteFormuleFiltre.GenererTexteFormuleFiltreGroupe(this.ObjetBinded.FiltresSupp));
-				texte.SetLangueEtTraduire(this.modeleVM.GetLangueDeConsultation());
+				texte.SetLangueEtTraduire(this.modeleVM.SelecteurProprieteLangue.ObjetBinded);
 
 				return MoteurTraductionChampFormule.TraduireIdentifiantEtNom(texte, new ContainerGenerateurIdentifiantChamp(this.modeleVM.ObjetBinded), EnumSensTraductionChamp.IdentifiantVersNom, this.modeleVM.ObjetBinded.GetProjet());
 			}
@@ -317,7 +317,7 @@ namespace MyData.RUI.VueModele
 				// "B.Id".
 				var nomTable1 = this.Table1 is not null && this.Champ1 is not null && !this.ObjetBinded.IsFormule1Perso ? this.Table1.Alias + "." + this.Champ1.Nom
 																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised1, containerGenerateur, EnumSensTraductionChamp.IdentifiantVersNom, projetModele);
-				var operateur = OperateurVMHelper.GetLibellePourRUI(this.ObjetBinded.Operateur);
+				var operateur = this.ObjetBinded.Operateur.GetLibelle(true, true);
 				var nomTable2 = this.Table2 is not null && this.Champ2 is not null && !this.ObjetBinded.IsFormule2Perso ? this.Table2.Alias + "." + this.Champ2.Nom
 																																: MoteurTraductionChampFormule.TraduireIdentifiantEtNom(this.ObjetBinded.FormulePersonnalised2, containerGenerateur, EnumSensTraductionChamp.IdentifiantVersNom, projetModele);
 
@@ -341,7 +341,7 @@ namespace MyData.RUI.VueModele
 				this.OnPropertyChanged(IsExterne1Name);
 				this.OnPropertyChanged(IsExterne2Name);
 				// Lets the model view model react to the new join kind.
-				this.modeleVM.IsGeneratingJointures();
+				this.modeleVM.ActualiserJointures();
 			}
 		}
 
