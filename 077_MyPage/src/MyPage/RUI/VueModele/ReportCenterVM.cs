@@ -373,18 +373,18 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.IndicateurInfobulle;
+                    champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.InfoBulle;
                 }
             }
 
             if (listeChamps == this.ListeChampsIndicateursChoroplethe)
             {
-                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choropleth;
+                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choroplethe;
             }
 
             if (listeChamps == this.ListeChampsIndicateursMarqueur)
             {
-                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marker;
+                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marqueur;
             }
         }
 
@@ -1249,7 +1249,7 @@ namespace MyPage.RUI.VueModele
         private void NouvelIndicateurChoroplete()
         {
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choropleth;
+            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choroplethe;
             nouveauChamp.Fonction = EnumFonction.Agregation;
             NouveauChampReport(nouveauChamp, 0, null);
         }
@@ -1265,7 +1265,7 @@ namespace MyPage.RUI.VueModele
         private void NouvelIndicateurMarqueur()
         {
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marker;
+            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marqueur;
             nouveauChamp.Fonction = EnumFonction.Agregation;
             NouveauChampReport(nouveauChamp, 0, null);
         }
@@ -1287,7 +1287,7 @@ namespace MyPage.RUI.VueModele
             // GetListeChamps.
             if(this.IsTypeCarte)
             {
-                nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.IndicateurInfobulle;
+                nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.InfoBulle;
             }
             else
             {
@@ -1464,13 +1464,13 @@ namespace MyPage.RUI.VueModele
                     {
                         switch (champReportCenter.ProprieteChampCarte.RepresentationCarte)
                         {
-                            case EnumRepresentationCarte.Choropleth:
+                            case EnumRepresentationCarte.Choroplethe:
                                 return this.ListeChampsIndicateursChoroplethe;
-                            case EnumRepresentationCarte.Marker:
-                            // Marker and pie markers share the marker list.
-                            case EnumRepresentationCarte.MarkerPie:
+                            case EnumRepresentationCarte.Marqueur:
+                            // Markers and bubbles share the marker list.
+                            case EnumRepresentationCarte.Bulle:
                                 return this.ListeChampsIndicateursMarqueur;
-                            case EnumRepresentationCarte.IndicateurInfobulle:
+                            case EnumRepresentationCarte.InfoBulle:
                                 return ListeChampsIndicateursInfobulle;
                             default:
                                 throw new ArgumentOutOfRangeException(nameof(champReportCenter.ProprieteChampCarte.RepresentationCarte), champReportCenter.ProprieteChampCarte.RepresentationCarte, null);
@@ -1506,8 +1506,8 @@ namespace MyPage.RUI.VueModele
                 {
                     // Either indicator may be null here. The command is enabled when at least one
                     // exists.
-                    var proprieteCarteCouleurDC = new ColorScaleViewModel(GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choropleth),
-                                                                          GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marker, EnumRepresentationCarte.MarkerPie),
+                    var proprieteCarteCouleurDC = new ColorScaleViewModel(GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choroplethe),
+                                                                          GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marqueur, EnumRepresentationCarte.Bulle),
                                                                           GetBuilderPageDC().GetConstructionDashboard().Theme, UndoRedoManager);
                     WindowManager.ShowWindow(new CarteThemeWindow(proprieteCarteCouleurDC), proprieteCarteCouleurDC, true, true);
                 }
@@ -1527,8 +1527,8 @@ namespace MyPage.RUI.VueModele
             if (!this.IsTypeCarte)
                 return true;
 
-            return this.IsTypeCarte && ( GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choropleth) != null ||
-                                         GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marker, EnumRepresentationCarte.MarkerPie) != null);
+            return this.IsTypeCarte && ( GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choroplethe) != null ||
+                                         GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marqueur, EnumRepresentationCarte.Bulle) != null);
         }
         #endregion
 
