@@ -30,7 +30,7 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 	internal MultiReportUndoRedo(ReportCenterVM reportAvant, BuilderPageDC builderPageDc, bool backupVariables)
 		: base(reportAvant, builderPageDc, backupVariables)
 	{
-		if (_TypeReportFinal == EnumTypeReportVM.Tableau)
+		if (SuperTypeReportValues.IsTableau(_TypeReportFinal))
 		{
 			_KPIAvant = builderPageDc.ReportKPIDC.ObjetBinded;
 			// The clone is the one that receives the multi-report, so _KPIAvant stays unchanged
@@ -70,7 +70,7 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 	/// </summary>
 	protected override void AfficherMultiReportEtChangerTypeReportFinal()
 	{
-		if (_TypeReportFinal == EnumTypeReportVM.Tableau)
+		if (SuperTypeReportValues.IsTableau(_TypeReportFinal))
 		{
 			var multiReport = MultiReportDC.GetMultiReport(_SousReport, _BuilderDC.ManagerReport, _BuilderDC, true);
 			// The multi-report is typed KPI and takes the original report's name, so the slot
@@ -125,7 +125,7 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 	/// </summary>
 	protected override void AfficherReportInitial()
 	{
-		if (_TypeReportFinal == EnumTypeReportVM.Tableau)
+		if (SuperTypeReportValues.IsTableau(_TypeReportFinal))
 		{
 			var builder = (BuilderPageDC)_BuilderDC;
 			builder.ChangerObjetBinded(_KPIAvant);

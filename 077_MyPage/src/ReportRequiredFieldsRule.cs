@@ -22,11 +22,11 @@ internal sealed partial class ReportRequiredFieldsRule(ReportCenterVM reportVM) 
 
         MyException.FW.Classe.RetourAvecListErreur ret = new();
 
-        switch (GetReportCenterVM().ObjetBinded.TypeReport)
+        switch (reportVM.ObjetBinded.TypeReport)
         {
-            case EnumTypeReport._11:
+            case EnumTypeReport.KPI:
 
-                BuilderPageDC builderDC = GetReportCenterVM().GetBuilderPageDC();
+                BuilderPageDC builderDC = reportVM.GetBuilderPageDC();
 
                 // When the KPI model is null, the indicator check is skipped and only the extra
                 // rule can add an error.
@@ -34,64 +34,64 @@ internal sealed partial class ReportRequiredFieldsRule(ReportCenterVM reportVM) 
                 {
                     if (!builderDC.ReportKPIDC.ObjetBinded.ReportPrincipal.ChampCellules.Any(c => c.IsVisible))
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_KPIDoitContenirIndicateurActifVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_KPIDoitContenirIndicateurActifVisible));
                     }
                 }
 
-                if (GetReportCenterVM().GetRegleSupplementaire() != null)
+                if (reportVM.GetRegleSupplementaire() != null)
                 {
                     // The extra rule is checked again here. Its description becomes one of this
                     // rule's errors when it is not met.
-                    GetReportCenterVM().GetRegleSupplementaire().Verifier();
+                    reportVM.GetRegleSupplementaire().Verifier();
 
-                    if (!GetReportCenterVM().GetRegleSupplementaire().IsRespected)
+                    if (!reportVM.GetRegleSupplementaire().IsRespected)
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, GetReportCenterVM().GetRegleSupplementaire().Description));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, reportVM.GetRegleSupplementaire().Description));
                     }
                 }
 
                 break;
 
-            case EnumTypeReport._6:
+            case EnumTypeReport.Graphique:
 
-                if (GetReportCenterVM().IsTypeBullePoint)
+                if (reportVM.IsTypeBullePoint)
                 {
-                    if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c.IsVisible))
+                    if (!reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c.IsVisible))
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_PointDoitContenirIndicateurAbscisseActifVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_PointDoitContenirIndicateurAbscisseActifVisible));
                     }
                     else
                     {
                         // Exactly one visible abscissa indicator is allowed. Zero is already
                         // reported by the check above, so this branch catches only two or more.
-                        if (GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }) != 1)
+                        if (reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }) != 1)
                         {
-                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportPointUnChampIndicateurAbscisseVisible));
+                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportPointUnChampIndicateurAbscisseVisible));
                         }
                     }
 
-                    if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurY }))
+                    if (!reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurY }))
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_PointDoitContenirIndicateurOrdonneeActifVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_PointDoitContenirIndicateurOrdonneeActifVisible));
                     }
 
                     // The size axis is checked only for the bubble variant. The point variant
                     // needs just the abscissa and ordinate.
-                    if (GetReportCenterVM().IsTypeBulle)
+                    if (reportVM.IsTypeBulle)
                     {
-                        if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurTaille }))
+                        if (!reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurTaille }))
                         {
-                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_BulleDoitContenirIndicateurTailleActifVisible));
+                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_BulleDoitContenirIndicateurTailleActifVisible));
                         }
                     }
 
                     // A series or a granularity is enough: the error is added only when neither a
                     // visible line nor a visible column exists.
-                    if (!GetReportCenterVM().ObjetBinded.ChampLignes.OfType<ChampReportCenter>().Any(c => c.IsVisible))
+                    if (!reportVM.ObjetBinded.ChampLignes.OfType<ChampReportCenter>().Any(c => c.IsVisible))
                     {
-                        if (!GetReportCenterVM().ObjetBinded.ChampColonnes.OfType<ChampReportCenter>().Any(c => c.IsVisible))
+                        if (!reportVM.ObjetBinded.ChampColonnes.OfType<ChampReportCenter>().Any(c => c.IsVisible))
                         {
-                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportPointUnChampSerieOuGranulartieActifVisible));
+                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportPointUnChampSerieOuGranulartieActifVisible));
                         }
                     }
                 }
@@ -99,173 +99,173 @@ internal sealed partial class ReportRequiredFieldsRule(ReportCenterVM reportVM) 
                 {
                     // This runs only when at least one column plays the Indicateur role. A chart
                     // with no series column is accepted here.
-                    if (GetReportCenterVM().ObjetBinded.ChampColonnes.Count(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) > 0)
+                    if (reportVM.ObjetBinded.ChampColonnes.Count(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) > 0)
                     {
-                        if (GetReportCenterVM().ObjetBinded.ChampColonnes.Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }) != 1)
+                        if (reportVM.ObjetBinded.ChampColonnes.Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }) != 1)
                         {
-                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportGraphiqueUnChampSerieVisible));
+                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportGraphiqueUnChampSerieVisible));
                         }
                         else
                         {
                             // Reached only when exactly one visible Indicateur column exists.
                             // First and Last still look at hidden Indicateur columns too.
-                            MyBuilder.BI.BI.Classe.ChampReport champReport = GetReportCenterVM().ObjetBinded.ChampColonnes.First(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur);
+                            MyBuilder.BI.BI.Classe.ChampReport champReport = reportVM.ObjetBinded.ChampColonnes.First(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur);
 
                             // The series field must be the last Indicateur column. With columns
                             // [A, S, B] where only S is an Indicateur, First and Last both return
                             // S and the check passes. With two Indicateur columns, First and Last
                             // differ and this error is added.
-                            if (GetReportCenterVM().ObjetBinded.ChampColonnes.Last(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) != champReport)
+                            if (reportVM.ObjetBinded.ChampColonnes.Last(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) != champReport)
                             {
-                                ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportGraphiqueChampSerieVisibleDernierePosition));
+                                ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportGraphiqueChampSerieVisibleDernierePosition));
                             }
                         }
                     }
                 }
 
-                if (GetReportCenterVM().IsGraphiqueCombined)
+                if (reportVM.IsGraphiqueCombined)
                 {
-                    if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }))
+                    if (!reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }))
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_GraphiqueCombinesManqueHistogramme));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_GraphiqueCombinesManqueHistogramme));
                     }
 
                     // A line is any visible indicator that is not a histogram (Indicateur). A
                     // missing line is an error only when the graph properties exist and require at
                     // least one line to be shown. With no properties, this check is skipped.
-                    bool temp_Courbe = GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: not EnumApparitionIndicateur.Indicateur });
-                    bool temp_AuMoins1Courbe = GetReportCenterVM().ProprieteGraphiqueCenter != null && GetReportCenterVM().ProprieteGraphiqueCenter.CourbeAuMoins1CourbeDoitEtreAffiche();
+                    bool temp_Courbe = reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: not EnumApparitionIndicateur.Indicateur });
+                    bool temp_AuMoins1Courbe = reportVM.ProprieteGraphiqueCenter != null && reportVM.ProprieteGraphiqueCenter.CourbeAuMoins1CourbeDoitEtreAffiche();
 
                     if (!temp_Courbe && temp_AuMoins1Courbe)
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_GraphiqueCombinesManqueCourbe));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_GraphiqueCombinesManqueCourbe));
                     }
                 }
 
                 // Bubble and point charts check their axes above, so these general chart checks
                 // apply only to other chart types.
-                if (!GetReportCenterVM().IsTypeBullePoint)
+                if (!reportVM.IsTypeBullePoint)
                 {
                     // Only the last line field in the Indicateur role has to be visible. Earlier
                     // ones may be hidden.
-                    if (GetReportCenterVM().ObjetBinded.ChampLignes.Count(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) > 0)
+                    if (reportVM.ObjetBinded.ChampLignes.Count(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) > 0)
                     {
-                        if (!GetReportCenterVM().ObjetBinded.ChampLignes.Last(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur).IsVisible)
+                        if (!reportVM.ObjetBinded.ChampLignes.Last(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur).IsVisible)
                         {
-                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportGraphiqueDernierChampAbscisseVisible));
+                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportGraphiqueDernierChampAbscisseVisible));
                         }
                     }
 
-                    if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.Any(c => c.IsVisible))
+                    if (!reportVM.ObjetBinded.ChampIndicateurs.Any(c => c.IsVisible))
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_GraphiqueDoitContenirIndicateurActifVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_GraphiqueDoitContenirIndicateurActifVisible));
                     }
                 }
                 break;
 
-            case EnumTypeReport._5:
+            case EnumTypeReport.Camembert:
 
                 // Counts indicators whether or not they are visible. Those in the
                 // IndicateurEvolOrigin role are left out, so a pie may hold one main indicator
                 // plus any number of those.
-                if (GetReportCenterVM().ObjetBinded.ChampIndicateurs.Count(c => c.ApparitionIndicateur != EnumApparitionIndicateur.IndicateurEvolOrigin) > 1)
+                if (reportVM.ObjetBinded.ChampIndicateurs.Count(c => c.ApparitionIndicateur != EnumApparitionIndicateur.IndicateurEvolOrigin) > 1)
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportCamembertUnChampIndicateurVisible));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportCamembertUnChampIndicateurVisible));
                 }
 
                 // The category line is checked without regard to visibility, although the message
                 // speaks of an active visible field.
-                if (GetReportCenterVM().SelectedTypeReportVM == EnumTypeReportVM._27)
+                if (reportVM.SelectedTypeReportVM == EnumTypeReportVM._27)
                 {
-                    if (!GetReportCenterVM().ObjetBinded.ChampLignes.Any(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Categorie))
+                    if (!reportVM.ObjetBinded.ChampLignes.Any(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Categorie))
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_CompartimenteDoitContenirCategorieActifVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_CompartimenteDoitContenirCategorieActifVisible));
                     }
                 }
 
                 // The same general chart checks as for the other chart types, repeated for the pie
                 // branch.
-                if (!GetReportCenterVM().IsTypeBullePoint)
+                if (!reportVM.IsTypeBullePoint)
                 {
-                    if (GetReportCenterVM().ObjetBinded.ChampLignes.Count(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) > 0)
+                    if (reportVM.ObjetBinded.ChampLignes.Count(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur) > 0)
                     {
-                        if (!GetReportCenterVM().ObjetBinded.ChampLignes.Last(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur).IsVisible)
+                        if (!reportVM.ObjetBinded.ChampLignes.Last(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Indicateur).IsVisible)
                         {
-                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportGraphiqueDernierChampAbscisseVisible));
+                            ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportGraphiqueDernierChampAbscisseVisible));
                         }
                     }
 
-                    if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.Any(c => c.IsVisible))
+                    if (!reportVM.ObjetBinded.ChampIndicateurs.Any(c => c.IsVisible))
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_GraphiqueDoitContenirIndicateurActifVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_GraphiqueDoitContenirIndicateurActifVisible));
                     }
                 }
                 break;
 
-            case EnumTypeReport._3:
-            case EnumTypeReport._12:
-            case EnumTypeReport._13:
+            case EnumTypeReport.ListeDeroulante:
+            case EnumTypeReport.Liste:
+            case EnumTypeReport.SaisieLibre:
                 // The three list types share one message. The type label, lowercased and trimmed,
                 // is put into the text. This case reads _ReportVM, where the other cases go
-                // through GetReportCenterVM().
+                // through reportVM.
                 if (!_ReportVM.ObjetBinded.ChampListeDeroulantes.Any(c => c.IsVisible))
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, string.Format(MyTranslation.FW.Traduction.rs_UneXDoitContenirChampActifVisible, MyBuilder.Engine.MyEnum.TypeReportHelper.GetLibelle(GetReportCenterVM().ObjetBinded.TypeReport).ToLower().Trim())));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, string.Format(MyTranslation.FW.Traduction.rs_UneXDoitContenirChampActifVisible, MyBuilder.Engine.MyEnum.TypeReportHelper.GetLibelle(reportVM.ObjetBinded.TypeReport).ToLower().Trim())));
                 }
                 break;
 
-            case EnumTypeReport._14:
-                if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }))
+            case EnumTypeReport.Carte:
+                if (!reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }))
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_CarteDoitContenirIndicateurActifVisible));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_CarteDoitContenirIndicateurActifVisible));
                 }
 
                 // More than one visible colour (choropleth) indicator is an error. Zero is
                 // allowed, unlike the Indicateur check above.
-                if (GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurColor }) > 1)
+                if (reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurColor }) > 1)
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportCarteUnChampChoropletheVisible));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportCarteUnChampChoropletheVisible));
                 }
 
                 // The localisation flag is read from line fields only. A visible localisation
                 // column does not count.
-                if (!GetReportCenterVM().ObjetBinded.ChampLignes.Any(c => c is { IsVisible: true, ApparitionLocalisation: true }))
+                if (!reportVM.ObjetBinded.ChampLignes.Any(c => c is { IsVisible: true, ApparitionLocalisation: true }))
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_CarteDoitContenirLocalisationActifVisible));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_CarteDoitContenirLocalisationActifVisible));
                 }
                 break;
 
-            case EnumTypeReport._15:
+            case EnumTypeReport.Waterfall:
                 // The waterfall needs exactly one visible category column. "None" and "more than
                 // one" give separate messages.
-                if (!GetReportCenterVM().ObjetBinded.ChampColonnes.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Categorie }))
+                if (!reportVM.ObjetBinded.ChampColonnes.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Categorie }))
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_WaterfallDoitContenirChampColonneActifVisible));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_WaterfallDoitContenirChampColonneActifVisible));
                 }
                 else
                 {
-                    if (GetReportCenterVM().ObjetBinded.ChampColonnes.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Categorie }) > 1)
+                    if (reportVM.ObjetBinded.ChampColonnes.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Categorie }) > 1)
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportWaterfallUnChampColonneVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportWaterfallUnChampColonneVisible));
                     }
                 }
 
-                if (!GetReportCenterVM().ObjetBinded.ChampLignes.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }))
+                if (!reportVM.ObjetBinded.ChampLignes.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.Indicateur }))
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_WaterfallDoitContenirChampLigneActifVisible));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_WaterfallDoitContenirChampLigneActifVisible));
                 }
 
                 // The waterfall needs exactly one visible IndicateurY indicator, reported the same
                 // way as the category column.
-                if (!GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurY }))
+                if (!reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Any(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurY }))
                 {
-                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_WaterfallDoitContenirIndicateurActifVisible));
+                    ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_WaterfallDoitContenirIndicateurActifVisible));
                 }
                 else
                 {
-                    if (GetReportCenterVM().ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurY }) > 1)
+                    if (reportVM.ObjetBinded.ChampIndicateurs.OfType<ChampReportCenter>().Count(c => c is { IsVisible: true, ApparitionIndicateur: EnumApparitionIndicateur.IndicateurY }) > 1)
                     {
-                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(Value: false, MyTranslation.FW.Traduction.rs_ReportWaterfallUnChampIndicateurVisible));
+                        ret.Erreurs.Add(new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_ReportWaterfallUnChampIndicateurVisible));
                     }
                 }
                 break;

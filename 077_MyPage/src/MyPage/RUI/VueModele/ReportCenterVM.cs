@@ -241,7 +241,7 @@ namespace MyPage.RUI.VueModele
         {
             switch (typeReportVM)
             {
-                case EnumTypeReportVM.Kpi:
+                case EnumTypeReportVM.KPI:
                     ChangerVersKPI();
                     break;
                 case EnumTypeReportVM.GraphiqueSimple:
@@ -469,7 +469,7 @@ namespace MyPage.RUI.VueModele
             {
                 if (ListeChampsListing.Any() || HasProprieteFiltreActif())
                 {
-                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
                     // Every dialog in the kind-switch methods follows the same three-way rule. The
                     // left button cancels: the selector is put back on the current kind and no
                     // undo action is recorded. The right button goes ahead and clears the placed
@@ -488,11 +488,11 @@ namespace MyPage.RUI.VueModele
             }
             else
             {
-                if (SelectedTypeReportVM == EnumTypeReportVM.Tableau)
+                if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                 {
                     if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                     {
-                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
                         if (difference == EnumDialogResult.CloseWithLeftButton)
                         {
                             UpdateSelectedTypeReport(); return;
@@ -509,7 +509,7 @@ namespace MyPage.RUI.VueModele
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                         {
-                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
+                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
 
                             if (difference == EnumDialogResult.CloseWithLeftButton)
                             {
@@ -527,7 +527,7 @@ namespace MyPage.RUI.VueModele
                         {
                             if (ListeChampsLignes.Any() || ListeChampsIndicateursChoroplethe.Any() || ListeChampsIndicateursMarqueur.Any() || ListeChampsIndicateursInfobulle.Any() || HasProprieteFiltreActif())
                             {
-                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
+                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
 
                                 if (difference == EnumDialogResult.CloseWithLeftButton)
                                 {
@@ -545,7 +545,7 @@ namespace MyPage.RUI.VueModele
                             {
                                 if (ListeChampsLignes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                 {
-                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
 
 
                                     if (difference == EnumDialogResult.CloseWithLeftButton)
@@ -567,7 +567,7 @@ namespace MyPage.RUI.VueModele
                                 {
                                     if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any()|| HasProprieteFiltreActif())
                                     {
-                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
                                         if (difference == EnumDialogResult.CloseWithLeftButton)
                                         {
                                             UpdateSelectedTypeReport(); return;
@@ -588,7 +588,7 @@ namespace MyPage.RUI.VueModele
             // The action receives both the current kind and the target kind. Undo can then restore
             // the previous kind and whatever was cleared. AjouterEtDo records the change and
             // applies it at once.
-            var actionChangerType = GetBuilderPageDC().GetActionChangerReportType(this, this.SelectedTypeReportVM, EnumTypeReportVM.Kpi, doForceAvecVidage);
+            var actionChangerType = GetBuilderPageDC().GetActionChangerReportType(this, this.SelectedTypeReportVM, EnumTypeReportVM.KPI, doForceAvecVidage);
             base.UndoRedoManager.AjouterEtDo(actionChangerType);
         }
         #endregion
@@ -597,41 +597,41 @@ namespace MyPage.RUI.VueModele
 
         public override bool IsTypeKPICenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportCenter && this.SelectedTypeReportVM == EnumTypeReportVM.Kpi; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportCenter && this.SelectedTypeReportVM == EnumTypeReportVM.KPI; }
         }
 
         public override bool IsSousReportKPI
         {
             // True only when the report is a KPI and this exact view model is one of the page's
             // KPI sub-reports. Identity is by reference.
-            get { return this.SelectedTypeReportVM == EnumTypeReportVM.Kpi && this.ReportKPIDC.SousReports.Contains(this); }
+            get { return this.SelectedTypeReportVM == EnumTypeReportVM.KPI && this.ReportKPIDC.SousReports.Contains(this); }
         }
 
         public bool IsIndicateurPrincipalKPI
         {
             // True only when the page's main KPI report is this same instance.
-            get { return this.SelectedTypeReportVM == EnumTypeReportVM.Kpi && this.ReportKPIDC.GetReportPrincipal() == this; }
+            get { return this.SelectedTypeReportVM == EnumTypeReportVM.KPI && this.ReportKPIDC.GetReportPrincipal() == this; }
         }
 
         public bool IsReportSecondaireKPI
         {
-            get { return this.SelectedTypeReportVM == EnumTypeReportVM.Kpi && this.ReportKPIDC.ReportSecondaire == this; }
+            get { return this.SelectedTypeReportVM == EnumTypeReportVM.KPI && this.ReportKPIDC.ReportSecondaire == this; }
         }
 
         public override bool IsTypeGraphiqueCenter
         {
             // Both the bound report's type and the selected kind must agree. A kind set on a
             // report of another type gives false.
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM); }
         }
         public override bool IsTypeGraphiqueSimpleCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsGraphiqueSimple(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphiqueSimple(SelectedTypeReportVM); }
         }
 
         public override bool IsTypeGraphiqueCombinedCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsGraphiqueCombined(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphiqueCombined(SelectedTypeReportVM); }
         }
 
         public override bool IsAfficherPersonnalisationGraphiqueCenter
@@ -652,30 +652,30 @@ namespace MyPage.RUI.VueModele
         }
         public bool IsTypeGraphiqueRadarCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueRadar; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueRadar; }
         }
 
         public bool IsTypeGraphiquePyramideCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiquePyramide; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiquePyramide; }
         }
 
         public bool IsTypeGraphiqueCompartimenteCenter
         {
             // Compartment and pie both need the ReportGraphiqueCompartimente report type, unlike
             // the other chart kinds.
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphiqueCompartimente && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCompartimente; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCompartimente; }
         }
 
         public bool IsTypeGraphiqueCamembertCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphiqueCompartimente && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCamembert; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCamembert; }
         }
 
         public bool IsTypeGraphiqueAvecAxesCenter
         {
             // Charts with axes are accepted on both ReportGraphique and ReportCarte types.
-            get { return this.ObjetBinded.TypeReport.IsIn(EnumTypeReport.ReportGraphique, EnumTypeReport.ReportCarte) && SuperTypeReportValues.IsGraphiqueAvecAxes(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport.IsIn(EnumTypeReport.Graphique, EnumTypeReport.Carte) && SuperTypeReportValues.IsGraphiqueAvecAxes(SelectedTypeReportVM); }
         }
 
         public bool IsTypeGraphiqueEmpileCenter
@@ -692,7 +692,7 @@ namespace MyPage.RUI.VueModele
 
         public bool IsTypeGraphiqueHorizontalCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsGraphiqueHorizontal(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphiqueHorizontal(SelectedTypeReportVM); }
         }
 
         public bool IsModificationGraphiqueCombinedCourbeAxeSecondairePossible
@@ -740,7 +740,7 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    if (EnumTypeReportVM.Tableau.IsIn(SelectedTypeReportVM))
+                    if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
@@ -804,7 +804,7 @@ namespace MyPage.RUI.VueModele
                                 }
                                 else
                                 {
-                                    if (SelectedTypeReportVM == EnumTypeReportVM.Kpi)
+                                    if (SelectedTypeReportVM == EnumTypeReportVM.KPI)
                                     {
                                         if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                         {
@@ -872,8 +872,8 @@ namespace MyPage.RUI.VueModele
             // The new field is created as an aggregate with the secondary position. GetListeChamps
             // then sends it to the secondary list. The 0 passed is the position handed to
             // NouveauChampReport.
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurSecondaire;
             NouveauChampReport(nouveauChamp, 0, null);
         }
@@ -888,15 +888,15 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurTertiaire()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurTertiaire;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
         public override bool IsTypeSecteurAnneau
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphiqueCompartimente && SuperTypeReportValues.IsSecteurAnneau(this.SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && SuperTypeReportValues.IsSecteurAnneau(this.SelectedTypeReportVM); }
         }
 
         
@@ -941,7 +941,7 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    if (EnumTypeReportVM.Tableau.IsIn(SelectedTypeReportVM))
+                    if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
@@ -1004,7 +1004,7 @@ namespace MyPage.RUI.VueModele
                                 }
                                 else
                                 {
-                                    if (SelectedTypeReportVM == EnumTypeReportVM.Kpi)
+                                    if (SelectedTypeReportVM == EnumTypeReportVM.KPI)
                                     {
                                         if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                         {
@@ -1104,7 +1104,7 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    if (EnumTypeReportVM.Tableau.IsIn(SelectedTypeReportVM))
+                    if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
@@ -1156,7 +1156,7 @@ namespace MyPage.RUI.VueModele
                             }
                             else
                             {
-                                if (SelectedTypeReportVM == EnumTypeReportVM.Kpi)
+                                if (SelectedTypeReportVM == EnumTypeReportVM.KPI)
                                 {
                                     if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                     {
@@ -1248,9 +1248,9 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurChoroplete()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choroplethe;
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
@@ -1264,9 +1264,9 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurMarqueur()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marqueur;
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
@@ -1280,7 +1280,7 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurInfoBulle()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
 
             // A tooltip indicator is stored differently by report kind. Maps set the map
             // representation, and everything else sets the chart position. This matches
@@ -1294,7 +1294,7 @@ namespace MyPage.RUI.VueModele
                 nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurInfobulle;
             }
 
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
@@ -1311,12 +1311,12 @@ namespace MyPage.RUI.VueModele
 
         public override bool IsTypeBullePoint
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM); }
         }
 
         public override bool IsTypeBulle
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsBulle(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsBulle(SelectedTypeReportVM); }
         }
 
         #endregion
@@ -1436,7 +1436,7 @@ namespace MyPage.RUI.VueModele
 
             // Only aggregates are routed here. Any other function falls through to the base
             // lookup.
-            if (champReport.Fonction == EnumFonction.Agregation)
+            if (champReport.Fonction == EnumFonction.Indicateur)
             {
                 if (this.IsGraphiqueOuPointCenter)
                 {
