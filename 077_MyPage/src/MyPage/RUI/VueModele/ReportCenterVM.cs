@@ -248,8 +248,8 @@ namespace MyPage.RUI.VueModele
                 case EnumTypeReportVM.GraphiqueCombined:
                 case EnumTypeReportVM.GraphiqueCombinedCourbe:
                 case EnumTypeReportVM.GraphiqueCombinedAire:
-                case EnumTypeReportVM.GraphiqueRadar:
-                case EnumTypeReportVM.GraphiquePyramide:
+                case EnumTypeReportVM.Radar:
+                case EnumTypeReportVM.Pyramide:
                 case EnumTypeReportVM.GraphiqueCombinedLineaire:
                 case EnumTypeReportVM.GraphiqueCombinedPoint:
                 case EnumTypeReportVM.GraphiqueEmpile:
@@ -265,9 +265,9 @@ namespace MyPage.RUI.VueModele
                 case EnumTypeReportVM.BullePoint:
                     ChangerVersGraphique(typeReportVM);
                     break;
-                case EnumTypeReportVM.GraphiqueCamembert:
+                case EnumTypeReportVM.Camembert:
                 case EnumTypeReportVM.SecteurAnneau:
-                case EnumTypeReportVM.GraphiqueCompartimente:
+                case EnumTypeReportVM.Compartimente:
                     ChangerVersTypeGraphiqueSecteurAnneau(typeReportVM);
                     break;
                 case EnumTypeReportVM.Carte:
@@ -622,7 +622,7 @@ namespace MyPage.RUI.VueModele
         {
             // Both the bound report's type and the selected kind must agree. A kind set on a
             // report of another type gives false.
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphique(SelectedTypeReportVM); }
         }
         public override bool IsTypeGraphiqueSimpleCenter
         {
@@ -652,24 +652,24 @@ namespace MyPage.RUI.VueModele
         }
         public bool IsTypeGraphiqueRadarCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueRadar; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.Radar; }
         }
 
         public bool IsTypeGraphiquePyramideCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiquePyramide; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.Pyramide; }
         }
 
         public bool IsTypeGraphiqueCompartimenteCenter
         {
             // Compartment and pie both need the ReportGraphiqueCompartimente report type, unlike
             // the other chart kinds.
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCompartimente; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.Compartimente; }
         }
 
         public bool IsTypeGraphiqueCamembertCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCamembert; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.Camembert; }
         }
 
         public bool IsTypeGraphiqueAvecAxesCenter
@@ -757,7 +757,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else
                     {
-                        if (SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
+                        if (SuperTypeReportValues.IsGraphique(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
@@ -958,7 +958,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else
                     {
-                        if (SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
+                        if (SuperTypeReportValues.IsGraphique(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
@@ -1122,7 +1122,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else
                     {
-                        if (SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
+                        if (SuperTypeReportValues.IsGraphique(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
