@@ -87,7 +87,7 @@ internal abstract class ChampsGroupeUndoRedo<T0, T1, T2>: UndoRedoBase
                     // The field is added to the model or data work table only when no field with
                     // the same identifier is already there. This way, a redo or a field that is
                     // already present does not create a duplicate.
-                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant(champ.ObjetBinded.Identifiant) == null)
+                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant<IChampBase>(champ.ObjetBinded.Identifiant) == null)
                     {
                         this._modeleEtTableDWVM.GetModeleEtTableDW().AjouterChampBase(champ.ObjetBinded, null, -1);
                     }
@@ -95,7 +95,7 @@ internal abstract class ChampsGroupeUndoRedo<T0, T1, T2>: UndoRedoBase
                 else
                 {
                     this.AjouterChampALaPosition(i, champ);
-                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant(champ.ObjetBinded.Identifiant) == null)
+                    if (this._modeleEtTableDWVM.GetModeleEtTableDW().GetChampByIdentifiant<IChampBase>(champ.ObjetBinded.Identifiant) == null)
                     {
                         this._modeleEtTableDWVM.GetModeleEtTableDW().AjouterChampBase(champ.ObjetBinded, null, i);
                     }
@@ -107,12 +107,12 @@ internal abstract class ChampsGroupeUndoRedo<T0, T1, T2>: UndoRedoBase
                 {
                     // Inside a group, the bound list and the view model list are updated together,
                     // at the same index.
-                    this.Groupe.ObjetBinded.Liste.Add(champ.ObjetBinded);
+                    ((ChampGroupe)this.Groupe.ObjetBinded).Liste.Add(champ.ObjetBinded);
                     this.Groupe.Liste.Add(champ);
                 }
                 else
                 {
-                    this.Groupe.ObjetBinded.Liste.Insert(i, champ.ObjetBinded);
+                    ((ChampGroupe)this.Groupe.ObjetBinded).Liste.Insert(i, champ.ObjetBinded);
                     this.Groupe.Liste.Insert(i, champ);
                 }
             }
