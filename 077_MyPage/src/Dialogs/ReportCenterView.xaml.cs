@@ -17,8 +17,8 @@ namespace Dialogs
 	internal sealed partial class ReportCenterView : UserControl
 	{
 		/// <summary>
-		/// One drop target and one drag source per field list: rows accept Axe fields, columns
-		/// Split, and the three chart lists and the tooltip list Indicateur.
+		/// One drop target and one drag source per field list: rows accept Ligne fields, columns
+		/// Colonne, and the three chart lists and the tooltip list Indicateur.
 		/// </summary>
 		private DropOnListe dropperLignes;
 		private DropOnListe dropperColonnes;
@@ -56,8 +56,8 @@ namespace Dialogs
 			// first report and afterwards only re-pointed at the new report and its lists.
 			if (dropperLignes == null)
 			{
-				dropperLignes = new DropOnListe(ReportCenter(), EnumFonction.Axe, ReportCenter().ListeChampsLignes);
-				dropperColonnes = new DropOnListe(ReportCenter(), EnumFonction.Split, ReportCenter().ListeChampsColonnes);
+				dropperLignes = new DropOnListe(ReportCenter(), EnumFonction.Ligne, ReportCenter().ListeChampsLignes);
+				dropperColonnes = new DropOnListe(ReportCenter(), EnumFonction.Colonne, ReportCenter().ListeChampsColonnes);
 				dropperIndicGraphiques = new DropOnListe(ReportCenter(), EnumFonction.Indicateur, ReportCenter().ListeChampsIndicateursGraphiques);
 				dropperIndicGraphiquesSec = new DropOnListe(ReportCenter(), EnumFonction.Indicateur, ReportCenter().ListeChampsIndicateursGraphiquesSecondaires);
 				dropperIndicGraphiquesTer = new DropOnListe(ReportCenter(), EnumFonction.Indicateur, ReportCenter().ListeChampsIndicateursGraphiquesTertiaires);

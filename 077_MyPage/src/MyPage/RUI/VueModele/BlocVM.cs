@@ -446,14 +446,14 @@ namespace MyPage.RUI.VueModele
             // Autoriser and back to Heriter. Any other value throws.
             switch (valeurActuelle)
             {
-                case EnumAutorisationExport.HeriterParent:
-                    futureValeur = GetConstructionDashboard().IsExportAutorise() ? EnumAutorisationExport.Autoriser : EnumAutorisationExport.Interdire;
+                case EnumAutorisationExport.Defaut:
+                    futureValeur = GetConstructionDashboard().IsExportAutorise() ? EnumAutorisationExport.Autorised : EnumAutorisationExport.Interdit;
                     break;
-                case EnumAutorisationExport.Interdire:
-                    futureValeur = GetConstructionDashboard().IsExportAutorise() ? EnumAutorisationExport.HeriterParent : EnumAutorisationExport.Autoriser;
+                case EnumAutorisationExport.Interdit:
+                    futureValeur = GetConstructionDashboard().IsExportAutorise() ? EnumAutorisationExport.Defaut : EnumAutorisationExport.Autorised;
                     break;
-                case EnumAutorisationExport.Autoriser:
-                    futureValeur = GetConstructionDashboard().IsExportAutorise() ? EnumAutorisationExport.Interdire : EnumAutorisationExport.HeriterParent;
+                case EnumAutorisationExport.Autorised:
+                    futureValeur = GetConstructionDashboard().IsExportAutorise() ? EnumAutorisationExport.Interdit : EnumAutorisationExport.Defaut;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -614,7 +614,7 @@ namespace MyPage.RUI.VueModele
         {
             // An empty list counts as possible, which is the case whenever the assistant is
             // hidden.
-            get => _retourAvecErreursValidationAssociationImpossible.All(e => e.IsValid);
+            get => _retourAvecErreursValidationAssociationImpossible.All(e => e.IsOperationReussie);
         }
 
         private void CalculerSousReports()
@@ -635,7 +635,7 @@ namespace MyPage.RUI.VueModele
                 {
                     foreach (SousReportEsclaveVM reportEsclaveVm in SousReports)
                     {
-                        foreach (RetourAvecErreur retour in reportEsclaveVm.GetErreurs().Where(o => o.IsInvalide))
+                        foreach (RetourAvecErreur retour in reportEsclaveVm.GetErreurs().Where(o => !o.IsOperationReussie))
                         {
                             _retourAvecErreursValidationAssociationImpossible.Add(new RetourAvecErreur(false, reportEsclaveVm.Nom + " : " + retour.MessageErreur));
                         }
@@ -663,7 +663,7 @@ namespace MyPage.RUI.VueModele
                 {
                     // The list may hold valid entries, so only the invalid ones are joined into
                     // the tooltip, one per line.
-                    return string.Join(Environment.NewLine, _retourAvecErreursValidationAssociationImpossible.Where(e => e.IsInvalide).Select(e => e.MessageErreur));
+                    return string.Join(Environment.NewLine, _retourAvecErreursValidationAssociationImpossible.Where(e => !e.IsOperationReussie).Select(e => e.MessageErreur));
                 }
 
                 return null;
@@ -753,7 +753,7 @@ namespace MyPage.RUI.VueModele
         private ReportCenter? ReportMaitre()
         {
             // Only the first selected condition tile is used as the master.
-            TuileVM<ConditionVM, ReportCenter>? tuileVM = GetConstructionDashboard().ListeTuilesConditionsVM.Tuiles.FirstOrDefault(o => o.EstSelectionnee);
+            TuileVM<ConditionVM, ReportCenter>? tuileVM = GetConstructionDashboard().ListeTuilesConditionsVM.Tuiles.FirstOrDefault(o => o.IsSelected);
             return tuileVM?.ItemVM?.ObjetBinded;
         }
 
