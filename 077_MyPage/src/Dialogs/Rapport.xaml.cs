@@ -46,7 +46,7 @@ namespace Dialogs
             // also being non-null.
             if (this._ListeChampsDrop == null)
             {
-                this._ListeChampsDrop = new DropOnListe(DataContextReport, EnumFonction.CELLULE, DataContextReport.ListeChampsCellules);
+                this._ListeChampsDrop = new DropOnListe(DataContextReport, EnumFonction.Cellule, DataContextReport.ListeChampsCellules);
 
                 new DropItemsControlManager<ListViewItem>(CellulesListView, this._ListeChampsDrop);
                 this._ListeColonneChampsDragManager = FabriqueDragManager.Create(CellulesListView, DataContextReport, EnumComposant.LISTE_VIEW_ITEM);
