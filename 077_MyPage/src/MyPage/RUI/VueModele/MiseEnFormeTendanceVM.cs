@@ -44,7 +44,7 @@ public sealed class MiseEnFormeTendanceVM : VueModeleBase<MiseEnFormeTendance>
 
         List<EnumMiseEnFormeKPI> mesValeurs = EnumHelper.GetValeurs<EnumMiseEnFormeKPI>().ToList();
         SelecteurUnique<NommableValeurVM<EnumMiseEnFormeKPI>> filtreNull = new(string.Empty);
-        ApplicationMiseEnFormes = new MyObservableNommableValeurCollection<EnumMiseEnFormeKPI>(mesValeurs, x => x.Libelle(), filtreNull);
+        ApplicationMiseEnFormes = new MyObservableNommableValeurCollection<EnumMiseEnFormeKPI>(mesValeurs, x => x.GetLibelle(), filtreNull);
     }
 
     #endregion
