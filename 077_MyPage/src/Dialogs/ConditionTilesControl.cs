@@ -66,7 +66,7 @@ namespace Dialogs
             // changes only rebind them to this control.
             if (dragManager == null)
             {
-                dragManager = MyKernel.RUI.Vue.DragAndDropManager.FabriqueDragManager.Create(ListeTuiles.ListView, monDraggable, MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.Others);
+                dragManager = MyKernel.RUI.Vue.DragAndDropManager.FabriqueDragManager.Create(ListeTuiles.ListView, monDraggable, MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.Report);
                 dropManager = new MyKernel.RUI.Vue.DragAndDropManager.DropItemsControlManager<ListViewItem>(ListeTuiles.ListView, monDroppable);
                 return;
             }

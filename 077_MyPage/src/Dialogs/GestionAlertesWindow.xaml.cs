@@ -27,7 +27,7 @@ namespace Dialogs
         {
             // This runs on every DataContext change, and each run creates new drag and drop
             // managers. A context of another type passes null.
-            FabriqueDragManager.Create<MyBuilder.RUI.VueModele.AlerteVM>(this.AlertesListView, this.DataContext as ChampReportAlertesDC, EnumComposant.LIST_VIEW);
+            FabriqueDragManager.Create<MyBuilder.RUI.VueModele.AlerteVM>(this.AlertesListView, this.DataContext as ChampReportAlertesDC, EnumComposant.ListView);
 
             _ = new DropItemsControlManager<ListViewItem>(this.AlertesListView, this.DataContext as ChampReportAlertesDC);
         }

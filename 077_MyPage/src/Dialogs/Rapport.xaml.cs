@@ -49,7 +49,7 @@ namespace Dialogs
                 this._ListeChampsDrop = new DropOnListe(DataContextReport, EnumFonction.Cellule, DataContextReport.ListeChampsCellules);
 
                 new DropItemsControlManager<ListViewItem>(CellulesListView, this._ListeChampsDrop);
-                this._ListeColonneChampsDragManager = FabriqueDragManager.Create(CellulesListView, DataContextReport, EnumComposant.LISTE_VIEW_ITEM);
+                this._ListeColonneChampsDragManager = FabriqueDragManager.Create<MyBuilder.RUI.VueModele.ChampReportVM>(CellulesListView, DataContextReport, EnumComposant.ListView);
             }
             else
             {

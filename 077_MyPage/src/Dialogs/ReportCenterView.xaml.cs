@@ -72,12 +72,12 @@ namespace Dialogs
 				new DropItemsControlManager<ListViewItem>(this.TertiaryChartListView, dropperIndicGraphiquesTer);
 				new DropItemsControlManager<ListViewItem>(this.TooltipListView, dropperInfobulle);
 
-				draggerLignes = FabriqueDragManager.Create<ChampReportVM>(this.LinesListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerColonnes = FabriqueDragManager.Create<ChampReportVM>(this.ColumnsListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerIndicGraphiques = FabriqueDragManager.Create<ChampReportVM>(this.ChartListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerIndicGraphiquesSec = FabriqueDragManager.Create<ChampReportVM>(this.SecondaryChartListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerIndicGraphiquesTer = FabriqueDragManager.Create<ChampReportVM>(this.TertiaryChartListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerInfobulle = FabriqueDragManager.Create<ChampReportVM>(this.TooltipListView, ReportCenter(), EnumComposant.ReportCenter);
+				draggerLignes = FabriqueDragManager.Create<ChampReportVM>(this.LinesListView, ReportCenter(), EnumComposant.Report);
+				draggerColonnes = FabriqueDragManager.Create<ChampReportVM>(this.ColumnsListView, ReportCenter(), EnumComposant.Report);
+				draggerIndicGraphiques = FabriqueDragManager.Create<ChampReportVM>(this.ChartListView, ReportCenter(), EnumComposant.Report);
+				draggerIndicGraphiquesSec = FabriqueDragManager.Create<ChampReportVM>(this.SecondaryChartListView, ReportCenter(), EnumComposant.Report);
+				draggerIndicGraphiquesTer = FabriqueDragManager.Create<ChampReportVM>(this.TertiaryChartListView, ReportCenter(), EnumComposant.Report);
+				draggerInfobulle = FabriqueDragManager.Create<ChampReportVM>(this.TooltipListView, ReportCenter(), EnumComposant.Report);
 			}
 			else
 			{

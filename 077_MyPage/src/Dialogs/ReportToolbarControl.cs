@@ -55,7 +55,7 @@ namespace Dialogs
                 // The drop manager is not stored; it only needs to be created and attached to
                 // ListViewChamps.
                 new MyKernel.RUI.Vue.DragAndDropManager.DropItemsControlManager<ListViewItem>(ListViewChamps, dropOnListe);
-                dragManager = MyKernel.RUI.Vue.DragAndDropManager.FabriqueDragManager.Create(ListViewChamps, GetReport(), MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.Others);
+                dragManager = MyKernel.RUI.Vue.DragAndDropManager.FabriqueDragManager.Create(ListViewChamps, GetReport(), MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.Report);
                 return;
             }
 
