@@ -51,11 +51,11 @@ namespace Dialogs
 
             if (dropOnListe == null)
             {
-                dropOnListe = new MyBuilder.RUI.VueModele.DragAndDrop.DropOnListe(GetReport(), MyBuilder.Engine.MyEnum.EnumFonction.FrequenceRegle, GetReport().ListeChampsListeDeroulante);
+                dropOnListe = new MyBuilder.RUI.VueModele.DragAndDrop.DropOnListe(GetReport(), MyBuilder.Engine.MyEnum.EnumFonction.Liste, GetReport().ListeChampsListeDeroulante);
                 // The drop manager is not stored; it only needs to be created and attached to
                 // ListViewChamps.
                 new MyKernel.RUI.Vue.DragAndDropManager.DropItemsControlManager<ListViewItem>(ListViewChamps, dropOnListe);
-                dragManager = MyKernel.RUI.Vue.DragAndDropManager.FabriqueDragManager.Create(ListViewChamps, GetReport(), MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.Report);
+                dragManager = MyKernel.RUI.Vue.DragAndDropManager.FabriqueDragManager.Create<MyBuilder.RUI.VueModele.ChampReportVM>(ListViewChamps, GetReport(), MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.Report);
                 return;
             }
 
