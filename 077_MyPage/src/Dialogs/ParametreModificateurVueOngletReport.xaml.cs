@@ -69,10 +69,10 @@ namespace Dialogs
             // branch, so the else branch assumes none of them is null.
             if (this._ListeLignesDrop == null)
             {
-                this._ListeLignesDrop = new DropOnListe(DataContextReport, EnumFonction.LIGNE, DataContextReport.ListeChampsLignes);
-                this._ListeIndicateursChoroplethesDrop = new DropOnListe(DataContextReport, EnumFonction.INDICATEUR, DataContextReport.ListeChampsIndicateursChoroplethe);
-                this._ListeIndicateursMarqueursDrop = new DropOnListe(DataContextReport, EnumFonction.INDICATEUR, DataContextReport.ListeChampsIndicateursMarqueur);
-                this._ListeIndicateursInfobullesDrop = new DropOnListe(DataContextReport, EnumFonction.INDICATEUR, DataContextReport.ListeChampsIndicateursInfobulle);
+                this._ListeLignesDrop = new DropOnListe(DataContextReport, EnumFonction.Ligne, DataContextReport.ListeChampsLignes);
+                this._ListeIndicateursChoroplethesDrop = new DropOnListe(DataContextReport, EnumFonction.Indicateur, DataContextReport.ListeChampsIndicateursChoroplethe);
+                this._ListeIndicateursMarqueursDrop = new DropOnListe(DataContextReport, EnumFonction.Indicateur, DataContextReport.ListeChampsIndicateursMarqueur);
+                this._ListeIndicateursInfobullesDrop = new DropOnListe(DataContextReport, EnumFonction.Indicateur, DataContextReport.ListeChampsIndicateursInfobulle);
 
                 new DropItemsControlManager<ListViewItem>(LignesListView, this._ListeLignesDrop);
                 new DropItemsControlManager<ListViewItem>(ChoroplethListView, this._ListeIndicateursChoroplethesDrop);
