@@ -5,7 +5,6 @@ using MyBuilder.Engine.MyEnum;
 using MyKernel.RUI.Vue.DragAndDropManager;
 using MyPage.RUI.Vue.Interfaces;
 using System.Windows.Controls;
-using CandidatDeplacement = MyKernel.RUI.Vue.DragAndDropManager.CandidatDeplacement;
 using UserControl = System.Windows.Controls.UserControl;
 using DependencyPropertyChangedEventArgs = System.Windows.DependencyPropertyChangedEventArgs;
 
@@ -70,19 +69,19 @@ namespace Dialogs
             // branch, so the else branch assumes none of them is null.
             if (this._ListeLignesDrop == null)
             {
-                this._ListeLignesDrop = new DropOnListe(DataContextReport, EnumFonction.LIGNE, DataContextReport.ListeChampsLignes);
-                this._ListeIndicateursChoroplethesDrop = new DropOnListe(DataContextReport, EnumFonction.INDICATEUR, DataContextReport.ListeChampsIndicateursChoroplethe);
-                this._ListeIndicateursMarqueursDrop = new DropOnListe(DataContextReport, EnumFonction.INDICATEUR, DataContextReport.ListeChampsIndicateursMarqueur);
-                this._ListeIndicateursInfobullesDrop = new DropOnListe(DataContextReport, EnumFonction.INDICATEUR, DataContextReport.ListeChampsIndicateursInfobulle);
+                this._ListeLignesDrop = new DropOnListe(DataContextReport, EnumFonction.Ligne, DataContextReport.ListeChampsLignes);
+                this._ListeIndicateursChoroplethesDrop = new DropOnListe(DataContextReport, EnumFonction.Indicateur, DataContextReport.ListeChampsIndicateursChoroplethe);
+                this._ListeIndicateursMarqueursDrop = new DropOnListe(DataContextReport, EnumFonction.Indicateur, DataContextReport.ListeChampsIndicateursMarqueur);
+                this._ListeIndicateursInfobullesDrop = new DropOnListe(DataContextReport, EnumFonction.Indicateur, DataContextReport.ListeChampsIndicateursInfobulle);
 
                 new DropItemsControlManager<ListViewItem>(LignesListView, this._ListeLignesDrop);
                 new DropItemsControlManager<ListViewItem>(ChoroplethListView, this._ListeIndicateursChoroplethesDrop);
                 new DropItemsControlManager<ListViewItem>(MarqueurListView, this._ListeIndicateursMarqueursDrop);
                 new DropItemsControlManager<ListViewItem>(InfobulleListView, this._ListeIndicateursInfobullesDrop);
-                this._ListeColonneChampsDragManager = FabriqueDragManager.Create(LignesListView, DataContextReport, EnumComposant.LISTE_VIEW_ITEM);
-                this._ListeLigneChampsDragManager = FabriqueDragManager.Create(ChoroplethListView, DataContextReport, EnumComposant.LISTE_VIEW_ITEM);
-                this._ListeIndicateursChoroplethesDragManager = FabriqueDragManager.Create(MarqueurListView, DataContextReport, EnumComposant.LISTE_VIEW_ITEM);
-                this._ListeIndicateursMarqueursDragManager = FabriqueDragManager.Create(InfobulleListView, DataContextReport, EnumComposant.LISTE_VIEW_ITEM);
+                this._ListeColonneChampsDragManager = FabriqueDragManager.Create(LignesListView, DataContextReport, EnumComposant.ListView);
+                this._ListeLigneChampsDragManager = FabriqueDragManager.Create(ChoroplethListView, DataContextReport, EnumComposant.ListView);
+                this._ListeIndicateursChoroplethesDragManager = FabriqueDragManager.Create(MarqueurListView, DataContextReport, EnumComposant.ListView);
+                this._ListeIndicateursMarqueursDragManager = FabriqueDragManager.Create(InfobulleListView, DataContextReport, EnumComposant.ListView);
             }
             else
             {

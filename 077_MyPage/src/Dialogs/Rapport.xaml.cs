@@ -46,10 +46,10 @@ namespace Dialogs
             // also being non-null.
             if (this._ListeChampsDrop == null)
             {
-                this._ListeChampsDrop = new DropOnListe(DataContextReport, EnumFonction.CELLULE, DataContextReport.ListeChampsCellules);
+                this._ListeChampsDrop = new DropOnListe(DataContextReport, EnumFonction.Cellule, DataContextReport.ListeChampsCellules);
 
                 new DropItemsControlManager<ListViewItem>(CellulesListView, this._ListeChampsDrop);
-                this._ListeColonneChampsDragManager = FabriqueDragManager.Create(CellulesListView, DataContextReport, EnumComposant.LISTE_VIEW_ITEM);
+                this._ListeColonneChampsDragManager = FabriqueDragManager.Create<MyBuilder.RUI.VueModele.ChampReportVM>(CellulesListView, DataContextReport, EnumComposant.ListView);
             }
             else
             {

@@ -17,8 +17,8 @@ namespace Dialogs
 	internal sealed partial class ReportCenterView : UserControl
 	{
 		/// <summary>
-		/// One drop target and one drag source per field list: rows accept Axe fields, columns
-		/// Split, and the three chart lists and the tooltip list Indicateur.
+		/// One drop target and one drag source per field list: rows accept Ligne fields, columns
+		/// Colonne, and the three chart lists and the tooltip list Indicateur.
 		/// </summary>
 		private DropOnListe dropperLignes;
 		private DropOnListe dropperColonnes;
@@ -56,8 +56,8 @@ namespace Dialogs
 			// first report and afterwards only re-pointed at the new report and its lists.
 			if (dropperLignes == null)
 			{
-				dropperLignes = new DropOnListe(ReportCenter(), EnumFonction.Axe, ReportCenter().ListeChampsLignes);
-				dropperColonnes = new DropOnListe(ReportCenter(), EnumFonction.Split, ReportCenter().ListeChampsColonnes);
+				dropperLignes = new DropOnListe(ReportCenter(), EnumFonction.Ligne, ReportCenter().ListeChampsLignes);
+				dropperColonnes = new DropOnListe(ReportCenter(), EnumFonction.Colonne, ReportCenter().ListeChampsColonnes);
 				dropperIndicGraphiques = new DropOnListe(ReportCenter(), EnumFonction.Indicateur, ReportCenter().ListeChampsIndicateursGraphiques);
 				dropperIndicGraphiquesSec = new DropOnListe(ReportCenter(), EnumFonction.Indicateur, ReportCenter().ListeChampsIndicateursGraphiquesSecondaires);
 				dropperIndicGraphiquesTer = new DropOnListe(ReportCenter(), EnumFonction.Indicateur, ReportCenter().ListeChampsIndicateursGraphiquesTertiaires);
@@ -72,12 +72,12 @@ namespace Dialogs
 				new DropItemsControlManager<ListViewItem>(this.TertiaryChartListView, dropperIndicGraphiquesTer);
 				new DropItemsControlManager<ListViewItem>(this.TooltipListView, dropperInfobulle);
 
-				draggerLignes = FabriqueDragManager.Create<ChampReportVM>(this.LinesListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerColonnes = FabriqueDragManager.Create<ChampReportVM>(this.ColumnsListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerIndicGraphiques = FabriqueDragManager.Create<ChampReportVM>(this.ChartListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerIndicGraphiquesSec = FabriqueDragManager.Create<ChampReportVM>(this.SecondaryChartListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerIndicGraphiquesTer = FabriqueDragManager.Create<ChampReportVM>(this.TertiaryChartListView, ReportCenter(), EnumComposant.ReportCenter);
-				draggerInfobulle = FabriqueDragManager.Create<ChampReportVM>(this.TooltipListView, ReportCenter(), EnumComposant.ReportCenter);
+				draggerLignes = FabriqueDragManager.Create<ChampReportVM>(this.LinesListView, ReportCenter(), EnumComposant.Report);
+				draggerColonnes = FabriqueDragManager.Create<ChampReportVM>(this.ColumnsListView, ReportCenter(), EnumComposant.Report);
+				draggerIndicGraphiques = FabriqueDragManager.Create<ChampReportVM>(this.ChartListView, ReportCenter(), EnumComposant.Report);
+				draggerIndicGraphiquesSec = FabriqueDragManager.Create<ChampReportVM>(this.SecondaryChartListView, ReportCenter(), EnumComposant.Report);
+				draggerIndicGraphiquesTer = FabriqueDragManager.Create<ChampReportVM>(this.TertiaryChartListView, ReportCenter(), EnumComposant.Report);
+				draggerInfobulle = FabriqueDragManager.Create<ChampReportVM>(this.TooltipListView, ReportCenter(), EnumComposant.Report);
 			}
 			else
 			{

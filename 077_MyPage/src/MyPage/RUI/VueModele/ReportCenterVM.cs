@@ -81,7 +81,7 @@ namespace MyPage.RUI.VueModele
         {
             // The dashboard filter manager is created before the dashboard filters are refreshed
             // below, because FiltreDashboard returns this field.
-            _filtreGestionDashboardDC = new FiltreGestionDashboardDC(this.GetReportCenter(), builderPageDC.GetProjet(), undoRedoManager);
+            _filtreGestionDashboardDC = new FiltreGestionDashboardDC(this.GetReportCenter(), builderPageDC.GetConstructionDashboard().Conditions, undoRedoManager);
             // The refresh runs only when a published model is already selected. Later model
             // selections refresh it through IsSelectionModeleValide.
             if (base.SelectedModelePubliedVM != null)
@@ -91,7 +91,7 @@ namespace MyPage.RUI.VueModele
 
             // The graphic properties get the current report kind at construction time. Later kind
             // changes reach them through OnTypeReportChanged in SetTypeReportEtProprietes.
-            _proprieteGraphiqueCenterVM = new ProprieteGraphiqueCenterVM(this.GetReportCenter().ProprieteGraphiqueCenter, builderPageDC.MakeDc().Theme, undoRedoManager, this.SelectedTypeReportVM, base.RegleChampsNecessaires);
+            _proprieteGraphiqueCenterVM = new ProprieteGraphiqueCenterVM(this.GetReportCenter().ProprieteGraphiqueCenter, builderPageDC.GetConstructionDashboard().Theme, undoRedoManager, this.SelectedTypeReportVM, base.RegleChampsNecessaires);
             // The target-value rule of the graphic properties joins this report's rule list. It is
             // checked with the report's own rules.
             Regles.Add(ProprieteGraphiqueCenter.RegleValeurCible);
@@ -102,7 +102,7 @@ namespace MyPage.RUI.VueModele
             // Calling the getter first would add a null entry.
             _regleSupplementaire = new ReportKpiRule(this);
             Regles.Add(GetRegleSupplementaire());
-            _tendanceKPIVM = new TendanceKPIVM(base.RegleChampsNecessaires, reportCenter.TendanceKPI, builderPageDC.MakeDc().Theme, undoRedoManager);
+            _tendanceKPIVM = new TendanceKPIVM(base.RegleChampsNecessaires, reportCenter.TendanceKPI, builderPageDC.GetConstructionDashboard().Theme, undoRedoManager);
 
             _proprieteCarteVM = new ProprieteCarteVM(this, undoRedoManager);
             _proprietesConditionVM = new ProprietesConditionVM(this, undoRedoManager, GetBuilderPageDC().ElementsTableur);
@@ -112,7 +112,7 @@ namespace MyPage.RUI.VueModele
             Regles.AddRange(ProprietesConditionVM.Regles);
             // The map rule takes a delegate rather than the report itself. Each check therefore
             // reads the report bound at that moment.
-            _regleCarte = new RegleReportCarte(ReportCenterBinded, GetBuilderPageDC().MakeDc());
+            _regleCarte = new RegleReportCarte(ReportCenterBinded, GetBuilderPageDC().GetConstructionDashboard());
             // The map rule is checked once here, so its state is valid before the first change.
             // MettreAJourProprietesCarteCenter runs the check again after map settings change.
             _regleCarte.Verifier();
@@ -132,7 +132,7 @@ namespace MyPage.RUI.VueModele
             Action<string, string> titreFormuleValueChanged = SetTitreReportChangeHistorique;
             // Condition report names are passed as reserved references. A title formula can then
             // refer to them without clashing with field identifiers.
-            List<string> nomConditions = builderPageDC.MakeDc().Conditions.Select(r => r.NomReport).ToList();
+            List<string> nomConditions = builderPageDC.GetConstructionDashboard().Conditions.Select(r => r.NomReport).ToList();
             var titreFormuleCenterDC = new FormuleLightDC(this.ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.GetConstanteEtChamp,
                                                            new ContainerGenerateurIdentifiantChamp(this.ObjetBinded), this.ObjetBinded.GetProjet(),
                                                            GetListeChampsRupture, titreFormuleValueChanged, displayRapport: true, enableRuleController: null, reservedReferences: nomConditions);
@@ -142,7 +142,7 @@ namespace MyPage.RUI.VueModele
 
             // FormatTitreReportVM is set through its property, so bindings receive a change
             // notification. A null is passed as the last argument.
-            this.FormatTitreReportVM = new FormatTitreVM(this.GetReportCenter().FormatTitre, GetBuilderPageDC().MakeDc().Theme, GetBuilderPageDC().UndoRedoManager, null);
+            this.FormatTitreReportVM = new FormatTitreVM(this.GetReportCenter().FormatTitre, GetBuilderPageDC().GetConstructionDashboard().Theme, GetBuilderPageDC().UndoRedoManager, null);
         }
 
 
@@ -241,15 +241,15 @@ namespace MyPage.RUI.VueModele
         {
             switch (typeReportVM)
             {
-                case EnumTypeReportVM.Kpi:
+                case EnumTypeReportVM.KPI:
                     ChangerVersKPI();
                     break;
                 case EnumTypeReportVM.GraphiqueSimple:
                 case EnumTypeReportVM.GraphiqueCombined:
                 case EnumTypeReportVM.GraphiqueCombinedCourbe:
                 case EnumTypeReportVM.GraphiqueCombinedAire:
-                case EnumTypeReportVM.GraphiqueRadar:
-                case EnumTypeReportVM.GraphiquePyramide:
+                case EnumTypeReportVM.Radar:
+                case EnumTypeReportVM.Pyramide:
                 case EnumTypeReportVM.GraphiqueCombinedLineaire:
                 case EnumTypeReportVM.GraphiqueCombinedPoint:
                 case EnumTypeReportVM.GraphiqueEmpile:
@@ -265,9 +265,9 @@ namespace MyPage.RUI.VueModele
                 case EnumTypeReportVM.BullePoint:
                     ChangerVersGraphique(typeReportVM);
                     break;
-                case EnumTypeReportVM.GraphiqueCamembert:
+                case EnumTypeReportVM.Camembert:
                 case EnumTypeReportVM.SecteurAnneau:
-                case EnumTypeReportVM.GraphiqueCompartimente:
+                case EnumTypeReportVM.Compartimente:
                     ChangerVersTypeGraphiqueSecteurAnneau(typeReportVM);
                     break;
                 case EnumTypeReportVM.Carte:
@@ -373,18 +373,18 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.IndicateurInfobulle;
+                    champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.InfoBulle;
                 }
             }
 
             if (listeChamps == this.ListeChampsIndicateursChoroplethe)
             {
-                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choropleth;
+                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choroplethe;
             }
 
             if (listeChamps == this.ListeChampsIndicateursMarqueur)
             {
-                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marker;
+                champCenter.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marqueur;
             }
         }
 
@@ -469,7 +469,7 @@ namespace MyPage.RUI.VueModele
             {
                 if (ListeChampsListing.Any() || HasProprieteFiltreActif())
                 {
-                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
                     // Every dialog in the kind-switch methods follows the same three-way rule. The
                     // left button cancels: the selector is put back on the current kind and no
                     // undo action is recorded. The right button goes ahead and clears the placed
@@ -488,11 +488,11 @@ namespace MyPage.RUI.VueModele
             }
             else
             {
-                if (SelectedTypeReportVM == EnumTypeReportVM.Tableau)
+                if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                 {
                     if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                     {
-                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
                         if (difference == EnumDialogResult.CloseWithLeftButton)
                         {
                             UpdateSelectedTypeReport(); return;
@@ -509,7 +509,7 @@ namespace MyPage.RUI.VueModele
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                         {
-                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
+                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
 
                             if (difference == EnumDialogResult.CloseWithLeftButton)
                             {
@@ -527,7 +527,7 @@ namespace MyPage.RUI.VueModele
                         {
                             if (ListeChampsLignes.Any() || ListeChampsIndicateursChoroplethe.Any() || ListeChampsIndicateursMarqueur.Any() || ListeChampsIndicateursInfobulle.Any() || HasProprieteFiltreActif())
                             {
-                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
+                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
 
                                 if (difference == EnumDialogResult.CloseWithLeftButton)
                                 {
@@ -545,7 +545,7 @@ namespace MyPage.RUI.VueModele
                             {
                                 if (ListeChampsLignes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                 {
-                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
 
 
                                     if (difference == EnumDialogResult.CloseWithLeftButton)
@@ -567,7 +567,7 @@ namespace MyPage.RUI.VueModele
                                 {
                                     if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any()|| HasProprieteFiltreActif())
                                     {
-                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.Kpi.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
                                         if (difference == EnumDialogResult.CloseWithLeftButton)
                                         {
                                             UpdateSelectedTypeReport(); return;
@@ -588,7 +588,7 @@ namespace MyPage.RUI.VueModele
             // The action receives both the current kind and the target kind. Undo can then restore
             // the previous kind and whatever was cleared. AjouterEtDo records the change and
             // applies it at once.
-            var actionChangerType = GetBuilderPageDC().GetActionChangerReportType(this, this.SelectedTypeReportVM, EnumTypeReportVM.Kpi, doForceAvecVidage);
+            var actionChangerType = GetBuilderPageDC().GetActionChangerReportType(this, this.SelectedTypeReportVM, EnumTypeReportVM.KPI, doForceAvecVidage);
             base.UndoRedoManager.AjouterEtDo(actionChangerType);
         }
         #endregion
@@ -597,41 +597,41 @@ namespace MyPage.RUI.VueModele
 
         public override bool IsTypeKPICenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportCenter && this.SelectedTypeReportVM == EnumTypeReportVM.Kpi; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportCenter && this.SelectedTypeReportVM == EnumTypeReportVM.KPI; }
         }
 
         public override bool IsSousReportKPI
         {
             // True only when the report is a KPI and this exact view model is one of the page's
             // KPI sub-reports. Identity is by reference.
-            get { return this.SelectedTypeReportVM == EnumTypeReportVM.Kpi && this.ReportKPIDC.SousReports.Contains(this); }
+            get { return this.SelectedTypeReportVM == EnumTypeReportVM.KPI && this.ReportKPIDC.SousReports.Contains(this); }
         }
 
         public bool IsIndicateurPrincipalKPI
         {
             // True only when the page's main KPI report is this same instance.
-            get { return this.SelectedTypeReportVM == EnumTypeReportVM.Kpi && this.ReportKPIDC.GetReportPrincipal() == this; }
+            get { return this.SelectedTypeReportVM == EnumTypeReportVM.KPI && this.ReportKPIDC.GetReportPrincipal() == this; }
         }
 
         public bool IsReportSecondaireKPI
         {
-            get { return this.SelectedTypeReportVM == EnumTypeReportVM.Kpi && this.ReportKPIDC.ReportSecondaire == this; }
+            get { return this.SelectedTypeReportVM == EnumTypeReportVM.KPI && this.ReportKPIDC.ReportSecondaire == this; }
         }
 
         public override bool IsTypeGraphiqueCenter
         {
             // Both the bound report's type and the selected kind must agree. A kind set on a
             // report of another type gives false.
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphique(SelectedTypeReportVM); }
         }
         public override bool IsTypeGraphiqueSimpleCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsGraphiqueSimple(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphiqueSimple(SelectedTypeReportVM); }
         }
 
         public override bool IsTypeGraphiqueCombinedCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsGraphiqueCombined(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphiqueCombined(SelectedTypeReportVM); }
         }
 
         public override bool IsAfficherPersonnalisationGraphiqueCenter
@@ -652,30 +652,30 @@ namespace MyPage.RUI.VueModele
         }
         public bool IsTypeGraphiqueRadarCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueRadar; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.Radar; }
         }
 
         public bool IsTypeGraphiquePyramideCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiquePyramide; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && this.SelectedTypeReportVM == EnumTypeReportVM.Pyramide; }
         }
 
         public bool IsTypeGraphiqueCompartimenteCenter
         {
             // Compartment and pie both need the ReportGraphiqueCompartimente report type, unlike
             // the other chart kinds.
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphiqueCompartimente && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCompartimente; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.Compartimente; }
         }
 
         public bool IsTypeGraphiqueCamembertCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphiqueCompartimente && this.SelectedTypeReportVM == EnumTypeReportVM.GraphiqueCamembert; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && this.SelectedTypeReportVM == EnumTypeReportVM.Camembert; }
         }
 
         public bool IsTypeGraphiqueAvecAxesCenter
         {
             // Charts with axes are accepted on both ReportGraphique and ReportCarte types.
-            get { return this.ObjetBinded.TypeReport.IsIn(EnumTypeReport.ReportGraphique, EnumTypeReport.ReportCarte) && SuperTypeReportValues.IsGraphiqueAvecAxes(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport.IsIn(EnumTypeReport.Graphique, EnumTypeReport.Carte) && SuperTypeReportValues.IsGraphiqueAvecAxes(SelectedTypeReportVM); }
         }
 
         public bool IsTypeGraphiqueEmpileCenter
@@ -692,7 +692,7 @@ namespace MyPage.RUI.VueModele
 
         public bool IsTypeGraphiqueHorizontalCenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsGraphiqueHorizontal(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsGraphiqueHorizontal(SelectedTypeReportVM); }
         }
 
         public bool IsModificationGraphiqueCombinedCourbeAxeSecondairePossible
@@ -740,7 +740,7 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    if (EnumTypeReportVM.Tableau.IsIn(SelectedTypeReportVM))
+                    if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
@@ -757,7 +757,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else
                     {
-                        if (SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
+                        if (SuperTypeReportValues.IsGraphique(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
@@ -804,7 +804,7 @@ namespace MyPage.RUI.VueModele
                                 }
                                 else
                                 {
-                                    if (SelectedTypeReportVM == EnumTypeReportVM.Kpi)
+                                    if (SelectedTypeReportVM == EnumTypeReportVM.KPI)
                                     {
                                         if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                         {
@@ -872,8 +872,8 @@ namespace MyPage.RUI.VueModele
             // The new field is created as an aggregate with the secondary position. GetListeChamps
             // then sends it to the secondary list. The 0 passed is the position handed to
             // NouveauChampReport.
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurSecondaire;
             NouveauChampReport(nouveauChamp, 0, null);
         }
@@ -888,15 +888,15 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurTertiaire()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurTertiaire;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
         public override bool IsTypeSecteurAnneau
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphiqueCompartimente && SuperTypeReportValues.IsSecteurAnneau(this.SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Camembert && SuperTypeReportValues.IsSecteurAnneau(this.SelectedTypeReportVM); }
         }
 
         
@@ -941,7 +941,7 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    if (EnumTypeReportVM.Tableau.IsIn(SelectedTypeReportVM))
+                    if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
@@ -958,7 +958,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else
                     {
-                        if (SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
+                        if (SuperTypeReportValues.IsGraphique(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
@@ -1004,7 +1004,7 @@ namespace MyPage.RUI.VueModele
                                 }
                                 else
                                 {
-                                    if (SelectedTypeReportVM == EnumTypeReportVM.Kpi)
+                                    if (SelectedTypeReportVM == EnumTypeReportVM.KPI)
                                     {
                                         if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                         {
@@ -1104,7 +1104,7 @@ namespace MyPage.RUI.VueModele
                 }
                 else
                 {
-                    if (EnumTypeReportVM.Tableau.IsIn(SelectedTypeReportVM))
+                    if (SuperTypeReportValues.IsTableau(SelectedTypeReportVM))
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
@@ -1122,7 +1122,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else
                     {
-                        if (SuperTypeReportValues.GetTypeReportVM(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
+                        if (SuperTypeReportValues.IsGraphique(SelectedTypeReportVM) || SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM))
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
@@ -1156,7 +1156,7 @@ namespace MyPage.RUI.VueModele
                             }
                             else
                             {
-                                if (SelectedTypeReportVM == EnumTypeReportVM.Kpi)
+                                if (SelectedTypeReportVM == EnumTypeReportVM.KPI)
                                 {
                                     if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                     {
@@ -1248,9 +1248,9 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurChoroplete()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choropleth;
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
+            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choroplethe;
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
@@ -1264,9 +1264,9 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurMarqueur()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
-            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marker;
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
+            nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marqueur;
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
@@ -1280,21 +1280,21 @@ namespace MyPage.RUI.VueModele
 
         private void NouvelIndicateurInfoBulle()
         {
-            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.ChampReport);
+            var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
 
             // A tooltip indicator is stored differently by report kind. Maps set the map
             // representation, and everything else sets the chart position. This matches
             // GetListeChamps.
             if(this.IsTypeCarte)
             {
-                nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.IndicateurInfobulle;
+                nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.InfoBulle;
             }
             else
             {
                 nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurInfobulle;
             }
 
-            nouveauChamp.Fonction = EnumFonction.Agregation;
+            nouveauChamp.Fonction = EnumFonction.Indicateur;
             NouveauChampReport(nouveauChamp, 0, null);
         }
 
@@ -1311,12 +1311,12 @@ namespace MyPage.RUI.VueModele
 
         public override bool IsTypeBullePoint
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsBullePoint(SelectedTypeReportVM); }
         }
 
         public override bool IsTypeBulle
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportGraphique && SuperTypeReportValues.IsBulle(SelectedTypeReportVM); }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.Graphique && SuperTypeReportValues.IsBulle(SelectedTypeReportVM); }
         }
 
         #endregion
@@ -1396,7 +1396,7 @@ namespace MyPage.RUI.VueModele
         {
             // The alert list is initialised before the window opens, so the dialog shows existing
             // alerts.
-            ChampReportAlertesDC alerteDC = new ChampReportAlertesDC(parametre, UndoRedoManager, this.GetBuilderPageDC().ElementsTableur, GetBuilderPageDC().MakeDc().Theme);
+            ChampReportAlertesDC alerteDC = new ChampReportAlertesDC(parametre, UndoRedoManager, this.GetBuilderPageDC().ElementsTableur, GetBuilderPageDC().GetConstructionDashboard().Theme);
             alerteDC.InitialiserListeAlertes();
             WindowManager.ShowWindow(new GestionAlertesWindow(alerteDC), alerteDC, true, true);
         }
@@ -1404,7 +1404,7 @@ namespace MyPage.RUI.VueModele
 
         protected override ProprietePodiumDC CreerProprietePodiumDC(ChampReportVM champReportVM)
         {
-            return new PodiumPropertiesDC(champReportVM, this, this.BuilderDC.ElementsTableur, GetBuilderPageDC().MakeDc().Theme);
+            return new PodiumPropertiesDC(champReportVM, this, this.BuilderDC.ElementsTableur, GetBuilderPageDC().GetConstructionDashboard().Theme);
         }
 
         protected override System.Windows.Controls.UserControl CreerUserControlFormatPodium()
@@ -1436,7 +1436,7 @@ namespace MyPage.RUI.VueModele
 
             // Only aggregates are routed here. Any other function falls through to the base
             // lookup.
-            if (champReport.Fonction == EnumFonction.Agregation)
+            if (champReport.Fonction == EnumFonction.Indicateur)
             {
                 if (this.IsGraphiqueOuPointCenter)
                 {
@@ -1464,13 +1464,13 @@ namespace MyPage.RUI.VueModele
                     {
                         switch (champReportCenter.ProprieteChampCarte.RepresentationCarte)
                         {
-                            case EnumRepresentationCarte.Choropleth:
+                            case EnumRepresentationCarte.Choroplethe:
                                 return this.ListeChampsIndicateursChoroplethe;
-                            case EnumRepresentationCarte.Marker:
-                            // Marker and pie markers share the marker list.
-                            case EnumRepresentationCarte.MarkerPie:
+                            case EnumRepresentationCarte.Marqueur:
+                            // Markers and bubbles share the marker list.
+                            case EnumRepresentationCarte.Bulle:
                                 return this.ListeChampsIndicateursMarqueur;
-                            case EnumRepresentationCarte.IndicateurInfobulle:
+                            case EnumRepresentationCarte.InfoBulle:
                                 return ListeChampsIndicateursInfobulle;
                             default:
                                 throw new ArgumentOutOfRangeException(nameof(champReportCenter.ProprieteChampCarte.RepresentationCarte), champReportCenter.ProprieteChampCarte.RepresentationCarte, null);
@@ -1497,7 +1497,7 @@ namespace MyPage.RUI.VueModele
             // Waterfall is checked first. It edits its own theme rather than the chart palette.
             if (IsWaterfall)
             {
-                var proprieteWaterfall = new WaterfallColorsVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeWaterfall, GetBuilderPageDC().MakeDc().Theme, UndoRedoManager);
+                var proprieteWaterfall = new WaterfallColorsVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeWaterfall, GetBuilderPageDC().GetConstructionDashboard().Theme, UndoRedoManager);
                 WindowManager.ShowWindow(new WaterfallThemeWindow(proprieteWaterfall), proprieteWaterfall, true, true);
             }
             else
@@ -1506,14 +1506,14 @@ namespace MyPage.RUI.VueModele
                 {
                     // Either indicator may be null here. The command is enabled when at least one
                     // exists.
-                    var proprieteCarteCouleurDC = new ColorScaleViewModel(GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choropleth),
-                                                                          GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marker, EnumRepresentationCarte.MarkerPie),
-                                                                          GetBuilderPageDC().MakeDc().Theme, UndoRedoManager);
+                    var proprieteCarteCouleurDC = new ColorScaleViewModel(GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choroplethe),
+                                                                          GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marqueur, EnumRepresentationCarte.Bulle),
+                                                                          GetBuilderPageDC().GetConstructionDashboard().Theme, UndoRedoManager);
                     WindowManager.ShowWindow(new CarteThemeWindow(proprieteCarteCouleurDC), proprieteCarteCouleurDC, true, true);
                 }
                 else
                 {
-                    var proprieteGraphiqueDC = new ThemePaletteEditorVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeGraphique, GetBuilderPageDC().MakeDc().Theme, UndoRedoManager);
+                    var proprieteGraphiqueDC = new ThemePaletteEditorVM(ProprieteGraphiqueCenter.ObjetBinded.ThemeGraphique, GetBuilderPageDC().GetConstructionDashboard().Theme, UndoRedoManager);
                     WindowManager.ShowWindow(new NuancierWindow(proprieteGraphiqueDC), proprieteGraphiqueDC, true, true);
                 }
             }
@@ -1527,8 +1527,8 @@ namespace MyPage.RUI.VueModele
             if (!this.IsTypeCarte)
                 return true;
 
-            return this.IsTypeCarte && ( GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choropleth) != null ||
-                                         GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marker, EnumRepresentationCarte.MarkerPie) != null);
+            return this.IsTypeCarte && ( GetChampIndicateurByRepresentation(EnumRepresentationCarte.Choroplethe) != null ||
+                                         GetChampIndicateurByRepresentation(EnumRepresentationCarte.Marqueur, EnumRepresentationCarte.Bulle) != null);
         }
         #endregion
 
