@@ -14,5 +14,7 @@ public enum EnumComposant
     CP_EnteteLigne,
     Listing,
     Report,
-    TableSousTotal
+    TableSousTotal,
+    Centre,
+    ConstructionDashboard
 }

@@ -11,4 +11,7 @@ public enum EnumEtatVisualisationGeneral
     VueLicencesComptes,
     Projet,
     Diffusions,
+    Accueil,
+    Affichage,
+    Verrouille,
 }
