@@ -42,7 +42,7 @@ internal sealed class DashboardAddUndoRedo : MyKernel.RUI.UndoRedo.UndoRedoBase
                 dashboardBaseVM.Droit.DroitUtilisateursBase.Remove(utilisateurLogged.Identifiant);
             }
 
-            dashboardBaseVM.Droit.DroitUtilisateursBase.Add(new ItemDroitUtilisateurBase(utilisateurLogged, EnumDroit.Administration));
+            dashboardBaseVM.Droit.DroitUtilisateursBase.Add(new ItemDroitUtilisateurBase(utilisateurLogged, EnumDroit.Proprietaire));
         }
     }
 

@@ -166,7 +166,7 @@ internal class EditReportUndo : UndoRedoBase
 
         // List boxes take part in neither condition links nor master-detail links, so no link
         // lists are built for them.
-        if (_ancienReport.TypeReport != EnumTypeReport.Listbox)
+        if (_ancienReport.TypeReport != EnumTypeReport.ListeDeroulante)
         {             
             _listeConditionsARetirer = _blocVM.GetConstructionDashboard().ObjetBinded
                 .GetConditionsOfReport((ReportCenter) _ancienReport).ToList();
@@ -179,7 +179,7 @@ internal class EditReportUndo : UndoRedoBase
                     : null);
         }
 
-        if (_nouveauReport.TypeReport != EnumTypeReport.Listbox)
+        if (_nouveauReport.TypeReport != EnumTypeReport.ListeDeroulante)
         {              
 
             // Conditions of the new report are read as currently checked, unlike the old report,
@@ -189,8 +189,8 @@ internal class EditReportUndo : UndoRedoBase
             _maitreDetailAAjouter = (_ongletVM != null
                 ? MaitreDetailHelper.GetMaitresDuReport
                     (_ongletVM.ObjetBinded, (ReportCenter) _nouveauReport).Where(e =>
-                        e.rapportAssocie.TypeReport == EnumTypeReport.Listbox &&
-                        e.maitre.TypeReport != EnumTypeReport.Listbox)
+                        e.rapportAssocie.TypeReport == EnumTypeReport.ListeDeroulante &&
+                        e.maitre.TypeReport != EnumTypeReport.ListeDeroulante)
                     .ToList()
                 : null);
 
@@ -214,7 +214,7 @@ internal class EditReportUndo : UndoRedoBase
         // report.
         _blocVM.SetReport(_nouveauReport);
 
-        if (_nouveauReport.TypeReport != EnumTypeReport.Listbox)
+        if (_nouveauReport.TypeReport != EnumTypeReport.ListeDeroulante)
         {
             if (_listeConditionsARetirer != null)
             {
@@ -243,7 +243,7 @@ internal class EditReportUndo : UndoRedoBase
     {
         // UnDo reverses Do: the new links are removed first, then the old ones are restored.
         _blocVM.SetReport(_ancienReport);
-        if (_ancienReport.TypeReport != EnumTypeReport.Listbox)
+        if (_ancienReport.TypeReport != EnumTypeReport.ListeDeroulante)
         {
             if (_listeConditionsAAjouter != null)
             {

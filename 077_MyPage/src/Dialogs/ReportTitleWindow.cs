@@ -55,7 +55,7 @@ namespace Dialogs
 			SetHtmlTexte(reportTexte.HTML);
 			// The rule is created before content-change events are wired, so the first check runs
 			// against the loaded HTML and an oversized report opens with saving already blocked.
-			regleTaille = new RegleLambda(VerifierTaille, EnumRegleIcone.Rouge);
+			regleTaille = new RegleLambda(VerifierTaille, EnumRegleIcone.WarningTrianglePleinRouge);
 			RegleTaille.Verifier();
 			// Every edit re-runs the size check, which keeps OkCommand's availability current as
 			// the user types.

@@ -37,7 +37,7 @@ public sealed class BlocMobileVM(Bloc bloc, ISelecteur selecteur) : SelectedBase
     {
         ReportCenter reportCenter =>
             SuperTypeReportValues.GetTypeReportVM(reportCenter),
-        ReportTexte => EnumTypeReportVM.ReportTexte,
+        ReportTexte => EnumTypeReportVM.Titre,
         _ => null
     };
     /// <summary>

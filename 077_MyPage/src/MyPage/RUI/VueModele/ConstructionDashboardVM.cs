@@ -63,7 +63,7 @@ namespace MyPage.RUI.VueModele
             m_ListeTuilesConditionsVM = new ListeTuileVM<ConditionVM, ReportCenter>(DashboardVM.ObjetBinded.Conditions, GetRetourConditionVM, UndoRedoService);
             ListeTuilesConditionsVM.SelecteurUnique.SelectionChanged += SelecteurConditions_SelectionChanged;
             ListeTuilesConditionsVM.LibelleAjouter = Traduction.rs_Ajouter;
-            ListeTuilesConditionsVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajouter, AjouterConditionCanExecute, AjouterConditionExecute));
+            ListeTuilesConditionsVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajout, AjouterConditionCanExecute, AjouterConditionExecute));
 
             m_OngletsCollection = new MyObservableOngletsCollection(dashboardVM.ObjetBinded.Onglets, this, undoRedoManager, GetOngletSelecteur(), GetBlocSelecteur());
             // The first page is selected only after the page collection exists so the selection
@@ -72,7 +72,7 @@ namespace MyPage.RUI.VueModele
 
             m_ListeTuilesItemGlossaireVM = new ListeTuileVM<ItemGlossaireVM, ItemGlossaire>(DashboardVM.ObjetBinded.Glossaire, GetRecupererRetourItemGlossaireVM, UndoRedoService);
             ListeTuilesItemGlossaireVM.LibelleAjouter = Traduction.rs_Mot;
-            ListeTuilesItemGlossaireVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajouter, AjouterItemGlossaireCanExecute, AjouterItemGlossaireExecute));
+            ListeTuilesItemGlossaireVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajout, AjouterItemGlossaireCanExecute, AjouterItemGlossaireExecute));
         }
 
         private void SelecteurOnglets_SelectionChanged(object sender, SelectionEventArgs e)
@@ -423,7 +423,7 @@ namespace MyPage.RUI.VueModele
             if (blocVM == null) return;
 
             // A block without a report type is opened as a chart.
-            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, blocVM.TypeReport.GetValueOrDefault(EnumTypeReportVM.Chart));
+            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, blocVM.TypeReport.GetValueOrDefault(EnumTypeReportVM.Histogramme));
             if (!retourAvecErreurSource.IsOperationReussie)
             {
                 Prompt.ShowInformation(retourAvecErreurSource.MessageErreur);
@@ -516,7 +516,7 @@ namespace MyPage.RUI.VueModele
 
         private void InsererReportBloc(BuilderPageDC builderPageDC, BuilderPageWindow windowAModifierLeReport, BlocVM blocVM, List<IBlocVM> copiesBlocs)
         {
-            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, EnumTypeReportVM.Chart);
+            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, EnumTypeReportVM.Histogramme);
             if (!retourAvecErreurSource.IsOperationReussie)
             {
                 Prompt.ShowInformation(retourAvecErreurSource.MessageErreur);
@@ -775,7 +775,7 @@ namespace MyPage.RUI.VueModele
             {
                 if(conditionVM.ObjetBinded.Modele is Modele modele)
                 {
-                    if (((Projet)m_ProjetPageDC.ObjetBinded).GestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, m_ProjetPageDC.GetSourceProjet().UtilisateurLogged) != EnumAutorisation.OK)
+                    if (((Projet)m_ProjetPageDC.ObjetBinded).GestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, m_ProjetPageDC.GetSourceProjet().UtilisateurLogged) != EnumAutorisation.Autorised)
                     {
                         Prompt.ShowInformation(string.Format(Traduction.rs_ModeleNonPubliedOuNonAccessible, modele.NomComplet));
                         return;
@@ -950,7 +950,7 @@ namespace MyPage.RUI.VueModele
 
             // For types other than Chart a fresh ReportCenter is built on the selected source and
             // shown, with folder and model set only when both are selected.
-            if (typeReport != EnumTypeReportVM.Chart)
+            if (typeReport != EnumTypeReportVM.Histogramme)
             {
                 var reportCenter = FabriqueReportAndCo.Fabriquer<ReportCenter>(m_ProjetPageDC.GetManagerProjetBuilder(), string.Empty, string.Empty);
                 SuperTypeReportValues.GetTypeReportVM(typeReport, reportCenter);
@@ -1286,7 +1286,7 @@ namespace MyPage.RUI.VueModele
             // whether one or several reports will be overwritten.
             if (nbReportsEcrases > 0)
             {
-                if (Prompt.ShowMessage(string.Format(Traduction.rs_VVAppretezAEcraserXVVContinuer, nbReportsEcrases > 1 ? Traduction.rs_PlusieursRapports : Traduction.rs_UnRapport), EnumCustomDialogIcons.Question, EnumBoutonsDialog.OUINON) == EnumDialogResult.No)
+                if (Prompt.ShowMessage(string.Format(Traduction.rs_VVAppretezAEcraserXVVContinuer, nbReportsEcrases > 1 ? Traduction.rs_PlusieursRapports : Traduction.rs_UnRapport), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo) == EnumDialogResult.No)
                 {
                     return;
                 }
@@ -1475,7 +1475,7 @@ namespace MyPage.RUI.VueModele
                 case EnumEtatFusion.FusionPossible:
                     // Confirmation is asked only when more than one non-ghost cell is merged,
                     // since the message says only the top-left report is kept.
-                    if (m_SelecteurMultipleBlocs.SelectedItems.Count(bloc => !bloc.IsFantome) > 1 && Prompt.ShowMessage(Traduction.rs_LaFusionDesCellulesPermetConserverReportSupGauche, EnumCustomDialogIcons.Question, EnumBoutonsDialog.OKANNULER) == EnumDialogResult.Annuler)
+                    if (m_SelecteurMultipleBlocs.SelectedItems.Count(bloc => !bloc.IsFantome) > 1 && Prompt.ShowMessage(Traduction.rs_LaFusionDesCellulesPermetConserverReportSupGauche, EnumCustomDialogIcons.Question, EnumBoutonsDialog.OkCancel) == EnumDialogResult.Annuler)
                     {
                         return;
                     }
@@ -1613,7 +1613,7 @@ namespace MyPage.RUI.VueModele
                 return new RetourAvecErreur(false, messageErreur);
             }
 
-            if (gestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, sourceProjetClient.UtilisateurLogged) != EnumAutorisation.OK)
+            if (gestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, sourceProjetClient.UtilisateurLogged) != EnumAutorisation.Autorised)
             {
                 return new RetourAvecErreur(false, string.Format(Traduction.rs_ModeleNonPubliedOuNonAccessible, modele.NomComplet));
             }

@@ -43,7 +43,6 @@ using MyTableur.FW;
 
 using MyTranslation.FW;
 
-using static VelmeRex.BI.MyEnum.DonneePointRapportHelper;
 
 using Attribut = MyKernel.BI.BI.Classe.Attribut;
 using RegleBase = MyKernel.RUI.VueModele.RegleBase;
@@ -113,7 +112,7 @@ internal sealed partial class EmbeddedDashboardSettings : ProprieteVueModeleDCBa
     private readonly RegleLambda _regleAccessTokenExcessif;
     public RegleLambda RegleAccessTokenExcessif => _regleAccessTokenExcessif;
 
-    public string AdresseCenterLabel => string.Format(MyTranslation.FW.Traduction.rs_ServeurX, Editeur.GetNomProduit(EnumProduit.WebCenter));
+    public string AdresseCenterLabel => string.Format(MyTranslation.FW.Traduction.rs_ServeurX, Editeur.GetNomProduit(EnumProduit.Center));
     public string AdresseCenter  { get; }
     public string AdresseAuthentification  { get; }
     public string ClientIdLabel => VueModele.Traduction.rs_ClientId;

@@ -36,7 +36,7 @@ namespace MyPage.RUI.VueModele
 
             _commands = new ObservableCollection<TypedCommandVM>();
             constructionDashboard = constructionDashboardVm;
-            var targetCommand = new TypedCommandVM(EnumTypeCommand.EditRennommer,
+            var targetCommand = new TypedCommandVM(EnumTypeCommand.Modification,
                 (() =>
                 {
                     return true;
@@ -47,7 +47,7 @@ namespace MyPage.RUI.VueModele
                 }));
             this.Commands.Add(targetCommand);
 
-            var targetCommand2 = new TypedCommandVM(EnumTypeCommand.Supprimer,
+            var targetCommand2 = new TypedCommandVM(EnumTypeCommand.Suppression,
                 (() =>
                 {
                     return true;

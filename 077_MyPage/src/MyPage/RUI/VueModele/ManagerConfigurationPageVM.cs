@@ -100,7 +100,7 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
 
         cpm.SelectedProjet = (ProjetPageDC) projetDC;
         cpm.Rafraichir(utilisateur);
-        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.Affichage;
+        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.VuePrincipale;
 
         VerifierDashboardAvecLicencesManquantes();
 
@@ -165,13 +165,13 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
     /// <inheritdoc />
     protected override void OnSelectedSourceChanged()
     {
-        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.Affichage;
+        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.VuePrincipale;
     }
 
     /// <inheritdoc />
     protected override void OnGoingBackToSelectionProjet()
     {
-        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.Accueil;
+        cpm.EtatVisualisation = EnumEtatVisualisationGeneral.VueAccueilSelectionProvider;
     }
 
     #endregion

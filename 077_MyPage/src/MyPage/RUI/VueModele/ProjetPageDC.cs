@@ -441,7 +441,7 @@ namespace MyPage.RUI.VueModele
 			// Sharing opens only for a dashboard, not a folder, with a logged-in user and a valid
 			// licence, and only when the user is a project admin or has Administrateur rights on
 			// that item.
-			return selecteur.SelectedItem is DashboardVM && GetSourceProjet().UtilisateurLogged != null && !selecteur.SelectedItem.ItemExtensionVM.IsLicenceCommercialeInvalide && (ObjetBinded.GestionUtilisateurs.IsUtilisateurAdmin(GetSourceProjet().UtilisateurLogged) || selecteur.SelectedItem.Droit.GetDroitUtilisateur(ObjetBinded.GestionUtilisateurs, GetSourceProjet().UtilisateurLogged) == EnumDroit.Administrateur);
+			return selecteur.SelectedItem is DashboardVM && GetSourceProjet().UtilisateurLogged != null && !selecteur.SelectedItem.ItemExtensionVM.IsLicenceCommercialeInvalide && (ObjetBinded.GestionUtilisateurs.IsUtilisateurAdmin(GetSourceProjet().UtilisateurLogged) || selecteur.SelectedItem.Droit.GetDroitUtilisateur(ObjetBinded.GestionUtilisateurs, GetSourceProjet().UtilisateurLogged) == EnumDroit.Proprietaire);
 		}
 		private void OuvrirAccesDashboard() {
 			// The dialog can set isViderCacheNecessaire through ChangerPropriete, so the next save
@@ -523,7 +523,7 @@ namespace MyPage.RUI.VueModele
 				// so several reasons can appear together.
 				if(!IsParametresEmbeddedAccessible()) {
 					sortie = Traduction.rs_ParametrageEmbeddedPasAccessibleRaisonsSuivantes;
-					string nomLS_sansTitre = Editeur.GetNomProduit(EnumProduit.LiveServer, true, EnumGamme.Avance);
+					string nomLS_sansTitre = Editeur.GetNomProduit(EnumProduit.ServerCenter, true, EnumGamme.Avance);
 					if(ConstructionDashboardVM == null) {
 						sortie += Environment.NewLine + "- " + Traduction.rs_TableauDeBordDoitEtreSelectionned;
 					}
@@ -916,7 +916,7 @@ namespace MyPage.RUI.VueModele
 				// Reconnect repeats the prompt after an error; a warning is shown once and the
 				// loop ends. Quitting closes the project.
 				while(isRetrying) {
-					if(Prompt.ShowMessage(string.Format(Traduction.rs_LeConnexionAvecLeServeurXaEtePerdu, GetSourceProjet().Configuration.Serveur), EnumCustomDialogIcons.Question, EnumBoutonsDialog.PersoBarre, Traduction.rs_Reconnexion, null, false, false, null, Traduction.rs_Reconnecter, Traduction.rs_Quitter, false) == EnumDialogResult.Personnalisee1) {
+					if(Prompt.ShowMessage(string.Format(Traduction.rs_LeConnexionAvecLeServeurXaEtePerdu, GetSourceProjet().Configuration.Serveur), EnumCustomDialogIcons.Question, EnumBoutonsDialog.CancelAutre, Traduction.rs_Reconnexion, null, false, false, null, Traduction.rs_Reconnecter, Traduction.rs_Quitter, false) == EnumDialogResult.Autre) {
 						RetourAvecErreurEtWarning retourReconnecter = await ReconnecterAsync();
 						switch(retourReconnecter.Resultat) {
 							case EnumRetour.Reussite: {
@@ -1118,7 +1118,7 @@ namespace MyPage.RUI.VueModele
 		}
 		public void CallBack_DemanderUtilisateurDeconnecter() {
 			try {
-				Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.LiveServer, true, EnumGamme.Standard)));
+				Prompt.ShowInformation(string.Format(Traduction.rs_EnregistrerEtFermer, Editeur.GetNomProduit(EnumProduit.ServerCenter, true, EnumGamme.Standard)));
 			} catch(Exception ex) {
 				Journal.EcrireException(ex);
 				Prompt.ShowException(ex, true, null);
@@ -1204,7 +1204,7 @@ namespace MyPage.RUI.VueModele
 			if(nomProjet != ObjetBinded.Nom) {
 				return;
 			}
-			Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Live, jetonModificateur));
+			Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Page, jetonModificateur));
 			switch(origineModification) {
 				case EnumProjetOrigineModification.ExtensionImportationModele:
 				case EnumProjetOrigineModification.ExtensionImportationTableur:

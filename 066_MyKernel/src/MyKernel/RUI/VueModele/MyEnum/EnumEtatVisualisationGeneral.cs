@@ -11,7 +11,5 @@ public enum EnumEtatVisualisationGeneral
     VueLicencesComptes,
     Projet,
     Diffusions,
-    Accueil,
-    Affichage,
     Verrouille,
 }

@@ -237,7 +237,7 @@ namespace MyPage.RUI.VueModele.MyDashboardVM
                 (
                     string.Format(Traduction.rs_VoulezVousRegenererIdDashboard, ObjetBinded.Nom),
                     EnumCustomDialogIcons.Question,
-                    EnumBoutonsDialog.Oui_Non
+                    EnumBoutonsDialog.YesNo
                 )
                 == EnumDialogResult.Oui)
             {

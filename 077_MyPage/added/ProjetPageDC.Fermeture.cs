@@ -1,0 +1,12 @@
+namespace MyPage.RUI.VueModele
+{
+	public sealed partial class ProjetPageDC
+	{
+		/// <summary>
+		/// Closes the project through the page (the action handed in at creation): the project is
+		/// released on the server.
+		/// </summary>
+		private void ExecuterFermetureProjet(bool isModeleModified, bool isRetourAccueil, bool isDeconnexionForcee)
+			=> fermerProjetAction(isModeleModified, isRetourAccueil, isDeconnexionForcee, true);
+	}
+}
