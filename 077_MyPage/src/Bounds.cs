@@ -1,7 +1,7 @@
 /// <summary>
 /// Immutable rectangle given as left, top, right and bottom edges.
 /// </summary>
-internal readonly struct Bounds
+internal readonly partial struct Bounds
 {
     private readonly int m_gauche;
     private readonly int m_haut;

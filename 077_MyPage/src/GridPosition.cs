@@ -2,7 +2,7 @@
 /// An immutable row and column pair. Equality comes from the default struct comparison of both
 /// fields.
 /// </summary>
-internal readonly struct GridPosition
+internal readonly partial struct GridPosition
 {
     private readonly int _ligne;
     private readonly int _colonne;

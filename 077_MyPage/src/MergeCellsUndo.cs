@@ -35,11 +35,11 @@ internal class MergeCellsUndo : UndoRedoBase
 
         // The merged area is computed from the selection at construction time, so later selection
         // changes do not affect redo.
-        var positionFinalBlocSelectionne = _blocsSelectionnes.ObtenirPositionFinale();
-        _nouvelleLigne = positionFinalBlocSelectionne.PlusPetiteLigne();
-        _nouvelleLigneSpan = positionFinalBlocSelectionne.Ligne();
-        _nouvelleColonne = positionFinalBlocSelectionne.PlusPetiteColonne();
-        _nouvelleColonneSpan = positionFinalBlocSelectionne.Colonne();
+        var positionFinalBlocSelectionne = _blocsSelectionnes.GetBounds();
+        _nouvelleLigne = positionFinalBlocSelectionne.GetLigne();
+        _nouvelleLigneSpan = positionFinalBlocSelectionne.GetLigneSpan();
+        _nouvelleColonne = positionFinalBlocSelectionne.GetColonne();
+        _nouvelleColonneSpan = positionFinalBlocSelectionne.GetColonneSpan();
 
         //On sauvegarde l'état initial du bloc de fusion
         _ancienneLigne = _fusionBlocVM.Ligne;

@@ -321,7 +321,7 @@ namespace MyPage.RUI.VueModele
             // Deleting rows needs a selected page, a non-empty homogeneous block selection and at
             // least one row left afterwards; on a page of 4 rows a selection spanning 4 rows
             // cannot be deleted.
-            m_SupprimerLignePossible = m_SelecteurUniqueOnglets.SelectedItem is not null && m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && m_SelecteurUniqueOnglets.SelectedItem.Lignes > 1 && BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems) && BlocCellExtensions.ada(m_SelecteurMultipleBlocs.SelectedItems).ale() < m_SelecteurUniqueOnglets.SelectedItem.Lignes;
+            m_SupprimerLignePossible = m_SelecteurUniqueOnglets.SelectedItem is not null && m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && m_SelecteurUniqueOnglets.SelectedItem.Lignes > 1 && BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems) && BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems).GetLigneSpan() < m_SelecteurUniqueOnglets.SelectedItem.Lignes;
             OnPropertyChanged(PropertyNameToolTipIsSupprimerLignePossible);
         }
 
@@ -354,13 +354,13 @@ namespace MyPage.RUI.VueModele
             else if (isSelectionBlocCelluleHomogeneSansReport)
             {
                 // The new block covers the bounding range of the selected cells.
-                var bounds = BlocCellExtensions.ada(copiesBlocsCelluleSelected);
+                var bounds = BlocCellExtensions.GetBounds(copiesBlocsCelluleSelected);
                 blocVM = new BlocVM(new Bloc(m_ProjetPageDC.GetManagerProjetBuilder()), GetBlocSelecteur(), this, UndoRedoService)
                 {
-                    Ligne = bounds.alc(),
-                    Colonne = bounds.ald(),
-                    LigneSpan = bounds.ale(),
-                    ColonneSpan = bounds.alf()
+                    Ligne = bounds.GetLigne(),
+                    Colonne = bounds.GetColonne(),
+                    LigneSpan = bounds.GetLigneSpan(),
+                    ColonneSpan = bounds.GetColonneSpan()
                 };
             }
 
@@ -622,13 +622,13 @@ namespace MyPage.RUI.VueModele
             if (WindowManager.ShowWindow(windowModifierReport, windowModifierReport))
             {
                 var copiesBlocsCelluleSelected = GetIdenticalBlocs();
-                var bounds = BlocCellExtensions.ada(copiesBlocsCelluleSelected);
+                var bounds = BlocCellExtensions.GetBounds(copiesBlocsCelluleSelected);
                 var blocVMAInserer = new BlocVM(new Bloc(m_ProjetPageDC.GetManagerProjetBuilder()) { Report = reportTexte }, m_SelecteurMultipleBlocs, this, UndoRedoService)
                 {
-                    Ligne = bounds.alc(),
-                    Colonne = bounds.ald(),
-                    LigneSpan = bounds.ale(),
-                    ColonneSpan = bounds.alf()
+                    Ligne = bounds.GetLigne(),
+                    Colonne = bounds.GetColonne(),
+                    LigneSpan = bounds.GetLigneSpan(),
+                    ColonneSpan = bounds.GetColonneSpan()
                 };
 
                 var undoRedoInjecterBlocVM = new DashboardBlocAddUndoRedo(ObjetBinded, blocVMAInserer, copiesBlocsCelluleSelected, m_SelecteurUniqueOnglets.SelectedItem, m_SelecteurMultipleBlocs, null, null, Traduction.rs_InsertionTexte);
@@ -1326,13 +1326,13 @@ namespace MyPage.RUI.VueModele
 
         private DashboardBlocAddUndoRedo GetInjecterCollageBloc(List<IBlocVM> copiesBlocsCelluleSelected, BlocVM blocVMSource)
         {
-            var bounds = BlocCellExtensions.ada(copiesBlocsCelluleSelected);
+            var bounds = BlocCellExtensions.GetBounds(copiesBlocsCelluleSelected);
             var blocVMColle = new BlocVM(blocVMSource.ObjetBinded.Cloner(), m_SelecteurMultipleBlocs, this, UndoRedoService)
             {
-                Ligne = bounds.alc(),
-                Colonne = bounds.ald(),
-                LigneSpan = bounds.ale(),
-                ColonneSpan = bounds.alf()
+                Ligne = bounds.GetLigne(),
+                Colonne = bounds.GetColonne(),
+                LigneSpan = bounds.GetLigneSpan(),
+                ColonneSpan = bounds.GetColonneSpan()
             };
 
             var ongletSelected = m_SelecteurUniqueOnglets.SelectedItem;
@@ -1448,10 +1448,10 @@ namespace MyPage.RUI.VueModele
                 indexInsertion = m_SelecteurUniqueOnglets.SelectedItem.Lignes;
             else
             {
-                var bounds = BlocCellExtensions.ada(m_SelecteurMultipleBlocs.SelectedItems);
+                var bounds = BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems);
                 // Inserting after the selection: a block range starting at row 2 and spanning 3
                 // rows gives insertion index 5, the first row below it.
-                indexInsertion = bounds.alc() + bounds.ale();
+                indexInsertion = bounds.GetLigne() + bounds.GetLigneSpan();
             }
 
             var undoRedoInjecterAjoutLigne = new AddRowAction(m_SelecteurUniqueOnglets.SelectedItem, indexInsertion, m_SelecteurMultipleBlocs);
@@ -1506,9 +1506,9 @@ namespace MyPage.RUI.VueModele
 
         private void SupprimerLigneExecute()
         {
-            var bounds = BlocCellExtensions.ada(m_SelecteurMultipleBlocs.SelectedItems);
+            var bounds = BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems);
 
-            var injecterSuppressionLigne = new DeleteRowsUndoAction(m_SelecteurUniqueOnglets.SelectedItem, bounds.alc(), bounds.ale(), m_SelecteurMultipleBlocs);
+            var injecterSuppressionLigne = new DeleteRowsUndoAction(m_SelecteurUniqueOnglets.SelectedItem, bounds.GetLigne(), bounds.GetLigneSpan(), m_SelecteurMultipleBlocs);
 
             UndoRedoService.AjouterEtDo(injecterSuppressionLigne);
         }

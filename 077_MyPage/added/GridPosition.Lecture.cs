@@ -1,0 +1,6 @@
+internal readonly partial struct GridPosition
+{
+    internal int GetLigne() => _ligne;
+
+    internal int GetColonne() => _colonne;
+}
