@@ -67,7 +67,7 @@ internal sealed partial class DeleteRowsUndoAction : UndoRedoBase
       base.InternalPostDo();
       // Positions are refreshed after the sub-actions have run, so moved and resized blocks show
       // their new grid cells.
-      this.onglet.Blocs.RafraichirPositions();
+      this.onglet.Blocs.RefreshLayout();
     }
 
     protected override void InternalUnDo()
@@ -79,7 +79,7 @@ internal sealed partial class DeleteRowsUndoAction : UndoRedoBase
     protected override void InternalPostUnDo()
     {
       base.InternalPostUnDo();
-      this.onglet.Blocs.RafraichirPositions();
+      this.onglet.Blocs.RefreshLayout();
     }
 
     protected override bool InternalIsUtile() => true;

@@ -546,7 +546,7 @@ internal sealed partial class DashboardPersistenceUndo : MyKernel.RUI.UndoRedo.U
         return string.Format(MyTranslation.FW.Traduction.rs_ModificationParLotTableauBordX, _dashboard.Nom);
     }
 }
-internal readonly struct ItemPair
+internal readonly partial struct ItemPair
 {
     private readonly System.Collections.Generic.List<Dialogs.GhostCellVM> _premiers;
 

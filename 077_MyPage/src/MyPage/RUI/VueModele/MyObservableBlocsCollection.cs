@@ -10,7 +10,7 @@ namespace MyPage.RUI.VueModele
     /// to the collection are copied into that list. Changes made while _isInitialisation is set are
     /// not copied.
     /// </summary>
-    public sealed class MyObservableBlocsCollection : MyObservableCollectionSimple<IBlocVM>
+    public sealed partial class MyObservableBlocsCollection : MyObservableCollectionSimple<IBlocVM>
     {
         #region Fields
 
