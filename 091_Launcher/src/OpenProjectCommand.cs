@@ -21,9 +21,9 @@ internal sealed class OpenProjectCommand : OpenCommandBase
 
     public OpenProjectCommand(PageDC? pageDC = null)
     {
-        _OptDashboard = new Option<string>("--serveur", () => string.Empty) { IsRequired = false };
-        _OptOnglet = new Option<string>("--projet", () => string.Empty) { IsRequired = false };
-        _OptBloc = new Option<string>("--tdb", () => string.Empty) { IsRequired = false };
+        _OptDashboard = new Option<string>(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.OptionsPage.DASHBOARD_OPTION, () => string.Empty) { IsRequired = false };
+        _OptOnglet = new Option<string>(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.OptionsPage.ONGLET_OPTION, () => string.Empty) { IsRequired = false };
+        _OptBloc = new Option<string>(MyKernel.BI.Constants.ConstantesLignesDeCommandeProduitsBE.OptionsPage.REPORT_OPTION, () => string.Empty) { IsRequired = false };
         _pageDC = pageDC;
         this.MyCommande.AddOption(_OptDashboard);
         this.MyCommande.AddOption(_OptOnglet);
@@ -117,7 +117,7 @@ internal sealed class OpenProjectCommand : OpenCommandBase
             return;
         }
         if (!dashboardTrouveVM.Droit.GetDroitUtilisateur(_pageDC.SelectedProjet.ObjetBinded.GestionUtilisateurs, _pageDC.UtilisateurLogged)
-                                     .IsIn(EnumDroit.Ecriture, EnumDroit.Administration))
+                                     .IsIn(EnumDroit.Modification, EnumDroit.Proprietaire))
         {
             Prompt.ShowMessage(string.Format(Traduction.rs_PasDroitEditionSurTableauDeBordX, dashboardTrouveVM.Nom));
             return;
