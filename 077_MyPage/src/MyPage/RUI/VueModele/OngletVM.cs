@@ -29,7 +29,7 @@ namespace MyPage.RUI.VueModele;
 /// <summary>
 /// Vue-modèle représentant un onglet.
 /// </summary>
-public sealed class OngletVM : SelectedBaseVM<Onglet>
+public sealed partial class OngletVM : SelectedBaseVM<Onglet>
 {
     #region Champs privés
 
@@ -460,7 +460,7 @@ public sealed class OngletVM : SelectedBaseVM<Onglet>
     internal void RefreshRegles()
     {
         RegleObsolescenceOngletVM.Verifier();
-        ConstructionDashboardVM.DashboardVM.VerifierRegleObsolescenceDashboard();
+        ConstructionDashboardVM.DashboardVM.VerifierRegles();
     }
 
     #endregion

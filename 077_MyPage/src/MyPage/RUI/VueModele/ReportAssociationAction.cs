@@ -133,7 +133,7 @@ namespace MyPage.RUI.VueModele
             _SelectionEstce = _Selecteur.SelectedItems.ToList();
             // The filter already keeps only blocks at or below the insertion row, so each of them
             // moves down one row.
-            foreach (var bloc in _Onglet.Blocs.Where(elem => elem.ObjetBinded.Ligne >= indexLignePourAjout))
+            foreach (var bloc in _Onglet.Blocs.OfType<BlocVM>().Where(elem => elem.ObjetBinded.Ligne >= indexLignePourAjout))
             {
                 if (bloc.ObjetBinded.Ligne >= indexLignePourAjout)
                 {

@@ -1,0 +1,6 @@
+namespace MyPage.RUI.VueModele;
+
+public sealed partial class OngletVM
+{
+    public string IdOnglet => ObjetBinded.Identifiant;
+}
