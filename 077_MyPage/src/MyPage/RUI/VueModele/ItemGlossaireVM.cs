@@ -19,7 +19,7 @@ using MyTranslation.FW;
 
 namespace MyPage.RUI.VueModele
 {
-    public sealed class ItemGlossaireVM : SelectedBaseVM<ItemGlossaire>, IVueModeleBaseDC, IVueModeleBase, ICommands, INotifyPropertyChanged, INom
+    public sealed partial class ItemGlossaireVM : SelectedBaseVM<ItemGlossaire>, IVueModeleBaseDC, IVueModeleBase, ICommands, INotifyPropertyChanged, INom
     {
         internal readonly TuileVM<ItemGlossaireVM, ItemGlossaire> Tuile;
         internal readonly ConstructionDashboardVM constructionDashboard;
@@ -30,7 +30,7 @@ namespace MyPage.RUI.VueModele
         {
             // One checkbox row per dashboard tab, so every page can be assigned to or removed from
             // this term.
-            _onglets.AddRange(constructionDashboardVm.Onglets.Select(obj => new ItemGlossaireOngletVM(obj, this)));
+            _onglets.AddRange(constructionDashboardVm.Onglets.Select(obj => new ItemGlossaireOngletVM(obj.ObjetBinded, this)));
 
             Tuile = tuileVm;
 

@@ -30,12 +30,12 @@ namespace MyPage.RUI.VueModele
 
         protected override void InternalDo()
         {
-            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ObjetBinded.MettreAJourOnglet(_new, _changerLeLibelle));
+            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ItemVM.ObjetBinded.MettreAJourOnglet(_new, _changerLeLibelle));
         }
 
         protected override void InternalUnDo()
         {
-            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ObjetBinded.MettreAJourOnglet(_old, _changerLeLibelle));
+            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ItemVM.ObjetBinded.MettreAJourOnglet(_old, _changerLeLibelle));
         }
 
         protected override bool InternalIsUtile()
