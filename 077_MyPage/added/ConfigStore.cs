@@ -2,4 +2,6 @@
 internal static class ConfigStore
 {
     internal static string zt(int id) => string.Empty;
+
+    internal static string GetValue(int id) => string.Empty;
 }

@@ -152,7 +152,7 @@ namespace Dialogs
 			{
 				return RetourAvecErreur.OperationReussie;
 			}
-			return new RetourAvecErreur(returnCode: false, Traduction.rs_DepassementTailleReportText);
+			return new RetourAvecErreur(false, Traduction.rs_DepassementTailleReportText);
 		}
 		
 		public ICommand OkCommand => okCommand ?? (okCommand = new DelegateCommand(Valider, PeutValider));
@@ -168,7 +168,7 @@ namespace Dialogs
 		private void Valider()
 		{
 			EnregistrerReport();
-			WindowManager.CloseWindow(this);
+			WindowManager.CloseWindow(this, true);
 		}
 		
 		private void EnregistrerReport()
@@ -191,7 +191,7 @@ namespace Dialogs
 		{
 			// Closing without the on-close callback discards every edit, since nothing was copied
 			// to the report.
-			WindowManager.CloseWindow(this, invokeOnActiveVMOnCloseWindow: false);
+			WindowManager.CloseWindow(this, false);
 		}
 		
 		private void AppliquerCouleurFond()

@@ -114,7 +114,7 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
         if (dashboardsAvecLicenceManquante.Count > 0)
         {
             string message = dashboardsAvecLicenceManquante.Select(x => x.Libelle).Concatener(ConfigStore.GetValue(1897962296));
-            Prompt.ShowMessage(Traduction.rs_DashboardsCiDessousSousExtensionLicenceCommerciale, EnumCustomDialogIcons.Warning, message: message);
+            Prompt.ShowMessage(Traduction.rs_DashboardsCiDessousSousExtensionLicenceCommerciale, EnumCustomDialogIcons.Warning, detail: message);
         }
     }
 
@@ -127,7 +127,7 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
         {
             if (string.IsNullOrEmpty(infosLicence.AdresseAuthentification))
             {
-                return new RetourAvecErreur<string>(message: Traduction.rs_AdresseServeurAuthentificationPasRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu);
+                return new RetourAvecErreur<string>(messageErreur: Traduction.rs_AdresseServeurAuthentificationPasRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu);
             }
 
             string login = serveur.Login;
@@ -149,7 +149,7 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
 
             if (response.IsError)
             {
-                return new RetourAvecErreur<string>(message: Traduction.rs_ServeurAuthentificationPasAccessibleOuAdresseMalRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu);
+                return new RetourAvecErreur<string>(messageErreur: Traduction.rs_ServeurAuthentificationPasAccessibleOuAdresseMalRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu);
             }
 
             return response.AccessToken;
@@ -157,8 +157,8 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
         catch (Exception ex)
         {
             Journal.EcrireException(ex);
-            return new RetourAvecErreur<string>(informationsComplementaires: Traduction.rs_ServeurAuthentificationPasAccessibleOuAdresseMalRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu,
-                                                informationsComplementairesSupplementaires: ex.Message);
+            return new RetourAvecErreur<string>(messageErreur: Traduction.rs_ServeurAuthentificationPasAccessibleOuAdresseMalRenseigned + Environment.NewLine + Traduction.rs_VousDevrezVousAuthentifierManuellementPourApercu,
+                                                detailErreur: ex.Message);
         }
     }
 
