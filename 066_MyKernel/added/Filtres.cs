@@ -32,7 +32,7 @@ namespace MyKernel.RUI.VueModele
         /// <summary>Whether an object of the model list gets a view model.</summary>
         protected virtual bool IsVisible(T objet) => true;
 
-        protected void PeuplerCollection()
+        public void PeuplerCollection()
         {
             _IsPeuplement = true;
             try

@@ -98,9 +98,9 @@ namespace MyPage.RUI.VueModele
             {
                 // The target index is the drop position minus one, never below zero, for example a
                 // drop at 3 moves the block to index 2.
-                var UndoRedoPositionObservableCollection = new UndoRedoPositionObservableCollection<BlocMobileVM>(indexposition: Blocs.IndexOf(pData),
-                                                                                                                  index: Math.Max(indexposition - 1, 0),
-                                                                                                                  observableCollection: Blocs,
+                var UndoRedoPositionObservableCollection = new UndoRedoPositionObservableCollection<BlocMobileVM>(indexInitial: Blocs.IndexOf(pData),
+                                                                                                                  indexFinal: Math.Max(indexposition - 1, 0),
+                                                                                                                  listeDElement: Blocs,
                                                                                                                   element: pData);
                 // The move is recorded and run at once through the undo manager, so it can be
                 // undone.

@@ -27,7 +27,7 @@ namespace MyPage.RUI.VueModele
 
                 // The old value is the block's current stored index and the new value is its
                 // position in the collection.
-                var changerPropriete = new ChangerPropriete<BlocMobileVM, int>(blocMobile, (targetObject, valeurProprieteAChanger) => ((Bloc)((IBlocVM)targetObject).ObjetBindedProprieteBase).IndexMobile = valeurProprieteAChanger, blocMobile.ObjetBinded.IndexMobile, index, string.Format(Traduction.rs_ModificationOrdreMobileDeX, blocMobile.Nom), false);
+                var changerPropriete = new ChangerPropriete<BlocMobileVM, int>(blocMobile, (targetObject, valeurProprieteAChanger) => targetObject.ObjetBinded.IndexMobile = valeurProprieteAChanger, blocMobile.ObjetBinded.IndexMobile, index, string.Format(Traduction.rs_ModificationOrdreMobileDeX, blocMobile.Nom), false);
                 AddSousAction(changerPropriete);
             }
         }
