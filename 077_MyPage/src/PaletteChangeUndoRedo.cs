@@ -82,7 +82,7 @@ internal sealed partial class PaletteChangeUndoRedo : UndoRedoBase
 	{
 		// Names found only in the new list are applied first. For example, new {A, B, C} and old
 		// {A, B} apply only C. Except also drops duplicate names.
-		this._NewPalettes.Select(t => t.Name).Except(_OldPalettes.Select(t => t.palette.Name)).ToList().ForEach(this.AppliquerCouleursIUD);
+		this._NewPalettes.Select(t => t.Nom).Except(_OldPalettes.Select(t => t.palette.Nom)).ToList().ForEach(this.AppliquerCouleursIUD);
 
 		_OldPalettes.ForEach(this.AppliquerCouleursIUD);
 

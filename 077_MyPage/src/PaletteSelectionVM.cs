@@ -113,7 +113,7 @@ internal sealed partial class PaletteSelectionVM : ProprieteVueModeleDCBase
         {
             _isUtilisePaletteProjet = value;
 
-            PaletteEditorVM? itemPalette = ListePaletteProjet.FirstOrDefault(x => x.ObjetBinded.IdentifiantPalette == this._paletteDashboardParDefaut!.IdentifiantPalette);
+            PaletteEditorVM? itemPalette = ListePaletteProjet.FirstOrDefault(x => x.ObjetBinded.Identifiant == this._paletteDashboardParDefaut!.Identifiant);
             if (itemPalette is not null)
             {
                 itemPalette.IsSelected = true;
