@@ -529,7 +529,7 @@ namespace MyBuilder.RUI
                 MainApplication.Deactivated += App_Deactivated;
                 FabriqueFiltreVM.Initialiser((filtre, manager, undoRedoManager, selecteur, promptSelection,
                     prototypeRegleVmFunc, projet, isSousComposant) =>
-                    new FiltreVM((Filtre)filtre, (ManagerProjetClient)manager, undoRedoManager, selecteur,
+                    new FiltreReportVM((Filtre)filtre, (ManagerProjetClient)manager, undoRedoManager, selecteur,
                         promptSelection, prototypeRegleVmFunc, (ProjetBuilder)projet, isSousComposant));
             }
 
@@ -1350,10 +1350,10 @@ namespace MyBuilder.RUI
                     // Ajour des propriétés dans la liste des propriétés chargées.
                     CollectionProprieteChamp.ResynchroniserMasquesAffichagePersonnalised(dm.MasquesAffichage);
 
-                    // The spreadsheet is write-locked only when some custom mask is not the plain
-                    // code/label kind.
+                    // The spreadsheet is write-locked only when some custom mask is of the custom
+                    // category, whose display the spreadsheet translates.
                     if (CollectionProprieteChamp.MasquesAffichagePersonnalised.Any(
-                            m => m.EnumTypeGeneriqueChampMasqueAffichage != EnumTypeMasqueAffichage.CodeLibelle))
+                            m => m.TypeMasqueEnum == MyKernel.RUI.VueModele.MyEnum.EnumMasqueCategorie.Personnalised))
                     {
                         using MyException.FW.Classe.RetourAvecErreurDisposable<MyTableur.FW.FW.Classe.TableurBase> r1 = MyTableur.FW.FW.Classe.FabriqueTableur.SeConnecter(MyKernel.RUI.Commun.TableurRUI.TableurPourExecution, EnumFiger.XEcritureSeule,
                             true, false);
@@ -1559,12 +1559,12 @@ namespace MyBuilder.RUI
         }
 
         /// <summary>
-        /// Looks up a server first by identifier, then by name after a reload. If no project is
+        /// Looks up a server by its name (its address), again after a reload. If no project is
         /// found, the server projects are refreshed once before giving up.
         /// </summary>
         private static async Task<MyException.FW.Classe.RetourAvecErreur> SelectionnerSourceAsync(string serveur, int idCompte, string login, string identifiantProjet, bool afficherFenetre)
         {
-            ServeurProjetVM? sp = _produitVM.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(s => s.Identifiant == serveur);
+            ServeurProjetVM? sp = _produitVM.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(s => s.NomServeur == serveur);
             if (sp == null)
             {
                 MyException.FW.Classe.RetourAvecErreur r = _produitVM.ManagerConfigurationVM.ChargerServeursProjets();

@@ -1,3 +1,4 @@
+using MyCore.FW.Helper;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Classe.ChampOwner;
 using MyKernel.BI.BI.Helper;
@@ -23,7 +24,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 {
     internal UndoRedoBase CreateFormuleUndo(string p_description, bool p_isMajNom)
     {
-        var undos = GetChampsDestination().Select(x => new ModifierDescriptionChampAction(x.ObjetBinded, p_description)).OfType<UndoRedoBase>().ToList();
+        var undos = GetChampsDestination().Select(x => new ModifierDescriptionChampAction(x, x.Description, p_description, x.Nom, constructionModele, false)).OfType<UndoRedoBase>().ToList();
         if (p_isMajNom)
         {
             // Fields whose mask carries an alert are left out of the name batch, so only their
@@ -66,7 +67,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 
     internal UndoRedoBase CreateMasqueAffichageUndo(MasqueAffichage p_masque, bool p_isMajNom)
     {
-        var undos = GetChampsDestination().Select(x => new MasqueAffichageChangeAction(x.ObjetBinded, p_masque)).ToList<UndoRedoBase>();
+        var undos = GetChampsDestination().Select(x => new MasqueAffichageChangeAction(x, x.ObjetBinded.Masque, p_masque, x.Nom, constructionModele, false)).ToList<UndoRedoBase>();
         if (p_isMajNom)
         {
             var champs = GetChampsDestination().Where(x => !x.ObjetBinded.Masque.IsAvecAlerte).ToList();
@@ -98,14 +99,14 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
         // mask changes; callers must pass a non-null mask.
         var categorie = p_masque.ToEnumMasqueCategorie(EditeurRUI.Produit);
         DecimaleMasques.Clear();
-        DecimaleMasques.AddRange(categorie.GetMasqueDecimales().Select(x => new NommableValeurVM<EnumMasqueDecimale>(x)));
+        DecimaleMasques.AddRange(categorie.GetMasqueDecimales().Select(x => new NommableValeurVM<EnumMasqueDecimale>(x, d => d.GetStringValue(valeurParDefaut: d.ToString()), null)));
 
         DeviseMasques.Clear();
-        DeviseMasques.AddRange(categorie.GetMasqueDevises().Select(x => new NommableValeurVM<EnumMasqueDevise>(x)));
+        DeviseMasques.AddRange(categorie.GetMasqueDevises().Select(x => new NommableValeurVM<EnumMasqueDevise>(x, d => d.GetStringValue(valeurParDefaut: d.ToString()), null)));
     }
 
     private void ApplyMasqueFromParts(EnumMasqueCategorie p_categorie, EnumMasqueDecimale? p_decimale, EnumMasqueDevise? p_devise)
-         => ApplyMasqueAffichage(p_categorie.GetMasqueCorrespondant(p_decimale, p_devise));
+         => ApplyMasqueAffichage(ConversionMasqueAffichageHelper.GetMasqueCorrespondant(p_categorie, p_decimale, p_devise, null));
 
     public NommableValeurVM<EnumMasqueCategorie>? CategorieMasque
     {
@@ -182,7 +183,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
             // When the formula's stored language differs from the user's language, it is
             // translated in place before being shown, and the related properties are raised again
             // only if that translation succeeded.
-            var langue = constructionModele.kad();
+            var langue = constructionModele.SelecteurProprieteLangue.ObjetBinded;
 
             if (langue != SelectedChampUnique.ObjetBinded.TexteFormule.Langue && SelectedChampUnique.ObjetBinded.TexteFormule.SetLangueEtTraduire(langue).IsOperationReussie)
             {
@@ -217,7 +218,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
             if (champ.IsChampCalcule()) { if (!constructionModele.ChampsTransformed.Contains(champ)) { constructionModele.ChampsTransformed.Add(champ); } }
             else { constructionModele.ChampsTransformed.Remove(champ); }
         }
-        constructionModele.gxd();
+        constructionModele.RafraichirChampsTransformed();
     }
 
     public bool IsFormuleSQL
@@ -264,7 +265,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
 
     private UndoRedoComposite BuildActionNonConformeUndo(ItemListeVM<EnumTri> p_tri)
     {
-        var undos = new List<UndoRedoBase>(GetChampsDestination().Select(p_champ => new TriModifier(p_champ.ObjetBinded, p_tri.Item)));
+        var undos = new List<UndoRedoBase>(GetChampsDestination().Select(p_champ => new TriModifier(p_champ, p_champ.ObjetBinded.Tri, p_champ.ObjetBinded.InstancierTri(p_tri.Item), p_champ.Nom, constructionModele, false)));
         AddChangeUndoItems(undos, false, false, false, false, false, false);
         var composite = new UndoRedoComposite(undos, IsUnSeulChampSelected ? string.Format(Traduction.rs_ModificationTriSurChampX, SelectedChampUnique.Nom) : Traduction.rs_ModificationTriSurPlusieursChamps, (System.Action)null!);
         // The composite raises this property again on do and undo, so the view follows the sort
@@ -300,7 +301,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
     {
         // The builder sort is written to every destination field, including those that were left
         // out when reading the shared value.
-        var undos = GetChampsDestination().Select(p_champ => new ChampSortModifier(p_champ.ObjetBinded, p_tri)).ToList<UndoRedoBase>();
+        var undos = GetChampsDestination().Select(p_champ => new ChampSortModifier(p_champ, p_champ.ObjetBinded.TriPourBuilder.TypeTri, p_tri, p_champ.Nom, constructionModele, false)).ToList<UndoRedoBase>();
         AddChangeUndoItems(undos, false, false, false, false, false, false);
         var composite = new UndoRedoComposite(undos, IsUnSeulChampSelected ? string.Format(Traduction.rs_ModificationTriSurChampX, SelectedChampUnique.Nom) : Traduction.rs_ModificationTriSurPlusieursChamps, (System.Action)null!);
         composite.AjouterPropertyChanged(this, labelSortOrder);
