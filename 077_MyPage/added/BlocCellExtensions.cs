@@ -8,7 +8,7 @@ using MyPage.RUI.VueModele.Interface;
 /// The dashboard grid's rules on blocks: the rectangle that blocks cover, whether they fill it
 /// (a selection merges or loses its rows only then), and the cells that a block spans.
 /// </summary>
-internal static class BlocCellExtensions
+internal static partial class BlocCellExtensions
 {
     internal static Bounds GetBounds(this IEnumerable<IBlocVM> blocs)
         => new Bounds(blocs.Min(b => b.Colonne), blocs.Min(b => b.Ligne), blocs.Max(b => b.Colonne + b.ColonneSpan), blocs.Max(b => b.Ligne + b.LigneSpan));
