@@ -979,7 +979,7 @@ namespace MyPage.RUI.VueModele
 
         private void AjouterOngletExecute()
         {
-            var onglet = new Onglet(m_ProjetPageDC.GetManagerProjetBuilder(), ObjetBinded) { Nom = NomHelper.NouveauNom(ObjetBinded.Onglets, Traduction.rs_Page) };
+            var onglet = new Onglet(m_ProjetPageDC.GetManagerProjetBuilder(), ObjetBinded) { Nom = NomHelper.NouveauNom(ObjetBinded.Onglets, Traduction.rs_Page, true, true) };
             var ongletVM = new OngletVM(onglet, this, UndoRedoService, GetOngletSelecteur(), GetBlocSelecteur());
 
             var indexInsertion = -1;
