@@ -1313,7 +1313,7 @@ namespace MyPage.RUI.VueModele
                     var undoRedoInjecterBlocVM = GetInjecterCollageBloc(copiesBlocsCelluleSelected, m_ProjetPageDC.GetSecondBlocVM());
                     // The source dashboard is found by searching every dashboard of the project
                     // for the page holding the cut block; First throws if none holds it.
-                    var constructionDashboardSource = EnumererArbreVM(m_ProjetPageDC.Dashboards).OfType<DashboardVM>().First(ContainsBlocVMCoupeSelectionne).GetConstructionDashboard();
+                    var constructionDashboardSource = m_ProjetPageDC.Dashboards.EnumererArbreVM().OfType<DashboardVM>().First(ContainsBlocVMCoupeSelectionne).GetConstructionDashboard();
                     var undoRedoSupprimerBloc = new DeleteBlocUndo(m_ProjetPageDC.GetSecondBlocVM(), constructionDashboardSource.Onglets.First(ContainsBlocVMSelectionne), constructionDashboardSource.GetBlocSelecteur(), true);
                     undoRedoInjecterBlocVM.AddSousAction(undoRedoSupprimerBloc);
                     UndoRedoService.AjouterEtDo(undoRedoInjecterBlocVM);

@@ -109,7 +109,7 @@ namespace MyPage.RUI.VueModele
         /// </summary>
         private void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            GalroVik.FW.Diagnostics.ChronometreManager.Lancer(this);
+            GalroVik.FW.Diagnostics.ChronometreManager.Lancer(this, nameof(OnCollectionChanged));
 
             if (!this._isInitialisation)
             {
@@ -164,7 +164,7 @@ namespace MyPage.RUI.VueModele
                 }
             }
 
-            GalroVik.FW.Diagnostics.ChronometreManager.Arreter(this);
+            GalroVik.FW.Diagnostics.ChronometreManager.Arreter(this, nameof(OnCollectionChanged));
         }
         #endregion
     }

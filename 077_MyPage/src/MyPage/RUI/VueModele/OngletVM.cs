@@ -408,11 +408,11 @@ public sealed partial class OngletVM : SelectedBaseVM<Onglet>
             // Nom is read before the change takes effect, so the undo label shows the tab's
             // previous name.
             var undo = new ChangerPropriete<OngletVM, string>(this,
-                                          changePropriete: static (onglet, nom) => onglet.Nom = nom,
+                                          setPropriete: static (onglet, nom) => onglet.Nom = nom,
                                           oldValue: Nom,
                                           newValue: NomEnCoursRenommage,
                                           string.Format(MyTranslation.FW.Traduction.rs_RenommagePageX, Nom),
-                                          sansUndoRedo: false);
+                                          isFusionnable: false);
 
             // The glossary update is attached as a sub-action, so it is undone and redone together
             // with the rename.
