@@ -427,7 +427,7 @@ namespace MyPage.RUI.VueModele
 			}
 			IRetourAvecErreur OnValidateTextLibelleMenu(string e) {
 				if(listeNomsExistants.Contains(e)) {
-					return new RetourAvecErreur(EnumRetour.Erreur, string.Format(Traduction.rs_NomDossierExisteDejaDansCeMenuAChoisirAutreNom, e));
+					return new RetourAvecErreur(false, string.Format(Traduction.rs_NomDossierExisteDejaDansCeMenuAChoisirAutreNom, e));
 				}
 				return RetourAvecErreur.OperationReussie;
 			}
@@ -1174,7 +1174,7 @@ namespace MyPage.RUI.VueModele
 				}
 				if(DashboardVMSelectionne != null && DashboardVMSelectionne == DashboardVMModif && GetSourceProjet().UtilisateurLogged != null) {
 					DashboardVMSelectionne.VerrouillerDashboard(jetonModificateur.InfoCompte.Droit);
-					HashSet<string> listeDashboardValides = EnumerableHelper.ConvertirEnHashSet(ObjetBinded.EnumererDashboards().Select(p => p.Identifiant));
+					HashSet<string> listeDashboardValides = EnumerableHelper.ConvertirEnHashSet(ObjetBinded.Dashboards.EnumererDashboards().Select(p => p.Identifiant));
 					if(DashboardVMModif.ObjetBinded is Dashboard dash && listeDashboardValides.Contains(dash.Identifiant) && !DashboardVMModif.IsModified && !DashboardVMModif.IsSelected) {
 						ChargerDashboard(dash);
 					}
