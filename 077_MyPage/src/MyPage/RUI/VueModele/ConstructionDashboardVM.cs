@@ -63,7 +63,7 @@ namespace MyPage.RUI.VueModele
             m_ListeTuilesConditionsVM = new ListeTuileVM<ConditionVM, ReportCenter>(DashboardVM.ObjetBinded.Conditions, GetRetourConditionVM, UndoRedoService);
             ListeTuilesConditionsVM.SelecteurUnique.SelectionChanged += SelecteurConditions_SelectionChanged;
             ListeTuilesConditionsVM.LibelleAjouter = Traduction.rs_Ajouter;
-            ListeTuilesConditionsVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajouter, AjouterConditionCanExecute, AjouterConditionExecute));
+            ListeTuilesConditionsVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajout, AjouterConditionCanExecute, AjouterConditionExecute));
 
             m_OngletsCollection = new MyObservableOngletsCollection(dashboardVM.ObjetBinded.Onglets, this, undoRedoManager, GetOngletSelecteur(), GetBlocSelecteur());
             // The first page is selected only after the page collection exists so the selection
@@ -72,7 +72,7 @@ namespace MyPage.RUI.VueModele
 
             m_ListeTuilesItemGlossaireVM = new ListeTuileVM<ItemGlossaireVM, ItemGlossaire>(DashboardVM.ObjetBinded.Glossaire, GetRecupererRetourItemGlossaireVM, UndoRedoService);
             ListeTuilesItemGlossaireVM.LibelleAjouter = Traduction.rs_Mot;
-            ListeTuilesItemGlossaireVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajouter, AjouterItemGlossaireCanExecute, AjouterItemGlossaireExecute));
+            ListeTuilesItemGlossaireVM.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajout, AjouterItemGlossaireCanExecute, AjouterItemGlossaireExecute));
         }
 
         private void SelecteurOnglets_SelectionChanged(object sender, SelectionEventArgs e)
@@ -321,7 +321,7 @@ namespace MyPage.RUI.VueModele
             // Deleting rows needs a selected page, a non-empty homogeneous block selection and at
             // least one row left afterwards; on a page of 4 rows a selection spanning 4 rows
             // cannot be deleted.
-            m_SupprimerLignePossible = m_SelecteurUniqueOnglets.SelectedItem is not null && m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && m_SelecteurUniqueOnglets.SelectedItem.Lignes > 1 && BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems) && BlocCellExtensions.ada(m_SelecteurMultipleBlocs.SelectedItems).ale() < m_SelecteurUniqueOnglets.SelectedItem.Lignes;
+            m_SupprimerLignePossible = m_SelecteurUniqueOnglets.SelectedItem is not null && m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && m_SelecteurUniqueOnglets.SelectedItem.Lignes > 1 && BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems) && BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems).GetLigneSpan() < m_SelecteurUniqueOnglets.SelectedItem.Lignes;
             OnPropertyChanged(PropertyNameToolTipIsSupprimerLignePossible);
         }
 
@@ -354,13 +354,13 @@ namespace MyPage.RUI.VueModele
             else if (isSelectionBlocCelluleHomogeneSansReport)
             {
                 // The new block covers the bounding range of the selected cells.
-                var bounds = BlocCellExtensions.ada(copiesBlocsCelluleSelected);
+                var bounds = BlocCellExtensions.GetBounds(copiesBlocsCelluleSelected);
                 blocVM = new BlocVM(new Bloc(m_ProjetPageDC.GetManagerProjetBuilder()), GetBlocSelecteur(), this, UndoRedoService)
                 {
-                    Ligne = bounds.alc(),
-                    Colonne = bounds.ald(),
-                    LigneSpan = bounds.ale(),
-                    ColonneSpan = bounds.alf()
+                    Ligne = bounds.GetLigne(),
+                    Colonne = bounds.GetColonne(),
+                    LigneSpan = bounds.GetLigneSpan(),
+                    ColonneSpan = bounds.GetColonneSpan()
                 };
             }
 
@@ -423,7 +423,7 @@ namespace MyPage.RUI.VueModele
             if (blocVM == null) return;
 
             // A block without a report type is opened as a chart.
-            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, blocVM.TypeReport.GetValueOrDefault(EnumTypeReportVM.Chart));
+            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, blocVM.TypeReport.GetValueOrDefault(EnumTypeReportVM.Histogramme));
             if (!retourAvecErreurSource.IsOperationReussie)
             {
                 Prompt.ShowInformation(retourAvecErreurSource.MessageErreur);
@@ -516,7 +516,7 @@ namespace MyPage.RUI.VueModele
 
         private void InsererReportBloc(BuilderPageDC builderPageDC, BuilderPageWindow windowAModifierLeReport, BlocVM blocVM, List<IBlocVM> copiesBlocs)
         {
-            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, EnumTypeReportVM.Chart);
+            var retourAvecErreurSource = ChangerTypeReport(builderPageDC, EnumTypeReportVM.Histogramme);
             if (!retourAvecErreurSource.IsOperationReussie)
             {
                 Prompt.ShowInformation(retourAvecErreurSource.MessageErreur);
@@ -622,13 +622,13 @@ namespace MyPage.RUI.VueModele
             if (WindowManager.ShowWindow(windowModifierReport, windowModifierReport))
             {
                 var copiesBlocsCelluleSelected = GetIdenticalBlocs();
-                var bounds = BlocCellExtensions.ada(copiesBlocsCelluleSelected);
+                var bounds = BlocCellExtensions.GetBounds(copiesBlocsCelluleSelected);
                 var blocVMAInserer = new BlocVM(new Bloc(m_ProjetPageDC.GetManagerProjetBuilder()) { Report = reportTexte }, m_SelecteurMultipleBlocs, this, UndoRedoService)
                 {
-                    Ligne = bounds.alc(),
-                    Colonne = bounds.ald(),
-                    LigneSpan = bounds.ale(),
-                    ColonneSpan = bounds.alf()
+                    Ligne = bounds.GetLigne(),
+                    Colonne = bounds.GetColonne(),
+                    LigneSpan = bounds.GetLigneSpan(),
+                    ColonneSpan = bounds.GetColonneSpan()
                 };
 
                 var undoRedoInjecterBlocVM = new DashboardBlocAddUndoRedo(ObjetBinded, blocVMAInserer, copiesBlocsCelluleSelected, m_SelecteurUniqueOnglets.SelectedItem, m_SelecteurMultipleBlocs, null, null, Traduction.rs_InsertionTexte);
@@ -775,7 +775,7 @@ namespace MyPage.RUI.VueModele
             {
                 if(conditionVM.ObjetBinded.Modele is Modele modele)
                 {
-                    if (((Projet)m_ProjetPageDC.ObjetBinded).GestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, m_ProjetPageDC.GetSourceProjet().UtilisateurLogged) != EnumAutorisation.OK)
+                    if (((Projet)m_ProjetPageDC.ObjetBinded).GestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, m_ProjetPageDC.GetSourceProjet().UtilisateurLogged) != EnumAutorisation.Autorised)
                     {
                         Prompt.ShowInformation(string.Format(Traduction.rs_ModeleNonPubliedOuNonAccessible, modele.NomComplet));
                         return;
@@ -950,7 +950,7 @@ namespace MyPage.RUI.VueModele
 
             // For types other than Chart a fresh ReportCenter is built on the selected source and
             // shown, with folder and model set only when both are selected.
-            if (typeReport != EnumTypeReportVM.Chart)
+            if (typeReport != EnumTypeReportVM.Histogramme)
             {
                 var reportCenter = FabriqueReportAndCo.Fabriquer<ReportCenter>(m_ProjetPageDC.GetManagerProjetBuilder(), string.Empty, string.Empty);
                 SuperTypeReportValues.GetTypeReportVM(typeReport, reportCenter);
@@ -979,7 +979,7 @@ namespace MyPage.RUI.VueModele
 
         private void AjouterOngletExecute()
         {
-            var onglet = new Onglet(m_ProjetPageDC.GetManagerProjetBuilder(), ObjetBinded) { Nom = NomHelper.NouveauNom(ObjetBinded.Onglets, Traduction.rs_Page) };
+            var onglet = new Onglet(m_ProjetPageDC.GetManagerProjetBuilder(), ObjetBinded) { Nom = NomHelper.NouveauNom(ObjetBinded.Onglets, Traduction.rs_Page, true, true) };
             var ongletVM = new OngletVM(onglet, this, UndoRedoService, GetOngletSelecteur(), GetBlocSelecteur());
 
             var indexInsertion = -1;
@@ -1286,7 +1286,7 @@ namespace MyPage.RUI.VueModele
             // whether one or several reports will be overwritten.
             if (nbReportsEcrases > 0)
             {
-                if (Prompt.ShowMessage(string.Format(Traduction.rs_VVAppretezAEcraserXVVContinuer, nbReportsEcrases > 1 ? Traduction.rs_PlusieursRapports : Traduction.rs_UnRapport), EnumCustomDialogIcons.Question, EnumBoutonsDialog.OUINON) == EnumDialogResult.No)
+                if (Prompt.ShowMessage(string.Format(Traduction.rs_VVAppretezAEcraserXVVContinuer, nbReportsEcrases > 1 ? Traduction.rs_PlusieursRapports : Traduction.rs_UnRapport), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNo) == EnumDialogResult.No)
                 {
                     return;
                 }
@@ -1313,7 +1313,7 @@ namespace MyPage.RUI.VueModele
                     var undoRedoInjecterBlocVM = GetInjecterCollageBloc(copiesBlocsCelluleSelected, m_ProjetPageDC.GetSecondBlocVM());
                     // The source dashboard is found by searching every dashboard of the project
                     // for the page holding the cut block; First throws if none holds it.
-                    var constructionDashboardSource = EnumererArbreVM(m_ProjetPageDC.Dashboards).OfType<DashboardVM>().First(ContainsBlocVMCoupeSelectionne).GetConstructionDashboard();
+                    var constructionDashboardSource = m_ProjetPageDC.Dashboards.EnumererArbreVM().OfType<DashboardVM>().First(ContainsBlocVMCoupeSelectionne).GetConstructionDashboard();
                     var undoRedoSupprimerBloc = new DeleteBlocUndo(m_ProjetPageDC.GetSecondBlocVM(), constructionDashboardSource.Onglets.First(ContainsBlocVMSelectionne), constructionDashboardSource.GetBlocSelecteur(), true);
                     undoRedoInjecterBlocVM.AddSousAction(undoRedoSupprimerBloc);
                     UndoRedoService.AjouterEtDo(undoRedoInjecterBlocVM);
@@ -1326,13 +1326,13 @@ namespace MyPage.RUI.VueModele
 
         private DashboardBlocAddUndoRedo GetInjecterCollageBloc(List<IBlocVM> copiesBlocsCelluleSelected, BlocVM blocVMSource)
         {
-            var bounds = BlocCellExtensions.ada(copiesBlocsCelluleSelected);
+            var bounds = BlocCellExtensions.GetBounds(copiesBlocsCelluleSelected);
             var blocVMColle = new BlocVM(blocVMSource.ObjetBinded.Cloner(), m_SelecteurMultipleBlocs, this, UndoRedoService)
             {
-                Ligne = bounds.alc(),
-                Colonne = bounds.ald(),
-                LigneSpan = bounds.ale(),
-                ColonneSpan = bounds.alf()
+                Ligne = bounds.GetLigne(),
+                Colonne = bounds.GetColonne(),
+                LigneSpan = bounds.GetLigneSpan(),
+                ColonneSpan = bounds.GetColonneSpan()
             };
 
             var ongletSelected = m_SelecteurUniqueOnglets.SelectedItem;
@@ -1448,10 +1448,10 @@ namespace MyPage.RUI.VueModele
                 indexInsertion = m_SelecteurUniqueOnglets.SelectedItem.Lignes;
             else
             {
-                var bounds = BlocCellExtensions.ada(m_SelecteurMultipleBlocs.SelectedItems);
+                var bounds = BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems);
                 // Inserting after the selection: a block range starting at row 2 and spanning 3
                 // rows gives insertion index 5, the first row below it.
-                indexInsertion = bounds.alc() + bounds.ale();
+                indexInsertion = bounds.GetLigne() + bounds.GetLigneSpan();
             }
 
             var undoRedoInjecterAjoutLigne = new AddRowAction(m_SelecteurUniqueOnglets.SelectedItem, indexInsertion, m_SelecteurMultipleBlocs);
@@ -1475,7 +1475,7 @@ namespace MyPage.RUI.VueModele
                 case EnumEtatFusion.FusionPossible:
                     // Confirmation is asked only when more than one non-ghost cell is merged,
                     // since the message says only the top-left report is kept.
-                    if (m_SelecteurMultipleBlocs.SelectedItems.Count(bloc => !bloc.IsFantome) > 1 && Prompt.ShowMessage(Traduction.rs_LaFusionDesCellulesPermetConserverReportSupGauche, EnumCustomDialogIcons.Question, EnumBoutonsDialog.OKANNULER) == EnumDialogResult.Annuler)
+                    if (m_SelecteurMultipleBlocs.SelectedItems.Count(bloc => !bloc.IsFantome) > 1 && Prompt.ShowMessage(Traduction.rs_LaFusionDesCellulesPermetConserverReportSupGauche, EnumCustomDialogIcons.Question, EnumBoutonsDialog.OkCancel) == EnumDialogResult.Annuler)
                     {
                         return;
                     }
@@ -1506,9 +1506,9 @@ namespace MyPage.RUI.VueModele
 
         private void SupprimerLigneExecute()
         {
-            var bounds = BlocCellExtensions.ada(m_SelecteurMultipleBlocs.SelectedItems);
+            var bounds = BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems);
 
-            var injecterSuppressionLigne = new DeleteRowsUndoAction(m_SelecteurUniqueOnglets.SelectedItem, bounds.alc(), bounds.ale(), m_SelecteurMultipleBlocs);
+            var injecterSuppressionLigne = new DeleteRowsUndoAction(m_SelecteurUniqueOnglets.SelectedItem, bounds.GetLigne(), bounds.GetLigneSpan(), m_SelecteurMultipleBlocs);
 
             UndoRedoService.AjouterEtDo(injecterSuppressionLigne);
         }
@@ -1613,7 +1613,7 @@ namespace MyPage.RUI.VueModele
                 return new RetourAvecErreur(false, messageErreur);
             }
 
-            if (gestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, sourceProjetClient.UtilisateurLogged) != EnumAutorisation.OK)
+            if (gestionUtilisateurs.CanUtilisateurLoggedUtiliserModele(modele, sourceProjetClient.UtilisateurLogged) != EnumAutorisation.Autorised)
             {
                 return new RetourAvecErreur(false, string.Format(Traduction.rs_ModeleNonPubliedOuNonAccessible, modele.NomComplet));
             }

@@ -10,7 +10,7 @@ namespace MyPage.RUI.VueModele
     /// to the collection are copied into that list. Changes made while _isInitialisation is set are
     /// not copied.
     /// </summary>
-    public sealed class MyObservableBlocsCollection : MyObservableCollectionSimple<IBlocVM>
+    public sealed partial class MyObservableBlocsCollection : MyObservableCollectionSimple<IBlocVM>
     {
         #region Fields
 
@@ -109,7 +109,7 @@ namespace MyPage.RUI.VueModele
         /// </summary>
         private void OnCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            GalroVik.FW.Diagnostics.ChronometreManager.Lancer(this);
+            GalroVik.FW.Diagnostics.ChronometreManager.Lancer(this, nameof(OnCollectionChanged));
 
             if (!this._isInitialisation)
             {
@@ -164,7 +164,7 @@ namespace MyPage.RUI.VueModele
                 }
             }
 
-            GalroVik.FW.Diagnostics.ChronometreManager.Arreter(this);
+            GalroVik.FW.Diagnostics.ChronometreManager.Arreter(this, nameof(OnCollectionChanged));
         }
         #endregion
     }

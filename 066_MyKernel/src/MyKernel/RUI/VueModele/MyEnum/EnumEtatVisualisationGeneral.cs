@@ -11,4 +11,5 @@ public enum EnumEtatVisualisationGeneral
     VueLicencesComptes,
     Projet,
     Diffusions,
+    Verrouille,
 }
