@@ -739,8 +739,9 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
     /// <summary>
     /// Compared with the short Nom, not NomComplet as the other callbacks do. The user is always
-    /// informed. Save-type changes then close the project without the connection-lost notice, since
-    /// the copy open here is out of date.
+    /// informed. The changes that the server announces (an extension imported or removed, the models'
+    /// identifiers updated) then close the project without the connection-lost notice, since the copy
+    /// open here is out of date, as the message told the user.
     /// </summary>
     public void CallBack_ProjetModified(string nomProjet, EnumProjetOrigineModification origineModification, Jeton jetonModificateur)
     {
@@ -749,9 +750,9 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         
         Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Data, jetonModificateur));
 
-        if ((origineModification == EnumProjetOrigineModification.SaveAlwaysOn) ||
-            (origineModification == EnumProjetOrigineModification.SaveClassique) ||
-            (origineModification == EnumProjetOrigineModification.SaveForced))
+        if ((origineModification == EnumProjetOrigineModification.ImportExtension) ||
+            (origineModification == EnumProjetOrigineModification.MajIdentifiantsModels) ||
+            (origineModification == EnumProjetOrigineModification.SuppressionExtension))
         {
             DecoProjectByCrash(true);
         }

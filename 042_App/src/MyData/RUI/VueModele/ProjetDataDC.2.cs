@@ -1124,7 +1124,7 @@ namespace MyData.RUI.VueModele
                 // the construction model. Nothing is passed when there is no construction model.
                 if (value)
                 {
-                    this.ConstructionModele?.gxc(this.ConstructionModele.SelecteurChamps.SelectedItems.ToList<ChampBaseDestinationBaseVM>());
+                    this.ConstructionModele?.ProprieteMultiChamps.AddChampUndoItems(this.ConstructionModele.SelecteurChamps.SelectedItems.ToList<ChampBaseDestinationBaseVM>());
 
                 }
                 OnPropertyChanged(IsProprietesChampsOuvertPropertyName);
