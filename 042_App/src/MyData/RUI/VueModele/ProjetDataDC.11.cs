@@ -284,7 +284,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     {
         MyAppDispatcherHelper.BeginInvoquer(() =>
         {
-            TableCorrespondance table = ObjetBinded.TablesCorrespondance.Where(el => el.NomComplet == tableNom).FirstOrDefault();
+            TableCorrespondance table = ObjetBinded.TablesCorrespondance.Where(el => el.Nom == tableNom).FirstOrDefault();
             table?.Charger(groupe);
         }, DispatcherPriority.ContextIdle);
     }
