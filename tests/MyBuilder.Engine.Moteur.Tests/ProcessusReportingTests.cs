@@ -80,5 +80,22 @@ namespace MyBuilder.Engine.Moteur.Tests
             Assert.Equal("refus", Assert.Single(retour.Erreurs).MessageErreur);
             Assert.EndsWith("$B$5", Assert.Single(retour.Retour).AdresseAbsolue);
         }
+
+        /// <summary>
+        /// La mise à jour des reports (AppHelper.ChargerReportsAsync) garde chaque cellule dont le commentaire se lit
+        /// comme la structure d'un report (GetCommentaireDonneesCache).
+        /// </summary>
+        [Fact]
+        public void LaMiseAJourGardeLesCellulesDontLeCommentaireEstUnReport()
+        {
+            var (tableur, feuille) = Classeur();
+            tableur.GetRange(feuille, "B2").Commentaire = CommentaireDeReport();
+            tableur.GetRange(feuille, "D2").Commentaire = "note";
+
+            var retour = ProcessusReporting.GetReportsClasseur(tableur, r => r.GetCommentaireDonneesCache());
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur);
+            Assert.EndsWith("$B$2", Assert.Single(retour.Retour).AdresseAbsolue);
+        }
     }
 }
