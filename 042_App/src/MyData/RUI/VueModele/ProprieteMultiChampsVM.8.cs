@@ -323,19 +323,19 @@ namespace MyData.RUI.VueModele
             switch (champ.ReferentielLocalisation)
             {
                 case EnumGeolocalisation.LatitudeLongitudeVersPays:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersPays, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersPays, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 case EnumGeolocalisation.LatitudeLongitudeVersCommune:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersVille, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersVille, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 case EnumGeolocalisation.CpVersVille:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.CpVersVille, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.CpVersVille, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 case EnumGeolocalisation.VilleVersPays:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersPays, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersPays, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 // Only this case reads champReferentiel; it must not be null here or reading
@@ -345,7 +345,7 @@ namespace MyData.RUI.VueModele
                     var nomVille = MoteurTraductionChampFormule.TraduireIdentifiantChampEnNom(champReferentiel.Identifiant, new ContainerGenerateurIdentifiantChamp(champReferentiel.Owner));
                     // Two parameters separated by the formula parameter separator: the field
                     // itself, then the reference field.
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersCpDansPays, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{Constante.SEPARATEUR_PARAMETRE}{nomVille}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersCpDansPays, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.BI.Constante.SEPARATEUR_POINT_VIRGULE}{nomVille}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 // No reference system gives an empty formula, which means no validation.
