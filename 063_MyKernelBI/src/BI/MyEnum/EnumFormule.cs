@@ -370,5 +370,19 @@ namespace MyKernel.BI.BI.MyEnum
         Reel,
         // ConvertisseurFormuleVM's conversion of a real to a date
         Reel_vers_date,
+        // MyData's location formulas, written in a field's validation formula from its location reference
+        LatlonVersPays,
+        LatlonVersVille,
+        VilleVersPays,
+        // a city's postal code in a country: the field, then the city field
+        VilleVersCpDansPays,
+        // a join command, whose third parameter is a measure, and the command formula that replaces it in a field's validation
+        Jointurecommande,
+        Mesure,
+        Commande,
+        // the sub-query function that a destination field applies or removes
+        SousRequete,
+        // a formula text that is a plain expression
+        Expression,
     }
 }

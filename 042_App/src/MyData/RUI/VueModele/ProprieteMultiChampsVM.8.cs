@@ -270,7 +270,7 @@ namespace MyData.RUI.VueModele
                 {
                     // The city field is taken from the second parameter of the field's own formula
                     // when that parameter is a field reference.
-                    if (inChampDestination.FormuleTelbeZa is Formule3Parametre { ClefNumeroParametre: EnumParametreFormule.Parametre2, Parametre2.Formule: EnumFormule.Champ } formule3Parametre)
+                    if (inChampDestination.FormuleTelbeZa is Formule3Parametre { ClefNumeroParametre: EnumParametreFormule.Parametre2, Parametre2.Formule: EnumFormule.FormuleChamp } formule3Parametre)
                     {
                         champReferentiel = ((FormuleChamp)formule3Parametre.Parametre2).Champ;
                     }
@@ -331,7 +331,7 @@ namespace MyData.RUI.VueModele
                     break;
 
                 case EnumGeolocalisation.CpVersVille:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.CpVersVille, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.MunicipalityNameFromPostalCode, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 case EnumGeolocalisation.VilleVersPays:

@@ -291,6 +291,10 @@ namespace MyKernel.BI.Execution.Formule.Helper
                 case EnumFormule.NormalizeMunicipality: rslt = new[] { "NormalizeMunicipality", Traduction.rs_NomCommune, Traduction.rs_CodePostal, Traduction.rs_ForcerCorrection, Traduction.rs_NomPays + ",France" }; break;
                 case EnumFormule.MunicipalityNameFromPostalCode: rslt = new[] { "MunicipalityNameFromPostalCode", Traduction.rs_CodePostal }; break;
                 case EnumFormule.TelbeZa: rslt = new[] { "TelbeZa", Traduction.rs_Texte }; break;
+                case EnumFormule.LatlonVersPays: rslt = new[] { "LatlonVersPays", Traduction.rs_Champ }; break;
+                case EnumFormule.LatlonVersVille: rslt = new[] { "LatlonVersVille", Traduction.rs_Champ }; break;
+                case EnumFormule.VilleVersPays: rslt = new[] { "VilleVersPays", Traduction.rs_NomCommune }; break;
+                case EnumFormule.VilleVersCpDansPays: rslt = new[] { "VilleVersCpDansPays", Traduction.rs_Champ, Traduction.rs_NomCommune }; break;
             }
             // Any enum value without a case below, including values added to EnumFormule later,
             // falls through with rslt still null. It then becomes a one-element array holding an
