@@ -647,7 +647,7 @@ namespace MyData.RUI.VueModele
             // fields, and lists their names with the name separator.
             var form = new FormEditeurDeTexte(string.Format(GetChampsDestination().Count == 1
                     ? Traduction.rs_DescriptionDuChampX
-                    : Traduction.rs_DescriptionDesChampsX, string.Join(Constante.SEPARATEUR_NOM, GetChampsDestination().Select(sel => sel.Nom))),
+                    : Traduction.rs_DescriptionDesChampsX, string.Join(MyKernel.BI.Chaine.VirgureEspace, GetChampsDestination().Select(sel => sel.Nom))),
                 Description);
 
             // The description changes only when the editor is confirmed; the setter of Description
