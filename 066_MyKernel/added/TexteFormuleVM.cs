@@ -25,6 +25,11 @@ namespace MyKernel.RUI.VueModele
         public EnumLangue Langue => _TexteFormule.Langue;
 
         /// <summary>
+        /// The stored formula, with the identifiers of its fields.
+        /// </summary>
+        public TexteFormule ObjetBinded => _TexteFormule;
+
+        /// <summary>
         /// The formula with the names of its fields.
         /// </summary>
         public string gcm() => MoteurTraductionChampFormule.TraduireIdentifiantEtNom(_TexteFormule, _Generateur, EnumSensTraductionChamp.IdentifiantVersNom, _TableCorrespondanceOwner);
