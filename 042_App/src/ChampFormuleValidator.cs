@@ -44,7 +44,7 @@ using MyTranslation.FW;
             return retourChamps;
 
          // Any hidden source field among them rejects the formula.
-         if (champsUtilises.Any(c => c.IsMasqued))
+         if (champsUtilises.Any(c => !c.IsVisible))
             return new RetourAvecErreur(false, string.Format(Traduction.rs_Champ0UtiliseChampSourceMasqued, champ.Nom), null, false, null);
 
          ModeleFichier modeleFichier = champ.Owner as ModeleFichier;
