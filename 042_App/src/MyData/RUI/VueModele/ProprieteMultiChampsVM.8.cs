@@ -270,7 +270,7 @@ namespace MyData.RUI.VueModele
                 {
                     // The city field is taken from the second parameter of the field's own formula
                     // when that parameter is a field reference.
-                    if (inChampDestination.FormuleTelbeZa is Formule3Parametre { ClefNumeroParametre: EnumParametreFormule.Parametre2, Parametre2.Formule: EnumFormule.Champ } formule3Parametre)
+                    if (inChampDestination.FormuleTelbeZa is Formule3Parametre { ClefNumeroParametre: EnumParametreFormule.Parametre2, Parametre2.Formule: EnumFormule.FormuleChamp } formule3Parametre)
                     {
                         champReferentiel = ((FormuleChamp)formule3Parametre.Parametre2).Champ;
                     }
@@ -323,19 +323,19 @@ namespace MyData.RUI.VueModele
             switch (champ.ReferentielLocalisation)
             {
                 case EnumGeolocalisation.LatitudeLongitudeVersPays:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersPays, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersPays, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 case EnumGeolocalisation.LatitudeLongitudeVersCommune:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersVille, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.LatlonVersVille, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 case EnumGeolocalisation.CpVersVille:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.CpVersVille, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.MunicipalityNameFromPostalCode, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 case EnumGeolocalisation.VilleVersPays:
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersPays, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersPays, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 // Only this case reads champReferentiel; it must not be null here or reading
@@ -345,7 +345,7 @@ namespace MyData.RUI.VueModele
                     var nomVille = MoteurTraductionChampFormule.TraduireIdentifiantChampEnNom(champReferentiel.Identifiant, new ContainerGenerateurIdentifiantChamp(champReferentiel.Owner));
                     // Two parameters separated by the formula parameter separator: the field
                     // itself, then the reference field.
-                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersCpDansPays, langue)}{MoteurGrammaireFormule.ParenthèseOuvrante}{nomChamp}{Constante.SEPARATEUR_PARAMETRE}{nomVille}{MoteurGrammaireFormule.ParenthèseFermante}";
+                    retour = $"{FormuleBIHelper.GetNomFormule(EnumFormule.VilleVersCpDansPays, langue)}{MyKernel.BI.Chaine.ParentheseOuvrante}{nomChamp}{MyKernel.BI.BI.Constante.SEPARATEUR_POINT_VIRGULE}{nomVille}{MyKernel.BI.Chaine.ParentheseFermante}";
                     break;
 
                 // No reference system gives an empty formula, which means no validation.
@@ -647,7 +647,7 @@ namespace MyData.RUI.VueModele
             // fields, and lists their names with the name separator.
             var form = new FormEditeurDeTexte(string.Format(GetChampsDestination().Count == 1
                     ? Traduction.rs_DescriptionDuChampX
-                    : Traduction.rs_DescriptionDesChampsX, string.Join(Constante.SEPARATEUR_NOM, GetChampsDestination().Select(sel => sel.Nom))),
+                    : Traduction.rs_DescriptionDesChampsX, string.Join(MyKernel.BI.Chaine.VirgureEspace, GetChampsDestination().Select(sel => sel.Nom))),
                 Description);
 
             // The description changes only when the editor is confirmed; the setter of Description
