@@ -522,9 +522,9 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
                 // that another type uses does not count as a change.
                 switch (oAuthentification.SelectedTypeAuthentification.Item)
                 {
-                    case EnumTypeAuthentificationCData.Basique:
-                    case EnumTypeAuthentificationCData.PasswordDigest:
-                    case EnumTypeAuthentificationCData.APILoginCreds:
+                    case EnumTypeAuthentificationCData.BasicAuth:
+                    case EnumTypeAuthentificationCData.Digest:
+                    case EnumTypeAuthentificationCData.Ntlm:
                     {
                         //Sí hubo cambios en el login
                         if (oAuthentification.Login != oBDCDataOther.Login)
@@ -540,7 +540,7 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
                         break;
                     }
 
-                    case EnumTypeAuthentificationCData.OAuth:
+                    case EnumTypeAuthentificationCData.OAuth20:
                     {
                         //Sí hubo cambios en el  CLIENT ID
                         if (oAuthentification.ClientId != oBDCDataOther.OAuthClientId)
@@ -592,7 +592,7 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
                         break;
                     }
 
-                    case EnumTypeAuthentificationCData.OAuthPKCE:
+                    case EnumTypeAuthentificationCData.ClientCredentials:
                     {
                         //Sí hubo cambios en el  CLIENT ID
                         if (oAuthentification.ClientId != oBDCDataOther.OAuthClientId)
@@ -620,9 +620,9 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
                         break;
                     }
 
-                    case EnumTypeAuthentificationCData.Taps:
+                    case EnumTypeAuthentificationCData.OAuth20ConnectCloud:
                     {
-                        // Taps is assumed to be a ConnectCloud database. The cast throws if it is
+                        // OAuth20ConnectCloud is assumed to be a ConnectCloud database. The cast throws if it is
                         // any other CData type.
                         if (oItemVM.SelectedSourceDonneesConnectCloud != ((BaseDeDonneeCDataConnectCloud)oBDCDataOther).NomDataSource)
                         {

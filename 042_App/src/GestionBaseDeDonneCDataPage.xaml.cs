@@ -419,9 +419,9 @@ internal sealed partial class ConnexionCDataVM : GalroVik.RUI.VueModele.VueModel
     /// AuthCode counts as OAuth2 too, so the client id, secret and refresh URL rules also apply in
     /// authorization-code mode.
     /// </summary>
-    public bool IsOAuth2 => SelectedTypeAuthentification.Item.IsIn(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuth20, MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuthAuthCode);
+    public bool IsOAuth2 => SelectedTypeAuthentification.Item.IsIn(MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.ClientCredentials, MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuth20);
 
-    public bool IsAuthCode => SelectedTypeAuthentification.Item == MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuthAuthCode;
+    public bool IsAuthCode => SelectedTypeAuthentification.Item == MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCData.OAuth20;
 
     public bool IsLoginMotDePasse => MyKernel.BI.BI.MyEnum.EnumTypeAuthentificationCDataHelper.IsLoginMotDePasse(SelectedTypeAuthentification.Item);
 

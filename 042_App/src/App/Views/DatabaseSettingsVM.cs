@@ -1037,7 +1037,7 @@ namespace App.Views
             this.connexionEditor.PartageItemDC.IsAfficherChargementBoutonAnnuler = true;
             // If an earlier attempt is still pending, it is disconnected off the UI thread before
             // a new one starts.
-            if (TokenConnectionInitializer.axt())
+            if (TokenConnectionInitializer.IsTentativeEnCours())
             {
                 this.connexionEditor.PartageItemDC.LibelleChargementEnCours = Traduction.rs_PrecedenteTentativeConnexionAnnuleeOuEchoueeVeuillezPatienterConnectCloud;
                 await Task.Run(delegate ()
@@ -1046,7 +1046,7 @@ namespace App.Views
                 });
             }
             this.connexionEditor.PartageItemDC.LibelleChargementEnCours = Traduction.rs_AuthentificationEnCours;
-            RetourAvecErreur<TokenCData> retourAvecErreur = await TokenConnectionInitializer.joc();
+            RetourAvecErreur<TokenCData> retourAvecErreur = await TokenConnectionInitializer.ObtenirTokenAsync();
             // On cancel, the method returns without calling TerminerChargement, so the loading
             // state stays set.
             if (retourAvecErreur.IsAnnuled)

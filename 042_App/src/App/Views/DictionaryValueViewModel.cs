@@ -105,8 +105,8 @@ internal sealed class DictionaryValueViewModel : VueModeleBase<ValeurDictionnair
         Description.NomChanged += OnDescriptionNomChanged;
         List<EnumQualification> y = new List<EnumQualification>
         {
-            EnumQualification.Principal,
-            EnumQualification.Temporaire
+            EnumQualification.Dimension,
+            EnumQualification.Indicateur
         };
         qualificationsPossibles = new MyObservableNommableValeurCollection<EnumQualification>(y, (EnumQualification enu) => enu.GetLibelle());
         typesPossibles = new MyObservableNommableValeurCollection<EnumChamp>(EnumChampHelper.GetAllEnumChamp().ToList(), (EnumChamp enu) => enu.GetLibelle());
@@ -203,7 +203,7 @@ internal sealed class DictionaryValueViewModel : VueModeleBase<ValeurDictionnair
         get
         {
             // The qualification shown is looked up in the list of choices; a stored value outside
-            // Principal and Temporaire shows as null.
+            // Dimension and Indicateur shows as null.
             return QualificationsPossibles.FirstOrDefault(IsCurrentQualification);
         }
         set
