@@ -502,7 +502,7 @@ namespace App.Views
                 new DatabaseSettingsVM(BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion(
                     NomHelper.NouveauNom(BaseDeDonnees.Select(_ => _.Nom).ToList(), StringDecoder.GetText(-1034679981), true, false, 1), connexionType), this);
 
-            l_Object_ConnexionConfiguration.CopierVariables(BaseDeDonnees.First().Variables);
+            l_Object_ConnexionConfiguration.SynchroniserVariables(BaseDeDonnees.First().Variables);
 
             BaseDeDonnees.Add(l_Object_ConnexionConfiguration);
             SelectedBaseDeDonnee = l_Object_ConnexionConfiguration;
@@ -523,7 +523,7 @@ namespace App.Views
                 BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion(
                     NomHelper.NouveauNom(BaseDeDonnees.Select(_ => _.Nom).ToList(), StringDecoder.GetText(-1034679981), true, false, 1), connexionType), this);
 
-            l_Object_ConnexionConfiguration.CopierVariables(BaseDeDonnees.First().Variables);
+            l_Object_ConnexionConfiguration.SynchroniserVariables(BaseDeDonnees.First().Variables);
 
             // Values are copied only for keys that also exist on the new database. One key is
             // never copied over.

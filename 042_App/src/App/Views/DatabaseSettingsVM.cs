@@ -163,7 +163,7 @@ namespace App.Views
                     // matched against the known names; if the stored name is missing, the
                     // selection stays null.
                     this.ListeNomConnexionConnectCloudObservable.AddRange(connectCloudDb.DataSourceListe);
-                    this.SelectedSourceDonneesConnectCloud = this.ListeNomConnexionConnectCloudObservable.FirstOrDefault((string k) => k == connectCloudDb.Authentification);
+                    this.SelectedSourceDonneesConnectCloud = this.ListeNomConnexionConnectCloudObservable.FirstOrDefault((string k) => k == connectCloudDb.NomDataSource);
                     // The rule is created after the selection is set, because the setter only
                     // checks the rule when it already exists.
                     this.regleSelectionDataSourceConnectCloudValide = new RegleLambda(() => this.RegleSelectionDataSourceConnectCloudValide_RegleValide(), default(EnumRegleIcone));
@@ -938,7 +938,7 @@ namespace App.Views
         {
             // Each extra option calls back into the authentication view model when it changes; a
             // non-CData entry has none, and this line would fail for it.
-            ParametreSupplementaireCDataVM parametreSupplementaireCDataVM = new ParametreSupplementaireCDataVM(new ParametreSupplementaireCData(), new Action(this.AuthentificationCDataVM.NotifierModification), EnumTypeParamCDATA.Connection);
+            ParametreSupplementaireCDataVM parametreSupplementaireCDataVM = new ParametreSupplementaireCDataVM(new ParametreSupplementaireCData(), new Action(this.AuthentificationCDataVM.NotifierModification), EnumTypeParamCDATA.ConnectionString);
             this.ParametreSupplementaireConnecString.Add(parametreSupplementaireCDataVM);
         }
 
@@ -1093,7 +1093,7 @@ namespace App.Views
 
         private ParametreSupplementaireCDataVM CreerParametreSupplementaireVM(ParametreSupplementaireCData eo1)
         {
-            return new ParametreSupplementaireCDataVM(Cloneur.Cloner<ParametreSupplementaireCData>(eo1), new Action(this.AuthentificationCDataVM.NotifierModification), EnumTypeParamCDATA.Connection);
+            return new ParametreSupplementaireCDataVM(Cloneur.Cloner<ParametreSupplementaireCData>(eo1), new Action(this.AuthentificationCDataVM.NotifierModification), EnumTypeParamCDATA.ConnectionString);
         }
 
         private List<string> GetValeursVariables()
