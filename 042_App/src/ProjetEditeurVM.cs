@@ -185,7 +185,7 @@ internal sealed partial class ProjetEditeurVM : ProprieteVueModeleDCBase, IJourn
 			select new AttributVM(a));
 		// First throws if no system attribute exists, so a project must always contain one; that
 		// attribute is locked against editing.
-		Attributs.First((AttributVM a) => a.LAttributC.IsSystemAttribut).IsEditable = false;
+		Attributs.First((AttributVM a) => a.AttributValeur.IsSystemAttribut).IsEditable = false;
 		ChargerProprietesClasseur();
 		// Built last, sharing the same undo/redo manager so language edits are undone alongside
 		// the other settings.

@@ -523,7 +523,7 @@ namespace App.Views
             get
             {
                 EnumTypeAuthentification vEnumTypeAuthentification = this.SelectedTypeAuthentification.Item;
-                return vEnumTypeAuthentification == EnumTypeAuthentification.BasicAuth || vEnumTypeAuthentification == EnumTypeAuthentification.JsonWebToken;
+                return vEnumTypeAuthentification == EnumTypeAuthentification.BasicAuth || vEnumTypeAuthentification == EnumTypeAuthentification.LoginMdp;
             }
         }
         private static readonly String mIsLoginMotDePassePropertyName = MyCore.FW.Helper.ReflexionHelper<ConnexionWebServiceEditionVM>.GetNomMembreAvecAjout(x => x.IsLoginMotDePasse);
@@ -873,9 +873,9 @@ namespace App.Views
 
                     }
 
-                    ConfigurationFichier vConfigurationFichier = new ConfigurationFichier(EnumStructure.Csv, EnumAcces.Lecture);
+                    ConfigurationFichier vConfigurationFichier = new ConfigurationFichier(EnumStructure.Texte, EnumAcces.WebService);
 
-                    ModeleFichier vModele = new ModeleFichier(MyCore.FW.Traductions.TraductionsMyCore.txt_NomDonneeParDefautFichierTexte, vConnexionWebService, vConfigurationFichier, EnumTypeModele.MyCData);
+                    ModeleFichier vModele = new ModeleFichier(MyCore.FW.Traductions.TraductionsMyCore.txt_NomDonneeParDefautFichierTexte, vConnexionWebService, vConfigurationFichier, EnumTypeModele.WebService);
 
                     ((AccesWebServiceModele)(Object)vModele.Configuration.AccesFichier).SuffixeURLDonnees.URL = itsComplementURLLienATester;
 

@@ -66,7 +66,7 @@ namespace MyData.RUI
             {
                 ((Projet)this._ProjetDataDC.ObjetBinded).Attributs.Clear();
                 ((Projet)this._ProjetDataDC.ObjetBinded).Attributs.AddRange(this._ProprietesIHM.Attributs
-                    .Where(a => !a.EstAttributSysteme)
+                    .Where(a => !a.AttributValeur.IsSystemAttribut)
                     .Select(a => a.ObjetBinded));
             }
 
@@ -111,7 +111,7 @@ namespace MyData.RUI
                     this._isModifierOptionBOM = true;
                 }
 
-                var listeAttributsNow = this._ProprietesIHM.Attributs.Where(a => !a.EstAttributSysteme).Select(a => a.ObjetBinded).ToList();
+                var listeAttributsNow = this._ProprietesIHM.Attributs.Where(a => !a.AttributValeur.IsSystemAttribut).Select(a => a.ObjetBinded).ToList();
 
                 // A count difference catches additions; the membership test below catches
                 // replacements when counts match, e.g. {A,B} against {A,C}.
