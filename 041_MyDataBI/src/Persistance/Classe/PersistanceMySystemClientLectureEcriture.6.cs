@@ -157,7 +157,6 @@ namespace MyData.BI.Persistance.Classe
 
         #region Méthodes "ItemProjetBase"
 
-#if NOYAU_AUTRE_VERSION
         public IRetourAvecErreur AjouterItemProjet(ItemProjetBase item)
         {
             var groupeAEnvoyer = new GroupePersistantDico(item.Cle);
@@ -174,7 +173,6 @@ namespace MyData.BI.Persistance.Classe
                                                        groupeAEnvoyer.ToGroupePersistantBinaire(),
                                                        GroupePersistantBinaire.Empty);
         }
-#endif
 
         #endregion
 

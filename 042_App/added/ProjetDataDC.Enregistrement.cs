@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+using MyData.BI.Persistance.Classe;
+using MyException.FW.Interface;
+using MyIdentity.BI.MyEnum;
+
+namespace MyData.RUI.VueModele;
+
+/// <summary>
+/// One model saved alone, and the edition that the models' ETL lines check.
+/// </summary>
+public sealed partial class ProjetDataDC
+{
+    internal Task<IRetourAvecErreur> SaveAsync(ItemModeleDataVM modele)
+    {
+        var persistance = (PersistanceMySystemClientLectureEcriture)GetPersistanceClient();
+        return Task.Run(() => persistance.EnregistrerItemProjet(modele.ObjetBinded, false));
+    }
+
+    internal EnumEditionProduit GetGestionnaireExecutionETL() => GetEdition();
+}
