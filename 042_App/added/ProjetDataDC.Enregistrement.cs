@@ -1,12 +1,11 @@
 using System.Threading.Tasks;
 using MyData.BI.Persistance.Classe;
 using MyException.FW.Interface;
-using MyIdentity.BI.MyEnum;
 
 namespace MyData.RUI.VueModele;
 
 /// <summary>
-/// One model saved alone, and the edition that the models' ETL lines check.
+/// One model saved alone.
 /// </summary>
 public sealed partial class ProjetDataDC
 {
@@ -15,6 +14,4 @@ public sealed partial class ProjetDataDC
         var persistance = (PersistanceMySystemClientLectureEcriture)GetPersistanceClient();
         return Task.Run(() => persistance.EnregistrerItemProjet(modele.ObjetBinded, false));
     }
-
-    internal EnumEditionProduit GetGestionnaireExecutionETL() => GetEdition();
 }

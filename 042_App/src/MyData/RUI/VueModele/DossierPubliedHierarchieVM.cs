@@ -157,7 +157,7 @@ namespace MyData.RUI.VueModele
         {
             // Applying the new name is left to the project, which receives this instance. Nom is
             // not changed here.
-            _ProjetData.DossierPublied_OnRenommageFinish(this);
+            _ProjetData.RenommerDossierPublied(this);
         }
 
         #endregion IEditable

@@ -110,7 +110,7 @@ namespace MyData.RUI.VueModele
         /// data is stored before MettreAJourAccesPublic and the rules that depend on it.
         /// </summary>
         internal ItemModeleDataVM(Modele modele, ProjetDataDC projetDataDC, UndoRedoManager undoRedoManager, IDossierVM<Dossier> parent, ISelecteur selecteur)
-            : base((PersistanceMySystemClientLecture)null, modele, selecteur, projetDataDC.GetGestionnaireExecutionETL())
+            : base((PersistanceMySystemClientLecture)null, modele, selecteur, projetDataDC.GetEdition())
         {
             _ProjetDataDC = projetDataDC;
             _UndoRedoManager = undoRedoManager;

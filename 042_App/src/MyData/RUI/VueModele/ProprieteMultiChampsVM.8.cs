@@ -122,7 +122,7 @@ namespace MyData.RUI.VueModele
                     {
                         // The referenced model may not be loaded yet, so it is loaded before its
                         // fields are searched.
-                        var retCharger = projetData.idj(modele, false);
+                        var retCharger = projetData.ChargerItemProjet(modele, false);
 
                         if (!retCharger.IsOperationReussie)
                         {
