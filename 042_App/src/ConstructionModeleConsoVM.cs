@@ -59,7 +59,7 @@ internal sealed class ConstructionModeleConsoVM : ConstructionModeleVM
             Type = champsSour.Type,
             ReferentielLocalisation = champsSour.ReferentielLocalisation,
             PaysReferenceLocalisation = champsSour.PaysReferenceLocalisation,
-            Qualification = qualification ? champsSour.Qualification : champsSour.Type == MyKernel.BI.BI.MyEnum.EnumChamp.Decimal ? MyKernel.BI.BI.MyEnum.EnumQualification.Masque : MyKernel.BI.BI.MyEnum.EnumQualification.Aucun,
+            Qualification = qualification ? champsSour.Qualification : champsSour.Type == MyKernel.BI.BI.MyEnum.EnumChamp.Decimal ? MyKernel.BI.BI.MyEnum.EnumQualification.Mesure : MyKernel.BI.BI.MyEnum.EnumQualification.Indicateur,
             Masque = champsSour.Masque,
             IsTypePersonnalised = qualification && champsSour.IsTypePersonnalised,
             TypePersonnalised = qualification ? champsSour.TypePersonnalised : null,

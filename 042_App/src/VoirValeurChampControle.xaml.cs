@@ -39,7 +39,7 @@ internal sealed class ChampValueSelectionVM : VoirValeurChampVM
    //*******************************************************************
    internal ChampValueSelectionVM(SourceProjetClient sourceProjetClient, Modele modele, BaseDeDonnee baseDeDonnee, Champ champ,
                                   WorkerManager workerManager, GestionnaireFichierSource gestionnaireFichierSource)
-      : base(sourceProjetClient, modele, baseDeDonnee, champ, workerManager, null, gestionnaireFichierSource, EnumTypeExecution.Temporaire, 1000, false)
+      : base(sourceProjetClient, modele, baseDeDonnee, champ, workerManager, null, gestionnaireFichierSource, EnumTypeExecution.Light, 1000, false)
    {
       // The search value is set to "-1" before anything is shown, and loading starts off, so
       // opening the view does not begin as a load.
@@ -132,7 +132,7 @@ internal sealed class ChampValueSelectionVM : VoirValeurChampVM
    {
       // Each refill builds a new collection from the string form of each record, and the property
       // setter then raises one change notification for it.
-      ListeValeurs = new MyObservableValeurTexteCollection(valeurs.Select(v => v.ValeurString).ToList(), null, true);
+      ListeValeurs = new MyObservableValeurTexteCollection(valeurs.Select(v => v[0].ToSecureString(Traduction.rs_Vide)).ToList(), null, true);
    }
 }
 

@@ -475,9 +475,9 @@ namespace MyData.RUI.VueModele
 
         private void AppliquerNormalizeFormule()
         {
-            // The undo action receives the current reference system and the value to restore on
-            // undo, so normalizing can be reversed.
-            var undoRedo = new NormalizeTexteAction(SelectedChampUnique, ReferentielLocalisation.Valeur, EnumGeolocalisation.Inconnu, constructionModele);
+            // The field's formula is wrapped in its reference's normalise function; undo gives the
+            // formula back.
+            var undoRedo = new RemoveGeolocalisationFormulaAction(SelectedChampUnique, EnumGeolocalisation.Inconnu, ReferentielLocalisation.Valeur, constructionModele);
 
             undoRedoManager.AjouterEtDo(undoRedo);
         }
@@ -498,7 +498,7 @@ namespace MyData.RUI.VueModele
 
         private void OterNormalizeFormule()
         {
-            var undoRedo = new OterNormalizeTexteAction(SelectedChampUnique, ReferentielLocalisation.Valeur, constructionModele);
+            var undoRedo = new RemoveGeolocalisationFormuleUndoRedo(SelectedChampUnique, ReferentielLocalisation.Valeur, constructionModele);
 
             undoRedoManager.AjouterEtDo(undoRedo);
         }
@@ -521,7 +521,7 @@ namespace MyData.RUI.VueModele
 
         private void OpenFixerValeursTris()
         {
-            var withDesEtapes = new FixerValeursTrisVM(projetData, this, undoRedoManager);
+            var withDesEtapes = new TriChampVM(projetData, this, undoRedoManager);
 
             WindowManager.ShowWindow(new FixerValeursTrisWindow(withDesEtapes), withDesEtapes);
         }
@@ -593,10 +593,10 @@ namespace MyData.RUI.VueModele
 
         private void OpenModifierNomTraduit()
         {
-            var fenetre = new TraductionNomVM(projetData, projetData.kfc());
+            var fenetre = new TraductionsEditorVM(projetData, projetData.GetUndoRedoManager());
 
             // valeurs d'apres la selection
-            fenetre.aqi(SelectedLangueProjet.Valeur.Identifiant, Nom);
+            fenetre.SetLangueParDefautPapa(SelectedLangueProjet.Valeur.Identifiant, Nom);
             
             WindowManager.ShowWindow(new TraductionWindow(fenetre), fenetre);
         }
@@ -621,10 +621,10 @@ namespace MyData.RUI.VueModele
 
         private void OpenModifierDescriptionTraduite()
         {
-            var fenetre = new TraductionNomVM(projetData, projetData.kfc());
+            var fenetre = new TraductionsEditorVM(projetData, projetData.GetUndoRedoManager());
 
             // valeurs d'apres la selection
-            fenetre.aqi(SelectedLangueProjet.Valeur.Identifiant, Description);
+            fenetre.SetLangueParDefautPapa(SelectedLangueProjet.Valeur.Identifiant, Description);
             
             WindowManager.ShowWindow(new TraductionWindow(fenetre), fenetre);
         }
