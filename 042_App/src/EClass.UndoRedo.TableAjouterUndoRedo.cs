@@ -23,7 +23,7 @@ internal sealed partial class ChampFormulaCompositeUndo : UndoRedoCompositeUpdat
     }
     /// <summary>
     /// Merges only actions sharing the same scope token that touch the same set of fields, compared
-    /// by IdChampBaseRapide.
+    /// by Identifiant.
     /// </summary>
     public override bool IsFusionnable(UndoRedoBase undoRedoBase)
     {
@@ -31,7 +31,7 @@ internal sealed partial class ChampFormulaCompositeUndo : UndoRedoCompositeUpdat
         {
             // Counts are compared alongside matching, so fields present on one side only block the
             // merge.
-            return _ListChampBase.Count == other._ListChampBase.Count && _ListChampBase.All(x => other._ListChampBase.Any(y => y.IdChampBaseRapide == x.IdChampBaseRapide));
+            return _ListChampBase.Count == other._ListChampBase.Count && _ListChampBase.All(x => other._ListChampBase.Any(y => y.Identifiant == x.Identifiant));
         }
         return base.IsFusionnable(undoRedoBase);
     }

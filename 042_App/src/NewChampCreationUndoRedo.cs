@@ -99,7 +99,7 @@ internal sealed class NewChampCreationUndoRedo : MyKernel.RUI.VueModele.ChampCal
       // The formula is stored with field identifiers, translated from the text the user sees.
       string nomFormule = MoteurTraductionChampFormule.TraduireIdentifiantEtNom(
          new TexteFormule(_InterpreteurFormuleChampDC.FormuleColorised.Formule, _InterpreteurFormuleChampDC.Langue),
-         _InterpreteurFormuleChampDC.GenerateurIdentifiantChamp, EnumSensTraductionChamp.ClientVersCorrespondance,
+         _InterpreteurFormuleChampDC.GenerateurIdentifiantChamp, EnumSensTraductionChamp.NomVersIdentifiant,
          _ConstructionModeleVM.ProjetDataDC.ObjetBinded);
 
       ChampTypeChangeAction actionModifierTypeRetourFormuleChamp = new ChampTypeChangeAction(_ChampDestination,
@@ -113,7 +113,7 @@ internal sealed class NewChampCreationUndoRedo : MyKernel.RUI.VueModele.ChampCal
       // field's current type.
       if (formuleChamp.Retour.TypeRetour != _ChampDestination.Type.ConvertTypeToBI())
       {
-         MasqueAffichageBase masqueDefaut = FabriqueMasqueAffichage.ParDefaut(formuleChamp.Retour.TypeRetour);
+         MasqueAffichage masqueDefaut = FabriqueMasqueAffichage.ParDefaut(formuleChamp.Retour.TypeRetour);
          actionModifierMasque = new MasqueAffichageChangeAction(_ChampDestination, _ChampDestination.ObjetBinded.Masque, masqueDefaut,
                                                                 string.Empty, _ConstructionModeleVM, false);
       }
