@@ -875,7 +875,7 @@ namespace App.Views
 
                     ConfigurationFichier vConfigurationFichier = new ConfigurationFichier(EnumStructure.Texte, EnumAcces.WebService);
 
-                    ModeleFichier vModele = new ModeleFichier(MyCore.FW.Traductions.TraductionsMyCore.txt_NomDonneeParDefautFichierTexte, vConnexionWebService, vConfigurationFichier, EnumTypeModele.WebService);
+                    ModeleFichier vModele = new ModeleFichier(MyTranslation.FW.Traduction.rs_NomDonneeParDefautFichierTexte, vConnexionWebService, vConfigurationFichier, EnumTypeModele.WebService);
 
                     ((AccesWebServiceModele)(Object)vModele.Configuration.AccesFichier).SuffixeURLDonnees.URL = itsComplementURLLienATester;
 
