@@ -75,7 +75,7 @@ namespace App.Views
             {
                 var typesConnexionsConnectCloud = TypeConnexionConnectCloudVMHelper.GetTypesConnexionsVM().ToList();
                 // Autodetect is dropped so that every cloud entry names one concrete source.
-                typesConnexionsConnectCloud.Remove(EnumTypeConnexionConnectCloud.Autodetect);
+                typesConnexionsConnectCloud.Remove(EnumTypeConnexionConnectCloud.Undefined);
 
                 _typesConnexions.AddRange(typesConnexionsConnectCloud.Select(en => new NommableValeurVM<ConnectionSearchItem>(new ConnectionSearchItem(en), _ => en.GetLibelle(), SelecteurTypesConnexion)).ToList());
             }

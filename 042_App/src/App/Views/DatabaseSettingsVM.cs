@@ -1042,7 +1042,7 @@ namespace App.Views
                 this.connexionEditor.PartageItemDC.LibelleChargementEnCours = Traduction.rs_PrecedenteTentativeConnexionAnnuleeOuEchoueeVeuillezPatienterConnectCloud;
                 await Task.Run(delegate ()
                 {
-                    NetworkDescription.GetInstance().Disconnect();
+                    TokenConnectionInitializer.AttendreFinTentative();
                 });
             }
             this.connexionEditor.PartageItemDC.LibelleChargementEnCours = Traduction.rs_AuthentificationEnCours;
