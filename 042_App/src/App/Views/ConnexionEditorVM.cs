@@ -140,7 +140,7 @@ namespace App.Views
             {
                 avecTempoFermeture = true;
             }
-            hostnames = GetHostnamesList().ToList();
+            hostnames = GetHostNamesAndAddresses().ToList();
 
             sslModes = EnumSSLPemModeHelper.PossibleSSLMode;
 
