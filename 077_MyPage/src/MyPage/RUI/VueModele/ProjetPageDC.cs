@@ -727,7 +727,7 @@ namespace MyPage.RUI.VueModele
 		}
 		public bool IsAutoriserAfficherPaletteProjet {
 			get {
-				return ObjetBinded.GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(EnumProduitsOptions.Couleur, GetSourceProjet().UtilisateurLogged);
+				return ObjetBinded.GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(EnumProduitsOptions.PaletteProjet, GetSourceProjet().UtilisateurLogged);
 			}
 		}
 		private bool IsApercuVisible() {
@@ -753,7 +753,7 @@ namespace MyPage.RUI.VueModele
 				FocusHelper.MyFocus(apercuWindow);
 			} else {
 				apercuWindow = new ApercuWindow(pageDC.GetCoreWebView2Environment());
-				apercuWindow.bei(isAfficherUrlApercu);
+				apercuWindow.AfficherChargement(isAfficherUrlApercu);
 				WindowManager.ShowWindow(apercuWindow, apercuWindow, false, false);
 			}
 			RafraichirApercu();
@@ -769,7 +769,7 @@ namespace MyPage.RUI.VueModele
 					}
 					apercuWindow.AdressePrevisualisationDashboard = urlApercuDashboard;
 					apercuWindow.TitreFenetre = string.Format(Traduction.rs_ApercuDuTableauDeBordX, dash.ObjetBinded.Nom);
-					apercuWindow.bek();
+					apercuWindow.NaviguerVersApercu();
 				}
 			}
 		}
@@ -785,7 +785,7 @@ namespace MyPage.RUI.VueModele
 			set {
 				isAfficherUrlApercu = value;
 				OnPropertyChanged(nomProprieteIsAfficherUrlApercu);
-				apercuWindow?.bei(value);
+				apercuWindow?.AfficherChargement(value);
 			}
 		}
 		public ICommand ModelesUtilisedCommand {
@@ -972,7 +972,7 @@ namespace MyPage.RUI.VueModele
 			List<DashboardVM> dashboardsRechargeds = new();
 			// Only dashboards that are not loaded are sent to the server, which returns the
 			// identifiers changed since then.
-			List<IDashboardBaseVM<Dashboard>> dashboardModifies = MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM<Dashboard>(Dashboards).Where(p => !p.IsCharged).ToList();
+			List<IDashboardBaseVM<Dashboard>> dashboardModifies = MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM<Dashboard>(Dashboards).Where(p => !p.ObjetBinded.IsCharged).ToList();
 			if(dashboardModifies.Any()) {
 				RetourAvecErreur<IReadOnlyList<string>> retourModification = await GetPersistanceCenter().GetDashboardsModifiedAsync(dashboardModifies.Select(p => p.ObjetBinded));
 				if(!RetourAvecErreurHelper.TryGetRetour(retourModification, out IReadOnlyList<string> dashboardsModifies)) {
