@@ -36,6 +36,8 @@ namespace MyIdentity.BI.MyEditeur.MyEnum
         Reseau,
         Professionnel,
         ULTIMATE,
-        Entreprise
+        Entreprise,
+        // named by 077's ProjetPageDC for the Center server's name in its embed settings notice
+        Avance
     }
 }

@@ -305,7 +305,7 @@ namespace MyPage.RUI.VueModele
 			// The tree is copied with ToList before the loop changes IsModified and locks.
 			// Imported extensions and dashboards removed by a licence update are never saved from
 			// here.
-			foreach(IDashboardBaseVM<DashboardBase> dashboardBaseVM in MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(Dashboards).OfType<IDashboardBaseVM<DashboardBase>>().Where(p => !p.IsExtensionImported && !p.IsSupprimedByUpdateLicenceCommerciale).ToList()) {
+			foreach(IDashboardBaseVM<DashboardBase> dashboardBaseVM in MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(Dashboards).OfType<IDashboardBaseVM<DashboardBase>>().Where(p => !p.IsImportVerrouilled && !p.IsSupprimedByUpdateLicenceCommerciale).ToList()) {
 				// Dashboards whose model failed to load are skipped, so they keep their modified
 				// state.
 				if(dashboardBaseVM is DashboardVM dash && dash.ObjetBinded.IsEnErreurModele) {
@@ -560,7 +560,7 @@ namespace MyPage.RUI.VueModele
 			// dashboard below it is an imported extension or was removed by a licence update.
 			if(selecteur.SelectedItem != null && !selecteur.SelectedItem.IsImportVerrouilled) {
 				if(selecteur.SelectedItem is DashboardGroupeVM dashboardGroupeVM) {
-					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsExtensionImported || p.IsSupprimedByUpdateLicenceCommerciale);
+					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.IsSupprimedByUpdateLicenceCommerciale);
 				}
 				return true;
 			}
@@ -601,7 +601,7 @@ namespace MyPage.RUI.VueModele
 			// it; dashboards removed by a licence update do not block it.
 			if(selecteur.SelectedItem != null && !selecteur.SelectedItem.IsImportVerrouilled) {
 				if(selecteur.SelectedItem is DashboardGroupeVM dashboardGroupeVM) {
-					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsExtensionImported);
+					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled);
 				}
 				return true;
 			}
@@ -1329,7 +1329,7 @@ namespace MyPage.RUI.VueModele
 				if(dashboardVM.IsImportVerrouilled) {
 					return false;
 				}
-				if(objet is DashboardGroupeVM dashboardGroupeVM && MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsExtensionImported || p.IsExtensionDependanceImported)) {
+				if(objet is DashboardGroupeVM dashboardGroupeVM && MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.IsExtensionDependanceImported)) {
 					return false;
 				}
 			}
