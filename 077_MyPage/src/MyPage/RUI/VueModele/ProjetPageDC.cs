@@ -1206,9 +1206,7 @@ namespace MyPage.RUI.VueModele
 			}
 			Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Page, jetonModificateur));
 			switch(origineModification) {
-				case EnumProjetOrigineModification.ExtensionImportationModele:
-				case EnumProjetOrigineModification.ExtensionImportationTableur:
-				case EnumProjetOrigineModification.ExtensionImportationDossier: {
+				case EnumProjetOrigineModification.ImportExtension: {
 					FermerProjet(false, true, false);
 					break;
 				}
