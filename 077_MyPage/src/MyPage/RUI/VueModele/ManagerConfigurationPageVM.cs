@@ -109,11 +109,11 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
 
     private void VerifierDashboardAvecLicencesManquantes()
     {
-        List<IDashboardBaseVM<Dashboard>> dashboardsAvecLicenceManquante = cpm.SelectedProjet.Dashboards.EnumererArbreVM().OfType<IDashboardBaseVM<Dashboard>>().Where(x => x.EstUtilisableAvecLicenceCourante == false).ToList();
+        List<IDashboardBaseVM<Dashboard>> dashboardsAvecLicenceManquante = cpm.SelectedProjet.Dashboards.EnumererArbreVM().OfType<IDashboardBaseVM<Dashboard>>().Where(x => x.ItemExtensionVM.IsLicenceCommercialeInvalide).ToList();
 
         if (dashboardsAvecLicenceManquante.Count > 0)
         {
-            string message = dashboardsAvecLicenceManquante.Select(x => x.Libelle).Concatener(ConfigStore.GetValue(1897962296));
+            string message = dashboardsAvecLicenceManquante.Select(x => x.Nom).Concatener(ConfigStore.GetValue(1897962296));
             Prompt.ShowMessage(Traduction.rs_DashboardsCiDessousSousExtensionLicenceCommerciale, EnumCustomDialogIcons.Warning, detail: message);
         }
     }
