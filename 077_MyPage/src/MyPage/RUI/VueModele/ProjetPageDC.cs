@@ -1356,7 +1356,7 @@ namespace MyPage.RUI.VueModele
 			// list.
 			IDashboardBaseVM<DashboardBase> dossierReceveurReference = receveurDrop is DashboardVM ? receveurDrop.Parent : receveurDrop;
 			MyObservableDashboardCollection listeReceveur = dossierReceveurReference is DashboardGroupeVM dossierReceveur ? dossierReceveur.Liste : Dashboards;
-			if(listeReceveur.Where(p => p != objetADropper).Select(p => p.Nom).Any(p => p.DoitRemplacerMajMin(objetADropper.Nom))) {
+			if(listeReceveur.Where(p => p != objetADropper).Select(p => p.Nom).Any(p => p.IsInIgnoreCase(objetADropper.Nom))) {
 				return DragDropEffects.None;
 			}
 			if(receveurDrop == null && objetADropper.Parent == null) {
