@@ -3,8 +3,10 @@ namespace MyTranslation.FW
     public static partial class Traduction
     {
         /// <summary>
-        /// Lu par son nom (appelé par MyPage : le nom d'un nouveau dossier de tableaux de bord déjà pris dans son menu).
+        /// Lus par leur nom (appelés par MyPage : le nom d'un nouveau dossier de tableaux de bord déjà pris dans son menu, la
+        /// question posée avant d'écraser un ou plusieurs rapports d'un tableau de bord).
         /// </summary>
         public static string rs_NomDossierExisteDejaDansCeMenuAChoisirAutreNom => GetRessource(nameof(rs_NomDossierExisteDejaDansCeMenuAChoisirAutreNom), ResourceStrings.Cult());
+        public static string rs_VVAppretezAEcraserXVVContinuer => GetRessource(nameof(rs_VVAppretezAEcraserXVVContinuer), ResourceStrings.Cult());
     }
 }
