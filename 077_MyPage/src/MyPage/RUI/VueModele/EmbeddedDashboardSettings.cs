@@ -99,7 +99,7 @@ internal sealed partial class EmbeddedDashboardSettings : ProprieteVueModeleDCBa
 
         // Defaults the token lifetime unit to days; with the initial value of 1 this gives one
         // day.
-        PeriodeAccessToken = _listUnitesTemps.First(x => x.ValeurEnumeration == EnumPeriode.Jour);
+        PeriodeAccessToken = _listUnitesTemps.First(x => x.Valeur == EnumPeriode.Jour);
     }
 
     /// <summary>
@@ -112,15 +112,15 @@ internal sealed partial class EmbeddedDashboardSettings : ProprieteVueModeleDCBa
     private readonly RegleLambda _regleAccessTokenExcessif;
     public RegleLambda RegleAccessTokenExcessif => _regleAccessTokenExcessif;
 
-    public string AdresseCenterLabel => string.Format(MyTranslation.FW.Traduction.rs_ServeurX, Editeur.GetNomProduit(EnumProduit.Center));
+    public string AdresseCenterLabel => string.Format(MyTranslation.FW.Traduction.rs_ServeurX, Editeur.GetNomProduit(EnumProduit.Center, true));
     public string AdresseCenter  { get; }
     public string AdresseAuthentification  { get; }
-    public string ClientIdLabel => VueModele.Traduction.rs_ClientId;
+    public string ClientIdLabel => MyTranslation.FW.Traduction.rs_ClientId;
 
     private readonly string _clientId;
     public string ClientId => _clientId;
 
-    public string ClientSecretLabel => VueModele.Traduction.rs_ClientSecret;
+    public string ClientSecretLabel => MyTranslation.FW.Traduction.rs_ClientSecret;
 
     private string _clientSecret;
     public string ClientSecret
