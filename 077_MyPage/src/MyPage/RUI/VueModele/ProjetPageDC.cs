@@ -305,7 +305,7 @@ namespace MyPage.RUI.VueModele
 			// The tree is copied with ToList before the loop changes IsModified and locks.
 			// Imported extensions and dashboards removed by a licence update are never saved from
 			// here.
-			foreach(IDashboardBaseVM<DashboardBase> dashboardBaseVM in MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(Dashboards).OfType<IDashboardBaseVM<DashboardBase>>().Where(p => !p.IsExtensionImported && !p.IsSupprimedByUpdateLicenceCommerciale).ToList()) {
+			foreach(IDashboardBaseVM<DashboardBase> dashboardBaseVM in MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(Dashboards).OfType<IDashboardBaseVM<DashboardBase>>().Where(p => !p.IsImportVerrouilled && !p.IsSupprimedByUpdateLicenceCommerciale).ToList()) {
 				// Dashboards whose model failed to load are skipped, so they keep their modified
 				// state.
 				if(dashboardBaseVM is DashboardVM dash && dash.ObjetBinded.IsEnErreurModele) {
@@ -560,7 +560,7 @@ namespace MyPage.RUI.VueModele
 			// dashboard below it is an imported extension or was removed by a licence update.
 			if(selecteur.SelectedItem != null && !selecteur.SelectedItem.IsImportVerrouilled) {
 				if(selecteur.SelectedItem is DashboardGroupeVM dashboardGroupeVM) {
-					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsExtensionImported || p.IsSupprimedByUpdateLicenceCommerciale);
+					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.IsSupprimedByUpdateLicenceCommerciale);
 				}
 				return true;
 			}
@@ -601,7 +601,7 @@ namespace MyPage.RUI.VueModele
 			// it; dashboards removed by a licence update do not block it.
 			if(selecteur.SelectedItem != null && !selecteur.SelectedItem.IsImportVerrouilled) {
 				if(selecteur.SelectedItem is DashboardGroupeVM dashboardGroupeVM) {
-					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsExtensionImported);
+					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled);
 				}
 				return true;
 			}
@@ -727,7 +727,7 @@ namespace MyPage.RUI.VueModele
 		}
 		public bool IsAutoriserAfficherPaletteProjet {
 			get {
-				return ObjetBinded.GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(EnumProduitsOptions.Couleur, GetSourceProjet().UtilisateurLogged);
+				return ObjetBinded.GestionUtilisateurs.CanUtilisateurUtiliserProduitOption(EnumProduitsOptions.PaletteProjet, GetSourceProjet().UtilisateurLogged);
 			}
 		}
 		private bool IsApercuVisible() {
@@ -753,7 +753,7 @@ namespace MyPage.RUI.VueModele
 				FocusHelper.MyFocus(apercuWindow);
 			} else {
 				apercuWindow = new ApercuWindow(pageDC.GetCoreWebView2Environment());
-				apercuWindow.bei(isAfficherUrlApercu);
+				apercuWindow.AfficherChargement(isAfficherUrlApercu);
 				WindowManager.ShowWindow(apercuWindow, apercuWindow, false, false);
 			}
 			RafraichirApercu();
@@ -769,7 +769,7 @@ namespace MyPage.RUI.VueModele
 					}
 					apercuWindow.AdressePrevisualisationDashboard = urlApercuDashboard;
 					apercuWindow.TitreFenetre = string.Format(Traduction.rs_ApercuDuTableauDeBordX, dash.ObjetBinded.Nom);
-					apercuWindow.bek();
+					apercuWindow.NaviguerVersApercu();
 				}
 			}
 		}
@@ -785,7 +785,7 @@ namespace MyPage.RUI.VueModele
 			set {
 				isAfficherUrlApercu = value;
 				OnPropertyChanged(nomProprieteIsAfficherUrlApercu);
-				apercuWindow?.bei(value);
+				apercuWindow?.AfficherChargement(value);
 			}
 		}
 		public ICommand ModelesUtilisedCommand {
@@ -972,7 +972,7 @@ namespace MyPage.RUI.VueModele
 			List<DashboardVM> dashboardsRechargeds = new();
 			// Only dashboards that are not loaded are sent to the server, which returns the
 			// identifiers changed since then.
-			List<IDashboardBaseVM<Dashboard>> dashboardModifies = MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM<Dashboard>(Dashboards).Where(p => !p.IsCharged).ToList();
+			List<IDashboardBaseVM<Dashboard>> dashboardModifies = MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM<Dashboard>(Dashboards).Where(p => !p.ObjetBinded.IsCharged).ToList();
 			if(dashboardModifies.Any()) {
 				RetourAvecErreur<IReadOnlyList<string>> retourModification = await GetPersistanceCenter().GetDashboardsModifiedAsync(dashboardModifies.Select(p => p.ObjetBinded));
 				if(!RetourAvecErreurHelper.TryGetRetour(retourModification, out IReadOnlyList<string> dashboardsModifies)) {
@@ -1206,9 +1206,7 @@ namespace MyPage.RUI.VueModele
 			}
 			Prompt.ShowInformation(origineModification.ToMessageProjetModifiedConsequence(EnumProduit.Page, jetonModificateur));
 			switch(origineModification) {
-				case EnumProjetOrigineModification.ExtensionImportationModele:
-				case EnumProjetOrigineModification.ExtensionImportationTableur:
-				case EnumProjetOrigineModification.ExtensionImportationDossier: {
+				case EnumProjetOrigineModification.ImportExtension: {
 					FermerProjet(false, true, false);
 					break;
 				}
@@ -1329,7 +1327,7 @@ namespace MyPage.RUI.VueModele
 				if(dashboardVM.IsImportVerrouilled) {
 					return false;
 				}
-				if(objet is DashboardGroupeVM dashboardGroupeVM && MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsExtensionImported || p.IsExtensionDependanceImported)) {
+				if(objet is DashboardGroupeVM dashboardGroupeVM && MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.IsExtensionDependanceImported)) {
 					return false;
 				}
 			}
@@ -1358,7 +1356,7 @@ namespace MyPage.RUI.VueModele
 			// list.
 			IDashboardBaseVM<DashboardBase> dossierReceveurReference = receveurDrop is DashboardVM ? receveurDrop.Parent : receveurDrop;
 			MyObservableDashboardCollection listeReceveur = dossierReceveurReference is DashboardGroupeVM dossierReceveur ? dossierReceveur.Liste : Dashboards;
-			if(listeReceveur.Where(p => p != objetADropper).Select(p => p.Nom).Any(p => p.DoitRemplacerMajMin(objetADropper.Nom))) {
+			if(listeReceveur.Where(p => p != objetADropper).Select(p => p.Nom).Any(p => p.IsInIgnoreCase(objetADropper.Nom))) {
 				return DragDropEffects.None;
 			}
 			if(receveurDrop == null && objetADropper.Parent == null) {
