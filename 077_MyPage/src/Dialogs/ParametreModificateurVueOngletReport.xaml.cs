@@ -78,10 +78,10 @@ namespace Dialogs
                 new DropItemsControlManager<ListViewItem>(ChoroplethListView, this._ListeIndicateursChoroplethesDrop);
                 new DropItemsControlManager<ListViewItem>(MarqueurListView, this._ListeIndicateursMarqueursDrop);
                 new DropItemsControlManager<ListViewItem>(InfobulleListView, this._ListeIndicateursInfobullesDrop);
-                this._ListeColonneChampsDragManager = FabriqueDragManager.Create(LignesListView, DataContextReport, EnumComposant.ListView);
-                this._ListeLigneChampsDragManager = FabriqueDragManager.Create(ChoroplethListView, DataContextReport, EnumComposant.ListView);
-                this._ListeIndicateursChoroplethesDragManager = FabriqueDragManager.Create(MarqueurListView, DataContextReport, EnumComposant.ListView);
-                this._ListeIndicateursMarqueursDragManager = FabriqueDragManager.Create(InfobulleListView, DataContextReport, EnumComposant.ListView);
+                this._ListeColonneChampsDragManager = FabriqueDragManager.Create<MyBuilder.RUI.VueModele.ChampReportVM>(LignesListView, DataContextReport, EnumComposant.ListView);
+                this._ListeLigneChampsDragManager = FabriqueDragManager.Create<MyBuilder.RUI.VueModele.ChampReportVM>(ChoroplethListView, DataContextReport, EnumComposant.ListView);
+                this._ListeIndicateursChoroplethesDragManager = FabriqueDragManager.Create<MyBuilder.RUI.VueModele.ChampReportVM>(MarqueurListView, DataContextReport, EnumComposant.ListView);
+                this._ListeIndicateursMarqueursDragManager = FabriqueDragManager.Create<MyBuilder.RUI.VueModele.ChampReportVM>(InfobulleListView, DataContextReport, EnumComposant.ListView);
             }
             else
             {

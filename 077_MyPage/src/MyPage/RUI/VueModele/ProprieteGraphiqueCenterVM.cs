@@ -48,14 +48,14 @@ public sealed class ProprieteGraphiqueCenterVM : VueModeleBase<ProprieteGraphiqu
         requiredFieldsRule = regleReportChampsNecessaires;
         // The primary axis scale gets false only for cumulated curves. The secondary axis always
         // gets true.
-        echellePrincipale = new EchelleAxeGraphiqueVM(ObjetBinded.EchelleAxePrincipal, undoRedoManager, bindedObject.TypeGraphique.IsNotIn(EnumTypeGraphiqueCenter.CourbesCumulees));
+        echellePrincipale = new EchelleAxeGraphiqueVM(ObjetBinded.EchelleAxePrincipal, undoRedoManager, !bindedObject.TypeGraphique.IsIn(EnumTypeGraphiqueCenter.CourbeEmpile, EnumTypeGraphiqueCenter.CourbeEmpile100));
         echelleSecondaire = new EchelleAxeGraphiqueVM(ObjetBinded.EchelleAxeSecondaire, undoRedoManager, true);
         // Only the label display list depends on the report type. It is rebuilt in
         // RefreshAffichagesLabels, while the orientation and long-text lists stay fixed for the
         // life of the object.
-        affichagesLabels = new MyObservableNommableValeurCollection<EnumAffichageLabelsAxeGraphique>(GetAffichagesLabelsPourType(typeReport).ToList(), static x => x.GetNom());
-        orientationsLabels = new MyObservableNommableValeurCollection<EnumOrientationLabelsAxeGraphique>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumOrientationLabelsAxeGraphique>().ToList(), static x => x.GetNom());
-        textesLongsLabels = new MyObservableNommableValeurCollection<EnumTexteLongLabelsAxeGraphique>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumTexteLongLabelsAxeGraphique>().ToList(), static x => x.GetNom());
+        affichagesLabels = new MyObservableNommableValeurCollection<EnumAffichageLabelsAxeGraphique>(GetAffichagesLabelsPourType(typeReport).ToList(), static x => x.GetLibelle());
+        orientationsLabels = new MyObservableNommableValeurCollection<EnumOrientationLabelsAxeGraphique>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumOrientationLabelsAxeGraphique>().ToList(), static x => x.GetLibelle());
+        textesLongsLabels = new MyObservableNommableValeurCollection<EnumTexteLongLabelsAxeGraphique>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumTexteLongLabelsAxeGraphique>().ToList(), static x => x.GetLibelle());
 
         var nuancier = new NuancierValeurCible(theme);
         nuancierCible = new NuancierVM(bindedObject.ValeurCibleCouleur, nuancier, Traduction.rs_ModificationCouleurValeurCIble, undoRedoManager, new SelecteurUnique<CouleurNuancierVM>(ConfigStore.zt(1897961177)), null);
@@ -290,12 +290,12 @@ public sealed class ProprieteGraphiqueCenterVM : VueModeleBase<ProprieteGraphiqu
     public MyObservableNommableValeurCollection<EnumAffichageLabelsAxeGraphique> AffichagesLabelsAxeGraphique => affichagesLabels;
     private IEnumerable<EnumAffichageLabelsAxeGraphique> GetAffichagesLabelsPourType(EnumTypeReportVM value)
     {
-        yield return EnumAffichageLabelsAxeGraphique.SansAffichage;
+        yield return EnumAffichageLabelsAxeGraphique.NonAffiched;
         yield return EnumAffichageLabelsAxeGraphique.ValeursOrdonnees;
         yield return EnumAffichageLabelsAxeGraphique.Valeurs;
-        if (value.IsIn(EnumTypeReportVM.PiramideLabelInferieureEtValeur, EnumTypeReportVM.PiramideLabelPrincipaleEtValeur))
+        if (value == EnumTypeReportVM.Pyramide)
             yield return EnumAffichageLabelsAxeGraphique.ValeurAbsolue;
-        yield return EnumAffichageLabelsAxeGraphique.Personnalise;
+        yield return EnumAffichageLabelsAxeGraphique.Personnalised;
     }
     private void RefreshAffichagesLabels(EnumTypeReportVM typeReport)
     {
@@ -326,7 +326,7 @@ public sealed class ProprieteGraphiqueCenterVM : VueModeleBase<ProprieteGraphiqu
         OnPropertyChanged(affichageLabelsPersonnaliseName);
     }
 
-    public bool IsAffichageLabelsPersonnalised => GetAffichageLabelsAxeGraphique() == EnumAffichageLabelsAxeGraphique.Personnalise;
+    public bool IsAffichageLabelsPersonnalised => GetAffichageLabelsAxeGraphique() == EnumAffichageLabelsAxeGraphique.Personnalised;
 
     public NommableValeurVM<EnumAffichageLabelsAxeGraphique> AffichageLabelsAxeGraphiqueUndoRedo
     {

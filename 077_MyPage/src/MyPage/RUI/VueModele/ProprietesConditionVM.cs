@@ -98,7 +98,7 @@ namespace MyPage.RUI.VueModele
         {
             // Candidate fields are the drop-down list fields that are not facts (IsFait false),
             // excluding any whose Name equals this condition's Name.
-            ValeurParDefautFormule = new FormuleLightDC(ObjetBinded.ProprieteListe.ValeurParDefaut, EnumFormulesAllowed.FormuleAlgebreSimple, new ContainerGenerateurIdentifiantChamp(ObjetBinded),
+            ValeurParDefautFormule = new FormuleLightDC(ObjetBinded.ProprieteListe.ValeurParDefaut, EnumFormulesAllowed.Interne, new ContainerGenerateurIdentifiantChamp(ObjetBinded),
                 ObjetBinded.GetProjet(), () => _reportVM.ListeChampsListeDeroulante.Select(x => x.ObjetBinded).Where(x => !x.IsFait && x.Name != ObjetBinded.Name).ToList())
             {
                 Filigrane = Traduction.rs_FormuleLibelle

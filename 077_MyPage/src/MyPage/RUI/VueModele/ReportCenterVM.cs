@@ -133,9 +133,9 @@ namespace MyPage.RUI.VueModele
             // Condition report names are passed as reserved references. A title formula can then
             // refer to them without clashing with field identifiers.
             List<string> nomConditions = builderPageDC.GetConstructionDashboard().Conditions.Select(r => r.NomReport).ToList();
-            var titreFormuleCenterDC = new FormuleLightDC(this.ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.GetConstanteEtChamp,
+            var titreFormuleCenterDC = new FormuleLightDC(this.ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.RestreindreAuxFormulesCalculees,
                                                            new ContainerGenerateurIdentifiantChamp(this.ObjetBinded), this.ObjetBinded.GetProjet(),
-                                                           GetListeChampsRupture, titreFormuleValueChanged, displayRapport: true, enableRuleController: null, reservedReferences: nomConditions);
+                                                           GetListeChampsRupture, titreFormuleValueChanged, true, null, nomConditions);
 
             titreFormuleCenterDC.Filigrane = Traduction.rs_TitreRapport;
             this._titreFormuleCenter = titreFormuleCenterDC;
@@ -244,38 +244,39 @@ namespace MyPage.RUI.VueModele
                 case EnumTypeReportVM.KPI:
                     ChangerVersKPI();
                     break;
-                case EnumTypeReportVM.GraphiqueSimple:
-                case EnumTypeReportVM.GraphiqueCombined:
-                case EnumTypeReportVM.GraphiqueCombinedCourbe:
-                case EnumTypeReportVM.GraphiqueCombinedAire:
+                case EnumTypeReportVM.Histogramme:
+                case EnumTypeReportVM.HistogrammeEmpile:
+                case EnumTypeReportVM.HistogrammeEmpile100:
+                case EnumTypeReportVM.Barre:
+                case EnumTypeReportVM.BarreEmpile:
+                case EnumTypeReportVM.BarreEmpile100:
+                case EnumTypeReportVM.Courbe:
+                case EnumTypeReportVM.CourbeEmpile:
+                case EnumTypeReportVM.CourbeEmpile100:
+                case EnumTypeReportVM.Aire:
+                case EnumTypeReportVM.AireEmpile:
+                case EnumTypeReportVM.AireEmpile100:
+                case EnumTypeReportVM.GraphiqueCombine:
+                case EnumTypeReportVM.GraphiqueCombineEmpile:
+                case EnumTypeReportVM.GraphiqueCombineEmpile100:
                 case EnumTypeReportVM.Radar:
                 case EnumTypeReportVM.Pyramide:
-                case EnumTypeReportVM.GraphiqueCombinedLineaire:
-                case EnumTypeReportVM.GraphiqueCombinedPoint:
-                case EnumTypeReportVM.GraphiqueEmpile:
-                case EnumTypeReportVM.GraphiqueEmpileBarre:
-                case EnumTypeReportVM.GraphiqueEmpileCourbe:
-                case EnumTypeReportVM.GraphiqueEmpileAire:
-                case EnumTypeReportVM.GraphiqueHorizontal:
-                case EnumTypeReportVM.GraphiqueHorizontalEmpile:
-                case EnumTypeReportVM.GraphiqueWaterfall:
-                case EnumTypeReportVM.GraphiqueNuage:
-                case EnumTypeReportVM.GraphiqueBulle:
-                case EnumTypeReportVM.GraphiqueBulleEmpile:
-                case EnumTypeReportVM.BullePoint:
+                case EnumTypeReportVM.Waterfall:
+                case EnumTypeReportVM.Bulle:
+                case EnumTypeReportVM.Point:
                     ChangerVersGraphique(typeReportVM);
                     break;
                 case EnumTypeReportVM.Camembert:
-                case EnumTypeReportVM.SecteurAnneau:
+                case EnumTypeReportVM.Anneau:
                 case EnumTypeReportVM.Compartimente:
                     ChangerVersTypeGraphiqueSecteurAnneau(typeReportVM);
                     break;
                 case EnumTypeReportVM.Carte:
                     ChangerVersTypeCarte(typeReportVM);
                     break;
-                case EnumTypeReportVM.Condition:
-                case EnumTypeReportVM.ConditionListe:
-                case EnumTypeReportVM.ConditionPlage:
+                case EnumTypeReportVM.ListeDeroulante:
+                case EnumTypeReportVM.Liste:
+                case EnumTypeReportVM.SaisieLibre:
                     ChangerVersCondition(typeReportVM);
                     break;
                 default:

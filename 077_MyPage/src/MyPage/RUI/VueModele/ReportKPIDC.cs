@@ -74,7 +74,7 @@ namespace MyPage.RUI.VueModele
             // Condition names are captured once here; conditions added to the dashboard later are
             // not seen by this title formula.
             List<string> tempIndicateurInstancie = pageDC.GetConstructionDashboard().Conditions.Select(e => e.Nom).ToList();
-            FormuleLightDC titreReport = new FormuleLightDC(ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.ChampHorsIndicateurHorsDimension, new ContainerGenerateurIdentifiantChamp(ObjetBinded), ObjetBinded.GetProjet(), () => pageDC.TempChampsUtilisesFormuleEnCours, (nom, formule) => pageDC.LoadFormuleDependanceHandler(nom, formule), true, null, tempIndicateurInstancie, null)
+            FormuleLightDC titreReport = new FormuleLightDC(ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.RestreindreAuxFormulesCalculees, new ContainerGenerateurIdentifiantChamp(ObjetBinded), ObjetBinded.GetProjet(), () => pageDC.TempChampsUtilisesFormuleEnCours, (nom, formule) => pageDC.LoadFormuleDependanceHandler(nom, formule), true, null, tempIndicateurInstancie, null)
             {
                 Filigrane = Traduction.rs_TitreRapport
             };
@@ -279,7 +279,7 @@ namespace MyPage.RUI.VueModele
         /// True when no evaluation results are held, including before the first recalculation or
         /// when the destination block has no master report.
         /// </summary>
-        public bool IsAssociationPossible => m_retoursValidationImpossible.All(e => e.IsOkComplet);
+        public bool IsAssociationPossible => m_retoursValidationImpossible.All(e => e.IsOperationReussie);
 
         /// <summary>
         /// Results are only refreshed here; RaiseChangedProperties must run before the possibility
@@ -303,7 +303,7 @@ namespace MyPage.RUI.VueModele
         /// Lists only the failing results, one per line; yields null when there are no results at
         /// all, but an empty string when results exist and all pass.
         /// </summary>
-        public string ToolTipAssociationImpossible => m_retoursValidationImpossible.Count == 0 ? null : string.Join(Environment.NewLine, m_retoursValidationImpossible.Where(e => !e.IsOkComplet).Select(e => e.GetMessageRetourDepuisStackTrace()));
+        public string ToolTipAssociationImpossible => m_retoursValidationImpossible.Count == 0 ? null : string.Join(Environment.NewLine, m_retoursValidationImpossible.Where(e => !e.IsOperationReussie).Select(e => e.GetMessageRetourDepuisStackTrace()));
 
         public bool IsReportHasConditionUndoRedo
         {

@@ -1,4 +1,5 @@
 using System.Linq;
+using MyCore.FW.Helper;
 using DevExpress.Mvvm.Native;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
