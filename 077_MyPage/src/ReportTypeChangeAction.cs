@@ -182,7 +182,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                         (pv, v) =>
                             pv.SetAffichageLabelsAxeGraphique(v),
                         r.ProprieteGraphiqueCenter.GetAffichageLabelsAxeGraphique(),
-                        VelmeRex.BI.MyEnum.EnumAffichageLabelsAxeGraphique.None, string.Empty,
+                        VelmeRex.BI.MyEnum.EnumAffichageLabelsAxeGraphique.NonAffiched, string.Empty,
                         false);
                 AddSousAction(newPortionUndo);
             }
@@ -461,7 +461,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 (pv, v) =>
                     pv.ChangerRepresentationCarte(v),
                 ((VelmeRex.BI.Classe.ChampReportCenter)(object)portion.ObjetBinded).ProprieteChampCarte.RepresentationCarte,
-                EnumRepresentationCarte.Choroplethes,
+                EnumRepresentationCarte.Choroplethe,
                 string.Empty,
                 false));
     }
@@ -478,7 +478,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                     pv.ChangerPositionIndicateurGraphique(
                         v),
                 ((VelmeRex.BI.Classe.ChampReportCenter)(object)portion.ObjetBinded).PositionIndicateurGraphiqueCenter,
-                EnumPositionIndicateurGraphique.Principal,
+                EnumPositionIndicateurGraphique.Principale,
                 string.Empty,
                 false));
     }

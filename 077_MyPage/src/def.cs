@@ -158,31 +158,31 @@ internal sealed class MoveChampReportUndo : MyBuilder.RUI.UndoRedo.DeplacerChamp
         // principal.
         if (collectionDestination == reportVM.ListeChampsIndicateursGraphiquesSecondaires)
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.SECONDAIRE;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Secondaire;
         }
         else if (collectionDestination == reportVM.ListeChampsIndicateursGraphiquesTertiaires)
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.TERTIAIRE;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Tertiaire;
         }
         else if (collectionDestination == reportVM.ListeChampsIndicateursInfobulle && reportVM.IsTypeBullePoint)
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.COORDONNEE_GEOGRAPHIQUE;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Infobulle;
         }
         else
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.PRINCIPALE;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Principale;
         }
         _representationInitiale = ((VelmeRex.BI.Classe.ChampReportCenter)champReportVM.ObjetBinded).ProprieteChampCarte.RepresentationCarte;
         // The map representation is worked out separately from the position: marker list gives
-        // POINT, tooltip list on a map report gives BULLE, and anything else gives
+        // Marqueur, tooltip list on a map report gives Bulle, and anything else gives
         // COORD_GEOGRAPHIQUE.
         if (collectionDestination == reportVM.ListeChampsIndicateursMarqueur)
         {
-            _representationFinale = MyBuilder.BI.BI.MyEnum.EnumRepresentationCarte.POINT;
+            _representationFinale = MyBuilder.BI.BI.MyEnum.EnumRepresentationCarte.Marqueur;
         }
         else if (collectionDestination == reportVM.ListeChampsIndicateursInfobulle && reportVM.IsTypeCarte)
         {
-            _representationFinale = MyBuilder.BI.BI.MyEnum.EnumRepresentationCarte.BULLE;
+            _representationFinale = MyBuilder.BI.BI.MyEnum.EnumRepresentationCarte.Bulle;
         }
         else
         {
@@ -303,8 +303,8 @@ internal sealed class ReportActifRestoreUndo : MyBuilder.RUI.UndoRedo.RecupererR
         : base((MyBuilder.RUI.VueModele.BuilderBaseDC)builderPageDC, (MyBuilder.BI.BI.Classe.ReportExecutableBase)reportInitial, (MyBuilder.BI.BI.Classe.ReportExecutableBase)reportFinal)
     {
         _builderPageDC = builderPageDC;
-        _isFinalKPI = ((MyBuilder.BI.BI.Classe.ReportBase)reportFinal).TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.REPORT_KPI;
-        _isInitialKPI = ((MyBuilder.BI.BI.Classe.ReportBase)reportInitial).TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.REPORT_KPI;
+        _isFinalKPI = ((MyBuilder.BI.BI.Classe.ReportBase)reportFinal).TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.KPI;
+        _isInitialKPI = ((MyBuilder.BI.BI.Classe.ReportBase)reportInitial).TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.KPI;
         // The KPI data context for the target is built once here and reused on every redo, so
         // repeated Do/UnDo cycles keep working with the same instance.
         if (_isFinalKPI)
@@ -426,7 +426,7 @@ internal sealed class MoveToReportUndo : MyBuilder.RUI.UndoRedo.PasserEnReport
     {
         // The KPI branch depends only on the source report's type; a KPI source is handled by
         // swapping whole cloned KPI objects rather than through the base move.
-        _isKPI = ((MyBuilder.BI.BI.Classe.ReportBase)reportSource).TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.REPORT_KPI;
+        _isKPI = ((MyBuilder.BI.BI.Classe.ReportBase)reportSource).TypeReport == MyBuilder.Engine.MyEnum.EnumTypeReport.KPI;
         if (_isKPI)
         {
             _kpiInitial = builderPageDC.ReportKPIDC.ObjetBinded;
@@ -571,7 +571,7 @@ internal sealed class PodiumPropertiesDC : MyBuilder.RUI.VueModele.ProprietePodi
         // One palette for the default type and one for backgrounds are shared by the top, other
         // and bottom formats.
         VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium aNuancier = new VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium(theme, default(VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium.EnumTypeNuancierPodium));
-        VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium aNuancier2 = new VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium(theme, VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium.EnumTypeNuancierPodium.FOND);
+        VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium aNuancier2 = new VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium(theme, VelmeRex.BI.Classe.Theme.Nuancier.NuancierPodium.EnumTypeNuancierPodium.Remplissage);
         base.FormatParLeHaut = new MyPage.RUI.VueModele.PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatParLeHaut, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961206));
         base.FormatAutre = new MyPage.RUI.VueModele.PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatAutre, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961195));
         base.FormatParLeBas = new MyPage.RUI.VueModele.PodiumFormatVM((VelmeRex.BI.Classe.FormatPodiumCenter)(object)podium.FormatParLeBas, aNuancier, aNuancier2, aIsReportLibre, ConfigStore.zt(1897961119));

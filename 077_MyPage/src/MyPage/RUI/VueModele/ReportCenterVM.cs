@@ -598,7 +598,7 @@ namespace MyPage.RUI.VueModele
 
         public override bool IsTypeKPICenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportCenter && this.SelectedTypeReportVM == EnumTypeReportVM.KPI; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.KPI && this.SelectedTypeReportVM == EnumTypeReportVM.KPI; }
         }
 
         public override bool IsSousReportKPI
