@@ -175,7 +175,7 @@ internal sealed partial class ReportRequiredFieldsRule(ReportCenterVM reportVM) 
 
                 // The category line is checked without regard to visibility, although the message
                 // speaks of an active visible field.
-                if (reportVM.SelectedTypeReportVM == EnumTypeReportVM._27)
+                if (reportVM.SelectedTypeReportVM == EnumTypeReportVM.Compartimente)
                 {
                     if (!reportVM.ObjetBinded.ChampLignes.Any(c => c.ApparitionIndicateur == EnumApparitionIndicateur.Categorie))
                     {

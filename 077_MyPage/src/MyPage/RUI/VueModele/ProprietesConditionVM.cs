@@ -65,7 +65,7 @@ namespace MyPage.RUI.VueModele
 
         #endregion
 
-        public ProprietesConditionVM(ReportCenterVM reportVM, UndoRedoManager undoRedoManager)
+        public ProprietesConditionVM(ReportCenterVM reportVM, UndoRedoManager undoRedoManager, ElementsTableur elementsTableur)
             : base(reportVM.ObjetBinded)
         {
             #region Local variables
@@ -84,6 +84,7 @@ namespace MyPage.RUI.VueModele
             #region Init features
 
             InitValeurParDefautFormule();
+            SetValeurParDefautProxy(elementsTableur);
             RegleValeurParDefaut = new RegleStringVide(!IsDicoDebugTranslation);
             RegleNomConditionVide = new RegleStringVide(!IsDicoDebugTranslation);
             // The uniqueness rule receives the report whose bound Name matches this condition's,
@@ -181,7 +182,7 @@ namespace MyPage.RUI.VueModele
             {
                 // An unparsable formula still passes when it is exactly the "all" text or when no
                 // list field is found, since neither has a type to check.
-                if ((ValeurParDefautFormule.Formule == Traduction.rs_Tout) || (GetTypeValeur() == EnumChamp.Aucun))
+                if ((ValeurParDefautFormule.Formule == Traduction.rs_Tout) || (GetTypeValeur() == EnumChamp.Vide))
                 {
                     return RetourAvecErreur.OperationReussie;
                 }
@@ -216,12 +217,12 @@ namespace MyPage.RUI.VueModele
             switch (GetTypeValeur())
             {
                 case EnumChamp.Date:
-                    return FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.StringToDate, ValeurParDefautFormule.Langue), formuleSansGuillemets);
+                    return FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.StrToDate, ValeurParDefautFormule.Langue), new[] { formuleSansGuillemets });
                 case EnumChamp.DateHeure:
-                    return FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.StringToDateTime, ValeurParDefautFormule.Langue), formuleSansGuillemets);
+                    return FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.StrToDateTime, ValeurParDefautFormule.Langue), new[] { formuleSansGuillemets });
                 case EnumChamp.Heure:
-                    return FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.StringToTime, ValeurParDefautFormule.Langue), formuleSansGuillemets);
-                case EnumChamp.Aucun:
+                    return FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.StrToTime, ValeurParDefautFormule.Langue), new[] { formuleSansGuillemets });
+                case EnumChamp.Vide:
                     // With no known field type, a value without arithmetic operators is kept
                     // verbatim; one containing +, -, * or / gets its delimiters formatted instead.
                     // For example "10" stays "10", while "a+b" is formatted.
@@ -243,8 +244,8 @@ namespace MyPage.RUI.VueModele
         private EnumChamp GetTypeValeur()
         {
             // A condition whose list field cannot be found by name is treated as having no type
-            // (Aucun).
-            return GetChampListe()?.ObjetBinded.Type ?? EnumChamp.Aucun;
+            // (Vide).
+            return GetChampListe()?.ObjetBinded.Type ?? EnumChamp.Vide;
         }
 
         #endregion

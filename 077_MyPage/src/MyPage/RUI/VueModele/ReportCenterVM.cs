@@ -132,7 +132,7 @@ namespace MyPage.RUI.VueModele
             Action<string, string> titreFormuleValueChanged = SetTitreReportChangeHistorique;
             // Condition report names are passed as reserved references. A title formula can then
             // refer to them without clashing with field identifiers.
-            List<string> nomConditions = builderPageDC.GetConstructionDashboard().Conditions.Select(r => r.NomReport).ToList();
+            List<string> nomConditions = builderPageDC.GetConstructionDashboard().Conditions.Select(r => r.Nom).ToList();
             var titreFormuleCenterDC = new FormuleLightDC(this.ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.RestreindreAuxFormulesCalculees,
                                                            new ContainerGenerateurIdentifiantChamp(this.ObjetBinded), this.ObjetBinded.GetProjet(),
                                                            GetListeChampsRupture, titreFormuleValueChanged, true, null, nomConditions);
