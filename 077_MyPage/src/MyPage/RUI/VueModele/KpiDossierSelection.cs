@@ -9,11 +9,14 @@ using MyBuilder.RUI.VueModele;
 /// </summary>
 internal sealed class KpiDossierSelection : SelectionnerDossier
 {
+    private readonly DossierPubliedVM? _dossier;
+
     #region Constructors
 
     public KpiDossierSelection(ReportCenterVM report, DossierPubliedVM? dossier)
         : base(report, dossier)
     {
+        _dossier = dossier;
         // Nothing to propagate when no folder is chosen or the report is not the main KPI.
         if (dossier == null || !report.IsIndicateurPrincipalKPI)
         {
@@ -24,4 +27,12 @@ internal sealed class KpiDossierSelection : SelectionnerDossier
         MettreAJourDossierPourOngletSecondaire(report.ReportKPIDC.ReportTertiaire);
     }
     #endregion Constructors
+
+    /// <summary>
+    /// The secondary or tertiary report takes the main report's folder in the same undo step.
+    /// </summary>
+    private void MettreAJourDossierPourOngletSecondaire(ReportCenterVM report)
+    {
+        AddSousAction(new SelectionnerDossier(report, _dossier));
+    }
 }
