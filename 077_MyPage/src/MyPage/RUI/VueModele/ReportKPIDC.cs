@@ -303,7 +303,7 @@ namespace MyPage.RUI.VueModele
         /// Lists only the failing results, one per line; yields null when there are no results at
         /// all, but an empty string when results exist and all pass.
         /// </summary>
-        public string ToolTipAssociationImpossible => m_retoursValidationImpossible.Count == 0 ? null : string.Join(Environment.NewLine, m_retoursValidationImpossible.Where(e => !e.IsOperationReussie).Select(e => e.GetMessageRetourDepuisStackTrace()));
+        public string ToolTipAssociationImpossible => m_retoursValidationImpossible.Count == 0 ? null : string.Join(Environment.NewLine, m_retoursValidationImpossible.Where(e => !e.IsOperationReussie).Select(e => e.MessageErreur));
 
         public bool IsReportHasConditionUndoRedo
         {

@@ -34,7 +34,7 @@ namespace MyPage.RUI.VueModele.Regles
             if (report == null || report.TypeReport != EnumTypeReport.Carte) return;
             // Only active line fields mapped to French communes or departments take part in the
             // position checks.
-            List<ChampReport> Champs = report.ChampLignes.GetActifs().Where(c => (c.ReferentielLocalisation == EnumGeolocalisation.CommunesDeFrance || c.ReferentielLocalisation == EnumGeolocalisation.DepartementsFrance)).ToList();
+            List<ChampReport> Champs = report.ChampLignes.GetActifs().Where(c => (c.ReferentielLocalisation == EnumGeolocalisation.FranceCommune || c.ReferentielLocalisation == EnumGeolocalisation.Departement)).ToList();
             ChampReport? ChampCarte = Champs.FirstOrDefault(c => c.IsCarteFrance);
             if (ChampCarte != null)
             {
@@ -67,7 +67,7 @@ namespace MyPage.RUI.VueModele.Regles
                     }
                     // Runs after the empty check; All is true on an empty list, so this test alone
                     // would let a report without masters pass.
-                    if (!maitres.All(c => c.Champs.Any(c => c.IsCarteFrance)))
+                    if (!maitres.All(c => c.GetChamps().Any(c => c.IsCarteFrance)))
                     {
                         IsRespected = false;
                         Description = Traduction.rs_RegleErreurCarteCommuneDepartement;
@@ -78,7 +78,7 @@ namespace MyPage.RUI.VueModele.Regles
                 if (IsRespected && Champs.Last() == ChampCarte)
                 {
                     //Si il existe des rapports associées 
-                    if (report.GetReportsAssocies().Any(p => p.Champs.Any(c => c.IsCarteFrance)))
+                    if (report.GetReportsAssocies().Any(p => p.GetChamps().Any(c => c.IsCarteFrance)))
                     {
                         IsRespected = false;
                         Description = ConfigStore.zt(1897961105);
