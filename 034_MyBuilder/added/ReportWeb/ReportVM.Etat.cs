@@ -68,7 +68,7 @@ namespace MyBuilder.RUI.VueModele
         /// Adds a new field to the list of its function, in edition so that the user names it, as one undoable
         /// step; an index of -1 appends it.
         /// </summary>
-        private void NouveauChampReport(ChampReport champ, int index = -1)
+        protected void NouveauChampReport(ChampReport champ, int index = -1)
         {
             UndoRedoManager.AjouterEtDo(AjouterChamp(champ, champ.Fonction, GetListeChamps(champ), true, index));
         }

@@ -876,7 +876,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurSecondaire;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public ICommand NouveauIndicateurTertiaireCommand
@@ -892,7 +892,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurTertiaire;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public override bool IsTypeSecteurAnneau
@@ -1252,7 +1252,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choroplethe;
             nouveauChamp.Fonction = EnumFonction.Indicateur;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public ICommand NouveauIndicateurMarqueurCommand
@@ -1268,7 +1268,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marqueur;
             nouveauChamp.Fonction = EnumFonction.Indicateur;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public ICommand NouveauIndicateurInfoBulleCommand
@@ -1296,7 +1296,7 @@ namespace MyPage.RUI.VueModele
             }
 
             nouveauChamp.Fonction = EnumFonction.Indicateur;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         private ChampReportCenter GetChampIndicateurByRepresentation(params EnumRepresentationCarte[] representations)
