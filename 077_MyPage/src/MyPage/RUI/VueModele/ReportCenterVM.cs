@@ -1545,7 +1545,7 @@ namespace MyPage.RUI.VueModele
             // The old title comes from the formula editor callback rather than the model. Undo
             // then restores exactly what the editor held before.
             var titre = new ChangerPropriete<ReportCenterVM, string>(this,
-                                                                    (reportCenterVM, newValue) => reportCenterVM.ObjetBinded.ProprieteGenerale.TitreReport = newValue,
+                                                                    (reportCenterVM, newValue) => reportCenterVM._titreFormuleCenter.SetEffectifTextFormule(newValue),
                                                                     oldTitre,
                                                                     titreBrut,
                                                                     Traduction.rs_ModificationTitreReport, false);
