@@ -92,7 +92,7 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 					throw new NotImplementedException("switch(_CheminVers) non implémenté");
 			}
 			// Générer un nouveau Guid au multi-report
-			_KPIApres.GenererEtModifierId(multiReport);
+			_KPIApres.GenererEtModifierId(multiReport, true, string.Empty);
 			// The slot refresh below reads its report from ReportKPIDC, so it runs only after
 			// _KPIApres is rebound.
 			var builderKpiDC = (BuilderPageDC)_BuilderDC;
