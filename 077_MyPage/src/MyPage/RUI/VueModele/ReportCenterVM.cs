@@ -132,10 +132,10 @@ namespace MyPage.RUI.VueModele
             Action<string, string> titreFormuleValueChanged = SetTitreReportChangeHistorique;
             // Condition report names are passed as reserved references. A title formula can then
             // refer to them without clashing with field identifiers.
-            List<string> nomConditions = builderPageDC.GetConstructionDashboard().Conditions.Select(r => r.NomReport).ToList();
-            var titreFormuleCenterDC = new FormuleLightDC(this.ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.GetConstanteEtChamp,
+            List<string> nomConditions = builderPageDC.GetConstructionDashboard().Conditions.Select(r => r.Nom).ToList();
+            var titreFormuleCenterDC = new FormuleLightDC(this.ObjetBinded.ProprieteGenerale.TitreReport, EnumFormulesAllowed.RestreindreAuxFormulesCalculees,
                                                            new ContainerGenerateurIdentifiantChamp(this.ObjetBinded), this.ObjetBinded.GetProjet(),
-                                                           GetListeChampsRupture, titreFormuleValueChanged, displayRapport: true, enableRuleController: null, reservedReferences: nomConditions);
+                                                           GetListeChampsRupture, titreFormuleValueChanged, true, null, nomConditions);
 
             titreFormuleCenterDC.Filigrane = Traduction.rs_TitreRapport;
             this._titreFormuleCenter = titreFormuleCenterDC;
@@ -244,38 +244,39 @@ namespace MyPage.RUI.VueModele
                 case EnumTypeReportVM.KPI:
                     ChangerVersKPI();
                     break;
-                case EnumTypeReportVM.GraphiqueSimple:
-                case EnumTypeReportVM.GraphiqueCombined:
-                case EnumTypeReportVM.GraphiqueCombinedCourbe:
-                case EnumTypeReportVM.GraphiqueCombinedAire:
+                case EnumTypeReportVM.Histogramme:
+                case EnumTypeReportVM.HistogrammeEmpile:
+                case EnumTypeReportVM.HistogrammeEmpile100:
+                case EnumTypeReportVM.Barre:
+                case EnumTypeReportVM.BarreEmpile:
+                case EnumTypeReportVM.BarreEmpile100:
+                case EnumTypeReportVM.Courbe:
+                case EnumTypeReportVM.CourbeEmpile:
+                case EnumTypeReportVM.CourbeEmpile100:
+                case EnumTypeReportVM.Aire:
+                case EnumTypeReportVM.AireEmpile:
+                case EnumTypeReportVM.AireEmpile100:
+                case EnumTypeReportVM.GraphiqueCombine:
+                case EnumTypeReportVM.GraphiqueCombineEmpile:
+                case EnumTypeReportVM.GraphiqueCombineEmpile100:
                 case EnumTypeReportVM.Radar:
                 case EnumTypeReportVM.Pyramide:
-                case EnumTypeReportVM.GraphiqueCombinedLineaire:
-                case EnumTypeReportVM.GraphiqueCombinedPoint:
-                case EnumTypeReportVM.GraphiqueEmpile:
-                case EnumTypeReportVM.GraphiqueEmpileBarre:
-                case EnumTypeReportVM.GraphiqueEmpileCourbe:
-                case EnumTypeReportVM.GraphiqueEmpileAire:
-                case EnumTypeReportVM.GraphiqueHorizontal:
-                case EnumTypeReportVM.GraphiqueHorizontalEmpile:
-                case EnumTypeReportVM.GraphiqueWaterfall:
-                case EnumTypeReportVM.GraphiqueNuage:
-                case EnumTypeReportVM.GraphiqueBulle:
-                case EnumTypeReportVM.GraphiqueBulleEmpile:
-                case EnumTypeReportVM.BullePoint:
+                case EnumTypeReportVM.Waterfall:
+                case EnumTypeReportVM.Bulle:
+                case EnumTypeReportVM.Point:
                     ChangerVersGraphique(typeReportVM);
                     break;
                 case EnumTypeReportVM.Camembert:
-                case EnumTypeReportVM.SecteurAnneau:
+                case EnumTypeReportVM.Anneau:
                 case EnumTypeReportVM.Compartimente:
                     ChangerVersTypeGraphiqueSecteurAnneau(typeReportVM);
                     break;
                 case EnumTypeReportVM.Carte:
                     ChangerVersTypeCarte(typeReportVM);
                     break;
-                case EnumTypeReportVM.Condition:
-                case EnumTypeReportVM.ConditionListe:
-                case EnumTypeReportVM.ConditionPlage:
+                case EnumTypeReportVM.ListeDeroulante:
+                case EnumTypeReportVM.Liste:
+                case EnumTypeReportVM.SaisieLibre:
                     ChangerVersCondition(typeReportVM);
                     break;
                 default:
@@ -597,7 +598,7 @@ namespace MyPage.RUI.VueModele
 
         public override bool IsTypeKPICenter
         {
-            get { return this.ObjetBinded.TypeReport == EnumTypeReport.ReportCenter && this.SelectedTypeReportVM == EnumTypeReportVM.KPI; }
+            get { return this.ObjetBinded.TypeReport == EnumTypeReport.KPI && this.SelectedTypeReportVM == EnumTypeReportVM.KPI; }
         }
 
         public override bool IsSousReportKPI
@@ -875,7 +876,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurSecondaire;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public ICommand NouveauIndicateurTertiaireCommand
@@ -891,7 +892,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.Fonction = EnumFonction.Indicateur;
             nouveauChamp.PositionIndicateurGraphiqueCenter = EnumPositionIndicateurGraphique.IndicateurTertiaire;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public override bool IsTypeSecteurAnneau
@@ -1251,7 +1252,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Choroplethe;
             nouveauChamp.Fonction = EnumFonction.Indicateur;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public ICommand NouveauIndicateurMarqueurCommand
@@ -1267,7 +1268,7 @@ namespace MyPage.RUI.VueModele
             var nouveauChamp = FabriqueChampReport.Fabriquer<ChampReportCenter>(this.ObjetBinded, EnumQualification.Indicateur);
             nouveauChamp.ProprieteChampCarte.RepresentationCarte = EnumRepresentationCarte.Marqueur;
             nouveauChamp.Fonction = EnumFonction.Indicateur;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         public ICommand NouveauIndicateurInfoBulleCommand
@@ -1295,7 +1296,7 @@ namespace MyPage.RUI.VueModele
             }
 
             nouveauChamp.Fonction = EnumFonction.Indicateur;
-            NouveauChampReport(nouveauChamp, 0, null);
+            NouveauChampReport(nouveauChamp, 0);
         }
 
         private ChampReportCenter GetChampIndicateurByRepresentation(params EnumRepresentationCarte[] representations)
@@ -1544,7 +1545,7 @@ namespace MyPage.RUI.VueModele
             // The old title comes from the formula editor callback rather than the model. Undo
             // then restores exactly what the editor held before.
             var titre = new ChangerPropriete<ReportCenterVM, string>(this,
-                                                                    (reportCenterVM, newValue) => reportCenterVM.ObjetBinded.ProprieteGenerale.TitreReport = newValue,
+                                                                    (reportCenterVM, newValue) => reportCenterVM._titreFormuleCenter.SetEffectifTextFormule(newValue),
                                                                     oldTitre,
                                                                     titreBrut,
                                                                     Traduction.rs_ModificationTitreReport, false);
