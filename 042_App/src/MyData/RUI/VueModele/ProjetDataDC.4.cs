@@ -298,7 +298,7 @@ namespace MyData.RUI.VueModele
                 {
                     var dossierSource = clip["Dossier"];
                     var dossierDestination = modeleFichier.GetNomDossierDataUnique();
-                    GetServiceData().CopierFichiersDonneesPourModeleFichier(dossierSource, dossierDestination);
+                    GetPersistance().CopierFichiersDonneesPourModeleFichier(dossierSource, dossierDestination);
 
                     var accesLocal = modeleFichier.Configuration.AccesFichier as AccesLocal;
                     if (accesLocal != null)
