@@ -491,8 +491,8 @@ namespace MyData.RUI.VueModele
             {
                 Type = EnumChamp.Donnee,
                 Qualification = EnumQualification.Mesure,
-                Masque = FabriqueMasqueAffichage.CreerMasque(EnumMasqueAffichage.String),
-                Nom = NomHelper.NouveauNom(champsDestinationVm, Traduction.rs_Base, addNumber: false),
+                Masque = FabriqueMasqueAffichage.CreerMasque(EnumMasqueAffichage.MasqueTexte),
+                Nom = NomHelper.NouveauNom(champsDestinationVm.Select(static c => c.Nom), Traduction.rs_Base, isAfficher1: false),
                 Calcul = EnumCalcul.ValeurSaisieAuNoeud,
                 Parent = null,
                 IsDataBaseName = true
