@@ -34,7 +34,7 @@ internal sealed class AppliquerDictionnaireAction : UndoRedoBase
             foreach (var (champDestinationVM, valeurDictionnaire) in value)
             {
                 // Applique le dictionnaire
-                proprieteMultiChamp.ListItem = new List<ChampBaseDestinationBaseVM> { champDestinationVM };
+                proprieteMultiChamp.AddChampUndoItems(new List<ChampBaseDestinationBaseVM> { champDestinationVM });
                 // Creating the name change and the type change can return null. Only these two
                 // results are checked before they are added.
                 var action = proprieteMultiChamp.CreateNameChangeUndo(valeurDictionnaire.Libelle, false);
