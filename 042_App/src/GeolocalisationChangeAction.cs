@@ -58,7 +58,7 @@ internal sealed class GeolocalisationChangeAction : ModifierProprieteChampBase<E
     {
         // Built from the bound object with the new value already applied, so Get and Set work
         // without a ChampDestinationVM from the caller.
-        m_champDestinationVM = new ChampDestinationVM(champ.ObjetBinded) { Geolocalisation = _NewValue };
+        m_champDestinationVM = new ChampDestinationVM(champ.ObjetBinded, null, null, null, null) { Geolocalisation = _NewValue };
 
     }
 
