@@ -24,4 +24,7 @@ internal sealed partial class DescriptionsUpdateUndo
       }
     }
   }
+
+  /// <summary>The model shown in the project, when its editor is open, has its bound views read again.</summary>
+  private void RafraichirAffichage() => (_getItemProjet() as ItemModeleDataVM)?.GetConstructionModele()?.Actualiser(true);
 }
