@@ -21,7 +21,7 @@ namespace App.Views
             {
                 return ModelePourChampTemplate;
             }
-            if (pItem is IFieldItem)
+            if (pItem is AnalyseItem)
             {
                 return ChampTemplate;
             }
