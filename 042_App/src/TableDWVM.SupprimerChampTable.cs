@@ -41,7 +41,7 @@ internal partial class SupprimerChampsDestination : UndoRedoBase
 		var modelesVM = projetData.EnumererTousModelesDataItem();
 		// The edited model is excluded; only the other models of the project get a field update
 		// action.
-		_ListeModelesVM = modelesVM.Enumerer().OfType<ItemModeleDataVM>().Where(p => p.ObjetBinded != modele.ObjetBinded).ToList();
+		_ListeModelesVM = modelesVM.Where(p => p.ObjetBinded != modele.ObjetBinded).ToList();
 
 		foreach (var champ in _ListChampsVM)
 		{
@@ -59,7 +59,7 @@ internal partial class SupprimerChampsDestination : UndoRedoBase
 			.Concat(_ModeleVM.FiltreGestionHavingData.FiltreGroupe.Enumerer().OfType<FiltreVM>())
 			.ToList())
 		{
-			if (_ListChampsVM.Any(p => Equals(p.ObjetBinded, filtre.Champ_IOData)))
+			if (_ListChampsVM.Any(p => Equals(p.ObjetBinded, filtre.ObjetBinded.Champ)))
 			{
 				AddSousAction(new SupprimerFiltre(filtre, new List<IFiltreGestion> { _ModeleVM.FiltreGestionWhereData }, true, null, _ModeleVM.ItemModeleDataVM.GetFilterUpdateAction()));
 			}
@@ -130,7 +130,7 @@ internal partial class SupprimerChampsDestination : UndoRedoBase
 	protected override bool InternalIsUtile()
 	{
 		// The action counts as useful only when at least one of the fields has a formula.
-		return _ListChampsVM.Any(p => p.Formule != null);
+		return _ListChampsVM.Any(p => (p.ObjetBinded as Champ)?.FormuleTelbeZa != null);
 	}
 
 	public override string GetLibelle()
