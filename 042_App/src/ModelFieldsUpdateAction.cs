@@ -82,9 +82,9 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
 
             // Fields are removed in descending index order, so removing one does not shift the
             // index of a field still to be removed.
-            foreach (var tableVMAChanger in ChampTableFilters.CreateChampVM(listTableVMAChanger, true).Distinct().OrderBy(p => p.ObjetBinded.Index).Reverse())
+            foreach (var tableVMAChanger in ChampTableFilters.CreateChampVM(listTableVMAChanger, true).Distinct().OrderBy(p => (p.Parent?.Liste ?? p.Table.Champs).IndexOf(p)).Reverse())
             {
-                AddSousAction(new SupprimerChampTableAction(tableVMAChanger, tableVMAChanger.Table.Champs, itemModeleVM.ObjetBinded, tableVMAChanger.Table.ObjetBinded));
+                AddSousAction(new SupprimerChampTableAction(tableVMAChanger, tableVMAChanger.Table.Champs, itemModeleVM.ObjetBinded, tableVMAChanger.Table.ObjetBinded as IModeleEtTableDW));
             }
 
             #region "Changer format"
