@@ -44,7 +44,7 @@ internal sealed partial class FileModelConstructionVM : ConstructionModeleVM
                 var retour = requeteur.Retour.GetTableauDonneePrecharged();
                 if (retour.IsOperationReussie)
                 {
-                    SetData(retour.Retour);
+                    _Data = retour.Retour;
                 }
                 else
                 {
