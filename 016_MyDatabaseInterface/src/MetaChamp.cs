@@ -14,7 +14,7 @@ namespace MyDatabase.Interface {
 		Namespace = "TelbeZa.DataContract"
 	)
 	]
-	public readonly struct MetaChamp {
+	public readonly partial struct MetaChamp {
 
 		/// <summary>
 		/// DataMember names form the serialized contract; renaming them breaks previously saved

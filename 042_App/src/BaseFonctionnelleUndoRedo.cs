@@ -88,11 +88,11 @@ internal sealed class ConfigurationChangeAction : UndoRedoBase
     protected override void InternalDo()
     {
         _ModeleFichier.ChangerConfiguration(_ConfigurationFichierBaseVM.ModeleFichier, _IsTableClassiqueAuMoinsUnechamp);
-        _Modele.cma(_ConfigurationFichierBaseVM.Visualisation);
+        _Modele.SetData(_ConfigurationFichierBaseVM.Visualisation);
         if (_IsTableClassiqueAuMoinsUnechamp)
         {
             // When the flag is set, the sequence must hold at least one item or First() throws.
-            _Modele.jzt().First().jkq();
+            _Modele.GetTables().First().UpdateData();
         }
 
         if (_UndoRedoAEnchainer is not null)
@@ -115,11 +115,11 @@ internal sealed class ConfigurationChangeAction : UndoRedoBase
     protected override void InternalUnDo()
     {
         _ModeleFichier.ChangerConfiguration(_ModeleFichierClone, _IsTableClassiqueAuMoinsUnechamp);
-        _Modele.cma(null);
+        _Modele.SetData(null);
 
         if (_IsTableClassiqueAuMoinsUnechamp)
         {
-            _Modele.jzt().First().jkq();
+            _Modele.GetTables().First().UpdateData();
         }
 
         if (_UndoRedoAEnchainer is not null)

@@ -34,12 +34,14 @@ internal sealed partial class ChampOrderUndo : UndoRedoBase
     // Clear then AddRange swaps the whole order; both lists hold the same instances.
     _champs.Clear();
     _champs.AddRange(_ordreTrie);
+    AppliquerPositions(_ordreTrie);
   }
 
   protected override void InternalUnDo()
   {
     _champs.Clear();
     _champs.AddRange(_ordreInitial);
+    AppliquerPositions(_ordreInitial);
   }
 
   protected override bool InternalIsUtile()

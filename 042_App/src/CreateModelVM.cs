@@ -44,11 +44,11 @@ internal sealed partial class CreateModelVM : ItemModeleDataVM, IVueModeleBaseDC
         ListeTypeModele = InitialiserListeTypeModele(modele);
         // First throws if no item matches the model's current kind, so the list must contain that
         // kind.
-        SelectedTypeModele = ListeTypeModele.First(x => x.Item == ((IModeleBI)_objet).TypeModele);
+        SelectedTypeModele = ListeTypeModele.First(x => x.Item == TypeModele);
 
-        // The extension is read through a delegate, so the file-name check always uses the kind
-        // selected at that moment.
-        _nomFichierValide = new NomFichierValide(() => SelectedTypeModele.Item.Extension, false);
+        // The name is read through a delegate, so the file-name check always uses the name typed
+        // at that moment.
+        _nomFichierValide = new NomFichierValide(() => ObjetBinded.Nom, false);
 
         Regles.Add(GetRegleModeleNonVide());
 
@@ -62,7 +62,7 @@ internal sealed partial class CreateModelVM : ItemModeleDataVM, IVueModeleBaseDC
         else
             nomInterdit = projetDataDC.Liste.Where(x => x != this).Select(x => x.Nom);
 
-        _nomInterdit = new NomInterdit(() => _objet.Nom, nomInterdit, true);
+        _nomInterdit = new NomInterdit(() => ObjetBinded.Nom, nomInterdit, true);
         Regles.Add(_nomInterdit);
 
     }

@@ -44,7 +44,7 @@ internal sealed class CreateTableAction : UndoRedoBase
 
             // For a REST model the row-id entry carries the table's REST description rather than a
             // real field, so it is taken out before fields are built.
-            MetaChamp? pRowId = pListMetaChamps.FirstOrDefault(r => r.IsRowId);
+            MetaChamp pRowId = pListMetaChamps.FirstOrDefault(r => r.IsRowId);
 
             pListMetaChamps.Remove(pRowId);
 

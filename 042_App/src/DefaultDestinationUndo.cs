@@ -18,7 +18,7 @@ internal sealed partial class DefaultDestinationUndo : UndoRedoBase
   {
     _item = item;
     List<ChampDestinationVM> champs = ChampVMHelper
-      .EnumererArbreChamp<ChampBaseDestinationBaseVM>(item.GetTableDestination(false).ChampsDestinations)
+      .EnumererArbreChamp<ChampBaseDestinationBaseVM>(item.GetOrCreateConstructionModele(false).ChampsDestinations)
       .OfType<ChampDestinationVM>()
       .ToList();
     // First field matching IsDestinationParDefaut in tree order; null when none does.

@@ -56,7 +56,7 @@ internal sealed partial class FileModelConstructionVM : ConstructionModeleVM
         }
         // An empty list stands in for data when nothing could be loaded, so the generator never
         // receives null.
-        Champ champDestination = RequeteurClientBase.GenererChampDestination(source, modeleFichier, _Data ?? new List<List<object>>(), GenerateurListeTableReserveDico());
+        Champ champDestination = RequeteurClientBase.GenererChampDestination(source, modeleFichier, _Data ?? new List<List<object>>(), ObtenirOptionsGeneration());
         GenerateurIdentifiant.ModifierId<IChampBase>((IGenerateurIdentifiant<IChampBase>)ObjetBinded, champDestination, numero, false);
         // NomSQL takes nom and Nom takes nomSql; the two are crossed here, so check the callers
         // before swapping them.

@@ -34,13 +34,13 @@ internal sealed partial class SubstitutionChampVM : ProprieteVueModeleDCBaseBase
         // selected item.
         _ChampSubstitutionSelecteur.SelectionChanged += (_, _) =>
         {
-            TraitementSubstitution(((IChampIdentifiable)_ChampSubstitutionSelecteur.SelectedItem)!.ObjetBinded);
+            TraitementSubstitution(((FieldSubstitutionVM)_ChampSubstitutionSelecteur.SelectedItem)!.ObjetBinded);
         };
         
         // Candidates are the model's destination fields, leaving out the object that holds the
         // deleted field so it cannot be chosen as its own replacement.
         List<ChampSubstitutionBaseVM> lListeChampSubstitutionBase = Enumerable
-            .Select<ChampBaseDestinationBaseVM, ChampSubstitutionBaseVM>(pProjetDataDC.ConstructionModele.ChampsDestinations, lChampBaseDestinationVM => lChampBaseDestinationVM).Where(pChampSubstitutionBaseVM => pChampSubstitutionBaseVM != pObjetAvecUnChampSupprime).ToList();
+            .Select<ChampBaseDestinationBaseVM, ChampSubstitutionBaseVM>(pProjetDataDC.ConstructionModele.ChampsDestinations, lChampBaseDestinationVM => ChampSubstitutionFactory.Factory(lChampBaseDestinationVM.ObjetBinded, null, _ChampSubstitutionSelecteur, pObjetAvecUnChampSupprime)).Where(pChampSubstitutionBaseVM => pChampSubstitutionBaseVM is not null && pChampSubstitutionBaseVM != pObjetAvecUnChampSupprime).ToList();
 
         // Iterates a copy because items are removed from the list being filtered; groups with no
         // children are dropped since they offer nothing to choose.

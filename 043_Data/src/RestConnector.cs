@@ -218,7 +218,7 @@ internal sealed partial class RestConnector : ConnecteurBase
             xml = xml.Remplacer( source, StringTable.ct(2077019959), StringComparison.InvariantCulture );
         }
 
-        retour.Retour?.Add( new MetaChamp( StringTable.ct(2077018195), xml, EnumChampDatabase.Texte, false, 0, false, false, string.Empty ) );
+        retour.Retour?.Add( new MetaChamp( StringTable.ct(2077018195), xml, EnumChampDatabase.Texte, false, 0, false, false, string.Empty, true ) );
 
         return retour;
     }

@@ -202,13 +202,15 @@ namespace MyKernel.BI.Service.Requeteur
             }
         }
 
+#endif
+
         public static Champ GenererChampDestination(Champ champ, Modele modele,
             IEnumerable<IEnumerable<object>> tableauDonnee, EnumLangue langueParDefaut)
         {
             var lstNomChampDest = modele.EnumererChampDest<Champ>().Select(c => c.Nom).ToList();
             // The SQL name is made from the source name while avoiding existing destination names.
-            var nomSql = GenerateurNomSQL.GenererNomSQL(champ.NomSQL, lstNomChampDest);
-            Champ chp = new Champ(GenerateurIdentifiant.GenererIdentifiant<IChampBase>(modele), nomSql, champ.Nom)
+            var nomSql = GenerateurNomSQL.GenererNomSQL(champ.NomSQL, lstNomChampDest, -1);
+            Champ chp = new Champ(GenerateurIdentifiant.GenererIdentifiant<IChampBase>(modele, false, null), nomSql, champ.Nom, null, modele)
             {
                 Type = GetTypeChamp(champ, tableauDonnee, modele),
                 Qualification = champ.Qualification,
@@ -236,7 +238,7 @@ namespace MyKernel.BI.Service.Requeteur
         /// </summary>
         private static EnumChamp GetTypeChamp(Champ champ, IEnumerable<IEnumerable<object>> tableauDonnee, Modele modele)
         {
-            if (champ.Type is not EnumChamp.NonTypee)
+            if (champ.Type is not EnumChamp.Vide)
             {
                 return champ.Type;
             }
@@ -319,7 +321,7 @@ namespace MyKernel.BI.Service.Requeteur
                 int index = EnumerableHelper.MyIndexOf<ChampBase>(modele.ChampsSource, champ);
                 if (index < 0)
                 {
-                    index = modele.ChampsSource.ToList().FindIndex(c => c.NomSQL == champ.NomSQL);
+                    index = modele.ChampsSource.ToList().FindIndex(c => c is Champ source && source.NomSQL == champ.NomSQL);
                     if (index < 0)
                         throw new InterneException($"Le champ '{champ.Nom}' n'est pas dans la liste des colonnes");
                 }
@@ -349,6 +351,5 @@ namespace MyKernel.BI.Service.Requeteur
             }
             return null;
         }
-#endif
     }
 }
