@@ -11,7 +11,7 @@ namespace VelmeRex.BI.Tests
 {
     /// <summary>
     /// The check of a master-detail link between two dashboard reports (MaitreDetailHelper.IsMaitreDetailOk): a multi-report cannot be a detail; a condition whose report has no
-    /// condition field cannot filter.
+    /// condition field cannot filter; a link is refused when the detail is the master or reaches it through its links.
     /// </summary>
     public class MaitreDetailHelperTests
     {
@@ -35,6 +35,20 @@ namespace VelmeRex.BI.Tests
 
             var condition = MaitreDetailHelper.IsMaitreDetailOk(Creer(EnumTypeReport.ListeDeroulante), Creer(EnumTypeReport.Listing)).ToList();
             Assert.Equal([Traduction.rs_ImpossibleAppliquerConditionBaseeChampCalculed], condition.Select(e => e.MessageErreur));
+        }
+
+        [Fact]
+        public void UnLienQuiBoucleEstRefuse()
+        {
+            var maitre = Creer(EnumTypeReport.Listing);
+            var detail = Creer(EnumTypeReport.Listing);
+
+            maitre.AjouterReportAssocie(detail);
+            detail.AjouterReportAssocie(maitre);
+            maitre.AjouterReportAssocie(maitre);
+
+            Assert.Equal([detail], maitre.GetReportsAssocies());
+            Assert.Empty(detail.GetReportsAssocies());
         }
     }
 }

@@ -39,6 +39,7 @@ using MyTranslation.FW;
 using MyTranslation.FW.Interface;
 using MyUpdater.FW.Helper;
 using MyUpdater.FW.Interface;
+using ChampCalcule = MyBuilder.BI.BI.Classe.ChampCalculed;
 
 namespace VelmeRex.BI.Classe
 {
@@ -178,7 +179,6 @@ namespace VelmeRex.BI.Classe
 			return this.FiltreHaving;
 		}
 
-#if DASHBOARD_CENTER
 		public ReportCenter Cloner(Dashboard dashboard)
 		{
 			ReportCenter report = this.Cloner<ReportCenter>();
@@ -193,14 +193,12 @@ namespace VelmeRex.BI.Classe
 			
 			return report;
 		}
-#endif
 
 		internal void AddRelatedReport(string idReport)
 		{
 			IdRelatedReports.Add(idReport);
 		}
 
-#if DASHBOARD_CENTER
 		public void OwnerChargementFini(Dashboard dashboard)
 		{
 			// Identifiers saved with the report are resolved once the owning dashboard has
@@ -222,7 +220,6 @@ namespace VelmeRex.BI.Classe
 				IdRelatedReports.Clear();
 			}
 		}
-#endif
 
 		/// <summary>
 		/// Matches by reference first and then by identifier, so a clone that carries the same
@@ -243,7 +240,6 @@ namespace VelmeRex.BI.Classe
 			return FillRelatedReports;
 		}
 
-#if MAITRE_DETAIL_EVALUATION
 		public void AjouterReportAssocie(ReportCenter report)
 		{
 			// A report is added only if every association check succeeds. Adding the same instance
@@ -261,7 +257,6 @@ namespace VelmeRex.BI.Classe
 				FillRelatedReports.Add(report);
 			}
 		}
-#endif
 
 		public void RetirerReportAssocie(ReportCenter report)
 		{
@@ -273,7 +268,6 @@ namespace VelmeRex.BI.Classe
 			FillRelatedReports.Clear();
 		}
 
-#if DASHBOARD_CENTER
 		public void SetConditionsDuReport(Dashboard dashboard)
 		{
 			// Conditions are found from the condition's side: a condition report applies when this
@@ -303,7 +297,7 @@ namespace VelmeRex.BI.Classe
 					new DashboardSimplifie(ReportExecution.GetSousReports(reportCenter), report2ReportCasheCondition[reportCenter]);
 			
 				Dictionary<Champ, Champ> valueToEvalCondition = reportCenter.GetChamps()
-					.ToDictionary(x => champConditionCasheCondition[x], x => x);
+					.ToDictionary(x => champConditionCasheCondition[x], x => (Champ)x);
 				// Hidden calculated fields are left out of the hidden-field list. Only the visible
 				// fields and the hidden plain fields become evaluation keys.
 				valueToEvalCondition.AddRange(reportCenter.GetChampsReportCacher(false).Where(x => !(x is ChampCalcule))
@@ -332,7 +326,6 @@ namespace VelmeRex.BI.Classe
 				}
 			}
 		}
-#endif
 
 #if MASQUE_AUTRE_VERSION
 		/// <summary>

@@ -261,14 +261,12 @@ namespace VelmeRex.BI.Classe
         /// Clone first, then point the clone's own tree at the given dashboard. ReportKPI derives
         /// from ReportCenter, so OfType keeps the tile itself as well as its sub-reports.
         /// </summary>
-#if DASHBOARD_CENTER
         public ReportKPI ClonerKPI(Dashboard dashboard)
         {
             var retour = this.Cloner();
             retour.GetReportEtSousReports().OfType<ReportCenter>().ForEach(r => r.DossierPublied = dashboard);
             return retour;
         }
-#endif
 
         /// <summary>
         /// Unlike the page filters, execution fills the filters of all three slots, whether or not

@@ -30,10 +30,8 @@ namespace VelmeRex.BI.Helper
             
             // The detail-of check applies only to ordinary associations; a condition master is
             // instead checked for a source field below.
-#if PIECE_MANQUANTE
             if (!isCondition && !EstDetailDe(detail, maitre))
                 yield return new RetourAvecErreur(false, Traduction.rs_RapportMaitreRapportSelectionnedNePeutEtreDetail);
-#endif
             
             // A missing condition field and a field without a source, such as a computed one, both
             // fail here.
@@ -66,10 +64,8 @@ namespace VelmeRex.BI.Helper
                 {
                     yield return detail;
 
-#if PIECE_MANQUANTE
                     foreach (ReportCenter sousDetail in GetReportAssociesRecursif(detail))
                         yield return sousDetail;
-#endif
                 }
             }
         }
