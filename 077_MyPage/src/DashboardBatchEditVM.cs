@@ -31,7 +31,7 @@ internal sealed partial class DashboardBatchEditVM : ProprieteVueModeleDCBase
         //on récupere les modeles et dossier depuis la source builder car c'est dans la builder qu'on les publie
         SourceProjetBuilder sourceBuilder = (SourceProjetBuilder)projetPageDc.GetSourceProjet();
 
-        List<DossierPubliedVM> dossiersDisponibles = new List<DossierPubliedVM>(sourceBuilder.Dossiers.Select(dp => new DossierPubliedVM(dp)));
+        List<DossierPubliedVM> dossiersDisponibles = new List<DossierPubliedVM>(sourceBuilder.Dossiers.Select(dp => new DossierPubliedVM(dp, sourceBuilder)));
 
         // A publish error is shown but does not stop construction; the folders are still listed.
         RetourAvecListErreur retour = DossierPubliedVMHelper.Publier(dossiersDisponibles, sourceBuilder);
@@ -42,11 +42,11 @@ internal sealed partial class DashboardBatchEditVM : ProprieteVueModeleDCBase
 
         // The first choice is a placeholder with no model, asking the user to pick a published
         // model.
-        List<ModelePublicationChoice> modelesDispos = new List<ModelePublicationChoice>() { new ModelePublicationChoice(null, Traduction.rs_VeuillezSelectionnerModelePublied, modele => modele.Nom, null, null, null) };
+        List<ModelePublicationChoice> modelesDispos = new List<ModelePublicationChoice>() { new ModelePublicationChoice(null, Traduction.rs_VeuillezSelectionnerModelePublied, modele => modele?.Nom, null, null, null) };
 
         foreach (DossierPubliedVM dossierPublied in dossiersDisponibles)
         {
-            modelesDispos.AddRange(dossierPublied.ModelesAutorised.Select(modele => new ModelePublicationChoice(modele, dossierPublied, sourceBuilder)));
+            modelesDispos.AddRange(dossierPublied.ModelesAutorised.Select(modele => new ModelePublicationChoice(modele.ObjetBinded, dossierPublied.Nom, m => m.Nom, null, sourceBuilder, dossierPublied.ObjetBinded)));
         }
 
         _dashboardVM = dashboardVM;
