@@ -15,7 +15,7 @@ namespace DevExpress.Xpf.RichEdit
     public class RichEditControl : Control
     {
         public static readonly DependencyProperty HtmlTextProperty = DependencyProperty.Register(nameof(HtmlText), typeof(string), typeof(RichEditControl),
-            new FrameworkPropertyMetadata(string.Empty, (d, e) => ((RichEditControl)d).HtmlTextChanged?.Invoke(d, EventArgs.Empty)));
+            new FrameworkPropertyMetadata(string.Empty, (d, e) => ((RichEditControl)d).OnHtmlTextChanged()));
 
         /// <summary>The document, as HTML.</summary>
         public string HtmlText { get => (string)GetValue(HtmlTextProperty); set => SetValue(HtmlTextProperty, value); }
@@ -33,6 +33,15 @@ namespace DevExpress.Xpf.RichEdit
         public RichEditControlOptions Options { get; } = new RichEditControlOptions();
 
         public event EventHandler HtmlTextChanged;
+
+        /// <summary>Raised, as HtmlTextChanged, whenever the document's content changes.</summary>
+        public event EventHandler ContentChanged;
+
+        private void OnHtmlTextChanged()
+        {
+            HtmlTextChanged?.Invoke(this, EventArgs.Empty);
+            ContentChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public event PopupMenuShowingEventHandler PopupMenuShowing;
 
@@ -95,6 +104,21 @@ namespace DevExpress.XtraRichEdit.API.Native
     public class Document
     {
         public CharacterProperties DefaultCharacterProperties { get; } = new CharacterProperties();
+
+        public CharacterStyleCollection CharacterStyles { get; } = new CharacterStyleCollection();
+    }
+
+    /// <summary>The document's character styles by name; a name not yet used gets a new style.</summary>
+    public class CharacterStyleCollection
+    {
+        private readonly System.Collections.Generic.Dictionary<string, CharacterStyle> _styles = new();
+
+        public CharacterStyle this[string name] => _styles.TryGetValue(name, out CharacterStyle style) ? style : _styles[name] = new CharacterStyle { Name = name };
+    }
+
+    public class CharacterStyle : CharacterProperties
+    {
+        public string Name { get; set; }
     }
 
     /// <summary>Character defaults of a document.</summary>

@@ -131,7 +131,7 @@ namespace MyPage.RUI.Vue.UserControls
         /// </summary>
         private static void FondCouleurChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            ((UserControlEditeurInformationHtmlPage)sender).HtmlEditor.ActiveView.BackColor = ConvertExtensions.ToDrawingColor(((SolidColorBrush)e.NewValue).Color);
+            ((UserControlEditeurInformationHtmlPage)sender).HtmlEditor.ActiveView.BackColor = CouleursHelper.ToDrawingColor(((SolidColorBrush)e.NewValue).Color);
         }
 
 

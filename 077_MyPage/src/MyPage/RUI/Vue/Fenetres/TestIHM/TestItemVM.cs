@@ -38,19 +38,19 @@ namespace MyPage.RUI.Vue.Fenetres.TestIHM
 			commands = new ObservableCollection<TypedCommandVM>();
 			// Adding a sub-tab is only enabled when the bound text is non-empty; each new tab is
 			// named after the current count, e.g. three tabs give "SousItem_4".
-			Commands.Add(new TypedCommandVM(EnumTypeCommand.MODIFICATION, () => !string.IsNullOrEmpty(objetbinded), () =>
+			Commands.Add(new TypedCommandVM(EnumTypeCommand.Modification, () => !string.IsNullOrEmpty(objetbinded), () =>
 			                                                                                                  {
 				                                                                                                  var t = new TestItemOngletVM("SousItem_" + (Onglets.Count + 1), this);
 			                                                                                                  Onglets.Add(t);
-			                                                                                                  Selecteur.SetFocus(t);
-			                                                                                                  Selecteur.AddSelection(t);
+			                                                                                                  Selecteur.Deselectionner(this);
+			                                                                                                  Selecteur.AjouterSelection(this);
 			                                                                                                  // Onglets is an ObservableCollection already, so
 			                                                                                                  // this extra notification is for bindings that watch
 			                                                                                                  // the property itself.
 			                                                                                                  OnPropertyChanged(ReflexionHelper<TestItemVM>.GetNomMembre(n => n.Onglets));
 			                                                                                                  OnPropertyChanged(nameof(this.NumeroInstanceString));
 		                                                                                                  }));
-			Commands.Add(new TypedCommandVM(EnumTypeCommand.SUPPRESSION, () => { }));
+			Commands.Add(new TypedCommandVM(EnumTypeCommand.Suppression, () => { }));
 
 			onglets = new ObservableCollection<TestItemOngletVM>();
 
@@ -116,7 +116,7 @@ namespace MyPage.RUI.Vue.Fenetres.TestIHM
 			// Count + 2 names the history entry this list will become once filed, counting the one
 			// about to be created.
 			l.LibelleAjouter = "Ajouter l'historique " + (listeHisto.Count + 2);
-			l.Commands.Add(new TypedCommandVM(EnumTypeCommand.AJOUT, () => ChangeHisto(null)));
+			l.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajout, () => ChangeHisto(null)));
 
 			ListeTuilesConditionsVM = l;
 
@@ -131,7 +131,7 @@ namespace MyPage.RUI.Vue.Fenetres.TestIHM
 			// raises no property change.
 			l             = new ListeTuileVM<TestItemVM, string>(items2, (objectBinded, selecteur, vm) => new TestItemVM(objectBinded, selecteur, vm), null);
 			l.LibelleAjouter = "Ajouter l'historique " + (listeHisto.Count + 2);
-			l.Commands.Add(new TypedCommandVM(EnumTypeCommand.AJOUT, () => ChangeHisto(null)));
+			l.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajout, () => ChangeHisto(null)));
 
 			listeTuilesCouplesVM = l;
 		}
@@ -179,7 +179,7 @@ namespace MyPage.RUI.Vue.Fenetres.TestIHM
 			var l = new ListeTuileVM<TestItemVM, string>(items, (objectBinded, selecteur, vm) => new TestItemVM(objectBinded, selecteur, vm), null);
 
 			l.LibelleAjouter = "Ajouter l'historique " + (listeHisto.Count + 2);
-			l.Commands.Add(new TypedCommandVM(EnumTypeCommand.AJOUT, () => ChangeHisto(null)));
+			l.Commands.Add(new TypedCommandVM(EnumTypeCommand.Ajout, () => ChangeHisto(null)));
 
 			for (var i = 0; i < listeHisto.Count; i++)
 			{
@@ -190,8 +190,8 @@ namespace MyPage.RUI.Vue.Fenetres.TestIHM
 				vm.SetItemVM(itm);
 				// The default add-sub-tab command is swapped for one that reopens history entry
 				// ii.
-				itm.Commands.Remove(cmd => cmd.EnumTypeCommand == EnumTypeCommand.MODIFICATION);
-				itm.Commands.Add(new TypedCommandVM(EnumTypeCommand.MODIFICATION, () => ChangeHisto(ii)));
+				itm.Commands.Remove(cmd => cmd.TypeCommand == EnumTypeCommand.Modification);
+				itm.Commands.Add(new TypedCommandVM(EnumTypeCommand.Modification, () => ChangeHisto(ii)));
 				l.Tuiles.Add(vm);
 			}
 
