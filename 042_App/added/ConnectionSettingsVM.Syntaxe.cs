@@ -14,4 +14,14 @@ internal partial class ConnectionSettingsVM
 	}
 
 	private void ExecuterReinitSyntaxe() => ReinitialiserSyntaxeTypage();
+
+	/// <summary>Another connection kind chosen in the editor: the syntax takes the new kind's defaults, as the databases' parameters do.</summary>
+	internal void UpdaterUserParams() => ReinitialiserSyntaxeTypage();
+
+	/// <summary>The syntax entries and the join kind are shown again.</summary>
+	internal void UpdateParamsList()
+	{
+		OnPropertyChanged(nameof(SyntaxeSQL));
+		OnPropertyChanged(NomPropSelectedTypeJointures);
+	}
 }

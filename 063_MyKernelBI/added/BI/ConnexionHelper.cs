@@ -34,5 +34,31 @@ namespace MyKernel.BI.BI.Classe
                 ? MyTranslation.FW.Traduction.GetRessource(texte, System.Globalization.CultureInfo.CurrentUICulture) : texte;
             return new RetourAvecErreur(retour.IsOperationReussie, retour.IsAnnuled, Traduire(retour.MessageErreur), Traduire(retour.DetailErreur));
         }
+
+        /// <summary>
+        /// The addresses that a connection's REST and OData databases reach must be absolute web URLs; the first
+        /// database whose address is not fails the check, its name in the detail.
+        /// </summary>
+        public static RetourAvecErreur AllerVoirLesPiloteEtLesURLDeLaConnexion(ConnexionBase connexion)
+        {
+            if (connexion is not ConnexionBaseDeDonnee connexionBaseDeDonnee)
+            {
+                return RetourAvecErreur.OperationReussie;
+            }
+            foreach (BaseDeDonnee baseDeDonnee in connexionBaseDeDonnee.BaseDeDonnees)
+            {
+                string url = baseDeDonnee switch
+                {
+                    BaseDeDonneeCDataRest rest => rest.URI,
+                    BaseDeDonneeCDataOdata odata => odata.URL,
+                    _ => null,
+                };
+                if (url != null && !(System.Uri.TryCreate(url, System.UriKind.Absolute, out System.Uri uri) && (uri.Scheme == System.Uri.UriSchemeHttp || uri.Scheme == System.Uri.UriSchemeHttps)))
+                {
+                    return new RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_UrlPasValide, baseDeDonnee.Nom);
+                }
+            }
+            return RetourAvecErreur.OperationReussie;
+        }
     }
 }

@@ -113,7 +113,7 @@ namespace App.Views
             {
                 // If the previous table was filtered out, the first visible table is selected
                 // instead; with no match at all, nothing stays selected.
-                var item = this.Tables.FirstOrDefault(x => x.MyEquals(selection)) ?? this.Tables.FirstOrDefault();
+                var item = this.Tables.FirstOrDefault(x => x.ObjetBinded == selection.ObjetBinded) ?? this.Tables.FirstOrDefault();
                 if (item is not null)
                 {
                     item.IsSelected = true;
@@ -167,11 +167,11 @@ namespace App.Views
 
             // Each table's drop eligibility is computed once here, so later changes to joins or
             // the destination are not reflected while the dialog is open.
-            this._tablesNonFiltrees = this._constructionModeleVM.Tables.Select(x => new TableViewModel(x, this._selecteurTable, this.CanDrop(x.ObjetBinded))).ToList();
+            this._tablesNonFiltrees = this._constructionModeleVM.Tables.Select(x => new TableViewModel(this._constructionModeleVM.ObjetBinded, x.ObjetBinded, this._selecteurChamp, this._selecteurTable, this.CanDrop)).ToList();
             this._tables = new ObservableCollection<TableViewModel>(this._tablesNonFiltrees);
 
             // Every field group starts expanded so fields are visible without extra clicks.
-            foreach (ChampGroupeTableVM champGroupeTableVM in this.Tables.SelectMany(x => x.GroupeChampsTable))
+            foreach (ChampGroupeTableVM champGroupeTableVM in this.Tables.SelectMany(x => ChampTableFilters.CreateChampVM(x.Champs, false)).OfType<ChampGroupeTableVM>())
             {
                 champGroupeTableVM.IsOuvert = true;
             }
@@ -180,7 +180,7 @@ namespace App.Views
 
             // Preselects the field whose identifier matches the destination, if one exists among
             // the table fields.
-            ChampTableVM champTableVM = this.Tables.SelectMany(x => x.Champs).GetByIdentifiant(champDestination.Identifiant);
+            ChampTableVM champTableVM = this.Tables.SelectMany(x => ChampTableFilters.CreateChampVM(x.Champs, true)).OfType<ChampTableVM>().GetByIdentifiant(champDestination.Identifiant);
             if (champTableVM is not null)
             {
                 // The owning table must be selected first: its selection fills Champs, and the
@@ -194,10 +194,20 @@ namespace App.Views
         /// A table can be dropped only if it has visible fields, the model allows adding it, and it
         /// is not already used by the destination expression or any join.
         /// </summary>
-        private Boolean CanDrop(Table table) => table.ChampsVisible.Count > 0 && 
+        private Boolean CanDrop(Table table) => table.Champs.Any(x => x.IsVisible) && 
             this._constructionModeleVM.EstAutoriseAAjouterTable(table) &&
-            !PersistanceHelper.CreerExpressionVisitor(new TableIsInDestExpression(table.Identifiant)).Visit(this._champDestinationVM.ObjetBinded).IsOk &&
-            !PersistanceHelper.CreerExpressionVisitor(new TableIsInJointureExpression(table.Identifiant)).Visit(this._constructionModeleVM.Jointures).IsOk;
+            !this.IsTableInDest(table) &&
+            !this._constructionModeleVM.Jointures.Any(x => x.ObjetBinded.Table1Id == table.Identifiant || x.ObjetBinded.Table2Id == table.Identifiant);
+
+        /// <summary>
+        /// Whether a field that the destination's expression reads belongs to the table.
+        /// </summary>
+        private Boolean IsTableInDest(Table table)
+        {
+            List<Champ> champs = new List<Champ>();
+            (this._champDestinationVM.ObjetBinded as Champ)?.RemplirChampUtilise(champs, this._constructionModeleVM.ObjetBinded);
+            return champs.Any(x => x.Owner == table);
+        }
 
         private void _selecteurTable_SelectionChanged(object? sender, SelectionEventArgs e)
         {
@@ -230,7 +240,7 @@ namespace App.Views
             // after the filter changes.
             foreach (TableViewModel tableVM in this._tablesNonFiltrees)
             {
-                tableVM.OnPropertyChanged(nameof(tableVM.AfficherRelation));
+                tableVM.OnPropertyChanged(nameof(tableVM.HasChampSelected));
             }
         }
 

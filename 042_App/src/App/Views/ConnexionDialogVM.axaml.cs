@@ -80,7 +80,7 @@ namespace App.Views
                 _typesConnexions.AddRange(typesConnexionsConnectCloud.Select(en => new NommableValeurVM<ConnectionSearchItem>(new ConnectionSearchItem(en), _ => en.GetLibelle(), SelecteurTypesConnexion)).ToList());
             }
 
-            _specsTypesConnexions = new MyObservableNommableValeurCollection<DataProviderKind>(new List<DataProviderKind>(), sel => sel.ToDetail(false, false, false).Nom);
+            _specsTypesConnexions = new MyObservableNommableValeurCollection<DataProviderKind>(new List<DataProviderKind>(), sel => sel.GetLibelle());
 
             _regleSelectionValide = new RegleLambda(VerifierSelection);
 
@@ -286,9 +286,8 @@ namespace App.Views
             LibelleChargementEnCours = Traduction.rs_RecuperationDesSourcesDeDonnees;
 
             // Building the database object is done off the UI thread because it fetches the data
-            // sources. Stream.Null is passed as the stream, and table definitions pass through
-            // unchanged.
-            BaseDeDonneeCDataConnectCloud = await Task.Run(() => new BaseDeDonneeCDataConnectCloud(tokenCData, Stream.Null, someTableDefinition => someTableDefinition, null));
+            // sources.
+            BaseDeDonneeCDataConnectCloud = await Task.Run(() => BaseDeDonneeCDataConnectCloudSources.Creer(tokenCData));
 
             //Après la récupération des sources de données, si elle sont pertinentes, on accepte la fenêtre
             SetCursorNull();
@@ -338,7 +337,7 @@ namespace App.Views
 
             SpecsTypesConnexions.Clear();
 
-            SpecsTypesConnexions.AddRange(specsTypesConnexions.Select(sel => new NommableValeurVM<DataProviderKind>(sel, se => se.ToDetail(false, false, false).Nom, null)));
+            SpecsTypesConnexions.AddRange(specsTypesConnexions.Select(sel => new NommableValeurVM<DataProviderKind>(sel, se => se.GetLibelle(), null)));
 
             // First() throws if the provider has no variants. Otherwise the first variant is the
             // default, so the variant check passes at once.

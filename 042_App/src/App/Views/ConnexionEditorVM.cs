@@ -514,7 +514,7 @@ namespace App.Views
         private bool CanDupliquerBdd()
         {
             // Duplication requires every data model item under the connection to be selected.
-            return !GetConnexion().ObjetBinded.IsDatawarehouse && !GetConnexion().ObjetBinded.InfoExtension.IsVerrouilled && !IsCDataRest && ItemProjetHelper2.Aplatir(GetConnexion().Liste).OfType<ItemModeleDataVM>().All(_ => _.SelectionneChecked);
+            return !GetConnexion().ObjetBinded.IsDatawarehouse && !GetConnexion().ObjetBinded.InfoExtension.IsVerrouilled && !IsCDataRest && ItemProjetHelper2.Aplatir(GetConnexion().Liste).OfType<ItemModeleDataVM>().All(_ => _.IsSelected);
         }
 
         private async Task CreerBddAsync(CancellationToken e)
@@ -581,7 +581,7 @@ namespace App.Views
                 return;
             }
 
-            ConnexionDialogVM l_Vue = new ConnexionDialogVM(GetConnexion().ObjetBinded.IsDatawarehouse, _IsModeCreation, GetProjetData().DataDC.GetSsawMode());
+            ConnexionDialogVM l_Vue = new ConnexionDialogVM(GetConnexion().ObjetBinded.IsDatawarehouse, _IsModeCreation, GetProjetData().DataDC.GetBarresLateralesVisibles());
 
             if (Connexion != null)
             {

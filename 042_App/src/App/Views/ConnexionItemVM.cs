@@ -14,7 +14,7 @@ namespace App.Views
 {
     /// <summary>
     /// Exposes a project connection to the view, with its configuration rule always checked and,
-    /// for AgUsql and AgNco database connections, a warning when no database is listed.
+    /// for CData REST and OData database connections, a warning when no database is listed.
     /// </summary>
     internal sealed class ConnexionItemVM : ProjetItemVM<ConnexionBase>
     {
@@ -36,11 +36,11 @@ namespace App.Views
             var ConnexionDB = connexion as ConnexionBaseDeDonnee;
             // Only database connections of these two types get the warning rule; for all others
             // RegleTokensConnexionValide stays null.
-            if (ConnexionDB != null && ConnexionDB.ConnexionType.IsIn(EnumConnexion.AgUsql, EnumConnexion.AgNco))
+            if (ConnexionDB != null && ConnexionDB.ConnexionType.IsIn(EnumConnexion.CDataRest, EnumConnexion.CDataOData))
             {
                 // Warns when the connection holds zero databases, for example right after it is
                 // created and before any database is attached.
-                RegleTokensConnexionValide = new RegleLambda(() => RetourAvecErreur.Generer(ConnexionDB.BaseDeDonnees.Count < 1, Ressource.MsgBDDVide), EnumRegleIcone.WarningIconeSource);
+                RegleTokensConnexionValide = new RegleLambda(() => ConnexionDB.BaseDeDonnees.Count < 1 ? new MyException.FW.Classe.RetourAvecErreur(false, string.Format(MyTranslation.FW.Traduction.rs_Connexion0PossedeZeroBDD, ConnexionDB.Nom)) : MyException.FW.Classe.RetourAvecErreur.OperationReussie, EnumRegleIcone.Warning);
                 Avertissements.Add(RegleTokensConnexionValide);
             }
         }
@@ -77,7 +77,7 @@ namespace App.Views
             this.OnPropertyChanged(DescriptionPropertyName);
 
             GetConnexionRules().Verifier();
-            // Null-conditional because the warning rule exists only for AgUsql and AgNco database
+            // Null-conditional because the warning rule exists only for CData REST and OData database
             // connections.
             RegleTokensConnexionValide?.Verifier();
         }

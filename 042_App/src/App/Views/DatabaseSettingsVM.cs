@@ -238,7 +238,7 @@ namespace App.Views
             // other parameter are ignored here.
             if (((ConnectionParameterViewModel)sender).Cle == StringDecoder.GetText(-1034680186))
             {
-                this.connexionEditor.GetDataVM().jub();
+                this.connexionEditor.GetDataVM().UpdateParamsList();
             }
         }
 
@@ -585,7 +585,7 @@ namespace App.Views
             // rule must pass, including the data-source choice rule.
             if (this.AuthentificationCDataVM == null)
             {
-                return this.connexionEditor.Avertissements.Where((RegleBase k) => k.RegleLocale).All((RegleBase k) => k.PasDeRegle());
+                return this.connexionEditor.Avertissements.All((RegleBase k) => k.IsRespected);
             }
             return this.connexionEditor.Regles.All((RegleBase k) => k.IsRespected);
         }

@@ -68,9 +68,9 @@ namespace App.Views
 			ItemProjetSelector.SelectionChanged += ItemProjetSelecteur_SelectedItemChanged;
 			ChampSelector = new SelecteurUnique<ChampBaseDestinationBaseVM>();
 			ChampSelector.SelectionChanged += ChampSelecteur_SelectedItemChanged;
-			RegleQualite = new RegleQualite();
+			RegleQualite = new RegleQualite(this, projetDataDC, (MyKernel.BI.BI.Classe.Projet)projetDataDC.ObjetBinded, constructionModeleVM.ObjetBinded, constructionModeleVM.PersistanceMySystemClientLecture);
 			ItemsProjetFiltred = new ObservableCollection<IItemProjetVM>();
-			ItemsProjet = new MyObservableItemProjetCollection(EnumItemProjetType.Modele, EnumItemProjetType.Dossier);
+			ItemsProjet = new MyObservableItemProjetCollection(projetDataDC.ObjetBinded.Liste.Where(i => i.ItemProjetType is EnumItemProjetType.Modele or EnumItemProjetType.Dossier).ToList(), projetDataDC.GetUndoRedoManager(), projetDataDC, projetDataDC.GetSourceProjetClient(), null, projetDataDC.ObjetBinded, ItemProjetSelector);
 			ChampsFiltred = new ObservableCollection<ChampBaseDestinationBaseVM>();
 			Champs = new ObservableCollection<ChampBaseDestinationBaseVM>();
 
@@ -112,8 +112,8 @@ namespace App.Views
 					Prompt.ShowRetourAvecErreur(retour, string.Empty);
 					return;
 				}
-				modele.MettreAJourChamps(false);
-				List<ChampBaseDestinationBaseVM> lstChampVM = (from t in modele.ObjetBinded.ChampDestinations select (ChampBaseDestinationBaseVM)new ChampDestinationVM(t, null, modele)).ToList();
+				modele.MettreAJourIconesTables(false);
+				List<ChampBaseDestinationBaseVM> lstChampVM = (from t in modele.ObjetBinded.ChampDestinations select ChampDestinationFactory.Fabrique(t, null, null, ChampSelector, modele.ObjetBinded, (MyKernel.BI.BI.Classe.Projet)_projetDataDC.ObjetBinded)).ToList();
 				//Supprimer les champs interdits
 				foreach (ChampDestinationVM champDestinationVM in ChampVMHelper.EnumererArbreChamp<ChampBaseDestinationBaseVM>(lstChampVM).OfType<ChampDestinationVM>().Where((ChampDestinationVM champVM) => !champVM.IsUtilisableEnModelisation).ToList())
 				{
@@ -136,7 +136,7 @@ namespace App.Views
 				}
 				else
 				{
-					ChampsFiltred.AddRange(ChampVMHelper.EnumererArbreChamp(lstChampVM).Where((ChampBaseDestinationBaseVM champVM) => !champVM.IsModelisationCompatible(ChampSelector.SelectedItem)));
+					ChampsFiltred.AddRange(ChampVMHelper.EnumererArbreChamp(lstChampVM).Where((ChampBaseDestinationBaseVM champVM) => champVM.IsMatchRecherche(TexteRechercheChamps)));
 				}
 			}
 			RegleQualite.Verifier();
@@ -240,7 +240,7 @@ namespace App.Views
 		{
 			// The change is passed to the undo manager through AjouterEtDo, so it is both recorded
 			// and applied there.
-			MultiChampUndoCommand undo = new MultiChampUndoCommand(this, _champDestinationVM, _constructionModeleVM.ProprieteMultiChamps);
+			QualitePlageAction undo = new QualitePlageAction(this, _champDestinationVM, _constructionModeleVM.ProprieteMultiChamps);
 			_constructionModeleVM.GetGestionnaireUndoRedo().AjouterEtDo(undo);
 			// Icons are refreshed on both OK and Cancel, before the window closes.
 			DesactiverFiltreModele();
