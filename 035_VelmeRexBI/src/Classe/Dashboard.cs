@@ -478,6 +478,7 @@ namespace VelmeRex.BI.Classe
 				}
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Registers each yielded report as associated on every report in its list.
@@ -494,8 +495,6 @@ namespace VelmeRex.BI.Classe
 				}
 			}
 		}
-
-#endif
 
 		public static void RetirerReportAssocies(IEnumerable<ValueTuple<ReportCenter, IReadOnlyList<ReportCenter>>> conditionsOfReport)
 		{
