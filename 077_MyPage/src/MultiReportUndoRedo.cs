@@ -28,7 +28,7 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 	#region Constructeur
 
 	internal MultiReportUndoRedo(ReportCenterVM reportAvant, BuilderPageDC builderPageDc, bool backupVariables)
-		: base(reportAvant, builderPageDc, backupVariables)
+		: base(reportAvant.ObjetBinded, MultiReportDC.GetMultiReport(reportAvant.ObjetBinded, builderPageDc.ManagerReport, builderPageDc, false), builderPageDc, reportAvant.SelectedTypeReportVM)
 	{
 		if (SuperTypeReportValues.IsTableau(_TypeReportFinal))
 		{
@@ -49,11 +49,11 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 
 			// On change tous les champs en indicateur
 			_SousReport.Nom = null;
-			_SousReport.TypeReport = MyBuilder.Engine.MyEnum.EnumTypeReport.REPORT;
+			_SousReport.TypeReport = MyBuilder.Engine.MyEnum.EnumTypeReport.Report;
 			// Cells are moved into the indicators and flagged as aggregations before the cell list
 			// is cleared, so no field is lost.
 			_SousReport.ChampIndicateurs.AddRange(_SousReport.ChampCellules.Select(p => p as ChampReport));
-			_SousReport.ChampIndicateurs.ForEach(ch => ch.IsAgregation = true);
+			_SousReport.ChampIndicateurs.ForEach(ch => ch.Agregation = ch.IsAgrege ? ch.Agregation : MyKernel.BI.BI.MyEnum.EnumAgregation.Defaut);
 			_SousReport.ChampCellules.Clear();
 
 			// Applique préférences Multi-Report
@@ -96,21 +96,21 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 			// The slot refresh below reads its report from ReportKPIDC, so it runs only after
 			// _KPIApres is rebound.
 			var builderKpiDC = (BuilderPageDC)_BuilderDC;
-			builderKpiDC.ChangerObjetBinded(_KPIApres);
+			builderKpiDC.AfficherKPI(_KPIApres);
 			// There is no default branch because the first switch already threw on an unknown
 			// slot.
 			switch (_CheminVers)
 			{
 				case ReportSlot.ReportPrincipal:
-					builderKpiDC.ReportKPIDC.MettreAJourReportCenterVM(builderKpiDC.ReportKPIDC.GetReportPrincipal());
+					builderKpiDC.ReportKPIDC.ApplySelectedReport(builderKpiDC.ReportKPIDC.GetReportPrincipal());
 					_BuilderDC.MultiReport.SelectionnerReportEtRegenererLiaisons(builderKpiDC.ReportKPIDC.GetReportPrincipal().MultiReportDC.SousReports.Last());
 					break;
 				case ReportSlot.ReportSecondaire:
-					builderKpiDC.ReportKPIDC.MettreAJourReportCenterVM(builderKpiDC.ReportKPIDC.ReportSecondaire);
+					builderKpiDC.ReportKPIDC.ApplySelectedReport(builderKpiDC.ReportKPIDC.ReportSecondaire);
 					_BuilderDC.MultiReport.SelectionnerReportEtRegenererLiaisons(builderKpiDC.ReportKPIDC.ReportSecondaire.MultiReportDC.SousReports.Last());
 					break;
 				case ReportSlot.ReportTertiaire:
-					builderKpiDC.ReportKPIDC.MettreAJourReportCenterVM(builderKpiDC.ReportKPIDC.ReportTertiaire);
+					builderKpiDC.ReportKPIDC.ApplySelectedReport(builderKpiDC.ReportKPIDC.ReportTertiaire);
 					_BuilderDC.MultiReport.SelectionnerReportEtRegenererLiaisons(builderKpiDC.ReportKPIDC.ReportTertiaire.MultiReportDC.SousReports.Last());
 					break;
 			}
@@ -128,7 +128,7 @@ internal sealed class MultiReportUndoRedo : PasserEnMultiReport
 		if (SuperTypeReportValues.IsTableau(_TypeReportFinal))
 		{
 			var builder = (BuilderPageDC)_BuilderDC;
-			builder.ChangerObjetBinded(_KPIAvant);
+			builder.AfficherKPI(_KPIAvant);
 		}
 		else
 			base.AfficherReportInitial();

@@ -6,6 +6,7 @@ using MyBuilder.RUI.UndoRedo;
 using MyBuilder.RUI.VueModele;
 using MyBuilder.RUI.VueModele.MyEnum;
 using VelmeRex.BI.Helper;
+using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.UndoRedo;
 using MyPage.RUI.VueModele;
 using MyTranslation.FW;
@@ -88,12 +89,12 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 _NewReportListing.AffecterSource(
                     new SourceMultiReport(_NewReportListing));
                 _NewReportListing.SousReportList.AddRange(
-                    _Report.ObjetBinded.SousReportList.Select(x => x.CloneGetAs<ReportExecutableBase>()));
+                    _Report.ObjetBinded.SousReportList.Select(x => x.Cloner<ReportExecutableBase>()));
                 // Links between sub-reports are cloned only when isSource is true.
                 if (isSource)
                 {
                     _NewReportListing.ProprieteMultiReport.Liaisons.AddRange(
-                        _Report.ObjetBinded.ProprieteMultiReport.Liaisons.Select(x => x.CloneGetAs<Liaison>()));
+                        _Report.ObjetBinded.ProprieteMultiReport.Liaisons.Select(x => x.Cloner<Liaison>()));
                 }
             }
             else
@@ -121,7 +122,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 if (newReportType == EnumTypeReportVM.Listing)
                 {
                     _NewReportListing.ChampListings.AddRange(
-                        _Report.ObjetBinded.ChampCellules.Select(x => x.CloneGetAs<ChampReport>()));
+                        _Report.ObjetBinded.ChampCellules.Select(x => x.Cloner<ChampReport>()));
                     _NewReportListing.ChampListings.ForEach(x => x.EstCalcule = false);
                     // The null-forgiving operator means each copied field is expected to resolve
                     // to a folder.
@@ -133,7 +134,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 else
                 {
                     _NewReportListing.ChampIndicateurs.AddRange(
-                        _Report.ObjetBinded.ChampCellules.Select(x => x.CloneGetAs<ChampReport>()));
+                        _Report.ObjetBinded.ChampCellules.Select(x => x.Cloner<ChampReport>()));
                     _NewReportListing.ChampIndicateurs.ForEach(x => x.EstCalcule = false);
                     _NewReportListing.ChampIndicateurs.ForEach(
                         champ => champ.DossierModele = _NewReportListing.ProprieteMultiReport.GetDossier(champ)!);
@@ -151,10 +152,10 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
             }
         }
 
-        // When the target is GrapheMixte, a sub-action records the current
+        // When the target is the combined chart, a sub-action records the current
         // secondary-axis-for-curve setting and switches it to true, so undo can restore the
         // earlier value.
-        if (newReportType == EnumTypeReportVM.GrapheMixte)
+        if (newReportType == EnumTypeReportVM.GraphiqueCombine)
         {
             var newPortionUndo = new ChangerPropriete<ProprieteGraphiqueCenterVM, bool>(
                 r.ProprieteGraphiqueCenter,
@@ -166,14 +167,14 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 newPortionUndo);
         }
 
-        // Funnel types reset the axis label display to None, and only when it is currently Xy. The
-        // null-conditional chain makes a missing graph property or undo value count as "not Xy",
+        // Funnel types reset the axis label display to None, and only when it is currently automatic. The
+        // null-conditional chain makes a missing graph property or undo value count as "not automatic",
         // so no sub-action is added.
         if (SuperTypeReportValues.IsFunnel(newReportType))
         {
             var affichageLabelsAxeGraphiqueUndoRedo = r.ProprieteGraphiqueCenter?.AffichageLabelsAxeGraphiqueUndoRedo
                                                       ?.Valeur ==
-                                                      VelmeRex.BI.MyEnum.EnumAffichageLabelsAxeGraphique.Xy;
+                                                      VelmeRex.BI.MyEnum.EnumAffichageLabelsAxeGraphique.Auto;
             if (affichageLabelsAxeGraphiqueUndoRedo)
             {
                 var newPortionUndo =
@@ -228,13 +229,16 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 AddSousAction(
                     new ViderListeChamp(_Report, _Report.ListeChampsListing, false, shouldDeleteChamps));
                 break;
-            case (EnumTypeReportVM.Graphe) or (EnumTypeReportVM.GrapheBarreHorizontal) or
-                (EnumTypeReportVM.GrapheBarreVertical) or (EnumTypeReportVM.GrapheCamemberte) or
-                (EnumTypeReportVM.GrapheCourbe) or (EnumTypeReportVM.GrapheDot) or (EnumTypeReportVM.GrapheDot3D)
-                or (EnumTypeReportVM.GrapheEntonnoirHorizontal) or (EnumTypeReportVM.GrapheEntonnoirVertical) or
-                (EnumTypeReportVM.GrapheRadar) or (EnumTypeReportVM.Graphe3DCamemberte) or
-                (EnumTypeReportVM.GrapheHeatMap) or (EnumTypeReportVM.GrapheAire) or
-                (EnumTypeReportVM.GrapheBarreEmpilee):
+            case (EnumTypeReportVM.Graphe) or (EnumTypeReportVM.Barre) or
+                (EnumTypeReportVM.Histogramme) or (EnumTypeReportVM.Camembert) or
+                (EnumTypeReportVM.Courbe) or (EnumTypeReportVM.GrapheDot) or (EnumTypeReportVM.GrapheDot3D)
+                or (EnumTypeReportVM.GrapheEntonnoirHorizontal) or (EnumTypeReportVM.Pyramide) or
+                (EnumTypeReportVM.Radar) or (EnumTypeReportVM.Graphe3DCamemberte) or
+                (EnumTypeReportVM.GrapheHeatMap) or (EnumTypeReportVM.Aire) or
+                (EnumTypeReportVM.BarreEmpile) or
+                EnumTypeReportVM.HistogrammeEmpile or EnumTypeReportVM.HistogrammeEmpile100 or EnumTypeReportVM.BarreEmpile100 or
+                EnumTypeReportVM.CourbeEmpile or EnumTypeReportVM.CourbeEmpile100 or EnumTypeReportVM.AireEmpile or
+                EnumTypeReportVM.AireEmpile100 or EnumTypeReportVM.Anneau or EnumTypeReportVM.Compartimente:
                 if (!isTableau)
                 {
                     AddSousAction(
@@ -256,7 +260,8 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
 
                 break;
             case (EnumTypeReportVM.GrapheCourbeSecondaire) or (EnumTypeReportVM.GrapheCourbeTertiaire)
-                or (EnumTypeReportVM.GrapheMixte):
+                or (EnumTypeReportVM.GraphiqueCombine) or
+                EnumTypeReportVM.GraphiqueCombineEmpile or EnumTypeReportVM.GraphiqueCombineEmpile100:
                 if (!isTableau)
                 {
                     AddSousAction(
@@ -286,7 +291,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 break;
             // For a geographic map, the choropleth and marker lists are both kept when the target
             // is also geographic.
-            case EnumTypeReportVM.Geographique:
+            case EnumTypeReportVM.Carte:
                 if (!isTableau)
                 {
                     AddSousAction(
@@ -332,7 +337,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 AddSousAction(
                     new ViderListeChamp(_Report, _Report.ListeChampsIndicateurs, false, shouldDeleteChamps));
                 break;
-            case EnumTypeReportVM.Graphe2Axes:
+            case EnumTypeReportVM.Point:
                 if (!isTableau)
                 {
                     AddSousAction(
@@ -367,7 +372,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 }
 
                 break;
-            case EnumTypeReportVM.Graphe3Axes:
+            case EnumTypeReportVM.Bulle:
                 if (!isTableau)
                 {
                     AddSousAction(
@@ -422,18 +427,22 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
             case EnumTypeReportVM.Listing:
                 ChangerEnListing(isReportKPI);
                 break;
-            case (EnumTypeReportVM.Graphe) or (EnumTypeReportVM.GrapheBarreHorizontal) or
-                (EnumTypeReportVM.GrapheBarreVertical) or (EnumTypeReportVM.GrapheCamemberte) or
-                (EnumTypeReportVM.GrapheCourbe) or (EnumTypeReportVM.GrapheDot) or (EnumTypeReportVM.GrapheDot3D)
-                or (EnumTypeReportVM.GrapheEntonnoirHorizontal) or (EnumTypeReportVM.GrapheEntonnoirVertical) or
-                (EnumTypeReportVM.GrapheRadar) or (EnumTypeReportVM.Graphe3DCamemberte) or
-                (EnumTypeReportVM.GrapheHeatMap) or (EnumTypeReportVM.GrapheAire) or
-                (EnumTypeReportVM.GrapheBarreEmpilee) or
+            case (EnumTypeReportVM.Graphe) or (EnumTypeReportVM.Barre) or
+                (EnumTypeReportVM.Histogramme) or (EnumTypeReportVM.Camembert) or
+                (EnumTypeReportVM.Courbe) or (EnumTypeReportVM.GrapheDot) or (EnumTypeReportVM.GrapheDot3D)
+                or (EnumTypeReportVM.GrapheEntonnoirHorizontal) or (EnumTypeReportVM.Pyramide) or
+                (EnumTypeReportVM.Radar) or (EnumTypeReportVM.Graphe3DCamemberte) or
+                (EnumTypeReportVM.GrapheHeatMap) or (EnumTypeReportVM.Aire) or
+                (EnumTypeReportVM.BarreEmpile) or
+                EnumTypeReportVM.HistogrammeEmpile or EnumTypeReportVM.HistogrammeEmpile100 or EnumTypeReportVM.BarreEmpile100 or
+                EnumTypeReportVM.CourbeEmpile or EnumTypeReportVM.CourbeEmpile100 or EnumTypeReportVM.AireEmpile or
+                EnumTypeReportVM.AireEmpile100 or EnumTypeReportVM.Anneau or EnumTypeReportVM.Compartimente or
                 (EnumTypeReportVM.GrapheCourbeSecondaire) or (EnumTypeReportVM.GrapheCourbeTertiaire)
-                or (EnumTypeReportVM.GrapheMixte):
+                or (EnumTypeReportVM.GraphiqueCombine) or
+                EnumTypeReportVM.GraphiqueCombineEmpile or EnumTypeReportVM.GraphiqueCombineEmpile100:
                 ChangerEnGraphe(isReportKPI);
                 break;
-            case EnumTypeReportVM.Geographique: ChangerEnCarte(isReportKPI); break;
+            case EnumTypeReportVM.Carte: ChangerEnCarte(isReportKPI); break;
             case EnumTypeReportVM.Scatter or EnumTypeReportVM.BulleCenter or EnumTypeReportVM.Funnel3D:
                 ChangerEnScatter(isReportKPI);
                 break;
@@ -442,7 +451,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 break;
             // Two-axis and three-axis graphs share one conversion path, unlike the grouping used
             // when leaving a type, where each has its own case.
-            case EnumTypeReportVM.Graphe3Axes or EnumTypeReportVM.Graphe2Axes:
+            case EnumTypeReportVM.Bulle or EnumTypeReportVM.Point:
                 ChangerEnGrapheMultiAxes(isReportKPI);
                 break;
             default:

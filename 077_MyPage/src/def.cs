@@ -175,7 +175,7 @@ internal sealed class MoveChampReportUndo : MyBuilder.RUI.UndoRedo.DeplacerChamp
         _representationInitiale = ((VelmeRex.BI.Classe.ChampReportCenter)champReportVM.ObjetBinded).ProprieteChampCarte.RepresentationCarte;
         // The map representation is worked out separately from the position: marker list gives
         // Marqueur, tooltip list on a map report gives Bulle, and anything else gives
-        // COORD_GEOGRAPHIQUE.
+        // Choroplethe, a map field's default.
         if (collectionDestination == reportVM.ListeChampsIndicateursMarqueur)
         {
             _representationFinale = MyBuilder.BI.BI.MyEnum.EnumRepresentationCarte.Marqueur;
@@ -186,7 +186,7 @@ internal sealed class MoveChampReportUndo : MyBuilder.RUI.UndoRedo.DeplacerChamp
         }
         else
         {
-            _representationFinale = MyBuilder.BI.BI.MyEnum.EnumRepresentationCarte.COORD_GEOGRAPHIQUE;
+            _representationFinale = MyBuilder.BI.BI.MyEnum.EnumRepresentationCarte.Choroplethe;
         }
     }
 
@@ -416,7 +416,7 @@ internal static class BlocCacheHolder
         public static readonly BlocCacheHolder.BlocCache Instance = new BlocCacheHolder.BlocCache();
     }
 }
-internal sealed class MoveToReportUndo : MyBuilder.RUI.UndoRedo.PasserEnReport
+internal sealed partial class MoveToReportUndo : MyBuilder.RUI.UndoRedo.PasserEnReport
 {
     private readonly VelmeRex.BI.Classe.ReportKPI _kpiFinal;
     private readonly VelmeRex.BI.Classe.ReportKPI _kpiInitial;
@@ -564,9 +564,9 @@ internal sealed class PodiumPropertiesDC : MyBuilder.RUI.VueModele.ProprietePodi
         : base(champReportVM, reportVM, elementsTableur)
     {
         MyBuilder.BI.BI.Classe.Podium podium = champReportVM.ObjetBinded.Podium;
-        // A report counts as free when its view type is STANDARD or DONNEES_LIBRE; this flag is
+        // A report counts as free when its view type is a crosstab or a listing, whose cells show text; this flag is
         // passed to all three podium formats.
-        System.Collections.Generic.IEnumerable<MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM> enumerable = new MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM[2] { MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.STANDARD, MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.DONNEES_LIBRE };
+        System.Collections.Generic.IEnumerable<MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM> enumerable = new MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM[2] { MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.TableauCroise, MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.Listing };
         bool aIsReportLibre = MyCore.FW.Helper.ExtensionsHelper.IsIn(reportVM.SelectedTypeReportVM, enumerable);
         // One palette for the default type and one for backgrounds are shared by the top, other
         // and bottom formats.

@@ -1,6 +1,6 @@
 // Stand-in for the DevExpress rich text editor (DevExpress.Xpf.RichEdit, DevExpress.XtraRichEdit),
 // which no registry serves: a plain WPF control that holds the HTML text it is given, raises
-// HtmlTextChanged when it changes, and keeps the document defaults and export options set on it.
+// HtmlTextChanged and ContentChanged when it changes, and keeps the document defaults and export options set on it.
 // It neither lays out nor edits rich text.
 using System;
 using System.Windows;
@@ -15,7 +15,7 @@ namespace DevExpress.Xpf.RichEdit
     public class RichEditControl : Control
     {
         public static readonly DependencyProperty HtmlTextProperty = DependencyProperty.Register(nameof(HtmlText), typeof(string), typeof(RichEditControl),
-            new FrameworkPropertyMetadata(string.Empty, (d, e) => ((RichEditControl)d).HtmlTextChanged?.Invoke(d, EventArgs.Empty)));
+            new FrameworkPropertyMetadata(string.Empty, (d, e) => ((RichEditControl)d).OnHtmlTextChanged()));
 
         /// <summary>The document, as HTML.</summary>
         public string HtmlText { get => (string)GetValue(HtmlTextProperty); set => SetValue(HtmlTextProperty, value); }
@@ -33,6 +33,15 @@ namespace DevExpress.Xpf.RichEdit
         public RichEditControlOptions Options { get; } = new RichEditControlOptions();
 
         public event EventHandler HtmlTextChanged;
+
+        /// <summary>The document's content changed (raised with HtmlTextChanged).</summary>
+        public event EventHandler ContentChanged;
+
+        private void OnHtmlTextChanged()
+        {
+            HtmlTextChanged?.Invoke(this, EventArgs.Empty);
+            ContentChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public event PopupMenuShowingEventHandler PopupMenuShowing;
 

@@ -21,7 +21,7 @@ using MyPersistance.FW.Persistance.Interface;
 namespace VelmeRex.BI.Classe;
 
 [ClasseAutomatized(HasPostCharger = true)]
-public sealed class ChampReportCenter : ChampReport
+public sealed partial class ChampReportCenter : ChampReport
 #if CHAMP_ALERTE_AUTRE_VERSION
     , IChampAlerte
 #endif

@@ -63,8 +63,8 @@ namespace Dialogs
 			Action<string, string> updateTableCorrespondanceChamps = OnTitreFormuleChanged;
 			// Titles of every report in the dashboard's conditions are handed to the formula
 			// control as previews.
-			List<string> apercus = constructionDashboardVM.DashboardVM.ObjetBinded.Conditions.Select((ReportCenter coc) => coc.TitreReport).ToList();
-			FormuleLightDC titreReport = new(reportTexte.TitreReport, EnumFormulesAllowed.FormulesReport, new ContainerGenerateurIdentifiantChamp(), null, null, updateTableCorrespondanceChamps, afficherCasesCocherMatrice:true, null, apercus);
+			List<string> apercus = constructionDashboardVM.DashboardVM.ObjetBinded.Conditions.Select((ReportCenter coc) => coc.Nom).ToList();
+			FormuleLightDC titreReport = new(reportTexte.TitreReport, EnumFormulesAllowed.RestreindreAuxFormulesCalculees, new ContainerGenerateurIdentifiantChamp(), null, null, updateTableCorrespondanceChamps, true, null, apercus);
 			titreReport.Filigrane = Traduction.rs_TitreRapport;
 			// Goes through the property setter so bindings are notified of the new formula
 			// control.
@@ -76,7 +76,7 @@ namespace Dialogs
 				formuleTitre.Formule = reportTexte.TitreReport.TexteOrigine;
 			}
 			UserControlTitreReport uc = new UserControlTitreReport();
-			NuancierTitre nuancierTitre = constructionDashboardVM.Theme.ear();
+			NuancierTitre nuancierTitre = constructionDashboardVM.Theme.GetNuancierTitre();
 			uc.AppliquerStyleAuTitre(nuancierTitre);
 			// Paints the editor background with the report's current colour before the palette
 			// view model exists.
@@ -198,7 +198,7 @@ namespace Dialogs
 		{
 			// The colour comes from reportTexte.CouleurFond through the theme's background
 			// palette.
-			NuancierCouleurDeFond nuancier = dashboardVM.Theme.eas();
+			NuancierCouleurDeFondReportTexte nuancier = dashboardVM.Theme.GetNuancierCouleurDeFondReportTexte();
 			NuancierBase nuancierBase = nuancier;
 			TextEditor.CouleurFond = nuancierBase.GetCouleur(reportTexte.CouleurFond).ToSolidColorBrush();
 		}

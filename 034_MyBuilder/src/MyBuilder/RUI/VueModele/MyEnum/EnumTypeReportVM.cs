@@ -3,7 +3,7 @@ namespace MyBuilder.RUI.VueModele.MyEnum
     /// <summary>
     /// Values are explicit and do not follow region order (Liste 28, Titre 30 sit between chart
     /// values), so when adding a member take the next free number, never renumber: stored or mapped
-    /// values depend on them. Carte to Waterfall use 31 to 34.
+    /// values depend on them. Carte to Waterfall use 31 to 34, the dashboard's other chart and map kinds 35 to 48.
     /// </summary>
     public enum EnumTypeReportVM
     {
@@ -142,6 +142,21 @@ namespace MyBuilder.RUI.VueModele.MyEnum
         /// Graphique Waterfall
         /// </summary>
         Waterfall = 34,
+        // The chart and map kinds that a dashboard report's type change names and that no designer list offers.
+        Graphe = 35,
+        GrapheDot = 36,
+        GrapheDot3D = 37,
+        GrapheEntonnoirHorizontal = 38,
+        Graphe3DCamemberte = 39,
+        GrapheHeatMap = 40,
+        GrapheCourbeSecondaire = 41,
+        GrapheCourbeTertiaire = 42,
+        Scatter = 43,
+        BulleCenter = 44,
+        Funnel3D = 45,
+        Leaflet = 46,
+        Ol = 47,
+        Mapbox = 48,
         #endregion
 
         #region
