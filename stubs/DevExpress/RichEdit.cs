@@ -1,6 +1,6 @@
 // Stand-in for the DevExpress rich text editor (DevExpress.Xpf.RichEdit, DevExpress.XtraRichEdit),
 // which no registry serves: a plain WPF control that holds the HTML text it is given, raises
-// HtmlTextChanged and ContentChanged when it changes, and keeps the document defaults and export options set on it.
+// HtmlTextChanged when it changes, and keeps the document defaults and export options set on it.
 // It neither lays out nor edits rich text.
 using System;
 using System.Windows;
@@ -34,7 +34,7 @@ namespace DevExpress.Xpf.RichEdit
 
         public event EventHandler HtmlTextChanged;
 
-        /// <summary>The document's content changed (raised with HtmlTextChanged).</summary>
+        /// <summary>Raised, as HtmlTextChanged, whenever the document's content changes.</summary>
         public event EventHandler ContentChanged;
 
         private void OnHtmlTextChanged()
@@ -104,6 +104,21 @@ namespace DevExpress.XtraRichEdit.API.Native
     public class Document
     {
         public CharacterProperties DefaultCharacterProperties { get; } = new CharacterProperties();
+
+        public CharacterStyleCollection CharacterStyles { get; } = new CharacterStyleCollection();
+    }
+
+    /// <summary>The document's character styles by name; a name not yet used gets a new style.</summary>
+    public class CharacterStyleCollection
+    {
+        private readonly System.Collections.Generic.Dictionary<string, CharacterStyle> _styles = new();
+
+        public CharacterStyle this[string name] => _styles.TryGetValue(name, out CharacterStyle style) ? style : _styles[name] = new CharacterStyle { Name = name };
+    }
+
+    public class CharacterStyle : CharacterProperties
+    {
+        public string Name { get; set; }
     }
 
     /// <summary>Character defaults of a document.</summary>
