@@ -123,7 +123,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 {
                     _NewReportListing.ChampListings.AddRange(
                         _Report.ObjetBinded.ChampCellules.Select(x => x.Cloner<ChampReport>()));
-                    _NewReportListing.ChampListings.ForEach(x => x.EstCalcule = false);
+                    _NewReportListing.ChampListings.ForEach(x => x.Calcul = MyKernel.BI.BI.MyEnum.EnumCalcul.NonCalcule);
                     // The null-forgiving operator means each copied field is expected to resolve
                     // to a folder.
                     _NewReportListing.ChampListings.ForEach(
@@ -135,7 +135,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                 {
                     _NewReportListing.ChampIndicateurs.AddRange(
                         _Report.ObjetBinded.ChampCellules.Select(x => x.Cloner<ChampReport>()));
-                    _NewReportListing.ChampIndicateurs.ForEach(x => x.EstCalcule = false);
+                    _NewReportListing.ChampIndicateurs.ForEach(x => x.Calcul = MyKernel.BI.BI.MyEnum.EnumCalcul.NonCalcule);
                     _NewReportListing.ChampIndicateurs.ForEach(
                         champ => champ.DossierModele = _NewReportListing.ProprieteMultiReport.GetDossier(champ)!);
                     _NewReportListing.SetFiltreWhere(_Report.ObjetBinded.FiltreWhere);

@@ -18,7 +18,6 @@ namespace VelmeRex.BI.Helper
 {
     public static class ReportCenterHelper
     {
-#if AUTRE_VERSION_CHAMP
         /// <summary>
         /// Builds a KPI report from an ordinary report. For a multi-report, the first sub-report
         /// supplies source, folder and model, so an empty sub-report list makes First() throw.
@@ -37,7 +36,7 @@ namespace VelmeRex.BI.Helper
                 // The main indicator reads through a multi-report source over cloned sub-reports,
                 // while the two comparison indicators keep the first sub-report's plain source.
                 reportKpi.ReportPrincipal.AffecterSource(new SourceMultiReport(reportKpi.ReportPrincipal));
-                reportKpi.ReportPrincipal.SousReportList.AddRange(report.SousReportList.Select(x => x.Clone()));
+                reportKpi.ReportPrincipal.SousReportList.AddRange(report.SousReportList.Select(x => x.Cloner()));
                 reportKpi.ReportSecondaire.AffecterSource(firstReport.Source!);
                 reportKpi.ReportSecondaire.DossierPublied = firstReport.DossierPublied;
                 reportKpi.ReportSecondaire.Modele = firstReport.Modele;
@@ -46,12 +45,13 @@ namespace VelmeRex.BI.Helper
                 reportKpi.ReportTertiaire.Modele = firstReport.Modele;
                 if (isRemplacerChamp)
                 {
-                    reportKpi.ReportPrincipal.ProprieteMultiReport.Liaisons.AddRange(report.ProprieteMultiReport.Liaisons.Select(x => x.CloneLiaison()));
+                    reportKpi.ReportPrincipal.ProprieteMultiReport.Liaisons.AddRange(report.ProprieteMultiReport.Liaisons.Select(x => x.Cloner()));
                 }
             }
 
             if (isRemplacerChamp)
             {
+#if AUTRE_VERSION_CHAMP
                 // Cell fields become row fields on the KPI; the former combination is kept as text
                 // in Index before Combinaison is overwritten, so these three passes must stay in
                 // this order.
@@ -59,6 +59,11 @@ namespace VelmeRex.BI.Helper
                 reportKpi.ReportPrincipal.ChampCellules.ForEach(x => x.IsCellule = false);
                 reportKpi.ReportPrincipal.ChampCellules.ForEach(x => x.Index = x.Combinaison.ToString());
                 reportKpi.ReportPrincipal.ChampCellules.ForEach(x => x.Combinaison = CombinaisonChamp.Ligne);
+#else
+                // The report's value fields, its cells and indicators, become the KPI's main cells.
+                reportKpi.ReportPrincipal.ChampCellules.AddRange(report.ChampCellules.Concat(report.ChampIndicateurs).Select(x => x.Cloner()));
+                reportKpi.ReportPrincipal.ChampCellules.ForEach(x => x.Fonction = EnumFonction.Cellule);
+#endif
                 // A low threshold is applied only when there is exactly one field and its original
                 // formula text parses as a number; otherwise the threshold fields are still copied
                 // but no formatting is switched on.
@@ -77,15 +82,14 @@ namespace VelmeRex.BI.Helper
                     reportKpi.ReportPrincipal.TendanceKPI.MiseEnFormeValeurPositive.Seuil = seuilHaut;
                 }
 
-                reportKpi.ReportPrincipal.ChampSeuilBas.AddRange(report.ChampSeuilBas.Select(x => x.Clone()));
-                reportKpi.ReportPrincipal.ChampSeuilHaut.AddRange(report.ChampSeuilHaut.Select(x => x.Clone()));
+                reportKpi.ReportPrincipal.ChampSeuilBas.AddRange(report.ChampSeuilBas.Select(x => x.Cloner()));
+                reportKpi.ReportPrincipal.ChampSeuilHaut.AddRange(report.ChampSeuilHaut.Select(x => x.Cloner()));
                 reportKpi.ReportPrincipal.SetFiltreWhere(report.FiltreWhere);
                 reportKpi.ReportPrincipal.SetFiltreHaving(report.FiltreHaving);
             }
 
             return reportKpi;
         }
-#endif
 
         /// <summary>
         /// Creates the KPI with its three translated parts, gives each a generated identifier, then
