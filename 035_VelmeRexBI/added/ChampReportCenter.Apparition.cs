@@ -16,8 +16,8 @@ public sealed partial class ChampReportCenter
         EnumTypeReport.Carte => ProprieteChampCarte.RepresentationCarte == EnumRepresentationCarte.ChoroplétheMarqueur ? EnumApparitionIndicateur.IndicateurColor : EnumApparitionIndicateur.Indicateur,
         _ => PositionIndicateurGraphiqueCenter switch
         {
-            EnumPositionIndicateurGraphique.Secondaire or EnumPositionIndicateurGraphique.IndicateurSecondaire => EnumApparitionIndicateur.IndicateurY,
-            EnumPositionIndicateurGraphique.Tertiaire or EnumPositionIndicateurGraphique.IndicateurTertiaire => EnumApparitionIndicateur.IndicateurTaille,
+            EnumPositionIndicateurGraphique.IndicateurSecondaire => EnumApparitionIndicateur.IndicateurY,
+            EnumPositionIndicateurGraphique.IndicateurTertiaire => EnumApparitionIndicateur.IndicateurTaille,
             _ => EnumApparitionIndicateur.Indicateur
         }
     };

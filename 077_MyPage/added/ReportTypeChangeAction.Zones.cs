@@ -55,14 +55,15 @@ internal sealed partial class ReportTypeChangeAction
         IEnumerable<ChampReportVM> listing = _Report.ListeChampsListing;
         Deplacer(_Report.ListeChampsLignes.Concat(listing.Where(c => !c.ObjetBinded.Agregation.IsAgreged())), lignes, EnumFonction.Ligne);
         Deplacer(_Report.ListeChampsColonnes, colonnes, EnumFonction.Colonne);
-        var secondaires = _Report.ListeChampsIndicateursGraphiquesSecondaires.Concat(_Report.ListeChampsIndicateursGraphiquesTertiaires).ToList();
-        var cartes = _Report.ListeChampsIndicateursMarqueur.Concat(_Report.ListeChampsIndicateursInfobulle).ToList();
-        Deplacer(_Report.ListeChampsIndicateurs.Concat(_Report.ListeChampsIndicateursGraphiques).Concat(secondaires)
-            .Concat(_Report.ListeChampsIndicateursChoroplethe).Concat(cartes).Concat(_Report.ListeChampsCellules)
+        // A chart's indicators are listed by their axis and a map's by their representation: a moved indicator takes
+        // the main axis, or the choropleth.
+        Deplacer(_Report.ListeChampsIndicateurs.Concat(_Report.ListeChampsIndicateursGraphiques).Concat(_Report.ListeChampsIndicateursGraphiquesSecondaires)
+            .Concat(_Report.ListeChampsIndicateursGraphiquesTertiaires).Concat(_Report.ListeChampsIndicateursChoroplethe).Concat(_Report.ListeChampsIndicateursMarqueur)
+            .Concat(_Report.ListeChampsIndicateursInfobulle).Concat(_Report.ListeChampsCellules)
             .Concat(listing.Where(c => c.ObjetBinded.Agregation.IsAgreged())), indicateurs, EnumFonction.Indicateur, champ =>
         {
-            if (indicateurs == _Report.ListeChampsIndicateursGraphiques && secondaires.Contains(champ)) AjouterSousActionModifierEnPrincipale(champ);
-            if (indicateurs == _Report.ListeChampsIndicateursChoroplethe && cartes.Contains(champ)) AjouterSousActionModifierEnChoropletes(champ);
+            if (indicateurs == _Report.ListeChampsIndicateursGraphiques) AjouterSousActionModifierEnPrincipale(champ);
+            if (indicateurs == _Report.ListeChampsIndicateursChoroplethe) AjouterSousActionModifierEnChoropletes(champ);
         });
     }
 

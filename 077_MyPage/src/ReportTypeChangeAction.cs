@@ -487,7 +487,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
                     pv.ChangerPositionIndicateurGraphique(
                         v),
                 ((VelmeRex.BI.Classe.ChampReportCenter)(object)portion.ObjetBinded).PositionIndicateurGraphiqueCenter,
-                EnumPositionIndicateurGraphique.Principale,
+                EnumPositionIndicateurGraphique.IndicateurPrincipal,
                 string.Empty,
                 false));
     }

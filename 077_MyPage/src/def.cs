@@ -158,19 +158,19 @@ internal sealed class MoveChampReportUndo : MyBuilder.RUI.UndoRedo.DeplacerChamp
         // principal.
         if (collectionDestination == reportVM.ListeChampsIndicateursGraphiquesSecondaires)
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Secondaire;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.IndicateurSecondaire;
         }
         else if (collectionDestination == reportVM.ListeChampsIndicateursGraphiquesTertiaires)
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Tertiaire;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.IndicateurTertiaire;
         }
         else if (collectionDestination == reportVM.ListeChampsIndicateursInfobulle && reportVM.IsTypeBullePoint)
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Infobulle;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.IndicateurInfobulle;
         }
         else
         {
-            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.Principale;
+            _positionFinale = MyBuilder.BI.BI.MyEnum.EnumPositionIndicateurGraphique.IndicateurPrincipal;
         }
         _representationInitiale = ((VelmeRex.BI.Classe.ChampReportCenter)champReportVM.ObjetBinded).ProprieteChampCarte.RepresentationCarte;
         // The map representation is worked out separately from the position: marker list gives
