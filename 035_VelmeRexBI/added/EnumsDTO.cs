@@ -61,7 +61,10 @@ namespace VelmeRex.BI.Classe.DTO.Enum
     {
         Auto,
         Personnalised,
-        NonAffiched
+        NonAffiched,
+        ValeursOrdonnees,
+        Valeurs,
+        ValeurAbsolue
     }
 
     /// <summary>Mirrors VelmeRex.BI.MyEnum.EnumOrientationLabelsAxeGraphique.</summary>

@@ -21,7 +21,7 @@ namespace MyPage.RUI.VueModele
     /// condition or KPI of the dashboard, edited over the Page's Builder project manager and the dashboard's
     /// workbook (TableurPage); ConstructionDashboardVM reads the edited report back once the window is confirmed.
     /// </summary>
-    public sealed class BuilderPageDC : BuilderBaseDC
+    public sealed class BuilderPageDC : BuilderBaseDC, GalroVik.RUI.VueModele.Interface.IVueModeleBaseDC
     {
         private readonly Dashboard _dashboard;
         private ReportKPIDC _reportKPIDC;
@@ -72,6 +72,9 @@ namespace MyPage.RUI.VueModele
 
         internal bool cdr() => _isOuvert;
 
+        /// <summary>The designer window closes.</summary>
+        public void OnFermer() => cdr(false);
+
         internal void cdr(ReportKPI reportKPI) => AfficherKPI(reportKPI);
 
         /// <summary>Shows a KPI: its view model is made unless it is the one on screen, and its main report is selected.</summary>
@@ -84,6 +87,9 @@ namespace MyPage.RUI.VueModele
             ReportKPIDC.ApplySelectedReport(ReportKPIDC.GetReportPrincipal());
             RafraichirEtatVisualisation();
         }
+
+        /// <summary>The KPI on screen becomes another KPI (a slot's report turned into a multi-report); nothing is selected yet.</summary>
+        internal void ChangerObjetBinded(ReportKPI reportKPI) => ReportKPIDC = new ReportKPIDC(this, reportKPI);
 
         /// <summary>The dashboard's reports are report tiles (ReportCenterVM).</summary>
         public override ReportVM CreerReportVM(ReportExecutableBase report, BuilderBaseDC builderDC, UndoRedoManager undoRedoManager, ManagerProjetBuilderBase manager, ISelecteur selecteur, bool isSelection = false)

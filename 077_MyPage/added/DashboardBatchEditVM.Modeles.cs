@@ -186,7 +186,7 @@ internal sealed class ReportDefautEntry : VueModeleBase
             return;
         }
         _groupeReport.RemplacerValeur(ModeleSelectionne.GetSourceProjectBuilder().Nom, ConstantePersistance.CLE_DOSSIER_PUBLIED);
-        _groupeReport.RemplacerValeur(ModeleSelectionne.GetPublishedFolder().GetNomOriginal(), ConstantePersistance.CLE_LIST_DOSSIER_PARENT);
+        _groupeReport.RemplacerValeur(((IDossierPublied)ModeleSelectionne.GetPublishedFolder()).GetNomOriginal(), ConstantePersistance.CLE_LIST_DOSSIER_PARENT);
         _groupeReport.RemplacerValeur(modele.Identifiant, ConstantePersistance.CLE_IDENTIFIANT_MODELE);
         _groupeReport.RemplacerValeur(modele.GetModelName(), ConstantePersistance.CLE_NOM_ORIGNAL_MODELE);
     }

@@ -30,6 +30,8 @@ namespace MyKernel.BI.BI.MyEnum
         VilleVersCp = 23,
         VilleVersPays = 24,
         LatitudeLongitudeVersPays = 25,
-        LatitudeLongitudeVersCommune = 26
+        LatitudeLongitudeVersCommune = 26,
+        // A map drill field that goes from the regions to their departments.
+        RegionADepartement = 27
     }
 }

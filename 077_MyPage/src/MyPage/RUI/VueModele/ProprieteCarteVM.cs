@@ -165,7 +165,7 @@ namespace MyPage.RUI.VueModele
             {
                 var champReport = chp.ObjetBinded;
                 // The query runs on the thread pool to keep the UI thread free.
-                var retour = await Task.Run(() => reportCenterVM.SqlHelper.ExecuterSelectSimpleChampReport(champReport, false));
+                var retour = await Task.Run(() => ListeValeursHelper.GetListeValeurs(reportCenterVM, champReport, false));
                 if (!retour.IsOperationReussie)
                 {
                     return retour.ToRetour<List<string>>();
@@ -180,9 +180,9 @@ namespace MyPage.RUI.VueModele
                     return tbl.First(_ => !_.IsOperationReussie).ToRetour<List<string>>();
                 }
 
-                // Each successful sub-result gives one value, the first cell of its first row,
-                // converted with ToStringNull.
-                return tbl.Select(_ => _.Retour.TableVals[0][0].ToStringNull()).ToList();
+                // Each successful sub-result gives one value, its record's first value as text
+                // (null stays null).
+                return tbl.Select(_ => _.Retour.GetValeur(0)?.ToString()).ToList();
             }
 
             // A field that is absent or a report that is not a map yields an empty success, so the
@@ -222,7 +222,8 @@ namespace MyPage.RUI.VueModele
 
         ChampReportVM _champX()
         {
-            return this.reportCenterVM.ListeChampsLignes.FirstOrDefault(_ => _.ObjetBinded.Ordre == this.ObjetBinded.NumerotationOrderChampCarreOrigine);
+            // The map's location field: its first row field.
+            return this.reportCenterVM.ListeChampsLignes.FirstOrDefault();
         }
     }
 }

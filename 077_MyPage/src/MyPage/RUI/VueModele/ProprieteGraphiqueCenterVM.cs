@@ -97,6 +97,10 @@ public sealed class ProprieteGraphiqueCenterVM : VueModeleBase<ProprieteGraphiqu
     }
 
     internal bool GetGraphiqueCombinedCourbeAxeSecondaire() => ObjetBinded.IsGraphiqueCombinedCourbeAxeSecondaire;
+    /// <summary>
+    /// A combined chart whose line goes on the secondary axis needs at least one line shown.
+    /// </summary>
+    internal bool CourbeAuMoins1CourbeDoitEtreAffiche() => GetGraphiqueCombinedCourbeAxeSecondaire();
     internal void SetGraphiqueCombinedCourbeAxeSecondaire(bool value)
     {
         ObjetBinded.IsGraphiqueCombinedCourbeAxeSecondaire = value;
@@ -305,7 +309,7 @@ public sealed class ProprieteGraphiqueCenterVM : VueModeleBase<ProprieteGraphiqu
         if (GetAffichagesLabelsPourType(typeReport).Count() != AffichagesLabelsAxeGraphique.Count)
         {
             AffichagesLabelsAxeGraphique.Clear();
-            AffichagesLabelsAxeGraphique.AddRange(GetAffichagesLabelsPourType(typeReport).Select(x => x.ToViewModel()));
+            AffichagesLabelsAxeGraphique.AddRange(GetAffichagesLabelsPourType(typeReport).Select(static x => new NommableValeurVM<EnumAffichageLabelsAxeGraphique>(x, static y => y.GetLibelle())));
             // After a rebuild the selected item is looked up again among the new instances. If the
             // stored value is ValeurAbsolue and the new list lacks it, the getter returns null.
             NotifyLabelsChanged();

@@ -66,7 +66,7 @@ namespace MyPage.RUI.VueModele
         #endregion
 
         public ProprietesConditionVM(ReportCenterVM reportVM, UndoRedoManager undoRedoManager, ElementsTableur elementsTableur)
-            : base(reportVM.ObjetBinded)
+            : base((ReportCenter)reportVM.ObjetBinded)
         {
             #region Local variables
 
@@ -77,7 +77,7 @@ namespace MyPage.RUI.VueModele
             {
                 var retourAvecErreurTypeFormule = GetTypeFormuleAvecErreur();
                 return retourAvecErreurTypeFormule;
-            }, null, !IsDicoDebugTranslation);
+            });
 
             #endregion
 
@@ -85,22 +85,22 @@ namespace MyPage.RUI.VueModele
 
             InitValeurParDefautFormule();
             SetValeurParDefautProxy(elementsTableur);
-            RegleValeurParDefaut = new RegleStringVide(!IsDicoDebugTranslation);
-            RegleNomConditionVide = new RegleStringVide(!IsDicoDebugTranslation);
-            // The uniqueness rule receives the report whose bound Name matches this condition's,
-            // together with all reports, as the list to compare against.
-            RegleNomConditionUnique = new NomUniqueDansListe(() => _reportVM.ListeReports.FirstOrDefault(x => x.ObjetBinded.Name == ObjetBinded.Name)?.BackingObject, _reportVM.ListeReports.Select(x => x.BackingObject), !IsDicoDebugTranslation);
-            RegleAucunEspaceAvantApres = new RegleEspaceAvantApres(!IsDicoDebugTranslation);
+            RegleValeurParDefaut = new RegleStringVide(() => ValeurParDefautFormule.Formule, () => true, Traduction.rs_VeuillezSelectionnerValeurParDefaut);
+            RegleNomConditionVide = new RegleStringVide(GetNomCondition, () => true, Traduction.rs_LeNomNePeutPasEtreVide);
+            // The condition's name is compared with the names of the dashboard's other conditions.
+            RegleNomConditionUnique = new NomUniqueDansListe(GetNomCondition, reportVM.GetBuilderPageDC().GetConstructionDashboard().Conditions.Where(x => x != ObjetBinded).Select(x => x.Nom));
+            RegleAucunEspaceAvantApres = new RegleEspaceAvantApres(GetNomCondition);
 
             #endregion
         }
 
         private void InitValeurParDefautFormule()
         {
-            // Candidate fields are the drop-down list fields that are not facts (IsFait false),
+            // Candidate fields are the drop-down list fields that are not facts (indicators),
             // excluding any whose Name equals this condition's Name.
             ValeurParDefautFormule = new FormuleLightDC(ObjetBinded.ProprieteListe.ValeurParDefaut, EnumFormulesAllowed.Interne, new ContainerGenerateurIdentifiantChamp(ObjetBinded),
-                ObjetBinded.GetProjet(), () => _reportVM.ListeChampsListeDeroulante.Select(x => x.ObjetBinded).Where(x => !x.IsFait && x.Name != ObjetBinded.Name).ToList())
+                ObjetBinded.GetProjet(), () => _reportVM.ListeChampsListeDeroulante.Select(x => x.ObjetBinded).Where(x => x.Qualification != EnumQualification.Indicateur && x.Nom != ObjetBinded.Nom).Cast<Champ>().ToList(),
+                (valeur, ancienneValeur) => _undoRedoManager.AjouterEtDo(GetUndoRedoModifierNomCondition(valeur)), true)
             {
                 Filigrane = Traduction.rs_FormuleLibelle
             };
@@ -238,13 +238,12 @@ namespace MyPage.RUI.VueModele
 
         private ChampReportVM GetChampListe()
         {
-            return _reportVM.ListeChampsListeDeroulante.FirstOrDefault(x => x.ObjetBinded.Name == ObjetBinded.ProprieteListe.Champ);
+            return _reportVM.ListeChampsListeDeroulante.FirstOrDefault();
         }
 
         private EnumChamp GetTypeValeur()
         {
-            // A condition whose list field cannot be found by name is treated as having no type
-            // (Vide).
+            // A condition without a list field is treated as having no type (Vide).
             return GetChampListe()?.ObjetBinded.Type ?? EnumChamp.Vide;
         }
 
@@ -532,17 +531,16 @@ namespace MyPage.RUI.VueModele
                 {
                     _listeValeursValeursParDefaut.Add(Traduction.rs_Tout);
                 }
-                if (listeValeursTronquees.Any(x => !x.IsOperationReussieEtIsRetourNotNull))
+                if (listeValeursTronquees.Any(x => !(x.IsOperationReussie && x.Retour != null)))
                 {
                     // If any value failed, the error is shown and no values are added, so the
                     // picker opens with at most the "all" entry.
-                    Prompt.ShowRetourAvecErreur(listeValeursTronquees.First(x => !x.IsNotNullIsOperationReussieEtRetourVide), string.Empty);
+                    Prompt.ShowRetourAvecErreur(listeValeursTronquees.First(x => !(x.IsOperationReussie && x.Retour != null)), string.Empty);
                 }
                 else
                 {
-                    // Each value is read from its record's first column, using that column's first
-                    // value as the key.
-                    _listeValeursValeursParDefaut.AddRange(listeValeursTronquees.Select(x => x.Retour.GetValeur(x.Retour.First().Valeurs.First())));
+                    // Each value is read from its record's first column.
+                    _listeValeursValeursParDefaut.AddRange(listeValeursTronquees.Select(x => Convert.ToString(x.Retour.GetValeur(0), System.Globalization.CultureInfo.InvariantCulture)));
                 }
             }
             else

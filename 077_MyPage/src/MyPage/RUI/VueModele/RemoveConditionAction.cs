@@ -25,8 +25,8 @@ namespace MyPage.RUI.VueModele
             // This detaching runs once, when the action is constructed, and is not part of undo.
             foreach (var report in _condition.ItemVM.ConstructionDashboardVM.ObjetBinded.EnumererReportsEtConditions())
             {
-                EnumerableHelper.ForEach(report.GetFiltreWherePage().Enumerer().OfType<Filtre>().Where(_ => _.ConditionSourceGuid == _condition.ItemVM.ObjetBinded.Guid), _ => _.Conditions.Remove(_condition.ItemVM.ObjetBinded));
-                EnumerableHelper.ForEach(report.GetFiltreHavingPage().Enumerer().OfType<Filtre>().Where(_ => _.ConditionSourceGuid == _condition.ItemVM.ObjetBinded.Guid), _ => _.Conditions.Remove(_condition.ItemVM.ObjetBinded));
+                // A report filtered by the condition holds it among its conditions.
+                report.ConditionsDuReport.Remove(_condition.ItemVM.ObjetBinded);
             }
             // Both rules are registered so the tab and the dashboard are flagged after the change.
             AjouterRegle(onglet.RegleObsolescenceOngletVM);

@@ -470,12 +470,12 @@ namespace MyPage.RUI.VueModele
             {
                 if (ListeChampsListing.Any() || HasProprieteFiltreActif())
                 {
-                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                    // Every dialog in the kind-switch methods follows the same three-way rule. The
-                    // left button cancels: the selector is put back on the current kind and no
-                    // undo action is recorded. The right button goes ahead and clears the placed
-                    // fields. Any other result goes ahead with forced clearing left false.
-                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                    // Every dialog in the kind-switch methods follows the same three-way rule. Yes
+                    // cancels: the selector is put back on the current kind and no undo action is
+                    // recorded. No goes ahead and clears the placed fields. Any other result goes
+                    // ahead with forced clearing left false.
+                    if (difference == EnumDialogResult.Yes)
                     {
                         // This returns before an undo action is created, so a cancelled switch
                         // leaves nothing in the undo history.
@@ -483,7 +483,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else
                     {
-                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                        doForceAvecVidage = difference == EnumDialogResult.No;
                     }
                 }
             }
@@ -493,14 +493,14 @@ namespace MyPage.RUI.VueModele
                 {
                     if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                     {
-                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                        if (difference == EnumDialogResult.CloseWithLeftButton)
+                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                        if (difference == EnumDialogResult.Yes)
                         {
                             UpdateSelectedTypeReport(); return;
                         }
                         else
                         {
-                            doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                            doForceAvecVidage = difference == EnumDialogResult.No;
                         }
                     }
                 }
@@ -510,15 +510,15 @@ namespace MyPage.RUI.VueModele
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                         {
-                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
+                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
 
-                            if (difference == EnumDialogResult.CloseWithLeftButton)
+                            if (difference == EnumDialogResult.Yes)
                             {
                                 UpdateSelectedTypeReport(); return;
                             }
                             else
                             {
-                                doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                doForceAvecVidage = difference == EnumDialogResult.No;
                             }
                         }
                     }
@@ -528,15 +528,15 @@ namespace MyPage.RUI.VueModele
                         {
                             if (ListeChampsLignes.Any() || ListeChampsIndicateursChoroplethe.Any() || ListeChampsIndicateursMarqueur.Any() || ListeChampsIndicateursInfobulle.Any() || HasProprieteFiltreActif())
                             {
-                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
+                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
 
-                                if (difference == EnumDialogResult.CloseWithLeftButton)
+                                if (difference == EnumDialogResult.Yes)
                                 {
                                     UpdateSelectedTypeReport(); return;
                                 }
                                 else
                                 {
-                                    doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                    doForceAvecVidage = difference == EnumDialogResult.No;
                                 }
                             }
                         }
@@ -546,16 +546,16 @@ namespace MyPage.RUI.VueModele
                             {
                                 if (ListeChampsLignes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                 {
-                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
+                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
 
 
-                                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                                    if (difference == EnumDialogResult.Yes)
                                     {
                                         UpdateSelectedTypeReport(); return;
                                     }
                                     else
                                     {
-                                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                        doForceAvecVidage = difference == EnumDialogResult.No;
                                     }
                                 }
                             }
@@ -568,14 +568,14 @@ namespace MyPage.RUI.VueModele
                                 {
                                     if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any()|| HasProprieteFiltreActif())
                                     {
-                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                                        if (difference == EnumDialogResult.CloseWithLeftButton)
+                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, EnumTypeReportVM.KPI.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                        if (difference == EnumDialogResult.Yes)
                                         {
                                             UpdateSelectedTypeReport(); return;
                                         }
                                         else
                                         {
-                                            doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                            doForceAvecVidage = difference == EnumDialogResult.No;
                                         }
                                     }
                                 }
@@ -684,6 +684,14 @@ namespace MyPage.RUI.VueModele
             get { return SuperTypeReportValues.IsGraphiqueEmpile(SelectedTypeReportVM); }
         }
 
+        /// <summary>
+        /// The 100 % stacked kinds, whose values show as shares.
+        /// </summary>
+        public bool IsAvecPourcentage
+        {
+            get { return SuperTypeReportValues.aiu(SelectedTypeReportVM); }
+        }
+
         public bool IsTypeGraphiqueAvecAxeOrdonne
         {
             // Stacked kinds never get the Y-axis option. Radar gets it even though radar is
@@ -711,14 +719,14 @@ namespace MyPage.RUI.VueModele
             {
                 if (ListeChampsListing.Any() || HasProprieteFiltreActif())
                 {
-                    var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueListing, EnumCustomDialogIcons.Question);
-                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                    var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueListing, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                    if (difference == EnumDialogResult.Yes)
                     {
                         UpdateSelectedTypeReport(); return;
                     }
                     else
                     {
-                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                        doForceAvecVidage = difference == EnumDialogResult.No;
                     }
                 }
             }
@@ -728,14 +736,14 @@ namespace MyPage.RUI.VueModele
                 {
                     if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                     {
-                        var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueCellule, EnumCustomDialogIcons.Question);
-                        if (difference == EnumDialogResult.CloseWithLeftButton)
+                        var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueCellule, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                        if (difference == EnumDialogResult.Yes)
                         {
                             UpdateSelectedTypeReport(); return;
                         }
                         else
                         {
-                            doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                            doForceAvecVidage = difference == EnumDialogResult.No;
                         }
                     }
                 }
@@ -745,14 +753,14 @@ namespace MyPage.RUI.VueModele
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
-                            var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueTableau, EnumCustomDialogIcons.Question);
-                            if (difference == EnumDialogResult.CloseWithLeftButton)
+                            var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueTableau, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                            if (difference == EnumDialogResult.Yes)
                             {
                                 UpdateSelectedTypeReport(); return;
                             }
                             else
                             {
-                                doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                doForceAvecVidage = difference == EnumDialogResult.No;
                             }
                         }
                     }
@@ -775,14 +783,14 @@ namespace MyPage.RUI.VueModele
                             {
                                 if (ListeChampsLignes.Any() || ListeChampsIndicateursChoroplethe.Any() || ListeChampsIndicateursMarqueur.Any() || ListeChampsIndicateursInfobulle.Any() || HasProprieteFiltreActif())
                                 {
-                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampGraphiqueXCarte, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampGraphiqueXCarte, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                    if (difference == EnumDialogResult.Yes)
                                     {
                                         UpdateSelectedTypeReport(); return;
                                     }
                                     else
                                     {
-                                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                        doForceAvecVidage = difference == EnumDialogResult.No;
                                     }
                                 }
                             }
@@ -792,14 +800,14 @@ namespace MyPage.RUI.VueModele
                                 {
                                     if (ListeChampsLignes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                     {
-                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampGraphiqueX, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                                        if (difference == EnumDialogResult.CloseWithLeftButton)
+                                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampGraphiqueX, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                        if (difference == EnumDialogResult.Yes)
                                         {
                                             UpdateSelectedTypeReport(); return;
                                         }
                                         else
                                         {
-                                            doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                            doForceAvecVidage = difference == EnumDialogResult.No;
                                         }
                                     }
                                 }
@@ -809,14 +817,14 @@ namespace MyPage.RUI.VueModele
                                     {
                                         if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                         {
-                                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampGraphiqueX, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
-                                            if (difference == EnumDialogResult.CloseWithLeftButton)
+                                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampGraphiqueX, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                            if (difference == EnumDialogResult.Yes)
                                             {
                                                 UpdateSelectedTypeReport(); return;
                                             }
                                             else
                                             {
-                                                doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                                doForceAvecVidage = difference == EnumDialogResult.No;
                                             }
                                         }
                                     }
@@ -826,14 +834,14 @@ namespace MyPage.RUI.VueModele
                                         {
                                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                             {
-                                                var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueWaterfall, EnumCustomDialogIcons.Question);
-                                                if (difference == EnumDialogResult.CloseWithLeftButton)
+                                                var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampGraphiqueWaterfall, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                                if (difference == EnumDialogResult.Yes)
                                                 {
                                                     UpdateSelectedTypeReport(); return;
                                                 }
                                                 else
                                                 {
-                                                    doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                                    doForceAvecVidage = difference == EnumDialogResult.No;
                                                 }
                                             }
                                         }
@@ -912,14 +920,14 @@ namespace MyPage.RUI.VueModele
             {
                 if (ListeChampsListing.Any() || HasProprieteFiltreActif())
                 {
-                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                    if (difference == EnumDialogResult.Yes)
                     {
                         UpdateSelectedTypeReport(); return;
                     }
                     else
                     {
-                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                        doForceAvecVidage = difference == EnumDialogResult.No;
                     }
                 }
             }
@@ -929,14 +937,14 @@ namespace MyPage.RUI.VueModele
                 {
                     if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                     {
-                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCellule, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                        if (difference == EnumDialogResult.CloseWithLeftButton)
+                        var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCellule, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                        if (difference == EnumDialogResult.Yes)
                         {
                             UpdateSelectedTypeReport(); return;
                         }
                         else
                         {
-                            doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                            doForceAvecVidage = difference == EnumDialogResult.No;
                         }
                     }
                 }
@@ -946,14 +954,14 @@ namespace MyPage.RUI.VueModele
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
-                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                            if (difference == EnumDialogResult.CloseWithLeftButton)
+                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                            if (difference == EnumDialogResult.Yes)
                             {
                                 UpdateSelectedTypeReport(); return;
                             }
                             else
                             {
-                                doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                doForceAvecVidage = difference == EnumDialogResult.No;
                             }
                         }
                     }
@@ -963,14 +971,14 @@ namespace MyPage.RUI.VueModele
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
-                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                                if (difference == EnumDialogResult.CloseWithLeftButton)
+                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXGraphique, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                if (difference == EnumDialogResult.Yes)
                                 {
                                     UpdateSelectedTypeReport(); return;
                                 }
                                 else
                                 {
-                                    doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                    doForceAvecVidage = difference == EnumDialogResult.No;
                                 }
                             }
                         }
@@ -980,14 +988,14 @@ namespace MyPage.RUI.VueModele
                             {
                                 if (ListeChampsLignes.Any() || ListeChampsIndicateursChoroplethe.Any() || ListeChampsIndicateursMarqueur.Any() || ListeChampsIndicateursInfobulle.Any() || HasProprieteFiltreActif())
                                 {
-                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                                    var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampXCarte, changerVersTypeReport.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                    if (difference == EnumDialogResult.Yes)
                                     {
                                         UpdateSelectedTypeReport(); return;
                                     }
                                     else
                                     {
-                                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                        doForceAvecVidage = difference == EnumDialogResult.No;
                                     }
                                 }
                             }
@@ -1009,14 +1017,14 @@ namespace MyPage.RUI.VueModele
                                     {
                                         if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                         {
-                                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question);
-                                            if (difference == EnumDialogResult.CloseWithLeftButton)
+                                            var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower() + string.Format(Traduction.rs_PrefixeIndicateur, Traduction.rs_IndicateurPrincipal)), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                            if (difference == EnumDialogResult.Yes)
                                             {
                                                 UpdateSelectedTypeReport(); return;
                                             }
                                             else
                                             {
-                                                doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                                doForceAvecVidage = difference == EnumDialogResult.No;
                                             }
                                         }
                                     }
@@ -1026,14 +1034,14 @@ namespace MyPage.RUI.VueModele
                                         {
                                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                             {
-                                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question);
-                                                if (difference == EnumDialogResult.CloseWithLeftButton)
+                                                var difference = Prompt.ShowMessage(string.Format(Traduction.rs_VVRemplacerChampMasculinXMasculinY, changerVersTypeReport.GetLibelle().ToLower(), SelectedTypeReportVM.GetLibelle().ToLower()), EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                                if (difference == EnumDialogResult.Yes)
                                                 {
                                                     UpdateSelectedTypeReport(); return;
                                                 }
                                                 else
                                                 {
-                                                    doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                                    doForceAvecVidage = difference == EnumDialogResult.No;
                                                 }
                                             }
                                         }
@@ -1075,14 +1083,14 @@ namespace MyPage.RUI.VueModele
             {
                 if (ListeChampsListing.Any() || HasProprieteFiltreActif())
                 {
-                    var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteListing, EnumCustomDialogIcons.Question);
-                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                    var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteListing, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                    if (difference == EnumDialogResult.Yes)
                     {
                         UpdateSelectedTypeReport(); return;
                     }
                     else
                     {
-                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                        doForceAvecVidage = difference == EnumDialogResult.No;
                     }
                 }
             }
@@ -1092,14 +1100,14 @@ namespace MyPage.RUI.VueModele
                 {
                     if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                     {
-                        var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteCellule, EnumCustomDialogIcons.Question);
-                        if (difference == EnumDialogResult.CloseWithLeftButton)
+                        var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteCellule, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                        if (difference == EnumDialogResult.Yes)
                         {
                             UpdateSelectedTypeReport(); return;
                         }
                         else
                         {
-                            doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                            doForceAvecVidage = difference == EnumDialogResult.No;
                         }
                     }
                 }
@@ -1109,15 +1117,15 @@ namespace MyPage.RUI.VueModele
                     {
                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                         {
-                            var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteTableauCroised, EnumCustomDialogIcons.Question);
+                            var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteTableauCroised, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
 
-                            if (difference == EnumDialogResult.CloseWithLeftButton)
+                            if (difference == EnumDialogResult.Yes)
                             {
                                 UpdateSelectedTypeReport(); return;
                             }
                             else
                             {
-                                doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                doForceAvecVidage = difference == EnumDialogResult.No;
                             }
                         }
                     }
@@ -1127,14 +1135,14 @@ namespace MyPage.RUI.VueModele
                         {
                             if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateursGraphiques.Any() || ListeChampsIndicateursGraphiquesSecondaires.Any() || ListeChampsIndicateursGraphiquesTertiaires.Any() || HasProprieteFiltreActif())
                             {
-                                var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteGraphique, EnumCustomDialogIcons.Question);
-                                if (difference == EnumDialogResult.CloseWithLeftButton)
+                                var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteGraphique, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                if (difference == EnumDialogResult.Yes)
                                 {
                                     UpdateSelectedTypeReport(); return;
                                 }
                                 else
                                 {
-                                    doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                    doForceAvecVidage = difference == EnumDialogResult.No;
                                 }
                             }
                         }
@@ -1144,14 +1152,14 @@ namespace MyPage.RUI.VueModele
                             {
                                 if (ListeChampsLignes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                 {
-                                    var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteGraphique, EnumCustomDialogIcons.Question);
-                                    if (difference == EnumDialogResult.CloseWithLeftButton)
+                                    var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteGraphique, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                    if (difference == EnumDialogResult.Yes)
                                     {
                                         UpdateSelectedTypeReport(); return;
                                     }
                                     else
                                     {
-                                        doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                        doForceAvecVidage = difference == EnumDialogResult.No;
                                     }
                                 }
                             }
@@ -1161,14 +1169,14 @@ namespace MyPage.RUI.VueModele
                                 {
                                     if (ListeChampsCellules.Any() || HasProprieteFiltreActif())
                                     {
-                                        var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteKPI, EnumCustomDialogIcons.Question);
-                                        if (difference == EnumDialogResult.CloseWithLeftButton)
+                                        var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteKPI, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                        if (difference == EnumDialogResult.Yes)
                                         {
                                             UpdateSelectedTypeReport(); return;
                                         }
                                         else
                                         {
-                                            doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                            doForceAvecVidage = difference == EnumDialogResult.No;
                                         }
                                     }
                                 }
@@ -1178,14 +1186,14 @@ namespace MyPage.RUI.VueModele
                                     {
                                         if (ListeChampsLignes.Any() || ListeChampsColonnes.Any() || ListeChampsIndicateurs.Any() || HasProprieteFiltreActif())
                                         {
-                                            var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteWaterfall, EnumCustomDialogIcons.Question);
-                                            if (difference == EnumDialogResult.CloseWithLeftButton)
+                                            var difference = Prompt.ShowMessage(Traduction.rs_VVRemplacerChampCarteWaterfall, EnumCustomDialogIcons.Question, EnumBoutonsDialog.YesNoCancel);
+                                            if (difference == EnumDialogResult.Yes)
                                             {
                                                 UpdateSelectedTypeReport(); return;
                                             }
                                             else
                                             {
-                                                doForceAvecVidage = difference == EnumDialogResult.CloseWithRightButton;
+                                                doForceAvecVidage = difference == EnumDialogResult.No;
                                             }
                                         }
                                     }

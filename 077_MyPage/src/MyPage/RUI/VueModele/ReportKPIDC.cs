@@ -211,6 +211,12 @@ namespace MyPage.RUI.VueModele
             reportSelectionne.RegleChampsNecessaires.Verifier();
         }
 
+        /// <summary>
+        /// A slot's report on screen again after its report changed: selected, and shown as the
+        /// page's multi-report when it is one.
+        /// </summary>
+        internal void MettreAJourReportCenterVM(ReportCenterVM reportCenterVM) => ApplySelectedReport(reportCenterVM);
+
         public ICommand DupliquerProprietesKPICommand => dupliquerProprietesKPICommand ??= new DelegateCommand<ReportCenterVM>(e => DupliquerProprietesKPI(e), null, false);
 
         private void DupliquerProprietesKPI(ReportCenterVM reportVMDestination)

@@ -142,6 +142,10 @@ namespace MyBuilder.RUI.VueModele.MyEnum
         /// Graphique Waterfall
         /// </summary>
         Waterfall = 34,
+        /// <summary>
+        /// Graphique Combiné en aires (tableau de bord)
+        /// </summary>
+        GraphiqueCombinedAire = 35,
         #endregion
 
         #region
