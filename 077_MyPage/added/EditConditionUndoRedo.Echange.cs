@@ -5,7 +5,8 @@ internal sealed partial class EditConditionUndoRedo
 {
     /// <summary>
     /// The edited condition takes the place of the one it replaces: in the dashboard's conditions,
-    /// in its tile, in the reports it filters and as the master of its details.
+    /// in its tile and in the reports it filters; undo also gives back the replaced condition's
+    /// details.
     /// </summary>
     private void InternalUnDo(ReportCenter remplace, ReportCenter remplacant)
     {
@@ -17,10 +18,13 @@ internal sealed partial class EditConditionUndoRedo
         }
         Dashboard.RetirerReportAssocies(isDo ? _oldConditions : _newConditions);
         Dashboard.AjouterReportAssocies(isDo ? _newConditions : _oldConditions);
-        // Each pair holds a detail and its master, the condition.
-        foreach ((ReportCenter report, ReportCenter maitre) in _oldMaitreDetailss)
+        // Undo gives the restored condition its details back.
+        if (!isDo)
         {
-            report.Maitre = remplacant;
+            foreach ((ReportCenter report, ReportCenter maitre) in _oldMaitreDetailss)
+            {
+                maitre.AjouterReportAssocie(report);
+            }
         }
         ConditionVM conditionVM = _reportCenterTuile.ItemVM;
         _reportCenterTuile.SetItemVM(new ConditionVM(remplacant, conditionVM.Selecteur, conditionVM.ConstructionDashboardVM, _reportCenterTuile));

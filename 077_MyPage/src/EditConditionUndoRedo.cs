@@ -28,10 +28,10 @@ internal sealed partial class EditConditionUndoRedo : UndoRedoBase
         // prior state.
         _oldConditions = _dashboard.GetConditionsOfReport(_executableReportCenter).ToList();
         _newConditions = newConditions.ToList();
-        _removedDetailss = MaitreDetailHelper.GetDetailsDuReport(((VueModeleBase<ReportCenter>)_reportCenterTuile.ItemVM).ObjetBinded).ToList();
-        // Only pairs where the report's Maitre is the other member are kept, with each tuple
-        // swapped around.
-        _oldMaitreDetailss = _removedDetailss.Select(r => (r.detail, r.report)).Where(reportDetail => reportDetail.report.Maitre == reportDetail.detail).ToList();
+        _removedDetailss = MaitreDetailHelper.GetAllMaitreDetail(((VueModeleBase<ReportCenter>)_reportCenterTuile.ItemVM).ObjetBinded).ToList();
+        // Only pairs where the other member is the report's master (it holds the report among its
+        // associated reports) are kept, with each tuple swapped around.
+        _oldMaitreDetailss = _removedDetailss.Select(r => (r.detail, r.report)).Where(reportDetail => reportDetail.detail.IsReportAssocie(reportDetail.report)).ToList();
     }
 
     protected override void InternalDo()
