@@ -157,6 +157,10 @@ namespace MyBuilder.RUI.VueModele.MyEnum
         Leaflet = 46,
         Ol = 47,
         Mapbox = 48,
+        /// <summary>
+        /// Graphique Combiné en aires (tableau de bord)
+        /// </summary>
+        GraphiqueCombinedAire = 49,
         #endregion
 
         #region
