@@ -18,7 +18,7 @@ namespace MyBuilder.RUI.VueModele
     /// configuration, the undo/redo history and the workbook's zones that the report's rules check.
     /// The Builder's ReportContext2 and MyPage's BuilderPageDC derive from it.
     /// </summary>
-    public abstract class BuilderBaseDC : VueModeleBase, IStatusBar, IComplementModeleArbre
+    public abstract class BuilderBaseDC : VueModeleBaseDC, IStatusBar, IComplementModeleArbre
     {
         private ReportVM _reportVM;
         private MultiReportDC _multiReport;

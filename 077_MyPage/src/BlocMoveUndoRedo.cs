@@ -60,7 +60,7 @@ internal sealed partial class BlocMoveUndoRedo : UndoRedoBase
             {
                 // Masters are looked up in the source tab, where the report currently sits.
                 _maitres = MaitreDetailHelper.GetMaitresDuReport(_onglet.ObjetBinded, report).ToList();
-                _details = MaitreDetailHelper.GetDetailsDuReport(report).ToList();
+                _details = MaitreDetailHelper.GetAllMaitreDetail(report).ToList();
             }
         }
     }
@@ -70,9 +70,9 @@ internal sealed partial class BlocMoveUndoRedo : UndoRedoBase
     /// </summary>
     protected override void InternalDo()
     {
-        _ = this._selecteurMultiple.Deselectionner(true);
-        _maitres?.ForEach(AjouterMaitres);
-        _details?.ForEach(AjouterDetails);
+        this._selecteurMultiple.Deselectionner(true);
+        _maitres?.ForEach(RetirerMaitres);
+        _details?.ForEach(RetirerDetails);
         _onglet.Blocs.Remove(_blocAAjouter);
         _onglet.Blocs.AddRange(_positions);
         _ongletSelectionne.Blocs.RemoveRange(_blocsAAjouter);
@@ -93,9 +93,9 @@ internal sealed partial class BlocMoveUndoRedo : UndoRedoBase
     /// </summary>
     protected override void InternalUnDo()
     {
-        _ = this._selecteurMultiple.Deselectionner(true);
-        _maitres?.ForEach(RetirerMaitres);
-        _details?.ForEach(RetirerDetails);
+        this._selecteurMultiple.Deselectionner(true);
+        _maitres?.ForEach(AjouterMaitres);
+        _details?.ForEach(AjouterDetails);
         _onglet.Blocs.RemoveRange(_positions);
         _onglet.Blocs.Add(_blocAAjouter);
         _ongletSelectionne.Blocs.Remove(_blocAAjouter);
@@ -121,4 +121,16 @@ internal sealed partial class BlocMoveUndoRedo : UndoRedoBase
     {
         return _libelle;
     }
+
+    /// <summary>
+    /// A master and its detail stand on one page: the links of the block that leaves its page are cut, and given
+    /// back when it returns (each pair is the master, then the report that it holds).
+    /// </summary>
+    private static void AjouterMaitres((ReportCenter maitre, ReportCenter detail) lien) => lien.maitre.AjouterReportAssocie(lien.detail);
+
+    private static void AjouterDetails((ReportCenter maitre, ReportCenter detail) lien) => lien.maitre.AjouterReportAssocie(lien.detail);
+
+    private static void RetirerMaitres((ReportCenter maitre, ReportCenter detail) lien) => lien.maitre.RetirerReportAssocie(lien.detail);
+
+    private static void RetirerDetails((ReportCenter maitre, ReportCenter detail) lien) => lien.maitre.RetirerReportAssocie(lien.detail);
 }

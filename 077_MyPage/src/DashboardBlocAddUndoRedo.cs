@@ -64,7 +64,7 @@ internal sealed class DashboardBlocAddUndoRedo : UndoRedoBase
         {
             VelmeRex.BI.Classe.Dashboard.AjouterReportAssocies(_reportContextuels);
         }
-        _donneesLiaison?.ForEach(x => x.ReportAvant.Liaison = x.ReportAprès);
+        _donneesLiaison?.ForEach(x => x.ReportAvant.AjouterReportAssocie(x.ReportAprès));
         // The block is selected before initialisation starts and everything is refreshed, so the
         // refresh runs on the selected block.
         _ajouteBlocVM.IsSelected = true;
@@ -87,7 +87,7 @@ internal sealed class DashboardBlocAddUndoRedo : UndoRedoBase
         {
             VelmeRex.BI.Classe.Dashboard.RetirerReportAssocies(_dashboard.GetConditionsOfReport(_ajouteBlocVM.ObjetBinded.Report));
         }
-        _donneesLiaison?.ForEach(x => x.ReportAvant.Liaison = x.ReportAvant.Liaison);
+        _donneesLiaison?.ForEach(x => x.ReportAvant.RetirerReportAssocie(x.ReportAprès));
         // The replaced blocks get their height back from their view models once they are back in
         // the tab.
         _remplaceBlocsVM.ForEach(x => x.SynchroniserHauteurAvecBlocVM());

@@ -39,7 +39,7 @@ internal class DeleteBlocUndo : UndoRedoBase
         _ongletVM = ongletVM;
         _blocsASelectionner = new List<GhostCellVM>();
         if (ajouterLesSelecteurs)
-            _blocsASelectionner.AddRange(blocVM.ObtenirTousBlocsSelectionneur(blocsASelectionner));
+            _blocsASelectionner.AddRange(blocVM.GetCellulesFantomes(blocsASelectionner));
 
         _listeConditionsAverifier = new List<(ReportCenter dashboard, IReadOnlyList<ReportCenter> listeConditionsInRapport)>();
 
@@ -87,7 +87,7 @@ internal class DeleteBlocUndo : UndoRedoBase
 
         // The null-conditional call covers blocks without a report, for which this list is never
         // built.
-        _maitreDetailAverifier?.ForEach(e => e.rapportAssocie.RetirerMaitrise(e.maitreDuRapport));
+        _maitreDetailAverifier?.ForEach(e => e.rapportAssocie.RetirerReportAssocie(e.maitreDuRapport));
 
         // Each ghost cell is forced unselected and then toggled, so every one ends up selected
         // whatever its prior state.
@@ -124,7 +124,7 @@ internal class DeleteBlocUndo : UndoRedoBase
             }
         }
 
-        _maitreDetailAverifier?.ForEach(e => e.rapportAssocie.AjouterMaitrise(e.maitreDuRapport));
+        _maitreDetailAverifier?.ForEach(e => e.rapportAssocie.AjouterReportAssocie(e.maitreDuRapport));
 
         // The restored block is reselected to match the state it had before deletion.
         _blocVM.IsSelected = true;
@@ -195,7 +195,7 @@ internal class EditReportUndo : UndoRedoBase
                 : null);
 
             //il faut retirer des détails déjà ajoutés se qui maintenant se trouve dans des sources communes ( table -> source commune = retour d'erreur)           
-            foreach (var detailAAjouter in MaitreDetailHelper.GetDetailsDuReport((ReportCenter) _nouveauReport).ToList())
+            foreach ((ReportCenter rapportAssocie, ReportCenter detail) detailAAjouter in MaitreDetailHelper.GetAllMaitreDetail((ReportCenter) _nouveauReport).ToList())
             {
                 var retourDetail =
                     MaitreDetailHelper.EvaluerPossibilitesAssociation(detailAAjouter.detail, detailAAjouter.rapportAssocie);
@@ -228,15 +228,15 @@ internal class EditReportUndo : UndoRedoBase
                 Dashboard.AjouterReportAssocies(_listeConditionsAAjouter);
             }
 
-            _maitreDetailARetirer?.ForEach(e => e.rapportAssocie.RetirerMaitrise(e.maitrise));
-            _maitreDetailAAjouter?.ForEach(e => e.rapportAssocie.AjouterMaitrise(e.maitrise));
+            _maitreDetailARetirer?.ForEach(e => e.rapportAssocie.RetirerReportAssocie(e.maitrise));
+            _maitreDetailAAjouter?.ForEach(e => e.rapportAssocie.AjouterReportAssocie(e.maitrise));
         }
 
         // Every block in the tab is checked again, because a link change can alter what other
         // blocks may configure.
-        _ongletVM.Blocs.OfType<BlocVM>().ForEach(e => e.VerifierSiConfigurationPossible());
+        _ongletVM.Blocs.OfType<BlocVM>().ForEach(e => e.RafraichirSousReports());
 
-        _blocVM.RafraichirSelection();
+        _blocVM.RafraichirTout();
     }
 
     protected override void InternalUnDo()
@@ -255,13 +255,13 @@ internal class EditReportUndo : UndoRedoBase
                 Dashboard.AjouterReportAssocies(_listeConditionsARetirer);
             }
 
-            _maitreDetailAAjouter?.ForEach(e => e.rapportAssocie.RetirerMaitrise(e.maitrise));
-            _maitreDetailARetirer?.ForEach(e => e.rapportAssocie.AjouterMaitrise(e.maitrise));
+            _maitreDetailAAjouter?.ForEach(e => e.rapportAssocie.RetirerReportAssocie(e.maitrise));
+            _maitreDetailARetirer?.ForEach(e => e.rapportAssocie.AjouterReportAssocie(e.maitrise));
         }
 
-       _ongletVM.Blocs.OfType<BlocVM>().ForEach(e => e.VerifierSiConfigurationPossible());
+       _ongletVM.Blocs.OfType<BlocVM>().ForEach(e => e.RafraichirSousReports());
 
-        _blocVM.RafraichirSelection();
+        _blocVM.RafraichirTout();
     }
 
     protected override bool InternalIsUtile()

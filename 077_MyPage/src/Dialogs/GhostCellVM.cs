@@ -42,5 +42,35 @@ namespace Dialogs
         public bool HasTexte { get { return false; } }
 
         public bool IsCouperEnCours { get { return false; } }
+
+        private bool _isSelectedMulti;
+
+        public bool IsSelectedMulti
+        {
+            get { return _isSelectedMulti; }
+            set
+            {
+                _isSelectedMulti = value;
+                OnPropertyChanged(nameof(IsSelectedMulti));
+            }
+        }
+
+        public void SynchroniserHauteurAvecBlocVM() => OnPropertyChanged(nameof(LigneSpan));
+
+        /// <summary>
+        /// A ghost cell holds no report: nothing to let go of or to build again.
+        /// </summary>
+        public void DetruireReport()
+        {
+        }
+
+        public void GetReport()
+        {
+        }
+
+        /// <summary>
+        /// Selects the cell when it is not, deselects it when it is.
+        /// </summary>
+        internal void SwitchSelection() => IsSelected = !IsSelected;
     }
 }

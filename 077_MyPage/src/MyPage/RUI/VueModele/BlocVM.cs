@@ -310,17 +310,17 @@ namespace MyPage.RUI.VueModele
                 // unchanged, and the default is black.
                 if (ObjetBinded.Report is ReportKPI report)
                 {
-                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierCouleurTitre().GetCouleur(report.FormatTitre.Couleur), GetConstructionDashboard().Theme.GetNuancierCouleurDeFond().GetCouleur(report.CouleurDeFond)));
+                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierTitre().GetCouleur(report.FormatTitre.Couleur), GetCouleurFondKpi().GetCouleur(report.CouleurDeFond)));
                 }
 
                 if (ObjetBinded.Report is ReportCenter reportCenter)
                 {
-                    return CouleursHelper.ToSolidColorBrush(GetConstructionDashboard().Theme.GetNuancierCouleurTitre().GetCouleur(reportCenter.FormatTitre.Couleur));
+                    return CouleursHelper.ToSolidColorBrush(GetConstructionDashboard().Theme.GetNuancierTitre().GetCouleur(reportCenter.FormatTitre.Couleur));
                 }
 
                 if (ObjetBinded.Report is ReportTexte reportTexte)
                 {
-                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierCouleurTitre().GetCouleur(reportTexte.FormatTitre.Couleur), GetConstructionDashboard().Theme.GetNuancierCouleurDeFond().GetCouleur(reportTexte.CouleurFond)));
+                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierTitre().GetCouleur(reportTexte.FormatTitre.Couleur), GetCouleurFondTexte().GetCouleur(reportTexte.CouleurFond)));
                 }
 
                 return new SolidColorBrush(Colors.Black);
@@ -475,6 +475,57 @@ namespace MyPage.RUI.VueModele
         public bool IsFantome => false;
 
         /// <summary>
+        /// The identifier of the block's report, or null without a report.
+        /// </summary>
+        public string? IdReport => ObjetBinded.Report?.Identifiant;
+
+        private bool _isSelectedMulti;
+
+        public bool IsSelectedMulti
+        {
+            get => _isSelectedMulti;
+            set
+            {
+                _isSelectedMulti = value;
+                OnPropertyChanged(nameof(IsSelectedMulti));
+            }
+        }
+
+        private bool _isContainerInvalide;
+
+        /// <summary>
+        /// Tells the block's container in the grid to lay the block out again.
+        /// </summary>
+        public bool IsContainerInvalide
+        {
+            get => _isContainerInvalide;
+            set
+            {
+                _isContainerInvalide = value;
+                OnPropertyChanged(nameof(IsContainerInvalide));
+            }
+        }
+
+        public void SynchroniserHauteurAvecBlocVM()
+        {
+            OnPropertyChanged(ProprieteLigne);
+            OnPropertyChanged(ProprieteLigneSpan);
+        }
+
+        public void DetruireReport() => SousReports.Clear();
+
+        public void GetReport() => RafraichirTout();
+
+        /// <summary>
+        /// A block entering the grid reads its theme colours and its obsolescence again.
+        /// </summary>
+        internal void DebutInitialising()
+        {
+            RaiseNuancierCouleurDeFondChangedEvent();
+            RegleObsolescenceBlocVM.Verifier();
+        }
+
+        /// <summary>
         /// Order matters here. Sub-report VMs are recreated before they are refreshed, and the card
         /// rule is verified before the rules that depend on it are refreshed.
         /// </summary>
@@ -500,7 +551,7 @@ namespace MyPage.RUI.VueModele
         {
             RegleObsolescenceBlocVM.Verifier();
             GetConstructionDashboard().GetOngletSelecteur().SelectedItem.RefreshRegles();
-            GetConstructionDashboard().DashboardVM.RafraichirRegles();
+            GetConstructionDashboard().DashboardVM.VerifierRegles();
         }
 
         #region Association maitre détail
@@ -545,7 +596,7 @@ namespace MyPage.RUI.VueModele
         {
             // Sub-reports re-raise their master-detail state before CalculerSousReports reads
             // their IsAssociationPossible.
-            EnumerableHelper.ForEach(SousReports, (o) => o.RaiseReportMaitreDetail());
+            EnumerableHelper.ForEach(SousReports, (o) => o.RaiseChangedProperties());
 
             CalculerSousReports();
 
@@ -856,7 +907,7 @@ namespace MyPage.RUI.VueModele
                         {
                             // First assumes a sub-report VM exists for each KPI sub-report. This
                             // holds because SousReports is built from the same GetReportsDuKPI.
-                            SousReportEsclaveVM sousReport = blocEsclave.SousReports.First(o => o.Report == subReport);
+                            SousReportEsclaveVM sousReport = blocEsclave.SousReports.First(o => o.ObjetBinded == subReport);
                             // Reports that are already associated are skipped so that no empty
                             // operations are recorded.
                             if (sousReport.IsAssociationPossible && !IsReportAssocie(subReport, reportMaitreAEssayerParDefaut))
@@ -867,7 +918,7 @@ namespace MyPage.RUI.VueModele
                     }
                     else if (blocEsclave.IsAssociationPossible && !IsReportAssocie(reportEsclaveActuel, reportMaitreAEssayerParDefaut))
                     {
-                        undos.Add(new ReportAssociationAction(reportEsclaveActuel, reportMaitreAEssayerParDefaut, GetConstructionDashboard().GetBlocUnique(), blocEsclave, true));
+                        undos.Add(new ReportAssociationAction(reportEsclaveActuel, reportMaitreAEssayerParDefaut, GetConstructionDashboard().GetBlocUnique(), blocEsclave, true, false));
                     }
                 }
                 else
@@ -878,13 +929,13 @@ namespace MyPage.RUI.VueModele
                         {
                             if (IsReportAssocie(subReport, reportMaitreAEssayerParDefaut))
                             {
-                                undos.Add(new ReportAssociationAction(subReport, reportMaitreAEssayerParDefaut, GetConstructionDashboard().GetBlocUnique(), blocEsclave, false, false, blocEsclave.SousReports.First(o => o.Report == subReport)));
+                                undos.Add(new ReportAssociationAction(subReport, reportMaitreAEssayerParDefaut, GetConstructionDashboard().GetBlocUnique(), blocEsclave, false, false, blocEsclave.SousReports.First(o => o.ObjetBinded == subReport)));
                             }
                         }
                     }
                     else if (IsReportAssocie(reportEsclaveActuel, reportMaitreAEssayerParDefaut))
                     {
-                        undos.Add(new ReportAssociationAction(reportEsclaveActuel, reportMaitreAEssayerParDefaut, GetConstructionDashboard().GetBlocUnique(), blocEsclave, false));
+                        undos.Add(new ReportAssociationAction(reportEsclaveActuel, reportMaitreAEssayerParDefaut, GetConstructionDashboard().GetBlocUnique(), blocEsclave, false, false));
                     }
                 }
             }

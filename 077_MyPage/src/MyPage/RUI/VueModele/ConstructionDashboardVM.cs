@@ -603,7 +603,7 @@ namespace MyPage.RUI.VueModele
         {
             var blocVM = (BlocVM)m_SelecteurMultipleBlocs.SelectedItems.First();
 
-            var reportTexteCopie = Cloneur.Cloner<ReportBase>(blocVM.ObjetBinded.Report) as ReportTexte;
+            var reportTexteCopie = Cloneur.Cloner((ReportTexte)blocVM.ObjetBinded.Report);
             var windowModifierReport = new ReportTitleWindow(reportTexteCopie, this);
 
             if (WindowManager.ShowWindow(windowModifierReport, windowModifierReport))
@@ -812,8 +812,8 @@ namespace MyPage.RUI.VueModele
             var nbSubstiturionEstimeParReport = 0;
             foreach (var reportCenter in ObjetBinded.EnumererReportsEtConditions())
             {
-                if (reportCenter.GetFiltreWherePage().Enumerer().OfType<Filtre>().Any(f => f.NomColonneSelectionne == conditionTuileVM.Nom)) nbSubstiturionEstimeParReport++;
-                if (reportCenter.GetFiltreHavingPage().Enumerer().OfType<Filtre>().Any(f => f.NomColonneSelectionne == conditionTuileVM.Nom)) nbSubstiturionEstimeParReport++;
+                if (reportCenter.GetFiltreWherePage().Enumerer().OfType<Filtre>().Any(f => f.IsFiltreCondition(conditionTuileVM.Nom, f.FiltreType))) nbSubstiturionEstimeParReport++;
+                if (reportCenter.GetFiltreHavingPage().Enumerer().OfType<Filtre>().Any(f => f.IsFiltreCondition(conditionTuileVM.Nom, f.FiltreType))) nbSubstiturionEstimeParReport++;
                 nbSubstiturionEstimeParReport += reportCenter.GetReportsAssocies().Count(r => r.Nom == conditionTuileVM.Nom);
             }
 
@@ -933,12 +933,12 @@ namespace MyPage.RUI.VueModele
             if (modeleRecent is not null)
             {
                 var sourceProjetBuilderVM = (SourceProjetBuilderVM)sourceVM;
-                var dossierPubliedVM = sourceProjetBuilderVM?.Dossiers.FirstOrDefault(dossier => dossier.ObjetBinded.Id == modeleRecent.IdDossierPublied);
+                var dossierPubliedVM = sourceProjetBuilderVM?.Dossiers.FirstOrDefault(dossier => dossier.ObjetBinded.Nom == modeleRecent.NomDossier);
                 builderPageDC.ReportVM.SelectedDossierPubliedUndoRedo = dossierPubliedVM;
 
                 if (dossierPubliedVM is not null)
                 {
-                    var modelePubliedVM = dossierPubliedVM.ModelesAutorised.FirstOrDefault(modele => modele.ObjetBinded.Id == modeleRecent.IdModele);
+                    var modelePubliedVM = dossierPubliedVM.ModelesAutorised.FirstOrDefault(modele => modele.ObjetBinded.Nom == modeleRecent.NomModele);
                     builderPageDC.ReportVM.SelectedModelePubliedUndoRedo = modelePubliedVM;
                 }
             }
@@ -1030,11 +1030,11 @@ namespace MyPage.RUI.VueModele
                     // Associated reports are rebuilt from the master-detail relations of the
                     // original page, pointing at the clones of the same name, so the duplicated
                     // page does not link back to the original reports.
-                    foreach (var relation in relationsMaitreDetail.Where(r => r.Item2.Nom == reportCenter.Nom))
+                    foreach (var relation in relationsMaitreDetail.Where(r => r.Item1.Nom == reportCenter.Nom))
                     {
-                        // First throws if a master named in a relation has no clone of that name
+                        // First throws if a detail named in a relation has no clone of that name
                         // in the duplicated page.
-                        reportCenter.AjouterReportAssocie(reportsExistantDansLOngletDup.SelectMany(r => r.GetReportEtSousReports().OfType<ReportCenter>()).First(r => r.Nom == relation.Item1.Nom));
+                        reportCenter.AjouterReportAssocie(reportsExistantDansLOngletDup.SelectMany(r => r.GetReportEtSousReports().OfType<ReportCenter>()).First(r => r.Nom == relation.Item2.Nom));
                     }
                 }
             }
@@ -1180,9 +1180,9 @@ namespace MyPage.RUI.VueModele
                 foreach (var reportCenter in reportRealAvecReportAsociateASupprimer.GetReportEtSousReports().OfType<ReportCenter>())
                 {
                     reportCenter.ViderReportsAssocies();
-                    foreach (var relation in relationsMaitreDetail.Where(r => r.Item2.Nom == reportCenter.Nom))
+                    foreach (var relation in relationsMaitreDetail.Where(r => r.Item1.Nom == reportCenter.Nom))
                     {
-                        reportCenter.AjouterReportAssocie(reportsExistantDansLOngletDup.SelectMany(r => r.GetReportEtSousReports().OfType<ReportCenter>()).First(r => r.Nom == relation.Item1.Nom));
+                        reportCenter.AjouterReportAssocie(reportsExistantDansLOngletDup.SelectMany(r => r.GetReportEtSousReports().OfType<ReportCenter>()).First(r => r.Nom == relation.Item2.Nom));
                     }
                 }
             }

@@ -22,6 +22,7 @@ using GalroVik.FW.Helper;
 using GalroVik.RUI.VueModele;
 
 using MyIdentity.BI;
+using MyIdentity.BI.Classe;
 using MyIdentity.BI.DTO;
 using MyIdentity.BI.MyEditeur;
 using MyIdentity.BI.MyEditeur.MyEnum;
@@ -29,6 +30,7 @@ using MyIdentity.BI.User.Classe;
 using MyIdentity.BI.User.MyEnum;
 
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.MyEnum;
 using MyKernel.FW.Ancetre;
 using MyKernel.FW.Helper;
 using MyKernel.RUI.Builder;
@@ -85,7 +87,7 @@ internal sealed partial class EmbeddedDashboardSettings : ProprieteVueModeleDCBa
         _clientId = clientId;
         ClientSecret = clientSecret;
         // Only text attributes of the project are offered.
-        _attributs = new ObservableCollection<AttributeItemVM>(((Projet)projetPageDC.ObjetBinded).Attributs.Where(x => x.Type == EnumTypeAttribut.Texte).Select(x => new AttributeItemVM(x)));
+        _attributs = new ObservableCollection<AttributeItemVM>(((Projet)projetPageDC.ObjetBinded).Attributs.Where(x => x.Type == EnumChamp.Texte).Select(x => new AttributeItemVM(x)));
 
         _coreWebView2Environment = webView2Environment;
         // Time units for the token lifetime come from the day-based periods.
@@ -133,11 +135,11 @@ internal sealed partial class EmbeddedDashboardSettings : ProprieteVueModeleDCBa
         }
     }
 
-    public string GrantTypeLabel => EnumChampsPersistance.rs_WebApiEditeurGrantType;
-    public string GrantType => WebApiHelper.GrantTypeTableauDeBordLocal;
+    public string GrantTypeLabel => ConstantesEmbedded.GRANT_TYPE_KEY;
+    public string GrantType => ConstantesEmbedded.GRANT_TYPE_VALUE;
 
     public string ScopeLabel => "Scope";
-    public string Scope => WebApiHelper.Scope;
+    public string Scope => ConstantesEmbedded.SCOPE_VALUE_EMBEDDED;
 
     public string DashboardGuidLabel => Traduction.rs_DashboardGuid;
     public string DashboardGuid => _dashboardVM.ObjetBinded.EmbeddedDashboardGuid;

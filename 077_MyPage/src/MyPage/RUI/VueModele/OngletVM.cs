@@ -185,10 +185,11 @@ public sealed partial class OngletVM : SelectedBaseVM<Onglet>
     public MyObservableBlocsCollection Blocs => _blocs;
 
     /// <summary>
-    /// Only BlocVM items count here. Other IBlocVM implementations in the collection are ignored by
+    /// Content is a text block's HTML, which the grid shows in a web view. Only BlocVM items count
+    /// here. Other IBlocVM implementations in the collection are ignored by
     /// both this test and the selection test below.
     /// </summary>
-    internal bool HasBlocWithContent() => Blocs.OfType<BlocVM>().Any(x => x.ObjetBinded is EditeurTexte editeur && EditeurTexte.IsValueEmpty(editeur.Texte));
+    internal bool HasBlocWithContent() => Blocs.OfType<BlocVM>().Any(x => x.ObjetBinded.Report is ReportTexte texte && !string.IsNullOrEmpty(texte.HTML));
 
     private bool IsAtLeastOneBlocSelected () => Blocs.OfType<BlocVM>().Any(x => x.IsSelected);
 

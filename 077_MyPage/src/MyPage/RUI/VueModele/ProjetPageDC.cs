@@ -305,7 +305,7 @@ namespace MyPage.RUI.VueModele
 			// The tree is copied with ToList before the loop changes IsModified and locks.
 			// Imported extensions and dashboards removed by a licence update are never saved from
 			// here.
-			foreach(IDashboardBaseVM<DashboardBase> dashboardBaseVM in MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(Dashboards).OfType<IDashboardBaseVM<DashboardBase>>().Where(p => !p.IsImportVerrouilled && !p.IsSupprimedByUpdateLicenceCommerciale).ToList()) {
+			foreach(IDashboardBaseVM<DashboardBase> dashboardBaseVM in MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(Dashboards).OfType<IDashboardBaseVM<DashboardBase>>().Where(p => !p.IsImportVerrouilled && !p.ItemExtensionVM.IsLicenceCommercialeInvalide).ToList()) {
 				// Dashboards whose model failed to load are skipped, so they keep their modified
 				// state.
 				if(dashboardBaseVM is DashboardVM dash && dash.ObjetBinded.IsEnErreurModele) {
@@ -560,7 +560,7 @@ namespace MyPage.RUI.VueModele
 			// dashboard below it is an imported extension or was removed by a licence update.
 			if(selecteur.SelectedItem != null && !selecteur.SelectedItem.IsImportVerrouilled) {
 				if(selecteur.SelectedItem is DashboardGroupeVM dashboardGroupeVM) {
-					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.IsSupprimedByUpdateLicenceCommerciale);
+					return !MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.ItemExtensionVM.IsLicenceCommercialeInvalide);
 				}
 				return true;
 			}
@@ -1173,7 +1173,7 @@ namespace MyPage.RUI.VueModele
 					DashboardVMModif.Collaboratif.SetModificateur(jetonModificateur);
 				}
 				if(DashboardVMSelectionne != null && DashboardVMSelectionne == DashboardVMModif && GetSourceProjet().UtilisateurLogged != null) {
-					DashboardVMSelectionne.VerrouillerDashboard(jetonModificateur.InfoCompte.Droit);
+					DashboardVMSelectionne.MettreAJourVerrouillage();
 					HashSet<string> listeDashboardValides = EnumerableHelper.ConvertirEnHashSet(ObjetBinded.Dashboards.EnumererDashboards().Select(p => p.Identifiant));
 					if(DashboardVMModif.ObjetBinded is Dashboard dash && listeDashboardValides.Contains(dash.Identifiant) && !DashboardVMModif.IsModified && !DashboardVMModif.IsSelected) {
 						ChargerDashboard(dash);
@@ -1327,7 +1327,7 @@ namespace MyPage.RUI.VueModele
 				if(dashboardVM.IsImportVerrouilled) {
 					return false;
 				}
-				if(objet is DashboardGroupeVM dashboardGroupeVM && MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.IsExtensionDependanceImported)) {
+				if(objet is DashboardGroupeVM dashboardGroupeVM && MyDashboardVM.DashboardBaseVMHelper.EnumererArbreVM(dashboardGroupeVM).OfType<DashboardVM>().Any(p => p.IsImportVerrouilled || p.ItemExtensionVM.IsImportVerrouilled)) {
 					return false;
 				}
 			}

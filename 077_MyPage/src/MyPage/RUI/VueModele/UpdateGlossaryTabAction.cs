@@ -9,7 +9,7 @@ using MyTranslation.FW;
 namespace MyPage.RUI.VueModele
 {
     /// <summary>
-    /// Pushes a tab's state into every glossary item; an optional flag also updates their labels.
+    /// Pushes a tab's change into every glossary item; the flag tells that the tab is removed.
     /// </summary>
     internal sealed class UpdateGlossaryTabAction : UndoRedoBase
     {
@@ -17,6 +17,7 @@ namespace MyPage.RUI.VueModele
         private readonly Onglet _old;
         private readonly Onglet _new;
         private readonly bool _changerLeLibelle;
+        private List<TuileVM<ItemGlossaireVM, ItemGlossaire>> _sansLigne = new List<TuileVM<ItemGlossaireVM, ItemGlossaire>>();
 
         public UpdateGlossaryTabAction(ObservableCollection<TuileVM<ItemGlossaireVM, ItemGlossaire>> glossaireVMs, Onglet newOnglet, bool pchangerLeLibelle = false)
         {
@@ -30,12 +31,15 @@ namespace MyPage.RUI.VueModele
 
         protected override void InternalDo()
         {
-            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ItemVM.ObjetBinded.MettreAJourOnglet(_new, _changerLeLibelle));
+            // A tab new to a term gets its row, a removed tab loses it and a renamed tab's row shows its name again;
+            // undo takes back the rows that Do added and gives back those that it removed.
+            _sansLigne = _glossaireVMs.Where(_ => !_.ItemVM.Onglets.Any(o => o.ObjetBinded == _old)).ToList();
+            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ItemVM.UpdateOngletCheck(_old, _changerLeLibelle));
         }
 
         protected override void InternalUnDo()
         {
-            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ItemVM.ObjetBinded.MettreAJourOnglet(_old, _changerLeLibelle));
+            EnumerableHelper.ForEach(_glossaireVMs, _ => _.ItemVM.UpdateOngletCheck(_old, !_changerLeLibelle && _sansLigne.Contains(_)));
         }
 
         protected override bool InternalIsUtile()
