@@ -41,7 +41,7 @@ public sealed class PageDC : VueModeleBase
 
     public ToasterManagerVM Toasters { get; } = new ToasterManagerVM();
 
-    private WorkerManager WorkerManager { get; } = new WorkerManager();
+    private WorkerManager WorkerManager { get; set; } = new WorkerManager();
 
     public ProjetPageDC? SelectedProjet
     {
@@ -75,6 +75,8 @@ public sealed class PageDC : VueModeleBase
 
     /// <summary>The workers that the main window waits for on closing.</summary>
     internal WorkerManager GetModuleMoteurLiaisonPbiEmbedded() => WorkerManager;
+
+    internal void SetModuleMoteurLiaisonPbiEmbedded(WorkerManager workerManager) => WorkerManager = workerManager;
 
     /// <summary>
     /// The one WebView2 environment of the program, in the user's language: the main window, the

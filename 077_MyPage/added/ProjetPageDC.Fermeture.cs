@@ -8,5 +8,15 @@ namespace MyPage.RUI.VueModele
 		/// </summary>
 		private void ExecuterFermetureProjet(bool isModeleModified, bool isRetourAccueil, bool isDeconnexionForcee)
 			=> fermerProjetAction(isModeleModified, isRetourAccueil, isDeconnexionForcee, true);
+
+		/// <summary>
+		/// On the window's closing, the report executions that the dashboard designer runs become
+		/// the workers that the window waits for (or stops).
+		/// </summary>
+		internal void TransferertReportExecuter() {
+			if(ConstructionDashboardVM?.GetBuilderPage() is BuilderPageDC builderPage) {
+				pageDC.SetModuleMoteurLiaisonPbiEmbedded(builderPage.GetContexteExecution());
+			}
+		}
 	}
 }
