@@ -249,7 +249,8 @@ namespace MyPage.RUI.VueModele
 
         public bool IsEnErreurModele
         {
-            get => ObjetBinded.IsEnErreurModele;
+            // The block's report, or one of its sub-reports, lost its model.
+            get => ObjetBinded.Report is ReportCenter reportCenter && reportCenter.GetReportEtSousReports().OfType<ReportCenter>().Any(x => x.IsEnErreurModele);
         }
 
         /// <summary>
