@@ -54,13 +54,12 @@ internal sealed partial class EmbeddedDashboardSettings
             : RetourAvecErreur.OperationReussie, EnumRegleIcone.Erreur);
 
     /// <summary>
-    /// The rules are read while the token's lifetime, its unit or the login change; the constructor sets the unit
-    /// before the name rule stands.
+    /// The rules are read again when the token's lifetime or its unit changes.
     /// </summary>
     private void CheckAllRegles()
     {
-        _regleAccessTokenExcessif?.Verifier();
-        _regleDashboard?.Verifier();
+        _regleAccessTokenExcessif.Verifier();
+        _regleDashboard.Verifier();
         foreach (RegleBase regle in Regles)
         {
             regle.Verifier();
