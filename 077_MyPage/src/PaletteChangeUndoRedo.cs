@@ -41,13 +41,13 @@ internal sealed partial class PaletteChangeUndoRedo : UndoRedoBase
 		_PalettesManager = allPalettes;
 		_SelectionnableTheme = selectionnableTheme;
 		_AfterDo = afterUnDoDo;
-		// Only palettes flagged IsDefaultFromTheme are kept, and Item1 is the palette itself.
-		_NewPalettes = _PalettesManager.GetPalettes().Where(t => t.IsDefaultFromTheme).Select(t => t.Item1).ToList();
+		// Only the manager's own palettes are kept (not those it inherits), and Item1 is the palette itself.
+		_NewPalettes = _PalettesManager.GetPalettes().Where(t => t.isProjet).Select(t => t.Item1).ToList();
 		IReadOnlyList<PaletteEditorVM> oldPalettes;
 		// Outside a project, the dashboard list is filtered to theme defaults. For a project, the
 		// whole project list is used.
 		if (!isFromProjet)
-			oldPalettes = themeSection.ListePaletteDashboard.Where(t => t.palette.IsDefaultFromTheme).ToList();
+			oldPalettes = themeSection.ListePaletteDashboard.Where(t => t.IsDefaultFromTheme).ToList();
 		else
 			oldPalettes = themeSection.ListePaletteProjet;
 		_OldPalettes = oldPalettes;
@@ -82,7 +82,7 @@ internal sealed partial class PaletteChangeUndoRedo : UndoRedoBase
 	{
 		// Names found only in the new list are applied first. For example, new {A, B, C} and old
 		// {A, B} apply only C. Except also drops duplicate names.
-		this._NewPalettes.Select(t => t.Nom).Except(_OldPalettes.Select(t => t.palette.Nom)).ToList().ForEach(this.AppliquerCouleursIUD);
+		this._NewPalettes.Select(t => t.Nom).Except(_OldPalettes.Select(t => t.ObjetBinded.Nom)).ToList().ForEach(this.AppliquerCouleursIUD);
 
 		_OldPalettes.ForEach(this.AppliquerCouleursIUD);
 
@@ -98,7 +98,7 @@ internal sealed partial class PaletteChangeUndoRedo : UndoRedoBase
 		this._OldPalettes.ForEach(this.AppliquerAncienneCouleursIUD);
 		// The snapshot is compared with the manager's current defaults. Except here compares
 		// palette objects, not names as InternalDo does.
-		var newPaletes = _PalettesManager.GetPalettes().Where(t => t.IsDefaultFromTheme).ToList();
+		var newPaletes = _PalettesManager.GetPalettes().Where(t => t.isProjet).ToList();
 		this._NewPalettes.Except(newPaletes.Select(t => t.Item1)).ForEach(this.AppliquerCouleursDeleteItemIDU);
 
 		_SelectionnableTheme.SetPaletteSelectionned(_PreviousPaletteSelected);
@@ -127,6 +127,61 @@ internal sealed partial class PaletteChangeUndoRedo : UndoRedoBase
 			return true;
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// A palette of the manager that no editor holds any more was removed in the window: it leaves the manager.
+	/// </summary>
+	private void AppliquerCouleursIUD(string nom)
+	{
+		IPalette palette = _NewPalettes.First(p => p.Nom == nom);
+		_PalettesManager.RemovePalette(palette);
+	}
+
+	/// <summary>
+	/// Insert or update: a new palette joins the manager with its edits, any other takes the edits.
+	/// </summary>
+	private void AppliquerCouleursIUD(PaletteEditorVM editeur)
+	{
+		editeur.AppliquerSurPalette();
+		if (editeur.IsNouvelle && !_PalettesManager.GetPalettes().Any(p => p.gradient == editeur.ObjetBinded))
+		{
+			_PalettesManager.AddPalette(editeur.ObjetBinded);
+		}
+	}
+
+	/// <summary>
+	/// Undoes AppliquerCouleursIUD: a new palette leaves the manager, any other gets back what it held when the window
+	/// opened.
+	/// </summary>
+	private void AppliquerAncienneCouleursIUD(PaletteEditorVM editeur)
+	{
+		if (editeur.IsNouvelle)
+		{
+			_PalettesManager.RemovePalette(editeur.ObjetBinded);
+			return;
+		}
+
+		editeur.RestaurerPalette();
+	}
+
+	/// <summary>
+	/// A palette that the manager held before and that Do removed comes back.
+	/// </summary>
+	private void AppliquerCouleursDeleteItemIDU(IPalette palette)
+	{
+		_PalettesManager.AddPalette(palette);
+	}
+
+	/// <summary>
+	/// The dashboards show the colours of their palette again (their icon; their blocks follow on redraw).
+	/// </summary>
+	private void ApplyColorToAllDashboards()
+	{
+		foreach (DashboardVM dashboardVM in _DashboardsVMs)
+		{
+			dashboardVM.UpdateCouleurIconeDashboard();
+		}
 	}
 
 	public override string GetLibelle()

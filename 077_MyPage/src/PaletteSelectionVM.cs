@@ -13,6 +13,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
+using GalroVik.RUI.Vue;
+using MyCore.FW.Classe;
+using MyKernel.BI.BI.Helper;
+using MyKernel.BI.BI.Interface;
 
 /// <summary>
 /// VueModele Représentant les palettes du projet et les palettes du dashboard
@@ -205,6 +209,115 @@ internal sealed partial class PaletteSelectionVM : ProprieteVueModeleDCBase
         }
 
         return new PaletteChangeUndoRedo(this, _palettesManager, _paletteDashboardParDefaut, paletteDefaultDashboard, _themeSelectionnable, _dashboards, _persistanceProjetClient, _actionSelectPalette, IsFromProjet);
+    }
+
+    /// <summary>
+    /// Le sélecteur des palettes : la palette choisie pour le thème.
+    /// </summary>
+    public SelecteurUnique<PaletteEditorVM> SelecteurPalette => _selecteurUnique;
+
+    /// <summary>
+    /// The palettes that this window edits: the project's for the project theme, the dashboard's own otherwise.
+    /// </summary>
+    private ObservableCollection<PaletteEditorVM> ListePaletteEditee => _fromProjet ? _listePaletteProjet : _listePaletteDashboard;
+
+    /// <summary>
+    /// Fills the two lists from the manager: inherited palettes (the project's, seen from a dashboard) go to the project
+    /// list, locked; the manager's own go to the list of the edited theme. The theme's palette is selected; a dashboard
+    /// that has no palette of its own uses the project's.
+    /// </summary>
+    private void InitialiserComponent()
+    {
+        foreach ((IPalette palette, bool isPropre) in _palettesManager.GetPalettes())
+        {
+            PaletteEditorVM editeur = CreerEditeur(palette, isPropre, false);
+            (isPropre && !_fromProjet ? _listePaletteDashboard : _listePaletteProjet).Add(editeur);
+        }
+
+        IThemeDashboard? themeDashboard = _themeSelectionnable as IThemeDashboard;
+        _paletteDashboardParDefaut = themeDashboard?.GetPaletteSelectionned() ?? (_themeSelectionnable as ThemeProjet)?.GetPaletteSelectionned() ?? _palettesManager.PaletteParDefaut!;
+        PaletteEditorVM? selection = ListePaletteEditee.FirstOrDefault(x => x.ObjetBinded.Identifiant == _paletteDashboardParDefaut.Identifiant);
+        if (selection is not null)
+        {
+            _selecteurUnique.SelectedItem = selection;
+        }
+
+        // A dashboard whose palette is not one of its own uses the project's.
+        IsUtilisePaletteProjet = !_fromProjet && selection is null;
+    }
+
+    private PaletteEditorVM CreerEditeur(IPalette palette, bool isPropre, bool isNouvelle)
+    {
+        ICopyable copie = palette.CreerInstance();
+        copie.Copy(palette, new CopyArgs());
+        return new PaletteEditorVM(palette, _selecteurUnique, !isPropre) { IsDefaultFromTheme = isPropre, IsNouvelle = isNouvelle, Copie = (IPalette)copie };
+    }
+
+    /// <summary>
+    /// A new palette of the default colours, named after the palettes already there, is selected and opened.
+    /// </summary>
+    private void AjouterPalette()
+    {
+        Palette palette = Palette.CreerAvecCouleursParDefaut(ListePaletteEditee.Select(x => x.Nom!).NouveauNom(Traduction.rs_PalettePersonnalisee, false, true));
+        AjouterEditeur(palette);
+    }
+
+    private void AjouterEditeur(Palette palette)
+    {
+        PaletteEditorVM editeur = CreerEditeur(palette, true, true);
+        ListePaletteEditee.Add(editeur);
+        _selecteurUnique.SelectedItem = editeur;
+        IsUtilisePaletteProjet = false;
+        EditerPalette(editeur);
+    }
+
+    /// <summary>
+    /// Opens the palette's window; its OK writes the edits into the editor (PaletteViewModel.Appliquer).
+    /// </summary>
+    private void EditerPalette(PaletteEditorVM editeur)
+    {
+        if (editeur is null)
+        {
+            return;
+        }
+
+        PaletteViewModel vm = new(editeur);
+        WindowManager.ShowWindow(new PaletteWindow(vm), vm, true, true);
+    }
+
+    /// <summary>
+    /// A new palette with the colours, trend colours and name of the given one.
+    /// </summary>
+    private void DupliquerPalette(PaletteEditorVM editeur)
+    {
+        if (editeur is null)
+        {
+            return;
+        }
+
+        Palette palette = new() { Nom = ListePaletteEditee.Select(x => x.Nom!).NouveauNom(editeur.Nom!, false, true) };
+        palette.AddCouleurs(editeur.ListeCouleur.Select((item, index) => new CouleurTheme(VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Palette, index, item.Couleur)).ToList());
+        palette.TendancePositive = new CouleurTheme(VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Tendance, 0, editeur.CouleurTendancePositive!.Couleur);
+        palette.TendanceNeutre = new CouleurTheme(VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Tendance, 1, editeur.CouleurTendanceNeutre!.Couleur);
+        palette.TendanceNegative = new CouleurTheme(VelmeRex.BI.MyEnum.Theme.EnumTypeCouleur.Tendance, 2, editeur.CouleurTendanceNegative!.Couleur);
+        AjouterEditeur(palette);
+    }
+
+    /// <summary>
+    /// Only a removable palette (not the TelbeZa one, not locked) leaves the list; the selection goes to the first left.
+    /// </summary>
+    private void SupprimerPalette(PaletteEditorVM editeur)
+    {
+        if (editeur is null || !editeur.IsSupprimable)
+        {
+            return;
+        }
+
+        ListePaletteEditee.Remove(editeur);
+        if (_selecteurUnique.SelectedItem == editeur)
+        {
+            _selecteurUnique.SelectedItem = ListePaletteEditee.FirstOrDefault();
+        }
     }
 
     #endregion Methode

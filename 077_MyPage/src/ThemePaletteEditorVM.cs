@@ -3,6 +3,7 @@ using VelmeRex.BI.Classe.Theme;
 using VelmeRex.BI.Classe.Theme.Nuancier;
 using VelmeRex.BI.Interface.Theme;
 using VelmeRex.BI.MyEnum;
+using VelmeRex.BI.MyEnum.Theme;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
 using GalroVik.RUI.VueModele;
@@ -35,7 +36,7 @@ internal sealed partial class ThemePaletteEditorVM : ProprieteVueModeleDCBase, I
         this.ObjetSauvegarde = theme;
         this.themeBinded = themeBinded;
         this.nuancierGraphique = new NuancierGraphique(this.themeBinded, theme.VariationPalette, theme.CouleursComplementaires);
-        this._selecteur = new SelecteurUnique<NuancierVM>(RetroTraduction.NomFenetreGeneree);
+        this._selecteur = new SelecteurUnique<NuancierVM>(nameof(ThemePaletteEditorVM));
         this._couleursGraphique = new MyObservableCollectionSimple<NuancierVM>();
 
         this.AjouterNuanciers(theme.GetCouleursGraphique(this.nuancierGraphique));
@@ -58,7 +59,7 @@ internal sealed partial class ThemePaletteEditorVM : ProprieteVueModeleDCBase, I
         listeVariation.AddRange(EnumVariationPaletteHelper.GetVariations());
         this.ListVariation = new MyObservableNommableValeurCollection<EnumVariationPalette>(
             listeVariation,
-            o => EnumVariationPaletteHelper.GetNom((EnumVariationPalette)o)
+            o => EnumVariationPaletteHelper.GetLibelle((EnumVariationPalette)o)
         );
 
         // The variation stored on the theme wins, and the palette's current variation is the
@@ -224,5 +225,62 @@ internal sealed partial class ThemePaletteEditorVM : ProprieteVueModeleDCBase, I
 
         this.CouleursGraphique.Move(indexDrag, indexDrop);
         this.RemettreAZero();
+    }
+
+    /// <summary>
+    /// One swatch per colour, labelled by its place in the list.
+    /// </summary>
+    private void AjouterNuanciers(IEnumerable<CouleurTheme> couleurs)
+    {
+        foreach (CouleurTheme couleur in couleurs)
+        {
+            this.CouleursGraphique.Add(new NuancierVM(new CouleurNuancier(couleur.TypeCouleur, couleur.Numero), this.nuancierGraphique, this._selecteur, null, this.GetLibelleCouleur));
+        }
+    }
+
+    private string GetLibelleCouleur(NuancierVM nuancier) => Traduction.rs_Couleur + " " + (this.CouleursGraphique.IndexOf(nuancier) + 1);
+
+    /// <summary>
+    /// A new swatch takes the next colour of the palette (the swatch wraps past its last colour).
+    /// </summary>
+    private void AjouterCouleur()
+    {
+        this.AjouterNuanciers([new CouleurTheme(EnumTypeCouleur.Palette, this.CouleursGraphique.Count, System.Drawing.Color.Empty)]);
+        this.RemettreAZero();
+    }
+
+    private void SupprimerCouleur(NuancierVM nuancier)
+    {
+        this.CouleursGraphique.Remove(nuancier);
+        this.RemettreAZero();
+    }
+
+    /// <summary>
+    /// A chart keeps at least one colour.
+    /// </summary>
+    private bool PeutSupprimerCouleur(NuancierVM nuancier) => nuancier != null && this.CouleursGraphique.Count > 1;
+
+    /// <summary>
+    /// Back to the palette's colours in their own order: the theme keeps no order of its own.
+    /// </summary>
+    private void ReinitialiserNuanciers()
+    {
+        this.CouleursGraphique.Clear();
+        this.AjouterNuanciers(this.nuancierGraphique.GetCouleursPaletteSources());
+        this.IsOrdreModified = false;
+    }
+
+    /// <summary>
+    /// After a move, an addition or a removal the colours are numbered again from the first, and the theme keeps
+    /// their order.
+    /// </summary>
+    private void RemettreAZero()
+    {
+        foreach (NuancierVM nuancier in this.CouleursGraphique)
+        {
+            nuancier.MettreAJourLibelle();
+        }
+
+        this.IsOrdreModified = true;
     }
 }

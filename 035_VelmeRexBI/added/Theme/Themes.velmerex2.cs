@@ -52,7 +52,7 @@ namespace VelmeRex.BI.Classe.Theme
     }
 
     /// <summary>A dashboard's theme is saved and copied with its dashboard.</summary>
-    public sealed partial class ThemeDashboard : ICopyable, IEnregistrable
+    public sealed partial class ThemeDashboard : ICopyable, IEnregistrable, IThemeSelectionnable
     {
     }
 

@@ -19,7 +19,7 @@ namespace Dialogs
     /// View model over one IPalette for the palette editor; a palette counts as modified when its
     /// own flag is set or any colour item reports a change.
     /// </summary>
-    internal sealed class PaletteEditorVM : SelectedBaseVM<IPalette>, INom, IModifiable, IDelivery
+    internal sealed partial class PaletteEditorVM : SelectedBaseVM<IPalette>, INom, IModifiable, IDelivery
     {
         internal readonly Boolean IsReadOnly;
         private Boolean isModified;

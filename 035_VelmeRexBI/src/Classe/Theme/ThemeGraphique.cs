@@ -60,7 +60,6 @@ namespace VelmeRex.BI.Classe.Theme
 		/// and the shade chart has custom source colours; otherwise the shade chart's own source
 		/// colours are used.
 		/// </summary>
-#if AUTRE_VERSION_VARIATION // takes NuancierGraphique and PaletteTelbeZa.GetCouleursVariation, whose variations are of another version (out)
 		public IEnumerable<CouleurTheme> GetCouleursGraphique(NuancierGraphique nuancierGraphique)
 		{
 			List<CouleurTheme> couleurPalette;
@@ -81,11 +80,9 @@ namespace VelmeRex.BI.Classe.Theme
 
 			// Each identifier in the order list is resolved through the shade chart, so the result
 			// has exactly as many colours as the order list, duplicates included.
-			return Ordre.Select(order => nuancierGraphique.GetCouleur(order))
-				.Select(c => c.GetCouleurTheme());
+			return Ordre.Select(order => nuancierGraphique.GetCouleur(order));
 		}
 
-#endif
 
 		/// <summary>
 		/// Moves the old custom colour map into the order list and removes it from the group, so it

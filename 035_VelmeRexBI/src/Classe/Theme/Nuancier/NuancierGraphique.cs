@@ -9,7 +9,7 @@ namespace VelmeRex.BI.Classe.Theme.Nuancier
 	/// <summary>
 	/// Chart swatch whose palette can follow a variation of the report palette.
 	/// </summary>
-	public sealed class NuancierGraphique : NuancierBase
+	public sealed partial class NuancierGraphique : NuancierBase
 	{
 		#region Champs
 

@@ -115,17 +115,17 @@ public sealed class ThemeVM : VueModeleBase<ThemeDashboard>
         {
             foreach (BlocVM blocVM in ongletVM.Blocs.OfType<BlocVM>())
             {
-                blocVM.MettreAJourReporterTexte();
+                blocVM.RaiseNuancierCouleurDeFondChangedEvent();
             }
         }
     }
 
-    internal NuancierTitre GetNuancierTitre()
+    internal NuancierTitre GetNuancierCouleurTitre()
     {
         return _nuancierTitre;
     }
 
-    internal NuancierCouleurDeFondReportTexte GetNuancierCouleurDeFondReportTexte()
+    internal NuancierCouleurDeFondReportTexte GetNuancierCouleurDeFond()
     {
         return _nuancierReportTextuel;
     }
@@ -151,7 +151,7 @@ public sealed class ThemeVM : VueModeleBase<ThemeDashboard>
             _couleurBoutonsActions = value;
             // Pushes an undo action with type Bouton and index 0 built from the new colour.
             // ModifierCouleurTheme skips it when it equals the stored theme colour.
-            this.ModifierCouleurTheme(new(EnumTypeCouleur.Bouton, 0, _couleurBoutonsActions));
+            this.ModifierCouleurTheme(new(EnumTypeCouleur.Independante, 0, _couleurBoutonsActions));
             this.OnPropertyChanged(_couleurBoutonsActionsName);
         }
     }
@@ -234,13 +234,13 @@ public sealed class ThemeVM : VueModeleBase<ThemeDashboard>
         CouleurIconeDashboard = GetNuancierIconeDashboard(ObjetBinded);
         // Unlike MettreAJourTitresVMDuDashboard, this assumes the dashboard view model and the
         // tabs exist.
-        _constructionDashboardVM.DashboardVM!.MettreAJourTouteDecorationBlocs();
+        _constructionDashboardVM.DashboardVM!.UpdateCouleurIconeDashboard();
 
         foreach (OngletVM ongletVM in _constructionDashboardVM.Onglets!)
         {
             foreach (BlocVM blocVM in ongletVM.Blocs.OfType<BlocVM>())
             {
-                blocVM.MettreAJourReporterTexte();
+                blocVM.RaiseNuancierCouleurDeFondChangedEvent();
             }
         }
     }
@@ -248,14 +248,14 @@ public sealed class ThemeVM : VueModeleBase<ThemeDashboard>
     /// Each call builds a fresh palette view model with single selection on the selected colour.
     /// Colour changes only refresh block decoration.
     /// </summary>
-    private NuancierVM GetNuancierIconeDashboard(IThemeDashboard theme)
+    private NuancierVM GetNuancierIconeDashboard(ThemeDashboard theme)
     {
-        return new(theme.IconeTableauDeBord, new NuancierIconeDashboard(theme), Traduction.rs_ChangementCouleurIconeDashboard, _undoRedoManager, new SelecteurUnique<CouleurNuancierVM>(nameof(NuancierVM.CouleurSelectionnee)), ActionMiseAJourApercu);
+        return new(theme.IconeTableauDeBord, new NuancierIconeDashboard(theme), Traduction.rs_ChangementCouleurIconeDashboard, _undoRedoManager, new SelecteurUnique<CouleurNuancierVM>(nameof(NuancierVM.SelectedCouleurNuancier)), ActionMiseAJourApercu);
     }
 
     private void ActionMiseAJourApercu()
     {
-        _constructionDashboardVM.DashboardVM!.MettreAJourTouteDecorationBlocs();
+        _constructionDashboardVM.DashboardVM!.UpdateCouleurIconeDashboard();
     }
 
     #endregion

@@ -17,7 +17,7 @@ namespace MyPage.RUI.VueModele.Regles
             Description = string.Empty;
             // Overwrites the reset value; a dashboard with no tabs passes because All is true on
             // an empty sequence.
-            IsRespected = dashboardVM.GetConstructionDashboard().Onglets.All(o => o.Regles.Contains(o.RegleDeleteOnglet) || o.Regles.Contains(o.RegleDeleteOngletNotAdmin));
+            IsRespected = dashboardVM.GetConstructionDashboard().Onglets.All(o => o.Regles.Contains(o.RegleObsolescenceOngletVM));
             if (!IsRespected) Description = MyTranslation.FW.Traduction.rs_CeTableauDeBordContientElementsObsoletes;
         }
     }

@@ -34,7 +34,7 @@ namespace MyPage.RUI.VueModele.Regles
 
             // Both must hold; the conditions come from the dashboard's shared tile list, not only
             // this tab, and empty lists pass.
-            IsRespected = blocs.All(b => b.Regles.Contains(b.RegleObsolescenceBlocVM)) && listeConditions.Tuiles.All(t => t.Regles.Contains(t.RegleObsolescenceConditionVM)) ;
+            IsRespected = blocs.All(b => b.Regles.Contains(b.RegleObsolescenceBlocVM)) && listeConditions.Tuiles.All(t => t.ItemVM.Regles.Contains(t.ItemVM.RegleObsolescenceConditionVM)) ;
             if (!IsRespected) Description = MyTranslation.FW.Traduction.rs_CetOngletContientElementsObsoletes;
         }
     }
