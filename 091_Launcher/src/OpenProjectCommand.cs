@@ -58,7 +58,7 @@ internal sealed class OpenProjectCommand : OpenCommandBase
                 return;
             }
             // 2.b. Verif pas d'edition en cours
-            if (Prompt.HasWindowOuvert() || WindowManager.WindowsOpened().Any(win => win.IsDialog))
+            if (Prompt.HasWindowOuvert() || WindowManager.WindowsOpened().Any(win => win.isShowDialog))
             {
                 _pageDC.Toasters.AddToaster(Traduction.rs_Avertissement, Traduction.rs_EditionEnCoursVeuillezFermerToutesFenetres);
                 return;
@@ -67,7 +67,7 @@ internal sealed class OpenProjectCommand : OpenCommandBase
         else
         {
             // 2.c Selectionner le serveur et charger sa connexion
-            var serveurprojetVM = _pageDC.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(sp => sp.ObjetBinded.UrlServeur == serveur);
+            var serveurprojetVM = _pageDC.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(sp => sp.NomServeur == serveur);
             if (serveurprojetVM == null)
             {
                 var retourChargement = _pageDC.ManagerConfigurationVM.ChargerServeursProjets();
@@ -76,7 +76,7 @@ internal sealed class OpenProjectCommand : OpenCommandBase
                     Prompt.ShowRetourAvecErreur(retourChargement, string.Empty);
                     return;
                 }
-                serveurprojetVM = _pageDC.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(sp => sp.ObjetBinded.UrlServeur == serveur);
+                serveurprojetVM = _pageDC.ManagerConfigurationVM.ServeursProjets.FirstOrDefault(sp => sp.NomServeur == serveur);
             }
             if (serveurprojetVM == null)
             {

@@ -109,7 +109,7 @@ namespace Launcher
 
                 return null;
             });
-            Fabrique<EnumProduit, Projet>.Add(EditeurRUI.Produit, Projet.InstancierDepuisConfiguration);
+            Fabrique<EnumProduit, Projet>.Add(EditeurRUI.Produit, produit => new ProjetPage(produit));
 
             FabriqueSourceProjet.Initialiser(ServeurProjetClientSelectionBoxHelper.InstancierClient, ServeurProjetClientSelectionBoxHelper.InstancierClient);
 
@@ -118,7 +118,7 @@ namespace Launcher
             InjecteurDependanceVelmeRex.Initialiser();
             ChampReportCenter.InitialiserFabriqueReport();
 
-            FabriqueManagerConfigurationBuilderVM.Initialiser((configuration, managerBuilder, undoRedoManager) => ManagerConfigurationBuilderPageVM.Instancier(managerBuilder, undoRedoManager));
+            FabriqueManagerConfigurationBuilderVM.Initialiser((configuration, managerBuilder, undoRedoManager) => new ManagerConfigurationBuilderPageVM(configuration, managerBuilder, undoRedoManager));
 
             InjecteurServiceAutorisationLicence.Initialiser();
 

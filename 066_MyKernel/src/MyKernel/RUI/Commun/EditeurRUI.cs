@@ -6,7 +6,7 @@ using MyIdentity.BI.MyEditeur.MyEnum;
 
 namespace MyKernel.RUI.Commun
 {
-    public static class EditeurRUI
+    public static partial class EditeurRUI
     {
         /// <summary>
         /// Shared by every caller; the lock keeps reads and writes of it consistent across threads.

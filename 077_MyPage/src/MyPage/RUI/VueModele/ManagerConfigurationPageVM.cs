@@ -13,6 +13,7 @@ using GalroVik.FW.MyEnum;
 using MyIdentity.BI;
 using MyIdentity.BI.DTO;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Helper;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Service.Persistance.Interface;
@@ -173,6 +174,56 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
     {
         cpm.EtatVisualisation = EnumEtatVisualisationGeneral.VueAccueilSelectionProvider;
     }
+
+    #region Ligne de commande
+
+    /// <summary>
+    /// Reloads the configured servers and their projects (the "open" command line's server is looked for in them).
+    /// </summary>
+    internal IRetourAvecErreur ChargerServeursProjets()
+    {
+        IRetourAvecErreur retour = ManagerConfigurationProjet.ChargerServeurs();
+        if (retour.IsOperationReussie)
+        {
+            RemplirServeursProjets();
+        }
+
+        return retour;
+    }
+
+    /// <summary>
+    /// The project that an "open" command line names, on the server that it names; an account id of -1 (none given)
+    /// takes the server's first account.
+    /// </summary>
+    internal SourceProjetClientVM? GetSourceProjetVMToOpenByIdCompte(string projet, string serveur, int idCompte)
+    {
+        return ServeursProjets.Where(s => s.NomServeur == serveur && (idCompte == -1 || s.ObjetBinded.Compte.Id == idCompte))
+                              .SelectMany(s => s.Projets)
+                              .FirstOrDefault(p => p.ObjetBinded.Nom == projet);
+    }
+
+    /// <summary>
+    /// Asks the server for the projects that it serves now, saves them with the servers and shows them again.
+    /// </summary>
+    internal async Task ActualiserServeurProjet(ServeurProjetVM serveurProjetVM)
+    {
+        ServeurProjet serveur = serveurProjetVM.ObjetBinded;
+        IRetourAvecErreur retour = await Task.Run(() => ServeurProjetHelper.Load(serveur.SourceProjets, serveur.ConfigurationServeur));
+        if (retour.IsOperationReussie)
+        {
+            retour = ManagerConfigurationProjet.EnregistrerServeursProjets();
+        }
+
+        if (!retour.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(retour);
+            return;
+        }
+
+        RemplirServeursProjets();
+    }
+
+    #endregion
 
     #endregion
 }
