@@ -8,7 +8,7 @@ namespace MyKernel.BI.BI.Classe;
 /// unchanged.
 /// </summary>
 [DataContract(Name = "LogUser", Namespace = "TelbeZa.DataContract")]
-public sealed record AuditUtilisateur
+public sealed partial record AuditUtilisateur
 {
     [DataMember(Name = "Identifiant")]
     public readonly string Identifiant;

@@ -17,6 +17,9 @@ namespace MyKernel.BI.BI.MyEnum
         ImpactFiltres,
         ImpactJointures,
         ImpactProprietaires,
-        ImpactLecteurs
+        ImpactLecteurs,
+        ModelesDescendantDirecte,
+        ModelesDescendantEffets
+
     }
 }

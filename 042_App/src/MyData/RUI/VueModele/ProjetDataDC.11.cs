@@ -75,7 +75,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
             // bindings and input, not inside the server callback thread.
             MyAppDispatcherHelper.BeginInvoquer(() =>
             {
-                DataDC.SupprimerProjetData(((Projet)conteneur!.ObjetCollaboratifBase!).NomComplet);
+                DataDC.SupprimerProjetData(conteneur.JetonModificateur.NomProjet);
             }, DispatcherPriority.ContextIdle);
         }
         catch (Exception ex)
@@ -98,7 +98,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
             // Rights are refreshed before any lookup so the UI reflects the new lock even when the
             // id matches no item in this project.
-            receiver?.MettreAJourDroits();
+            connexionEditor?.MettreAJourDroits();
 
             ItemModeleDataVM item = GetItemModeleDataVM(idItem);
 
@@ -157,7 +157,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
             if (jetonModificateur.NomProjet != ObjetBinded.NomComplet)
                 return;
 
-            receiver?.MettreAJourDroits();
+            connexionEditor?.MettreAJourDroits();
 
             ItemModeleDataVM item = GetItemModeleDataVM(idItem);
 
@@ -239,27 +239,28 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         {
             // Searches every group's tables; names are assumed unique across groups, since only
             // the first match is used.
-            TableCorrespondanceDataVM tableData = TablesCorrespondancesGroup.SelectMany(el => el.TablesCorrespondances).Where(el => el.ObjetBinded.Nom == ancienNom).FirstOrDefault();
+            TableCorrespondance tableData = ObjetBinded.TablesCorrespondance.Where(el => el.Nom == ancienNom).FirstOrDefault();
 
             if (tableData != null)
             {
-                tableData.Nom_ = nouveauNom;
+                tableData.Nom = nouveauNom;
             }
         }, DispatcherPriority.ContextIdle);
     }
 
     /// <summary>
-    /// Disposing the table view model is how it leaves the UI; an unknown name does nothing.
+    /// The table leaves the project's list; an unknown name does nothing.
+
     /// </summary>
     public void CallBack_SupprimerTableCorrespondance(string nomTableCorresp)
     {
         MyAppDispatcherHelper.BeginInvoquer(() =>
         {
-            TableCorrespondanceDataVM tableData = TablesCorrespondancesGroup.SelectMany(el => el.TablesCorrespondances).Where(el => el.ObjetBinded.Nom == nomTableCorresp).FirstOrDefault();
+            TableCorrespondance tableData = ObjetBinded.TablesCorrespondance.Where(el => el.Nom == nomTableCorresp).FirstOrDefault();
 
             if (tableData != null)
             {
-                tableData.Dispose();
+                ObjetBinded.TablesCorrespondance.Remove(tableData);
             }
         }, DispatcherPriority.ContextIdle);
     }
@@ -310,9 +311,9 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     }
 
     /// <summary>
-    /// Applies rights and state saved by another user. When the id is this project's own or its
-    /// origin id, rights and visibility are reapplied and the save context picks the follow-up. Any
-    /// other id is treated as a folder of this project.
+    /// Applies rights and state saved by another user. When the id is this project's own, rights
+    /// and visibility are reapplied and the save context picks the follow-up. Any other id is
+    /// treated as a folder or data file of this project.
     /// </summary>
     public void CallBack_EnregistrerItem(string idItem, GroupePersistantBinaire nouveauxDroits, Jeton jetonModificateur, EnumContexteEnregistrement contexteEnregistrement)
     {
@@ -320,15 +321,14 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         {
             MyAppDispatcherHelper.BeginInvoquer(() =>
             {
-                // Matching the origin id too lets a save of a copied or reopened project still
-                // reach this view.
-                if ((ObjetBinded.Identifiant == idItem) || (ObjetBinded.IdentifiantOrigine == idItem))
+                if (ObjetBinded.Identifiant == idItem)
                 {
                     // Rights are set first because visibility, rights properties and creation
                     // state below are all computed from them.
-                    ObjetBinded.SetDroits(nouveauxDroits, Orga, ProjetConstantes.MODELE_FOLDER_DD, true);
+                    if (!nouveauxDroits.IsEmpty())
+                        ObjetBinded.Droit.Charger(nouveauxDroits);
 
-                    ObjetBinded.GererVisibiliteSelonGestionDroits(DataDC.UtilisateurConnecte);
+                    ChargerModelesCyritiaETMiseAJourModelesObsoletes();
 
                     CalculerProprieteDroit();
 
@@ -336,33 +336,19 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
                     switch (contexteEnregistrement)
                     {
-                        case EnumContexteEnregistrement.Reouverture:
-                            {
-                                ReouvertureCfn(nouveauxDroits, jetonModificateur);
-                                break;
-                            }
-                        case EnumContexteEnregistrement.DroitSeulement:
-                        case EnumContexteEnregistrement.DroitsPropages:
+                        case EnumContexteEnregistrement.EnregistrementData:
                             {
                                 SetDroitCfn(nouveauxDroits, jetonModificateur);
                                 break;
                             }
 
-                        case EnumContexteEnregistrement.Execution:
-                        case EnumContexteEnregistrement.PubliedExecution:
-                        case EnumContexteEnregistrement.DestinationExecution:
+                        case EnumContexteEnregistrement.EnregistrementFinETL:
                             {
-                                // The two execution variants each add one refresh before the
-                                // shared execution step runs.
-                                if (contexteEnregistrement == EnumContexteEnregistrement.PubliedExecution)
-                                    CalculerPublicationDossier();
+                                // An execution may have filled the published models: their
+                                // folders are computed again before the shared execution step.
+                                CalculerPublicationDossier();
 
-                                else if (contexteEnregistrement == EnumContexteEnregistrement.DestinationExecution)
-                                    DataDC.MettreAJourIsDestinationDW(ObjetBinded);
-
-                                // The dashboard comparison state is read here and passed in, as it
-                                // stood before the save.
-                                ExecutionCfn(nouveauxDroits, ObjetBinded.ComparerTableauBordAvant, jetonModificateur);
+                                ExecutionCfn(nouveauxDroits, jetonModificateur);
                                 break;
                             }
                     }
@@ -375,9 +361,12 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 else
                 {
                     DataDC.MettreAJourIsenregistrementEnCoursEnabled();
-                    // An id that matches no folder is ignored.
-                    Dossier dossier = DossierList.Where(dos => dos.Identifiant == idItem).FirstOrDefault();
-                    dossier?.GererVisibiliteSelonGestionDroits(DataDC.UtilisateurConnecte);
+                    // An id that matches no folder or data file is ignored.
+                    IDossierVM<Dossier> dossier = GetDossierDataVM(idItem);
+                    if (dossier != null && !nouveauxDroits.IsEmpty())
+                        dossier.ObjetBinded.Droit.Charger(nouveauxDroits);
+                    if (dossier != null)
+                        GererVisibiliteSelonGestionDroits(dossier);
                 }
             }, DispatcherPriority.ContextIdle);
         }
@@ -404,8 +393,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 OnPropertyChanged(nameof(ObjetBinded.NomComplet));
                 // The rename came from the server, so the local dirty flags are cleared and the
                 // rename does not count as unsaved work.
-                ObjetBinded.ContraintesModifiees = false;
-                ObjetBinded.NonSauveModification = false;
+                ObjetBinded.IsModified = false;
                 // The message names the locally connected user, not the one who renamed.
                 DataDC.NotifierSessionAutreUtilisateur(string.Format(Traduction.rs_ProjetRenommeParX, DataDC.NomUtilisateurLogged));
             }, DispatcherPriority.ContextIdle);
@@ -857,13 +845,14 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     }
 
     /// <summary>
-    /// Publication check is deferred in a lambda so the orchestrator decides when it runs; the
-    /// settings it uses are read when it runs, not when it is built.
+    /// Publication check is deferred in a lambda so the orchestrator decides when it runs: the
+    /// model is loaded then, as its publication reads it.
     /// </summary>
     private (ItemModeleDataVM, Func<IRetourAvecErreur>) CalculerPublicationModele(ItemModeleDataVM modele)
     {
-        return (modele, () => ObjetBinded.CheckPublicationModeles(modele, DataDC.ListeConnexionEntrepot, DataDC.ListeProfilConnexionEntrepot, ObjetBinded.ContraintesModifiees, ObjetBinded.ComExecution));
+        return (modele, () => ChargerModele(modele));
     }
+
 
     /// <summary>
     /// Ends a publication run: clears flags, stops timing and detaches the task handler so a later
@@ -900,7 +889,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
     private bool CheckHasPublicationDossier(ItemModeleDataVM modeleData)
     {
-        return DossiersPublied.Any(dp => dp.ItemModeleDataVM.NomComplet == modeleData.NomComplet);
+        return DossiersPublied.Any(dp => dp.Hierarchies.Any(h => h.Modele.NomComplet == modeleData.NomComplet));
     }
 
     /// <summary>
@@ -911,7 +900,8 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     {
         return modeleData.ObjetBinded.IsDestinationDW
                && DroitChecker.CheckHasDroitPublicationdDossier(modeleData.DroitUtilisateurLogued, null)
-               && !DossiersPublied.Any(dp => dp.ItemModeleDataVM.NomComplet == modeleData.NomComplet);
+               && !DossiersPublied.Any(dp => dp.Hierarchies.Any(h => h.Modele.NomComplet == modeleData.NomComplet));
+
     }
 
     private bool IsNotParentVisibleAndSelected_IItemModeleDataVM(IItemProjetVM<ItemProjetBase> item)
