@@ -1,10 +1,13 @@
 using System.Linq;
 using System.Threading.Tasks;
+using MyData.BI.Persistance.Classe;
 using MyData.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
 using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
+using MyTranslation.FW;
 
 namespace MyData.RUI.VueModele;
 
@@ -88,5 +91,45 @@ public sealed partial class ProjetDataDC
         }
 
         return isSelected;
+    }
+
+    /// <summary>A publication saved at once reaches the other users of a server project; a local project saves it with the project.</summary>
+    private bool IsSynchronisationAutomatique() => GetSourceProjetClient().IsSourceMySystem;
+
+    /// <summary>
+    /// Another user published a model in a folder (the folder's name comes as the parent's id): the folder takes the
+    /// model and the published folders are built again. False when the folder or the model is not in this project.
+    /// </summary>
+    private bool StockerEtChargerHierarchie(ConteneurCollaboratifDataContractData conteneur, out HierarchieVM hierarchieVM, ProjetDataDC projet)
+    {
+        hierarchieVM = null;
+        DossierPublied dossier = ObjetBinded.DossierPublies.FirstOrDefault(d => d.Nom == conteneur.IdentifiantParent);
+        Modele modele = ObjetBinded.GetModeleByIdentifiant(conteneur.Identifiant);
+        if (dossier == null || modele == null)
+            return false;
+        if (!dossier.Modeles.Contains(modele))
+            dossier.Modeles.Add(modele);
+        CalculerPublicationDossier();
+        hierarchieVM = DossiersPublied.GetToutesLesHierarchies().FirstOrDefault(h => h.Modele.ObjetBinded == modele);
+        return hierarchieVM != null;
+    }
+
+    /// <summary>
+    /// Another user added an item: it is read from the message into its folder (the project when the parent is
+    /// unknown here), with its rights, and shown in the tree.
+    /// </summary>
+    private void AjouterItemProjet(ConteneurCollaboratifDataContractData conteneur)
+    {
+        IDossierVM<Dossier> dossier = (IDossierVM<Dossier>)GetDossierDataVM(conteneur.IdentifiantParent) ?? this;
+        ItemProjetBase item = ObjetBinded.GetItemProjet(conteneur.Item.ToGroupePersistantDico(), dossier.ObjetBinded);
+        if (item == null || GetItemModeleDataVM(item.Identifiant) != null)
+            return;
+        if (conteneur.Droit != null && !conteneur.Droit.IsEmpty())
+            item.Droit.Charger(conteneur.Droit);
+        item.Parent = dossier.ObjetBinded;
+        IItemProjetVM<ItemProjetBase> itemVM = dossier.Liste.Convertir(item);
+        itemVM.SetParent(dossier);
+        dossier.Liste.Add(itemVM);
+        DataDC.NotifierSessionAutreUtilisateur(string.Format(Traduction.rs_ProjetEnregistreParX, conteneur.JetonModificateur.NomUtilisateur));
     }
 }

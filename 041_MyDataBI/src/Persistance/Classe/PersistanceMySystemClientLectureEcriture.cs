@@ -68,7 +68,6 @@ namespace MyData.BI.Persistance.Classe
       return new PersistanceMySystemClientLectureEcriture(callBack, configuration, jeton, isInitialiser);
     }
 
-#if NOYAU_AUTRE_VERSION
     /// <summary>
     /// Saves in a fixed order: project tree, lookup tables, dictionary, translations, project info,
     /// then publications if they changed. The first failure returns immediately, so later steps are
@@ -82,8 +81,7 @@ namespace MyData.BI.Persistance.Classe
         return ret;
       }
 
-      // Tables marked as in-memory storage are not persisted by this save.
-      foreach (TableCorrespondance tableCorrespond in projet.ReadOnlyTablesCorrespondance.Where(t => !t.IsMemoryStorage))
+      foreach (TableCorrespondance tableCorrespond in projet.ReadOnlyTablesCorrespondance)
       {
         ret = EnregistrerTableCorrespondance(true, tableCorrespond);
         if (!ret.IsOperationReussie)
@@ -122,7 +120,6 @@ namespace MyData.BI.Persistance.Classe
 
       return RetourAvecErreur.OperationReussie;
     }
-#endif
 
     public RetourAvecErreur EnregistrerDictionnaire(ProjetData projet)
     {
@@ -141,14 +138,12 @@ namespace MyData.BI.Persistance.Classe
       return RetourAvecErreur.OperationReussie;
     }
 
-#if NOYAU_AUTRE_VERSION
     private RetourAvecErreur EnregistrerInternationalisation(Projet projet)
     {
-      var groupeInternat = new GroupePersistantDico(ServiceInternationalisationBase.Cle);
+      var groupeInternat = new GroupePersistantDico(projet.InternationalisationProjet.Cle);
       projet.InternationalisationProjet.Enregistrer(groupeInternat, EnumEnregistrerArgs.EnregistrementTournage);
       return _ServicePersistanceMySystem.EnregistrerProjectInternationalisation(groupeInternat.ToGroupePersistantBinaire());
     }
-#endif
 
     public IRetourAvecErreur EnregistrerProjet(Projet projet, bool isForcerEnregistrement, bool isEnregistrerAncetre = false)
     {
@@ -344,16 +339,14 @@ namespace MyData.BI.Persistance.Classe
       return _ServicePersistanceMySystem.RenommerTableCorrespondance(table.Nom, nouveauNom, Jeton);
     }
 
-#if NOYAU_AUTRE_VERSION
     protected RetourAvecErreur EnregistrerTableCorrespondance(bool isPrevenirAutreUsers, TableCorrespondance table)
     {
-      RetourAvecErreur ret = _ServicePersistanceMySystem.EnregistrerTableCorrespondance(isPrevenirAutreUsers, table.Nom, table.Enregistrer(EnumEnregistrerArgs.EnregistrementTournage), table.TypeStockageFichier, Jeton);
+      RetourAvecErreur ret = _ServicePersistanceMySystem.EnregistrerTableCorrespondance(isPrevenirAutreUsers, table.Nom, table.Enregistrer(EnumEnregistrerArgs.EnregistrementTournage), ((IPersistableFichier)table).TypeStockageFichier, Jeton);
       // The flag is cleared even when the save failed, so a failed table is not retried on the
       // next save of modified items.
       table.IsModified = false;
       return ret;
     }
-#endif
 
     public RetourAvecErreur AjouterTableCorrespondance(TableCorrespondance table)
     {

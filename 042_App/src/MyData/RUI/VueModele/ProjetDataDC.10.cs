@@ -374,7 +374,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
 
                     if (this.detailWindow is { IsVisible: true })
                     {
-                        WindowManager.ChangerDataContextWindow(this.detailWindow, itemModeleDataTemp.GetSourceConsoDC()?.ChangerChampsSourceConsoDC, false);
+                        WindowManager.ChangerDataContextWindow(this.detailWindow, itemModeleDataTemp.GetDtConstructionModele()?.ChangerChampsSourceConsoDC, false);
                     }
 
                     // This check runs only for users who can write to the selected model. They are
@@ -616,14 +616,15 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
         {
             MyAppDispatcherHelper.BeginInvoquer(() =>
             {
-                switch (pd.Type)
+                switch (pd.ItemProjetType)
                 {
                     case EnumItemProjetType.Hierarchie:
                         // The banner naming the sender is shown only when the hierarchy was
                         // actually stored and loaded.
-                        if (this.StockerEtChargerHierarchie((HierarchieDataContractData)pd.Collaboratif, out var hierarchieVM, this))
+                        if (this.StockerEtChargerHierarchie(pd, out var hierarchieVM, this))
                         {
-                            this.DataDC.ManagerConfigurationDataVM.BandeauOscillant.AjouterElement(string.Format(Traduction.rs_RubriqueHierarchieXLocalementRCupereParY, hierarchieVM.NomComplet, pd.NomUtilisateurModificateur));
+                            this.DataDC.ManagerConfigurationDataVM.BandeauOscillant.AjouterElement(string.Format(Traduction.rs_RubriqueHierarchieXLocalementRCupereParY, hierarchieVM.NomComplet, pd.JetonModificateur.NomUtilisateur));
+
                         }
                         break;
                     default:
