@@ -40,6 +40,11 @@ internal sealed class DiagramViewModel : VueModeleBaseDC
         }
     }
 
+    internal ProjetDataDC GetProjetDataDC() => _ProjetDataDC;
+
+    /// <summary>The model under analysis, once laid out.</summary>
+    internal Modele GetModeleAnalyse() => Items.FirstOrDefault(item => item.IsItemAnalysed)?.ObjetBinded as Modele;
+
     public bool IsAfficherImpacts { get; private set; }
     public bool IsAfficherDependances { get; private set; }
     public bool IsAfficherToutesLesDependances { get; private set; }

@@ -6,6 +6,8 @@ internal sealed partial class ImpactItemViewModel
 {
     private bool CanOuvrirDetail() => IsDetailPossible;
 
+    internal DiagramViewModel GetPageConcernee() => m_pageConcernee;
+
     private void OuvrirDetail()
     {
         var detail = new ImpactDependanceViewModel(this);

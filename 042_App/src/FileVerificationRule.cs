@@ -71,10 +71,8 @@ internal partial class FileVerificationRule : RegleBase, IFichierVerifiable
 	{
 		get
 		{
-			ItemModeleDataBase modele = ModeleAVerifier?.ObjetSource;
-			// Each step tolerates a null model, but the cast result is used directly, so a null
-			// project view model fails on the call.
-			return ((MyData.RUI.VueModele.Help.IProjetDataHelper)modele?.GetProjetVM()).GetTokenOneDrive(modele?.GetProjet().Drives, modele?.Identifiant);
+			// The file model's local access gives the drive's token, as the project's drives hold it.
+			return GetModeleFichier().GetTokenOneDrive(ModeleAVerifier.ProjetDataDC.ObjetBinded.Drives, ModeleAVerifier.ObjetBinded.Identifiant);
 		}
 	}
 }

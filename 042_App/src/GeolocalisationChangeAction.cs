@@ -130,5 +130,17 @@ internal sealed class GeolocalisationChangeAction : ModifierProprieteChampBase<E
         RemonterEnGarantieUniciteSiBesoin();
     }
 
+    /// <summary>
+    /// A principal field (one with a validation formula) is read by the models that use its model: they check their
+    /// rules again, at every level.
+    /// </summary>
+    private void RemonterEnGarantieUniciteSiBesoin()
+    {
+        if (m_isPrincipal && ((MyKernel.BI.BI.Classe.ChampBase)_Champ.ObjetBinded).Owner is MyKernel.BI.BI.Classe.Modele modele && _ProjetData.GetItemModeleDataVM(modele.Identifiant) is { } item)
+        {
+            _ProjetData.MettreAJourModelesUtilisant(item);
+        }
+    }
+
     #endregion Methodes
 }

@@ -62,7 +62,7 @@ internal sealed class PreferenceChangeUndoRedo : UndoRedoBase
          {
             preferenceData.LanguePourFormule = _NouvellePreferenceData.LanguePourFormule;
             _ConstructionModeleVM?.ProprieteMultiChamps.ReinitialiserChampCalculable();
-            _ConstructionModeleVM?.ChampsTransformed.ForEach(c => c.ProprieteChampCalculable.ReinitialiserChampCalculable());
+            _ConstructionModeleVM?.ChampsTransformed.ForEach(c => c.MettreAJourTexteFormuleAvecNomChamp());
          }
 
          // Maps the three-way choice to a nullable flag: ask gives null, never ask gives true,

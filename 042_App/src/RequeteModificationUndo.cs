@@ -32,14 +32,14 @@ internal sealed class RequeteModificationUndo : UndoRedoBase
     {
         _requeteVM.Nom = _nouveauNom;
         _requeteVM.ReplaceTables((IEnumerable<Table>)_nouvellesTables);
-        _constructionModeleVM.gxc();
+        _constructionModeleVM.Update();
     }
 
     protected override void InternalUnDo()
     {
         _requeteVM.Nom = _ancienNom;
         _requeteVM.ReplaceTables((IEnumerable<Table>)_anciennesTables);
-        _constructionModeleVM.gxc();
+        _constructionModeleVM.Update();
     }
 
     protected override bool InternalIsUtile()

@@ -2,6 +2,7 @@ using MyCore.FW.Helper;
 using MyData.FW;
 using MyData.FW.Destination;
 using MyData.RUI.VueModele;
+using GalroVik.RUI.Helper;
 using GalroVik.RUI.Vue.Helpers;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,7 +30,7 @@ namespace App.Views
             {
                 // A newly assigned field collection is filtered at once with the current search
                 // text, so it does not show fields the search should hide.
-                ChampFilter.ModifierVisibiliteParTexteRecherche(@this.Champs, @this.TexteRecherche);
+                TreeViewHelper.Rechercher((System.Collections.Generic.IEnumerable<GalroVik.RUI.Composant.Interface.IElementArborscentRecherchable>)@this.Champs, @this.TexteRecherche);
                 // Null-conditional because the property can be reset to null; each field's
                 // creation date and size are passed through AssignerVNullSiAMin on every
                 // assignment.
@@ -87,7 +88,7 @@ namespace App.Views
         /// </summary>
         private void TexteRecherche_Changé(object sender, TextChangedEventArgs e)
         {
-            ChampFilter.ModifierVisibiliteParTexteRecherche(Champs, TexteRecherche);
+            TreeViewHelper.Rechercher((System.Collections.Generic.IEnumerable<GalroVik.RUI.Composant.Interface.IElementArborscentRecherchable>)Champs, TexteRecherche);
         }
 
 

@@ -39,7 +39,7 @@ namespace App.Views
             _Selecteur = new SelecteurUnique<ValeurTexteVM>(String.Empty);
             // Only tables without errors are listed, shown by alias, in the model's current order.
             // All entries share one selector, so only one can be selected at a time.
-            _ListOrdonne = new ObservableCollection<ValeurTexteVM>(_ConstructionModeleVm.ObjetBinded.Tables.Where(e => e.Erreurs.Count == 0).Select(ConvertirValeurTexte));
+            _ListOrdonne = new ObservableCollection<ValeurTexteVM>(_ConstructionModeleVm.Tables.Where(e => e.Regles.All(r => r.IsRespected)).Select(e => e.ObjetBinded).Select(ConvertirValeurTexte));
             _CollectionViewListeOrdonne = CollectionViewSource.GetDefaultView(ListOrdonne);
             DataContext = this;
             InitializeComponent();

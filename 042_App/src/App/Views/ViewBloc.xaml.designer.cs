@@ -19,7 +19,7 @@ namespace App.Views {
         }
         private void Panel_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs args) {
             if ((GalroVik.RUI.Vue.Helpers.ControlHelper.FindAncestor<System.Windows.Controls.ListViewItem>(args.OriginalSource as System.Windows.DependencyObject) == null)) {
-                ((MyData.RUI.VueModele.ConstructionModeleVM)(this.DataContext)).jzo().Deselectionner(true);
+                ((MyData.RUI.VueModele.ConstructionModeleVM)(this.DataContext)).SelecteurChamps.Deselectionner(true);
             }
         }
 
