@@ -156,7 +156,7 @@ namespace App.Views {
             public FormulaContext() {
             }
             public bool Matches(MyKernel.RUI.VueModele.ParametreSupplementaireCDataVM parametre) {
-                return parametre.ParametreODBC.First;
+                return parametre.ValeurDC == Formula;
             }
         }
     }

@@ -192,9 +192,9 @@ namespace App.Views
                 {
                     if (DroitChecker.GetDroit(modele.Droit, utilisateur, projet) != MyKernel.BI.BI.MyEnum.EnumDroit.Aucun)
                     {
-                        // A table is matched to a model by its endpoint, case-insensitively; the
-                        // first match wins, and models without a matching table are skipped.
-                        ItemTable? table = toutesLesTables.FirstOrDefault(x => x.Endpoint.Equals(modele.GetConfigurationMappage().EndpointRelatif, System.StringComparison.OrdinalIgnoreCase));
+                        // A table is matched to a model by the model's ETL table name, case-insensitively;
+                        // the first match wins, and models without a matching table are skipped.
+                        ItemTable? table = toutesLesTables.FirstOrDefault(x => string.Equals(x.Nom, modele.ConfigurationETL?.GetNomTableSQL(), System.StringComparison.OrdinalIgnoreCase));
                         if (table is not null)
                         {
                             tablesTable.Add(table);

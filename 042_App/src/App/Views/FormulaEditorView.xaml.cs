@@ -47,9 +47,8 @@ namespace App.Views
             var temp = (ControlEditColorationSyntaxique)sender;
             var vmFormule = (FormuleLightDC)temp.DataContext;
             // The editor's DataContext is the ValeurDC bound in the template, so the match is by
-            // reference. FirstOrDefault on databases is dereferenced directly; only the parameter
-            // lookup is null-checked.
-            var param = ((ConnexionEditorVM)this.DataContext).BaseDeDonnees.FirstOrDefault(l => l.Formules == vmFormule).ParametreSupplementaireConnecString.FirstOrDefault(p => p.Valeur == vmFormule);
+            // reference, among the parameters of every database of the connection.
+            var param = ((ConnexionEditorVM)this.DataContext).BaseDeDonnees.SelectMany(l => l.ParametreSupplementaireConnecString).FirstOrDefault(p => p.ValeurDC == vmFormule);
             if (param != null)
             {
                 // Writes the edited formula text back to the bound setting, keeping its current

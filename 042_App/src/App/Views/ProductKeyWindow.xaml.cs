@@ -190,7 +190,7 @@ namespace App.Views
                     WindowHelper.SetCursorWait();
                     // The service call runs off the UI thread, and the client stays open until it
                     // returns because the await sits inside the using block.
-                    var lResult = await Task.Run(() => lClientAuthentification.VerifierCleProduit(_lConfigurationVerification.ProductKeySuite, _cleProduit));
+                    var lResult = await Task.Run(() => lClientAuthentification.VerifierCleProduit(_cleProduit));
                     if (!lResult.IsOperationReussie)
                     {
                         // On failure the extension name is cleared and the key marked invalid, so

@@ -530,7 +530,7 @@ namespace App.Views
             {
                 // The row's vertical offset is measured against the main grid, and the end is
                 // aimed at the row's vertical centre.
-                yChampSource = treeViewItem.TransformToAncestor(_visualiseur.GetHost().GetVue().GetMainGrid()).Transform(new Point(0, 0)).Y / 1d;
+                yChampSource = treeViewItem.TransformToAncestor(_visualiseur.GetHost().GetDragCanvas().GetPreviewElement()).Transform(new Point(0, 0)).Y / 1d;
                 if (tableMapping.IsOuvert)
                 {
                     // Clamps the end to the box between top + 30 and the bottom edge. This keeps a
@@ -576,7 +576,7 @@ namespace App.Views
             }
             else
             {
-                yChampDestination = treeViewItem2.TransformToAncestor(_visualiseur.GetHost().GetVue().GetMainGrid()).Transform(new Point(0, 0)).Y / 1d;
+                yChampDestination = treeViewItem2.TransformToAncestor(_visualiseur.GetHost().GetDragCanvas().GetPreviewElement()).Transform(new Point(0, 0)).Y / 1d;
 
                 num = yChampDestination + treeViewItem2.ActualHeight / 2d;
                 if (num > chronometres + _champ2.ActualHeight)
@@ -749,16 +749,16 @@ namespace App.Views
         }
 
         /// <summary>
-        /// Selecting a link clears the selection in the field collection matching its kind, virtual
-        /// or normal.
+        /// Selecting a link clears the selection of the other kind, virtual or normal, so that joins
+        /// and virtual links are never selected together, as with the selection box.
         /// </summary>
         protected override void OnSelected(RoutedEventArgs e)
         {
             base.OnSelected(e);
             if (IsLienVirtuel)
-                _visualiseur.GetHost().GetCollectionChampArbreLienVirtuel().SelectedItems.Clear();
+                _visualiseur.GetHost().GetJointurePart()?.SelectedItems.Clear();
             else
-                _visualiseur.GetHost().GetCollectionChampArbreLien().SelectedItems.Clear();
+                _visualiseur.GetHost().GetVirtualLinkPart()?.SelectedItems.Clear();
 
         }
 

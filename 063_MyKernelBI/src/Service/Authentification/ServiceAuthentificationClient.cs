@@ -323,7 +323,6 @@ public sealed class ServiceAuthentificationClient : IDisposable
         return _authentificationSimple.GetExtensions(nomProjet);
     }
 
-#if ERREURS_LICENCE_AUTRE_VERSION
     public MyException.FW.Classe.RetourAvecErreur<string> VerifierCleProduit(string cleProduit)
     {
         var retour = _authentificationSimple.VerifierCleProduit(cleProduit);
@@ -332,14 +331,14 @@ public sealed class ServiceAuthentificationClient : IDisposable
             return MyException.FW.Classe.RetourAvecErreurHelper.ToRetour<string>(retour);
         }
         // A service call that succeeded can still report a key error; it is turned into a failed
-        // result with a translated message, and codes with no translation fall back to the enum
-        // name.
-        if (sortie.Erreur != MyIdentity.BI.Service.SortieVerifCleProduitExtensions.EnumErreur.Aucune)
+        // result with a translated message (the service's codes: 0 none, 1 the key could not be
+        // decrypted, 2 no extension for the key); other codes are shown as their number.
+        if (sortie.Erreur != 0)
         {
             string item = sortie.Erreur switch
             {
-                MyIdentity.BI.Service.SortieVerifCleProduitExtensions.EnumErreur.Erreur => Traduction.rs_ErreurLorsDuDecryptage,
-                MyIdentity.BI.Service.SortieVerifCleProduitExtensions.EnumErreur.ExtensionDemandeNonTrouve => Traduction.rs_AucuneExtensionPourCleProduit,
+                1 => Traduction.rs_ErreurLorsDuDecryptage,
+                2 => Traduction.rs_AucuneExtensionPourCleProduit,
                 _ => sortie.Erreur.ToString(),
             };
             return MyException.FW.Classe.RetourAvecErreurHelper.CreateAvecErreur<string>(null, item);
@@ -347,6 +346,7 @@ public sealed class ServiceAuthentificationClient : IDisposable
         return MyException.FW.Classe.RetourAvecErreurHelper.Create(sortie.NomExtension);
     }
 
+#if ERREURS_LICENCE_AUTRE_VERSION
     public MyException.FW.Classe.RetourAvecErreur ExporterInfosExtension((string NomProjet, string SessionId, string Identifiant, string LibelleDatabaseCataloguePropriete) info, IEnumerable<MyKernel.BI.BI.Classe.ItemProjetBase> items)
     {
         // The export tree has a fixed "MODELE" root of type Bool, whose children are built from
