@@ -126,7 +126,8 @@ public sealed partial class UserControlMappingTable
 
     private void tabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        _viewModeleContext?.ReInitMatch();
+        // The joins' field types are compared again, as when a model is attached.
+        foreach (var jointure in _viewModeleContext?.Jointures ?? Enumerable.Empty<JointureVM>()) jointure.InformationChampTypeDifferent.Verifier();
 
         if (sender is not TabControl tabControl) return;
         // A SelectedIndex of -1 means nothing is selected; this puts back the last tab so one tab
