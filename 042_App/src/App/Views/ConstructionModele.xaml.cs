@@ -18,8 +18,8 @@ namespace App.Views
             if (this.DataContext is ConstructionModeleVM xctxt)
             {
                 // Any mouse press in the list is previewed here before the list handles it and
-                // passes false to the view model.
-                xctxt.gxd(false);
+                // ends the source fields' highlighting.
+                xctxt.IsSurlignerChampsSourceActif = false;
             }
         }
     }
