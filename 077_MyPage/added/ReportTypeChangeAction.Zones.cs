@@ -13,9 +13,12 @@ using MyKernel.BI.BI.MyEnum;
 /// </summary>
 internal sealed partial class ReportTypeChangeAction
 {
-    /// <summary>Fields move between zones unless the KPI is entered or left or the report is a KPI's: those replace the whole report.</summary>
+    /// <summary>
+    /// Fields move between zones unless the KPI is entered or left or the report is a KPI's (those replace the whole
+    /// report), or a condition changes kind (its kinds share one list).
+    /// </summary>
     private static bool isReportKPI(EnumTypeReportVM oldReportType, EnumTypeReportVM newReportType, bool isSousReportKPI)
-        => !isSousReportKPI && oldReportType != EnumTypeReportVM.KPI && newReportType != EnumTypeReportVM.KPI;
+        => !isSousReportKPI && oldReportType != EnumTypeReportVM.KPI && newReportType != EnumTypeReportVM.KPI && !SuperTypeReportValues.IsCondition(newReportType);
 
     private void ChangerEnGraphe(bool isRemplacerChamp)
         => DeplacerChamps(isRemplacerChamp, _Report.ListeChampsLignes, _Report.ListeChampsColonnes, _Report.ListeChampsIndicateursGraphiques);

@@ -41,8 +41,8 @@ namespace MyPage.RUI.VueModele
             _Destination.SelectedModelePubliedVM = _Origine.SelectedModelePubliedVM;
             AddSousAction(new SupprimerToutFiltre(_Destination.FiltreHavingBuilder.FiltreGroupe, _Destination));
             AddSousAction(new SupprimerToutFiltre(_Destination.FiltreWhereBuilder.FiltreGroupe, _Destination));
-            _Origine.FiltreHavingBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase(_, _Origine.FiltreHavingBuilder.FiltreGroupe)));
-            _Origine.FiltreWhereBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase((IFiltreBaseVM<FiltreBase>)FiltreHelper.Cloner(_, TypeListeRemplie.FiltreWhereBuilder), _Destination.FiltreWhereBuilder.FiltreGroupe)));
+            _Origine.FiltreHavingBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase(_Destination.FiltreHavingBuilder.FiltreGroupe.Liste.Convertir(MyKernel.BI.BI.Helper.Cloneur.Cloner(_.ObjetBinded)), _Destination.FiltreHavingBuilder.FiltreGroupe)));
+            _Origine.FiltreWhereBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase(_Destination.FiltreWhereBuilder.FiltreGroupe.Liste.Convertir(MyKernel.BI.BI.Helper.Cloneur.Cloner(_.ObjetBinded)), _Destination.FiltreWhereBuilder.FiltreGroupe)));
         }
 
 
