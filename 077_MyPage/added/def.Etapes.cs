@@ -48,6 +48,7 @@ internal sealed partial class MoveToReportUndo
         ReportCenter slot = report.Cloner();
         slot.Nom = nom;
         slot.TypeReport = type;
+        slot.ChampIndicateurs.ForEach(champ => champ.Fonction = EnumFonction.Cellule);
         slot.ChampCellules.AddRange(slot.ChampIndicateurs);
         slot.ChampIndicateurs.Clear();
         GenerateurIdentifiant.GenererEtModifierId<ReportBase>(builderPageDC.GetConstructionDashboard(), slot, true, string.Empty, true, null);

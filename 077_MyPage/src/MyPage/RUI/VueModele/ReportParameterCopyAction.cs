@@ -32,7 +32,8 @@ namespace MyPage.RUI.VueModele
             // fields and filters replace it instead of adding to it.
             var colonneBackup = _Destination.ListeChampsCellules;
             AddSousAction(new ViderListeChamp(_Destination, colonneBackup, true, true));
-            _Destination.SelectedComplementModeleVM.ChampsCalculed.ForEach(_ => AddSousAction(new ViderListeChamp(_Destination, _.ListeChampsComportement, false)));
+            // The calculated fields that set the KPI's formatting, its thresholds, are emptied with the cells.
+            new[] { _Destination.SeuilBas, _Destination.SeuilHaut }.ForEach(_ => AddSousAction(new ViderListeChamp(_Destination, _, false)));
             _Origine.ListeChampsCellules.ForEach(_ => AddSousAction(new AjouterChampReport(_, _Origine, _Destination) { AjouterChampPreference = false }));
 
             // These two assignments run at construction, outside the undo stack, so undoing the
