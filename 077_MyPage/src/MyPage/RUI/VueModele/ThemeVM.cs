@@ -120,12 +120,12 @@ public sealed class ThemeVM : VueModeleBase<ThemeDashboard>
         }
     }
 
-    internal NuancierTitre GetNuancierCouleurTitre()
+    internal NuancierTitre GetNuancierTitre()
     {
         return _nuancierTitre;
     }
 
-    internal NuancierCouleurDeFondReportTexte GetNuancierCouleurDeFond()
+    internal NuancierCouleurDeFondReportTexte GetNuancierCouleurDeFondReportTexte()
     {
         return _nuancierReportTextuel;
     }
