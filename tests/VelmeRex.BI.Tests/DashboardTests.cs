@@ -16,7 +16,7 @@ namespace VelmeRex.BI.Tests
     /// A dashboard (Dashboard) and its tabs and blocks: a reader opens it only within its publication window, its owner
     /// (the administrators' group) always, and only the owner edits it; a block exports as its own setting says, by default as the dashboard does; its reports are those of the blocks that hold one, tab by tab,
     /// then its own conditions; a tab saves its blocks with their place in the grid and their export setting and reads
-    /// them back.
+    /// them back; a copy links its reports as the source's are linked.
     /// </summary>
     public class DashboardTests
     {
@@ -47,6 +47,22 @@ namespace VelmeRex.BI.Tests
             Assert.Equal(new ReportCenter[] { rapport, kpi }, dashboard.EnumererReports().ToArray());
             Assert.Equal(new ReportCenter[] { rapport, kpi, condition }, dashboard.EnumererReportsEtConditions().ToArray());
             Assert.Equal(new[] { texte }, dashboard.EnumererReportsTexte().ToArray());
+        }
+
+        [Fact]
+        public void LaCopieLieSesRapportsCommeLaSource()
+        {
+            var dashboard = Creer();
+            var maitre = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            var detail = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            ((IIdentifiableModifiable)maitre).SetIdentifiant("REPORT_CENTER1");
+            ((IIdentifiableModifiable)detail).SetIdentifiant("REPORT_CENTER2");
+            dashboard.Conditions.AddRange([maitre, detail]);
+            maitre.AjouterReportAssocie(detail);
+
+            var copie = MyKernel.BI.BI.Helper.Cloneur.Cloner(dashboard);
+
+            Assert.Equal([copie.Conditions[1]], copie.Conditions[0].GetReportsAssocies());
         }
 
         [Fact]

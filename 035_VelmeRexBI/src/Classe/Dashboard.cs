@@ -833,13 +833,11 @@ namespace VelmeRex.BI.Classe
 			groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.PalettesManager, n.gb(-800131538), null);
 			// The theme must be loaded before bbe runs, which is the last step here.
 			groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.Theme, n.gb(-800131240), null);
-#if PIECE_MANQUANTE
 			RetourAvecListErreur retourAvecListErreur3 = this.bbe(groupe);
 			if (!retourAvecListErreur3.IsOperationReussie)
 			{
 				retourAvecListErreur.AddRange(retourAvecListErreur3);
 			}
-#endif
 			return retourAvecListErreur;
 		}
 
@@ -902,9 +900,7 @@ namespace VelmeRex.BI.Classe
 			this.PalettesManager.Copy(dashboard.PalettesManager, copyArgs);
 			this.Theme.Copy(dashboard.Theme, copyArgs);
 			// bbb runs only after every field and list has been copied.
-#if PIECE_MANQUANTE
 			this.bbb();
-#endif
 		}
 
 		/// <summary>
