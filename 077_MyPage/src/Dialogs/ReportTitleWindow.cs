@@ -76,7 +76,7 @@ namespace Dialogs
 				formuleTitre.Formule = reportTexte.TitreReport.TexteOrigine;
 			}
 			UserControlTitreReport uc = new UserControlTitreReport();
-			NuancierTitre nuancierTitre = constructionDashboardVM.Theme.GetNuancierCouleurTitre();
+			NuancierTitre nuancierTitre = constructionDashboardVM.Theme.GetNuancierTitre();
 			uc.AppliquerStyleAuTitre(nuancierTitre);
 			// Paints the editor background with the report's current colour before the palette
 			// view model exists.
@@ -198,7 +198,7 @@ namespace Dialogs
 		{
 			// The colour comes from reportTexte.CouleurFond through the theme's background
 			// palette.
-			NuancierCouleurDeFondReportTexte nuancier = dashboardVM.Theme.GetNuancierCouleurDeFond();
+			NuancierCouleurDeFondReportTexte nuancier = dashboardVM.Theme.GetNuancierCouleurDeFondReportTexte();
 			NuancierBase nuancierBase = nuancier;
 			TextEditor.CouleurFond = nuancierBase.GetCouleur(reportTexte.CouleurFond).ToSolidColorBrush();
 		}
