@@ -1,3 +1,5 @@
+using GalroVik.RUI.Helper;
+
 namespace MyData.RUI.VueModele;
 
 /// <summary>

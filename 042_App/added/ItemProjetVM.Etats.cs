@@ -1,4 +1,6 @@
 using System.Linq;
+using GalroVik.RUI.VueModele.Interface;
+
 using MyData.RUI.VueModele.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
@@ -21,6 +23,13 @@ internal static class ItemProjetEtats
 
         /// <summary>The item's changes are saved: it counts as unmodified.</summary>
         public void AccepterModifications() => item.IsModified = false;
+
+        /// <summary>The item is folded in the tree.</summary>
+        public void Fermer()
+        {
+            if (item is IOuvrable ouvrable)
+                ouvrable.IsOuvert = false;
+        }
     }
 
     extension(ItemProjetBase item)

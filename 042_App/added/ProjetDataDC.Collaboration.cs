@@ -124,7 +124,7 @@ public sealed partial class ProjetDataDC
         ItemProjetBase item = ObjetBinded.GetItemProjet(conteneur.Item.ToGroupePersistantDico(), dossier.ObjetBinded);
         if (item == null || GetItemModeleDataVM(item.Identifiant) != null)
             return;
-        if (conteneur.Droit != null && !conteneur.Droit.IsEmpty())
+        if (!conteneur.Droit.IsEmpty())
             item.Droit.Charger(conteneur.Droit);
         item.Parent = dossier.ObjetBinded;
         IItemProjetVM<ItemProjetBase> itemVM = dossier.Liste.Convertir(item);

@@ -1,3 +1,4 @@
+using GalroVik.FW.Classe;
 using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.VueModele;
 using MyKernel.RUI.Vue.DragAndDropManager;

@@ -1,4 +1,5 @@
 using GalroVik.RUI.Vue;
+using MyData.RUI.VueModele;
 using MyKernel.BI.BI.Classe;
 
 /// <summary>

@@ -23,5 +23,11 @@ public enum EnumEditionProduit
     Advanced,
     Professionnel,
     AucuneLimiteEdition = 5,
-    Basic = 6
+    Basic = 6,
+
+    /// <summary>
+    /// Studio
+    /// </summary>
+    Studio = 7
 }
+

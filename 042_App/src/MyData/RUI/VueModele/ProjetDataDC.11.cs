@@ -823,7 +823,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                 yield break;
             }
 
-            if (auditUtilisateur.IdentifiantModele.IsNullOuVide())
+            if (string.IsNullOrEmpty(auditUtilisateur.IdentifiantModele))
                 continue;
 
             if (HierarchieProjetDataWithModele(auditUtilisateur.IdentifiantModele)?.ExisteDansHierarchie() == true)

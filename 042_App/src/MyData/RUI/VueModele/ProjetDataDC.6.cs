@@ -1,6 +1,8 @@
 using App.Views;
 using MyCore.FW.Helper;
 using MyData.BI.Classe;
+using MyFile.Data.Helper;
+using MyIdentity.BI.MyEditeur;
 using MyData.RUI.VueModele.Interface;
 using MyDatabase.Interface.MyEnum;
 using IxbeRix.RUI.Classe;
@@ -86,9 +88,8 @@ namespace MyData.RUI.VueModele
         private void CmdImporter()
         {
             string fileName;
-            // The filter lists the JSON and plain ETL extensions; format slots 1 and 2 receive
-            // empty strings and are not used by the pattern.
-            if (Prompt.ShowOpenFileDialog(Traduction.rs_ChoixFichier, MyKernel.RUI.Commun.EditeurRUI.Produit.ProduitType.GetDescription(), string.Format("{0}|*{3};*{4}", Traduction.rs_SourceTelbeZa, "", "", MyFileFullName.ExtensionEtlJson, MyFileFullName.ExtensionEtl), true, out fileName) == EnumDialogResult.Ok)
+            // The filter lists the export files that the import reads.
+            if (Prompt.ShowOpenFileDialog(Traduction.rs_ChoixFichier, Editeur.GetNomProduit(MyKernel.RUI.Commun.EditeurRUI.Produit, true), string.Format("{0}|*{1}", Traduction.rs_SourceTelbeZa, MyFileFullName.ExtensionEtl), true, out fileName) == EnumDialogResult.Ok)
             {
                 DataDC.ManagerConfigurationDataVM.Importer(fileName);
             }
@@ -226,17 +227,17 @@ namespace MyData.RUI.VueModele
 
                 // When the model has a DMR simulation, its defined and inherited shares are
                 // included in the edit-rights check.
-                if (SelectedItemProjet is ItemModeleDataVM item && item.ObtenirSimulationDMR() != null)
+                if (SelectedItemProjet is ItemModeleDataVM item && item.GetConstructionModele() != null)
                 {
-                    sendToVMSelectionneeItemProjet = ObtenirPartageVMsDefinitEtPartageVMsHeritees(item.ObtenirSimulationDMR());
+                    sendToVMSelectionneeItemProjet = GetPartagesVM(item.GetConstructionModele());
                 }
 
                 if (!DroitChecker.EstAutoriseEdition(SelectedItemProjet.DroitUtilisateurLogued, sendToVMSelectionneeItemProjet))
                     return false;
 
-                // Only structure and target models can list tables; REST models are rejected
-                // earlier.
-                return modele != null && modele.GetTypeModele().IsIn(EnumTypeModele.Structure, EnumTypeModele.Cible);
+                // Only models built on a connection's tables can list them; REST models are
+                // rejected earlier.
+                return modele != null && modele.GetTypeModele().IsIn(EnumTypeModele.Simple);
             }
 
             return false;
@@ -392,7 +393,7 @@ namespace MyData.RUI.VueModele
                 // The wait cursor covers only the wizard construction; it is reset before any
                 // dialog shows.
                 WindowHelper.SetCursorWait();
-                AssistantSourceLocaleDC assistantSourceLocaleDC = new AssistantSourceLocaleDC(modeleFichier, ListeExtensionKernelVM, DataDC.ManagerConfigurationDataVM.GetProjetUrlServeur(), ProduitsLogged.Configuration, this.ObjetBinded, SearchLatest);
+                AssistantSourceLocaleDC assistantSourceLocaleDC = new AssistantSourceLocaleDC(modeleFichier, GetPersistanceClient(), DataDC.ManagerConfigurationDataVM.GetLangue(), ProduitsLogged.Configuration, this.ObjetBinded, SearchLatest);
 
                 WindowHelper.SetCursorNull();
 
@@ -429,7 +430,8 @@ namespace MyData.RUI.VueModele
                 {
                     // The action is built from SelectedItemProjet, not from the itemModele
                     // argument. These can differ when Configurer is called from elsewhere.
-                    UndoRedoBase? action = CreerActionConfigurerModeleVersLocal(assistantSourceLocaleDC.ConfigurationVM, this.SelectedItemProjet as ItemModeleDataVM, SearchLatest);
+                    UndoRedoBase? action = CreerFonctionUndo(assistantSourceLocaleDC.ConfigurationVM, this.SelectedItemProjet as ItemModeleDataVM, SearchLatest);
+
                     
                     if (action is not null)
                         actionUndo.AddSousAction(action);

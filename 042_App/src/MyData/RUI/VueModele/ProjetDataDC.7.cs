@@ -165,7 +165,7 @@ namespace MyData.RUI.VueModele
 
             // Models that have a ModeleReference have their properties disabled, even when mixed
             // with other items.
-            if (GetSelectedItemsProjet().OfType<ItemModeleDataVM>().Any(x => x.GetBaseModele().ModeleReference != null))
+            if (GetSelectedItemsProjet().OfType<ItemModeleDataVM>().Any(x => x.ObjetBinded.ModeleReference != null))
                 return false;
 
             if (SelectedItemProjet != null && SelectedItemProjet.ItemProjetType == EnumItemProjetType.Modele)
@@ -280,23 +280,23 @@ namespace MyData.RUI.VueModele
             #region Préparation
 
             //On prépare un modele Temporaire pour prendre en compte les modifiaction encore pas validé par l'utilisateur
-            GalroVik.RUI.Helper.MyAppDispatcherHelper.Invoquer(() => modele.PreparerModeleVMTemporaire(), DispatcherPriority.Send);
-            // The temporary model is built on the UI thread with Send priority, so it includes
-            // edits not yet validated by the user before the rules are checked.
-            ConstructionModeleVM modeleVmTemporaire = modele.GetModeleVMTemporaire();
+            GalroVik.RUI.Helper.MyAppDispatcherHelper.Invoquer(() => modele.GetOrCreateConstructionModele(false), DispatcherPriority.Send);
+            // The model's editor is built on the UI thread with Send priority; it holds the edits
+            // not yet validated by the user when the rules are checked.
+            ConstructionModeleVM modeleVmTemporaire = modele.GetConstructionModele();
 
             #endregion
 
             #region Modèle
 
             //On vérifie les champs du modele en cours d'édition
-            foreach (ChampBaseTableBaseVM champ in modeleVmTemporaire.EnumererTable().SelectMany(static x => x.Champs))
+            foreach (ChampBaseTableBaseVM champ in modeleVmTemporaire.Tables.SelectMany(static x => x.Champs))
             {
                 RegleHelper.Verifier(champ.Regles);
             }
 
-            modeleVmTemporaire.GetTable().VerifierRegleDesChamp(true);
-            modeleVmTemporaire.GetTable().VerifierRegles(true);
+            RegleHelper.Verifier(modeleVmTemporaire.Regles);
+            modeleVmTemporaire.GetRegleVerifier().Verifier();
 
             //Vérification du modele
             RegleHelper.Verifier(modele.Regles);
@@ -307,7 +307,7 @@ namespace MyData.RUI.VueModele
 
             // Only the table rule decides the outcome; it is checked after the field rules so it
             // can account for them.
-            FileVerificationRule tableVMTemp = modeleVmTemporaire.GetTable();
+            FileVerificationRule tableVMTemp = modeleVmTemporaire.GetRegleVerifier();
             if (tableVMTemp.IsRespected)
             {
                 return RetourAvecErreur.OperationReussie;
@@ -366,9 +366,9 @@ namespace MyData.RUI.VueModele
             RetourAvecListErreur retour = await RecenserLesProblemesAsync();
             if (retour.IsOperationReussie)
             {
-                if (ObjetBinded.IsElementObsoletes())
+                if (GetPremierElementObsolete() is { } elementObsolete)
                 {
-                    ModifierElementObsoletes(ObjetBinded, false);
+                    ModifierElementObsoletes(elementObsolete, false);
                 }
                 else
                 {
@@ -489,20 +489,20 @@ namespace MyData.RUI.VueModele
         {
             Champ champ = new(modeleBase)
             {
-                Type = EnumChamp.Donnee,
+                Type = EnumChamp.Date,
                 Qualification = EnumQualification.Mesure,
                 Masque = FabriqueMasqueAffichage.CreerMasque(EnumMasqueAffichage.MasqueTexte),
                 Nom = NomHelper.NouveauNom(champsDestinationVm.Select(static c => c.Nom), Traduction.rs_Base, isAfficher1: false),
-                Calcul = EnumCalcul.ValeurSaisieAuNoeud,
+                Calcul = EnumCalcul.NonCalcule,
                 Parent = null,
                 IsDataBaseName = true
             };
 
             int limiteChar = ObjetBinded.GetDatawarehouse().GetTailleNomSQL();
             // All is true for an empty list too, so a model with no destination fields takes the
-            // index branch. When every destination field is the predefined MyId field, the new
+            // index branch. When every destination field is a primary key already, the new
             // field becomes an index instead of the primary key.
-            if (champsDestinationVm.All(static x => x.ChampID == (int)EnumChampPredefini.MyId))
+            if (champsDestinationVm.All(static x => x.ObjetBinded is Champ { IsClePrimaire: true }))
             {
                 champ.IsIndex = true;
                 champ.NomIndex = ChampHelper.GetNomIndex(ObjetBinded, modeleBase, nomsChampSources, limiteChar);
@@ -522,7 +522,8 @@ namespace MyData.RUI.VueModele
             EnumLangue langue = DataDC.ManagerConfigurationDataVM.GetLangue();
             // The formula text is set in the configured language so it matches the language the
             // interpreter reads.
-            champ.TexteFormule.SetTexte(FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.DateDeMiseAJour, langue)), langue, champ.Owner);
+            champ.TexteFormule.SetTexte(FormuleBIHelper.GetTexteFormuleToString(FormuleBIHelper.GetTexteFormule(EnumFormule.Now, langue)
+), langue, champ.Owner);
 
             // The identifier is generated last, once name and formula are set.
             GenerateurIdentifiant.GenererEtModifierId<IChampBase>(modeleBase, champ, false, champ.Nom, true, null);
