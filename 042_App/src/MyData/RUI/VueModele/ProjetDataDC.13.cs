@@ -147,13 +147,13 @@ namespace MyData.RUI.VueModele
             // One read client serves all three blocking calls below, so they share the same
             // connection.
             var clientLecture = this.GetPersistance();
-            AsyncHelper.CallAndWait(() => this.ips(clientLecture));
+            AsyncHelper.CallAndWait(() => this.ChargerArborescenceAsync(clientLecture));
 
             this.DataDC.ManagerConfigurationDataVM.LibelleChargementEnCours = Traduction.rs_RecuperationLiensModeleSourceEnCours;
 
             // A failed link retrieval is reported but does not stop loading; the rest of the
             // project still opens.
-            RetourAvecListErreur retour = AsyncHelper.CallAndWait(() => this.kix(clientLecture));
+            RetourAvecListErreur retour = AsyncHelper.CallAndWait(() => this.RecupererLiensModeleSourceAsync(clientLecture));
             if (!retour.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retour, string.Empty);
@@ -188,7 +188,8 @@ namespace MyData.RUI.VueModele
 
             this.ReinitialiserChargementModelesDatawarehouse();
 
-            AsyncHelper.CallAndWait(() => this.kiz(clientLecture));
+            AsyncHelper.CallAndWait(() => this.ChargerTokensOAuthAsync(clientLecture));
+
 
             this.ChargerLanguesProjet();
 

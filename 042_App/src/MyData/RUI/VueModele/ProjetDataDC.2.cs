@@ -262,12 +262,13 @@ namespace MyData.RUI.VueModele
             // The second argument is passed as false.
             MyException.FW.Interface.IRetourAvecErreur ret = this.GetSourceProjetClient().ChargerModeleEtConnexion(e.ObjetBinded, false);
 
-            // On failure the failing result is returned unchanged. The Inside settings are not
-            // reapplied and the icon is not refreshed.
+            // On failure the failing result is returned as a loading error. The Inside settings
+            // are not reapplied and the icon is not refreshed.
             if (!ret.IsOperationReussie)
             {
-                return ret;
+                return new RetourAvecErreurModeleLoading(ret);
             }
+
 
             e.ObjetBinded.InfoExtension.SetProprietesInside(isin, cleagrandi, nomagrandi);
             // The icon refresh goes through the UI dispatcher at ContextIdle priority, because

@@ -377,7 +377,7 @@ namespace MyData.RUI.VueModele
 				// selected.
 				var modele = ((HierarchieVM)hierarchieSelector.SelectedItem).Modele;
 				
-				traductionLangueGenealogieVM.ExporterTraductionsModele(modele);
+				traductionLangueGenealogieVM.ScannerModele(modele);
 			}
 			finally
 			{
