@@ -75,3 +75,9 @@ internal static class DescriptionsEtPublications
         }
     }
 }
+
+public sealed partial class ProjetDataDC
+{
+    /// <summary>Where the model's fields go in the project's other models.</summary>
+    internal FieldReferenceIndex GetFieldReferenceIndex(Modele modele) => FieldReferenceIndex.Calculer(modele, ObjetBinded.GetModeles());
+}

@@ -6,7 +6,7 @@ using MyKernel.BI.BI.Classe;
 /// Lookup tables keyed by field, each filled empty at construction. Every field maps to at most one
 /// default destination, and to lists of candidate model and field pairs.
 /// </summary>
-internal sealed class FieldReferenceIndex
+internal sealed partial class FieldReferenceIndex
 {
     private readonly Dictionary<Champ, (Modele, Champ)> _Champ2DefaultChampDest;
     private readonly Dictionary<Champ, List<(Modele modelDest, Champ champDest)>> _Champ2PotentialDestModelChampForSynchro;

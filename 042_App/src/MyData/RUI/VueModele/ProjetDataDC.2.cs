@@ -163,15 +163,16 @@ namespace MyData.RUI.VueModele
         }
 
         /// <summary>
-        /// Calls kep on every model in the tree. Each model's own state reset is done by that
-        /// method.
+        /// Resets the loading of every model in the tree, so the project's loading reads each
+        /// again.
         /// </summary>
         private void ReinitialiserChargementModelesDatawarehouse()
         {
             GalroVik.FW.Diagnostics.ConsoleHelper.WriteLine("ReinitialiserChargementModelesDatawarehouse");
             foreach (ItemModeleDataVM item in ItemProjetHelper2.cxp(Liste).OfType<ItemModeleDataVM>())
             {
-                item.kep();
+                item.ReinitialiserChargement();
+
             }
             GalroVik.FW.Diagnostics.ConsoleHelper.WriteLine("FIN ReinitialiserChargementModelesDatawarehouse");
         }

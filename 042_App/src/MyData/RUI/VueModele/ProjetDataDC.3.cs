@@ -56,8 +56,9 @@ namespace MyData.RUI.VueModele
 			var languesProjet = ((Projet)ObjetBinded).InternationalisationProjet.GetLangues().OrderBy(item => item.Identifiant, StringComparer.OrdinalIgnoreCase);
 			// Each entry's action switches the project from its current data language to this
 			// language.
-			LanguesProjet.AddRange(languesProjet.Select(langue => new NommableValeurVM<TraductionLangue>(() => ((Projet)ObjetBinded).InternationalisationProjet.ChangerLangue(((Projet)ObjetBinded).DonneeProjetData.Langue,  langue),
-				() => langue, langu => langu.Nom, langu => langu.Description)));
+			LanguesProjet.AddRange(languesProjet.Select(langue => new NommableValeurCommandeVM<TraductionLangue>(() => ChangerLangueProjet(langue),
+
+				() => langue, langu => langu.Langue, langu => langu.Identifiant)));
 
 			// The count-based property is raised after the list is rebuilt because it has no own
 			// change notification.

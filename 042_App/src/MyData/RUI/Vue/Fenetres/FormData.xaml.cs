@@ -124,10 +124,11 @@ public sealed partial class FormData
                 // Déverrouillage des projets de gestion ETL liés aux modèles
                 this.viewModel.SelectedProjetData.VerrouillageProjet.SetGestionETLVerrouillageForOther(false);
 
-                // Every project in the opened tree gets its server lock removed for this machine
-                // name; the leases are started and not awaited before the window closes.
+                // Every item in the opened tree gets its server lock removed before the window
+                // closes.
                 var projetsOuverts = ItemProjetHelper2.EnumererArbre(this.viewModel.SelectedProjetData.Liste);
-                projetsOuverts.ForEach(i => AppServerManager.Instance.ProxyWCFVerrouillageAsyncPool.LeaseAsync(_ => _.SupprimerVerrouillageProjetAsync(i.Identifiant, Environment.MachineName)));
+                projetsOuverts.ForEach(i => ((IxbeRix.RUI.VueModele.Interface.IPartageVM)i).DeverrouillerItem());
+
                 ((SourceProjetBase)this.viewModel.SelectedProjetData.GetSource())?.Deconnecter(true);
             }
             
