@@ -51,4 +51,22 @@ internal sealed partial class ChampOrderUndo : UndoRedoBase
   {
     return Traduction.rs_TrierLesChamps + string.Format(Traduction.rs_DeLaTableX, _table.Nom);
   }
+
+  /// <summary>
+  /// Les champs sont triés par nom.
+  /// </summary>
+  private static string GetCleTri(ChampBaseTableBaseVM champ) => champ.Nom;
+
+  /// <summary>
+  /// Chaque champ retient le champ qui le précède dans l'ordre donné, le premier aucun.
+  /// </summary>
+  private static void AppliquerPositions(List<ChampBaseTableBaseVM> champs)
+  {
+    string precedent = null;
+    foreach (ChampBaseTableBaseVM champ in champs)
+    {
+      champ.ObjetBinded.IdChampPrecedent = precedent;
+      precedent = champ.ObjetBinded.Identifiant;
+    }
+  }
 }

@@ -18,7 +18,7 @@ internal sealed partial class DefaultDestinationUndo : UndoRedoBase
   {
     _item = item;
     List<ChampDestinationVM> champs = ChampVMHelper
-      .EnumererArbreChamp<ChampBaseDestinationBaseVM>(item.GetTableDestination(false).ChampsDestinations)
+      .EnumererArbreChamp<ChampBaseDestinationBaseVM>(item.GetOrCreateConstructionModele(false).ChampsDestinations)
       .OfType<ChampDestinationVM>()
       .ToList();
     // First field matching IsDestinationParDefaut in tree order; null when none does.
@@ -43,4 +43,9 @@ internal sealed partial class DefaultDestinationUndo : UndoRedoBase
   {
     return string.Empty;
   }
+
+  /// <summary>
+  /// Un champ garde sa destination par défaut tant qu'aucun nom SQL ne remplace son nom.
+  /// </summary>
+  private static bool IsDestinationParDefaut(ChampDestinationVM champ) => string.IsNullOrEmpty(champ.NomSQL);
 }

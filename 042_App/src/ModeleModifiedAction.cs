@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using MyData.RUI.VueModele;
+using MyException.FW.Classe;
 using MyKernel.RUI.UndoRedo;
 
 internal sealed partial class ModeleModifiedAction : UndoRedoBase
@@ -40,4 +42,15 @@ internal sealed partial class ModeleModifiedAction : UndoRedoBase
     {
         return string.Empty;
     }
+
+    /// <summary>
+    /// L'étape qui, faite ou défaite, montre de nouveau les propriétés des champs du modèle.
+    /// </summary>
+    private List<UndoRedoBase> GetActionResetProprieteVM(ProjetDataDC projetDataDC) =>
+        [new UndoRedoGenerique<bool>(false, true, _ => { GetActionResetProprieteVM(); return new RetourAvecErreur(true); })];
+
+    /// <summary>
+    /// Les propriétés des champs du modèle, quand son éditeur est ouvert, sont montrées de nouveau.
+    /// </summary>
+    private void GetActionResetProprieteVM() => _ItemModeleDataVM.GetConstructionModele()?.ProprieteMultiChamps.InitialiserProprietes();
 }

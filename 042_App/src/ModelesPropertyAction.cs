@@ -64,7 +64,7 @@ partial class ModelesPropertyAction : UndoRedoBase
                 modeleRest.ListRsd.Clear();
             }
 
-            IRetourAvecErreur retour = ItemTableCaches.ChargerCache(connexion, this.projetDataDC.GetProjet().Configuration, false);
+            IRetourAvecErreur retour = ItemTableCaches.RetournerTablesDeLaConnexion(connexion, this.projetDataDC.GetProjet().Configuration, false);
             if (!retour.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(ConnexionHelper.TraduireLesErreurs(retour), string.Empty);
@@ -150,4 +150,10 @@ partial class ModelesPropertyAction : UndoRedoBase
         }
         return string.Format(Traduction.rs_ModifcationDesProprietesModeleX, this.itemModeleDataVMs[0].Nom);
     }
+
+    /// <summary>
+    /// Une base CData signée en OAuth 2 sans jeton ne s'est pas authentifiée.
+    /// </summary>
+    private static bool IsEchecAuthentification(BaseDeDonnee baseDeDonnee) =>
+        baseDeDonnee is BaseDeDonneeCDataBase cdata && cdata.IsOAuth2 && (cdata.TokenOAuth == null || cdata.TokenOAuth.IsVide());
 }

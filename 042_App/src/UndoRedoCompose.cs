@@ -327,6 +327,24 @@ partial class ModelesUndoGroup : UndoRedoBase
         }
     }
 
+    /// <summary>
+    /// Quand l'éditeur du modèle est ouvert, chaque champ géolocalisé reprend sa géolocalisation, faite ou défaite
+    /// avec le groupe ; nbElem est le nombre de modèles du groupe.
+    /// </summary>
+    private void undoGeo(ItemModeleDataVM item, int nbElem)
+    {
+        ConstructionModeleVM constructionModele = item.GetConstructionModele();
+        if (constructionModele == null || nbElem == 0)
+        {
+            return;
+        }
+        foreach (ChampDestinationVM champ in ChampVMHelper.EnumererArbreChamp<ChampBaseDestinationBaseVM>(constructionModele.ChampsDestinations).OfType<ChampDestinationVM>()
+                     .Where(c => c.Geolocalisation != MyKernel.BI.BI.MyEnum.EnumGeolocalisation.Aucune))
+        {
+            this.AddSousAction(new GeolocalisationChangeAction(champ, champ.Geolocalisation, champ.Geolocalisation, string.Empty, constructionModele));
+        }
+    }
+
     protected override void InternalDo()
     {
     }

@@ -138,6 +138,22 @@ namespace MyKernel.RUI.VueModele
 
         /// <summary>The option names of this kind that CData knows, offered while typing.</summary>
         public IEnumerable<ParamCDATA> ParametresConnus => ParamsCdataHelper.RechercherParamsCdata(_type, Libelle);
+
+        /// <summary>The option's kind (connection string, OAuth or pagination), none when not given.</summary>
+        public EnumTypeParamCDATA? TypeParametreSupplementaireConnecString => _type;
+
+        private string _interfaceInscrip;
+
+        /// <summary>The hint that the option's row shows in the editor.</summary>
+        public string InterfaceInscrip
+        {
+            get => _interfaceInscrip;
+            set
+            {
+                _interfaceInscrip = value;
+                OnPropertyChanged(nameof(InterfaceInscrip));
+            }
+        }
     }
 
     internal static class ParametresEditionHelper

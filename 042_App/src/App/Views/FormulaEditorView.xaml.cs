@@ -39,7 +39,7 @@ namespace App.Views
         private void UserControl_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             ((ConnexionEditorVM)this.DataContext).BaseDeDonnees.ForEach(
-                temp => temp.ParametreSupplementaireConnecString?.ToListBox().ForEach(item => item.InterfaceInscrip = Global.T("MonEntrepotStockParDefaut", item.TypeParametreSupplementaireConnecString)));
+                temp => temp.ParametreSupplementaireConnecString?.ToList().ForEach(item => item.InterfaceInscrip = Global.T("MonEntrepotStockParDefaut", item.TypeParametreSupplementaireConnecString)));
         }
 
         private void ControlEditColorationSyntaxique_LostFocus(object sender, RoutedEventArgs e)

@@ -19,7 +19,8 @@ namespace MyKernel.BI.BI.MyEnum
         ImpactProprietaires,
         ImpactLecteurs,
         ModelesDescendantDirecte,
-        ModelesDescendantEffets
+        ModelesDescendantEffets,
+        FichierExterneGenere
 
     }
 }

@@ -19,6 +19,7 @@ public static class EnumImpactEtDependanceTypeItemResumeExtension
             EnumImpactEtDependanceTypeItemResume.ImpactJointures => true,
             EnumImpactEtDependanceTypeItemResume.ImpactProprietaires => true,
             EnumImpactEtDependanceTypeItemResume.ImpactLecteurs => true,
+            EnumImpactEtDependanceTypeItemResume.FichierExterneGenere => true,
             _ => false
         };
 

@@ -49,6 +49,9 @@ public static class ImpactEtDependancesHelper
 		case EnumImpactEtDependanceTypeItemResume.DependDeModelesIntermediaires:
 			result = MyTranslation.FW.Traduction.rs_ModelesIntermediaires;
 			break;
+		case EnumImpactEtDependanceTypeItemResume.FichierExterneGenere:
+			result = MyTranslation.FW.Traduction.rs_Fichier;
+			break;
 		// Any other value is reported as unexpected, and the method then returns null rather than
 		// throwing.
 		default:

@@ -15,7 +15,7 @@ namespace MyData.RUI.VueModele;
 /// <summary>
 /// Base d'un ViewModele de <see cref="ChampBase"/> visible en destination
 /// </summary>
-public abstract class ChampBaseDestinationBaseVM : SelectedBaseVM<ChampBase>, IChampBaseVM<ChampBase>, IChampBaseVM,
+public abstract partial class ChampBaseDestinationBaseVM : SelectedBaseVM<ChampBase>, IChampBaseVM<ChampBase>, IChampBaseVM,
     IMyCompositeVM, IMyComposite, IOuvrable, IIdentifiable, INom, IVueModeleBase<ChampBase>, INotifyPropertyChanged,
     IChampModeleBaseVM<ChampBase>, INomModifiable, IElementArborscentRecherchable, IElementBringIntoView,
     IElementRecherchable, IRecherchable,

@@ -225,7 +225,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         // propagation.
         if (ObjetBinded.InfoExtension.IsLicenceCommerciale)
         {
-            if (JointuresVM.Any(j => !j.IsPropagation))
+            if (JointuresVM.Any(j => !j.IsFiltreJointureGered))
             {
                 return false;
             }
@@ -341,7 +341,7 @@ public partial class ConstructionModeleVM : ConstructionModeleDataFriendsVM, IMo
         // Under a commercial licence, any join that is not a propagation blocks type changes.
         if (ObjetBinded.InfoExtension.IsLicenceCommerciale)
         {
-            if (JointuresVM.Any(j => !j.IsPropagation))
+            if (JointuresVM.Any(j => !j.IsFiltreJointureGered))
             {
                 return false;
             }
