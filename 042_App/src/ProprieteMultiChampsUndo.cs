@@ -38,7 +38,7 @@ internal sealed partial class ProprieteMultiChampsUndo : UndoRedoBase
     {
         if (_isDo)
         {
-            cgo();
+            _proprieteMultiChampsVM.InitialiserProprietes();
         }
     }
 
@@ -46,7 +46,7 @@ internal sealed partial class ProprieteMultiChampsUndo : UndoRedoBase
     {
         if (!_isDo)
         {
-            cgo();
+            _proprieteMultiChampsVM.InitialiserProprietes();
         }
     }
 

@@ -62,18 +62,19 @@ namespace MyKernel.BI.Moteur
 
         private bool IsSQLite => ConnexionEntrepot.ConnexionType.IsSQLite();
 
+        private string TypeSQL(IChampSQL champ) => GetTypeChampBDD(ConnexionEntrepot, champ);
+
         /// <summary>
         /// Le type de la colonne d'un champ : son type personnalisé, sinon celui de son type (agrégé) dans le dialecte de
         /// la connexion ; un texte sans taille a 255 caractères.
         /// </summary>
-        private string TypeSQL(IChampSQL champ)
+        public static string GetTypeChampBDD(ConnexionBaseDeDonnee connexion, IChampSQL champ)
         {
             if (champ.IsTypePersonnalised && !string.IsNullOrWhiteSpace(champ.TypePersonnalised))
             {
                 return champ.TypePersonnalised;
             }
 
-            ConnexionBaseDeDonnee connexion = ConnexionEntrepot;
             switch (champ.TypeAvecAgregation)
             {
                 case EnumChamp.Entier:

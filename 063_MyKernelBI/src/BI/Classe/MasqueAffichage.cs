@@ -15,7 +15,7 @@ namespace MyKernel.BI.BI.Classe
     /// </summary>
     [DebuggerDisplay("MasqueNatif = {MasqueNatif}")]
     [ClasseAutomatized(Cle = "DisplayMask", HasPostCharger = true)]
-    public sealed class MasqueAffichage : ICopyable, IEnregistrable
+    public sealed partial class MasqueAffichage : ICopyable, IEnregistrable
     {
         #region Membres
 

@@ -115,7 +115,7 @@ namespace MyData.RUI.VueModele
                         }
                         else
                         {
-                            var formuleChampGeo = champ.ObjetBinded.FormuleTelbeZa?.EnumererFormulesChamp().FirstOrDefault(p => p.Champ.EstGeoreferencable);
+                            var formuleChampGeo = champ.ObjetBinded.FormuleTelbeZa?.EnumererFormulesChamp().FirstOrDefault(p => p.Champ.ReferentielLocalisation != EnumGeolocalisation.Aucune);
                             if (formuleChampGeo != null && formuleChampGeo.Champ.ReferentielLocalisation != 0)
                             {
                                 geolocalisationAAppliquer = formuleChampGeo.Champ.ReferentielLocalisation;
@@ -318,7 +318,7 @@ namespace MyData.RUI.VueModele
             {
                 return champ.TypePersonnalised;
             }
-            var typePersonnalise = MoteurSQL.GetTypeChampBDD(((ConnexionBaseDeDonnee)connexion).ConnexionType, baseDeDonneeCreer, champ, false, false, purgerApresCalcul);
+            var typePersonnalise = MoteurSQL.GetTypeChampBDD((ConnexionBaseDeDonnee)connexion, champ);
 
             return typePersonnalise;
         }

@@ -234,8 +234,8 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
             var isTraductionSqlPossible = constructionModele.ObjetBinded.IsTraductionSQLPossible(EnumTypeExecution.Sql);
             // SQL is reported only for a primary model where the model and every destination
             // field's formula can be translated to SQL.
-            return constructionModele.ObjetBinded.GetTypeModele() is EnumTypeModele.Primaire
-                && GetChampsDestination().All(p_champ => isTraductionSqlPossible && p_champ.ObjetBinded.TexteFormule.IsFormulePossibleEnTraductionSQL(EnumTypeExecution.Sql));
+            return constructionModele.ObjetBinded.GetTypeModele() is EnumTypeModele.Simple
+                && GetChampsDestination().All(p_champ => isTraductionSqlPossible && p_champ.ObjetBinded.IsCompatibleSQL(EnumTypeExecution.Sql, isTraductionSqlPossible));
         }
     }
 

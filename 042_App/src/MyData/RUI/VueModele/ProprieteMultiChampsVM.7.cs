@@ -250,7 +250,7 @@ namespace MyData.RUI.VueModele
                     // this field. Only SQL models that are not origin tables count as a use.
                     foreach (var itTmp in ItemProjetHelper2.EnumererItems(projetData.Liste).OfType<ItemModeleDataVM>().ToList())
                     {
-                        if(itTmp.ObjetBinded.ModelesUtilised.Where(x => x is ModeleSql and not ModeleTableOrigine).Select(x => x.Identifiant).Contains(modelesConcernantsDs.Identifiant))
+                        if(itTmp.ObjetBinded.ModelesUtilised.Where(x => x.GetTypeModele() == EnumTypeModele.Simple).Select(x => x.Identifiant).Contains(modelesConcernantsDs.Identifiant))
                         {
                             // The using model has to be loaded before its destination fields can
                             // be searched. If loading fails the error is shown and the whole

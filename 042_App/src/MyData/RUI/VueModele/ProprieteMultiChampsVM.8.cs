@@ -270,7 +270,7 @@ namespace MyData.RUI.VueModele
                 {
                     // The city field is taken from the second parameter of the field's own formula
                     // when that parameter is a field reference.
-                    if (inChampDestination.FormuleTelbeZa is Formule3Parametre { ClefNumeroParametre: EnumParametreFormule.Parametre2, Parametre2.Formule: EnumFormule.FormuleChamp } formule3Parametre)
+                    if (inChampDestination.FormuleTelbeZa is Formule3Parametre { Parametre2.Formule: EnumFormule.FormuleChamp } formule3Parametre)
                     {
                         champReferentiel = ((FormuleChamp)formule3Parametre.Parametre2).Champ;
                     }
