@@ -249,8 +249,8 @@ namespace MyPage.RUI.VueModele
 
         public bool IsEnErreurModele
         {
-            // The block's report, or one of its sub-reports, lost its model.
-            get => ObjetBinded.Report is ReportCenter reportCenter && reportCenter.GetReportEtSousReports().OfType<ReportCenter>().Any(x => x.IsEnErreurModele);
+            // The block's report lost its model (a KPI through its main report).
+            get => ObjetBinded.Report is ReportCenter reportCenter && (reportCenter is ReportKPI reportKPI ? reportKPI.ReportPrincipal : reportCenter).IsEnErreurModele;
         }
 
         /// <summary>
@@ -311,17 +311,17 @@ namespace MyPage.RUI.VueModele
                 // unchanged, and the default is black.
                 if (ObjetBinded.Report is ReportKPI report)
                 {
-                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierCouleurTitre().GetCouleur(report.FormatTitre.Couleur), GetConstructionDashboard().Theme.GetNuancierCouleurDeFond().GetCouleur(report.CouleurDeFond)));
+                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierTitre().GetCouleur(report.FormatTitre.Couleur), GetCouleurFondKpi().GetCouleur(report.CouleurDeFond)));
                 }
 
                 if (ObjetBinded.Report is ReportCenter reportCenter)
                 {
-                    return CouleursHelper.ToSolidColorBrush(GetConstructionDashboard().Theme.GetNuancierCouleurTitre().GetCouleur(reportCenter.FormatTitre.Couleur));
+                    return CouleursHelper.ToSolidColorBrush(GetConstructionDashboard().Theme.GetNuancierTitre().GetCouleur(reportCenter.FormatTitre.Couleur));
                 }
 
                 if (ObjetBinded.Report is ReportTexte reportTexte)
                 {
-                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierCouleurTitre().GetCouleur(reportTexte.FormatTitre.Couleur), GetConstructionDashboard().Theme.GetNuancierCouleurDeFond().GetCouleur(reportTexte.CouleurFond)));
+                    return CouleursHelper.ToSolidColorBrush(CouleursHelper.GetCouleurSelonFond(GetConstructionDashboard().Theme.GetNuancierTitre().GetCouleur(reportTexte.FormatTitre.Couleur), GetCouleurFondTexte().GetCouleur(reportTexte.CouleurFond)));
                 }
 
                 return new SolidColorBrush(Colors.Black);
