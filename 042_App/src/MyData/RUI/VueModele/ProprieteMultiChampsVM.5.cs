@@ -280,7 +280,7 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
         {
             // Only fields whose formula can be translated for the builder count toward the shared
             // builder sort; if none qualify, the result is null.
-            var champs = GetChampsDestination().Where(p_champ => p_champ.ObjetBinded.IsFormulePossibleEnTraductionKpi()).ToList();
+            var champs = GetChampsDestination().Where(p_champ => p_champ.ObjetBinded.IsCompatibleSQL(EnumTypeExecution.Report, constructionModele.ObjetBinded.IsTraductionSQLPossible(EnumTypeExecution.Report))).ToList();
 
             var typeTri = champs.Select(p_champ => p_champ.ObjetBinded.TriPourBuilder.TypeTri).Distinct().Count() != 1 ? null : (EnumTri?)champs.First().ObjetBinded.TriPourBuilder.TypeTri;
             return TrisPourBuilder.FirstOrDefault(p_item => p_item.Item == typeTri);

@@ -546,7 +546,9 @@ namespace MyData.RUI.VueModele
         {
             var itemParam = this.SelectedChampUnique;
 
-            constructionModele.gxc(itemParam);
+            // The calculated field's window, on the field as it stands (no creation), in the model's history.
+            var champCalcule = new NewChampCreationUndoRedo(itemParam, constructionModele.GetUndoRedo(), constructionModele, false);
+            WindowManager.ShowWindow(new FormChampCalculed(champCalcule), champCalcule);
         }
 
         private bool CanModifierFormule()
