@@ -8,7 +8,7 @@ using Xunit;
 
 namespace VelmeRex.BI.Tests
 {
-    /// <summary>The Center field (ChampReportCenter), made by the report-field factory: its copy takes the chart-indicator position.</summary>
+    /// <summary>The Center field (ChampReportCenter), made by the report-field factory: its copy takes the chart-indicator position; a text mask on a date takes the date's mask.</summary>
     public class ChampReportCenterTests
     {
         [Fact]
@@ -22,6 +22,19 @@ namespace VelmeRex.BI.Tests
             copie.Copy(champ, new CopyArgs());
 
             Assert.Equal(EnumPositionIndicateurGraphique.Secondaire, copie.PositionIndicateurGraphiqueCenter);
+        }
+
+        [Fact]
+        public void UnMasqueTexteSurUneDatePrendLeMasqueDeLaDate()
+        {
+            ChampReportCenter.InitialiserFabriqueCenter();
+            var champ = FabriqueChampReport.Fabriquer<ChampReportCenter>(EnumCategorieChampReport.ChampReportCenter);
+            champ.Type = MyKernel.BI.BI.MyEnum.EnumChamp.Date;
+            champ.Masque = MyKernel.BI.BI.Classe.FabriqueMasqueAffichage.CreerMasque(MyKernel.BI.BI.Classe.EnumMasqueAffichage.MasqueTexte);
+
+            ReportCenter.AdapterMasqueAffichage(champ);
+
+            Assert.Equal(MyKernel.BI.BI.Classe.EnumMasqueAffichage.MasqueDateCourte, champ.Masque.TypeMasque);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace VelmeRex.BI.Tests
     /// <summary>
     /// A dashboard (Dashboard) and its tabs and blocks: a reader opens it only within its publication window, its owner
     /// (the administrators' group) always, and only the owner edits it; a block exports as its own setting says, by default as the dashboard does; its reports are those of the blocks that hold one, tab by tab,
-    /// then its own conditions; a tab saves its blocks with their place in the grid and their export setting and reads
+    /// then its own conditions; a report's conditions are found through it, and a report without a model puts it in error; a tab saves its blocks with their place in the grid and their export setting and reads
     /// them back; a copy links its reports as the source's are linked.
     /// </summary>
     public class DashboardTests
@@ -63,6 +63,39 @@ namespace VelmeRex.BI.Tests
             var copie = MyKernel.BI.BI.Helper.Cloneur.Cloner(dashboard);
 
             Assert.Equal([copie.Conditions[1]], copie.Conditions[0].GetReportsAssocies());
+        }
+
+        [Fact]
+        public void LesConditionsDUnRapportSontTrouveesParLeTableauDeBord()
+        {
+            var dashboard = Creer();
+            var rapport = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            var condition = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty);
+            var onglet = new Onglet(null, dashboard);
+            onglet.Blocs.Add(Bloc(rapport, 0, 0));
+            dashboard.Onglets.Add(onglet);
+            dashboard.Conditions.Add(condition);
+            condition.AjouterReportAssocie(rapport);
+            condition.TypeReport = MyBuilder.Engine.MyEnum.EnumTypeReport.ListeDeroulante;
+
+            Assert.Equal([(rapport, [condition])], dashboard.GetConditionsOfReport(rapport).Select(x => (x.Item1, x.Item2.ToArray())));
+            Dashboard.RetirerReportAssocies(dashboard.GetConditionsOfReport(condition));
+            Assert.Empty(condition.GetReportsAssocies());
+            Assert.Empty(dashboard.GetConditionsOfReport(rapport));
+        }
+
+        [Fact]
+        public void UnRapportSansModeleMetLeTableauDeBordEnErreur()
+        {
+            var dashboard = Creer();
+            var onglet = new Onglet(null, dashboard);
+            onglet.Blocs.AddRange([Bloc(null, 0, 0), Bloc(FabriqueReportAndCo.Fabriquer<ReportTexte>(EnumCategorieReport.ReportTexte, null, string.Empty), 0, 1)]);
+            dashboard.Onglets.Add(onglet);
+            Assert.False(dashboard.IsEnErreurModele);
+            var bloc = Bloc(FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty), 1, 0);
+            onglet.Blocs.Add(bloc);
+            Assert.True(bloc.IsEnErreurModele);
+            Assert.True(dashboard.IsEnErreurModele);
         }
 
         [Fact]
