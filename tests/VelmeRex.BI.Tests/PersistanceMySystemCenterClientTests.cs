@@ -1,11 +1,13 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Classe;
 using MyKernel.BI.Persistance.Classe;
 using MyKernel.BI.Persistance.Fabrique;
 using MyKernel.BI.Persistance.MyEnum;
+using MyKernel.BI.Securite.Classe;
 using VelmeRex.BI.Classe;
 using VelmeRex.BI.Classe.Theme;
 using VelmeRex.BI.Persistance.Classe;
@@ -42,6 +44,24 @@ namespace VelmeRex.BI.Tests
             var relu = client.GetGroupePersistantDicoDashboard(dashboard);
             Assert.True(relu.IsOperationReussie, relu.MessageErreur);
             Assert.NotNull(relu.Retour);
+        }
+
+        [Fact]
+        public async Task AutorisationRefuseeSansRoleSurLeProjet()
+        {
+            var configuration = new ConfigurationMySystemLocal(_dossier, EnumProduit.Center) { StockageMySystem = EnumStockageMySystem.Dossier };
+            FabriquePersistanceMySystemClient.Add(EnumProduit.Center, PersistanceMySystemCenterClient.InstancierLectureEcriture);
+            using var initialisation = FabriquePersistanceMySystemClient.FabriquerEtInitialiser(null, configuration, EnumProduit.Center, "admin", "Ventes");
+            var client = (PersistanceMySystemCenterClient)initialisation.Retour;
+            var projet = new ProjetPage(EnumProduit.Center);
+            var lecteur = new Utilisateur(projet, projet.GestionUtilisateurs, "lecteur") { IsCenterVisualisation = true };
+            var autre = new Utilisateur(projet, projet.GestionUtilisateurs, "autre");
+            projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(lecteur);
+            projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(autre);
+
+            Assert.Same(lecteur, (await client.GetAuthorizationAsync(lecteur, EnumRole.LectureProjet, EnumRole.EcritureProjet)).Retour);
+            Assert.False((await client.GetAuthorizationAsync(lecteur, EnumRole.EcritureProjet)).IsOperationReussie);
+            Assert.False((await client.GetAuthorizationAsync(autre, EnumRole.LectureProjet, EnumRole.EcritureProjet)).IsOperationReussie);
         }
     }
 }

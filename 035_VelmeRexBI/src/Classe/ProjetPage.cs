@@ -19,7 +19,7 @@ namespace VelmeRex.BI.Classe
   /// palettes must be loaded before the theme.
   /// </summary>
   [ClasseAutomatized(Cle = "Project", HasPostCharger = true)]
-  public class ProjetPage : MyKernel.BI.BI.Classe.Projet, IGenerateurIdentifiant<DashboardBase>, ICopyable, IEnregistrable
+  public partial class ProjetPage : MyKernel.BI.BI.Classe.Projet, IGenerateurIdentifiant<DashboardBase>, ICopyable, IEnregistrable
   {
     private readonly List<DashboardBase> _Dashboards = new List<DashboardBase>();
     private PalettesManager _PalettesManager;

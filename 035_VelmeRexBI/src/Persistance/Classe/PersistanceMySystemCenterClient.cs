@@ -21,7 +21,7 @@ namespace VelmeRex.BI.Persistance.Classe;
 /// Dashboard and palette persistence on top of the read client, working either against local files
 /// or a server.
 /// </summary>
-public sealed class PersistanceMySystemCenterClient : PersistanceMySystemClientLecture, IPersistanceMySystemDashboard
+public sealed partial class PersistanceMySystemCenterClient : PersistanceMySystemClientLecture, IPersistanceMySystemDashboard
 {
     private PersistanceMySystemCenterClient(IServicePersistanceMySystemCallBack callback, ConfigurationMySystemBase configuration, Jeton jeton) :
         base(callback, configuration, jeton, false)

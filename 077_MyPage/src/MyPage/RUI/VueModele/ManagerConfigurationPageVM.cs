@@ -55,7 +55,9 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
     /// <inheritdoc />
     protected override IAuthentificationPersistanceMySystemCallback CreerProjetDC(SourceProjetClient source, Projet projet)
     {
-        return new ProjetPageDC(cpm, (ProjetPage) projet, source, cpm.Rafraichir);
+        ProjetPage projetPage = (ProjetPage) projet;
+        projetPage.SetServeur(source.Configuration);
+        return new ProjetPageDC(cpm, projetPage, source, cpm.Rafraichir);
     }
 
     /// <inheritdoc />
@@ -89,7 +91,7 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
         LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
         (bool isLicenceNecessaire, InfosCenterDTO infosLicence) = AsyncHelper.CallAndWait(() => persistanceMySystemCenterClient.GetInfosServeurAsync()).Retour;
         ServeurProjet serveur = sourceProjet.Serveur;
-        RetourAvecErreur<string> retourAccessTokenRefresh = AsyncHelper.CallAndWait(() => GetTokenIsNeeded(serveur, infosLicence, projetPage.Uri));
+        RetourAvecErreur<string> retourAccessTokenRefresh = AsyncHelper.CallAndWait(() => GetTokenIsNeeded(serveur.ConfigurationServeur, infosLicence, projetPage.Uri));
         if (retourAccessTokenRefresh.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(retourAccessTokenRefresh);
