@@ -43,4 +43,9 @@ internal sealed partial class DefaultDestinationUndo : UndoRedoBase
   {
     return string.Empty;
   }
+
+  /// <summary>
+  /// Un champ garde sa destination par défaut tant qu'aucun nom SQL ne remplace son nom.
+  /// </summary>
+  private static bool IsDestinationParDefaut(ChampDestinationVM champ) => string.IsNullOrEmpty(champ.NomSQL);
 }

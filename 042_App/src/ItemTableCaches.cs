@@ -5,26 +5,29 @@ using MyException.FW.Classe;
 using MyException.FW.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Service.Requeteur;
-using MyPersistance.FW.Persistance.Classe;
 
 /// <summary>
-/// The tables that each database of a connection holds, read again from the databases through the project's server
-/// into the connection's list of table names; a database that can't be read ends the reading with its error.
+/// The tables that a connection's databases list, read from the databases and kept on each database (NomTables), where
+/// the data explorer and the tables pickers read them.
 /// </summary>
 internal static class ItemTableCaches
 {
-    internal static IRetourAvecErreur ChargerCache(ConnexionBaseDeDonnee connexion, ConfigurationServeur configuration, bool isAvecTablesSysteme)
+    /// <summary>
+    /// Reads the tables of the connection's first database, or of all of them, through the server; a database whose
+    /// tables cannot be read stops the refresh with its error, the databases read before it keeping their new list.
+    /// </summary>
+    internal static IRetourAvecErreur RetournerTablesDeLaConnexion(ConnexionBaseDeDonnee connexion, ConfigurationServeur configuration, bool isRecupererSurToutesLesBases)
     {
-        using RequeteurClientSQL requeteur = new RequeteurClientSQL(configuration);
-        foreach (BaseDeDonnee baseDeDonnee in connexion.BaseDeDonnees)
+        using RequeteurClientSQL requeteur = new RequeteurClientSQL(configuration, connexion.TimeOut);
+        foreach (BaseDeDonnee baseDeDonnee in isRecupererSurToutesLesBases ? connexion.BaseDeDonnees : connexion.BaseDeDonnees.Take(1))
         {
-            RetourAvecErreur<List<MetaTable>> tables = requeteur.GetMetaTables(connexion, baseDeDonnee, true, isAvecTablesSysteme);
-            if (!tables.IsOperationReussie)
+            RetourAvecErreur<List<MetaTable>> retour = requeteur.GetMetaTables(connexion, baseDeDonnee, true, false);
+            if (!retour.IsOperationReussie)
             {
-                return tables;
+                return retour;
             }
             baseDeDonnee.NomTables.Clear();
-            baseDeDonnee.NomTables.AddRange(tables.Retour.Select(table => new ItemTable(table.Nom, table.Schema, false)));
+            baseDeDonnee.NomTables.AddRange(retour.Retour.Select(table => new ItemTable(table.Nom, table.Schema, false)));
         }
         return RetourAvecErreur.OperationReussie;
     }

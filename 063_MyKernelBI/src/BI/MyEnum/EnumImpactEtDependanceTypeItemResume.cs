@@ -17,6 +17,10 @@ namespace MyKernel.BI.BI.MyEnum
         ImpactFiltres,
         ImpactJointures,
         ImpactProprietaires,
-        ImpactLecteurs
+        ImpactLecteurs,
+        ModelesDescendantDirecte,
+        ModelesDescendantEffets,
+        FichierExterneGenere
+
     }
 }

@@ -13,6 +13,7 @@ using GalroVik.FW.MyEnum;
 using MyIdentity.BI;
 using MyIdentity.BI.DTO;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.Helper;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Service.Persistance.Interface;
@@ -54,7 +55,9 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
     /// <inheritdoc />
     protected override IAuthentificationPersistanceMySystemCallback CreerProjetDC(SourceProjetClient source, Projet projet)
     {
-        return new ProjetPageDC(cpm, (ProjetPage) projet, source, cpm.Rafraichir);
+        ProjetPage projetPage = (ProjetPage) projet;
+        projetPage.SetServeur(source.Configuration);
+        return new ProjetPageDC(cpm, projetPage, source, cpm.Rafraichir);
     }
 
     /// <inheritdoc />
@@ -88,7 +91,7 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
         LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
         (bool isLicenceNecessaire, InfosCenterDTO infosLicence) = AsyncHelper.CallAndWait(() => persistanceMySystemCenterClient.GetInfosServeurAsync()).Retour;
         ServeurProjet serveur = sourceProjet.Serveur;
-        RetourAvecErreur<string> retourAccessTokenRefresh = AsyncHelper.CallAndWait(() => GetTokenIsNeeded(serveur, infosLicence, projetPage.Uri));
+        RetourAvecErreur<string> retourAccessTokenRefresh = AsyncHelper.CallAndWait(() => GetTokenIsNeeded(serveur.ConfigurationServeur, infosLicence, projetPage.Uri));
         if (retourAccessTokenRefresh.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(retourAccessTokenRefresh);
@@ -173,6 +176,56 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
     {
         cpm.EtatVisualisation = EnumEtatVisualisationGeneral.VueAccueilSelectionProvider;
     }
+
+    #region Ligne de commande
+
+    /// <summary>
+    /// Reloads the configured servers and their projects (the "open" command line's server is looked for in them).
+    /// </summary>
+    internal IRetourAvecErreur ChargerServeursProjets()
+    {
+        IRetourAvecErreur retour = ManagerConfigurationProjet.ChargerServeurs();
+        if (retour.IsOperationReussie)
+        {
+            RemplirServeursProjets();
+        }
+
+        return retour;
+    }
+
+    /// <summary>
+    /// The project that an "open" command line names, on the server that it names; an account id of -1 (none given)
+    /// takes the server's first account.
+    /// </summary>
+    internal SourceProjetClientVM? GetSourceProjetVMToOpenByIdCompte(string projet, string serveur, int idCompte)
+    {
+        return ServeursProjets.Where(s => s.NomServeur == serveur && (idCompte == -1 || s.ObjetBinded.Compte.Id == idCompte))
+                              .SelectMany(s => s.Projets)
+                              .FirstOrDefault(p => p.ObjetBinded.Nom == projet);
+    }
+
+    /// <summary>
+    /// Asks the server for the projects that it serves now, saves them with the servers and shows them again.
+    /// </summary>
+    internal async Task ActualiserServeurProjet(ServeurProjetVM serveurProjetVM)
+    {
+        ServeurProjet serveur = serveurProjetVM.ObjetBinded;
+        IRetourAvecErreur retour = await Task.Run(() => ServeurProjetHelper.Load(serveur.SourceProjets, serveur.ConfigurationServeur));
+        if (retour.IsOperationReussie)
+        {
+            retour = ManagerConfigurationProjet.EnregistrerServeursProjets();
+        }
+
+        if (!retour.IsOperationReussie)
+        {
+            Prompt.ShowRetourAvecErreur(retour);
+            return;
+        }
+
+        RemplirServeursProjets();
+    }
+
+    #endregion
 
     #endregion
 }

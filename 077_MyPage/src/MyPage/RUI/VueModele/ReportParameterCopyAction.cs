@@ -32,7 +32,8 @@ namespace MyPage.RUI.VueModele
             // fields and filters replace it instead of adding to it.
             var colonneBackup = _Destination.ListeChampsCellules;
             AddSousAction(new ViderListeChamp(_Destination, colonneBackup, true, true));
-            _Destination.SelectedComplementModeleVM.ChampsCalculed.ForEach(_ => AddSousAction(new ViderListeChamp(_Destination, _.ListeChampsComportement, false)));
+            // The calculated fields that set the KPI's formatting, its thresholds, are emptied with the cells.
+            new[] { _Destination.SeuilBas, _Destination.SeuilHaut }.ForEach(_ => AddSousAction(new ViderListeChamp(_Destination, _, false)));
             _Origine.ListeChampsCellules.ForEach(_ => AddSousAction(new AjouterChampReport(_, _Origine, _Destination) { AjouterChampPreference = false }));
 
             // These two assignments run at construction, outside the undo stack, so undoing the
@@ -41,8 +42,8 @@ namespace MyPage.RUI.VueModele
             _Destination.SelectedModelePubliedVM = _Origine.SelectedModelePubliedVM;
             AddSousAction(new SupprimerToutFiltre(_Destination.FiltreHavingBuilder.FiltreGroupe, _Destination));
             AddSousAction(new SupprimerToutFiltre(_Destination.FiltreWhereBuilder.FiltreGroupe, _Destination));
-            _Origine.FiltreHavingBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase(_, _Origine.FiltreHavingBuilder.FiltreGroupe)));
-            _Origine.FiltreWhereBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase((IFiltreBaseVM<FiltreBase>)FiltreHelper.Cloner(_, TypeListeRemplie.FiltreWhereBuilder), _Destination.FiltreWhereBuilder.FiltreGroupe)));
+            _Origine.FiltreHavingBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase(_Destination.FiltreHavingBuilder.FiltreGroupe.Liste.Convertir(MyKernel.BI.BI.Helper.Cloneur.Cloner(_.ObjetBinded)), _Destination.FiltreHavingBuilder.FiltreGroupe)));
+            _Origine.FiltreWhereBuilder.FiltreGroupe.Liste.ForEach(_ => AddSousAction(new AjouterFiltreBase(_Destination.FiltreWhereBuilder.FiltreGroupe.Liste.Convertir(MyKernel.BI.BI.Helper.Cloneur.Cloner(_.ObjetBinded)), _Destination.FiltreWhereBuilder.FiltreGroupe)));
         }
 
 
