@@ -12,10 +12,6 @@ partial class ModelesPropertyAction
     private static bool IsTablePresente(List<ItemTable> itemTables, TableVM tableVM) =>
         itemTables.Any(itemTable => string.Equals(itemTable.Nom, tableVM.ObjetBinded.Nom, StringComparison.OrdinalIgnoreCase));
 
-    /// <summary>A database signed in through OAuth2 (a CData database) that holds no token: its sign-in failed.</summary>
-    private static bool IsEchecAuthentification(BaseDeDonnee baseDeDonnee) =>
-        baseDeDonnee is BaseDeDonneeCDataBase cdata && cdata.IsOAuth2 && (cdata.TokenOAuth == null || cdata.TokenOAuth.IsVide());
-
     /// <summary>A table of the reloaded source that the model doesn't hold yet.</summary>
     private static bool IsNouvelleTable(ItemModeleDataVM itemModeleDataVM, ItemTable itemTable) =>
         !itemModeleDataVM.ObjetBinded.Tables.Any(table => string.Equals(table.Nom, itemTable.Nom, StringComparison.OrdinalIgnoreCase));

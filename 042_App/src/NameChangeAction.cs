@@ -37,7 +37,7 @@ internal sealed partial class NameChangeAction : UpdatableValueAction<string>
     protected override void InternalDo()
     {
         // The helper is called with the value being replaced before the base applies the new name.
-        this.akw(this._OldValue);
+        this.RetenirChampsDestination(this._OldValue);
 
         // The base applies the new value only after that helper call, so the order of the two
         // steps matters.
@@ -51,7 +51,7 @@ internal sealed partial class NameChangeAction : UpdatableValueAction<string>
     {
         // The helper runs again with no argument once the rename is done, before the base
         // post-processing.
-        this.akw();
+        this.ActualiserChampsDestination();
 
         base.InternalPostDo();
     }
@@ -63,7 +63,7 @@ internal sealed partial class NameChangeAction : UpdatableValueAction<string>
     {
         // Undo mirrors Do: the helper receives the name being removed before the base restores the
         // old one.
-        this.akw(this._NewValue);
+        this.RetenirChampsDestination(this._NewValue);
 
         base.InternalUnDo();
     }
@@ -74,7 +74,7 @@ internal sealed partial class NameChangeAction : UpdatableValueAction<string>
     protected override void InternalPostUnDo()
     {
         // Same post-processing as after Do, so both directions end in the same state.
-        this.akw();
+        this.ActualiserChampsDestination();
 
         base.InternalPostUnDo();
     }
