@@ -15,6 +15,10 @@ namespace MyKernel.BI.BI.MyEnum
         MultiCube,
         Rpc,
         WebServiceClient,
-        WebServiceProvider
+        WebServiceProvider,
+        /// <summary>
+        /// A model whose rows are typed in by its users, with no source tables to read fields from.
+        /// </summary>
+        Saisie
     }
 }

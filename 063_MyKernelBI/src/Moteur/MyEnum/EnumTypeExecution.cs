@@ -61,5 +61,9 @@ namespace MyKernel.BI.Moteur.MyEnum
         /// A calculated field's formula rewritten in a form (its type changed in the mask editor).
         /// </summary>
         Formulaire,
+        /// <summary>
+        /// A consolidated model's field formula, read into the consolidation's single optimised query.
+        /// </summary>
+        QueryOptimise,
     }
 }

@@ -20,4 +20,8 @@ public enum EnumThemeFormule
     ZonesDuClasseur,
     Correspondances,
     Geographie,
+    /// <summary>
+    /// The functions that look a value up in another model's rows.
+    /// </summary>
+    Recherche,
 }
