@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using MyBuilder.BI.BI.Classe;
 using MyBuilder.Engine.MyEnum;
 
 namespace VelmeRex.BI.Classe
@@ -14,10 +15,14 @@ namespace VelmeRex.BI.Classe
         /// Each filtered report paired with the conditions that hold it: the report or one of its sub-reports with the
         /// dashboard's conditions that filter it, and, when the report is itself a condition, each report it filters
         /// with it. AjouterReportAssocies puts the pairs back, RetirerReportAssocies cuts them; the pairs are read at
-        /// once, so that the links can change while they are gone through.
+        /// once, so that the links can change while they are gone through. A block's text takes part in none.
         /// </summary>
-        public IEnumerable<(ReportCenter, IReadOnlyList<ReportCenter>)> GetConditionsOfReport(ReportCenter reportCenter)
+        public IEnumerable<(ReportCenter, IReadOnlyList<ReportCenter>)> GetConditionsOfReport(ReportBase report)
         {
+            if (report is not ReportCenter reportCenter)
+            {
+                return [];
+            }
             List<ReportCenter> conditions = EnumererReportsEtConditions().Where(x => x.TypeReport.IsCondition()).ToList();
             List<(ReportCenter, IReadOnlyList<ReportCenter>)> liens = reportCenter.GetReportEtSousReports().OfType<ReportCenter>()
                 .Select(r => (r, (IReadOnlyList<ReportCenter>)conditions.Where(c => c != r && c.IsReportAssocie(r)).ToList()))

@@ -82,6 +82,7 @@ namespace VelmeRex.BI.Tests
             Dashboard.RetirerReportAssocies(dashboard.GetConditionsOfReport(condition));
             Assert.Empty(condition.GetReportsAssocies());
             Assert.Empty(dashboard.GetConditionsOfReport(rapport));
+            Assert.Empty(dashboard.GetConditionsOfReport(FabriqueReportAndCo.Fabriquer<ReportTexte>(EnumCategorieReport.ReportTexte, null, string.Empty)));
         }
 
         [Fact]
