@@ -163,15 +163,16 @@ namespace MyData.RUI.VueModele
         }
 
         /// <summary>
-        /// Calls kep on every model in the tree. Each model's own state reset is done by that
-        /// method.
+        /// Resets the loading of every model in the tree, so the project's loading reads each
+        /// again.
         /// </summary>
         private void ReinitialiserChargementModelesDatawarehouse()
         {
             GalroVik.FW.Diagnostics.ConsoleHelper.WriteLine("ReinitialiserChargementModelesDatawarehouse");
             foreach (ItemModeleDataVM item in ItemProjetHelper2.cxp(Liste).OfType<ItemModeleDataVM>())
             {
-                item.kep();
+                item.ReinitialiserChargement();
+
             }
             GalroVik.FW.Diagnostics.ConsoleHelper.WriteLine("FIN ReinitialiserChargementModelesDatawarehouse");
         }
@@ -262,12 +263,13 @@ namespace MyData.RUI.VueModele
             // The second argument is passed as false.
             MyException.FW.Interface.IRetourAvecErreur ret = this.GetSourceProjetClient().ChargerModeleEtConnexion(e.ObjetBinded, false);
 
-            // On failure the failing result is returned unchanged. The Inside settings are not
-            // reapplied and the icon is not refreshed.
+            // On failure the failing result is returned as a loading error. The Inside settings
+            // are not reapplied and the icon is not refreshed.
             if (!ret.IsOperationReussie)
             {
-                return ret;
+                return new RetourAvecErreurModeleLoading(ret);
             }
+
 
             e.ObjetBinded.InfoExtension.SetProprietesInside(isin, cleagrandi, nomagrandi);
             // The icon refresh goes through the UI dispatcher at ContextIdle priority, because

@@ -249,8 +249,8 @@ namespace MyPage.RUI.VueModele
 
         public bool IsEnErreurModele
         {
-            // The block's report, or one of its sub-reports, lost its model.
-            get => ObjetBinded.Report is ReportCenter reportCenter && reportCenter.GetReportEtSousReports().OfType<ReportCenter>().Any(x => x.IsEnErreurModele);
+            // The block's report lost its model (a KPI through its main report).
+            get => ObjetBinded.Report is ReportCenter reportCenter && (reportCenter is ReportKPI reportKPI ? reportKPI.ReportPrincipal : reportCenter).IsEnErreurModele;
         }
 
         /// <summary>
