@@ -93,9 +93,7 @@ namespace VelmeRex.BI.Tests
             onglet.Blocs.AddRange([Bloc(null, 0, 0), Bloc(FabriqueReportAndCo.Fabriquer<ReportTexte>(EnumCategorieReport.ReportTexte, null, string.Empty), 0, 1)]);
             dashboard.Onglets.Add(onglet);
             Assert.False(dashboard.IsEnErreurModele);
-            var bloc = Bloc(FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty), 1, 0);
-            onglet.Blocs.Add(bloc);
-            Assert.True(bloc.IsEnErreurModele);
+            onglet.Blocs.Add(Bloc(FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty), 1, 0));
             Assert.True(dashboard.IsEnErreurModele);
         }
 

@@ -26,7 +26,7 @@ namespace VelmeRex.BI.Classe
           HasPostCharger = true,
           HasPostCopy = true,
           HasPostEnregistrer = true)]
-    public sealed partial class Bloc : ICopyable, IEnregistrable
+    public sealed class Bloc : ICopyable, IEnregistrable
     {
         #region Constante
 
