@@ -82,7 +82,7 @@ namespace VelmeRex.BI.Tests
             Dashboard.RetirerReportAssocies(dashboard.GetConditionsOfReport(condition));
             Assert.Empty(condition.GetReportsAssocies());
             Assert.Empty(dashboard.GetConditionsOfReport(rapport));
-            Assert.Empty(dashboard.GetConditionsOfReport(FabriqueReportAndCo.Fabriquer<ReportTexte>(EnumCategorieReport.ReportTexte, null, string.Empty)));
+            Assert.Empty(dashboard.GetConditionsOfReport((ReportBase)FabriqueReportAndCo.Fabriquer<ReportTexte>(EnumCategorieReport.ReportTexte, null, string.Empty)));
         }
 
         [Fact]
@@ -93,7 +93,9 @@ namespace VelmeRex.BI.Tests
             onglet.Blocs.AddRange([Bloc(null, 0, 0), Bloc(FabriqueReportAndCo.Fabriquer<ReportTexte>(EnumCategorieReport.ReportTexte, null, string.Empty), 0, 1)]);
             dashboard.Onglets.Add(onglet);
             Assert.False(dashboard.IsEnErreurModele);
-            onglet.Blocs.Add(Bloc(FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty), 1, 0));
+            var bloc = Bloc(FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, null, string.Empty), 1, 0);
+            onglet.Blocs.Add(bloc);
+            Assert.True(bloc.IsEnErreurModele);
             Assert.True(dashboard.IsEnErreurModele);
         }
 
