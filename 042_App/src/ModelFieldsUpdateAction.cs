@@ -38,9 +38,8 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
             itemModeleVM.IsModified = true;
 
             var listTableVMAChanger = new List<ChampBaseTableBaseVM>();
-            var modeleCached = constructionModeleVM.GetItemsSource();
-            // Only tables flagged for import display are searched for linked fields.
-            var listModelAffected = modeleCached.Where(p => p.AfficherModelePourImport).ToList();
+            // Only the warehouse tables that read the model are searched for linked fields.
+            var listModelAffected = constructionModeleVM.GetTableVMs().Where(p => p.ObjetBinded is TableDW tableDW && tableDW.ModeleSource == modele).ToList();
 
             #region "TrouverTablePourModeleDataSilver"
 
@@ -48,7 +47,7 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
             {
                 foreach (TableVM tableVM in listModelAffected)
                 {
-                    var champVM2 = ChampTableFilters.CreateChampVM(tableVM.Champs, true).OfType<ChampTableVM>().FirstOrDefault(p => p.ObjetBinded.LienSource == champ);
+                    var champVM2 = ChampTableFilters.CreateChampVM(tableVM.Champs, true).OfType<ChampTableVM>().FirstOrDefault(p => p.ObjetBinded.NomSQL == champ.NomSQL);
                     if (champVM2 != null)
                         listTableVMAChanger.Add(champVM2);
                 }
@@ -57,16 +56,16 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
             {
                 foreach (TableVM tableVM in listModelAffected)
                 {
-                    var listChampGroupe = ChampTableFilters.CreateChampVM(tableVM.Champs, true).OfType<ChampGroupeTableVM>().Where(p => p.ObjetBinded.LienSource == champGroupe).ToList();
+                    var listChampGroupe = ChampTableFilters.CreateChampVM(tableVM.Champs, false).OfType<ChampGroupeTableVM>().Where(p => p.ObjetBinded.Nom == champGroupe.Nom).ToList();
                     // A grouped field that is linked once is taken directly. With several links,
-                    // only the one whose measure index matches the group's destination index is
-                    // kept.
+                    // only the one whose place among the table's groups matches the group's place
+                    // among the destination groups is kept.
                     if (listChampGroupe.Count == 1)
                         listTableVMAChanger.Add(listChampGroupe[0]);
                     else
                     {
                         var indexChampDestination = FindIndexDestination(champGroupe, modele.ChampDestinations);
-                        var champgroupeTableChampDestination = listChampGroupe.FirstOrDefault(p => p.ObjetBinded.MesureBase.Index == indexChampDestination);
+                        var champgroupeTableChampDestination = listChampGroupe.FirstOrDefault(p => FindIndexDestination(p.ObjetBinded, tableVM.ObjetBinded.Champs) == indexChampDestination);
                         if (champgroupeTableChampDestination != null)
                             listTableVMAChanger.Add(champgroupeTableChampDestination);
                     }
@@ -90,7 +89,7 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
             #region "Changer format"
 
             // Joins and virtual links that use any changed field get their own action.
-            var listJointure = itemModeleVM.GetConstructionModele().Jointures.Concat(itemModeleVM.GetConstructionModele().LiensVirtuels).Where(p => listChampsAChanger.Intersect(p.ObjetBinded.GetChampsFromStructure()).Any()).ToList();
+            var listJointure = itemModeleVM.GetConstructionModele().Jointures.Concat(itemModeleVM.GetConstructionModele().LiensVirtuels).Where(p => listChampsAChanger.Intersect(p.ObjetBinded.GetAllChamps().OfType<Champ>()).Any()).ToList();
             foreach (var jointureTableVM in listJointure)
             {
                 AddSousAction(new JointureLinkAction(jointureTableVM, itemModeleVM.GetConstructionModele()));
@@ -104,7 +103,7 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
             {
                 // Only the first destination field that points at each changed field is queued for
                 // deletion.
-                var firstChampDestinationVM = itemModeleVM.GetConstructionModele().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.LienSource == champ2).FirstOrDefault();
+                var firstChampDestinationVM = itemModeleVM.GetConstructionModele().ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(p => p.ObjetBinded.ChampSource == champ2).FirstOrDefault();
                 if (firstChampDestinationVM != null)
                     listChampDestinations.Add(firstChampDestinationVM);
 

@@ -80,7 +80,7 @@ internal partial class SupprimerChampsDestination : UndoRedoBase
 		{
 			// Formulas that use the deleted field drop their transformation before the transformed
 			// list is rebuilt.
-			_ModeleVM.ItemModeleDataVM.RetournerJeuEffectifOperationsDC().MajChampsFormules(_ModeleVM.ItemModeleDataVM, champ.ObjetBinded, EnumActionDeMiseAJour.EnleverTransformation);
+			_ModeleVM.ProjetDataDC.MiseAJourManagerVM.MiseAJourDuModeleParComposant(_ModeleVM.ItemModeleDataVM, champ.ObjetBinded, EnumActionDeMiseAJour.EnleverTransformation);
 			if (_ModeleVM.ChampsTransformed.Contains(champ))
 			{
 				_ModeleVM.ChampsTransformed.Remove(champ);
@@ -105,10 +105,10 @@ internal partial class SupprimerChampsDestination : UndoRedoBase
 	protected override void InternalPostUnDo()
 	{
 		base.InternalPostUnDo();
-		// Only fields that carry a transformation algorithm go back into the transformed list,
-		// without duplicates.
+		// Only transformed (calculated) fields go back into the transformed list, without
+		// duplicates.
 		foreach (var champ in _ListChampsVM.OfType<ChampDestinationVM>().Where(
-			         p => p.ObjetBinded.AlgoTransformation != null)
+			         ChampDestinationFilter.Instance.EstChampTransforme)
 		)
 		{
 			if (!_ModeleVM.ChampsTransformed.Contains(champ))
@@ -121,7 +121,7 @@ internal partial class SupprimerChampsDestination : UndoRedoBase
 
 		foreach (var champ in _ListChampsVM.OfType<ChampDestinationVM>())
 		{
-			_ModeleVM.ItemModeleDataVM.RetournerJeuEffectifOperationsDC().MajChampsFormules(_ModeleVM.ItemModeleDataVM, champ.ObjetBinded, EnumActionDeMiseAJour.Ajout);
+			_ModeleVM.ProjetDataDC.MiseAJourManagerVM.MiseAJourDuModeleParComposant(_ModeleVM.ItemModeleDataVM, champ.ObjetBinded, EnumActionDeMiseAJour.Ajout);
 		}
 
 		MajChampsFormulesRecursif();

@@ -13,5 +13,8 @@ public enum EnumTypeComposeChampVM
     DateHeure,
     Localisation,
     Booleen,
-    Segment
+    Segment,
+    // a dimension's composed kinds, whose choice row shows on the dimension (042 ComposeTypeVisibilityConverter)
+    Standard,
+    Dimension
 }
