@@ -62,6 +62,15 @@ internal partial class DestinationConstructionVM : ConstructionModeleVM
 		}
 		return chmDestination;
 	}
+
+	/// <summary>
+	/// The REST source's settings changed: the rows read with the former ones are dropped and the editor is shown again.
+	/// </summary>
+	internal void ActualiserDestination()
+	{
+		_tableCache.Clear();
+		Actualiser(true);
+	}
 	#endregion
 
 }

@@ -35,8 +35,8 @@ internal sealed class ModifierTailleChampAction : ModifierProprieteChampBase<int
 
         (_Champ as ChampDestinationVM)
           ?.ConstructionModeleDataVM
-          .GetFicheDestinationDWVM()
-          ?.UpdateProprietesModele(true);
+          .ProprieteMultiChamps
+          .InitialiserProprietes();
     }
 
     protected override int GetPropriete()

@@ -31,14 +31,12 @@ internal class RedimensionnerTable : UndoRedoBase
         // filter-transformation dependency; an unchanged dimension triggers neither.
         if (_Model.ObjetBinded.Hauteur != _HauteurApres)
         {
-            _Model.ObjetBinded.Hauteur = _HauteurApres;
-            _Model.JeuEffectifOperationsDC_UpdateImplicite();
+            _Model.Hauteur = _HauteurApres;
         }
 
         if (_Model.ObjetBinded.Largeur != _LargeurApres)
         {
-            _Model.ObjetBinded.Largeur = _LargeurApres;
-            _Model.JeuEffectifOperationsDC_DependanceTransfoFiltre();
+            _Model.Largeur = _LargeurApres;
         }
     }
 
@@ -46,14 +44,12 @@ internal class RedimensionnerTable : UndoRedoBase
     {
         if (_Model.ObjetBinded.Hauteur != _HauteurAvant)
         {
-            _Model.ObjetBinded.Hauteur = _HauteurAvant;
-            _Model.JeuEffectifOperationsDC_UpdateImplicite();
+            _Model.Hauteur = _HauteurAvant;
         }
 
         if (_Model.ObjetBinded.Largeur != _LargeurAvant)
         {
-            _Model.ObjetBinded.Largeur = _LargeurAvant;
-            _Model.JeuEffectifOperationsDC_DependanceTransfoFiltre();
+            _Model.Largeur = _LargeurAvant;
         }
     }
 

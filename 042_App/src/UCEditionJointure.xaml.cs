@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Linq.Expressions;
 using MyCore.FW.Helper;
 using MyData.RUI.VueModele;
@@ -341,15 +342,15 @@ internal sealed partial class JointureEditVM : MyKernel.RUI.VueModele.ProprieteV
         if (getModele1 && getModele2)
         {
             // If both fields need it, they are checked in a single call, so the user answers once.
-            continuer = this.amt(new MyData.RUI.VueModele.ChampTableVM[] { this._Jointure.Champ1, this._Jointure.Champ2 });
+            continuer = this.NommerIndex(new MyData.RUI.VueModele.ChampTableVM[] { this._Jointure.Champ1, this._Jointure.Champ2 });
         }
         else if (getModele1)
         {
-            continuer = this.amt(new MyData.RUI.VueModele.ChampTableVM[] { this._Jointure.Champ1 });
+            continuer = this.NommerIndex(new MyData.RUI.VueModele.ChampTableVM[] { this._Jointure.Champ1 });
         }
         else if (getModele2)
         {
-            continuer = this.amt(new MyData.RUI.VueModele.ChampTableVM[] { this._Jointure.Champ2 });
+            continuer = this.NommerIndex(new MyData.RUI.VueModele.ChampTableVM[] { this._Jointure.Champ2 });
         }
 
         // If the confirmation declines, the dialog stays open and no change is made.
@@ -363,6 +364,23 @@ internal sealed partial class JointureEditVM : MyKernel.RUI.VueModele.ProprieteV
     /// Créer le l'UndoRedo pour la création.
     /// </summary>
     /// <returns>Undo redo créé.</returns>
+    /// <summary>
+    /// Each field that becomes a plain index without an index name gets a name unique in the project, through the
+    /// changes that the join's index step applies with it.
+    /// </summary>
+    private bool NommerIndex(MyData.RUI.VueModele.ChampTableVM[] champs)
+    {
+        var nomsIndex = this._ProjetDataDC.ObjetBinded.RecuperNomsIndexProjet().ToList();
+        this.ChangerProp ??= new System.Collections.Generic.List<MyKernel.RUI.UndoRedo.UndoRedoBase>();
+        foreach (var champ in champs.Where(champ => string.IsNullOrEmpty(champ.NomIndex)))
+        {
+            var nomIndex = MyKernel.BI.BI.Helper.ChampHelper.GetNomIndex(this._ProjetDataDC.ObjetBinded, this._ConstructionModele.ObjetBinded, nomsIndex, this._ProjetDataDC.ObjetBinded.GetDatawarehouse().GetTailleNomSQL());
+            nomsIndex.Add(nomIndex);
+            this.ChangerProp.Add(new ChangerPropriete<MyData.RUI.VueModele.ChampTableVM, string>(champ, static (c, valeur) => c.NomIndex = valeur, champ.NomIndex, nomIndex, string.Empty));
+        }
+        return true;
+    }
+
     public override MyKernel.RUI.UndoRedo.UndoRedoBase CreerUndoRedoPourCreation()
     {
         // Creating and modifying a join use the same undo action, which records the index changes.
