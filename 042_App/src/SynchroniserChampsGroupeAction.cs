@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using MyData.BI.Classe;
 using MyData.RUI.VueModele;
 using MyData.RUI.VueModele.Interface;
 using GalroVik.FW.Classe;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
@@ -37,20 +39,20 @@ internal sealed partial class SynchroniserChampsGroupeAction : RenameAction<Cham
                 IsAborted = true;
                 return;//Retour si le modele n'a pas ete charge
             }
-            foreach (var table in itemModele.GetTablesSource(false).GetTables().Where(tableVm => tableVm.ObjetBinded.Table.Nom.Equals(modele.NomTableDestination)).ToList())
+            foreach (var table in itemModele.GetOrCreateConstructionModele(false).GetTables().Where(tableVm => tableVm.ObjetBinded is TableDW tableDW && tableDW.Modele == modele).ToList())
             {
-                var champGroupeTables = ChampTableFilters.CreateChampVM(table.Champs, false).OfType<ChampGroupeTableVM>().Where(champ => champ.ObjetBinded.Table.Nom == modele.NomTableDestination).ToList();
+                var champGroupeTables = ChampTableFilters.CreateChampVM(table.Champs, false).OfType<ChampGroupeTableVM>().Where(champ => champ.ObjetBinded.Owner == table.ObjetBinded).ToList();
 
                 ChampGroupeTableVM champGroupeTable;
                 // A single candidate is used directly. With several candidates, the match is made
-                // on the group's position among the destination fields, compared with
-                // IndexInitial.
+                // on the group's position among the destination fields' groups, compared with its
+                // place among the table's groups.
                 if (champGroupeTables.Count == 1)
                     champGroupeTable = champGroupeTables[0];
                 else
                 {
                     var index = GetIndexChampGroupe(champDestinationChangement.ObjetBinded, modele.ChampDestinations);
-                    champGroupeTable = champGroupeTables.FirstOrDefault(champGroupeTable => champGroupeTable.ObjetBinded.IndexInitial == index);
+                    champGroupeTable = champGroupeTables.FirstOrDefault(champGroupeTable => GetIndexChampGroupe(champGroupeTable.ObjetBinded, table.ObjetBinded.Champs) == index);
                 }
 
                 // If no table field matches, that table is left unrenamed and no error is raised.
@@ -64,6 +66,13 @@ internal sealed partial class SynchroniserChampsGroupeAction : RenameAction<Cham
     }
 
     #endregion
+
+    /// <summary>
+    /// The group's place among the groups of the fields' tree: a model's warehouse table holds its destination fields'
+    /// groups in their order.
+    /// </summary>
+    private static int GetIndexChampGroupe(ChampGroupe groupe, IEnumerable<ChampBase> champs)
+        => champs.EnumererArbreChamp().OfType<ChampGroupe>().ToList().IndexOf(groupe);
 
     #region MEthodes surchargees
 
