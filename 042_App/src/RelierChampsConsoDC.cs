@@ -133,11 +133,9 @@ internal sealed partial class InterpreteurFormuleChampConsoVM : InterpreteurForm
             SelectedFormuleIndex = 0;
             foreach (TableVM tab in model.TablesNonAlias)
             {
-                // A field is kept only when its model-type flags contain every flag of the current
-                // model type. For example, flags A|B pass for a model of type A, but flags A alone
-                // fail for a model of type A|B.
-                SelectedChampGroupeVM selectedChampGroupe = new SelectedChampGroupeVM(new ChampGroupe(tab.ObjetBinded.Alias, tab.Alias, null, null), null, null, null, x => x is Champ champ && (champ.GetTypeModele() & _model.ObjetBinded.GetTypeModele()) == _model.ObjetBinded.GetTypeModele());
-                selectedChampGroupe.Liste.AddRange(tab.ObjetBinded.Champs.ConvertirToSelectedChampBaseVMCollection(null, null, _ => _ is Champ champ && (champ.GetTypeModele() & _model.ObjetBinded.GetTypeModele()) == _model.ObjetBinded.GetTypeModele()));
+                // Every field of the model's tables is a source of its formulas.
+                SelectedChampGroupeVM selectedChampGroupe = new SelectedChampGroupeVM(new ChampGroupe(tab.ObjetBinded.Alias, tab.Alias, null, null), null, null, null, x => x is Champ);
+                selectedChampGroupe.Liste.AddRange(tab.ObjetBinded.Champs.ConvertirToSelectedChampBaseVMCollection(null, null, _ => _ is Champ));
                 Champs1.Add(selectedChampGroupe);
             }
         }
@@ -166,8 +164,7 @@ internal sealed partial class InterpreteurFormuleChampConsoVM : InterpreteurForm
             // The command is enabled only when exactly one matching field is in the tree. With
             // zero or several matches it stays disabled, which lets the Execute method use First.
             return this.Champs1.EnumererArbre().OfType<SelectedChampVM>().Count(_ =>
-                _.ObjetBinded.Owner is Champ champ
-                && champ.GetTypeModele().HasFlag(_model.ObjetBinded.GetTypeModele()))
+                _.ObjetBinded is Champ)
                 == 1;
         }
         else
@@ -182,8 +179,7 @@ internal sealed partial class InterpreteurFormuleChampConsoVM : InterpreteurForm
     protected override void VoirValeursChamps1Execute()
     {
         SelectedChampVM selchampVM = this.Champs1.EnumererArbre().OfType<SelectedChampVM>()
-            .First(_ => _.ObjetBinded.Owner is Champ champ
-                && champ.GetTypeModele().HasFlag(_model.ObjetBinded.GetTypeModele()));
+            .First(_ => _.ObjetBinded is Champ);
         TableVM tableVM = _model.TablesNonAlias.GetByNomOrDefault(((Table)selchampVM.ObjetBinded.Owner).Alias, _ => _.Alias);
         tableVM.VoirValeursDuChamp(selchampVM.ObjetBinded);
     }
@@ -203,8 +199,7 @@ internal sealed partial class InterpreteurFormuleChampConsoVM : InterpreteurForm
         {
             // This uses the same one-match rule as Champs1, applied to the preview fields.
             return this.Champs2.EnumererArbre().OfType<SelectedChampVM>().Count(_ =>
-            _.ObjetBinded.Owner is Champ champ
-            && champ.GetTypeModele().HasFlag(_model.ObjetBinded.GetTypeModele()))
+            _.ObjetBinded is Champ)
             == 1;
         }
         else
@@ -219,8 +214,7 @@ internal sealed partial class InterpreteurFormuleChampConsoVM : InterpreteurForm
     protected override void VoirValeursChamps2Execute()
     {
         SelectedChampVM selchampVM = this.Champs2.EnumererArbre().OfType<SelectedChampVM>()
-            .First(_ => _.ObjetBinded.Owner is Champ champ
-                && champ.GetTypeModele().HasFlag(_model.ObjetBinded.GetTypeModele()));
+            .First(_ => _.ObjetBinded is Champ);
         _model.VoirValeurChampsPreview(selchampVM.ObjetBinded);
     }
 
