@@ -249,8 +249,7 @@ namespace MyPage.RUI.VueModele
 
         public bool IsEnErreurModele
         {
-            // The block's report lost its model (a KPI through its main report).
-            get => ObjetBinded.Report is ReportCenter reportCenter && (reportCenter is ReportKPI reportKPI ? reportKPI.ReportPrincipal : reportCenter).IsEnErreurModele;
+            get => ObjetBinded.IsEnErreurModele;
         }
 
         /// <summary>
