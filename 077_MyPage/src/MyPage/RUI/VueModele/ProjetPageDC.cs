@@ -655,12 +655,15 @@ namespace MyPage.RUI.VueModele
 			if(Cloneur.Cloner(selecteur.SelectedItem.ObjetBinded) is not Dashboard dupliqued) {
 				return;
 			}
+#if AUTRE_VERSION_DASHBOARD
 			// Every user right on the copy is moved to IdLocal + 1; for example, an IdLocal of 0
 			// gives 1.
 			dupliqued.Droit.DroitUtilisateursBase.ForEach(p => p.IdUtilisateur = EnteteProduit.IdLocal + 1);
+#endif
 			// The copy drops extension info, per-report parameters, source fields and persistence
 			// editors, so it does not carry the original's import links.
 			dupliqued.InfoExtension = new InfoExtension();
+#if AUTRE_VERSION_DASHBOARD
 			Action<Bloc> OnModifyResult = p => {
 				p.Parametres.Clear();
 				p.ChampsSource.Clear();
@@ -668,6 +671,7 @@ namespace MyPage.RUI.VueModele
 			};
 			dupliqued.Onglets.ForEach(p => p.EnumererReportsEtZoneCarte().ForEach(OnModifyResult));
 			dupliqued.Conditions.ForEach(p => p.EnumererReportsEtZoneCarte().ForEach(OnModifyResult));
+#endif
 			IEnumerable<DashboardBase> dashboards = ProjetPageHelper.EnumererDashboardBase(ObjetBinded.Dashboards);
 			// The new name is made unique across all dashboards in the project, not only the
 			// sibling folder.
