@@ -93,6 +93,7 @@ namespace MyKernel.BI.Moteur
             EnumAgregation.Minimum => "MIN(",
             EnumAgregation.NombreDe or EnumAgregation.NbNoNulls => "COUNT(",
             EnumAgregation.NombreDeSansDoublon => "COUNT(DISTINCT ",
+            EnumAgregation.SommeDistinct => "SUM(DISTINCT ",
             _ => "SUM("
         };
 

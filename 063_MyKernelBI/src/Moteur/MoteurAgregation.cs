@@ -186,6 +186,11 @@ public static class MoteurAgregation
 
                         break;
 
+                    case EnumAgregation.SommeDistinct:
+                        // Each distinct value is added once.
+                        retour[index] = donneeAgregeCourant.Count == 0 ? null : donneeAgregeCourant.Distinct().Aggregate((a, b) => ChampTypeHelper.AggregateValues(EnumAgregation.Somme, calculExecution.Type, a, b));
+                        break;
+
                     case EnumAgregation.NombreDeSansDoublon:
                         if (isSourcePreAgreged && calculExecution.Calcul != EnumCalcul.Interne)
                         {

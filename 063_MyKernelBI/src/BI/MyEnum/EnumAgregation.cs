@@ -51,6 +51,8 @@ namespace MyKernel.BI.BI.MyEnum
         VarianceFormule,
         VariationEnPourcentage,
         // one value per record, read by the multi-query generation (no row limit)
-        AgregationEnregistrement
+        AgregationEnregistrement,
+        // the sum of the distinct values, offered by the field properties of MyData's model editor
+        SommeDistinct
     }
 }

@@ -25,6 +25,7 @@ public static class EnumAgregationHelper
             EnumAgregation.NombreDeSansDoublon => Traduction.rs_NombreDeSansDoublon,
             EnumAgregation.Defaut => Traduction.rs_ParDefaut,
             EnumAgregation.Indicateur => Traduction.rs_ParIndicateur,
+            EnumAgregation.SommeDistinct => $"{Traduction.rs_Somme} ({Traduction.rs_SansDoublon})",
             _ => throw new ArgumentOutOfRangeException("agregation"),
         };
     }

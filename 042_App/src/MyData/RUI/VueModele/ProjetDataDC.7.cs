@@ -377,6 +377,7 @@ namespace MyData.RUI.VueModele
             }
         }
 
+#if AUTRE_VERSION_DOCUMENT_TEMPORAIRE
         internal async void CreerModeleBIViaDocumentTemporaireVM(ItemModeleDataVM modeleSelectionne)
         {
             await Task.Yield();
@@ -465,6 +466,7 @@ namespace MyData.RUI.VueModele
 
             return RetourAvecErreur.OperationReussie;
         }
+#endif
 
         private ItemModeleDataVM GetSelectedModeleForConnexion()
         {

@@ -203,7 +203,7 @@ public sealed partial class ProprieteMultiChampsVM : GalroVik.RUI.VueModele.VueM
             Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Mediane, e => EnumAgregation.Mediane.GetLibelle()));
         }
         Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Somme, e => EnumAgregation.Somme.GetLibelle()));
-        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.EnumAgregation_SommeDistinct, e => EnumAgregation.EnumAgregation_SommeDistinct.GetLibelle()));
+        Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.SommeDistinct, e => EnumAgregation.SommeDistinct.GetLibelle()));
         Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Minimum, e => EnumAgregation.Minimum.GetLibelle()));
         Agregations.Add(new NommableValeurTraduisibleVM<EnumAgregation>(EnumAgregation.Maximum, e => EnumAgregation.Maximum.GetLibelle()));
         OnPropertyChanged(MasquePropertyName);

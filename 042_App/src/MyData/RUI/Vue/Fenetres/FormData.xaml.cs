@@ -291,6 +291,7 @@ public sealed partial class FormData
         return memo;
     }
 
+#if AUTRE_VERSION_DEFINITION_JOINTURE
     private static IEnumerable<Champ> GetDestinationChamps(Champ champ)
     {
         var table = ((ChampBase)champ).Owner as TableDW;
@@ -346,6 +347,7 @@ public sealed partial class FormData
             return c.ContexteValeur.PossedeElementProprietePerime(out item) && item.JokerValeur.ElementProp.Value == a.DestinationJointure;
         }));
     }
+#endif
 
     private void OnOpenAppDataClick(object sender, RoutedEventArgs e)
     {
