@@ -336,7 +336,7 @@ namespace MyData.RUI.VueModele
         {
             get
             {
-                // The rule is checked again, and the formula state refreshed, only when the single
+                // The rule is checked again, and the diagram's links drawn again, only when the single
                 // selected field changes. This keeps the check off every binding read.
                 if (selectedChampCache != SelectedChampUnique)
                 {
@@ -345,7 +345,7 @@ namespace MyData.RUI.VueModele
                     if (selectedChampCache != null)
                     {
                         SelectedChampUnique.RegleFormuleValide.Verifier();
-                        SelectedChampUnique.ConstructionModeleDataVM.jzp()?.eap(true);
+                        SelectedChampUnique.ConstructionModeleDataVM.Dessin?.EffectuerOperationMiseAJourDesConnections(true);
                     }
                 }
 
