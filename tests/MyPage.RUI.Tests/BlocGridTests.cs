@@ -13,9 +13,9 @@ public class BlocGridTests
     public void Cells_merge_only_when_they_fill_their_rectangle()
     {
         IBlocVM[] carre = { Cellule(0, 0), Cellule(0, 1), Cellule(1, 0), Cellule(1, 1) };
-        Assert.Equal(EnumEtatFusion.FusionPossible, BlocCacheHolder.aft(carre));
+        Assert.Equal(EnumEtatFusion.FusionPossible, MyPage.RUI.VueModele.BlocCacheHolder.aft(carre));
 
         IBlocVM[] enL = { Cellule(0, 0), Cellule(1, 0), Cellule(1, 1) };
-        Assert.Equal(EnumEtatFusion.Impossible, BlocCacheHolder.aft(enL));
+        Assert.Equal(EnumEtatFusion.Impossible, MyPage.RUI.VueModele.BlocCacheHolder.aft(enL));
     }
 }
