@@ -70,8 +70,10 @@ internal sealed class NewChampCreationUndoRedo : MyKernel.RUI.VueModele.ChampCal
 
       // The field is removed from the query and then the active selection is added again, so the
       // query is rebuilt with the new field.
+#if AUTRE_VERSION_REQUETE_CHAMPS
       _ConstructionModeleVM.EnleverChampSurRequete(_ChampDestination);
       _ConstructionModeleVM.IdentifierSelectionActiveVM()?.AjouterItemSurRequete(true);
+#endif
       _ChampDestination.IsSelected = true;
    }
 

@@ -20,7 +20,7 @@ namespace App.Views
         private static readonly string tablesPropertyName;
         public static readonly DependencyProperty TablesProperty;
 
-        internal TableSelectorControl()
+        public TableSelectorControl()
         {
             this.SelectionChange += OnSelectionChange;
         }

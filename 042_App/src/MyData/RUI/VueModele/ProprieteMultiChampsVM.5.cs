@@ -225,11 +225,13 @@ public sealed partial class ProprieteMultiChampsVM : VueModeleBase, ISelectionAn
     {
         get
         {
+#if AUTRE_VERSION_CHAMP_CONSTANT
             // A constant field anywhere in the selection makes the whole selection non-SQL.
             if (GetChampsDestination().Any(x => x.ObjetBinded is ConstanteChampOwner))
             {
                 return false;
             }
+#endif
 
             var isTraductionSqlPossible = constructionModele.ObjetBinded.IsTraductionSQLPossible(EnumTypeExecution.Sql);
             // SQL is reported only for a primary model where the model and every destination
