@@ -41,6 +41,7 @@ internal class ComposeTypeVisibilityConverter : IMultiValueConverter
 
         // Visible only for a dimension whose composed type is Standard or Dimension and whose row
         // item equals that type.
+#if AUTRE_VERSION_TYPE_COMPOSE
         if (isDimension && cible.IsIn(EnumTypeComposeChampVM.Standard, EnumTypeComposeChampVM.Dimension) && itemCible.HasValue)
         {
             if (itemCible == cible)
@@ -48,6 +49,7 @@ internal class ComposeTypeVisibilityConverter : IMultiValueConverter
                 return Visibility.Visible;
             }
         }
+#endif
 
         return Visibility.Collapsed;
     }

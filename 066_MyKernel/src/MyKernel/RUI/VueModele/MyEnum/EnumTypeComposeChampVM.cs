@@ -13,8 +13,5 @@ public enum EnumTypeComposeChampVM
     DateHeure,
     Localisation,
     Booleen,
-    Segment,
-    // a dimension's composed kinds, whose choice row shows on the dimension (042 ComposeTypeVisibilityConverter)
-    Standard,
-    Dimension
+    Segment
 }
