@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using MyBuilder.BI.BI.Classe;
 using MyBuilder.RUI.VueModele;
 using MyException.FW.Classe;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Execution.Classe;
-using MyKernel.Engine.Moteur.Classe;
-using MyTranslation.FW;
 
 namespace MyPage.RUI.VueModele
 {
@@ -15,22 +12,9 @@ namespace MyPage.RUI.VueModele
     internal static class ListeValeursHelper
     {
         /// <summary>
-        /// Sous le filtre where du report quand isFiltreReport.
+        /// Sous le filtre where du report quand isFiltreReport, lues comme le Builder les lit (ValeursChampReport).
         /// </summary>
         internal static RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> GetListeValeurs(ReportVM reportVM, Champ champ, bool isFiltreReport)
-        {
-            var report = reportVM.ObjetBinded;
-            var source = report.Source;
-            var gestionUtilisateurs = source.GetGestionUtilisateurs();
-            var utilisateur = source.GetUtilisateurLogged();
-            var filtre = new FiltreGroupe(Traduction.rs_Filtre, null);
-            if (isFiltreReport)
-            {
-                report.RemplirFiltreWherePourExecution(filtre, true, gestionUtilisateurs, utilisateur);
-            }
-            var sourceProjet = (source as SourceReportProjetBuilder)?.SourceProjet;
-            return MyBuilder.Engine.Moteur.GenerateurRafraichirValeurChampBuilder.RafraichirValeursChamp(new RecuperateurValeurs(), report, champ, filtre, false,
-                sourceProjet?.PersistanceProjet != null ? sourceProjet.Configuration : null, gestionUtilisateurs, utilisateur, reportVM.BuilderDC.Preference.MaxAllowedMemory);
-        }
+            => ValeursChampReport.LireEnregistrements(reportVM.ObjetBinded, champ, isFiltreReport, reportVM.BuilderDC.Preference.MaxAllowedMemory);
     }
 }
