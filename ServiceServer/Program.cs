@@ -82,9 +82,10 @@ VelmeRex.Server.Helper.MemoryCacheMoteurDashboardHelper.Activer();
 // The in-memory spreadsheet engine that opens the diffused workbooks, as 082's MyServiceHelper registers it.
 IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(false);
 MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
-// The persistence of the served projects (the manager's sources carry the server product): the server's own persistence
-// client, as 082's ProgramHelper registers it.
+// The persistence of the served projects: the server's own persistence client, as 082's ProgramHelper registers it.
 MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Server, MyServer.Service.Classe.PersistanceMySystemClientServeur.InstancierServeur);
+// The projects that the console adds and the start loads carry the product MySystem_4_0 (SourceProjetServeur).
+MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.MySystem_4_0, MyServer.Service.Classe.PersistanceMySystemClientServeur.InstancierServeur);
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();
