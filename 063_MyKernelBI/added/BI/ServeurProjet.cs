@@ -7,13 +7,14 @@ namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
     /// Un serveur de projets joignable par le client : sa configuration, le compte qui s'y connecte et les
-    /// sources (projets) qu'il sert.
+    /// sources (projets) qu'il sert, enregistrés avec lui.
     /// </summary>
     public partial class ServeurProjet : INom, IEnregistrable
     {
         public const string CleServeurProjet = "ServeurProjet";
         private const string CleConfiguration = "Configuration";
         private const string CleCompte = "Account";
+        private const string CleSources = "Sources";
 
         public ServeurProjet() : this(new ConfigurationServeur())
         {
@@ -41,6 +42,7 @@ namespace MyKernel.BI.BI.Classe
             RetourAvecListErreur retour = new RetourAvecListErreur();
             retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, ConfigurationServeur, CleConfiguration));
             retour.AddRange(groupe.ChargerIEnregistrable(isChargerDepuisGray, args, Compte, CleCompte));
+            retour.AddRange(groupe.GetListAndRemove(Sources, isChargerDepuisGray, args, CleSources, _ => FabriqueSourceProjet.CreateSourceProjet(this)));
             return retour;
         }
 
@@ -48,6 +50,7 @@ namespace MyKernel.BI.BI.Classe
         {
             groupe.AjouterIEnregistrable(args, ConfigurationServeur, false, CleConfiguration);
             groupe.AjouterIEnregistrable(args, Compte, false, CleCompte);
+            groupe.AjouterFromList(args, Sources, CleSources);
         }
     }
 }

@@ -122,6 +122,11 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 case EnumProduit.TelbeZa:
                 case EnumProduit.ClientTelbeZa:
                 case EnumProduit.Administrator:
+                case EnumProduit.Builder:
+                case EnumProduit.Cyritia:
+                case EnumProduit.Data:
+                case EnumProduit.Messenger:
+                case EnumProduit.Page:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataUserRacine(), Constantes.DossierMyRecord);
                 case EnumProduit.MyTable:
                 case EnumProduit.MyTableConception:

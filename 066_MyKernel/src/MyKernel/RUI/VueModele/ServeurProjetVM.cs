@@ -88,6 +88,14 @@ namespace MyKernel.RUI.VueModele
                     return liste.Where(_ => _.Nom == Global.RUI.Agenda).ToList();
                 case MyDocsClients:
                     return liste.Where(_ => _.Configuration.Serveur == EnumServeurProjet.DocsClients).ToList();
+                case Administrator:
+                case Builder:
+                case Cyritia:
+                case Data:
+                case Messenger:
+                case MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Page:
+                    // The server's own list: the projects that it serves to the product's sign-in.
+                    return liste.ToList();
                 default:
                     return new List<SourceProjetClient>();
             }
