@@ -6,6 +6,7 @@ using MyException.FW.Classe;
 using MyException.FW.Interface;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.MyManager.Classe;
+using MyKernel.BI.Service.Authentification;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyKernel.RUI.Commun;
 using MyKernel.RUI.UndoRedo;
@@ -220,25 +221,24 @@ namespace MyKernel.RUI.VueModele
         }
 
         /// <summary>
-        /// Checks the account, builds the program's project and finishes the selection; on failure the
-        /// source is disconnected and the previous selection stays.
+        /// Signs in to the source's project, which builds the program's project, and finishes the
+        /// selection; on failure the previous selection stays.
         /// </summary>
         public virtual bool SelectionnerSourceProjet(SourceProjetClientVM sourceProjet, bool isAuthorizedForViewer, Action actionAvantOuvertureFenetre = null)
         {
             IsChargementEnCours = true;
             try
             {
-                RetourAvecErreurEtWarning retour = GetInfoCompte(sourceProjet);
+                RetourAvecErreurEtWarning retour = GetInfoCompte(sourceProjet, isAuthorizedForViewer, actionAvantOuvertureFenetre);
                 if (!retour.IsOperationReussie)
                 {
                     Prompt.ShowRetourAvecErreurEtWarning(retour);
                     return false;
                 }
 
-                actionAvantOuvertureFenetre?.Invoke();
+                // The sign-in built the program's project (CreerProjetDC) as the session's callback.
                 SourceProjetClient source = sourceProjet.ObjetBinded;
-                IAuthentificationPersistanceMySystemCallback projetDC = CreerProjetDC(source, source.GetProjet());
-                source.AuthentificationCallback = projetDC;
+                IAuthentificationPersistanceMySystemCallback projetDC = source.AuthentificationCallback;
 
                 IRetourAvecErreur retourSelection = FinaliserSelectionner(projetDC, source);
                 if (!retourSelection.IsOperationReussie)
@@ -267,16 +267,26 @@ namespace MyKernel.RUI.VueModele
         }
 
         /// <summary>
-        /// The source's project and account must be loaded before a program opens it.
+        /// Signs in to the source's project (saved credentials first, then the sign-in window), which
+        /// loads the project, the user and the licence, the program's project being the session's
+        /// callback. A sign-in that does not end signed in gives EchecOperation with its message, for
+        /// the caller to show; its warnings are shown here.
         /// </summary>
-        protected RetourAvecErreurEtWarning GetInfoCompte(SourceProjetClientVM sourceProjet)
+        protected RetourAvecErreurEtWarning GetInfoCompte(SourceProjetClientVM sourceProjet, bool isAuthorizedForViewer = false, Action actionAvantOuvertureFenetre = null)
         {
             RetourAvecErreur valide = sourceProjet.ObjetBinded.IsValide();
             if (!valide.IsOperationReussie)
                 return new RetourAvecErreurEtWarning(valide);
             if (sourceProjet.ObjetBinded.PersistanceProjet?.InfoCompte == null)
                 return new RetourAvecErreurEtWarning(EnumRetour.EchecOperation, null);
-            return RetourAvecErreurEtWarning.OperationReussie;
+            RetourAuthentification connexion = ProcessusAuthentification.ProcederAuthentificationSilencieux(sourceProjet.ObjetBinded, _manager, true,
+                (source, projet) => CreerProjetDC(source, projet) ?? sourceProjet as IAuthentificationPersistanceMySystemCallback, isAuthorizedForViewer, actionAvantOuvertureFenetre);
+            var retour = new RetourAvecErreurEtWarning(connexion.Resultat, connexion.Message, connexion.Detail);
+            if (connexion.IsAnnuled || !retour.IsOperationReussie)
+                return new RetourAvecErreurEtWarning(EnumRetour.EchecOperation, connexion.Message, connexion.Detail);
+            if (retour.IsWarning)
+                Prompt.ShowRetourAvecErreurEtWarning(retour);
+            return retour;
         }
 
         /// <summary>
@@ -290,9 +300,13 @@ namespace MyKernel.RUI.VueModele
             return RetourAvecErreur.OperationReussie;
         }
 
+        /// <summary>
+        /// The program's project over the signed-in source, the session's callback; none where the
+        /// source's view model is that callback (the Builder's).
+        /// </summary>
         protected virtual IAuthentificationPersistanceMySystemCallback CreerProjetDC(SourceProjetClient source, Projet projet)
         {
-            return source.AuthentificationCallback;
+            return null;
         }
 
         protected virtual IRetourAvecErreur FinaliserSelectionner(IAuthentificationPersistanceMySystemCallback projetDC, SourceProjetClient sourceProjet)
