@@ -189,6 +189,8 @@ namespace App.Startup
 #if HORS_BUILD
             global::MyServer.RPC.ProgramHelper.Initialiser(true);
 #endif
+            // The licence store that every mode opens, as ServiceServer's start registers it.
+            global::MyIdentity.Server.ServicePersistanceLicence.FabriquePersistanceLicence.Initialiser(() => new global::MyIdentity.Server.ServicePersistanceLicence.PersistanceLicence());
 
             global::IxteTroExpressDS.FW.FW.Classe.TableurDEDS.Initialiser(false);
 
