@@ -21,6 +21,8 @@ public static class TableurRUI
 
   /// <summary>
   ///     Indique le tableur à utiliser par l'interface graphique à l'exécution.
+  ///     NoSet (the Builder's start) reads the application's spreadsheet, the one that the start's
+  ///     TableurXL.Initialiser(true) registers as the default.
   /// </summary>
   public static EnumTableur TableurPourExecution
   {
@@ -29,7 +31,7 @@ public static class TableurRUI
       // The lock makes reads and writes of the shared setting atomic across threads.
       lock (_verrouTableurPourExecution)
       {
-        return _tableurPourExecution;
+        return _tableurPourExecution == EnumTableur.NoSet ? MyTableur.FW.FW.Classe.TableurApplication.Tableur : _tableurPourExecution;
       }
     }
     set
