@@ -29,32 +29,44 @@ internal static partial class DiffusionCenterLauncher
         MyPersistanceCenter.Interface.FabriquePersistanceCenter.InitialiserClient((config, contexteProjet) => new MyPersistanceCenter.RPC.Client.PersistanceCenterClientGRPC(config, contexteProjet));
         FabriquePreference.Initialiser(() => new MyMessenger.RUI.Helper.PreferenceMessenger());
         MyCore.FW.Classe.Fabrique<EnumProduit, Projet>.Add(EditeurRUI.Produit, p => new Projet(p));
+        FabriqueSourceProjet.Initialiser(serveur => new SourceProjetClient(EditeurRUI.Produit, serveur), (serveur, nom) => new SourceProjetClient(EditeurRUI.Produit, serveur, nom));
         MyMessenger.RPC.Client.InjecteurDependanceMyMessengerGRPC.Initialiser();
 
         var managerProjetClient = new ManagerProjetClient(true, EditeurRUI.Produit);
         GalroVik.RUI.Traductions.TraductionManager.ChangerLangue(MyTranslation.FW.MyEnum.EnumLangueHelper.GetCultureInfo(managerProjetClient.ManagerLangue.LangueEnCours));
 
-        var messengerDC = new MessengerDC(managerProjetClient);
-        var options = MyMessenger.RUI.CommandLineHelperMessengerRUI.Parse(e.Args);
-        if (options.IsParsedAjouterDiffusionCenter || options.IsParsedModifierDiffusionCenter)
+        _ManagerProjetClient = managerProjetClient;
+        _MessengerDC = new MessengerDC(managerProjetClient);
+        if (OuvrirAssistantDiffusionCenter(e.Args))
         {
-            // The Center diffusion wizard alone, on the workbook named after the verb; its project
-            // is opened once the window exists.
-            var chemin = options.AutresArguments?.FirstOrDefault();
-            ConfigurationJsonFolder = Path.GetDirectoryName(chemin);
-            ConfigurationJsonName = Path.GetFileName(chemin);
-            _ManagerProjetClient = managerProjetClient;
-            _MessengerDC = messengerDC;
-            var vueModele = new AssistantDiffusionCenterDC(messengerDC, options.IsParsedAjouterDiffusionCenter, true);
-            _FormAssistantDiffusionCenter = new FormAssistantDiffusionCenter(vueModele);
-            _FormAssistantDiffusionCenter.Loaded += (sender, _) => _InitialiserDatabase(managerProjetClient, vueModele, sender!);
             application.MainWindow = _FormAssistantDiffusionCenter;
-            _FormAssistantDiffusionCenter.Show();
             return;
         }
-        var formMessenger = new FormMessenger(messengerDC);
+        var formMessenger = new FormMessenger(_MessengerDC);
         application.MainWindow = formMessenger;
         formMessenger.Show();
+    }
+
+    /// <summary>
+    /// With the add-in's verb (a new or an existing Center diffusion, on its workbook), opens the Center
+    /// diffusion wizard, whose project is opened once the window exists: at the start, or when a later
+    /// start hands its arguments to this one. Other arguments open nothing.
+    /// </summary>
+    internal static bool OuvrirAssistantDiffusionCenter(string[] arguments)
+    {
+        var options = MyMessenger.RUI.CommandLineHelperMessengerRUI.Parse(arguments);
+        if (!options.IsParsedAjouterDiffusionCenter && !options.IsParsedModifierDiffusionCenter)
+        {
+            return false;
+        }
+        var chemin = options.AutresArguments?.FirstOrDefault();
+        ConfigurationJsonFolder = Path.GetDirectoryName(chemin);
+        ConfigurationJsonName = Path.GetFileName(chemin);
+        var vueModele = new AssistantDiffusionCenterDC(_MessengerDC!, options.IsParsedAjouterDiffusionCenter, true);
+        _FormAssistantDiffusionCenter = new FormAssistantDiffusionCenter(vueModele);
+        _FormAssistantDiffusionCenter.Loaded += (sender, _) => _InitialiserDatabase(_ManagerProjetClient!, vueModele, sender!);
+        _FormAssistantDiffusionCenter.Show();
+        return true;
     }
 
     /// <summary>
