@@ -222,7 +222,8 @@ namespace MyKernel.RUI.VueModele
 
         /// <summary>
         /// Signs in to the source's project, which builds the program's project, and finishes the
-        /// selection; on failure the previous selection stays.
+        /// selection; a failed finish disconnects the source, and on any failure the previous
+        /// selection stays.
         /// </summary>
         public virtual bool SelectionnerSourceProjet(SourceProjetClientVM sourceProjet, bool isAuthorizedForViewer, Action actionAvantOuvertureFenetre = null)
         {
