@@ -105,6 +105,11 @@ namespace ServerCenter.Classe
 
         public static ActionResult ToStatusCode(this Exception ex, ControllerBase controller) => GenererErreurInterne(ex, controller);
 
+        /// <summary>The answers of EngineController: a failed Center result's (ToStatusCodeCenter) and an exception's.</summary>
+        public static ActionResult ToActionResult(this IRetourAvecCodeErreur retour, ControllerBase controller) => retour.ToStatusCodeCenter(controller);
+
+        public static ActionResult ToActionResult(this Exception ex, ControllerBase controller) => ex.ToStatusCode(controller);
+
         /// <summary>The folders, dashboards and distributions of the user's root folder, as the index lists them.</summary>
         public static void Remplir(this RootIndexDTO index, DossierCenterDTO dossier) => index.Items.AddRange(Elements(dossier));
 

@@ -47,7 +47,11 @@ namespace ServerCenter
     /// <summary>Registers what the Center's controllers read from the settings.</summary>
     public static class InjecteurDependanceCenter
     {
-        public static void Initialiser(IConfiguration configuration) => ApplicationDefinition.Initialiser(configuration);
+        public static void Initialiser(IConfiguration configuration)
+        {
+            ApplicationDefinition.Initialiser(configuration);
+            Parametres.Initialiser(configuration);
+        }
     }
 
     /// <summary>The Center server's log: its start is written to the Journal.</summary>

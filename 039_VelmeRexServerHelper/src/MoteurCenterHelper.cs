@@ -446,6 +446,27 @@ public static class MoteurCenterHelper
     }
     
     /// <summary>
+    /// Computes a round of the calculation (MoteurDashboard.ExecuterRound) under its id. A failed round gives -25.
+    /// </summary>
+    public static RetourAvecCodeErreur<ResultatRound> ExecuterRound(long calculId, string onglet, string reportId, string conditionId, bool conditionsParDefaut, bool telecharger)
+    {
+        if (!TryObtenirCalc(calculId, out var moteurDashboard))
+        {
+            const string codeErreur = $"{nameof(MoteurCenterHelper)}-20";
+            return new RetourAvecCodeErreur<ResultatRound>(codeErreur, Traduction.rs_ErreurCacheMoteur);
+        }
+
+        var result = moteurDashboard.ExecuterRound(onglet, reportId, conditionId, conditionsParDefaut, telecharger);
+        if (!result.TryGetRetour(out var round))
+        {
+            return CodeErreurHelper.ToRetour<ResultatRound>(result, $"{nameof(MoteurCenterHelper)}-25");
+        }
+
+        round.CalculId = calculId;
+        return round;
+    }
+
+    /// <summary>
     /// Resolves the dashboard for the user, builds a new engine for it, caches it under a new id
     /// and returns that id as a string together with the engine diagnostic. When the dashboard
     /// cannot be resolved, its error is passed through unchanged and nothing is cached.

@@ -15,6 +15,9 @@ namespace MyException.FW.Classe
         /// <summary>L'opération a-t-elle réussi? (057 SQLiteLicenceHelper)</summary>
         public bool Succes => IsOperationReussie;
 
+        /// <summary>L'opération a-t-elle échoué? (024 EngineController)</summary>
+        public bool AUnAttributNonNul => !IsOperationReussie;
+
         /// <summary>Le message d'erreur (057 SQLiteLicenceHelper)</summary>
         public string MessageException => MessageErreur;
     }

@@ -23,6 +23,7 @@ namespace ServerCenter.Tests;
 /// The Center server run in-process from its own Program and Startup. Its tokens are introspected by the handler below,
 /// which knows the tokens of <see cref="Jetons"/>; the gRPC settings point at the port of <see cref="ServeurApi"/>.
 /// </summary>
+[Collection(nameof(ServerCenterTests))]
 public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
 {
     private static readonly Dictionary<string, object> Jetons = new()
@@ -32,6 +33,13 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         ["sans-nom"] = new { active = true, sub = "3", login = "alice" },
         ["carol"] = new { active = true, sub = "5", login = "carol", user_license = "9" },
         ["bob"] = new { active = true, sub = "4", login = "bob", name = "7", tenant_id = "t", client_id = "3" },
+        // A Center user of account 1 with a Viewer licence, in the licence claim that the identity server writes.
+        ["dupont"] = new Dictionary<string, object>
+        {
+            ["active"] = true, ["sub"] = "6", ["login"] = "jdupont", ["user_license"] = "1",
+            [System.Security.Claims.ClaimTypes.Role + "/ClaimsLicences"] = Newtonsoft.Json.JsonConvert.SerializeObject(new MyKernel.BI.BI.Classe.AuthLicenceToken("L1", DateTime.Today, null,
+                MyIdentity.BI.MyEnum.EnumLicence.Viewer, MyIdentity.BI.MyEnum.EnumInside.Non, string.Empty, string.Empty, MyIdentity.BI.MyEnum.EnumErreurLicenceLocatives.Ok)),
+        },
     };
 
     public sealed class Serveur : WebApplicationFactory<Program>

@@ -8,6 +8,7 @@ using VelmeRex.BI.Service;
 using MyCore.FW.Classe;
 using GalroVik.FW.Helper;
 using MyIdentity.BI.Interface;
+using ServerCenter.Classe;
 using ServerCenter.Models;
 using System.ComponentModel.DataAnnotations;
 using System.Security.Claims;
@@ -62,7 +63,7 @@ public sealed class EngineController : ControllerBase {
 			}
 			// The file name is passed to File, so the response carries a download disposition with
 			// that name and the given MIME type.
-			return this.File(f.Contenu, f.MIMEType, f.Filename);
+			return this.File(f.result, f.contentType, f.fileName);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 			return e.ToActionResult(this);
@@ -123,9 +124,9 @@ public sealed class EngineController : ControllerBase {
 	[EnableCors]
 	public void DefineMaitreDetail([FromRoute, Required] long calculId, [FromBody] MaitreDetailDTO masterDetail) {
 		try {
-			// Each value is flattened into a (Nom, Valeur) tuple before the call. A null Valeurs
+			// Each value is flattened into a (ChampId, Valeur) tuple before the call. A null Valeurs
 			// list throws inside the try and is only logged.
-			this.fp.DefineMaitreDetail(calculId, masterDetail.ReportId, masterDetail.Reinitialiser, masterDetail.Valeurs.Select(v => (v.Nom, v.Valeur)).ToList());
+			this.fp.DefineMaitreDetail(calculId, masterDetail.ReportId, masterDetail.Reinitialiser, masterDetail.Valeurs.Select(v => (v.ChampId, v.Valeur)).ToList());
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}
@@ -163,9 +164,9 @@ public sealed class EngineController : ControllerBase {
 				Journal.EcrireErreur(r.MessageErreur);
 				return r.ToActionResult(this);
 			}
-			// Only the ValueText member of the service result is returned. Its conversion to
+			// Only the resultDTO member of the service result is returned. Its conversion to
 			// ResultTextDTO depends on that type.
-			return valueText.ValueText;
+			return valueText.resultDTO;
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 			return e.ToActionResult(this);
@@ -187,7 +188,14 @@ public sealed class EngineController : ControllerBase {
 		// These endpoints report errors inside RoundResultsDTO.Error instead of through the HTTP
 		// status. Callers must check Error even on a 200 response.
 		try {
-			var r = fp.InitialisationCalcul(calculId, reportId, runCondition, projectName);
+			var jeton = ConstantesServerCenter.FetchAuthClaim(this.User.Claims.ToList(), projectName, reportId, false);
+			if (!jeton.TryGetRetour(out var utilisateur)) {
+				Journal.EcrireErreur(jeton.MessageErreur);
+				return new RoundResultsDTO {
+					Error = jeton.MessageErreur
+				};
+			}
+			var r = fp.InitialisationCalcul(calculId, reportId, runCondition, projectName, utilisateur.UserName, utilisateur.VersionName, utilisateur.Membership, this.Licences().ToList());
 			if (!r.TryGetRetour(out var result)) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return new RoundResultsDTO {
@@ -234,6 +242,7 @@ public sealed class EngineController : ControllerBase {
 		}
 	}
 
+#if AUTRE_VERSION_CALCUL
 	/// <summary>
 	/// Create the result that are available (it's used with the cache management)
 	/// </summary>
@@ -349,6 +358,8 @@ public sealed class EngineController : ControllerBase {
 		};
 	}
 
+#endif
+
 	/// <summary>
 	/// Enregistrement des messages de log sur le serveur
 	/// </summary>
@@ -360,7 +371,7 @@ public sealed class EngineController : ControllerBase {
 		try {
 			// A null body throws inside the try and is only logged, so the caller still receives
 			// success.
-			this.fp.Log(calculId, log.MessageText);
+			this.fp.Log(calculId, log.TabName);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}
@@ -391,6 +402,7 @@ public sealed class EngineController : ControllerBase {
 		}
 	}
 
+#if AUTRE_VERSION_CALCUL
 	/// <summary>
 	/// Réinitialise le calcul
 	/// </summary>
@@ -431,6 +443,8 @@ public sealed class EngineController : ControllerBase {
 			return RetourSimple<bool>.CréerErreur(e.Message);
 		}
 	}
+
+#endif
 
 	/// <summary>
 	/// Effectue les controles d'un round
@@ -564,6 +578,7 @@ public sealed class EngineController : ControllerBase {
 		}
 	}
 
+#if AUTRE_VERSION_CALCUL
 	/// <summary>
 	/// Enregistrement des paramètres minimum utilisé
 	/// </summary>
@@ -580,6 +595,7 @@ public sealed class EngineController : ControllerBase {
 			Journal.EcrireException(e);
 		}
 	}
+#endif
 
 	#endregion
 

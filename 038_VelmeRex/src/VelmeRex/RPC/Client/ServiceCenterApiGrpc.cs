@@ -27,7 +27,7 @@ using Empty = TelbeZa.RPC.Empty;
 namespace VelmeRex.RPC.Client;
 
 /// <inheritdoc />
-public sealed class ServiceCenterApiGrpc : IVelmeRexApi
+public sealed partial class ServiceCenterApiGrpc : IVelmeRexApi
 {
     private readonly TelbeZa.RPC.CenterAPIService.CenterAPIServiceClient _clientCenterApi;
 
@@ -330,7 +330,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
     }
 
     /// <inheritdoc />
-    public RetourAvecCodeErreur<(byte[] result, string fileName, string contentType)> ExportReport(long calculId, string reportId, EnumTypeExport format)
+    public RetourAvecCodeErreur<(byte[] result, string contentType, string fileName)> ExportReport(long calculId, string reportId, EnumTypeExport format)
     {
         var response = _clientCenterApi.ExportReport(new TelbeZa.RPC.ExportReportRequest
         {
@@ -339,7 +339,7 @@ public sealed class ServiceCenterApiGrpc : IVelmeRexApi
         return response.RetourCase switch
         {
             TelbeZa.RPC.ExportReportResponse.RetourOneofCase.Erreur => response.Erreur
-                .ToRetour<(byte[] file, string fileName, string contentType)>(),
+                .ToRetour<(byte[] file, string contentType, string fileName)>(),
             TelbeZa.RPC.ExportReportResponse.RetourOneofCase.ExportReport => response.ExportReport.ToObjet(),
             _ => throw new InterneException(InterneException.ToLong(InterneException.EXCEPTIONINTERNE))
         };

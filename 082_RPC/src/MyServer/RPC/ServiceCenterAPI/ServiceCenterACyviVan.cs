@@ -469,6 +469,27 @@ namespace MyServer.RPC.ServiceCenterAPI
         }
         #endregion
 
+        #region ExecuterRound
+        public override Task<ExecuterRoundResponse> ExecuterRound(ExecuterRoundRequest request, ServerCallContext context)
+        {
+            try
+            {
+                var retour = VelmeRex.Server.Helper.MoteurCenterHelper.ExecuterRound(request.CalculId, request.Onglet, request.ReportId, request.ConditionId, request.ConditionsParDefaut, request.Telecharger);
+                if (!retour.TryGetRetour(out var round))
+                {
+                    return Task.FromResult(new ExecuterRoundResponse { Erreur = VelmeRex.RPC.Client.Converters.ConverterRetourCodeErreurHelper.ToProto(new RetourAvecCodeErreur(false, retour.CodeErreur, retour.MessageErreur, retour.DetailErreur, false, null)) });
+                }
+
+                return Task.FromResult(new ExecuterRoundResponse { Round = VelmeRex.RPC.Client.Converters.ConverterCenterAPI.ToProto(round) });
+            }
+            catch (Exception ex)
+            {
+                Journal.EcrireException(ex);
+                return Task.FromResult(new ExecuterRoundResponse { Erreur = VelmeRex.RPC.Client.Converters.ConverterRetourCodeErreurHelper.ToProto(new RetourAvecCodeErreur(ex)) });
+            }
+        }
+        #endregion
+
         #endregion
 
         #region GetCalcul

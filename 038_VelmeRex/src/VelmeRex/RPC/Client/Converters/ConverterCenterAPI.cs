@@ -20,7 +20,7 @@ namespace VelmeRex.RPC.Client.Converters
     /// <summary>
     /// Tous les Converters de Center qui sont dédiés à l'API.
     /// </summary>
-    public static class ConverterCenterAPI
+    public static partial class ConverterCenterAPI
     {
         /// <summary>
         /// Rebuilds the text result from its message fields; the title, HTML body and request id
