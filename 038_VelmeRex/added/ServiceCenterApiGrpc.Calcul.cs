@@ -37,14 +37,16 @@ namespace VelmeRex.RPC.Client
         }
 
         /// <summary>
-        /// The reports of the tab roundId computed after the condition conditionId took its default value again.
+        /// The reports of the tab roundId computed after the condition conditionId took its default value again (the
+        /// calculation knows its project).
         /// </summary>
         public RetourAvecCodeErreur<ResultatRound> ExecuterOnBefore(long calculId, string roundId, string conditionId, bool downloadResults, string projectName)
             => ExecuterRound(calculId, roundId, string.Empty, conditionId, false, downloadResults);
 
         /// <summary>
         /// The report reportId computed again after the condition conditionId took its default value again; the answer is
-        /// the report's first value (empty for a table, or without downloadResults). A report that fails gives its error.
+        /// the report's first value (empty for a table, or without downloadResults). A report that fails gives an error
+        /// naming it.
         /// </summary>
         public RetourAvecCodeErreur<string> Recalculer(long calculId, string conditionId, string reportId, bool downloadResults)
         {

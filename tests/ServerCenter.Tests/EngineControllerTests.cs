@@ -122,6 +122,7 @@ public sealed class EngineControllerTests
             Assert.Equal(("kpi", 175m), ((string)valeur["controlValue"], decimal.Parse((string)valeur["value"], System.Globalization.CultureInfo.InvariantCulture)));
             Assert.True((bool)round["calculationFinished"]);
             Assert.Equal("true", await (await client.PatchAsync($"/api/v1/calculate/{calculId}/round/?roundId=Ventes", null)).Content.ReadAsStringAsync());
+            Assert.Equal("false", await (await client.PatchAsync($"/api/v1/calculate/{calculId}/round/?roundId=Achats", null)).Content.ReadAsStringAsync());
 
             (await client.DeleteAsync($"/api/v1/calculate/{calculId}")).EnsureSuccessStatusCode();
 
