@@ -86,6 +86,8 @@ MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
 MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Server, MyServer.Service.Classe.PersistanceMySystemClientServeur.InstancierServeur);
 // The projects that the console adds and the start loads carry the product MySystem_4_0 (SourceProjetServeur).
 MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.MySystem_4_0, MyServer.Service.Classe.PersistanceMySystemClientServeur.InstancierServeur);
+// A project that the sign-in service creates (CreerProjetDistant) is built for that product as the server serves it.
+MyCore.FW.Classe.Fabrique<EnumProduit, MyKernel.BI.BI.Classe.Projet>.Add(EnumProduit.MySystem_4_0, produit => new MyServer.Service.Classe.ProjetServeur(produit));
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();

@@ -183,6 +183,12 @@ internal static partial class ProgrammationScheduler
                 DicServeursProjetProgrammation.Remove(source);
     }
 
+    /// <summary>
+    /// The scheduler reads a project's plannings when it first starts one of them (GetAdministration): a project newly
+    /// served at this folder starts with none read, so nothing kept for the folder stays.
+    /// </summary>
+    internal static void EnregistrerService(ConfigurationMySystemLocal configuration) => OnProjetRemoved(configuration.CheminMySystem);
+
     internal static OperationsEnCours IsOperationEnCours(string idProgrammation)
     {
         List<TacheEnCours> taches;

@@ -19,7 +19,7 @@ namespace TelbeZa.Tests;
 /// the encrypted form as the store holds it.
 /// </summary>
 [Collection(nameof(ProgramTests))]
-public class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
+public partial class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDisposable
 {
     private const string MotDePasseCrypte = "mot-de-passe-crypte";
     private readonly string _dossier = Directory.CreateTempSubdirectory("telbeza-serveur").FullName;

@@ -392,12 +392,11 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
         return (RetourAvecErreur<PersistanceProjetServeur>)persistance;
     }
 
-#if HORS_BUILD // creates the project with the MySSystems product, its warehouse and its schedules (ProgrammationScheduler), which no part holds
     public override Task<RetourAvecErreurProto> CreerProjetDistant(CreerProjetDistantRequest request, ServerCallContext context)
     {
         try
         {
-            ManagerProjetServer manager = new ManagerProjetServer(EnumProduit.MySSystems);
+            ManagerProjetServer manager = new ManagerProjetServer(EnumProduit.Server);
             if (string.IsNullOrEmpty(manager.ConfigurationServer.CheminReferenceMySystem))
             {
                 return Task.FromResult(new RetourAvecErreur(false, Traduction.rs_CheminMySystemsNonConfigured, null).ToProto());
@@ -409,7 +408,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_Projet0DejaExistantSurServeur, request.Nom), null).ToProto());
             }
 
-            if (manager.Sources.Any(x => x.CheminMySystem == nomdossier))
+            if (manager.Sources.Any(x => x.Configuration.CheminMySystem == nomdossier))
             {
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_Projet0DejaExistantSurServeur, request.Nom), null).ToProto());
             }
@@ -419,23 +418,23 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
                 return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_Projet0DejaExistantSurServeur, request.Nom), null).ToProto());
             }
 
-            ConfigurationMySystemLocal configurationMySystemLocal = new ConfigurationMySystemLocal(nomdossier, EnumProduit.MySSystems);
+            ConfigurationMySystemLocal configurationMySystemLocal = new ConfigurationMySystemLocal(nomdossier, EnumProduit.Server);
             try
             {
                 DirectoryHelper.CreerDossier(nomdossier);
             }
             catch (UnauthorizedAccessException)
             {
-                return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_App0NaPasLesDroitsEcritureDossierMySsystems, Editeur.GetNomProduit(EnumProduit.MySSystems, true, EnumGamme.Long)), null).ToProto());
+                return Task.FromResult(new RetourAvecErreur(false, string.Format(Traduction.rs_App0NaPasLesDroitsEcritureDossierMySsystems, Editeur.GetNomProduit(EnumProduit.Server, true, EnumGamme.Long)), null).ToProto());
             }
 
             SessionLicenceState.InfoCompte(request.IdCompte).TryGetRetour(out InfoCompte? infoCompte);
 
-            SourceProjetServeur sourceProjetAjoute = new SourceProjetServeur(configurationMySystemLocal, request.Nom, infoCompte, $"{request.Nom}_{Guid.NewGuid()}", Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.MySSystems));
+            SourceProjetServeur sourceProjetAjoute = new SourceProjetServeur(configurationMySystemLocal, request.Nom, infoCompte, $"{request.Nom}_{Guid.NewGuid()}", Fabrique<EnumProduit, Projet>.Fabriquer(EnumProduit.MySystem_4_0));
             PersistanceMySystemClientLectureEcriture persistance = (PersistanceMySystemClientLectureEcriture)sourceProjetAjoute.GetPersistance();
 
             Projet projet = sourceProjetAjoute.GetProjet();
-            projet.CreerDatawarehouse();
+            projet.CreerDatawarehouseSiNull();
             projet.GestionUtilisateurs.GestionUtilisateurParDefaut(projet);
 
             InfoUserLicenceDTO dtomigration = request.InfoCreateur.ToDto();
@@ -495,7 +494,6 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
             return Task.FromResult(new RetourAvecErreur(e, true).ToProto());
         }
     }
-#endif
 
     public override Task<RetourAvecErreurEtWarningsProto> ValiderCompatibiliteAuthentificationVersion(ValiderCompatibiliteVersionAuthentificationRequest request, ServerCallContext context)
     {
