@@ -220,9 +220,8 @@ namespace MyIdentity.Server.ServicePersistanceLicence
         private sealed record MotsDePasseCryptes(bool HasErreur, string Erreur, Dictionary<int, string> Item);
 
         /// <summary>
-        /// The password to store for each user of a synchronisation: the encrypted one that its DTO carries; in a full
-        /// synchronisation a user without one gets the empty password encrypted over its login (as PersistanceLicence
-        /// stores it for a new user).
+        /// The password to store for each user of a synchronisation: the encrypted one that its DTO carries. A user
+        /// without one, in either kind of synchronisation, keeps the stored one (SaveUsersAsync).
         /// </summary>
         private static Task<MotsDePasseCryptes> CreatePasswordCrypted(List<UserDTO> users, bool isFullSync)
         {
@@ -233,8 +232,6 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                 {
                     if (!string.IsNullOrEmpty(user.MotDePasseCrypted))
                         motsDePasse[user.Id] = user.MotDePasseCrypted;
-                    else if (isFullSync)
-                        motsDePasse[user.Id] = GalroVik.FW.Cryptage.MyDES.Crypter(string.Empty, user.Login);
                 }
 
                 return Task.FromResult(new MotsDePasseCryptes(false, null, motsDePasse));

@@ -39,7 +39,7 @@ namespace MyAdministrator.BI.Tests
             string[] lues = File.ReadAllLines(chemin);
             Directory.Delete(Path.GetDirectoryName(chemin)!, true);
             // One line for the headers, one per group, the cells separated by the semicolon that the import splits on.
-            Assert.Equal([string.Join(';', StructureGroupeLicence.Singleton.GetStructure().Select(c => c.Libelle)), "Ventes;1;0;0;0;0;1"], lues);
+            Assert.Equal([string.Join(';', StructureGroupeLicence.Singleton.GetStructure().Select(c => c.Libelle)), "Ventes;True;False;False;False;False;True"], lues);
         }
 
         [Fact]
@@ -52,7 +52,7 @@ namespace MyAdministrator.BI.Tests
 
             string[] lues = File.ReadAllLines(chemin);
             Directory.Delete(Path.GetDirectoryName(chemin)!, true);
-            Assert.Equal("\"Nord;Sud\";0;0;0;0;0;0", lues[1]);
+            Assert.Equal("\"Nord;Sud\";False;False;False;False;False;False", lues[1]);
         }
 
         [Fact]

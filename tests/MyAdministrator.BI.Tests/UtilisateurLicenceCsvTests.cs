@@ -24,7 +24,7 @@ namespace MyAdministrator.BI.Tests
             string[] valeurs = File.ReadAllLines(chemin)[1].Split(';');
             File.Delete(chemin);
             // Login, name, first name, e-mail, no password, AD, active, then the licences: only the rented Viewer one (its group's).
-            Assert.Equal(["ana", "Durand", "Ana", "ana@exemple.test", "", "0", "1", "0", "0", "0", "0", "1", "0", "0"], valeurs);
+            Assert.Equal(["ana", "Durand", "Ana", "ana@exemple.test", "", "False", "True", "False", "False", "False", "False", "True", "False", "False"], valeurs);
         }
     }
 }

@@ -1,5 +1,6 @@
 using MyCore.FW.Helper;
 using MyKernel.BI.BI.MyEnum;
+using MyResource.BI;
 using System;
 
 namespace MyAdministrator.BI.Classe;
@@ -82,8 +83,8 @@ public readonly struct ColonneCsv
 
     private string FormatValue(bool valeur)
     {
-        if (valeur) return "1";
-        return "0";
+        if (valeur) return Ressource.ValeurTrue;
+        return Ressource.ValeurFalse;
     }
 
     private string FormatValue(string valeur, bool isMemo)

@@ -141,6 +141,14 @@ namespace MyIdentity.Server.ServicePersistanceLicence
         {
             try
             {
+                // A user read from a file carries no id: it stands for the account's user of its login, whose id it
+                // takes, or for a new user.
+                lock (syncLock)
+                {
+                    foreach (UserDTO userDto in users.Where(u => u.Id == 0))
+                        userDto.Id = GetCurrentContext().Users.FirstOrDefault(x => x.IdCompte == userDto.IdCompte && x.Login == userDto.Login)?.Id ?? 0;
+                }
+
                 // Passwords are encrypted before taking the lock, because an await cannot occur
                 // inside a lock block.
                 var dictPassword = await CreatePasswordCrypted(users, isFullSync);
@@ -153,8 +161,19 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                 {
                     foreach (UserDTO userDto in users)
                     {
-                        // An unknown user id throws, so nothing is saved for any user in the list.
-                        var dbUser = GetCurrentContext().Users.First(x => x.Id == userDto.Id);
+                        var dbUser = GetCurrentContext().Users.FirstOrDefault(x => x.Id == userDto.Id);
+                        if (dbUser is null)
+                        {
+                            GetCurrentContext().Users.Add(userDto.ConvertToUserEF());
+                            continue;
+                        }
+
+                        // The account's existing users are updated only when asked.
+                        if (!isFullSync)
+                        {
+                            continue;
+                        }
+
                         // Only users present in the password dictionary get a new password; others
                         // keep their stored one.
                         if (dictPassword.Item.TryGetValue(userDto.Id, out var password))
@@ -167,7 +186,8 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                         dbUser.Login = userDto.Login;
                     }
                     GetCurrentContext().SaveChanges();
-                    return RetourAvecErreur.OperationReussie.ToRetour<string>();
+                    // An empty text, not none: the service hands the text on as is.
+                    return RetourAvecErreurHelper.Create(string.Empty);
                 }
             }
             catch (Exception e)
