@@ -2,18 +2,25 @@ using BuilderCLI.Commande;
 using CommandLine;
 using GalroVik.FW.Helper;
 using IxteTroExpressDS.FW.FW.Classe;
+using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
+using MyBuilder.BI.Persistance.Classe;
+using MyBuilder.Engine.Processus;
+using MyException.FW.Classe;
+using MyException.FW.Interface;
 using MyIdentity.BI.MyEditeur;
 using MyKernel.BI.Helper;
+using MyKernel.Engine.Moteur.Classe;
 using MyTableur.FW.FW.Classe;
+using MyTableur.FW.FW.Interface;
 using MyTableur.FW.FW.MyEnum;
 
 namespace BuilderCLI;
 
 /// <summary>
 /// Start of BuilderCLI: parses its verbs and hands each to the code that does its work. EditByBatch runs
-/// 030's ModificationParLotHelper on every workbook of the source folder. No part holds the workbook refresh
-/// that Execute asks for: that verb ends in this program's error.
+/// 030's ModificationParLotHelper on every workbook of the source folder; Execute refreshes a workbook's reports
+/// through 031's ProcessusReporting.MAJ_Classeur.
 /// </summary>
 internal static class Programme
 {
@@ -25,7 +32,7 @@ internal static class Programme
         return parser.ParseArguments(args, typeof(ExecuteCommand), typeof(ModificationParLotCommand), typeof(VersionCommand))
             .MapResult(
                 (VersionCommand _) => AfficherVersion(),
-                (ExecuteCommand commande) => NonDisponible($"Execute --Workbook {commande.Workbook}"),
+                (ExecuteCommand commande) => Executer(commande),
                 (ModificationParLotCommand commande) => ModifierParLot(commande),
                 erreurs => erreurs.All(e => e.Tag is ErrorType.HelpRequestedError or ErrorType.HelpVerbRequestedError) ? 0 : CODE_ERREUR);
     }
@@ -36,9 +43,58 @@ internal static class Programme
         return 0;
     }
 
-    private static int NonDisponible(string verbe)
+    /// <summary>
+    /// Refreshes the reports of the workbook (those whose name Items gives, when it gives any) as a distribution
+    /// refreshes a workbook (DiffusionSender), and saves it in place; an error is written and nothing is saved.
+    /// </summary>
+    private static int Executer(ExecuteCommand commande)
     {
-        Console.Error.WriteLine($"{verbe}: the Builder's workbook refresh is not part of this build.");
+        try
+        {
+            TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
+            ReportBuilder.InitialiserFabrique();
+            MyBuilder.RPC.Client.InjecteurDependanceMyBuilderRpc.Initialiser();
+            using var classeur = FabriqueTableur.OuvrirClasseur(TableurApplication.Tableur, commande.Workbook, false, false, EnumFiger.NeRienFaire, false);
+            if (!classeur.TryGetRetour(out var tableur))
+                return Erreur(commande, classeur);
+
+            var manager = ProjectBuildContext.ManagerProjetBuilder;
+            var processus = new ProcessusReporting(manager, null, manager.GetPreferenceMaxAllowedMemory());
+            var reports = processus.GetReportsClasseurEtFabriquer(tableur, string.Empty, AjouterProjetDuReport);
+            if (!reports.IsOperationReussie)
+                return Erreur(commande, reports);
+
+            var items = commande.Items?.ToList() ?? [];
+            var miseAJour = processus.MAJ_Classeur(tableur, reports.Retour.Where(r => items.Count == 0 || items.Contains(r.NomReport())), false, false, false,
+                null, null, new RecuperateurValeurs(), true, null);
+            if (!miseAJour.IsOperationReussie)
+                return Erreur(commande, miseAJour);
+
+            tableur.Enregistrer();
+            return 0;
+        }
+        catch (Exception e)
+        {
+            return Erreur(commande, new RetourAvecErreur(e));
+        }
+    }
+
+    /// <summary>
+    /// The project that the report of the cell names, on its server, is added when the saved servers don't hold it
+    /// (as EditByBatch adds the one it is given); every report is refreshed.
+    /// </summary>
+    private static RetourAvecErreur<bool> AjouterProjetDuReport(IMyRange cellule)
+    {
+        var groupe = new PersistanceReport().CreerGroupeDicoDepuisCommentaire(cellule.Commentaire);
+        if (groupe.IsOperationReussie)
+            ProjectBuildContext.AjouterProjet(groupe.Retour.Item1.GetPropriete(ReportBase.TAG_NOM_SERVEUR, string.Empty),
+                groupe.Retour.Item1.GetPropriete(ReportBase.TAG_NOM_NOM_MODELE_QUICK, ReportBase.TAG_ID_NOM_MODELE_QUICK, string.Empty));
+        return new RetourAvecErreur<bool>(true);
+    }
+
+    private static int Erreur(ExecuteCommand commande, IRetourAvecErreur retour)
+    {
+        Console.Error.WriteLine($"Execute --Workbook {commande.Workbook}: {retour.MessageErreur}");
         return CODE_ERREUR;
     }
 

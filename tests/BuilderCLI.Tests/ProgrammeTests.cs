@@ -1,5 +1,6 @@
 using System.Reflection;
 using IxteTroExpressDS.FW.FW.Classe;
+using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.Persistance.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyTableur.FW.FW.Classe;
@@ -67,6 +68,40 @@ public class ProgrammeTests : IDisposable
         Assert.Equal(("serveur-ventes", "Ventes", "Ventes 2025", "M2"),
             (report.GetPropriete("NomServeur"), report.GetPropriete("Source"), report.GetPropriete("Dossier"), report.GetPropriete("IdModele")));
         Assert.True(File.Exists(Path.Combine(classeurs, "avant", "ventes.xlsx")));
+    }
+
+    [Fact]
+    public void Execute_met_a_jour_les_reports_nommes_puis_enregistre_le_classeur()
+    {
+        // One report of the project Ventes on its server, saved as the Builder saves it in its cell's comment.
+        ReportBuilder.InitialiserFabrique();
+        var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(MyBuilder.BI.BI.MyEnum.EnumCategorieReport.ReportBuilder, null, null);
+        var groupe = _persistance.CreerGroupeDicoDepuisCommentaire(_persistance.Enregistrer(new StructureTableau(), report)).Retour.Item1;
+        groupe.AjouterValeur("serveur-ventes", ReportBase.TAG_NOM_SERVEUR);
+        groupe.AjouterValeur("Ventes", ReportBase.TAG_NOM_NOM_MODELE_QUICK);
+        groupe.AjouterValeur("Ventes 2025", ReportBase.TAG_NOM_DOSSIER);
+        var chemin = Path.Combine(_dossier, "ventes.xlsx");
+        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
+        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+        {
+            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = _persistance.GenererCommentaire(groupe);
+            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
+        }
+        var avant = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        File.SetLastWriteTimeUtc(chemin, avant);
+
+        // An item that names no report of the workbook: nothing to refresh, and the workbook is saved.
+        var (code, sortie) = Lancer("Execute", "--Workbook", chemin, "--Items", "Achats");
+        Assert.True(code == 0, sortie);
+        Assert.NotEqual(avant, File.GetLastWriteTimeUtc(chemin));
+
+        // Every report: the refresh starts the report's table creation, which its project, never opened under a
+        // sign-in, can't give; the error ends the program and the workbook stays as it was.
+        File.SetLastWriteTimeUtc(chemin, avant);
+        (code, sortie) = Lancer("Execute", "--Workbook", chemin);
+        Assert.Equal(1, code);
+        Assert.StartsWith($"Execute --Workbook {chemin}:", sortie);
+        Assert.Equal(avant, File.GetLastWriteTimeUtc(chemin));
     }
 
     [Fact]
