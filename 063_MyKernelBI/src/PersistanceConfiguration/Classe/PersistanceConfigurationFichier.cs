@@ -122,6 +122,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 case EnumProduit.TelbeZa:
                 case EnumProduit.ClientTelbeZa:
                 case EnumProduit.Administrator:
+                case EnumProduit.Cyritia:
                     return PathHelper.Combiner(AppDataHelper.GetCheminAppDataUserRacine(), Constantes.DossierMyRecord);
                 case EnumProduit.MyTable:
                 case EnumProduit.MyTableConception:
