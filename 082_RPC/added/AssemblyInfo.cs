@@ -2,3 +2,4 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Extension.API.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ServerCenter.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ServiceServer")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("TelbeZa.Tests")]
