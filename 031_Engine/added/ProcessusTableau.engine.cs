@@ -221,7 +221,12 @@ internal static partial class GroupRecords
         {
             if ((isLigne ? cellule.CelluleLigne : cellule.CelluleColonne)?.Count > 0 && profondeur < champsAxe.Count)
                 foreach (IReadOnlyTotal total in profondeur == 0 ? totaux : ((IChampSousTotal)champsAxe[profondeur]).ReadOnlyTotauxMoteur)
+                {
                     cellule.AddTotal(isLigne, total, EqualityComparerTotal.Instance);
+                    // le total part de l'agrégat de la cellule : un indicateur lu tel quel dans sa source
+                    // (EnumCalcul.Aucun), que le moteur des totaux laisse, y a son total
+                    cellule.AddTotalRecord(total, new Enregistrement(cellule.Enregistrement));
+                }
         }
 
         foreach (Cellule cellule in tableau.GetCellsWithTotal().Distinct(ReferenceEqualityComparer.Instance).Cast<Cellule>())

@@ -66,13 +66,22 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var modele = new Modele { Parent = connexionBdd };
             Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
-            var region = new Champ("region", "Region", "Region", null, vente) { Type = EnumChamp.Texte };
-            var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
-            _annee = new Champ("annee", "Annee", "Annee", null, vente) { Type = EnumChamp.Entier };
-            _canal = new Champ("canal", "Canal", "Canal", null, vente) { Type = EnumChamp.Texte };
-            vente.Champs.AddRange(new[] { region, montant, _annee, _canal });
+            Champ region = ChampDuModele(modele, vente, "region", "Region", EnumChamp.Texte);
+            Champ montant = ChampDuModele(modele, vente, "montant", "Montant", EnumChamp.Decimal);
+            _annee = ChampDuModele(modele, vente, "annee", "Annee", EnumChamp.Entier);
+            _canal = ChampDuModele(modele, vente, "canal", "Canal", EnumChamp.Texte);
             connexionBdd.Liste.Add(modele);
             return (connexionBdd, modele, region, montant);
+        }
+
+        /// <summary>Le champ du modèle sur une colonne de sa table, tel que le requêteur le crée, celui que le report prend.</summary>
+        private static Champ ChampDuModele(Modele modele, Table table, string identifiant, string nom, EnumChamp type)
+        {
+            var colonne = new Champ(identifiant, nom, nom, null, table) { Type = type };
+            table.Champs.Add(colonne);
+            Champ champ = MyKernel.BI.Service.Requeteur.RequeteurClientBase.GenererChampDestination(colonne, modele, [], MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            modele.ChampDestinations.Add(champ);
+            return champ;
         }
 
         /// <summary>La session de création : le modèle tel que son chargement le range, la connexion reçue persistée.</summary>
@@ -94,12 +103,7 @@ namespace MyBuilder.Engine.Moteur.Tests
             return Assert.Single(retour.Retour.GetTableaux());
         }
 
-        private static ChampReport ChampSur(ReportBuilder report, Champ champ)
-        {
-            ChampReport champReport = report.CreerChampReport(champ, EnumFonction.Listing);
-            champReport.TexteFormule.SetTexteOrigine("[" + champ.Identifiant + "]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
-            return champReport;
-        }
+        private static ChampReport ChampSur(ReportBuilder report, Champ champ) => report.CreerChampReport(champ, EnumFonction.Listing);
 
         /// <summary>
         /// La session reçoit la connexion mais pas le modèle du report : le report rechargé n'a pas de source, son calcul
@@ -144,8 +148,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
-        /// Le listing mis en forme par MoteurMiseEnForme : les montants et leur total portent le masque de leur champ, les
-        /// régions le masque standard ; un report horodaté a sous son tableau la date de l'exécution au masque date-heure.
+        /// Le listing mis en forme par MoteurMiseEnForme : ses valeurs et son total portent le masque de leur champ ; un report horodaté a sous son tableau la date de l'exécution au masque date-heure.
         /// Le format propre du listing, rechargé avec le report, habille son en-tête, ses lignes et sa ligne de total.
         /// </summary>
         [Fact]
@@ -163,7 +166,7 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             Assert.Equal(6, tableau.Hauteur);
             Assert.All(Enumerable.Range(1, 4), y => Assert.Equal("# ##0.00 €", tableau[1, y].Masque));
-            Assert.All(Enumerable.Range(1, 4), y => Assert.Equal(MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueStandard), tableau[0, y].Masque));
+            Assert.All(Enumerable.Range(1, 4), y => Assert.Equal(report.ChampListings[0].Masque.MasqueNatif, tableau[0, y].Masque));
             Assert.Equal((execution, MasqueAffichageHelper.GetMasqueNatif(EnumMasqueAffichage.MasqueDateHeure)), (tableau[0, 5].Valeur, tableau[0, 5].Masque));
             Assert.Equal(("Verdana", System.Drawing.Color.Navy.ToArgb(), true), (tableau[1, 0].Format?.FontName, tableau[0, 2].Format?.ForeColor?.ToArgb(), tableau[1, 4].Format?.IsGras));
         }
@@ -192,7 +195,6 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.Modele = modele;
             ChampReport champMontant = report.CreerChampReport(montant, EnumFonction.Listing);
             champMontant.Agregation = EnumAgregation.Somme;
-            champMontant.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
             report.ProprieteListing.ProprieteTotalListing.Totaux.Add(new Total("Total"));
             return (connexion, modele, report);
@@ -231,10 +233,8 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.TypeReport = EnumTypeReport.TableauCroise;
             report.Modele = modele;
             ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
-            ligne.TexteFormule.SetTexteOrigine("[region]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
-            indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             report.ChampLignes.Add(ligne);
             report.ChampIndicateurs.Add(indicateur);
             report.FormatTableauCroise.LigneValeur.IsGras = true;
@@ -260,10 +260,8 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.TypeReport = EnumTypeReport.TableauCroise;
             report.Modele = modele;
             ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
-            ligne.TexteFormule.SetTexteOrigine("[region]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
-            indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             indicateur.IsCumul = !isRang;
             indicateur.IsRang = isRang;
             report.ChampLignes.Add(ligne);
@@ -302,14 +300,10 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.TypeReport = EnumTypeReport.Waterfall;
             report.Modele = modele;
             ChampReport annee = report.CreerChampReport(_annee, EnumFonction.Ligne);
-            annee.TexteFormule.SetTexteOrigine("[annee]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
-            ligne.TexteFormule.SetTexteOrigine("[region]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             ChampReport colonne = report.CreerChampReport(_canal, EnumFonction.Colonne);
-            colonne.TexteFormule.SetTexteOrigine("[canal]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
-            indicateur.TexteFormule.SetTexteOrigine("[montant]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
             indicateur.SetVariationDifference(new OperationIndicateur(() => EnumOperation.Difference) { IsReferenceColonne = true });
             indicateur.IsDifference = true;
             report.ChampLignes.AddRange(new[] { annee, ligne });

@@ -56,20 +56,21 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var modele = new Modele { Parent = connexionBdd };
             Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
-            var region = new Champ("region", "Region", "Region", null, vente) { Type = EnumChamp.Texte };
-            var client = new Champ("client", "Client", "Client", null, vente) { Type = EnumChamp.Texte };
-            var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
-            vente.Champs.AddRange(new[] { region, client, montant });
-            return (modele, region, client, montant);
+            return (modele, ChampDuModele(modele, vente, "region", "Region", EnumChamp.Texte), ChampDuModele(modele, vente, "client", "Client", EnumChamp.Texte), ChampDuModele(modele, vente, "montant", "Montant", EnumChamp.Decimal));
         }
 
-        /// <summary>Un champ du report sur un champ du modèle : sa formule nomme le champ par son identifiant.</summary>
-        private static ChampReport ChampSur(ReportBuilder report, Champ champ, EnumFonction fonction)
+        /// <summary>Le champ du modèle sur une colonne de sa table, tel que le requêteur le crée, celui que le report prend.</summary>
+        private static Champ ChampDuModele(Modele modele, Table table, string identifiant, string nom, EnumChamp type)
         {
-            ChampReport champReport = report.CreerChampReport(champ, fonction);
-            champReport.TexteFormule.SetTexteOrigine("[" + champ.Identifiant + "]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
-            return champReport;
+            var colonne = new Champ(identifiant, nom, nom, null, table) { Type = type };
+            table.Champs.Add(colonne);
+            Champ champ = MyKernel.BI.Service.Requeteur.RequeteurClientBase.GenererChampDestination(colonne, modele, [], MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            modele.ChampDestinations.Add(champ);
+            return champ;
         }
+
+        /// <summary>Un champ du report sur un champ du modèle, tel que le builder l'ajoute.</summary>
+        private static ChampReport ChampSur(ReportBuilder report, Champ champ, EnumFonction fonction) => report.CreerChampReport(champ, fonction);
 
         private static ReportBuilder Report(Modele modele, EnumTypeReport type)
         {
@@ -125,10 +126,9 @@ namespace MyBuilder.Engine.Moteur.Tests
                 commande.ExecuteNonQuery();
             }
             Table zone = modele.CreerTable(false, "Zone", modele.Identifiant, true, "ZONE");
-            var clientZone = new Champ("clientZone", "Client", "Client", null, zone) { Type = EnumChamp.Texte };
-            var regionZone = new Champ("regionZone", "Region", "Region", null, zone) { Type = EnumChamp.Texte };
-            zone.Champs.AddRange(new[] { clientZone, regionZone });
-            modele.Jointures.Add(new Jointure(client, clientZone) { Type = EnumJointure.Droite });
+            Champ clientZone = ChampDuModele(modele, zone, "clientZone", "Client", EnumChamp.Texte);
+            Champ regionZone = ChampDuModele(modele, zone, "regionZone", "Region", EnumChamp.Texte);
+            modele.Jointures.Add(new Jointure(modele.GetChampByIdentifiant<Champ>("client"), modele.GetChampByIdentifiant<Champ>("clientZone")) { Type = EnumJointure.Droite });
             var report = Report(modele, EnumTypeReport.TableauCroise);
             report.ChampLignes.Add(ChampSur(report, regionZone, EnumFonction.Ligne));
             ChampReport indicateur = ChampSur(report, montant, EnumFonction.Indicateur);

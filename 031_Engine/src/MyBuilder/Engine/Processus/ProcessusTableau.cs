@@ -135,7 +135,6 @@ namespace MyBuilder.Engine.Processus
 			{
 				// Field formulas are regenerated first only when the report is being updated,
 				// since the general formula generation depends on them.
-#if PIECE_MANQUANTE
 				if (isMAJReport)
 				{
 					// Recalcul des formules champs.
@@ -148,7 +147,6 @@ namespace MyBuilder.Engine.Processus
 				IRetourAvecErreur retourGeneration = GenerateurFormuleReportHelper.GenererToutesLesFormules_SansRemplirRecuperateur(_Report, recuperateur, _GestionUtilisateurs, _Utilisateur, _FiltreWherePourExecution, _FiltreWhereEnregistrementPourExecution, isAutoriserTableur, isZoneVideDonneAll, isFromCenter);
 				if (!retourGeneration.IsOperationReussie)
 					return new RetourAvecErreur<List<Tableau>>(retourGeneration);
-#endif
 
 				// Audit
 				_EnregistrerAuditUtilisationChampsModeles();
