@@ -79,6 +79,18 @@ public class ProgramTests : IDisposable
     }
 
     [Fact]
+    public async Task Les_imports_et_exports_d_attributs_du_projet_demandent_la_connexion_au_projet()
+    {
+        Assert.Equal(0, (await Lancer("logout")).code);
+        string fichier = Path.Combine(_dossier, "attributs.csv");
+
+        // Registered commands (a missing one would end in the parser's 1) that stop at the project sign-in.
+        foreach (string objet in new[] { "users", "groups" })
+            foreach (string verbe in new[] { "export", "import" })
+                Assert.Equal(301, (await Lancer("project", objet, "attributes", verbe, "--file", fichier)).code);
+    }
+
+    [Fact]
     public async Task Login_refuse_un_projet_sans_son_login_et_son_mot_de_passe()
     {
         // The login command's validator: the three project options are given together or not at all.

@@ -457,7 +457,6 @@ namespace TelbeZa.Obsolete.Helper
                 lignes.Add(split.ToList());
             }
 
-#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var import = new ImportUtilisateurAttributProjet(retourProjetCharge.Retour.Item1, retourProjetCharge.Retour.Item3, retourProjetCharge.Retour.Item2.GestionUtilisateurs, retourProjetCharge.Retour.Item2.Attributs);
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
@@ -470,9 +469,6 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message);
             }
             return EnumTypeErreur.Succes;
-#else
-            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
-#endif
         }
 
         internal static RetourAvecErreur<EnumTypeErreur> ImportProjectAttributesGroups(string login,string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)
@@ -493,7 +489,6 @@ namespace TelbeZa.Obsolete.Helper
                 var split = TraitementTexte.SplitInterne(ligne, ";", '"', '"').ToArray();
                 lignes.Add(split.ToList());
             }
-#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var import = new ImportGroupeAttributProjet(retourProjetCharge.Retour.Item1, retourProjetCharge.Retour.Item3, retourProjetCharge.Retour.Item2.GestionUtilisateurs, retourProjetCharge.Retour.Item2.Attributs);
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
@@ -506,9 +501,6 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message);
             }
             return EnumTypeErreur.Succes;
-#else
-            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
-#endif
         }
 
         internal static RetourAvecErreur<EnumTypeErreur> ImportProjectGroupsUsers(string login, string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)
@@ -529,7 +521,6 @@ namespace TelbeZa.Obsolete.Helper
                 var split = ligne.Split(';');
                 lignes.Add(split.ToList());
             }
-#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var import = new ImportUtilisateurGroupeProjet(retourProjetCharge.Retour.Item1, retourProjetCharge.Retour.Item3, retourProjetCharge.Retour.Item2.GestionUtilisateurs);
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
@@ -542,9 +533,6 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message);
             }
             return EnumTypeErreur.Succes;
-#else
-            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
-#endif
         }
 
         public static RetourAvecErreur<EnumTypeErreur> ImportProjectUsers(string login, string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)
@@ -570,7 +558,6 @@ namespace TelbeZa.Obsolete.Helper
 
         private static RetourAvecErreur<EnumTypeErreur> ImporterLignesProjectUserAsync(SourceProjetClient source, Projet projet, ConfigurationServeur config, List<List<string>> lignes)
         {
-#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var import = new ImportUtilisateurProjet(source, config, projet, EnumTypeImport.Ajout, new ServiceSerialisationCallBackBouchon());
             var verifications = import.VerifierEtTransformerLignes(lignes);
             if (!verifications.IsOperationReussie)
@@ -583,9 +570,6 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourImportUtilisateurs.Message, retourImportUtilisateurs.Detail);
             }
             return EnumTypeErreur.Succes;
-#else
-            return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, "The project-side import and export are out of this build (027's project import classes)");
-#endif
         }
 
         public static RetourAvecErreur<EnumTypeErreur> AjouterProjectUser(string login, string motDePasseCrypte, string nomServeur, string nomCompte, string nomProjet, string userLogin, string lastName, string firstName, string email, bool isAd, bool isActive, ManagerProjetClient manager)
@@ -707,7 +691,6 @@ namespace TelbeZa.Obsolete.Helper
             {
                 return retourProjetCharge.ToRetourAvecErreur();
             }
-#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var attributs = retourProjetCharge.Retour.Item2.Attributs.Where(a => !a.Nom.Equals("LOGIN", StringComparison.CurrentCultureIgnoreCase)).ToList();
             var utilisteurs = retourProjetCharge.Retour.Item2.GestionUtilisateurs.Utilisateurs.ToList();
             var export = new ExportCsv<StructureAttributProjet, Utilisateur>(new StructureAttributProjet(attributs), utilisteurs);
@@ -724,9 +707,6 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur(false, e.Message);
             }
             return RetourAvecErreur.OperationReussie;
-#else
-            return new RetourAvecErreur(false, "The project-side import and export are out of this build (027's project import classes)");
-#endif
         }
 
         public static async Task<RetourAvecErreur> ExportProjectAttributesGroupsAsync(string login, string motDePasseCrypted, string cheminFichier, 
@@ -737,7 +717,6 @@ namespace TelbeZa.Obsolete.Helper
             {
                 return retourProjetCharge.ToRetourAvecErreur();
             }
-#if PERSISTANCE_PROJET_CLIENT // works through 027's project import classes, out of the build
             var attributs = retourProjetCharge.Retour.Item2.Attributs.Where(a => !a.Nom.Equals("LOGIN", StringComparison.CurrentCultureIgnoreCase)).ToList();
             var groupes = retourProjetCharge.Retour.Item2.GestionUtilisateurs.Groupes.Where(g => !string.Equals(g.Nom, "Base", StringComparison.OrdinalIgnoreCase)).ToList();
             var export = new ExportCsv<StructureAttributGroupeProjet, UtilisateurGroupe>(new StructureAttributGroupeProjet(attributs), groupes);
@@ -754,9 +733,6 @@ namespace TelbeZa.Obsolete.Helper
                 return new RetourAvecErreur(false, e.Message);
             }
             return RetourAvecErreur.OperationReussie;
-#else
-            return new RetourAvecErreur(false, "The project-side import and export are out of this build (027's project import classes)");
-#endif
         }
 
         public static async Task<RetourAvecErreur> ExportProjectGroupsUsers(string login, string motDePasseCrypte, string cheminFichier, string nomServeur, string nomCompte, string nomProjet, ManagerProjetClient manager)

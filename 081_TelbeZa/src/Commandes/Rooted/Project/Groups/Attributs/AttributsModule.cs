@@ -12,12 +12,8 @@ internal static class AttributsModule
 	public static void Generer(Command parent)
 	{
 		Command command = new Command("attributes", Traduction.rs_AttributsGroupes);
-#if PERSISTANCE_PROJET_CLIENT
 		ExportCommand.Generer(command);
-#endif
-#if PERSISTANCE_PROJET_CLIENT
 		ImportCommand.Generer(command);
-#endif
 		ListCommand.Generer(command);
 		parent.AddCommand(command);
 	}

@@ -13,12 +13,8 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Attributs
         {
             Command cmd = new("attributes", Traduction.rs_AttributsUtilisateurs);
 
-#if PERSISTANCE_PROJET_CLIENT
             ExportCommand.Generer(cmd);
-#endif
-#if PERSISTANCE_PROJET_CLIENT
             ImportCommand.Generer(cmd);
-#endif
             ListCommand.Generer(cmd);
 
             parent.AddCommand(cmd);

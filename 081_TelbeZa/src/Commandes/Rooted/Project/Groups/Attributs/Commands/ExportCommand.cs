@@ -1,4 +1,3 @@
-#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using System.CommandLine;
 using System.CommandLine.Invocation;
 using MyAdministrator.BI.Classe;
@@ -99,4 +98,3 @@ internal static class ExportCommand
 		}
 	}
 }
-#endif

@@ -1,4 +1,3 @@
-#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using System.Collections.Generic;
 using System.CommandLine;
 using System.CommandLine.Invocation;
@@ -127,4 +126,3 @@ internal static class ImportCommand
 		_OptFile = option;
 	}
 }
-#endif

@@ -1,4 +1,3 @@
-#if PERSISTANCE_PROJET_CLIENT // The project-side CSV import/export of users, groups and attributes works through 027's project import classes (ImportUtilisateur*Projet, StructureAttribut*Projet), out of the build
 using MyAdministrator.BI.Classe;
 using MyCore.FW.Classe;
 using MyCore.FW.Helper;
@@ -111,4 +110,3 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Attributs.Commands
         }
     }
 }
-#endif
