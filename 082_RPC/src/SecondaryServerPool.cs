@@ -31,12 +31,10 @@ internal static partial class SecondaryServerPool
     /// Fire-and-forget wrapper: being async void, callers cannot await it, and an exception thrown
     /// by LoadServeurSecondaire is not returned to any caller.
     /// </summary>
-#if PIECE_MANQUANTE
     private async static void LoadServeurSecondaireAsync()
     {
         await MyTask.Run(LoadServeurSecondaire);
     }
-#endif
 
     #endregion
 

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MyCore.FW.Helper;
 using MyData.BI.Helper;
-#if PERSISTANCE_CLIENT_DATA
 using MyData.BI.Persistance.Classe;
-#endif
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
@@ -110,7 +108,6 @@ namespace MyData.BI.Helper
         {
             return liste.EnumererArbreChamp().Where(x => x is not ChampGroupe).MyIndexOf(champ);
         }
-#if PERSISTANCE_CLIENT_DATA
         public static void CallbackModeleTermined(Modele modele, Projet projet, PersistanceMySystemClientLectureEcriture persistance, EnumEtatProgression etat, int nombreDeLignesAjouted, int nombreDeLignesModified, int nombreDeLignesSupprimed)
         {
             if (etat.IsIn(
@@ -146,6 +143,5 @@ namespace MyData.BI.Helper
                 }
             }
         }
-#endif
     }
 }
