@@ -67,10 +67,17 @@ namespace VelmeRex.Engine.Tests
             connexionBdd.BaseDeDonnees.Add(baseDeDonnee);
             var modele = new Modele { Parent = connexionBdd };
             Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
-            var region = new Champ("region", "Region", "Region", null, vente) { Type = EnumChamp.Texte };
-            var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
-            vente.Champs.AddRange(new[] { region, montant });
-            return (modele, region, montant);
+            return (modele, ChampDuModele(modele, vente, "region", "Region", EnumChamp.Texte), ChampDuModele(modele, vente, "montant", "Montant", EnumChamp.Decimal));
+        }
+
+        /// <summary>The model's field on a column of its table, as the requester makes it: the one the reports take.</summary>
+        private static Champ ChampDuModele(Modele modele, Table table, string identifiant, string nom, EnumChamp type)
+        {
+            var colonne = new Champ(identifiant, nom, nom, null, table) { Type = type };
+            table.Champs.Add(colonne);
+            Champ champ = MyKernel.BI.Service.Requeteur.RequeteurClientBase.GenererChampDestination(colonne, modele, [], MyTranslation.FW.MyEnum.EnumLangue.Sql);
+            modele.ChampDestinations.Add(champ);
+            return champ;
         }
 
         /// <summary>A dashboard whose one tab holds a KPI tile: the sum of the sales.</summary>
@@ -92,13 +99,8 @@ namespace VelmeRex.Engine.Tests
             return dashboard;
         }
 
-        /// <summary>A report field on a model field: its formula names the field by its identifier.</summary>
-        private static ChampReport ChampSur(ReportCenter report, Champ champ, EnumFonction fonction)
-        {
-            ChampReport champReport = report.CreerChampReport(champ, fonction);
-            champReport.TexteFormule.SetTexteOrigine("[" + champ.Identifiant + "]", MyTranslation.FW.MyEnum.EnumLangue.Sql);
-            return champReport;
-        }
+        /// <summary>A report field on a model field, as the designer adds it.</summary>
+        private static ChampReport ChampSur(ReportCenter report, Champ champ, EnumFonction fonction) => report.CreerChampReport(champ, fonction);
 
         /// <summary>A dashboard whose one tab holds a cross table: the sales summed by region.</summary>
         private Dashboard TableauCroise(out ReportCenter croise)
