@@ -78,8 +78,11 @@ public sealed class EngineControllerTests
         connexion.BaseDeDonnees.Add(baseDeDonnee);
         var modele = new Modele { Parent = connexion };
         Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
-        var montant = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
-        vente.Champs.Add(montant);
+        var colonne = new Champ("montant", "Montant", "Montant", null, vente) { Type = EnumChamp.Decimal };
+        vente.Champs.Add(colonne);
+        // the model's field on the column, as the requester makes it
+        Champ montant = MyKernel.BI.Service.Requeteur.RequeteurClientBase.GenererChampDestination(colonne, modele, [], MyTranslation.FW.MyEnum.EnumLangue.Sql);
+        modele.ChampDestinations.Add(montant);
 
         var palettes = new PalettesManager();
         var dashboard = new Dashboard("Ventes", null, null, palettes, new ThemeProjet(palettes));
