@@ -59,6 +59,11 @@ MyAzureActiveDirectory.FW.Classe.IdentityProviderAzureB2C.InitialiserAzureB2C();
 MyIdentityProvider.FW.Classe.IdentityProviderAucun.InitialiserAucun();
 // The sign-in reaches the providers in process, through 061's proxy.
 MyIdentityProvider.Service.Fabrique.FabriqueServiceIdentityProvider.Initialiser((_, _, rechargement) => new ServiceIdentityProviderProxy(rechargement));
+// The served jobs sign in and read the licence users in process, with the server's own classes, where 082's ProgramHelper
+// registers these factories: the ETL run's start (ServiceAuthentificationClient) and the project users loaded from their
+// licence (SimpleLicenseSession).
+MyKernel.BI.Service.Authentification.FabriqueAuthentificationSimple.Initialiser((_, _) => new MyIdentity.Server.Authentification());
+MyKernel.BI.Fabrique.FabriqueUtilisateurLicenceSimple.Initialiser(_ => new MyIdentity.Server.UtilisateurLicenceSimple());
 
 // The list of the projects that the server serves (the manager's sources), for the services that name one, and the
 // Center store of each project, as 082's MyServiceHelper and ProgramHelper set them up.
@@ -86,6 +91,9 @@ MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
 MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Server, MyServer.Service.Classe.PersistanceMySystemClientServeur.InstancierServeur);
 // The projects that the console adds and the start loads carry the product MySystem_4_0 (SourceProjetServeur).
 MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.MySystem_4_0, MyServer.Service.Classe.PersistanceMySystemClientServeur.InstancierServeur);
+// The sign-in's project list opens each of the account's projects with the asking product's persistence, in process: the
+// Center's (CenterAPI.GetProjects) is the Center's client, as ProgramHelper registers it for that edition.
+MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.Add(EnumProduit.Center, VelmeRex.BI.Persistance.Classe.PersistanceMySystemCenterClient.InstancierLectureEcriture);
 
 var app = builder.Build();
 app.MapGrpcService<ServiceIdentityProviderServeur>();

@@ -18,25 +18,33 @@ namespace ServiceServer.Tests;
 /// </summary>
 internal static class ProjetParConsole
 {
-    /// <summary>The served project of that name, added through the console unless the server already serves it.</summary>
-    internal static ProjetServeur Ajouter(WebApplicationFactory<Program> factory, string nom)
+    /// <summary>The served project of that name, added through the console (under the account given, else the store's only
+    /// account, if any) unless the server already serves it.</summary>
+    internal static ProjetServeur Ajouter(WebApplicationFactory<Program> factory, string nom, int? idCompte = null)
     {
         _ = factory.Server;
         if (ProjectServerCache.GetProjet(nom).TryGetRetour(out var servi))
             return servi;
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, EnumProduit.MySystem_4_0);
-        var projetEnregistre = new Projet(EnumProduit.MySystem_4_0) { Nom = nom };
-        var groupe = new GroupePersistantDico(projetEnregistre.Cle);
-        projetEnregistre.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
+        var configuration = new ConfigurationMySystemLocal(Dossier(nom), EnumProduit.MySystem_4_0);
+        var projet = new Projet(EnumProduit.MySystem_4_0) { Nom = nom };
+        var groupe = new GroupePersistantDico(projet.Cle);
+        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
         Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        return AjouterDossier(factory, nom, idCompte);
+    }
 
+    /// <summary>The project already saved in its folder of the data folder, added through the console.</summary>
+    internal static ProjetServeur AjouterDossier(WebApplicationFactory<Program> factory, string nom, int? idCompte = null)
+    {
         var console = new ConsoleService.ConsoleServiceClient(ServeurDeTest.CanalDeSession(factory));
         Assert.True(console.Initialiser(new Empty()).ToRetour().IsOperationReussie);
-        var ajout = console.AjouterProjet(new AjouterProjetRequest { Chemin = configuration.CheminMySystem }).ToRetour();
+        var ajout = console.AjouterProjet(new AjouterProjetRequest { Chemin = Dossier(nom), IdCompte = idCompte }).ToRetour();
         console.Deconnecter(new Empty());
         Assert.True(ajout.IsOperationReussie, ajout.MessageErreur + ajout.DetailErreur);
         var projet = ProjectServerCache.GetProjet(nom);
         Assert.True(projet.IsOperationReussie, projet.MessageErreur);
         return projet.Retour;
     }
+
+    internal static string Dossier(string nom) => Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName;
 }
