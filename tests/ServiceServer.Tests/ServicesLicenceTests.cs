@@ -5,6 +5,7 @@ using MyIdentity.Server.EntityFramework;
 using MyIdentity.Server.ServicePersistanceLicence;
 using MyIdentityProvider.Abstraction.Classe;
 using MyKernel.RPC.Client;
+using MyKernel.RPC.Client.Converters;
 using TelbeZa.RPC;
 using Xunit;
 
@@ -36,6 +37,31 @@ public class ServicesLicenceTests
         Assert.NotNull(inconnu);
         Assert.False(inconnu.IsOperationReussie);
         Assert.False(string.IsNullOrEmpty(inconnu.MessageErreur));
+    }
+
+    [Fact]
+    public void La_liste_des_comptes_rend_les_comptes_du_magasin_par_leur_id_et_leur_nom()
+    {
+        using var factory = ServeurDeTest.Creer();
+        var comptes = new CompteService.CompteServiceClient(ServeurDeTest.Canal(factory));
+
+        // Behind the licence-key check: the account is written through the store's own context.
+        using var contexte = new SerialContext();
+        var compte = new CompteEF { CleLicence = "CLE-C", NomCompte = "Societe C", Edition = EnumEditionProduit.BusinessEvolution, Login = "societe.c" };
+        contexte.Comptes.Add(compte);
+        contexte.SaveChanges();
+        try
+        {
+            var liste = comptes.GetComptes(new Empty());
+            Assert.Null(liste.Erreur);
+            var lu = Assert.Single(liste.Liste.InfoComptes.Select(c => c.ToObject()), c => c.Nom == "Societe C");
+            Assert.Equal(compte.Id, lu.Id);
+        }
+        finally
+        {
+            contexte.Comptes.Remove(compte);
+            contexte.SaveChanges();
+        }
     }
 
     [Fact]

@@ -276,8 +276,8 @@ public static class ConverterSerialProtoHelper
     #region InfoCompte
 
     /// <summary>
-    /// The identity provider configuration uses the static helper call form rather than the
-    /// extension form. Nom is passed first, matching the constructor's parameter order.
+    /// An account listed without its identity provider configuration (CompteSimple) comes back
+    /// without one. Nom is passed first, matching the constructor's parameter order.
     /// </summary>
     public static InfoCompteDTO ToObject(this InfoCompteDTOProto proto)
     {
@@ -285,7 +285,7 @@ public static class ConverterSerialProtoHelper
                                  proto.Id,
                                  proto.CleLicence,
                                  proto.Edition.ToDto(),
-                                 ConverterIdentityProviderHelper.ToDto(proto.ConfigurationIdentityProvider),
+                                 proto.ConfigurationIdentityProvider?.ToDto(),
                                  proto.IsSynchroAuto);
 
     }
@@ -302,9 +302,9 @@ public static class ConverterSerialProtoHelper
         return new InfoCompteDTOProto
         {
             Id = dto.Id,
-            CleLicence = dto.CleLicence,
+            CleLicence = dto.CleLicence ?? string.Empty,
             Edition = dto.Edition.ToProto(),
-            ConfigurationIdentityProvider = dto.ConfigurationIdentityProvider.ToProto(),
+            ConfigurationIdentityProvider = dto.ConfigurationIdentityProvider?.ToProto(),
             IsSynchroAuto = dto.IsSynchroAuto,
             Nom = dto.Nom,
         };
