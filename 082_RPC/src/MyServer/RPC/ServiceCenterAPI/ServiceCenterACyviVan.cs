@@ -895,7 +895,8 @@ namespace MyServer.RPC.ServiceCenterAPI
                 {
                     Configuration = new ConfigurationExterne()
                     {
-                        Server = MyServer.Service.ServiceProjetsServeur.Singleton.ServeurPourCenter,
+                        // A server whose external address is not set answers an empty one: the Center's web server then takes its own.
+                        Server = MyServer.Service.ServiceProjetsServeur.Singleton.ServeurPourCenter ?? string.Empty,
                         Port = MyServer.Service.ServiceProjetsServeur.Singleton.PortPourCenter,
                         IsSSL = MyServer.Service.ServiceProjetsServeur.Singleton.IsSSLPourCenter
                     }

@@ -79,7 +79,7 @@ namespace VelmeRex.RPC.Client.Converters
                     IsException = retour.IsException,
                     PileAppel = retour.PileAppel.ToSecureString()
                 },
-                CodeErreur = retour.CodeErreur
+                CodeErreur = retour.CodeErreur.ToSecureString()
             };
         }
 
