@@ -74,11 +74,9 @@ public class ActualiserTokensConnexionsTests
         Assert.True(persistance.EnregistrerProjectInf(enregistre).IsOperationReussie);
         Assert.True(persistance.EnregistrerConnexion(connexionEnregistree, EnumEnregistrerArgs.Enregistrable).IsOperationReussie);
         Assert.True(persistance.EnregistrerConfigsOAuth(enregistre).IsOperationReussie);
-        var ajout = ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte()));
-        Assert.True(ajout.IsOperationReussie, ajout.MessageErreur + ajout.DetailErreur);
 
-        // The served project holds the connection read from its file; the server knows the project's token.
-        var projet = ProjectServerCache.GetProjet(nom).Retour;
+        // The project added through the console holds the connection read from its file; the server knows the project's token.
+        var projet = ProjetParConsole.AjouterDossier(factory, nom);
         var connexion = Assert.Single(projet.Liste.OfType<ConnexionWebService>());
         ControleurTokenOAuth.AjouterToken(nom, Assert.Single(projet.Tokens));
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));

@@ -24,15 +24,7 @@ namespace ServiceServer.Tests;
 [Collection(nameof(FabriqueGrpcChannel))]
 public class PersistanceMySystemClientTests
 {
-    private static string ServirProjet(WebApplicationFactory<Program> factory, string nom)
-    {
-        _ = factory.Server;
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var groupe = new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = nom }.Cle);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
-        return nom;
-    }
+    private static string ServirProjet(WebApplicationFactory<Program> factory, string nom) => ProjetParConsole.Ajouter(factory, nom).Nom;
 
     private static string Ouvrir(WebApplicationFactory<Program> factory, string projet, string login)
     {
@@ -134,8 +126,6 @@ public class PersistanceMySystemClientTests
     {
         using var factory = ServeurDeTest.Creer();
         string projet = ServirProjet(factory, "ProjetUtilisateursClient");
-        var configuration = ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet(projet);
-        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, projet, new InfoCompte())).IsOperationReussie);
         try
         {
             var alice = Client(factory, Ouvrir(factory, projet, "alice"));
@@ -161,7 +151,12 @@ public class PersistanceMySystemClientTests
     public void Des_utilisateurs_envoyes_pour_un_projet_que_le_serveur_n_a_pas_charge_sont_refuses()
     {
         using var factory = ServeurDeTest.Creer();
-        string projet = ServirProjet(factory, "ProjetUtilisateursNonCharge");
+        // A project folder that the server's settings list and that no source loaded.
+        _ = factory.Server;
+        const string projet = "ProjetUtilisateursNonCharge";
+        var configuration = new ConfigurationMySystemLocal(ProjetParConsole.Dossier(projet), projet, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
+        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = projet }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
+        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
         try
         {
             var alice = Client(factory, Ouvrir(factory, projet, "alice"));

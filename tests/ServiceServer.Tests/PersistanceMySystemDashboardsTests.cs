@@ -31,17 +31,7 @@ public class PersistanceMySystemDashboardsTests
 {
     internal static string Ouvrir(WebApplicationFactory<Program> factory, string projet, string login)
     {
-        _ = factory.Server;
-        if (!ServiceProjetsServeur.Singleton.Configurations.Any(x => x.NomProjet == projet))
-        {
-            var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-            var enregistre = new Projet(EnumProduit.Server) { Nom = projet };
-            var groupe = new GroupePersistantDico(enregistre.Cle);
-            enregistre.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
-            Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-            ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
-            Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, projet, new InfoCompte())).IsOperationReussie);
-        }
+        ProjetParConsole.Ajouter(factory, projet);
         var cle = CleSession.Creer().Cle;
         Assert.True(new PersistanceMySystemService.PersistanceMySystemServiceClient(ServeurDeTest.CanalDeSession(factory, cle))
             .InitialiserPersistanceMySystem(new InitialiserPersistanceMySystemRequest { Jeton = new Jeton(projet, login, EnumProduit.Data).ToProto() }).ToRetour().IsOperationReussie);

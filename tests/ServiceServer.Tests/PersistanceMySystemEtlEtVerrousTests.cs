@@ -28,23 +28,11 @@ public class PersistanceMySystemEtlEtVerrousTests
         return client;
     }
 
-    private static ConfigurationMySystemLocal ServirProjet(WebApplicationFactory<Program> factory, string nom)
-    {
-        _ = factory.Server;
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var projet = new Projet(EnumProduit.Server) { Nom = nom };
-        var groupe = new GroupePersistantDico(projet.Cle);
-        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
-        return configuration;
-    }
-
     [Fact]
     public void Le_verrou_des_tables_de_correspondance_reste_a_la_session_qui_le_tient_jusqu_a_ce_qu_elle_le_rende()
     {
         using var factory = ServeurDeTest.Creer();
-        ServirProjet(factory, "ProjetVerrouTables");
+        ProjetParConsole.Ajouter(factory, "ProjetVerrouTables");
         var alice = Session(factory, "ProjetVerrouTables", "alice");
         var bob = Session(factory, "ProjetVerrouTables", "bob");
         var jetonAlice = new Jeton("ProjetVerrouTables", "alice", EnumProduit.Data).ToProto();
@@ -65,8 +53,7 @@ public class PersistanceMySystemEtlEtVerrousTests
     public void Un_programme_ETL_enregistre_par_la_session_s_ecrit_dans_le_dossier_d_execution_du_projet_et_se_relit_avec_son_nom()
     {
         using var factory = ServeurDeTest.Creer();
-        var configuration = ServirProjet(factory, "ProjetETLPersiste");
-        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, "ProjetETLPersiste", new InfoCompte())).IsOperationReussie);
+        ProjetParConsole.Ajouter(factory, "ProjetETLPersiste");
         var client = Session(factory, "ProjetETLPersiste", "alice");
         var etl = new ProgrammeEtl("Chargement") { };
         var groupe = new GroupePersistantDico(etl.Cle);

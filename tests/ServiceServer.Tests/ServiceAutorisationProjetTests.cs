@@ -20,15 +20,8 @@ public class ServiceAutorisationProjetTests
     public void Les_produits_du_Center_sont_ouverts_a_l_administrateur_du_projet_et_refuses_aux_autres()
     {
         using var factory = ServeurDeTest.Creer();
-        _ = factory.Server;
         const string nom = "ProjetAutorisations";
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var enregistre = new Projet(EnumProduit.Server) { Nom = nom };
-        var groupe = new GroupePersistantDico(enregistre.Cle);
-        enregistre.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte())).IsOperationReussie);
-        var projet = ProjectServerCache.GetProjet(nom).Retour;
+        var projet = ProjetParConsole.Ajouter(factory, nom);
         var gestion = projet.GestionUtilisateurs;
         var alice = new Utilisateur(projet, gestion, "alice");
         gestion.AjouterUtilisateurAGestionEtGroupeBase(alice);

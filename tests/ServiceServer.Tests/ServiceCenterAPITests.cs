@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Data.Sqlite;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.MyEnum;
@@ -33,16 +34,10 @@ namespace ServiceServer.Tests;
 public class ServiceCenterAPITests
 {
     /// <summary>A served project holding a user and a dashboard whose KPI tile sums the sales of a SQLite table.</summary>
-    private static ReportKPI ProjetAvecTableauDeBord(string nom, string login, out Dashboard dashboard)
+    private static ReportKPI ProjetAvecTableauDeBord(WebApplicationFactory<Program> factory, string nom, string login, out Dashboard dashboard)
     {
-        string dossier = Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName;
-        var configuration = new ConfigurationMySystemLocal(dossier, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var enregistre = new Projet(EnumProduit.Server) { Nom = nom };
-        var groupe = new GroupePersistantDico(enregistre.Cle);
-        enregistre.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-        Assert.True(ProjectServerCache.AjouterProjet(configuration, new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte())).IsOperationReussie);
-        var projet = ProjectServerCache.GetProjet(nom).Retour;
+        var projet = ProjetParConsole.Ajouter(factory, nom);
+        string dossier = projet.SourceProjet.Configuration.CheminMySystem;
         projet.GestionUtilisateurs.AjouterUtilisateurAGestionEtGroupeBase(new Utilisateur(projet, projet.GestionUtilisateurs, login));
 
         string fichier = Path.Combine(dossier, "ventes.db");
@@ -91,7 +86,7 @@ public class ServiceCenterAPITests
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
         try
         {
-            var kpi = ProjetAvecTableauDeBord("ProjetCenterKpi", "jdupont", out Dashboard dashboard);
+            var kpi = ProjetAvecTableauDeBord(factory, "ProjetCenterKpi", "jdupont", out Dashboard dashboard);
             var client = InjecteurDependanceCenterApiGrpc.CreerServiceCenterApiGrpc(new ConfigurationServeur("localhost"));
             var licence = new AuthLicenceDTO(1, "L1", DateTime.Today, false, null, null, null, EnumLicence.Viewer, EnumInside.Non, string.Empty, string.Empty) { EtatLicence = EnumErreurLicenceLocatives.Ok };
 
@@ -122,7 +117,7 @@ public class ServiceCenterAPITests
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
         try
         {
-            ProjetAvecTableauDeBord("ProjetCenterDashboard", "jdupont", out Dashboard dashboard);
+            ProjetAvecTableauDeBord(factory, "ProjetCenterDashboard", "jdupont", out Dashboard dashboard);
             var client = InjecteurDependanceCenterApiGrpc.CreerServiceCenterApiGrpc(new ConfigurationServeur("localhost"));
 
             var lu = client.GetDashboardById("ProjetCenterDashboard", dashboard.Identifiant, "jdupont", "1", new List<AttributDTO>(), false, string.Empty, string.Empty);

@@ -44,8 +44,7 @@ public class ServiceExpeditionTests
     {
         var canal = ServeurDeTest.CanalDeSession(factory);
         FabriqueGrpcChannel.Initialiser(() => canal);
-        if (ServiceProjetsServeur.Singleton.Configurations.GetByNomProjet(projet) == null)
-            ServiceProjetsServeur.Singleton.Configurations.Add(new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server));
+        ProjetParConsole.Ajouter(factory, projet);
         var client = new ServiceExpeditionGRPC(new ConfigurationServeur("localhost"), ecouteur ?? new Ecouteur());
         client.Initialiser(new Jeton(projet, EnumProduit.Messenger), true);
         if (ecouteur != null)
@@ -126,10 +125,7 @@ public class ServiceExpeditionTests
     private static void Diffuser(string projet, Action<FichierDiffused> reglages, DiffusionLocal? diffusion = null, Action<ServiceExpeditionGRPC>? preparer = null, Ecouteur? ecouteur = null)
     {
         using var factory = ServeurDeTest.Creer();
-        _ = factory.Server;
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, projet)).FullName, projet, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(new GroupePersistantDico(new Projet(EnumProduit.Server) { Nom = projet }.Cle).ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML);
-        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+        ProjetParConsole.Ajouter(factory, projet);
         var client = Client(factory, projet, ecouteur);
         int id = Preparer(client, projet).Retour;
         string source = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ventes.xlsx");

@@ -17,13 +17,7 @@ public class ServiceExtensionManagerTests
     {
         using var factory = ServeurDeTest.Creer();
         var client = new ExtensionManagerAPIService.ExtensionManagerAPIServiceClient(ServeurDeTest.Canal(factory));
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetExtensions")).FullName, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var projet = new Projet(EnumProduit.Server) { Nom = "ProjetExtensions" };
-        var groupe = new GroupePersistantDico(projet.Cle);
-        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-        var source = new SourceProjetServeur(EnumProduit.Server, configuration, "ProjetExtensions", new InfoCompte());
-        Assert.True(ProjectServerCache.AjouterProjet(configuration, source).IsOperationReussie);
+        var configuration = ProjetParConsole.Ajouter(factory, "ProjetExtensions").SourceProjet.Configuration;
 
         Assert.True((await client.CheckProjectExistsAsync(new CheckProjectExistsRequest { IdProjet = "ProjetExtensions" })).Exist);
         Assert.False((await client.CheckProjectExistsAsync(new CheckProjectExistsRequest { IdProjet = "projetextensions" })).Exist);

@@ -31,12 +31,7 @@ public class ServicePersistanceMySystemTests
     {
         using var factory = ServeurDeTest.Creer();
         var client = Client(factory);
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, "ProjetPersiste")).FullName, "ProjetPersiste", EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var projet = new Projet(EnumProduit.Server) { Nom = "ProjetPersiste" };
-        var groupe = new GroupePersistantDico(projet.Cle);
-        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
+        ProjetParConsole.Ajouter(factory, "ProjetPersiste");
 
         var ouverture = client.InitialiserPersistanceMySystem(new InitialiserPersistanceMySystemRequest { Jeton = new Jeton("ProjetPersiste", "alice", EnumProduit.Data).ToProto() });
         Assert.True(ouverture.ToRetour().IsOperationReussie, ouverture.ToRetour().MessageErreur);

@@ -18,23 +18,11 @@ namespace ServiceServer.Tests;
 /// </summary>
 public class ServiceProgrammationTests
 {
-    private static SourceProjetServeur Source(string nom)
-    {
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, EnumProduit.Server) { StockageMySystem = EnumStockageMySystem.Dossier };
-        var projet = new Projet(EnumProduit.Server) { Nom = nom };
-        var groupe = new GroupePersistantDico(projet.Cle);
-        projet.Enregistrer(groupe, MyPersistance.FW.Persistance.Interface.EnumEnregistrerArgs.Enregistrable);
-        Assert.True(FabriquePersistanceMySystem.Fabriquer(configuration).EnregistrerProjectInf(groupe.ToGroupePersistantBinaire(), EnumTypeStockageFichier.XML).IsOperationReussie);
-        return new SourceProjetServeur(EnumProduit.Server, configuration, nom, new InfoCompte());
-    }
-
     [Fact]
     public async Task Une_programmation_lancee_par_son_nom_est_annoncee_aux_abonnes_puis_terminee()
     {
         using var factory = ServeurDeTest.Creer();
-        _ = factory.Server;
-        var source = Source("ProjetProgramme");
-        Assert.True(ProjectServerCache.AjouterProjet(source.Configuration, source).IsOperationReussie);
+        var source = ProjetParConsole.Ajouter(factory, "ProjetProgramme").SourceProjet;
         var programmation = new Programmation("Nuit", new MyAdministrator.BI.Classe.ProjetAdministrator(EnumProduit.Administrator));
         var enregistrement = ((PersistanceMySystemClientProgramation)source.PersistanceProjet.GetPersistance()).EnregistrerProgrammation(programmation, true);
         Assert.True(enregistrement.IsOperationReussie, enregistrement.MessageErreur);

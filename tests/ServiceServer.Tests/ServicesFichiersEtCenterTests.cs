@@ -22,20 +22,12 @@ namespace ServiceServer.Tests;
 /// </summary>
 public class ServicesFichiersEtCenterTests
 {
-    // A project of the server: a folder that ServiceProjetsServeur lists.
-    private static ConfigurationMySystemLocal Projet(string nom)
-    {
-        var configuration = new ConfigurationMySystemLocal(Directory.CreateDirectory(Path.Combine(ServeurDeTest.DossierDonnees, nom)).FullName, nom, EnumProduit.Server);
-        ServiceProjetsServeur.Singleton.Configurations.Add(configuration);
-        return configuration;
-    }
-
     [Fact]
     public async Task Un_fichier_envoye_dans_le_dossier_du_projet_se_relit_et_sans_initialisation_l_envoi_revient_en_erreur()
     {
         using var factory = ServeurDeTest.Creer();
         FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
-        var projet = Projet("ProjetStreaming");
+        var projet = ProjetParConsole.Ajouter(factory, "ProjetStreaming").SourceProjet.Configuration;
         var contenu = Enumerable.Range(0, 3_000_000).Select(i => (byte)i).ToArray();
 
         var client = new StreamingFileClient(new ConfigurationServeur("localhost"));
@@ -96,7 +88,7 @@ public class ServicesFichiersEtCenterTests
     public void Une_distribution_enregistree_dans_le_center_du_projet_se_relit_et_un_projet_inconnu_revient_en_erreur()
     {
         using var factory = ServeurDeTest.Creer();
-        Projet("ProjetCenter");
+        ProjetParConsole.Ajouter(factory, "ProjetCenter");
         var client = new PersistanceCenterService.PersistanceCenterServiceClient(ServeurDeTest.CanalDeSession(factory));
         var projet = new Metadata { { "nomprojet", "ProjetCenter" } };
 
