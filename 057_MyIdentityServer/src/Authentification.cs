@@ -1016,7 +1016,7 @@ namespace MyIdentity.Server
                 return persistance;
             };
             Func<PersistanceProjetServeur, bool> isProjetCharge = p => p.GetPersistance().ChargerProjet(new Projet(EnumProduit.Creation)).IsOperationReussie;
-            Func<(ProjectDTO, PersistanceProjetServeur), ProjetDTO> convertirProjet = p => new ProjetDTO(p.Item1.Nom, login, idUserLicence, sid, p.Item1.Edition, p.Item1.IdSain, p.Item1.Path, string.Equals(p.Item1.GerantLicence, login, StringComparison.Ordinal));
+            Func<(ProjectDTO, PersistanceProjetServeur), ProjetDTO> convertirProjet = p => new ProjetDTO(p.Item1.Nom, login, idUserLicence, sid, p.Item1.Edition, p.Item1.IdSain, p.Item1.Path, string.Equals(p.Item1.GerantLicence, login, StringComparison.Ordinal), produit);
 
             try
             {

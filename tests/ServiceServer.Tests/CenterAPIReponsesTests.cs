@@ -14,7 +14,7 @@ namespace ServiceServer.Tests;
 public class CenterAPIReponsesTests
 {
     [Fact]
-    public void Les_projets_d_un_utilisateur_du_compte_se_listent_sans_erreur()
+    public void Les_projets_d_un_utilisateur_du_compte_se_listent_au_Center()
     {
         using var factory = ServeurDeTest.Creer();
         var canal = ServeurDeTest.CanalDeSession(factory);
@@ -34,6 +34,7 @@ public class CenterAPIReponsesTests
             var projets = new CenterAPIService.CenterAPIServiceClient(canal).GetProjects(new GetProjectsRequest { Login = "pmartin", IdCompte = compte.Id, IdUserLicence = utilisateur.Id });
 
             Assert.Null(projets.Erreur);
+            Assert.Contains(projets.Valeur.Liste, p => p.EndsWith("~ProjetCompteCenter"));
         }
         finally
         {

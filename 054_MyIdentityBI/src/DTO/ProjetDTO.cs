@@ -76,11 +76,12 @@ namespace MyIdentity.BI.DTO
 
         /// <summary>
         /// A project of the server as a signed-in user sees it: its user, edition, id and whether the
-        /// user is its licence manager.
+        /// user is its licence manager; listed for the Center, it is a Center project.
         /// </summary>
-        public ProjetDTO(string nom, string login, int idUser, string sid, EnumEditionProduit edition, string? idSain, string chemin, bool isGerant)
+        public ProjetDTO(string nom, string login, int idUser, string sid, EnumEditionProduit edition, string? idSain, string chemin, bool isGerant, MyEditeur.MyEnum.EnumProduit produit = MyEditeur.MyEnum.EnumProduit.Erreur)
         {
             this = default;
+            _isCenter = produit == MyEditeur.MyEnum.EnumProduit.Center;
             _nom = nom;
             _login = login;
             _idUser = idUser;
