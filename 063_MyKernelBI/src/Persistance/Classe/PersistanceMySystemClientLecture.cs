@@ -191,6 +191,12 @@ namespace MyKernel.BI.Persistance.Classe
             if (!retourChargerGroupe.IsOperationReussie)
                 return retourChargerGroupe.ToRetourAvecErreur();
 
+            // The project's attributes are stored beside its file (EnregistrerAttribut) and read back with it.
+            projet.Attributs.Clear();
+            retour = ChargerAttributs(projet.Attributs);
+            if (!retour.IsOperationReussie)
+                return retour.ToRetourAvecErreur();
+
             // Drives and OAuth tokens are loaded only with the models. When isChargerModele is
             // false, any drives and tokens already on the project are kept.
             if (isChargerModele)
@@ -214,6 +220,43 @@ namespace MyKernel.BI.Persistance.Classe
         protected virtual IRetourAvecErreur MigrationConnexionWebService(Projet projet)
         {
             return RetourAvecErreur.OperationReussie;
+        }
+
+        protected IRetourAvecErreur ChargerAttributs(List<BI.Classe.Attribut> attributsARemplir)
+        {
+            RetourAvecErreur<List<string>> retour = RecupererNomsAttributs();
+            if (!retour.IsOperationReussie)
+            {
+                return retour;
+            }
+
+            // Same all-or-nothing rule as ChargerETLs: attributsARemplir grows only when every
+            // attribute has loaded.
+            List<BI.Classe.Attribut> aRendre = new List<BI.Classe.Attribut>();
+
+            foreach (string nom in retour.Retour)
+            {
+                BI.Classe.Attribut programmeEtl = new();
+                IRetourAvecErreur retourCharger = ChargerAttribut(programmeEtl, nom);
+                if (!retourCharger.IsOperationReussie)
+                {
+                    return retourCharger;
+                }
+                aRendre.Add(programmeEtl);
+            }
+
+            attributsARemplir.AddRange(aRendre);
+            return RetourAvecErreur.OperationReussie;
+        }
+
+        private RetourAvecErreur<List<string>> RecupererNomsAttributs()
+        {
+            return _ServicePersistanceMySystem.RecupererNomsAttributs();
+        }
+
+        private IRetourAvecErreur ChargerAttribut(BI.Classe.Attribut aCharger, string nom)
+        {
+            return HeritageHelper.ChargerAvecHeritage<BI.Classe.Attribut>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerAttribut(nom, niveauH));
         }
 
 

@@ -326,41 +326,4 @@ public class PersistanceMySystemClientProgramation : PersistanceMySystemClientLe
     #endregion RELATIVE A ModificationProgrammation
 
     #endregion METHODES PUBLIQUES
-
-    protected IRetourAvecErreur ChargerAttributs(List<BI.Classe.Attribut> attributsARemplir)
-    {
-        RetourAvecErreur<List<string>> retour = RecupererNomsAttributs();
-        if (!retour.IsOperationReussie)
-        {
-            return retour;
-        }
-
-        // Same all-or-nothing rule as ChargerETLs: attributsARemplir grows only when every
-        // attribute has loaded.
-        List<BI.Classe.Attribut> aRendre = new List<BI.Classe.Attribut>();
-
-        foreach (string nom in retour.Retour)
-        {
-            BI.Classe.Attribut programmeEtl = new();
-            IRetourAvecErreur retourCharger = ChargerAttribut(programmeEtl, nom);
-            if (!retourCharger.IsOperationReussie)
-            {
-                return retourCharger;
-            }
-            aRendre.Add(programmeEtl);
-        }
-
-        attributsARemplir.AddRange(aRendre);
-        return RetourAvecErreur.OperationReussie;
-    }
-
-    private RetourAvecErreur<List<string>> RecupererNomsAttributs()
-    {
-        return _ServicePersistanceMySystem.RecupererNomsAttributs();
-    }
-
-    private IRetourAvecErreur ChargerAttribut(BI.Classe.Attribut aCharger, string nom)
-    {
-        return HeritageHelper.ChargerAvecHeritage<BI.Classe.Attribut>(aCharger, niveauH => _ServicePersistanceMySystem.ChargerAttribut(nom, niveauH));
-    }
 }
