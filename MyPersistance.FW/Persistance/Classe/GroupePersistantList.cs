@@ -56,12 +56,11 @@ namespace MyPersistance.FW.Persistance.Classe
 
         public GroupePersistantList ToGroupePersistantList() => this;
 
-        /// <summary> Ajoute une valeur simple ; sans clé, sa clé est sa position dans la liste </summary>
-        public void AjouterValeur(object valeur, string cle = null)
-        {
-            cle ??= _donnees.Count.ToString(System.Globalization.CultureInfo.InvariantCulture);
-            _donnees.Add(new ProprieteString(cle, PersistanceHelper.GetStringForXmlByObject(valeur)));
-        }
+        /// <summary> Ajoute une valeur simple (sa clé est sa position dans la liste) </summary>
+        public void AjouterValeur(object valeur) => AjouterValeur(_donnees.Count.ToString(System.Globalization.CultureInfo.InvariantCulture), valeur);
+
+        /// <summary> Ajoute une valeur simple sous sa clé </summary>
+        public void AjouterValeur(string cle, object valeur) => _donnees.Add(new ProprieteString(cle, PersistanceHelper.GetStringForXmlByObject(valeur)));
 
         public GroupePersistantDico AjouterGroupe(string cle)
         {
