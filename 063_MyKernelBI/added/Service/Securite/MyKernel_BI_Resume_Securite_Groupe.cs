@@ -10,7 +10,7 @@ namespace MyInterface.Ressource
         internal const string InfoExtension = "InfoExtension";
         internal const string Enfants = "Children";
         internal const string NomAdmin = "Admin";
-        internal const string NomGroupeParDefaut = "Default";
+        internal const string NomGroupeParDefaut = "Base";
         internal const string PrefixeIdentifiantUtilisateurGroupe = "G";
     }
 }
