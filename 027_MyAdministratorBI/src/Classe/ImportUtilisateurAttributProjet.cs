@@ -32,7 +32,8 @@ namespace MyAdministrator.BI.Classe
             List<Utilisateur> utilisateurs = new List<Utilisateur>();
             foreach (var element in _ElementsImporteds)
             {
-                var utilisateur = _ProjetGestionUtilisateurs.Utilisateurs.First(s => s.Login == element.GetCle());
+                // The user that the row's check found, by its login or else its e-mail.
+                var utilisateur = NameScope.GetUtilisateurBy(_ProjetGestionUtilisateurs.Utilisateurs, element.GetCle(), element.GetValeur());
                 utilisateurs.Add(utilisateur);
 
                 foreach (var attribut in element.GetValeursAttributs())
