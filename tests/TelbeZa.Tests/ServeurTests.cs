@@ -29,13 +29,13 @@ public partial class ServeurTests : IClassFixture<ServeurTests.Serveur>, IDispos
     /// </summary>
     public sealed class Serveur : IDisposable
     {
-        private readonly WebApplicationFactory<Program> _factory;
+        private readonly WebApplicationFactory<global::Program> _factory;
         private readonly SerialContext _contexte;
         private readonly CompteEF _compte;
 
         public Serveur()
         {
-            _factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("DataFolder", Directory.CreateTempSubdirectory("telbeza-donnees").FullName));
+            _factory = new WebApplicationFactory<global::Program>().WithWebHostBuilder(b => b.UseSetting("DataFolder", Directory.CreateTempSubdirectory("telbeza-donnees").FullName));
             Handler = _factory.Server.CreateHandler();
             _contexte = new SerialContext();
             _compte = new CompteEF { CleLicence = "CLE-T", NomCompte = "Societe T", Edition = EnumEditionProduit.BusinessEvolution, Login = "societe.t" };

@@ -50,6 +50,14 @@ internal static class ExportCommand
 			return 301;
 		}
 		var (authentification2, infoCompte2) = projetAuthentifier.Retour;
+		return await Exporter(authentification2, infoCompte2, file);
+	}
+
+	/// <summary>
+	/// The export behind the project sign-in.
+	/// </summary>
+	internal static async Task<int> Exporter(TelbeZa.BI.Classe.Authentification authentification2, InfoCompte infoCompte2, string file)
+	{
 		ConfigurationServeur configurationServeur = global::TelbeZa.Helpers.Helper.CreerConfigurationServeur(authentification2);
 		PersistanceProjetClient persistanceProjetClient = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, configurationServeur, authentification2.Projet, infoCompte2);
 		RetourAvecErreur retourAvecErreur = ((PersistanceProjetBase)persistanceProjetClient).InitialiserPersistance((IServicePersistanceMySystemCallBack)new ServicePersistanceCallBackBouchon(false), authentification2.LoginProjet);

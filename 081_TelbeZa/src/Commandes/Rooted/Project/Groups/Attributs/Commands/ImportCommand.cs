@@ -53,7 +53,14 @@ internal static class ImportCommand
 			return Task.FromResult(301);
 		}
 
-		(Authentification a, InfoCompte infoCompte) details = auth.Retour;
+		return Importer(auth.Retour, valueForOption);
+	}
+
+	/// <summary>
+	/// The import behind the project sign-in.
+	/// </summary>
+	internal static Task<int> Importer((Authentification a, InfoCompte infoCompte) details, string valueForOption)
+	{
 		ConfigurationServeur config = TelbeZa.Helpers.Helper.CreerConfigurationServeur(details.a);
 		PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, details.a.Projet, details.infoCompte);
 		// Every failure after this point must still reach Deconnecter, which is why the rest runs

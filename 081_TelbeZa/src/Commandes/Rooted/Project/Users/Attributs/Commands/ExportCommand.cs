@@ -53,7 +53,14 @@ namespace TelbeZa.Commandes.Rooted.Project.Users.Attributs.Commands
                 return Constantes.CODE_RETOUR_REQUERT_AUTH;
             }
             (Authentification auth, InfoCompte infoCompte) = retourAvecErreurAuth.Retour;
+            return await Exporter(auth, infoCompte, file);
+        }
 
+        /// <summary>
+        /// The export behind the project sign-in.
+        /// </summary>
+        internal static async Task<int> Exporter(Authentification auth, InfoCompte infoCompte, string file)
+        {
             ConfigurationServeur configurationServeur = Helper.CreerConfigurationServeur(auth);
 
             PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, configurationServeur, auth.Projet, infoCompte);

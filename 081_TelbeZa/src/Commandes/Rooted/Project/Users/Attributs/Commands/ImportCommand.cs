@@ -48,6 +48,14 @@ internal static class ImportCommand
 		}
 
 		(Authentification a, InfoCompte infoCompte) = auth.Retour;
+		return Importer(a, infoCompte, fichier);
+	}
+
+	/// <summary>
+	/// The import behind the project sign-in.
+	/// </summary>
+	internal static Task<int> Importer(Authentification a, InfoCompte infoCompte, string fichier)
+	{
 		ConfigurationServeur config = TelbeZa.Helpers.Helper.CreerConfigurationServeur(a);
 		PersistanceProjetClient persistanceProjet = FabriquePersistanceProjet.Creer(EnumProduit.TelbeZa, config, a.Projet, infoCompte);
 		RetourAvecErreur retourInit = persistanceProjet.InitialiserPersistance(new ServicePersistanceCallBackBouchon(false), a.LoginProjet);
