@@ -192,6 +192,30 @@ namespace MyKernel.RUI.VueModele
         }
 
         /// <summary>
+        /// Asks the server for the projects that it serves now, saves them with the servers and shows them again, then
+        /// runs the program's own step on the refreshed server.
+        /// </summary>
+        public async Task ActualiserServeurProjet(ServeurProjetVM serveurProjetVM)
+        {
+            ServeurProjet serveur = serveurProjetVM.ObjetBinded;
+            IRetourAvecErreur retour = await Task.Run(() => MyKernel.BI.Helper.ServeurProjetHelper.Load(serveur.SourceProjets, serveur.ConfigurationServeur));
+            if (retour.IsOperationReussie)
+                retour = _manager.EnregistrerServeursProjets();
+            if (!retour.IsOperationReussie)
+            {
+                Prompt.ShowRetourAvecErreur(retour);
+                return;
+            }
+            RemplirServeursProjets();
+            PostActualisationServeurProjet(serveurProjetVM);
+        }
+
+        /// <summary>Runs once a project server has been refreshed; a subclass resets what hangs on it.</summary>
+        protected virtual void PostActualisationServeurProjet(ServeurProjetVM serveurVM)
+        {
+        }
+
+        /// <summary>
         /// Reloads the configured servers and their projects.
         /// </summary>
         protected virtual void ConnexionServeurProjet()

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using System.Threading.Tasks;
 using GalroVik.FW.Classe;
 using MyBuilder.BI.MyPreference.Classe;
 using MyException.FW.Classe;
-using MyKernel.BI.Helper;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
 
@@ -30,24 +28,6 @@ public partial class ManagerConfigurationBuilderPageVM
     {
         return ServeursProjets.Where(s => s.NomServeur == serveur && s.ObjetBinded.Compte.Id == idCompte)
             .SelectMany(s => s.Projets).FirstOrDefault(p => p.Nom == projet);
-    }
-
-    /// <summary>
-    /// Asks the server for its projects again, saves the servers and lists them anew.
-    /// </summary>
-    internal async Task ActualiserServeurProjet(ServeurProjetVM serveurVM)
-    {
-        var serveur = serveurVM.ObjetBinded;
-        RetourAvecErreur retour = await Task.Run(() => ServeurProjetHelper.Load(serveur.SourceProjets, serveur.ConfigurationServeur));
-        if (retour.IsOperationReussie)
-            retour = ManagerConfigurationProjet.EnregistrerServeursProjets();
-        if (!retour.IsOperationReussie)
-        {
-            Prompt.ShowRetourAvecErreur(retour);
-            return;
-        }
-        RemplirServeursProjets();
-        PostActualisationServeurProjet(serveurVM);
     }
 
     /// <summary>

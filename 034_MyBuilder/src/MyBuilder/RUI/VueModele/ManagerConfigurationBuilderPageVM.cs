@@ -72,11 +72,6 @@ public partial class ManagerConfigurationBuilderPageVM : ManagerConfigurationBas
     /// <summary>True when some server or local source is known.</summary>
     public virtual bool HasSource => AllSources.Any();
 
-    /// <summary>Runs once a project server has been refreshed; a subclass resets what hangs on it.</summary>
-    protected virtual void PostActualisationServeurProjet(ServeurProjetVM serveurVM)
-    {
-    }
-
     /// <summary>
     /// Returns true only when the account lookup succeeds and the report accepts the source; the
     /// loading state, cursor and title are restored on every exit path through the finally block.

@@ -204,27 +204,6 @@ public sealed class ManagerConfigurationPageVM : ManagerConfigurationBaseVM
                               .FirstOrDefault(p => p.ObjetBinded.Nom == projet);
     }
 
-    /// <summary>
-    /// Asks the server for the projects that it serves now, saves them with the servers and shows them again.
-    /// </summary>
-    internal async Task ActualiserServeurProjet(ServeurProjetVM serveurProjetVM)
-    {
-        ServeurProjet serveur = serveurProjetVM.ObjetBinded;
-        IRetourAvecErreur retour = await Task.Run(() => ServeurProjetHelper.Load(serveur.SourceProjets, serveur.ConfigurationServeur));
-        if (retour.IsOperationReussie)
-        {
-            retour = ManagerConfigurationProjet.EnregistrerServeursProjets();
-        }
-
-        if (!retour.IsOperationReussie)
-        {
-            Prompt.ShowRetourAvecErreur(retour);
-            return;
-        }
-
-        RemplirServeursProjets();
-    }
-
     #endregion
 
     #endregion
