@@ -462,7 +462,6 @@ public static class MoteurCenterHelper
             return CodeErreurHelper.ToRetour<ResultatRound>(result, $"{nameof(MoteurCenterHelper)}-25");
         }
 
-        round.CalculId = calculId;
         return round;
     }
 
