@@ -60,5 +60,5 @@ internal sealed partial class ConsoleSimpleService
     /// <summary>
     /// The consoles learn that the project is no longer served.
     /// </summary>
-    private void SupprimerProjetDansTousLesAutresServer(string p_CheminProjet) => _serviceCallBack?.CallBack_SupprimerProjet(p_CheminProjet);
+    private void SupprimerProjetDansTousLesAutresServer(string p_NomProjet) => _serviceCallBack?.CallBack_SupprimerProjet(p_NomProjet);
 }

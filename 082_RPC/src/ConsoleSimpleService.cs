@@ -424,27 +424,29 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         return AjouterProjet(p_CheminProjet, (InfoCompte)null);
     }
 
-    public RetourAvecErreur SupprimerProjet(string p_CheminProjet)
+    public RetourAvecErreur SupprimerProjet(string p_NomProjet)
     {
         try
         {
-            RetourAvecErreur result = _managerProjet.SupprimerSource(p_CheminProjet);
+            // The name finds the project's source (First throws on an unknown name, which is logged
+            // and returned as an error); the steps below take its folder.
+            string cheminProjet = _managerProjet.Sources.First(x => x.Nom == p_NomProjet).Configuration.CheminMySystem;
+
+            RetourAvecErreur result = _managerProjet.SupprimerSource(p_NomProjet);
 
             if (!result.IsOperationReussie) return result;
 
-            // First throws when no configuration has this directory; the source has already been
-            // removed by then, and the exception is logged and returned as an error.
-            ConfigurationMySystemLocal configurationToRemove = ServiceProjetsServeur.Singleton.Configurations.First(x => x.CheminMySystem == p_CheminProjet);
+            ConfigurationMySystemLocal configurationToRemove = ServiceProjetsServeur.Singleton.Configurations.First(x => x.CheminMySystem == cheminProjet);
 
             ServiceProjetsServeur.Singleton.Configurations.Remove(configurationToRemove);
 
             //on dis à tt le mond que le projet n'existe plus
-            ProgrammationScheduler.OnProjetRemoved(p_CheminProjet);
+            ProgrammationScheduler.OnProjetRemoved(cheminProjet);
 
-            ProjectServerCache.SupprimerProjet(p_CheminProjet);
+            ProjectServerCache.SupprimerProjet(cheminProjet);
 
             //on dis à tt les autre servers aussi
-            SupprimerProjetDansTousLesAutresServer(p_CheminProjet);
+            SupprimerProjetDansTousLesAutresServer(p_NomProjet);
 
             return RetourAvecErreur.OperationReussie;
         }
@@ -455,15 +457,15 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
         }
     }
 
-    public RetourAvecErreur ModifierProjet(string p_CheminActuel, string p_CheminPour)
+    public RetourAvecErreur ModifierProjet(string p_NomProjet, string p_CheminPour)
     {
         try
         {
-            SourceProjetServeur source = _managerProjet.Sources.FirstOrDefault(x => x.Configuration.CheminMySystem == p_CheminActuel);
+            SourceProjetServeur source = _managerProjet.Sources.FirstOrDefault(x => x.Nom == p_NomProjet);
             if (source != null)
             {
                 //Le s'il existe déjà le projet
-                RetourAvecErreur result = SupprimerProjet(p_CheminActuel);
+                RetourAvecErreur result = SupprimerProjet(p_NomProjet);
 
                 // If the removal fails the project stays at its current path and nothing is added.
                 if (!result.IsOperationReussie) return result;
@@ -471,7 +473,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
                 return AjouterProjet(p_CheminPour, source.PersistanceProjet.InfoCompte);
             }
 
-            // An unknown current path is not an error: nothing is changed and success is returned.
+            // An unknown name is not an error: nothing is changed and success is returned.
             return RetourAvecErreur.OperationReussie;
         }
         catch (Exception ex)
