@@ -1,7 +1,12 @@
 using System.Reflection;
 using IxteTroExpressDS.FW.FW.Classe;
 using MyBuilder.BI.BI.Classe;
+using MyBuilder.BI.BI.Helper;
 using MyBuilder.BI.Persistance.Classe;
+using MyBuilder.BI.Persistance.Helper;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyTableur.FW.FW.Classe;
 using MyTableur.FW.FW.MyEnum;
@@ -102,6 +107,52 @@ public class ProgrammeTests : IDisposable
         Assert.Equal(1, code);
         Assert.StartsWith($"Execute --Workbook {chemin}:", sortie);
         Assert.Equal(avant, File.GetLastWriteTimeUtc(chemin));
+    }
+
+    [Fact]
+    public void Un_report_enregistre_par_le_programme_garde_sa_source_sous_les_cles_de_EditByBatch()
+    {
+        // The project Ventes stands on two servers: a report's project is found on its own server only.
+        var manager = new ManagerProjetBuilder(EnumProduit.MyRecordCli, false);
+        SourceProjetBuilder Projet(string nomServeur, string nom)
+        {
+            var serveur = manager.ServeursProjets.FirstOrDefault(s => s.Nom == nomServeur) ?? new ServeurProjet(new ConfigurationServeur(nomServeur));
+            if (!manager.ServeursProjets.Contains(serveur))
+                manager.ServeursProjets.Add(serveur);
+            var projet = new SourceProjetBuilder(EnumProduit.MyRecordCli, serveur, nom);
+            serveur.Sources.Add(projet);
+            return projet;
+        }
+        var achats = Projet("serveur-achats", "Achats");
+        Projet("serveur-achats", "Ventes");
+        var ventes = Projet("serveur-ventes", "Ventes");
+
+        // A report of Achats (folder Achats 2024, model M1), saved by the report itself into its cell's comment.
+        ReportBuilder.InitialiserFabrique();
+        var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+        report.AffecterSource(achats);
+        report.DossierPublied = new DossierPublied(null, "Achats 2024");
+        var modele = new Modele("Modele 1", null, true);
+        ((IIdentifiableModifiable)modele).SetIdentifiant("M1");
+        report.Modele = modele;
+        string commentaire = PersistanceReportHelper.CommentaireReport(new StructureTableau(), report);
+        Assert.Same(achats, Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(commentaire, manager)).Retour);
+        var classeurs = Directory.CreateDirectory(Path.Combine(_dossier, "classeurs")).FullName;
+        var chemin = Path.Combine(classeurs, "achats.xlsx");
+        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
+        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+        {
+            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = commentaire;
+            var ligne = Assert.Single(ModificationParLotHelper.InitialiserReports(tableur));
+            Assert.Equal(("serveur-achats", "Achats", "Achats 2024", "M1", "Modele 1"), (ligne.NomServeur, ligne.Source, ligne.Dossier, ligne.IdModele, ligne.NomModele));
+            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
+        }
+
+        var (code, sortie) = Lancer("EditByBatch", "--PathFolderSource", classeurs, "--Server", "serveur-ventes", "--Project", "Ventes", "--Folder", "Ventes 2025", "--Model", "M2");
+        Assert.True(code == 0, sortie);
+        using (var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour)
+            commentaire = relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire;
+        Assert.Same(ventes, Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(commentaire, manager)).Retour);
     }
 
     [Fact]

@@ -4,7 +4,8 @@ namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
     /// Les clés (et les quelques symboles) sous lesquels le projet persiste ses éléments. Les valeurs ne sont pas dans
-    /// l'instantané : chaque clé vaut son nom, ce qui suffit à relire ce que ce code écrit.
+    /// l'instantané : chaque clé vaut son nom, ce qui suffit à relire ce que ce code écrit ; la source d'un report (son
+    /// serveur, son projet, son dossier et son modèle) garde les noms sous lesquels la modification par lot les écrit.
     /// </summary>
     public static class ConstantePersistance
     {
@@ -21,8 +22,8 @@ namespace MyKernel.BI.BI.Classe
         public const string CLE_COLUMN_SUB_TOTAL = "CLE_COLUMN_SUB_TOTAL";
         public const string CLE_COLUMN_TOTAL = "CLE_COLUMN_TOTAL";
         public const string CLE_COLUMN_VALUE = "CLE_COLUMN_VALUE";
-        public const string CLE_DOSSIER_PUBLIED = "CLE_DOSSIER_PUBLIED";
-        public const string CLE_DOSSIER_PUBLIED_BASE = "CLE_DOSSIER_PUBLIED_BASE";
+        public const string CLE_DOSSIER_PUBLIED = "Source";
+        public const string CLE_DOSSIER_PUBLIED_BASE = "NomServeur";
         public const string CLE_FIELD_IDENTIFIANT = "CLE_FIELD_IDENTIFIANT";
         public const string CLE_FIELD_POSITION = "CLE_FIELD_POSITION";
         public const string CLE_FIELD_TYPE = "CLE_FIELD_TYPE";
@@ -32,7 +33,7 @@ namespace MyKernel.BI.BI.Classe
         public const string CLE_GRADUATIONS = "CLE_GRADUATIONS";
         public const string CLE_GROUP_FILTERS = "CLE_GROUP_FILTERS";
         public const string CLE_GROUP_FILTERS_HAVING = "CLE_GROUP_FILTERS_HAVING";
-        public const string CLE_IDENTIFIANT_MODELE = "CLE_IDENTIFIANT_MODELE";
+        public const string CLE_IDENTIFIANT_MODELE = "IdModele";
         public const string CLE_INDIC_SUB_TOTAL_COLUMN = "CLE_INDIC_SUB_TOTAL_COLUMN";
         public const string CLE_INDIC_SUB_TOTAL_CROSSED = "CLE_INDIC_SUB_TOTAL_CROSSED";
         public const string CLE_INDIC_SUB_TOTAL_ROW = "CLE_INDIC_SUB_TOTAL_ROW";
@@ -44,9 +45,9 @@ namespace MyKernel.BI.BI.Classe
         public const string CLE_INDIC_VALUE = "CLE_INDIC_VALUE";
         public const string CLE_IS_CONSOLIDATION = "CLE_IS_CONSOLIDATION";
         public const string CLE_IS_MULTI_REPORTS = "CLE_IS_MULTI_REPORTS";
-        public const string CLE_LIST_DOSSIER_PARENT = "CLE_LIST_DOSSIER_PARENT";
+        public const string CLE_LIST_DOSSIER_PARENT = "Dossier";
         public const string CLE_MULTI_REPORTS = "CLE_MULTI_REPORTS";
-        public const string CLE_NOM_ORIGNAL_MODELE = "CLE_NOM_ORIGNAL_MODELE";
+        public const string CLE_NOM_ORIGNAL_MODELE = "NomModele";
         public const string CLE_NON_VALUE = "CLE_NON_VALUE";
         public const string CLE_OR = "CLE_OR";
         public const string CLE_OR_HAVING = "CLE_OR_HAVING";
