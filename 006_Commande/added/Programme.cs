@@ -9,7 +9,12 @@ using MyBuilder.Engine.Processus;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
 using MyIdentity.BI.MyEditeur;
+using MyIdentity.BI.MyEditeur.MyEnum;
+using MyCore.FW.Classe;
+using MyKernel.BI.BI.Classe;
 using MyKernel.BI.Helper;
+using MyKernel.BI.Persistance.Classe;
+using MyKernel.BI.Persistance.Fabrique;
 using MyKernel.Engine.Moteur.Classe;
 using MyTableur.FW.FW.Classe;
 using MyTableur.FW.FW.Interface;
@@ -54,6 +59,11 @@ internal static class Programme
             TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
             ReportBuilder.InitialiserFabrique();
             MyBuilder.RPC.Client.InjecteurDependanceMyBuilderRpc.Initialiser();
+            // The kernel's services and the Builder's project over the server, as the Builder's start registers them.
+            MyKernel.BI.InjecteurDependanceMyKernel.Initialiser();
+            MyKernel.RPC.Client.InjecteurDependanceMyKernelServiceGRPC.Initialiser();
+            FabriquePersistanceMySystemClient.Add(EnumProduit.MyRecordCli, PersistanceMySystemClientLecture.InstancierLecture);
+            Fabrique<EnumProduit, Projet>.Add(EnumProduit.MyRecordCli, _ => new ProjetBuilder());
             using var classeur = FabriqueTableur.OuvrirClasseur(TableurApplication.Tableur, commande.Workbook, false, false, EnumFiger.NeRienFaire, false);
             if (!classeur.TryGetRetour(out var tableur))
                 return Erreur(commande, classeur);
