@@ -1312,6 +1312,7 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     break;
                 case EnumTypeReport.Liste:
+                case EnumTypeReport.Carte:
                     foreach (ChampReport champ in ChampLignes)
                     {
                         yield return champ;
