@@ -168,6 +168,19 @@ internal static partial class GroupRecords
         return new RetourAvecErreur<Tableau>(new Tableau(enregistrements, report.TypeReport, groupe.GetKey()));
     }
 
+    /// <summary>
+    /// Le tableau d'une carte : ses enregistrements rangés par ses champs de ligne (les lieux), ses indicateurs agrégés
+    /// dans chaque cellule de ligne, comme un tableau croisé sans colonne. Les propriétés de la jauge sont celles du
+    /// graphique, que le tableau ne porte pas.
+    /// </summary>
+    internal static RetourAvecErreur<Tableau> GetTableauTableur(ReportExecutableBase report, IRowSource source, ProprieteJauge proprieteJauge, Func<bool> isAnnule)
+    {
+        RetourAvecErreur<(List<MyGroupe>, List<MyGroupe>)> groupes = GetGroupe(report, ((RuptureGroup)source).EnregistrementsPourPresentation, false, isAnnule);
+        if (!groupes.IsOperationReussie)
+            return groupes.ToRetour<Tableau>();
+        return GetTableauTableur(groupes.Retour.Item1, groupes.Retour.Item2, report, source, isAnnule, false, null);
+    }
+
     internal static RetourAvecErreur<Tableau> GetTableauTableur(List<MyGroupe> groupesLigne, List<MyGroupe> groupesColonne, ReportExecutableBase report, IRowSource source, Func<bool> isAnnule, bool isZoom, RecuperateurValeurs recuperateur)
     {
         RuptureGroup groupe = (RuptureGroup)source;

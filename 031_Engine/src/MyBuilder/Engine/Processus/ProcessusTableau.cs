@@ -423,7 +423,6 @@ namespace MyBuilder.Engine.Processus
 
 						break;
 
-#if PIECE_MANQUANTE
 					case EnumTypeReport.Carte:
 #if AUTRE_VERSION_REPORT
 					case EnumTypeReport.Compteur:
@@ -433,7 +432,6 @@ namespace MyBuilder.Engine.Processus
 							return retourTableauCarte.ToRetour<List<Tableau>>();
 						leTableau = retourTableauCarte.Retour;
 						break;
-#endif
 
 #if AUTRE_VERSION_REPORT
 					case EnumTypeReport.Top:
