@@ -183,6 +183,7 @@ namespace MyBuilder.Engine.Moteur
                     return BuildTableauMiseEnFormeComplet(fichierOutPut, row, rapport, dateDebutTraitement, fusionneur, filtreInfo, filtreInfo2);
                 case EnumTypeReport.TableauCroise:
                 case EnumTypeReport.TableauCroiseTcd:
+                case EnumTypeReport.Carte:
                     return BuildTableauCroise(fichierOutPut, row, rapport, dateDebutTraitement, fusionneur, filtreInfo, filtreInfo2);
                 case EnumTypeReport.Graphique:
                 case EnumTypeReport.Camembert:

@@ -247,6 +247,27 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
+        /// Une carte calculée par CreationTableau rend, comme un tableau croisé, ses lieux (son champ en ligne) et le
+        /// montant sommé de chacun.
+        /// </summary>
+        [Fact]
+        public async Task UneCarteCalculeeRendSesLieuxEtLeursMontants()
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.Carte;
+            report.Modele = modele;
+            report.ChampLignes.Add(report.CreerChampReport(region, EnumFonction.Ligne));
+            ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            report.ChampIndicateurs.Add(indicateur);
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(new[] { "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
+        }
+
+        /// <summary>
         /// Un tableau croisé par région dont le montant est rendu en cumul, puis en rang : le cumul court le long des
         /// lignes, le plus grand montant a le rang 1.
         /// </summary>

@@ -20,8 +20,8 @@ namespace MyBuilder.Engine.Moteur.Tests
 {
     /// <summary>
     /// Le calcul d'un report par son processus (ProcessusTableau.CreerSousTableau) sur le modèle d'une petite source
-    /// SQLite : les ventes lues par le SQL du modèle (MoteurSQL) et sommées dans le tableau croisé et par lieu dans la carte, le report vidé
-    /// (tableau croisé et listing), le plafond de cellules, l'annulation et le refus d'un champ introuvable.
+    /// SQLite : les ventes lues par le SQL du modèle (MoteurSQL) et sommées dans le tableau croisé, le report vidé
+    /// (tableau croisé et listing), le plafond de cellules, l'annulation (d'un tableau croisé, d'une carte) et le refus d'un champ introuvable.
     /// </summary>
     public sealed class ReportCalculeDepuisSQLiteTests : IDisposable
     {
@@ -143,7 +143,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         [Fact]
-        public void UneCarteRangeSesIndicateursParLieuEtSAnnuleCommeLesAutres()
+        public void UneCarteAnnuleeNeDonnePasDeTableau()
         {
             var (modele, region, _, montant) = Source();
             var report = Report(modele, EnumTypeReport.Carte);
@@ -153,10 +153,6 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.ChampIndicateurs.Add(indicateur);
             var processus = new ProcessusTableau(report, null, null, null, -1, null, null);
 
-            RetourAvecErreur<List<Tableau>> retour = Calculer(report, false, processus: processus);
-
-            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
-            Assert.Equal(new object[] { "Nord", 135m, "Sud", 40m }, Assert.Single(retour.Retour).CelluleTotale.CelluleLigne.SelectMany(x => new[] { x.Enregistrement[0], Convert.ToDecimal(x.Enregistrement[1]) }));
             processus.SetCancelled(true, new Jeton("ventes", MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Builder));
             Assert.True(Calculer(report, false, processus: processus).IsAnnuled);
         }

@@ -384,7 +384,7 @@ namespace MyBuilder.Engine.Moteur
             // indicator label when that label is shown. Which one depends on whether indicators
             // are placed first or last.
             if (miseEnForme.GetTypeReport().IsIn(EnumTypeReport.TableauCroise,
-                    EnumTypeReport.TableauCroiseTcd))
+                    EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Carte))
             {
                 marginWidth = miseEnForme.IsIndicatorLabelShown() &&
                               alignementIndicateur == EnumAlignementIndicateur.Colonne
