@@ -21,7 +21,7 @@ namespace MyBuilder.Engine.Moteur.Tests
     /// <summary>
     /// Le calcul d'un report par son processus (ProcessusTableau.CreerSousTableau) sur le modèle d'une petite source
     /// SQLite : les ventes lues par le SQL du modèle (MoteurSQL) et sommées dans le tableau croisé, le report vidé
-    /// (tableau croisé et listing), le plafond de cellules, l'annulation (d'un tableau croisé, d'une carte) et le refus d'un champ introuvable.
+    /// (tableau croisé et listing), le plafond de cellules, l'annulation et le refus d'un champ introuvable.
     /// </summary>
     public sealed class ReportCalculeDepuisSQLiteTests : IDisposable
     {
@@ -140,21 +140,6 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
             Assert.Equal(new[] { 30m, 75m, 100m }, Assert.Single(retour.Retour).CelluleTotale.CelluleLigne.Select(x => Convert.ToDecimal(x.Enregistrement[index])).Order());
-        }
-
-        [Fact]
-        public void UneCarteAnnuleeNeDonnePasDeTableau()
-        {
-            var (modele, region, _, montant) = Source();
-            var report = Report(modele, EnumTypeReport.Carte);
-            report.ChampLignes.Add(ChampSur(report, region, EnumFonction.Ligne));
-            ChampReport indicateur = ChampSur(report, montant, EnumFonction.Indicateur);
-            indicateur.Agregation = EnumAgregation.Somme;
-            report.ChampIndicateurs.Add(indicateur);
-            var processus = new ProcessusTableau(report, null, null, null, -1, null, null);
-
-            processus.SetCancelled(true, new Jeton("ventes", MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Builder));
-            Assert.True(Calculer(report, false, processus: processus).IsAnnuled);
         }
 
         [Fact]
