@@ -14,6 +14,8 @@ using Xunit;
 namespace VelmeRex.Engine.Tests
 {
     /// <summary>The alerts of a dashboard field applied to its values (MoteurAlertesCenter): a value that meets an alert's rule carries its colours.</summary>
+    // The report and alert factories are static registries filled by both classes: their tests don't run side by side.
+    [Collection("Fabriques")]
     public class MoteurAlertesCenterTests
     {
         /// <summary>A theme of three trend colours (positive green, neutral gold, negative red) and two palette colours.</summary>

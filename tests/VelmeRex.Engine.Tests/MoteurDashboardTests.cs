@@ -28,6 +28,8 @@ namespace VelmeRex.Engine.Tests
     /// A dashboard computed by its engine (MoteurDashboard) over a small SQLite source: a KPI tile's value is the sum of
     /// the sales, a list condition's values are the regions, a report the user's licences don't allow is refused, an unknown tile is reported as not found.
     /// </summary>
+    // The report and alert factories are static registries filled by both classes: their tests don't run side by side.
+    [Collection("Fabriques")]
     public sealed class MoteurDashboardTests : IDisposable
     {
         private readonly string _dossier = Directory.CreateTempSubdirectory("dashboard-").FullName;
