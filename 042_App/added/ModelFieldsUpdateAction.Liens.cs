@@ -9,6 +9,6 @@ using MyKernel.BI.BI.Helper;
 /// </summary>
 internal sealed partial class ModelFieldsUpdateAction
 {
-    private static int FindIndexDestination(ChampGroupe groupe, IEnumerable<ChampBase> champs)
+    internal static int FindIndexDestination(ChampGroupe groupe, IEnumerable<ChampBase> champs)
         => champs.EnumererArbreChamp().OfType<ChampGroupe>().ToList().IndexOf(groupe);
 }

@@ -5,7 +5,6 @@ using MyData.RUI.VueModele;
 using MyData.RUI.VueModele.Interface;
 using GalroVik.FW.Classe;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.BI.Helper;
 using MyKernel.RUI.UndoRedo;
 using MyKernel.RUI.VueModele;
 using MyTranslation.FW;
@@ -68,11 +67,10 @@ internal sealed partial class SynchroniserChampsGroupeAction : RenameAction<Cham
     #endregion
 
     /// <summary>
-    /// The group's place among the groups of the fields' tree: a model's warehouse table holds its destination fields'
-    /// groups in their order.
+    /// The group's place among the groups of the fields' tree, as the model's fields' update finds it.
     /// </summary>
     private static int GetIndexChampGroupe(ChampGroupe groupe, IEnumerable<ChampBase> champs)
-        => champs.EnumererArbreChamp().OfType<ChampGroupe>().ToList().IndexOf(groupe);
+        => ModelFieldsUpdateAction.FindIndexDestination(groupe, champs);
 
     #region MEthodes surchargees
 
