@@ -361,10 +361,6 @@ internal sealed partial class JointureEditVM : MyKernel.RUI.VueModele.ProprieteV
     }
 
     /// <summary>
-    /// Créer le l'UndoRedo pour la création.
-    /// </summary>
-    /// <returns>Undo redo créé.</returns>
-    /// <summary>
     /// Each field that becomes a plain index without an index name gets a name unique in the project, through the
     /// changes that the join's index step applies with it.
     /// </summary>
@@ -381,6 +377,10 @@ internal sealed partial class JointureEditVM : MyKernel.RUI.VueModele.ProprieteV
         return true;
     }
 
+    /// <summary>
+    /// Créer le l'UndoRedo pour la création.
+    /// </summary>
+    /// <returns>Undo redo créé.</returns>
     public override MyKernel.RUI.UndoRedo.UndoRedoBase CreerUndoRedoPourCreation()
     {
         // Creating and modifying a join use the same undo action, which records the index changes.
