@@ -28,13 +28,16 @@ namespace MyData.RUI.VueModele
         public void AttendreRafraichir()
             => Application.Current?.Dispatcher.Invoke(() => { }, DispatcherPriority.Render);
 
-        /// <summary>The joins' links are drawn again; with isTout the whole diagram as well.</summary>
+        /// <summary>The joins' links are drawn again; with isTout the whole diagram, its joins included.</summary>
         public void EffectuerOperationMiseAJourDesConnections(bool isTout)
         {
-            _ConstructionModele.ActualiserJointures();
             if (isTout)
             {
                 _ConstructionModele.Actualiser(true);
+            }
+            else
+            {
+                _ConstructionModele.ActualiserJointures();
             }
         }
     }
