@@ -27,8 +27,8 @@ internal class RedimensionnerTable : UndoRedoBase
 
     protected override void InternalDo()
     {
-        // A height change refreshes the implicit update, a width change refreshes the
-        // filter-transformation dependency; an unchanged dimension triggers neither.
+        // A changed dimension is set through the table's view model, which shows the new size;
+        // an unchanged dimension is left as it is.
         if (_Model.ObjetBinded.Hauteur != _HauteurApres)
         {
             _Model.Hauteur = _HauteurApres;

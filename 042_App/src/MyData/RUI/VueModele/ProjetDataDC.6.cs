@@ -225,7 +225,7 @@ namespace MyData.RUI.VueModele
                 if (modele != null && !ProduitsLogged.LicenceLogged.IsAutoriseEnrichirModele(EnumEditionProduit.Studio, (IInfoExtension)modele))
                     return false;
 
-                // When the model has a DMR simulation, its defined and inherited shares are
+                // When the model's editor (its construction) is open, its defined and inherited shares are
                 // included in the edit-rights check.
                 if (SelectedItemProjet is ItemModeleDataVM item && item.GetConstructionModele() != null)
                 {
