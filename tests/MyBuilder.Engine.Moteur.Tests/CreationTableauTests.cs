@@ -66,22 +66,12 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var modele = new Modele { Parent = connexionBdd };
             Table vente = modele.CreerTable(false, "Vente", modele.Identifiant, true, "VENTE");
-            Champ region = ChampDuModele(modele, vente, "region", "Region", EnumChamp.Texte);
-            Champ montant = ChampDuModele(modele, vente, "montant", "Montant", EnumChamp.Decimal);
-            _annee = ChampDuModele(modele, vente, "annee", "Annee", EnumChamp.Entier);
-            _canal = ChampDuModele(modele, vente, "canal", "Canal", EnumChamp.Texte);
+            Champ region = ReportCalculeDepuisSQLiteTests.ChampDuModele(modele, vente, "region", "Region", EnumChamp.Texte);
+            Champ montant = ReportCalculeDepuisSQLiteTests.ChampDuModele(modele, vente, "montant", "Montant", EnumChamp.Decimal);
+            _annee = ReportCalculeDepuisSQLiteTests.ChampDuModele(modele, vente, "annee", "Annee", EnumChamp.Entier);
+            _canal = ReportCalculeDepuisSQLiteTests.ChampDuModele(modele, vente, "canal", "Canal", EnumChamp.Texte);
             connexionBdd.Liste.Add(modele);
             return (connexionBdd, modele, region, montant);
-        }
-
-        /// <summary>Le champ du modèle sur une colonne de sa table, tel que le requêteur le crée, celui que le report prend.</summary>
-        private static Champ ChampDuModele(Modele modele, Table table, string identifiant, string nom, EnumChamp type)
-        {
-            var colonne = new Champ(identifiant, nom, nom, null, table) { Type = type };
-            table.Champs.Add(colonne);
-            Champ champ = MyKernel.BI.Service.Requeteur.RequeteurClientBase.GenererChampDestination(colonne, modele, [], MyTranslation.FW.MyEnum.EnumLangue.Sql);
-            modele.ChampDestinations.Add(champ);
-            return champ;
         }
 
         /// <summary>La session de création : le modèle tel que son chargement le range, la connexion reçue persistée.</summary>

@@ -60,7 +60,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>Le champ du modèle sur une colonne de sa table, tel que le requêteur le crée, celui que le report prend.</summary>
-        private static Champ ChampDuModele(Modele modele, Table table, string identifiant, string nom, EnumChamp type)
+        internal static Champ ChampDuModele(Modele modele, Table table, string identifiant, string nom, EnumChamp type)
         {
             var colonne = new Champ(identifiant, nom, nom, null, table) { Type = type };
             table.Champs.Add(colonne);
@@ -126,7 +126,7 @@ namespace MyBuilder.Engine.Moteur.Tests
                 commande.ExecuteNonQuery();
             }
             Table zone = modele.CreerTable(false, "Zone", modele.Identifiant, true, "ZONE");
-            Champ clientZone = ChampDuModele(modele, zone, "clientZone", "Client", EnumChamp.Texte);
+            ChampDuModele(modele, zone, "clientZone", "Client", EnumChamp.Texte);
             Champ regionZone = ChampDuModele(modele, zone, "regionZone", "Region", EnumChamp.Texte);
             modele.Jointures.Add(new Jointure(modele.GetChampByIdentifiant<Champ>("client"), modele.GetChampByIdentifiant<Champ>("clientZone")) { Type = EnumJointure.Droite });
             var report = Report(modele, EnumTypeReport.TableauCroise);
