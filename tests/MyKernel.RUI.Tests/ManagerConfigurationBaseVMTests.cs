@@ -1,9 +1,5 @@
 using System.Collections.ObjectModel;
-using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
-using Grpc.Net.Client;
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Mvc.Testing;
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
 using MyIdentity.BI.MyEditeur.MyEnum;
@@ -18,6 +14,7 @@ using MyKernel.BI.Service.Persistance;
 using MyKernel.BI.Service.Persistance.Interface;
 using MyKernel.RUI.Helper;
 using MyKernel.RUI.VueModele;
+using ServiceServer.Tests;
 
 using Xunit;
 
@@ -29,13 +26,10 @@ using Xunit;
 [Collection(nameof(ServeurProjetVMTests))]
 public sealed class ManagerConfigurationBaseVMTests : IDisposable
 {
-    private readonly string _dossier = Directory.CreateTempSubdirectory("desktop-signin-").FullName;
-
     public void Dispose()
     {
         FabriqueGrpcChannel.Initialiser(null);
         AppDataHelper.DossierServeur = null;
-        Directory.Delete(_dossier, true);
     }
 
     /// <summary>A program's configuration screen whose project is the sign-in's callback.</summary>
@@ -59,14 +53,9 @@ public sealed class ManagerConfigurationBaseVMTests : IDisposable
     [Fact]
     public void Opening_a_project_signs_in_on_its_server_first_and_a_login_that_the_account_does_not_hold_opens_nothing()
     {
-        using var factory = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("DataFolder", _dossier));
-        var handler = factory.Server.CreateHandler();
-        FabriqueGrpcChannel.Initialiser(() =>
-        {
-            var http = new HttpClient(handler, false);
-            http.DefaultRequestHeaders.Add(CleSession.SESSION_KEY, CleSession.Creer().Cle);
-            return GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpClient = http });
-        });
+        using var factory = ServeurDeTest.Creer();
+        _ = factory.Server;
+        FabriqueGrpcChannel.Initialiser(() => ServeurDeTest.CanalDeSession(factory));
         // The account, behind the licence-key check, through the store's context.
         using var contexte = new SerialContext();
         contexte.Comptes.Add(new CompteEF { CleLicence = "CLE-A", NomCompte = "Societe A", Edition = EnumEditionProduit.BusinessEvolution, Login = "societe.a" });
