@@ -125,7 +125,6 @@ public class ServiceExpeditionTests
     private static void Diffuser(string projet, Action<FichierDiffused> reglages, DiffusionLocal? diffusion = null, Action<ServiceExpeditionGRPC>? preparer = null, Ecouteur? ecouteur = null)
     {
         using var factory = ServeurDeTest.Creer();
-        ProjetParConsole.Ajouter(factory, projet);
         var client = Client(factory, projet, ecouteur);
         int id = Preparer(client, projet).Retour;
         string source = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Ventes.xlsx");
