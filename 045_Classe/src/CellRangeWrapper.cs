@@ -82,8 +82,8 @@ internal sealed partial class CellRangeWrapper : IMyRange
             {
                 return chart.AlternativeText;
             }
-            // Cached only in memory; a comment changed through the setter is not reflected here
-            // until SupprimerCommentaire clears the cache.
+            // Cached only in memory; the setter keeps the cache in step with what it writes, and
+            // SupprimerCommentaire clears it.
             if (comment == string.Empty)
             {
                 var df = range.Worksheet.Comments.GetComments(range).FirstOrDefault();
@@ -112,6 +112,7 @@ internal sealed partial class CellRangeWrapper : IMyRange
                 // Added with an empty author.
                 comments.Add(range, string.Empty, value);
             }
+            comment = value;
         }
     }
 

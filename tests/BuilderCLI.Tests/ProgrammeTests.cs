@@ -114,18 +114,9 @@ public class ProgrammeTests : IDisposable
     {
         // The project Ventes stands on two servers: a report's project is found on its own server only.
         var manager = new ManagerProjetBuilder(EnumProduit.MyRecordCli, false);
-        SourceProjetBuilder Projet(string nomServeur, string nom)
-        {
-            var serveur = manager.ServeursProjets.FirstOrDefault(s => s.Nom == nomServeur) ?? new ServeurProjet(new ConfigurationServeur(nomServeur));
-            if (!manager.ServeursProjets.Contains(serveur))
-                manager.ServeursProjets.Add(serveur);
-            var projet = new SourceProjetBuilder(EnumProduit.MyRecordCli, serveur, nom);
-            serveur.Sources.Add(projet);
-            return projet;
-        }
-        var achats = Projet("serveur-achats", "Achats");
-        Projet("serveur-achats", "Ventes");
-        var ventes = Projet("serveur-ventes", "Ventes");
+        var achats = Projet(manager, "serveur-achats", "Achats");
+        Projet(manager, "serveur-achats", "Ventes");
+        var ventes = Projet(manager, "serveur-ventes", "Ventes");
 
         // A report of Achats (folder Achats 2024, model M1), saved by the report itself into its cell's comment.
         ReportBuilder.InitialiserFabrique();
@@ -153,6 +144,59 @@ public class ProgrammeTests : IDisposable
         using (var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour)
             commentaire = relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire;
         Assert.Same(ventes, Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(commentaire, manager)).Retour);
+    }
+
+    private static SourceProjetBuilder Projet(ManagerProjetBuilder manager, string nomServeur, string nom)
+    {
+        var serveur = manager.ServeursProjets.FirstOrDefault(s => s.Nom == nomServeur) ?? new ServeurProjet(new ConfigurationServeur(nomServeur));
+        if (!manager.ServeursProjets.Contains(serveur))
+            manager.ServeursProjets.Add(serveur);
+        var projet = new SourceProjetBuilder(EnumProduit.MyRecordCli, serveur, nom);
+        serveur.Sources.Add(projet);
+        return projet;
+    }
+
+    [Fact]
+    public void EditByBatch_pointe_chaque_sous_report_d_un_multi_report_enregistre_par_le_programme()
+    {
+        // A multi-report whose two sub-reports, Ventes and Stocks, read two projects of serveur-achats, saved by the
+        // report itself into its cell's comment.
+        var manager = new ManagerProjetBuilder(EnumProduit.MyRecordCli, false);
+        ReportBuilder.InitialiserFabrique();
+        var multi = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+        multi.IsMultiReport = true;
+        foreach (var (nom, projet) in new[] { ("Ventes", "Achats"), ("Stocks", "Inventaire") })
+        {
+            var sousReport = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+            sousReport.Nom = nom;
+            sousReport.AffecterSource(Projet(manager, "serveur-achats", projet));
+            sousReport.DossierPublied = new DossierPublied(null, projet + " 2024");
+            var modele = new Modele("Modele " + nom, null, true);
+            ((IIdentifiableModifiable)modele).SetIdentifiant("M-" + nom);
+            sousReport.Modele = modele;
+            multi.SousReportList.Add(sousReport);
+        }
+        var classeurs = Directory.CreateDirectory(Path.Combine(_dossier, "classeurs")).FullName;
+        var chemin = Path.Combine(classeurs, "multi.xlsx");
+        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
+        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+        {
+            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = PersistanceReportHelper.CommentaireReport(new StructureTableau(), multi);
+            Assert.Equal(new[] { "Ventes", "Stocks" }, ModificationParLotHelper.InitialiserReports(tableur).Select(l => l.Nom));
+            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
+        }
+
+        var (code, sortie) = Lancer("EditByBatch", "--PathFolderSource", classeurs, "--Server", "serveur-ventes", "--Project", "Ventes", "--Folder", "Ventes 2025", "--Model", "M2");
+
+        Assert.True(code == 0, sortie);
+        using var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour;
+        var groupe = _persistance.CreerGroupeDicoDepuisCommentaire(relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire).Retour.Item1;
+        foreach (var cle in new[] { "Report0", "Report1" })
+        {
+            var sousReport = groupe.GetDonnee<GroupePersistantDico>(cle);
+            Assert.Equal(("serveur-ventes", "Ventes", "Ventes 2025", "M2"),
+                (sousReport.GetPropriete("NomServeur"), sousReport.GetPropriete("Source"), sousReport.GetPropriete("Dossier"), sousReport.GetPropriete("IdModele")));
+        }
     }
 
     [Fact]

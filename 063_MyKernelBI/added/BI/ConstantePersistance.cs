@@ -5,7 +5,8 @@ namespace MyKernel.BI.BI.Classe
     /// <summary>
     /// Les clés (et les quelques symboles) sous lesquels le projet persiste ses éléments. Les valeurs ne sont pas dans
     /// l'instantané : chaque clé vaut son nom, ce qui suffit à relire ce que ce code écrit ; la source d'un report (son
-    /// serveur, son projet, son dossier et son modèle) garde les noms sous lesquels la modification par lot les écrit.
+    /// serveur, son projet, son dossier et son modèle) garde les noms sous lesquels la modification par lot les écrit,
+    /// son drapeau multi-report et ses sous-reports ceux sous lesquels sa sauvegarde les écrit.
     /// </summary>
     public static class ConstantePersistance
     {
@@ -44,9 +45,9 @@ namespace MyKernel.BI.BI.Classe
         public const string CLE_INDIC_TOTAL_SUB_TOTAL_ROW = "CLE_INDIC_TOTAL_SUB_TOTAL_ROW";
         public const string CLE_INDIC_VALUE = "CLE_INDIC_VALUE";
         public const string CLE_IS_CONSOLIDATION = "CLE_IS_CONSOLIDATION";
-        public const string CLE_IS_MULTI_REPORTS = "CLE_IS_MULTI_REPORTS";
+        public const string CLE_IS_MULTI_REPORTS = "IsMultiReport";
         public const string CLE_LIST_DOSSIER_PARENT = "Dossier";
-        public const string CLE_MULTI_REPORTS = "CLE_MULTI_REPORTS";
+        public const string CLE_MULTI_REPORTS = "IsMultiReports";
         public const string CLE_NOM_ORIGNAL_MODELE = "NomModele";
         public const string CLE_NON_VALUE = "CLE_NON_VALUE";
         public const string CLE_OR = "CLE_OR";
@@ -83,7 +84,7 @@ namespace MyKernel.BI.BI.Classe
         public const string CLE_SPARKLINE_COLUMN = "CLE_SPARKLINE_COLUMN";
         public const string CLE_SPARKLINE_LINE = "CLE_SPARKLINE_LINE";
         public const string CLE_STRUCTURE_REPORT = "CLE_STRUCTURE_REPORT";
-        public const string CLE_SUB_REPORT = "CLE_SUB_REPORT";
+        public const string CLE_SUB_REPORT = "Report";
         public const string CLE_SUB_REPORT_FORCE_LIEN_HYPER_TEXTE = "CLE_SUB_REPORT_FORCE_LIEN_HYPER_TEXTE";
         public const string CLE_SUB_REPORT_FORCE_LIEN_HYPER_TEXTE_NON = "CLE_SUB_REPORT_FORCE_LIEN_HYPER_TEXTE_NON";
         public const string CLE_UNSET = "CLE_UNSET";

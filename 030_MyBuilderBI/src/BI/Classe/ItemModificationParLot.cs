@@ -119,7 +119,7 @@ namespace MyBuilder.BI.BI.Classe
                     libelleReport = (donnee as ProprieteString)?.GetValeurString();
                 }
             }
-            string nom = groupeDetailReport.GetPropriete("Nom", null);
+            string nom = groupeDetailReport.GetPropriete("Name", "Nom");
             // With no title text the label falls back to the report type name, then adds the sheet
             // and cell, e.g. "Table (Sheet1!B2) Sales" when the sub-report is named Sales.
             libelleReport = !string.IsNullOrEmpty(libelleReport)

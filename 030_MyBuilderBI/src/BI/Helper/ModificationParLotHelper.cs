@@ -148,11 +148,11 @@ namespace MyBuilder.BI.BI.Helper
                     GroupePersistantDico groupeReportAModifier = null;
                     GroupePersistantDico groupeSousReport;
                     // The post-increment moves the index even on the match, and the loop ends at
-                    // the first sub-report whose "Nom" matches, ignoring case.
+                    // the first sub-report whose "Name" (or older "Nom") matches, ignoring case.
                     while (groupeReportAModifier == null &&
                            (groupeSousReport = groupeReport.GetDonnee<GroupePersistantDico>("Report" + indice++)) != null)
                     {
-                        if (string.Equals(groupeSousReport.GetPropriete("Nom", null), feuilleReport.Nom,
+                        if (string.Equals(groupeSousReport.GetPropriete("Name", "Nom"), feuilleReport.Nom,
                                 StringComparison.OrdinalIgnoreCase))
                         {
                             groupeReportAModifier = groupeSousReport;
