@@ -4,9 +4,11 @@ namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
     /// Les clés (et les quelques symboles) sous lesquels le projet persiste ses éléments. Les valeurs ne sont pas dans
-    /// l'instantané : chaque clé vaut son nom, ce qui suffit à relire ce que ce code écrit ; la source d'un report (son
-    /// serveur, son projet, son dossier et son modèle) garde les noms sous lesquels la modification par lot les écrit,
-    /// son drapeau multi-report et ses sous-reports ceux sous lesquels sa sauvegarde les écrit.
+    /// l'instantané : chaque clé vaut son nom, ce qui suffit à relire ce que ce code écrit, sauf celle qui nomme une
+    /// donnée que le code ou l'attribut de sa propriété nomme aussi, dans le même groupe, d'une clé en clair : elle prend
+    /// cette clé (la source d'un report, comme la modification par lot l'écrit, son drapeau multi-report et ses
+    /// sous-reports, les clés d'un champ, d'un élément de projet, d'une table, le nom d'un modèle et la clé Gray de la
+    /// valeur d'en-tête d'un format de liste).
     /// </summary>
     public static class ConstantePersistance
     {
@@ -90,13 +92,13 @@ namespace MyKernel.BI.BI.Classe
         public const string CLE_UNSET = "CLE_UNSET";
         public const string CONDITION_SPARKLINE = "CONDITION_SPARKLINE";
         public const string ChargementBool = "ChargementBool";
-        public const string ChargementDroit = "ChargementDroit";
-        public const string ChargementId = "ChargementId";
-        public const string ChargementVersion = "ChargementVersion";
-        public const string CleNomNMbreSizeTable = "CleNomNMbreSizeTable";
+        public const string ChargementDroit = "Authorization";
+        public const string ChargementId = "ID";
+        public const string ChargementVersion = "Version";
+        public const string CleNomNMbreSizeTable = "Name";
         public const string CleNumeroCinq = "CleNumeroCinq";
         public const string CleNumeroSixSimple = "CleNumeroSixSimple";
-        public const string CleSchemaSizeItem = "CleSchemaSizeItem";
+        public const string CleSchemaSizeItem = "Schema";
         public const string DEFAULT_REPORT_FORMAT_NDQ = "DEFAULT_REPORT_FORMAT_NDQ";
         public const string NEW_FORMAT_COLONNE_LIBELLE = "NEW_FORMAT_COLONNE_LIBELLE";
         public const string NEW_FORMAT_COLONNE_SUB_TOTAL = "NEW_FORMAT_COLONNE_SUB_TOTAL";
@@ -120,64 +122,64 @@ namespace MyKernel.BI.BI.Classe
         public const string NEW_FORMAT_SPARKLINE_LIGNE = "NEW_FORMAT_SPARKLINE_LIGNE";
         public const string NEW_FORMAT_TITRE = "NEW_FORMAT_TITRE";
         public const string NEW_FORMAT_VALEUR_ENTETE = "NEW_FORMAT_VALEUR_ENTETE";
-        public const string NULL_MAISVIDER = "NULL_MAISVIDER";
+        public const string NULL_MAISVIDER = "Name";
         public const string RACINE_DICO = "RACINE_DICO";
-        public const string RNP_VALEUR_FILTRE_RUPTURE = "RNP_VALEUR_FILTRE_RUPTURE";
+        public const string RNP_VALEUR_FILTRE_RUPTURE = "rnpValeurFiltreRupture";
         public const string ROOT = "ROOT";
         /// <summary>La version minimale des projets Gray n'est pas dans l'instantané : aucune version n'est refusée.</summary>
         public static readonly Version VersionGrayMinimale = new Version(0, 0);
 
         public static class Champ
         {
-            public const string ACTION_NON_CONFORME = "ACTION_NON_CONFORME";
-            public const string AGGREGATION = "AGGREGATION";
-            public const string AGREGATION_GRAY = "AGREGATION_GRAY";
-            public const string BASE_DE_DONNEE_SANSMOI = "BASE_DE_DONNEE_SANSMOI";
+            public const string ACTION_NON_CONFORME = "QualityNotCompliantAction";
+            public const string AGGREGATION = "Aggregation";
+            public const string AGREGATION_GRAY = "Agregation";
+            public const string BASE_DE_DONNEE_SANSMOI = "DataBasesWithoutMe";
             public const string CHAMP_REPORT_CALCULE_GRAY = "CHAMP_REPORT_CALCULE_GRAY";
-            public const string CHAMP_SOURCE = "CHAMP_SOURCE";
-            public const string CHAMP_SOURCE_GRAY = "CHAMP_SOURCE_GRAY";
-            public const string DESCRIPTION = "DESCRIPTION";
+            public const string CHAMP_SOURCE = "mrChampSource";
+            public const string CHAMP_SOURCE_GRAY = "ChampSource";
+            public const string DESCRIPTION = "Description";
             public const string GRAY_VALEUR_TRI = "GRAY_VALEUR_TRI";
-            public const string INDEX_TRI = "INDEX_TRI";
+            public const string INDEX_TRI = "IndexSort";
             public const string INDIC_TRIE_FIXE_GRAY = "INDIC_TRIE_FIXE_GRAY";
-            public const string INDIC_TRIE_GRAY = "INDIC_TRIE_GRAY";
-            public const string IS_BLOB = "IS_BLOB";
-            public const string IS_CHAMP_LIAISON = "IS_CHAMP_LIAISON";
-            public const string IS_CLE_PRIMAIRE = "IS_CLE_PRIMAIRE";
-            public const string IS_CLE_PRIMAIRE_GRAY = "IS_CLE_PRIMAIRE_GRAY";
-            public const string IS_DANS_PLAGE = "IS_DANS_PLAGE";
-            public const string IS_DATA_BASE_NAME = "IS_DATA_BASE_NAME";
-            public const string IS_INDEX = "IS_INDEX";
-            public const string IS_NOM_ORIGINE = "IS_NOM_ORIGINE";
-            public const string IS_TYPE_PERSONNALISE = "IS_TYPE_PERSONNALISE";
-            public const string IS_TYPE_PERSO_GRAY = "IS_TYPE_PERSO_GRAY";
-            public const string IS_UNIQUE = "IS_UNIQUE";
-            public const string LOCALISATION = "LOCALISATION";
-            public const string LOCALISATION_REFERENCE = "LOCALISATION_REFERENCE";
-            public const string MASQUE_AFFICHAGE = "MASQUE_AFFICHAGE";
+            public const string INDIC_TRIE_GRAY = "IndicTri";
+            public const string IS_BLOB = "IsBlob";
+            public const string IS_CHAMP_LIAISON = "IsLinkField";
+            public const string IS_CLE_PRIMAIRE = "IsPrimaryKey";
+            public const string IS_CLE_PRIMAIRE_GRAY = "IsClePrimaire";
+            public const string IS_DANS_PLAGE = "QualityIsInRange";
+            public const string IS_DATA_BASE_NAME = "IsDataBaseName";
+            public const string IS_INDEX = "IsIndex";
+            public const string IS_NOM_ORIGINE = "IsOriginName";
+            public const string IS_TYPE_PERSONNALISE = "IsTypePersonnalised";
+            public const string IS_TYPE_PERSO_GRAY = "IsTypePerso";
+            public const string IS_UNIQUE = "QualityIsSingle";
+            public const string LOCALISATION = "FieldGeolocation";
+            public const string LOCALISATION_REFERENCE = "IdCustomFieldLocation";
+            public const string MASQUE_AFFICHAGE = "FieldMask";
             public const string MASQUE_AFFICHAGE_DECIMAL = "MASQUE_AFFICHAGE_DECIMAL";
             public const string MASQUE_AFFICHAGE_ENTIER = "MASQUE_AFFICHAGE_ENTIER";
             public const string MASQUE_AFFICHAGE_GRAY = "MASQUE_AFFICHAGE_GRAY";
             public const string MASQUE_AFFICHAGE_GRAYNET = "MASQUE_AFFICHAGE_GRAYNET";
-            public const string NOM_INDEX = "NOM_INDEX";
-            public const string NOM_INDEX_GRAY = "NOM_INDEX_GRAY";
-            public const string NOM_SQL_GRAY = "NOM_SQL_GRAY";
+            public const string NOM_INDEX = "IndexName";
+            public const string NOM_INDEX_GRAY = "NomIndex";
+            public const string NOM_SQL_GRAY = "NomSQL";
             public const string NO_CALCUL = "NO_CALCUL";
-            public const string NO_ORDRE = "NO_ORDRE";
-            public const string OBSOLESCENCE = "OBSOLESCENCE";
-            public const string ORIGINALDESCRIPTION = "ORIGINALDESCRIPTION";
-            public const string PAYS_LOCALISATION = "PAYS_LOCALISATION";
-            public const string PLAGE_CHAMP_ID = "PLAGE_CHAMP_ID";
-            public const string PLAGE_MODELE_ID = "PLAGE_MODELE_ID";
+            public const string NO_ORDRE = "NoOrdre";
+            public const string OBSOLESCENCE = "Obsolescence";
+            public const string ORIGINALDESCRIPTION = "DescriptionOrigin";
+            public const string PAYS_LOCALISATION = "FieldCountryLocation";
+            public const string PLAGE_CHAMP_ID = "QualityRangeFieldID";
+            public const string PLAGE_MODELE_ID = "QualityRangeModelID";
             public const string QUALIFICATION = "QUALIFICATION";
-            public const string QUALITE_FORMUALE = "QUALITE_FORMUALE";
-            public const string QUALITE_GRAY = "QUALITE_GRAY";
-            public const string QUALITE_SOURCE_PLAGE = "QUALITE_SOURCE_PLAGE";
+            public const string QUALITE_FORMUALE = "QualityFormulaTextValidation";
+            public const string QUALITE_GRAY = "Qualification";
+            public const string QUALITE_SOURCE_PLAGE = "QualitySourceRange";
             /// <summary>La taille par défaut d'un champ (elle n'est pas écrite quand le champ la garde).</summary>
             public const int SIZE_DEFAULT = 50;
-            public const string SOURCE_FIELD_ID = "SOURCE_FIELD_ID";
-            public const string SOURCE_TABLE_ALIAS = "SOURCE_TABLE_ALIAS";
-            public const string TABLE_SOURCE = "TABLE_SOURCE";
+            public const string SOURCE_FIELD_ID = "SourceFieldId";
+            public const string SOURCE_TABLE_ALIAS = "SourceTableAlias";
+            public const string TABLE_SOURCE = "mrTableSource";
             public const string TAILLE_CHAMP = "TAILLE_CHAMP";
             public const string TEXT_FORMULA_GRAY = "TEXT_FORMULA_GRAY";
             public const string TRI = "TRI";
@@ -186,17 +188,17 @@ namespace MyKernel.BI.BI.Classe
             public const string TRI_GRAY_FIXE = "TRI_GRAY_FIXE";
             public const string TRI_PERSO = "TRI_PERSO";
             public const string TRI_POUR_BUILDER = "TRI_POUR_BUILDER";
-            public const string TYPE_CALCUL = "TYPE_CALCUL";
+            public const string TYPE_CALCUL = "FieldCalcul";
             public const string TYPE_CALCUL_CALCUL_INTERNE = "TYPE_CALCUL_CALCUL_INTERNE";
             public const string TYPE_CALCUL_CALCUL_SQL_GRAY = "TYPE_CALCUL_CALCUL_SQL_GRAY";
             public const string TYPE_CALCUL_CALCUL_TABLEUR = "TYPE_CALCUL_CALCUL_TABLEUR";
-            public const string TYPE_CALCUL_GRAY = "TYPE_CALCUL_GRAY";
+            public const string TYPE_CALCUL_GRAY = "Calcul";
             public const string TYPE_CHAMP_CALCUL_COLONNE_GRAY = "TYPE_CHAMP_CALCUL_COLONNE_GRAY";
-            public const string TYPE_CHAMP_GRAY = "TYPE_CHAMP_GRAY";
-            public const string TYPE_DE_CHAMP = "TYPE_DE_CHAMP";
-            public const string TYPE_PERSONNALISE = "TYPE_PERSONNALISE";
-            public const string TYPE_PERSO_GRAY = "TYPE_PERSO_GRAY";
-            public const string VALEUR_DEFAUT_SI_NON_CONFORME = "VALEUR_DEFAUT_SI_NON_CONFORME";
+            public const string TYPE_CHAMP_GRAY = "TypeChamp";
+            public const string TYPE_DE_CHAMP = "FieldType";
+            public const string TYPE_PERSONNALISE = "TypePersonnalised";
+            public const string TYPE_PERSO_GRAY = "TypePerso";
+            public const string VALEUR_DEFAUT_SI_NON_CONFORME = "QualityNotCompliantDefaultValue";
         }
 
         public static class ConstanteProjetInitialiseur
