@@ -258,6 +258,37 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
+        /// Un tableau croisé à deux champs en ligne (région puis ville), le libellé de son indicateur masqué : chaque champ
+        /// en ligne a sa colonne, le montant sommé de chaque ville à côté.
+        /// </summary>
+        [Fact]
+        public async Task UnTableauCroiseADeuxChampsEnLigneRendChacunDansSaColonne()
+        {
+            var (connexion, modele, region, montant) = Source();
+            Champ ville = ReportCalculeDepuisSQLiteTests.ChampDuModele(modele, modele.Tables[0], "ville", "Ville", EnumChamp.Texte);
+            using (var sqlite = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Path.Combine(_dossier, "ventes.db"), Pooling = false }.ConnectionString))
+            {
+                sqlite.Open();
+                using var commande = sqlite.CreateCommand();
+                commande.CommandText = "ALTER TABLE Vente ADD COLUMN Ville TEXT; UPDATE Vente SET Ville = CASE Region WHEN 'Nord' THEN 'Lille' WHEN 'Sud' THEN 'Nice' ELSE 'Metz' END;" +
+                                       "INSERT INTO Vente VALUES (4, 'Nord', 60, 2024, 'Web', 'Arras'), (5, 'Nord', 10, 2024, 'Web', 'Lille')";
+                commande.ExecuteNonQuery();
+            }
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.TableauCroise;
+            report.Modele = modele;
+            report.ProprieteTableauCroise.IsAfficheLibelleIndicateur = false;
+            report.ChampLignes.AddRange(new[] { report.CreerChampReport(region, EnumFonction.Ligne), report.CreerChampReport(ville, EnumFonction.Ligne) });
+            ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            report.ChampIndicateurs.Add(indicateur);
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(new[] { "Nord Lille 110", "Nord Arras 60", "Sud Nice 40", "Est Metz 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => $"{tableau[0, y].Valeur} {tableau[1, y].Valeur} {tableau[2, y].Valeur}"));
+        }
+
+        /// <summary>
         /// Un tableau croisé par région dont le montant est rendu en cumul, puis en rang : le cumul court le long des
         /// lignes, le plus grand montant a le rang 1.
         /// </summary>

@@ -381,18 +381,18 @@ namespace MyBuilder.Engine.Moteur
             var marginHeight = 0;
 
             // In cross and pivot reports, an extra header row or column is reserved for the
-            // indicator label when that label is shown. Which one depends on whether indicators
-            // are placed first or last.
+            // indicator label when that label is shown: a row for indicators in line, a column
+            // otherwise, where ComputeOffsets leaves room for it.
             if (miseEnForme.GetTypeReport().IsIn(EnumTypeReport.TableauCroise,
                     EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Carte))
             {
                 marginWidth = miseEnForme.IsIndicatorLabelShown() &&
-                              alignementIndicateur == EnumAlignementIndicateur.Colonne
+                              alignementIndicateur == EnumAlignementIndicateur.Ligne
                     ? 1
                     : 0;
 
                 marginHeight = miseEnForme.IsIndicatorLabelShown() &&
-                               isAlignementIndicateurPremier
+                               alignementIndicateur == EnumAlignementIndicateur.Colonne
                     ? 1
                     : 0;
             }

@@ -75,7 +75,7 @@ public sealed class ChampMiseEnForme(Engine.Execution.IChampMiseEnForme champ, i
    /// fields (0, 1, 2...); row, column and listing fields get -1.
    /// </summary>
    internal int GetIndicatorRank() => index;
-   internal static readonly System.Func<ChampMiseEnForme, bool> EnumIndicateur = champ => champ.GetIndicatorRank() >= 0;
+   internal static readonly System.Func<ChampMiseEnForme, bool> EnumIndicateur = champ => champ.IsVisible();
 
    private readonly bool _isDifference = champ.IsDifference;
    private readonly bool _isVariation = champ.IsVariation;
