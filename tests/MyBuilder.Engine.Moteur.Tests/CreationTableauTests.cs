@@ -212,8 +212,8 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
-        /// Un tableau croisé calculé par CreationTableau rend une ligne par région, son montant sommé à côté. Son format
-        /// propre habille les valeurs de son champ en ligne et celles de son indicateur.
+        /// Un tableau croisé calculé par CreationTableau rend, sous le libellé de son indicateur, une ligne par région, son
+        /// montant sommé à côté. Son format propre habille les valeurs de son champ en ligne et celles de son indicateur.
         /// </summary>
         [Fact]
         public async Task UnTableauCroiseCalculeRendUneLigneParRegion()
@@ -232,13 +232,13 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var tableau = await Calculer(connexion, modele, report);
 
-            Assert.Equal(new[] { "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
-            Assert.All(Enumerable.Range(0, tableau.Hauteur), y => Assert.Equal((true, System.Drawing.Color.Teal.ToArgb()), (tableau[0, y].Format?.IsGras, tableau[1, y].Format?.BackColor?.ToArgb())));
+            Assert.Equal(new[] { " Montant", "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
+            Assert.All(Enumerable.Range(1, tableau.Hauteur - 1), y => Assert.Equal((true, System.Drawing.Color.Teal.ToArgb()), (tableau[0, y].Format?.IsGras, tableau[1, y].Format?.BackColor?.ToArgb())));
         }
 
         /// <summary>
         /// Une carte calculée par CreationTableau rend, comme un tableau croisé, ses lieux (son champ en ligne) et le
-        /// montant sommé de chacun.
+        /// montant sommé de chacun, sous le libellé de son indicateur.
         /// </summary>
         [Fact]
         public async Task UneCarteCalculeeRendSesLieuxEtLeursMontants()
@@ -254,7 +254,7 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var tableau = await Calculer(connexion, modele, report);
 
-            Assert.Equal(new[] { "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
+            Assert.Equal(new[] { " Montant", "Nord 100", "Sud 40", "Est 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => tableau[0, y].Valeur + " " + tableau[1, y].Valeur));
         }
 
         /// <summary>
@@ -293,8 +293,8 @@ namespace MyBuilder.Engine.Moteur.Tests
         /// lignes, le plus grand montant a le rang 1.
         /// </summary>
         [Theory]
-        [InlineData(false, new[] { "Nord 100", "Sud 140", "Est 175" })]
-        [InlineData(true, new[] { "Nord 1", "Sud 2", "Est 3" })]
+        [InlineData(false, new[] { " Montant", "Nord 100", "Sud 140", "Est 175" })]
+        [InlineData(true, new[] { " Montant", "Nord 1", "Sud 2", "Est 3" })]
         public async Task UnTableauCroiseRendLeCumulOuLeRangDeSonIndicateur(bool isRang, string[] attendu)
         {
             var (connexion, modele, region, montant) = Source();

@@ -360,8 +360,10 @@ namespace MyBuilder.Engine.Moteur
 
             var tableauMaterialise = new List<List<T>>();
 
+            // Indicators in columns come first: ComputeOffsets leaves them a label column, and
+            // indicators in line (last) a label row.
             var isAlignementIndicateurPremier =
-                alignementIndicateur == EnumAlignementIndicateur.Ligne;
+                alignementIndicateur == EnumAlignementIndicateur.Colonne;
             SetPremiersElements(
                 modelCouche, isRupture, indicateurs, dimensionX, dimensionY);
 
@@ -381,8 +383,8 @@ namespace MyBuilder.Engine.Moteur
             var marginHeight = 0;
 
             // In cross and pivot reports, an extra header row or column is reserved for the
-            // indicator label when that label is shown: a row for indicators in line, a column
-            // otherwise, where ComputeOffsets leaves room for it.
+            // indicator label when that label is shown. Which one depends on whether indicators
+            // are placed first or last.
             if (miseEnForme.GetTypeReport().IsIn(EnumTypeReport.TableauCroise,
                     EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Carte))
             {
@@ -392,7 +394,7 @@ namespace MyBuilder.Engine.Moteur
                     : 0;
 
                 marginHeight = miseEnForme.IsIndicatorLabelShown() &&
-                               alignementIndicateur == EnumAlignementIndicateur.Colonne
+                               isAlignementIndicateurPremier
                     ? 1
                     : 0;
             }

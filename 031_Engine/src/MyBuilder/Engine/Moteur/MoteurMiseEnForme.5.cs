@@ -59,9 +59,9 @@ namespace MyBuilder.Engine.Moteur
                 var labelRow = 0;
                 if (!report.IsIndicatorAbove())
                 {
-                    // With indicators beside the values, the label row is placed after the hidden
-                    // fields. For example, two hidden fields put the label at row 2.
-                    labelRow += state.Champs.Count(champ => !champ.IsVisible());
+                    // With indicators beside the values, the label row is placed after the visible
+                    // fields. For example, two visible fields put the label at row 2.
+                    labelRow += state.Champs.Count(champ => champ.IsVisible());
                 }
 
                 if (report.IsIndicatorAbove())
