@@ -360,8 +360,10 @@ namespace MyBuilder.Engine.Moteur
 
             var tableauMaterialise = new List<List<T>>();
 
+            // Indicators in columns come first: ComputeOffsets leaves them a label column, and
+            // indicators in line (last) a label row.
             var isAlignementIndicateurPremier =
-                alignementIndicateur == EnumAlignementIndicateur.Ligne;
+                alignementIndicateur == EnumAlignementIndicateur.Colonne;
             SetPremiersElements(
                 modelCouche, isRupture, indicateurs, dimensionX, dimensionY);
 
@@ -387,7 +389,7 @@ namespace MyBuilder.Engine.Moteur
                     EnumTypeReport.TableauCroiseTcd, EnumTypeReport.Carte))
             {
                 marginWidth = miseEnForme.IsIndicatorLabelShown() &&
-                              alignementIndicateur == EnumAlignementIndicateur.Colonne
+                              alignementIndicateur == EnumAlignementIndicateur.Ligne
                     ? 1
                     : 0;
 
