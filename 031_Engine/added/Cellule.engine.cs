@@ -23,9 +23,10 @@ namespace MyBuilder.Engine.Moteur
         public EnumDisposition Disposition => cachedDisposition ??= ComputeDisposition();
 
         /// <summary>
-        /// Les enregistrements de détail de la cellule : ceux agrégés dans son enregistrement, ou lui-même.
+        /// Les enregistrements de détail de la cellule : ceux agrégés dans son enregistrement (aucun pour une combinaison
+        /// sans enregistrement d'un tableau croisé), ou lui-même.
         /// </summary>
-        public IEnumerable<Enregistrement> Enregistrements => Enregistrement?.GetEnregistrementsEnfants() ?? Enumerable.Empty<Enregistrement>();
+        public IEnumerable<Enregistrement> Enregistrements => Enregistrement?.GetDetailsAgregationPourCopy() ?? Enregistrement?.GetEnregistrementsEnfants() ?? Enumerable.Empty<Enregistrement>();
 
         /// <summary>
         /// Les cellules sous celle-ci, en ligne puis en colonne, chacune une fois (une cellule peut se trouver par les deux

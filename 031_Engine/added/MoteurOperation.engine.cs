@@ -59,7 +59,7 @@ namespace MyBuilder.Engine.Moteur
             int index = champIndicateur.Index;
             return operation.GetOperation() switch
             {
-                EnumOperation.Rang => cellules => ApplyRanking(cellules, champ, index),
+                EnumOperation.Rang => cellules => ApplyRanking(cellules.Where(cellule => cellule.Enregistrements.Any()), champ, index),
                 EnumOperation.Cumul => cellules => ApplyAggregation(cellules, champ.TypeAvecAgregation, index, false, operation.IsCumulInverted),
                 EnumOperation.Difference or EnumOperation.Variation => cellules => ApplyTotals(cellules, champ, index, operation.IsPrecedent, false),
                 _ => cellules => { },

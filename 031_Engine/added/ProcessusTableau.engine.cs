@@ -123,9 +123,9 @@ internal readonly partial struct RuptureGroup
 /// <summary>
 /// Le tableau d'un groupe de rupture : un listing garde ses enregistrements ; un tableau croisé range ses
 /// enregistrements en groupes, en ligne puis en colonne, un niveau par champ (GetGroupe), et fait une cellule par
-/// couple (groupe de ligne, groupe de colonne) qui a des enregistrements, à chaque profondeur, ses indicateurs agrégés par
-/// le moteur d'agrégation du noyau : la cellule totale (0, 0), ses cellules filles en ligne (un niveau de ligne de plus)
-/// et en colonne (un de colonne de plus), une même cellule atteinte par les deux axes.
+/// couple (groupe de ligne, groupe de colonne), vide quand le couple n'a pas d'enregistrement, à chaque profondeur, ses
+/// indicateurs agrégés par le moteur d'agrégation du noyau : la cellule totale (0, 0), ses cellules filles en ligne (un
+/// niveau de ligne de plus) et en colonne (un de colonne de plus), une même cellule atteinte par les deux axes.
 /// </summary>
 internal static partial class GroupRecords
 {
@@ -194,23 +194,18 @@ internal static partial class GroupRecords
         {
             if (cellules.TryGetValue((ligne, colonne), out Cellule existante))
                 return existante;
-            var enregistrement = new Enregistrement(MoteurAgregation.AgregerGeneric(enregistrements, indicateurs, champs.Count, false, e => e.GetEnregistrementsEnfants(), (e, i) => e.GetIsDupliqued(i)));
+            // une combinaison sans enregistrement : ses indicateurs vides, les valeurs de sa ligne et de sa colonne pour les en-têtes
+            var enregistrement = new Enregistrement(enregistrements.Count > 0 || ligne == null
+                ? MoteurAgregation.AgregerGeneric(enregistrements, indicateurs, champs.Count, false, e => e.GetEnregistrementsEnfants(), (e, i) => e.GetIsDupliqued(i))
+                : champs.Select((champ, i) => champsLigne.Contains(champ) ? ligne.Key[i] : champsColonne.Contains(champ) ? colonne.Key[i] : null).ToArray());
             enregistrement.SetDetailsAgregation(enregistrements);
             var cellule = new Cellule(report.TypeReport, enregistrement, profondeurLigne, profondeurColonne, ligne, colonne);
             cellule.ChampReport = profondeurLigne > 0 ? champsLigne[profondeurLigne - 1] : profondeurColonne > 0 ? champsColonne[profondeurColonne - 1] : null;
             cellules[(ligne, colonne)] = cellule;
             foreach (MyGroupe fille in (ligne == null ? groupesLigne : ligne.Groupes) ?? Enumerable.Empty<MyGroupe>())
-            {
-                List<Enregistrement> communs = Communs(enregistrements, fille);
-                if (communs.Count > 0)
-                    cellule.AddCell(true, Creer(fille, profondeurLigne + 1, colonne, profondeurColonne, communs));
-            }
+                cellule.AddCell(true, Creer(fille, profondeurLigne + 1, colonne, profondeurColonne, Communs(enregistrements, fille)));
             foreach (MyGroupe fille in (colonne == null ? groupesColonne : colonne.Groupes) ?? Enumerable.Empty<MyGroupe>())
-            {
-                List<Enregistrement> communs = Communs(enregistrements, fille);
-                if (communs.Count > 0)
-                    cellule.AddCell(false, Creer(ligne, profondeurLigne, fille, profondeurColonne + 1, communs));
-            }
+                cellule.AddCell(false, Creer(ligne, profondeurLigne, fille, profondeurColonne + 1, Communs(enregistrements, fille)));
             return cellule;
         }
 

@@ -258,8 +258,9 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
-        /// Un tableau croisé à deux champs en ligne (région puis ville), le libellé de son indicateur masqué : chaque champ
-        /// en ligne a sa colonne, le montant sommé de chaque ville à côté.
+        /// Un tableau croisé à deux champs en ligne (région puis ville) et le canal en colonne, le libellé de son indicateur
+        /// masqué : chaque champ en ligne a sa colonne, le montant sommé de chaque ville sous son canal ; une ville sans
+        /// vente sur un canal a sa cellule vide (l'Est ne vend qu'en magasin).
         /// </summary>
         [Fact]
         public async Task UnTableauCroiseADeuxChampsEnLigneRendChacunDansSaColonne()
@@ -279,13 +280,14 @@ namespace MyBuilder.Engine.Moteur.Tests
             report.Modele = modele;
             report.ProprieteTableauCroise.IsAfficheLibelleIndicateur = false;
             report.ChampLignes.AddRange(new[] { report.CreerChampReport(region, EnumFonction.Ligne), report.CreerChampReport(ville, EnumFonction.Ligne) });
+            report.ChampColonnes.Add(report.CreerChampReport(_canal, EnumFonction.Colonne));
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
             report.ChampIndicateurs.Add(indicateur);
 
             var tableau = await Calculer(connexion, modele, report);
 
-            Assert.Equal(new[] { "Nord Lille 110", "Nord Arras 60", "Sud Nice 40", "Est Metz 35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => $"{tableau[0, y].Valeur} {tableau[1, y].Valeur} {tableau[2, y].Valeur}"));
+            Assert.Equal(new[] { "||Web|Magasin", "Nord|Lille|110|", "Nord|Arras|60|", "Sud|Nice|40|", "Est|Metz||35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => string.Join("|", Enumerable.Range(0, tableau.Largeur).Select(x => tableau[x, y]?.Valeur))));
         }
 
         /// <summary>
