@@ -58,18 +58,12 @@ public class ProgrammeTests : IDisposable
         groupe.AjouterValeur("Modele 1", "NomModele");
         var classeurs = Directory.CreateDirectory(Path.Combine(_dossier, "classeurs")).FullName;
         var chemin = Path.Combine(classeurs, "ventes.xlsx");
-        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
-        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
-        {
-            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = _persistance.GenererCommentaire(groupe);
-            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
-        }
+        EnregistrerClasseur(chemin, _persistance.GenererCommentaire(groupe));
 
         var (code, sortie) = Lancer("EditByBatch", "--PathFolderSource", classeurs, "--NameFolderSave", "avant", "--Server", "serveur-ventes", "--Project", "Ventes", "--Folder", "Ventes 2025", "--Model", "M2");
 
         Assert.True(code == 0, sortie);
-        using var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour;
-        var report = _persistance.CreerGroupeDicoDepuisCommentaire(relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire).Retour.Item1;
+        var report = _persistance.CreerGroupeDicoDepuisCommentaire(LireCommentaire(chemin)).Retour.Item1;
         Assert.Equal(("serveur-ventes", "Ventes", "Ventes 2025", "M2"),
             (report.GetPropriete("NomServeur"), report.GetPropriete("Source"), report.GetPropriete("Dossier"), report.GetPropriete("IdModele")));
         Assert.True(File.Exists(Path.Combine(classeurs, "avant", "ventes.xlsx")));
@@ -86,12 +80,7 @@ public class ProgrammeTests : IDisposable
         groupe.AjouterValeur("Ventes", ReportBase.TAG_NOM_NOM_MODELE_QUICK);
         groupe.AjouterValeur("Ventes 2025", ReportBase.TAG_NOM_DOSSIER);
         var chemin = Path.Combine(_dossier, "ventes.xlsx");
-        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
-        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
-        {
-            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = _persistance.GenererCommentaire(groupe);
-            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
-        }
+        EnregistrerClasseur(chemin, _persistance.GenererCommentaire(groupe));
         var avant = new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         File.SetLastWriteTimeUtc(chemin, avant);
 
@@ -120,30 +109,20 @@ public class ProgrammeTests : IDisposable
 
         // A report of Achats (folder Achats 2024, model M1), saved by the report itself into its cell's comment.
         ReportBuilder.InitialiserFabrique();
-        var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
-        report.AffecterSource(achats);
-        report.DossierPublied = new DossierPublied(null, "Achats 2024");
-        var modele = new Modele("Modele 1", null, true);
-        ((IIdentifiableModifiable)modele).SetIdentifiant("M1");
-        report.Modele = modele;
+        var report = Report(manager, achats, "Achats 2024", "M1", "Modele 1");
         string commentaire = PersistanceReportHelper.CommentaireReport(new StructureTableau(), report);
         Assert.Same(achats, Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(commentaire, manager)).Retour);
         var classeurs = Directory.CreateDirectory(Path.Combine(_dossier, "classeurs")).FullName;
         var chemin = Path.Combine(classeurs, "achats.xlsx");
-        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
-        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
+        EnregistrerClasseur(chemin, commentaire, tableur =>
         {
-            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = commentaire;
             var ligne = Assert.Single(ModificationParLotHelper.InitialiserReports(tableur));
             Assert.Equal(("serveur-achats", "Achats", "Achats 2024", "M1", "Modele 1"), (ligne.NomServeur, ligne.Source, ligne.Dossier, ligne.IdModele, ligne.NomModele));
-            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
-        }
+        });
 
         var (code, sortie) = Lancer("EditByBatch", "--PathFolderSource", classeurs, "--Server", "serveur-ventes", "--Project", "Ventes", "--Folder", "Ventes 2025", "--Model", "M2");
         Assert.True(code == 0, sortie);
-        using (var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour)
-            commentaire = relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire;
-        Assert.Same(ventes, Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(commentaire, manager)).Retour);
+        Assert.Same(ventes, Assert.Single(ReportHelper.RecupererProjetDuReportEnCours(LireCommentaire(chemin), manager)).Retour);
     }
 
     private static SourceProjetBuilder Projet(ManagerProjetBuilder manager, string nomServeur, string nom)
@@ -154,6 +133,36 @@ public class ProgrammeTests : IDisposable
         var projet = new SourceProjetBuilder(EnumProduit.MyRecordCli, serveur, nom);
         serveur.Sources.Add(projet);
         return projet;
+    }
+
+    /// <summary>A report of the project, its folder and its model, made as the Builder makes one.</summary>
+    private static ReportBuilder Report(ManagerProjetBuilder manager, SourceProjetBuilder projet, string dossier, string idModele, string nomModele)
+    {
+        var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+        report.AffecterSource(projet);
+        report.DossierPublied = new DossierPublied(null, dossier);
+        var modele = new Modele(nomModele, null, true);
+        ((IIdentifiableModifiable)modele).SetIdentifiant(idModele);
+        report.Modele = modele;
+        return report;
+    }
+
+    /// <summary>A workbook saved at chemin whose cell B2 holds the comment, as the Builder saves a report into its cell;
+    /// verifier reads the workbook before it is saved.</summary>
+    private static void EnregistrerClasseur(string chemin, string commentaire, Action<TableurBase>? verifier = null)
+    {
+        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
+        using var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour;
+        tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = commentaire;
+        verifier?.Invoke(tableur);
+        tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
+    }
+
+    /// <summary>The comment of the cell B2 of the workbook saved at chemin.</summary>
+    private static string LireCommentaire(string chemin)
+    {
+        using var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour;
+        return relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire;
     }
 
     [Fact]
@@ -167,30 +176,19 @@ public class ProgrammeTests : IDisposable
         multi.IsMultiReport = true;
         foreach (var (nom, projet) in new[] { ("Ventes", "Achats"), ("Stocks", "Inventaire") })
         {
-            var sousReport = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+            var sousReport = Report(manager, Projet(manager, "serveur-achats", projet), projet + " 2024", "M-" + nom, "Modele " + nom);
             sousReport.Nom = nom;
-            sousReport.AffecterSource(Projet(manager, "serveur-achats", projet));
-            sousReport.DossierPublied = new DossierPublied(null, projet + " 2024");
-            var modele = new Modele("Modele " + nom, null, true);
-            ((IIdentifiableModifiable)modele).SetIdentifiant("M-" + nom);
-            sousReport.Modele = modele;
             multi.SousReportList.Add(sousReport);
         }
         var classeurs = Directory.CreateDirectory(Path.Combine(_dossier, "classeurs")).FullName;
         var chemin = Path.Combine(classeurs, "multi.xlsx");
-        TableurDEDS.Initialiser(true, EnumTableur.DevExpress_Spreadsheet);
-        using (var tableur = FabriqueTableur.SeConnecter(EnumTableur.DevExpress_Spreadsheet, EnumFiger.NeRienFaire, false, false).Retour)
-        {
-            tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2").Commentaire = PersistanceReportHelper.CommentaireReport(new StructureTableau(), multi);
-            Assert.Equal(new[] { "Ventes", "Stocks" }, ModificationParLotHelper.InitialiserReports(tableur).Select(l => l.Nom));
-            tableur.EnregistrerSous(chemin, EnumFormat.xlWorkbookDefault, null);
-        }
+        EnregistrerClasseur(chemin, PersistanceReportHelper.CommentaireReport(new StructureTableau(), multi),
+            tableur => Assert.Equal(new[] { "Ventes", "Stocks" }, ModificationParLotHelper.InitialiserReports(tableur).Select(l => l.Nom)));
 
         var (code, sortie) = Lancer("EditByBatch", "--PathFolderSource", classeurs, "--Server", "serveur-ventes", "--Project", "Ventes", "--Folder", "Ventes 2025", "--Model", "M2");
 
         Assert.True(code == 0, sortie);
-        using var relu = FabriqueTableur.OuvrirClasseur(EnumTableur.DevExpress_Spreadsheet, chemin, false, true, EnumFiger.NeRienFaire, false).Retour;
-        var groupe = _persistance.CreerGroupeDicoDepuisCommentaire(relu.GetRange(relu.GetFeuilleActive().Nom, "B2").Commentaire).Retour.Item1;
+        var groupe = _persistance.CreerGroupeDicoDepuisCommentaire(LireCommentaire(chemin)).Retour.Item1;
         foreach (var cle in new[] { "Report0", "Report1" })
         {
             var sousReport = groupe.GetDonnee<GroupePersistantDico>(cle);
