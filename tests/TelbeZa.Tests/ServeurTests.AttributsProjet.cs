@@ -32,10 +32,7 @@ public partial class ServeurTests
     /// </summary>
     private async Task<(Authentification, InfoCompte)> ProjetAvecAttributs(string nom)
     {
-        await EnregistrerLogin(MotDePasseCrypte);
-        Assert.Equal(0, (await ProgramTests.Lancer("server", "conf", "set", "--mysystems-path", Path.Combine(_dossier, "projets"))).code);
-        Assert.Equal(0, (await ProgramTests.Lancer("licenses", "users", "add", "--login", AdministrateurProjet, "--password", "s", "--lastName", "Admin", "--firstName", "Attributs")).code);
-        Assert.Equal(0, (await ProgramTests.Lancer("server", "projects", "create", "--name", nom, "--login-admin", AdministrateurProjet)).code);
+        await CreerProjet(nom);
         var auth = new Authentification { Serveur = "localhost", Port = 9089, Compte = "Societe T", Projet = nom, LoginProjet = AdministrateurProjet };
         var configuration = Helpers.Helper.CreerConfigurationServeur(auth);
         using var authentification = new ServiceAuthentificationClient(configuration, new ServiceAuthentificationCallBackBouchon(), EnumProduit.TelbeZa);
@@ -77,6 +74,16 @@ public partial class ServeurTests
         var (persistance, projet) = Charger(auth, infoCompte);
         persistance.Deconnecter(true);
         return element(projet.GestionUtilisateurs).Attributs.TryGetValue(new Attribut("Region"), out var valeurs) ? valeurs.Select(v => v.Valeur).ToList() : [];
+    }
+
+    /// <summary>A project created by the command line in the projects folder of the test, its administrator added first.</summary>
+    private async Task CreerProjet(string nom)
+    {
+        await EnregistrerLogin(MotDePasseCrypte);
+        Assert.Equal(0, (await ProgramTests.Lancer("server", "conf", "set", "--mysystems-path", Path.Combine(_dossier, "projets"))).code);
+        Assert.Equal(0, (await ProgramTests.Lancer("licenses", "users", "add", "--login", AdministrateurProjet, "--password", "s", "--lastName", "Admin", "--firstName", "Attributs")).code);
+        var (code, sortie) = await ProgramTests.Lancer("server", "projects", "create", "--name", nom, "--login-admin", AdministrateurProjet);
+        Assert.True(code == 0, sortie);
     }
 
     private async Task Retirer(string nom)

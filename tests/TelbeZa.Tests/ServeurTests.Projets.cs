@@ -13,23 +13,17 @@ public partial class ServeurTests
     [Fact]
     public async Task Un_projet_cree_se_liste_et_est_servi()
     {
-        await EnregistrerLogin(MotDePasseCrypte);
-        Assert.Equal(0, (await ProgramTests.Lancer("server", "conf", "set", "--mysystems-path", Path.Combine(_dossier, "projets"))).code);
-        Assert.Equal(0, (await ProgramTests.Lancer("licenses", "users", "add", "--login", "admin.achats", "--password", "secret", "--lastName", "Achats", "--firstName", "Admin")).code);
         try
         {
-            var (code, sortie) = await ProgramTests.Lancer("server", "projects", "create", "--name", "Achats", "--login-admin", "admin.achats");
-            Assert.True(code == 0, sortie);
+            await CreerProjet("Achats");
 
-            (code, sortie) = await ProgramTests.Lancer("server", "projects", "list");
-            Assert.Contains("Achats", sortie);
+            Assert.Contains("Achats", (await ProgramTests.Lancer("server", "projects", "list")).sortie);
             Assert.True(ProjectServerCache.GetProjet("Achats").IsOperationReussie);
             Assert.True(File.Exists(Path.Combine(_dossier, "projets", "Achats", "Project.xml")));
         }
         finally
         {
-            await ProgramTests.Lancer("server", "projects", "remove", "--name", "Achats");
-            Assert.Equal(0, (await ProgramTests.Lancer("licenses", "users", "remove", "--login", "admin.achats")).code);
+            await Retirer("Achats");
         }
     }
 
