@@ -75,6 +75,9 @@ public sealed class ChampMiseEnForme(Engine.Execution.IChampMiseEnForme champ, i
    /// fields (0, 1, 2...); row, column and listing fields get -1.
    /// </summary>
    internal int GetIndicatorRank() => index;
+   /// <summary>
+   /// Selects the fields that take a row or column of their axis's header grid: the visible ones.
+   /// </summary>
    internal static readonly System.Func<ChampMiseEnForme, bool> EnumIndicateur = champ => champ.IsVisible();
 
    private readonly bool _isDifference = champ.IsDifference;
