@@ -89,7 +89,7 @@ namespace MyBuilder.Engine.Processus
                 .Where(indicateur => _Report.ChampListings.Contains((ChampReport)indicateur.Element) && (agregationGenerale || IsCalculable(indicateur.Element.Agregation))).ToList();
             // la cellule totale porte l'agrégat des enregistrements, comme celle d'un tableau croisé : un champ lu tel quel
             // dans sa source (EnumCalcul.Aucun), que le moteur des totaux laisse, y a son total
-            totale.Enregistrement = new Enregistrement(MyKernel.BI.Moteur.MoteurAgregation.AgregerGeneric(enregistrements, indicateurs.Select(indicateur => (IMyIndex<ICalculExecution>)new MyIndexItem<ICalculExecution>(((ChampReport)indicateur.Element).ToCalculExecution(), indicateur.Index)), champs.Count, false, e => e.GetEnregistrementsEnfants(), (e, i) => e.GetIsDupliqued(i)));
+            totale.Enregistrement = new Enregistrement(MyKernel.BI.Moteur.MoteurAgregation.AgregerGeneric(enregistrements, indicateurs.Select(indicateur => (IMyIndex<ICalculExecution>)new MyIndexItem<ICalculExecution>(indicateur.Element.ToCalculExecution(), indicateur.Index)), champs.Count, false, e => e.GetEnregistrementsEnfants(), (e, i) => e.GetIsDupliqued(i)));
             foreach (IReadOnlyTotal total in totale.ReadOnlyTotauxLigne)
                 foreach (int index in Enumerable.Range(0, champs.Count).Except(indicateurs.Select(indicateur => indicateur.Index)))
                     totale.SetValueForTotal(index, null, total);
