@@ -13,7 +13,6 @@ using GalroVik.FW.MyEnum;
 using MyIdentity.BI;
 using MyIdentity.BI.DTO;
 using MyKernel.BI.BI.Classe;
-using MyKernel.BI.Helper;
 using MyKernel.BI.MyManager.Classe;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Service.Persistance.Interface;
