@@ -44,7 +44,7 @@ namespace MyBuilder.Engine.Processus
                 else
                     foreach (Cellule cellule in tableau.GetCellsWithTotal())
                     {
-                        // une cellule sans total sur un axe y tient une place : sa valeur (la somme simple)
+                        // une cellule sans total sur un axe y tient la place de sa valeur (la somme simple)
                         if (cellule.ReadOnlyTotauxLigne == null)
                             cellule.AddTotal(true, TotalDefaults.ji(), EqualityComparerTotal.Instance);
                         if (cellule.ReadOnlyTotauxColonne == null)

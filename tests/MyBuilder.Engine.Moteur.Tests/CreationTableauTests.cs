@@ -291,6 +291,36 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
+        /// Un tableau croisé à deux indicateurs (le montant sommé, l'année la plus grande) par région, le canal en colonne
+        /// ou non, ses indicateurs en ligne ou en colonne : chaque région et chaque canal ont la place des deux, l'Est
+        /// sous le magasin.
+        /// </summary>
+        [Theory]
+        [InlineData(false, EnumAlignementIndicateur.Ligne, new[] { "|Montant|Annee", "Nord|100|2023", "Sud|40|2024", "Est|35|2024" })]
+        [InlineData(false, EnumAlignementIndicateur.Colonne, new[] { "Nord|Montant|100", "Nord|Annee|2023", "Sud|Montant|40", "Sud|Annee|2024", "Est|Montant|35", "Est|Annee|2024" })]
+        [InlineData(true, EnumAlignementIndicateur.Ligne, new[] { "|Web|Web|Magasin|Magasin", "|Montant|Annee|Montant|Annee", "Nord|100|2023||", "Sud|40|2024||", "Est|||35|2024" })]
+        [InlineData(true, EnumAlignementIndicateur.Colonne, new[] { "||Web|Magasin", "Nord|Montant|100|", "Nord|Annee|2023|", "Sud|Montant|40|", "Sud|Annee|2024|", "Est|Montant||35", "Est|Annee||2024" })]
+        public async Task UnTableauCroiseADeuxIndicateursDonneSaPlaceAChacun(bool avecCanal, EnumAlignementIndicateur alignement, string[] attendu)
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.TableauCroise;
+            report.Modele = modele;
+            report.ProprieteGenerale.AlignementIndicateur = alignement;
+            report.ChampLignes.Add(report.CreerChampReport(region, EnumFonction.Ligne));
+            if (avecCanal)
+                report.ChampColonnes.Add(report.CreerChampReport(_canal, EnumFonction.Colonne));
+            ChampReport somme = report.CreerChampReport(montant, EnumFonction.Indicateur), maximum = report.CreerChampReport(_annee, EnumFonction.Indicateur);
+            somme.Agregation = EnumAgregation.Somme;
+            maximum.Agregation = EnumAgregation.Maximum;
+            report.ChampIndicateurs.AddRange(new[] { somme, maximum });
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(attendu, Enumerable.Range(0, tableau.Hauteur).Select(y => string.Join("|", Enumerable.Range(0, tableau.Largeur).Select(x => tableau[x, y]?.Valeur))));
+        }
+
+        /// <summary>
         /// Un tableau croisé par région dont le montant est rendu en cumul, puis en rang : le cumul court le long des
         /// lignes, le plus grand montant a le rang 1.
         /// </summary>

@@ -416,15 +416,16 @@ namespace MyBuilder.Engine.Moteur
             int height;
 
             // The grid size is the sum of total counts. Along one axis it is summed over the first
-            // row; along the other it is summed over the first cell of each row.
+            // row, where each total holds every indicator; along the other it is summed over the
+            // first cell of each row.
             if (isAlignementIndicateurPremier)
             {
-                width = tableauMaterialise[0].Select(x => x.ReadOnlyTotauxColonne.Count).Sum();
+                width = tableauMaterialise[0].Select(x => x.ReadOnlyTotauxColonne.Count).Sum() * indicateurs.Count;
                 height = tableauMaterialise.Select(x => x.First().ReadOnlyTotauxLigne.Count).Sum();
             }
             else
             {
-                height = tableauMaterialise[0].Select(x => x.ReadOnlyTotauxLigne.Count).Sum();
+                height = tableauMaterialise[0].Select(x => x.ReadOnlyTotauxLigne.Count).Sum() * indicateurs.Count;
                 width = tableauMaterialise.Select(x => x.First().ReadOnlyTotauxColonne.Count).Sum();
             }
 
