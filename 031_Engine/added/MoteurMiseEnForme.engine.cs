@@ -210,10 +210,13 @@ namespace MyBuilder.Engine.Moteur
                 return retour;
             }
 
-            // la cellule totale d'un listing qui porte ses totaux : leurs lignes en tête ou au pied du corps
-            if (profondeur == -1 && isLigne && report.GetListingTotalCount() > 0 && cellule.ReadOnlyTotauxLigne?.Any(total => !total.IsBaseSurSource) == true)
+            // la cellule totale d'un listing qui porte ses totaux : leurs lignes en tête ou au pied du corps ; celle d'un
+            // tableau croisé, ses totaux en ligne (sur les lignes) ou en colonne (sur les colonnes) en tête ou au pied
+            bool isListing = report.GetListingTotalCount() > 0;
+            IReadOnlyList<IReadOnlyTotal> totaux = isListing ? (isLigne ? cellule.ReadOnlyTotauxLigne : null) : isLigne ? cellule.ReadOnlyTotauxColonne : cellule.ReadOnlyTotauxLigne;
+            if (profondeur == -1 && totaux?.Any(total => !total.IsBaseSurSource) == true)
             {
-                bool enTete = report.GetListingTotalPosition() == EnumPositionElement.Tete;
+                bool enTete = (isListing ? report.GetListingTotalPosition() : isLigne ? report.GetRowTotalPosition() : report.GetColumnTotalPosition()) == EnumPositionElement.Tete;
                 if (enTete)
                     retour.Add(cellule);
                 foreach (T enfant in enfants)

@@ -44,11 +44,11 @@ namespace MyBuilder.Engine.Processus
                 else
                     foreach (Cellule cellule in tableau.GetCellsWithTotal())
                     {
-                        // une cellule sans total sur un axe y tient une place : sa valeur (la somme simple)
+                        // une cellule sans total sur un axe y tient une place, sans total à étaler : sa valeur seule
                         if (cellule.ReadOnlyTotauxLigne == null)
-                            cellule.AddTotal(true, TotalDefaults.ji(), EqualityComparerTotal.Instance);
+                            cellule.AddTotal(true, TotalDefaults.GetAucunTotal(), EqualityComparerTotal.Instance);
                         if (cellule.ReadOnlyTotauxColonne == null)
-                            cellule.AddTotal(false, TotalDefaults.ji(), EqualityComparerTotal.Instance);
+                            cellule.AddTotal(false, TotalDefaults.GetAucunTotal(), EqualityComparerTotal.Instance);
                     }
                 RetourAvecListErreurEtWarnings<MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture> tableauTableur = MoteurMiseEnForme<Cellule>.ExecuteMiseEnForme(tableur, tableau, miseEnForme, premier, dateHorodate, fusionneurFormat, _FiltreWherePourExecution, _Report.FiltreHaving);
                 retour.Warnings.AddRange(tableauTableur.Warnings);

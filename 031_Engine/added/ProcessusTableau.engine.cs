@@ -220,8 +220,9 @@ internal static partial class GroupRecords
     /// <summary>
     /// Les totaux du tableau croisé : une cellule qui a des cellules filles sur un axe porte, à la profondeur 0, les
     /// totaux du report sur cet axe (en ligne : la ligne de total sous chaque colonne), plus bas les sous-totaux du
-    /// champ de ses filles ; le moteur des totaux les calcule sur les cellules de détail, ceux qu'il recalcule sur la
-    /// source restent vides.
+    /// champ de ses filles, rangés parmi ses totaux de l'autre axe, celui où la mise en forme les étale (une ligne de
+    /// total parmi les totaux en colonne de la cellule) ; le moteur des totaux les calcule sur les cellules de détail,
+    /// ceux qu'il recalcule sur la source restent vides, puis écrit leur libellé à la place du champ de la cellule.
     /// </summary>
     private static void AttacherTotaux(ReportExecutableBase report, Tableau tableau, List<ChampReport> champs, List<ChampReport> champsLigne, List<ChampReport> champsColonne, Func<bool> isAnnule)
     {
@@ -230,7 +231,7 @@ internal static partial class GroupRecords
             if ((isLigne ? cellule.CelluleLigne : cellule.CelluleColonne)?.Count > 0 && profondeur < champsAxe.Count)
                 foreach (IReadOnlyTotal total in profondeur == 0 ? totaux : ((IChampSousTotal)champsAxe[profondeur]).ReadOnlyTotauxMoteur)
                 {
-                    cellule.AddTotal(isLigne, total, EqualityComparerTotal.Instance);
+                    cellule.AddTotal(!isLigne, total, EqualityComparerTotal.Instance);
                     // le total part de l'agrégat de la cellule : un indicateur lu tel quel dans sa source
                     // (EnumCalcul.Aucun), que le moteur des totaux laisse, y a son total
                     cellule.AddTotalRecord(total, new Enregistrement(cellule.Enregistrement));
@@ -247,6 +248,7 @@ internal static partial class GroupRecords
         var colonnes = champsColonne.Select((x, i) => (IMyIndex<IChampSousTotal>)new MyIndexItem<IChampSousTotal>(x, i)).ToList();
         MoteurCalculTotal.ProcessReportTotal(report, tableau, indicateurs, lignes, colonnes, false, true, isAnnule);
         MoteurCalculTotal.ProcessReportTotal(report, tableau, indicateurs, lignes, colonnes, false, false, isAnnule);
+        MoteurCalculTotal.PropagateColumnTotals(tableau.CelluleTotale, champsLigne.Count, champsColonne.Count, true);
         // le waterfall lit lui-même la différence de son indicateur
         foreach (IMyIndex<IChampIndicateur> indicateur in report.TypeReport == EnumTypeReport.Waterfall ? [] : indicateurs)
             foreach (IReadOnlyOperationIndicateur operation in MoteurOperation.GetOperations(indicateur.Element))

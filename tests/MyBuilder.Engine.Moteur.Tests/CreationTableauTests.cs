@@ -317,6 +317,36 @@ namespace MyBuilder.Engine.Moteur.Tests
         }
 
         /// <summary>
+        /// Un tableau croisé par région et canal, avec un total en ligne, un total en colonne, puis les deux, à leur
+        /// position par défaut : le total en ligne sous les régions somme chaque canal, le total en colonne après les
+        /// canaux somme chaque région, chacun sous son libellé ; leur croisement somme toutes les ventes.
+        /// </summary>
+        [Theory]
+        [InlineData(true, false, new[] { "|Web|Magasin", "|Montant|Montant", "Nord|100|", "Sud|40|", "Est||35", "Toutes régions|140|35" })]
+        [InlineData(false, true, new[] { "|Web|Magasin|Tous canaux", "|Montant|Montant|Montant", "Nord|100||100", "Sud|40||40", "Est||35|35" })]
+        [InlineData(true, true, new[] { "|Web|Magasin|Tous canaux", "|Montant|Montant|Montant", "Nord|100||100", "Sud|40||40", "Est||35|35", "Toutes régions|140|35|175" })]
+        public async Task UnTableauCroiseRendSesTotauxEnLigneEtEnColonne(bool isTotalEnLigne, bool isTotalEnColonne, string[] attendu)
+        {
+            var (connexion, modele, region, montant) = Source();
+            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
+            report.TypeReport = EnumTypeReport.TableauCroise;
+            report.Modele = modele;
+            report.ChampLignes.Add(report.CreerChampReport(region, EnumFonction.Ligne));
+            report.ChampColonnes.Add(report.CreerChampReport(_canal, EnumFonction.Colonne));
+            ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
+            indicateur.Agregation = EnumAgregation.Somme;
+            report.ChampIndicateurs.Add(indicateur);
+            if (isTotalEnLigne)
+                report.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux.Add(new Total("Toutes régions"));
+            if (isTotalEnColonne)
+                report.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux.Add(new Total("Tous canaux"));
+
+            var tableau = await Calculer(connexion, modele, report);
+
+            Assert.Equal(attendu, Enumerable.Range(0, tableau.Hauteur).Select(y => string.Join("|", Enumerable.Range(0, tableau.Largeur).Select(x => tableau[x, y]?.Valeur))));
+        }
+
+        /// <summary>
         /// Un listing dont le montant est rendu en cumul : le cumul court le long de ses lignes, son total reste la
         /// somme des montants.
         /// </summary>
