@@ -138,7 +138,7 @@ internal sealed class ReportDefautEntry : VueModeleBase
         AncienModele = groupeReport.GetPropriete(ConstantePersistance.CLE_NOM_ORIGNAL_MODELE, null, AncienModeleId);
     }
 
-    public string Nom => _groupeReport.GetPropriete("Nom", null, _groupeReport.Cle);
+    public string Nom => _groupeReport.GetPropriete("Name", "Nom", _groupeReport.Cle);
 
     public string AncienneSource { get; }
 
