@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GalroVik.FW.Helper;
 using MyBuilder.BI.BI.Classe;
 using MyBuilder.BI.BI.Helper;
 using MyBuilder.BI.Persistance.Classe;
+using MyBuilder.BI.Persistance.Helper;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyPersistance.FW.Persistance.Classe;
@@ -95,6 +97,40 @@ namespace MyBuilder.BI.Tests
             Assert.Equal(("serveur-ventes", "Ventes", "Ventes 2025", "M2", "Modele 2"),
                 (relu.GetPropriete("NomServeur"), relu.GetPropriete("Source"), relu.GetPropriete("Dossier"), relu.GetPropriete("IdModele"), relu.GetPropriete("NomModele")));
             Assert.Equal("une note\nsur deux lignes", texte.Commentaire);
+        }
+
+        /// <summary>
+        /// Loaded, a multi-report saved by its own save: the sub-report the item names takes the new project, the other
+        /// keeps its own. (No model: a sub-report's model loads with its project, and a project's models load back only
+        /// through MyDES, hidden; so the new project offers no folder or model either.)
+        /// </summary>
+        [Fact]
+        public void LeSousReportNommeDUnMultiReportChargePointeLeNouveauProjet()
+        {
+            var manager = new ManagerProjetBuilder(EnumProduit.MyRecordCli, false);
+            var achats = new ServeurProjet(new ConfigurationServeur("serveur-achats"));
+            var ventes = new ServeurProjet(new ConfigurationServeur("serveur-ventes"));
+            var projetAchats = new SourceProjetBuilder(EnumProduit.MyRecordCli, achats, "Achats");
+            achats.Sources.Add(projetAchats);
+            ventes.Sources.Add(new SourceProjetBuilder(EnumProduit.MyRecordCli, ventes, "Ventes"));
+            manager.ServeursProjets.AddRange([achats, ventes]);
+            var multi = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+            multi.IsMultiReport = true;
+            foreach (var nom in new[] { "Ventes", "Stocks" })
+            {
+                var sousReport = FabriqueReportAndCo.Fabriquer<ReportBuilder>(manager, null);
+                sousReport.AffecterSource(projetAchats);
+                sousReport.Nom = nom;
+                multi.SousReportList.Add(sousReport);
+            }
+            var cellule = NouvelleCellule(PersistanceReportHelper.CommentaireReport(new StructureTableau(), multi));
+
+            ModificationParLotHelper.Execute([new ItemModificationParLot(true, cellule, "Stocks", "", "serveur-achats", "Achats", "", "", "")],
+                manager, "serveur-ventes", "Ventes", "", "", "");
+
+            var relu = _persistance.CreerGroupeDicoDepuisCommentaire(cellule.Commentaire).Retour.Item1;
+            Assert.Equal([("serveur-achats", "Achats"), ("serveur-ventes", "Ventes")], new[] { "Report0", "Report1" }
+                .Select(cle => relu.GetDonnee<GroupePersistantDico>(cle)).Select(g => (g.GetPropriete("NomServeur"), g.GetPropriete("Source"))));
         }
     }
 }

@@ -173,9 +173,9 @@ namespace MyBuilder.BI.BI.Helper
             if (!report.IsMultiReport)
                 return AppliquerModification(report, managerReport, source, dossier, idModele);
            
-            // Sub-reports are matched on their key with an exact, case-sensitive comparison,
+            // Sub-reports are matched on their name with an exact, case-sensitive comparison,
             // unlike the stored-group path; no match counts as success with nothing changed.
-            ReportExecutableBase reportSousReport = report.SousReportList.FirstOrDefault(s => s.Cle.Equals(cellule.Nom));
+            ReportExecutableBase reportSousReport = report.SousReportList.FirstOrDefault(s => string.Equals(s.Nom, cellule.Nom));
             if (reportSousReport != null)
                 return AppliquerModification(reportSousReport, managerReport, source, dossier, idModele);
 
