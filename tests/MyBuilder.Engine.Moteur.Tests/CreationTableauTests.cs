@@ -95,6 +95,10 @@ namespace MyBuilder.Engine.Moteur.Tests
 
         private static ChampReport ChampSur(ReportBuilder report, Champ champ) => report.CreerChampReport(champ, EnumFonction.Listing);
 
+        /// <summary>Les lignes du tableau, ses cellules séparées par « | ».</summary>
+        private static IEnumerable<string> Lignes(MyKernel.BI.Moteur.Classe.TableauTableurAvecRupture tableau)
+            => Enumerable.Range(0, tableau.Hauteur).Select(y => string.Join("|", Enumerable.Range(0, tableau.Largeur).Select(x => tableau[x, y]?.Valeur)));
+
         /// <summary>
         /// La session reçoit la connexion mais pas le modèle du report : le report rechargé n'a pas de source, son calcul
         /// est refusé et l'erreur revient avec une liste vide. (Un modèle persisté ne se recharge pas ici : son drapeau de
@@ -104,9 +108,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         public async Task UnReportDontLeModeleNAPasEteRecuNEstPasCalcule()
         {
             var (connexion, modele, region, _) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.Listing;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.Listing);
             report.ChampListings.Add(ChampSur(report, region));
 
             var creation = new CreationTableau(null, null, -1, null);
@@ -180,9 +182,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         private (ConnexionBaseDeDonnee, Modele, ReportBuilder) ListingAvecTotal()
         {
             var (connexion, modele, region, montant) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.Listing;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.Listing);
             ChampReport champMontant = report.CreerChampReport(montant, EnumFonction.Listing);
             champMontant.Agregation = EnumAgregation.Somme;
             report.ChampListings.AddRange(new[] { ChampSur(report, region), champMontant });
@@ -219,9 +219,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         public async Task UnTableauCroiseCalculeRendUneLigneParRegion()
         {
             var (connexion, modele, region, montant) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.TableauCroise;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.TableauCroise);
             ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
@@ -244,9 +242,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         public async Task UneCarteCalculeeRendSesLieuxEtLeursMontants()
         {
             var (connexion, modele, region, montant) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.Carte;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.Carte);
             report.ChampLignes.Add(report.CreerChampReport(region, EnumFonction.Ligne));
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
@@ -275,9 +271,7 @@ namespace MyBuilder.Engine.Moteur.Tests
                                        "INSERT INTO Vente VALUES (4, 'Nord', 60, 2024, 'Web', 'Arras'), (5, 'Nord', 10, 2024, 'Web', 'Lille')";
                 commande.ExecuteNonQuery();
             }
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.TableauCroise;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.TableauCroise);
             report.ProprieteTableauCroise.IsAfficheLibelleIndicateur = false;
             report.ChampLignes.AddRange(new[] { report.CreerChampReport(region, EnumFonction.Ligne), report.CreerChampReport(ville, EnumFonction.Ligne) });
             report.ChampColonnes.Add(report.CreerChampReport(_canal, EnumFonction.Colonne));
@@ -287,7 +281,7 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var tableau = await Calculer(connexion, modele, report);
 
-            Assert.Equal(new[] { "||Web|Magasin", "Nord|Lille|110|", "Nord|Arras|60|", "Sud|Nice|40|", "Est|Metz||35" }, Enumerable.Range(0, tableau.Hauteur).Select(y => string.Join("|", Enumerable.Range(0, tableau.Largeur).Select(x => tableau[x, y]?.Valeur))));
+            Assert.Equal(new[] { "||Web|Magasin", "Nord|Lille|110|", "Nord|Arras|60|", "Sud|Nice|40|", "Est|Metz||35" }, Lignes(tableau));
         }
 
         /// <summary>
@@ -303,9 +297,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         public async Task UnTableauCroiseADeuxIndicateursDonneSaPlaceAChacun(bool avecCanal, EnumAlignementIndicateur alignement, string[] attendu)
         {
             var (connexion, modele, region, montant) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.TableauCroise;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.TableauCroise);
             report.ProprieteGenerale.AlignementIndicateur = alignement;
             report.ChampLignes.Add(report.CreerChampReport(region, EnumFonction.Ligne));
             if (avecCanal)
@@ -317,7 +309,7 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var tableau = await Calculer(connexion, modele, report);
 
-            Assert.Equal(attendu, Enumerable.Range(0, tableau.Hauteur).Select(y => string.Join("|", Enumerable.Range(0, tableau.Largeur).Select(x => tableau[x, y]?.Valeur))));
+            Assert.Equal(attendu, Lignes(tableau));
         }
 
         /// <summary>
@@ -330,9 +322,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         public async Task UnTableauCroiseRendLeCumulOuLeRangDeSonIndicateur(bool isRang, string[] attendu)
         {
             var (connexion, modele, region, montant) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.TableauCroise;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.TableauCroise);
             ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
@@ -358,9 +348,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         public async Task UnTableauCroiseRendSesTotauxEnLigneEtEnColonne(bool isTotalEnLigne, bool isTotalEnColonne, string[] attendu)
         {
             var (connexion, modele, region, montant) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.TableauCroise;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.TableauCroise);
             report.ChampLignes.Add(report.CreerChampReport(region, EnumFonction.Ligne));
             report.ChampColonnes.Add(report.CreerChampReport(_canal, EnumFonction.Colonne));
             ChampReport indicateur = report.CreerChampReport(montant, EnumFonction.Indicateur);
@@ -373,7 +361,7 @@ namespace MyBuilder.Engine.Moteur.Tests
 
             var tableau = await Calculer(connexion, modele, report);
 
-            Assert.Equal(attendu, Enumerable.Range(0, tableau.Hauteur).Select(y => string.Join("|", Enumerable.Range(0, tableau.Largeur).Select(x => tableau[x, y]?.Valeur))));
+            Assert.Equal(attendu, Lignes(tableau));
         }
 
         /// <summary>
@@ -400,9 +388,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         public async Task UnWaterfallAvecUneDifferenceSeRechargeEtSeCalcule()
         {
             var (connexion, modele, region, montant) = Source();
-            var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
-            report.TypeReport = EnumTypeReport.Waterfall;
-            report.Modele = modele;
+            var report = ReportCalculeDepuisSQLiteTests.Report(modele, EnumTypeReport.Waterfall);
             ChampReport annee = report.CreerChampReport(_annee, EnumFonction.Ligne);
             ChampReport ligne = report.CreerChampReport(region, EnumFonction.Ligne);
             ChampReport colonne = report.CreerChampReport(_canal, EnumFonction.Colonne);

@@ -72,7 +72,7 @@ namespace MyBuilder.Engine.Moteur.Tests
         /// <summary>Un champ du report sur un champ du modèle, tel que le builder l'ajoute.</summary>
         private static ChampReport ChampSur(ReportBuilder report, Champ champ, EnumFonction fonction) => report.CreerChampReport(champ, fonction);
 
-        private static ReportBuilder Report(Modele modele, EnumTypeReport type)
+        internal static ReportBuilder Report(Modele modele, EnumTypeReport type)
         {
             var report = FabriqueReportAndCo.Fabriquer<ReportBuilder>(EnumCategorieReport.ReportBuilder, null, null);
             report.TypeReport = type;
