@@ -22,8 +22,8 @@ namespace MyBuilder.BI.Tests
     }
 
     /// <summary>
-    /// The batch edit of a workbook's reports (ModificationParLotHelper.Execute, without loading them): each report's
-    /// saved group in its cell comment pointed at another server's project, folder and model.
+    /// The batch edit of a workbook's reports (ModificationParLotHelper.Execute): each report's saved group in its cell
+    /// comment, or the report loaded from it, pointed at another server's project, folder and model.
     /// </summary>
     [Collection(nameof(ModeShadow))]
     public sealed class ModificationParLotHelperTests : IDisposable
