@@ -44,8 +44,8 @@ public static class Module
                 options.Authority = configuration["SecrurityServerUrl"];
                 options.ClientId = configuration["SecrurityClientId"];
                 options.ClientSecret = configuration["SecrurityClientSecret"];
-                // Discovery against the authority is allowed over plain HTTP.
-                options.DiscoveryPolicy.RequireHttps = false;
+                // Discovery against the authority requires HTTPS.
+                options.DiscoveryPolicy.RequireHttps = true;
                 // The email claim becomes the user's name.
                 options.NameClaimType = "email";
             });
