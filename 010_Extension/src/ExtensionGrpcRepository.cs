@@ -62,7 +62,7 @@ internal sealed class ExtensionGrpcRepository : IExtensionRepository
             TelbeZa.ExtensionManagerAPI.RPC.GetConnectionsByIdExtensionResponse.RetourOneofCase.None => (RetourAvecErreur<string>)string.Empty,
             TelbeZa.ExtensionManagerAPI.RPC.GetConnectionsByIdExtensionResponse.RetourOneofCase.Error => new RetourAvecErreur<string>(
                 null, result.Error.IsOperationReussie, result.Error.MessageErreur, result.Error.DetailErreur),
-            TelbeZa.ExtensionManagerAPI.RPC.GetConnectionsByIdExtensionResponse.RetourOneofCase.ConnectionList => (RetourAvecErreur<string>)result.ConnectionList.List[0].IdConnection,
+            TelbeZa.ExtensionManagerAPI.RPC.GetConnectionsByIdExtensionResponse.RetourOneofCase.ConnectionList => (RetourAvecErreur<string>)(result.ConnectionList.List.FirstOrDefault()?.IdConnection ?? string.Empty),
             _ => string.Empty,
         };
     }
@@ -109,7 +109,7 @@ internal sealed class ExtensionGrpcRepository : IExtensionRepository
         {
             TelbeZa.ExtensionManagerAPI.RPC.GetProjectExtensionsResponse.RetourOneofCase.None or
             TelbeZa.ExtensionManagerAPI.RPC.GetProjectExtensionsResponse.RetourOneofCase.Error => new RetourAvecErreur<IEnumerable<ExtensionInfoEntity>>(
-                null, false, false, result.Error.MessageErreur, result.Error.DetailErreur),
+                null, false, false, result.Error?.MessageErreur, result.Error?.DetailErreur),
             TelbeZa.ExtensionManagerAPI.RPC.GetProjectExtensionsResponse.RetourOneofCase.Result => new RetourAvecErreur<IEnumerable<ExtensionInfoEntity>>(
                 result.Result.ExtensionList.Select(ExtensionInfoMapper.MapToInfo), true, null, null),
             _ => throw new NotImplementedException("Type retour inconnu")
@@ -244,14 +244,16 @@ internal sealed class ExtensionGrpcRepository : IExtensionRepository
 
         var response = await client.SetConnectionUrlAsync(request, deadline: DateTime.UtcNow.Add(_timeOut), cancellationToken: cancellationToken);
 
-        // The service result only drives the log level here; the message text is logged on
-        // failure, not returned.
+        // The service result drives the log level; on failure the message text is logged and
+        // a failed result is returned.
         if (response.IsOperationReussie)
             _logger.LogInformation($"Connexion reussi pour {filter.IdProject}/{filter.IdExtension}");
         else
             _logger.LogWarning($"Connexion echoué pour {filter.IdProject}/{filter.IdExtension} : {response.MessageErreur}");
 
-        return RetourAvecErreur.OperationReussie;
+        return response.IsOperationReussie
+            ? RetourAvecErreur.OperationReussie
+            : new RetourAvecErreur(false, response.MessageErreur, null);
     }
 
     public async Task<bool> CheckEditRightAsync(string projectId, string userLicenseId, CancellationToken cancellationToken)
