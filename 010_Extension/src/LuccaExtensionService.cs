@@ -147,8 +147,7 @@ internal sealed class LuccaExtensionService : IExtensionLucca
 
         var getConnectionSecret = await client.SetConnectionUrlAsync(request, deadline: DateTime.UtcNow.Add(this._timeout), cancellationToken: token);
 
-        // The outcome of the update only affects the log level; the server's message is kept in
-        // the warning log.
+        // A failed update is logged as a warning with the server's message and returned as an error.
         if (getConnectionSecret.IsOperationReussie)
         {
             this._logger.LogInformation("La mise à jour de l'URL Lucca a été réalisée pour le projet {IdProject} et l'extension {IdExtension}.", filter.IdProject, filter.IdExtension);
@@ -156,10 +155,10 @@ internal sealed class LuccaExtensionService : IExtensionLucca
         else
         {
             this._logger.LogWarning("La mise à jour de l'URL Lucca a échoué pour le projet {IdProject} et l'extension {IdExtension}. Erreur : {MessageErreur}.", filter.IdProject, filter.IdExtension, getConnectionSecret.MessageErreur);
+            return RetourAvecErreurHelper.CreateAvecErreur<LuccaProprieteURL>(null, getConnectionSecret.MessageErreur, null).ToRetourAvecErreur();
         }
 
-        // Success is returned even when the server reported a failed update, so callers cannot
-        // tell the two apart.
+        // Success is returned only when the server confirmed the update.
         return RetourAvecErreur.OperationReussie;
     }
 
@@ -194,10 +193,10 @@ internal sealed class LuccaExtensionService : IExtensionLucca
         else
         {
             this._logger.LogWarning("La mise à jour de l'access token Lucca a échoué pour le projet {IdProject} et l'extension {IdExtension}. Erreur : {MessageErreur}.", filter.IdProject, filter.IdExtension, setAccessToken.MessageErreur);
+            return RetourAvecErreurHelper.CreateAvecErreur<LuccaProprieteAccessToken>(null, setAccessToken.MessageErreur, null).ToRetourAvecErreur();
         }
 
-        // Success is returned even when the server reported a failed update; only the warning log
-        // records it.
+        // Success is returned only when the server confirmed the update.
         return RetourAvecErreur.OperationReussie;
     }
 }
