@@ -55,8 +55,8 @@ internal sealed class XRPFlexService : ExtensionGrpcClientBase, IExtensionXRPFle
   }
 
   /// <summary>
-  /// Always returns success once the remote call completes; a refusal from the service shows only
-  /// as a warning in the log.
+  /// Returns success when the service accepts the address; a refusal from the service is logged as
+  /// a warning and returned as an error.
   /// </summary>
   public async Task<RetourAvecErreur> SetXRPFlexUrlAsync(IExtensionFilter extensionFilter, XRPFlexProprieteURL xRPFlexProprieteURL, CancellationToken cancellationToken)
   {
@@ -81,6 +81,7 @@ internal sealed class XRPFlexService : ExtensionGrpcClientBase, IExtensionXRPFle
       // The warning keeps the same message text as the success log and differs only by level and
       // the added error message.
       logger.LogWarning("OperationReussie projectId:[{projectId}],extensionId:[{extensionId}],MessageErreur:[{MessageErreur}]", extensionFilter.IdProject, extensionFilter.IdExtension, setConnectionUrlResponse.MessageErreur);
+      return RetourAvecErreurHelper.CreateAvecErreur((XRPFlexProprieteURL)null!, setConnectionUrlResponse.MessageErreur, null!).ToRetourAvecErreur();
     }
 
     return RetourAvecErreur.OperationReussie;
