@@ -61,8 +61,8 @@ public sealed class LuccaProprieteAccessToken:IEquatable<LuccaProprieteAccessTok
     {
         RuntimeHelpers.EnsureSufficientExecutionStack();
 
-        sb.Append($"{nameof(AccessToken)} = {AccessToken}");
-        sb.Append($", {nameof(CustomHeader)} = {CustomHeader}");
+        sb.Append($"{nameof(AccessToken)} = ***");
+        sb.Append($", {nameof(CustomHeader)} = {TOKEN_HEADER}***");
         sb.Append($", {nameof(IsConfigured)} = {IsConfigured}");
 
         return true;
