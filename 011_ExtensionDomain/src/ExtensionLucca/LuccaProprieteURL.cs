@@ -17,9 +17,9 @@ public sealed class LuccaProprieteURL:IEquatable<LuccaProprieteURL>
 
     private Type getHashSeed()=>typeof(LuccaProprieteURL);
 
-    public String DomaineAvecVersion=>normaliserUrl(Url);
+    public String DomaineAvecVersion=>IsConfigured?normaliserUrl(Url):String.Empty;
     public String Url=>_url;
-    public Boolean IsConfigured=>!String.IsNullOrEmpty(Url);
+    public Boolean IsConfigured=>Uri.TryCreate(Url,UriKind.Absolute,out _);
 
     private static String normaliserUrlSecurise(String urlOuDomaine)
     {
@@ -35,9 +35,9 @@ public sealed class LuccaProprieteURL:IEquatable<LuccaProprieteURL>
             if(!ub.Path.EndsWith('/')) ub.Path+="/"; // Ajoute "/" en path
 
             return ub.Uri.AbsoluteUri;
-        } catch { }
+        } catch(UriFormatException) { }
 
-        // Input that cannot be parsed is kept as typed, so it still counts as configured.
+        // Input that cannot be parsed is kept as typed and counts as not configured.
         return urlOuDomaine;
     }
 
