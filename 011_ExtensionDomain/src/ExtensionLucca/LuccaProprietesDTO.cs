@@ -117,7 +117,7 @@ public sealed class LuccaProprietesDTOValidator:AbstractValidator<LuccaPropriete
     /// <summary>
     /// Trailing slashes are ignored, so "x.com/" is judged as "x.com".
     /// </summary>
-    private Boolean estDomaineValide(String value) => RegexDomaine.IsMatch(value.TrimEnd('/')); // domaine;
+    private Boolean estDomaineValide(String value) => RegexDomaine.IsMatch((value.StartsWith(Uri.UriSchemeHttps+Uri.SchemeDelimiter,StringComparison.Ordinal)?value[(Uri.UriSchemeHttps.Length+Uri.SchemeDelimiter.Length)..]:value).TrimEnd('/')); // domaine;
     private Boolean estHoteValide(String value)
     {
         try
@@ -134,7 +134,7 @@ public sealed class LuccaProprietesDTOValidator:AbstractValidator<LuccaPropriete
     private Boolean estSchemaValide(String url)
     {
         // Pour  https:// en début de chaîne
-        if(url.StartsWith(Uri.UriSchemeHttps,StringComparison.Ordinal)) return true;
-        return !url.Contains('.');
+        if(url.StartsWith(Uri.UriSchemeHttps+Uri.SchemeDelimiter,StringComparison.Ordinal)) return true;
+        return !url.Contains(Uri.SchemeDelimiter);
     }
 }
