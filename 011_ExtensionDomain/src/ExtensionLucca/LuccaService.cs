@@ -50,7 +50,7 @@ public sealed class LuccaService(
     }
 
     /// <summary>
-    /// Writes both values without a test and ignores the result of each write, so it always reports
+    /// Writes both values without a test and returns the first failed write, otherwise reports
     /// success.
     /// </summary>
     public async Task<RetourAvecErreur> UpdateConnectionAsync(
@@ -58,8 +58,21 @@ public sealed class LuccaService(
         LuccaProprietes request,
         CancellationToken ct)
     {
-        await _extensionLucca.SetLuccaUrlAsync(filter, request.Url, ct);
-        await _extensionLucca.SetLuccaAccessTokenAsync(filter, request.AccessToken, ct);
+        RetourAvecErreur setUrlRetour =
+            await _extensionLucca.SetLuccaUrlAsync(filter, request.Url, ct);
+
+        if (!setUrlRetour.IsOperationReussie)
+        {
+            return setUrlRetour;
+        }
+
+        RetourAvecErreur setTokenRetour =
+            await _extensionLucca.SetLuccaAccessTokenAsync(filter, request.AccessToken, ct);
+
+        if (!setTokenRetour.IsOperationReussie)
+        {
+            return setTokenRetour;
+        }
 
         return RetourAvecErreur.OperationReussie;
     }
