@@ -51,7 +51,16 @@ namespace Extension.Domain.ExtensionTalneria
 		public async Task<RetourAvecErreur> UpdateConnectionAsync(IExtensionFilter filter, TalneriaProprietes request, CancellationToken ct)
 		{
 			RetourAvecErreur talneria = await _extensionTalneria.SetTalneriaUrlAsync(filter, request.Url, ct);
-			await _extensionTalneria.SetConnectionCDataBasicAuthAsync(filter, request.BasicAuth, ct);
+			if (!talneria.IsOperationReussie)
+			{
+				return talneria;
+			}
+
+			RetourAvecErreur cDataAuth = await _extensionTalneria.SetConnectionCDataBasicAuthAsync(filter, request.BasicAuth, ct);
+			if (!cDataAuth.IsOperationReussie)
+			{
+				return cDataAuth;
+			}
 
 			return RetourAvecErreur.OperationReussie;
 		}
