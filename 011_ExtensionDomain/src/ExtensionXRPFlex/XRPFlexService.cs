@@ -46,12 +46,23 @@ public sealed class XRPFlexService : IExtensionConnection<XRPFlexProprietes, Ext
     }
 
     /// <summary>
-    /// Writes without testing, ignores the results of both writes and always reports success.
+    /// Writes without testing; the first failed write is returned as is, otherwise success is reported.
     /// </summary>
     public async Task<RetourAvecErreur> UpdateConnectionAsync(IExtensionFilter filter, XRPFlexProprietes request, CancellationToken ct)
     {
-        await _extensionXrp.SetXRPFlexUrlAsync(filter, request.Url!, ct);
-        await _extensionXrp.SetConnectionCDataBasicAuthAsync(filter, request.BasicAuth!, ct);
+        var retourConnectionUrl = await _extensionXrp.SetXRPFlexUrlAsync(filter, request.Url!, ct);
+
+        if (!retourConnectionUrl.IsOperationReussie)
+        {
+            return retourConnectionUrl;
+        }
+
+        var retourConnectionBasicAuth = await _extensionXrp.SetConnectionCDataBasicAuthAsync(filter, request.BasicAuth!, ct);
+
+        if (!retourConnectionBasicAuth.IsOperationReussie)
+        {
+            return retourConnectionBasicAuth;
+        }
 
         return RetourAvecErreur.OperationReussie;
     }
