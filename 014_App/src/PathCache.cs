@@ -24,14 +24,22 @@ internal static class PathCache
             // are yielded twice.
             foreach (string? environnementVariable in environnementVariables)
             {
-                // A value is yielded only when it names one existing folder; a list separated by
-                // semicolons fails that test and is skipped.
-                if ((environnementVariable == null) || (!MyFile.Data.Helper.DirectoryHelper.IsDossierExiste(environnementVariable)))
+                // A value is split on semicolons, and each part is yielded only when it names an
+                // existing folder.
+                if (environnementVariable == null)
                 {
                     continue;
                 }
 
-                yield return environnementVariable;
+                foreach (string dossier in environnementVariable.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    if (!MyFile.Data.Helper.DirectoryHelper.IsDossierExiste(dossier))
+                    {
+                        continue;
+                    }
+
+                    yield return dossier;
+                }
             }
         }
     }
