@@ -611,7 +611,7 @@ namespace TelbeZa.RPC {
     static readonly grpc::Method<global::Empty, global::RetourAvecErreurProto> __Method_Activer = new grpc::Method<global::Empty, global::RetourAvecErreurProto>(
         grpc::MethodType.Unary,
         __ServiceName,
-        "Activer>",
+        "Activer",
         __Marshaller_Empty,
         __Marshaller_RetourAvecErreurProto);
 
