@@ -29,13 +29,12 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
         /// <returns>Le résultat de l'action.</returns>
         public static async Task<IRetourAvecErreur> MiseAJourPowerPoint(bool isMajComplete, EventHandler onContentRendered, Func<TableurBase, List<Tuple<bool, string, string>>, EventHandler, Task> afficherMaj)
         {
-            // A failed connection is reported to the user but not returned, so the update still
-            // runs with whatever Retour holds.
+            // A failed connection is returned, for the caller to show, and no update runs.
             using (var retour = TableurPpt.SeConnecter())
             {
                 if (!retour.IsOperationReussie)
                 {
-                    Prompt.ShowRetourAvecErreur(retour, string.Empty);
+                    return RetourAvecErreurHelper.ToRetourAvecErreur(retour);
                 }
 
                 return await MiseAJourDocument(isMajComplete, retour.Retour, onContentRendered, afficherMaj);
@@ -51,13 +50,13 @@ namespace MyBuilder.Engine.Client.ExportPourOffice
         /// <returns>Le résultat de l'action.</returns>
         public static async Task<IRetourAvecErreur> MiseAJourWord(bool isMajComplete, EventHandler onContentRendered, Func<TableurBase, List<Tuple<bool, string, string>>, EventHandler, Task> afficherMaj)
         {
-            // Same flow as the PowerPoint path: a failed connection is shown to the user and the
-            // update proceeds regardless.
+            // Same flow as the PowerPoint path: a failed connection is returned without running
+            // the update.
             using (var retour = TableurWord.SeConnecter())
             {
                 if (!retour.IsOperationReussie)
                 {
-                    Prompt.ShowRetourAvecErreur(retour, string.Empty);
+                    return RetourAvecErreurHelper.ToRetourAvecErreur(retour);
                 }
 
                 return await MiseAJourDocument(isMajComplete, retour.Retour, onContentRendered, afficherMaj);
