@@ -110,14 +110,16 @@ public static class ReportInviteHelper
         // filters are explored.
         report.ProprieteListe.SelectedValues = filtre.Item2;
 
+        // The name is reserved while its filters are explored, so a cycle stops at the name check.
+        var index = inviteUtilises.Count;
+        inviteUtilises.Add(new(report, nomReport));
+
         // Nested invites are added before this one, so dependencies come earlier in the list.
         AjouterInvites(tableur, manager, report, inviteUtilises, filtresUtilises);
 
-        // The check is repeated because the recursion may already have added this name through a
-        // cycle.
-        if (inviteUtilises.All(i => i.Nom != nomReport))
-        {
-            inviteUtilises.Add(new(report, nomReport));
-        }
+        // The reserved entry is moved after the nested invites.
+        var entree = inviteUtilises[index];
+        inviteUtilises.RemoveAt(index);
+        inviteUtilises.Add(entree);
     }
 }
