@@ -79,7 +79,7 @@ namespace App.Startup
         {
             if (!global::MyServer.RPC.Helper.MyServiceHelper.GetServiceStatus().HasValue)
             {
-                if (!string.IsNullOrEmpty(cleEncode))
+                if (!string.IsNullOrEmpty(cleEncode) && cleEncode.IndexOf(':') >= 0)
                 {
                     var parts = cleEncode.Split(new[] { ':' }, 2);
                     global::MyServer.RPC.Helper.MyServiceHelper.InstallationService(false, parts[0], global::GalroVik.FW.Cryptage.MyDES.Crypter(parts[1], parts[0]));
@@ -175,6 +175,7 @@ namespace App.Startup
             catch (global::System.Exception ex)
             {
                 global::GalroVik.FW.Helper.Journal.EcrireException(ex);
+                global::System.Environment.Exit(-1);
             }
         }
         [global::System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
