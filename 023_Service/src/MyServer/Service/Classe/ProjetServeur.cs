@@ -658,7 +658,7 @@ namespace MyServer.Service.Classe
             if (!AsyncHelper.CallAndWait(() => servicePersistance.ChargerPalettesProjet()).TryGetRetour(out (GroupePersistantBinaire? GroupeDePalette, GroupePersistantBinaire? themeProjet) r))
             {
                 Journal.EcrireErreur("Problème de chargement à l'enregistrement des palettes de couleurs.");
-                Debugger.Break();
+                if (Debugger.IsAttached) Debugger.Break();
                 return;
             }
 
