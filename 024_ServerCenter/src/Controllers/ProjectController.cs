@@ -97,9 +97,8 @@ namespace ServerCenter.Controllers
         }
 
         /// <summary>
-        /// The parameter names do not match what is passed: the second parameter receives the
-        /// "name" claim and the fourth the "client_id" claim, while the third is only checked for
-        /// null.
+        /// The second parameter receives the "name" claim, which is only checked for null; the
+        /// third receives the "tenant_id" claim and the fourth the "client_id" claim.
         /// </summary>
         private IEnumerable<string> GetProjectsOriginal(Claim login, Claim password, Claim tenant,
             Claim client)
@@ -125,7 +124,7 @@ namespace ServerCenter.Controllers
                 {
                     // Liste vide, on cherche les projets sur le serveur d'API
                     var retour =
-                        hz.GetProjects(login.Value, int.Parse(password.Value), int.Parse(client.Value));
+                        hz.GetProjects(login.Value, int.Parse(tenant.Value), int.Parse(client.Value));
                     if(retour.TryGetRetour(out var liste))
                     {
                         // Ajouter au serveur de cache
