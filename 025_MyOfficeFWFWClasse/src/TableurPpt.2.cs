@@ -50,7 +50,7 @@ namespace MyOffice.FW.FW.Classe
                     // reaches it.
                     if (!string.IsNullOrEmpty(strTag) && ParserLien(strTag, out strName, out strType, out strProperty, out fNegative, out fAsFormula))  
                     {
-                        objShape = new ShapePpt(this, shape, strName, fNegative, fAsFormula, strType, strProperty);
+                        objShape = new ShapePpt(m_objSlide, shape, strName, fNegative, fAsFormula, strType, strProperty);
                     }
 
                     if (objShape != null)
