@@ -240,7 +240,7 @@ namespace MyOffice.FW.FW.Classe
             var inlineShapes = _appWord!.ActiveDocument.InlineShapes;
             // Inserted as a picture that is not linked to the file but saved with the document, so
             // the exported image file is not needed afterwards.
-            var image = inlineShapes.AddPicture(path, false, true);
+            var image = inlineShapes.AddPicture(path, false, true, _appWord.Selection.Range);
             image.AlternativeText = tag;
             image.Width = width;
             image.Height = height;

@@ -45,19 +45,32 @@ namespace Microsoft.Office.Interop.Word
                 return selection;
             }
         }
+
+        /// <summary>Where the selection stands: at its first selected shape, else where the last one deleted stood.</summary>
+        public Range Range => new Range { Start = _application.ActiveDocument.InlineShapes.Curseur };
+    }
+
+    /// <summary>A place in the document: the index of the inline shape that it stands before.</summary>
+    public class Range
+    {
+        internal int Start;
     }
 
     public class InlineShapes : System.Collections.IEnumerable
     {
         internal readonly List<InlineShape> Items = new List<InlineShape>();
+        internal int Curseur;
 
         public int Count => Items.Count;
         public InlineShape this[int index] => Items[index - 1];
 
-        public InlineShape AddPicture(string FileName, object LinkToFile = null, object SaveWithDocument = null)
+        public InlineShape AddPicture(string FileName, object LinkToFile = null, object SaveWithDocument = null, object Range = null)
         {
             var shape = new InlineShape(this) { Picture = FileName, Width = 100, Height = 100 };
-            Items.Add(shape);
+            if (Range is Range place)
+                Items.Insert(Math.Min(place.Start, Items.Count), shape);
+            else
+                Items.Add(shape);
             return shape;
         }
 
@@ -74,7 +87,12 @@ namespace Microsoft.Office.Interop.Word
         public string AlternativeText { get; set; }
         public float Width { get; set; }
         public float Height { get; set; }
-        public void Select() => IsSelected = true;
+        public void Select()
+        {
+            IsSelected = true;
+            _shapes.Curseur = _shapes.Items.IndexOf(this);
+        }
+
         public void Delete() => _shapes.Items.Remove(this);
     }
 }
