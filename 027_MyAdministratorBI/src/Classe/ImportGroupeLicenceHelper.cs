@@ -54,8 +54,9 @@ namespace MyAdministrator.BI.Classe
         {
             List<UserDTO> utilisateursAAjouter = new List<UserDTO>();
             List<RetourAvecErreur> retours = new List<RetourAvecErreur>();
-            // Each member gives at most one entry in the results: an update success, a link error,
-            // or nothing yet when the user is new and waits for the batch creation below.
+            // Each member gives at most one entry in the results: an update success, a link or
+            // update error, or nothing yet when the user is new and waits for the batch creation
+            // below.
             foreach (InfoUtilisateurIdentityProvider infoUtilisateurIdentityProvider in utilisateurIdentityProvider)
             {
                 T utilisateurExiste = repositoryCompte.GetUtilisateur(infoUtilisateurIdentityProvider);
@@ -91,7 +92,12 @@ namespace MyAdministrator.BI.Classe
                 utilisateurExiste.UpdateLicences();
 
                 //On met a jour les valeurs dans l'utilisateur IUtilisateurLicence
-                await MiseAJourUtilisateurSysteme(serviceSerialisationClient, infoUtilisateurIdentityProvider, utilisateurExiste);
+                RetourAvecErreur retourMaj = await MiseAJourUtilisateurSysteme(serviceSerialisationClient, infoUtilisateurIdentityProvider, utilisateurExiste);
+                if (retourMaj.IsOperationReussie == false)
+                {
+                    retours.Add(retourMaj);
+                    continue;
+                }
 
                 RetourAvecErreur retourUtilisateurMis = new RetourAvecErreur(true, string.Format(Traduction.rs_UtilisateurXYCorrectementMisAJour, infoUtilisateurIdentityProvider.Prenom, infoUtilisateurIdentityProvider.Nom));
                 retours.Add(retourUtilisateurMis);
@@ -160,14 +166,14 @@ namespace MyAdministrator.BI.Classe
             return RetourAvecErreur.OperationReussie;
         }
 
-        private static async Task MiseAJourUtilisateurSysteme(ServiceSerialisationClient serviceSerialisation, InfoUtilisateurIdentityProvider info, IUtilisateurLicence utilisateurLicence)
+        private static async Task<RetourAvecErreur> MiseAJourUtilisateurSysteme(ServiceSerialisationClient serviceSerialisation, InfoUtilisateurIdentityProvider info, IUtilisateurLicence utilisateurLicence)
         {
             // Nothing is sent when every imported field already matches. Login, Sid, Nom, Prenom
             // and Email are compared case-sensitively here, so a change of case alone still
             // triggers an update.
             if (string.Equals(info.Login, utilisateurLicence.Login) && string.Equals(info.Sid, utilisateurLicence.Sid) && string.Equals(info.Nom, utilisateurLicence.Nom) && string.Equals(info.Prenom, utilisateurLicence.Prenom) && string.Equals(info.Email, utilisateurLicence.Email) && info.IsActif == utilisateurLicence.IsActif)
             {
-                return;
+                return RetourAvecErreur.OperationReussie;
             }
 
             UserDTO userDto = new UserDTO();
@@ -183,12 +189,11 @@ namespace MyAdministrator.BI.Classe
             userDto.IsActif = info.IsActif;
 
             // The local copy changes only after the service accepts the change. On failure the
-            // error is shown to the user and the object keeps its old values.
+            // error is returned and the object keeps its old values.
             RetourAvecErreur retourMaj = await serviceSerialisation.ModifierUtilisateurAsync(utilisateurLicence.Id, userDto);
             if (retourMaj.IsOperationReussie == false)
             {
-                Prompt.ShowRetourAvecErreur(retourMaj);
-                return;
+                return retourMaj;
             }
 
             utilisateurLicence.Nom = userDto.Nom;
@@ -199,6 +204,7 @@ namespace MyAdministrator.BI.Classe
             utilisateurLicence.Sid = userDto.Sid;
             utilisateurLicence.IsCreationProjet = userDto.IsProjectCreator.GetValueOrDefault();
             utilisateurLicence.IsActif = userDto.IsActif.GetValueOrDefault();
+            return RetourAvecErreur.OperationReussie;
         }
 
         /// <summary>
