@@ -28,9 +28,10 @@ namespace MyAdministrator.BI.Classe
 
             var serveurComptesR = this.ChargerServeurComptes();
 
-            // The list is replaced by the loaded one, so if loading fails the property holds
-            // whatever Retour carries for a failed result, not the empty list built above.
-            this._serveurComptes = serveurComptesR.Retour;
+            // The list is replaced by the loaded one; if loading fails the property keeps the
+            // empty list built above.
+            if (serveurComptesR.IsOperationReussie)
+                this._serveurComptes = serveurComptesR.Retour;
         }
 
         #endregion constructors
@@ -93,9 +94,10 @@ namespace MyAdministrator.BI.Classe
         {
             var serveurs = new List<ServeurCompte>();
 
-            // The result is used without checking IsOperationReussie, so a failed read goes on
-            // with whatever Retour holds.
+            // A failed read stops the migration and its error is returned.
             var sourcesR = this._PersistanceConfiguration.ChargerSourceV2CompteClient();
+            if (!sourcesR.IsOperationReussie)
+                return sourcesR;
 
             var confServeurs = new List<ConfigurationServeur>();
             foreach (var g in sourcesR.Retour.ToList())
