@@ -30,7 +30,7 @@ public sealed class StructureAttributGroupeProjet : StructureCsvBase<MyKernel.BI
 		{
 			GetGroupColumn()
 		};
-		int index = 1;
+		int index = 0;
 		foreach (Attribut attribut in _attributs.Where(q => q.Type == MyKernel.BI.BI.MyEnum.EnumChamp.UNIQUEID))
 		{
 			index++;
