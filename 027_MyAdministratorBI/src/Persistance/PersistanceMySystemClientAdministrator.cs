@@ -192,11 +192,14 @@ namespace MyAdministrator.BI.Persistance
                         return retour.ToRetourAvecErreur();
                 }
 
-                // Only the last file's result is kept in retour and it is not checked here; a
-                // failed file copy does not stop the export.
+                // Each file's result is checked; a failed file copy stops the export.
                 foreach (var div in ProjetExtensionExporte.ListeDiffusions.EnumererDiffusion())
                     foreach (var fichierDiffused in div.ListeFichierDiffused)
+                    {
                         retour = await persistanceAdministrator.ExporterFichierDiffused(div.GetNomDossierDiffusionUnique(), fichierDiffused, sourceProjetChargement.Configuration, sourceProjetChargement.Nom);
+                        if (!retour.IsOperationReussie)
+                            return retour.ToRetourAvecErreur();
+                    }
 
                 foreach (var tableCor in ProjetExtensionExporte.ListeTablesCorrespondances)
                 {
@@ -342,8 +345,10 @@ namespace MyAdministrator.BI.Persistance
                     return retour.ToRetourAvecErreur();
                 path = pathDest;
             }
-            // The result of this call is not checked; success is returned whatever it does.
-            _ServicePersistanceMySystem.ExporterFichierDiffused(path, DossierNom);
+            // A failure of this call is returned to the caller.
+            IRetourAvecErreur retourExport = _ServicePersistanceMySystem.ExporterFichierDiffused(path, DossierNom);
+            if (!retourExport.IsOperationReussie)
+                return retourExport.ToRetourAvecErreur();
             return RetourAvecErreur.OperationReussie;
         }
 
@@ -464,8 +469,8 @@ namespace MyAdministrator.BI.Persistance
         }
 
         /// <summary>
-        /// Stores a mailing or folder, recursing into folders. The folder and single-mailing helper
-        /// results are not checked, so only a recursive failure can be returned.
+        /// Stores a mailing or folder, recursing into folders. The first failing helper or
+        /// recursive call is returned.
         /// </summary>
         private IRetourAvecErreur EnregistrerDiffusionBase(DiffusionBase diffusionBase, bool isEnregistrerAncetre = false,
                 EnumEnregistrerArgs args = EnumEnregistrerArgs.ChargementLocal, List<string>? identifiantElementAEnregristrer = null)
@@ -474,7 +479,9 @@ namespace MyAdministrator.BI.Persistance
                 return RetourAvecErreur.OperationReussie;
             if (diffusionBase is DiffusionGroupe diffusionGroupe)
             {
-                InterfacePersistanceMySystemClientLectureMessengerHelper.EnregistrerDiffusionDossier(this, diffusionGroupe, args);
+                IRetourAvecErreur retourDossier = InterfacePersistanceMySystemClientLectureMessengerHelper.EnregistrerDiffusionDossier(this, diffusionGroupe, args);
+                if (!retourDossier.IsOperationReussie)
+                    return retourDossier;
                 foreach (var item in diffusionGroupe.Liste)
                 {
                     IRetourAvecErreur retour = EnregistrerDiffusionBase(item, isEnregistrerAncetre, args, null);
@@ -484,7 +491,9 @@ namespace MyAdministrator.BI.Persistance
             }
             else if (diffusionBase is DiffusionCenterBE diffusion)
             {
-                InterfacePersistanceMySystemClientLectureMessengerHelper.EnregistrerDiffusion(this, diffusion, Jeton, 0, isEnregistrerAncetre, args);
+                IRetourAvecErreur retourDiffusion = InterfacePersistanceMySystemClientLectureMessengerHelper.EnregistrerDiffusion(this, diffusion, Jeton, 0, isEnregistrerAncetre, args);
+                if (!retourDiffusion.IsOperationReussie)
+                    return retourDiffusion;
             }
             return RetourAvecErreur.OperationReussie;
         }
@@ -595,8 +604,9 @@ namespace MyAdministrator.BI.Persistance
                 if (retour.Retour.IsEmpty())
                     return new RetourAvecErreur<FichierConfigExtension>(null!, false, false);
             }
-            // This point is also reached when reading the header failed, and Retour is used as it
-            // is.
+            else
+                return retour.ToRetour<FichierConfigExtension>();
+            // This point is reached only when the header was read and is not empty.
             FichierConfigExtension fichierConfigExtension = new FichierConfigExtension();
             GroupePersistantDico dico = retour.Retour.ToGroupePersistantDico();
             fichierConfigExtension.Charger(dico, EnumEnregistrerArgs.ChargementLocal, false);
