@@ -124,12 +124,12 @@ namespace App.Views
         private readonly RegleBase _regleUriAutorite;
 
         /// <summary>
-        /// The placeholder test comes before the empty test, so UriAutorite must not be null when
-        /// this runs.
+        /// The placeholder test comes before the empty test and skips a null UriAutorite, which
+        /// the empty test then reports.
         /// </summary>
         private MyException.FW.Interface.IRetourAvecErreur Valider()
         {
-            if(UriAutorite.Contains(MyTranslation.FW.Traduction.rs_VotreTenantID))
+            if(UriAutorite != null && UriAutorite.Contains(MyTranslation.FW.Traduction.rs_VotreTenantID))
             {
                 return new MyException.FW.Classe.RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_RemplacerVotreTenantID);
             }
