@@ -147,7 +147,7 @@ internal sealed partial class CompteEditViewModel : ProprieteVueModeleDCBaseBase
         _regleNom.Verifier();
         Regles.Add(RegleNomCompteVide);
 
-        _regleServeur = new RegleStringVide(() => SelectedServeur.Nom, () => true, Traduction.rs_LeNomNePeutPasEtreVide);
+        _regleServeur = new RegleStringVide(() => SelectedServeur?.Nom ?? string.Empty, () => true, Traduction.rs_LeNomNePeutPasEtreVide);
         _regleServeur.Verifier();
         Regles.Add(RegleServeurVide);
 
