@@ -1,6 +1,8 @@
 using App.Views;
 using MyTranslation.FW;
+using MyKernel.BI.BI.Classe;
 using MyKernel.RUI.UndoRedo;
+using System.Collections.Generic;
 
 /// <summary>
 /// Undo/redo d'une modification des propriétés du drive
@@ -25,6 +27,9 @@ internal sealed class OneDriveUndoAction : UndoRedoBase
         this.mEditerDriveVM = vm;
         // Capturer l'état AVANT la modification
         this.mDrive = MyKernel.BI.BI.Helper.Cloneur.Cloner(vm.ObjetBinded);
+        // The clone shares the token dictionaries, so the snapshot keeps copies of its own.
+        this.mDrive.TokensUtilisateurs = new Dictionary<string, TokenBase>(vm.ObjetBinded.TokensUtilisateurs);
+        this.mDrive.TokensModele = new Dictionary<string, TokenBase>(vm.ObjetBinded.TokensModele);
     }
 
     #endregion Constructeurs
@@ -50,10 +55,10 @@ internal sealed class OneDriveUndoAction : UndoRedoBase
         this.mEditerDriveVM.ObjetBinded.CleOneDriveProCrypted = this.mDrive.CleOneDriveProCrypted;
         this.mEditerDriveVM.ObjetBinded.ServiceResource = this.mDrive.ServiceResource;
         this.mEditerDriveVM.ObjetBinded.Description = this.mDrive.Description;
-        // UnDo assigns the cloned token collections instead of copying their items. The bound
-        // drive then holds the snapshot's collections.
-        this.mEditerDriveVM.ObjetBinded.TokensUtilisateurs = this.mDrive.TokensUtilisateurs;
-        this.mEditerDriveVM.ObjetBinded.TokensModele = this.mDrive.TokensModele;
+        // UnDo gives the bound drive copies of the snapshot's token dictionaries, so a later Do
+        // clears only the copies.
+        this.mEditerDriveVM.ObjetBinded.TokensUtilisateurs = new Dictionary<string, TokenBase>(this.mDrive.TokensUtilisateurs);
+        this.mEditerDriveVM.ObjetBinded.TokensModele = new Dictionary<string, TokenBase>(this.mDrive.TokensModele);
     }
 
     /// <summary>
