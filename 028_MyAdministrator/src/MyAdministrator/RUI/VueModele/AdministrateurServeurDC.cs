@@ -53,8 +53,8 @@ namespace MyAdministrator.RUI.VueModele
 
         public void CallBack_ConnexionFantomeSupprimed()
         {
-            // Unlike the other callbacks this one does not check UserConnected for null, so a
-            // notice that runs after Disconnect will throw.
+            // Like the other callbacks, the reload checks UserConnected for null, so a
+            // notice that runs after Disconnect is skipped.
             MyAppDispatcherHelper.BeginInvoquer(new Action(ReloadUserConnected), System.Windows.Threading.DispatcherPriority.ContextIdle);
         }
 
@@ -127,7 +127,7 @@ namespace MyAdministrator.RUI.VueModele
 
         private void ReloadUserConnected()
         {
-            UserConnected.Reload(_serviceSerialisation);
+            UserConnected?.Reload(_serviceSerialisation);
         }
         #endregion
 
