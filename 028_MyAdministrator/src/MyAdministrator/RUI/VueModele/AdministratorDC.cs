@@ -374,8 +374,8 @@ namespace MyAdministrator.RUI.VueModele
 				EnregistrerProjetExecute();
 			}
 
-			// Any result other than Non, including Oui after saving, lets the caller proceed.
-			return result != GalroVik.FW.MyEnum.EnumDialogResult.Non;
+			// Oui after saving and Non both let the caller proceed; any other result is a cancel.
+			return result == GalroVik.FW.MyEnum.EnumDialogResult.Oui || result == GalroVik.FW.MyEnum.EnumDialogResult.Non;
 		}
 
 		protected override void PreviewEtatVisualisationChanged(EnumEtatVisualisationGeneral value)
