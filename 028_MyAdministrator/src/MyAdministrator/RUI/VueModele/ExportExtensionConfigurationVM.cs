@@ -49,6 +49,7 @@ public sealed class ExportExtensionConfigurationVM : VueModeleBase<ProjetExtensi
 
     private static readonly string proprieteCoordonnees = ReflexionHelper<ExportExtensionConfigurationVM>.GetNomMembreAvecAjout(_ => _.Coordonnees);
     private static readonly string proprieteIsExporterParamsConnexion = ReflexionHelper<ExportExtensionConfigurationVM>.GetNomMembreAvecAjout(_ => _.IsExporterParamsConnexion);
+    private static readonly string proprieteIsExtensionCommerciale = ReflexionHelper<ExportExtensionConfigurationVM>.GetNomMembreAvecAjout(_ => _.IsExtensionCommerciale);
 
     private ICommand afficherInfoTypeCommand;
 
@@ -206,6 +207,7 @@ public sealed class ExportExtensionConfigurationVM : VueModeleBase<ProjetExtensi
             if (exportDC != null)
                 RegleHelper.Verifier(exportDC.Regles);
             OnPropertyChanged(proprieteType);
+            OnPropertyChanged(proprieteIsExtensionCommerciale);
         }
     }
 
@@ -230,9 +232,9 @@ public sealed class ExportExtensionConfigurationVM : VueModeleBase<ProjetExtensi
                 // The rule is null while the chained constructor runs, so this guard keeps the
                 // lookup from starting before the dependencies are set; an empty key is stored but
                 // never looked up.
+                RegleCleProduit?.Verifier();
                 if (RegleCleProduit != null && !StringHelper.IsStringNullOrEmpty(ObjetBinded.CleProduit))
                 {
-                    RegleCleProduit.Verifier();
                     RechercherNomExtension();
                 }
                 // Unlike the other setters, exportDC is not checked for null here.
