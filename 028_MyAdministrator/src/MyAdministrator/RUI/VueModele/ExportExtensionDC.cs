@@ -402,7 +402,7 @@ namespace MyAdministrator.RUI.VueModele
       // A destination chosen earlier is offered again; otherwise a valid file name is built from
       // the identifier and the source name.
       if (string.IsNullOrEmpty(this.Destination))
-        destination = FileHelper.GetValidFileName(identifiant, this.sourceClient.Nom) + this.GetExtensionFilter();
+        destination = FileHelper.GetValidFileName(identifiant, this.sourceClient.Nom) + (this.IsFinalStep() ? ".binbex" : ".binbix");
       string fileName;
       // Cancelling the dialog leaves Destination unchanged and starts no export.
       if (Prompt.ShowSaveFileDialog(MyTranslation.FW.Traduction.rs_Destination, destination, this.GetExtensionFilter(), this.GetSaveDialogFilter(), false, out fileName, "") != EnumDialogResult.OK)
@@ -445,7 +445,7 @@ namespace MyAdministrator.RUI.VueModele
       RetourAvecErreur retourAvecErreur = task.Result;
       if (retourAvecErreur != null && !retourAvecErreur.IsOperationReussie)
       {
-        Prompt.ShowRetourAvecErreur((IRetourAvecErreur) retourAvecErreur, "");
+        MyAppDispatcherHelper.BeginInvoquer(new Action(() => Prompt.ShowRetourAvecErreur((IRetourAvecErreur) retourAvecErreur, "")), DispatcherPriority.Send);
       }
       else
       {
