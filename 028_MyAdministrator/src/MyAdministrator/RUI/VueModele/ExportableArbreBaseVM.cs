@@ -255,10 +255,9 @@ namespace MyAdministrator.RUI.VueModele
             yield return this;
             foreach (ExportableArbreBaseVM<T> item in Liste)
             {
-                // Enumerating a child uses the public enumerator, which returns only that child's
-                // direct children, so the child itself is not yielded here, and neither is
-                // anything below its own children.
-                foreach (IExportableBaseVM<T> uniteVM in item)
+                // Each child enumerates its own subtree through this same method, yielding
+                // itself first and then all of its descendants.
+                foreach (IExportableBaseVM<T> uniteVM in ((IExportableBaseVM<T>)item).Enumerer())
                     yield return uniteVM;
             }
         }
