@@ -66,9 +66,7 @@ public sealed class ExportableItemProjetVM : ExportableArbreBaseVM<ItemProjetBas
         {
             var modeleSelectionnes = this._export2.GetModelProjectItems();
             var modeleIsViewedInSelected = modeleSelectionnes.Any(cc => cc == this);
-            if (!physicalIsFaire && !dashbordIsUtilised && !diffusionIsUtilised && !groupeIsUtilised && !modeleIsViewedInSelected)
-                this.SetNonChecked();
-            else if (physicalIsFaire && !modeleIsViewedInSelected)
+            if (!dashbordIsUtilised && !diffusionIsUtilised && !groupeIsUtilised && !modeleIsViewedInSelected)
                 this.SetNonChecked();
         }
 
