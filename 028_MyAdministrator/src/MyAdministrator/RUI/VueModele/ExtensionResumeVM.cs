@@ -127,7 +127,7 @@ namespace MyAdministrator.RUI.VueModele
             where T : S
         {
             // Flattens the whole tree once so that parents can be looked up by comparer; roots
-            // added later in the loop have their descendants appended so that later items can
+            // added later in the loop are appended with their descendants so that later items can
             // attach under them.
             var elements = ExtensionItemIterators.ats(liste).Cast<ExtensionItemVM<S>>().ToList();
             foreach (var item in items)
@@ -175,6 +175,7 @@ namespace MyAdministrator.RUI.VueModele
                     // Marks the matching descendant, if the new root builds one for item, in
                     // addition to the root itself.
                     MarkItemDeleted<S, T>(racineVM, item);
+                    elements.Add(racineVM);
                     elements.AddRange(enfants);
                 }
             }
