@@ -859,7 +859,16 @@ namespace MyAdministrator.RUI.VueModele
         {
             // When loading fails, the result is shown and the window closes. A success result
             // leaves the window open for the user to choose.
-            MyException.FW.Classe.RetourAvecErreurEtWarning retourChargement = await e;
+            MyException.FW.Classe.RetourAvecErreurEtWarning retourChargement;
+            try
+            {
+                retourChargement = await e;
+            }
+            catch (Exception ex)
+            {
+                Journal.EcrireException(ex);
+                retourChargement = new RetourAvecErreurEtWarning(new RetourAvecErreur(ex, true));
+            }
             if (retourChargement.Resultat != MyException.FW.Classe.EnumRetour.Succes)
             {
                 GalroVik.FW.Classe.Prompt.ShowRetourAvecErreurEtWarning(retourChargement);
