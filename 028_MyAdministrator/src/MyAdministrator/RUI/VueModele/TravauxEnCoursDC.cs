@@ -334,6 +334,12 @@ namespace MyAdministrator.RUI.VueModele
                                                         sequenceElementaireParent,
                                                         etat, _instanceService);
 
+            // Sans programmation on l'ajoute a la racine.
+            if (string.IsNullOrEmpty(processus))
+            {
+                _travauxEnCours.Add(nouveauVM);
+            }
+
             RafraichirTachesEnCoursAAffiche();
 
             return nouveauVM;
@@ -543,14 +549,14 @@ namespace MyAdministrator.RUI.VueModele
                             break;
 
                         case EnumTypeTache.Diffusion:
-                            if (GetDiffusion(tacheEnCours.ProgramId, tacheEnCours.IdProgrammation) == null)
+                            if (GetDiffusion(tacheEnCours.IdItem, tacheEnCours.IdProgrammation) == null)
                             {
                                 AjouterTacheDiffusion(idProgrammation,
                                                       tacheEnCours.IdTache,
                                                       tacheEnCours.Jeton,
                                                       tacheEnCours.DateLancement,
                                                       tacheEnCours.NomTache,
-                                                      tacheEnCours.ProgramId,
+                                                      tacheEnCours.IdItem,
                                                       tacheEnCours.EtatProgression);
                             }
                             break;
@@ -625,7 +631,7 @@ namespace MyAdministrator.RUI.VueModele
             {
                 foreach (TacheEnCours tacheEnCours in detail.Retour.TachesEnCours.Where(tache => tache.TypeTache == EnumTypeTache.Diffusion))
                 {
-                    DiffusionTask diffusionTask = GetDiffusion(tacheEnCours.ProgramId, tacheEnCours.IdProgrammation);
+                    DiffusionTask diffusionTask = GetDiffusion(tacheEnCours.IdItem, tacheEnCours.IdProgrammation);
                     if (diffusionTask == null)
                     {
                         // On ajoute la diffusion.
@@ -1213,7 +1219,7 @@ namespace MyAdministrator.RUI.VueModele
                     return;
 
                 // On raffraichit les valeurs.
-                commandeVM.SetEtatProgression(EnumEtatProgression.Termine);
+                commandeVM.SetEtatProgression(etat);
             }
         }
 
