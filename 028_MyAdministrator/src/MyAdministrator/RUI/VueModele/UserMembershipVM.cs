@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
@@ -292,7 +293,7 @@ namespace MyAdministrator.RUI.VueModele
 
             // The group's identifier is passed as the directory SID to look up its members. A
             // failed lookup is only recorded as a warning and no member is added.
-            var retourListUtilisateurs = PersistanceProjetClient.GetUtilisateursFromGroupeBySid(UtilisateurBase.Identifiant);
+            var retourListUtilisateurs = await Task.Run(() => PersistanceProjetClient.GetUtilisateursFromGroupeBySid(UtilisateurBase.Identifiant));
             if (!RetourAvecErreurHelper.TryGetRetour(retourListUtilisateurs, out var listUtilisateurs))
             {
                 erreurWarning.Warnings.Add(retourListUtilisateurs.ToRetourAvecErreur());
