@@ -112,7 +112,7 @@ namespace MyAzureActiveDirectory.FW.Classe
 				);
 				// This is the resource-owner password grant. The path is relative and has no
 				// leading slash, so it is appended to the base path rather than replacing it.
-				HttpResponseMessage _HttpResponse = await _HttpClient.PostAsync(String.Concat("oauth2/token?api-version=1.0"), new StringContent(_EncodageParams));
+				HttpResponseMessage _HttpResponse = await _HttpClient.PostAsync(String.Concat("oauth2/token?api-version=1.0"), new StringContent(_EncodageParams, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"));
 				if (!_HttpResponse.IsSuccessStatusCode)
 				{
 					// The error body is read before the code is mapped, so the service's own
