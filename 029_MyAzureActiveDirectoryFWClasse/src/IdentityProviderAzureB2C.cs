@@ -110,7 +110,7 @@ namespace MyAzureActiveDirectory.FW.Classe
                 );
 				// The relative token path is sent with api-version=1.0 in the query string and the
 				// form fields in the body.
-				HttpResponseMessage _HttpResponse = await _HttpClient.PostAsync(String.Concat("oauth2/token?api-version=1.0"), new StringContent(_EncodageParams));
+				HttpResponseMessage _HttpResponse = await _HttpClient.PostAsync(String.Concat("oauth2/token?api-version=1.0"), new StringContent(_EncodageParams, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded"));
 				if (!_HttpResponse.IsSuccessStatusCode)
 				{
 					// The body is read first so the service's error text can be returned as the
