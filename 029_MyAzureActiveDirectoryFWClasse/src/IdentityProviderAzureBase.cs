@@ -402,7 +402,7 @@ namespace MyAzureActiveDirectory.FW.Classe
             cache.Groupes = cacheTravail.Groupes;
             cache.Utilisateurs = cacheTravail.Utilisateurs;
 
-            return info;
+            return cache.Groupes.TryGetValue(info.Sid, out var groupeCache) && groupeCache.IsFullyLoaded ? groupeCache : info;
         }
 
 
@@ -536,7 +536,7 @@ namespace MyAzureActiveDirectory.FW.Classe
             try
             {
                 //Si on a déjà chargé ce groupe, on sort
-                if (cache.Groupes.ContainsKey(infoGroupe.Sid))
+                if (cache.Groupes.TryGetValue(infoGroupe.Sid, out var groupeCharge) && groupeCharge.IsFullyLoaded)
                 {
                     return RetourAvecErreur.OperationReussie;
                 }
@@ -581,9 +581,9 @@ namespace MyAzureActiveDirectory.FW.Classe
         {
             try
             {
-                // When the group is already cached, its existing member dictionary is returned as
-                // is and no request is made.
-                if (cache.Groupes.TryGetValue(infoGroupe.Sid, out var groupeExistant))
+                // When the group is already cached and fully loaded, its existing member dictionary
+                // is returned as is and no request is made.
+                if (cache.Groupes.TryGetValue(infoGroupe.Sid, out var groupeExistant) && groupeExistant.IsFullyLoaded)
                 {
                     return groupeExistant.Utilisateurs;
                 }
