@@ -188,11 +188,11 @@ namespace MyBuilder.BI.BI.Classe
                 return base.LibellePourFormule(gestionnaire);
             }
 
-            // In a sub-report, the label for a formula is followed by "(" and the report name,
+            // In a sub-report, the label for a formula is followed by the report name in parentheses,
             // unless the owner asks for double brackets.
             if (_ReportOwner.IsSousReport)
             {
-                return base.LibellePourFormule(gestionnaire) + "(" + _ReportOwner.Nom;
+                return base.LibellePourFormule(gestionnaire) + "(" + _ReportOwner.Nom + ")";
             }
             return base.LibellePourFormule(gestionnaire);
         }
