@@ -68,21 +68,20 @@ public sealed class ChampTcd : IChampTcd
             _isRangParLeBas = _champReport.IsRangParLeBas;
             // The reference is built with the private constructor, so only its name and
             // ChampReport-based members are meaningful; its own sort and reference stay default.
-            // When no matching row or column field exists, it wraps null and reading its members
-            // throws.
-            _calculChampReference = _champReport.Rang.IsReferenceLigne ? new ChampTcd(champLigneLast) : new ChampTcd(champColumnLast);
+            // When no matching row or column field exists, the reference is null.
+            _calculChampReference = _champReport.Rang.IsReferenceLigne ? CreerReference(champLigneLast) : CreerReference(champColumnLast);
             return;
         }
 
         if (IsCumul)
         {
-            _calculChampReference = _champReport.Cumul.IsReferenceLigne ? new ChampTcd(champLigneLast) : new ChampTcd(champColumnLast);
+            _calculChampReference = _champReport.Cumul.IsReferenceLigne ? CreerReference(champLigneLast) : CreerReference(champColumnLast);
             return;
         }
 
         if (IsDifference || IsVariantion)
         {
-            _calculChampReference = _champReport.VariationDifference.IsReferenceLigne ? new ChampTcd(champLigneLast) : new ChampTcd(champColumnLast);
+            _calculChampReference = _champReport.VariationDifference.IsReferenceLigne ? CreerReference(champLigneLast) : CreerReference(champColumnLast);
         }
     }
 
@@ -92,6 +91,11 @@ public sealed class ChampTcd : IChampTcd
     private ChampTcd(ChampReport champReport)
     {
         _champReport = champReport;
+    }
+
+    private static IChampTcd CreerReference(ChampReport champReport)
+    {
+        return champReport is null ? null : new ChampTcd(champReport);
     }
 
     public string Nom => _champReport.Nom;
