@@ -496,8 +496,8 @@ namespace MyBuilder.BI.BI.Classe
                     this._HashCode = new System.Nullable<int>(MyCore.FW.Helper.HashCodeHelper.GetHashCode(new object[]
                     {
                 this.IsGras,
-                this.BackColor,
-                this.ForeColor,
+                this.BackColor.HasValue ? (object)this.BackColor.Value.ToArgb() : null,
+                this.ForeColor.HasValue ? (object)this.ForeColor.Value.ToArgb() : null,
                 this.Size,
                 this.IsBarre,
                 this.IsItalic,
