@@ -155,9 +155,8 @@ namespace MyBuilder.BI.BI.Classe
                     }
                     var dernier = champsOk[champsOk.Count - 1];
                     chaine += espace + $"[{dernier.Champ.Identifiant}|{dernier.Champ.Nom}]";
-                    // The closing word is the enum name, not the translated keyword used for the
-                    // other terms.
-                    _monChamp.TexteFormule.SetTexte(nomFormuleSi + espace + chaine + espace + nameof(EnumFormule.Alors), _monChamp.TexteFormule.Langue, _monChamp.Owner);
+                    // The closing word is the translated keyword, like the other terms.
+                    _monChamp.TexteFormule.SetTexte(nomFormuleSi + espace + chaine + espace + nomFormuleAlors, _monChamp.TexteFormule.Langue, _monChamp.Owner);
 #endif
                 }
                 FixerQualification();
