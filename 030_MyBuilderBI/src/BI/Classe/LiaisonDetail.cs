@@ -90,9 +90,12 @@ namespace MyBuilder.BI.BI.Classe
 
         private void PreEnregistrer(GroupePersistantDico groupe)
         {
-            // Report must be set before saving; it is saved by name and the field by identifier,
-            // and a null field writes no "IdChamp".
-            groupe.AjouterValeur(Report.Nom, "IdReport");
+            // Report is saved by name and the field by identifier; a null report writes no
+            // "IdReport" and a null field writes no "IdChamp".
+            if (Report != null)
+            {
+                groupe.AjouterValeur(Report.Nom, "IdReport");
+            }
             if (Champ != null)
             {
                 groupe.AjouterValeur(Champ.Identifiant, "IdChamp");
