@@ -90,9 +90,11 @@ public sealed class ManagerInstanceEnCours
     var cheminClasseur = tableur.CheminClasseur;
     foreach (var groupe in retour.Retour)
     {
-      // GetProvider returns null when the connection data is missing or invalid, and this line
-      // then dereferences the result without a check.
+      // GetProvider returns null when the connection data is missing or invalid, and such a source
+      // is skipped.
       var provider = GetProvider((GroupePersistantDico)groupe.GetDonnee(StringConstante.Provider));
+      if (provider == null)
+        continue;
       provider.NomFichierPersistance = groupe.Cle;
       var configuration = provider.Configuration;
       ((StructureExcel)configuration.StructureFichier).IsInstanceEnCours = true;
