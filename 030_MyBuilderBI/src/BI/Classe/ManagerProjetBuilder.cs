@@ -354,6 +354,13 @@ public partial class ManagerProjetBuilder : ManagerProjetBuilderBase
   private RetourAvecListErreur ChargerServerLocalV2(IPersistanceConfigurationProjet persistanceConfigurationProjet)
   {
     var retourMigration = persistanceConfigurationProjet.ChargerSourceV2LocalClient();
+    if (!retourMigration.IsOperationReussie)
+    {
+      RetourAvecListErreur retourErreurMigration = new();
+      retourErreurMigration.Add(retourMigration);
+      return retourErreurMigration;
+    }
+
     List<SourceLocale> listSourceLocales = [];
     // ToList takes a snapshot, because the groups are changed while they are read.
     foreach (var groupePersistantDico in retourMigration.Retour.ToList())
