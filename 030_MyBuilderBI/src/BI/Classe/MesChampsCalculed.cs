@@ -16,8 +16,8 @@ namespace MyBuilder.BI.BI.Classe
     public sealed class MesChampsCalculed : ICopyable, IEnregistrable
     {
         /// <summary>
-        /// Readonly and never set by the parameterless constructor, so instances from CreerInstance
-        /// or a copy keep a null owner.
+        /// Readonly and set by the owner constructor, which CreerInstance also uses, so a copy
+        /// keeps the same owner.
         /// </summary>
         private readonly IChampOwner _Owner;
 
@@ -63,9 +63,9 @@ namespace MyBuilder.BI.BI.Classe
         /// <returns>Le résultat de la copie.</returns>
         public ICopyable CreerInstance()
         {
-            // Built without an owner, so the ChampCalculed items a later Copy puts in may get no
-            // owner from this instance.
-            return new MesChampsCalculed();
+            // Built with the same owner, so the ChampCalculed items the copy creates get that
+            // owner too.
+            return new MesChampsCalculed(_Owner);
         }
 
         #endregion
