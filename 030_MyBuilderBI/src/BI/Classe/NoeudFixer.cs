@@ -43,9 +43,9 @@ namespace MyBuilder.BI.BI.Classe
         {
             // Reads the "depth_name" form that Commentaire writes. For example "2_Ville" gives
             // depth 2 and the name "Ville".
-            string[] infos = data.Split('_');
+            string[] infos = data.Split(new[] { '_' }, 2);
             _Profondeur = int.Parse(infos[0]);
-            // Only the second piece is used, so a name that itself contains '_' is cut short, and
+            // The split stops at the first '_', so a name that itself contains '_' is kept whole, and
             // input without '_' throws.
             _Nom = infos[1];
             // A parsed node has no parent until SetParent is called.
