@@ -421,7 +421,7 @@ namespace MyBuilder.BI.BI.Classe
                     {
                         if (sousType == "empile")
                         {
-                            TypeGraphe = (isEntier ? EnumTypeGraphique.SemiPieEntiere : EnumTypeGraphique.Bar);
+                            TypeGraphe = (isEntier ? EnumTypeGraphique.SemiPieEntiere : EnumTypeGraphique.Camembert);
                         }
                         else if (sousType == "square")
                         {
