@@ -184,7 +184,7 @@ namespace MyBuilder.BI.BI.Classe
             foreach (var jointureAGerer in jointureToChanges)
             {
                 IChampOwner IOwnerJointureC1 = jointureAll.Key.Champ1.Owner;
-                IChampOwner IOwnerJointureC2 = jointureAll.Key.Champ2.Owner;
+                IChampOwner IOwnerJointureC2 = jointureAll.Key.Champ2 != null ? jointureAll.Key.Champ2.Owner : null;
 
                 // A join missing one of its fields cannot be chained, so it is left unmarked.
                 if (jointureAGerer.Key.Champ1 == null || jointureAGerer.Key.Champ2 == null)
