@@ -1535,7 +1535,7 @@ namespace MyBuilder.BI.BI.Classe
                 // When several reports share the same source (same IdentifiantUnique), this
                 // report's group receives a nested OR group holding the WHERE filters of all of
                 // them. A report alone on its source contributes only its own WHERE filter.
-                if (retour.Keys.Count(x => x.Source.IdentifiantUnique == report.Source.IdentifiantUnique) > 1)
+                if (retour.Keys.Count(x => x.Source != null && x.Source.IdentifiantUnique == report.Source.IdentifiantUnique) > 1)
                 {
                     var filtreGroupSousReport = new FiltreGroupe($"{report.Modele.Identifiant}{StringHelper.GenererChaineAleatoire(4)}", filtreGroup) { Operateur = EnumOperateurLogique.Or };
                     var sousReportMemeSource = retour.Keys.Where(x => x.Source != null ? string.CompareOrdinal(x.Source.IdentifiantUnique, report.Source.IdentifiantUnique) == 0 : false);
