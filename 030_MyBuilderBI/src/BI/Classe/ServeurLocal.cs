@@ -234,7 +234,8 @@ namespace MyBuilder.BI.BI.Classe
 
             // Loaded from Xml whatever args holds, after the constructor has set structure and
             // access.
-            Configuration.Charger(groupeConfiguration, EnumEnregistrerArgs.Xml, false);
+            var retour = new RetourAvecListErreur();
+            retour.AddRange(Configuration.Charger(groupeConfiguration, EnumEnregistrerArgs.Xml, false));
 
             if (Configuration.TypeStructure.IsIn(EnumStructure.Excel, EnumStructure.Texte))
                 Gestionnaire = new GestionnaireFichierSource(new ManagerCheminFichier(Configuration));
@@ -244,8 +245,8 @@ namespace MyBuilder.BI.BI.Classe
             ModeleFichier = new ModeleFichier(Nom, null, Configuration, GetTypeModele(Configuration.TypeStructure), true);
             ComplementModele = new ComplementModele(ModeleFichier);
 
-            p_groupe.ChargerIEnregistrable(isChargerDepuisGray, args, ModeleFichier, "Model");
-            return new RetourAvecListErreur();
+            retour.AddRange(p_groupe.ChargerIEnregistrable(isChargerDepuisGray, args, ModeleFichier, "Model"));
+            return retour;
         }
         public override ICopyable CreerInstance()
         {
@@ -285,10 +286,15 @@ namespace MyBuilder.BI.BI.Classe
             if (p == null)
                 throw new InterneException($"Impossible de copier un objet de type {elementACopier.GetType()} dans un objet de type {GetType()}");
             
-            // Copies into the existing model and configuration, so both must already exist on this
-            // instance.
-            ModeleFichier.Copy(p.ModeleFichier, copyArgs);
+            // Copies the configuration first, then builds the model from it when this instance has
+            // none yet, and copies into the model.
             Configuration.Copy(p.Configuration, copyArgs);
+            if (ModeleFichier == null)
+            {
+                ModeleFichier = new ModeleFichier(Nom, null, Configuration, GetTypeModele(Configuration.TypeStructure), isBuilderAndCo: true);
+                ComplementModele = new ComplementModele(ModeleFichier);
+            }
+            ModeleFichier.Copy(p.ModeleFichier, copyArgs);
         }
 
         protected override void Initialiser()
