@@ -75,7 +75,7 @@ namespace MyBuilder.BI.BI.Classe
             groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.ProprieteJauge);
             // Reads the current key, or the older-format key "NomGraphe" when the current one is
             // absent.
-            this.IdentifiantGraphique = groupe.GetProprieteAndRemove("IdGraphiqueReport", "NomGraphe");
+            this.IdentifiantGraphique = groupe.GetProprieteAndRemove("GraphicID", "NomGraphe");
             this.IdentifiantReelGraphique = groupe.GetProprieteAndRemove("RealGraphicName");
             return retour;
         }
