@@ -277,9 +277,9 @@ internal sealed partial class RecordSortComparer : IComparer<object[]>, IEqualit
         // shorter x with the same leading values.
         for (int i = 0; i < x.Length; i++)
         {
-            // A null on either side makes the pair unequal, even when both sides are null, so a
-            // key holding a null never equals any key, itself included.
-            if (x[i] == null || y[i] == null || !x[i].Equals(y[i]))
+            // Values are matched with object.Equals, so two nulls in the same slot are equal and a
+            // null is unequal to any non-null value.
+            if (!object.Equals(x[i], y[i]))
             {
                 return false;
             }
