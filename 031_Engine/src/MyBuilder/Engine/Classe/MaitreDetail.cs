@@ -70,7 +70,7 @@ public static partial class MaitreDetailHelper
             // A placeholder filter on ChampPasDApplication is dropped so the real master filters
             // take its place.
 #if AUTRE_VERSION_REPORT
-            FiltreBase? firstOrDefault = groupe.Enumerer().FirstOrDefault((FiltreBase z) => ((Filtre)z).Champ == FiltreBase.ChampPasDApplication);
+            FiltreBase? firstOrDefault = groupe.Enumerer().FirstOrDefault((FiltreBase z) => z is Filtre filtre && filtre.Champ == FiltreBase.ChampPasDApplication);
             if (firstOrDefault != null)
             {
                 groupe.Liste.Remove(firstOrDefault);
