@@ -141,9 +141,8 @@ namespace MyBuilder.Engine.Moteur
                     {
                         if (item2.IsOperationReussie)
                         {
-                            // Rows are matched on index 1, the same slot that holds the count, so
-                            // merging only lines up on that cell.
-                            var find = retour.FirstOrDefault(x => x.IsOperationReussie && x.Retour[1].Equals(item2.Retour[1]));
+                            // Rows are matched on index 0, the cell that holds the value.
+                            var find = retour.FirstOrDefault(x => x.IsOperationReussie && x.Retour[0].Equals(item2.Retour[0]));
                             // A failed row is never matched, so failed rows are all kept.
                             if (find == null)
                                 retour.Add(item2);
