@@ -208,11 +208,12 @@ namespace MyBuilder.Engine.Moteur
                     else if (!report.GetListProperties().SelectedValues.Contains(';'))
                     {
                         // A selection without ';' is treated as a single value. It is parsed with
-                        // the current culture only when the first prompt field is a date or time,
-                        // so the text must be in that culture's format, or Parse throws.
-                        if (report.GetInviteFields().First().IsDateOrTime())
+                        // the current culture only when the first prompt field is a date or time.
+                        // Text that does not parse in that culture is kept as raw text.
+                        if (report.GetInviteFields().First().IsDateOrTime() &&
+                            DateTime.TryParse(report.GetListProperties().SelectedValues, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime dateSelectionnee))
                         {
-                            tableau[0, 0].Valeur = DateTime.Parse(report.GetListProperties().SelectedValues, CultureInfo.CurrentCulture);
+                            tableau[0, 0].Valeur = dateSelectionnee;
                         }
                         else
                         {
