@@ -110,7 +110,10 @@ namespace MyBuilder.Engine.Moteur
                                         });
                                     }
 
-                                    tableau[column + totalIndex, labelRow] = totalCell;
+                                    if (column + totalIndex < tableau.Largeur)
+                                    {
+                                        tableau[column + totalIndex, labelRow] = totalCell;
+                                    }
                                 }
                             }
                         }
