@@ -92,7 +92,10 @@ namespace MyBuilder.Engine.Moteur
                                     {
                                         celluleTotal.AjouterValeursParentes(new object[] { reportAncre.EnregistrementsAgregationTotalSsTotal[reportAncre.ReadOnlyTotauxColonne[j]][0] });
                                     }
-                                    tableau[largeur, positionLigneForm + j] = celluleTotal;
+                                    if (positionLigneForm + j < tableau.Hauteur)
+                                    {
+                                        tableau[largeur, positionLigneForm + j] = celluleTotal;
+                                    }
                                 }
                             }
                         }
