@@ -30,7 +30,7 @@ namespace MyBuilder.Engine.Moteur
       // The position in the record is shifted past the general totals, which come first in each
       // record.
       int indexDansEnregistrement = structure.GetListingPosition() + nbTotauxGeneraux;
-      IReadOnlyFormat format = ResolveFormat(currentCellule.Disposition, reportMiseEnForme, structure, fusionneurFormat);
+      IReadOnlyFormat format = ResolveFormat(reportMiseEnForme, currentCellule.Disposition, structure, fusionneurFormat);
       IReadOnlyCollection<IAlerte> alertes = GetAlertesByDisposition(currentCellule.Disposition, structure.GetAlerts());
       if (currentCellule.Disposition != EnumDisposition.FichePaysage)
       {
@@ -126,8 +126,8 @@ namespace MyBuilder.Engine.Moteur
         // The early return keeps the landscape single-cell path below from also running.
         return;
       }
-      // The guard compares id with Largeur and id2 with Hauteur, which is the reverse of the (row,
-      // column) use elsewhere.
+      // id is the first index of the grid (below Largeur) and id2 the second (below Hauteur), as
+      // SetCelluleIfInBounds and tableau[id, id2] below use them.
       if (id < tableau.Largeur && id2 < tableau.Hauteur)
       {
         object valeur = currentCellule.GetValeur(indexDansEnregistrement);
@@ -343,8 +343,8 @@ namespace MyBuilder.Engine.Moteur
             {
               // The value is shown only when the field is aggregated, declares this total, or the
               // report lists this total. Otherwise the cell is left empty.
-              valeur = structure.GetAggregation().IsAgreged() || (structure.GetTotals().Any(x => x.Identifiant == currentCellule.ReadOnlyTotauxLigne[index].Identifiant) || (reportMiseEnForme.ContainsTotalListing(currentCellule.ReadOnlyTotauxLigne[index].Identifiant))) 
-                         ? currentCellule.GetValeur(structure.GetListingPosition(), currentCellule.ReadOnlyTotauxLigne[index]) : null;
+              valeur = structure.GetAggregation().IsAgreged() || (structure.GetTotals().Any(x => x.Identifiant == readOnlyTotaux[index].Identifiant) || (reportMiseEnForme.ContainsTotalListing(readOnlyTotaux[index].Identifiant))) 
+                         ? currentCellule.GetValeur(structure.GetListingPosition(), readOnlyTotaux[index]) : null;
             }
             if (structure.GetAggregation().IsAgreged() && readOnlyTotaux[index].AgregationGenerale.IsIn(EnumAgregation.NombreDe, EnumAgregation.NombreDeSansDoublon))
             {
