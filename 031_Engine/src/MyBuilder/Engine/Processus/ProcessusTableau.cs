@@ -375,11 +375,11 @@ namespace MyBuilder.Engine.Processus
 						if (nbValeurs < tailleMaxCellule)
 						{
 							RetourAvecErreur<Tableau> retourTableau = GroupRecords.GetTableauTableur(groupesLigne, groupesColonne, _Report, (IRowSource)ligne, () => _IsAnnule, isZoom, recuperateur);
-							// Only cancellation is checked here. A failed result that is not a
-							// cancellation leaves a possibly null table, which is then skipped
-							// below.
+							// Cancellation is checked first; any other failure is returned as is.
 							if (retourTableau.IsAnnuled)
 								return RetourAvecErreurHelper.CreateAnnuled<List<Tableau>>();
+							if (!retourTableau.IsOperationReussie)
+								return retourTableau.ToRetour<List<Tableau>>();
 							leTableau = retourTableau.Retour;
 						}
 						else
