@@ -179,10 +179,10 @@ public static class ConverterCreationTableauHelper
         {
             EnumMessageRessourceProto = proto.MessageRessourceType.ToEnumMessageRessourceProto()
         };
-        // Null parameters are skipped, so the wire message keeps an empty list, which the reverse
-        // conversion reads back as an empty array, not null.
+        // Null parameters leave the field unset, which the reverse conversion reads back as null.
         if (proto.Parametres is not null)
         {
+            resultat.Parametres = new();
             resultat.Parametres.Liste.AddRange(proto.Parametres);    
         }
 
