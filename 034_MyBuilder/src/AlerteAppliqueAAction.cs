@@ -2,6 +2,7 @@ using MyBuilder.RUI.VueModele;
 using MyKernel.RUI.UndoRedo;
 using MyTableur.FW.FW.MyEnum;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 /// <summary>
@@ -25,6 +26,11 @@ internal sealed class AlerteAppliqueAAction : UndoRedoBase
     private readonly EnumAlerteAppliqueA alerteAppliqueAFin;
 
     /// <summary>
+    /// les alertes modifiées par l'action
+    /// </summary>
+    private readonly List<MyBuilder.BI.BI.Classe.Alerte> alertesModifiees = new List<MyBuilder.BI.BI.Classe.Alerte>();
+
+    /// <summary>
     /// Constructeur
     /// </summary>
     internal AlerteAppliqueAAction(MyBuilder.RUI.VueModele.ChampReportVM champReportVM, Boolean isValidate)
@@ -43,9 +49,11 @@ internal sealed class AlerteAppliqueAAction : UndoRedoBase
     {
         // Only alerts that hold the starting value are changed, so alerts with any other target
         // are left as they are.
+        this.alertesModifiees.Clear();
         foreach (MyBuilder.BI.BI.Classe.Alerte alerteReport in this.champReportVM.ObjetBinded.Alertes.Where(alert => alert.AppliqueA == this.alerteAppliqueADebut))
         {
             alerteReport.AppliqueA = this.alerteAppliqueAFin;
+            this.alertesModifiees.Add(alerteReport);
         }
     }
 
@@ -54,7 +62,7 @@ internal sealed class AlerteAppliqueAAction : UndoRedoBase
     /// </summary>
     protected override void InternalUnDo()
     {
-        foreach (MyBuilder.BI.BI.Classe.Alerte alerteReport in this.champReportVM.ObjetBinded.Alertes.Where(alert => alert.AppliqueA == this.alerteAppliqueAFin))
+        foreach (MyBuilder.BI.BI.Classe.Alerte alerteReport in this.alertesModifiees)
         {
             alerteReport.AppliqueA = this.alerteAppliqueADebut;
         }
