@@ -33,6 +33,7 @@ namespace App.Views
 		private readonly bool isClasseurLaisseOuvert;
 		private readonly TableurBase tableurCourant;
 		private string message = string.Empty;
+		private bool isEnregistrementLance;
 
 		#endregion
 
@@ -84,8 +85,14 @@ namespace App.Views
 			string initialFilePath = UndoRedoFilePath.GetCopyInitial(pathClasseur);
 			string finalFilePath = UndoRedoFilePath.GetCopyFinal(pathClasseur);
 
-			// The save sequence is started from OnRender, so it runs each time the window is
+			// The save sequence is started from OnRender, only on the first time the window is
 			// rendered.
+			if (isEnregistrementLance)
+			{
+				return;
+			}
+
+			isEnregistrementLance = true;
 			EnregistrerPuisFermer(pathClasseur, initialFilePath, finalFilePath);
 		}
 
