@@ -21,6 +21,8 @@ namespace App.Views {
         private DragManager<ChampBaseLocalBaseVM> dragManager;
 
         private DropManager dropManager;
+
+        private DropItemsControlManager<ListViewItem> itemsDropManager;
         
         internal global::App.Views.FieldConfigurationView Root;
         
@@ -61,12 +63,13 @@ namespace App.Views {
                 if (this.dragManager == null)
                 {
                     this.dropManager = new DropManagerPreview<ListViewItem>(this.SelectionTree, this.GetVueModele().ConfigurationVM);
-                    _ = new DropItemsControlManager<ListViewItem>(this.SelectionTree, this.GetVueModele().ConfigurationVM);
+                    this.itemsDropManager = new DropItemsControlManager<ListViewItem>(this.SelectionTree, this.GetVueModele().ConfigurationVM);
                     this.dragManager = FabriqueDragManager.Create(this.SelectionTree, this.GetVueModele().ConfigurationVM, EnumComposant.TreeView);
                 }
                 else
                 {
                     this.dropManager.SetDroppable(this.GetVueModele().ConfigurationVM);
+                    this.itemsDropManager.SetDroppable(this.GetVueModele().ConfigurationVM);
                     this.dragManager.Draggable = this.GetVueModele().ConfigurationVM;
                 }
             }
