@@ -1480,6 +1480,11 @@ namespace App.Views
 
         private void MenuEcrireCommentaire_Click(object sender, RoutedEventArgs e)
         {
+            if (context.ReportVM == null)
+            {
+                Prompt.ShowInformation("Vous devez être dans la page d'un report pour travailler avec les commentaires.");
+                return;
+            }
             using RetourAvecErreurDisposable<TableurBase> retourAvecErreurDisposable = FabriqueTableur.SeConnecter(TableurRUI.TableurPourExecution, EnumFiger.Figer_Aucun, true, false);
             // When the connection fails, the error is shown and the method returns before the
             // result is used. The using block still disposes the connection on every path.
@@ -1500,6 +1505,11 @@ namespace App.Views
         {
             // This builds the same text as MenuEcrireCommentaire_Click but puts it on the
             // clipboard, so no spreadsheet connection is needed.
+            if (context.ReportVM == null)
+            {
+                Prompt.ShowInformation("Vous devez être dans la page d'un report pour travailler avec les commentaires.");
+                return;
+            }
             ClipboardHelper.SetText(PersistanceReportHelper.CommentaireReport(new StructureTableau(), context.ReportVM.ObjetBinded));
         }
 
