@@ -207,13 +207,14 @@ namespace App.Views
             // déplace un slider d'un point p
             var slider1 = (Slider)sender;
 
-            // Works on the selected item, not the slider that raised the event.
-            if (this._jaugeDC.GetSelectedItem() == null)
+            // Works on the threshold bound to the slider that raised the event.
+            var item = slider1.DataContext as TrancheVM;
+            if (item == null)
             {
                 return;
             }
 
-            var i = this._items.IndexOf(this._jaugeDC.GetSelectedItem());
+            var i = this._items.IndexOf(item);
 
             if (i == -1)
             {
@@ -241,7 +242,7 @@ namespace App.Views
                     // Stops one unit below the next threshold so two thresholds never share a
                     // value.
                     slider1.Value = borneMaxSlider - 1;
-                    this._jaugeDC.GetSelectedItem().ValeurUndoRedo = (int)slider1.Value;
+                    item.ValeurUndoRedo = (int)slider1.Value;
                     this._slider1IsChanging = false;
                     return;
                 }
@@ -255,7 +256,7 @@ namespace App.Views
                 if (e.NewValue <= borneMinSlider)
                 {
                     slider1.Value = borneMinSlider + 1;
-                    this._jaugeDC.GetSelectedItem().ValeurUndoRedo = (int)slider1.Value;
+                    item.ValeurUndoRedo = (int)slider1.Value;
                     this._slider1IsChanging = false;
                     return;
                 }
@@ -278,7 +279,7 @@ namespace App.Views
                 }
 
                 // Inner thresholds only get clamped; the range is never adjusted for them.
-                this._jaugeDC.GetSelectedItem().ValeurUndoRedo = (int)slider1.Value;
+                item.ValeurUndoRedo = (int)slider1.Value;
 
                 this._slider1IsChanging = false;
                 return;
