@@ -116,7 +116,7 @@ namespace App.Views
                 SelectedValeur = this.Valeurs.FirstOrDefault(_ => IsSelectedItem(_));
             }
 
-            if (SelectedValeur == null)
+            if (SelectedValeur == null || !this.Valeurs.Contains(SelectedValeur))
             {
                 SelectedValeur = valeurs[0];
             }
