@@ -274,6 +274,10 @@ internal sealed class CalculatedFieldEditUndo : UndoRedoBase
         {
             return true;
         }
+        if (TraductionsDifferentes(this._previousDictionaryTraduction, this._newDictionaryTraduction))
+        {
+            return true;
+        }
         // Zone values are compared only when they were captured, because otherwise both sides keep
         // their defaults.
         if (this._isZoneListingVisible)
@@ -288,6 +292,12 @@ internal sealed class CalculatedFieldEditUndo : UndoRedoBase
             }
         }
         return false;
+    }
+
+    private static bool TraductionsDifferentes(Dictionary<string, string> a, Dictionary<string, string> b)
+    {
+        // A language the field holds no entry for counts as one with an empty translation.
+        return a.Keys.Union(b.Keys).Any(cle => (a.GetValueOrDefault(cle) ?? string.Empty) != (b.GetValueOrDefault(cle) ?? string.Empty));
     }
 
     public override string GetLibelle()
