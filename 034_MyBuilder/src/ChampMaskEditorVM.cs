@@ -229,15 +229,17 @@ internal sealed partial class ChampMaskEditorVM : AssistantSourceLocaleDC, INomU
     {
         get
         {
-            // When the selection holds only local fields, this getter reports the text type
+            // When the selection holds several local fields, this getter reports the text type
             // instead of reading any field's type.
+            if (this.SelectedChamp is ChampLocalVM champLocal)
+            {
+                return CollectionProprieteChamp.TypeComposeChamp.FirstOrDefault((item) => item.Item == champLocal.Type);
+            }
             if (this.IsSelectionNeContientQueChamp)
             {
                 return CollectionProprieteChamp.TypeComposeChamp.FirstOrDefault((item) => item.Item == EnumTypeComposeChampVM.Texte);
             }
-            return this.SelectedChamp is ChampLocalVM champLocal ?
-                    CollectionProprieteChamp.TypeComposeChamp.FirstOrDefault((item) => item.Item == champLocal.Type)
-                    : null;
+            return null;
         }
         set
         {
