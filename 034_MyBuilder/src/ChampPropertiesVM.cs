@@ -183,7 +183,7 @@ internal sealed partial class ChampPropertiesVM : ProprieteVueModeleDCBase
             {
                 // Computed before _agregation is assigned, so this is the default mask for the
                 // type under the previous aggregation.
-                var masqueAffichage = FabriqueMasqueAffichage.ParDefaut(_champ.TypeAvecAgregation);
+                var masqueAffichage = FabriqueMasqueAffichage.ParDefaut(_agregation != null ? Champ.StaticTypeAvecAgregation(_agregation.Valeur, _champ.Type) : _champ.TypeAvecAgregation);
                 bool changerMasque = false;
                 if (GetMasqueAffichage() != null)
                 {
