@@ -235,8 +235,7 @@ internal sealed class ChampReportCalculUndo : UndoRedoBase
             _Champ.ObjetBinded.Rang.IsReferenceColonne = _Calcul.IsRangColonne;
             _Champ.ObjetBinded.IsRangParLeBas = _Calcul.IsRangParLeBas;
             // In a listing the row reference comes from RangLigneListing instead of RangLigne.
-            // InternalIsUtile compares only RangLigne, so a listing-only change is not detected
-            // there.
+            // InternalIsUtile compares the same reference.
             _Champ.ObjetBinded.Rang.ReferenceLigne = (_Calcul.IsListing) ? (IChampSousTotal)_Calcul.RangLigneListing?.Valeur : (IChampSousTotal)_Calcul.RangLigne?.Valeur;
             _Champ.ObjetBinded.Rang.ReferenceColonne = (IChampSousTotal)_Calcul.RangColonne?.Valeur;
         }
@@ -406,7 +405,8 @@ internal sealed class ChampReportCalculUndo : UndoRedoBase
                 return true;
             }
 
-            if (_RangLignePrecedent?.Identifiant != _Calcul.RangLigne?.Valeur?.Identifiant)
+            IChampSousTotal rangLigne = (_Calcul.IsListing) ? (IChampSousTotal)_Calcul.RangLigneListing?.Valeur : (IChampSousTotal)_Calcul.RangLigne?.Valeur;
+            if (_RangLignePrecedent?.Identifiant != rangLigne?.Identifiant)
             {
                 return true;
             }
