@@ -26,8 +26,8 @@ internal sealed partial class ComplementUndoRedo : UndoRedoBase
         this.m_ManagerProjetBuilderBase = managerProjetBuilderBase;
         this.m_SourceBase = sourceBase;
 
-        // The wrapped action may be null; only the model, the manager and the source are required.
-        if (this.m_ComplementModele == null || this.m_ManagerProjetBuilderBase == null || this.m_SourceBase == null)
+        // The wrapped action, the model, the manager and the source are all required.
+        if (this.m_UndoRedoBase == null || this.m_ComplementModele == null || this.m_ManagerProjetBuilderBase == null || this.m_SourceBase == null)
             throw new MyCore.FW.Classe.InterneException("rs_ErreurParametreNull");
 
         this.AddSousAction(undoRedoBase);
