@@ -97,8 +97,8 @@ internal sealed partial class MasterDetailZoomBuilder : ReportUpdateVM
         Classeur.Liste.AddRange(retourElements.Retour);
 
         var persistance = FabriquePersistanceReport.Fabriquer();
-        // One accumulator shared across all elements: once a load fails, IsOperationReussie stays
-        // false, so every later element is unchecked as well.
+        // One accumulator shared across all elements; each element is judged only on the errors
+        // added during its own load.
         var retourChargement = new RetourAvecListErreur();
         string adresseMaitre = celluleSelectionne.AdresseAbsolue;
         foreach (var feuille in Classeur.Liste)
@@ -113,8 +113,9 @@ internal sealed partial class MasterDetailZoomBuilder : ReportUpdateVM
                 element.IsChecked = isConcerne;
                 if (isConcerne)
                 {
+                    int nbErreursAvant = retourChargement.Erreurs.Count();
                     element.ChargerSousReports(projectBuilderManager, persistance, retourChargement);
-                    if (!retourChargement.IsOperationReussie)
+                    if (retourChargement.Erreurs.Count() > nbErreursAvant)
                     {
                         element.IsChecked = false;
                     }
