@@ -604,7 +604,8 @@ namespace MyBuilder.RUI
 
         /// <summary>
         /// Opens the report-update tree window. The view model is loaded before the window is
-        /// built, and the report list is evaluated by the window through a callback.
+        /// built, and the report list is evaluated while connected and handed to the window through
+        /// a callback.
         /// </summary>
         internal static async Task<MyException.FW.Classe.RetourAvecErreur> ChargerReportsAsync(bool isFiltre, List<string> selection, bool isSelection, EventHandler? contentRendered)
         {
@@ -625,9 +626,10 @@ namespace MyBuilder.RUI
                 ReportUpdateVM vm = new ReportUpdateVM(tb, _produitVM.jgx(), isFiltre, _produitVM, true);
                 await vm.Initialiser(null);
 
-                // GetReportLists is passed as a delegate, so tb is captured. The window shows
+                // GetReportLists runs while the connection is still open. The window shows
                 // non-modally after the using block has disposed the connection.
-                Window w = new TreeSelectionWindow2(vm, () => GetReportLists(tb, selection, isSelection));
+                var reportLists = GetReportLists(tb, selection, isSelection);
+                Window w = new TreeSelectionWindow2(vm, () => reportLists);
                 GalroVik.RUI.Helper.WindowHelper.SetCursorNull();
 
                 w.ContentRendered += contentRendered;
