@@ -80,7 +80,7 @@ namespace MyBuilder.RUI.UndoRedo
                 else
                 {
                     // Il faut corriger l'index de destination si la liste était arrangée correctement sinon le champ sera inséré avant son origine.
-                    if (_IndexDestination > _IndexSource +1)
+                    if (_IndexDestination > _IndexSource)
                         _IndexDestination--;
                     
                     // Sinon on insert le champ là où il faut.
