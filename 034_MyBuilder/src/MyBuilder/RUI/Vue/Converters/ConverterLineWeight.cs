@@ -22,23 +22,22 @@ namespace MyBuilder.RUI.Vue.Converters
             switch ((EnumEpaisseurBordure)value)
             {
                 case EnumEpaisseurBordure.Aucun:
-                    // Returns a boxed int, not a double. WPF turns it into the target property's
-                    // type.
-                    return 0;
+                    // Returns a boxed double, matching the stroke thickness property's type.
+                    return 0.0;
                 case EnumEpaisseurBordure.Fin:
                 case EnumEpaisseurBordure.FinPointill:
                 case EnumEpaisseurBordure.MoyenPointMoyen:
                 case EnumEpaisseurBordure.MoyenTiretPointMoyen:
                 case EnumEpaisseurBordure.TirePointille:
                 case EnumEpaisseurBordure.NonDefini:
-                    return 1;
+                    return 1.0;
                 case EnumEpaisseurBordure.Epaisseur500:
                 case EnumEpaisseurBordure.MoyenTireMoyen:
                 case EnumEpaisseurBordure.Moyen_pointile_moyen:
                 case EnumEpaisseurBordure.MoyenTiretPointPoinMoyen:
-                    return 2;
+                    return 2.0;
                 case EnumEpaisseurBordure.Epais:
-                    return 3;
+                    return 3.0;
                 default:
                     throw new ArgumentOutOfRangeException("value");
             }
