@@ -55,11 +55,11 @@ namespace MyBuilder.RUI.VueModele
         public ComplementModeleVM(ComplementModele modele, MultiReportVM multiReportVM)
             : base(modele)
         {
-            // Compares this instance against the multi-report's three complements; the flag is set
+            // Compares this model against the models of the multi-report's three complements; the flag is set
             // when it matches any one of them.
-            bool indefini1 = this == multiReportVM.ComplementSulfurisationMesure;
-            bool indefini2 = this == multiReportVM.ComplementSulfurisationSeuil;
-            bool indefini3 = this == multiReportVM.ComplementSulfurisationRenomme;
+            bool indefini1 = modele == multiReportVM.ComplementSulfurisationMesure?.Modele;
+            bool indefini2 = modele == multiReportVM.ComplementSulfurisationSeuil?.Modele;
+            bool indefini3 = modele == multiReportVM.ComplementSulfurisationRenomme?.Modele;
             this.hasComplementSulfurisation = indefini1 || indefini2 || indefini3;
             // Stored after the flag is computed, so the flag comes only from the multiReportVM
             // argument.
