@@ -46,6 +46,7 @@ namespace MyBuilder.RUI.VueModele
         private readonly MyObservableChampCalculedCollection calculedChamps;
         private readonly MyObservableChampCalculedReportComplementCollection calculedReportChamps;
         private MyObservableChampComplementCollection favoriChamps;
+        private static readonly string champsFavorisName = ReflexionHelper<ComplementModeleVM>.GetNomMembreAvecAjout(p => p.ChampsFavoris);
         private MyObservableLiaisonCollection liaisons;
         private bool areChampsCalculedExpanded;
         private static readonly string areChampsCalculedExpandedName = ReflexionHelper<ComplementModeleVM>.GetNomMembreAvecAjout(p => p.AreChampsCalculedExpanded);
@@ -562,8 +563,8 @@ namespace MyBuilder.RUI.VueModele
         #region Méthodes publiques
 
         /// <summary>
-        /// Replaces the collection without raising a change notification for ChampsFavoris. Tree
-        /// nodes keep their own IsFavori values.
+        /// Replaces the collection and raises change notifications for ChampsFavoris and
+        /// HasChampsFavoris. Tree nodes keep their own IsFavori values.
         /// </summary>
         public void ReinitialiserFavoris()
         {
@@ -572,6 +573,8 @@ namespace MyBuilder.RUI.VueModele
             {
                 cv.IsFavori = true;
             }
+            OnPropertyChanged(champsFavorisName);
+            OnPropertyChanged(hasChampsFavorisName);
         }
 
         /// <summary>
