@@ -404,18 +404,27 @@ namespace MyBuilder.RUI.VueModele
                 // through the report persistence factory and flagged, so
                 // FinaliserOuvertureFormatComplet knows where they came from. Other files are read
                 // as XML into a fresh dictionary.
-                if (tmp.EndsWith(MyFile.Data.Resources.Resource.ExtensionMrf, StringComparison.OrdinalIgnoreCase))
+                try
                 {
-                    tmp1 = FabriquePersistanceReport.Fabriquer().CreerGroupeDicoDepuisFormatMrf(FileHelper.LireContenuFichier(tmp));
-                    tmp2 = true;
-                }
-                else
-                {
-                    using (var tmp3 = new System.IO.StreamReader(tmp))
+                    if (tmp.EndsWith(MyFile.Data.Resources.Resource.ExtensionMrf, StringComparison.OrdinalIgnoreCase))
                     {
-                        tmp1 = new GroupePersistantDico(MyFormatConst.FormatWord);
-                        ConvertisseurFromXML.RemplirFromXML(tmp1, tmp3.BaseStream);
+                        tmp1 = FabriquePersistanceReport.Fabriquer().CreerGroupeDicoDepuisFormatMrf(FileHelper.LireContenuFichier(tmp));
+                        tmp2 = true;
                     }
+                    else
+                    {
+                        using (var tmp3 = new System.IO.StreamReader(tmp))
+                        {
+                            tmp1 = new GroupePersistantDico(MyFormatConst.FormatWord);
+                            ConvertisseurFromXML.RemplirFromXML(tmp1, tmp3.BaseStream);
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    Journal.EcrireException(e);
+                    Prompt.ShowMessage(String.Format(MyTranslation.FW.Traduction.rs_ImpossibleOuvrirFichier, tmp), EnumCustomDialogIcons.Error, EnumBoutonsDialog.Ok);
+                    return;
                 }
 
                 // The theme and header entries are removed from the dictionary before
