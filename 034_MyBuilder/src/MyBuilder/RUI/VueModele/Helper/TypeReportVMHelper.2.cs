@@ -110,7 +110,7 @@ namespace MyBuilder.RUI.VueModele.Helper
                 case EnumSuperTypeReportVM.KPI:
                     yield return EnumTypeReportVM.KPI;
                     break;
-                // An unlisted super type, Aires included, throws here, but only once enumeration
+                // An unlisted super type throws here, but only once enumeration
                 // starts because this is an iterator.
                 default:
                     throw new ArgumentOutOfRangeException(nameof(superType), superType, null);
