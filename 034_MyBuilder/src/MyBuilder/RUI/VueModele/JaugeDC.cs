@@ -75,13 +75,14 @@ public sealed class JaugeDC : VueModeleBase
 
     /// <summary>
     /// A band can be added after the selected band only if an integer fits strictly between it and
-    /// the next band, meaning a gap greater than 1. The last band can always take a new one.
+    /// the next band, meaning a gap greater than 1. After the last band, the gap is measured up to Maximum.
     /// </summary>
     private bool CanAjouter()
     {
         if (GetSelectedItem() == null) return false;
         int index = _listeTranches.IndexOf(GetSelectedItem());
-        return index == _listeTranches.Count - 1 || _listeTranches[index + 1].Valeur - _listeTranches[index].Valeur > 1;
+        int suivante = index == _listeTranches.Count - 1 ? Maximum : _listeTranches[index + 1].Valeur;
+        return suivante - _listeTranches[index].Valeur > 1;
     }
 
     private void Ajouter()
