@@ -63,8 +63,8 @@ namespace MyBuilder.RUI.VueModele
 
         /// <summary>
         /// Wraps a standalone report into a new multi-report before the base constructor binds it.
-        /// A report already flagged as sub-report is wrapped; any other report is bound as it
-        /// stands. This can show dialogs, so construction may block on the user.
+        /// A report already flagged as multi-report is bound as it stands; any other report is
+        /// wrapped. This can show dialogs, so construction may block on the user.
         /// </summary>
         internal MultiReportDC(BuilderBaseDC builderBaseDC, ReportExecutableBase objet, bool isDemanderCreerReport, ReportVM report)
             : base(GetMultiReport(objet, builderBaseDC.ManagerReport, builderBaseDC, isDemanderCreerReport))
@@ -319,9 +319,9 @@ namespace MyBuilder.RUI.VueModele
                     }
                 }
 
-                // Only the YESYESTOALL answer keeps just the rebuilt existing links; any other
-                // answer, or no missing link, applies the full merged list.
-                if (isLiaisonManquante && Prompt.ShowQuestion(Traduction.rs_DesLiaisonsSemblentManquantesVVLesAjouter) == EnumDialogResult.YESYESTOALL)
+                // Any answer other than Yes keeps just the rebuilt existing links; Yes, or no
+                // missing link, applies the full merged list.
+                if (isLiaisonManquante && Prompt.ShowQuestion(Traduction.rs_DesLiaisonsSemblentManquantesVVLesAjouter) != EnumDialogResult.Yes)
                 {
                     resultatDemandePerso = liaisonAjouter;
                 }
@@ -605,7 +605,7 @@ namespace MyBuilder.RUI.VueModele
             {
                 //Recherche le report
                 ReportVM reportVM = SousReports.GetByIdentifiant(item.Identifiant);
-                if (reportVM != null)
+                if (reportVM != null && SousReports.Count > 1)
                 {
                     if (Prompt.ShowQuestion(string.Format(Traduction.rs_VVSupprimerReport, reportVM.Nom)) == EnumDialogResult.YESTOALL)
                     {
@@ -1011,9 +1011,9 @@ namespace MyBuilder.RUI.VueModele
         /// <returns></returns>
         public static ReportExecutableBase GetMultiReport(ReportExecutableBase report, MyBuilder.BI.BI.Interface.IManagerReport manager, BuilderBaseDC builder, bool isDemanderCreerReport)
         {
-            // A report not flagged as sub-report is returned as it stands and no wrapper is
-            // created.
-            if (report.IsSousReport is false)
+            // A report already flagged as multi-report is returned as it stands and no wrapper
+            // is created.
+            if (report.IsMultiReport)
             {
                 return report;
             }
