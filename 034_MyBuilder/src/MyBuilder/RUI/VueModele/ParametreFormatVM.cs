@@ -38,7 +38,6 @@ namespace MyBuilder.RUI.VueModele
         private static readonly string SizeName;
         private static readonly string FontName;
         private static readonly string IsBarreName;
-        private bool isBarre;
         private static readonly string IsHorizontalGaucheName;
         private static readonly string IsHorizontalDroiteName;
         private static readonly string IsHorizontalCentredName;
@@ -173,6 +172,9 @@ namespace MyBuilder.RUI.VueModele
             this.OnPropertyChanged(IsRenvoyerALaLigneAutomatiquementName);
             this.OnPropertyChanged(BorderColorName);
             this.OnPropertyChanged(BordureName);
+            this.OnPropertyChanged(TotalColorName);
+            this.OnPropertyChanged(PositiveColorName);
+            this.OnPropertyChanged(NegativeColorName);
         }
 
         public ObservableCollection<FontFamily> Polices
@@ -573,20 +575,19 @@ namespace MyBuilder.RUI.VueModele
         }
 
         /// <summary>
-        /// Strike-through is held in a local field instead of being read back from the selection.
-        /// After a selection change it still shows the last value written through this panel.
+        /// Strike-through is read back from the selection, so after a selection change it shows
+        /// the selected formats' shared state.
         /// </summary>
         public bool IsBarre
         {
             get
             {
-                return this.isBarre;
+                return EnumerableHelper.GetStructUSiTouteValeurIdentique(this.formatBase.GetSelectedFormats(), format => format.IsBarre).GetValueOrDefault();
             }
 
             set
             {
                 var valeur = value;
-                this.isBarre = valeur;
                 this.formatBase.GetSelectedFormats().ForEach(format => format.IsBarre = valeur);
                 this.OnPropertyChanged(IsBarreName);
             }
