@@ -317,6 +317,8 @@ namespace MyBuilder.RUI.VueModele
 
                 mTitreGraphe = value;
                 OnPropertyChanged(PROPRIETE_TITRE_JAUGE);
+                OnPropertyChanged(PROPRIETE_SELECTED_POSITION_TITRE);
+                OnPropertyChanged(PROPRIETE_IS_TITRE_JAUGE_ENABLED);
             }
         }
 
