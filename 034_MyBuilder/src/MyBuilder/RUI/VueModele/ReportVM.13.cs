@@ -74,10 +74,10 @@ namespace MyBuilder.RUI.VueModele
                     if (indexDestination == -1)
                     {
                         var champReportLast = conteneur.LastOrDefault(); 
-                        // Appending at the end is allowed only when the container is not empty and
-                        // the current last field's location weight is at least the moved field's.
-                        // An empty line list therefore always rejects the move.
-                        isValidDeplacementLoc = (champReportLast != null) && (champReportLast.ObjetBinded.GetPoidsReferentielLocalisation() >= champVM.ObjetBinded.GetPoidsReferentielLocalisation());
+                        // Appending at the end is allowed when the container is empty or
+                        // the current last field's location weight is at most the moved field's.
+                        // An empty line list therefore always accepts the move.
+                        isValidDeplacementLoc = (champReportLast == null) || (champReportLast.ObjetBinded.GetPoidsReferentielLocalisation() <= champVM.ObjetBinded.GetPoidsReferentielLocalisation());
                     }
                     else
                     {
@@ -91,9 +91,9 @@ namespace MyBuilder.RUI.VueModele
                         }
 
                         // The next neighbour is checked only when the previous check passed and
-                        // the slot is not the last one. So a drop at Count - 1 is checked only
-                        // against its previous field.
-                        if (isValidDeplacementLoc && indexDestination < conteneur.Count - 1)
+                        // a field exists at the slot. So a drop at Count - 1 is also checked
+                        // against the field it pushes down.
+                        if (isValidDeplacementLoc && indexDestination < conteneur.Count)
                         {
                             // The next neighbour is read at indexDestination itself, the field
                             // that will be pushed down by the insert. With weights 1, 3, 5 and a
