@@ -230,7 +230,7 @@ namespace MyBuilder.RUI.VueModele
 							while (enumerator.MoveNext())
 							{
 								ChampBase champ = enumerator.Current;
-								if (!utilisateurLogged.AutorisationsChamp.Any((AutorisationModeleChamp a) => a.VerifierEnregistrement(a.IdModele, champ.Identifiant)))
+								if (!utilisateurLogged.AutorisationsChamp.Any((AutorisationModeleChamp a) => a.VerifierEnregistrement(modele.ObjetBinded.Identifiant, champ.Identifiant)))
 								{
 									utilisateurLogged.AutorisationsChamp.Add(new AutorisationModeleChamp(modele.ObjetBinded, champ.Identifiant, EnumAutorisation.Interdit));
 								}
