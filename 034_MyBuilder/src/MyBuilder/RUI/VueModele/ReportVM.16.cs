@@ -586,7 +586,7 @@ namespace MyBuilder.RUI.VueModele
                         champRapportVM.IsAccepteSousTotal = false;
                         champRapportVM.DescriptionSousTotal = MyTranslation.FW.Traduction.rs_UnChampDoitEtreActifPourAjouterSousTotal;
                     }
-                    else if (champRapportVM == (isAucunTri ? identifiantChampAgrege.OrderBy(c => c.Ordre).Last() : identifiantChampAgrege.LastOrDefault(c => !c.IsChampAgregat)))
+                    else if (champRapportVM == (isAucunTri ? identifiantChampAgrege.OrderBy(c => c.Ordre).Last() : this.ListeChampsListing.GetActifs().LastOrDefault(c => !c.IsChampAgregat)))
                     {
                         champRapportVM.IsAccepteSousTotal = false;
                         champRapportVM.DescriptionSousTotal = MyTranslation.FW.Traduction.rs_LeDernierChampNonAgregePeutPasAvoirSousTotal;
