@@ -662,6 +662,7 @@ public sealed class ProprieteGeneraleDC : ProprieteVueModeleIsValideBase
 		set
 			{
 			mSelectedNommablePositionTcd=value;
+			mRegleFeuille.Verifier();
 			OnPropertyChanged(sPropertyNameSelectedNommablePositionTcd);
 			OnPropertyChanged(sPropertyNameHasFeuille);
 			//lors de la selection de la position dans une feuille on selectionne automatiquement la premiere feuille limite UX
