@@ -62,10 +62,9 @@ namespace MyBuilder.RUI.VueModele
                     return TypeReportVMHelper.GetPictogramme(type.Valeur);
                 }
                 //Si la liste est ouverte alors pas de selection mais il faut prendre une image quand meme
-                else if (IsListeOuverte)
+                else if (IsListeOuverte && Liste.Any())
                 {
-                   // First() throws on an empty list, so opening the list needs at least one
-                   // child.
+                   // An open list without children falls back to the category icon.
                    return TypeReportVMHelper.GetPictogramme(Liste.First().Valeur);
                 }
                 else
