@@ -153,27 +153,29 @@ internal sealed class PodiumModificationUndo : UndoRedoBase
     {
         this.m_Champ.IsPodium = this.m_IsPodium;
 
+        if (this.m_Champ.TypeTri != this.m_TypeTri)
+            this.m_Champ.TypeTri = this.m_TypeTri;
+
+        this.m_Champ.ObjetBinded.Podium.Indicateur = m_Indicateur;
+
         if (this.m_IsPodium)
         {
-            // The sort type and indicator order are restored only if the podium was on; otherwise
-            // only the top, other and bottom settings are reset.
-            if (this.m_Champ.TypeTri != this.m_TypeTri)
-                this.m_Champ.TypeTri = this.m_TypeTri;
-
-            this.m_Champ.ObjetBinded.Podium.Indicateur = m_Indicateur;
-
+            // The indicator order is restored only if the podium was on.
             if (m_Indicateur != null)
             {
                 TriSurIndicateur tri = this.m_Champ.ObjetBinded.Tri as TriSurIndicateur;
 
                 if (tri != null && tri.Indicateurs.Any())
                 {
-                    // First throws if the saved indicator is no longer in the list. Unlike do,
-                    // this match is case-sensitive.
-                    var item = tri.Indicateurs.First(x => x.Indicateur.Identifiant == m_Indicateur.Identifiant);
-                    tri.Indicateurs.Remove(item);
-                    tri.Indicateurs.Insert(this.m_IndexIndicateur, item);
-                    item.IsTriCroissant = this.m_IsCroissant;
+                    // The saved indicator is skipped if it is no longer in the list. As in do,
+                    // this match ignores case.
+                    var item = tri.Indicateurs.FirstOrDefault(x => string.Equals(x.Indicateur.Identifiant, m_Indicateur.Identifiant, System.StringComparison.OrdinalIgnoreCase));
+                    if (item != null)
+                    {
+                        tri.Indicateurs.Remove(item);
+                        tri.Indicateurs.Insert(this.m_IndexIndicateur, item);
+                        item.IsTriCroissant = this.m_IsCroissant;
+                    }
                 }
             }
         }
