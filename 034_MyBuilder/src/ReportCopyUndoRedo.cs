@@ -51,7 +51,7 @@ internal sealed class ReportCopyUndoRedo : UndoRedoBase
     protected override void InternalUnDo()
     {
         reportNewBase.Copy(reportOldBase, CopyArgs.Defaut);
-        builderDC.AfficherReport(reportOldBase, false, null);
+        builderDC.AfficherReport(reportNewBase, false, null);
     }
 
     protected override bool InternalIsUtile()
