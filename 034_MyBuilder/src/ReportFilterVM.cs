@@ -155,12 +155,15 @@ internal sealed partial class ReportFilterVM : NommableValeurVM<ReportBuilder>
 		
 		this.ValeursAAfficher = new List<ValeurTexteVM>();
 		
-		// The view sorts ValeursAAfficher by the type of the first prompted field. First() throws
-		// when the filter has no prompted field.
-		this.CollectionValeursRecherche = new ListCollectionView(this.ValeursAAfficher)
+		// The view sorts ValeursAAfficher by the type of the first prompted field. A filter with
+		// no prompted field gets no custom sort.
+		ChampReport? premierChamp = this.Valeur.ChampInvites.FirstOrDefault<ChampReport>();
+		ListCollectionView collectionValeurs = new ListCollectionView(this.ValeursAAfficher);
+		if (premierChamp != null)
 		{
-			CustomSort = new ValeurComparer(this.Valeur.ChampInvites.First().Type)
-		};
+			collectionValeurs.CustomSort = new ValeurComparer(premierChamp.Type);
+		}
+		this.CollectionValeursRecherche = collectionValeurs;
 		
 		// Only the presence of saved values is checked here. The values themselves are not loaded
 		// into ValeursSelected.
