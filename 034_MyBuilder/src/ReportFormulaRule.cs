@@ -119,9 +119,9 @@ internal sealed class ReportFormulaRule : RegleBase
 							String msg = String.Join(Environment.NewLine, calculLignes.Concat(havingLignes));
 							lstDesciptions.Add(String.Format(Traduction.rs_ChampAgregeSQLNonCalculableSQL, champVM.Nom, msg)); continue;
 						}
-						// Reaching this line means no specific cause was found, yet the field is
-						// still reported as not calculable.
-						lstDesciptions.Add(String.Format(Traduction.rs_LeChampXPasCalculable, champVM.Nom)); continue;
+						// Reaching this line means no specific cause was found, so the field is
+						// calculable.
+						break;
 					// Fields with the default mode only fail when they aggregate a model field of
 					// the aggregated mode.
 					case default(EnumCalcul):
