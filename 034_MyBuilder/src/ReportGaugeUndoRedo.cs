@@ -211,9 +211,9 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
 
         // Proportion is a double, so a difference of 0.001 or less counts as equal; for example
         // 1.3331 against 1.3333 is left unchanged.
-        if(Math.Abs(m_ReportVM.ObjetBinded.ProprieteGraphique.Proportion - m_NewProportion) > 0.001)
+        if(Math.Abs(m_ReportVM.ObjetBinded.ProprieteJauge.Proportion - m_NewProportion) > 0.001)
         {
-            m_ReportVM.ProprieteGraphique.ObjetBinded.Proportion = m_NewProportion;
+            m_ReportVM.ObjetBinded.ProprieteJauge.Proportion = m_NewProportion;
         }
     }
 
@@ -272,9 +272,9 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
             m_ReportVM.ProprieteJauge.SetAffichageValeur(m_OldAffichage);
         }
 
-        if(Math.Abs(m_ReportVM.ObjetBinded.ProprieteGraphique.Proportion - m_OldProportion) > 0.001)
+        if(Math.Abs(m_ReportVM.ObjetBinded.ProprieteJauge.Proportion - m_OldProportion) > 0.001)
         {
-            m_ReportVM.ProprieteGraphique.ObjetBinded.Proportion = m_OldProportion;
+            m_ReportVM.ObjetBinded.ProprieteJauge.Proportion = m_OldProportion;
         }
     }
 
@@ -293,7 +293,7 @@ internal sealed class ReportGaugeUndoRedo : UndoRedoBase
         m_ReportVM.ProprieteJauge.GetIsConserverProportion() != m_NewIsConserverProportion ||
         m_ReportVM.ProprieteJauge.GetTypeJauge() != m_NewTypeJauge ||
         m_ReportVM.ProprieteJauge.GetAffichageValeur() != m_NewAffichage ||
-        Math.Abs(m_ReportVM.ObjetBinded.ProprieteGraphique.Proportion - m_NewProportion) > 0.001;
+        Math.Abs(m_ReportVM.ObjetBinded.ProprieteJauge.Proportion - m_NewProportion) > 0.001;
     #endregion
 
     public override string GetLibelle() => string.Empty;
