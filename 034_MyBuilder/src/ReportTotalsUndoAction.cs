@@ -84,8 +84,8 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
                 this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = this.newPosition;
             }
 
-            // SetTotal writes the view-model totals into the model list, while Undo assigns the
-            // stored snapshot list back instead.
+            // SetTotal writes the view-model totals into the model list, while Undo assigns a
+            // copy of the stored snapshot instead.
             SetTotal(this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux, this.newTotaux);
             this.reportVM.ListingVM?.RaiseListingStateChanged();
         }
@@ -123,7 +123,6 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
     {
         if (this.isListing)
         {
-            this.reportVM.ObjetBinded.ProprieteTableauCroise.SparklineLigne = this.oldSparkline;
             this.reportVM.TableauCroiseVM?.RafraichirResultat();
 
             if (this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal != this.oldPosition)
@@ -131,9 +130,9 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
                 this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.PositionTotal = this.oldPosition;
             }
 
-            // The snapshot list object itself becomes the live collection, so repeated undo and
-            // redo cycles reuse the same instance.
-            this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux = this.oldTotaux;
+            // A copy of the snapshot list becomes the live collection, so later redo cycles do
+            // not alter the stored snapshot.
+            this.reportVM.ObjetBinded.ProprieteListing.ProprieteTotalListing.Totaux = this.oldTotaux.ToList();
 
             this.reportVM.ListingVM?.RaiseListingStateChanged();
         }
@@ -147,7 +146,7 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
                 this.reportVM.ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.PositionTotal = this.oldPosition;
             }
 
-            this.reportVM.ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux = this.oldTotaux;
+            this.reportVM.ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnLigne.Totaux = this.oldTotaux.ToList();
             this.reportVM.TableauCroiseVM?.RafraichirTotalLigne();
         }
         else
@@ -160,7 +159,7 @@ internal sealed partial class ReportTotalsUndoAction : UndoRedoBase
                 this.reportVM.ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.PositionTotal = this.oldPosition;
             }
 
-            this.reportVM.ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux = this.oldTotaux;
+            this.reportVM.ObjetBinded.ProprieteTableauCroise.ProprieteTotalEnColonne.Totaux = this.oldTotaux.ToList();
             this.reportVM.TableauCroiseVM?.RafraichirTotalColonne();
         }
     }
