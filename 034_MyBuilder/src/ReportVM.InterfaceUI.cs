@@ -211,6 +211,7 @@ internal sealed class ChampVisibilityUndoAction : UndoRedoBase
         // The rules are checked only after the visibility and the detail list have been updated,
         // so they see the new state.
         RegleHelper.Verifier(this.cpsVM.Regles);
+        this.reportVM.GetReportKwRules().Verifier();
         this.reportVM.GetReportKiRules().Verifier();
         this.reportVM.RegleChampsNecessaires.Verifier();
         this.reportVM.RegleVM.Verifier();
