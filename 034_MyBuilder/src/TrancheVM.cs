@@ -89,9 +89,18 @@ internal sealed class TrancheVM : SelectedBaseVM<Tranche>
         get => Couleur;
         set
         {
-            // The old colour is captured as nullable, but undo goes through v.Value, so undoing
-            // back to "no colour" calls Value on a null.
-            var undo = new ChangerPropriete<TrancheVM, Color?>(this, (p, v) => p.Couleur = v.Value, ObjetBinded.Couleur, value, Traduction.rs_ModificationCouleurTranche);
+            // The old colour is captured as nullable, so undoing back to "no colour" stores null
+            // again.
+            var undo = new ChangerPropriete<TrancheVM, Color?>(this, (p, v) =>
+            {
+                if (v.HasValue)
+                    p.Couleur = v.Value;
+                else
+                {
+                    p.ObjetBinded.Couleur = null;
+                    p.OnPropertyChanged(CouleurUndoRedoPropertyName);
+                }
+            }, ObjetBinded.Couleur, value, Traduction.rs_ModificationCouleurTranche);
             _undoRedoManager.AjouterEtDo(undo);
         }
     }
