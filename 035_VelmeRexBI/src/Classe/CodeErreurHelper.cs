@@ -23,8 +23,8 @@ public static class CodeErreurHelper
     {
         List<string> listeDeCodeTemp = [];
 
-        // Public alone, without Static, matches no fields, so as written this loop sees nothing.
-        foreach (var champ in typeof(CodeErreurCenter).GetFields(BindingFlags.Public).Where(x => x.IsLiteral))
+        // Public together with Static matches the constants declared on the class.
+        foreach (var champ in typeof(CodeErreurCenter).GetFields(BindingFlags.Public | BindingFlags.Static).Where(x => x.IsLiteral))
         {
             if (champ.GetRawConstantValue() is not string code || string.IsNullOrEmpty(code))
             {
