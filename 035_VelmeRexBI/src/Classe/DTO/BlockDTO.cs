@@ -1,4 +1,5 @@
 using MyKernel.BI.Attribut;
+using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 
 using MyException.FW.Classe;
@@ -238,9 +239,9 @@ namespace VelmeRex.BI.Classe.DTO
             RowSpan = copieBlock.RowSpan;
             ColumnSpan = copieBlock.ColumnSpan;
             IndexMobile = copieBlock.IndexMobile;
-            // The report is copied into the existing Report instance, so Report must already be
-            // non-null here; Initialiser sets it to null.
-            Report.Copy(copieBlock.Report, copyArgs);
+            // The report is cloned into a new instance of its own type, so the copy never shares it
+            // with the source block.
+            Report = copieBlock.Report?.Cloner(copyArgs);
             // Scalar fields are copied by value; only the report goes through Copy.
             IsExportAutorised = copieBlock.IsExportAutorised;
         }
