@@ -66,8 +66,8 @@ public class MiseEnFormeDTO : ICopyable, IEnregistrable
 
     /// <summary>
     /// Each present format is copied into a fresh detail object, so the copy never shares a detail
-    /// instance with the source. A format that is null on the source is not cleared here, so Copy
-    /// leaves the target's existing value in place.
+    /// instance with the source. A format that is null on the source is set to null on the target
+    /// as well.
     /// </summary>
     private void CopyMiseEnFormePostCopy(MiseEnFormeDTO elementACopier, CopyArgs copyArgs)
     {
@@ -76,17 +76,29 @@ public class MiseEnFormeDTO : ICopyable, IEnregistrable
             MiseEnFormeValeurPositive = new MiseEnFormeDetailDTO();
             MiseEnFormeValeurPositive.Copy(elementACopier.MiseEnFormeValeurPositive, copyArgs);
         }
+        else
+        {
+            MiseEnFormeValeurPositive = null;
+        }
 
         if (elementACopier.MiseEnFormeValeurNulle is not null)
         {
             MiseEnFormeValeurNulle = new MiseEnFormeDetailDTO();
             MiseEnFormeValeurNulle.Copy(elementACopier.MiseEnFormeValeurNulle, copyArgs);
         }
+        else
+        {
+            MiseEnFormeValeurNulle = null;
+        }
 
         if (elementACopier.MiseEnFormeValeurNegative is not null)
         {
             MiseEnFormeValeurNegative = new MiseEnFormeDetailDTO();
             MiseEnFormeValeurNegative.Copy(elementACopier.MiseEnFormeValeurNegative, copyArgs);
+        }
+        else
+        {
+            MiseEnFormeValeurNegative = null;
         }
     }
 
