@@ -186,6 +186,8 @@ namespace VelmeRex.BI.Classe.DTO
                 throw new InterneException("La méthode Copy a été appelé pour une instance de type : " + elementACopier.GetType() + " alors qu'elle devrait être appelé pour une instance de type :" + GetType());
             }
 		
+            if (Details == null && dtoAAcopier.Details != null)
+                Details = new List<RecordDTO>();
             Cloneur.CopyList(Details, dtoAAcopier.Details, copyArgs);
             			
         }
