@@ -201,9 +201,8 @@ namespace VelmeRex.BI.Classe.DTO
 			RequestId = string.Empty;
 			TropDeValeurs = false;
 			Champ = new ResultEngineChampDTO();
-			// An empty object[][] is assignable to object[] through array covariance, so Valeurs
-			// starts with length 0.
-			Valeurs = System.Array.Empty<object[]>();
+			// Valeurs starts as an empty object[] with length 0.
+			Valeurs = System.Array.Empty<object>();
 			NombreValeursRestantes = 0;
 		}
     }
