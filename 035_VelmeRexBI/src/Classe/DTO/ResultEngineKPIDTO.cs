@@ -312,18 +312,17 @@ namespace VelmeRex.BI.Classe.DTO
             if (rCDPD == null)
                 throw new InterneException("Impossible de copier un object de type " + elementACopier.GetType() + " dans un object " + GetType());
             RequestId = rCDPD.RequestId;
-            // Each result is copied into the existing object on this instance, so all nine must be
-            // non-null here. The default constructor leaves them null, so they must be set before
-            // calling Copy.
-            ValeurPrincipale.Copy(rCDPD.ValeurPrincipale, copyArgs);
-            Comparaison1Valeur.Copy(rCDPD.Comparaison1Valeur, copyArgs);
-            Comparaison1Variation.Copy(rCDPD.Comparaison1Variation, copyArgs);
-            Comparaison1Ecart.Copy(rCDPD.Comparaison1Ecart, copyArgs);
-            Comparaison1Completion.Copy(rCDPD.Comparaison1Completion, copyArgs);
-            Comparaison2Valeur.Copy(rCDPD.Comparaison2Valeur, copyArgs);
-            Comparaison2Variation.Copy(rCDPD.Comparaison2Variation, copyArgs);
-            Comparaison2Ecart.Copy(rCDPD.Comparaison2Ecart, copyArgs);
-            Comparaison2Completion.Copy(rCDPD.Comparaison2Completion, copyArgs);
+            // Each result is copied into the existing object on this instance, which is created
+            // when still null. A null result on the source stays null here.
+            ValeurPrincipale = CopierResultat(ValeurPrincipale, rCDPD.ValeurPrincipale, copyArgs);
+            Comparaison1Valeur = CopierResultat(Comparaison1Valeur, rCDPD.Comparaison1Valeur, copyArgs);
+            Comparaison1Variation = CopierResultat(Comparaison1Variation, rCDPD.Comparaison1Variation, copyArgs);
+            Comparaison1Ecart = CopierResultat(Comparaison1Ecart, rCDPD.Comparaison1Ecart, copyArgs);
+            Comparaison1Completion = CopierResultat(Comparaison1Completion, rCDPD.Comparaison1Completion, copyArgs);
+            Comparaison2Valeur = CopierResultat(Comparaison2Valeur, rCDPD.Comparaison2Valeur, copyArgs);
+            Comparaison2Variation = CopierResultat(Comparaison2Variation, rCDPD.Comparaison2Variation, copyArgs);
+            Comparaison2Ecart = CopierResultat(Comparaison2Ecart, rCDPD.Comparaison2Ecart, copyArgs);
+            Comparaison2Completion = CopierResultat(Comparaison2Completion, rCDPD.Comparaison2Completion, copyArgs);
             TendanceSymbole = rCDPD.TendanceSymbole;
             MiseEnFormePrincipale = rCDPD.MiseEnFormePrincipale;
             MiseEnFormeTendanceComparateur1 = rCDPD.MiseEnFormeTendanceComparateur1;
@@ -331,6 +330,18 @@ namespace VelmeRex.BI.Classe.DTO
             // Titre has a private setter, so Copy and Charger are, with the constructor, the only
             // ways to change it.
             Titre = rCDPD.Titre;
+        }
+
+        /// <summary>
+        /// Copie un résultat dans la cible, créée si nécessaire
+        /// </summary>
+        private static ResultValueDTO CopierResultat(ResultValueDTO cible, ResultValueDTO source, CopyArgs copyArgs)
+        {
+            if (source == null)
+                return null;
+            var resultat = cible ?? new ResultValueDTO();
+            resultat.Copy(source, copyArgs);
+            return resultat;
         }
 
         /// <summary>
