@@ -20,7 +20,7 @@ namespace VelmeRex.BI.Classe
   [ClasseAutomatized(Cle = "TrendLayout", HasPostCharger = true, HasPreCharger = true)]
   public sealed class MiseEnFormeTendance : IMiseEnFormeTendance, IEnregistrable, ICopyable
   {
-    private readonly CouleurNuancier _CouleurParDefaut;
+    private CouleurNuancier _CouleurParDefaut;
     private bool _IsActif;
     private double _Seuil;
     private CouleurNuancier _Couleur;
@@ -154,9 +154,15 @@ namespace VelmeRex.BI.Classe
         throw new InterneException(Langue.NameSpace_InterneException + elementACopier.GetType().ToString() + Langue.NameSpace_InterneExceptionPasse + this.GetType().ToString());
       this.IsActif = miseEnForme.IsActif;
       this.Seuil = miseEnForme.Seuil;
-      // Copies into the existing colour object instead of swapping the reference, so the object
+      // When a colour object exists, copies into it instead of swapping the reference, so the object
       // cloned at construction stays in place.
-      this.Couleur.Copy((ICopyable) miseEnForme.Couleur, copyArgs);
+      if (this.Couleur == null)
+      {
+        this._CouleurParDefaut = miseEnForme._CouleurParDefaut;
+        this.Couleur = Cloneur.Cloner<CouleurNuancier>(miseEnForme.Couleur);
+      }
+      else
+        this.Couleur.Copy((ICopyable) miseEnForme.Couleur, copyArgs);
       this.ApplicationMiseEnForme = miseEnForme.ApplicationMiseEnForme;
     }
 
