@@ -307,12 +307,11 @@ namespace VelmeRex.BI.Classe
 				foreach (ReportCenter x in reportCenter.GetReportEtSousReports().OfType<ReportCenter>())
 				{
 					// Only sub-report fields that a filter uses are added, and calculated or
-					// constant fields are skipped. If the same field was already added above, Add
-					// throws on the duplicate key.
+					// constant fields are skipped. A field already added above keeps its entry.
 					IEnumerable<Champ> champs = x.GetChamps().Concat(x.GetChampsReportCacher(false)).Where(y => y is not ChampCalcule && !y.IsConstant && (x.FiltreContientChamp(y)));
 					foreach (Champ champ in champs)
 					{
-						valueToEvalCondition.Add(champConditionCasheCondition[champ], champ);
+						valueToEvalCondition[champConditionCasheCondition[champ]] = champ;
 					}
 				}
 
