@@ -16,7 +16,7 @@ namespace VelmeRex.BI.Classe.Theme.Nuancier
         {
             // Output follows TypesCouleursOrdonned rather than dictionary order, and a colour type
             // missing from the dictionary yields nothing instead of throwing.
-            IReadOnlyDictionary<EnumTypeCouleur, List<CouleurNuancier>> dico = GetCouleursNuanciersParTypeCouleur();
+            IReadOnlyDictionary<EnumTypeCouleur, IEnumerable<CouleurNuancier>> dico = GetCouleursNuanciersParTypeCouleur();
             foreach (EnumTypeCouleur type in TypesCouleursOrdonned)
                 if(dico.ContainsKey(type))
                     foreach (CouleurNuancier couleur in dico[type])
