@@ -190,10 +190,10 @@ namespace VelmeRex.BI.Classe.Theme
         public override bool Equals(object obj) => obj is Palette palette && Equals(palette);
 
         /// <summary>
-        /// Uses Identifiant and Nom, which Equals ignores, so two equal palettes can return
-        /// different hash codes.
+        /// Uses only the trend colours, which Equals also compares, so two equal palettes return
+        /// the same hash code.
         /// </summary>
-        public override int GetHashCode() => HashCodeHelper.GetHashCode(Identifiant, Nom, TendancePositive, TendanceNegative, TendanceNeutre);
+        public override int GetHashCode() => HashCodeHelper.GetHashCode(TendancePositive, TendanceNegative, TendanceNeutre);
 
         /// <summary>
         /// Resets every field, so that Charger starts from defaults and not from the previous
