@@ -177,7 +177,9 @@ namespace VelmeRex.BI.Classe.Theme
                 return;
             }
 
-            _paletteSelectionne = manager.GetPalettes().Select(x => x.gradient).GetByIdentifiant(_paletteID);
+            _paletteSelectionne = manager.GetPalettes().Select(x => x.gradient).GetByIdentifiant(_paletteID)
+                ?? new[] { theme.GetPaletteProjet(), theme.GetPaletteSelectionned() }
+                    .FirstOrDefault(p => p?.Identifiant == _paletteID);
         }
 
         private void SetPaletteID()
