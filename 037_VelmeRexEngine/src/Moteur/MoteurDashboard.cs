@@ -394,10 +394,9 @@ namespace VelmeRex.Engine.Moteur
 				}
 				resultat.ResultChart.Add(nEntete);
 			}
-			// First assumes at least one indicator; a cross table without indicators would throw
-			// here.
+			// A cross table without indicators uses a neutral operation, as the listing path does.
 			var (profondeurMaxAvecSparadrap, maximum, _, _) = CelluleHelper.CalculerNiveauRegroupementAvecProfondeurMaxAvecSparadrap(retourTableauValeur.IsSparadrapProfondeurTableauCroisePrendTotal
-				, reportMiseEnForme.ChampsIndicateur.First().VariationDifference
+				, reportMiseEnForme.ChampsIndicateur.FirstOrDefault()?.VariationDifference ?? new OperationIndicateur(() => EnumOperation.Aucune)
 				, reportMiseEnForme.ChampsLigne
 				, reportMiseEnForme.ChampsColonne);
 			var celluleDataFiltre = celluleDatas.Where(c =>
