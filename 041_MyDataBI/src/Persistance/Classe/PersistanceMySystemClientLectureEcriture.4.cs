@@ -225,10 +225,13 @@ namespace MyData.BI.Persistance.Classe
 
                 // Repeat parameters are appended without checking the target list, so importing
                 // the same model twice adds them twice.
-                foreach (var parameterRepeat in savedAccesWebService.SuffixeURLDonnees.Parametres.Where(parameterRepeat => parameterRepeat.IsRepeat))
+                if (!ReferenceEquals(currentAccesWebService.SuffixeURLDonnees, savedAccesWebService.SuffixeURLDonnees))
                 {
-                    currentAccesWebService.SuffixeURLDonnees.Parametres.Add(
-                        parameterRepeat);
+                    foreach (var parameterRepeat in savedAccesWebService.SuffixeURLDonnees.Parametres.Where(parameterRepeat => parameterRepeat.IsRepeat))
+                    {
+                        currentAccesWebService.SuffixeURLDonnees.Parametres.Add(
+                            parameterRepeat);
+                    }
                 }
             }
 
@@ -315,7 +318,6 @@ namespace MyData.BI.Persistance.Classe
             List<FiltreBase> listFiltreGroupeHaving =
                 target.FiltreHaving.
                     Enumerer().
-                    Where(x => !(x is FiltreGroupe)).
                     ToList();
 
             // The filter with no parent is the root group, so it is excluded from the reinsertion.
