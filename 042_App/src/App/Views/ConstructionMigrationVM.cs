@@ -137,10 +137,9 @@ private static global::MyKernel.BI.BI.Classe.Champ TrouverChampSource(global::My
 global::MyKernel.BI.BI.Classe.Champ champSource = champDestination.ObjetBinded.ChampSource;
 MyKernel.BI.BI.Classe.Table tableLiee;
 global::MyKernel.BI.BI.Classe.Table tableSource = champSource.Owner as global::MyKernel.BI.BI.Classe.Table;
-// A source field owned directly by a table is returned as is for every query, so its row shows the
-// same field in each query column.
-if (tableSource != null) return champSource;
-// Only a field whose owner is not a table gets here; its linked fields are searched and the first
+// A source field owned directly by a table of this query is returned as is.
+if (tableSource != null && requete.ObjetBinded.Tables.Contains(tableSource)) return champSource;
+// Otherwise its linked fields are searched and the first
 // one whose table belongs to this query is returned, else null, so a query without a match yields
 // an empty cell in that column.
 foreach (global::MyKernel.BI.BI.Classe.Champ champLie in global::System.Linq.Enumerable.Distinct<global::MyKernel.BI.BI.Classe.Champ>(GetChampsLies(constructionModele.ObjetBinded, champSource))) {
@@ -166,13 +165,15 @@ trouve = false;
 // Except builds a fresh sequence each pass, so adding to jointuresUtilisees inside the foreach
 // does not disturb the enumeration.
 foreach (global::MyKernel.BI.BI.Classe.Jointure jointure in global::System.Linq.Enumerable.Except<global::MyKernel.BI.BI.Classe.Jointure>(liensVirtuels, jointuresUtilisees)) {
-champAssocie = jointure.GetChampAssocied(champ) as global::MyKernel.BI.BI.Classe.Champ;
+foreach (global::MyKernel.BI.BI.Classe.Champ lie in champsLies.ToList()) {
+champAssocie = jointure.GetChampAssocied(lie) as global::MyKernel.BI.BI.Classe.Champ;
 // Only fields not already collected count as progress; this keeps the while loop from running
 // forever on links that point back to known fields.
 if (champAssocie != null && champsLies.Contains(champAssocie) == false) {
 trouve = true;
 champsLies.Add(champAssocie);
 jointuresUtilisees.Add(jointure);
+}
 }
 }
 }
