@@ -523,9 +523,9 @@ namespace App.Views
                 }
                 MyItemAvecUneRegleVM variableItem = new MyItemAvecUneRegleVM(variableKey, text);
                 variableItem.ClefChanged += this.OnVariableClefChanged;
-                // Here the uniqueness rule reads the variable values rather than the keys, unlike
-                // the rule used in the constructor and in AjouterVariable.
-                variableItem.Regle = new UniqueKeyRule(this.GetValeursVariables, () => variableItem.Clef);
+                // Here the uniqueness rule reads the variable keys, like the rule used in the
+                // constructor and in AjouterVariable.
+                variableItem.Regle = new UniqueKeyRule(this.GetClefsVariables, () => variableItem.Clef);
                 this.Variables.Add(variableItem);
             }
         }
