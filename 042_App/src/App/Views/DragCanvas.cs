@@ -127,9 +127,9 @@ namespace App.Views
 
         private Point GetPositionDansFenetre(MouseEventArgs e)
         {
-            // The window is cached in a static field, so every DragCanvas reuses the first window
-            // found, even one placed in another window.
-            if (_Fenetre == null)
+            // The window is cached in a static field and looked up again when it is not an
+            // ancestor of this canvas.
+            if (_Fenetre == null || !_Fenetre.IsAncestorOf(this))
             {
                 _Fenetre = ControlHelper.FindAncestor<Window>(this);
             }
