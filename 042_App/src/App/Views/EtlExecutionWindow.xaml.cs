@@ -15,6 +15,11 @@ namespace App.Views {
         /// </summary>
         private readonly IxbeRix.RUI.VueModele.ExecutionETLDC executionEtl;
 
+        /// <summary>
+        /// Indique que la fermeture a déjà été validée après l'annulation de l'ETL
+        /// </summary>
+        private bool fermetureValidee;
+
         #endregion
 
         #region Constructeur
@@ -84,6 +89,10 @@ namespace App.Views {
         /// </summary>
         /// <param name="e"></param>
         protected override async void OnClosing(CancelEventArgs e) {
+            if (fermetureValidee) {
+                base.OnClosing(e);
+                return;
+            }
             // A queued job is cancelled on close so that its state goes back to not
             // started.
             bool annuler_etl = executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.EnAttente;
@@ -101,6 +110,8 @@ namespace App.Views {
                 }
             }
             if (annuler_etl) {
+                // Closing is held until the cancellation has finished, then requested again.
+                e.Cancel = true;
                 try {
                     // Failures are only logged; the state check below then decides whether the
                     // window closes.
@@ -108,13 +119,18 @@ namespace App.Views {
                 } catch (Exception ex) {
                     GalroVik.FW.Helper.Journal.EcrireException(ex);
                 }
+                if (executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.PasLanced) {
+                    executionEtl.Fermer();
+                    fermetureValidee = true;
+                    Dispatcher.BeginInvoke(new Action(this.Close));
+                }
+                return;
             }
             // The window closes only when the job is back to not started; otherwise closing is
             // cancelled.
             if (executionEtl.EtatTraitement == MyKernel.BI.BI.MyEnum.EnumEtatTraitement.PasLanced) {
                 executionEtl.Fermer();
-                // Because the method is async, e.Cancel is set after the first await; WPF may have
-                // already read it by then.
+                // No await is reached on this path, so e.Cancel is read as set here.
                 base.OnClosing(e);
             } else {
                 e.Cancel = true;
