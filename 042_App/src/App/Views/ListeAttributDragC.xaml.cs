@@ -61,7 +61,7 @@ namespace App.Views
         {
             // A click counts as empty space only when no ListViewItem is among the ancestors of
             // the clicked element; clicks on an item keep the selection.
-            if (ControlHelper.FindAncestor<ListViewItem>(args.OriginalSource as DependencyObject) is null)
+            if (ControlHelper.FindAncestor<ListViewItem>(args.OriginalSource as DependencyObject) is null && (object)GetViewModel() is not null)
             {
                 GetViewModel().SelecteurRequetes.Deselectionner(true);
             }
@@ -70,8 +70,8 @@ namespace App.Views
 
         #region Methods
         /// <summary>
-        /// Returns null when the DataContext is missing or of another type; the mouse handler calls
-        /// members on the result without checking.
+        /// Returns null when the DataContext is missing or of another type; the mouse handler checks
+        /// the result before calling members on it.
         /// </summary>
         private ConstructionModeleVM GetViewModel()
         {
