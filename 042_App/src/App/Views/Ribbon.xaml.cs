@@ -26,7 +26,7 @@ internal sealed partial class RibbonHostControl : UserControl
         var shouldStop = false;
         foreach (Window window in Application.Current.Windows.OfType<Window>())
         {
-            // Hooked before the check, so the Closing raised by the previous window's Close stops
+            // Hooked before the check, so a Closing cancelled by the previous window stops
             // the loop at the next window.
             window.Closing += OnClosing;
             if(shouldStop)
@@ -38,7 +38,7 @@ internal sealed partial class RibbonHostControl : UserControl
 
         void OnClosing(object closingSender, CancelEventArgs args)
         {
-            shouldStop = true;
+            shouldStop = args.Cancel;
         }
     }
 }
