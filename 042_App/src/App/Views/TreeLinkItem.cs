@@ -49,7 +49,7 @@ namespace App.Views
         private static readonly string ConvertCommandName = MyCore.FW.Helper.ReflexionHelper<TreeLinkItem>.GetNomMembreSansAjout<ICommand>(_ => _.ConvertirCommand);
         public static readonly DependencyProperty ConvertCommandProperty = DependencyProperty.Register(ConvertCommandName, typeof(ICommand), typeof(TreeLinkItem), new UIPropertyMetadata(null));
         private static readonly string ShowMultiQueryName = MyCore.FW.Helper.ReflexionHelper<TreeLinkItem>.GetNomMembreSansAjout<bool>(_ => _.IsAfficherMultiRequete);
-        public static readonly DependencyProperty ShowMultiQueryProperty = DependencyProperty.Register(ShowMultiQueryName, typeof(bool), typeof(TreeLinkItem), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ShowMultiQueryProperty = DependencyProperty.Register(ShowMultiQueryName, typeof(bool), typeof(TreeLinkItem), new UIPropertyMetadata(false));
         private static readonly string JoinRuleName = MyCore.FW.Helper.ReflexionHelper<TreeLinkItem>.GetNomMembreSansAjout<MyKernel.RUI.VueModele.RegleBase>(_ => _.RegleJointure);
         public static readonly DependencyProperty JoinRuleProperty = DependencyProperty.Register(JoinRuleName, typeof(MyKernel.RUI.VueModele.RegleBase), typeof(TreeLinkItem), new UIPropertyMetadata(null));
         private static readonly string DifferentTypeInfoName = MyCore.FW.Helper.ReflexionHelper<TreeLinkItem>.GetNomMembreSansAjout<MyKernel.RUI.VueModele.RegleBase>(_ => _.InformationChampTypeDifferent);
