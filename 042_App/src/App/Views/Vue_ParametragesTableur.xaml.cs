@@ -54,7 +54,7 @@ namespace App.Views
             // the edit.
             if (Keyboard.Modifiers == ModifierKeys.Alt && Keyboard.IsKeyDown(Key.Enter))
             {
-                int @as = y.CaretIndex;
+                int @as = y.SelectionStart;
                 if (y.SelectionLength > 0)
                 {
                     y.Text = y.Text.Remove(y.SelectionStart, y.SelectionLength);
