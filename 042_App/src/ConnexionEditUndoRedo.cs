@@ -68,16 +68,13 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
         oConnexion.IsAliasChamp = this.moConnexionEditorVM.GetDataVM().IsAliasChamp;
         oConnexion.IsActualiserTablesAutomatiquement = this.moConnexionEditorVM.IsActualiserTablesAutomatiquement;
         oConnexion.DelaiApresFermeture = this.moConnexionEditorVM.DelaiApresFermeture;
+        oConnexion.CasseChampsTables = this.moConnexionEditorVM.GetDataVM().SelectedCasseChampsTables.Valeur;
 
         // si estamos agregando una conexión, guardamos la lista de bases de datos
         if (this.moConnexionEditorVM.Connexion != null)
         {
             // guardo las propiedades propias del tipo de conexión de la forma en las del objeto que se está modificando
             oConnexion.ConnexionType = this.moConnexionEditorVM.Connexion.Valeur;
-
-            // Casing is applied only together with the connection type, inside this branch, while
-            // undo always restores both.
-            oConnexion.CasseChampsTables = this.moConnexionEditorVM.GetDataVM().SelectedCasseChampsTables.Valeur;
 
             oConnexion.BaseDeDonnees.Clear();
             // Rebuilds the list from scratch in ordinal name order, so the stored order does not
@@ -340,7 +337,7 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
         if (this.moConnexionEditorVM.GetDataVM().SyntaxeSQL == null)
         {
             // só tenemos parámetros en la conexión, y ninguún parámetro en la forma, hubo cambios
-            return ((ConnexionBaseDeDonnee)this.moConnexionItemVM.ObjetBinded).SyntaxeSQL.Any();
+            bTrouveItemModifie = ((ConnexionBaseDeDonnee)this.moConnexionItemVM.ObjetBinded).SyntaxeSQL.Any();
         }
         else
         {
@@ -399,9 +396,8 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
 
             if (oItemVM.Parametres == null)
             {
-                // This returns straight away for the first database with no parameter list, so any
-                // later databases are never compared.
-                return oItemBase.Parametre.Any();
+                // A database with no parameter list counts as changed when parameters are stored.
+                bTrouveItemModifie = oItemBase.Parametre.Any();
             }
             else
             {
@@ -436,9 +432,8 @@ internal sealed partial class ConnexionEditUndoRedo : UndoRedoBase
 
             if (oItemVM.Variables == null)
             {
-                // Same early return: a database with no variable list decides the answer for the
-                // whole method.
-                return oItemBase.Variables.Any();
+                // A database with no variable list counts as changed when variables are stored.
+                bTrouveItemModifie = oItemBase.Variables.Any();
             }
             else
             {
