@@ -64,14 +64,14 @@ internal sealed class DeleteTablesAction : UndoRedoBase
 
         if (_TableSupprimer.Count > 0)
         {
-            // Only joins whose Table1 is removed and whose Table2 is kept are added here, appended
+            // Only joins with exactly one end removed and the other kept are added here, appended
             // to those passed in; joins with both ends removed are not collected.
             var lJointureVMTable1ParmiLesTablesSupprimees = pConstructionModeleVM.Jointures
-                .Where(jointure => _TableSupprimer.Contains(jointure.Table1));
+                .Where(jointure => _TableSupprimer.Contains(jointure.Table1) || _TableSupprimer.Contains(jointure.Table2));
 
             _ListeJointuresCommunesSupprimees.AddRange(
                 lJointureVMTable1ParmiLesTablesSupprimees.Where(jointure =>
-                    !_TableSupprimer.Contains(jointure.Table2)));
+                    !(_TableSupprimer.Contains(jointure.Table1) && _TableSupprimer.Contains(jointure.Table2))));
         }
 
         _ListeLiensVirtuelsSupprimes = pListeLiensVirtuelsSupprimes ?? new List<JointureVM>();
@@ -79,11 +79,11 @@ internal sealed class DeleteTablesAction : UndoRedoBase
         if (_TableSupprimer.Count > 0)
         {
             var lJointureVMTable1ParmiLesTablesSupprimees = pConstructionModeleVM.LiensVirtuels
-                .Where(jointure => _TableSupprimer.Contains(jointure.Table1));
+                .Where(jointure => _TableSupprimer.Contains(jointure.Table1) || _TableSupprimer.Contains(jointure.Table2));
 
             _ListeLiensVirtuelsSupprimes.AddRange(
                 lJointureVMTable1ParmiLesTablesSupprimees.Where(jointure =>
-                    !_TableSupprimer.Contains(jointure.Table2)));
+                    !(_TableSupprimer.Contains(jointure.Table1) && _TableSupprimer.Contains(jointure.Table2))));
         }
 
         // One sub-action removes the joins and the virtual links together, and only when there is
