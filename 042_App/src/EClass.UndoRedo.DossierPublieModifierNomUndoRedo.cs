@@ -34,12 +34,13 @@ internal sealed class DossierRenameUndo : UndoRedoBase
         _PersistanceMySystemClientLectureEcriture.EnregistrerModelManagement(((Projet)_ProjetDataDC.ObjetBinded).DossierPublies);
     }
     /// <summary>
-    /// Undo restores the name and sets the lock flag but does not save the folders.
+    /// Undo restores the name, sets the lock flag, then saves the published folders.
     /// </summary>
     protected override void InternalUnDo()
     {
         _DossierPubliedHierarchieVM.Nom = _NomOld;
         _ProjetDataDC.VerrouillageProjet.SetPublicationModificationEtVerrouillage(true);
+        _PersistanceMySystemClientLectureEcriture.EnregistrerModelManagement(((Projet)_ProjetDataDC.ObjetBinded).DossierPublies);
     }
     /// <summary>
     /// A rename to the same name, compared ordinally, is not recorded.
