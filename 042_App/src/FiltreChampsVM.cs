@@ -252,7 +252,7 @@ internal sealed partial class FiltreChampsVM : ProprieteFiltreBaseVM
     /// Destination fields are searched first, then table fields; the source code is ignored and the
     /// lookup is by field code only.
     /// </summary>
-    protected override ISelectable GetChamp(string codeChamp, string codeSource) => ChampsDestinations.EnumererArbre().GetByIdentifiant(codeChamp) ?? ChampsTables.EnumererArbre().GetByIdentifiant(codeChamp);
+    protected override ISelectable GetChamp(string codeChamp, string codeSource) => ChampsDestinations?.EnumererArbre().GetByIdentifiant(codeChamp) ?? ChampsTables?.EnumererArbre().GetByIdentifiant(codeChamp);
 
     /// <summary>
     /// Obtient le modèle des champs générique valeurs.
