@@ -46,7 +46,7 @@ internal sealed class FormulaValidationTextAction : UndoRedoBase
 
                 // For field "Sales" and table "T", the text is the localized command name followed
                 // by ("Sales";"T").
-                _TexteNew = nomFormule + "(\"" + _ChampVM.Nom + "\";\"" + table + "\")";
+                _TexteNew = nomFormule + "(\"" + champ + "\";\"" + table + "\")";
             }
 
             AddSousAction(new ChampDestinationTextAction(_ChampVM, _TexteOld, _TexteNew, string.Empty, _ConstructionModeleVM));
