@@ -177,7 +177,7 @@ internal sealed partial class ConnexionCDataVM : GalroVik.RUI.VueModele.VueModel
 
         _RegleAccessTokenURL = new RegleLambda(() =>
         {
-            if(IsAuthCode)
+            if(!IsOAuth2 || IsAuthCode)
             {
                 return RetourAvecErreur.RetourOk;
             }
