@@ -99,6 +99,7 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
 
             var listChampDestinations = new List<ChampBaseDestinationBaseVM>();
             var listUndoRedoReaffecter = new List<ChampDestinationFormuleUndo>();
+            var textesFormuleCourants = new Dictionary<ChampDestinationVM, string>();
             foreach (var champ2 in listChampsAChanger)
             {
                 // Only the first destination field that points at each changed field is queued for
@@ -113,11 +114,12 @@ internal sealed partial class ModelFieldsUpdateAction : UndoRedoBase
 
                 foreach (ChampDestinationVM champDestinationVM in listChampDestinationVM)
                 {
-                    var texteFormuleOrigine = champDestinationVM.ObjetBinded.TexteFormule.TexteOrigine;
+                    var texteFormuleOrigine = textesFormuleCourants.TryGetValue(champDestinationVM, out var texteCourant) ? texteCourant : champDestinationVM.ObjetBinded.TexteFormule.TexteOrigine;
                     var entete = MyKernel.BI.Helper.InterpreteurChampHelper.InterpreterChamp(champ2);
                     // The interpreted field header is removed from the formula text, ignoring
                     // case.
-                    var texteFormuleNouveau = MyCore.FW.Helper.StringHelper.Remplacer(champDestinationVM.ObjetBinded.TexteFormule.TexteOrigine, entete, string.Empty, StringComparison.OrdinalIgnoreCase);
+                    var texteFormuleNouveau = MyCore.FW.Helper.StringHelper.Remplacer(texteFormuleOrigine, entete, string.Empty, StringComparison.OrdinalIgnoreCase);
+                    textesFormuleCourants[champDestinationVM] = texteFormuleNouveau;
                     listUndoRedoReaffecter.Add(new ChampDestinationFormuleUndo(champDestinationVM, texteFormuleOrigine, texteFormuleNouveau, string.Empty, itemModeleVM.GetConstructionModele()));
                 }
             }
