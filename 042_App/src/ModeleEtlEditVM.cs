@@ -1735,12 +1735,18 @@ internal sealed partial class ModeleEtlEditVM : ProprieteVueModeleDCBase, ISelec
     /// </summary>
     private async void VoirRsd(bool pIsSansAffichage)
     {
-        PartageItemDC.IsChargementEnCours = true;
-        PartageItemDC.LibelleChargementEnCours = MyTranslation.FW.Traduction.rs_RecuperationEnCours;
+        if (PartageItemDC is not null)
+        {
+            PartageItemDC.IsChargementEnCours = true;
+            PartageItemDC.LibelleChargementEnCours = MyTranslation.FW.Traduction.rs_RecuperationEnCours;
+        }
         // Task.Run keeps the UI thread free during the network call; the loading flag is raised
         // before and lowered after.
         RetourAvecErreur<List<VoirRequeteVM>> OResult = await Task.Run(() => { return m_ModeleBinded.ExtraireRSD(m_ConfigServeur, IsLectureJetonSeulement: pIsSansAffichage); });
-        PartageItemDC.IsChargementEnCours = false;
+        if (PartageItemDC is not null)
+        {
+            PartageItemDC.IsChargementEnCours = false;
+        }
 
         if (!OResult.IsOperationReussie || !OResult.TryGetRetour(out List<VoirRequeteVM> AListVoirRequete))
         {
