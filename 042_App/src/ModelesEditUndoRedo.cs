@@ -245,7 +245,7 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
             // insertion mode is not CreationNouvelleTable. Otherwise the filter is reset, but only
             // when the insertion mode differs from the snapshot, so an unchanged mode keeps its
             // filter. First throws if no snapshot has the model's identifier.
-            if (this._modeleOrigine.NommableChargementETL.Valeur != EnumChargementETL.Interne && modele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.CSV && modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion != EnumModeInsertion.CreationNouvelleTable && this._modeleOrigine.FiltreModeInsertion != null)
+            if ((this._modeleOrigine.NommableChargementETL?.Valeur ?? modelevm.ChargementETL) != EnumChargementETL.Interne && modele.ConfigurationETL.DestinationETL.DestinationType == EnumDestinationType.CSV && modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion != EnumModeInsertion.CreationNouvelleTable && this._modeleOrigine.FiltreModeInsertion != null)
             {
                 modeinsertion.FiltreETL.Copy(this._modeleOrigine.FiltreModeInsertion, CopyArgs.Defaut);
             }
@@ -257,7 +257,7 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
             if (modele.ConfigurationETL.ModeInsertion.Valeur.ModeInsertion == EnumModeInsertion.SupprLigneInsert)
             {
                 ModeInsertionSupprLigneInsert modSupInsert = (ModeInsertionSupprLigneInsert)modeinsertion;
-                if (this._modeleOrigine.NommableChargementETL.Valeur != EnumChargementETL.Interne)
+                if ((this._modeleOrigine.NommableChargementETL?.Valeur ?? modelevm.ChargementETL) != EnumChargementETL.Interne)
                 {
                     // IsJourReinitETL is true when any day is checked, and the first checked day
                     // wins. With no day checked, the flag is cleared and the stored day is left as
@@ -338,6 +338,11 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
             if (modele.ConfigurationETL.IsFermerConnexion != modelebackup.ConfigurationETL.IsFermerConnexion)
             {
                 modele.ConfigurationETL.IsFermerConnexion = modelebackup.ConfigurationETL.IsFermerConnexion;
+            }
+
+            if (modele.ConfigurationETL.IsTolererdErreurETL != modelebackup.ConfigurationETL.IsTolererdErreurETL)
+            {
+                modele.ConfigurationETL.IsTolererdErreurETL = modelebackup.ConfigurationETL.IsTolererdErreurETL;
             }
 
             #region DW
@@ -474,8 +479,12 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
                 ModeleRest modelerest2 = (ModeleRest)modelebackup;
                 ConnectionStringHelper.SetParametres(modelerest1.ParametresConnexionsString, modelerest2.ParametresConnexionsString);
                 modelerest1.ComplementURL = modelerest2.ComplementURL;
-                // The backup's list object is assigned as is, not rebuilt.
-                modelerest1.ParametreSupplementaireConnecString = modelerest2.ParametreSupplementaireConnecString;
+                // The list is rebuilt from the backup's entries; the backup's list object is not shared.
+                modelerest1.ParametreSupplementaireConnecString.Clear();
+                foreach (var parametre in modelerest2.ParametreSupplementaireConnecString)
+                {
+                    modelerest1.ParametreSupplementaireConnecString.Add(parametre);
+                }
                 modelerest1.ListRsd = modelerest2.ListRsd;
                 modelerest1.IsRsdModeAuto = modelerest2.IsRsdModeAuto;
                 modelerest1.Format = modelerest2.Format;
