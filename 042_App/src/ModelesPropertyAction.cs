@@ -131,8 +131,8 @@ partial class ModelesPropertyAction : UndoRedoBase
 
     protected override void InternalPostUnDo()
     {
-        // Runs the same post-step as redo, so both directions refresh the views in the same way.
-        base.InternalPostDo();
+        // Both directions refresh the views in the same way.
+        base.InternalPostUnDo();
         this.projetDataDC.ConstructionModele?.Actualiser(true);
         this.RafraichirModeles();
     }
