@@ -47,8 +47,8 @@ internal sealed class ModifierTriChampAction : MyData.RUI.UndoRedo.ModifierPropr
         this._SelecteurTriDC = selecteurTriDC;
         this._TriPersonnaliseDC = triPersonnaliseDC;
         // The previous TriFixer is captured before any change so that undo can restore its custom
-        // values; the cast assumes the field's current sort is a TriFixer.
-        this._AncienTriFixer = (MyKernel.BI.BI.Classe.TriFixer)((MyKernel.RUI.VueModele.Interface.IVueModeleBase<MyKernel.BI.BI.Classe.Champ>)champ).ObjetBinded.TriPourBuilder;
+        // values; it stays null when the field's current sort is not a TriFixer.
+        this._AncienTriFixer = ((MyKernel.RUI.VueModele.Interface.IVueModeleBase<MyKernel.BI.BI.Classe.Champ>)champ).ObjetBinded.TriPourBuilder as MyKernel.BI.BI.Classe.TriFixer;
         // The sort chosen at creation decides which set of custom values SetPropriete writes back.
         this._TriSelectionne = this._SelecteurTriDC.SelecteurTypeTri.SelectedItem.Valeur;
         // Passing true runs the redo at once when the caller asks for it, so the field takes the
