@@ -117,9 +117,9 @@ internal sealed partial class MoveChampsAction : MyKernel.RUI.UndoRedo.UndoRedoB
             this._TableVM.GetModeleEtTableDW().RetirerChampBase(((MyKernel.RUI.VueModele.VueModeleBase<MyKernel.BI.BI.Classe.ChampBase>)champ).ObjetBinded);
         }
 
-        // The original positions are put back in reversed order. Fields that shared a parent are
-        // reinserted from the highest key down, so each saved index should still be valid.
-        foreach (var champ in this._Champs)
+        // The original positions are put back in ascending order of saved index, so each saved
+        // index is valid when its field is reinserted.
+        foreach (var champ in System.Linq.Enumerable.OrderBy(this._Champs, c => this._PositionsInitiales[c].Item2))
         {
             var tuple = this._PositionsInitiales[champ];
 
