@@ -108,8 +108,8 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
     }
 
     /// <summary>
-    /// Undo mirrors Do: delete, put back in the original folder, save again; unlike Do, it checks
-    /// only folder and connection subtrees and may save model management once per folder.
+    /// Undo mirrors Do: delete, put back in the original folder, save again; unlike Do, it may save
+    /// model management once per folder, connection or model.
     /// </summary>
     protected override void InternalUnDo()
     {
@@ -156,6 +156,11 @@ internal sealed partial class MoveItemsUndoRedo : UndoRedoBase
                     var projet = (Projet)_Projet.ObjetBinded;
                     _Persistance.EnregistrerModelManagement(projet.DossierPublies);
                 }
+            }
+            else if (itemProjetVM.ItemProjetType == EnumItemProjetType.Modele
+                     && DoitReconstruireModele((Modele)itemProjetVM.ObjetBinded))
+            {
+                _Persistance.EnregistrerModelManagement(((Projet)_Projet.ObjetBinded).DossierPublies);
             }
         }
 
