@@ -37,16 +37,19 @@ namespace MyData.RUI
 
         protected override void InternalDo()
         {
-            this._FiltreVM.ObjetBinded.Variable1.Clear();
-            this._FiltreVM.ObjetBinded.Variable1.AddRange(this._ListeVariable1New);
+            this._FiltreVM.ObjetBinded.Variable1?.Clear();
+            this._FiltreVM.ObjetBinded.Variable1?.AddRange(this._ListeVariable1New);
             this._FiltreVM.ObjetBinded.Variable2 = this._indexListeVariable2New;
         }
 
         protected override void InternalUnDo()
         {
 
-            this._FiltreVM.ObjetBinded.Variable1.Clear();
-            this._FiltreVM.ObjetBinded.Variable1.AddRange(this._ListeVariable1Default);
+            this._FiltreVM.ObjetBinded.Variable1?.Clear();
+            if (this._ListeVariable1Default != null)
+            {
+                this._FiltreVM.ObjetBinded.Variable1?.AddRange(this._ListeVariable1Default);
+            }
             this._FiltreVM.ObjetBinded.Variable2 = this._indexListeVariable2Default;
         }
 
@@ -58,7 +61,7 @@ namespace MyData.RUI
             }
 
             // Comparison is ordered: the same names in a different order count as a change.
-            if (this._ListeVariable1Default.Count != this._ListeVariable1New.Count)
+            if (this._ListeVariable1Default == null || this._ListeVariable1Default.Count != this._ListeVariable1New.Count)
             {
                 return true;
             }
