@@ -106,6 +106,12 @@ public sealed partial class FormData
         bool canceled = this.viewModel.ConfirmerEnregistrementModifications();
         if (canceled)
         {
+            // The closing process runs first and receives the same event args; when it cancels,
+            // nothing below is released and the window stays open.
+            this.viewModel.GetWorkerManager().LancerProcessusFermeture(e, this);
+        }
+        if (canceled && !e.Cancel)
+        {
             base.OnClosing(sender, e);
 
             // Locks are released only when a project is open; with none selected only the closing
@@ -131,12 +137,8 @@ public sealed partial class FormData
 
                 ((SourceProjetBase)this.viewModel.SelectedProjetData.GetSource())?.Deconnecter(true);
             }
-            
-            // The closing process receives the same event args, so it can still act on
-            // cancellation.
-            this.viewModel.GetWorkerManager().LancerProcessusFermeture(e, this);
         }
-        e.Cancel = !canceled;
+        e.Cancel |= !canceled;
     }
 
     private void OnFileDragOver(object sender, DragEventArgs e)
