@@ -495,7 +495,7 @@ namespace MyData.RUI.VueModele
         public void MettreAJourTexteFormuleAvecNomChamp()
         {
             OnPropertyChanged(TexteFormuleAvecNomChampProperty);
-            GetRegleMultiRequete().Verifier();
+            GetRegleMultiRequete()?.Verifier();
         }
 
         /// <summary>
