@@ -44,6 +44,11 @@ namespace MyData.RUI.VueModele
         private static readonly string NomProprieteTypeAvecAgregation = ReflexionHelper<ChampTableVM>.GetNomMembreAvecAjout(champ => champ.TypeAvecAgregation);
 
         /// <summary>
+        /// Nom de la propriété Geolocalisation.
+        /// </summary>
+        private static readonly string NomProprieteGeolocalisation = ReflexionHelper<ChampTableVM>.GetNomMembreAvecAjout(champ => champ.Geolocalisation);
+
+        /// <summary>
         /// Nom de la propriété Qualification.
         /// </summary>
         private static readonly string NomProprieteQualification = ReflexionHelper<ChampTableVM>.GetNomMembreAvecAjout(champ => champ.Qualification);
@@ -167,11 +172,14 @@ namespace MyData.RUI.VueModele
                 return this.ObjetBinded.ReferentielLocalisation;
             }
 
-            // Writes without any change notification, so Type and TypeAvecAgregation, which depend
-            // on this value, are not refreshed by this setter.
+            // Type and TypeAvecAgregation depend on this value, so they are refreshed by this
+            // setter too.
             set
             {
                 this.ObjetBinded.ReferentielLocalisation = value;
+                this.OnPropertyChanged(NomProprieteGeolocalisation);
+                this.OnPropertyChanged(NomProprieteType);
+                this.OnPropertyChanged(NomProprieteTypeAvecAgregation);
             }
         }
 
