@@ -623,9 +623,8 @@ namespace MyData.RUI.VueModele
 
         private void OuvrirPreference()
         {
-            // This reads SelectedProjetData.ConstructionModele, so opening the preferences needs a
-            // selected project.
-            var preference = new PreferenceSettingsViewModel(ManagerConfigurationDataVM.hud(), UndoRedoManager, SelectedProjetData.ConstructionModele);
+            // With no selected project, no model under construction is passed to the preferences.
+            var preference = new PreferenceSettingsViewModel(ManagerConfigurationDataVM.hud(), UndoRedoManager, SelectedProjetData?.ConstructionModele);
             WindowManager.ShowWindow(new SimpleWindow(preference), preference, true, true);
         }
 
