@@ -118,8 +118,8 @@ internal abstract class ExtensionGrpcClientBase
 
         // Par défaut les timouts sont infinis donc on les positionne
         var reply = await client.SetConnectionCDataBasicAuthAsync(request, deadline: DateTime.UtcNow.Add(_timeOut), cancellationToken: cancellationToken);
-        // The remote outcome is only logged here, with the project and extension ids. The remote
-        // error message is added when the operation is not successful.
+        // The remote outcome is logged with the project and extension ids, and the remote error
+        // message when the operation is not successful, which is then returned as an error.
         if (reply.IsOperationReussie)
         {
             _logger.LogInformation(LogMessage.SendInformationResultByEmail_IsOperationReussie, filter.IdProject, filter.IdExtension);
@@ -127,6 +127,7 @@ internal abstract class ExtensionGrpcClientBase
         else
         {
             _logger.LogWarning(LogMessage.SendInformationResultByEmail_IsNotOperationReussie, filter.IdProject, filter.IdExtension, reply.MessageErreur);
+            return new RetourAvecErreur(false, reply.MessageErreur, reply.DetailErreur);
         }
 
         return RetourAvecErreur.OperationReussie;

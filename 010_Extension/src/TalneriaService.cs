@@ -52,8 +52,8 @@ internal sealed class TalneriaService : ExtensionGrpcClientBase, IExtensionTalne
   }
 
   /// <summary>
-  /// The result is success whenever the call returns, even if the service reports failure; only the
-  /// log level shows the difference.
+  /// Returns success when the service accepts the address; a refusal from the service is logged as
+  /// a warning and returned as an error.
   /// </summary>
   public async Task<RetourAvecErreur> SetTalneriaUrlAsync(IExtensionFilter extensionFilter, TalneriaProprieteURL talneriaProprieteURL, CancellationToken cancellationToken)
   {
@@ -75,6 +75,7 @@ internal sealed class TalneriaService : ExtensionGrpcClientBase, IExtensionTalne
     else
     {
       logger.LogWarning("OperationReussie projectId:[{projectId}],extensionId:[{extensionId}],MessageErreur:[{MessageErreur}]", extensionFilter.IdProject, extensionFilter.IdExtension, setConnectionUrlResponse.MessageErreur);
+      return RetourAvecErreurHelper.CreateAvecErreur((TalneriaProprieteURL)null!, setConnectionUrlResponse.MessageErreur, null!).ToRetourAvecErreur();
     }
 
     return RetourAvecErreur.OperationReussie;
