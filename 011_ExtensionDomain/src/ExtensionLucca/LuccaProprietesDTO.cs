@@ -47,7 +47,7 @@ public sealed class LuccaProprietesDTO:IEquatable<LuccaProprietesDTO>
         RuntimeHelpers.EnsureSufficientExecutionStack();
 
         sb.Append($"{nameof(Domaine)} = {Domaine}");
-        sb.Append($", {nameof(AccessToken)} = {AccessToken}");
+        sb.Append($", {nameof(AccessToken)} = ***");
 
         return true;
     }
