@@ -18,7 +18,7 @@ namespace Extension.BE.Grpc.Client.Tests;
 
 public class TalneriaServiceTests
 {
-    /// <summary>Service en mémoire : une connexion par extension, l'URL du projet P1, une erreur ailleurs.</summary>
+    /// <summary>Service en mémoire : une connexion par extension, l'URL du projet P1, une erreur ailleurs ; toute écriture d'URL refusée.</summary>
     private sealed class ServiceEnMemoire : ExtensionManagerAPIService.ExtensionManagerAPIServiceBase
     {
         public override Task<GetConnectionsByIdExtensionResponse> GetConnectionsByIdExtension(ExtensionProjetProto request, ServerCallContext context)
@@ -28,9 +28,12 @@ public class TalneriaServiceTests
             => request.IdProjet == "P1" && request.IdConnection == "cnx-E1"
                 ? RetourAvecErreurExtensionManagerAPI.UrlResponseCreateSuccess("https://talneria.example/api")
                 : RetourAvecErreurExtensionManagerAPI.UrlResponseCreateError(RetourAvecErreurExtensionManagerAPI.CreateError("Connexion inconnue", request.IdConnection));
+
+        public override Task<RetourAvecErreurProto> SetConnectionUrl(SetConnectionUrlRequest request, ServerCallContext context)
+            => Task.FromResult(RetourAvecErreurExtensionManagerAPI.CreateError("Connexion inconnue", request.IdConnection));
     }
 
-    private static async Task<(WebApplication app, IExtensionTalneria talneria)> Demarrer()
+    private static async Task<(WebApplication app, T service)> Demarrer<T>() where T : notnull
     {
         var builder = WebApplication.CreateBuilder();
         builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, 0, l => l.Protocols = HttpProtocols.Http2));
@@ -42,13 +45,13 @@ public class TalneriaServiceTests
 
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?> { ["ChannelUrl"] = adresse }).Build();
         var services = new ServiceCollection().AddLogging().AddExtensionServerBeGrpc(configuration).BuildServiceProvider();
-        return (app, services.GetRequiredService<IExtensionTalneria>());
+        return (app, services.GetRequiredService<T>());
     }
 
     [Fact]
     public async Task L_URL_Talneria_est_lue_par_la_connexion_de_l_extension()
     {
-        var (app, talneria) = await Demarrer();
+        var (app, talneria) = await Demarrer<IExtensionTalneria>();
         await using var _ = app;
 
         var retour = await talneria.GetTalneriaUrlAsync(new ExtensionFilter("P1", "E1"), CancellationToken.None);
@@ -60,7 +63,7 @@ public class TalneriaServiceTests
     [Fact]
     public async Task Une_erreur_du_service_revient_avec_son_message_et_son_detail()
     {
-        var (app, talneria) = await Demarrer();
+        var (app, talneria) = await Demarrer<IExtensionTalneria>();
         await using var _ = app;
 
         var retour = await talneria.GetTalneriaUrlAsync(new ExtensionFilter("P2", "E9"), CancellationToken.None);
@@ -68,5 +71,17 @@ public class TalneriaServiceTests
         Assert.False(retour.IsOperationReussie);
         Assert.Equal("Connexion inconnue", retour.MessageErreur);
         Assert.Equal("cnx-E9", retour.DetailErreur);
+    }
+
+    [Fact]
+    public async Task Une_adresse_XRPFlex_refusee_par_le_service_revient_en_erreur()
+    {
+        var (app, xrpFlex) = await Demarrer<IExtensionXRPFlex>();
+        await using var _ = app;
+
+        var retour = await xrpFlex.SetXRPFlexUrlAsync(new ExtensionFilter("P2", "E9"), "https://xrpflex.example/api", CancellationToken.None);
+
+        Assert.False(retour.IsOperationReussie);
+        Assert.Equal("Connexion inconnue", retour.MessageErreur);
     }
 }

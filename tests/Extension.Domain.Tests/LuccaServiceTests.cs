@@ -73,6 +73,15 @@ public class LuccaServiceTests
     }
 
     [Fact]
+    public void Un_domaine_Lucca_est_accepte_par_la_fabrique()
+    {
+        var retour = Fabrique.ValiderEtCreer("exemple.ilucca.net", "jeton");
+
+        Assert.True(retour.IsOperationReussie, string.Join(", ", retour.Erreurs.Select(e => e.ToString())));
+        Assert.Equal("https://exemple.ilucca.net/", retour.Retour.Url.Url);
+    }
+
+    [Fact]
     public async Task La_fabrique_confie_l_extension_au_service_de_son_type()
     {
         var lucca = Extension(Fabrique.Creer("https://lucca.example.fr", "jeton"));
