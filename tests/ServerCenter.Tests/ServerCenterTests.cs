@@ -32,7 +32,7 @@ public sealed class ServerCenterTests : IClassFixture<ServerCenterTests.Serveur>
         ["sans-login"] = new { active = true, sub = "2" },
         ["sans-nom"] = new { active = true, sub = "3", login = "alice" },
         ["carol"] = new { active = true, sub = "5", login = "carol", user_license = "9" },
-        ["bob"] = new { active = true, sub = "4", login = "bob", name = "7", tenant_id = "t", client_id = "3" },
+        ["bob"] = new { active = true, sub = "4", login = "bob", name = "Bob Martin", tenant_id = "7", client_id = "3" },
         // A Center user of account 1 with a Viewer licence, in the licence claim that the identity server writes.
         ["dupont"] = new Dictionary<string, object>
         {
