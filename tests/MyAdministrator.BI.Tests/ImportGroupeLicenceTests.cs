@@ -114,6 +114,34 @@ namespace MyAdministrator.BI.Tests
         }
 
         [Fact]
+        public void MembreExistantQueLeServeurRefuseDeMettreAJourEstUneErreurDeLImport()
+        {
+            FournisseurIdentite((nom, _) => nom switch
+            {
+                "VerifierExistenceGroupes" => new RetourAvecListErreur(),
+                "GetInfosGroupesByNoms" => new RetourAvecErreurIdentityProvider<List<InfoGroupeIdentityProvider>>([GroupeVentes], true),
+                "GetInfosUtilisateursBySidGroupe" => new RetourAvecErreurIdentityProvider<List<InfoUtilisateurIdentityProvider>>([Ana], true),
+                _ => null
+            });
+            var (import, compte, _) = Import((nom, _) => nom switch
+            {
+                "AjouterGroupe" => RetourAvecErreurHelper.Create(7),
+                "ModifierLicenceGroupe" or "AjouterRetirerGroupeUtilisateur" => RetourAvecErreur.OperationReussie,
+                "ModifierUtilisateurAsync" => Task.FromResult(new RetourAvecErreur(false, "utilisateur refusé")),
+                _ => null
+            });
+            GalroVik.FW.Classe.Prompt.Initialiser(Faux<GalroVik.FW.Interface.IMessageBoxService>.Creer((_, _) => GalroVik.FW.MyEnum.EnumDialogResult.Ok).Service);
+            // Ana is already in the account under her former name.
+            compte.Utilisateurs.Add(new UtilisateurSysteme { Login = "ana", Sid = Ana.Sid, Nom = "Dupont", Prenom = "Ana", Email = Ana.Email, IsAD = true, IsActif = true });
+
+            Assert.True(import.VerifierEtTransformerLignes(LireCsv("Ventes;x;;;;;")).IsOperationReussie);
+            var retour = import.Importer();
+
+            Assert.Equal(EnumRetour.Erreurs, retour.Resultat);
+            Assert.Equal(0, retour.Retour.Item5[(EnumLicence.Manager, true)]);
+        }
+
+        [Fact]
         public void GroupeInconnuDuFournisseurArreteLImport()
         {
             var fournisseur = FournisseurIdentite((nom, _) => nom == "VerifierExistenceGroupes" ? new RetourAvecListErreur(new RetourAvecErreur(false, "Ventes inconnu")) : null);
