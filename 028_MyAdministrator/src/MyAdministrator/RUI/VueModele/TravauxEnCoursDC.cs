@@ -185,7 +185,7 @@ namespace MyAdministrator.RUI.VueModele
                         case EnumTypeTache.Diffusion: // On verifie si la diffusion associee existe.
 
                             // On recupere le noeud diffusion.
-                            DiffusionTask diffusionTask = GetDiffusion(tacheEnCours.ProgramId,
+                            DiffusionTask diffusionTask = GetDiffusion(tacheEnCours.IdItem,
                                                                        tacheEnCours.IdProgrammation);
 
                             // S'il est null on l'ajoute.
