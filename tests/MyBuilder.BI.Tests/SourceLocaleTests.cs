@@ -17,5 +17,17 @@ namespace MyBuilder.BI.Tests
             Assert.Same(texte.ModeleFichier, texte.ComplementModele.Modele);
             Assert.Equal(EnumTypeModele.WebService, web.ModeleFichier.GetTypeModele());
         }
+
+        [Fact]
+        public void SourceLocale_Copiee_AUnModeleDeSaStructureEtSonComplement()
+        {
+            var source = new SourceLocale(new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier), "Ventes");
+
+            var copie = (SourceLocale)source.CreerInstance();
+            copie.Copy(source, MyKernel.BI.BI.Interface.CopyArgs.Defaut);
+
+            Assert.Equal(EnumTypeModele.Texte, copie.ModeleFichier.GetTypeModele());
+            Assert.Same(copie.ModeleFichier, copie.ComplementModele.Modele);
+        }
     }
 }

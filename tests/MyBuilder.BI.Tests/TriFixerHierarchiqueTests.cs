@@ -30,5 +30,17 @@ namespace MyBuilder.BI.Tests
             Assert.Equal(2, relu.Enfants[0].Enfants[1].Profondeur);
             Assert.Same(relu.Enfants[0], relu.Enfants[0].Enfants[0].Parent);
         }
+
+        [Fact]
+        public void TriFixe_Copie_GardeUneValeurQuiContientUnTiretBas()
+        {
+            var tri = new TriFixerHierarchique(true);
+            tri.Enfants.Add(new NoeudFixer(tri, "Pas_de_Calais"));
+
+            var copie = (TriFixerHierarchique)tri.CreerInstance();
+            copie.Copy(tri, MyKernel.BI.BI.Interface.CopyArgs.Defaut);
+
+            Assert.Equal("Pas_de_Calais", Assert.Single(copie.Enfants).Nom);
+        }
     }
 }
