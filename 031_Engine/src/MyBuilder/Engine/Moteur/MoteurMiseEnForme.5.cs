@@ -32,6 +32,8 @@ namespace MyBuilder.Engine.Moteur
         private static void WriteFormattedCells(bool isCompact, T cellule, Execution.ReportMiseEnForme report, IReadOnlyList<Execution.ChampMiseEnForme> champs, TableauTableur tableau, int column, int columnCount, string label, int step, int startIndex, ICollection<CelluleTableur> distinctCells, Helper.FusionneurFormat fusionneur)
         {
             var state = new FormatState { StartIndex = startIndex, Champs = champs };
+            // The line totals the loops below walk: those not recalculated on the source.
+            var totauxLigne = cellule.ReadOnlyTotauxLigne?.Where(totalLigne => !totalLigne.IsBaseSurSource).ToList();
             // With indicators above, or in compact mode, total columns sit next to each other.
             // Otherwise they are spaced by step, so with step 3 the totals land at column,
             // column+3, column+6.
@@ -87,7 +89,7 @@ namespace MyBuilder.Engine.Moteur
                             if (cellule.ReadOnlyTotauxLigne != null)
                             {
                                 for (var totalIndex = 0;
-                                     totalIndex < cellule.ReadOnlyTotauxLigne.Count(totalLigne => !totalLigne.IsBaseSurSource); totalIndex++)
+                                     totalIndex < totauxLigne.Count; totalIndex++)
                                 {
                                     var totalLabel = string.Empty;
                                     // The total's own label is used only when the table is one row
@@ -95,7 +97,7 @@ namespace MyBuilder.Engine.Moteur
                                     // values and have an empty label.
                                     if (tableau.Hauteur == 1)
                                     {
-                                        totalLabel = cellule.ReadOnlyTotauxLigne[totalIndex].Libelle;
+                                        totalLabel = totauxLigne[totalIndex].Libelle;
                                     }
 
                                     var totalCell = new CelluleTableur(totalFormat, totalLabel, masque, totalDisposition, null)
@@ -106,7 +108,7 @@ namespace MyBuilder.Engine.Moteur
                                     {
                                         totalCell.AjouterValeursParentes(new object[]
                                         {
-                                            cellule.EnregistrementsAgregationTotalSsTotal[cellule.ReadOnlyTotauxLigne[totalIndex]][state.StartIndex]
+                                            cellule.EnregistrementsAgregationTotalSsTotal[totauxLigne[totalIndex]][state.StartIndex]
                                         });
                                     }
 
@@ -231,7 +233,7 @@ namespace MyBuilder.Engine.Moteur
                 else if (cellule.ReadOnlyTotauxLigne != null)
                 {
                     for (int totalIndex = 0;
-                        totalIndex < cellule.ReadOnlyTotauxLigne.Count(totalLigne => !totalLigne.IsBaseSurSource);
+                        totalIndex < totauxLigne.Count;
                         totalIndex++)
                     {
                         // Totals whose target cell falls outside the table are skipped one by one,
@@ -241,7 +243,7 @@ namespace MyBuilder.Engine.Moteur
                             continue;
                         }
                         var isTotalColumn = ExtensionsHelper.IsIn<EnumDisposition>(champDisposition, new[] { EnumDisposition.LigneTotal | EnumDisposition.ColonneTotale });
-                        value = MoteurMiseEnForme<T>.GetValeurAt(cellule, cellule.ReadOnlyTotauxLigne[totalIndex],
+                        value = MoteurMiseEnForme<T>.GetValeurAt(cellule, totauxLigne[totalIndex],
                             state.StartIndex + index);
                         var previous = index - 1;
                         // On Haut or Bas total rows, an empty or null value walks back to earlier
@@ -260,7 +262,7 @@ namespace MyBuilder.Engine.Moteur
                                 break;
                             }
 
-                            value = MoteurMiseEnForme<T>.GetValeurAt(cellule, cellule.ReadOnlyTotauxLigne[totalIndex],
+                            value = MoteurMiseEnForme<T>.GetValeurAt(cellule, totauxLigne[totalIndex],
                                 state.StartIndex + previous);
                             previous--;
                         }
@@ -276,7 +278,7 @@ namespace MyBuilder.Engine.Moteur
                         if (cellule.EnregistrementsAgregationTotalSsTotal != null)
                         {
                             IEnumerable<object> parentValues =
-                                cellule.EnregistrementsAgregationTotalSsTotal[cellule.ReadOnlyTotauxLigne[totalIndex]]
+                                cellule.EnregistrementsAgregationTotalSsTotal[totauxLigne[totalIndex]]
                                     .Skip(state.StartIndex)
                                     .Take(index + 1)
                                     .Where(valeur => valeur.IsIn(EnumDisposition.LigneTotal));
