@@ -1,5 +1,6 @@
 using MyCore.FW.Classe;
 using MyException.FW.Classe;
+using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.Interface;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -32,6 +33,21 @@ namespace VelmeRex.BI.Tests
             Assert.Equal(("K1", "Chiffre d'affaires"), (kpiRelu.Id, kpiRelu.ValeurPrincipale.Nom));
             Assert.Equal("T1", Assert.IsType<CenterReportTableauCroiseDTO>(onglet.Blocs[1].Report).Id);
             Assert.Equal("C1", Assert.IsType<CenterReportConditionDTO>(Assert.Single(relu.Conditions)).Id);
+        }
+
+        [Fact]
+        public void TableauDeBordCopieAvecLeRapportDeSonBloc()
+        {
+            var kpi = new CenterReportKPIDTO { Id = "K1" };
+            var dashboard = new DashboardDTO { Name = "Ventes", Id = "D1" };
+            dashboard.Tabs.Add(new OngletDTO { Name = "Synthèse", Blocs = { new BlockDTO { Row = 2, Report = kpi } } });
+
+            DashboardDTO copie = dashboard.Cloner();
+
+            BlockDTO bloc = Assert.Single(Assert.Single(copie.Tabs).Blocs);
+            Assert.Equal(2, bloc.Row);
+            Assert.Equal("K1", Assert.IsType<CenterReportKPIDTO>(bloc.Report).Id);
+            Assert.NotSame(kpi, bloc.Report);
         }
 
         [Fact]

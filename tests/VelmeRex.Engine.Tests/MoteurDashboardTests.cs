@@ -104,8 +104,8 @@ namespace VelmeRex.Engine.Tests
         /// <summary>A report field on a model field, as the designer adds it.</summary>
         private static ChampReport ChampSur(ReportCenter report, Champ champ, EnumFonction fonction) => report.CreerChampReport(champ, fonction);
 
-        /// <summary>A dashboard whose one tab holds a cross table: the sales summed by region.</summary>
-        private Dashboard TableauCroise(out ReportCenter croise)
+        /// <summary>A dashboard whose one tab holds a cross table: the sales summed by region (or the regions alone).</summary>
+        private Dashboard TableauCroise(out ReportCenter croise, bool avecIndicateur = true)
         {
             var (modele, region, montant) = Source();
             var palettes = new PalettesManager();
@@ -117,7 +117,8 @@ namespace VelmeRex.Engine.Tests
             croise.ChampLignes.Add(ChampSur(croise, region, EnumFonction.Ligne));
             ChampReport indicateur = ChampSur(croise, montant, EnumFonction.Indicateur);
             indicateur.Agregation = EnumAgregation.Somme;
-            croise.ChampIndicateurs.Add(indicateur);
+            if (avecIndicateur)
+                croise.ChampIndicateurs.Add(indicateur);
             var onglet = new Onglet(null, dashboard);
             onglet.Blocs.Add(new Bloc(manager) { Report = croise });
             dashboard.Onglets.Add(onglet);
@@ -156,6 +157,19 @@ namespace VelmeRex.Engine.Tests
             var donnees = retour.Retour.Item1.ResultChart[^1];
             int r = donnees.Champs.FindIndex(c => c.Type == EnumChamp.Texte), m = donnees.Champs.FindIndex(c => c.Type == EnumChamp.Decimal);
             Assert.Equal(new[] { ("Nord", 135m), ("Sud", 40m) }, donnees.Enregistrements.Where(e => e[r] is string).Select(e => ((string)e[r], Convert.ToDecimal(e[m]))).OrderBy(x => x.Item1));
+        }
+
+        [Fact]
+        public void UnTableauCroiseSansIndicateurDonneSesRegions()
+        {
+            var dashboard = TableauCroise(out ReportCenter croise, avecIndicateur: false);
+
+            var retour = Moteur(dashboard, Licence(EnumErreurLicenceLocatives.Ok)).GetValeurTableauCroise(croise.Identifiant, false);
+
+            Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
+            var donnees = retour.Retour.Item1.ResultChart[^1];
+            int r = donnees.Champs.FindIndex(c => c.Type == EnumChamp.Texte);
+            Assert.Equal(new[] { "Nord", "Sud" }, donnees.Enregistrements.Select(e => e[r]).OfType<string>().OrderBy(x => x));
         }
 
         [Fact]
