@@ -578,8 +578,8 @@ namespace MyBuilder.RUI.VueModele
 
         private void gis_SupprimerReportCommand(ReportVM e)
         {
-            // Only the YESTOALL answer deletes; any other answer cancels.
-            if (Prompt.ShowQuestion(string.Format(Traduction.rs_VVSupprimerReport, e.Nom)) == EnumDialogResult.YESTOALL)
+            // Only the Yes answer deletes; any other answer cancels.
+            if (Prompt.ShowQuestion(string.Format(Traduction.rs_VVSupprimerReport, e.Nom)) == EnumDialogResult.Yes)
             {
                 ReportRemovalUndoRedo action = new ReportRemovalUndoRedo(this, e);
                 _BuilderBase.UndoRedoManager.AjouterEtDo(action);
@@ -607,7 +607,7 @@ namespace MyBuilder.RUI.VueModele
                 ReportVM reportVM = SousReports.GetByIdentifiant(item.Identifiant);
                 if (reportVM != null && SousReports.Count > 1)
                 {
-                    if (Prompt.ShowQuestion(string.Format(Traduction.rs_VVSupprimerReport, reportVM.Nom)) == EnumDialogResult.YESTOALL)
+                    if (Prompt.ShowQuestion(string.Format(Traduction.rs_VVSupprimerReport, reportVM.Nom)) == EnumDialogResult.Yes)
                     {
                         ReportRemovalUndoRedo action = new ReportRemovalUndoRedo(this, reportVM);
                         _BuilderBase.UndoRedoManager.AjouterEtDo(action);
@@ -812,7 +812,7 @@ namespace MyBuilder.RUI.VueModele
                     message = Traduction.rs_SuppressionLiaisonAvecChampsIdentiques + Lexique.Lexique_MultiReport_0015_mais + message;
                 }
 
-                if (Prompt.ShowQuestion(message) == EnumDialogResult.YESTOALL)
+                if (Prompt.ShowQuestion(message) == EnumDialogResult.Yes)
                 {
                     RemoveLinkUndo travail = new RemoveLinkUndo(ReportFinalVM, Liaisons, liaison);
                     _BuilderBase.UndoRedoManager.AjouterEtDo(travail);
@@ -1043,7 +1043,7 @@ namespace MyBuilder.RUI.VueModele
             multiReport.TypeReport = report.TypeReport;
 
 
-            if (isDemanderCreerReport && Prompt.ShowQuestion(Traduction.rs_VoulezVousCreerUnAutreReport) == EnumDialogResult.YESTOALL)
+            if (isDemanderCreerReport && Prompt.ShowQuestion(Traduction.rs_VoulezVousCreerUnAutreReport) == EnumDialogResult.Yes)
             {
                 string nomProportion = NomHelper.NouveauNom(multiReport.SousReportList, Traduction.rs_SousReport.ToUpper() + "1", true);
                 string nom;
