@@ -181,6 +181,10 @@ internal sealed partial class ReportFilterVM
     /// </summary>
     private List<string> LireValeursChamp()
     {
+        if (!Valeur.ChampInvites.Any())
+        {
+            return new List<string>();
+        }
         IsLoading = true;
         try
         {
