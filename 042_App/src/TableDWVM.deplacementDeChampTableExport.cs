@@ -133,10 +133,10 @@ internal partial class DeplacerChamps : UndoRedoBase
 			_ConstructionModele.GetModeleEtTableDW().RetirerChampBase(champ.ObjetBinded);
 		}
 
-		foreach (var champ in _ChampsDestination)
+		foreach (var champ in _ChampsDestination.OrderBy(c => _ChampsInitialPosition[c].Item2))
 		{
-			// Initial indexes were taken before the move; undo inserts in the same reversed order
-			// as the initial sort.
+			// Initial indexes were taken before the move; undo inserts in ascending order of those
+			// indexes, so each one is valid when its field goes back.
 			var actionDestinationChampInfo = _ChampsInitialPosition[champ];
 			if (actionDestinationChampInfo.Item1 == null)
 			{
