@@ -507,7 +507,7 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
 
     protected override void InternalPostUnDo()
     {
-        base.InternalPostDo();
+        base.InternalPostUnDo();
         this._projet.ConstructionModele?.Actualiser(true);
         this.NotifierModifications();
     }
