@@ -81,21 +81,26 @@ namespace MyAdministrator.RUI.Vue.Forms
             bool canClose = this.m_DataContext.VerifierEnregistrement();
             if (canClose is true)
             {
+                // The closing process runs first and receives the same event args; when it cancels,
+                // nothing below is released and the window stays open.
+                this.m_DataContext.WorkerManager.LancerProcessusFermeture(e, this);
+            }
+            if (canClose is true && !e.Cancel)
+            {
                 base.OnClosing(sender, e);
 
                 // Teardown order: licence event unsubscription, running jobs, provider
-                // disconnection, closing process, then licence disposal.
+                // disconnection, then licence disposal.
                 this.m_DataContext.SelectedProjet?.GestionProgrammation.UnsubscribeEventLicenceIsValid();
                 this.m_DataContext.AdministrationServeur?.TravauxEnCoursDC?.Close();
                 this.m_DataContext.ManagerConfigurationDataFriendsVM.SelectedProvider?.ObjetBinded.Deconnecter(true);
-                this.m_DataContext.WorkerManager.LancerProcessusFermeture(e, this);
                 this.m_DataContext.Licences?.Dispose();
             }
 
-            e.Cancel = !canClose;
+            e.Cancel |= !canClose;
 
             // The server connection is dropped last, after the cancel flag has been settled.
-            if (canClose is true)
+            if (!e.Cancel)
             {
                 this.m_DataContext.AdministrationServeur?.Disconnect();
             }

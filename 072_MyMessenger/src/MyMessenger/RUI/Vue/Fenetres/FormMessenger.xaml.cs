@@ -65,16 +65,19 @@ public sealed partial class FormMessenger
         bool test = _dc.VerifierNonPerteDonnee();
         if (test)
         {
-            base.OnClosing(sender, e);
-            // Order kept: save the project, disconnect the provider, then start the shutdown
-            // process.
-            _dc?.SelectedProjet?.EnregistrerObjet();
-            _dc?.ManagerConfigurationVM.SelectedProvider?.ObjetBinded.Deconnecter();
+            // The shutdown process runs first and receives the same event args; when it cancels,
+            // nothing is saved or disconnected and the window stays open.
             _dc?.RuiConfig.LancerProcessusFermeture(e, this);
         }
-        // Assigned last, so this result overrides whatever the base handler or shutdown process
-        // left in e.Cancel.
-        e.Cancel = !test;
+        if (test && !e.Cancel)
+        {
+            base.OnClosing(sender, e);
+            // Order kept: save the project, then disconnect the provider.
+            _dc?.SelectedProjet?.EnregistrerObjet();
+            _dc?.ManagerConfigurationVM.SelectedProvider?.ObjetBinded.Deconnecter();
+        }
+        // Assigned last, keeping a cancel that the shutdown process asked for.
+        e.Cancel |= !test;
     }
 
     private void CanExecute(object sender, CanExecuteRoutedEventArgs e)

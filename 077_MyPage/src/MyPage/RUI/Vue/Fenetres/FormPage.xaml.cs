@@ -97,6 +97,12 @@ public sealed partial class FormPage
       bool valideSuppresionSupprimer = _pageDC.CanclelCloseProject(canCancelAutorised: true);
       if (valideSuppresionSupprimer)
       {
+         // The closing process runs first and receives the same event args; when it cancels,
+         // nothing below runs and the window stays open.
+         _pageDC?.GetModuleMoteurLiaisonPbiEmbedded().LancerProcessusFermeture(e, this);
+      }
+      if (valideSuppresionSupprimer && !e.Cancel)
+      {
          base.OnClosing(sender, e);
 
          if (_pageDC != null)
@@ -104,7 +110,6 @@ public sealed partial class FormPage
             _pageDC.SelectedProjet?.TransferertReportExecuter();
 
             _pageDC.ManagerConfigurationVM.SelectedProvider?.ObjetBinded.PersistanceProjet.Deconnecter(true);
-            _pageDC.GetModuleMoteurLiaisonPbiEmbedded().LancerProcessusFermeture(e, this);
          }
 
          // The web view is disposed only when the close goes ahead, so a cancelled close leaves it
@@ -112,8 +117,8 @@ public sealed partial class FormPage
          webView.Dispose();
       }
 
-      // Cancel is set on both paths: false when closing is confirmed, true otherwise.
-      e.Cancel = !valideSuppresionSupprimer;
+      // Cancel is set when closing is not confirmed, and kept when the closing process asked for it.
+      e.Cancel |= !valideSuppresionSupprimer;
    }
 
    private void ExitApplication_CanExecute(object sender, CanExecuteRoutedEventArgs e)
