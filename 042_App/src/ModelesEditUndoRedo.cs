@@ -481,10 +481,7 @@ internal sealed partial class ModelesEditUndoRedo : UndoRedoBase
                 modelerest1.ComplementURL = modelerest2.ComplementURL;
                 // The list is rebuilt from the backup's entries; the backup's list object is not shared.
                 modelerest1.ParametreSupplementaireConnecString.Clear();
-                foreach (var parametre in modelerest2.ParametreSupplementaireConnecString)
-                {
-                    modelerest1.ParametreSupplementaireConnecString.Add(parametre);
-                }
+                modelerest1.ParametreSupplementaireConnecString.AddRange(modelerest2.ParametreSupplementaireConnecString);
                 modelerest1.ListRsd = modelerest2.ListRsd;
                 modelerest1.IsRsdModeAuto = modelerest2.IsRsdModeAuto;
                 modelerest1.Format = modelerest2.Format;
