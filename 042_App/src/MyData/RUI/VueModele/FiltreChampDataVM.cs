@@ -165,7 +165,7 @@ namespace MyData.RUI.VueModele
             }
             if (!string.IsNullOrEmpty(idChampDest2))
             {
-                AutoSelectionnerChamp(idChampDest2);
+                AutoSelectionnerChamp2(idChampDest2);
             }
         }
 
@@ -260,6 +260,30 @@ namespace MyData.RUI.VueModele
             else
             {
                 selectedVM = (MyObservableChampBaseCollectionHelper.EnumererArbre(this.ChampsTables1)).GetByIdentifiant(idChamp);
+            }
+            if (selectedVM != null)
+            {
+                selectedVM.IsSelected = true;
+            }
+        }
+
+        /// <summary>
+        /// Same as AutoSelectionnerChamp, but searches the second-operand lists.
+        /// </summary>
+        private void AutoSelectionnerChamp2(string idChamp)
+        {
+            SelectedChampBaseVM selectedVM;
+            if (ConfigItemVM.IsChampsDest && ConfigItemVM.IsChampsTables)
+            {
+                selectedVM = MyObservableChampBaseCollectionHelper.EnumererArbre(this.ChampsDestinations2).GetByIdentifiant(idChamp) ?? MyObservableChampBaseCollectionHelper.EnumererArbre(this.ChampsTables2).GetByIdentifiant(idChamp);
+            }
+            else if (ConfigItemVM.IsChampsDest)
+            {
+                selectedVM = (MyObservableChampBaseCollectionHelper.EnumererArbre(this.ChampsDestinations2)).GetByIdentifiant(idChamp);
+            }
+            else
+            {
+                selectedVM = (MyObservableChampBaseCollectionHelper.EnumererArbre(this.ChampsTables2)).GetByIdentifiant(idChamp);
             }
             if (selectedVM != null)
             {
