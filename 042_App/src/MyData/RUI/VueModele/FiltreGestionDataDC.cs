@@ -354,10 +354,10 @@ namespace MyData.RUI.VueModele
         }
         protected override bool ModifierFiltre_CanExecute()
         {
-            if (!base.ModifierFiltre_CanExecute())
+            if (!base.ModifierFiltre_CanExecute() || this._Owner.IsVerrouilled)
                 return false;
-            // Editing is checked against the sharing rights of the model rather than the lock, so
-            // it also considers the model's shares.
+            // Editing is also checked against the sharing rights of the model, so it also
+            // considers the model's shares.
             return DroitChecker.IsAllowedToModelePartageModifie(this._Owner.GetItemProjetDataDC(), (IEnumerable<IPartageVM>)ProjetDataDC.GetPartagesVM(this._Owner));
         }
         protected override bool DescendreFiltre_CanExecute()
