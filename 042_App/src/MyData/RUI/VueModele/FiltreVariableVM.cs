@@ -55,13 +55,13 @@ namespace MyData.RUI.VueModele
                     val.IsSelected = filtre.Variable1.Contains(val.Nom);
                 }
             }
-            // Variable2 is a single string, and an item is selected when its name appears anywhere
-            // in it (ordinal match). Because "ab" contains "a", both "a" and "ab" match.
+            // Variable2 is a single string, and an item is selected only when its name equals it
+            // (ordinal match), so "a" does not match a stored "ab".
             if (!string.IsNullOrEmpty(filtre.Variable2))
             {
                 foreach (ValeurTexteVM val in VariablesListe2)
                 {
-                    val.IsSelected = filtre.Variable2.Contains(val.Nom, StringComparison.Ordinal);
+                    val.IsSelected = string.Equals(filtre.Variable2, val.Nom, StringComparison.Ordinal);
                 }
             }
 
