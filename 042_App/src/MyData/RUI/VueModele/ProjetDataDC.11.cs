@@ -378,13 +378,16 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
     }
 
     /// <summary>
-    /// Applies a remote rename. No project or id check is made; the call always renames this
-    /// project.
+    /// Applies a remote rename. Only an id equal to this project's own id renames this project;
+    /// any other id is ignored.
     /// </summary>
     public void CallBack_RenommerItem(string idItem, string nom)
     {
         try
         {
+            if (ObjetBinded.Identifiant != idItem)
+                return;
+
             MyAppDispatcherHelper.BeginInvoquer(() =>
             {
                 ObjetBinded.Nom = nom;
