@@ -147,13 +147,14 @@ public sealed partial class ProjetDataDC :
         var connexion = modele.ObjetBinded.GetConnexionBaseDeDonneeParent();
         if (connexion != null)
         {
-            // A failed connection load deselects the item but does not stop the method: the
-            // workspace copy below still runs.
+            // A failed connection load deselects the item and stops the method: the
+            // workspace copy below does not run.
             var retourConnexion = GetPersistanceClient().ChargerConnexion(connexion, true, false);
             if (!retourConnexion.IsOperationReussie)
             {
                 Prompt.ShowRetourAvecErreur(retourConnexion, string.Empty);
                 GetSelecteurItems().Deselectionner(true);
+                return;
             }
             else
             {
