@@ -31,8 +31,8 @@ namespace MyData.RUI.VueModele
         {
             // Uniqueness is checked among the siblings: the parent's list when the item has a
             // parent other than this project, else the root list. Siblings are compared by their
-            // pending rename value, not their current name.
-            if (System.Linq.Enumerable.Any((IEnumerable<IItemProjetVM<ItemProjetBase>>)(element.Parent != null && (object)element.Parent != this ? element.Parent.Liste : Liste), r => r != element && r.NomEnCoursRenommage == value.Trim()))
+            // current name.
+            if (System.Linq.Enumerable.Any((IEnumerable<IItemProjetVM<ItemProjetBase>>)(element.Parent != null && (object)element.Parent != this ? element.Parent.Liste : Liste), r => r != element && r.Nom == value.Trim()))
             {
                 // Each failed check clears the pending name before warning, so the item leaves
                 // rename mode and the old name stays.
