@@ -122,14 +122,11 @@ namespace MyData.RUI.VueModele
         private void CmdCorrespondance()
         {
             // The correspondence tables are locked for other users while the window is open. The
-            // lock is only released when the window returns true; on any other result it stays
-            // set.
+            // lock is released when the window closes, whatever its result.
             VerrouillageProjet.SetTablesCorrespondanceVerrouillageForOther(true);
             TableCorrespondenceListVM tableCorrespondance = new TableCorrespondenceListVM(DataDC);
-            if (WindowManager.ShowWindow(new TableMappingWindow(tableCorrespondance), tableCorrespondance, true))
-            {
-                VerrouillageProjet.SetTablesCorrespondanceVerrouillageForOther(false);
-            }
+            WindowManager.ShowWindow(new TableMappingWindow(tableCorrespondance), tableCorrespondance, true);
+            VerrouillageProjet.SetTablesCorrespondanceVerrouillageForOther(false);
         }
 
         private bool IsCmdVoirDonneesModeleExecuter()
@@ -164,7 +161,7 @@ namespace MyData.RUI.VueModele
         {
             // Only models with a datawarehouse destination have a table name. For others the name
             // is empty and nothing opens.
-            string nomTable = ((ItemModeleDataVM)this.SelectedItemProjet).ObjetBinded.IsDestinationDW ? ((ItemModeleDataVM)this.SelectedItemProjet).ObjetBinded.ConfigurationETL.GetNomTableSQL() : string.Empty;
+            string nomTable = this.SelectedItemProjet is ItemModeleDataVM itemModele && itemModele.ObjetBinded.IsDestinationDW ? itemModele.ObjetBinded.ConfigurationETL.GetNomTableSQL() : string.Empty;
             if (!string.IsNullOrEmpty(nomTable))
             {
                 // The requester type is passed through as a fixed literal string.
