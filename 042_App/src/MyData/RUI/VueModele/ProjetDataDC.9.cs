@@ -154,6 +154,9 @@ namespace MyData.RUI.VueModele
                 }
 
 
+                // A folder cannot be dropped onto itself.
+                if (objetADropper.Any(item => item == receiver)) return DragDropEffects.None;
+
                 // Walks up from the receiver's parent to the project so a folder cannot be dropped
                 // into its own descendant. This relies on every parent chain ending at this
                 // object; otherwise the walk would reach null.
