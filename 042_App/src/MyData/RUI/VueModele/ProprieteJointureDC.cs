@@ -622,6 +622,11 @@ namespace MyData.RUI.VueModele
       /// </summary>
       private void ChampTable2_SelectionChanged(object sender , SelectionEventArgs e)
       {
+         if (mManualChampFormuleTextModification)
+         {
+            return;
+         }
+
          var lSelectedChamp = GetChamp22() ;
 
          if ( lSelectedChamp != null )
@@ -863,6 +868,7 @@ namespace MyData.RUI.VueModele
             SelectedChampVM lSelectedChampVM = MyObservableChampBaseCollectionHelper.EnumererArbre ( ChampsTable2 ).OfType<SelectedChampVM>().FirstOrDefault ( selectedChampVm => selectedChampVm.ObjetBinded == lChamp ) ;
             if (!object.Equals((object) lSelectedChampVM, this.mSelecteurChampTable2.SelectedItem))
             {
+               mManualChampFormuleTextModification = true;
 
                if ( lSelectedChampVM != null )
                {
@@ -875,6 +881,7 @@ namespace MyData.RUI.VueModele
                   ( lSelectedChampVM.Parent as SelectedBaseVM<ChampBase> ).IsOuvert = true ;
                }
                SetAlias2(table.Alias);
+               mManualChampFormuleTextModification = false;
             }
 
          }
