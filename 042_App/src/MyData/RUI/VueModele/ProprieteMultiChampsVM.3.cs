@@ -112,11 +112,16 @@ namespace MyData.RUI.VueModele
             ItemListeSelectableVM<EnumTypeComposeChampVM> itemListeSelectableVM = args.Element as ItemListeSelectableVM<EnumTypeComposeChampVM>;
             if (!isLoading)
             {
-                // The change is built for every selected destination field at once and goes
-                // straight to the undo manager, so one undo restores the previous type of all of
-                // them.
-                UndoRedoBase undoRedoBase = BuildTypeChangeUndo(GetChampsDestination(), new EnumTypeComposeChampVM?(itemListeSelectableVM.Item), true, true, null);
-                undoRedoManager.AjouterEtDo(undoRedoBase);
+                // The change is built for every selected destination field at once and is recorded
+                // only when allowed, so one undo restores the previous type of all of them.
+                List<ChampDestinationVM> champs = GetChampsDestination();
+                List<EnumTypeComposeChampVM> typesActuels = champs.Select(n => n.Type).Distinct().ToList();
+                EnumTypeComposeChampVM? typeActuel = typesActuels.Count == 1 ? new EnumTypeComposeChampVM?(typesActuels.First()) : null;
+                UndoRedoBase undoRedoBase = CreateTypeChangeUndo(champs, new EnumTypeComposeChampVM?(itemListeSelectableVM.Item), typeActuel, true, true, null);
+                if (undoRedoBase != null)
+                {
+                    undoRedoManager.AjouterEtDo(undoRedoBase);
+                }
             }
             RaiseChampDisplayProperties() ;
 
