@@ -31,12 +31,11 @@ namespace MyData.RUI.VueModele.Regles
             // Keys are compared with the default ordinal comparer, so "Id" and "id" count as
             // different keys. Only keys that occur more than once are kept, and each is reported a
             // single time.
-            var clesEnDouble = this._getListe().GroupBy(nomSql => nomSql).Where(nomSql => nomSql.Count() > 1).ToList();
+            var clesEnDouble = this._getListe().GroupBy(nomSql => nomSql).Where(nomSql => nomSql.Count() > 1).Select(nomSql => nomSql.Key).ToList();
             if (clesEnDouble.Any())
             {
                 this.IsRespected = false;
-                // This joins the groups, not the raw keys, so the text depends on how Concatener
-                // formats a grouping. An empty list always passes.
+                // This joins the duplicated key values themselves. An empty list always passes.
                 this.Description = Traduction.rs_ClefsEnDouble + Environment.NewLine + clesEnDouble.Concatener(", ");
             }
             else
