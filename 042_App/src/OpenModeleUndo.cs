@@ -65,11 +65,10 @@ using MyTranslation.FW;
       {
          _Selecteur.Deselectionner(true);
 
-         // This is reached without a null check, so undo needs a non-null previous model unless
-         // both models are the same.
-         if (_ModelePrecedent.IsModeleDatawarehouse)
+         // The previous model may be null when no model was open before.
+         if (_ModelePrecedent != null && _ModelePrecedent.IsModeleDatawarehouse)
             _Projet.IsOngletDatawareHouseSelected = true;
-         else
+         else if (_ModelePrecedent != null)
             _Projet.IsOngletSourcesSelected = true;
 
          if (_ModeleOuvert == _ModelePrecedent)
@@ -80,7 +79,8 @@ using MyTranslation.FW;
 
          _ModeleOuvert.IsSelected    = false;
          _Projet.ModeleOuvert        = _ModelePrecedent;
-         _ModelePrecedent.IsSelected = true;
+         if (_ModelePrecedent != null)
+            _ModelePrecedent.IsSelected = true;
       }
 
       protected override bool InternalIsUtile()
