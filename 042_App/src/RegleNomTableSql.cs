@@ -17,19 +17,11 @@ internal sealed class RegleNomTableSql : RegleBase
 
 	private readonly Projet _Projet;
 
-	private readonly string _NomTableSqlActuel;
-
-	private readonly string _NomTableSql;
-
 	internal RegleNomTableSql(Modele modele, ConnexionBaseDeDonnee connexion, Projet projet, string nomTableSqlActuel)
 	{
 		_Modele = modele;
 		_Connexion = connexion;
 		_Projet = projet;
-		_NomTableSqlActuel = nomTableSqlActuel;
-		// Captured once at construction; the uniqueness check compares this snapshot, while the
-		// emptiness and length checks read the current name.
-		_NomTableSql = _Modele.IsDestinationDW ? _Modele.ConfigurationETL.GetNomTableSQL() : string.Empty;
 	}
 
 	protected override void InternalVerifier()
@@ -56,10 +48,12 @@ internal sealed class RegleNomTableSql : RegleBase
 			if (IsRespected)
 			{
 				List<string> nomsUtilises = _Projet.GetNomTableSQLUtilised();
-				// The model's own current name is removed so that keeping it unchanged does not
-				// count as a duplicate; Remove drops only one occurrence.
-				nomsUtilises.Remove(_NomTableSqlActuel);
-				if (nomsUtilises.Contains(_NomTableSql))
+				// The model's own current name is removed so that it does not count as a duplicate
+				// of itself; Remove drops only one occurrence. The name is read at each check, so an
+				// edit made after the rule was built is checked.
+				string nomTableSql = _Modele.ConfigurationETL.GetNomTableSQL();
+				nomsUtilises.Remove(nomTableSql);
+				if (nomsUtilises.Contains(nomTableSql))
 				{
 					IsRespected = false;
 					Description = Traduction.rs_LeNomSQLTableEstDejaUtilise;
