@@ -43,11 +43,11 @@ internal sealed class ToggleModeleEtlAction : UndoRedoBase
 	}
 	
 	/// <summary>
-	/// Undo restores only the removal-list entry; the identifier added to the load list is left in
-	/// place.
+	/// Undo takes the identifier added to the load list back off and restores the removal-list entry.
 	/// </summary>
 	protected override void InternalUnDo()
 	{
+		_progEtl.ModelesACharger.Remove(_itemModeleData.ObjetBinded.Identifiant);
 		if (_oldIsChecked.HasValue && !_oldIsChecked.Value)
 			_progEtl.ModelesAEnlever.Insert(_index, _itemModeleData.ObjetBinded.Identifiant);
 	}
