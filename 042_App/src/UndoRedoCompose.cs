@@ -156,7 +156,7 @@ class AddTableAction : UndoRedoBase
         // Every field already in the model, used so new identifiers do not collide with existing
         // ones.
         var allChamps = constructionModeleVM.GetTableVMs()
-            .SelectMany(tableVM => tableVM.ObjetBinded.Champs)
+            .SelectMany(tableVM => ChampHelper.EnumererArbreChamp(tableVM.ObjetBinded.Champs))
             .Concat(ChampHelper.EnumererArbreChamp(constructionModeleVM.ObjetBinded.ChampDestinations))
             .ToList();
 
