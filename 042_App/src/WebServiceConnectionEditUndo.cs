@@ -70,10 +70,12 @@ using MyTranslation.FW;
          _URLRetourInitial					= web.URLRetour;
          _TypeAuthentificationInitial		= web.TypeAuthentification;
          _MethodeOAuthInitial				= web.MethodeOAuth;
-         // These two keep the live MyURL references, so undo restores whatever URL and parameters
-         // those objects hold at that time.
-         _URLAuthentificationInitial		= web.URLAuthentification;
-         _URLTokenInitial					= web.URLToken;
+         // These two get fresh MyURL copies as well, so later edits to the live objects do not
+         // reach the undo state.
+         _URLAuthentificationInitial		= new MyURL() { URL = web.URLAuthentification.URL, MethodeHttp = web.URLAuthentification.MethodeHttp, Parametres = new System.Collections.Generic.List<ParametreWebService>() };
+         Cloneur.CopyList(_URLAuthentificationInitial.Parametres, web.URLAuthentification.Parametres);
+         _URLTokenInitial					= new MyURL() { URL = web.URLToken.URL, MethodeHttp = web.URLToken.MethodeHttp, Parametres = new System.Collections.Generic.List<ParametreWebService>() };
+         Cloneur.CopyList(_URLTokenInitial.Parametres, web.URLToken.Parametres);
 
          _NomClientInitial					= web.IdTokenOAuth;
 
@@ -153,8 +155,7 @@ using MyTranslation.FW;
 			_ConnexionPersonnalisee.ObjetBinded.TimeOut		= _TimeOutInitial;
 
 			ConnexionWebService web							= (ConnexionWebService)_ConnexionPersonnalisee.ObjetBinded;
-			// For the base address, the copied snapshot is used; the other two use the captured
-			// references.
+			// Each address is restored from the copied snapshot taken at construction.
 			this.CopyMyURL(web.BaseURLDonnees,				_BaseURLInitial.URL,					_BaseURLInitial.Parametres);
 			this.CopyMyURL(web.URLAuthentification,			_URLAuthentificationInitial.URL,		_URLAuthentificationInitial.Parametres);
 			this.CopyMyURL(web.URLToken,					_URLTokenInitial.URL,					_URLTokenInitial.Parametres);
