@@ -487,9 +487,9 @@ public abstract partial class ConnecteurBase : ConnecteurSimpleBase, IConnecteur
         adapter.FillSchema(dt, SchemaType.Source);
         foreach (InformationIndex index in indexes)
         {
-            // InformationIndex is compared through VersNomColonne against each primary-key
+            // InformationIndex is compared by column name against each primary-key
             // DataColumn; indexes matching none of them are kept.
-            if (dt.PrimaryKey.All(column => !column.Equals(index.VersNomColonne())))
+            if (dt.PrimaryKey.All(column => !column.ColumnName.Equals(index.VersNomColonne(), StringComparison.OrdinalIgnoreCase)))
             {
                 listeIndexSansClePrimaire.Add(index);
             }
@@ -518,7 +518,7 @@ public abstract partial class ConnecteurBase : ConnecteurSimpleBase, IConnecteur
         if (dt.PrimaryKey.Length == 0) return new RetourAvecErreur<string>(null, true, string.Empty, string.Empty, false, null);
         foreach (InformationIndex index in indexes)
         {
-            if (dt.PrimaryKey.Any(column => column.Equals(index.VersNomColonne())))
+            if (dt.PrimaryKey.Any(column => column.ColumnName.Equals(index.VersNomColonne(), StringComparison.OrdinalIgnoreCase)))
             {
                 // The first index found that covers any primary-key column is returned, so with a
                 // composite key the order of GetIndex decides.
