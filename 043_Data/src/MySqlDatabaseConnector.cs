@@ -72,7 +72,7 @@ internal sealed class MySqlDatabaseConnector : ConnecteurDWBase
 		return string.IsNullOrEmpty(database) || string.Equals(table, database, StringComparison.OrdinalIgnoreCase);
 	}
 
-	protected override bool IsTableSysteme(DataTable schemaTable, DataRow row) => _TablesSysteme.Any(table => ((string)row[schemaTable.Columns["TABLE_NAME"]!]).Contains(table, StringComparison.OrdinalIgnoreCase));
+	protected override bool IsTableSysteme(DataTable schemaTable, DataRow row) => _TablesSysteme.Any(table => string.Equals((string)row[schemaTable.Columns["TABLE_SCHEMA"]!], table, StringComparison.OrdinalIgnoreCase));
 
 	protected override DataTable GetSchemaIndexes(DbConnection connection, string collectionName, string database)
 	{
@@ -101,7 +101,7 @@ internal sealed class MySqlDatabaseConnector : ConnecteurDWBase
 			row["INDEX_CATALOG"] = null;
 			row["INDEX_SCHEMA"] = null;
 			row["INDEX_NAME"] = reader.GetValue(reader.GetOrdinal("INDEX_NAME"));
-			row["TABLE_NAME"] = database;
+			row["TABLE_NAME"] = reader.GetValue(reader.GetOrdinal("TABLE_NAME"));
 			row["INDEX_TYPE"] = reader.GetValue(reader.GetOrdinal("INDEX_TYPE"));
 			row["INDEX_ORDINAL_POSITION"] = reader.GetValue(reader.GetOrdinal("SEQ_IN_INDEX"));
 			row["COLUMN_NAME"] = reader.GetValue(reader.GetOrdinal("COLUMN_NAME"));
