@@ -56,7 +56,7 @@ internal class OdbcDatabaseConnector : ConnecteurDWBase
     protected override bool IsTableSysteme(DataTable schemaTable, DataRow row)
     {
         if (_TypeConnexion.IsIn(EnumConnexion.ODBCMySQL))
-            return new List<string> { "information_schema", "mysql", "performance_schema", "sys" }.Any(table => ((string)row[schemaTable.Columns["TABLE_NAME"]!]).Contains(table, StringComparison.OrdinalIgnoreCase));
+            return new List<string> { "information_schema", "mysql", "performance_schema", "sys" }.Any(table => string.Equals((string)row[schemaTable.Columns["TABLE_SCHEMA"]!], table, StringComparison.OrdinalIgnoreCase));
         return base.IsTableSysteme(schemaTable, row);
     }
 
