@@ -76,7 +76,7 @@ internal sealed partial class RestConnector : ConnecteurBase
             DirectoryHelper.CreerDossier( PathHelper.Combiner( Path.GetTempPath(), StringTable.ct(2077020052) ) );
         }
 
-        dossierTemporaire = PathHelper.Combiner( Path.GetTempPath(), StringTable.ct(2077020052), name.IsStringNullOrEmpty() ? StringTable.ct(2077020133) : name );
+        dossierTemporaire = PathHelper.Combiner( Path.GetTempPath(), StringTable.ct(2077020052), name.IsStringNullOrEmpty() ? StringTable.ct(2077020133) + StringTable.ct(2077020034) + Guid.NewGuid() : name );
         if (DirectoryHelper.IsDossierExiste( dossierTemporaire ))
         {
             DirectoryHelper.SupprimerDossier( dossierTemporaire, true );
