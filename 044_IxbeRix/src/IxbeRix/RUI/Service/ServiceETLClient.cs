@@ -15,8 +15,9 @@ using MyIdentity.BI.MyEditeur.MyEnum;
 namespace IxbeRix.RUI.Service
 {
     /// <summary>
-    /// Wraps the engine built by FabriqueETLSimple. Forwarding methods need an engine. Fermer and
-    /// ClearEtlService set it to null, and only Desabonner and SupprimerSession tolerate that.
+    /// Wraps the engine built by FabriqueETLSimple, none without a configuration. Forwarding
+    /// methods need an engine. Fermer and ClearEtlService set it to null; the constructor, Fermer
+    /// (so Dispose), Desabonner and SupprimerSession tolerate that.
     /// </summary>
     public sealed class ServiceETLClient : IDisposable, IETLSimple
     {
@@ -37,7 +38,7 @@ namespace IxbeRix.RUI.Service
             {
                 _fabriquer(callback, configuration);
             }
-            this.moteur.Initialiser(jeton);
+            this.moteur?.Initialiser(jeton);
         }
 
         #region Méthodes internes
@@ -206,7 +207,7 @@ namespace IxbeRix.RUI.Service
             // The session is removed first, while the engine is still referenced. The engine is
             // dropped only after its own Fermer has returned.
             SupprimerSession();
-            RetourAvecErreur retour = moteur.Fermer();
+            RetourAvecErreur retour = moteur?.Fermer() ?? RetourAvecErreur.OperationReussie;
             moteur = null;
             return retour;
         }
