@@ -266,7 +266,8 @@ namespace IxbeRix.RUI.VueModele
                 }
 
                 // With "stay connected" the stored encrypted password is reused and sign-in
-                // happens at once through a fresh service instance, skipping the Connexion step.
+                // happens at once through a fresh service instance, skipping the Connexion step;
+                // as there, the dialog closes only when Valider succeeds.
                 if (this.SelectedServeur!.Valeur.ConfigurationServeur.IsResterConnected)
                 {
                     this.PasswordCrypted = this.SelectedServeur!.Valeur.ConfigurationServeur.PasswordCrypted;
@@ -280,6 +281,8 @@ namespace IxbeRix.RUI.VueModele
                     using(serviceAuth2)
                     {
                         var r = await this.Valider(serviceAuth2, false, false, false);
+                        if (r.IsOperationReussie)
+                            WindowManager.CloseWindow(this, false, true);
                     }
                 }
                 else
