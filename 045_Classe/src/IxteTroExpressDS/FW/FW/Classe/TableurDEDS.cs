@@ -1257,9 +1257,9 @@ namespace IxteTroExpressDS.FW.FW.Classe
                         // the two values.
                         conditionAddExpression = EGALFAUX_SEPARATOR + GETVALEUR_PARA_DEB +
                                                  adresseCelluleReportFocus +
-                                                 INFERIEUR_SEPARATOR + valeurCondition +
+                                                 SUPERIEUREGALE_SEPARATOR + valeurCondition +
                                                  "," + adresseCelluleReportFocus +
-                                                 SUPERIEUR_SEPARATOR + valeurCondition2 + FIN_PARA;
+                                                 INFERIEUREGALE_SEPARATOR + valeurCondition2 + FIN_PARA;
                         break;
                     case EnumAlerteAvanced.Different:
                         conditionAddExpression = EQUAL_SEPARATOR + adresseCelluleReportFocus + DIFFERENT_SEPARATOR +
@@ -1381,7 +1381,7 @@ namespace IxteTroExpressDS.FW.FW.Classe
                         break;
                     case EnumAlerteAvanced.Different:
                         conditionalFormatting = cellRange.Worksheet.ConditionalFormattings
-                            .AddExpressionConditionalFormatting(cellRange, ConditionalFormattingExpressionCondition.EqualTo,
+                            .AddExpressionConditionalFormatting(cellRange, ConditionalFormattingExpressionCondition.InequalTo,
                                 valeurCondition);
                         break;
                     case EnumAlerteAvanced.Dates0CetteSemaine:
@@ -1407,8 +1407,8 @@ namespace IxteTroExpressDS.FW.FW.Classe
                         break;
                     case EnumAlerteAvanced.TextComprenant:
                         conditionalFormatting = cellRange.Worksheet.ConditionalFormattings
-                            .AddExpressionConditionalFormatting(cellRange,
-                                ConditionalFormattingExpressionCondition.InequalTo, valeurCondition);
+                            .AddTextConditionalFormatting(cellRange,
+                                ConditionalFormattingTextCondition.Contains, valeurCondition);
                         break;
                     case EnumAlerteAvanced.TextCommencantPar:
                         conditionalFormatting = cellRange.Worksheet.ConditionalFormattings
@@ -2337,6 +2337,9 @@ namespace IxteTroExpressDS.FW.FW.Classe
             List<Tuple<IMyRange, string>> lstRetour = new List<Tuple<IMyRange, string>>();
             foreach (Worksheet worksheet in listeFeuilleAllVisible.Distinct())
             {
+                if (!string.IsNullOrEmpty(nomfeuille) &&
+                    !string.Equals(worksheet.Name, nomfeuille.Trim('\''), StringComparison.OrdinalIgnoreCase))
+                    continue;
                 // Charts with alternative text come before comments within each sheet. Charts
                 // without alternative text are ignored.
                 foreach (Chart chartToImport in worksheet.Charts)
