@@ -122,9 +122,11 @@ namespace MyEmail.FW.Classe
                     // untrusted chain or expiry makes Connect throw, which ends in the generic
                     // Exception handler.
                     smtpClient.ServerCertificateValidationCallback = (s, c, h, e) => e == SslPolicyErrors.None;
-                    // When IsSmtps() is true the connection starts in plain text and is upgraded
-                    // with STARTTLS; otherwise it stays unencrypted throughout.
-                    SecureSocketOptions sslOptions = serveurSMTP.IsSmtps() ? SecureSocketOptions.StartTls : SecureSocketOptions.None;
+                    // When IsSmtps() is true, port 465 uses TLS from the start and any other port
+                    // (the default 587) starts in plain text and is upgraded with STARTTLS;
+                    // otherwise it stays unencrypted throughout.
+                    SecureSocketOptions sslOptions = !serveurSMTP.IsSmtps() ? SecureSocketOptions.None
+                        : serveurSMTP.AuthentificationParametres.ServeurURI.Port == 465 ? SecureSocketOptions.SslOnConnect : SecureSocketOptions.StartTls;
                     smtpClient.Connect(serveurSMTP.AuthentificationParametres.ServeurURI.Host, serveurSMTP.AuthentificationParametres.ServeurURI.Port, sslOptions);
                     // Authentication must follow Connect and come before Send; a failed result is
                     // returned as is, and leaving the using block disposes the client.
