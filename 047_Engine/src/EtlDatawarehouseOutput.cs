@@ -94,9 +94,8 @@ internal sealed partial class EtlDatawarehouseOutput : SortieETLDatawarehouseBas
 
         if (_enregistrementsASupprimer.Count == _nbEnregistrementsPourModeBulkCopy)
         {
-            // The result of the delete flush is discarded here, unlike the update and insert
-            // flushes, whose results are returned.
-            SupprimerEnregistrements();
+            // The result of the delete flush is returned, like the update and insert flushes.
+            return SupprimerEnregistrements();
         }
 
         return RetourAvecErreur.OperationReussie;
