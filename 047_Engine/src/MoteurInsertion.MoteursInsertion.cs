@@ -45,6 +45,7 @@ internal sealed partial class DatabaseIterators
                 {
                     int tableIndex = 0;
                     int errorCount = 0;
+                    int databaseCount = 0;
                     if (Connection != null && Connection.IsConnexionDatabase)
                     {
                         // tableIndex counts databases that reached DeleteAndInsertAsync, and a
@@ -52,6 +53,7 @@ internal sealed partial class DatabaseIterators
                         // database is treated as cumulative.
                         foreach (IReadOnlyBaseDeDonnee currentDatabase in il((ConnexionBaseDeDonnee)Connection))
                         {
+                            databaseCount++;
                             im(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null));
                             // Databases of this type skip the connection check; their failures are
                             // counted after the insert attempt instead.
@@ -102,7 +104,7 @@ internal sealed partial class DatabaseIterators
                         }
                         // Every database failed (for example 3 errors out of 3), so the whole run
                         // is asked to stop. One success among them lets the run go on.
-                        if (errorCount > 0 && errorCount == tableIndex)
+                        if (errorCount > 0 && errorCount == databaseCount)
                         {
                             stopRequested = true;
                             return null;
