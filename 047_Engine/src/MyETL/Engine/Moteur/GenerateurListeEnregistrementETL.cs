@@ -114,7 +114,7 @@ public static partial class GenerateurListeEnregistrementETL
     {
       // Keeps the positions of foreign-key fields in destination order; an empty list yields
       // records with zero columns.
-      List<int> listeIndexForeignKey = listeChampDest.EnumererAvecIndex().Where(x => x.Index.IsChampForeignKey()).Select(x => x.Index).ToList();
+      List<int> listeIndexForeignKey = listeChampDest.EnumererAvecIndex().Where(x => listeChampDest[x.Index].IsChampForeignKey()).Select(x => x.Index).ToList();
       listeEnregistrementConso = FiltrerListeEnregistrementIndex(listeEnregistrementConso, listeIndexForeignKey);
     }
 
@@ -171,11 +171,16 @@ public static partial class GenerateurListeEnregistrementETL
       var connexionBaseDeDonnee = modele.GetConnexionBaseDeDonneeParent();
       EnumTypeExecution typeExecution = EnumTypeExecution.None;
       TimeSpan timeout = modele.GetTimeOut();
-      // The query result is used without checking success, unlike the failure path taken by the
-      // database source branch.
+      // A failed query generation is returned as is, like the failure path taken by the database
+      // source branch.
+      RetourAvecErreur<string> resultRequeteDW = GenerateurSQL.GetRequeteSQL(modele, preparation.TableDWpourConso);
+      if (!resultRequeteDW.IsOperationReussie)
+      {
+        return new RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>>(resultRequeteDW);
+      }
       return MyKernel.Engine.Moteur.GenerateurListeEnregistrementKernel.GenererListeEnregistrementUneRequete(
         preparation,
-        GenerateurSQL.GetRequeteSQL(modele, preparation.TableDWpourConso).Retour,
+        resultRequeteDW.Retour,
         connexionBaseDeDonnee,
         baseDeDonnee,
         preparation.ChampUtilises,
