@@ -515,9 +515,13 @@ namespace MyETL.Engine.Moteur
             v3 = v6;
             foreach (MetaChamp meta in v3.Retour)
             {
-                // First() throws when a column has no matching source field, for example when one
-                // of the drops above failed.
-                IChampSQL x = _Champs.First(y => y.NomSQL == meta.Nom);
+                // A column with no matching source field, for example when one of the drops above
+                // failed, is skipped.
+                IChampSQL x = _Champs.FirstOrDefault(y => y.NomSQL == meta.Nom);
+                if (x == null)
+                {
+                    continue;
+                }
                 if (!baseDeDonnee.IsTypeCompatible(x.TypeAvecAgregation, meta.Type) || x.Taille != meta.Taille || x.IsClePrimaire != meta.IsPrimaryKey)
                 {
                     string req = _MoteurSQL.Generer_ALTER_TABLE_Type(nomTable, x);
