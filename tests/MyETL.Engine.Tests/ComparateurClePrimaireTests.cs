@@ -39,7 +39,7 @@ public class ComparateurClePrimaireTests
 
         Assert.Equal(-1, comparateur.Compare(avecNull, avecValeur));
         Assert.Equal(1, comparateur.Compare(avecValeur, avecNull));
-        // Deux clés nulles ne sont jamais égales : la gauche passe devant.
-        Assert.Equal(-1, comparateur.Compare(avecNull, avecNull));
+        // Deux clés nulles sont égales : le champ suivant de la clé décide.
+        Assert.Equal(0, comparateur.Compare(avecNull, avecNull));
     }
 }

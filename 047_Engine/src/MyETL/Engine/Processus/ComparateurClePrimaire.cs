@@ -22,10 +22,15 @@ namespace MyETL.Engine.Processus
 		{
 			foreach (var index in _IndexClePrimaireOrigine)
 			{
-				// A null on the left sorts first even when both values are null, so two null keys
-				// never compare as equal and the result is not symmetric.
+				// A null sorts first; two null values compare as equal and move on to the next key
+				// field.
 				if (x[index.Index] == null)
 				{
+					if (y[index.Index] == null)
+					{
+						continue;
+					}
+
 					return -1;
 				}
 
