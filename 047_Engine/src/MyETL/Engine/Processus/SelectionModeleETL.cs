@@ -25,10 +25,10 @@ public static class SelectionModeleETL
             arbreItemProjet.Add(GetArborescenceItemProjets(itemProjet, recursiviteProjets));
         }
 
-        // on enumère tous les éléments qui ne sont pas présents dans listeItemProjetADecocher
+        // on enumère tous les éléments présents dans listeItemProjetADecocher
         var arbreItemProjetACocher =
             ArbreModeleHelper.EnumererDistinctArbreModele(arbreItemProjet)
-                .Where(p => !listeItemProjetADecocher.Contains(p.ModeleETL))
+                .Where(p => listeItemProjetADecocher.Contains(p.ModeleETL))
                 .ToHashSet();
 
         // on coche les éléments de l'arbre des items projets
@@ -39,10 +39,21 @@ public static class SelectionModeleETL
     public static void CocherArbreModele(HashSet<ArbreModele> arbresModeles, HashSet<ArbreModele> arbresModelesANePasCocher,
         IProjet<IModeleETL> projet, bool isForcerModeleSource)
     {
+        CocherArbreModele(arbresModeles, arbresModelesANePasCocher, projet, isForcerModeleSource,
+            new HashSet<ArbreModele>());
+    }
+
+    private static void CocherArbreModele(HashSet<ArbreModele> arbresModeles, HashSet<ArbreModele> arbresModelesANePasCocher,
+        IProjet<IModeleETL> projet, bool isForcerModeleSource, HashSet<ArbreModele> arbresVisites)
+    {
         // Skipped nodes are neither ticked nor descended into, so their children are only reached
         // if they appear elsewhere.
         foreach (var arbreItemProjet in arbresModeles.Except(arbresModelesANePasCocher))
         {
+            if (!arbresVisites.Add(arbreItemProjet))
+            {
+                continue;
+            }
             // si aucune coche n'est spécifiée, on ne fait rien
             if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.AvecETL)
             {
@@ -64,12 +75,12 @@ public static class SelectionModeleETL
             }
 
             // Recursion goes on to the children even when this node was not ticked.
-            CocherArbreModele(arbreItemProjet, arbresModelesANePasCocher, projet, isForcerModeleSource);
+            CocherArbreModele(arbreItemProjet, arbresModelesANePasCocher, projet, isForcerModeleSource, arbresVisites);
         }
     }
 
     private static void CocherArbreModele(ArbreModele arbreItemProjet, HashSet<ArbreModele> arbresModelesANePasCocher,
-        IProjet<IModeleETL> projet, bool isForcerModeleSource)
+        IProjet<IModeleETL> projet, bool isForcerModeleSource, HashSet<ArbreModele> arbresVisites)
     {
         // Children are visited only when forced or when the model asks to include its sources;
         // Jamais children are dropped here.
@@ -79,7 +90,7 @@ public static class SelectionModeleETL
                 arbreItemProjet.ModelesEnfant
                     .Where(p => p.ModeleETL.ChargementETL != EnumChargementETL.SansETL).ToHashSet(),
                 arbresModelesANePasCocher,
-                projet, isForcerModeleSource);
+                projet, isForcerModeleSource, arbresVisites);
         }
     }
 
