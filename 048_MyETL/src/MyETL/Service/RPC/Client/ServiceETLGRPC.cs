@@ -157,13 +157,14 @@ public sealed class ServiceETLGRPC:IETLSimple
 		{
 			// Cancellation is the expected way this stream ends (Desabonner, SupprimerSession or
 			// the finalizer cancel the token), so it is returned as an error result instead of
-			// being logged; any other RPC failure is rethrown to the caller unlogged.
+			// being logged; any other RPC failure is logged and returned as an error result.
 			if (ex.StatusCode == StatusCode.Cancelled)
 			{
 				return new RetourAvecErreur(ex, true);
 			}
 			
-			throw;
+			Journal.EcrireException(ex);
+			return new RetourAvecErreur(ex, true);
 		}
 		catch (Exception ex)
 		{
