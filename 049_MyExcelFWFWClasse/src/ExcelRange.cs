@@ -248,7 +248,10 @@ internal sealed partial class ExcelRange : IMyRange
         {
             // alldata limits the read to the part that overlaps the used range, so whole rows or
             // columns do not pull in millions of empty cells.
-            var intersect = _rg.Worksheet.Application.Intersect(_rg, _rg.Worksheet.UsedRange)!;
+            var intersect = _rg.Worksheet.Application.Intersect(_rg, _rg.Worksheet.UsedRange);
+
+            if (intersect == null)
+                return new object[0, 0];
 
             return new ExcelRange(intersect).GetValeurs(fusion, false, step);
         }
@@ -398,11 +401,10 @@ internal sealed partial class ExcelRange : IMyRange
 
             haveOne = true;
 
-            foreach (FormatCondition fc in targets)
+            foreach (object item in targets)
             {
-                // Only condition types with bit 1 set, the cell-value conditions, are evaluated;
-                // all others are skipped.
-                if ((fc.Type & 1) != 1)
+                // Only cell-value conditions are evaluated; all others are skipped.
+                if (item is not FormatCondition fc || fc.Type != (int)XlFormatConditionType.xlCellValue)
                     continue;
 
                 var don = false;
