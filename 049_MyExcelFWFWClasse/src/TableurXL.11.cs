@@ -35,15 +35,18 @@ namespace MyExcel.FW.FW.Classe
 			if (!retourApercu.IsOperationReussie)
 				return retourApercu.ToRetourAvecErreur();
 
+			var aSupprimer = new List<dynamic>();
 			foreach (dynamic item in customDocumentProperties)
 			{
 				// Deletes both the index properties and every key they listed, so chunk keys from
 				// an earlier, longer save are not left behind.
 				if (item.Name.StartsWith(HkCst.KEY_PARAMETRETABLEUR) || retourApercu.Retour.Any(c => item.Name == c))
 				{
-					item.Delete();
+					aSupprimer.Add(item);
 				}
 			}
+			foreach (dynamic item in aSupprimer)
+				item.Delete();
 			#endregion /SUPPRESSION
 
 			#region ENREGISTRER
