@@ -83,10 +83,9 @@ namespace MyExcel.FW.FW.Classe
                 {
                     continue;
                 }
-                // The source data is read from the pivot table at the given range, not from the
-                // intersecting pivotTable, so every intersecting table yields the same source
-                // range.
-                PivotTable pivotTable2 = sourceRange.PivotTable;
+                // The source data is read from the intersecting pivotTable, so each intersecting
+                // table yields its own source range.
+                PivotTable pivotTable2 = pivotTable;
                 if (pivotTable2 == null)
                 {
                     continue;
