@@ -560,6 +560,7 @@ public sealed partial class TableurXL : TableurBase
         catch (Exception e)
         {
             ConsoleHelper.WriteLine("MyTableur.FW.FW.Classe - Erreur pendant l'affectation du classeur : " + ExceptionHelper.GetMessage(e, true));
+            throw;
         }
 
         ConsoleHelper.WriteLine("MyTableur.FW.FW.Classe - Fin de enregistrersous");
@@ -627,8 +628,8 @@ public sealed partial class TableurXL : TableurBase
         {
             if (inclureFeuilleCached || sheet.Visible == XlSheetVisibility.xlSheetVisible)
             {
-                // A sheet is treated as non-empty whenever UsedRange returns an object.
-                if (inclureFeuillesVides || sheet.UsedRange is not null)
+                // A sheet is treated as non-empty when UsedRange spans several cells or its single cell holds a value.
+                if (inclureFeuillesVides || sheet.UsedRange.Cells.Count > 1 || sheet.UsedRange.Value2 is not null)
                 {
                     r.Add(sheet.Name);
                 }
