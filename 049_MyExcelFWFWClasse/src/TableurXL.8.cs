@@ -157,7 +157,7 @@ namespace MyExcel.FW.FW.Classe
             Worksheet sheet = (Worksheet)sheets[range.NomFeuille];
             Shapes shapes = sheet.Shapes;
             if (IsExcel2013OuSuperieur())
-                return (Shape)((dynamic)shapes).AddChart(-1, type);
+                return (Shape)((dynamic)shapes).AddChart2(-1, type);
             ConsoleHelper.WriteLine(@"Attention ! Nous ne sommes plus en mode Excel >= 2013. Cette version de création des graphes est obsolète et ne fonctionne pas. La fonctionnalité est à revoir.");
             return shapes.AddChart(type);
         }
