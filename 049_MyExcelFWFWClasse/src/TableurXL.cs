@@ -27,6 +27,8 @@ namespace MyExcel.FW.FW.Classe
         Excel.Application excelApplication;
         Excel._Workbook? workbook;
         string? separatorRangeAddress, unionRangeAddress, cachedGeneralFormat, cachedDecimalSeparator, cachedThousandsSeparator;
+        bool isCalculFige, isAutoRecoverFige, isAllowEditFige, autoRecoverFige, allowEditFige;
+        Excel.XlCalculation calculFige;
 
         #endregion VARIABLES INTERNE
 
@@ -148,6 +150,8 @@ namespace MyExcel.FW.FW.Classe
 
                     Excel.Workbooks classeurs = excelApplication.Workbooks;
                     ConsoleHelper.WriteLine("Lecture feuille : " + fichierPath);
+                    // isVerbose holds the isReadOnly of FabriqueTableur.OuvrirClasseur, which the
+                    // delegate passes in that position, so it is Open's ReadOnly argument.
                     workbook = classeurs.Open(fichierPath, Type.Missing, isVerbose, Type.Missing,
                          Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                     ReleaseComObject(ref classeurs);
@@ -537,6 +541,18 @@ namespace MyExcel.FW.FW.Classe
                 excelApplication.AutoRecover.Enabled = false;
                 isSetAutoRecover = true;
 
+                // Defiger puts these three back; a Figer called again before Defiger keeps the
+                // values saved by the first one, not the frozen ones.
+                if (!isCalculFige && !isAutoRecoverFige && !isAllowEditFige)
+                {
+                    isCalculFige = isSetCalculAutomatique;
+                    calculFige = calculAutomatiquePrecedente;
+                    isAutoRecoverFige = isSetAutoRecover;
+                    autoRecoverFige = autoRecoverClasseurActive;
+                    isAllowEditFige = isSetScreenRecover;
+                    allowEditFige = allowEditPrecedente;
+                }
+
 
             }
             catch
@@ -593,6 +609,31 @@ namespace MyExcel.FW.FW.Classe
             base.Defiger();
 
             RestoreApplicationState(excelApplication);
+
+            try
+            {
+                if (isCalculFige)
+                {
+                    isCalculFige = false;
+                    excelApplication.Calculation = calculFige;
+                }
+
+                if (isAutoRecoverFige)
+                {
+                    isAutoRecoverFige = false;
+                    excelApplication.AutoRecover.Enabled = autoRecoverFige;
+                }
+
+                if (isAllowEditFige)
+                {
+                    isAllowEditFige = false;
+                    dynamic activeWorkbook = excelApplication.ActiveWorkbook;
+                    activeWorkbook.AllowEdit = allowEditFige;
+                }
+            }
+            catch
+            {
+            }
         }
 
         public override void ConserverClasseur()
