@@ -143,8 +143,9 @@ namespace GalroVik.FW.Classe
                 retour = _messageboxservice.ShowInputDialog(libelleSansMessageErreur, caption, valeurdefaut.ToString(), out valeurRecu, explication); // le libellé de la question est remplacé par le message d'erreur
                 erreurDouble = !double.TryParse(valeurRecu, out valeursaisie);
                 libelleSansMessageErreur = Traduction.rs_VeuillezSaisirUnNombre;
-            } while (erreurDouble);
-            valeursaisie = double.Parse(valeurRecu);
+            } while (retour && erreurDouble);
+            if (retour)
+                valeursaisie = double.Parse(valeurRecu);
             return retour;
         }
 
@@ -159,8 +160,9 @@ namespace GalroVik.FW.Classe
                 retour = _messageboxservice.ShowInputDialog(libelleSansMessageErreur, caption, valeurdefaut.ToString(), out valeurRecu, explication); // le libellé de la question est remplacé par le message d'erreur
                 erreurEntier = !int.TryParse(valeurRecu, out valeursaisie);
                 libelleSansMessageErreur = Traduction.rs_VeuillezSaisirUnNombre;
-            } while (erreurEntier);
-            valeursaisie = int.Parse(valeurRecu);
+            } while (retour && erreurEntier);
+            if (retour)
+                valeursaisie = int.Parse(valeurRecu);
             return retour;
         }
 
