@@ -150,7 +150,7 @@ namespace GalroVik.FW.Classe
         }
 
         /// <summary>
-        /// A value is quoted only when it contains a space or the separator, and any quote inside
+        /// A value is quoted only when it contains a space, the separator or the quote, and any quote inside
         /// it is doubled. For example, a b"c is written as "a b""c".
         /// </summary>
         private string GetDelimitedText(char chr_séparateur, char chr_balise)
@@ -166,7 +166,7 @@ namespace GalroVik.FW.Classe
                     stb.Append(chr_séparateur);
                 }
 
-                if (this[position].Contains(' ') || this[position].Contains(chr_séparateur))
+                if (this[position].Contains(' ') || this[position].Contains(chr_séparateur) || this[position].Contains(chr_balise))
                 {
                     stb.Append(chr_balise).Append(this[position].Remplacer(str, ech, StringComparison.OrdinalIgnoreCase)).Append(chr_balise);
                 }
