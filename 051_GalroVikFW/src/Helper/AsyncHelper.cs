@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -50,9 +51,17 @@ namespace GalroVik.FW.Helper
 
             // On an STA thread the work runs on a separate thread. The calling thread then stays
             // free to call rafraichir every 100 ms until the work ends.
+            ExceptionDispatchInfo erreur = null;
             var thread = new Thread(() =>
             {
-                function().Wait();
+                try
+                {
+                    function().GetAwaiter().GetResult();
+                }
+                catch (Exception ex)
+                {
+                    erreur = ExceptionDispatchInfo.Capture(ex);
+                }
             });
             thread.Start();
             while (thread.IsAlive)
@@ -60,6 +69,7 @@ namespace GalroVik.FW.Helper
                 rafraichir?.Invoke();
                 Thread.Sleep(100);
             }
+            erreur?.Throw();
         }
 
         // Retoune t
