@@ -166,7 +166,7 @@ namespace GalroVik.FW.Helper
 				public readonly struct Parametres
 				{
 					public static (string Cle, string Valeur) Rtk => ("RTK", CDataHelper.ParametresEtConstantes.Rest.Cles.RTK_VALEUR);
-					public static (string Cle, string Valeur) DataModelFlattened => ("FlattenedDocuments", CDataHelper.ParametresEtConstantes.Rest.Cles.DATAMODEL);
+					public static (string Cle, string Valeur) DataModelFlattened => (CDataHelper.ParametresEtConstantes.Rest.Cles.DATAMODEL, CDataHelper.ParametresEtConstantes.Rest.Cles.DATAMODEL_VALEUR_FLATTENEDDOCUMENTS);
 				}
 				#endregion Param_Kit
 
