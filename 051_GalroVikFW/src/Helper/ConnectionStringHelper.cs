@@ -114,7 +114,7 @@ namespace GalroVik.FW.Helper
                 return string.Empty;
             }
 
-            return string.Join($"{separateur}{ParametresEtConstantes.SEPARATEUR_SOUSPARAMETRE}", liste.Select(p => p.ToConnexionString()));
+            return string.Join(separateur.ToString(), liste.Select(p => p.ToConnexionString()));
         }
         #endregion
 
