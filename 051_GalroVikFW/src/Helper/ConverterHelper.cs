@@ -34,8 +34,8 @@ namespace GalroVik.FW.Helper
             }
 
             // Decimal is tried first to keep exact digits; double is only a fallback for inputs
-            // decimal rejects, such as exponents beyond its range, and the cast can still throw
-            // when the value exceeds decimal's range.
+            // decimal rejects, such as exponents beyond its range; values beyond decimal's range
+            // yield the error result.
             if (decimal.TryParse(valueTransforme, NumberStyles.Any, numberFormatInfo, out decimal val))
             {
                 return RetourAvecErreurHelper.Create<decimal?>(val);
@@ -43,7 +43,13 @@ namespace GalroVik.FW.Helper
 
             if (double.TryParse(valueTransforme, NumberStyles.Any, numberFormatInfo, out double val2))
             {
-                return RetourAvecErreurHelper.Create<decimal?>((decimal)val2);
+                try
+                {
+                    return RetourAvecErreurHelper.Create<decimal?>((decimal)val2);
+                }
+                catch (OverflowException)
+                {
+                }
             }
 
             // The error message quotes the untrimmed input, not the transformed string that was
@@ -76,10 +82,16 @@ namespace GalroVik.FW.Helper
                 return RetourAvecErreurHelper.Create<DateTime?>(val);
             }
             // A plain number is read as an OLE Automation date, so "45000" becomes a day counted
-            // from 30 December 1899; out-of-range numbers make FromOADate throw.
+            // from 30 December 1899; out-of-range numbers fall through to the remaining formats.
             if (double.TryParse(valeur, out var aOADate))
             {
-                return RetourAvecErreurHelper.Create<DateTime?>(DateTime.FromOADate(aOADate));
+                try
+                {
+                    return RetourAvecErreurHelper.Create<DateTime?>(DateTime.FromOADate(aOADate));
+                }
+                catch (ArgumentException)
+                {
+                }
             }
             // Last resort: day-first invariant formats, tried only after culture parsing and
             // numeric parsing both failed.
