@@ -61,7 +61,7 @@ namespace GalroVik.FW.Helper
             stream.Element.Seek(0, SeekOrigin.Begin);
             EnregistrerCodePage();
             // A byte order mark in the stream overrides the chosen encoding.
-            using var reader = new StreamReader(stream.Element, EnumEncodageHelper.GetEncoding(encodage), detectEncodingFromByteOrderMarks: true);
+            using var reader = new StreamReader(stream.Element, EnumEncodageHelper.GetEncoding(encodage), detectEncodingFromByteOrderMarks: true, leaveOpen: true);
 
             return DefinirEnteteFichier(reader, noLigne, definirEnteteFichier, ajouterColonne, decouperColonne);
         }
@@ -74,11 +74,10 @@ namespace GalroVik.FW.Helper
         {
             var entetes = new List<string>();
             var curseur = ligneCellules.GetEnumerator();
-            // With no rows, Current stays null and the empty-file error is returned.
-            curseur.MoveNext();
+            // With no rows, the empty-file error is returned.
+            var premiereLigne = curseur.MoveNext() ? curseur.Current : null;
             string defaultTitle;
             var hasSuivant = true;
-            var premiereLigne = curseur.Current;
             if (premiereLigne == null)
             {
                 return new RetourAvecErreur<DonneesTableEnumerable>(Traduction.rs_FichierPlatNePeutPasEtreVide);
@@ -90,7 +89,7 @@ namespace GalroVik.FW.Helper
                 hasSuivant = curseur.MoveNext();
             }
 
-            var ligne = curseur.Current;
+            var ligne = hasSuivant ? curseur.Current : null;
             // Adds default titles until the first data row fits, e.g. 2 headers and 4 cells give
             // Titre3 and Titre4; a clash is prefixed with "_", as in "_Titre3".
             while (ligne != null && ligne.Count > entetes.Count)
@@ -147,7 +146,7 @@ namespace GalroVik.FW.Helper
         {
             try
             {
-                return RetourAvecErreurHelper.Create(charger(stream, hasEntete, noLigneEntete, noPremiereLigneImportation, ajouterColonne, decouperColonne, separateurTexte, delimiteurTexte, caractereEchapement, encodage, nbLignesACharger));
+                return RetourAvecErreurHelper.Create((IEnumerable<List<string>>)charger(stream, hasEntete, noLigneEntete, noPremiereLigneImportation, ajouterColonne, decouperColonne, separateurTexte, delimiteurTexte, caractereEchapement, encodage, nbLignesACharger).ToList());
             }
             catch (Exception ex)
             {
@@ -163,6 +162,7 @@ namespace GalroVik.FW.Helper
         {
             EnregistrerCodePage();
             var isPremierFichier = true;
+            var nbLignesChargees = 0;
             foreach (var item in stream)
             {
                 if (item.Element.Element != null)
@@ -182,6 +182,11 @@ namespace GalroVik.FW.Helper
                     {
                         yield return ajouterColonne(ligne, filePath, isEntete);
                         isEntete = false;
+                        nbLignesChargees++;
+                        if (nbLignesACharger > 0 && nbLignesChargees >= nbLignesACharger)
+                        {
+                            yield break;
+                        }
                     }
                     isPremierFichier = false;
                 }
