@@ -33,12 +33,12 @@ namespace GalroVik.FW.Helper
         public static async Task<T> RetryRetourAvecErreurAsync<T>(Func<Task<T>> fonction
                                                                 , EnumModeRetry modeRetry) where T : IRetourAvecErreur
         {
-            // Both modes below build a RetryTaskRunner; they differ only in which of its methods
-            // is awaited.
+            // Exponentiel builds a RetryTaskRunner and IntervalleFixe a FixedIntervalTaskRunner;
+            // both await afn.
             switch (modeRetry)
             {
                 case EnumModeRetry.Exponentiel: return await new RetryTaskRunner<T>(fonction).afn();
-                case EnumModeRetry.IntervalleFixe: return await new RetryTaskRunner<T>(fonction).afo();
+                case EnumModeRetry.IntervalleFixe: return await new FixedIntervalTaskRunner<T>(fonction, new FixedIntervalRetryOptions()).afn();
                 // Any other value, including an integer cast to EnumModeRetry that names no
                 // member, throws before the function is ever started.
                 default: throw new ArgumentOutOfRangeException(nameof(modeRetry), nameof(EnumModeRetry.IntervalleFixe));
