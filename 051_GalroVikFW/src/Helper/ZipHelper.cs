@@ -29,9 +29,9 @@ namespace GalroVik.FW.Helper
 
         public IElementZip GetElementByExtension(string extension)
         {
-            // This matches the start of the entry name, including any folder path; the first match
+            // This matches the end of the entry name; the first match
             // wins.
-            var fichierByExtention = _zipFile.FirstOrDefault(x => x.FileName.StartsWith(extension));
+            var fichierByExtention = _zipFile.FirstOrDefault(x => x.FileName.EndsWith(extension));
             if (fichierByExtention == null)
             {
                 return null;
@@ -44,7 +44,7 @@ namespace GalroVik.FW.Helper
         {
             // The query is lazy: it runs over _zipFile each time it is enumerated and builds new
             // wrappers, so enumerate it before Dispose.
-            return _zipFile.Where(x => x.FileName.StartsWith(extension)).Select(x => new ZipElement(x));
+            return _zipFile.Where(x => x.FileName.EndsWith(extension)).Select(x => new ZipElement(x));
         }
 
         public IElementZip GetFichierRacine()
