@@ -73,9 +73,9 @@ namespace GalroVik.FW.Interface
 
                     if (c is G g)
                     {
-                        // The group's full subtree is pushed, not only its direct children, and
-                        // any group inside it gets expanded again when popped.
-                        foreach (var toPush in g.EnumererArbre<C, G, L>())
+                        // Only the group's direct children are pushed; any group among them is
+                        // expanded when popped.
+                        foreach (var toPush in (IEnumerable<C>)g)
                             stack.Push(toPush);
                     }
                 }
