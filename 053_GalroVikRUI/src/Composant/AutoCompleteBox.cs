@@ -24,6 +24,7 @@ public sealed partial class AutoCompleteBox : System.Windows.Controls.ComboBox
   private ICollectionView _itemsView;
   private bool _gotFocus;
   private bool _alreadyInUpdate;
+  private DispatcherTimer _delaiTimer;
   /// <summary>
   /// DependencyProperty pour stocker le texte recherché
   /// </summary>
@@ -468,12 +469,14 @@ public sealed partial class AutoCompleteBox : System.Windows.Controls.ComboBox
       }
       if (DependencyObject.IsAvecDelaiAvantEnvoiRequete)
       {
-        // Each change in delay mode creates its own timer, which fires once and then stops. Every
-        // change is therefore handled about 800 ms later with the value it carried.
+        // Each change in delay mode stops the pending timer and creates its own, which fires once
+        // and then stops. Only the last change is handled, about 800 ms later, with the value it carried.
         var dispatcherTimer=new DispatcherTimer
         {
           Interval=TimeSpan.FromMilliseconds(800) ,
         };
+        DependencyObject._delaiTimer?.Stop();
+        DependencyObject._delaiTimer=dispatcherTimer;
         dispatcherTimer.Start();
         dispatcherTimer.Tick += delegate
         {
