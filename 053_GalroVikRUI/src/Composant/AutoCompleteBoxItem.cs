@@ -58,8 +58,10 @@ namespace GalroVik.RUI.Composant
 			}
 			drawingContext.DrawText(formattedText, new Point(Padding.Left + BorderThickness.Left, Padding.Top + BorderThickness.Top));
 			// The text is drawn directly above, so Content is cleared to keep the item from
-			// showing it a second time.
+			// showing it a second time; the minimum size keeps the item as large as that text.
 			Content = null;
+			MinWidth = formattedText.Width + Padding.Left + Padding.Right + BorderThickness.Left + BorderThickness.Right;
+			MinHeight = formattedText.Height + Padding.Top + Padding.Bottom + BorderThickness.Top + BorderThickness.Bottom;
 		}
 	}
 }
