@@ -27,5 +27,13 @@ namespace GalroVik.RUI.Composant
 			get { return (List<FrameworkElement>)GetValue(BoutonsActionsProperty); }
 			set { SetValue(BoutonsActionsProperty, value); }
 		}
+
+		/// <summary>
+		/// Initialise le bandeau avec sa propre liste de boutons d'action.
+		/// </summary>
+		public BandeauTexteOscillant()
+		{
+			SetValue(BoutonsActionsProperty, new List<FrameworkElement>());
+		}
 	}
 }
