@@ -236,9 +236,8 @@ namespace GalroVik.RUI.Composant
                 nouvelleColonneMax = selection.Max(x => x.Colonne);
             } while (ligneMin != nouvelleLigneMin || ligneMax != nouvelleLigneMax || colonneMin != nouvelleColonneMin || colonneMax != nouvelleColonneMax);
 
-            // Only items whose row differs from their row span, or whose column differs from their
-            // column span, are marked selected.
-            selection.Where(x => x.Ligne != x.LigneSpan || x.Colonne != x.ColonneSpan).ForEach(x => x.IsSelected = true);
+            // Every item in the rectangle is marked selected.
+            selection.ForEach(x => x.IsSelected = true);
         }
 
         /// <summary>
