@@ -13,7 +13,7 @@ namespace GalroVik.RUI.Composant
     /// <summary>
     /// These attributes only declare the parts to designers and style authors. They do not enforce
     /// anything. The only part actually looked up at run time is the one named by
-    /// PART_ToggleButton.
+    /// PART_ButtonFermer.
     /// </summary>
     [TemplatePart(Name = "PART_ColorPicker", Type = typeof(ColorPicker))]
     [TemplatePart(Name = "PART_ToggleButton", Type = typeof(ToggleButton))]
@@ -32,7 +32,7 @@ namespace GalroVik.RUI.Composant
 
 
         /// <summary>
-        /// Used only as the message of the exception thrown when the template lookup fails.
+        /// Name of the close button part, also used as the message of the exception thrown when the template lookup fails.
         /// </summary>
         private static readonly string PART_ButtonFermer = Translate.GetMyTexte(-1849423939);
 
@@ -182,11 +182,11 @@ namespace GalroVik.RUI.Composant
         {
             base.OnApplyTemplate();
 
-            // The template must contain an element with the name returned for PART_ToggleButton,
+            // The template must contain an element with the name returned for PART_ButtonFermer,
             // and that element must be a Button. Otherwise an InterneException is thrown whose
             // message is the name held in PART_ButtonFermer. If the lookup returns null, the
             // pattern fails too, so a missing element throws just like one of the wrong type.
-            if (Template.FindName(PART_ToggleButton, this) is not Button b)
+            if (Template.FindName(PART_ButtonFermer, this) is not Button b)
             {
                 throw new MyCore.FW.Classe.InterneException(PART_ButtonFermer);
             }
