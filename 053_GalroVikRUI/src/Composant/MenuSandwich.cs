@@ -201,7 +201,7 @@ namespace GalroVik.RUI.Composant
 			// item already carries that exact header is treated as already prepared.
 			if (menuSandwich.ContextMenu.HasItems)
 			{
-				if (menuSandwich.ContextMenu.Items[0] is MenuItem premierElement && (string)premierElement.Header == Traduction.rs_ToutOuvrir)
+				if (menuSandwich.ContextMenu.Items[0] is MenuItem premierElement && premierElement.Header as string == Traduction.rs_ToutOuvrir)
 				{
 					return;
 				}
