@@ -146,6 +146,7 @@ namespace GalroVik.RUI.Composant
             // that viewer has loaded. The handler detaches itself so the lookup runs once. Until
             // then UpdateButton does nothing.
             m_scrollButton = m_scrollViewer.Template.FindName("PART_ScrollButton", m_scrollViewer) as Button;
+            UpdateButton();
         }
 
         private static void MyCompressedListBox_SizeChanged(object sender, SizeChangedEventArgs e)
