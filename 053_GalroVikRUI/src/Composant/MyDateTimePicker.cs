@@ -33,7 +33,7 @@ namespace GalroVik.RUI.Composant
 
         /// <summary>
         /// True while this class writes into the hour, minute or second box. TextBoxChanged returns
-        /// early then, so those writes are not fed back into DateTimeValue.
+        /// early then, so those writes are not fed back into DateTimeValue through it.
         /// </summary>
         private bool m_evenement = false;
 
@@ -231,13 +231,14 @@ namespace GalroVik.RUI.Composant
                 nbMinute = 0;
 
             // The write is made with m_evenement set, so stepping with the arrow keys changes the
-            // box text without going through TextBoxChanged.
+            // box text without going through TextBoxChanged; AppliquerFleche then sets DateTimeValue.
             m_evenement = true;
             if (nbMinute < 10)
                 tbx.Text = "0" + nbMinute;
             else
                 tbx.Text = nbMinute.ToString();
             m_evenement = false;
+            AppliquerFleche(tbx, nbMinute);
         }
 
         /// <summary>
@@ -258,6 +259,19 @@ namespace GalroVik.RUI.Composant
             else
                 tbx.Text = nbMinute.ToString();
             m_evenement = false;
+            AppliquerFleche(tbx, nbMinute);
+        }
+
+        private void AppliquerFleche(TextBox tbx, int nb)
+        {
+            DateTime valeur = DateTimeValue ?? DateTime.Now;
+            DateTimeValue = new DateTime(
+                valeur.Year,
+                valeur.Month,
+                valeur.Day,
+                tbx == m_tbxHeure ? nb : valeur.Hour,
+                tbx == m_tbxMinute ? nb : valeur.Minute,
+                tbx == m_tbxSeconde ? nb : valeur.Second);
         }
 
         /// <summary>
@@ -308,9 +322,9 @@ namespace GalroVik.RUI.Composant
         private void gridDate_MouseUp(object sender, RoutedEventArgs e)
         {
             // Opens the calendar on the current value's date when there is one.
-            m_popup.IsOpen = true;
             if (DateTimeValue != null)
                 m_date.SelectedDate = DateTimeValue.Value;
+            m_popup.IsOpen = true;
         }
 
         /// <summary>
