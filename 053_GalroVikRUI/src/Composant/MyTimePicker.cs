@@ -162,8 +162,8 @@ public sealed class MyTimePicker : Control
             valeur = 0;
         }
 
-        // The flag stops TextChanged from updating TimeSpanValue while the padded text is written,
-        // so keyboard stepping changes only the displayed text.
+        // The flag stops TextChanged from reacting while the padded text is written; TimeSpanValue
+        // is then updated once from the new text.
         isTbxNotModif = true;
         if (valeur < 10)
         {
@@ -175,6 +175,7 @@ public sealed class MyTimePicker : Control
         }
 
         isTbxNotModif = false;
+        TextChanged(tbx, tbx == tbxHeure, tbx == tbxMinute, tbx == tbxSeconde);
     }
 
     /// <summary>
@@ -200,6 +201,7 @@ public sealed class MyTimePicker : Control
         }
 
         isTbxNotModif = false;
+        TextChanged(tbx, tbx == tbxHeure, tbx == tbxMinute, tbx == tbxSeconde);
     }
 
     /// <summary>
@@ -285,8 +287,8 @@ public sealed class MyTimePicker : Control
                 // The candidate text is what the field would contain once the typed text replaces
                 // the selection or is inserted at the caret, so it can be validated before it is
                 // accepted.
-                inserted = element.Remove(tbx.CaretIndex, tbx.SelectionLength);
-                inserted = inserted.Insert(tbx.CaretIndex, saisi);
+                inserted = element.Remove(tbx.SelectionStart, tbx.SelectionLength);
+                inserted = inserted.Insert(tbx.SelectionStart, saisi);
             }
             else
             {
