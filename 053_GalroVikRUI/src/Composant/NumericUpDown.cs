@@ -214,6 +214,17 @@ namespace GalroVik.RUI.Composant
 			// The maximum is passed before the minimum. The translated format string must use its
 			// placeholders in that order.
 			nud.TooltipText = string.Format(Traduction.rs_tooltipNumUpDown, nud.ValeurMax, nud.ValeurMin);
+			// The value is clamped into the new bounds here too, since markup, styles and bindings
+			// set a bound without going through its CLR setter.
+			if (nud.Valeur > nud.ValeurMax)
+			{
+				nud.Valeur = nud.ValeurMax;
+			}
+
+			if (nud.Valeur < nud.ValeurMin)
+			{
+				nud.Valeur = nud.ValeurMin;
+			}
 		}
 
 		public int? Valeur
