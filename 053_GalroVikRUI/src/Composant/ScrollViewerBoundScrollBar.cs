@@ -63,23 +63,27 @@ namespace GalroVik.RUI.Composant
 			// targets whichever viewer is current.
 			this.ValueChanged += (s, ee) =>
 			{
+				var current = this.BoundScrollViewer;
+				if (current == null)
+					return;
+
 				if (this.Orientation == Orientation.Horizontal)
-					this.BoundScrollViewer.ScrollToHorizontalOffset(ee.NewValue);
+					current.ScrollToHorizontalOffset(ee.NewValue);
 				else
-					this.BoundScrollViewer.ScrollToVerticalOffset(ee.NewValue);
+					current.ScrollToVerticalOffset(ee.NewValue);
 			};
 
 			if (this.Orientation == Orientation.Horizontal)
 			{
-				// Maximum follows the full extent and ViewportSize the visible part, so the thumb
-				// length reflects the visible share. For example, an extent of 1000 with a
-				// viewport of 250 gives a quarter-length thumb.
-				this.SetBinding(MaximumProperty, new Binding("ExtentWidth") { Source = sv, Mode = BindingMode.OneWay });
+				// Maximum follows the scrollable range (extent minus viewport) and ViewportSize the
+				// visible part, so the thumb length reflects the visible share. For example, an
+				// extent of 1000 with a viewport of 250 gives a quarter-length thumb.
+				this.SetBinding(MaximumProperty, new Binding("ScrollableWidth") { Source = sv, Mode = BindingMode.OneWay });
 				this.SetBinding(ViewportSizeProperty, new Binding("ViewportWidth") { Source = sv, Mode = BindingMode.OneWay });
 			}
 			else
 			{
-				this.SetBinding(MaximumProperty, new Binding("ExtentHeight") { Source = sv, Mode = BindingMode.OneWay });
+				this.SetBinding(MaximumProperty, new Binding("ScrollableHeight") { Source = sv, Mode = BindingMode.OneWay });
 				this.SetBinding(ViewportSizeProperty, new Binding("ViewportHeight") { Source = sv, Mode = BindingMode.OneWay });
 			}
 		}
