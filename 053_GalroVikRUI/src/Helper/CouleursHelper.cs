@@ -105,12 +105,12 @@ public static class CouleursHelper
 
     /// <summary>
     /// Picks a text color that stays readable on the background. A null text color is treated as
-    /// ARGB (0, 0, 0, 0).
+    /// opaque black.
     /// </summary>
     public static Color GetCouleurSelonFond(this Color? couleurTexte, Color couleurFond)
     {
         if (!couleurTexte.HasValue)
-            couleurTexte = new Color?(Color.FromArgb(0, 0, 0, 0));
+            couleurTexte = new Color?(Color.FromArgb(byte.MaxValue, 0, 0, 0));
         bool isFondSombre = couleurFond.IsCouleurSombre(150.0);
         // Text uses a higher threshold than the background, so more text colors count as dark.
         bool isTexteSombre = couleurTexte.Value.IsCouleurSombre(220.0);
@@ -118,11 +118,11 @@ public static class CouleursHelper
         // White is used on a dark background when the text is dark or identical to the background.
         bool isBlanc = isFondSombre & isTexteSombre || isFondSombre & isMemeCouleur;
         bool isNoir = !isFondSombre && !isTexteSombre;
-        // On a light background, text identical to the background is replaced with the zero-ARGB
-        // color.
+        // On a light background, text identical to the background is replaced with opaque
+        // black.
         if (!isFondSombre & isMemeCouleur)
             isNoir = true;
-        return isBlanc ? Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue) : (isNoir ? Color.FromArgb(0, 0, 0, 0) : couleurTexte.Value);
+        return isBlanc ? Color.FromArgb(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue) : (isNoir ? Color.FromArgb(byte.MaxValue, 0, 0, 0) : couleurTexte.Value);
     }
 
     /// <summary>
