@@ -25,7 +25,7 @@ namespace GalroVik.RUI.Helper
 
     public static void Invoquer <T, U>(Func<T, U> func, DispatcherPriority dispatcherPriority = DispatcherPriority.Send)
     {
-      ((DispatcherObject) Application.Current)?.Dispatcher.Invoke(dispatcherPriority, (Delegate) func);
+      ((DispatcherObject) Application.Current)?.Dispatcher.Invoke(dispatcherPriority, (Delegate) func, (object) default (T));
     }
 
     /// <summary>
