@@ -24,7 +24,7 @@ internal sealed partial class Tokenizer
     this.m_currentInt = this.m_reader.Read();
     this.m_lastChar = (char)this.m_currentInt;
     this.m_stringDelimiter = ' ';
-    this.m_inString = true;
+    this.m_inString = false;
     this.m_stringBuilder = new StringBuilder(100);
     this.token = MyToken.wUnknow;
     this.NextToken();
