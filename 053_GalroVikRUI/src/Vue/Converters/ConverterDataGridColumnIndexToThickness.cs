@@ -26,7 +26,7 @@ namespace GalroVik.RUI.Vue.Converters
                 ThicknessConverter converter = new ThicknessConverter();
                 defaultThickness = converter.ConvertFrom(parameter) as Thickness?;
             }
-            else if (values[2] != DependencyProperty.UnsetValue)
+            else if (values.Length > 2 && values[2] != DependencyProperty.UnsetValue)
             {
                 defaultThickness = values[2] as Thickness?;
             }
