@@ -128,7 +128,8 @@ public sealed class BandeauTexteOscillantVM : VueModeleBase, IBandeauOscillant<s
 				ElementAffiche = _elements[0].Texte;
 				if (_elements[0].Duree.HasValue)
 				{
-					SetTimeOut(_elements[0].Duree!.Value, RetirerElementAffiche);
+					string texteTemporise = _elements[0].Texte;
+					SetTimeOut(_elements[0].Duree!.Value, () => this.RetirerElement(texteTemporise, alsoNeedUpdateScreen: true));
 				}
 				break;
 			default:
@@ -160,6 +161,11 @@ public sealed class BandeauTexteOscillantVM : VueModeleBase, IBandeauOscillant<s
 		// The index may pass the end; ObtenirElementCourant wraps it to 0.
 		_indexElement++;
 		ElementBandeau element = ObtenirElementCourant();
+		if (!_elements.Contains(element))
+		{
+			return;
+		}
+
 		ElementTransition = element.Texte;
 		DemarrerAnimation = true;
 		// Text changes 1 s into the transition, animation ends at 2 s; both run on one-shot
@@ -207,8 +213,13 @@ public sealed class BandeauTexteOscillantVM : VueModeleBase, IBandeauOscillant<s
 		}
 
 		// An expired message is removed and the next one is looked up again; refreshing here would
-		// restart the rotation.
+		// restart the rotation. When none is left, the removed message is returned and not shown.
 		this.RetirerElement(element.Texte, alsoNeedUpdateScreen: false);
+		if (_elements.Count == 0)
+		{
+			return element;
+		}
+
 		return ObtenirElementCourant();
 	}
 
