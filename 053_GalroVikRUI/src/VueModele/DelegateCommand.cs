@@ -96,8 +96,8 @@ namespace GalroVik.RUI.VueModele
     }
 
     void ICommand.Execute(object parameter) {
-      // No null guard here: a null parameter with a value-type T throws on the cast.
-      Execute((T)parameter);
+      // A null parameter maps to default(T), so a value-type T does not throw on the cast.
+      Execute(parameter == null ? default(T) : (T)parameter);
     }
 
     private readonly Action<T> _executeMethod = null;
