@@ -69,6 +69,7 @@ namespace GalroVik.RUI.VueModele
       if (CanExecute()) {
         try {
           _isExecuting = true;
+          RaiseCanExecuteChanged();
           await _executeMethod(token);
         } finally {
           _isExecuting = false;
@@ -82,11 +83,14 @@ namespace GalroVik.RUI.VueModele
     }
 
     void ICommand.Execute(object parameter) {
+      if (!CanExecute()) {
+        return;
+      }
       // Each run gets a new token source, so Cancel targets only the latest run.
       TokenSource = new CancellationTokenSource();
-      // Through ICommand, CanExecute and the busy flag are not checked; the task runs
+      // Through ICommand, CanExecute and the busy flag are checked; the task runs
       // fire-and-forget.
-      _executeMethod(TokenSource.Token).SafeFireAndForget(_continueOnCapturedContext, _onException);
+      ExecuteAsync(TokenSource.Token).SafeFireAndForget(_continueOnCapturedContext, _onException);
     }
 
     public void Cancel() {
