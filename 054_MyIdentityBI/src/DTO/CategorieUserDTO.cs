@@ -3,10 +3,10 @@ using MyIdentity.BI.MyEnum;
 namespace MyIdentity.BI.DTO
 {
     /// <summary>
-    /// Carries DataMember attributes on its fields but no DataContract attribute, so
-    /// DataContractSerializer ignores them and serializes the public read-write properties under
-    /// their own names instead.
+    /// Carries DataMember attributes on its fields and a DataContract attribute, so
+    /// DataContractSerializer serializes those fields under their declared names.
     /// </summary>
+    [System.Runtime.Serialization.DataContract]
     public sealed class CategorieUserDTO
     {
         public CategorieUserDTO() { }
