@@ -49,8 +49,8 @@ public static class Editeur
         };
        
         // Paths relative to the parent of the assembly folder, with '/' replaced by the platform
-        // separator in GetChemin. Center, Viewer and MessengerRun are absent, so indexing with
-        // them throws.
+        // separator in GetChemin. Center, Viewer and MessengerRun are absent, so GetChemin goes
+        // straight to their development path (Center has none).
         CheminProduits = new()
         {
             { EnumProduit.Data, @"bin/Windows/x64/release/Data.exe"},
@@ -220,9 +220,9 @@ public static class Editeur
         // URI, and LocalPath turns it into a file path.
         var cheminRacine = PathHelper.GetNomDossier(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
         cheminRacine = DirectoryHelper.GetNomCompletDossierParent(cheminRacine);
-        var cheminDossier = CheminProduits[produit];
+        var cheminDossier = CheminProduits.TryGetValue(produit, out var cheminInstalle) ? cheminInstalle : string.Empty;
         var cheminAppli = PathHelper.Combiner(cheminRacine ?? string.Empty, cheminDossier).Replace(@"/", PathHelper.GetSeparateurDossier().ToString());
-        if (FileHelper.IsFichierExiste(cheminAppli))
+        if (cheminDossier.Length != 0 && FileHelper.IsFichierExiste(cheminAppli))
         {
             return cheminAppli;
         }
