@@ -52,16 +52,16 @@ namespace MyKernel.BI.Classe
         }
 
         /// <summary>
-        /// The hash takes the strings as given while Equals ignores case, so two equal tokens that
-        /// differ only in case may hash differently.
+        /// The hash ignores the case of the strings, as Equals does, so equal tokens that
+        /// differ only in case hash alike.
         /// </summary>
         public int GetHashCode(Jeton obj)
         {
             return MyCore.FW.Helper.HashCodeHelper.GetHashCode(
-                obj.NomProjet,
-                obj.NomUtilisateur,
-                obj.Machine,
-                obj.Session,
+                obj.NomProjet == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.NomProjet),
+                obj.NomUtilisateur == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.NomUtilisateur),
+                obj.Machine == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Machine),
+                obj.Session == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Session),
                 obj.Produit);
         }
     }
