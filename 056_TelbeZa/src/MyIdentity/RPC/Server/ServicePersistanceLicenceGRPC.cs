@@ -523,8 +523,7 @@ namespace MyIdentity.RPC.Server
         }
 
         /// <summary>
-        /// The ids are set inside the nested list message through a nested collection initializer,
-        /// which adds them to the existing list instead of replacing the message.
+        /// The ids are set inside a new nested list message through a collection initializer.
         /// </summary>
         public RetourAvecErreur ModifierAffectationGroupeEmbedded(List<int> idsEmbeddeds, int idGroupe, bool isAjouter)
         {
@@ -532,7 +531,7 @@ namespace MyIdentity.RPC.Server
             {
                 GroupeId = ConverterPersistanceLicence.ToGroupeIdProto(idGroupe),
                 IsAjouter = isAjouter,
-                IdsEmbeddeds = { Liste = { idsEmbeddeds } }
+                IdsEmbeddeds = new ListeIntProto() { Liste = { idsEmbeddeds } }
             }));
         }
 
