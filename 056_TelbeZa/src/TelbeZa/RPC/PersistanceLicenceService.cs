@@ -584,7 +584,7 @@ namespace TelbeZa.RPC {
     static readonly grpc::Method<global::NomCompteProto, global::RetourAvecErreurProto> __Method_AjouterCompteParNomAsync = new grpc::Method<global::NomCompteProto, global::RetourAvecErreurProto>(
         grpc::MethodType.Unary,
         __ServiceName,
-        "AjouterCompteAsync",
+        "AjouterCompteParNomAsync",
         __Marshaller_NomCompteProto,
         __Marshaller_RetourAvecErreurProto);
 
