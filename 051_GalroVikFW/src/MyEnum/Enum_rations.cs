@@ -45,8 +45,8 @@ namespace GalroVik.FW.MyEnum
         Windows,
         Linux,
         Indetermined,
-        /// <summary>The Unix systems, whose migration scripts run through /bin/sh.</summary>
-        UniqueWindow = Linux
+        /// <summary>The Windows systems, whose migration scripts are .exe programs started directly (the others run them through /bin/sh).</summary>
+        UniqueWindow = Windows
     }
 
     /// <summary>

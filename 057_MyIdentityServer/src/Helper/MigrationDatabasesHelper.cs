@@ -30,8 +30,8 @@ public static class MigrationDatabasesHelper
         var scriptPathFile = GetScriptPath(source);
         if (string.IsNullOrEmpty(scriptPathFile))
             return;
-        var exec = SystemeExploitationHelper.SystemeExploitation == EnumSystemeExploitation.UniqueWindow ? "/bin/sh" : scriptPathFile;
-        var argument = SystemeExploitationHelper.SystemeExploitation == EnumSystemeExploitation.UniqueWindow ? "\"" + scriptPathFile + "\"" : string.Empty;
+        var exec = SystemeExploitationHelper.SystemeExploitation != EnumSystemeExploitation.UniqueWindow ? "/bin/sh" : scriptPathFile;
+        var argument = SystemeExploitationHelper.SystemeExploitation != EnumSystemeExploitation.UniqueWindow ? "\"" + scriptPathFile + "\"" : string.Empty;
         // All three sources currently pass the same "--nettoyer" flag. A source value not listed
         // here throws.
         switch (source)
