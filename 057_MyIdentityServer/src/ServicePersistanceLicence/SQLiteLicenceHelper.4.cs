@@ -282,7 +282,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
                         GetCurrentContext().Projects.Add(project);
                     }
 
-                    GetCurrentContext().SaveChangesAsync();
+                    GetCurrentContext().SaveChanges();
                     return RetourAvecErreur.OperationReussie;
                 }
             }
