@@ -42,11 +42,11 @@ public static partial class SQLiteLicenceHelper
 
     public static void VerifierEtatBase(string path = "")
     {
-        var dossier = PathHelper.GetNomDossier(SerialContext.GetDataPath());
+        var dossier = PathHelper.GetNomDossier(string.IsNullOrEmpty(path) ? SerialContext.GetDataPath() : path);
 
-        // The data folder is created hidden if missing, so that the database file can be created
-        // in it.
-        if (dossier is not null && !DirectoryHelper.IsDossierExiste(dossier))
+        // The folder of the base to open (the given path, else the current one) is created hidden
+        // if missing, so that the database file can be created in it.
+        if (!string.IsNullOrEmpty(dossier) && !DirectoryHelper.IsDossierExiste(dossier))
         {
             DirectoryHelper.CreerDossierMasqued(dossier);
         }
@@ -56,8 +56,11 @@ public static partial class SQLiteLicenceHelper
         var isBaseExistante = FileHelper.IsFichierExiste(SerialContext.GetDataPath()) && string.IsNullOrEmpty(path);
 
         // The data path is read again after this call because initialising with a path may change
-        // it.
-        SerialContext.Initialize(path);
+        // it. The shared context is replaced under the lock, so no other method uses it meanwhile.
+        lock (syncLock)
+        {
+            SerialContext.Initialize(path);
+        }
         // syncLock is passed so that the migration is serialised with the other methods.
         var resultat = EFMigrationDatabaseHelper.MigrerBaseDeDonnees(GetCurrentContext().Database, SerialContext.GetDataPath(), syncLock, isBaseExistante, StringTable.uc(116296790));
 
