@@ -84,7 +84,7 @@ public readonly struct ConfigurationIdPActiveDirectory : global::MyIdentityProvi
     /// </summary>
     public bool Equals(global::MyIdentityProvider.Abstraction.Interface.IConfigurationIdentityProvider configuration)
     {
-        if (configuration is ConfigurationIdPActiveDirectory configurationAD && configurationAD.Domaine.Equals(Domaine, global::System.StringComparison.OrdinalIgnoreCase))
+        if (configuration is ConfigurationIdPActiveDirectory configurationAD && string.Equals(configurationAD.Domaine, Domaine, global::System.StringComparison.OrdinalIgnoreCase))
         {
             bool? flag = configurationAD.Identifiant?.Equals(Identifiant, global::System.StringComparison.OrdinalIgnoreCase);
             if (!flag.HasValue)
@@ -135,7 +135,7 @@ public readonly struct ConfigurationIdPActiveDirectory : global::MyIdentityProvi
         builder.Append(", Identifiant = ");
         builder.Append((object)Identifiant);
         builder.Append(", MotDePasse = ");
-        builder.Append((object)MotDePasse);
+        builder.Append("***");
         return true;
     }
     public static bool operator !=(ConfigurationIdPActiveDirectory left, ConfigurationIdPActiveDirectory right)
