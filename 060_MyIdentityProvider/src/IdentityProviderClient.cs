@@ -853,12 +853,12 @@ internal sealed class IdentityProviderClient : MyIdentityProvider.Service.Interf
                         // Fermeture de la connexion, on ne fait rien de spécial
                         break;
                     }
-                // Any other status is written to the console and rethrown. Because the method is
-                // async void, the rethrow goes to the synchronization context or thread pool
-                // rather than to Initialiser.
+                // Any other status is written to the console and to the journal, and the listener
+                // ends without resubscribing.
                 default:
                     Console.WriteLine(ex.Message);
-                    throw;
+                    Journal.EcrireException(ex);
+                    break;
             }
         }
     }
