@@ -27,8 +27,7 @@ public sealed class ServiceIdentityProviderProxy : IServiceIdentityProviderSimpl
     /// <param name="actionApresActualisationCache"></param>
     public ServiceIdentityProviderProxy(Action<InfoRechargementCacheIdentityProvider> actionApresActualisationCache = null)
     {
-        // Overwrites the shared static callback, so the callback given to the most recently built
-        // proxy is the one used by every call, including calls through older instances.
+        // Stores the callback for this instance, so each proxy notifies its own owner.
         ActionApresActualisationCache = actionApresActualisationCache;
     }
 
@@ -37,10 +36,9 @@ public sealed class ServiceIdentityProviderProxy : IServiceIdentityProviderSimpl
     #region Proprietes
 
     /// <summary>
-    /// Static, so one callback is shared by every instance in the process. Each constructor call
-    /// replaces it, and constructing with no argument resets it to null for all instances.
+    /// Callback of this instance, set by its constructor. Other instances keep their own.
     /// </summary>
-    private static Action<InfoRechargementCacheIdentityProvider> ActionApresActualisationCache { get; set; }
+    private Action<InfoRechargementCacheIdentityProvider> ActionApresActualisationCache { get; set; }
 
     #endregion
 
@@ -82,8 +80,8 @@ public sealed class ServiceIdentityProviderProxy : IServiceIdentityProviderSimpl
 
     public RetourAvecErreur TesterConnexion(IConfigurationIdentityProvider configurationIdentityProvider)
     {
-        // Every call forwards the shared callback, so a refresh triggered by any method runs the
-        // callback registered by the latest constructor.
+        // Every call forwards this instance's callback, so a refresh triggered by any method runs the
+        // callback registered by this proxy's constructor.
         return ControleurIdentityProvider.TesterConnexion(configurationIdentityProvider, ActionApresActualisationCache);
     }
 
