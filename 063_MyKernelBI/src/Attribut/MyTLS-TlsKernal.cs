@@ -402,14 +402,14 @@ internal sealed partial class SessionHandle
 
 		/// <summary>
 		/// On a tie the comparison falls back to the original indexes captured by SortStable. With
-		/// x at index 2 and y at index 5, it returns 5.CompareTo(2), which is 1.
+		/// x at index 2 and y at index 5, it returns 2.CompareTo(5), which is -1.
 		/// </summary>
 		public int Compare(KeyValuePair<int, T> x, KeyValuePair<int, T> y)
 		{
 			int num = comparison(x.Value, y.Value);
 			if (num == 0)
 			{
-				return y.Key.CompareTo(x.Key);
+				return x.Key.CompareTo(y.Key);
 			}
 			return num;
 		}
