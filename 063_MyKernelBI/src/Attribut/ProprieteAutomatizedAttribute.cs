@@ -18,15 +18,8 @@ namespace MyKernel.BI.Attribut
             TypeDeCopie = EnumCasDeCopie.TypeDeBase;
             ValeurParDefaut = null;
             OrdrePersistance = int.MaxValue;
-            OrdreCharger = OrdrePersistance;
-            OrdreEnregistrer = OrdrePersistance;
             Condition = string.Empty;
-            ConditionCharger = Condition;
             IsChargerSiPropExiste = false;
-            IsToujoursCharger = IsChargerSiPropExiste || ValeurParDefaut == null;
-            ConditionEnregistrer = Condition;
-            IsToujoursEnregistrer = ValeurParDefaut == null;
-            ConditionCopy = Condition;
         }
 
         /// <summary>
@@ -39,8 +32,6 @@ namespace MyKernel.BI.Attribut
             this.Cle = Cle;
             this.ValeurParDefaut = ValeurParDefaut ?? FuncDeCreationDefaut;
             this.TypeDeCopie = TypeDeCopie;
-            IsToujoursCharger = IsChargerSiPropExiste || this.ValeurParDefaut == null;
-            IsToujoursEnregistrer = this.ValeurParDefaut == null;
         }
 
         public bool IsCopyable { get; set; }
@@ -49,18 +40,27 @@ namespace MyKernel.BI.Attribut
         public string Cle { get; set; }
         public string CleGray { get; set; }
         public int OrdrePersistance { get; set; }
-        public int OrdreCharger { get; set; }
-        public int OrdreEnregistrer { get; set; }
+        // Left unset, the load and save orders follow OrdrePersistance, the conditions follow Condition and the
+        // IsToujours flags follow ValeurParDefaut; they are worked out when read, so named arguments count.
+        private int? _ordreCharger;
+        private int? _ordreEnregistrer;
+        public int OrdreCharger { get { return _ordreCharger ?? OrdrePersistance; } set { _ordreCharger = value; } }
+        public int OrdreEnregistrer { get { return _ordreEnregistrer ?? OrdrePersistance; } set { _ordreEnregistrer = value; } }
         public object ValeurParDefaut { get; set; }
         public string NomFonctionConvertionGrayPink { get; set; }
         public EnumCasDeCopie TypeDeCopie { get; set; }
         public string Condition { get; set; }
         public bool IsChargerSiPropExiste { get; set; }
-        public string ConditionCharger { get; set; }
-        public bool IsToujoursCharger { get; set; }
-        public string ConditionEnregistrer { get; set; }
-        public bool IsToujoursEnregistrer { get; set; }
-        public string ConditionCopy { get; set; }
+        private string _conditionCharger;
+        private bool? _isToujoursCharger;
+        private string _conditionEnregistrer;
+        private bool? _isToujoursEnregistrer;
+        private string _conditionCopy;
+        public string ConditionCharger { get { return _conditionCharger ?? Condition; } set { _conditionCharger = value; } }
+        public bool IsToujoursCharger { get { return _isToujoursCharger ?? (IsChargerSiPropExiste || ValeurParDefaut == null); } set { _isToujoursCharger = value; } }
+        public string ConditionEnregistrer { get { return _conditionEnregistrer ?? Condition; } set { _conditionEnregistrer = value; } }
+        public bool IsToujoursEnregistrer { get { return _isToujoursEnregistrer ?? (ValeurParDefaut == null); } set { _isToujoursEnregistrer = value; } }
+        public string ConditionCopy { get { return _conditionCopy ?? Condition; } set { _conditionCopy = value; } }
         public bool IsAvecRetourChariot { get; set; }
     }
 }
