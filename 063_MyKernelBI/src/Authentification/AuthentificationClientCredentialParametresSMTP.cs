@@ -40,6 +40,10 @@ namespace MyKernel.BI.Authentification
         public override void Copy(ICopyable elementACopier, CopyArgs copyArgs)
         {
             base.Copy(elementACopier, copyArgs);
+            if (elementACopier is AuthentificationClientCredentialParametresSMTP source)
+            {
+                EmailExpediteur = source.EmailExpediteur;
+            }
         }
 
         public override string Cle => GetCleSerialized<AuthentificationClientCredentialParametresSMTP>();
