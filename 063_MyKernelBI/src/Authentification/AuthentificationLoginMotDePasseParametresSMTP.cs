@@ -37,6 +37,10 @@ namespace MyKernel.BI.Authentification
         public override void Copy(ICopyable elementACopier, CopyArgs copyArgs)
         {
             base.Copy(elementACopier, copyArgs);
+            if (elementACopier is AuthentificationLoginMotDePasseParametresSMTP parametresSMTP)
+            {
+                EmailExpediteur = parametresSMTP.EmailExpediteur;
+            }
         }
 
         public override string Cle => GetCleSerialized<AuthentificationLoginMotDePasseParametresSMTP>();
