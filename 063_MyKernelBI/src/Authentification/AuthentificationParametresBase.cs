@@ -169,6 +169,10 @@ public abstract partial class AuthentificationParametresBase : IAuthentification
             throw new MyCore.FW.Classe.InterneException("type different, à copier: " + elementACopier.GetType() + " à " + GetType());
         }
         _serveurUriString = authentificationParametresBase._serveurUriString;
+        _serveurUri = authentificationParametresBase._serveurUri;
+        _serveur = authentificationParametresBase._serveur;
+        _port = authentificationParametresBase._port;
+        _protocole = authentificationParametresBase._protocole;
     }
 
     protected virtual void Initialiser()
