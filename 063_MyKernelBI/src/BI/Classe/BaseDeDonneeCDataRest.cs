@@ -142,8 +142,8 @@ public sealed class BaseDeDonneeCDataRest : BaseDeDonneeCDataBase, ICopyable, IE
     {
         var parametreCons = CreerBaseConnexionString();
 
-        // The scheme is always forced to "None" here, whatever AuthScheme returns.
-        ConnectionStringHelper.AddOrReplaceParametreIfNotEmpty(parametreCons, CDataConstantesEnregistrement.AUTH_SCHEMA, "None");
+        // The scheme comes from AuthScheme, with "None" when no authentication is chosen.
+        ConnectionStringHelper.AddOrReplaceParametreIfNotEmpty(parametreCons, CDataConstantesEnregistrement.AUTH_SCHEMA, string.IsNullOrEmpty(AuthScheme) ? "None" : AuthScheme);
         string encodedUrlPath = HttpUtility.UrlPathEncode(URI + ComplementURL);
         ConnectionStringHelper.AddOrReplaceParametreIfNotEmpty(parametreCons, CDataConstantesEnregistrement.URI, encodedUrlPath);
         if (!StringHelper.IsStringNullOrEmpty(ParametreModele))
