@@ -43,12 +43,13 @@ public static class ChainageHelper
             var linkage = GetLinkage(joiner, lien);
             if (linkage != null)
             {
-                // A connected join is removed even when its query is already in the chain, so it
-                // is never seen again.
+                // A connected join is removed and followed even when its query is already in the
+                // chain, so the joins reached through it stay in this chain.
                 joins.Remove(lien);
                 var typeTable = requetes.FirstOrDefault(q => q.Champs.Any(champ => ReferenceEquals(champ, linkage)));
 
-                if (chain.TryAddChainon(typeTable, (Champ)linkage) && AddJoin(lien, joins, chain, requetes))
+                bool chainonAdded = chain.TryAddChainon(typeTable, (Champ)linkage);
+                if (AddJoin(lien, joins, chain, requetes) && chainonAdded)
                 {
                     atAdded = true;
                 }
