@@ -1065,8 +1065,8 @@ namespace MyKernel.BI.BI.Classe
                 // falls back to text.
                 remplacerTelbeZa = FormuleBIHelper.GetNomFormule(FormuleBIHelper.GetTypeFormuleZone(ConvertirChaineEnEnumChamp(pair.Value.Trim())),
                                         langue)
-                                    + ConstantePersistance.Formule.PARENTHESE1FERMANTE + nom.Trim()
-                                    + ConstantePersistance.Formule.PARENTHESE1OUVRANTE;
+                                    + ConstantePersistance.Formule.PARENTHESE1OUVRANTE + nom.Trim()
+                                    + ConstantePersistance.Formule.PARENTHESE1FERMANTE;
                 // The quoted form is replaced first.
                 remplacer = ConstantePersistance.Formule.GUILLEMETAUTO + nom
                                                                        + ConstantePersistance.Formule.GUILLEMETAUTOFERMANT;
