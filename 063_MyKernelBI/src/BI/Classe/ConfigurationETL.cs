@@ -260,7 +260,7 @@ namespace MyKernel.BI.BI.Classe
         private RetourAvecErreur EnregistrerProprietesETLApresEnregistrement(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool isChargerModif)
         {
             // Raises the inheritance level of already-held values before new ones are read.
-            // IsTimeOutConnexion is not raised here.
+            IsTimeOutConnexion.Heritage.AugmenterHeritage();
             IsFermerConnexion.Heritage.AugmenterHeritage();
             IsTolererdErreurETL.Heritage.AugmenterHeritage();
             ModeInsertion.Heritage.AugmenterHeritage();
@@ -328,15 +328,15 @@ namespace MyKernel.BI.BI.Classe
             if(elementACopier is not ConfigurationETL configuratiobModif)
                 throw new InterneException(StringCatalog.arw(-2049177044) + elementACopier.GetType() + StringCatalog.arw(-2049176684) + GetType());
 
-            Copier(configuratiobModif);
             m_Modele = configuratiobModif.m_Modele;
+            Copier(configuratiobModif);
             ModeInsertion.Copy(configuratiobModif.ModeInsertion, copyArgs);
-            // These ValeurHeritable objects are assigned, not copied, so both configurations share
-            // them afterwards.
-            TimeOut = configuratiobModif.TimeOut;
-            IsTimeOutConnexion = configuratiobModif.IsTimeOutConnexion;
-            IsFermerConnexion = configuratiobModif.IsFermerConnexion;
-            IsTolererdErreurETL = configuratiobModif.IsTolererdErreurETL;
+            // These ValeurHeritable objects are copied, so each configuration keeps its own
+            // afterwards.
+            TimeOut.Copy(configuratiobModif.TimeOut, copyArgs);
+            IsTimeOutConnexion.Copy(configuratiobModif.IsTimeOutConnexion, copyArgs);
+            IsFermerConnexion.Copy(configuratiobModif.IsFermerConnexion, copyArgs);
+            IsTolererdErreurETL.Copy(configuratiobModif.IsTolererdErreurETL, copyArgs);
             DestinationETL.Copy(configuratiobModif.DestinationETL, copyArgs);
         }
         #endregion
