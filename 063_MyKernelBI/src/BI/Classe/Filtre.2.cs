@@ -872,8 +872,9 @@ namespace MyKernel.BI.BI.Classe
 
             // Accepts both the English and the French key for the header label, taking whichever
             // the group contains.
+            string texteEnteteLibelle = string.Empty;
             if (groupe.Contains(Interface.Constants.TEXTE_ENTETE_LIBELLE, Interface.Constants.TEXTE_ENTETE_LIBELLE_FRENCH))
-                EnteteLibelle = groupe.GetProprieteAndRemove(Interface.Constants.TEXTE_ENTETE_LIBELLE, Interface.Constants.TEXTE_ENTETE_LIBELLE_FRENCH, string.Empty);
+                EnteteLibelle = texteEnteteLibelle = groupe.GetProprieteAndRemove(Interface.Constants.TEXTE_ENTETE_LIBELLE, Interface.Constants.TEXTE_ENTETE_LIBELLE_FRENCH, string.Empty);
 
             // When loading is deferred the whole group is kept, and field resolution waits for
             // ChargerChampsDiffere; the group must therefore not be reused by the caller
@@ -1001,10 +1002,9 @@ namespace MyKernel.BI.BI.Classe
                 }
                 else
                 {
-                    // With a static text, the header label saved under TEXTE_ENTETE_LIBELLE is
-                    // wrapped as a SQLBoolean call; the key was usually consumed earlier, in which
-                    // case the name is empty.
-                    string nomSql = groupe.GetProprieteAndRemove(Interface.Constants.TEXTE_ENTETE_LIBELLE, string.Empty);
+                    // With a static text, the header label read at the start of this load is
+                    // wrapped as a SQLBoolean call; without that key the name is empty.
+                    string nomSql = texteEnteteLibelle;
                     var nomSqlBoolean = FormuleBIHelper.GetNomFormule(EnumFormule.SQLBoolean, TexteFormuleTelbeZa.Langue);
                     TexteFormuleTelbeZa.SetTexteOrigine($"{nomSqlBoolean}('{nomSql}', true)", TexteFormuleTelbeZa.Langue);
                 }
