@@ -1334,13 +1334,15 @@ namespace MyKernel.BI.BI.Classe
         private RetourAvecListErreur ChargerFiltrePrimaires(GroupePersistantDico groupe)
         {
             var retour = new RetourAvecListErreur();
+            string enteteLibelleStocke = string.Empty;
             if (groupe.Contains(HEADERLABELGRAY, HEADERLABELKEY))
             {
-                EnteteLibelle = groupe.GetProprieteAndRemove(
+                enteteLibelleStocke = groupe.GetProprieteAndRemove(
                     HEADERLABELGRAY,
                     HEADERLABELKEY,
                     string.Empty,
                     null);
+                EnteteLibelle = enteteLibelleStocke;
             }
 
             // Field lookup needs an Owner. Without one, the field keys stay in the group and
@@ -1472,7 +1474,7 @@ namespace MyKernel.BI.BI.Classe
                     // In non-dynamic mode the formula becomes the SQL boolean formula wrapped
                     // around the stored header-label value. For example, with name N and value X
                     // the text is "N(X)".
-                    var identifiantChamp = groupe.GetProprieteAndRemove(HEADERLABELGRAY, string.Empty);
+                    var identifiantChamp = enteteLibelleStocke;
                     string nomCasulRetourBooleen =
                         Execution.Formule.Helper.FormuleBIHelper.GetNomFormule(
                             EnumFormule.SQLBoolean,
