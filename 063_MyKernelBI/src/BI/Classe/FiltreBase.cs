@@ -130,7 +130,7 @@ public abstract partial class FiltreBase : IMyComposite, IIdentifiableModifiable
     {
         RetourAvecListErreur retour = new();
         if (args != EnumEnregistrerArgs.SavePourCacheListFiltre) // Si c'est sauver pour la cache, pas besoin de charger l'heritage
-            groupe.ChargerIEnregistrable(false, args, Heritage);
+            retour.AddRange(groupe.ChargerIEnregistrable(false, args, Heritage));
 
         return retour;
     }
