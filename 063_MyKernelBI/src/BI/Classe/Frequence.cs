@@ -501,7 +501,7 @@ namespace MyKernel.BI.BI.Classe
             // The execution time must be the start time of day plus a whole number of
             // RecurrenceMinutes steps within EspacementMinutes, compared to the minute and second.
             // A date-only or rounded dateOfExecution therefore only matches the start time itself.
-            if (!HasOccurrenceOn(frequence.DateDebut.Value, frequence.EspacementMinutes, frequence.RecurrenceMinutes, dateOfExecution))
+            if (!HasOccurrenceOn(dateOfExecution.Date.Add(frequence.DateDebut.Value.TimeOfDay), frequence.EspacementMinutes, frequence.RecurrenceMinutes, dateOfExecution))
             {
                 return false;
             }
@@ -519,15 +519,14 @@ namespace MyKernel.BI.BI.Classe
                     {
                         return false;
                     }
-                    // Weeks are counted with FirstFullWeek and Monday as first day, so a week
-                    // number restarts each year; the modulo of the difference decides whether this
-                    // week is one of every Recurrence weeks. Example: start in week 10, Recurrence
-                    // 2, execution in week 14 gives (10 - 14) % 2 == 0, so it runs.
-                    int dejaPasser = CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(
-                        dateOfExecution, CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday);
+                    // Weeks start on Monday and are counted continuously across years; the modulo
+                    // of the difference decides whether this week is one of every Recurrence
+                    // weeks. Example: start in week 10, Recurrence 2, execution in week 14 gives
+                    // (14 - 10) % 2 == 0, so it runs.
+                    int dejaPasser = (dateOfExecution.Date.AddDays(-(((int)dateOfExecution.DayOfWeek + 6) % 7)) -
+                        frequence.DateDebut.Value.Date.AddDays(-(((int)frequence.DateDebut.Value.DayOfWeek + 6) % 7))).Days / 7;
 
-                    return (CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(
-                        frequence.DateDebut.Value, CalendarWeekRule.FirstFullWeek, DayOfWeek.Monday) - dejaPasser) % frequence.Recurrence == 0;
+                    return dejaPasser % frequence.Recurrence == 0;
                 case EnumFrequenceMAJ.Mensuelle:
                     // Months are flattened to year * 12 + month so a span across years is a plain
                     // subtraction. Example: start 2024-11, execution 2025-02 gives 24299 - 24302 =
@@ -571,8 +570,8 @@ namespace MyKernel.BI.BI.Classe
                     if (dateWeekOfTheMonth == 4)
                     {
                         // Seven days later falling in another month means no fifth occurrence
-                        // exists. After this, a fourth-and-last date matches Last but no longer
-                        // matches Fourth.
+                        // exists. After this, a fourth-and-last date matches both Last and
+                        // Fourth.
                         if (magicDate.AddDays(7).Month != magicDate.Month)
                         {
                             dateWeekOfTheMonth = 5;
@@ -587,7 +586,7 @@ namespace MyKernel.BI.BI.Classe
                         case EnumPositionOrdinale.Third:
                             return dateWeekOfTheMonth == 3;
                         case EnumPositionOrdinale.Fourth:
-                            return dateWeekOfTheMonth == 4;
+                            return dateWeekOfTheMonth == 4 || (dateWeekOfTheMonth == 5 && magicDate.AddDays(-28).Month != magicDate.Month);
                         case EnumPositionOrdinale.Last:
                             return dateWeekOfTheMonth == 5;
                         default:
