@@ -93,12 +93,12 @@ namespace MyKernel.BI.BI.Classe
                 var col = nomsUtilised.FirstOrDefault(c => c == nomUnique);
                 if (col == null)
                 {
-                    if (tailleMax != -1 && nomUnique.Length >= tailleMax)
+                    if (tailleMax != -1 && nomUnique.Length > tailleMax)
                     {
                         var taille = num.ToString(CultureInfo.InvariantCulture).Length;
-                        // Keeps tailleMax - 1 - digits characters of the base, then appends the
-                        // number. With tailleMax 10 and num 12, that is 7 + 2 = 9 characters.
-                        nomUnique = nomParDefaut.Substring(0, tailleMax - 1 - taille) + num.ToString();
+                        // Keeps tailleMax - digits characters of the base, then appends the
+                        // number. With tailleMax 10 and num 12, that is 8 + 2 = 10 characters.
+                        nomUnique = nomParDefaut.Substring(0, tailleMax - taille) + num.ToString();
                     }
                     // The shortened name can itself be taken, so it is checked again before being
                     // accepted.
