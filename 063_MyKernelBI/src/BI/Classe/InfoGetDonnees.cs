@@ -17,6 +17,7 @@ namespace MyKernel.BI.BI.Classe
 
     [DataMember(Name = "Data")]
     private readonly object[][] _donnees;
+    [DataMember(Name = "Columns")]
     private readonly List<string> _colonnes;
 
     #endregion
