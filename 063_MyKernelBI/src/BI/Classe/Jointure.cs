@@ -76,6 +76,10 @@ namespace MyKernel.BI.BI.Classe
             this.Champ2 = this.Champ1;
             this.Champ1 = c;
 
+            string alias = this.m_idAliasTable2;
+            this.m_idAliasTable2 = this.m_idAlias;
+            this.m_idAlias = alias;
+
             FormuleBase ch = this.FormuleBase2;
             this.FormuleBase2 = this.FormuleBase1;
             this.FormuleBase1 = ch;
@@ -147,7 +151,7 @@ namespace MyKernel.BI.BI.Classe
         /// Identifiant complet du champ 1.
         /// </summary>
         [ProprieteAutomatized(IsInitialiser = false, IsCopyable = false, ConditionCharger = "false", Cle = nameof(Field1Id), ValeurParDefaut = null)]
-        private string Field1CompleteId => Champ1.Identifiant;
+        private string Field1CompleteId => Champ1?.Identifiant ?? this.Field1Id;
 
         /// <summary>
         /// Identifiant CLENAME du champ 1.
@@ -186,7 +190,7 @@ namespace MyKernel.BI.BI.Classe
         /// Identifiant complet du champ 2.
         /// </summary>
         [ProprieteAutomatized(IsInitialiser = false, IsCopyable = false, ConditionCharger = "false", Cle = nameof(Field2Id), ValeurParDefaut = "")]
-        private string Field2CompleteId => Champ2.Identifiant;
+        private string Field2CompleteId => Champ2?.Identifiant ?? this.Field2Id;
 
         /// <summary>
         /// Identifiant CLENAME du champ 2.
