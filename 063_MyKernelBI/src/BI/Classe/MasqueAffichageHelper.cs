@@ -252,9 +252,8 @@ namespace MyKernel.BI.BI.Classe
             CultureInfo ci = CultureInfo.CurrentCulture;
             // Group size is read from the currency sizes here, not from the number sizes.
             int tailleGroupe = ci.NumberFormat.CurrencyGroupSizes[0] == 0 ? 0 : ci.NumberFormat.CurrencyGroupSizes[0] - 1;
-            // With 0 decimals the decimal part is still ".00", using a literal period rather than
-            // the culture separator.
-            string stringDecimales = ".00";
+            // With 0 decimals there is no decimal part; otherwise the culture separator is used.
+            string stringDecimales = string.Empty;
             if (decimales > 0)
                 stringDecimales = ci.NumberFormat.CurrencyDecimalSeparator + string.Empty.PadRight(decimales, '0');
 
@@ -421,8 +420,8 @@ namespace MyKernel.BI.BI.Classe
             switch (ci.NumberFormat.PercentPositivePattern)
             {
                 case 0: // n %
-                    // In this branch the result starts with "% " and has no "#,0" digit part.
-                    return @"% " + ci.NumberFormat.PercentSymbol;
+                    // In this branch the result is the "#,0" digit part, a space, then the symbol.
+                    return @"#,0 " + ci.NumberFormat.PercentSymbol;
 
                 case 1: // n%
                     return @"#,0" + ci.NumberFormat.PercentSymbol;
