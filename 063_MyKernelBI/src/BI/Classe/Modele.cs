@@ -1354,7 +1354,7 @@ namespace MyKernel.BI.BI.Classe
             IsVerrouilled = grp.GetProprieteAndRemove(nameof(TableTelbeZa.VerrouillerTableTelbeZa), default(string), false);
             if (grp.GetDonnee(nameof(TableTelbeZa.Queries)) is GroupePersistantDico requetesSauve)
             {
-                var requetes = new GroupePersistantDico("GardaniaJointureList");
+                var requetes = new GroupePersistantDico("GardaniaRequeteList");
                 foreach (var requete in requetesSauve)
                 {
                     requetes.Add(requete);
