@@ -444,7 +444,7 @@ public partial class ModeleFichier : Modele, ICopyable, IEnregistrable
                             string nouvelleFormule = champ2.GetFormuleNomComplet(champ.Type, champ2.TexteFormule.Langue);
                             // The leading "=" is removed before the zone call is replaced by a
                             // reference to the new field.
-                            string texteFormuleOrigine = champ.TexteFormule.TexteOrigine.Remplacer("=", string.Empty, StringComparison.Ordinal);
+                            string texteFormuleOrigine = champ.TexteFormule.TexteOrigine.StartsWith("=", StringComparison.Ordinal) ? champ.TexteFormule.TexteOrigine.Substring(1) : champ.TexteFormule.TexteOrigine;
                             texteFormuleOrigine = texteFormuleOrigine.Remplacer(formuleNomDemander, nouvelleFormule, StringComparison.Ordinal);
                             champ.TexteFormule.SetTexte(texteFormuleOrigine, champ.TexteFormule.Langue, champ.Owner);
                         }
