@@ -266,7 +266,7 @@ public sealed class ModeleRest : Modele, ICopyable, IEnregistrable
         // Each value has a fallback that matches the default written by Enregistrer, so a property
         // left out at save time reads back the same.
         Format = groupe.GetProprieteAndRemove(s => s.Format, true, EnumFormatDonneeREST.JSON);
-        IsRsdModeAuto = groupe.GetProprieteAndRemove(s => s.IsRsdModeAuto, true);
+        IsRsdModeAuto = groupe.GetProprieteAndRemove(s => s.IsRsdModeAuto, true, true);
 
         TypePagination = groupe.GetProprieteAndRemove(pol => pol.TypePagination, true, EnumPaginationCData.Aucun);
         Pageoffsetparam = groupe.GetProprieteAndRemove<string>(s => s.Pageoffsetparam, true);
