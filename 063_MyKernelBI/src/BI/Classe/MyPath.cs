@@ -291,9 +291,9 @@ public sealed class MyPath : ICopyable, IEnregistrable
 
     private void ChangerRacinePathSiBesoin()
     {
-        // If the first entry already equals the separator, there is nothing to replace. Otherwise
-        // only a "\\" root is swapped, keeping its IsFile flag and Id.
-        if (_paths[0]?.Name == Separateur)
+        // If the first entry already equals the separator, or the separator is "\", there is
+        // nothing to replace. Otherwise only a "\\" root is swapped, keeping its IsFile flag and Id.
+        if (_paths[0]?.Name == Separateur || Separateur == @"\")
         {
             return;
         }
