@@ -835,9 +835,9 @@ namespace MyKernel.BI.BI.Classe
 
                 if (listeGroupeSupplementaire.Any())
                 {
-                    // These groups are appended without checking Groupes, so a group already
-                    // loaded from the server above can be listed twice.
-                    Projet.GestionUtilisateurs.Groupes.AddRange(listeGroupeSupplementaire);
+                    // Groups already present in Groupes, such as those loaded from the server
+                    // above, are not appended again.
+                    Projet.GestionUtilisateurs.Groupes.AddRange(listeGroupeSupplementaire.Where(g => Projet.GestionUtilisateurs.GetGroupeByIdentifiant(g.Identifiant) == null).ToList());
                 }
             }
             chrono.Stop();
