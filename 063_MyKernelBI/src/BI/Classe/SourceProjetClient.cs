@@ -111,7 +111,7 @@ public partial class SourceProjetClient : SourceProjetBase , IEnregistrable , IC
     #region Constructeur
 
     /// <summary>
-    /// Only CreerInstance uses this. It leaves _serveur null and builds no persistence, so the
+    /// Not used in this file. It leaves _serveur null and builds no persistence, so the
     /// object depends on Charger or Copy to fill it.
     /// </summary>
     private SourceProjetClient()
@@ -440,7 +440,7 @@ public partial class SourceProjetClient : SourceProjetBase , IEnregistrable , IC
     /// <returns>Nouvelle instance de SourceProjetClient.</returns>
     public override ICopyable CreerInstance()
     {
-        return new SourceProjetClient();
+        return new SourceProjetClient(Produit, Serveur, Nom);
     }
 
     /// <summary>
