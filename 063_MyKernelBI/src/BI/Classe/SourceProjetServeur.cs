@@ -202,8 +202,8 @@ public sealed class SourceProjetServeur : SourceProjetBase, IEquatable<SourcePro
     /// <returns>Résultat du rafraîchissement.</returns>
     private RetourAvecListErreur RafraichirPersistance()
     {
-        var infoCompte = PersistanceProjet.InfoCompte;
-        PersistanceProjet = FabriquePersistanceProjet.Creer(Produit,PersistanceProjet.Configuration,Nom,infoCompte);
+        var infoCompte = PersistanceProjet?.InfoCompte ?? new InfoCompte();
+        PersistanceProjet = FabriquePersistanceProjet.Creer(Produit,PersistanceProjet?.Configuration ?? Configuration,Nom,infoCompte);
         return new RetourAvecListErreur();
     }
 
