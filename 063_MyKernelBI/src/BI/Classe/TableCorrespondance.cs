@@ -177,23 +177,25 @@ namespace MyKernel.BI.BI.Classe
                     {
                         // Entries under either default-value key also add to ValeursParDefaut, in
                         // addition to the handling below.
+                        bool isValeurUnique = varGrp.Contains(StringCatalog.arw(-2049173749), StringCatalog.arw(-2049155336));
+                        string valeurUnique = varGrp.GetProprieteAndRemove(StringCatalog.arw(-2049173749), StringCatalog.arw(-2049155336), string.Empty);
                         if ((StringCatalog.arw(-2049155375) == nomColonne) || (StringCatalog.arw(-2049155386) == nomColonne))
                         {
-                            ValeursParDefaut.Add(varGrp.GetProprieteAndRemove(StringCatalog.arw(-2049173749), StringCatalog.arw(-2049155336), string.Empty));
+                            ValeursParDefaut.Add(valeurUnique);
                         }
                         // A single stored value is wrapped in a one-element array and overwrites
                         // any earlier entry for the same key; list entries use Add and throw on a
                         // duplicate key.
-                        if (varGrp.Contains(StringCatalog.arw(-2049173749), StringCatalog.arw(-2049155336)))
+                        if (isValeurUnique)
                         {
 
                             if (_valeurs.ContainsKey(nomColonne))
                             {
-                                _valeurs[nomColonne] = new[] { varGrp.GetProprieteAndRemove(StringCatalog.arw(-2049173749), StringCatalog.arw(-2049155336), string.Empty) };
+                                _valeurs[nomColonne] = new[] { valeurUnique };
                             }
                             else
                             {
-                                _valeurs.Add(nomColonne, new[] { varGrp.GetProprieteAndRemove(StringCatalog.arw(-2049173749), StringCatalog.arw(-2049155336), string.Empty) });
+                                _valeurs.Add(nomColonne, new[] { valeurUnique });
                             }
                             isValeurDefaut = true;
                         }
