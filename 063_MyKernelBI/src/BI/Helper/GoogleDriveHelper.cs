@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Google;
 using Google.Apis.Auth.OAuth2;
+using Google.Apis.Download;
 using Google.Apis.Drive.v3;
 using Google.Apis.Services;
 using Google.Apis.Upload;
@@ -100,7 +101,14 @@ namespace MyKernel.BI.BI.Helper
             {
                 var stream = new StreamNommable(pathToStream.GetPath(false));
 
-                await _service.Files.Get(pathToStream.GetPath(true)).DownloadAsync(stream);
+                var progression = await _service.Files.Get(pathToStream.GetPath(true)).DownloadAsync(stream);
+                if (progression.Status != DownloadStatus.Completed)
+                {
+                    stream.Dispose();
+                    return new RetourAvecErreurDisposable<MyDisposable<Stream>>(progression.Exception);
+                }
+
+                stream.Position = 0;
                 return new RetourAvecErreurDisposable<MyDisposable<Stream>>(new MyDisposable<Stream>(stream));
             }
             catch (Exception e)
@@ -234,7 +242,9 @@ namespace MyKernel.BI.BI.Helper
                 {
                     var titre = PathHelper.GetNomFichier(path.GetPath(false), true);
                     var request = _service.Files.List();
-                    request.Q = "name='" + EchapperValeurRequete(titre) + "'";
+                    var entrees = path.ReadOnlyEntries;
+                    var parentId = entrees.Count > 1 ? entrees[entrees.Count - 2].Id : "root";
+                    request.Q = "name='" + EchapperValeurRequete(titre) + "' and '" + parentId + "' in parents and trashed = false";
                     request.Fields = "nextPageToken, files(id, name, parents)";
                     var fichiers = await request.ExecuteAsync();
                     var file = fichiers.Files.FirstOrDefault(x => x.Name == titre);
@@ -289,6 +299,10 @@ namespace MyKernel.BI.BI.Helper
                     await update.ExecuteAsync();
 
                 }
+                else
+                {
+                    return !oldParent.IsOperationReussie ? oldParent : newParent;
+                }
 
                 return RetourAvecErreur.OperationReussie;
             }
@@ -308,10 +322,10 @@ namespace MyKernel.BI.BI.Helper
                 {
                     var fichier = path.ReadOnlyEntries[i];
                     var request = _service.Files.List();
-                    var query = "name='" + EchapperValeurRequete(fichier.Name) + "' and '" + id + "' in parents";
+                    var query = "name='" + EchapperValeurRequete(fichier.Name) + "' and '" + id + "' in parents and trashed = false";
                     if (i == 0)
                     {
-                        query = "name='" + EchapperValeurRequete(fichier.Name) + "' and trashed = false";
+                        query = "name='" + EchapperValeurRequete(fichier.Name) + "' and 'root' in parents and trashed = false";
                     }
 
                     if (!fichier.IsFile)
@@ -356,7 +370,11 @@ namespace MyKernel.BI.BI.Helper
                     Parents = new List<string> { parentPath }
                 };
 
-                await _service.Files.Create(fileMetadata, streamToUpload, pathFrom.jol().WindowsToGoogle()).UploadAsync();
+                var progression = await _service.Files.Create(fileMetadata, streamToUpload, pathFrom.jol().WindowsToGoogle()).UploadAsync();
+                if (progression.Status != UploadStatus.Completed)
+                {
+                    throw progression.Exception as GoogleApiException ?? new GoogleApiException(_service.Name, progression.Exception?.Message, progression.Exception);
+                }
 
                 return RetourAvecErreur.OperationReussie;
             }
