@@ -17,7 +17,7 @@ namespace MyKernel.BI.BI.Helper
             requete = requete.Remplacer("(", " ", StringComparison.OrdinalIgnoreCase);
             requete = requete.Remplacer(")", " ", StringComparison.OrdinalIgnoreCase);
             requete = requete.Remplacer("\r", " ", StringComparison.OrdinalIgnoreCase);
-            requete = requete.Remplacer("\r\n", " ", StringComparison.OrdinalIgnoreCase);
+            requete = requete.Remplacer("\n", " ", StringComparison.OrdinalIgnoreCase);
 
             foreach (var item in requete.Split(new char[] { ' ', '\u0001' }))
             {
@@ -282,7 +282,7 @@ namespace MyKernel.BI.BI.Helper
             yield return "OUTER";
         }
 
-        public static bool IsMotCleSQL(string nomSQL) => GetMotsCleSQL().Contains(nomSQL);
+        public static bool IsMotCleSQL(string nomSQL) => GetMotsCleSQL().Contains(nomSQL, StringComparer.OrdinalIgnoreCase);
 
 
     }
