@@ -21,15 +21,24 @@ public static class URIHelper
         var uriEncodee = uri.Scheme + Uri.SchemeDelimiter;
         var host = uriAEncoder.Substring(uriEncodee.Length, uri.Host.Length);
         uriEncodee += host;
+        var offset = uriEncodee.Length;
         var port = uri.Port;
         if(host == "localhost")
         {
             uriEncodee += @":" + port.ToString();
+            if (offset < uriAEncoder.Length && uriAEncoder[offset] == ':')
+            {
+                offset++;
+                while (offset < uriAEncoder.Length && char.IsDigit(uriAEncoder[offset]))
+                {
+                    offset++;
+                }
+            }
         }
 
-        // Everything after the scheme and host; a port left in the input stays in the first path
-        // segment.
-        var path = uriAEncoder.Substring(uriEncodee.Length, uriAEncoder.Length - uriEncodee.Length);
+        // Everything after the scheme, the host and a localhost port; any other port left in the
+        // input stays in the first path segment.
+        var path = uriAEncoder.Substring(offset, uriAEncoder.Length - offset);
         var querys = string.Empty;
         if (path.Contains("?", StringComparison.OrdinalIgnoreCase))
         {
