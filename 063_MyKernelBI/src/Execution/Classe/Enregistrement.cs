@@ -97,8 +97,9 @@ namespace MyKernel.BI.Execution.Classe
             return new Enregistrement(valeurs, isDupliqued, idsIsDupliqued, detailsAgregation, detailGroupeAutre);
         }
         /// <summary>
-        /// Puts e2 after e1. A missing part on either side counts as empty, so two rows with no
-        /// markers still produce empty marker arrays, not null ones.
+        /// Puts e2 after e1. A missing part on either side counts as empty, except markers missing on
+        /// one side only, which count as unmarked cells; two rows with no markers still produce empty
+        /// marker arrays, not null ones.
         /// </summary>
         public static Enregistrement Concatener(Enregistrement e1, Enregistrement e2)
         {
@@ -108,22 +109,22 @@ namespace MyKernel.BI.Execution.Classe
             var tt = ts ?? Enumerable.Empty<object>();
             
             var bs = e1.duplicatedFlags;
-            var bv = bs ?? Enumerable.Empty<bool>();
+            var bv = bs ?? Enumerable.Repeat(false, e2.duplicatedFlags == null ? 0 : e1.table?.Length ?? 0);
             bs = e2.duplicatedFlags;
-            var bt = bs ?? Enumerable.Empty<bool>();
+            var bt = bs ?? Enumerable.Repeat(false, e1.duplicatedFlags == null ? 0 : e2.table?.Length ?? 0);
             
             var js = e1.duplicatedIds;
-            var jv = js ?? Enumerable.Empty<int>();
+            var jv = js ?? Enumerable.Repeat(0, e2.duplicatedIds == null ? 0 : e1.table?.Length ?? 0);
             js = e2.duplicatedIds;
-            var jt = js ?? Enumerable.Empty<int>();
+            var jt = js ?? Enumerable.Repeat(0, e1.duplicatedIds == null ? 0 : e2.table?.Length ?? 0);
             
             var us = e1.aggregationDetails;
             var uv = us ?? Enumerable.Empty<Enregistrement>();
             us = e2.aggregationDetails;
             var ut = us ?? Enumerable.Empty<Enregistrement>();
 
-            // When only one side has markers, the marker arrays come out shorter than the cells
-            // and no longer line up by index.
+            // When only one side has markers, the other side is padded with unmarked cells so the
+            // marker arrays line up with the cells by index.
             return new Enregistrement(tv.Concat(tt).ToArray(), bv.Concat(bt).ToArray(), jv.Concat(jt).ToArray(), uv.Concat(ut).ToList());
         }
         
