@@ -68,7 +68,8 @@ public sealed class GrammaireFormule : Grammar
 
         #region ALL
         
-        Statement.Rule = Number | Identifiant | If | StringLiteral | Argument | FunctionCall | Calcul | Cury;
+        // If, Argument, Cury, stringtributes and TablefileCsv have no rule, so no rule refers to them.
+        Statement.Rule = Number | Identifiant | StringLiteral | FunctionCall | Calcul;
 
         Formule.Rule = Calcul | StringLiteral;
         // Replaced by the rule assigned further down; only that last assignment takes effect.
@@ -76,13 +77,13 @@ public sealed class GrammaireFormule : Grammar
         
         Parameter.Rule = Identifier;
 
-        Expression.Rule = StringLiteral | stringtributes | Identifiant;
+        Expression.Rule = StringLiteral | Identifiant;
 
         SnippetExpr.Rule = Empty | Expression ;
         Id_string.Rule = StringLiteral;
         
         var tt = new NonTerminal("TablefileCsv");
-        FunctionCall.Rule = Identifier + "(" + ExpressionList + ")" + tt  | Identifier + "(" + ExpressionList + ")"   ;
+        FunctionCall.Rule = Identifier + "(" + ExpressionList + ")";
         idstring.Rule = "CHAMP" + StringLiteral + "CHAMP" | "LISTECHAMP" + StringLiteral + "LISTECHAMP";
         
         // An argument list may be empty, as in F(), or hold formulas separated by other formulas.
@@ -94,14 +95,19 @@ public sealed class GrammaireFormule : Grammar
         RegisterOperators(10, "not", "!"); // not/!
         
         // Exactly two identifiers joined by a single or/and; longer chains do not match this rule.
+        Identifiant.Rule = Identifier;
+        or.Rule = ToTerm("or") | "||";
+        and.Rule = ToTerm("and") | "&&";
         Calcul.Rule = Identifiant + (or+ Identifiant| and + Identifiant);
         
+        StatementList.Rule = MakePlusRule(StatementList, Statement);
         Program.Rule = StatementList | Empty;
 
         #endregion
         MarkTransient(Parameter);
-        // Transient nodes are left out of the tree and replaced by their only child.
-        MarkTransient(Id_string, Identifiant, StatementList, Program, Identifiant);
+        // Transient nodes are left out of the tree and replaced by their only child. StatementList
+        // is a list, which cannot be transient, so it stays in the tree.
+        MarkTransient(Id_string, Identifiant, Program, Identifiant);
 
         AddToNoReportGroup(Comm);
         Delimiters = "{}[]().,:;+-*/%&|^!=<>?@#";
