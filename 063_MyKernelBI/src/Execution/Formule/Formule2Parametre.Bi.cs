@@ -411,6 +411,13 @@ namespace MyKernel.BI.Execution.Formule
             // string tests. The conversion is chosen by the first operand's type.
             RetourAvecErreur<String> retourValeur1 = null;
             RetourAvecErreur<String> retourValeur2 = null;
+            EnumChamp typeParametre1 = Parametre1.GetChampType();
+            if (Formule.IsIn(new[] { EnumFormule.Contains, EnumFormule.NotContains }) && Parametre2.GetChampType() != typeParametre1
+                && (typeParametre1 == EnumChamp.Entier || typeParametre1 == EnumChamp.Decimal || typeParametre1 == EnumChamp.Booleen || typeParametre1 == EnumChamp.Heure))
+            {
+                RetourAvecErreur<String> texte1 = ReadOperandAsOwnText(Parametre1, fp);
+                return Tuple.Create(texte1, ReadOperandAsOwnText(Parametre2, fp));
+            }
             // Texte, Entier, Decimal, Booleen, Date, DateHeure and Heure are handled below. For
             // any other first operand type both results stay null.
             switch (Parametre1.GetChampType())
@@ -606,6 +613,33 @@ namespace MyKernel.BI.Execution.Formule
             return Tuple.Create(retourValeur1, retourValeur2);
         }
 
+        private static RetourAvecErreur<String> ReadOperandAsOwnText(FormuleBase operande, IChampResolver fp)
+        {
+            switch (operande.GetChampType())
+            {
+                case EnumChamp.Texte:
+                    return operande.GetStringValue(fp);
+                case EnumChamp.Entier:
+                    RetourAvecErreur<int?> retourE = operande.ParseInteger(fp);
+                    return retourE.IsOperationReussie ? RetourAvecErreurHelper.Create<string>(retourE.Retour.ToSecureString(String.Empty)) : new RetourAvecErreur<string>(retourE);
+                case EnumChamp.Decimal:
+                    RetourAvecErreur<decimal?> retourD = operande.ParseDecimal(fp);
+                    return retourD.IsOperationReussie ? RetourAvecErreurHelper.Create<string>(retourD.Retour.ToSecureString(String.Empty)) : new RetourAvecErreur<string>(retourD);
+                case EnumChamp.Booleen:
+                    RetourAvecErreur<Boolean?> retourB = operande.ParseBoolean(fp);
+                    return retourB.IsOperationReussie ? RetourAvecErreurHelper.Create<string>(retourB.Retour.ToSecureString(String.Empty)) : new RetourAvecErreur<string>(retourB);
+                case EnumChamp.Date:
+                case EnumChamp.DateHeure:
+                    RetourAvecErreur<DateTime?> retourDH = operande.ParseDateTime(fp);
+                    return retourDH.IsOperationReussie ? RetourAvecErreurHelper.Create<string>(retourDH.Retour.ToSecureString(String.Empty)) : new RetourAvecErreur<string>(retourDH);
+                case EnumChamp.Heure:
+                    RetourAvecErreur<TimeSpan?> retourH = operande.ParseTimeSpan(fp);
+                    return retourH.IsOperationReussie ? RetourAvecErreurHelper.Create<string>(retourH.Retour.ToSecureString(String.Empty)) : new RetourAvecErreur<string>(retourH);
+                default:
+                    return new RetourAvecErreur<string>(Traduction.rs_CasNonPrevu);
+            }
+        }
+
         /// <summary>
         /// Obtient une valeur booléenne.
         /// </summary>
@@ -665,12 +699,13 @@ namespace MyKernel.BI.Execution.Formule
             }
             else if (Formule.IsIn(new[] { EnumFormule.GreaterThan, EnumFormule.GreaterOrEqualsThan, EnumFormule.LessThan, EnumFormule.LessOrEqualsThan }))
             {
-                // The first operand's type decides how both operands are parsed. The second
+                // The first operand's type decides how both operands are parsed, except that an
+                // integer compared with a decimal is read as a decimal. The second
                 // operand is read with the same accessor, which the validity check allows for
                 // numeric and date kinds.
                 switch (Parametre1.GetChampType())
                 {
-                    case EnumChamp.Entier:
+                    case EnumChamp.Entier when Parametre2.GetChampType() != EnumChamp.Decimal:
                         RetourAvecErreur<int?> retourValeur1 = Parametre1.ParseInteger(fp);
                         if (!retourValeur1.IsOperationReussie)
                         {
@@ -715,6 +750,7 @@ namespace MyKernel.BI.Execution.Formule
                                 return RetourAvecErreurHelper.Create<Boolean?>();
                         }
 
+                    case EnumChamp.Entier:
                     case EnumChamp.Decimal:
                         RetourAvecErreur<decimal?> retourValeur1Decimal = Parametre1.ParseDecimal(fp);
                         if (!retourValeur1Decimal.IsOperationReussie)
