@@ -744,9 +744,8 @@ namespace MyKernel.BI.Execution.Formule
                     // ";x" and index 2 gives "b". An empty delimiter makes Substring(0, 1) throw.
                     var liste = resultat.Retour.Split(Convert.ToChar(delimiteur.Retour.Substring(0, 1)));
                     // The index is 1-based. Past the last field the result is the empty string,
-                    // not null. An index of 0 or less passes this test and then indexes out of
-                    // range.
-                    if (liste.Length >= index.Retour.Value)
+                    // not null. An index of 0 or less also gives the empty string.
+                    if (index.Retour.Value >= 1 && liste.Length >= index.Retour.Value)
                     {
                         return liste[index.Retour.Value - 1];
                     }
@@ -794,7 +793,8 @@ namespace MyKernel.BI.Execution.Formule
                     // is treated as empty.
                     if (!string.IsNullOrEmpty(textePremier.Retour))
                     {
-                        return (texteDeuxieme.Retour ?? string.Empty).Insert(index.Retour.Value - 1, textePremier.Retour);
+                        var cible = texteDeuxieme.Retour ?? string.Empty;
+                        return cible.Insert(Math.Min(Math.Max(index.Retour.Value - 1, 0), cible.Length), textePremier.Retour);
                     }
                     // An empty or null inserted text returns the target unchanged, including when
                     // it is null.
