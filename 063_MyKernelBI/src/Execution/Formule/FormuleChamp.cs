@@ -187,10 +187,10 @@ public sealed partial class FormuleChamp : FormuleBase
         var val = formuleVisiteurDataContextPourObtenirValeurDateFormater.GetValueForAggregate(GetChampCalculateur(formuleVisiteurDataContextPourObtenirValeurDateFormater));
         if (StringResources.GetString(-2049168533).Equals(val))
             return RetourAvecErreurHelper.Create<int?>(null);
-        // For a decimal field the aggregate is unboxed as double and truncated to int, so 2.7
-        // gives 2; a null aggregate here throws when unboxed.
+        // For a decimal field the aggregate is unboxed as decimal and truncated to int, so 2.7
+        // gives 2; a null aggregate gives a null result.
         if (GetChampType() == EnumChamp.Decimal)
-            return (RetourAvecErreur<int?>)(int?)(double)val;
+            return (RetourAvecErreur<int?>)(int?)(decimal?)val;
         return (RetourAvecErreur<int?>)(int?)val;
     }
 
