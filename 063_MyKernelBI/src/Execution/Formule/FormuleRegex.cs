@@ -195,14 +195,15 @@ namespace MyKernel.BI.Execution.Formule
                 return new RetourAvecErreur<bool?>((IRetourAvecErreur)rteInput);
             }
 
-            // The pattern is built once, on first use, from the regex input read as a literal
-            // string formula, then reused for every later call on this instance; later edits to
-            // that literal's element are not seen.
-            if (compiledRegex == null) {
-                compiledRegex = new Regex(((FormuleString)InputRegex).Element, RegexOptions.Compiled);
+            // When the regex input is a literal string formula, the pattern is built once, on first
+            // use, then reused for every later call on this instance; later edits to that literal's
+            // element are not seen. Other regex inputs are evaluated on each call.
+            var regex = GetRegex(gte, out var erreur);
+            if (regex == null) {
+                return new RetourAvecErreur<bool?>(erreur!);
             }
 
-            return compiledRegex.IsMatch(rteInput.Retour ?? string.Empty);
+            return regex.IsMatch(rteInput.Retour ?? string.Empty);
         }
 
         private RetourAvecErreur<string?> ExtractMatch(IChampResolver gte)
@@ -212,22 +213,23 @@ namespace MyKernel.BI.Execution.Formule
                 return new RetourAvecErreur<string?>((IRetourAvecErreur)rteInput);
             }
 
-            if (compiledRegex == null) {
-                compiledRegex = new Regex(((FormuleString)InputRegex).Element, RegexOptions.Compiled);
+            var regex = GetRegex(gte, out var erreur);
+            if (regex == null) {
+                return new RetourAvecErreur<string?>(erreur!);
             }
 
             string? strRetour = string.Empty;
             if (Param3 == null) {
                 // Without a third parameter only the first match is returned, or empty when
                 // nothing matches.
-                strRetour = compiledRegex.Match(rteInput.Retour ?? string.Empty).Value;
+                strRetour = regex.Match(rteInput.Retour ?? string.Empty).Value;
             }
             else {
                 var param3 = Param3.ParseInteger(gte).Retour;
-                var count = compiledRegex.Matches(rteInput.Retour ?? string.Empty).Count;
+                var count = regex.Matches(rteInput.Retour ?? string.Empty).Count;
                 // Indexes past the last match are clamped to the match count, so with 3 matches an
                 // index of 5 returns the third match.
-                var param3Tronque = param3 >= count ? compiledRegex.Matches(rteInput.Retour ?? string.Empty).Count : param3;
+                var param3Tronque = param3 >= count ? regex.Matches(rteInput.Retour ?? string.Empty).Count : param3;
                 // Index is 1-based; zero or negative yields the negative-index error, checked
                 // after the clamp is computed.
                 if (param3 <= 0) {
@@ -237,7 +239,7 @@ namespace MyKernel.BI.Execution.Formule
                 // A null index (unparsable third parameter), or an input with no matches (count
                 // 0), leaves the result empty.
                 if (param3Tronque != null && param3Tronque.Value > 0) {
-                    strRetour = compiledRegex.Matches(rteInput.Retour ?? string.Empty)[param3Tronque.Value - 1].Value;
+                    strRetour = regex.Matches(rteInput.Retour ?? string.Empty)[param3Tronque.Value - 1].Value;
                 }
             }
             return strRetour;
@@ -270,9 +272,27 @@ namespace MyKernel.BI.Execution.Formule
                 return rteInput;
             }
 
-            // Unlike matching and extraction, the pattern here is evaluated on each call and not
-            // cached.
+            // Unlike matching and extraction, the pattern here is evaluated on each call and never
+            // cached, even when literal.
             return Regex.Replace(rteInput.Retour, rteInputR.Retour, rteP3?.Retour ?? string.Empty);
+        }
+
+        private Regex? GetRegex(IChampResolver gte, out IRetourAvecErreur? erreur)
+        {
+            erreur = null;
+            if (InputRegex is FormuleString fs) {
+                if (compiledRegex == null) {
+                    compiledRegex = new Regex(fs.Element, RegexOptions.Compiled);
+                }
+                return compiledRegex;
+            }
+
+            var rteInputR = InputRegex.GetStringValue(gte);
+            if (!rteInputR.IsOperationReussie) {
+                erreur = (IRetourAvecErreur)rteInputR;
+                return null;
+            }
+            return new Regex(rteInputR.Retour ?? string.Empty);
         }
         #endregion
     }
