@@ -9,6 +9,7 @@ using MyTranslation.FW;
 using MyTranslation.FW.MyEnum;
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace MyKernel.BI.Execution.Formule
 {
@@ -163,9 +164,9 @@ namespace MyKernel.BI.Execution.Formule
         /// <param name="idNouveauChamp"></param>
         public void RemplacerChampDansTexte(string idChamp, string idNouveauChamp)
         {
-            // Renames a field by replacing every occurrence of its id in the query text, ignoring
-            // case, so an id that is part of a longer name is replaced inside it too.
-            SetRequete(MyCore.FW.Helper.StringHelper.Remplacer(GetRequete(), idChamp, idNouveauChamp, StringComparison.OrdinalIgnoreCase));
+            // Renames a field by replacing every whole occurrence of its id in the query text,
+            // ignoring case; an id that is part of a longer name is left untouched.
+            SetRequete(Regex.Replace(GetRequete(), @"(?<!\w)" + Regex.Escape(idChamp) + @"(?!\w)", idNouveauChamp.Replace("$", "$$"), RegexOptions.IgnoreCase));
         }
         #endregion
     }
