@@ -398,7 +398,7 @@ namespace MyKernel.BI.Execution.Formule
 
 							// With BoolComparer, true > false holds and nothing else is strictly
 							// greater.
-							return CompareNullity(opbool1.Retour, opbool2.Retour) || CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) > 0;
+							return CompareNullity(opbool1.Retour, opbool2.Retour) || (opbool1.Retour.HasValue && opbool2.Retour.HasValue && CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) > 0);
 						default:
 							return new RetourAvecErreur<bool?>(Traduction.rs_CasNonPrevu, (string)null);
 					}
@@ -461,7 +461,7 @@ namespace MyKernel.BI.Execution.Formule
 							if (!opbool2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool2);
 
-							return CompareNullity(opbool1.Retour, opbool2.Retour) || CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) >= 0;
+							return CompareNullity(opbool1.Retour, opbool2.Retour) || (opbool1.Retour.HasValue && opbool2.Retour.HasValue && CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) >= 0);
 						default:
 							return new RetourAvecErreur<bool?>(Traduction.rs_CasNonPrevu, (string)null);
 					}
@@ -523,7 +523,7 @@ namespace MyKernel.BI.Execution.Formule
 							if (!opbool2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool2);
 
-							return CompareNullity(opbool1.Retour, opbool2.Retour) || CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) < 0;
+							return CompareNullity(opbool1.Retour, opbool2.Retour) || (opbool1.Retour.HasValue && opbool2.Retour.HasValue && CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) < 0);
 						default:
 							return new RetourAvecErreur<bool?>(Traduction.rs_CasNonPrevu, (string)null);
 					}
@@ -584,7 +584,7 @@ namespace MyKernel.BI.Execution.Formule
 							if (!opbool2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool2);
 
-							return CompareNullity(opbool1.Retour, opbool2.Retour) || CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) <= 0;
+							return CompareNullity(opbool1.Retour, opbool2.Retour) || (opbool1.Retour.HasValue && opbool2.Retour.HasValue && CompareBoolValues(opbool1.Retour.Value, opbool2.Retour.Value) <= 0);
 						default:
 							return new RetourAvecErreur<bool?>(Traduction.rs_CasNonPrevu, (string)null);
 					}
