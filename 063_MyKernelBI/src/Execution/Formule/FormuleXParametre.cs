@@ -276,8 +276,8 @@ namespace MyKernel.BI.Execution.Formule
 				else
 				{
 					// A zone holding a range is split on the literal separator "-');-(" into a
-					// lower and an upper bound. The typed range test on that zone returns true
-					// directly, whatever sensResultat is. If it fails, an ordinal string test with
+					// lower and an upper bound. A match on the typed range test on that zone
+					// returns sensResultat. If it fails, an ordinal string test with
 					// both bounds inclusive is tried before the value comparison below.
 					if (parametreFormule is FormuleZone fzone && fzone.HasTwoPoints())
 					{
@@ -286,7 +286,7 @@ namespace MyKernel.BI.Execution.Formule
 						string max = borne[1];
 						if (this.IsValueInRange(parametreFormule.GetChampType(), retourErreurFormule.Retour.ToSecureString(string.Empty), min, max))
 						{
-							return true;
+							return sensResultat;
 						}
 						else if (StringComparer.Ordinal.Compare(retourErreurFormule.Retour.ToSecureString(string.Empty), min) >= 0
 								&& StringComparer.Ordinal.Compare(retourErreurFormule.Retour.ToSecureString(string.Empty), max) <= 0)
@@ -614,38 +614,38 @@ namespace MyKernel.BI.Execution.Formule
 						case EnumChamp.Booleen:
 							return this.CompareOperands(executeValeurFormule: (element) => element.ParseBoolean(contexte), //Execution de la valeur formule
 											executeValeurFormule_Idx: (element, idx) => element.ParseBoolean(contexte),
-											compare: (boolean1, boolean2) => boolean1 != boolean2,
+											compare: (boolean1, boolean2) => boolean1 == boolean2,
 											false);
 
 						case EnumChamp.Entier:
 							return this.CompareOperands(executeValeurFormule: (element) => element.ParseInteger(contexte), //Execution de la valeur formule
 											executeValeurFormule_Idx: (element, idx) => element.ParseInteger(contexte),
-											compare: (int1, int2) => int1 != int2,
+											compare: (int1, int2) => int1 == int2,
 											false);
 
 						case EnumChamp.Decimal:
 							return this.CompareOperands(executeValeurFormule: (element) => element.ParseDecimal(contexte), //Execution de la valeur formule
 											executeValeurFormule_Idx: (element, idx) => element.ParseDecimal(contexte),
-											compare: (decimal1, decimal2) => decimal1 != decimal2,
+											compare: (decimal1, decimal2) => decimal1 == decimal2,
 											false);
 
 						case EnumChamp.Texte:
 							return this.CompareOperands(executeValeurFormule: (element) => element.GetStringValue(contexte), //Execution de la valeur formule
 											executeValeurFormule_Idx: (element, idx) => element.GetStringValue(contexte),
-											compare: (string1, string2) => string1 != string2,
+											compare: (string1, string2) => string1 == string2,
 											false);
 
 						case EnumChamp.Date:
 						case EnumChamp.DateHeure:
 							return this.CompareOperands(executeValeurFormule: (element) => element.ParseDateTime(contexte), //Execution de la valeur formule
 											executeValeurFormule_Idx: (element, idx) => element.ParseDateTime(contexte),
-											compare: (date1, date2) => date1 != date2,
+											compare: (date1, date2) => date1 == date2,
 											false);
 
 						case EnumChamp.Heure:
 							return this.CompareOperands(executeValeurFormule: (element) => element.ParseTimeSpan(contexte), //Execution de la valeur formule
 											executeValeurFormule_Idx: (element, idx) => element.ParseTimeSpan(contexte),
-											compare: (heure1, heure2) => heure1 != heure2,
+											compare: (heure1, heure2) => heure1 == heure2,
 											false);
 
 						default:
@@ -1285,7 +1285,7 @@ namespace MyKernel.BI.Execution.Formule
 		public bool HasDivision()
 		{
 			return this.Formule == EnumFormule.Multiplication
-							   && this.TableauSigne.Any((element) => element == 0);
+							   && this.TableauSigne.Any((element) => element != 1);
 		}
 		#endregion Methode public
 	}
