@@ -258,15 +258,15 @@ namespace MyKernel.BI.Execution.Formule.Helper
                 case EnumFormule.RegExpExtract: rslt = new[] { "RegExpExtract", Traduction.rs_Texte, Traduction.rs_RegExp, Traduction.rs_IndexOptionnel }; break;
                 case EnumFormule.RegExpExtract3Params: rslt = new[] { "RegExpExtract", Traduction.rs_Texte, Traduction.rs_RegExp, Traduction.rs_Index }; break;
                 case EnumFormule.RegExpReplace: rslt = new[] { "RegExpReplace", Traduction.rs_Texte, Traduction.rs_RegExp, Traduction.rs_TexteAlternatif }; break;
-                case EnumFormule.MunicipalityNameExist: rslt = new[] { "MunicipalityNameExist,", Traduction.rs_NomCommune }; break;
+                case EnumFormule.MunicipalityNameExist: rslt = new[] { "MunicipalityNameExist", Traduction.rs_NomCommune }; break;
                 case EnumFormule.PostalCodeExist: rslt = new[] { "PostalCodeExist", Traduction.rs_CodePostal }; break;
                 case EnumFormule.MunicipalityExist: rslt = new[] { "MunicipalityExist", Traduction.rs_NomCommune, Traduction.rs_CodePostal }; break;
                 case EnumFormule.DepartmentNumberOfMunicipality: rslt = new[] { "DepartmentNumberOfMunicipality", Traduction.rs_NomCommune, Traduction.rs_CodePostal }; break;
                 // DepartmentNameExist1Param and DepartmentNameExist share the name
-                // "DepartmentNameExist". The hint shown depends on which enum value is passed in,
-                // and the labels here are kept exactly as written.
-                case EnumFormule.DepartmentNameExist1Param: rslt = new[] { "DepartmentNameExist", Traduction.rs_NomDepartement, Traduction.rs_NomPays + ",France" }; break;
-                case EnumFormule.DepartmentNameExist: rslt = new[] { "DepartmentNameExist", Traduction.rs_NomDepartement }; break;
+                // "DepartmentNameExist". The hint shown depends on which enum value is passed in:
+                // the second adds a country label with ",France" appended to it.
+                case EnumFormule.DepartmentNameExist1Param: rslt = new[] { "DepartmentNameExist", Traduction.rs_NomDepartement }; break;
+                case EnumFormule.DepartmentNameExist: rslt = new[] { "DepartmentNameExist", Traduction.rs_NomDepartement, Traduction.rs_NomPays + ",France" }; break;
                 case EnumFormule.DepartmentNumberExist: rslt = new[] { "DepartmentNumberExist", Traduction.rs_NumeroDepartement }; break;
                 case EnumFormule.DepartmentNameFromNumber: rslt = new[] { "DepartmentNameFromNumber", Traduction.rs_NumeroDepartement }; break;
                 case EnumFormule.DepartmentNumberFromName: rslt = new[] { "DepartmentNumberFromName", Traduction.rs_NomDepartement }; break;
