@@ -67,7 +67,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
                 case EnumFormule.IfNullZero:
                     return RetourAvecErreurHelper.Create("isnull(@@param1, @@param2)");
                 case EnumFormule.IfZeroNull:
-                    return RetourAvecErreurHelper.Create("coalesce(@@param1, @@param2)");
+                    return RetourAvecErreurHelper.Create("nullif(@@param1, @@param2)");
                 case EnumFormule.BeginsWith:
                 case EnumFormule.Contains:
                 case EnumFormule.EndsWith:
