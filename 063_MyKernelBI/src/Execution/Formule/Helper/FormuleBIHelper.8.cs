@@ -51,7 +51,7 @@ namespace MyKernel.BI.Execution.Formule.Helper
                 string lengthFunction = "LENGTH";
                 string substrFunction = "Substr";
                 string leftFunction = "Left";
-                string absExpression = "IABS("+substrFunction+"({0},{1}-1,"+lengthFunction+")";
+                string absExpression = "IABS("+substrFunction+"({0},{1}-1,"+lengthFunction+"))";
                 string ifExpression = "IF({1}<IDEC({2})|" +leftFunction+ "="+leftFunction+"({0},1),1,0),"+ substrFunction + ",Str({0}*0+2,1),"+ lengthFunction + "," + substrFunction + "({0},IDEC({2}),IDEC({1}))";
                 // The result is IF( absExpression , ifExpression ), with ifExpression supplying
                 // the remaining IF arguments.
