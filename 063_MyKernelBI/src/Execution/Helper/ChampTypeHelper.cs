@@ -132,6 +132,13 @@ namespace MyKernel.BI.Execution.Helper
                     }
 
                     return y;
+                case EnumChamp.Heure when x is TimeSpan tx && y is TimeSpan ty:
+                    if (TimeSpan.Compare(tx, ty) > 0)
+                    {
+                        return x;
+                    }
+
+                    return y;
                 case EnumChamp.Date:
                 case EnumChamp.Heure:
                 case EnumChamp.DateHeure:
@@ -156,6 +163,13 @@ namespace MyKernel.BI.Execution.Helper
                     return Math.Min((decimal)x, (decimal)y);
                 case EnumChamp.Texte:
                     if (string.CompareOrdinal((string)x, (string)y) > 0)
+                    {
+                        return y;
+                    }
+
+                    return x;
+                case EnumChamp.Heure when x is TimeSpan tx && y is TimeSpan ty:
+                    if (TimeSpan.Compare(tx, ty) > 0)
                     {
                         return y;
                     }
@@ -303,8 +317,8 @@ namespace MyKernel.BI.Execution.Helper
 
                     return null;
                 case EnumChamp.Heure:
-                    // Heure values come back as TimeSpan, while Max, Min and MaxValue treat Heure
-                    // as DateTime.
+                    // Heure values come back as TimeSpan, which Max and Min compare as TimeSpan;
+                    // MaxValue and MinValue still give DateTime bounds for Heure.
                     if (TimeSpan.TryParse(value, out var t))
                     {
                         return t;
