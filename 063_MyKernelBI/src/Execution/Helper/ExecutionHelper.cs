@@ -226,12 +226,12 @@ namespace MyKernel.BI.Execution.Helper
                         return RetourAvecErreurHelper.Create<IFormuleExecutionBI<IFormuleBI>>(new ChampFormuleExecutionBI<Champ>(champ, champ.FormuleTelbeZa, champ.Agregation, EnumCalcul.Aucun));
                     }
 
-                    // Without SQL, the field's own formula is generated with SQL turned off. The
-                    // source field is not visited down this path.
+                    // Without SQL, the source field is handled recursively with SQL turned off.
+                    // The field itself stays Aucun and returns its existing formula further down.
                     if (!isAutoriseCalculSQL)
                     {
                         // C'est une requete interne, le champ source ne peut pas être calculé autre part alors il est obligatoirement calculer en interne
-                        IRetourAvecErreur<IFormuleExecutionBI<IFormuleBI>> retourSource = GenererFormule(champ, isAutoriseCalculTableur, false, gestionnaireChamp, isMultiReport, tableCorrespondanceOwner, isTraductionFonctionSQLPossible, execution, isBesoinCalculeRecursif);
+                        IRetourAvecErreur<IFormuleExecutionBI<IFormuleBI>> retourSource = GenererFormulesChampsCalculed(champ.ChampSource, isAutoriseCalculTableur, false, gestionnaireChamp, isMultiReport, tableCorrespondanceOwner, isTraductionFonctionSQLPossible, execution);
                         if (!retourSource.IsOperationReussie)
                         {
                             return retourSource;
