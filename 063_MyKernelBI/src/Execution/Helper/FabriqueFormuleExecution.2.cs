@@ -33,9 +33,9 @@ namespace MyKernel.BI.Execution.Helper
             // whose formula has no field produces nothing.
             foreach (IFiltreExecution FiltreExecution in groupeFiltres.Enumerer().OfType<IFiltreExecution>().Where(p => p is IFormuleOnlyBI formuleOnlyBI && formuleOnlyBI.FormuleTelbeZa != null && formuleOnlyBI.FormuleTelbeZa.EnumererFormulesChamp().Select(f => f.Champ).Any(c => c != null)))
             {
-                // Every field formula of a kept filter is visited, including ones whose field is
-                // null, since the filter only requires that one field be non-null.
-                foreach (FormuleChamp formuleChamp in ((IFormuleOnlyBI)FiltreExecution).FormuleTelbeZa.EnumererFormulesChamp())
+                // Every field formula of a kept filter whose field is non-null is visited; the filter
+                // only requires that one field be non-null, so null fields are skipped here.
+                foreach (FormuleChamp formuleChamp in ((IFormuleOnlyBI)FiltreExecution).FormuleTelbeZa.EnumererFormulesChamp().Where(f => f.Champ != null))
                 {
 
                     IFormuleExecutionBI<Champ> formuleOperationExe = CreerChampFormuleExecutionBI(formuleChamp.Champ, formuleChamp.Champ.Calcul);
@@ -69,7 +69,7 @@ namespace MyKernel.BI.Execution.Helper
             // formulas for the same group.
             foreach (IFiltreExecution FiltreExecution in groupeFiltres.Enumerer().OfType<IFiltreExecution>().Where(p => p is IFormuleOnlyBI formuleOnlyBI && formuleOnlyBI.FormuleTelbeZa != null && formuleOnlyBI.FormuleTelbeZa.EnumererFormulesChamp().Select(f => f.Champ).Any(c => c != null)))
             {
-                foreach (FormuleChamp formuleChamp in ((IFormuleOnlyBI)FiltreExecution).FormuleTelbeZa.EnumererFormulesChamp())
+                foreach (FormuleChamp formuleChamp in ((IFormuleOnlyBI)FiltreExecution).FormuleTelbeZa.EnumererFormulesChamp().Where(f => f.Champ != null))
                 {
 
                     IFormuleExecutionBI<Champ> formuleOperationExe = CreerChampFormuleExecutionBI(formuleChamp.Champ, formuleChamp.Champ.Calcul);
