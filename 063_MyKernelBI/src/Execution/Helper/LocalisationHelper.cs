@@ -62,7 +62,7 @@ namespace MyKernel.BI.Execution.Helper
 			s = Normaliser(s);
 
 			// Suppression du Cedex éventuel
-			s = s.Split(new string[] { " Cedex" }, StringSplitOptions.None)[0];
+			s = s.Split(new string[] { " cedex" }, StringSplitOptions.None)[0];
 
 			// suppression des blanc
 			s = s.Trim();
@@ -595,8 +595,8 @@ namespace MyKernel.BI.Execution.Helper
 
 			var nomVille_ListeCommune = new Dictionary<NormalizedKey, List<IReadOnlyCommune>>();
 
-			// Commune tables are built only for FR. For any other pays the commune fields keep
-			// whatever an earlier FR load put there, or stay null if FR was never loaded.
+			// Commune data is read only for FR. For any other pays the commune tables are
+			// replaced by empty ones.
 			if (pays == EnumPays.FR)
 			{
 				// On charge le format JSON
@@ -664,21 +664,21 @@ namespace MyKernel.BI.Execution.Helper
 						}
 					}
 				});
-
-				communesParNomEtCodePostal = new ReadOnlyDictionaryWrapper<(NameKey, CodeKey), IReadOnlyCommune>(nomVilleEtCodePostal);
-
-				nomsCommunes = new SetMembership<NameKey>(nomsVilles);
-
-				codesPostaux = new SetMembership<CodeKey>(codesPostauxCommunes);
-
-				codesCommunesParNomNormalise = new ReadOnlyDictionaryWrapper<NormalizedKey, List<(NameKey, List<CodeKey>)>>(nomVilleNormalise_NomEtCodesPostaux);
-
-				nomsCommunesParCodePostal = new ReadOnlyDictionaryWrapper<CodeKey, NameKey>(codePostal_NomVille);
-
-				communesParCodePostal = new ReadOnlyDictionaryWrapper<CodeKey, List<IReadOnlyCommune>>(codePostalEtListeCommune);
-
-				communesParNomNormalise = new ReadOnlyDictionaryWrapper<NormalizedKey, List<IReadOnlyCommune>>(nomVille_ListeCommune);
 			}
+
+			communesParNomEtCodePostal = new ReadOnlyDictionaryWrapper<(NameKey, CodeKey), IReadOnlyCommune>(nomVilleEtCodePostal);
+
+			nomsCommunes = new SetMembership<NameKey>(nomsVilles);
+
+			codesPostaux = new SetMembership<CodeKey>(codesPostauxCommunes);
+
+			codesCommunesParNomNormalise = new ReadOnlyDictionaryWrapper<NormalizedKey, List<(NameKey, List<CodeKey>)>>(nomVilleNormalise_NomEtCodesPostaux);
+
+			nomsCommunesParCodePostal = new ReadOnlyDictionaryWrapper<CodeKey, NameKey>(codePostal_NomVille);
+
+			communesParCodePostal = new ReadOnlyDictionaryWrapper<CodeKey, List<IReadOnlyCommune>>(codePostalEtListeCommune);
+
+			communesParNomNormalise = new ReadOnlyDictionaryWrapper<NormalizedKey, List<IReadOnlyCommune>>(nomVille_ListeCommune);
 
 			// Both flags are set only after every resource has loaded. If a load throws, the next
 			// call sees regionsChargees or paysCourant unchanged and tries the whole load again.
