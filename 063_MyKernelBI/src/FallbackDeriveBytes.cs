@@ -94,9 +94,10 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
         // to be used, try the manual derivation
         if (result == null)
         {
-            // The new instance starts from the beginning of the key stream, so bytes already
-            // returned by the failed implementation are not continued.
-            implementation = new KeyStreamDeriveBytes(password, salt, iterations);
+            // A manual derivation already in use continues its key stream. A new one starts from
+            // the beginning, so bytes already returned by the failed implementation are not continued.
+            if (!(implementation is KeyStreamDeriveBytes))
+                implementation = new KeyStreamDeriveBytes(password, salt, iterations);
             result = implementation.GetBytes(bytes);
         }
 
