@@ -20,10 +20,11 @@ internal sealed partial class FieldValueExpression : MemberAccessor
     public FieldValueExpression(FieldInfo fieldInfo, object instance)
         : this()
     {
-        // Both arguments are checked, but the constructor does not store them; the fields remain
-        // at their defaults.
+        // Both arguments are checked and then stored.
         EnsureNotNull(fieldInfo);
         EnsureNotNull(instance);
+        this.field = fieldInfo;
+        this.instance = instance;
     }
 
     /// <summary>
@@ -38,6 +39,7 @@ internal sealed partial class FieldValueExpression : MemberAccessor
         // The check runs only after the two-argument constructor has checked fieldInfo and
         // instance.
         EnsureNotNull(enclosingReference);
+        this.enclosing = enclosingReference;
     }
 
     /// <summary>
