@@ -68,8 +68,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 {
                     reader.ReadToDescendant(WordingEnum.Dico.ToString());
 
-                    // Every record read is kept, matching or not, so the parent lookup below can
-                    // search the records read so far.
+                    // Every record read is kept, matching or not.
                     toutLesUtilisateurs = [];
                     do
                     {
@@ -91,6 +90,11 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                         {
                             if (aChargerAssociation)
                             {
+                                RetourAvecErreur<List<GroupePersistantDico>> tous = LireTousDicoXML(chemin);
+                                if (!tous.TryGetRetour(out List<GroupePersistantDico>? tousLesGroupes))
+                                {
+                                    return tous.ToRetour<GroupePersistantBinaire>();
+                                }
                                 string? guidGroupeActuel = null;
                                 GroupePersistantDico? group = groupe;
                                 GroupePersistantList groupeAssocie = new(WordingService.GroupeNom_Utilisateur_Groupe);
@@ -105,11 +109,9 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                                         guidGroupeActuel = group.GetPropriete(WordingService.ProprieteNom_Groupe_GroupePere, string.Empty);
                                         if (!string.IsNullOrEmpty(guidGroupeActuel))
                                         {
-                                            // Only records already read are in
-                                            // toutLesUtilisateurs, so a parent is found only if it
-                                            // comes earlier in the file than the record that names
-                                            // it.
-                                            group = toutLesUtilisateurs.FirstOrDefault(g => string.Equals(g.GetPropriete(WordingService.ProprieteNom_Groupe_Guid, string.Empty), guidGroupeActuel));
+                                            // The parent is searched among every record of the
+                                            // file, wherever it appears.
+                                            group = tousLesGroupes.FirstOrDefault(g => string.Equals(g.GetPropriete(WordingService.ProprieteNom_Groupe_Guid, string.Empty), guidGroupeActuel));
                                             if (group != null)
                                             {
                                                 groupeAssocie.Add(group.GetDonnee(WordingService.GroupeNom_Utilisateur_Groupe, WordingService.CleGroupeList_Utilisateur_Groupe));
@@ -432,8 +434,8 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
             else
             {
                 cheminFichierSource = _Configuration.GetCheminFichierUtilisateur();
-                // The flag is passed only to the XML converter. A non-full load that falls back to
-                // the user file still reads it as binary.
+                // The flag is passed only to the XML converter. The user file is always read as
+                // XML.
                 isSauvegarde = true;
             }
 
@@ -444,7 +446,7 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
 
             using LockerFichier verrou = new LockerFichier(cheminFichierSource, true);
 
-            if (aChargerTous)
+            if (aChargerTous || isSauvegarde)
             {
                 using (StreamReader fileReader = new(cheminFichierSource, true))
                 using (XmlReader reader = XmlReader.Create(fileReader))
@@ -468,5 +470,29 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
             Journal.EcrireException(ex);
             return new(ex);
         }
+    }
+
+    /// <summary>
+    /// Lit tous les enregistrements Dico du fichier XML indiqué.
+    /// </summary>
+    private RetourAvecErreur<List<GroupePersistantDico>> LireTousDicoXML(string chemin)
+    {
+        List<GroupePersistantDico> groupes = [];
+        using (StreamReader fileReader = new(chemin, true))
+        using (XmlReader reader = XmlReader.Create(fileReader))
+        {
+            reader.ReadToDescendant(WordingEnum.Dico.ToString());
+            do
+            {
+                RetourAvecErreur<GroupePersistantDico> resultat = LireGroupeXML(reader, WordingEnum.Dico.ToString());
+                if (!resultat.TryGetRetour(out GroupePersistantDico? groupe))
+                {
+                    return resultat.ToRetour<List<GroupePersistantDico>>();
+                }
+                groupes.Add(groupe);
+            }
+            while (reader.ReadToNextSibling(WordingEnum.Dico.ToString()));
+        }
+        return RetourAvecErreurHelper.Create(groupes);
     }
 }
