@@ -286,7 +286,7 @@ sealed partial class FilePersistenceService : ServicePersistanceMySystemFichierB
             {
                 // Cas pour les fichiers en JSON
                 suffixe=".mojs";
-                modelePath = PathHelper.Combiner(_Configuration.GetCheminDossierModele(), typePersistanceNom, nomModele + suffixe);
+                modelePath = PathHelper.Combiner(_Configuration.GetCheminDossierImport(), typePersistanceNom, nomModele + suffixe);
                 isJsonFile = true;
             }
             // =========================== END BIG BRAIN CALCUL DE CHEMIN DE FIHCIER ===========================
