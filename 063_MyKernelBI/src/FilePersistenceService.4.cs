@@ -180,10 +180,10 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
             }
 
             // The dispatch file is written only when the parameters group was present in the saved
-            // data.
+            // data, and a failure to write it is returned.
             if (diffusionExpedition != null)
             {
-                EnregistrerInfoExpeditionDiffusion(pasDiffusionNom, nom, diffusionExpedition.ToGroupePersistantBinaire());
+                return EnregistrerInfoExpeditionDiffusion(pasDiffusionNom, nom, diffusionExpedition.ToGroupePersistantBinaire());
             }
 
             return RetourAvecErreur.OperationReussie;
@@ -342,7 +342,6 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
         if (groupeProgramme == null)
         {
             groupeProgramme = new GroupePersistantList(HelperNomTableConstante.cst_Programme);
-            toutesDonnees.Add(groupeProgramme);
         }
 
         groupeProgramme.Add(groupeNouvelleProgrammation);
