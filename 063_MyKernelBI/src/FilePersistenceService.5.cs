@@ -411,8 +411,9 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
     public override RetourAvecErreur EnregistrerTokensOAuth(GroupePersistantBinaire value)
     {
         RetourAvecErreur ret;
-        // The lock object used here differs from the one used by ChargerTokensOAuth.
-        lock (LockOneDrive)
+        // Saving takes the same lock object as ChargerTokensOAuth, so a concurrent load
+        // waits for the write to finish.
+        lock (LockConfigOAuth)
         {
             try
             {
