@@ -264,8 +264,8 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
         {
             string cheminSource = Path.Combine(_Configuration.CheminMySystem, ConfigurationMySystemLocal.CheminDonneeConfigurationFichier(), "Source");
 
-            string cheminModeleAncien = cheminSource + modeleSourceAncien;
-            string cheminModeleNouveau = cheminSource + modeleSourceNouveau;
+            string cheminModeleAncien = Path.Combine(cheminSource, modeleSourceAncien);
+            string cheminModeleNouveau = Path.Combine(cheminSource, modeleSourceNouveau);
 
             DirectoryHelper.DeplacerDossier(cheminModeleAncien, cheminModeleNouveau);
 
