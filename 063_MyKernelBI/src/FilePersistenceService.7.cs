@@ -356,6 +356,24 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                     if (MyFile.Data.Helper.FileHelper.IsFichierExiste(sfileJso))
                         MyFile.Data.Helper.FileHelper.DeplacerFichier(sfileJso, nomfileJso);
                 }
+
+                string sfileEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), nomDashboard + ExtensionHelper.mysyenc);
+                string nomfileEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), nouveauNomDashboard + ExtensionHelper.mysyenc);
+
+                using (new LockerFichier(sfileEnc, false))
+                {
+                    if (MyFile.Data.Helper.FileHelper.IsFichierExiste(sfileEnc))
+                        MyFile.Data.Helper.FileHelper.DeplacerFichier(sfileEnc, nomfileEnc);
+                }
+
+                string sfileJsoEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), nomDashboard + ExtensionHelper.mysyjsoenc);
+                string nomfileJsoEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), nouveauNomDashboard + ExtensionHelper.mysyjsoenc);
+
+                using (new LockerFichier(sfileJsoEnc, false))
+                {
+                    if (MyFile.Data.Helper.FileHelper.IsFichierExiste(sfileJsoEnc))
+                        MyFile.Data.Helper.FileHelper.DeplacerFichier(sfileJsoEnc, nomfileJsoEnc);
+                }
             }
             else
             {
@@ -381,6 +399,24 @@ internal sealed partial class FilePersistenceService : ServicePersistanceMySyste
                 {
                     if (MyFile.Data.Helper.FileHelper.IsFichierExiste(sfileJso))
                         MyFile.Data.Helper.FileHelper.DeplacerFichier(sfileJso, nomfileJso);
+                }
+
+                string sfileEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), dossier, nomDashboard + ExtensionHelper.mysyenc);
+                string nomfileEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), dossier, nouveauNomDashboard + ExtensionHelper.mysyenc);
+
+                using (new LockerFichier(sfileEnc, false))
+                {
+                    if (MyFile.Data.Helper.FileHelper.IsFichierExiste(sfileEnc))
+                        MyFile.Data.Helper.FileHelper.DeplacerFichier(sfileEnc, nomfileEnc);
+                }
+
+                string sfileJsoEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), dossier, nomDashboard + ExtensionHelper.mysyjsoenc);
+                string nomfileJsoEnc = MyFile.Data.Helper.PathHelper.Combiner(_Configuration.GetCheminDashboard(), dossier, nouveauNomDashboard + ExtensionHelper.mysyjsoenc);
+
+                using (new LockerFichier(sfileJsoEnc, false))
+                {
+                    if (MyFile.Data.Helper.FileHelper.IsFichierExiste(sfileJsoEnc))
+                        MyFile.Data.Helper.FileHelper.DeplacerFichier(sfileJsoEnc, nomfileJsoEnc);
                 }
             }
 
