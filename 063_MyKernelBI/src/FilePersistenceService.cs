@@ -30,8 +30,30 @@ internal sealed partial class FilePersistenceService
 		// does not see the file missing between the two steps.
 		using (MyKernel.BI.Persistance.Helper.LockerFichier lockerFichier = new MyKernel.BI.Persistance.Helper.LockerFichier(a, false))
 		{
-			// The old file is deleted first so the new content never mixes with it; a failed
-			// delete is only logged, and the writers below then overwrite the file anyway.
+			// The new content is written to a temporary file first, so the previous file stays
+			// in place when writing fails.
+			string fichierTemporaire = a + ".tmp";
+			try
+			{
+				// A storage type other than XML or binary writes nothing and still reports success.
+				if (b == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML)
+				{
+					using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(fichierTemporaire))
+						streamWriter.Write(MyPersistance.FW.Persistance.Classe.ConvertisseurToXML.ToXML(g));
+				}
+				else if (b == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire)
+				{
+					using (System.IO.Stream stream = MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase.GetStreamEnregistrer(fichierTemporaire))
+						MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase.EnregistrerBinaire(stream, g);
+				}
+			}
+			catch (System.Exception ex)
+			{
+				GalroVik.FW.Helper.Journal.EcrireException(ex, null);
+				return new MyException.FW.Classe.RetourAvecErreur(ex, true, null);
+			}
+			// The old file is deleted before the new content is copied in; a failed delete is
+			// only logged, and the copy below then overwrites the file anyway.
 			if (MyFile.Data.Helper.FileHelper.IsFichierExiste(a))
 			{
 				try
@@ -43,16 +65,10 @@ internal sealed partial class FilePersistenceService
 					GalroVik.FW.Helper.Journal.EcrireException(ex, null);
 				}
 			}
-			// A storage type other than XML or binary writes nothing and still reports success.
-			if (b == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML)
+			if (MyFile.Data.Helper.FileHelper.IsFichierExiste(fichierTemporaire))
 			{
-				using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(a))
-					streamWriter.Write(MyPersistance.FW.Persistance.Classe.ConvertisseurToXML.ToXML(g));
-			}
-			else if (b == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire)
-			{
-				using (System.IO.Stream stream = MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase.GetStreamEnregistrer(a))
-					MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase.EnregistrerBinaire(stream, g);
+				System.IO.File.Copy(fichierTemporaire, a, true);
+				System.IO.File.Delete(fichierTemporaire);
 			}
 			return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
 		}
