@@ -344,9 +344,16 @@ internal sealed partial class GraphDriveStorage : IDriveReadWriteHelper, IDriveR
                 return retourParentId.ToRetour<IEnumerable<FichierExplorateur>>();
             }
 
-            DriveItemCollectionResponse? driveItems = await DrivePathHelper.ItemWithPath(_graphServiceClient.Drives[driveId].Items[parentId], myPath.GetPath(false)).Children.GetAsync(cancellationToken: cancellationToken);
-            // Only the first page of children is read, as returned by this single call.
-            return RetourAvecErreurHelper.Create(driveItems!.Value!.Select(ToFichierExlorateur));
+            var children = DrivePathHelper.ItemWithPath(_graphServiceClient.Drives[driveId].Items[parentId], myPath.GetPath(false)).Children;
+            DriveItemCollectionResponse? driveItems = await children.GetAsync(cancellationToken: cancellationToken);
+            // Every page of children is read by following the next link until none is left.
+            List<DriveItem> items = new List<DriveItem>(driveItems!.Value!);
+            while (string.IsNullOrEmpty(driveItems!.OdataNextLink) == false)
+            {
+                driveItems = await children.WithUrl(driveItems.OdataNextLink).GetAsync(cancellationToken: cancellationToken);
+                items.AddRange(driveItems!.Value!);
+            }
+            return RetourAvecErreurHelper.Create(items.Select(ToFichierExlorateur));
         }
         catch (ODataError ex)
         {
