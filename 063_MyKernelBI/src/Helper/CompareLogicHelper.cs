@@ -45,7 +45,7 @@ public static class CompareLogicHelper
             bool identifiantUtilisateurPresent = false;
             foreach (var elementAttribut in utilisateurBase.Attributs)
             {
-                if (elementAttribut.Value.Count == 0)
+                if (elementAttribut.Value?.Count == 0)
                 {
                     // Empty attributes are dropped, except Login on a plain user, which is kept so
                     // it can be filled below.
@@ -55,7 +55,7 @@ public static class CompareLogicHelper
                 if (elementAttribut.Key.Nom == nameof(Utilisateur.Login))
                 {
                     identifiantUtilisateurPresent = true;
-                    if (parE is Utilisateur utilisateur && elementAttribut.Value.Count == 0)
+                    if (parE is Utilisateur utilisateur && elementAttribut.Value?.Count == 0)
                     {
                         // An empty Login attribute on a user is filled from the Login property.
                         elementAttribut.Value.Add(new ValeurAttribut(utilisateur.Login));
