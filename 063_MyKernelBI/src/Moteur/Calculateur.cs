@@ -94,6 +94,7 @@ namespace MyKernel.BI.Moteur
                 // Must be set before the filter formula runs, because GetValueFor reads the
                 // current record.
                 currentRetour = enregistrement;
+                currentEnregistrement = enregistrement.Retour;
 
                 if(formule != null)
                 {
@@ -200,7 +201,7 @@ namespace MyKernel.BI.Moteur
 
         object IChampResolver.GetValueForAggregate(ChampCalculateur champ)
         {
-            // Returns null while currentEnregistrement is unset.
+            // Reads the record being calculated; null before the first record.
             return currentEnregistrement?[champ.GetIndex()];
         }
 
