@@ -180,11 +180,11 @@ public sealed partial class CelluleTableur : IReadOnlyCelluleTableur, IBinarySer
         writer.Write(IsFusion);
         writer.Write(IsCelluleAEnlever);
         writer.Write(_tagFormat);
-        // The secondary format tag is taken from the live format, which yields an empty string
-        // when FormatSecondaire is null, as SetFormatSecondaire would store.
-        writer.Write(FormatSecondaire?.IdentifiantPourExecution ?? String.Empty);
-        // A null alert collection is written as an empty array so the reader always gets an array.
-        writer.WriteStringArray(Alertes?.Select(x => x.Tag).ToArray() ?? Array.Empty<string>());
+        // The secondary format tag is taken from the stored tag, which is an empty string
+        // when no secondary format was set, as SetFormatSecondaire would store.
+        writer.Write(_tagFormatSecondaire);
+        // The stored alert tags are written, an empty array when no alerts were set, so the reader always gets an array.
+        writer.WriteStringArray(_tagsAlerte ?? Array.Empty<string>());
     }
 
     public string IdentifiantSerie => _identifiantSerie;
