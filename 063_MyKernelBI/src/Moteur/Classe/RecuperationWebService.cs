@@ -260,10 +260,13 @@ namespace MyKernel.BI.Moteur.Classe
                     if (GetJeuParam().TypePagination != EnumTypePagination.AucunType)
                     {
                         // Without a parameter set, or with no pagination type, the value never
-                        // changes, so the loop ends only on an error or when the caller stops
-                        // enumerating.
+                        // changes, so only one call is made.
                         valeurInitialePaginition += GetJeuParam().PaginationValeurOffset;
                     }
+                }
+                if (GetJeuParam() == null || GetJeuParam().TypePagination == EnumTypePagination.AucunType)
+                {
+                    yield break;
                 }
                 isPremierAppel = false;
             } while (true);
