@@ -117,8 +117,8 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 						{
 							listeFichiersNONConforme.Add(Path.GetFileName(streamCourant.Name));
 							// Non-conforming files are collected until the last file, so that the
-							// error lists all of them at once. If the last file conforms, the loop
-							// ends and the method reports success.
+							// error lists all of them at once. If the last file conforms, the error
+							// is reported after the loop.
 							if (i != count - 1)
 							{
 								continue;
@@ -134,6 +134,14 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 						return new RetourAvecErreur(false, Traduction.rs_StructureFichiersConsolidedPasHomogene);
 					}
 				}
+			}
+
+			if (listeFichiersNONConforme.Count > 0)
+			{
+				return new RetourAvecErreur(false,
+					string.Format(Traduction.rs_StructureFichiersConsolidedPasHomogeneAvecNomFichier,
+						nomfichierEntete, string.Join(Traduction.rs_VirgulePourSpysedEspace,
+							listeFichiersNONConforme)));
 			}
 
 			return RetourAvecErreur.OperationReussie;
@@ -317,9 +325,9 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 					i = valeur;
 				}
 
-				// The tail is added only when at least two characters remain after the last
-				// offset, so a single trailing character is dropped.
-				if (valeurASplitter.Length > i + 1)
+				// The tail is added only when at least one character remains after the last
+				// offset.
+				if (valeurASplitter.Length > i)
 				{
 					ligneRetour.Add(valeurASplitter[i..^0]);
 				}
