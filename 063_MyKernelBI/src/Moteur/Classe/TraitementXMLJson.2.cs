@@ -88,8 +88,8 @@ public sealed partial class TraitementXMLJson : TraitementFichierTexteBase
                     var ls = enumerator.Current;
                     // A limit of -1 means no limit; with limit 3, the fourth record increments the
                     // counter to 4 and ends the run.
-                    if (lnLimiteExtraction != -1 &&
-                        ++nbEnregistrement > lnLimiteExtraction)
+                    if (++nbEnregistrement > lnLimiteExtraction &&
+                        lnLimiteExtraction != -1)
                     {
                         yield break;
                     }
