@@ -435,6 +435,14 @@ namespace MyKernel.BI.Moteur.Classe
                         }
                     }
 
+                    if (copie is null || copie.Count == 0)
+                    {
+                        // A container without children, or whose children give no row (an empty
+                        // array), still fills its column with an empty string.
+                        copie = new List<List<string>> { valeurs.ToList() };
+                        copie[0].Add(string.Empty);
+                    }
+
                     return copie;
                 }
                 case JValue value:
@@ -627,11 +635,18 @@ namespace MyKernel.BI.Moteur.Classe
                 foreach (XAttribute attribute in attributes)
                 {
                     var string1 = stringDeLInstant + "." + attribute.Name.LocalName;
-                    // Every path met here must already be a column from the first stream. The
+                    // A path that is not a column from the first stream is skipped. The
                     // dictionary ignores case, so the lookup matches names collected with that
                     // comparer.
-                    record[dico[string1]] = attribute.Value;
-                    record[dico[stringDeLInstant]] = element.Value;
+                    if (dico.TryGetValue(string1, out var indexAttribut))
+                    {
+                        record[indexAttribut] = attribute.Value;
+                    }
+
+                    if (dico.TryGetValue(stringDeLInstant, out var indexElement))
+                    {
+                        record[indexElement] = element.Value;
+                    }
                 }
 
                 foreach (XElement elem in elements)
@@ -639,9 +654,9 @@ namespace MyKernel.BI.Moteur.Classe
                     FillXmlRecord(record, dico, elem, stringDeLInstant);
                 }
             }
-            else if (!string.IsNullOrEmpty(element.Value))
+            else if (!string.IsNullOrEmpty(element.Value) && dico.TryGetValue(stringDeLInstant, out var indexFeuille))
             {
-                record[dico[stringDeLInstant]] = element.Value;
+                record[indexFeuille] = element.Value;
             }
         }
 
