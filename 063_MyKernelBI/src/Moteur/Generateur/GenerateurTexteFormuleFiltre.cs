@@ -178,7 +178,7 @@ namespace MyKernel.BI.Moteur.Generateur
                             }
                             if (nbChampAttendu == 2)
                             {
-                                string cle2 = filtre.Champ.Type.GererValeur(filtre.Variable2, langue);
+                                string cle2 = ((!string.IsNullOrEmpty(filtre.Variable2)) ? filtre.Variable2.GererValeurVariable(filtre.Champ.Type, langue) : filtre.Champ.Type.GererValeur(filtre.Variable2, langue));
                                 filtre.TexteFormuleTelbeZa.SetTexte(string.Format(filtre.Operateur.GetFormatFormule(2, langue), champ, valeursVariable, cle2), langue, filtre.Owner);
                             }
                             else
