@@ -204,10 +204,10 @@ namespace MyKernel.BI.Moteur
     /// <returns>The prefixed date or time part</returns>
     private static string PadDatePart(string a)
     {
-      // A single digit is padded with a space, not a zero. For example, 7 becomes " 7", while 12
+      // A single digit is padded with a zero. For example, 7 becomes "07", while 12
       // stays "12".
       if (a.Length == 1)
-        return " " + a;
+        return "0" + a;
       return a;
     }
     #endregion
@@ -230,11 +230,11 @@ namespace MyKernel.BI.Moteur
       // A format string not listed below leaves the result empty.
       switch (a.ReadOnlySyntaxeSQL[EnumSyntaxeSQL.FormatDate])
       {
-        // Month, then day, then year are written here. With separator "/" and 2024, 3, 7, the
-        // result is " 3/ 7/2024".
+        // Day, then month, then year are written here. With separator "/" and 2024, 3, 7, the
+        // result is "07/03/2024".
         case "JJ/MM/AAAA":
-          @as = @as + u + a.ReadOnlySyntaxeSQL[EnumSyntaxeSQL.SeparateurDate];
           @as = @as + x + a.ReadOnlySyntaxeSQL[EnumSyntaxeSQL.SeparateurDate];
+          @as = @as + u + a.ReadOnlySyntaxeSQL[EnumSyntaxeSQL.SeparateurDate];
           @as += m;
           break;
         case "MM/JJ/AAAA":
@@ -273,9 +273,9 @@ namespace MyKernel.BI.Moteur
       string i = PadDatePart(a.ToString(CultureInfo.InvariantCulture));
       string m = PadDatePart(b.ToString(CultureInfo.InvariantCulture));
       string u = PadDatePart(g.ToString(CultureInfo.InvariantCulture));
-      // The parts are always joined with "/", whatever the database syntax. Hour 9, minute 5,
-      // second 0 gives " 9/ 5/ 0".
-      return i + @"/" + m + @"/" + u;
+      // The parts are always joined with ":", whatever the database syntax. Hour 9, minute 5,
+      // second 0 gives "09:05:00".
+      return i + @":" + m + @":" + u;
     }
 
     /// <summary>
@@ -456,18 +456,18 @@ namespace MyKernel.BI.Moteur
           }
           else if (EnumTypeJointure.SQLServer == b.GetTypeJointure)
           {
-            // For SQL Server, Droite gives LEFT OUTER JOIN, Gauche gives RIGHT OUTER JOIN, and
-            // Totale emits both keywords, followed by the table alias of the second field.
+            // For SQL Server, Droite gives RIGHT OUTER JOIN, Gauche gives LEFT OUTER JOIN, and
+            // Totale gives FULL OUTER JOIN, followed by the table alias of the second field.
             @as = a.Type;
             if (@as == EnumJointure.Droite || @as == EnumJointure.Totale)
             {
-              x.Append("LEFT OUTER JOIN");
+              x.Append(@as == EnumJointure.Totale ? "FULL OUTER JOIN" : "RIGHT OUTER JOIN");
               x.Append(' ');
             }
             @as = a.Type;
-            if (@as == EnumJointure.Gauche || @as == EnumJointure.Totale)
+            if (@as == EnumJointure.Gauche)
             {
-              x.Append("RIGHT OUTER JOIN");
+              x.Append("LEFT OUTER JOIN");
               x.Append(' ');
             }
             x.Append(ChampResolver.bov(a.Champ2, b, g, m, u).Retour);
@@ -505,16 +505,16 @@ namespace MyKernel.BI.Moteur
             x.Append("(+)");
           }
         }
-        // The flag records that a join condition may precede the extra filters, so they must be
+        // The flag records that a join condition precedes the extra filters, so they must be
         // joined with AND.
-        if (a.FiltresSupp.Enumerer().OfType<Filtre>().HasActif())
+        if (x.Length > 0 && (i || EnumTypeJointure.Classic == b.GetTypeJointure) && a.FiltresSupp.Enumerer().OfType<Filtre>().HasActif())
           @do = true;
       }
       if (a.FiltresSupp.Enumerer().OfType<Filtre>().HasActif())
       {
-        // Newlines are flattened to spaces so the extra filters fit on the join line. Every AND,
-        // in any case, gets an extra four-space indent.
-        string ex = GetFiltreSql(a.FiltresSupp, b, g, 0, m, u).ReplaceNewLine("    ").Remplacer("AND", "    AND", StringComparison.OrdinalIgnoreCase);
+        // Newlines are flattened to spaces so the extra filters fit on the join line. Every AND
+        // operator between filters gets an extra four-space indent.
+        string ex = GetFiltreSql(a.FiltresSupp, b, g, 0, m, u).Remplacer(" AND " + Environment.NewLine, "     AND " + Environment.NewLine, StringComparison.Ordinal).ReplaceNewLine("    ");
         if (@do)
           x.Append("AND ");
         x.Append(ex);
