@@ -92,8 +92,8 @@ public static class MoteurDecroisement
             }
         }
 
-        // The first flagged indicator sets the start row and column of the data area.
-        var cpti = configuration.GetCellulesFlagIndicateur()[0];
+        // The first indicator in sorted grid order sets the start row and column of the data area.
+        var cpti = configuration.GetCellulesFlagIndicateur().OrderBy(e => e).First();
         var ledts = new List<int>();
         var cpts = new List<int>();
 
