@@ -24,7 +24,7 @@ namespace MyKernel.BI.Moteur
         #region Constructor
 
         /// <summary>
-        /// The grammar and parser are built once for the type and shared by every call.
+        /// The grammar is built once for the type and shared by every call; each parse uses its own parser.
         /// </summary>
         static MoteurGrammaireFormule()
         {
@@ -63,8 +63,9 @@ namespace MyKernel.BI.Moteur
             string formuleTmp = retourTmp.Retour;
 
             // Placeholders are restored after translation with an ordinal match, because each key
-            // is an exact generated string.
-            foreach (KeyValuePair<string, string> elt in dicoTmpNoms)
+            // is an exact generated string; the last inserted is restored first, so an outer
+            // argument holding an inner placeholder is put back before that placeholder.
+            foreach (KeyValuePair<string, string> elt in dicoTmpNoms.Reverse())
             {
                 formuleTmp = StringHelper.Remplacer(formuleTmp, elt.Key, elt.Value, StringComparison.Ordinal);
             }
@@ -235,7 +236,7 @@ namespace MyKernel.BI.Moteur
             // instead of a translation.
             if (_languageData.CanParse())
             {
-                ParseTree parseTreeTmp = _parser.Parse(formuleTmp);
+                ParseTree parseTreeTmp = new Parser(_languageData).Parse(formuleTmp);
 
                 if (parseTreeTmp.ParserMessages.Any())
                 {
@@ -309,7 +310,7 @@ namespace MyKernel.BI.Moteur
         {
             if (_languageData.CanParse())
             {
-                ParseTree parseTreeTmp = _parser.Parse(formule);
+                ParseTree parseTreeTmp = new Parser(_languageData).Parse(formule);
 
                 if (parseTreeTmp.ParserMessages.Any())
                 {
@@ -371,7 +372,7 @@ namespace MyKernel.BI.Moteur
         {
             if (_languageData.CanParse())
             {
-                ParseTree parseTreeTmp = _parser.Parse(formule);
+                ParseTree parseTreeTmp = new Parser(_languageData).Parse(formule);
 
                 bool isCodePostalTmp = false;
 
@@ -419,7 +420,11 @@ namespace MyKernel.BI.Moteur
                         retourTmp = retourTmp.Remove(((parseTreeNodeTmp.ChildNodes[2] as ParseTreeNode).ChildNodes[2] as ParseTreeNode).Span.Location.Position, ((parseTreeNodeTmp.ChildNodes[2] as ParseTreeNode).ChildNodes[2] as ParseTreeNode).Span.Length);
                         retourTmp = retourTmp.Remove(((parseTreeNodeTmp.ChildNodes[2] as ParseTreeNode).ChildNodes[1] as ParseTreeNode).Span.Location.Position, ((parseTreeNodeTmp.ChildNodes[2] as ParseTreeNode).ChildNodes[1] as ParseTreeNode).Span.Length);
 
-                        retourTmp = StringHelper.Remplacer(retourTmp, Chaine.Virgule, string.Empty, StringComparison.OrdinalIgnoreCase);
+                        // Only the separators left between the inner expression and the removed
+                        // closing parenthesis are deleted; commas inside the expression stay.
+                        int debutVirgulesTmp = parseTreeNodeTmp.ChildNodes[2].ChildNodes[0].Span.Location.Position + parseTreeNodeTmp.ChildNodes[2].ChildNodes[0].Span.Length;
+                        int finVirgulesTmp = parseTreeNodeTmp.ChildNodes[3].Span.Location.Position - parseTreeNodeTmp.ChildNodes[2].ChildNodes[2].Span.Length - parseTreeNodeTmp.ChildNodes[2].ChildNodes[1].Span.Length;
+                        retourTmp = retourTmp.Substring(0, debutVirgulesTmp) + StringHelper.Remplacer(retourTmp.Substring(debutVirgulesTmp, finVirgulesTmp - debutVirgulesTmp), Chaine.Virgule, string.Empty, StringComparison.OrdinalIgnoreCase) + retourTmp.Substring(finVirgulesTmp);
                         retourTmp = retourTmp.Trim();
                     }
                     // Opening parenthesis and name are removed last because they sit before every
@@ -505,7 +510,7 @@ namespace MyKernel.BI.Moteur
 
             if (noeud.ChildNodes.Any())
             {
-                return noeud.ChildNodes.Select(enfant => RechercherLaFonction(enfant, nomFonction)).FirstOrDefault();
+                return noeud.ChildNodes.Select(enfant => RechercherLaFonction(enfant, nomFonction)).FirstOrDefault(resultat => resultat != null);
             }
             return null;
         }
