@@ -298,8 +298,11 @@ namespace MyKernel.BI.Moteur
                     {
                         return RemplacerTablesCorrespondanceFormule(formule, fournisseurChamp, owner);
                     }
-                // IdentifiantVersIdentifiantNom reaches this point too and throws when the owner
-                // has lookup tables.
+                // IdentifiantVersIdentifiantNom leaves lookup-table references as they are.
+                case EnumSensTraductionChamp.IdentifiantVersIdentifiantNom:
+                    {
+                        return formule.TexteOrigine;
+                    }
                 default:
                     throw new ArgumentOutOfRangeException(nameof(sens));
             }
