@@ -262,9 +262,10 @@ namespace MyKernel.RUI.VueModele
         }
         private void DoubleClickFiltreBase_Execute()
         {
-            // Double-clicking a condition edits it; double-clicking an operator puts the focus in
-            // its text; anything else is ignored.
-            if (SelectedFiltre is FiltreVM)
+            // Double-clicking a condition edits it only where the edit command is allowed (not on a
+            // locked model); double-clicking an operator puts the focus in its text; anything else
+            // is ignored.
+            if (SelectedFiltre is FiltreVM && ModifierFiltre_CanExecute())
                 ModifierFiltre_Execute();
             else
             {
