@@ -19,4 +19,12 @@ public class RegleClesUniqueDansListeTests
         Assert.False(Verifier("Serveur", "Base", "Serveur"));
         Assert.True(Verifier("Id", "id", "Base"));
     }
+
+    [Fact]
+    public void The_message_names_each_duplicated_key_once()
+    {
+        RegleClesUniqueDansListe regle = new RegleClesUniqueDansListe(() => new List<string> { "Serveur", "Base", "Serveur", "Base", "Port" });
+        regle.Verifier();
+        Assert.EndsWith(System.Environment.NewLine + "Serveur, Base", regle.Description);
+    }
 }

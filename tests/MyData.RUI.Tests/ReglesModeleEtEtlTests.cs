@@ -43,6 +43,24 @@ public class ReglesModeleEtEtlTests
         Assert.False(Verifier(historique, entrepot));
     }
 
+    // The model's rule is built once; a table name edited afterwards is the one checked.
+    [Fact]
+    public void A_warehouse_table_name_edited_after_the_rule_was_built_is_the_one_checked()
+    {
+        Projet projet = new Projet(EnumProduit.Data);
+        ConnexionBaseDeDonnee entrepot = new ConnexionBaseDeDonnee("DW", null) { ConnexionType = EnumConnexion.SQLServerOLEDB };
+        Entrepot(projet, "Ventes", "VENTES");
+        Modele stock = Entrepot(projet, "Stock", "STOCK");
+        RegleNomTableSql regle = new RegleNomTableSql(stock, entrepot, projet, stock.ConfigurationETL.GetNomTableSQL());
+
+        stock.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>("VENTES"));
+        regle.Verifier();
+        Assert.False(regle.IsRespected);
+        stock.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>("NEUF"));
+        regle.Verifier();
+        Assert.True(regle.IsRespected);
+    }
+
     // A join's or a filter's own formula: checked only when one is given, and it must parse.
     [Fact]
     public void A_custom_formula_that_does_not_parse_breaks_the_rule_only_when_it_is_used()
