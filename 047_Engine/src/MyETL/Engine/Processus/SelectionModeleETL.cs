@@ -138,8 +138,19 @@ public static class SelectionModeleETL
         public static void CocherArbreModele(List<ArbreModele> arbresModeles, List<ArbreModele> arbresModelesANePasCocher,
         IProjet<IModeleETL> projet, bool isForcerModeleSource)
     {
+        CocherArbreModele(arbresModeles, arbresModelesANePasCocher, projet, isForcerModeleSource,
+            new HashSet<ArbreModele>());
+    }
+
+    private static void CocherArbreModele(List<ArbreModele> arbresModeles, List<ArbreModele> arbresModelesANePasCocher,
+        IProjet<IModeleETL> projet, bool isForcerModeleSource, HashSet<ArbreModele> arbresVisites)
+    {
         foreach (var arbreItemProjet in arbresModeles.Except(arbresModelesANePasCocher))
         {
+            if (!arbresVisites.Add(arbreItemProjet))
+            {
+                continue;
+            }
             // si aucune coche n'est spécifiée, on ne fait rien
             if (arbreItemProjet.ModeleETL.ChargementETL == EnumChargementETL.AvecETL)
             {
@@ -156,7 +167,7 @@ public static class SelectionModeleETL
                 }
             }
 
-            CocherArbreModele(arbreItemProjet, arbresModelesANePasCocher, projet, isForcerModeleSource);
+            CocherArbreModele(arbreItemProjet, arbresModelesANePasCocher, projet, isForcerModeleSource, arbresVisites);
         }
     }
     
@@ -202,14 +213,14 @@ public static class SelectionModeleETL
     }
 
     private static void CocherArbreModele(ArbreModele arbreItemProjet, List<ArbreModele> arbresModelesANePasCocher,
-        IProjet<IModeleETL> projet, bool isForcerModeleSource)
+        IProjet<IModeleETL> projet, bool isForcerModeleSource, HashSet<ArbreModele> arbresVisites)
     {
         if (isForcerModeleSource || arbreItemProjet.ModeleETL.IsInclureSourceETL)
         {
             CocherArbreModele(
                 arbreItemProjet.ModelesEnfant.Where(p => p.ModeleETL.ChargementETL != EnumChargementETL.SansETL)
                     .ToList(),
-                arbresModelesANePasCocher, projet, isForcerModeleSource);
+                arbresModelesANePasCocher, projet, isForcerModeleSource, arbresVisites);
         }
     }
 }
