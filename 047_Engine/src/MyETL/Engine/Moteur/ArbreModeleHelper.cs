@@ -49,9 +49,10 @@ public static partial class ArbreModeleHelper
         while( stack.Count > 0 )
         {
             var element = stack.Pop();
-            // Already-visited nodes are still expanded again, so shared subtrees are walked more
-            // than once and a cycle never ends.
-            listeDistincte.Add( element );
+            // An already-visited node is not expanded again, so shared subtrees are walked once
+            // and a cycle ends.
+            if( !listeDistincte.Add( element ) )
+                continue;
             foreach( var enfant in element.ModelesEnfant )
             {
                 if( !elementsAIgnorer.Contains( enfant ) )
@@ -80,7 +81,8 @@ public static partial class ArbreModeleHelper
         while( stack.Count > 0 )
         {
             var element = stack.Pop();
-            listeDistincte.Add( element );
+            if( !listeDistincte.Add( element ) )
+                continue;
             foreach( var enfant in element.ModelesEnfant )
             {
                 if( !elementsAIgnorer.Contains( enfant ) )
