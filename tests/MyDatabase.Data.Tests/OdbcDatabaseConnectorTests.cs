@@ -40,6 +40,14 @@ public class OdbcDatabaseConnectorTests
     }
 
     [Fact]
+    public void Par_ODBC_MySQL_une_table_de_la_base_dont_le_nom_contient_un_mot_systeme_n_est_pas_systeme()
+    {
+        var (schema, parametres) = Table("ventes", "parametres_systeme");
+
+        Assert.False(new Connecteur(EnumConnexion.ODBCMySQL).Systeme(schema, parametres));
+    }
+
+    [Fact]
     public void Par_ODBC_SQL_Server_une_description_refusee_revient_en_erreur_a_l_appelant()
     {
         var sqlServer = new Connecteur(EnumConnexion.ODBCSQLServer);

@@ -65,4 +65,20 @@ public class SelectionModeleETLTests
         Assert.False(noeudA.IsCoched);
         Assert.False(noeudB.IsCoched);
     }
+
+    [Fact]
+    public void UnRunCocheLesModelesChargesMemeEnCycleSaufCeuxADecocher()
+    {
+        // A uses B and C, and B uses A back: the memoised tree holds the cycle. C is to be left unticked.
+        var utilisesParB = new IModeleETL[1];
+        var b = new ModeleEtl("B", EnumChargementETL.AvecETL, utilisesParB);
+        var c = new ModeleEtl("C", EnumChargementETL.AvecETL);
+        var a = new ModeleEtl("A", EnumChargementETL.AvecETL, b, c);
+        utilisesParB[0] = a;
+
+        var arbres = SelectionModeleETL.GetArborescenceItemProjets(new HashSet<IModeleETL> { a }, new HashSet<IModeleETL> { c }, new ProjetEtl(a, b, c));
+
+        var coches = arbres.EnumererDistinctArbreModele().Where(n => n.IsCoched).Select(n => n.ModeleETL.Nom);
+        Assert.Equal(new[] { "A", "B" }, coches.Order());
+    }
 }
