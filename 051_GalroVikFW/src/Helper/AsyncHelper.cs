@@ -80,13 +80,20 @@ namespace GalroVik.FW.Helper
                 return function().GetAwaiter().GetResult();
             }
 
-            // This is set inside the worker thread and read only after that thread has ended.
-            Task<T> result = null;
+            // These are set inside the worker thread and read only after that thread has ended.
+            T result = default;
+            ExceptionDispatchInfo erreur = null;
 
             var thread = new Thread(() =>
             {
-                result = function();
-                result.Wait();
+                try
+                {
+                    result = function().GetAwaiter().GetResult();
+                }
+                catch (Exception ex)
+                {
+                    erreur = ExceptionDispatchInfo.Capture(ex);
+                }
             });
 
             thread.Start();
@@ -96,8 +103,9 @@ namespace GalroVik.FW.Helper
                 Thread.Sleep(100);
             }
 
-            // Result rethrows a failure of the task wrapped in an AggregateException.
-            return result.Result;
+            // A failure of the work is rethrown here, on the caller's thread.
+            erreur?.Throw();
+            return result;
         }
     }
 }
