@@ -293,8 +293,12 @@ internal sealed partial class CellRangeWrapper : IMyRange
         if (isLimiteRange)
         {
             // Restricted to the sheet's data area so a whole-column selection does not allocate
-            // millions of cells; the recursive call passes false to avoid looping.
-            return RangeRegistry.Get(range.Intersect(range.Worksheet.GetDataRange()), null).GetValeurs(isFusionUseOrigin,
+            // millions of cells; the recursive call passes false to avoid looping. A range outside
+            // that area gives no values.
+            var intersection = range.Intersect(range.Worksheet.GetDataRange());
+            if (intersection == null)
+                return new object[0, 0];
+            return RangeRegistry.Get(intersection, null).GetValeurs(isFusionUseOrigin,
                 false, action);
         }
         object[,] values;
