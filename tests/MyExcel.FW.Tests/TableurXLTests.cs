@@ -87,4 +87,33 @@ public class TableurXLTests
         tableur.SupprimerFeuille(tableur.GetFeuille("Ventes"));
         Assert.False(tableur.IsFeuilleExiste("Ventes"));
     }
+
+    [Fact]
+    public void Defiger_RemetLeCalculEtLaRecuperationQueFigerAvaitCoupes()
+    {
+        var excel = DemarrerExcel();
+        excel.Visible = true;
+        TableurXL.Initialiser(false);
+        // As the copy for Word or PowerPoint does: connected frozen, then frozen again around its work.
+        using var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.Figer, true, false);
+        Assert.Equal(Excel.XlCalculation.xlCalculationManual, excel.Calculation);
+        retour.Retour.Figer();
+
+        retour.Retour.Defiger();
+
+        Assert.Equal(Excel.XlCalculation.xlCalculationAutomatic, excel.Calculation);
+        Assert.True(excel.AutoRecover.Enabled);
+    }
+
+    [Fact]
+    public void GetValeurs_RendUnTableauVidePourUnePlageHorsDesDonnees()
+    {
+        var excel = DemarrerExcel();
+        TableurXL.Initialiser(false);
+        using var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.NeRienFaire, false, false);
+        var feuille = retour.Retour.GetFeuilleActive().Nom;
+        ((Excel.Worksheet)excel.ActiveSheet).Range["B2"].Value2 = "Nord";
+
+        Assert.Empty(retour.Retour.GetRange(feuille, "E20:F30").GetValeurs(false, true, null));
+    }
 }
