@@ -1,6 +1,7 @@
 using GalroVik.FW.BinarySerialisable;
 using GalroVik.FW.BinarySerialisable.Helper;
 using GalroVik.FW.BinarySerialisable.Interface;
+using GalroVik.FW.Classe;
 using GalroVik.FW.Helper;
 using System.Text;
 using Xunit;
@@ -74,6 +75,56 @@ public class GalroVikFWTests
             using var contenu = new StreamReader(element.ToStream(), Encoding.UTF8);
             Assert.Equal("projet.mkd", element.FileName);
             Assert.Equal("contenu du projet", contenu.ReadToEnd());
+        }
+        finally
+        {
+            Directory.Delete(dossier, true);
+        }
+    }
+
+    [Fact]
+    public void ToConnexionString_SeRelitEnLesMemesParametres()
+    {
+        var parametres = new List<(string cle, string valeur)> { ("Server", "hote"), ("Database", "ventes"), ("Timeout", "30") };
+
+        string chaine = parametres.ToConnexionString();
+        var relus = new List<(string cle, string valeur)>();
+        relus.AddOrReplaceParametre(chaine);
+
+        Assert.Equal("Server=hote;Database=ventes;Timeout=30", chaine);
+        Assert.Equal(parametres, relus);
+    }
+
+    [Fact]
+    public void DelimitedText_RelitUneValeurQuiContientLeGuillemet()
+    {
+        var liste = new StringList { "12\"", "Nord", "Sud" };
+
+        var relue = new StringList { DelimitedText = liste.DelimitedText };
+
+        Assert.Equal(new[] { "12\"", "Nord", "Sud" }, relue);
+    }
+
+    [Fact]
+    public void ZipHelper_TrouveLesFichiersDUnExportParLeurExtension()
+    {
+        string dossier = Directory.CreateTempSubdirectory().FullName;
+        try
+        {
+            string projet = Directory.CreateDirectory(Path.Combine(dossier, "ventes")).FullName;
+            File.WriteAllText(Path.Combine(projet, "ventes.mpk"), "<Groupe />");
+            File.WriteAllText(Path.Combine(projet, "filtre.cmkd"), "<Groupe />");
+            File.WriteAllText(Path.Combine(projet, "notes.txt"), "notes");
+            string archive = Path.Combine(dossier, "ventes.mh");
+            using (var zip = new ZipHelper())
+            {
+                zip.AddDirectory(projet, "ventes");
+                zip.Save(archive);
+            }
+
+            using var relu = new ZipHelper(archive);
+            Assert.Equal("ventes/ventes.mpk", relu.GetElementByExtension(".mpk").FileName);
+            Assert.Equal(new[] { "ventes/filtre.cmkd" }, relu.GetElementsByExtension(".cmkd").Select(e => e.FileName));
         }
         finally
         {
