@@ -388,8 +388,8 @@ namespace GalroVik.RUI.Composant
                 string texteFinal;
                 if (tbx.SelectionLength > 0)
                 {
-                    texteFinal = texte.Remove(tbx.CaretIndex, tbx.SelectionLength);
-                    texteFinal = texteFinal.Insert(tbx.CaretIndex, newText);
+                    texteFinal = texte.Remove(tbx.SelectionStart, tbx.SelectionLength);
+                    texteFinal = texteFinal.Insert(tbx.SelectionStart, newText);
                 }
                 else
                 {
