@@ -34,8 +34,8 @@ public sealed class DelegateCommandAsync<T> : Interface.IAsyncCommand<T>, IComma
 
 	public bool CanExecute(T? parameter)
 	{
-		// Blocks starting again while ExecuteAsync is running. The ICommand.Execute path does not
-		// set this flag.
+		// Blocks starting again while a run, through ExecuteAsync or ICommand.Execute, is in
+		// progress.
 		if (_isExecuting)
 		{
 			return false;
@@ -83,6 +83,7 @@ public sealed class DelegateCommandAsync<T> : Interface.IAsyncCommand<T>, IComma
 			try
 			{
 				_isExecuting = true;
+				RaiseCanExecuteChanged();
 				await _executeMethod(parameter!, cancellation);
 			}
 			finally
@@ -115,10 +116,15 @@ public sealed class DelegateCommandAsync<T> : Interface.IAsyncCommand<T>, IComma
 
 	void ICommand.Execute(object? o)
 	{
+		T? parameter = this.ConvertirParametre(o);
+		if (!CanExecute(parameter))
+		{
+			return;
+		}
+
 		// Each run replaces the token source, so Cancel only reaches the latest run.
 		TokenSource = new CancellationTokenSource();
-		T? parameter = this.ConvertirParametre(o);
-		_executeMethod(parameter!, TokenSource.Token).SafeFireAndForget(_continueOnCapturedContext, _onException);
+		ExecuteAsync(parameter, TokenSource.Token).SafeFireAndForget(_continueOnCapturedContext, _onException);
 	}
 
 	public void Cancel()
