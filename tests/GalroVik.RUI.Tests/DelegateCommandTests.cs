@@ -36,4 +36,29 @@ public class DelegateCommandTests
         Assert.False(commandeTexte.CanExecute(null));
         Assert.Null(recu);
     }
+
+    [Fact]
+    public void A_command_of_a_value_type_bound_without_parameter_runs_with_the_default_value()
+    {
+        int? recu = null;
+        ICommand commande = new DelegateCommand<int>(i => recu = i);
+
+        commande.Execute(null);
+
+        Assert.Equal(0, recu);
+    }
+
+    [Fact]
+    public void An_async_command_clicked_again_while_it_runs_is_disabled_and_does_not_start_twice()
+    {
+        var enCours = new TaskCompletionSource();
+        int executions = 0;
+        ICommand commande = new DelegateCommandAsync(_ => { executions++; return enCours.Task; });
+
+        commande.Execute(null);
+        Assert.False(commande.CanExecute(null));
+        commande.Execute(null);
+        enCours.SetResult();
+        Assert.Equal(1, executions);
+    }
 }
