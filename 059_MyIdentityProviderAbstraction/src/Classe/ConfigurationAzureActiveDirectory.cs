@@ -133,7 +133,7 @@ public readonly struct ConfigurationAzureActiveDirectory : global::MyIdentityPro
         builder.Append(", ClientId = ");
         builder.Append((object)ClientId);
         builder.Append(", ClientSecret = ");
-        builder.Append((object)ClientSecret);
+        builder.Append("***");
         builder.Append(", Type = ");
         builder.Append(Type.ToString());
         builder.Append(", Authority = ");

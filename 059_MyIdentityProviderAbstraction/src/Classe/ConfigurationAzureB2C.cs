@@ -166,7 +166,7 @@ public readonly struct ConfigurationAzureB2C : global::MyIdentityProvider.Abstra
         builder.Append(", ClientId = ");
         builder.Append((object)ClientId);
         builder.Append(", ClientSecret = ");
-        builder.Append((object)ClientSecret);
+        builder.Append("***");
         builder.Append(", DomainName = ");
         builder.Append((object)DomainName);
         builder.Append(", LoginPolicy = ");
