@@ -21,6 +21,9 @@ public class ServicePersistanceLicenceGRPCTests
             => Task.FromResult(request.Id == 7
                 ? new RetourStringProto { Valeur = "Ventes" }
                 : new RetourStringProto { Erreur = new RetourAvecErreurProto { IsOperationReussie = false, MessageErreur = "Compte inconnu", DetailErreur = request.Id.ToString() } });
+
+        public override Task<RetourAvecErreurProto> ModifierAffectationGroupeEmbedded(ModifierAffectationGroupeEmbeddedRequest request, ServerCallContext context)
+            => Task.FromResult(new RetourAvecErreurProto { IsOperationReussie = request.IsAjouter && request.GroupeId.Id == 4 && request.IdsEmbeddeds.Liste.SequenceEqual([1, 2]) });
     }
 
     [Fact]
@@ -45,5 +48,21 @@ public class ServicePersistanceLicenceGRPCTests
         Assert.False(erreur.IsOperationReussie);
         Assert.Equal("Compte inconnu", erreur.MessageErreur);
         Assert.Equal("9", erreur.DetailErreur);
+    }
+
+    [Fact]
+    public async Task Le_client_des_licences_envoie_les_embeddeds_a_affecter_au_groupe()
+    {
+        var builder = WebApplication.CreateBuilder();
+        builder.WebHost.UseTestServer();
+        builder.Services.AddGrpc();
+        await using var app = builder.Build();
+        app.MapGrpcService<ServiceEnMemoire>();
+        await app.StartAsync();
+
+        var canal = GrpcChannel.ForAddress("http://localhost", new GrpcChannelOptions { HttpHandler = app.GetTestServer().CreateHandler() });
+        var client = new ServicePersistanceLicenceGRPC(canal);
+
+        Assert.True(client.ModifierAffectationGroupeEmbedded([1, 2], 4, true).IsOperationReussie);
     }
 }
