@@ -70,6 +70,16 @@ public class SQLiteLicenceHelperTests : IDisposable
     }
 
     [Fact]
+    public void UneBaseDansUnDossierAbsentSeCreeAvecSonDossier()
+    {
+        var chemin = Path.Combine(_dossier, "nouveau", "Licences.db");
+
+        SQLiteLicenceHelper.VerifierEtatBase(chemin);
+
+        Assert.True(File.Exists(chemin));
+    }
+
+    [Fact]
     public void UnCompteAvecUnUtilisateurEtSesGroupesDeLicencesSeRelit()
     {
         var idCompte = AjouterCompte();
