@@ -61,5 +61,16 @@ namespace MyKernel.BI.Tests
             }
             Assert.Equal(new[] { 4.5, 10.0 }, totaux);
         }
+
+        [Fact]
+        public void UneDateHeureEstEcriteJourMoisAnneeAvecSesZeros()
+        {
+            var connexion = new ConnexionBaseDeDonnee("Ventes", null) { ConnexionType = EnumConnexion.SQLite };
+            connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimDateG] = connexion.SyntaxeSQL[EnumSyntaxeSQL.DelimDateD] = "'";
+            connexion.SyntaxeSQL[EnumSyntaxeSQL.FormatDate] = "JJ/MM/AAAA";
+            connexion.SyntaxeSQL[EnumSyntaxeSQL.SeparateurDate] = "/";
+
+            Assert.Equal("'07/03/2024 09:05:00'", InterpreteurSQL.FormatValue("2024-03-07 09:05:00", EnumChamp.DateHeure, connexion));
+        }
     }
 }

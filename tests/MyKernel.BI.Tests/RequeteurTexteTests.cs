@@ -88,6 +88,33 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
+        public void UnDernierChampDUnSeulCaractereEstLu()
+        {
+            File.WriteAllText(Path.Combine(_configuration.CheminDossierDonnee(), "ventes.txt"), "ClientMontant\nDurand120.5\nMartin8\n");
+            var (execution, modele, champs) = Execution("ventes.txt", 6);
+            using (execution)
+            {
+                var lignes = execution.LoadEnregistrements(modele, champs).Retour.ToList();
+
+                Assert.Equal(8m, Convert.ToDecimal(lignes[1].Retour[1]));
+            }
+        }
+
+        [Fact]
+        public void DesFichiersConsolidesDontUnEnTeteDiffereSontRefuses()
+        {
+            string dossier = Directory.CreateDirectory(Path.Combine(_configuration.CheminDossierDonnee(), "ventes")).FullName;
+            File.WriteAllText(Path.Combine(dossier, "a.csv"), "Client;Montant\nDurand;120\n");
+            File.WriteAllText(Path.Combine(dossier, "b.csv"), "Nom;Total\nMartin;80\n");
+            File.WriteAllText(Path.Combine(dossier, "c.csv"), "Client;Montant\nDupont;5\n");
+            var (execution, modele, champs) = Execution(dossier);
+            using (execution)
+            {
+                Assert.False(execution.LoadEnregistrements(modele, champs).IsOperationReussie);
+            }
+        }
+
+        [Fact]
         public void LeTestDUnFichierAbsentRendUneErreurQuiLeNomme()
         {
             var (execution, _, _) = Execution("absent.csv");
