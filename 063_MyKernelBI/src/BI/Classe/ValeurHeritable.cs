@@ -90,9 +90,9 @@ namespace MyKernel.BI.BI.Classe
 				throw new InterneException("Tentative de copier un objet " + elementACopier.GetType() + " dans un objet " + this.GetType());
 			}
 			this.Valeur = autre.Valeur;
-			// The Heritage instance is shared, not cloned, so both values refer to the same
-			// object.
-			this.SetHeritage(autre.Heritage);
+			// The level is copied into a Heritage of its own, so raising one value's level
+			// leaves the other's as it is.
+			this.SetHeritage(new Heritage(autre.Heritage.GetNiveauHeritage()));
 		}
 
 		/// <inheritdoc />
