@@ -564,7 +564,8 @@ namespace MyKernel.BI.BI.Classe
                     {
                         return false;
                     }
-                    var dateWeekOfTheMonth = DateTimeHelper.WeekOfTheMonth(magicDate);
+                    // The weekday's position in its month: days 1-7 give the first, 8-14 the second, ...
+                    var dateWeekOfTheMonth = (magicDate.Day - 1) / 7 + 1;
 
                     // Un quatrième jour de la semaine suivi d'aucun autre dans le mois est aussi le dernier.
                     if (dateWeekOfTheMonth == 4)
