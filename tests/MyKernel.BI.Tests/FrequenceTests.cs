@@ -35,6 +35,12 @@ namespace MyKernel.BI.Tests
 
             // Février 2026 a quatre lundis : 2, 9, 16 et 23.
             Assert.True(Frequence.ValiderFrequence(frequence, new DateTime(2026, 2, 23, 8, 0, 0)));
+
+            // Le 2 est le premier lundi, et le mardi 3 le premier mardi.
+            frequence.PositionOrdinale = EnumPositionOrdinale.First;
+            Assert.True(Frequence.ValiderFrequence(frequence, new DateTime(2026, 2, 2, 8, 0, 0)));
+            frequence.JourDelaSemaine = DayOfWeek.Tuesday;
+            Assert.True(Frequence.ValiderFrequence(frequence, new DateTime(2026, 2, 3, 8, 0, 0)));
         }
     }
 }
