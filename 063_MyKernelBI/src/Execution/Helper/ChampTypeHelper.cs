@@ -223,8 +223,10 @@ namespace MyKernel.BI.Execution.Helper
                 // and the minimum.
                 case EnumChamp.Texte:
                     return string.Empty;
-                case EnumChamp.Date:
+                // Heure values are TimeSpan, so their bound is a TimeSpan as well.
                 case EnumChamp.Heure:
+                    return TimeSpan.MaxValue;
+                case EnumChamp.Date:
                 case EnumChamp.DateHeure:
                     return DateTime.MaxValue;
                 default:
@@ -242,8 +244,9 @@ namespace MyKernel.BI.Execution.Helper
                     return decimal.MinValue;
                 case EnumChamp.Texte:
                     return string.Empty;
-                case EnumChamp.Date:
                 case EnumChamp.Heure:
+                    return TimeSpan.MinValue;
+                case EnumChamp.Date:
                 case EnumChamp.DateHeure:
                     return DateTime.MinValue;
                 default:
@@ -317,8 +320,8 @@ namespace MyKernel.BI.Execution.Helper
 
                     return null;
                 case EnumChamp.Heure:
-                    // Heure values come back as TimeSpan, which Max and Min compare as TimeSpan;
-                    // MaxValue and MinValue still give DateTime bounds for Heure.
+                    // Heure values come back as TimeSpan, which Max, Min, MaxValue and MinValue
+                    // treat as TimeSpan.
                     if (TimeSpan.TryParse(value, out var t))
                     {
                         return t;
