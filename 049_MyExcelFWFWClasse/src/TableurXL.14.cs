@@ -85,12 +85,7 @@ namespace MyExcel.FW.FW.Classe
                 }
                 // The source data is read from the intersecting pivotTable, so each intersecting
                 // table yields its own source range.
-                PivotTable pivotTable2 = pivotTable;
-                if (pivotTable2 == null)
-                {
-                    continue;
-                }
-                string text = pivotTable2.SourceData;
+                string text = pivotTable.SourceData;
                 // The source data reference is resolved relative to the sheet of the given range.
                 IMyRange myRange = this.GetRangeByZone(text, nomFeuille);
                 if (myRange == null)

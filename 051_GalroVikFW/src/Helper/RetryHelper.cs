@@ -119,8 +119,8 @@ namespace GalroVik.FW.Helper
         public static async Task<T> RetryIntervalleRetourAvecErreurAsync<T>(Func<Task<T>> fonction
                                                                           , int intervalle, int tempsAttenteMaximal) where T : IRetourAvecErreur
         {
-            // This overload uses FixedIntervalTaskRunner, whereas RetryRetourAvecErreurAsync with
-            // IntervalleFixe uses RetryTaskRunner.
+            // This overload uses FixedIntervalTaskRunner with the caller's interval and time limit;
+            // RetryRetourAvecErreurAsync with IntervalleFixe uses it with the default ones.
             return await new FixedIntervalTaskRunner<T>(fonction, new FixedIntervalRetryOptions(intervalle, tempsAttenteMaximal)).afn();
         }
 

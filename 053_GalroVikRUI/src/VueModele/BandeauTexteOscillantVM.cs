@@ -129,7 +129,7 @@ public sealed class BandeauTexteOscillantVM : VueModeleBase, IBandeauOscillant<s
 				if (_elements[0].Duree.HasValue)
 				{
 					string texteTemporise = _elements[0].Texte;
-					SetTimeOut(_elements[0].Duree!.Value, () => this.RetirerElement(texteTemporise, alsoNeedUpdateScreen: true));
+					SetTimeOut(_elements[0].Duree!.Value, () => this.RetirerElement(texteTemporise));
 				}
 				break;
 			default:
@@ -245,11 +245,6 @@ public sealed class BandeauTexteOscillantVM : VueModeleBase, IBandeauOscillant<s
 
 		timer.Interval = duree;
 		timer.Start();
-	}
-
-	private void RetirerElementAffiche()
-	{
-		this.RetirerElement(ElementAffiche, alsoNeedUpdateScreen: true);
 	}
 
 	static BandeauTexteOscillantVM()

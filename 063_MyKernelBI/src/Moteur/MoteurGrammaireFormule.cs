@@ -19,7 +19,6 @@ namespace MyKernel.BI.Moteur
     public static partial class MoteurGrammaireFormule
     {
         private static readonly LanguageData _languageData;
-        private static readonly Parser _parser;
 
         #region Constructor
 
@@ -29,7 +28,6 @@ namespace MyKernel.BI.Moteur
         static MoteurGrammaireFormule()
         {
             _languageData = new LanguageData(new GrammaireFormule());
-            _parser = new Parser(_languageData);
         }
 
         #endregion

@@ -356,9 +356,7 @@ public partial class ManagerProjetBuilder : ManagerProjetBuilderBase
     var retourMigration = persistanceConfigurationProjet.ChargerSourceV2LocalClient();
     if (!retourMigration.IsOperationReussie)
     {
-      RetourAvecListErreur retourErreurMigration = new();
-      retourErreurMigration.Add(retourMigration);
-      return retourErreurMigration;
+      return new RetourAvecListErreur(retourMigration);
     }
 
     List<SourceLocale> listSourceLocales = [];

@@ -71,35 +71,9 @@ public class MiseEnFormeDTO : ICopyable, IEnregistrable
     /// </summary>
     private void CopyMiseEnFormePostCopy(MiseEnFormeDTO elementACopier, CopyArgs copyArgs)
     {
-        if (elementACopier.MiseEnFormeValeurPositive is not null)
-        {
-            MiseEnFormeValeurPositive = new MiseEnFormeDetailDTO();
-            MiseEnFormeValeurPositive.Copy(elementACopier.MiseEnFormeValeurPositive, copyArgs);
-        }
-        else
-        {
-            MiseEnFormeValeurPositive = null;
-        }
-
-        if (elementACopier.MiseEnFormeValeurNulle is not null)
-        {
-            MiseEnFormeValeurNulle = new MiseEnFormeDetailDTO();
-            MiseEnFormeValeurNulle.Copy(elementACopier.MiseEnFormeValeurNulle, copyArgs);
-        }
-        else
-        {
-            MiseEnFormeValeurNulle = null;
-        }
-
-        if (elementACopier.MiseEnFormeValeurNegative is not null)
-        {
-            MiseEnFormeValeurNegative = new MiseEnFormeDetailDTO();
-            MiseEnFormeValeurNegative.Copy(elementACopier.MiseEnFormeValeurNegative, copyArgs);
-        }
-        else
-        {
-            MiseEnFormeValeurNegative = null;
-        }
+        MiseEnFormeValeurPositive = elementACopier.MiseEnFormeValeurPositive?.Cloner(copyArgs);
+        MiseEnFormeValeurNulle = elementACopier.MiseEnFormeValeurNulle?.Cloner(copyArgs);
+        MiseEnFormeValeurNegative = elementACopier.MiseEnFormeValeurNegative?.Cloner(copyArgs);
     }
 
     /// <inheritdoc />

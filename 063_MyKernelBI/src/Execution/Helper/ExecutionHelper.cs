@@ -226,28 +226,13 @@ namespace MyKernel.BI.Execution.Helper
                         return RetourAvecErreurHelper.Create<IFormuleExecutionBI<IFormuleBI>>(new ChampFormuleExecutionBI<Champ>(champ, champ.FormuleTelbeZa, champ.Agregation, EnumCalcul.Aucun));
                     }
 
-                    // Without SQL, the source field is handled recursively with SQL turned off.
-                    // The field itself stays Aucun and returns its existing formula further down.
-                    if (!isAutoriseCalculSQL)
+                    // The source field is handled recursively with the same SQL setting (without
+                    // SQL it can only be calculated internally). The field itself stays Aucun and
+                    // returns its existing formula further down.
+                    IRetourAvecErreur<IFormuleExecutionBI<IFormuleBI>> retourSource = GenererFormulesChampsCalculed(champ.ChampSource, isAutoriseCalculTableur, isAutoriseCalculSQL, gestionnaireChamp, isMultiReport, tableCorrespondanceOwner, isTraductionFonctionSQLPossible, execution);
+                    if (!retourSource.IsOperationReussie)
                     {
-                        // C'est une requete interne, le champ source ne peut pas être calculé autre part alors il est obligatoirement calculer en interne
-                        IRetourAvecErreur<IFormuleExecutionBI<IFormuleBI>> retourSource = GenererFormulesChampsCalculed(champ.ChampSource, isAutoriseCalculTableur, false, gestionnaireChamp, isMultiReport, tableCorrespondanceOwner, isTraductionFonctionSQLPossible, execution);
-                        if (!retourSource.IsOperationReussie)
-                        {
-                            return retourSource;
-                        }
-                    }
-                    // sinon
-                    else
-                    {
-                        // With SQL allowed, the source field is handled recursively instead, with
-                        // SQL kept on. The field itself stays Aucun and returns its existing
-                        // formula further down.
-                        IRetourAvecErreur<IFormuleExecutionBI<IFormuleBI>> retourSource = GenererFormulesChampsCalculed(champ.ChampSource, isAutoriseCalculTableur, true, gestionnaireChamp, isMultiReport, tableCorrespondanceOwner, isTraductionFonctionSQLPossible, execution);
-                        if (!retourSource.IsOperationReussie)
-                        {
-                            return retourSource;
-                        }
+                        return retourSource;
                     }
                 }
             }

@@ -255,19 +255,13 @@ namespace MyKernel.BI.Moteur.Classe
                 {
                     yield break;
                 }
-                if (GetJeuParam() != null)
-                {
-                    if (GetJeuParam().TypePagination != EnumTypePagination.AucunType)
-                    {
-                        // Without a parameter set, or with no pagination type, the value never
-                        // changes, so only one call is made.
-                        valeurInitialePaginition += GetJeuParam().PaginationValeurOffset;
-                    }
-                }
+                // Without a parameter set, or with no pagination type, the value never changes, so
+                // only one call is made.
                 if (GetJeuParam() == null || GetJeuParam().TypePagination == EnumTypePagination.AucunType)
                 {
                     yield break;
                 }
+                valeurInitialePaginition += GetJeuParam().PaginationValeurOffset;
                 isPremierAppel = false;
             } while (true);
         }

@@ -116,18 +116,9 @@ public sealed class TraitementTexte : TraitementFichierTexteBase
 						if (retourVerifEntete.Retour.Stream is FileStream streamCourant)
 						{
 							listeFichiersNONConforme.Add(Path.GetFileName(streamCourant.Name));
-							// Non-conforming files are collected until the last file, so that the
-							// error lists all of them at once. If the last file conforms, the error
-							// is reported after the loop.
-							if (i != count - 1)
-							{
-								continue;
-							}
-
-							return new RetourAvecErreur(false,
-								string.Format(Traduction.rs_StructureFichiersConsolidedPasHomogeneAvecNomFichier,
-									nomfichierEntete, string.Join(Traduction.rs_VirgulePourSpysedEspace,
-										listeFichiersNONConforme)));
+							// Non-conforming files are collected through the last file, so that the
+							// error after the loop lists all of them at once.
+							continue;
 						}
 
 						// Only reached when the stream has no file name to report.

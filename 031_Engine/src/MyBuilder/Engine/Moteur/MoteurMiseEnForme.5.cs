@@ -112,10 +112,7 @@ namespace MyBuilder.Engine.Moteur
                                         });
                                     }
 
-                                    if (column + totalIndex < tableau.Largeur)
-                                    {
-                                        tableau[column + totalIndex, labelRow] = totalCell;
-                                    }
+                                    SetCelluleIfInBounds(tableau, column + totalIndex, labelRow, totalCell);
                                 }
                             }
                         }

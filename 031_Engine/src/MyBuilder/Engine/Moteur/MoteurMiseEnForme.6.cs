@@ -92,10 +92,7 @@ namespace MyBuilder.Engine.Moteur
                                     {
                                         celluleTotal.AjouterValeursParentes(new object[] { reportAncre.EnregistrementsAgregationTotalSsTotal[reportAncre.ReadOnlyTotauxColonne[j]][0] });
                                     }
-                                    if (positionLigneForm + j < tableau.Hauteur)
-                                    {
-                                        tableau[largeur, positionLigneForm + j] = celluleTotal;
-                                    }
+                                    SetCelluleIfInBounds(tableau, largeur, positionLigneForm + j, celluleTotal);
                                 }
                             }
                         }

@@ -574,6 +574,7 @@ namespace MyBuilder.RUI.VueModele
                 // Only case-sensitive sorts count as a sort here; any other sort type leaves
                 // isAucunTri true.
                 var isAucunTri = this.ListeChampsListing.Where(c => !c.IsChampAgregat).All(c => !c.TypeTri.IsIn(EnumTri.Croissant, EnumTri.Decroissant));
+                var dernierChampSansSousTotal = isAucunTri ? identifiantChampAgrege.OrderBy(c => c.Ordre).Last() : this.ListeChampsListing.GetActifs().LastOrDefault(c => !c.IsChampAgregat);
                 foreach (var champRapportVM in this.ListeChampsListing)
                 {
                     if (champRapportVM.TypeTri == EnumTri.Aucun)
@@ -586,7 +587,7 @@ namespace MyBuilder.RUI.VueModele
                         champRapportVM.IsAccepteSousTotal = false;
                         champRapportVM.DescriptionSousTotal = MyTranslation.FW.Traduction.rs_UnChampDoitEtreActifPourAjouterSousTotal;
                     }
-                    else if (champRapportVM == (isAucunTri ? identifiantChampAgrege.OrderBy(c => c.Ordre).Last() : this.ListeChampsListing.GetActifs().LastOrDefault(c => !c.IsChampAgregat)))
+                    else if (champRapportVM == dernierChampSansSousTotal)
                     {
                         champRapportVM.IsAccepteSousTotal = false;
                         champRapportVM.DescriptionSousTotal = MyTranslation.FW.Traduction.rs_LeDernierChampNonAgregePeutPasAvoirSousTotal;

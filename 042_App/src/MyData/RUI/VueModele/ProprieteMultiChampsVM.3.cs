@@ -115,8 +115,7 @@ namespace MyData.RUI.VueModele
                 // The change is built for every selected destination field at once and is recorded
                 // only when allowed, so one undo restores the previous type of all of them.
                 List<ChampDestinationVM> champs = GetChampsDestination();
-                List<EnumTypeComposeChampVM> typesActuels = champs.Select(n => n.Type).Distinct().ToList();
-                EnumTypeComposeChampVM? typeActuel = typesActuels.Count == 1 ? new EnumTypeComposeChampVM?(typesActuels.First()) : null;
+                EnumTypeComposeChampVM? typeActuel = EnumerableHelper.GetStructUSiTouteValeurIdentique(champs, n => n.Type);
                 UndoRedoBase undoRedoBase = CreateTypeChangeUndo(champs, new EnumTypeComposeChampVM?(itemListeSelectableVM.Item), typeActuel, true, true, null);
                 if (undoRedoBase != null)
                 {

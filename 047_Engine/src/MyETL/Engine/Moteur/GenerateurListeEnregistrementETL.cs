@@ -114,7 +114,7 @@ public static partial class GenerateurListeEnregistrementETL
     {
       // Keeps the positions of foreign-key fields in destination order; an empty list yields
       // records with zero columns.
-      List<int> listeIndexForeignKey = listeChampDest.EnumererAvecIndex().Where(x => listeChampDest[x.Index].IsChampForeignKey()).Select(x => x.Index).ToList();
+      List<int> listeIndexForeignKey = listeChampDest.EnumererAvecIndex().Where(x => x.Element.IsChampForeignKey()).Select(x => x.Index).ToList();
       listeEnregistrementConso = FiltrerListeEnregistrementIndex(listeEnregistrementConso, listeIndexForeignKey);
     }
 

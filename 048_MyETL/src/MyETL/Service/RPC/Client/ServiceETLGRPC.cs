@@ -153,17 +153,11 @@ public sealed class ServiceETLGRPC:IETLSimple
 			return RetourAvecErreur.OperationReussie;
 
 		}
-		catch (RpcException ex)
+		catch (RpcException ex) when (ex.StatusCode == StatusCode.Cancelled)
 		{
 			// Cancellation is the expected way this stream ends (Desabonner, SupprimerSession or
 			// the finalizer cancel the token), so it is returned as an error result instead of
-			// being logged; any other RPC failure is logged and returned as an error result.
-			if (ex.StatusCode == StatusCode.Cancelled)
-			{
-				return new RetourAvecErreur(ex, true);
-			}
-			
-			Journal.EcrireException(ex);
+			// being logged; any other RPC failure is logged and returned below.
 			return new RetourAvecErreur(ex, true);
 		}
 		catch (Exception ex)
