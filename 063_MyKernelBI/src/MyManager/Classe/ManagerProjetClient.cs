@@ -108,14 +108,13 @@ namespace MyKernel.BI.MyManager.Classe
             if (!string.IsNullOrEmpty(nomServeur))
             {
                 // Servers are matched by name first. Because FirstOrDefault on each server's
-                // sources can yield null, a server without the project would make the
-                // IsSourceMySystem test throw.
-                return this.ServeursProjets.EnumererByNom(nomServeur, e => e.Nom).Select(serveur => serveur.Sources.EnumererByNom(nomProjet).FirstOrDefault()).Where(e => e.IsSourceMySystem == true).FirstOrDefault();
+                // sources can yield null, servers without the project are skipped.
+                return this.ServeursProjets.EnumererByNom(nomServeur, e => e.Nom).Select(serveur => serveur.Sources.EnumererByNom(nomProjet).FirstOrDefault()).Where(e => e != null && (!isUniquementMySystem || e.IsSourceMySystem == true)).FirstOrDefault();
             }
             else
             {
                 //on boucle sur tous les serveurs du PC
-                return this.ServeursProjets.SelectMany(e => e.Sources).EnumererByNom(nomProjet).Where(e => e.IsSourceMySystem == true).FirstOrDefault();
+                return this.ServeursProjets.SelectMany(e => e.Sources).EnumererByNom(nomProjet).Where(e => !isUniquementMySystem || e.IsSourceMySystem == true).FirstOrDefault();
             }
         }
 
