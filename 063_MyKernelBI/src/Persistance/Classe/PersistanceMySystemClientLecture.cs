@@ -42,7 +42,7 @@ namespace MyKernel.BI.Persistance.Classe
             _Configuration = configuration;
             _Jeton = jeton;
             // With isInitialiser false the service field stays null. Every method that calls
-            // _ServicePersistanceMySystem, including Deconnecter and Dispose, fails until
+            // _ServicePersistanceMySystem, including Deconnecter, fails until
             // InitialiserServicePersistance has run.
             if (isInitialiser)
                 InitialiserServicePersistance();
@@ -95,7 +95,7 @@ namespace MyKernel.BI.Persistance.Classe
         }
 
         /// <summary>
-        /// The service is set to null after disconnecting. Any call made after this, including
+        /// The service is set to null after disconnecting. Any call made after this, except
         /// Dispose, fails on the null field until InitialiserServicePersistance runs again.
         /// </summary>
         public void Invalidate()
@@ -124,7 +124,8 @@ namespace MyKernel.BI.Persistance.Classe
         /// </summary>
         public void Dispose()
         {
-            Deconnecter();
+            if (_ServicePersistanceMySystem != null)
+                Deconnecter();
         }
         #endregion
 
