@@ -160,7 +160,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 {
                     foreach (string item in DirectoryHelper.EnumererDossiers(_cheminProjets, false))
                     {
-                        string? fichier = DirectoryHelper.EnumererFichiers(item, false).FirstOrDefault(p => p.EndsWith(Constantes.ExtensionMKD));
+                        string? fichier = DirectoryHelper.EnumererFichiers(item, false).FirstOrDefault(p => IsFichierProjet(item, p));
                         if (!string.IsNullOrEmpty(fichier))
                         {
                             string nomProjetFichier = fichier.Substring(item.Length + 1).Remplacer(Constantes.ExtensionMKD ?? "", string.Empty);
@@ -200,7 +200,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 {
                     foreach (string item in DirectoryHelper.EnumererDossiers(_cheminProjets, false))
                     {
-                        string? fichier = DirectoryHelper.EnumererFichiers(item, false).FirstOrDefault(p => p.EndsWith(Constantes.ExtensionMKD));
+                        string? fichier = DirectoryHelper.EnumererFichiers(item, false).FirstOrDefault(p => IsFichierProjet(item, p));
                         if (!string.IsNullOrEmpty(fichier))
                         {
                             string nomProjetFichier = fichier.Substring(item.Length + 1).Remplacer(Constantes.ExtensionMKD ?? "", string.Empty);
@@ -209,7 +209,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                             //on passe par un retour avec erreur pour savoir si le chargement a bien fonctionne ou pas.
                             //sur un projet ancien si une des entrees n'est pas la avec une version actuel l'enregistrement ne se recharge plus d'ou cette facon d'agir
                             RetourAvecErreur<GroupePersistantDico> retourChargerProjet = ChargerProvider(item, nomProjetFichier);
-                            RetourAvecErreur<GroupePersistantDico> retourChargerComplement = ChargerComplementModele(nomProjetFichier, Constantes.FichierProjetLocal);
+                            RetourAvecErreur<GroupePersistantDico> retourChargerComplement = ChargerComplementModele(DirectoryHelper.GetNomDossier(item), Constantes.FichierProjetLocal);
                             
                             if (!retourChargerProjet.IsOperationReussie || !retourChargerComplement.IsOperationReussie)
                             {
@@ -220,8 +220,11 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                                 var groupe = new GroupePersistantDico(Constantes.ClePersistanceProjet)
                                 {
                                     retourChargerProjet.Retour!,
-                                    retourChargerComplement.Retour!,
                                 };
+                                if (retourChargerComplement.Retour != null)
+                                {
+                                    groupe.Add(retourChargerComplement.Retour);
+                                }
                                 list.Add(groupe);
                             }
                         }
@@ -374,7 +377,7 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
         {
             //calcul du nom du chemin projet
             string path = PathHelper.Combiner(_cheminProjets, nomDossier);
-            string? fichier = DirectoryHelper.EnumererFichiers(path, false).FirstOrDefault(p => p.EndsWith(Constantes.ExtensionMKD));
+            string? fichier = DirectoryHelper.EnumererFichiers(path, false).FirstOrDefault(p => IsFichierProjet(path, p));
             if (!string.IsNullOrEmpty(fichier))
             {
                 string nomProjetFichier = fichier.Substring(path.Length + 1).Remplacer(Constantes.ExtensionMKD ?? "", string.Empty);
@@ -1083,6 +1086,12 @@ namespace MyKernel.BI.PersistanceConfiguration.Classe
                 Journal.EcrireException(ex);
                 return new RetourAvecErreur(ex);
             }
+        }
+
+        private static bool IsFichierProjet(string dossier, string fichier)
+        {
+            return fichier.EndsWith(Constantes.ExtensionMKD)
+                && !string.Equals(fichier, PathHelper.Combiner(dossier, Constantes.FichierToken) + Constantes.ExtensionMKD, StringComparison.OrdinalIgnoreCase);
         }
 
         private static bool IsCheminDansDossier(string dossier, string chemin)
