@@ -188,9 +188,8 @@ namespace MyKernel.BI.Securite.Classe
 
         public override RetourAvecListErreur ChargerChampsDiffere()
         {
-            // Deferred resolution of the owner. This assumes a provider is present whenever an
-            // identifier is pending.
-            if (Owner == null && !string.IsNullOrEmpty(_idOwner))
+            // Deferred resolution of the owner. Without a provider, the identifier stays pending.
+            if (Owner == null && !string.IsNullOrEmpty(_idOwner) && _fournisseurmodele != null)
             {
                 Owner = _fournisseurmodele.GetByIdentifiant(_idOwner, (Modele)null);
             }
