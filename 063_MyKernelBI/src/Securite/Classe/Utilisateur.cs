@@ -32,9 +32,8 @@ namespace MyKernel.BI.Securite.Classe
         #region Constructeur
 
         /// <summary>
-        /// Parameterless instance used only by CreerInstance; its fields are then filled through
-        /// Copy, so _GestionUtilisateurs stays null on such a copy and any member that uses it
-        /// would throw.
+        /// Parameterless instance used only by CreerInstance; its fields, _GestionUtilisateurs
+        /// included, are then filled through Copy.
         /// </summary>
         private Utilisateur() { }
         public Utilisateur(IFournisseurModele generateurIdentifiantModele, GestionUtilisateurs gestionUtilisateurs) : base(generateurIdentifiantModele, gestionUtilisateurs)
@@ -194,10 +193,12 @@ namespace MyKernel.BI.Securite.Classe
             // user belongs to no group.
             foreach (var champ in _UtilisateurGray.ModeleAutoriseList)
             {
+                if (champ.GetModele() == null)
+                    continue;
                 var champsAInterdire = champ.GetObjetWs();
 
                 foreach (var champAInterdire in champsAInterdire.Where(a => !string.IsNullOrEmpty(a)))
-                    AutorisationsChamp.Add(new AutorisationModeleChamp(champ.GetModele(), champAInterdire, EnumAutorisation.Interdit));
+                    AutorisationsChamp.Add(new AutorisationModeleChamp(champ.GetModele()!, champAInterdire, EnumAutorisation.Interdit));
             }
         }
 
@@ -404,6 +405,7 @@ namespace MyKernel.BI.Securite.Classe
                 throw new InterneException($"Impossible de copier {elementACopier.GetType()} sur {GetType()}");
 
             var utilisateurACopier = (Utilisateur)elementACopier;
+            _GestionUtilisateurs = utilisateurACopier._GestionUtilisateurs;
             Login = utilisateurACopier.Login;
             NomUtilisateur = utilisateurACopier.NomUtilisateur;
             Prenom = utilisateurACopier.Prenom;
