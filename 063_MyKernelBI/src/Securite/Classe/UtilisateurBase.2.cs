@@ -701,7 +701,9 @@ public abstract partial class UtilisateurBase : IEnregistrable, IIdentifiableMod
         Cloneur.CopyList(AutorisationsChamp, utilisateur.AutorisationsChamp, copyArgs);
         Cloneur.CopyList(AutorisationsEtl, utilisateur.AutorisationsEtl, copyArgs);
         Cloneur.CopyList(AutorisationsDiffusions, utilisateur.AutorisationsDiffusions, copyArgs);
-        Attributs = utilisateur.Attributs;
+        var attributsSource = utilisateur.Attributs.ToList();
+        Attributs = new ListeAttributsValeurs();
+        foreach (var attribut in attributsSource) Attributs.Add(attribut.Key, new List<ValeurAttribut>(attribut.Value));
         // The filter is copied into this user's existing group, which must not be null.
         FiltreWhere.Copy(utilisateur.FiltreWhere, copyArgs);
     }
