@@ -1017,7 +1017,9 @@ namespace MyKernel.BI.Securite.Classe
 
             Cloneur.CopyList(this.AutorisationsDiffusions, utilisateurBase.AutorisationsDiffusions, copyArgs);
 
-            Attributs = utilisateurBase.Attributs;
+            Attributs = new ListeAttributsValeurs();
+            foreach (KeyValuePair<MyKernel.BI.BI.Classe.Attribut, List<ValeurAttribut>> pair in utilisateurBase.Attributs)
+                Attributs.Add(pair.Key, new List<ValeurAttribut>(pair.Value));
 
             // This copies into the existing filter, which Initialiser guarantees is present for
             // any constructed instance.
