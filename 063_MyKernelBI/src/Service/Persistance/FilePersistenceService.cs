@@ -55,10 +55,9 @@ namespace MyKernel.BI.Service.Persistance
                 {
                     using (LockerFichier locker = new LockerFichier(cheminMetaDataLocalBin, true))
                     {
-                        RetourAvecErreur retour = ChargerXML(cheminMetaDataLocalBin, donneePersistanteDico);
-                        if (!retour.IsOperationReussie)
+                        using (Stream sr = GetStreamCharger(cheminMetaDataLocalBin))
                         {
-                            return new RetourAvecErreur<GroupePersistantBinaire>(retour);
+                            donneePersistanteDico.Add(ChargerBinaire(sr));
                         }
                     }
                 }
@@ -66,9 +65,10 @@ namespace MyKernel.BI.Service.Persistance
                 {
                     using (LockerFichier locker = new LockerFichier(cheminMetaDataLocal, true))
                     {
-                        using (Stream sr = GetStreamCharger(cheminMetaDataLocal))
+                        RetourAvecErreur retour = ChargerXML(cheminMetaDataLocal, donneePersistanteDico);
+                        if (!retour.IsOperationReussie)
                         {
-                            donneePersistanteDico.Add(ChargerBinaire(sr));
+                            return new RetourAvecErreur<GroupePersistantBinaire>(retour);
                         }
                     }
                 }
