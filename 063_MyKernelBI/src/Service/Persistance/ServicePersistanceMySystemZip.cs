@@ -228,7 +228,10 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
             chemin = SupprimerFinalDoubleSlachSlash(chemin);
             // Parcourir chaque ZipEntry dans le ZipFile
             foreach (ZipEntry zipEntry in _fichierSource.Entries.Where(z =>
-                         z.IsDirectory && z.FileName != chemin && z.FileName.StartsWith(chemin)))
+                         z.IsDirectory && z.FileName != chemin && z.FileName.StartsWith(chemin) &&
+                         z.FileName.Substring(chemin.Length).Split(new[]
+                                 { PathHelper.BackSlashCorrespondanceModelFile, PathHelper.SlashCorrespondanceModelFile },
+                             StringSplitOptions.RemoveEmptyEntries).Length == 1))
             {
                 // The folder name is the last non-empty segment. RemoveEmptyEntries drops the
                 // empty piece produced by the trailing separator of a directory entry, so "a/b/"
@@ -857,7 +860,7 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
                 _fichierSource.Entries.First(e => e.FileName == infosFichierModelVariableNameXml).Extract(ms);
                 ms.Seek(0, SeekOrigin.Begin);
                 ConvertisseurFromXML.RemplirFromXML(gpDroits, ms);
-                gpDico.Add(gpDroits);
+                gpDico?.Add(gpDroits);
             }
             else if (_fichierSource.ContainsEntry(confbinName))
             {
@@ -869,7 +872,7 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
                 // The binary rights group goes through XML text so that it is re-read under the
                 // rights header instead of keeping its stored one.
                 ConvertisseurFromXML.RemplirFromXML(gpDicoTemp, ConvertisseurToXML.ToStringXML(gpTemp));
-                gpDico.Add(gpDicoTemp);
+                gpDico?.Add(gpDicoTemp);
             }
 
             // When neither configuration entry exists, the result is a successful empty group
@@ -1005,10 +1008,12 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
             WriteDelegate write = typeFichier == EnumTypeStockageFichier.Binaire
                 ? dico.EnregistrerFichierBinaire
                 : dico.EnregistrerFichierXML;
-            // AddEntry is used here, unlike the ContainsEntry/UpdateEntry pair used elsewhere.
-            // Writing the same level twice in one session therefore does not go through
-            // replacement.
-            _fichierSource.AddEntry(configName, write);
+            // An existing entry is replaced with UpdateEntry, so writing the same level twice in
+            // one session keeps a single entry.
+            if (_fichierSource.ContainsEntry(configName))
+                _fichierSource.UpdateEntry(configName, write);
+            else
+                _fichierSource.AddEntry(configName, write);
 
             return RetourAvecErreur.OperationReussie;
         }
@@ -1517,7 +1522,7 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
     #endregion
 
     /// <summary>
-    /// AddEntry is used without checking whether the entry exists. The extension information is
+    /// An existing entry is replaced rather than added again. The extension information is
     /// always written as the binary variant of the export configuration entry.
     /// </summary>
     public override RetourAvecErreur EnregistrerInformationsExtension(GroupePersistantBinaire groupe)
@@ -1525,8 +1530,11 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
         try
         {
             WriteDelegate write = groupe.EnregistrerFichierBinaire;
-            _fichierSource.AddEntry(ConfigurationMySystemLocal.GetNomFichierDossierTemp(
-                EnumTypeStockageFichier.Binaire), write);
+            string nomEntree = ConfigurationMySystemLocal.GetNomFichierDossierTemp(EnumTypeStockageFichier.Binaire);
+            if (_fichierSource.ContainsEntry(nomEntree))
+                _fichierSource.UpdateEntry(nomEntree, write);
+            else
+                _fichierSource.AddEntry(nomEntree, write);
         }
         catch (Exception ex)
         {
