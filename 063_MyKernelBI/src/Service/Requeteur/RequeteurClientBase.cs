@@ -175,7 +175,7 @@ namespace MyKernel.BI.Service.Requeteur
             if (isForcerCreation == false && modele.ChampDestinations.Any())
                 return;
             if (donnees is null)
-                donnees = GetTableauDonneePrecharged().Retour;
+                donnees = GetTableauDonneePrecharged().Retour ?? new List<List<object>>();
 
 
             var listeCorrespondance = new List<ChampBase>();
