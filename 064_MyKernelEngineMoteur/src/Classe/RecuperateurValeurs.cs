@@ -309,8 +309,8 @@ namespace MyKernel.Engine.Moteur.Classe
                 throw new InterneException($"L'élément {elementACopier.GetType()} n'est pas de type {GetType()} attendu.");
             }
 
-            // Zones and attributes copy references to the source lists, so the two instances then
-            // share them and an attribute added later in one also appears in the other.
+            // Zones copy references to the source lists, so the two instances then share them;
+            // attribute lists are copied.
             _dicZones.Clear();
 
             foreach (KeyValuePair<string, List<object>> zone in recuperateurValeursSource._dicZones)
@@ -322,7 +322,7 @@ namespace MyKernel.Engine.Moteur.Classe
 
             foreach (KeyValuePair<string, List<AttributExecution>> attribut in recuperateurValeursSource._dicAttributs)
             {
-                AjouterAttribut(attribut.Key, attribut.Value);
+                AjouterAttribut(attribut.Key, new List<AttributExecution>(attribut.Value));
             }
 
             _dicVariables.Clear();
