@@ -68,8 +68,7 @@ namespace MyKernel.Engine.Moteur
             string corps = EnumVariablesHelper.TraiterChaineAvecVariables(emailInfo.Corps, destinataire, nomElement, nomFichier, logErrors, DateTime.Now, false, dossierServeur, null,
                                                                           versionCenter, lienCenter, new List<EnumVariables>());
 
-            // The server's sender address is used both as the reply or copy address and, when a
-            // copy is asked, as its recipient.
+            // The server's sender address is used as the reply or copy address.
             string destinataireCopie = serveur.EmailExpediteur;
 
             // Without an e-mail or a user name on the sender, the server's configured address and
@@ -82,7 +81,7 @@ namespace MyKernel.Engine.Moteur
             // returned.
             if (isCopySender)
             {
-                mailService.Envoyer(serveur, nomExpediteur, destinataireCopie, emailExpediteur, destinataireCopie, sujet, corps, true, pieceJointes);
+                mailService.Envoyer(serveur, nomExpediteur, destinataireCopie, emailExpediteur, emailExpediteur, sujet, corps, true, pieceJointes);
             }
 
             return mailService.Envoyer(serveur, nomExpediteur, destinataireCopie, emailExpediteur, destinataireEmail, sujet, corps, true, pieceJointes);
