@@ -61,10 +61,12 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
             var isGaucheTjrsFusionnable = isTjrsFusionnable || (isFusionnable && _requetes.Take(i + 1).All(e => e.xn()));
             var isDroiteTjrsFusionnable = isTjrsFusionnable || (isFusionnable && _requetes[i + 1].xn());
             
+            var champsGauche = aGauche.OrderBy(e => e.wt().First().Item2).ToList();
             _requetesParSens.Add(new SensFusion(i, true, isGaucheTjrsFusionnable,
-                            aGauche.OrderBy(e => e.wt().First().Item2).ToList()));
+                            champsGauche));
             _requetesParSens.Add(new SensFusion(i, false, isDroiteTjrsFusionnable,
-                            aDroite.OrderBy(e => e.wt().First().Item2).ToList()));
+                            aDroite.OrderBy(e => champsGauche.FindIndex(g => ChampFusion.XFabriqueEqualityComparer.Equals(g, e)))
+                                   .ThenBy(e => e.wt().First().Item2).ToList()));
         }
     }
     
