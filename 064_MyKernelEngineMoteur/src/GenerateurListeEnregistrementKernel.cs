@@ -619,10 +619,15 @@ namespace MyKernel.Engine.Moteur
                     var champsRegroupement = IndexKeyedCollectionHelper.ToKeyedCollection<IReadOnlyChampTriHierarchique>(champs.EnumererAvecIndex(0).Where(index => !index.Element.Agregation.IsAgreged()).Select(index => index.Element.FormuleBI.ToMyIndex(index.Index)));
                     RetourAvecErreur<List<MyGroupe>> groupes = MoteurRegroupementEnregistrement.RegrouperEtAjouterValeurSansOccurence(enregistrementsSansErreur, champsRegroupement, 0, false, isDemandeAnnuler, false, false);
 
-                    // When any record failed or grouping failed, only the collected record errors
-                    // are returned and no aggregated rows are produced.
+                    // When any record failed, only the collected record errors are returned; when
+                    // only grouping failed, its error is returned. No aggregated rows are produced.
                     if (erreurs.Count != 0 || !groupes.IsOperationReussie)
                     {
+                        if (erreurs.Count == 0)
+                        {
+                            return groupes.ToRetour<IEnumerable<RetourAvecListErreur<Enregistrement>>>();
+                        }
+
                         return erreurs;
                     }
 
