@@ -125,7 +125,7 @@ namespace MyKernel.Engine.Moteur.Helper
                     if (liste.Count == 1)
                         zone.Valeur = liste.First();
                     else
-                        zone.Valeur = liste.Aggregate((current, next) => (current as string) + ";" + next);
+                        zone.Valeur = liste.Aggregate((current, next) => current + ";" + next);
                 }
             }
         }
