@@ -79,7 +79,7 @@ namespace MyKernel.Engine.Moteur
 
                 // Owners that are not tables become null through the cast and are dropped. A field
                 // whose sources are all computed stops here.
-                var tables = result.Select(x => (Table)x.Owner).Where(x => x != null).ToList();
+                var tables = result.Select(x => x.Owner as Table).Where(x => x != null).ToList();
                 if (tables.Count == 0) continue; // Champs calculé
 
                 // On récupère les tables dans les chainages
@@ -283,7 +283,8 @@ namespace MyKernel.Engine.Moteur
                     if (chainon == null) return false;
 
                     foreach (var formuleChamp in filtre.FormuleTelbeZa.EnumererFormulesChamp())
-                        formuleChamp.Champ = chainon.Champ;
+                        if (formuleChamp.Champ == champ || formuleChamp.Champ.ChampSource == champ)
+                            formuleChamp.Champ = chainon.Champ;
                 }
 
                 return true;
