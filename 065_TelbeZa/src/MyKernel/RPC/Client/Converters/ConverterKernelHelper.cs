@@ -54,9 +54,9 @@ public static partial class ConverterKernelHelper
 	{
 		if (objet is null)
 			return new GroupePersistantBinaireNullableProto { IsValeurNull = true };
-		// Unlike the non-nullable overload, there is no fallback here, so a null message would be
-		// rejected by the protobuf setter.
-		return new GroupePersistantBinaireNullableProto { Message = objet.Value.GetMessagePourProto() };
+		// As in the non-nullable overload, a missing message is sent as an empty string, since the
+		// protobuf setter rejects null.
+		return new GroupePersistantBinaireNullableProto { Message = objet.Value.GetMessagePourProto() ?? string.Empty };
 	}
 
 	public static List<GroupePersistantBinaire> ToListeGroupePersistantBinaire(this ListeGroupePersistantBinaireProto proto)
@@ -164,6 +164,8 @@ public static partial class ConverterKernelHelper
 			return new RetourStringProto { Erreur = ConverterIdentityHelper.ToProto(objet) };
 		// Assigning a null Retour to a protobuf string throws, so a successful result with null
 		// has to be handled before this line to reach the None case.
+		if (objet.Retour is null)
+			return new RetourStringProto();
 		return new RetourStringProto { Valeur = objet.Retour };
 	}
 	public static RetourAvecErreur<int> ToRetour(this RetourIntProto proto)
@@ -370,7 +372,7 @@ public static partial class ConverterKernelHelper
 			ObjectProto.ValeurTypedOneofCase.ValeurUInt32 => proto.ValeurUInt32,
 			ObjectProto.ValeurTypedOneofCase.ValeurUInt64 => proto.ValeurUInt64,
 			ObjectProto.ValeurTypedOneofCase.ValeurFloat => proto.ValeurFloat,
-			ObjectProto.ValeurTypedOneofCase.ValeurBytes => proto.ValeurBytes,
+			ObjectProto.ValeurTypedOneofCase.ValeurBytes => proto.ValeurBytes.ToByteArray(),
 			_ => throw new ArgumentOutOfRangeException()
 		};
 	}
