@@ -100,11 +100,19 @@ namespace MyKernel.RPC.Client
         /// </summary>
         private async void AbonnementAuCallBack()
         {
+            try
+            {
             await foreach (CallBackResponsePersistanceMySystem lResponseItem in persistanceClient.AbonnementAuxCallBackAsync(new SubscribeRequest()))
             {
                 // Each event is converted and published to local subscribers in the order it
                 // arrives; the next item is read only after publishing returns.
                 ICallBackPersistanceMySystemPublisher.GetInstance()._PublierEvenementCallBack(lResponseItem.ToServeur());
+            }
+            }
+            catch (Exception ex)
+            {
+                // The subscription ends when the stream or a subscriber fails; the cause is logged.
+                GalroVik.FW.Helper.Journal.EcrireException(ex);
             }
         }
 #endif
