@@ -53,8 +53,8 @@ public sealed class ServiceRepartitionClient : IDisposable
     }
 
     /// <summary>
-    /// The error message names both servers, so a null serveurPrincipal that fails in the call
-    /// would throw again in the catch.
+    /// The error message names both servers, or only the secondary when serveurPrincipal is null
+    /// and the call fails.
     /// </summary>
     public IRetourAvecErreur TestConnexionRetour(ServeurSecondaire? serveurPrincipal)
     {
@@ -70,6 +70,10 @@ public sealed class ServiceRepartitionClient : IDisposable
         catch (Exception ex)
         {
             GalroVik.FW.Helper.Journal.EcrireException(ex);
+            if (serveurPrincipal == null)
+            {
+                return new RetourAvecErreur(ex, true, string.Format(Traduction.rs_ConnexionServeurImpossible, _serveurSecondaire.Serveur + ":" + _serveurSecondaire.Port));
+            }
             return new RetourAvecErreur(ex, true, string.Format(Traduction.rs_ConnexionServeurImpossibleXDepuisY, serveurPrincipal.Serveur + ":" + serveurPrincipal.Port, _serveurSecondaire.Serveur + ":" + _serveurSecondaire.Port));
         }
     }
