@@ -20,8 +20,7 @@ public sealed class ServiceTokenGraphRecuperationGRPC(GrpcChannel channel) : ITo
     private readonly TokenGraphRecuperationService.TokenGraphRecuperationServiceClient _serviceClient = new(channel);
 
     /// <summary>
-    /// Returns null rather than an error result when the call or the reply fails, so callers must
-    /// check for null.
+    /// Returns an error result when the call or the reply fails, after logging the exception.
     /// </summary>
     public RetourAvecErreur<byte[]?> GetUnprotectedToken(string token)
     {
@@ -32,7 +31,7 @@ public sealed class ServiceTokenGraphRecuperationGRPC(GrpcChannel channel) : ITo
             switch (wsTokenGraphRecuperationRetourAvecErreurUnprotectTokenResult.RetourCase)
             {
                 // A reply with no case set is thrown here and caught below, so the method ends up
-                // returning null.
+                // returning an error result.
                 case GetUnProtectedTokenResponse.RetourOneofCase.None:
                     throw new InterneException(Resources.GetRandomId());
                 case GetUnProtectedTokenResponse.RetourOneofCase.Erreur:
@@ -47,7 +46,7 @@ public sealed class ServiceTokenGraphRecuperationGRPC(GrpcChannel channel) : ITo
         catch (Exception ex)
         {
             GalroVik.FW.Helper.Journal.EcrireException(ex);
-            return null;
+            return new RetourAvecErreur<byte[]?>(ex, true);
         }
     }
 
@@ -76,8 +75,8 @@ public sealed class ServiceTokenGraphRecuperationGRPC(GrpcChannel channel) : ITo
         catch (Exception ex)
         {
             GalroVik.FW.Helper.Journal.EcrireException(ex);
-            // All failures, including a reply with no case set, end up as null after being logged.
-            return null;
+            // All failures, including a reply with no case set, end up as an error result after being logged.
+            return new RetourAvecErreur<string?>(ex, true);
         }
     }
 
