@@ -127,8 +127,8 @@ namespace App.Views
         }
 
         /// <summary>
-        /// This syncs the bound HtmlText from the editor. The comparison ignores case, so an edit
-        /// that only changes letter case inside the HTML is not pushed to the property.
+        /// This syncs the bound HtmlText from the editor. The comparison is case-sensitive, so an edit
+        /// that only changes letter case inside the HTML is still pushed to the property.
         /// </summary>
         private void ChangementContenuRichText(object sender, System.EventArgs e)
         {
@@ -137,7 +137,7 @@ namespace App.Views
             updatingHtmlText = true;
             var th = sender as RichEditControl;
             var newval = th?.HtmlText;
-            if (!string.Equals(this.HtmlText, newval, StringComparison.OrdinalIgnoreCase))
+            if (!string.Equals(this.HtmlText, newval, StringComparison.Ordinal))
             {
                 // Setting the property raises OnPropChanged, which returns at once because the
                 // flag is already set.
