@@ -82,8 +82,8 @@ namespace App.Views
         {
             var th = (SelectionBox)d;
             // SelectedItem becoming null, for example when the ComboBox selection is cleared,
-            // makes GetValeur throw here.
-            th.ValeurSelectionnee= th.SelectedItem.GetValeur();
+            // clears the selected value as well.
+            th.ValeurSelectionnee= th.SelectedItem?.GetValeur();
         }
 
         private static readonly string DepPropItems = nameof(Items);
