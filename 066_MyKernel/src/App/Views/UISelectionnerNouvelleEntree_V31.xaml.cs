@@ -43,6 +43,14 @@ namespace App.Views
 			WebView?.Dispose();
 		}
 
+		protected override void OnClosed(EventArgs e)
+		{
+			base.OnClosed(e);
+			// Released on the UI thread once the current browser event has returned.
+			Dispatcher.BeginInvoke(new Action(() => WebView?.Dispose()));
+			GC.SuppressFinalize(this);
+		}
+
 		/// <summary>
 		/// The core is only created here if the control has none yet, so a second render does not
 		/// initialise it twice.
