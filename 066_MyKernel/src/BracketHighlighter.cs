@@ -103,11 +103,11 @@ internal sealed partial class BracketHighlighter : ICSharpCode.AvalonEdit.Render
 
     public override int GetFirstInterestedOffset(int startOffset)
     {
-        // Only an offset exactly equal to the start counts as interesting. Otherwise -1 means
+        // The nearest offset at or after the start counts as interesting. Otherwise -1 means
         // there is nothing further on this line.
-        if (this.offsetsInteressants.Any(_o => _o == startOffset))
+        if (this.offsetsInteressants.Any(_o => _o >= startOffset))
         {
-            return this.offsetsInteressants.First(_o => _o == startOffset);
+            return this.offsetsInteressants.Where(_o => _o >= startOffset).Min();
         }
 
         return -1;
