@@ -43,9 +43,8 @@ internal sealed class CreateGroupAction : MyKernel.RUI.UndoRedo.UndoRedoBase
         ((MyKernel.BI.BI.Classe.FiltreBase)this.nouveauGroupe.ObjetBinded).Parent = this.groupeParent.ObjetBinded;
         if (this.secondFiltreVM != null)
         {
-            // The second filter is removed from the first filter's parent, so this assumes both
-            // filters share that parent.
-            this.groupeParent.RemoveFiltre(this.secondFiltreVM);
+            // The second filter is removed from the parent it had before the move.
+            this.secondGroupeParent.RemoveFiltre(this.secondFiltreVM);
             this.secondFiltreVM.SetParent(this.nouveauGroupe);
             this.secondFiltreVM.ObjetBinded.Parent = this.nouveauGroupe.ObjetBinded;
             this.nouveauGroupe.AjouterFiltre(this.secondFiltreVM, 1);
