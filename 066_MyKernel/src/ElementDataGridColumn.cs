@@ -30,8 +30,9 @@ internal sealed class ElementDataGridColumn : DataGridBoundColumn
     protected override FrameworkElement GenerateElement(DataGridCell dataGridCell, object dataItem)
     {
         // Each row item must enumerate one DataGridElementVM per column; the cell is picked by the
-        // column's DisplayIndex, so reordering columns changes which element a column reads.
-        var laveurTrailingCell = ((IEnumerable<DataGridElementVM>)dataItem).ElementAt(DisplayIndex);
+        // column's position in the grid's Columns collection, so reordering keeps the same element.
+        var indexColonne = DataGridOwner?.Columns.IndexOf(this) ?? DisplayIndex;
+        var laveurTrailingCell = ((IEnumerable<DataGridElementVM>)dataItem).ElementAt(indexColonne);
         // Status bindings apply only when the grid generates MrDataGridCell; other cells still get
         // the text but no greyed or indicator state.
         if (dataGridCell is MrDataGridCell mrDataGridCell)
