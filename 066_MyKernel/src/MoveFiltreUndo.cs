@@ -29,7 +29,7 @@ internal sealed class MoveFiltreUndo : UndoRedoBase
 		if (_Dest != null)
 		{
 			_ParentDest = dest.Parent;
-			_IndexDest = _ParentDest.Liste.IndexOf(_Source);
+			_IndexDest = _ParentDest.Liste.IndexOf(_Dest);
 		}
 
 		if(_ParentSource.Liste.Count == 1 || (_Dest != null && _ParentSource == _ParentDest && _ParentSource.Liste.Count == 2))
@@ -66,7 +66,7 @@ internal sealed class MoveFiltreUndo : UndoRedoBase
 			_ParentSource.Parent.RemoveFiltre(_Dest);
 			_Dest.SetParent(_ParentDest);
 			_Dest.ObjetBinded.Parent = _ParentDest.ObjetBinded;
-			_ParentDest.AjouterFiltre(_Dest, _ParentDest.Liste.Count);
+			_ParentDest.AjouterFiltre(_Dest, _IndexDest);
 		}
 	}
 	protected override bool InternalIsUtile() => true;
