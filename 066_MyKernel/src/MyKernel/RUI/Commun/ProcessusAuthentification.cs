@@ -151,8 +151,8 @@ namespace MyKernel.RUI.Commun
 
         /// <summary>
         /// Shows the server login window on the dispatcher thread and applies the user's choices. A
-        /// changed login or a changed stay-connected setting triggers saving of all server
-        /// settings.
+        /// changed login, a changed password or a changed stay-connected setting triggers saving of
+        /// all server settings.
         /// </summary>
         private static RetourAuthentification Authentifier(SourceProjetClient sourceProjet, ManagerProjetClient manager, string messageAuth, bool isCreation,
             Func<SourceProjetClient, Projet, IAuthentificationPersistanceMySystemCallback> constructeur, bool isAuthorizedForViewer, Action actionAvantOuvertureFenetre = null)
@@ -162,6 +162,9 @@ namespace MyKernel.RUI.Commun
                 actionAvantOuvertureFenetre();
             }
 
+            // A successful sign-in in the window writes the password into the configuration, so the
+            // saved one is read before the window opens.
+            var passwordAvantFenetre = sourceProjet.Configuration.PasswordCrypted;
             var vueModeleFenetre = new AjoutServeurVM(sourceProjet, messageAuth, isCreation, constructeur, isAuthorizedForViewer);
             // DispatcherPriority.Send runs the modal window ahead of other queued UI work, because
             // the calling thread blocks until it closes.
@@ -180,6 +183,11 @@ namespace MyKernel.RUI.Commun
                 // A different login means a different set of projects and rights. The server's
                 // project list is rebuilt from the projects that the window returned.
                 bool isProjetOuvert = sourceProjet.Configuration.Login != vueModeleFenetre.Login;
+                if (!isProjetOuvert && passwordAvantFenetre != vueModeleFenetre.PasswordCrypted)
+                {
+                    sourceProjet.Configuration.PasswordCrypted = vueModeleFenetre.PasswordCrypted;
+                    isReconnecter = true;
+                }
                 if (isProjetOuvert)
                 {
                     sourceProjet.Configuration.Login = vueModeleFenetre.Login;
