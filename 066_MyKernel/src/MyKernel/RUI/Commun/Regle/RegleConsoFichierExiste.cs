@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using MyException.FW.Classe;
 using MyException.FW.Interface;
@@ -101,8 +102,8 @@ public sealed class RegleConsoFichierExiste : RegleBase
       return new RetourAvecErreur(false, string.Format(Traduction.rs_DossierNexistePas, path), null, false);
     }
 
-    // Returning any match at all is enough; the listing matches the mask with EnumererDossiers.
-    if (!DirectoryHelper.EnumererDossiers(path.GetPath(false), false, masque).Any())
+    // Returning any match at all is enough; the listing matches the mask against the folder's files.
+    if (!Directory.EnumerateFiles(path.GetPath(false), masque, SearchOption.TopDirectoryOnly).Any())
     {
       return new RetourAvecErreur(false, string.Format(Traduction.rs_AucunFichierCorrespondAUMasque, path, masque), null, false);
     }
