@@ -46,10 +46,10 @@ public sealed class LigneTableCorrespondanceComparer : ICustomSorter, IComparer,
         }
 
         // Rows with non-editable keys sort first whatever the direction; if both are non-editable,
-        // the result depends on the argument order.
+        // they compare equal.
         if (!y.IsCleEditable)
         {
-            return -1;
+            return x.IsCleEditable ? -1 : 0;
         }
 
         if (!x.IsCleEditable)
@@ -60,7 +60,7 @@ public sealed class LigneTableCorrespondanceComparer : ICustomSorter, IComparer,
         // Empty keys come next, also ahead of any direction.
         if (string.IsNullOrEmpty(y.Clef.Nom))
         {
-            return -1;
+            return string.IsNullOrEmpty(x.Clef.Nom) ? 0 : -1;
         }
 
         if (string.IsNullOrEmpty(x.Clef.Nom))
