@@ -22,7 +22,7 @@ namespace MyKernel.RUI.Helper
             string path = BASE_URL_DOCUMENTATION_WEB;
             if (Editeur.IsEditeurFreemium)
             {
-                path += "documentation-francais/manuel-freemium/index.htm";
+                path += "documentation-francais/manuel-freemium/";
             }
 
             path += cheminGuide;
