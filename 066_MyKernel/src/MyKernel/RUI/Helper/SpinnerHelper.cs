@@ -42,10 +42,13 @@ namespace MyKernel.RUI.Helper
                     // Boucle aussi longtemps que la tache temps n'est pas effectué
                 } while (!autreTask.IsCompleted && !ctWaitSpinner.IsCancellationRequested);
 
-                // These reset assignments run on the worker thread, not through the dispatcher,
-                // and the wait cursor is not restored here.
-                dc.IsChargementEnCours = false;
-                dc.LibelleChargementEnCours = string.Empty;
+                // The cursor and indicator are reset on the UI thread through the dispatcher.
+                await Application.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    WindowHelper.SetCursorNull();
+                    dc.IsChargementEnCours = false;
+                    dc.LibelleChargementEnCours = string.Empty;
+                }, DispatcherPriority.Normal);
             }, ctWaitSpinner);
 
             // Blocks the caller until the task completes, which is when the watcher loop above
