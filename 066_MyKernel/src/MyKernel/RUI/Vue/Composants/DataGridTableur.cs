@@ -54,9 +54,9 @@ namespace MyKernel.RUI.Vue.Composants
         protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
         {
             // Materializes the source once into an indexable list, so the row counts below and the
-            // base class see the same items. A null source is not handled here.
-            var liste = newValue as IList<object> ?? newValue.Cast<object>().ToList();
-            base.OnItemsSourceChanged(oldValue, liste);
+            // base class see the same items. A null source is treated as an empty list.
+            var liste = newValue as IList<object> ?? (newValue ?? new object[0]).Cast<object>().ToList();
+            base.OnItemsSourceChanged(oldValue, newValue == null ? null : liste);
             Columns.Clear();
 
             // Only rows that are themselves lists count. The widest row decides how many columns
@@ -112,10 +112,10 @@ namespace MyKernel.RUI.Vue.Composants
             for (var ligne = Items.Count - 1; ligne >= 0; ligne--)
             {
                 var dataGridRow = this.GetRow(ligne);
-                // DisplayIndex is the position on screen, which can differ from the column's place
-                // in Columns once columns are reordered. GetCell returns null for a row that
+                // The column's place in Columns is used, as it stays the same when columns are
+                // reordered on screen. GetCell returns null for a row that
                 // cannot be materialized, and this line does not check for it.
-                this.GetCell(dataGridRow, eventArgs.Column.DisplayIndex).IsSelected = true;
+                this.GetCell(dataGridRow, Columns.IndexOf(eventArgs.Column)).IsSelected = true;
             }
         }
 
