@@ -28,10 +28,10 @@ namespace MyKernel.RUI.Vue.Composants
         }
 
         /// <summary>
-        /// Default metadata is null while the property type is an enum; the getter's cast assumes a
-        /// value has been set before it is read.
+        /// Default metadata is the enum's default value, so the getter's cast holds even before a
+        /// value has been set.
         /// </summary>
-        public static readonly DependencyProperty TypeChampProperty = DependencyProperty.Register(ReflexionHelper<IconeChamp>.GetNomMembreSansAjout(x => x.TypeChamp), typeof(EnumTypeComposeChampVM), typeof(IconeChamp), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty TypeChampProperty = DependencyProperty.Register(ReflexionHelper<IconeChamp>.GetNomMembreSansAjout(x => x.TypeChamp), typeof(EnumTypeComposeChampVM), typeof(IconeChamp), new UIPropertyMetadata(default(EnumTypeComposeChampVM)));
         #endregion
 
         #region QualificationChamp
@@ -46,10 +46,10 @@ namespace MyKernel.RUI.Vue.Composants
         }
 
         /// <summary>
-        /// Same null default as TypeChamp, so QualificationChamp should be assigned before the
-        /// getter runs.
+        /// Same enum default as TypeChamp, so the getter works before QualificationChamp is
+        /// assigned.
         /// </summary>
-        public static readonly DependencyProperty QualificationChampProperty = DependencyProperty.Register(ReflexionHelper<IconeChamp>.GetNomMembreSansAjout(x => x.QualificationChamp), typeof(EnumQualification), typeof(IconeChamp), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty QualificationChampProperty = DependencyProperty.Register(ReflexionHelper<IconeChamp>.GetNomMembreSansAjout(x => x.QualificationChamp), typeof(EnumQualification), typeof(IconeChamp), new UIPropertyMetadata(default(EnumQualification)));
         #endregion
 
         #region IsIndex
