@@ -95,7 +95,7 @@ namespace MyKernel.RUI.Vue.Composants
                 this.PART_Popup.Opened += PART_Popup_Opened;
             }
 
-            Window parentWindow = Window.GetWindow(this.PlacementTarget);
+            Window parentWindow = this.PlacementTarget != null ? Window.GetWindow(this.PlacementTarget) : null;
             if (parentWindow != null)
             {
                 parentWindow.LocationChanged += ParentWindow_FocusableChanged;
