@@ -27,8 +27,8 @@ namespace MyKernel.RUI.Vue.Converters
 
             Color? color = null;
 
-            // values[1] must be a boxed bool; a missing or unset second binding throws here.
-            if((bool)values[1])
+            // values[1] is expected to be a boxed bool; an unset or non-bool second binding does not hide the text.
+            if(values[1] is bool hide && hide)
             {
                 return String.Empty;
             }
