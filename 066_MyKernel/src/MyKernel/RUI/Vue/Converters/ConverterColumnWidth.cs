@@ -7,7 +7,7 @@ namespace MyKernel.RUI.Vue.Converters
     using MyCore.FW.Classe;
 
     [ComplexType]
-    [ValueConversion(typeof(Boolean), typeof(Double))]
+    [ValueConversion(typeof(Boolean), typeof(GridLength))]
     public sealed class ConverterColumnWidth : IValueConverter
     {
         /// <summary>
@@ -23,12 +23,12 @@ namespace MyKernel.RUI.Vue.Converters
 
             if (val)
             {
-                // double.Parse on "*" throws a FormatException, so a true value does not yield a
-                // width.
-                return double.Parse(s: "*");
+                // A true value yields a proportional (star) width; both results are GridLengths, as
+                // a binding does not convert a converter's result to its target's type.
+                return new GridLength(1, GridUnitType.Star);
             }
 
-            return Double.Parse(s: "100");
+            return new GridLength(100);
         }
 
         [NotLocalizable("NIE => Rien")]
