@@ -83,7 +83,8 @@ public sealed class ConverterOpacity:IValueConverter,IMultiValueConverter
         var valueList = values.Cast<bool>().ToList();
         // With no comparer set, the enum default is used, which selects the And branch only if And
         // is that default.
-        return GetBooleanComparer() == EnumBooleanComparer.And ? valueList.All(x => !x) : valueList.Any(x => !x);
+        var result = GetBooleanComparer() == EnumBooleanComparer.And ? valueList.All(x => x) : valueList.Any(x => x);
+        return result != IsInverted ? OpacityMax : OpacityMin;
     }
 
     public object[] ConvertBack(object value,Type[] targetTypes,object parameter,CultureInfo culture)
