@@ -76,7 +76,7 @@ namespace MyKernel.RUI.Vue.Fenetres
             _width = ownerWindow.ActualWidth;
             _maximized = ownerWindow.WindowState == WindowState.Maximized;
 
-            if (_taskInit != null) return; 
+            if (_taskInit != null && !_taskInit.IsCompleted) return; 
             _tokenInit = new CancellationTokenSource();
 
             if (_tokenInit == null) return;
