@@ -14,8 +14,8 @@ public static class MultiSelectTreeViewAttached
 		new PropertyMetadata(null, DoubleClickCommandValueChanged));
     
     /// <summary>
-    /// Handlers are added on every value change, including a change to null. Each change adds one
-    /// more subscription.
+    /// Handlers are added on every value change, including a change to null. Each change replaces
+    /// the previous subscription, so only one is kept.
     /// </summary>
     private static void DoubleClickCommandValueChanged(DependencyObject e, DependencyPropertyChangedEventArgs n)
     {
@@ -23,23 +23,26 @@ public static class MultiSelectTreeViewAttached
 	    {
 		    // The handler reads the command again on each click, so a later rebinding is picked up
 		    // without resubscribing.
+		    msTV.MouseDoubleClick -= OnMouseDoubleClick;
+		    msTV.DataContextChanged -= OnDataContextChanged;
 		    msTV.MouseDoubleClick += OnMouseDoubleClick;
 		    msTV.DataContextChanged += OnDataContextChanged;
 	    }
     }
 
     /// <summary>
-    /// A DataContext change detaches both handlers. After that, double-click does nothing until
-    /// DoubleClickCommand changes again and resubscribes.
+    /// A DataContext change renews both handlers, so double-click keeps running the command
+    /// under the new DataContext.
     /// </summary>
     private static void OnDataContextChanged(object e, DependencyPropertyChangedEventArgs n)
     {
 	    if (e is MultipleSelectionTreeView msTV)
 	    {
-		    // Only one subscription is removed per event, matching one change of
-		    // DoubleClickCommand.
+		    // The single subscription is removed and added again, so exactly one remains.
 		    msTV.MouseDoubleClick -= OnMouseDoubleClick;
 		    msTV.DataContextChanged -= OnDataContextChanged;
+		    msTV.MouseDoubleClick += OnMouseDoubleClick;
+		    msTV.DataContextChanged += OnDataContextChanged;
 	    }
     }
 
