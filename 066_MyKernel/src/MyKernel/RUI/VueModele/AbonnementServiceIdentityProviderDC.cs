@@ -63,7 +63,8 @@ public sealed class AbonnementServiceIdentityProviderDC : VueModeleBase, IServic
   {
     // Uses a separate client with a stub callback for a single query, so the answer does not reach
     // subscribers; the entry is written only when the call yields a result.
-    if (new ServiceIdentityProviderClient(this.configurationServeur, configurationIdentityProvider, new ServiceIdentityProviderCallBackBouchon()).GetInfoChargementCacheIdentityProvider().TryGetRetour(out var infoChargementCacheIdentityProvider))
+    using var clientRequete = new ServiceIdentityProviderClient(this.configurationServeur, configurationIdentityProvider, new ServiceIdentityProviderCallBackBouchon());
+    if (clientRequete.GetInfoChargementCacheIdentityProvider().TryGetRetour(out var infoChargementCacheIdentityProvider))
       this.GetInformationsChargementCache()[configurationIdentityProvider] = infoChargementCacheIdentityProvider;
   }
 
