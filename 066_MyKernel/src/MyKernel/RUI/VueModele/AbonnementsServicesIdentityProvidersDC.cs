@@ -27,11 +27,12 @@ public sealed class AbonnementsServicesIdentityProvidersDC
   }
 
   /// <summary>
-  /// Adding a server already present replaces its subscription without disposing the previous one;
+  /// Adding a server already present disposes its previous subscription and replaces it;
   /// the callback is optional and initial cache states are fetched right after.
   /// </summary>
   public void AjouterEtChargerServeur(MyKernel.BI.BI.Classe.ConfigurationServeur configurationServeur, IServiceIdentityProviderCallBack serviceIdentityProviderCallBack, IEnumerable<IConfigurationIdentityProvider> configurationsLdaps)
   {
+    this.RetirerServeur(configurationServeur);
     this.GetAbonnements()[configurationServeur] = new AbonnementServiceIdentityProviderDC(configurationServeur);
 
     if (serviceIdentityProviderCallBack != null)
