@@ -265,11 +265,13 @@ namespace MyKernel.RUI.VueModele
                     // existing one starts as changed until the user answers the question below.
                     bool structureHasChange = !_IsCreation;
                     // A locked (inherited) source skips the structure question entirely. It
-                    // finishes, uploads if needed, and then validates.
+                    // finishes, uploads if needed, and then validates once that succeeds.
                     if (_ModeleFichierSource.InfoExtension.Heritage.IsItemVerrouilled)
                     {
-                        await TerminerParametresFichier();
-                        ValiderEditionSource();
+                        if (await TerminerParametresFichier())
+                        {
+                            ValiderEditionSource();
+                        }
                         break;
                     }
                     else if (structureHasChange)
@@ -295,18 +297,20 @@ namespace MyKernel.RUI.VueModele
                         else
                         {
                             // The outcome here comes from the comparison, not from the user's
-                            // answer. A false result shows the redefine-fields notice and then
-                            // continues to the preview.
+                            // answer. A false result shows the redefine-fields notice.
                             structureHasChange = ConfigurationVM.VerifierFichierSourceIdentique();
                             if (!structureHasChange)
                             {
                                 Prompt.ShowInformation(Traduction.rs_StructureChangeRedefinirChamps);
                             }
 
-                            // This can already close the window, both after an upload and when no
-                            // upload is needed. The code below still runs and then either
-                            // validates or moves to the preview.
-                            await TerminerParametresFichier();
+                            // This closes the window, both after an upload and when no upload is
+                            // needed. Only a failed upload keeps it open: it is not validated then,
+                            // so the code below only moves a changed structure to the preview.
+                            if (await TerminerParametresFichier() || structureHasChange)
+                            {
+                                break;
+                            }
                         }
                     }
 
@@ -417,7 +421,7 @@ namespace MyKernel.RUI.VueModele
             }
         }
 
-        private async Task TerminerParametresFichier()
+        private async Task<bool> TerminerParametresFichier()
         {
             // Si c'est un fichier local et qu'il faut l'uploader sur le serveur, alors : c'est parti
             if (ConfigurationVM.TypeStructure.IsIn(EnumStructure.Excel, EnumStructure.Texte))
@@ -432,9 +436,8 @@ namespace MyKernel.RUI.VueModele
                     {
                         Prompt.ShowRetourAvecErreur(retourAvecErreur, string.Empty);
                         // A failed upload keeps the window open and leaves the fields as they are,
-                        // so the user can retry. Any caller that keeps going after this await
-                        // still runs its own steps.
-                        return;
+                        // so the user can retry; false tells the caller not to validate.
+                        return false;
                     }
                 }
             }
@@ -443,6 +446,7 @@ namespace MyKernel.RUI.VueModele
             // here.
             ConfigurationVM.RestaurerChampsInitialementSource();
             WindowManager.CloseWindow(this, true, true);
+            return true;
         }
 
         private bool EtapeSuivanteCanExecute()
