@@ -727,7 +727,7 @@ namespace MyKernel.RUI.VueModele
                 if (_IsCliqueSurBoutonRafraichirZonePendantActualisation)
                 {
                     _IsCliqueSurBoutonRafraichirZonePendantActualisation = false;
-                    await RecupererZoneAsync(retFeuillesEtZones.Retour.Item1);
+                    await RecupererZoneAsync(retFeuillesEtZones.Retour?.Item1 ?? isOuvrirComboEnFin);
                     return;
                 }
 
@@ -783,9 +783,9 @@ namespace MyKernel.RUI.VueModele
                     for (var i = 1; i <= nbFeuilles; i++)
                         NumerosFeuille.Add(i);
                 });
-                // The clamp step only reads NumeroFeuille and does not assign it.
+                // The clamp step brings NumeroFeuille back to the last listed sheet.
                 if (NumeroFeuille > NumerosFeuille.Count)
-                    MyAppDispatcherHelper.Invoquer(() => NumeroFeuille);
+                    MyAppDispatcherHelper.Invoquer(() => NumeroFeuille = NumerosFeuille.Count);
             }
 
             RegleZoneExisteVerifier();
