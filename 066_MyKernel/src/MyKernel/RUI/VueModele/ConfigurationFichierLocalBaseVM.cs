@@ -203,6 +203,7 @@ namespace MyKernel.RUI.VueModele
 				// The path is cleared because a single file path and a merge folder are not
 				// interchangeable.
 				CheminFichier.Vider();
+				MiseAJourCheminFichier();
 				RegleFichierExiste.Verifier();
 				RegleConsoFichierExiste.Verifier();
 				CommandHelper.MettreAJourCanExecute();
@@ -396,8 +397,8 @@ namespace MyKernel.RUI.VueModele
 														  () =>
 														  {
 															  IsOneDriveModified = true;
-															  RegleFichierExiste.Verifier();
-															  RegleConsoFichierExiste.Verifier();
+															  RegleFichierExiste?.Verifier();
+															  RegleConsoFichierExiste?.Verifier();
 															  CommandHelper.MettreAJourCanExecute();
 														  },
 														  () =>
