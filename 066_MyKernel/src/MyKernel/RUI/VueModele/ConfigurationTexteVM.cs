@@ -131,6 +131,8 @@ namespace MyKernel.RUI.VueModele
             // Selects the entry matching the stored encoding; the setter requires a non-null
             // value, so the stored encoding is expected to be in the list.
             SelectedEncodage = Encodages.FirstOrDefault(IsSelectedEncodage);
+            // Selecting the stored encoding must not count as a user modification either.
+            HasModifications = false;
 
             RegleEchappement =
                 new RegleStringVide(GetValeurEchappementRule, () => true,
