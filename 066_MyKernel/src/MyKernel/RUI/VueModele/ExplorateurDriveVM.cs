@@ -31,9 +31,14 @@ public sealed class ExplorateurDriveVM : ExplorateurBaseVM
         // Cancels any scan still running, so a quick change of folder does not mix results from
         // two folders.
         _CancellationTokenSource?.Cancel();
-        _CancellationTokenSource = new CancellationTokenSource();
+        var cancellationTokenSource = new CancellationTokenSource();
+        _CancellationTokenSource = cancellationTokenSource;
 
-        var retour = await _DriveRUI.ScannerDossierAsync(path, _CancellationTokenSource.Token);
+        var retour = await _DriveRUI.ScannerDossierAsync(path, cancellationTokenSource.Token);
+        if (cancellationTokenSource.IsCancellationRequested)
+        {
+            return;
+        }
         if (retour.IsOperationReussie == false)
         {
             Prompt.ShowRetourAvecErreur(retour, string.Empty);
