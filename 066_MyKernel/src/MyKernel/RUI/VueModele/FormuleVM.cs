@@ -237,11 +237,11 @@ namespace MyKernel.RUI.VueModele
             textArea.Document.Replace(completionSegment, GetCompletionText());
             if (HasParametre)
             {
-                int nb = Parametres.Count(_ => _.EndsWith (":"));
+                int nb = Parametres.Count(_ => !_.EndsWith (":"));
                 // Steps the caret back from the end of the inserted text so it lands inside the
-                // parentheses, by three columns per parameter ending in ":" less one; e.g. two
-                // such parameters move it 5 columns left.
-                textArea.Caret.Column -= nb * 3 - 1;
+                // parentheses, by two columns per parameter not ending in ":" less one; e.g. two
+                // such parameters move it 3 columns left.
+                textArea.Caret.Column -= nb * 2 - 1;
             }
         }
 
