@@ -47,12 +47,13 @@ namespace MyKernel.RUI.VueModele
             {
                 m_Valeur = value;
                 OnPropertyChanged(ValeurName);
+                OnPropertyChanged(NomName);
             }
         }
 
         /// <summary>
-        /// Computed on each read from the current value; it changes only when UpdateLibelle is
-        /// called, not when Valeur is set.
+        /// Computed on each read from the current value; a change is notified when Valeur is set
+        /// or when UpdateLibelle is called.
         /// </summary>
         public override string Nom
         {
