@@ -67,10 +67,12 @@ namespace MyKernel.RUI.VueModele
             CheckReentrancy();
 
             // Items not found are ignored. Only the first match of each value is found, so a
-            // duplicate in the input yields the same index twice.
+            // duplicate in the input yields the same index twice; each index is kept once.
             var items = dataToRemove.Select(d =>
                                         new { Item = d, Index = this.Items.IndexOf(d) })
              .Where(r => r.Index >= 0)
+             .GroupBy(r => r.Index)
+             .Select(g => g.First())
              .OrderByDescending(r => r.Index)
              .ToList();
 
