@@ -19,11 +19,12 @@ namespace MyKernel.RUI.VueModele
         {
             // Sorting a copy and then moving items, rather than clearing and refilling, keeps
             // bindings and the selection; only items out of place raise Move. With duplicate equal
-            // values, IndexOf finds the first, which may already be placed.
+            // values, the search starts at the current position so placed copies are skipped.
             var liste = collectionGlobal.OrderBy(h => h, comparer).ToList();
             for (int i = 0; i < liste.Count; i++)
             {
-                int oldIndex = collectionGlobal.IndexOf(liste[i]);
+                int oldIndex = i;
+                while (!EqualityComparer<T>.Default.Equals(collectionGlobal[oldIndex], liste[i])) oldIndex++;
                 if (oldIndex != i)
                     collectionGlobal.Move(oldIndex, i);
             }
@@ -53,7 +54,8 @@ namespace MyKernel.RUI.VueModele
 
             for (int i = 0; i < sorted.Count; i++)
             {
-                int oldIndex = collection.IndexOf(sorted[i]);
+                int oldIndex = i;
+                while (!EqualityComparer<T>.Default.Equals(collection[oldIndex], sorted[i])) oldIndex++;
                 if (oldIndex != i)
                     collection.Move(oldIndex, i);
             }
