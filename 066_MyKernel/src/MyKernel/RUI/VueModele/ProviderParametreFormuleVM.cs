@@ -47,7 +47,7 @@ namespace MyKernel.RUI.VueModele
                             {
                                 // Entry 0 is skipped; the first enclosing function name token that
                                 // ends after the cursor is the one whose help is shown.
-                                if (parseTreeNodes[i].Term.Name == "Cell" && parseTreeNodes[i].ChildNodes[0].Token != null && parseTreeNodes[i].Span.EndPosition > index)
+                                if (parseTreeNodes[i].Term.Name == "FunctionCall" && parseTreeNodes[i].ChildNodes[0].Token != null && parseTreeNodes[i].Span.EndPosition > index)
                                 {
                                     // vérifier si c'est la 3éme fonction imbriqué si c'est le cas, alors on donne l'index d'appel de cette fonction
                                     // sinon d'appel de la première fonction
@@ -80,7 +80,7 @@ namespace MyKernel.RUI.VueModele
 
         /// <summary>
         /// Recursive walk that collects every node whose span, or a child's span, contains the
-        /// cursor; Cell and Formule nodes mark the match but are not collected.
+        /// cursor, so the argument (Formule) sits right under its ExpressionList.
         /// </summary>
         private static bool PreTraiter(int indexAccolade, ParseTreeNode parseTreeNode, ICollection<ParseTreeNode> parents, int lastIndex, string formule)
         {
@@ -96,12 +96,7 @@ namespace MyKernel.RUI.VueModele
 
             if (isEnfantTrouve || ContainsAccolade(parseTreeNode.Span, indexAccolade, lastIndex, formule))
             {
-                string nom = parseTreeNode.Term.Name;
-                if (!nom.Equals("Cell", StringComparison.OrdinalIgnoreCase) && !nom.Equals("Formule", StringComparison.OrdinalIgnoreCase))
-                {
-                    parents.Add(parseTreeNode);
-                }
-
+                parents.Add(parseTreeNode);
                 return true;
             }
 
