@@ -283,11 +283,17 @@ public class RechercheUtilisateurBaseVM : VueModeleBase
 
         #region Mode 3 : utilisateurs projet
 
-        // Project members are added with no filter on the search text, so every member appears
-        // whatever was typed.
+        // Project members are added when their login or display text matches the search text; an
+        // empty search text matches them all.
         if (modeRecherche is EnumModeRechercheUtilisateur.Tout or EnumModeRechercheUtilisateur.UtilisateursProjet)
             foreach (var missingUser in gestionUtilisateurs.Utilisateurs)
-                rUser.Add(new SelectedUtilisateurVM(missingUser));
+            {
+                var userVM = new SelectedUtilisateurVM(missingUser);
+                if (string.IsNullOrEmpty(rechercheUtilisateur) ||
+                    userVM.Login?.ToLowerInvariant().Contains(rechercheUtilisateur.ToLowerInvariant()) == true ||
+                    userVM.NomAffiched.ToLowerInvariant().Contains(rechercheUtilisateur.ToLowerInvariant()))
+                    rUser.Add(userVM);
+            }
 
         #endregion
 
