@@ -40,8 +40,8 @@ namespace MyKernel.RUI.VueModele.Regle
                     return;
                 }
 
-                // The first error uses "=" because the description is still empty here. Later
-                // errors use "+=", which repeats the earlier text before the new line.
+                // Each error passes the current description to GenererErreur and stores the
+                // returned text with "=", so earlier text appears only once.
                 if(!_FiltreVM.Valeurs1.Any())
                 {
                     Description = GenererErreur(_Filtre.IsOperateur2Operandes ? Traduction.rs_AucuneValeurSelectionneeInf : Traduction.rs_AucuneValeurSelectionnee, Description);
@@ -51,7 +51,7 @@ namespace MyKernel.RUI.VueModele.Regle
                 // list.
                 if(!_Filtre.IsOperateurPlusieursValeurs && (_FiltreVM.Valeurs1.Count > 1))
                 {
-                    Description += GenererErreur(Traduction.rs_ChoisirUneSeuleValeur, Description);
+                    Description = GenererErreur(Traduction.rs_ChoisirUneSeuleValeur, Description);
                 }
 
                 if(_Filtre.IsOperateur2Operandes)
@@ -60,7 +60,7 @@ namespace MyKernel.RUI.VueModele.Regle
                     // selected.
                     if(!_FiltreVM.Valeur2.Any())
                     {
-                        Description += GenererErreur(Traduction.rs_AucuneValeurSelectionneeSup, Description);
+                        Description = GenererErreur(Traduction.rs_AucuneValeurSelectionneeSup, Description);
                     }
                     else if(_Filtre.SelectedChamp != null)
                     {
@@ -78,19 +78,19 @@ namespace MyKernel.RUI.VueModele.Regle
                                     // Equal bounds pass; for example 01/03 to 01/03 is allowed.
                                     if(au < du)
                                     {
-                                        Description += GenererErreur(Traduction.rs_Date2AntDate1, Description);
+                                        Description = GenererErreur(Traduction.rs_Date2AntDate1, Description);
                                     }
                                 }
                                 else
                                 {
                                     if(!isDateDu && _FiltreVM.Valeurs1.Any())
                                     {
-                                        Description += GenererErreur(Traduction.rs_Valeur1IsNotDate, Description);
+                                        Description = GenererErreur(Traduction.rs_Valeur1IsNotDate, Description);
                                     }
 
                                     if(!isDateAu && _FiltreVM.Valeur2.Any())
                                     {
-                                        Description += GenererErreur(Traduction.rs_Valeur2IsNotDate, Description);
+                                        Description = GenererErreur(Traduction.rs_Valeur2IsNotDate, Description);
                                     }
                                 }
                                 break;
@@ -103,19 +103,19 @@ namespace MyKernel.RUI.VueModele.Regle
                                 {
                                     if(heureAu < heureDu)
                                     {
-                                        Description += GenererErreur(Traduction.rs_Heure2AntHeure1, Description);
+                                        Description = GenererErreur(Traduction.rs_Heure2AntHeure1, Description);
                                     }
                                 }
                                 else
                                 {
                                     if(!isHeureDu && _FiltreVM.Valeurs1.Any())
                                     {
-                                        Description += GenererErreur(Traduction.rs_Valeur1IsNotHeure, Description);
+                                        Description = GenererErreur(Traduction.rs_Valeur1IsNotHeure, Description);
                                     }
 
                                     if(!isHeureAu && _FiltreVM.Valeur2.Any())
                                     {
-                                        Description += GenererErreur(Traduction.rs_Valeur2IsNotHeure, Description);
+                                        Description = GenererErreur(Traduction.rs_Valeur2IsNotHeure, Description);
                                     }
                                 }
                                 break;
@@ -130,19 +130,19 @@ namespace MyKernel.RUI.VueModele.Regle
                                 {
                                     if(numAu < numDu)
                                     {
-                                        Description += GenererErreur(Traduction.rs_Num2InfNum1, Description);
+                                        Description = GenererErreur(Traduction.rs_Num2InfNum1, Description);
                                     }
                                 }
                                 else
                                 {
                                     if(!isNumDu && _FiltreVM.Valeurs1.Any())
                                     {
-                                        Description += GenererErreur(Traduction.rs_Valeur1IsNotNumerique, Description);
+                                        Description = GenererErreur(Traduction.rs_Valeur1IsNotNumerique, Description);
                                     }
 
                                     if(!isNumAu && _FiltreVM.Valeur2.Any())
                                     {
-                                        Description += GenererErreur(Traduction.rs_Valeur2IsNotNumerique, Description);
+                                        Description = GenererErreur(Traduction.rs_Valeur2IsNotNumerique, Description);
                                     }
                                 }
                                 break;
@@ -152,7 +152,7 @@ namespace MyKernel.RUI.VueModele.Regle
                                 // sorts before any text, so an empty first bound never fails here.
                                 if(string.Compare(_FiltreVM.Valeurs1.FirstOrDefault()?.Nom, _FiltreVM.Valeur2.FirstOrDefault()?.Nom, true, CultureInfo.CurrentCulture) > 0)
                                 {
-                                    Description += GenererErreur(Traduction.rs_Valeur2InfValeur1, Description);
+                                    Description = GenererErreur(Traduction.rs_Valeur2InfValeur1, Description);
                                 }
                                 break;
 
@@ -170,7 +170,7 @@ namespace MyKernel.RUI.VueModele.Regle
                     (_FiltreVM.ValeurExisteDansValeur1(Traduction.rs_Vide)
                      || _FiltreVM.ValeurExisteDansValeur2(Traduction.rs_Vide)))
                 {
-                    Description += GenererErreur(string.Format(Traduction.rs_VideAutorisePour2Operateurs, Traduction.rs_Vide), Description);
+                    Description = GenererErreur(string.Format(Traduction.rs_VideAutorisePour2Operateurs, Traduction.rs_Vide), Description);
                 }
             }
         }
