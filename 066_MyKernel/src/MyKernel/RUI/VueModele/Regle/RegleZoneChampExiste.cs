@@ -16,6 +16,10 @@ namespace MyKernel.RUI.VueModele.Regle
         private readonly Func<FormuleBase?> _Formule;
         private readonly ElementsTableur _ElementsTableur;
         private readonly bool _IsVerifierZoneTempReel;
+        /// <summary>
+        /// Holds the rule only weakly, so the workbook does not keep the rule alive.
+        /// </summary>
+        private readonly EventHandler<ElementsTableurEventArgs>? _AbonnementFaible;
 
         /// <summary>
         /// Regle sur la validation d'une formule au vu du classeur
@@ -32,19 +36,31 @@ namespace MyKernel.RUI.VueModele.Regle
             // In real-time mode the rule listens to workbook changes; without this flag zones
             // added later are only seen on an explicit check.
             if (_IsVerifierZoneTempReel)
-                _ElementsTableur.ElementsChanged += _ElementsTableurOnElementsChanged;
+            {
+                _AbonnementFaible = AbonnerFaiblement(new WeakReference<RegleZoneChampExiste>(this));
+                _ElementsTableur.ElementsChanged += _AbonnementFaible;
+            }
 
             Verifier();
         }
 
+        private static EventHandler<ElementsTableurEventArgs> AbonnerFaiblement(WeakReference<RegleZoneChampExiste> reference)
+        {
+            return (sender, e) =>
+            {
+                if (reference.TryGetTarget(out var cible))
+                    cible._ElementsTableurOnElementsChanged(sender, e);
+            };
+        }
+
         /// <summary>
-        /// The finalizer only runs once nothing references this rule, and the subscription keeps it
-        /// referenced from the workbook, so this unsubscribe cannot be relied on.
+        /// The finalizer only runs once nothing references this rule; the workbook only holds it
+        /// weakly, so the finalizer can remove the handler from the workbook.
         /// </summary>
         ~RegleZoneChampExiste()
         {
-            if (_IsVerifierZoneTempReel)
-                _ElementsTableur.ElementsChanged -= _ElementsTableurOnElementsChanged;
+            if (_AbonnementFaible != null)
+                _ElementsTableur.ElementsChanged -= _AbonnementFaible;
         }
 
         private void _ElementsTableurOnElementsChanged(object? sender, ElementsTableurEventArgs e)
