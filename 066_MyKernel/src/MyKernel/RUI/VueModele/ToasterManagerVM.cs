@@ -64,18 +64,31 @@
  
              if (isCoolDown)
              {
-                 if (toastersCoolDown.ContainsKey(contenu))
+                 lock (toastersCoolDown)
                  {
-                     return;
-                 }
-                 else
-                 {
-                     timer = new Timer(coolDownTimer);
-                     // The timer keeps running after removing the entry, so the same content is
-                     // refused again only until the next tick.
-                     timer.Elapsed += (sender, args) => toastersCoolDown.Remove(contenu);
-                     timer.Start();
-                     toastersCoolDown.Add(contenu, timer);
+                     if (toastersCoolDown.ContainsKey(contenu))
+                     {
+                         return;
+                     }
+                     else
+                     {
+                         timer = new Timer(coolDownTimer);
+                         // The timer fires once, removes its own entry and is then disposed.
+                         timer.AutoReset = false;
+                         timer.Elapsed += (sender, args) =>
+                         {
+                             lock (toastersCoolDown)
+                             {
+                                 if (toastersCoolDown.TryGetValue(contenu, out Timer? enCours) && ReferenceEquals(enCours, sender))
+                                 {
+                                     toastersCoolDown.Remove(contenu);
+                                 }
+                             }
+                             ((Timer)sender!).Dispose();
+                         };
+                         timer.Start();
+                         toastersCoolDown.Add(contenu, timer);
+                     }
                  }
              }
              else if (incomingToasterQueue.Any(toast => toast.ContenuPopup == contenu))
