@@ -48,7 +48,7 @@
  
          internal static string GetFileDialogFilter()
          {
-             return $"{Traduction.rs_FichierFixerValeur} | txt";
+             return $"{Traduction.rs_FichierFixerValeur}|*.txt";
          }
  
          public ISelecteur<ValeurTexteModifiableVM> Selecteur { get => selecteurMultiValeur; }
