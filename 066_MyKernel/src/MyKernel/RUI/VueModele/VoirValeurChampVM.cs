@@ -63,17 +63,10 @@ namespace MyKernel.RUI.VueModele
             _TypeExecution = typeExecution;
             _NbValeurs = nbValeurs;
 
-            // Agregation is saved here and cleared below so values load unaggregated; it is
-            // restored only in _Worker_RunWorkerCompleted, so a worker that never completes leaves
-            // the field with Agregation 0.
+            // Agregation is saved here and cleared by LancerRecherche only when a query starts, so
+            // values load unaggregated; it is restored in _Worker_RunWorkerCompleted, so a worker
+            // that never completes leaves the field with Agregation 0.
             EnumAgregationInit = Champ.Agregation;
-
-            if (!Champ.IsChampDeSousReport)
-            {
-                // Fields of a sub-report keep their aggregation; every other field is queried with
-                // Agregation 0 while the load runs.
-                Champ.Agregation = 0;
-            }
 
             _ValeurRecherche = null;
             // The default view is shared by every consumer of _ValueList, so the sort and search
@@ -129,6 +122,7 @@ namespace MyKernel.RUI.VueModele
             }
             else
             {
+                Champ.Agregation = EnumAgregationInit;
                 Prompt.ShowException(e.Error);
                 // The exception is both shown and logged; IsLoading is still reset below.
                 GalroVik.FW.Helper.Journal.EcrireException(e.Error);
@@ -207,6 +201,13 @@ namespace MyKernel.RUI.VueModele
             if (lireMemoryCache && ChargerDepuisLeMemoryCache())
             {
                 return;
+            }
+
+            if (!Champ.IsChampDeSousReport)
+            {
+                // Fields of a sub-report keep their aggregation; every other field is queried with
+                // Agregation 0 while the load runs.
+                Champ.Agregation = 0;
             }
 
             // Set before the worker starts and cleared only in _Worker_RunWorkerCompleted.
