@@ -289,6 +289,7 @@ namespace MyKernel.RUI.VueModele
             // on refait manuellement ce que fait base pour TryCalculateRequete, car, 
             // en parallèle pour l'éxécution en thread, le paramétrage de la fenêtre de zoom est aussi affiché
             // donc, on fait tout en même temps dans le thread car ça prend du temps
+            _RetourAvecErreur = null;
             var champsRequete = GetChampRequete();
             var retourRequete = ThreadingHelper.CallAndWait(() => Task.Run(() => GenererRequeteZoom(champsRequete)));
             if (retourRequete.IsOperationReussie == true)
