@@ -59,7 +59,7 @@ internal sealed class SetAttributeValueCommand : UndoRedoBase
         }
 
         // Compared ordinally. A non-empty selection missing from the old list counts as a change.
-        if (!string.IsNullOrEmpty(_nouveauAttribut1) && !_ancienAttribut1.Contains(_nouveauAttribut1, StringComparer.Ordinal))
+        if (string.IsNullOrEmpty(_nouveauAttribut1) ? _ancienAttribut1.Count > 0 : !_ancienAttribut1.Contains(_nouveauAttribut1, StringComparer.Ordinal))
         {
             return true;
         }
