@@ -25,6 +25,7 @@ namespace MyKernel.Server.Log.Service
 
         private static bool _isFusibleDeclenche;
         private static bool? _isAuditActived;
+        private static string? _isAuditActivedPathDatabase;
 
         static PersistanceLog()
         {
@@ -132,9 +133,9 @@ namespace MyKernel.Server.Log.Service
 
         public RetourAvecErreur<bool> GetIsAuditActived(string pathDatabase)
         {
-            // The value is cached in a static field, not keyed by database. After the first
-            // successful read or set, every pathDatabase gets that same value.
-            if (_isAuditActived != null)
+            // The value is cached in a static field, together with the database it was read or
+            // set for. Another pathDatabase reads its own value from the database.
+            if ((_isAuditActived != null) && (_isAuditActivedPathDatabase == pathDatabase))
             {
                 return _isAuditActived;
             }
@@ -148,6 +149,7 @@ namespace MyKernel.Server.Log.Service
             }
 
             // On la met en mémoire
+            _isAuditActivedPathDatabase = pathDatabase;
             return _isAuditActived = isAuditActived.Retour;
         }
 
@@ -162,9 +164,11 @@ namespace MyKernel.Server.Log.Service
 
             // Kept so the in-memory value can be restored if starting the background write throws.
             var savedValue = _isAuditActived;
+            var savedPathDatabase = _isAuditActivedPathDatabase;
             try
             {
                 // Optimiste on enregistre temporairement en mémoire le paramétrage
+                _isAuditActivedPathDatabase = pathDatabase;
                 _isAuditActived = isActived;
                 // Not awaited: a failure inside SetBoolParameter is not reported to the caller,
                 // and the cached value stays at isActived. The catch below only covers an
@@ -176,6 +180,7 @@ namespace MyKernel.Server.Log.Service
             catch (Exception ex)
             {
                 _isAuditActived = savedValue;
+                _isAuditActivedPathDatabase = savedPathDatabase;
                 return new RetourAvecErreur(e: ex);
             }
         }
@@ -396,13 +401,14 @@ namespace MyKernel.Server.Log.Service
         }
 
         /// <summary>
-        /// Does nothing and reports success unless the cached audit flag is true. If
+        /// Does nothing and reports success unless the audit flag of this database is true. If
         /// GetIsAuditActived or SetIsAuditActived has not run in this process yet, no purge
-        /// happens.
+        /// happens; a flag cached for another database is replaced by this database's own.
         /// </summary>
         public RetourAvecErreur PurgeLog(string pathDataBase)
         {
-            if ((_isAuditActived == null) || (_isAuditActived.Value == false))
+            if ((_isAuditActived == null) || !GetIsAuditActived(pathDataBase).TryGetRetour(out var isAuditActived) ||
+                !isAuditActived)
             {
                 return RetourAvecErreur.OperationReussie;
             }
