@@ -24,9 +24,9 @@ namespace MyKernel.Server.MigrationsLog
             // Swapping the two statements would leave the column empty.
             migrationBuilder.Sql(
                 @"UPDATE PerformanceLog
-SET Session = S.Nom
-FROM PerformanceLog as p
-JOIN Session as S ON p.IdSession = S.Id");
+SET Session = (SELECT S.Nom
+FROM Session as S
+WHERE S.Id = PerformanceLog.IdSession)");
             migrationBuilder.Sql(
                 @"UPDATE PerformanceLog
 SET IdSession = -1");
