@@ -101,7 +101,10 @@ public abstract class MyLiteRepositoryBase<TType> where TType : ILiteEntitty
 
     public virtual TType? TryGetValue(string key)
     {
-        return EntityCache.GetValueOrDefault(key);
+        lock (_Sync)
+        {
+            return EntityCache.GetValueOrDefault(key);
+        }
     }
 
     public virtual void Insert(TType item)
