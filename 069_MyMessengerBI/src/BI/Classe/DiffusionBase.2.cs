@@ -51,9 +51,9 @@ namespace MyMessenger.BI.BI.Classe
                 // null.
                 if (Parent != null)
                 {
-                    // The parent's ancestors come first, assuming GetParents returns them root
-                    // first, so the path reads from the top down.
-                    foreach (var item in Parent.GetParents())
+                    // The parent's own ancestor names come first, root first, so the path reads
+                    // from the top down.
+                    foreach (var item in Parent.NomComplet)
                     {
                         yield return item;
                     }
