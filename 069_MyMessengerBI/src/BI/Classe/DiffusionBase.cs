@@ -20,7 +20,7 @@ namespace MyMessenger.BI.BI.Classe
   /// item's full path.
   /// </summary>
   [ClasseAutomatized(InitialiserAuCharger = false)]
-  public abstract class DiffusionBase : IMyComposite<DiffusionBase, DiffusionGroupe, List<DiffusionBase>>, IMyComposite, IProgrammable, IEnregistrable, IIdentifiable, INom, ICopyable, ICollaboratif, IInfoExtension, IEnregistrerHeritage, IChargerHeritable, INomComplet
+  public abstract partial class DiffusionBase : IMyComposite<DiffusionBase, DiffusionGroupe, List<DiffusionBase>>, IMyComposite, IProgrammable, IEnregistrable, IIdentifiable, INom, ICopyable, ICollaboratif, IInfoExtension, IEnregistrerHeritage, IChargerHeritable, INomComplet
   {
     private string name;
     private string description;
