@@ -97,7 +97,7 @@ namespace MyMessenger.BI.BI.Classe
             var emailContenu = StringHelper.AjouterAccolade(EnumVariables.DriveLink.GetLibelle());
             if (this.Corps.Contains(emailContenu, StringComparison.Ordinal))
             {
-                this.Corps.Remplacer(emailContenu, EnumVariables.DriveLink.GetLibelle(), StringComparison.Ordinal);
+                this.Corps = this.Corps.Remplacer(emailContenu, EnumVariables.DriveLink.GetLibelle(), StringComparison.Ordinal);
             }
 
             // Null and empty both count as missing, so a drive target without an identifier never
