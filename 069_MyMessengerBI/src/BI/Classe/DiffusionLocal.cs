@@ -917,12 +917,9 @@ namespace MyMessenger.BI.BI.Classe
             Cloneur.CopyList(IdDestinatairesUtilisateurs, diffusion.IdDestinatairesUtilisateurs, copyArgs, null);
             Cloneur.CopyList(IdDestinatairesGroupes, diffusion.IdDestinatairesGroupes, copyArgs, null);
 
-            // The ids are copied only onto an existing target id; a null target stays null, even
-            // if the source has one.
-            if (IdExpediteur != null)
-                IdExpediteur.Copy(diffusion.IdExpediteur, copyArgs);
-            if (IdCreateur != null)
-                IdCreateur.Copy(diffusion.IdCreateur, copyArgs);
+            // The ids are cloned from the source; a null source id gives a null target id.
+            IdExpediteur = diffusion.IdExpediteur != null ? Cloneur.Cloner(diffusion.IdExpediteur) : null;
+            IdCreateur = diffusion.IdCreateur != null ? Cloneur.Cloner(diffusion.IdCreateur) : null;
 
             IdentifiantLangue = diffusion.IdentifiantLangue;
         }
