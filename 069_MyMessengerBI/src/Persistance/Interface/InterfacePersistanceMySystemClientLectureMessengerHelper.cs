@@ -30,6 +30,11 @@ public static class InterfacePersistanceMySystemClientLectureMessengerHelper
             return RetourAvecErreur.OperationReussie;
         }
 
+        if (!retourGroup.IsOperationReussie)
+        {
+            return retourGroup.ToRetourAvecErreur();
+        }
+
         // Loaded servers are appended; existing entries in aCharger are not cleared.
         ChargerServeursFTP(retourGroup.Retour.ToGroupePersistantList(), aCharger);
 
