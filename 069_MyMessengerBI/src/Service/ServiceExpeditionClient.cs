@@ -26,14 +26,13 @@ public sealed class ServiceExpeditionClient : IDisposable
     {
         _Jeton = jeton;
 
-        // With a null configuration no service is built, so the call below throws a
-        // NullReferenceException.
+        // With a null configuration no service is built, so the call below is skipped.
         if (configuration is not null)
         {
             InitialiserServiceConnecte(callback, configuration);
         }
 
-        _ServiceExpedtion.Initialiser(_Jeton, isPourExpedition);
+        _ServiceExpedtion?.Initialiser(_Jeton, isPourExpedition);
     }
 
     #endregion
@@ -154,8 +153,8 @@ public sealed class ServiceExpeditionClient : IDisposable
 
     public void Dispose()
     {
-        // Closes the underlying service; calling this when no service was built throws.
-        _ServiceExpedtion.Fermer();
+        // Closes the underlying service; nothing is done when no service was built.
+        _ServiceExpedtion?.Fermer();
     }
 
     #endregion
