@@ -502,8 +502,8 @@ internal sealed partial class DiffusionSender
     /// <summary>
     /// Uploads files to the distribution centre and records them on the recipient's execution. A
     /// new file gets a unique name made from the distribution name, the file name and a GUID, plus
-    /// the extension. A file that is not new reuses the first file GUID already on the recipient's
-    /// execution.
+    /// the extension. A file that is not new reuses the GUID of the entry with the same centre path
+    /// and version already on the recipient's execution.
     /// </summary>
     private async Task<IRetourAvecErreur> _EnvoyerCloud(Utilisateur utilisateur,
         List<(FichierDiffused fichierDiffused, string nomFichier, string descriptif, bool isNouvelleVersion, bool isNew)> valueTuples)
@@ -528,7 +528,8 @@ internal sealed partial class DiffusionSender
                 {
                     // With no matching execution the GUID is null; nothing is uploaded for a
                     // non-new file either way.
-                    fileGuid = executionDto?.Files.First().FileGuid;
+                    fileGuid = executionDto?.Files.FirstOrDefault(x =>
+                        x.PathCenter == centerFile.Destination.GetPath(false) && x.Version == centerFile.NumeroVersion)?.FileGuid;
                 }
                 else
                 {
