@@ -98,7 +98,14 @@ public sealed partial class ServiceExpeditionGRPC : IExpeditionSimple
                 // The listener is started without being awaited, so success here only means the
                 // stream was opened and the loop scheduled. It does not mean any message has been
                 // received.
-                _ = Task.Run(TraiterMessage);
+                CancellationToken token = _tokenSource.Token;
+                _ = Task.Run(TraiterMessage).ContinueWith(t =>
+                {
+                    if (!token.IsCancellationRequested)
+                    {
+                        Journal.EcrireException(t.Exception!.GetBaseException());
+                    }
+                }, TaskContinuationOptions.OnlyOnFaulted);
 
                 return RetourAvecErreur.OperationReussie;
             }
@@ -141,9 +148,9 @@ public sealed partial class ServiceExpeditionGRPC : IExpeditionSimple
     private async Task TraiterMessage()
     {
         // This loop runs on a pool thread and ends when the server closes the stream or when the
-        // token from AbonnerEcouteur is cancelled. Because the task is discarded, any exception
-        // raised while reading, including the cancellation raised by Desabonner, never reaches a
-        // caller.
+        // token from AbonnerEcouteur is cancelled. Because the task is discarded, an exception
+        // raised while reading never reaches a caller: AbonnerEcouteur logs it, except after the
+        // cancellation raised by Desabonner.
         await foreach (TelbeZa.RPC.CallBackResponseExpedition response in _callServeur!.ResponseStream.ReadAllAsync(_tokenSource!.Token))
         {
             // Message kinds not listed here, including an unset oneof, are skipped without calling
