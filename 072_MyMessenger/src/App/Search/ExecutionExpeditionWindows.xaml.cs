@@ -27,7 +27,7 @@ namespace App.Search
         public override string NomUniquePourSizeForm => nameof(ExecutionExpeditionDC);
 
         /// <summary>
-        /// The window may close only once the shipment is TermineleSucces. In any other state the
+        /// The window may close only once the shipment is PasLanced. In any other state the
         /// close is cancelled, even after a cancel was requested.
         /// </summary>
         protected async override void OnClosing(CancelEventArgs e)
@@ -58,6 +58,9 @@ namespace App.Search
 
             if (lAnnulerExpedition)
             {
+                // The close is held while the cancellation runs; once it ends, the window closes
+                // again only if the cancellation brought the shipment back to PasLanced.
+                e.Cancel = true;
                 try
                 {
                     // A failure to cancel is only logged, and the state check below still decides
@@ -68,6 +71,12 @@ namespace App.Search
                 {
                     GalroVik.FW.Helper.Journal.EcrireException(exception);
                 }
+
+                if (_context.GetEtatTraitement() == EnumEtatTraitement.PasLanced)
+                {
+                    Close();
+                }
+                return;
             }
 
             if (_context.GetEtatTraitement() == EnumEtatTraitement.PasLanced)
