@@ -24,6 +24,7 @@ internal sealed class ChangeSenderAction : UndoRedoBase
     private readonly ConstructionDiffusionVM _objetVM;
     private readonly ExpediteurDestinaireVM _expediteurNew;
     private readonly ExpediteurDestinaireVM? _expediteurOld;
+    private readonly IdDestinataireBase? _idExpediteurOld;
 
     #endregion
 
@@ -45,6 +46,7 @@ internal sealed class ChangeSenderAction : UndoRedoBase
         _expediteurNew = new ExpediteurDestinaireVM(utilisateur);
 
         _expediteurOld = objetVM.Expediteur;
+        _idExpediteurOld = objetVM.ObjetBinded.IdExpediteur;
     }
     #endregion
 
@@ -64,11 +66,16 @@ internal sealed class ChangeSenderAction : UndoRedoBase
     {
         _objetVM.Expediteur = _expediteurOld;
 
-        // When undoing to no sender, the bound object keeps the new sender while the view model's
-        // sender is null.
+        // When undoing to no sender, the bound object's sender is cleared as well, matching the
+        // view model's null sender, and its stored sender id goes back to the one it had before.
         if (_expediteurOld != null)
         {
             _objetVM.ObjetBinded.Expediteur = _expediteurOld.ObjetBinded;
+        }
+        else
+        {
+            _objetVM.ObjetBinded.Expediteur = null;
+            _objetVM.ObjetBinded.IdExpediteur = _idExpediteurOld;
         }
 
         _objetVM.DiffusionOneDrive?.SelectionOneDrive?.UpdateHasToken();
