@@ -39,9 +39,9 @@ internal sealed class DejaDiffuseRegle : RegleBase
         if (m_IsVerificationNecessaire() && m_IsActive())
         {
             string nomFichier = m_GetNomFichier();
-            // The rule can only become broken if it was respected before this check; a null list
+            // The rule is broken whenever the file is in the broadcast list; a null list
             // of broadcast files never breaks it.
-            if (IsRespected && m_FichiersDiffuses != null && m_FichiersDiffuses.Contains(nomFichier))
+            if (m_FichiersDiffuses != null && m_FichiersDiffuses.Contains(nomFichier))
             {
                 IsRespected = false;
                 Description = string.Format(Traduction.rs_LeFichierXEstDejaDiffuse, nomFichier);
