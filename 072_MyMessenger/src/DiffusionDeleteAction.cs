@@ -82,11 +82,10 @@ internal sealed class DiffusionDeleteAction : UndoRedoBase
                     InterfacePersistanceMySystemClientLectureMessengerHelper.SupprimerDiffusion(persistance, _diffusion, true);
                 }
             }
-            else if (persistance != null)
+            else if (persistance != null && _remove.ObjetBinded is DiffusionGroupe groupe)
             {
-                // Reached for any item whose bound object is not a DiffusionLocal. The as cast
-                // gives null when that object is not a DiffusionGroupe.
-                InterfacePersistanceMySystemClientLectureMessengerHelper.SupprimerDiffusionGroupe(persistance, _remove.ObjetBinded as DiffusionGroupe, true);
+                // Reached for any item whose bound object is a DiffusionGroupe.
+                InterfacePersistanceMySystemClientLectureMessengerHelper.SupprimerDiffusionGroupe(persistance, groupe, true);
             }
         }
         // Center distributions also need removal from the server-side store, keyed by the
