@@ -131,14 +131,15 @@ internal sealed class ModifyAttachmentAction : UndoRedoBase
 
     /// <summary>
     /// A forced upload always counts as a change. Otherwise any difference between the diffused
-    /// file and the edit values makes the step worth recording. SelectedFormatFichier is read
-    /// without a null check here.
+    /// file and the edit values makes the step worth recording. A null SelectedFormatFichier is
+    /// not counted as a format change.
     /// </summary>
     protected override bool InternalIsUtile()
     {
         return _forceUpload ||
                _fichierModified.Source != _fichierOrigineEdit.ConfigurationFichierOrigine.FichierOrigine ||
-               _fichierModified.ObjetBinded.Format != _fichierOrigineEdit.ConfigurationFichierOrigine.SelectedFormatFichier.Valeur ||
+               (_fichierOrigineEdit.ConfigurationFichierOrigine.SelectedFormatFichier != null &&
+                _fichierModified.ObjetBinded.Format != _fichierOrigineEdit.ConfigurationFichierOrigine.SelectedFormatFichier.Valeur) ||
                _fichierModified.ObjetBinded.IsSupprimerCommentairesTelbeZa != _fichierOrigineEdit.ConfigurationFichierOrigine.IsSupprimerCommentairesTelbeZa||
                _fichierModified.ObjetBinded.IsActualiserTcd != _fichierOrigineEdit.ConfigurationFichierOrigine.IsActualiserTcd ||
                _fichierModified.DonneeDuFichier != _fichierOrigineEdit.ConfigurationFichierOrigine.SelectedDonneeFichier.Valeur ||
