@@ -17,7 +17,7 @@ public static class DiffusionCenterVersionHelper
         string temp;
         int indexPoint = version.LastIndexOf(".", StringComparison.Ordinal);
         int indexTiret = version.LastIndexOf("-", StringComparison.Ordinal);
-        if (indexPoint > 0 && indexTiret > 0)
+        if (indexPoint > 0 && indexTiret > indexPoint)
         {
             if (int.TryParse(version.Substring(indexPoint + 1, indexTiret - indexPoint - 1), out int derniereVersion))
             {
@@ -36,8 +36,8 @@ public static class DiffusionCenterVersionHelper
             var c = version.ToArray().Reverse().TakeWhile(char.IsNumber).Reverse();
             if (int.TryParse(string.Concat(c), out int derniereVersion))
             {
-                temp = StringHelper.Remplacer(version, derniereVersion.ToString(), (++derniereVersion).ToString(),
-                    StringComparison.OrdinalIgnoreCase);
+                temp = version.Substring(0, version.Length - c.Count()) +
+                       (++derniereVersion).ToString().PadLeft(c.Count(), '0');
             }
             else
             {
