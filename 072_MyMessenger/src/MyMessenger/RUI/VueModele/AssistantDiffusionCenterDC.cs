@@ -157,9 +157,15 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
     protected override void EtapePrecedenteExecute()
     {
         base.EtapePrecedente();
-        // Going back clears every rule, because EnsureConfigurationFichier adds them again on each
+        // Going back removes the configuration rules, because EnsureConfigurationFichier adds them again on each
         // forward step. Without this, the same rules would be added twice.
-        Regles.Clear();
+        if (ConfigurationFichierDiffusedCenterBEVM is not null)
+        {
+            foreach (var regle in ConfigurationFichierDiffusedCenterBEVM.Regles)
+            {
+                Regles.Remove(regle);
+            }
+        }
     }
 
     #region SelectionnerCommand
@@ -643,7 +649,7 @@ public sealed partial class AssistantDiffusionCenterDC : AssistantBaseDC<EnumEta
             ConfigurationFichierDiffusedCenterBEVM!.ConfigurationFichierOrigine.MettreAJourDonneesFichier(SelectedDiffusion()!.ConstructionDiffusionVM.IsDiffusionPublicUndoRedo);
         }
 
-        // The configuration rules are added on every call. EtapePrecedenteExecute clears them,
+        // The configuration rules are added on every call. EtapePrecedenteExecute removes them,
         // which keeps them from being counted twice.
         Regles.AddRange(ConfigurationFichierDiffusedCenterBEVM!.Regles);
         Regles.Verifier();
