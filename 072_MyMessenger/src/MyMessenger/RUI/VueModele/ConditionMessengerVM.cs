@@ -538,34 +538,41 @@ namespace MyMessenger.RUI.VueModele
         {
             IsTestEnCours = true;
 
-            PersistanceProjetClient VarLPersistanceProjet = _constructionDiffusion.Projet.Source.PersistanceProjet;
-            // The file lookup below uses First, so it throws if no file in ListeFichierDiffused
-            // has a name matching the selected workbook (case ignored). The selected workbook must
-            // therefore be one of the files being distributed.
-            PersistanceMySystemClientLectureMessenger VarLPersistanceMessengerSystem = (PersistanceMySystemClientLectureMessenger)VarLPersistanceProjet.GetPersistance();
-
-            //Récupération du fichier en train d'être construit
-            FichierDiffused VarLFichier = _constructionDiffusion.ObjetBinded.ListeFichierDiffused.First(IsFichierDuClasseur);
-
-            // The server receives the file path of the matched file together with the sheet name
-            // and cell name. It does not receive the workbook view model.
-            RetourAvecErreur VarLRetourAvecErreur = await VarLPersistanceMessengerSystem.TesterAlerte(
-                _constructionDiffusion.ObjetBinded,
-                VarLFichier.Source,
-                Feuille.Nom,
-                Cellule.GetNom(),
-                VarLPersistanceProjet.Projet.IdentifiantConnexion);
-
-            // The busy flag is reset before any prompt opens, so the Tester command is available
-            // again as soon as the result is shown.
-            IsTestEnCours = false;
-            if (!VarLRetourAvecErreur.IsOperationReussie)
+            try
             {
-                Prompt.ShowRetourAvecErreur(VarLRetourAvecErreur, string.Empty);
-                return;
-            }
+                PersistanceProjetClient VarLPersistanceProjet = _constructionDiffusion.Projet.Source.PersistanceProjet;
+                // The file lookup below uses First, so it throws if no file in ListeFichierDiffused
+                // has a name matching the selected workbook (case ignored). The selected workbook must
+                // therefore be one of the files being distributed.
+                PersistanceMySystemClientLectureMessenger VarLPersistanceMessengerSystem = (PersistanceMySystemClientLectureMessenger)VarLPersistanceProjet.GetPersistance();
 
-            Prompt.ShowInformation(Traduction.rs_ConditionBienParametred);
+                //Récupération du fichier en train d'être construit
+                FichierDiffused VarLFichier = _constructionDiffusion.ObjetBinded.ListeFichierDiffused.First(IsFichierDuClasseur);
+
+                // The server receives the file path of the matched file together with the sheet name
+                // and cell name. It does not receive the workbook view model.
+                RetourAvecErreur VarLRetourAvecErreur = await VarLPersistanceMessengerSystem.TesterAlerte(
+                    _constructionDiffusion.ObjetBinded,
+                    VarLFichier.Source,
+                    Feuille.Nom,
+                    Cellule.GetNom(),
+                    VarLPersistanceProjet.Projet.IdentifiantConnexion);
+
+                // The busy flag is reset before any prompt opens, so the Tester command is available
+                // again as soon as the result is shown.
+                IsTestEnCours = false;
+                if (!VarLRetourAvecErreur.IsOperationReussie)
+                {
+                    Prompt.ShowRetourAvecErreur(VarLRetourAvecErreur, string.Empty);
+                    return;
+                }
+
+                Prompt.ShowInformation(Traduction.rs_ConditionBienParametred);
+            }
+            finally
+            {
+                IsTestEnCours = false;
+            }
         }
 
         /// <summary>
