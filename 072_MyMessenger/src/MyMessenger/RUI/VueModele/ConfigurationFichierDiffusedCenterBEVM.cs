@@ -23,7 +23,7 @@ namespace MyMessenger.RUI.VueModele
 {
    public sealed class ConfigurationFichierDiffusedCenterBEVM : ConfigurationFichierDiffusedBaseVM
    {
-      private readonly DiffusionReseauLocalVM _diffusion;
+      private readonly DiffusionCenterBEVM _diffusion;
 
       private readonly IReadOnlyList<string> _dernieresVersionsPourveuesDeDiffusion;
 
