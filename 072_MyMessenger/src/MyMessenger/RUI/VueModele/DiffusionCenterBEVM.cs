@@ -44,12 +44,11 @@ namespace MyMessenger.RUI.VueModele
         }
 
         /// <summary>
-        /// The window always edits the first file of the central-server list, not the file passed
-        /// in, and First throws if that list is empty.
+        /// The window edits the file passed in.
         /// </summary>
         protected override void EditerExecute(FichierDiffusedVM fichier)
         {
-            var conteneur = new ConfigurationFichierDiffusedCenterBEVM((DiffusedFileVM)GetDiffusionVM().GetConstructionDiffusionVM().DiffusionCenterBE.ListeFichierDiffused.First(), GetConstructionDiffusionVM().Projet.ObjetBinded.Projet, EnumTypeDiffusion.CenterBE,
+            var conteneur = new ConfigurationFichierDiffusedCenterBEVM((DiffusedFileVM)fichier, GetConstructionDiffusionVM().Projet.ObjetBinded.Projet, EnumTypeDiffusion.CenterBE,
                                                                  false,
                                                                  this,
                                                                  GetConstructionDiffusionVM().GetUndoRedoManager(), _Source, false, GetConstructionDiffusionVM().GetHistoriqueVersionsCenter);
