@@ -195,11 +195,14 @@ namespace MyMessenger.RUI.VueModele
         }
 
         /// <summary>
-        /// Unlike Add, Edit has no server guard, so a null selection makes the .Valeur access
-        /// throw.
+        /// Like Add, Edit needs a server, because it reads SelectedServeurFTPUndoRedo.Valeur.
         /// </summary>
         protected override void EditerExecute(FichierDiffusedVM fichier)
         {
+            if (SelectedServeurFTPUndoRedo == null)
+            {
+                return;
+            }
             var configuration = new ConfigurationFichierFtpVM(
                 fichier,
                 GetConstructionDiffusionVM().Projet.ObjetBinded.Projet,
