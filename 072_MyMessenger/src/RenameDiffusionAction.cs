@@ -87,7 +87,7 @@ internal sealed partial class RenameDiffusionAction : UndoRedoBase
             this.m_ProjetMessengerDC.GetExplorateurDiffusion()?.RenommerDiffusion(diffusionCourante.GetPathParent(), this.m_NouveauNom, this.m_AncienNom,
                                        this.m_ObjetVM is DiffusionGroupeVM, this.m_ObjetVM.Identifiant);
 
-            var diffusionCenter = diffusionCourante as DiffusionCenter;
+            var diffusionCenter = diffusionCourante as DiffusionCenterBE;
             if (diffusionCenter is not null)
             {
                 if (diffusionCenter.DateDerniereExpedition is not null &&
