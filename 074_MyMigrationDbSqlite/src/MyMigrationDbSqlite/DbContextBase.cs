@@ -34,9 +34,10 @@ public abstract class DbContextBase : DbContext
 
             // ExecuteScalar returns the first column of the first row, or null when there are no
             // rows.
-            string prodTableName = (string)command.ExecuteScalar();
+            string prodTableName = command.ExecuteScalar() as string;
 
 
+            if (!string.IsNullOrEmpty(prodTableName))
             using (SQLiteCommand command1 = _connection.CreateCommand())
             {
                 command1.Parameters.Clear();
