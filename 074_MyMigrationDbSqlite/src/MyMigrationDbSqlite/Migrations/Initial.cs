@@ -2019,15 +2019,11 @@ namespace MyMigrationDbSqlite.Migrations
                         .HasMaxLength(8)
                         .HasColumnType("nvarchar(8)");
 
-                    // The default is DateTime.FromFileTime(0L): the file-time epoch converted to
-                    // local time. Its value therefore depends on the machine's time zone.
-                    b.Property<DateTime?>("EQT_DATECRE")
-                        .IsRequired()
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("datetime(7)")
-                        .HasDefaultValue(DateTime.FromFileTime(0L));
+                    // The int date part of creation, as in Up.
+                    b.Property<int>("EQT_DATECRE")
+                        .HasColumnType("int");
 
-                    // Same default as the creation date, so a row that was never modified can look
+                    // The default is the file-time epoch, so a row that was never modified can look
                     // as if it was modified at the epoch.
                     b.Property<DateTime?>("EQT_DATECRM")
                         .IsRequired()
@@ -2226,7 +2222,7 @@ namespace MyMigrationDbSqlite.Migrations
                     b.ToTable("TBX_GTR_H");
                 });
 
-            // Entity mapped to TBX_INTERVENANT_2. The Restrict rules below tie TBX_GESTIONNAIRE
+            // Entity mapped to TBX_INTERVENANT. The Restrict rules below tie TBX_GESTIONNAIRE
             // rows to it.
             modelBuilder.Entity("MyEntityFW.Entities.TBX_INTERVENANT_2_F", b =>
                 {
@@ -2382,8 +2378,8 @@ namespace MyMigrationDbSqlite.Migrations
                         .IsUnique()
                         .HasAnnotation("SqlServer:Clustered", false);
 
-                    // This table name differs from TBX_INTERVENANT, the table Up creates.
-                    b.ToTable("TBX_INTERVENANT_2");
+                    // Maps the entity to TBX_INTERVENANT, the table Up creates.
+                    b.ToTable("TBX_INTERVENANT");
                 });
 
             // Entity mapped to TBX_OPERATION. OPR_OOR_KEY_1 is the only foreign key.
@@ -2428,12 +2424,11 @@ namespace MyMigrationDbSqlite.Migrations
                     b.Property<int>("OPR_OPERATION_TYPE_ID_1")
                         .HasColumnType("int");
 
-                    // Required, with the file-time epoch as its default when omitted.
-                    b.Property<DateTime>("OPR_UTILC")
+                    // Required user name, capped at 30 characters.
+                    b.Property<string>("OPR_UTILC")
                         .IsRequired()
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("datetime(7)")
-                        .HasDefaultValue(DateTime.FromFileTime(0L));
+                        .HasMaxLength(30)
+                        .HasColumnType("nvarchar(30)");
 
                     b.Property<DateTime>("OPR_UTILM")
                         .IsRequired()
@@ -3606,7 +3601,7 @@ namespace MyMigrationDbSqlite.Migrations
 
             // Adds the optional cost-centre relationship. There is no IsRequired, so a null key is
             // allowed.
-            modelBuilder.Entity("MyEntityFW.Entities.TBK_INTERVENANT_H_F", b =>
+            modelBuilder.Entity("MyEntityFW.Entities.TKB_INTERVENANT_H_F", b =>
                 {
                     b.HasOne("MyEntityFW.Entities.TBX_CENTRE_COUT_F", null)
                         .WithMany()
@@ -3745,11 +3740,11 @@ namespace MyMigrationDbSqlite.Migrations
                     b.Property<int>("VAL_TYPE_CONTROLE")
                         .HasColumnType("int");
 
-                    b.Property<decimal?>("VAL_VALARRELI")
-                        .HasColumnType("decimal(18, 0)");
+                    b.Property<string>("VAL_VALARRELI")
+                        .HasColumnType("nvarchar(max)");
 
-                    b.Property<decimal?>("VAL_VALARRLIB")
-                        .HasColumnType("decimal(18, 0)");
+                    b.Property<string>("VAL_VALARRLIB")
+                        .HasColumnType("nvarchar(max)");
 
                     b.Property<DateTime?>("VAL_VALDATELI")
                         .HasColumnType("datetime");
@@ -3840,6 +3835,33 @@ namespace MyMigrationDbSqlite.Migrations
                         .HasPrincipalKey("TRA_GTR_CODE_ID_2", "TRA_ITV_KEY_1", "TRA_GTR_CODE_ID_2", "TRA_TACHE")
                         .OnDelete(DeleteBehavior.Restrict)
                         .IsRequired();
+                });
+
+            // Route entity mapped to TBO_PARCOURS. The application supplies the key.
+            modelBuilder.Entity("MyEntityFW.Entities.TBO_PARCOURS_F", b =>
+                {
+                    b.Property<int>("PAR_KEY_50")
+                        .HasColumnType("int");
+
+                    b.Property<DateTime>("PAR_DATE_MAJ")
+                        .HasColumnType("date");
+
+                    b.Property<string>("PAR_DESIGNATION")
+                        .HasMaxLength(100)
+                        .HasColumnType("nvarchar(100)");
+
+                    b.Property<int>("PAR_ORDRE")
+                        .HasColumnType("int");
+
+                    b.Property<string>("PAR_STR_50")
+                        .IsRequired()
+                        .HasMaxLength(50)
+                        .HasColumnType("nvarchar(50)");
+
+                    // Single-column key.
+                    b.HasKey("PAR_KEY_50");
+
+                    b.ToTable("TBO_PARCOURS");
                 });
 
             // Both role relationships are required, with Restrict.
