@@ -10,7 +10,7 @@ namespace MyMigrationDbSqlite.Migrations
         {
             // Foreign keys are off while tables are dropped and renamed so the old detail table
             // can be replaced even though other tables reference it.
-            migrationBuilder.Sql("PRAGMA foreign_keys=off;");
+            migrationBuilder.Sql("PRAGMA foreign_keys=off;", suppressTransaction: true);
 
             migrationBuilder.DropTable(
                 name: "MyMigrationReqConfigMyMigrationConfigDetail");
@@ -41,7 +41,7 @@ namespace MyMigrationDbSqlite.Migrations
                 table: "MyMigrationConfigDetail",
                 newName: "IX_MyMigrationConfigDetail_MyMigrationConfigDetailIdNoUsed");
 
-            migrationBuilder.Sql("PRAGMA foreign_keys=on;");
+            migrationBuilder.Sql("PRAGMA foreign_keys=on;", suppressTransaction: true);
         }
     }
 }
