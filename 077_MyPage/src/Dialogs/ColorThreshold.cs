@@ -34,7 +34,7 @@ internal sealed partial class ColorThreshold : SelectedEnabledBaseVM
         var msg = $"{MyTranslation.FW.Traduction.rs_Palier}{(colorScale.SeuilsCouleurs.IndexOf(this) + 1)} : ";
 
 		// TryParse and Parse run with the current culture; the setter has already turned dots into
-		// commas, so "0.5" is read as "0,5".
+		// the culture's decimal separator, so "0.5" is read as one half.
 		if (SeuilString != null && !double.TryParse(SeuilString, out _))
 		{
 			return new RetourAvecErreur(false, msg + MyTranslation.FW.Traduction.rs_SeuilValeurNonAutorise);
@@ -89,7 +89,7 @@ internal sealed partial class ColorThreshold : SelectedEnabledBaseVM
 		{
             // Validation runs before notification, so the rule sees the new text; this also parses
             // it into Seuil.
-            seuilString = value.Remplacer(".", ",", StringComparison.OrdinalIgnoreCase);
+            seuilString = value.Remplacer(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, StringComparison.OrdinalIgnoreCase);
 			RegleSeuil.Verifier();
 			NotifyThresholdChanged();
 		}
