@@ -40,13 +40,19 @@ namespace Dialogs
         private MobileBlocsContainer GetConteneurBlocs()
             => DataContext as MobileBlocsContainer;
 
+        private bool _dragDropAttache;
+
         /// <summary>
-        /// Runs on every activation, so new drag and drop managers are attached to ListBoxBlocs
-        /// each time the window is activated.
+        /// Runs on every activation; drag and drop managers are attached to ListBoxBlocs
+        /// only the first time the window is activated.
         /// </summary>
         protected override void OnActivated(EventArgs e)
         {
             base.OnActivated(e);
+
+            if (_dragDropAttache)
+                return;
+            _dragDropAttache = true;
 
             FabriqueDragManager.Create<MyPage.RUI.VueModele.BlocMobileVM>(ListBoxBlocs, GetConteneurBlocs(), MyKernel.RUI.Vue.DragAndDropManager.EnumComposant.ListBox);
             new DropItemsControlManager<ListBoxItem>(ListBoxBlocs, GetConteneurBlocs());
