@@ -131,7 +131,7 @@ public sealed partial class FormPage
       bool sauvegarde = false;
       foreach (var window in Application.Current.Windows.OfType<Window>())
       {
-         window.Closing += (_, canc) => canc.Cancel = !sauvegarde;
+         window.Closing += (_, canc) => sauvegarde = canc.Cancel;
 
          if (sauvegarde)
          {
