@@ -143,11 +143,15 @@ namespace MyPage.RUI.Vue.UserControls
 
 
         /// <summary>
-        /// The subscription to the old view model is never removed, so a control whose DataContext
-        /// changes several times stays subscribed to each earlier OngletVM.
+        /// The subscription to the old view model is removed before subscribing to the new one.
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            OngletVM ancienOnglet = e.OldValue as OngletVM;
+            if (ancienOnglet != null)
+            {
+                ancienOnglet.UpdateBindableHtmlText -= UpdateBindableHtmlText;
+            }
             OngletVM onglet = e.NewValue as OngletVM;
             if (onglet != null)
             {
@@ -179,12 +183,12 @@ namespace MyPage.RUI.Vue.UserControls
 
 
         /// <summary>
-        /// Text is always white here whatever CouleurTexte holds; a CouleurTexte change only
-        /// reapplies these same defaults.
+        /// Text takes the colour held by CouleurTexte; a CouleurTexte change reapplies these
+        /// defaults with the new colour.
         /// </summary>
         public void InitDefaultFontProperties()
         {
-            HtmlEditor.Document.DefaultCharacterProperties.ForeColor = System.Drawing.Color.White;
+            HtmlEditor.Document.DefaultCharacterProperties.ForeColor = CouleurTexte;
             HtmlEditor.Document.DefaultCharacterProperties.FontName = GalroVik.RUI.Vue.Resources.Valeurs.FontFamily.Source;
             HtmlEditor.Document.DefaultCharacterProperties.FontSize = 10f;
             HtmlEditor.Document.CharacterStyles["Hyperlink"].ForeColor = CouleursHelper.ToDrawingColor(Couleurs.Gris3.Color);
