@@ -48,8 +48,7 @@ namespace MyPage.RUI.VueModele
             _sousReports = new MyObservableCollectionSimple<SousReportEsclaveVM>();
 
             //Regles
-            ReportCenter? reportCourant = ObjetBinded.Report as ReportCenter;
-            _regleReportCarte = new RegleReportCarte(() => reportCourant, GetConstructionDashboard().ObjetBinded);
+            _regleReportCarte = new RegleReportCarte(() => ObjetBinded.Report as ReportCenter, GetConstructionDashboard().ObjetBinded);
             RegleCarte.Verifier(); //Pour connaitre le flag IsEnErreurRegle Avant que la carte soit affichée
             Regles.Add(RegleCarte); //Pour que la carte puisse détecter qu'elle est en erreur quand le bloc + report associé sont invalides
 
@@ -550,7 +549,7 @@ namespace MyPage.RUI.VueModele
         private void DashboardVM_RegleCarte_ValidationErreursChanged()
         {
             RegleObsolescenceBlocVM.Verifier();
-            GetConstructionDashboard().GetOngletSelecteur().SelectedItem.RefreshRegles();
+            GetConstructionDashboard().GetOngletSelecteur().SelectedItem?.RefreshRegles();
             GetConstructionDashboard().DashboardVM.VerifierRegles();
         }
 
