@@ -349,8 +349,8 @@ namespace MyPage.RUI.VueModele.MyDashboardVM
         }
 
         /// <summary>
-        /// Recurses into nested groups; the second branch repeats the first type test, so as
-        /// written no group is ever yielded.
+        /// Recurses into nested groups, then yields each group whose collaborative container
+        /// reports it in use.
         /// </summary>
         internal IEnumerable<DashboardGroupeVM> EnumererGroupes()
         {
@@ -363,7 +363,7 @@ namespace MyPage.RUI.VueModele.MyDashboardVM
                         yield return groupedItem;
                     }
                 }
-                else if (item is DashboardGroupeVM elem && elem.Collaboratif.IsUtilised)
+                if (item is DashboardGroupeVM elem && elem.Collaboratif.IsUtilised)
                 {
                     yield return elem;
                 }
