@@ -67,8 +67,20 @@ namespace MyPage.RUI.VueModele
             set
             {
                 // The old value is read before the change so that undo restores the previous list
-                // entry.
-                var changeProp = new ChangerPropriete<ProprieteCarteVM, NommableValeurVM<int?>>(this, (vm, v) => vm._AppliquerZoom(v), this._ZoomUndoRedo(), value, MyTranslation.FW.Traduction.rs_NiveauZoomParDefaut);
+                // entry, or the stored zoom itself when it is not in the list.
+                var ancienZoom = base.ObjetBinded.Zoom;
+                var changeProp = new ChangerPropriete<ProprieteCarteVM, NommableValeurVM<int?>>(this, (vm, v) =>
+                {
+                    if (v != null)
+                    {
+                        vm._AppliquerZoom(v);
+                    }
+                    else
+                    {
+                        vm.ObjetBinded.Zoom = ancienZoom;
+                        vm.OnPropertyChanged(_ZoomUndoRedoMemberName);
+                    }
+                }, this._ZoomUndoRedo(), value, MyTranslation.FW.Traduction.rs_NiveauZoomParDefaut);
                 undoRedoManager.AjouterEtDo(changeProp);
             }
         }
