@@ -144,8 +144,16 @@ public sealed class ProprieteGraphiqueCenterVM : VueModeleBase<ProprieteGraphiqu
     /// </summary>
     private void SetValeurCible(double value)
     {
-        var undoRedo = new ChangerPropriete<ProprieteGraphiqueCenterVM, double>(this, static (x, y) => x.ObjetBinded.ValeurCible = y, ObjetBinded.ValeurCible, value, Traduction.rs_ValeurCible, true);
+        var undoRedo = new ChangerPropriete<ProprieteGraphiqueCenterVM, double>(this, static (x, y) => x.AppliquerValeurCible(y), ObjetBinded.ValeurCible, value, Traduction.rs_ValeurCible, true);
         undoRedoManager.AjouterEtDo(undoRedo);
+    }
+
+    private void AppliquerValeurCible(double value)
+    {
+        ObjetBinded.ValeurCible = value;
+        valeurCibleText = null;
+        RegleValeurCible.Verifier();
+        OnPropertyChanged(valeurCibleAfficheeName);
     }
 
     private string valeurCibleText;
@@ -163,10 +171,11 @@ public sealed class ProprieteGraphiqueCenterVM : VueModeleBase<ProprieteGraphiqu
             RegleValeurCible.Verifier();
             // The model and the undo stack are only touched when the rule passes, so an invalid
             // entry never creates an undo step. When the target is hidden the rule always passes,
-            // so any parsable text is committed. Text that cannot be parsed would make
-            // double.Parse throw.
-            if (RegleValeurCible.IsRespected)
-                SetValeurCible(double.Parse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture));
+            // so any parsable text is committed. Text that cannot be parsed is kept but not
+            // committed.
+            if (RegleValeurCible.IsRespected && double.TryParse(value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out var valeurSaisie))
+                SetValeurCible(valeurSaisie);
+            valeurCibleText = value;
             OnPropertyChanged(valeurCibleAfficheeName);
         }
     }
