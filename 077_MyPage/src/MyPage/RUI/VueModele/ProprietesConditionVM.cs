@@ -75,7 +75,7 @@ namespace MyPage.RUI.VueModele
             _listeValeursValeursParDefaut = new List<string>();
             RegleVerifierTypeValeurParDefaut = new RegleLambda(() =>
             {
-                var retourAvecErreurTypeFormule = GetTypeFormuleAvecErreur();
+                var retourAvecErreurTypeFormule = SetValeurAuxFormules();
                 return retourAvecErreurTypeFormule;
             });
 
@@ -375,7 +375,7 @@ namespace MyPage.RUI.VueModele
 
         #region Selection type
 
-        private readonly ObservableCollection<NommableValeurTraduisibleVM<EnumProprietesConditionSelectionType>> _listProprietesConditionSelectionType;
+        private readonly ObservableCollection<NommableValeurTraduisibleVM<EnumProprietesConditionSelectionType>> _listProprietesConditionSelectionType = new ObservableCollection<NommableValeurTraduisibleVM<EnumProprietesConditionSelectionType>>(GalroVik.FW.Helper.EnumHelper.GetValeurs<EnumProprietesConditionSelectionType>().Select(x => new NommableValeurTraduisibleVM<EnumProprietesConditionSelectionType>(x, y => y.GetLibelle())));
 
         public ObservableCollection<NommableValeurTraduisibleVM<EnumProprietesConditionSelectionType>> ListProprietesConditionSelectionType => _listProprietesConditionSelectionType;
 
