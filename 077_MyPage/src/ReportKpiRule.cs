@@ -19,9 +19,9 @@ internal sealed partial class ReportKpiRule : RegleBase
         IsRespected = true;
         Description = string.Empty;
 
-        // Checking is skipped only when the report is not of KPI type and there is also no KPI
-        // data context. Both conditions must hold.
-        if (_reportCenterVM.SelectedTypeReportVM != MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.KPI && _reportCenterVM.GetBuilderPageDC().ReportKPIDC == null)
+        // Checking is skipped when the report is not of KPI type or there is no KPI
+        // data context. Either condition is enough.
+        if (_reportCenterVM.SelectedTypeReportVM != MyBuilder.RUI.VueModele.MyEnum.EnumTypeReportVM.KPI || _reportCenterVM.GetBuilderPageDC().ReportKPIDC == null)
         {
             return;
         }
