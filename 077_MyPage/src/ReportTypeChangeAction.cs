@@ -112,7 +112,7 @@ internal sealed partial class ReportTypeChangeAction : ChangerReportType
             var titreReportKPI = _OldKPIDC.ObjetBinded.ProprieteGenerale.TitreReport;
             _NewReportListing.ProprieteGenerale.TitreReport.SetTexteOrigine(titreReportKPI.TexteOrigine,
                 titreReportKPI.Langue);
-            _NewReportListing.FormatTitre = _OldKPIDC.FormatTitreReportVM.CouleurFormatVM.ObjetBinded;
+            _NewReportListing.FormatTitre = _OldKPIDC.FormatTitreReportVM.ObjetBinded;
             if (isSource)
             {
                 // When the target is Listing, the cell fields become listing fields; for any other
