@@ -346,7 +346,7 @@ internal sealed class ReportActifRestoreUndo : MyBuilder.RUI.UndoRedo.RecupererR
 
     protected override void InternalUnDo()
     {
-        if (_isFinalKPI)
+        if (_isFinalKPI && !_isInitialKPI)
         {
             _builderPageDC.ReportKPIDC = null;
             _builderPageDC.AfficherReport(_ReportInitial);
