@@ -211,8 +211,8 @@ namespace MyPersistanceCenter.Interface.Classes.DTO
             // Files are copied into this instance's own list, following the Object copy case.
             Cloneur.CopyList(FileExecutionsDTO, element.FileExecutionsDTO, copyArgs: copyArgs);
             // Authors get a new list, so the copy and the source never share the same author list.
-            // A null source list would throw here.
-            Createurs = new List<string>(element.Createurs);
+            // A null source list gives an empty author list.
+            Createurs = element.Createurs == null ? new List<string>() : new List<string>(element.Createurs);
             IsFavori = element.IsFavori;
         }
 
