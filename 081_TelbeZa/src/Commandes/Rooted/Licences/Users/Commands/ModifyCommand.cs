@@ -120,7 +120,7 @@ namespace TelbeZa.Commandes.Rooted.Licences.Users.Commands
                 Email = context.ParseResult.GetValueForOption(_OptEmail) ?? userModif.Email,
                 IsProjectCreator = context.ParseResult.GetValueForOption(_OptIsProjectCreator) ?? userModif.IsCreationProjet,
                 IsActif = context.ParseResult.GetValueForOption(_OptIsActive) ?? userModif.IsActif,
-                IsAD = false
+                IsAD = userModif.IsAD
             };
 
             var retour = await serialClient.ModifierUtilisateurAsync(userModif.Id, user);
