@@ -312,6 +312,7 @@ namespace TelbeZa.Commandes.Rooted.Local.Client.Commands
                     if (!luRetourMaj.IsOperationReussie)
                     {
                         Prompt.ShowRetourAvecErreur(luRetourMaj);
+                        return Task.FromResult(500);
                     }
                 }
             }
