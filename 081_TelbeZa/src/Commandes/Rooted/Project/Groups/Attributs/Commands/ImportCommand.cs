@@ -109,8 +109,8 @@ internal static class ImportCommand
 				return Task.FromResult(500);
 			}
 			RetourAvecErreurEtWarning<(List<UtilisateurGroupe> ajoutes, List<UtilisateurGroupe> modifies, List<UtilisateurGroupe> supprimes, List<UtilisateurGroupe> ignores, Dictionary<(EnumLicence, bool), int>)> retourAvecErreurEtWarning = ((ImportCsvBase<StructureAttributGroupeProjet, UtilisateurGroupe, GroupeAttributProjetImport>)(object)importGroupeAttributProjet).Importer();
-			// A warning result also ends with exit code 500 and the success message is not shown.
-			if (EnumRetour.Warning == retourAvecErreurEtWarning.Resultat)
+			// A warning or error result also ends with exit code 500 and the success message is not shown.
+			if (EnumRetour.Warning == retourAvecErreurEtWarning.Resultat || !RetourAvecErreurHelper.ToRetourAvecErreur(retourAvecErreurEtWarning).IsOperationReussie)
 			{
 				Prompt.ShowRetourAvecErreur(RetourAvecErreurHelper.ToRetourAvecErreur(retourAvecErreurEtWarning));
 				return Task.FromResult(500);
