@@ -65,11 +65,11 @@ namespace TelbeZa.Commandes.Rooted.Server.Conf.Commands
 			commande.AddOption(_OptPortPourCenter);
 			commande.AddOption(_OptIsSSLPourCenter);
 
-            // Rejects a bare "set": if no option carries a token, parsing fails before the handler
+            // Rejects a bare "set": if no option is given on the command line, parsing fails before the handler
             // runs and nothing connects to the server.
             commande.AddValidator(context =>
 			{
-				bool aucunParametre = context.Children.All(c => c.Tokens.Count == 0);
+				bool aucunParametre = context.Children.All(c => c is OptionResult o ? o.IsImplicit : c.Tokens.Count == 0);
 				context.ErrorMessage = aucunParametre ? Traduction.rs_CetteCommandeNecessiteDeFournirAuMoinsUnParametre : null;
 			});
 
