@@ -103,9 +103,11 @@ internal static class SetCommand
             __client.SetRepertoireDeDepart(__repertoire_depart);
         }
 
-        // Maintenance is sent on every run, unlike the other settings, so omitting the option
-        // turns maintenance off.
-        __client.ActiverLeModeMaintenance(__maintenance);
+        // Maintenance, like the other settings, is sent only when its option is given.
+        if (context.ParseResult.FindResultFor(_OptMaintenance) is { IsImplicit: false })
+        {
+            __client.ActiverLeModeMaintenance(__maintenance);
+        }
 
         if (__url is not null)
         {
