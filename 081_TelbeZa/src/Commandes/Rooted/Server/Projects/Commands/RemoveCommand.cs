@@ -94,9 +94,12 @@ internal static class RemoveCommand
 
         // Project name, login and password are all blanked together so the saved sign-in never
         // keeps credentials for a project it no longer names.
-        __authentification.Projet = "";
-        __authentification.LoginProjet = "";
-        __authentification.PasswordProjet = "";
+        if (__authentification.Projet == __nom)
+        {
+            __authentification.Projet = "";
+            __authentification.LoginProjet = "";
+            __authentification.PasswordProjet = "";
+        }
 
         GroupePersistantBinaire
         __group_auth = __authentification.Enregistrer();
