@@ -32,6 +32,7 @@ namespace TelbeZa.Obsolete.Commande
                 
                 else if (IdentityProviderTypeValue == "2" ||
                     "aad".Equals(IdentityProviderTypeValue, StringComparison.OrdinalIgnoreCase) ||
+                    "AzureAAD".Equals(IdentityProviderTypeValue, StringComparison.OrdinalIgnoreCase) ||
                     "AzureActiveDirectory".Equals(IdentityProviderTypeValue, StringComparison.OrdinalIgnoreCase))
                     return MyIdentityProvider.Abstraction.MyEnum.EnumIdentityProviderType.AzureActiveDirectory;
 
