@@ -1103,13 +1103,15 @@ namespace TelbeZa.Obsolete.Helper
                     return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, resultAjoutCompte.MessageErreur);
                 }
 
-                var serveurComptes = manager.ServeurComptes.FirstOrDefault(s => !ReferenceEquals(s.ConfigurationServeur, serveurConfiguration));
+                var serveurComptes = manager.ServeurComptes.FirstOrDefault(s => ReferenceEquals(s.ConfigurationServeur, serveurConfiguration));
                 if(serveurComptes == null)
                 {
                     serveurComptes = new ServeurCompte(serveurConfiguration);
+                    manager.ServeurComptes.Add(serveurComptes);
                 }
                 serveurComptes.ComptePresentation.Add(resultAjoutCompte.Retour);
-                var retourEnregistrer = manager.EnregistrerServeursComptes(new List<ServeurCompte>() { serveurComptes });
+                // The whole list is saved, since saving replaces the stored file.
+                var retourEnregistrer = manager.EnregistrerServeursComptes(manager.ServeurComptes);
                 if (!retourEnregistrer.IsOperationReussie)
                 {
                     return new RetourAvecErreur<EnumTypeErreur>(EnumTypeErreur.ErreurImprevue, false, retourEnregistrer.MessageErreur);
