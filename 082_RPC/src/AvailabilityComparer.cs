@@ -12,8 +12,7 @@ internal sealed class AvailabilityComparer : IComparer<Disponibilite>
         // zero.
         float scoreY = y.MemoireDisponible * y.CPUDisponible;
         float scoreX = x.MemoireDisponible * x.CPUDisponible;
-        // The difference is truncated to int, so scores less than 1 apart compare as equal; for
-        // example 3.7 and 3.2 give 0.
-        return (int)(scoreY - scoreX);
+        // The scores are compared directly, the larger score first.
+        return scoreY.CompareTo(scoreX);
     }
 }
