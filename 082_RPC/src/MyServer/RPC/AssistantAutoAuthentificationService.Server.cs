@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Google.Protobuf;
@@ -248,7 +249,11 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
             }
 
             RetourAvecErreur<List<ProjetDTO>> retour = Retour.Retour.GetProjetsAsync().Result;
-            return Task.FromResult(new RetourListProjetDTOProto { Projets = retour.Retour.ToProto() });
+            if (!retour.TryGetRetour(out List<ProjetDTO>? projets))
+            {
+                return Task.FromResult(new RetourListProjetDTOProto { Erreur = retour.ToProto() });
+            }
+            return Task.FromResult(new RetourListProjetDTOProto { Projets = projets.ToProto() });
         }
         catch (Exception e)
         {
@@ -400,6 +405,11 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
             if (string.IsNullOrEmpty(manager.ConfigurationServer.CheminReferenceMySystem))
             {
                 return Task.FromResult(new RetourAvecErreur(false, Traduction.rs_CheminMySystemsNonConfigured, null).ToProto());
+            }
+
+            if (request.Nom.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || request.Nom == "." || request.Nom == "..")
+            {
+                throw new ArgumentException(nameof(request.Nom));
             }
 
             string nomdossier = PathHelper.Combiner(manager.ConfigurationServer.CheminReferenceMySystem, request.Nom);
@@ -742,9 +752,14 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
 
             RetourAvecErreur<List<string>> retourListeAvecErreur = GetAuthentificationRequete.Retour.GetProjetsSansAdmin(request.IdCompte);
 
+            if (!retourListeAvecErreur.TryGetRetour(out List<string>? projetsSansAdmin))
+            {
+                return Task.FromResult(new RetourAvecErreurDeListeStringProto { Erreur = retourListeAvecErreur.ToRetourAvecErreur().ToProto() });
+            }
+
             return Task.FromResult(new RetourAvecErreurDeListeStringProto
             {
-                ListeStringProto = retourListeAvecErreur.Retour.ToProto()
+                ListeStringProto = projetsSansAdmin.ToProto()
             });
         }
         catch (Exception e)
