@@ -395,10 +395,14 @@ public sealed class ServiceETLServeur : MyETLService.MyETLServiceBase
         try
         {
             PreparerETLResponse preparerETLResponse;
-            // The result of the prepare call is ignored. The response instead lists the state
+            // An error from the prepare call is returned as is. Otherwise the response lists the state
             // tokens of every running ETL from ControleurETL, not only the ETLs named in this
             // request.
-            ControleurETL.GetSession(context.GetCleSession())?.EngineETL.PreparerETL(preparerETLRequest.IdETL.ToListString());
+            var retourPreparer = ControleurETL.GetSession(context.GetCleSession())?.EngineETL.PreparerETL(preparerETLRequest.IdETL.ToListString());
+            if (retourPreparer != null && retourPreparer.TryGetErreurProto(out RetourAvecErreurProto? erreurPreparerProto))
+            {
+                return await Task.FromResult<PreparerETLResponse>(new PreparerETLResponse { Erreur = erreurPreparerProto });
+            }
 
             RetourAvecErreur<List<MyKernel.BI.Service.JetonEtatTraitement>>? listeJetonEtatTraitement =
                 RetourAvecErreurHelper.Create
