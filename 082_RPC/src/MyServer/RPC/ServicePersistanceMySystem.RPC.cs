@@ -157,12 +157,21 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
             return (await Task.Factory.StartNew(() =>
             {
                 var ps = MyServerHelper.GetProjetLocalServeur(jeton.NomProjet);
-                var utilisationModele = new UtilisationModele(ps.PgGestionnaireDefinition);
-                DispatcherCenterAPIHelper.AddInConfigurationDefinition(request.ToObjectBase(), session.ObtenirConfigurationMySystemLocal(), ps, out var pgModification);
-                var pgInitial = ps.PgGestionnaireDefinition;
-                ps.PgGestionnaireDefinition = pgModification;
-                DispatcherCenterAPIHelper.Reconstruction(utilisationModele, true, request.RunSynchrone);
-                ps.PgGestionnaireDefinition = pgInitial;
+                lock (ps)
+                {
+                    var utilisationModele = new UtilisationModele(ps.PgGestionnaireDefinition);
+                    DispatcherCenterAPIHelper.AddInConfigurationDefinition(request.ToObjectBase(), session.ObtenirConfigurationMySystemLocal(), ps, out var pgModification);
+                    var pgInitial = ps.PgGestionnaireDefinition;
+                    ps.PgGestionnaireDefinition = pgModification;
+                    try
+                    {
+                        DispatcherCenterAPIHelper.Reconstruction(utilisationModele, true, request.RunSynchrone);
+                    }
+                    finally
+                    {
+                        ps.PgGestionnaireDefinition = pgInitial;
+                    }
+                }
                 return new RetourAvecErreur().ToProto();
             }));
         }
