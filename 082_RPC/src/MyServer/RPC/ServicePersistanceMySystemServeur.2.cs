@@ -70,6 +70,7 @@ namespace MyServer.RPC
                 ItemPersistantBinaire connexion = ConverterKernelHelper.ToItemPersistantBinaire(request.Connexion);
                 GroupePersistantBinaire nouveauxDroits = ConverterKernelHelper.ToGroupePersistantBinaire(request.NouveauxDroits);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerConnexion(connexion, nouveauxDroits, ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem), jeton);
+                if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
                 if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrementConnexion, jeton, connexion.NomDossier + connexion.NomItem);
                 SessionRegistry3.EnregistrerPermission(connexion.IdentifiantItem, connexion.NomItem, nouveauxDroits, jeton, connexion);
 
@@ -94,6 +95,7 @@ namespace MyServer.RPC
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerModele(modele, GroupePersistantBinaire.Empty, request.NumeroHeritageFichier, typeStockageFichier, jeton, false);
+                if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
                 if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrementModele, jeton, modele.NomDossier + modele.NomItem);
 
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.DroitsPourCallBackEnregistrerItem);
@@ -307,6 +309,7 @@ namespace MyServer.RPC
                 ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerModele(request.Identifiant, request.IdParent, request.NomDossier, request.NomModele, request.NiveauHeritage, jeton, request.IsSupprimerDonnees);
+                if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
 
                 SessionRegistry3.SupprimerAssociation(EnumItemProjetType.Modele, request.Identifiant, request.IdParent, jeton);
 
