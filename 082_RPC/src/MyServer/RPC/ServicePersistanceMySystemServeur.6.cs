@@ -149,6 +149,10 @@ namespace MyServer.RPC
                                                                             request.Identifiant,
                                                                             jeton,
                                                                             request.NiveauHeritage);
+                if (!result.IsOperationReussie)
+                {
+                    return Task.FromResult(result.ToProto());
+                }
                 MyGrpcHelper.GetCleSession(context).Projet.RetirerProgrammation(request.Identifiant, jeton);
                 MyGrpcHelper.GetCleSession(context)
                             .GererProjets
