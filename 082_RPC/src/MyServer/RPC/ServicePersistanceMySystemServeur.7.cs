@@ -163,7 +163,8 @@ namespace MyServer.RPC
             var classeur = retourOuverture.Retour;
 
             var rangesDTO = classeur.GetRange(nomFeuille, adresseCellulesAlerteDistantes);
-            var retourRanges = ProcessusReporting.GetReportsClasseur(classeur, range => RetourAvecErreurHelper.Create(true), nomFeuille, null);
+            var adressesReports = classeur.GetReportRange(rangesDTO, new CommentaireReader())?.SelectMany(f => f.Cellules).Select(c => c.AdresseAbsolue).ToList() ?? new List<string>();
+            var retourRanges = ProcessusReporting.GetReportsClasseur(classeur, range => RetourAvecErreurHelper.Create(range.NomFeuille == rangesDTO.NomFeuille && adressesReports.Contains(range.AdresseAbsolue)), nomFeuille, null);
 
             if (!retourRanges.IsOperationReussie)
                 return retourRanges.ToRetourAvecErreur();
