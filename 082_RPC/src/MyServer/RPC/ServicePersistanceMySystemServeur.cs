@@ -82,7 +82,13 @@ namespace MyServer.RPC
             // Je recherche la CleSession correspondant à la session
             CleSession cleSession = MyGrpcHelper.GetCleSession(context);
             SessionRegistry3.EnregistrerSession(cleSession, null, null, null, responseStream);
-            await Task.Delay(5000);
+            try
+            {
+                await Task.Delay(System.Threading.Timeout.Infinite, context.CancellationToken);
+            }
+            catch (OperationCanceledException)
+            {
+            }
         }
 
         public override Task<GetVersionResponse> GetVersion(Empty empty, ServerCallContext context)
