@@ -75,8 +75,11 @@ namespace MyServer.RPC.ServiceSerialisation
                 // serialisation call and the cache update below.
                 RetourAvecErreur resultat = await serialisationSimple.ModifierCompteAsync(info);
                 // The cache is updated from the request data once ModifierCompteAsync has
-                // completed, whatever result it returned.
-                ProjectServerCache.MettreAJourCompte(info.ToInfoCompteDTO().ToCompte());
+                // completed successfully.
+                if (resultat.IsOperationReussie)
+                {
+                    ProjectServerCache.MettreAJourCompte(info.ToInfoCompteDTO().ToCompte());
+                }
                 return resultat.ToProto();
             }
             catch (Exception exception)
