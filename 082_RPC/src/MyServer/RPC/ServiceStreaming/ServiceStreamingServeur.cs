@@ -35,7 +35,7 @@ namespace MyServer.RPC.ServiceStreaming
 			{
 				GalroVik.FW.Helper.Journal.EcrireException(ex);
 
-				return Task.FromResult(new Empty());
+				throw new RpcException(new Status(StatusCode.Internal, ex.Message));
 			}
 		}
 
@@ -163,7 +163,7 @@ namespace MyServer.RPC.ServiceStreaming
 			{
 				GalroVik.FW.Helper.Journal.EcrireException(ex);
 
-				return Task.FromResult(new Empty());
+				throw new RpcException(new Status(StatusCode.Internal, ex.Message));
 			}
 		}
 
@@ -189,6 +189,8 @@ namespace MyServer.RPC.ServiceStreaming
 			catch (Exception ex)
 			{
 				GalroVik.FW.Helper.Journal.EcrireException(ex);
+
+				throw new RpcException(new Status(StatusCode.Internal, ex.Message));
 			}
 		}
 
