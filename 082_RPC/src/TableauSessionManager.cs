@@ -94,7 +94,8 @@ internal static partial class TableauSessionManager
         {
             CreationTableau = creationTableau,
             Jeton = token,
-            Disponibilite = disponibilite
+            Disponibilite = disponibilite,
+            CallBack = callBack
         };
         // The context replaces any earlier one stored for the same key, so the latest creation of
         // a session wins.
