@@ -939,10 +939,8 @@ namespace MyServer.RPC
       catch (Exception e)
       {
         Journal.EcrireException(e);
-        // On exception an empty list is returned rather than an error result, so the caller cannot
-        // tell a failed call from a server with no switchable logs. This assumes an implicit
-        // conversion from the list to the result type.
-        return new List<LogActivable>();
+        // On exception an error result is returned, as in the other methods.
+        return new RetourAvecErreur<List<LogActivable>>(e, true);
       }
     }
 
