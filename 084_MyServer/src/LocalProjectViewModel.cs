@@ -167,7 +167,7 @@ internal sealed partial class LocalProjectViewModel : ProprieteVueModeleDCBaseBa
                 // Trailing slashes are removed so the copy suffix joins the folder name itself;
                 // for example, "D:\Proj\" gives "D:\Proj" plus rs_TiretCopie.
                 string pathConfiguration = this.cheminMySystem.Trim().TrimEnd('\\', '/').Trim();
-                this.CheminDestinationMigration = MyFile.Data.Helper.PathHelper.Combiner(pathConfiguration, MyTranslation.FW.Traduction.rs_TiretCopie);
+                this.CheminDestinationMigration = pathConfiguration + MyTranslation.FW.Traduction.rs_TiretCopie;
             }
             else
             {
