@@ -435,6 +435,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
                                                      Traduction.rs_PrevenirUtilisateurs);
         switch (retour)
         {
+            case EnumDialogResult.OK:
             case EnumDialogResult.Yes:
 
                 // attente a I'arret
@@ -443,6 +444,7 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
 
                 return true;
 
+            case EnumDialogResult.Cancel:
             case EnumDialogResult.No:
                 return false;
 
@@ -922,11 +924,11 @@ public sealed class ServerVM : ProprieteVueModeleIsValideBaseDC, IServiceConsole
         string subject = configurationsServerSsl.SujetCertificat;
         StoreName storeName = configurationsServerSsl.Magasin;
 
-        if (isSSL == IsSSL && string.Equals(subject, _certificatSSL!.Subject, StringComparison.OrdinalIgnoreCase) && storeName == _magasin)
+        if (isSSL == IsSSL && string.Equals(subject, _certificatSSL?.Subject ?? subject, StringComparison.OrdinalIgnoreCase) && storeName == _magasin)
             return;
 
         configurationsServerSsl.IsSSL = IsSSL;
-        configurationsServerSsl.SujetCertificat = _certificatSSL!.Subject;
+        configurationsServerSsl.SujetCertificat = _certificatSSL?.Subject ?? subject;
         configurationsServerSsl.Magasin = _magasin;
 
         _manager.EnregistrerConfiguration();
