@@ -88,8 +88,8 @@ public abstract partial class TableurBase : IDisposable
 			else
 			{
 				// Outside the single-cell case the intersection test is called with its first flag
-				// set to true.
-				if (!this.IsIntersecte(plage, plageComment, true, false))
+				// set to the strict-intersection parameter.
+				if (!this.IsIntersecte(plage, plageComment, intersectePlageStricte, false))
 				{
 					continue;
 				}
