@@ -76,5 +76,25 @@ namespace MyTableur.FW.FW.Classe
 
             return true;
         }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ValeurRupture other && Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                var hash = 17;
+                for (var i = 0; i < this.GetLenght(); i++)
+                {
+                    var valeur = this.GetByIndex(i);
+                    hash = (hash * 31) + (valeur == null ? 0 : valeur.GetHashCode());
+                }
+
+                return hash;
+            }
+        }
     }
 }
