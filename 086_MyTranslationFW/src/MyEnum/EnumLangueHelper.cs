@@ -33,8 +33,8 @@ public static partial class EnumLangueHelper {
 
     public static string GetIsoCulture(EnumLangue langue) {
         return langue switch {
-            EnumLangue.Francais => nameof(EnumLangue.Francais).ToLowerInvariant(),
-            EnumLangue.Anglais  => CultureInfo.CurrentCulture.TwoLetterISOLanguageName,
+            EnumLangue.Francais => "fr",
+            EnumLangue.Anglais  => "en",
             _                   => throw new System.ArgumentOutOfRangeException(nameof(langue), langue, null)
         };
     }
