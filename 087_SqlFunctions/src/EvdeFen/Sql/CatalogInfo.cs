@@ -85,7 +85,7 @@ namespace EvdeFen.Sql
 		/// <returns>The hash code.</returns>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return _catalogName == null ? 0 : System.StringComparer.OrdinalIgnoreCase.GetHashCode(_catalogName);
 		}
 	}
 }
