@@ -177,12 +177,13 @@ namespace EvdeFen.Sql {
 		}
 
 		/// <summary>
-		/// The stream length is not carried over, so a clone holding a stream starts with a length
-		/// of zero.
+		/// The stream length is carried over, so a clone holding a stream keeps the same length.
 		/// </summary>
 		public object Clone()
 		{
-			return new QueryParameter(_name, _dataType, _direction, _value,_sign);
+			QueryParameter clone = new QueryParameter(_name, _dataType, _direction, _value,_sign);
+			clone._length = _length;
+			return clone;
 		}
 
 		static private int ReadValue(DataStream stream, byte[] buff, int offset, int length)
@@ -205,7 +206,7 @@ namespace EvdeFen.Sql {
                 return ((DateValue) obj).Format(dateFormats);
 			} else if (obj is DateTime) {
 				return ((DateTime) obj).ToString(dateFormats, culture);
-			} else if (obj is IFormattable) {
+			} else if (obj is IFormattable && (sign || !(obj is sbyte || obj is short || obj is int || obj is long))) {
 				return ((IFormattable) obj).ToString((string) null, culture);
 			} else if (obj is DataStream) {
 				// If reading the stream fails, the error is swallowed and the value falls through
