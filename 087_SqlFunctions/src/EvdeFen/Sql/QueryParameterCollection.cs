@@ -44,7 +44,7 @@ namespace EvdeFen.Sql {
 		{
 			QueryParameterCollection clone = new QueryParameterCollection(Size());
 			foreach (QueryParameter param in this) {
-				clone.Add((QueryParameter) param.Clone());
+				clone.Add(param == null ? null : (QueryParameter) param.Clone());
 			}
 			return clone;
 		}
