@@ -17,12 +17,14 @@ namespace EvdeFen.Sql {
 		: base(dialectProcessor) {
 			//ignore "LOADFOLDER" token
 			tokenizer.NextToken();
-			// The compared token is consumed whether or not it matches.
-			if (tokenizer.NextToken().Equals("INTO")) {
+			// The compared token is consumed only when it matches.
+			if (tokenizer.LookaheadToken2().Equals("INTO")) {
+				tokenizer.NextToken();
 				this.table = SqlFunctions.AliasHelper.ParseTableName(tokenizer, dialectProcessor);
 				this.tableName = this.table.GetName();
 			}
-			if (tokenizer.NextToken().Equals("WITH")) {
+			if (tokenizer.LookaheadToken2().Equals("WITH")) {
+				tokenizer.NextToken();
 				tokenizer.NextToken();
 				ParseCacheOptions(this.cacheOptions, tokenizer);
 			}
