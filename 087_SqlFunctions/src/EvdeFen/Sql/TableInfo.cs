@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using SqlFunctions;
@@ -130,12 +131,17 @@ namespace EvdeFen.Sql {
 
 
 		/// <summary>
-		/// This uses the reference hash, so two instances that Equals calls equal can hash
-		/// differently and will not match in a hash-based collection.
+		/// This hashes catalog, schema and table name ignoring case, matching Equals.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			unchecked {
+				int hash = 17;
+				hash = hash * 31 + (_catalogName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(_catalogName));
+				hash = hash * 31 + (_schemaName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(_schemaName));
+				hash = hash * 31 + (_tableName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(_tableName));
+				return hash;
+			}
 		}
 
 	}
