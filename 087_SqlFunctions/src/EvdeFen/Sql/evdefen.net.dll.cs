@@ -59,12 +59,16 @@ namespace EvdeFen.Sql
             TextBuilder fileName = new TextBuilder();
             // Skips everything up to the opening quote. The quote characters themselves are never
             // added to the file name.
-            for (; strInputText[num] != '\''; num++)
+            for (; num < strInputText.Length && strInputText[num] != '\''; num++)
             {
             }
-            for (num++; strInputText[num] != '\''; num++)
+            for (num++; num < strInputText.Length && strInputText[num] != '\''; num++)
             {
                 fileName.Append(strInputText[num]);
+            }
+            if (num >= strInputText.Length)
+            {
+                throw tokenizer.MalformedSql(hDA.n("Expected quoted file name but statement ended prematurely.", Array.Empty<object>()));
             }
             // Steps past the closing quote and rewinds the tokenizer there. For FROM 'data.csv'
             // WITH CSV, the file name is data.csv and the tokenizer resumes just before WITH.
@@ -234,10 +238,15 @@ namespace EvdeFen.Sql
                     tokenizer.NextToken();
                     DataTypeDefinition definition2 = DialectUtilities.ParseDataType(tokenizer, null);
                     definition.DataType = definition2.GetDataType();
-                    // Only the first factor becomes ColumnSize, so numeric(10,2) gives size 10.
+                    // The first factor becomes ColumnSize and the second Scale, so numeric(10,2)
+                    // gives size 10 and scale 2.
                     if (definition2.GetFactors().Length >= 1)
                     {
                         definition.ColumnSize = definition2.GetFactors()[0];
+                    }
+                    if (definition2.GetFactors().Length >= 2)
+                    {
+                        definition.Scale = definition2.GetFactors()[1];
                     }
                     columnDefinitions.Add(definition);
                     return new AlterColumnAction(columnDefinitions);
