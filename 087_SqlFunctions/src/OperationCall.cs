@@ -90,8 +90,8 @@ suffix=value;
 }
 #line 796 "MIROREL.jul"
 /// <summary>
-/// Inputs are reset on every call. They are parsed again from the source plus suffix only while the
-/// operation is still unresolved, so an operation passed in directly gets empty own inputs.
+/// Inputs are reset on every call. They are parsed again from the source plus suffix only for a
+/// call built from a path, so an operation passed in directly gets empty own inputs.
 /// </summary>
 public void Execute(RequestContext context,bool useStreams){
 #line 797 "MIROREL.jul"
@@ -100,11 +100,12 @@ this.inputs=new AttributeItem();
 if(operation==null){
 #line 800 "MIROREL.jul"
 operation=context.ResolveCallback(this.operationName);
-#line 801 "MIROREL.jul"
-MirorelUtils.ParseQueryString(source+suffix,this.inputs);
 #line hidden
 #line 802 "MIROREL.jul"
 }
+#line 801 "MIROREL.jul"
+if(source.Length>0)
+MirorelUtils.ParseQueryString(source+suffix,this.inputs);
 #line 804 "MIROREL.jul"
 ExecuteWith(operation,context);
 #line hidden
