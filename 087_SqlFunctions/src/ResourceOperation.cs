@@ -238,12 +238,13 @@ try{
 #line 163 "MIRORELLoad.jul"
 }finally{
 #line 164 "MIRORELLoad.jul"
- // Process pushes data for each row, but only one pop is done here however many rows arrived.
+ // Process keeps at most one row's data pushed at a time; it is popped here.
  if(this.pushed)
 #line 165 "MIRORELLoad.jul"
  {
 #line 166 "MIRORELLoad.jul"
   context.PopData();
+  this.pushed=false;
 #line hidden
 #line 167 "MIRORELLoad.jul"
  }
@@ -284,6 +285,8 @@ if(current!=currentData)
  current.AddParent(currentData);
 #line hidden
 #line 189 "MIRORELLoad.jul"
+if(this.pushed)
+ context.PopData();
 context.PushData(current);
 #line 190 "MIRORELLoad.jul"
 this.pushed=true;
