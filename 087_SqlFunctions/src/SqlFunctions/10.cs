@@ -110,7 +110,7 @@ namespace SqlFunctions
 				return null;
 			}
 			// The result type follows the widest operand type, checked in order double, float,
-			// long, short, and then int.
+			// decimal, long, short, and then int.
 			if (parameters[0] is double || parameters[1] is double)
 			{
 				return Converter.GetValueAsDouble(parameters[0], 0.0) % Converter.GetValueAsDouble(parameters[1], 0.0);
@@ -118,6 +118,10 @@ namespace SqlFunctions
 			if (parameters[0] is float || parameters[1] is float)
 			{
 				return Converter.GetValueAsFloat(parameters[0], 0f) % Converter.GetValueAsFloat(parameters[1], 0f);
+			}
+			if (parameters[0] is decimal || parameters[1] is decimal)
+			{
+				return Converter.GetValueAsDecimal(parameters[0], 0m) % Converter.GetValueAsDecimal(parameters[1], 0m);
 			}
 			if (parameters[0] is long || parameters[1] is long)
 			{
@@ -1176,7 +1180,7 @@ namespace SqlFunctions
 				// two places for digits.
 				length--;
 			}
-			long integerPart = StrFunction.ToLong(Math.Floor(number));
+			long integerPart = StrFunction.ToLong(Math.Floor(decimals > 0 ? StrFunction.RoundTo(decimals, number) : number));
 			string digits = "";
 			// When the integer part does not fit in the width, the result is the width filled with
 			// asterisks, for example STR(12345, 3) gives "***". If the sign used the last place,
