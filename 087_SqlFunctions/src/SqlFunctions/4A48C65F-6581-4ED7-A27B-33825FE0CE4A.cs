@@ -348,17 +348,26 @@ namespace SqlFunctions
         {
             SqlCollection<SqlExpression> c = new SqlCollection<SqlExpression>();
             RewriteState previousState = State;
+            bool changed = false;
             // State is set to Parameter while parameters are rewritten and restored afterwards, so
             // overrides can tell nested calls apart.
             State = RewriteState.Parameter;
             foreach (SqlExpression parm in column.GetParameters())
             {
                 SqlExpression rewritten = Rewrite(parm);
+                if (rewritten != parm)
+                {
+                    changed = true;
+                }
                 c.Add(rewritten);
             }
             State = previousState;
-            // The rebuilt formula passes null as the over clause, so any window clause is dropped.
-            return new SqlFormulaColumn(column.GetColumnName(), column.GetAlias(), c, column.HasAlias(), null);
+            if (!changed)
+            {
+                return column;
+            }
+            // The rebuilt formula keeps the original over clause.
+            return new SqlFormulaColumn(column.GetColumnName(), column.GetAlias(), c, column.HasAlias(), column.GetOverClause());
         }
         protected internal virtual SqlColumn Rewrite(SqlOperationColumn column)
         {
@@ -479,6 +488,14 @@ namespace SqlFunctions
                     return new SqlConditionNot(new SqlCriteria(cont, ComparisonType.IS,
                     "PREDICT TRUE",
                     new SqlValueExpression(trueValue)));
+                }
+                else
+                {
+                    SqlExpression rewrittenCont = Rewrite((SqlConditionNode)cont);
+                    if (rewrittenCont != cont)
+                    {
+                        return new SqlConditionNot(rewrittenCont);
+                    }
                 }
             }
             else
