@@ -133,8 +133,8 @@ internal UnicastAddress FirstUnicastAddress()
 [System.Runtime.CompilerServices.SpecialName]
 internal IpAddressEntry FirstAnycastAddress()
 {
-	// This reads the pointer stored at DnsSuffixOffset, not the one at FirstAnycastOffset.
-	return f(this.ReadIntPtr(DnsSuffixOffset));
+	// This reads the pointer stored at FirstAnycastOffset.
+	return f(this.ReadIntPtr(FirstAnycastOffset));
 }
 [System.Runtime.CompilerServices.SpecialName]
 internal string Description()
