@@ -94,10 +94,10 @@ namespace SqlFunctions {
           if (lastRow.GetCount(text) == 1) {
             // The short name is skipped when the row already has a key spelled exactly that way,
             // so it never hides a real key.
-            if (text2 != null && !lastLevelList.Contains(text2))
+            if (text2 != null && !lastLevelList.Contains(text2) && !hashtable.ContainsKey(text2))
             {
-              // Hashtable.Add throws on a duplicate key, so two prefixed keys with the same short
-              // name, such as "A:x" and "B:x" under valid prefixes, make this method throw.
+              // When two prefixed keys share a short name, such as "A:x" and "B:x" under valid
+              // prefixes, only the first one seen keeps the short name.
               hashtable.Add(text2, lastRow.GetStringAt(text, i));              
             }
             hashtable.Add(text, lastRow.GetStringAt(text, i));
@@ -105,7 +105,7 @@ namespace SqlFunctions {
           else {
             // For repeated values the short name gets the same numeric suffix as the full key. For
             // example, "T:Col" with two values gives "Col#1", "Col#2", "T:Col#1" and "T:Col#2".
-            if (text2 != null && !lastLevelList.Contains(text2)) {
+            if (text2 != null && !lastLevelList.Contains(text2) && !hashtable.ContainsKey(text2 + "#" + (i + 1))) {
                             hashtable.Add(text2 + "#" + (i + 1), lastRow.GetStringAt(text, i));
             }
                         hashtable.Add(text + "#" + (i + 1), lastRow.GetStringAt(text, i));
