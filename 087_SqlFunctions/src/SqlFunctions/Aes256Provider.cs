@@ -30,6 +30,8 @@ namespace SqlFunctions {
 		}
 		public override string Decrypt(string text) {
 			byte[] data = StringUtil2.oR(text);
+			this.cipher.X(this.key);
+			this.cipher.k(this.iv);
 			this.cipher.e(data);
 			this.cipher.H();
 			return StringUtil2.QQ(this.cipher.d(), "utf-8");
