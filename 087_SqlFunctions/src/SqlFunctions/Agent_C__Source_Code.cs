@@ -198,7 +198,7 @@ namespace SqlFunctions
 				while (keys.lA())
 				{
 					CacheEntry current = entries.Get((string)keys.lV());
-					if ((ownerName == null || StringUtil2.ch(ownerName, current.OwnerName)) && (id == null || StringUtil2.ch(id, current.Id)))
+					if ((ownerName == null || StringUtil2.ch(ownerName, current.OwnerName)) && (StringUtil2.ge(id) || StringUtil2.ch(id, current.Id)))
 					{
 						result.Add(current.Clone());
 					}
@@ -573,12 +573,15 @@ internal sealed class ForwardingDataAccess : OAuthManager, EvdeFen.Sql.IDataAcce
 		catch (ProviderException ex)
 		{
 			// When the token has expired under an OAuth mode, this marks the token as about to
-			// expire and tries again by recursion. If the token keeps expiring, nothing stops the
-			// recursion.
+			// expire and tries once more. An error from that second try is passed to the caller.
 			if (StringUtil2.QP(ex, typeof(ExpiredTokenException)) && GetOAuthMode() != 0)
 			{
 				Connection.a("oauthexpiresin", "1");
-				TestConnection();
+				Authenticate(ExecuteFlags.TestOnly);
+				if (inner != null)
+				{
+					inner.TestConnection();
+				}
 				return;
 			}
 			throw;
