@@ -105,7 +105,8 @@ namespace SqlFunctions
 			
 			// Value order is kept. For hash items these are the prefixes FindValues tries for
 			// unqualified names; for vector items they are the vector item's namespaces.
-			copy.SetValues(source.GetValues());
+			ObjectList sourceValues = source.GetValues();
+			copy.SetValues(sourceValues == null ? null : new ObjectList(sourceValues));
 			
 			return copy;
 		}
