@@ -68,6 +68,11 @@ namespace SqlFunctions {
 				// bytes throws. A shorter one leaves the rest zero.
 				ArrayUtility.Copy(initVector, 0, iv, 0, initVector.Length);
 			}
+			ReleaseKeys();
+			if (algorithmHandle != IntPtr.Zero) {
+				BCryptNative.CloseAlgorithmProvider(algorithmHandle, 0);
+				algorithmHandle = IntPtr.Zero;
+			}
 			status = BCryptNative.OpenAlgorithmProvider(out algorithmHandle, "AES", null, 0);
 			if (status != 0) {
 				throw new CngException(1003, "Cannot open AES algorithm provider.");
@@ -130,6 +135,10 @@ namespace SqlFunctions {
 		/// </summary>
 		public void SetKeyMaterial(byte[] key, int blockLength) {
 			ReleaseKeys();
+			if (algorithmHandle != IntPtr.Zero) {
+				BCryptNative.CloseAlgorithmProvider(algorithmHandle, 0);
+				algorithmHandle = IntPtr.Zero;
+			}
 			cipherMode = XtsMode;
 			messageBlockLength = blockLength;
 			if (xtsSupported) {
