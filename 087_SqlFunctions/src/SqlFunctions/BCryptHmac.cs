@@ -17,6 +17,13 @@ namespace SqlFunctions {
 				hashHandle = IntPtr.Zero;
 			}
 		}
+		protected override void Dispose(bool disposing) {
+			if (hashHandle != IntPtr.Zero) {
+				BCryptNative.DestroyHash(hashHandle);
+				hashHandle = IntPtr.Zero;
+			}
+			base.Dispose(disposing);
+		}
 		protected BCryptHmac(string algorithm, byte[] key) {
 			algorithmName = algorithm;
 			if (key == null) {
