@@ -155,8 +155,8 @@ namespace SqlFunctions
             {
                 SqlCollection<SqlTable> tableList = ((SqlSelectStatement)select).GetTables();
                 // More than one table in the FROM list is marked Partial only when comma joins are
-                // allowed, which is the opposite of the test in IsJoinSupported.
-                if (tableList != null && tableList.Size() > 1 && this.AllowCommaJoins)
+                // not allowed, matching the test in IsJoinSupported.
+                if (tableList != null && tableList.Size() > 1 && !this.AllowCommaJoins)
                 {
                     // Comma (cross) join
                     result.MergeResultInfo(ResultInfo.Partial);
@@ -378,7 +378,7 @@ namespace SqlFunctions
             if (column is SqlConstantColumn)
             {
                 // Constant columns must be supported to handle added columns in an outer query
-                return ((ProviderConnection2)Connection).GetBoolOptionFor(DbOptions.SourceResolvesConstantColumns, false);
+                return (Connection is ProviderConnection2) && ((ProviderConnection2)Connection).GetBoolOptionFor(DbOptions.SourceResolvesConstantColumns, false);
             }
             return false;
         }
@@ -515,8 +515,8 @@ namespace SqlFunctions
                 foreach (SqlExpression param in formExpr.GetParameters())
                 {
                     // The type test on expr is always true inside this branch, so every parameter
-                    // is checked as criteria.
-                    if (expr is SqlFormulaColumn && !IsCriteriaSupported(param))
+                    // is checked as a sub-expression.
+                    if (expr is SqlFormulaColumn && !IsSubExpressionSupported(param))
                     {
                         return false;
                     }
