@@ -302,9 +302,9 @@ namespace SqlFunctions
             }
             if (integerPart)
             {
-                // Once the builder holds any text, including a leading minus sign, later integer
-                // groups are zero-padded to 9 digits. This keeps inner zeros such as 1000000000.
-                bool started = builder.P() > 0;
+                // Once this part has appended any digits, later integer groups are zero-padded to
+                // 9 digits. This keeps inner zeros such as 1000000000.
+                bool started = builder.P() > startLength;
                 for (int k = 0; k < groups; k++)
                 {
                     int group = LittleEndianReader.C(data, leftoverBytes + k * 4);
