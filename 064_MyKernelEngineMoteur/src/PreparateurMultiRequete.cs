@@ -273,8 +273,9 @@ namespace MyKernel.Engine.Moteur
                 filtre.Champ.RemplirChampSourceUtilise(result, false);
                 foreach (var champ in result)
                 {
-                    Table tableChamp = (Table)champ.Owner;
-                    if (requete.ContainsTable(tableChamp)) continue;
+                    // A source owned by a computed field rather than a table needs no chaining.
+                    Table tableChamp = champ.Owner as Table;
+                    if (tableChamp == null || requete.ContainsTable(tableChamp)) continue;
                     Chainage chainage = chainages.FirstOrDefault(x => x.Chainons.Any(y => y.Champ.Owner == champ.Owner));
 
                     if (chainage == null) return false;
