@@ -105,4 +105,27 @@ public class ExpediteurEmailInformationTests
         Assert.Contains("RCPT TO:<support@exemple.fr>", message);
         Assert.DoesNotContain("jdupont@exemple.fr", message);
     }
+
+    [Fact]
+    public async Task LaCopieDemandeeVaALExpediteur()
+    {
+        var email = new EmailInformation { Destinataire = "support@exemple.fr", Objet = "Rapport du jour", Corps = "Bonjour" };
+        var projet = new Projet(EnumProduit.Data);
+        var expediteur = new Utilisateur(projet, projet.GestionUtilisateurs, "mdurand") { Email = "mdurand@exemple.fr" };
+        var ecoute = new TcpListener(IPAddress.Loopback, 0);
+        ecoute.Start();
+        try
+        {
+            // The copy is sent first, then the message itself.
+            var reception = Task.Run(async () => { string copie = await RecevoirUnMessage(ecoute); await RecevoirUnMessage(ecoute); return copie; });
+            ExpediteurEmailInformation.ExpeditionEmailInformation(email, Serveur(((IPEndPoint)ecoute.LocalEndpoint).Port), expediteur, Destinataire(), "Ventes", string.Empty, false,
+                                                                  string.Empty, "ventes.xlsx", string.Empty, string.Empty, true);
+
+            Assert.Contains("RCPT TO:<mdurand@exemple.fr>", await reception.WaitAsync(TimeSpan.FromSeconds(10)));
+        }
+        finally
+        {
+            ecoute.Stop();
+        }
+    }
 }

@@ -45,5 +45,22 @@ namespace MyKernel.Engine.Tests
 
             Assert.Equal(-1, comparaison);
         }
+
+        [Fact]
+        public void ChampsPartagesDansUnAutreOrdreSontComparesChampAChamp()
+        {
+            // Le client puis la ville à gauche, la ville puis le client à droite.
+            var gauche = new RequeteFusion(2, 2);
+            gauche.AddTag(new TagChamp(7, EnumChamp.Texte, 0, null));
+            gauche.AddTag(new TagChamp(8, EnumChamp.Texte, 1, null));
+            var droite = new RequeteFusion(2, 2);
+            droite.AddTag(new TagChamp(8, EnumChamp.Texte, 0, null));
+            droite.AddTag(new TagChamp(7, EnumChamp.Texte, 1, null));
+            var fusionneur = new FusionneurEnregistrementGenerique(new List<RequeteFusion> { gauche, droite }, false);
+
+            int comparaison = fusionneur.Compare(new Enregistrement(new object[] { "Dupont", "Paris" }), new Enregistrement(new object[] { "Paris", "Dupont" }), 0, EnumFusionZalralin.GaucheEtDroite);
+
+            Assert.Equal(0, comparaison);
+        }
     }
 }

@@ -49,5 +49,19 @@ namespace MyKernel.Engine.Tests
             var attribut = Assert.IsType<FormuleAttribut>(((FormuleTest)champ.FormuleTelbeZa).Parametre2);
             Assert.Empty(attribut.Valeurs.Single().Valeurs);
         }
+
+        [Fact]
+        public void UnAttributCompleteSurLaCopieNeChangePasLOriginal()
+        {
+            var original = new RecuperateurValeurs();
+            original.AjouterAttribut("region", [new AttributExecution([new ValeurAttribut("Nord")], false, string.Empty)]);
+            var copie = new RecuperateurValeurs();
+            copie.Copy(original, MyKernel.BI.BI.Interface.CopyArgs.Defaut);
+
+            copie.AjouterAttribut("region", [new AttributExecution([new ValeurAttribut("Sud")], false, string.Empty)]);
+
+            Assert.Single(original.GetAttribut("region"));
+            Assert.Equal(2, copie.GetAttribut("region").Count);
+        }
     }
 }
