@@ -1,5 +1,6 @@
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Securite.Enum;
@@ -68,6 +69,29 @@ namespace MyKernel.BI.Tests
 
             utilisateur.Autorisations.Add(new Autorisation<Modele>(modele, EnumAutorisation.Interdit));
             Assert.Equal(EnumAutorisation.Interdit, gestion.CanUtilisateurUtiliserModele(modele, utilisateur));
+        }
+
+        [Fact]
+        public void UnUtilisateurCloneSaitSIlEstAdmin()
+        {
+            var (_, _, utilisateur) = CreerProjetAvecUtilisateur("jdupont");
+
+            Assert.False(utilisateur.Cloner().IsUtilisateurAdmin);
+        }
+
+        [Fact]
+        public void LesAttributsDUnUtilisateurCloneSontLesSiens()
+        {
+            var (_, _, utilisateur) = CreerProjetAvecUtilisateur("jdupont");
+            var region = new MyKernel.BI.BI.Classe.Attribut("Region");
+            utilisateur.Attributs[region] = [new ValeurAttribut("Nord")];
+
+            var copie = utilisateur.Cloner();
+            copie.Attributs[region].Add(new ValeurAttribut("Sud"));
+            copie.Attributs[new MyKernel.BI.BI.Classe.Attribut("Pays")] = [new ValeurAttribut("France")];
+
+            Assert.Single(utilisateur.Attributs);
+            Assert.Single(utilisateur.Attributs[region]);
         }
     }
 }

@@ -42,5 +42,14 @@ namespace MyKernel.BI.Tests
             Assert.True(retour.IsOperationReussie, retour.MessageErreur);
             Assert.Equal("Ventes", relu.Nom);
         }
+
+        [Fact]
+        public void UneLectureInvalideeSeLibereSansErreur()
+        {
+            var lecture = PersistanceMySystemClientLecture.InstancierLecture(null, Configuration(), new Jeton("Ventes", "admin", EnumProduit.MyRecord), true);
+            lecture.Invalidate();
+
+            lecture.Dispose();
+        }
     }
 }

@@ -68,5 +68,31 @@ namespace MyKernel.BI.Tests
             Assert.False(retour.IsOperationReussie);
             Assert.Null(retour.Retour);
         }
+
+        [Fact]
+        public void LeJetonOAuthDuDossierNEstPasChargeCommeProjet()
+        {
+            var persistance = new PersistanceConfigurationFichier(EnumProduit.MyRecord);
+            Assert.True(persistance.EnregistrerTokenOAuth(new GroupePersistantDico("Tokens"), "ProjetVentes").IsOperationReussie);
+
+            Assert.False(persistance.ChargerProvider("ProjetVentes").IsOperationReussie);
+        }
+
+        [Fact]
+        public void LaMigrationLocaleLitLeComplementDuDossierDuProjet()
+        {
+            var persistance = new PersistanceConfigurationFichier(EnumProduit.MyRecord);
+            var complement = new GroupePersistantDico("Complement");
+            complement.AjouterValeur("Ventes 2024", "Titre");
+            persistance.EnregistrerComplementModele(complement, "ProjetVentes", "ProjetLocal");
+            // Le fichier projet porte un autre nom que son dossier.
+            persistance.EnregistrerTokenOAuth(new GroupePersistantDico("Projet"), "ProjetVentes");
+            string dossierProjet = Directory.GetDirectories(_dossier, "ProjetVentes", SearchOption.AllDirectories)[0];
+            File.Move(Path.Combine(dossierProjet, "Token.mkd"), Path.Combine(dossierProjet, "Ventes.mkd"));
+
+            var groupe = Assert.Single(persistance.ChargerSourceV2LocalClient().Retour);
+
+            Assert.Equal("Ventes 2024", ((GroupePersistantDico)groupe["Complement"]).GetPropriete("Titre"));
+        }
     }
 }

@@ -144,6 +144,17 @@ namespace MyKernel.BI.Tests
         }
 
         [Fact]
+        public void UtilisateursEnregistresDeuxFoisDansLArchive()
+        {
+            var gestion = new Projet(EnumProduit.MyRecord).GestionUtilisateurs;
+            var zip = Ouvrir(_archive, false);
+
+            Assert.True(zip.EnregistrerUtilisateurs(gestion, _jeton, false, false).IsOperationReussie);
+            Assert.True(zip.EnregistrerUtilisateurs(gestion, _jeton, false, false).IsOperationReussie);
+            Assert.True(zip.FinaliserFichier().IsOperationReussie);
+        }
+
+        [Fact]
         public void ArchiveSansProjetNiPublicationRendUneErreur()
         {
             var zip = Ouvrir(_archive, false);
