@@ -34,20 +34,20 @@ namespace MyKernel.RUI.VueModele.Regle
             {
                 if (_FiltreAttributVM.CboItems1.SelectedItem == null)
                 {
-                    Description += GenererErreur(string.Format(Traduction.rs_PasDeValeurAttributSelectionnee, 1), Description);
+                    Description = GenererErreur(string.Format(Traduction.rs_PasDeValeurAttributSelectionnee, 1), Description);
                 }
 
                 if (_Parent.IsOperateur2Operandes)
                 {
                     if (_FiltreAttributVM.CboItems2.SelectedItem == null)
                     {
-                        Description += GenererErreur(string.Format(Traduction.rs_ChoisirValeurPourFiltreAttribut, 2), Description);
+                        Description = GenererErreur(string.Format(Traduction.rs_ChoisirValeurPourFiltreAttribut, 2), Description);
                     }
                 }
                 else if (_FiltreAttributVM.CboItems2.SelectedItem != null &&
                          !string.IsNullOrEmpty(_FiltreAttributVM.CboItems2.SelectedItem.Nom))
                 {
-                    Description += GenererErreur(Traduction.rs_FiltreAttribut2NeDoitPasEtreRenseigne, Description);
+                    Description = GenererErreur(Traduction.rs_FiltreAttribut2NeDoitPasEtreRenseigne, Description);
                 }
             }
         }
