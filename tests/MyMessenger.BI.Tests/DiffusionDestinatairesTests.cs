@@ -1,6 +1,7 @@
 using System.Linq;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
+using MyKernel.BI.BI.Helper;
 using MyKernel.BI.Securite.Classe;
 using MyMessenger.BI.BI.Classe;
 using MyPersistance.FW.Persistance.Classe;
@@ -88,6 +89,30 @@ namespace MyMessenger.BI.Tests
             Assert.Equal(12, Assert.IsType<IdDestinataireLicence>(rechargee.IdDestinatairesUtilisateurs[0]).IdUserLicence);
             Assert.IsType<IdDestinataireProjet>(rechargee.IdDestinatairesUtilisateurs[1]);
             Assert.Equal(groupe.Identifiant, Assert.Single(rechargee.IdDestinatairesGroupes).IdGroupe);
+        }
+
+        [Fact]
+        public void LaCopieGardeLIdentifiantDeLExpediteurNonResolu()
+        {
+            // Un expéditeur connu par son seul identifiant (l'utilisateur n'est pas résolu).
+            var diffusion = new DiffusionLocal("Ventes du mois", null) { IdExpediteur = new IdDestinataireProjet { Id = "u-12" } };
+
+            var copie = diffusion.Cloner();
+
+            Assert.Equal("u-12", Assert.IsType<IdDestinataireProjet>(copie.IdExpediteur).Id);
+            Assert.Null(copie.IdCreateur);
+        }
+
+        [Fact]
+        public void LeLienDriveEntreDoublesAccoladesEstRamenéAuLienSimple()
+        {
+            var diffusion = (DiffusionDrive)FabriqueDiffusion.Creer(MyKernel.BI.BI.MyEnum.EnumTypeDiffusion.Cloud, "Ventes du mois", null);
+            diffusion.ListeFichierDiffused.Add(new FichierDiffused());
+            diffusion.IdentifiantDrive = "drive-1";
+            diffusion.Corps = "Voir {{VAR_DRIVE_LINK}}";
+
+            Assert.True(diffusion.IsValide().IsOperationReussie);
+            Assert.Equal("Voir {VAR_DRIVE_LINK}", diffusion.Corps);
         }
 
         [Fact]

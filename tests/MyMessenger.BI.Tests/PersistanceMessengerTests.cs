@@ -67,6 +67,17 @@ namespace MyMessenger.BI.Tests
         }
 
         [Fact]
+        public void SansDossierProjetLaLectureDesServeursFtpRenvoieLErreur()
+        {
+            var absent = new PersistanceMessenger(FabriquePersistanceMySystem.Fabriquer(
+                new ConfigurationMySystemLocal(Path.Combine(_dossier, "supprimé"), EnumProduit.Data) { StockageMySystem = EnumStockageMySystem.Dossier }));
+            var relus = new List<ServeurFTP>();
+
+            Assert.False(absent.ChargerServeursFTP(relus).IsOperationReussie);
+            Assert.Empty(relus);
+        }
+
+        [Fact]
         public void LeProjetOuvertDansLeMessengerLitSesDiffusionsEtSesServeursFtp()
         {
             var persistance = Persistance();
