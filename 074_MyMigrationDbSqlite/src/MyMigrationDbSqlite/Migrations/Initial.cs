@@ -2430,11 +2430,10 @@ namespace MyMigrationDbSqlite.Migrations
                         .HasMaxLength(30)
                         .HasColumnType("nvarchar(30)");
 
-                    b.Property<DateTime>("OPR_UTILM")
+                    b.Property<string>("OPR_UTILM")
                         .IsRequired()
-                        .ValueGeneratedOnAdd()
-                        .HasColumnType("datetime(7)")
-                        .HasDefaultValue(DateTime.FromFileTime(0L));
+                        .HasMaxLength(30)
+                        .HasColumnType("nvarchar(30)");
 
                     // Single-column key.
                     b.HasKey("OPR_KEY_1");
