@@ -3,6 +3,7 @@ using MyBuilder.BI.BI.MyEnum;
 using MyKernel.RUI.UndoRedo;
 using VelmeRex.BI.Classe;
 using VelmeRex.BI.Classe.Theme;
+using System.Globalization;
 using Xunit;
 
 /// <summary>A map's colour scale, applied to its choropleth field through its undo step (the window's OK adds the same step to the undo list).</summary>
@@ -25,5 +26,25 @@ public class ColorScaleViewModelTests
         UndoRedoManager.UnDo(etape);
         Assert.Equal(new[] { 0.2, 0.4, 0.6, 0.8 }, champ.ProprieteChampCarte.Seuils);
         Assert.Equal(5, champ.ProprieteChampCarte.NombreCouleurs);
+    }
+
+    [Fact]
+    public void A_threshold_typed_with_a_dot_under_a_dot_culture_is_read_as_a_decimal()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        try
+        {
+            ChampReportCenter.InitialiserFabriqueCenter();
+            var champ = FabriqueChampReport.Fabriquer<ChampReportCenter>(EnumCategorieChampReport.ChampReportCenter);
+            var vm = new ColorScaleViewModel(champ, null, new ThemeDashboard(new ThemeProjet(new PalettesManager())), new UndoRedoManager(null));
+
+            vm.SeuilsCouleurs[0].SeuilString = "0.1";
+            Assert.Equal(0.1, vm.SeuilsCouleurs[0].Seuil);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
