@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Runtime.Serialization;
 using MyCore.FW.Classe;
 using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
@@ -35,6 +37,22 @@ namespace MyPersistanceCenter.Interface.Tests
             var diffusion = new DistributionExecutionDTO();
 
             Assert.Throws<InterneException>(() => diffusion.Copy(new DownloadDTO(), default));
+        }
+
+        [Fact]
+        public void Une_diffusion_recue_par_contrat_de_donnees_se_copie_sans_auteurs()
+        {
+            var serialiseur = new DataContractSerializer(typeof(DistributionExecutionDTO));
+            using var flux = new MemoryStream();
+            serialiseur.WriteObject(flux, new DistributionExecutionDTO("D1", "Ventes", "Mensuel", "Center/Ventes", true));
+            flux.Position = 0;
+            var recue = (DistributionExecutionDTO)serialiseur.ReadObject(flux);
+            var copie = new DistributionExecutionDTO();
+
+            copie.Copy(recue, default);
+
+            Assert.Equal(("D1", "Ventes"), (copie.Id, copie.Nom));
+            Assert.Empty(copie.Createurs);
         }
     }
 }
