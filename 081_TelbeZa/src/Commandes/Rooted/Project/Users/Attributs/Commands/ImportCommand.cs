@@ -92,7 +92,7 @@ internal static class ImportCommand
 				return Task.FromResult(500);
 			}
 			var retourImport = import.Importer();
-			if (EnumRetour.Warning == retourImport.Resultat)
+			if (EnumRetour.Warning == retourImport.Resultat || !RetourAvecErreurHelper.ToRetourAvecErreur(retourImport).IsOperationReussie)
 			{
 				Prompt.ShowRetourAvecErreur(RetourAvecErreurHelper.ToRetourAvecErreur(retourImport));
 				return Task.FromResult(500);
