@@ -88,6 +88,12 @@ internal static class ListCommand
             // The match is a case-insensitive substring, so "dev" also finds "DevOps"; one match
             // is required.
             var groupes = persistance.Projet.GestionUtilisateurs.Groupes.Where(u => u.Nom.Contains(search, StringComparison.OrdinalIgnoreCase)).ToList();
+            // A single name equal to the search text is taken even when other names also contain it.
+            var exacts = groupes.Where(u => string.Equals(u.Nom, search, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (exacts.Count == 1)
+            {
+                groupes = exacts;
+            }
 
             // Several matches are refused rather than choosing one, and their names are listed one
             // per line so the search can be narrowed.
