@@ -23,7 +23,7 @@ public sealed class ServiceUtilisateurLicenceGRPC : IUtilisateurLicenceSimple
         _serviceClient = new UtilisateurLicenceService.UtilisateurLicenceServiceClient(channel);
     }
     /// <summary>
-    /// Returns null, not an error result, when the call throws or the reply has no case set.
+    /// Returns an error result when the call throws or the reply has no case set, after logging the exception.
     /// </summary>
     public RetourAvecErreur<UserLicenceDTO?> GetInformationUtilisateurFromLicence(int idUtilisateurLicence)
     {
@@ -34,8 +34,8 @@ public sealed class ServiceUtilisateurLicenceGRPC : IUtilisateurLicenceSimple
             switch (wsUserLicenceDTOProtoReponse.RetourCase)
             {
                 case UserLicenceDTOProtoResponse.RetourOneofCase.None:
-                    // This exception is caught below, so callers see null rather than the
-                    // exception.
+                    // This exception is caught below, so callers see an error result rather than
+                    // the exception.
                     throw new InterneException(Resources.GetRandomId());
                 case UserLicenceDTOProtoResponse.RetourOneofCase.Erreur:
                     return wsUserLicenceDTOProtoReponse.Erreur.ToRetour<UserLicenceDTO?>();
@@ -49,12 +49,12 @@ public sealed class ServiceUtilisateurLicenceGRPC : IUtilisateurLicenceSimple
         catch (Exception ex)
         {
             GalroVik.FW.Helper.Journal.EcrireException(ex);
-            return null;
+            return new RetourAvecErreur<UserLicenceDTO?>(ex, true);
         }
     }
 
     /// <summary>
-    /// A null return means the call failed; an error reply comes back as an error result.
+    /// A failed call and an error reply both come back as an error result.
     /// </summary>
     public RetourAvecErreur<List<UserLicenceDTO>?> GetUsersLicenseByAccount(int idAccount)
     {
@@ -80,7 +80,7 @@ public sealed class ServiceUtilisateurLicenceGRPC : IUtilisateurLicenceSimple
         catch (Exception ex)
         {
             GalroVik.FW.Helper.Journal.EcrireException(ex);
-            return null;
+            return new RetourAvecErreur<List<UserLicenceDTO>?>(ex, true);
         }
     }
 
