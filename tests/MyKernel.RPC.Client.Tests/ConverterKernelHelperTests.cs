@@ -62,4 +62,23 @@ public class ConverterKernelHelperTests
 		Assert.True(retour.IsOperationReussie);
 		Assert.Null(retour.Retour);
 	}
+
+	[Fact]
+	public void UneChaineNulleReussieTraverseLeFilEtRevientNulleEtReussie()
+	{
+		var proto = new RetourAvecErreur<string>((string)null!, true).ToProto();
+
+		var retour = RetourStringProto.Parser.ParseFrom(proto.ToByteArray()).ToRetour();
+
+		Assert.True(retour.IsOperationReussie);
+		Assert.Null(retour.Retour);
+	}
+
+	[Fact]
+	public void DesOctetsReviennentEnTableauDOctets()
+	{
+		var retour = new Enregistrement(new object[] { new byte[] { 1, 2, 3 } }).ToProto().ToObjet();
+
+		Assert.Equal(new byte[] { 1, 2, 3 }, Assert.IsType<byte[]>(retour[0]));
+	}
 }
