@@ -78,4 +78,11 @@ public sealed class ServiceConsoleGRPCTests : IAsyncLifetime
 		Assert.False(retour.IsOperationReussie);
 		Assert.Contains(InterneException.EXCEPTIONINTERNE, retour.MessageErreur);
 	}
+
+	[Fact]
+	public void UnAppelEchoueDeLaListeDesLogsEstUneErreur()
+	{
+		// The test service doesn't implement the call, so it fails.
+		Assert.False(_client.GetListeDeLogActivable().IsOperationReussie);
+	}
 }
