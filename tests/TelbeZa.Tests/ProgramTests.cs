@@ -107,4 +107,13 @@ public class ProgramTests : IDisposable
 
         Assert.Equal(500, code);
     }
+
+    [Fact]
+    public async Task Un_drapeau_seul_suffit_a_server_conf_set()
+    {
+        Assert.Equal(0, (await Lancer("logout")).code);
+
+        // Past the parser's "at least one parameter" check, the command stops at the missing login.
+        Assert.Equal(301, (await Lancer("server", "conf", "set", "--activity-log")).code);
+    }
 }

@@ -1,6 +1,8 @@
 using MyIdentity.BI.MyEnum;
 using MyIdentity.Server.EntityFramework;
 using MyIdentity.Server.ServicePersistanceLicence;
+using MyKernel.BI.PersistanceConfiguration.Fabrique;
+using MyPersistance.FW.Persistance.Interface;
 using Xunit;
 
 namespace TelbeZa.Tests;
@@ -65,6 +67,26 @@ public partial class ServeurTests
             contexte.Users.RemoveRange(contexte.Users.Where(u => u.Login == "lbernard" || u.Login == "cpetit"));
             contexte.Comptes.Remove(autre);
             contexte.SaveChanges();
+        }
+    }
+
+    [Fact]
+    public async Task Retirer_un_autre_projet_garde_celui_du_login()
+    {
+        try
+        {
+            await CreerProjet("Retire");
+            var auth = Helpers.Helper.RecupererAuthentification().Retour;
+            auth.Projet = "Ventes";
+            Assert.True(FabriquePersistanceConfigurationProjet.Fabriquer().EnregistrerAuthentificationPourCli(auth.Enregistrer().ToGroupePersistantDico()).IsOperationReussie);
+
+            Assert.Equal(0, (await ProgramTests.Lancer("server", "projects", "remove", "--name", "Retire")).code);
+
+            Assert.Equal("Ventes", Helpers.Helper.RecupererAuthentification().Retour.Projet);
+        }
+        finally
+        {
+            await Retirer("Retire");
         }
     }
 }
