@@ -330,6 +330,7 @@ namespace MyServer.RPC
                 ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerDossier(request.Identifiant, request.IdParent, request.NomDossierParent, request.NomDossier, jeton);
+                if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
 
                 SessionRegistry3.SupprimerAssociation(EnumItemProjetType.Dossier, request.Identifiant, request.IdParent, jeton);
 
@@ -350,6 +351,7 @@ namespace MyServer.RPC
                 ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerConnexion(request.Identifiant, request.IdParent, request.NomDossierParent, request.NomConnexion, jeton);
+                if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
 
                 SessionRegistry3.SupprimerAssociation(EnumItemProjetType.Connexion, request.Identifiant, request.IdParent, jeton);
 
