@@ -25,4 +25,23 @@ public class ManagerLangueTests
             Directory.Delete(dossier, true);
         }
     }
+
+    [Fact]
+    public void SansFichier_UnPosteFrancais_DemarreEnFrancais_EtLAnglaisResteEn()
+    {
+        string dossier = Directory.CreateTempSubdirectory().FullName;
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        try
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+
+            Assert.Equal(EnumLangue.Francais, new ManagerLangue(dossier, true).LangueEnCours);
+            Assert.Equal("en", EnumLangue.Anglais.GetCultureInfo().TwoLetterISOLanguageName);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            Directory.Delete(dossier, true);
+        }
+    }
 }
