@@ -60,4 +60,16 @@ public class LogStoreTests : IDisposable
         Assert.False(retour.IsOperationReussie);
         Assert.False(File.Exists(LogDbContext.GetPath(Path.Combine(_dossier, "absent"))));
     }
+
+    [Fact]
+    public void LeDrapeauDAuditEstLuPourChaqueBase()
+    {
+        var autre = Directory.CreateDirectory(Path.Combine(_dossier, "autre")).FullName;
+        new PersistanceLog().VerifierEtatBase(_dossier);
+        new PersistanceLog().VerifierEtatBase(autre);
+        LogHelper.SetBoolParameter(autre, false);
+
+        Assert.True(new PersistanceLog().GetIsAuditActived(_dossier).Retour);
+        Assert.False(new PersistanceLog().GetIsAuditActived(autre).Retour);
+    }
 }
