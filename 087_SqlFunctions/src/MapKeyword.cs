@@ -198,8 +198,8 @@ if(keyword.mapString==null||keyword.mapTemplate.HasFormatters()){
 #line 199 "MIRORELMapKeyWord.jul"
 }
 #line 205 "MIRORELMapKeyWord.jul"
-// A source with "*" is an aggregate map and must be the only mapping. Each matching source
-// attribute keeps its text after the star: with "in:* -> out:*", "in:x" maps to "out:x".
+// The left name of a pair is the destination and the right one the source. A source with "*" is
+// an aggregate map and must be the only mapping: with "out:* -> in:*", "in:x" maps to "out:x".
 bool aggregate=false;
 #line 207 "MIRORELMapKeyWord.jul"
 ItemEnumerator keys=keyword.mappings.GetKeyReader();
