@@ -119,11 +119,14 @@ namespace SqlFunctions
 						sqlTokenizer.EnsureNextToken("TYPE");
 						DataTypeDefinition dataTypeDefinition = DialectUtilities.ParseDataType(sqlTokenizer, dataTypes);
 						sqlColumnDefinition.DataType = dataTypeDefinition.GetDataType();
-						// Only the first factor is kept as the size, and a scale given here is
-						// dropped.
+						// The first factor is kept as the size and the second as the scale.
 						if (dataTypeDefinition.GetFactors().Length >= 1)
 						{
 							sqlColumnDefinition.ColumnSize = dataTypeDefinition.GetFactors()[0];
+						}
+						if (dataTypeDefinition.GetFactors().Length >= 2)
+						{
+							sqlColumnDefinition.Scale = dataTypeDefinition.GetFactors()[1];
 						}
 						sqlCollection2.Add(sqlColumnDefinition);
 						return new AlterColumnAction(sqlCollection2);
