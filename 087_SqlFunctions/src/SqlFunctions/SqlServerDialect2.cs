@@ -112,10 +112,14 @@ namespace SqlFunctions
 				sqlColumnDefinition.ColumnName = DialectUtilities.ParseIdentifierName(sqlToken, this);
 				DataTypeDefinition dataTypeDefinition = DialectUtilities.ParseDataType(tokenizer, null);
 				sqlColumnDefinition.DataType = dataTypeDefinition.GetDataType();
-				// Only the first size factor is kept; a scale in the parsed type is dropped.
+				// The first factor is kept as the size and the second as the scale.
 				if (dataTypeDefinition.GetFactors().Length >= 1)
 				{
 					sqlColumnDefinition.ColumnSize = dataTypeDefinition.GetFactors()[0];
+				}
+				if (dataTypeDefinition.GetFactors().Length >= 2)
+				{
+					sqlColumnDefinition.Scale = dataTypeDefinition.GetFactors()[1];
 				}
 				sqlCollection.Add(sqlColumnDefinition);
 				return new AlterColumnAction(sqlCollection);
