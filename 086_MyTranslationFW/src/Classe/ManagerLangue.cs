@@ -77,7 +77,7 @@ public sealed class ManagerLangue {
                 // as a member name.
                 if (!string.IsNullOrEmpty(xmlEtat) && Enum.TryParse(xmlEtat, out EnumLangue langue)) {
                     etat = langue;
-                }else if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, "fr", StringComparison.OrdinalIgnoreCase)) {
+                }else if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, EnumLangueHelper.GetIsoCulture(EnumLangue.Francais), StringComparison.OrdinalIgnoreCase)) {
                     etat = EnumLangue.Francais; 
                 }
                 else {
@@ -85,7 +85,7 @@ public sealed class ManagerLangue {
                 }
             }
             else {
-                if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, "fr", StringComparison.OrdinalIgnoreCase)) {
+                if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, EnumLangueHelper.GetIsoCulture(EnumLangue.Francais), StringComparison.OrdinalIgnoreCase)) {
                     etat = EnumLangue.Francais; 
                 }
                 else {
@@ -95,7 +95,7 @@ public sealed class ManagerLangue {
         }
         catch (Exception) {
             
-            if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, "fr", StringComparison.OrdinalIgnoreCase)) {
+            if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, EnumLangueHelper.GetIsoCulture(EnumLangue.Francais), StringComparison.OrdinalIgnoreCase)) {
                 etat = EnumLangue.Francais; 
             }
             else {

@@ -1005,17 +1005,9 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
 
             string configName = ConfigurationMySystemLocal.GetNomDossierRacine() + extension;
 
-            WriteDelegate write = typeFichier == EnumTypeStockageFichier.Binaire
-                ? dico.EnregistrerFichierBinaire
-                : dico.EnregistrerFichierXML;
-            // An existing entry is replaced with UpdateEntry, so writing the same level twice in
+            // EnregistrerFichier replaces an existing entry, so writing the same level twice in
             // one session keeps a single entry.
-            if (_fichierSource.ContainsEntry(configName))
-                _fichierSource.UpdateEntry(configName, write);
-            else
-                _fichierSource.AddEntry(configName, write);
-
-            return RetourAvecErreur.OperationReussie;
+            return EnregistrerFichier(configName, typeFichier, dico, false);
         }
         catch (Exception ex)
         {

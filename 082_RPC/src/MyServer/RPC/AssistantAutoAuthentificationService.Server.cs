@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Google.Protobuf;
@@ -407,7 +406,7 @@ public sealed class ServiceAuthentificationServeur : AuthentificationService.Aut
                 return Task.FromResult(new RetourAvecErreur(false, Traduction.rs_CheminMySystemsNonConfigured, null).ToProto());
             }
 
-            if (request.Nom.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || request.Nom == "." || request.Nom == "..")
+            if (request.Nom.IndexOfAny(PathHelper.GetInvalidFileNameChars()) >= 0 || request.Nom == "." || request.Nom == "..")
             {
                 throw new ArgumentException(nameof(request.Nom));
             }
