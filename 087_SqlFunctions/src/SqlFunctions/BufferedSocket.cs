@@ -159,7 +159,16 @@ namespace SqlFunctions
 			lock (base.B)
 			{
 				if (size >= receiveBuffer.Length)
-					receiveBuffer = new byte[size + 1];
+				{
+					int held = WrapIndex(writeEnd, -readStart);
+					int cursor = WrapIndex(readCursor, -readStart);
+					byte[] grown = new byte[size + 1];
+					CopyFromBuffer(grown, held);
+					receiveBuffer = grown;
+					readStart = 0;
+					readCursor = cursor;
+					writeEnd = held;
+				}
 
 				readChunkSize = size;
 
@@ -724,8 +733,9 @@ namespace SqlFunctions
 
 				PumpReceive();
 			}
-			catch
+			catch (Exception x)
 			{
+				ReportError(x as CngException ?? new CngException(x));
 			}
 		}
 
