@@ -184,10 +184,9 @@ namespace SqlFunctions
                 ColumnInfo[] columns = d.GetMetadata();
                 if (j.quoted && j.trimValues)
                 {
-                    // The filtered array is one shorter than the metadata, so exactly one column
-                    // name may contain the separator. With none, the last slot stays null. With
-                    // two or more, the writes run past the end of the array.
-                    ColumnInfo[] idminiCols = new ColumnInfo[columns.Length - 1];
+                    // The filtered array starts at the metadata length and is cut down to the
+                    // number of columns kept.
+                    ColumnInfo[] idminiCols = new ColumnInfo[columns.Length];
                     int index = 0;
                     int idminiIndex = 0;
                     while (index < columns.Length)
@@ -200,6 +199,7 @@ namespace SqlFunctions
                         index++;
                     }
 
+                    Array.Resize(ref idminiCols, idminiIndex);
                     columns = idminiCols;
                 }
 
@@ -211,9 +211,23 @@ namespace SqlFunctions
             state.ColumnIndexes = cache.CreateUpdateMapping(d.GetMetadata(), state.Columns, j);
             // Rows are written only when the parse flags are greater than 1. Otherwise the call
             // only prepares the schema.
-            if (j.parseFlags > 1)
+            try
             {
-                s = TransferRows(d, g, j);
+                if (j.parseFlags > 1)
+                {
+                    s = TransferRows(d, g, j);
+                }
+            }
+            catch (Exception)
+            {
+                // A failed call discards the workspace too, unless it still holds a backup that
+                // could not be restored, which the next call can then reach.
+                if (!j.verbose && (state.Backup == null || !state.Backup.HasFlag(BackupStrategy.StateBackedUp)))
+                {
+                    state = null;
+                }
+
+                throw;
             }
 
             // Without the verbose option, the per-table workspace is discarded after each call.
