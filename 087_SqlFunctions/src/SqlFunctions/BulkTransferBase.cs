@@ -109,8 +109,8 @@ namespace SqlFunctions
             int timestampIndex = 0;
             DateValue now = DateValue.Now();
 
-            // These indexes default to 0 and are compared against the mapping position i, not a
-            // source index, so outside debug mode they are never consulted.
+            // These indexes default to 0 and are compared against the source index of each mapped
+            // column, so outside debug mode they are never consulted.
             if (parseOptions.debug)
             {
                 activeIndex = TableOperations.FindColumnIndex(sourceColumns, "_cdatasync_active", parseOptions.isStrict);
@@ -179,7 +179,7 @@ namespace SqlFunctions
                                     // gets the current time or the source timestamp column, and
                                     // end is always null, unless compact and quoted mode keeps the
                                     // source values.
-                                    if (i == activeIndex)
+                                    if (sourceIndexes[mapping[i]] == activeIndex)
                                     {
                                         if (parseOptions.compact && parseOptions.quoted)
                                         {
@@ -190,7 +190,7 @@ namespace SqlFunctions
                                             value = true;
                                         }
                                     }
-                                    else if (i == startIndex)
+                                    else if (sourceIndexes[mapping[i]] == startIndex)
                                     {
                                         if (parseOptions.compact)
                                         {
@@ -208,7 +208,7 @@ namespace SqlFunctions
                                             value = results.GetValue(timestampIndex, column.GetDataType());
                                         }
                                     }
-                                    else if (i == endIndex)
+                                    else if (sourceIndexes[mapping[i]] == endIndex)
                                     {
                                         value = null;
                                     }
@@ -389,6 +389,8 @@ namespace SqlFunctions
 
                     if (parseOptions.enabled && commitInterval > 0 && rowCount % commitInterval == 0)
                     {
+                        if (parseOptions.useCache && table.Rows.Count > 0)
+                            result.MergeFrom(FlushBatch(adapter, transaction, table));
                         CommitTransaction(ref transaction);
                         if (logger != null && logLevel >= RealDbDataAccessBase.DebugLogLevel)
                             logger.Log(RealDbDataAccessBase.DebugLogLevel, "[" + session.Mt() + "|Q-Id]\t[SQL |Bulk  ] ", ProviderMessages.GetMessage("Ended transaction", new object[0]), "SQL ", "Bulk  ");
