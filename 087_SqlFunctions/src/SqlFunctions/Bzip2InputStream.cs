@@ -512,6 +512,9 @@ namespace SqlFunctions {
 						nextCodeLength++;
 						while (bitCount < 1) {
 							int nextByte = baseStream.ReadByte();
+							if (nextByte == -1) {
+								ReportEndOfStream();
+							}
 							bitBuffer = ((bitBuffer << 8) | (nextByte & 255));
 							bitCount += 8;
 						}
