@@ -126,8 +126,8 @@ namespace SqlFunctions
 
 		/// <summary>
 		/// Reads key values (and the timestamp, always the last selected column) into a table keyed
-		/// by the key values joined with no separator. For example keys "1","23" and "12","3" both
-		/// give "123", and the later row replaces the earlier one.
+		/// by the key values, each prefixed with its length and closed with ";", so that distinct
+		/// key value sets such as "1","23" and "12","3" give distinct entries.
 		/// </summary>
 		private TypedHashtable<string, CacheChecker.CachedRow> ReadRows(IDataAccess dataAccess, SqlStatement statement, string timestampColumn, SqlExpression startDate, SqlExpression endDate)
 		{
@@ -207,7 +207,7 @@ namespace SqlFunctions
 						else
 						{
 							row.Values[i] = (string)resultSet.GetValue(i, 16);
-							key += row.Values[i];
+							key += (row.Values[i] == null ? "-" : row.Values[i].Length + ":" + row.Values[i]) + ";";
 						}
 					}
 					// Put overwrites a row with the same composed key, so duplicate keys count
