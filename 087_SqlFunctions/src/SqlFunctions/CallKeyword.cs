@@ -1087,7 +1087,7 @@ namespace SqlFunctions {
 				fS.Write(fS.GetContextVariable()).Write(".Call(\"").Write(OperationExpression.Evaluate(null)).Write(("\", " + sendOutput.ToString()).ToLower()).Write(")").EndStatement();
 			}
 			else {
-				fS.Write(fS.GetContextVariable()).Write(".Call(").Write(fS.GetContextVariable()).Write("Eval(").Write(OperationExpression.ToString()).Write(("), " + sendOutput.ToString()).ToLower()).Write(")").EndStatement();
+				fS.Write(fS.GetContextVariable()).Write(".Call(").Write(fS.GetContextVariable()).Write(".Eval(").Write(OperationExpression.ToString()).Write(("), " + sendOutput.ToString()).ToLower()).Write(")").EndStatement();
 			}
 		}
 		
@@ -1096,7 +1096,7 @@ namespace SqlFunctions {
 				fV.Write(fV.GetContextVariable()).Write(".call(\"").Write(OperationExpression.Evaluate(null)).Write(("\", " + sendOutput.ToString()).ToLower()).Write(")").EndStatement();
 			}
 			else {
-				fV.Write(fV.GetContextVariable()).Write(".call(").Write(fV.GetContextVariable()).Write("eval(").Write(OperationExpression.ToString()).Write(("), " + sendOutput.ToString()).ToLower()).Write(")").EndStatement();
+				fV.Write(fV.GetContextVariable()).Write(".call(").Write(fV.GetContextVariable()).Write(".eval(").Write(OperationExpression.ToString()).Write(("), " + sendOutput.ToString()).ToLower()).Write(")").EndStatement();
 			}
 		}
 	}
