@@ -58,9 +58,12 @@ namespace SqlFunctions
             }
             else if (catalog != null)
             {
-                // Throws when the named catalog is not cached, since FindCatalog returns null.
+                // Nothing to do when the named catalog is not cached, since FindCatalog returns null.
                 CatalogNode catalogNode = this.FindCatalog(catalog);
-                catalogNode.Dispatch(kind, schema, name);
+                if (catalogNode != null)
+                {
+                    catalogNode.Dispatch(kind, schema, name);
+                }
             }
             else
             {
