@@ -59,10 +59,13 @@ namespace SqlFunctions
             }
             else if (schema != null)
             {
-                // This throws if the schema is not cached, because FindSchema returns null for
-                // unknown names.
+                // Nothing is done if the schema is not cached, because FindSchema returns null
+                // for unknown names.
                 SchemaNode schemaNode = this.FindSchema(schema);
-                schemaNode.ApplyToTypes(kind, name);
+                if (schemaNode != null)
+                {
+                    schemaNode.ApplyToTypes(kind, name);
+                }
             }
             else
             {
