@@ -13,9 +13,8 @@ namespace SqlFunctions {
                 string prefix = "table " + QuoteIdentifier(table.GetSchema()) + "." + QuoteIdentifier(table.GetName()) + ": ";
                 if (!StringUtil2.ge(lastLsn)) {
                     // With test_decoding, table rows are picked by the "table schema.name: " text
-                    // prefix. This uses ">=" where every other query uses ">", so rows at lastLsn
-                    // are included again.
-                    return StringUtil2.QG("select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn >= '{1}' and data like '{2}%'", new string[]
+                    // prefix. Rows at lastLsn are skipped.
+                    return StringUtil2.QG("select xid, data from pg_logical_slot_peek_changes('{0}', NULL, NULL) where lsn > '{1}' and data like '{2}%'", new string[]
                     {
                         EscapeLiteral(slot), EscapeLiteral(lastLsn), EscapeLiteral(prefix)
                     });
