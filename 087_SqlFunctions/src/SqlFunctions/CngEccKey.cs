@@ -1027,8 +1027,14 @@ namespace SqlFunctions {
 			if (kdf >= 7 && kdf <= 11) {
 				((System.Security.Cryptography.KeyedHashAlgorithm)hash).Key = hmacKey;
 			}
-			// The digest covers prepend, secret, then append, in that order. Prepend and append
-			// must both be non-null here.
+			// The digest covers prepend, secret, then append, in that order. A null prepend or
+			// append is treated as empty.
+			if (secretPrepend == null) {
+				secretPrepend = CngEccKey.EmptyContext;
+			}
+			if (secretAppend == null) {
+				secretAppend = CngEccKey.EmptyContext;
+			}
 			hash.TransformBlock(secretPrepend, 0, secretPrepend.Length, secretPrepend, 0);
 			hash.TransformBlock(secret, 0, secret.Length, secret, 0);
 			hash.TransformFinalBlock(secretAppend, 0, secretAppend.Length);
@@ -1104,13 +1110,13 @@ namespace SqlFunctions {
 				}
 				PointArithmetic.Y(qx, qy, aNum, bNum, primeNum, scalarNum, fieldParam, ref resultX, ref resultY);
 			}
-			// The x-coordinate is written at full word width (4 bytes per word) and then cut to
-			// the field size by dropping leading bytes. For example, a 521-bit field gives (521 +
-			// 7) >> 3 = 66 bytes.
-			int size = resultX.atu * 4;
-			byte[] secret = PointArithmetic.j(resultX, size);
+			// The x-coordinate is written at full word width (4 bytes per word), but never shorter
+			// than the field size, and then cut to the field size by dropping leading bytes. For
+			// example, a 521-bit field gives (521 + 7) >> 3 = 66 bytes.
 			int fieldBytes = curve.u();
 			fieldBytes = fieldBytes + 7 >> 3;
+			int size = System.Math.Max(resultX.atu * 4, fieldBytes);
+			byte[] secret = PointArithmetic.j(resultX, size);
 			if (secret.Length > fieldBytes) {
 				byte[] trimmed = new byte[fieldBytes];
 				System.Array.Copy(secret, secret.Length - fieldBytes, trimmed, 0, fieldBytes);
