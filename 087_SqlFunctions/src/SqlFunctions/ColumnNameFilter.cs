@@ -149,9 +149,9 @@ namespace SqlFunctions {
         } else if (d != 0) {
           c.oS(d);
         }
-        // With maxLength at -1, the count is always at least -1, so the loop stops after the first
-        // character it sees.
-        if (c.P() >= this.maxLength) {
+        // A maxLength of -1 means no limit, so the loop stops only once a set maximum is
+        // reached.
+        if (this.maxLength >= 0 && c.P() >= this.maxLength) {
           break;
         }
       }
