@@ -114,7 +114,7 @@ namespace SqlFunctions
 						return false;
 					DateValue leftDate = converter.GetValueAsMIRORELDateTime(left, null);
 					DateValue rightDate = converter.GetValueAsMIRORELDateTime(right, null);
-					if (rightDate == null)
+					if (leftDate == null || rightDate == null)
 						return false;
 					long leftTicks = leftDate.GetTicks();
 					long rightTicks = rightDate.GetTicks();
@@ -161,7 +161,7 @@ namespace SqlFunctions
 				// converts to no date gives false.
 				DateValue leftDate = converter.GetValueAsMIRORELDateTime(left, null);
 				DateValue rightDate = converter.GetValueAsMIRORELDateTime(right, null);
-				if (rightDate == null)
+				if (leftDate == null || rightDate == null)
 					return false;
 				long leftTicks = leftDate.GetTicks();
 				long rightTicks = rightDate.GetTicks();
@@ -204,7 +204,7 @@ namespace SqlFunctions
 			case 4: 
 				DateValue leftDate = converter.GetValueAsMIRORELDateTime(left, null);
 				DateValue rightDate = converter.GetValueAsMIRORELDateTime(right, null);
-				if (rightDate == null)
+				if (leftDate == null || rightDate == null)
 					return false;
 				long leftTicks = leftDate.GetTicks();
 				long rightTicks = rightDate.GetTicks();
