@@ -245,8 +245,9 @@ namespace SqlFunctions
 				{
 					return;
 				}
-				// Leaves the query alone when the join conditions already satisfy the analyzer.
-				if (QueryAnalyzer.HasValidJoinConditions(table.GetJoin()))
+				// Leaves the query alone when there is no table or the join conditions already
+				// satisfy the analyzer.
+				if (table == null || QueryAnalyzer.HasValidJoinConditions(table.GetJoin()))
 				{
 					return;
 				}
@@ -313,12 +314,12 @@ namespace SqlFunctions
 			}
 			if (joinedTables.GetCount() > 0)
 			{
-				sqlTable2 = joinedTables.ItemAt(0);
+				sqlTable2 = joinedTables.ItemAt(joinedTables.GetCount() - 1);
 				// Runs from the tail toward the head so each table is rebuilt pointing at its
 				// already rebuilt successor. Example: A-B-C rebuilds B→C first, then A→B.
 				for (int i = joinedTables.GetCount() - 1; i >= 1; i--)
 				{
-					EvdeFen.Sql.SqlTable sqlTable4 = joinedTables.ItemAt(i);
+					EvdeFen.Sql.SqlTable sqlTable4 = sqlTable2;
 					EvdeFen.Sql.SqlTable sqlTable5 = joinedTables.ItemAt(i - 1);
 					EvdeFen.Sql.SqlJoin join2 = sqlTable5.GetJoin();
 					sqlTable5 = new EvdeFen.Sql.SqlTable(sqlTable5.GetCatalog(), sqlTable5.GetSchema(), sqlTable5.GetName(), sqlTable5.GetAlias(), new EvdeFen.Sql.SqlJoin(join2.GetJoinType(), sqlTable4, join2.GetCondition(), join2.IsEach(), join2.HasOuter()), sqlTable5.GetNestedJoin(), sqlTable5.GetQuery(), sqlTable5.GetTableValueFunction(), sqlTable5.GetCrossApply(), sqlTable5.GetPivot());
@@ -542,8 +543,8 @@ namespace SqlFunctions
 					return;
 				}
 				// With aggregates present, the original query becomes a subquery under the old
-				// table alias, and the outer query groups by the inner column aliases; WHERE moves
-				// inside only.
+				// table alias, and the outer query groups by the inner column aliases; WHERE and HAVING
+				// move inside only, while ordering and paging stay on the outer query.
 				if (sqlSelectStatement.IsDistinct() && QueryAnalyzer.ContainsAggregate(sqlSelectStatement.GetColumns()))
 				{
 					EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> sqlCollection = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>();
@@ -560,12 +561,13 @@ namespace SqlFunctions
 					{
 						sqlCollection3.Add(item);
 					}
-					EvdeFen.Sql.SqlTable table = new EvdeFen.Sql.SqlTable(new EvdeFen.Sql.SqlSelectStatement(sqlCollection2, sqlSelectStatement.GetHavingClause(), sqlSelectStatement.GetCriteria(), sqlSelectStatement.GetOrderBy(), sqlSelectStatement.GetGroupBy(), sqlSelectStatement.GetEachGroupBy(), sqlSelectStatement.GetTable(), sqlSelectStatement.GetParameterList(), sqlSelectStatement.GetFromLast(), sqlSelectStatement.GetLimitExpr(), sqlSelectStatement.GetOffsetExpr(), false, sqlSelectStatement.GetDialectProcessor()), sqlSelectStatement.GetTable().GetAlias());
+					EvdeFen.Sql.SqlTable table = new EvdeFen.Sql.SqlTable(new EvdeFen.Sql.SqlSelectStatement(sqlCollection2, sqlSelectStatement.GetHavingClause(), sqlSelectStatement.GetCriteria(), new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec>(), sqlSelectStatement.GetGroupBy(), sqlSelectStatement.GetEachGroupBy(), sqlSelectStatement.GetTable(), sqlSelectStatement.GetParameterList(), sqlSelectStatement.GetFromLast(), null, null, false, sqlSelectStatement.GetDialectProcessor()), sqlSelectStatement.GetTable().GetAlias());
 					sqlSelectStatement.SetColumns(sqlCollection);
 					sqlSelectStatement.SetGroupByClause(sqlCollection3, sqlSelectStatement.GetEachGroupBy());
 					sqlSelectStatement.SetTable(table);
 					sqlSelectStatement.SetDistinct(false);
 					sqlSelectStatement.SetCriteria(null);
+					sqlSelectStatement.SetHavingClause(null);
 					return;
 				}
 				// Without aggregates and without an existing GROUP BY, the select columns become
@@ -812,14 +814,11 @@ namespace SqlFunctions
 				sqlCollection.Add(expression);
 				sqlSelectStatement.SetColumns(sqlCollection);
 				sqlSelectStatement.SetTable(table);
-				// Filters, grouping, ordering and paging now live in each branch, so the outer
-				// query is cleared to avoid applying them twice.
+				// Filters and grouping now live in each branch, so the outer query is cleared of
+				// them to avoid applying them twice; ordering and paging apply to the union result.
 				sqlSelectStatement.SetHavingClause(null);
 				sqlSelectStatement.SetGroupByClause(new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression>(), false);
 				sqlSelectStatement.SetCriteria(null);
-				sqlSelectStatement.SetOrderBy(new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec>());
-				sqlSelectStatement.SetLimitExpr(null);
-				sqlSelectStatement.SetOffsetExpr(null);
 			}
 		}
 		private EvdeFen.Sql.SqlTable BuildJoinChain(EvdeFen.Sql.SqlTable sqlTable, EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlJoin> sqlJoins, EvdeFen.Sql.JoinType joinType)
@@ -839,9 +838,9 @@ namespace SqlFunctions
 			sqlSelectStatement2.SetHavingClause(sqlSelectStatement.GetHavingClause());
 			sqlSelectStatement2.SetGroupByClause(sqlSelectStatement.GetGroupBy(), sqlSelectStatement.GetEachGroupBy());
 			sqlSelectStatement2.SetCriteria(sqlSelectStatement.GetCriteria());
-			sqlSelectStatement2.SetLimitExpr(sqlSelectStatement.GetLimitExpr());
-			sqlSelectStatement2.SetOffsetExpr(sqlSelectStatement.GetOffsetExpr());
-			sqlSelectStatement2.SetOrderBy(sqlSelectStatement.GetOrderBy());
+			sqlSelectStatement2.SetLimitExpr(null);
+			sqlSelectStatement2.SetOffsetExpr(null);
+			sqlSelectStatement2.SetOrderBy(new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec>());
 			return sqlSelectStatement2;
 		}
 	}
