@@ -33,13 +33,13 @@ namespace SqlFunctions
                 while (enumerator.MoveNext ()) {
                     SqlExpression parameter = (SqlExpression)enumerator.Current;
                     SqlExpression visited = Visit(parameter);
-                    // A null result from visiting a parameter is still added to the list, but it
-                    // does not count as a change.
+                    // A null result from visiting a parameter keeps the original parameter in the
+                    // list, and it does not count as a change.
                     if (visited != parameter && visited != null)
                     {
                         changed = true;
                     }
-                    newParameters.Add(visited);
+                    newParameters.Add(visited ?? parameter);
                 }
                 if (changed)
                     return new SqlFormulaColumn(formula.GetColumnName(), formula.GetAlias(), newParameters, formula.HasAlias(), formula.GetOverClause());
@@ -131,12 +131,10 @@ namespace SqlFunctions
                     {
                         SqlExpression simplifiedLeft = Simplify(left);
                         SqlExpression simplifiedRight=Simplify(right);
+                        // A null side was simplified to always true, so the whole OR is always
+                        // true, which is represented by null.
                         if (simplifiedLeft != null && simplifiedRight != null)
                             result = new SqlCondition(simplifiedLeft, EvdeFen.Sql.SqlLogicalOperator.Or, simplifiedRight);
-                        else if (simplifiedLeft != null)
-                            result = simplifiedLeft;
-                        else if (simplifiedRight != null)
-                            result = simplifiedRight;
                         else
                             result = null;
                     }
