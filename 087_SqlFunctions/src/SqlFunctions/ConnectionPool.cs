@@ -97,7 +97,7 @@ namespace SqlFunctions
                         connection = this.WaitForIdle(this.settings.waitTimeout);
                     }
                 }
-                while (connection == null);
+                while (connection == null && !this.disposed);
                 bool disposedMeanwhile = this.disposed;
                 if (disposedMeanwhile)
                 {
@@ -180,7 +180,7 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    connection.Close2();
+                    this.Destroy(connection);
                 }
             }
         }
@@ -196,16 +196,23 @@ namespace SqlFunctions
         }
 
     /// <summary>
-    /// Destroys every queued connection. The semaphore keeps the count from those queued
-    /// connections.
+    /// Destroys every queued connection whose semaphore permit is free, and takes those permits
+    /// so the semaphore count stays matched to the queue.
     /// </summary>
     public void ClearIdle()
     {
       Queue<DefaultConnectionHolder> queue = this.idle;
       lock (queue)
       {
-        foreach (DefaultConnectionHolder connection in this.idle)
+        // Connections whose permit is already taken are left for the waiter that holds it.
+        int cleared = 0;
+        while (cleared < this.idle.Count && this.available.WaitOne(0))
         {
+          cleared++;
+        }
+        for (int i = 0; i < cleared; i++)
+        {
+          DefaultConnectionHolder connection = this.idle.Dequeue();
           try
           {
             this.Destroy(connection);
@@ -214,8 +221,7 @@ namespace SqlFunctions
           {
           }
         }
-        this.idle.Clear();
-        System.Threading.Interlocked.Exchange(ref this.idleCount, 0);
+        System.Threading.Interlocked.Add(ref this.idleCount, -cleared);
       }
     }
 
@@ -259,7 +265,14 @@ namespace SqlFunctions
                                     }
                                     else
                                     {
-                                        this.Release(connection);
+                                        // Re-queued directly so the expiry is left as it was.
+                                        Queue<DefaultConnectionHolder> queue = this.idle;
+                                        lock (queue)
+                                        {
+                                            this.idle.Enqueue(connection);
+                                            System.Threading.Interlocked.Increment(ref this.idleCount);
+                                        }
+                                        this.available.Release();
                                     }
                                 }
                             }
@@ -279,9 +292,8 @@ namespace SqlFunctions
             bool signaled = false;
             DefaultConnectionHolder result = null;
             long deadline = (long)timeout + SystemHelpers.NowUnixMillis();
-            // A timeout of zero or less polls every 20 ms with no deadline and without checking
-            // for shutdown.
-            while (timeout <= 0 || (timeout > 0 && deadline > SystemHelpers.NowUnixMillis() && !this.disposed))
+            // A timeout of zero or less polls every 20 ms with no deadline, until shutdown.
+            while (!this.disposed && (timeout <= 0 || deadline > SystemHelpers.NowUnixMillis()))
             {
                 try
                 {
@@ -422,7 +434,7 @@ namespace SqlFunctions
 
         /// <summary>
         /// Opens the replacement before destroying the old connection. totalCount is decremented
-        /// without a matching increment.
+        /// for the old connection and incremented for the replacement.
         /// </summary>
         private DefaultConnectionHolder Replace(DefaultConnectionHolder connection)
         {
@@ -441,11 +453,20 @@ namespace SqlFunctions
             replacement.SetPool(this);
             replacement.SetDatabaseLocation(this.databaseLocation);
             replacement.SetProperties(this.properties);
-            replacement.Open();
+            try
+            {
+                replacement.Open();
+            }
+            catch (Exception)
+            {
+                this.Destroy(connection);
+                throw;
+            }
             lock (this.connections)
             {
                 this.Destroy(connection);
                 this.connections.Add(replacement);
+                System.Threading.Interlocked.Increment(ref this.totalCount);
             }
             return replacement;
         }
