@@ -1451,7 +1451,7 @@ namespace SqlFunctions {
                         bp = int.Parse(StringHelper.e(s, 0, period));
                         // The seconds fraction is turned into whole milliseconds. Example: "4.25S"
                         // gives 4 seconds and 250 milliseconds.
-                        df = (int)(1000 * double.Parse("0" + StringHelper.e(s, period, s.Length)));
+                        df = (int)(1000 * double.Parse("0" + StringHelper.e(s, period, s.Length), CultureInfo.InvariantCulture));
                     } else {
                         bp = int.Parse(s);
                     }
