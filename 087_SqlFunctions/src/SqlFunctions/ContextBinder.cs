@@ -35,7 +35,7 @@ namespace SqlFunctions
 		/// </summary>
 		protected override IQueryContext ResolveChild(IChainLink<IQuerySettings> link, IQuerySettings settings)
 		{
-			if (link is JoinSource<IDataContext>)
+			if (link is JoinSource<IQuerySettings>)
 			{
 				((JoinSource<IQuerySettings>)link).Prepare(this.GetContext());
 			}
