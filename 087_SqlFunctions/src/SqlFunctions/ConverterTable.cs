@@ -64,8 +64,8 @@ namespace SqlFunctions {
     /// the mapping ordinal
     /// </returns>
     private static int GetSlot(int a) {
-      // Type -99 maps to slot 19, which is past the column's 19 slots (0 to 18), so it lands in
-      // the next column's first slot, or out of range for the last column.
+      // Type -99 maps to slot 1, which no other type uses, so it stays within the column's 19
+      // slots (0 to 18).
       if (a != -99) {
         switch (a) {
         case 1:
@@ -105,7 +105,7 @@ namespace SqlFunctions {
           return 0;
         }
       }
-      return 19;
+      return 1;
     }
   }
 }
