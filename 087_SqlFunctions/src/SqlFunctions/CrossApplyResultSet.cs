@@ -58,11 +58,11 @@ namespace SqlFunctions {
       bool found = Advance();
       // When no combination remains, the source is moved and the cursors restart.
       needsSourceRow = !found;
-      if (needsSourceRow) {
-        found = NextSourceRow();
-        if (found) {
-          Advance();
+      while (!found) {
+        if (!NextSourceRow()) {
+          break;
         }
+        found = Advance();
       }
       if (found) {
         rowIndex++;
@@ -190,7 +190,10 @@ namespace SqlFunctions {
         if (!cursor.IsQuoted()) {
           cursor.SetIndented(false);
           pending.f(cursor);
-          return ResumeActive();
+          if (!ResumeActive()) {
+            return false;
+          }
+          continue;
         }
 
         active.f(cursor);
