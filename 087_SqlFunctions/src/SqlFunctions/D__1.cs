@@ -936,10 +936,13 @@ namespace SqlFunctions
         }
         public override void Step()
         {
-            // Takes a semaphore permit and a slot here; only GetRecords gives them back, in its
-            // finally block. Every Step on this type must therefore be followed by a GetRecords
-            // call, or the permit for this user and query stays held.
+            // Takes a semaphore permit and a slot here; GetRecords gives them back in its finally
+            // block, and Step gives them back itself when it fails after taking them. Every
+            // successful Step on this type must therefore be followed by a GetRecords call, or
+            // the permit for this user and query stays held.
             slotKey = AcquireIterator((IDataConnection)connection, queryId);
+            try
+            {
             SchemaLocation location = null;
             SynchronizedHashtable options = null;
             if (requestKey is string)
@@ -980,6 +983,12 @@ namespace SqlFunctions
                 {
                     iterator.SetStateListener((IPageEventSink)feed);
                 }
+            }
+            }
+            catch (Exception)
+            {
+                ReleaseIterator((IDataConnection)connection, queryId, slotKey);
+                throw;
             }
         }
         public override ItemList<DataRow2> GetRecords()
@@ -1145,7 +1154,7 @@ namespace SqlFunctions
                 while (poolKeys.lA())
                 {
                     string key = (string)poolKeys.lV();
-                    if (key.StartsWith(user + ":"))
+                    if (key == user)
                     {
                         (slotPools.Get(key)).Clear();
                     }
