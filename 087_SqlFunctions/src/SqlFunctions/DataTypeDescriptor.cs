@@ -557,7 +557,7 @@ namespace SqlFunctions
 
                     // Scale is limited by GetMaxPrecision, which for type 7 is MaxPrecision. For
                     // example, scale 30 with maxprecision 28 becomes 28.
-                    if (scale > GetMaxPrecision(type))
+                    if (GetMaxPrecision(type) != -1 && scale > GetMaxPrecision(type))
                     {
                         scale = GetMaxPrecision(type);
                     }
@@ -1194,7 +1194,7 @@ namespace SqlFunctions
                         }
 
                         // Scale is bounded by MaxPrecision, the same as in the strict path.
-                        if (_scale > GetMaxPrecision(type))
+                        if (GetMaxPrecision(type) != -1 && _scale > GetMaxPrecision(type))
                         {
                             _scale = GetMaxPrecision(type);
                         }
@@ -1473,6 +1473,11 @@ namespace SqlFunctions
                     }
                 default:
                     {
+                        if (type == 9 && this.useStringForGuid)
+                        {
+                            return new ResultDataType(16, 32, 0, 0);
+                        }
+
                         if (_columnSize == -1)
                         {
                             _columnSize = GetDefaultColumnSize(type);
