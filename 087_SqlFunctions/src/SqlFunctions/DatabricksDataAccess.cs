@@ -393,9 +393,9 @@ namespace SqlFunctions
                         sql.Append(", ");
                     }
                 }
-                // Only source rows whose active flag equals 1 are copied. The qualifier is the
+                // Only source rows whose active flag is true are copied. The qualifier is the
                 // full source name, not an alias.
-                sql.Append(" FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier("_cdatasync_active") + " = 1;");
+                sql.Append(" FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier("_cdatasync_active") + " = true;");
                 return sql.ToString();
             }
 
