@@ -314,8 +314,8 @@ namespace SqlFunctions
             olsonToWindows.Put("Asia/Dushanbe", "West Asia Standard Time");
             olsonToWindows.Put("Asia/Gaza", "West Bank Standard Time");
             olsonToWindows.Put("Asia/Harbin", "China Standard Time");
-            olsonToWindows.Put("Asia/Hebron", "SE Asia Standard Time");
-            olsonToWindows.Put("Asia/Ho_Chi_Minh", "West Bank Standard Time");
+            olsonToWindows.Put("Asia/Hebron", "West Bank Standard Time");
+            olsonToWindows.Put("Asia/Ho_Chi_Minh", "SE Asia Standard Time");
             olsonToWindows.Put("Asia/Hong_Kong", "China Standard Time");
             olsonToWindows.Put("Asia/Hovd", "W. Mongolia Standard Time");
             olsonToWindows.Put("Asia/Irkutsk", "North Asia East Standard Time");
@@ -1926,7 +1926,7 @@ namespace SqlFunctions
                 TimeSpan origTs = TimeZoneInfo.Local.GetUtcOffset(newDto);
 
                 // For a UTC value, the source offset is zero, not the machine's local offset.
-                if (newDto.DateTime.Kind == System.DateTimeKind.Utc)
+                if (newDto.Offset == TimeSpan.Zero)
                 {
                     origTs = TimeZoneInfo.Utc.GetUtcOffset(newDto);
                 }
