@@ -586,14 +586,14 @@ namespace SqlFunctions
 
     /// <summary>
     /// DateValue is checked first, so a date is never stringified even when type is 9. A null value
-    /// with type 9 throws on ToString.
+    /// with type 9 is returned as null.
     /// </summary>
     protected internal override object ConvertValue(object value, int type, int maxlength)
     {
       if (value is DateValue)
         return ReadTimeValue((DateValue)value, StoreGmtDateTime);
       if (type == 9)
-        return value.ToString();
+        return value == null ? null : value.ToString();
 
       return base.ConvertValue(value, type, maxlength);
     }
