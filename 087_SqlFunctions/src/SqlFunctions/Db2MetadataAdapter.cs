@@ -315,7 +315,9 @@ namespace SqlFunctions {
                 }
             }
             else if (ab == 9) {
-                return aa.ToString();
+                if (aa != null) {
+                    return aa.ToString();
+                }
             }
             else if (aa == null) {
                 // Null values for code 1, the BLOB code in CreateTypeMappings, are sent as the
