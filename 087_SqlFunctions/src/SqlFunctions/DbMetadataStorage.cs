@@ -347,6 +347,9 @@ namespace SqlFunctions {
           string tableType = tableTypes[i];
           string status = QueryTableStatus(realDb, catalog, schema, null, "SCHEMA", tableType);
           jkStus = UpdateStatusCache(jkStus, status);
+          if (status == null) {
+            break;
+          }
         }
         // No combined status means a full listing was never stored for every type. A lookup by
         // exact name still reads rows directly, because rows added for one table, as AcceptTable
@@ -1207,17 +1210,17 @@ namespace SqlFunctions {
 
           // Only an empty list writes a status, "E". A non-empty list relies on its rows being
           // found.
-          if (infos.Length == 0) {
+          if (infos != null && infos.Length == 0) {
             if (useRoot) {
               is009 = statusTable.BuildStatusInsert(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
             } else {
               is009 = statusTable.BuildStatusInsert(parent, currentCatalog, procedureName, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
             }
-          }
-          try {
-            is009.Execute(realDb);
-          } finally {
-            is009.Close();
+            try {
+              is009.Execute(realDb);
+            } finally {
+              is009.Close();
+            }
           }
 
           try {
@@ -1591,7 +1594,7 @@ namespace SqlFunctions {
       }
       string parent = ProcCat(catalog);
       string currentCatalog = ProcSchema(schema);
-      QueryCommand is013 = statusTable.BuildStatusDelete(parent, currentCatalog, tableName, "TABLE", new string[]{"INDEX"});
+      QueryCommand is013 = statusTable.BuildStatusDelete(parent, currentCatalog, tableName, "TABLE", new string[]{"INDEXES"});
 
       try {
         is013.Execute(realDb);
@@ -1601,7 +1604,7 @@ namespace SqlFunctions {
 
       // Only a known-empty index list writes a status row.
       if (indexInfos != null && indexInfos.Length == 0) {
-        is013 = statusTable.BuildStatusInsert(parent, currentCatalog, tableName, "TABLE", "INDEX", "E");
+        is013 = statusTable.BuildStatusInsert(parent, currentCatalog, tableName, "TABLE", "INDEXES", "E");
         try {
           is013.Execute(realDb);
         } finally {
@@ -1722,6 +1725,8 @@ namespace SqlFunctions {
         is015 = statusTable.BuildStatusSelect(null, null, null, "SCHEMA", "PROCEDURE");
       } else if (cacheType1.Equals("SPParameters")) {
         is015 = statusTable.BuildStatusSelect(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
+      } else if (cacheType1.Equals("Indexes")) {
+        is015 = statusTable.BuildStatusSelect(null, null, null, "TABLE", "INDEXES");
       } else {
         throw new Exception("Unsupported.");
       }
