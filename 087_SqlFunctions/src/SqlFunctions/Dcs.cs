@@ -90,7 +90,7 @@ namespace SqlFunctions {
 						}
 					}
 				} else {
-					string cn = column.GetAlias();
+					string cn = column.GetName();
 					string alias = column.GetAlias();
 					bool found = false;
 					// Named columns take their ordinal from the parameter's position in the full
