@@ -111,9 +111,9 @@ namespace SqlFunctions
 		}
 		private void CloseStreams()
 		{
-			// The output stream is closed only when this writer owns it; the references are
-			// dropped either way.
-			if (this.ownsStream && this.outputStream != null)
+			// The output stream is closed only when this writer owns it and CloseStream is set; the
+			// references are dropped either way.
+			if (this.ownsStream && this.closeStream && this.outputStream != null)
 			{
 				try
 				{
