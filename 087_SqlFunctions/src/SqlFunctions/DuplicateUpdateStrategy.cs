@@ -64,7 +64,10 @@ namespace SqlFunctions
 
                 for (int num1 = 0; num1 < indexes.Length; num1++)
                 {
-                    array3[num1] = TableOperations.FindColumnIndex(iResultSet.GetMetadata(), columns[num1].GetColumnName(), transferContext.isStrict);
+                    if (indexes[num1] != -1)
+                    {
+                        array3[indexes[num1]] = TableOperations.FindColumnIndex(iResultSet.GetMetadata(), columns[indexes[num1]].GetColumnName(), transferContext.isStrict);
+                    }
                 }
 
                 SQLQuery sQLQuery = new SQLQuery(sqlParser, 1);
@@ -104,7 +107,7 @@ namespace SqlFunctions
                                     }
 
                                     queryParameter.SetValue(obj);
-                                    queryParameter.SetDataType(columns[array2[j]].GetDataType());
+                                    queryParameter.SetDataType(columns[indexes[array2[j]]].GetDataType());
 
                                     if (logger != null)
                                     {
