@@ -407,7 +407,12 @@ namespace SqlFunctions
 					}
 
 					//obtaining the item instance.
-					_rsithis = _cd.TryGetItem(StringHelper.e(_attrname, 0, _ttind));
+					string _itempart = StringHelper.e(_attrname, 0, _ttind);
+					_rsithis = _cd.TryGetItem(_itempart);
+					if(_rsithis == null)
+					{
+						throw new ScriptException(_kw.GetLabel(), "The item " + _itempart + " does not exist.", _kw.element);
+					}
 					_attrname = StringHelper.Y(_attrname, _ttind + 1).ToLower();
 				}
 			}
@@ -545,7 +550,7 @@ namespace SqlFunctions
 											//For expanding multiple values as different records
 											for(int j = 0;j < _attrvalues.GetCount();j++)
 											{
-												_kw.enumItem.AddAttribute("_count", "" + _attrvalues.GetCount());
+												_kw.enumItem.ReplaceAttribute("_count", "" + _attrvalues.GetCount());
 												_kw.enumItem.ReplaceAttribute("_attr", _temp + "#" + (j + 1));
 												_kw.enumItem.ReplaceAttribute("_value", (string)_attrvalues.GetAt(j));
 												_kw.enumItem.ReplaceAttribute("_index", "" + _ind);
@@ -565,10 +570,10 @@ namespace SqlFunctions
 												_templine += (string)_attrvalues.GetAt(j);
 											}
 						
-											_kw.enumItem.AddAttribute("_count", "" + _attrvalues.GetCount());
-											_kw.enumItem.AddAttribute("_attr", _temp);
-											_kw.enumItem.AddAttribute("_value", _templine);
-											_kw.enumItem.AddAttribute("_index", "" + _ind);
+											_kw.enumItem.ReplaceAttribute("_count", "" + _attrvalues.GetCount());
+											_kw.enumItem.ReplaceAttribute("_attr", _temp);
+											_kw.enumItem.ReplaceAttribute("_value", _templine);
+											_kw.enumItem.ReplaceAttribute("_index", "" + _ind);
 											EnumerateKeyword.RunIteration(_kw, _cd);								
 										}
 									}
