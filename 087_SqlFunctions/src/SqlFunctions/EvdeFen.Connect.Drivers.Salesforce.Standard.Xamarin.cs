@@ -81,6 +81,15 @@ namespace SqlFunctions {
 						} else {
 							haveNormalExprs = true;
 						}
+					} else {
+						// Another function counts as a normal expression only when it reads more
+						// than literals, so UPPER(col) does but UPPER('a') or NOW() does not.
+						foreach(SqlExpression param in formcol.GetParameters()) {
+							if(!(param is SqlValueExpression)) {
+								haveNormalExprs = true;
+								break;
+							}
+						}
 					}
 				} else if(col is SqlConstantColumn) {
 					// A constant alone counts only when the query has no real table to read rows
