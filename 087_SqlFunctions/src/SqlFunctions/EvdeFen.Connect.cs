@@ -167,7 +167,6 @@ namespace SqlFunctions
                             }
                             if (indexes[0] >= 0)
                             {
-                                this.currentNode.BB(JsonNodeKind<JsonNode3>.m);
                                 AddIndexedNode(indexes, isLast, nodeType, nodeValue, dataType);
                             }
                             else if (isLast)
