@@ -65,8 +65,8 @@ namespace SqlFunctions {
 			// becomes active (1).
 			sb.oS("CASE versions_operation when 'D' THEN 0 ELSE 1 END AS \"").oS("_cdatasync_active").oS("\", ");
 			// Converts the version start time to a UTC timestamp, which becomes the row's
-			// _cdatasync_start. The format uses HH (12-hour), so it carries no AM/PM marker.
-			sb.oS("TO_UTC_TIMESTAMP_TZ(TO_CHAR(versions_starttime,'yyyy-mm-dd\"T\"HH:MI:SS')) AS \"").oS("_cdatasync_start").oS("\"");
+			// _cdatasync_start. The format uses HH24 (24-hour), so it needs no AM/PM marker.
+			sb.oS("TO_UTC_TIMESTAMP_TZ(TO_CHAR(versions_starttime,'yyyy-mm-dd\"T\"HH24:MI:SS')) AS \"").oS("_cdatasync_start").oS("\"");
 
 			sb.oS(" FROM ").oS(pjVar.TableName).oS(" VERSIONS BETWEEN SCN ");
 			sb.oS(pjVar.MinVersion).oS(" AND ").oS(pjVar.MaxVersion);
