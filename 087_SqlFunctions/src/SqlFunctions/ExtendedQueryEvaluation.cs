@@ -53,7 +53,7 @@ namespace SqlFunctions
         public virtual IQueryEvaluationResult CanExecute(SQLQuery query)
         {
             // The lock serialises evaluations because per-query state lives in instance fields;
-            // unsupportedOperations is created once and is not cleared between queries.
+            // unsupportedOperations is replaced with a fresh map at the start of each evaluation.
             lock (this)
             {
                 if (Connection is ProviderConnection2)
@@ -155,8 +155,8 @@ namespace SqlFunctions
             if (select is SqlSelectStatement)
             {
                 SqlCollection<SqlTable> tableList = ((SqlSelectStatement)select).GetTables();
-                // More than one table in the FROM list yields None when comma joins are allowed.
-                if (tableList != null && tableList.Size() > 1 && AllowCommaJoins)
+                // More than one table in the FROM list yields None when comma joins are not allowed.
+                if (tableList != null && tableList.Size() > 1 && !AllowCommaJoins)
                 {
                     // Comma (cross) join
                     result.MergeResultInfo(ResultInfo.None);
@@ -513,7 +513,7 @@ namespace SqlFunctions
                 // Check the parameters
                 foreach (SqlExpression param in formExpr.GetParameters())
                 {
-                    if (expr is SqlFormulaColumn && !IsCriteriaSupported(param))
+                    if (param is SqlFormulaColumn && !IsSubExpressionSupported(param))
                     {
                         return false;
                     }
@@ -736,6 +736,7 @@ namespace SqlFunctions
             // queries remain in the map.
             result = new QueryEvaluationResult2(ResultInfo.Complete);
             unsupportedElements = null;
+            unsupportedOperations = new TypedHashtable<OperationRank, ItemList<object>>();
             if (query.GetCommandType() == 1)
             {
                 SqlParser parser = query.GetQuery();
