@@ -153,7 +153,7 @@ namespace SqlFunctions
 
           if (p == false)
           {
-            for (int u = k - 1; u >= 1 && u < f.GetCount(); u--)
+            for (int u = Math.Min(k - 1, f.GetCount() - 1); u >= 1; u--)
             {
               if (this.IsSameEntry(m,(AttributeItem) f.GetAt(u),this.DeduplicateByLink))
               {
