@@ -147,7 +147,7 @@ item.SetAttribute(name,value);
   string nodeName=node.n();
   string nodeNamespace=node.Y();
   // The Atom namespace is declared on every end element, whichever feed type is being read.
-  item.AddNamespace("atom","http://www.w3.org/2005/Atom/");
+  item.AddNamespace("atom","http://www.w3.org/2005/Atom");
   if (nodeName.Equals(this.itemName)) 
 {
    // The count is checked before it is bumped, so with maxItems 10 exactly ten items reach the
