@@ -13,7 +13,7 @@ namespace SqlFunctions
 		{
 			return "<mirorel:info title='[rss:attr | " + StringUtil2.GetFormatterName(this) + "()]' desc='Returns the file extension from the path represented by the attribute value.'>"
 				+ "<ns prefix='Path'           name='http://formatters.example/formatters/path' />"
-				+ "<output desc=\"\"The extension of the file; i.e., '.htm'.\"\"/>"
+				+ "<output desc=\"The extension of the file; i.e., '.htm'.\"/>"
 				+ "</mirorel:info>";
 		}
 		public override string Format(string input, string[] args)
