@@ -70,15 +70,16 @@ namespace SqlFunctions
 						SyncHelper.WaitOn(this.syncRoot, 20);
 					}
 				}
-            }
 			// The stream stays null only if every attempt failed before the deadline.
 			if ( lockStream == null ) {
+				threadLock.ReleaseReaderLock();
 				throw new ProviderException(
 					"ProcessReaderWriterLock",
 					"This operation returned because the timeout period expired."
 					);
 			}
 			readLockCount++;
+            }
 		}
 
 		public void ReleaseReadLock()
@@ -120,6 +121,7 @@ namespace SqlFunctions
 				}
 			}
 			if ( lockStream == null ) {
+				threadLock.ReleaseWriterLock();
 				throw new ProviderException(
 					"ProcessReaderWriterLock",
 					"This operation returned because the timeout period expired."
