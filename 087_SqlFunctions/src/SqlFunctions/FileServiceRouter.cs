@@ -203,10 +203,12 @@ return ((long)entry.LastModifiedUnixMillis());
   bool overwrite=true;
   if (options.IndexOf("f")<0) 
    overwrite=false;
+  source=ResolvePath(source);
+  destination=ResolvePath(destination);
   // Copying into an existing directory puts the file inside it under the source's file name.
   if (Directory.Exists(destination)) 
 destination=Path.Combine(destination,Path.GetFileName(source));
-// Source and destination are passed to File.Copy as given, without ResolvePath.
+// Source and destination are passed to File.Copy after ResolvePath.
 File.Copy(source, destination, overwrite);
  }
 
@@ -354,9 +356,8 @@ return ("unknown");
   FileEntry entry=new FileEntry(ResolvePath(path));
   if (entry.IsFile()) 
 {
-   // The directory is taken from the caller's path, not the resolved one, so a relative path is
-   // made absolute against the current directory.
-   path=Path.GetDirectoryName(path);
+   // The directory is taken from the resolved path and then made absolute.
+   path=Path.GetDirectoryName(ResolvePath(path));
    path=Path.GetFullPath(path);
   }
  return (path);
