@@ -273,6 +273,7 @@ namespace SqlFunctions
             
             // Combine SQL
             sql = null != sql ? "NOT (" + sql + ")" : null;
+            group = null;
             // The SQL is negated before this check. An unhandled condition becomes true so that no
             // row is wrongly filtered out locally.
             if (!IsPure())
