@@ -135,7 +135,7 @@ namespace SqlFunctions {
             }
             // The ordinal comes from rdb$field_position. Precision and scale default to 0 when
             // absent.
-            return new EvdeFen.Sql.ColumnInfo(cursor.GetInt("ORDINAL_POSITION"), tableCatalog, tableSchema, tableName, columnName, typeCode, 0, columnSize, cursor.GetIntOrDefault("NUMERIC_PRECISION", 0), cursor.GetIntOrDefault("NUMERIC_SCALE", 0), false, true, false, (cursor.GetInt("IS_NULLABLE") == 1 ? 0 : 1) != 0, (cursor.GetInt("IS_READONLY") == 1 ? 1 : 0) != 0, keyColumns.Contains(columnName), isIdentity, StringUtil2.oe(cursor.GetString("DESCRIPTION")), (string)null, (System.Collections.Generic.IList<string>)extraInfo);
+            return new EvdeFen.Sql.ColumnInfo(cursor.GetInt("ORDINAL_POSITION"), tableCatalog, tableSchema, tableName, columnName, typeCode, 0, columnSize, cursor.GetIntOrDefault("NUMERIC_PRECISION", 0), cursor.GetIntOrDefault("NUMERIC_SCALE", 0), false, true, false, (cursor.GetIntOrDefault("COLUMN_NULLABLE", 0) == 1 ? 0 : 1) != 0, (cursor.GetInt("IS_READONLY") == 1 ? 1 : 0) != 0, keyColumns.Contains(columnName), isIdentity, StringUtil2.oe(cursor.GetString("DESCRIPTION")), (string)null, (System.Collections.Generic.IList<string>)extraInfo);
         }
         protected internal override string GetProviderName() {
             return "FireBird";
