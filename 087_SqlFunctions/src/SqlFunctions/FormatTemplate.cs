@@ -465,6 +465,11 @@ namespace SqlFunctions
 		{
 			string val = "";
 
+			if(this.buffer != null)
+			{
+				Finish();
+			}
+
 			if(_cd == null && hasFormatters == true)
 			{
 				throw new ScriptException("mirorel:format", "Strings with formatters can only be evaluated at runtime.", element);
