@@ -167,6 +167,7 @@ namespace SqlFunctions
 			return "<mirorel:info title='[rss:attr | sqlescape()]' desc='Converts the attribute value to an SQL-escaped, single-line string.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='dbtype' desc='The database type to encode. The allowed values are SQL or SQLite. Default is SQL.' default='SQL' values='SQL,SQLite' /><output desc='An SQL-escaped version of the attribute value.'/></mirorel:info>";
 		}
 		public override string Format(string value, string[] args) {
+			dbType = 0;
 			if (args != null && args.Length != 0 && args[0].ToLower().Equals("sqlite")) {
 				dbType = 1;
 			}
@@ -291,12 +292,12 @@ namespace SqlFunctions
 			string result = value;
 			if (value.Length > 0) {
 				value = value.Trim();
-				int openIndex = value.IndexOf('<');
-				int closeIndex = value.IndexOf('>');
+				int openIndex = result.IndexOf('<');
+				int closeIndex = openIndex < 0 ? -1 : result.IndexOf('>', openIndex);
 				while (openIndex >= 0 && closeIndex > 0 && closeIndex > openIndex) {
 					result = result.Substring(0, openIndex) + result.Substring(closeIndex + 1);
 					openIndex = result.IndexOf('<');
-					closeIndex = result.IndexOf('>');
+					closeIndex = openIndex < 0 ? -1 : result.IndexOf('>', openIndex);
 				}
 			}
 			return result;
@@ -617,8 +618,11 @@ namespace SqlFunctions
 			ItemStack<string> digits = new ItemStack<string>();
 			TextBuilder builder = new TextBuilder(0);
 			while (remaining != 0) {
-				digits.Push(Digits[(int)(remaining % radix)].ToString() ?? "");
+				digits.Push(Digits[(int)Math.Abs(remaining % radix)].ToString() ?? "");
 				remaining /= radix;
+			}
+			if (number < 0) {
+				builder.Append("-");
 			}
 			while (digits.Count() > 0) {
 				builder.Append(digits.Pop());
