@@ -291,8 +291,8 @@ namespace SqlFunctions
 			/// </summary>
 			public override bool GetAcceptSourceDateTimeString()
 			{
-				// This reads a field of this wrapper, not the inner context.
-				return this._acceptSourceDateTimeString;
+				// This reads the setting of the inner context.
+				return this.inner.GetAcceptSourceDateTimeString();
 			}
 			
 			/// <summary>
