@@ -138,6 +138,10 @@ namespace SqlFunctions
 			if (resolvedFunction == null)
 			{
 				bool flag = true;
+				if (parameters == null)
+				{
+					return flag;
+				}
 				using (ItemEnumerator2<IFormula> enumerator = parameters.i())
 				{
 					while (enumerator.MoveNext())
