@@ -475,7 +475,7 @@ namespace SqlFunctions
                             if (unsupported.hx(item) is SqlJoin)
                             {
                                 SqlJoin join = (SqlJoin)unsupported.hx(item);
-                                if (StringUtil2.ch(table.GetAlias(), join.GetTable().GetAlias()))
+                                if (table != null && StringUtil2.ch(table.GetAlias(), join.GetTable().GetAlias()))
                                 {
                                     return true;
                                 }
