@@ -13,6 +13,7 @@ namespace SqlFunctions
 	/// Create a new global profile loader
 	public GlobalProfileLoader(System.String a)
 	{
+		configPath = a;
 	}
 	
 	/// Loads the profile settings
