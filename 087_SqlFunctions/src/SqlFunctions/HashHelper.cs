@@ -268,7 +268,7 @@ namespace SqlFunctions
 			if (this.BagId.Oid.Equals("1.2.840.113549.1.12.10.1.2"))
 			{
 				offset = this.BagValue.ReadExplicit(data, offset, new ShroudedKeyBagType());
-				if (!this.BagId.IsDecoded)
+				if (!this.BagValue.IsDecoded)
 				{
 					return offset;
 				}
@@ -276,7 +276,7 @@ namespace SqlFunctions
 			else if (this.BagId.Oid.Equals("1.2.840.113549.1.12.10.1.3"))
 			{
 				offset = this.BagValue.ReadExplicit(data, offset, new CertBag());
-				if (!this.BagId.IsDecoded)
+				if (!this.BagValue.IsDecoded)
 				{
 					return offset;
 				}
@@ -284,7 +284,7 @@ namespace SqlFunctions
 			else if (this.BagId.Oid.Equals("1.2.840.113549.1.12.10.1.1"))
 			{
 				offset = this.BagValue.ReadExplicit(data, offset, new KeyBagType());
-				if (!this.BagId.IsDecoded)
+				if (!this.BagValue.IsDecoded)
 				{
 					return offset;
 				}
