@@ -17,6 +17,8 @@ namespace SqlFunctions {
 		/// </summary>
 		private ItemList<SqlFormulaColumn> pushableColumns = new ItemList<SqlFormulaColumn>();
 
+		private SqlFormulaColumn countAll;
+
 		public HavingCountRewriter(IDataStatement rtst, IFunctionResolver res) : base(rtst, res) {
 		}
 
@@ -27,7 +29,11 @@ namespace SqlFunctions {
 		}
 
 		private SqlFormulaColumn GetCountAll() {
-			return CreateCountAll();
+			if(countAll == null) {
+				countAll = CreateCountAll();
+				countAll.SetAlias("COUNT_ALL");
+			}
+			return countAll;
 		}
 
 		/// <summary>
