@@ -367,7 +367,10 @@ namespace SqlFunctions {
             ResetResultInfo();
             // The returned result set is not used; the per-row outcomes are taken from the results
             // table instead.
-            ExecuteParsedQuery(parser, parameters);
+            IResultSet executed = ExecuteParsedQuery(parser, parameters);
+            if (executed != null) {
+                executed.Close();
+            }
             RowReaderBase rInfo = Connection.xh().OpenCursor(BulkRowsTable.ResultsTable);
             int affectedRows = 0;
             int c1 = rInfo.GetOrdinal("Success");
@@ -531,16 +534,14 @@ namespace SqlFunctions {
                     SqlExpression[] vals = values.Get(r);
                     ObjectList valParam = new ObjectList();
                     for (int c = 0; c < vals.Length; c++) {
-                        // Only literal value expressions are staged. A NULL literal goes through
-                        // the connection's null policy, and other values are formatted by the
-                        // connection's type converter.
-                        if (vals[c] is SqlValueExpression) {
-                            SqlValue val = vals[c].Evaluate();
-                            if (SqlValueType.NULL == val.GetValueType()) {
-                                valParam.Add(BatchValidator.ApplyNullPolicy(null, GetNullValueCode()));
-                            } else {
-                                valParam.Add(converter.FormatObject(val.GetOriginalValue()));
-                            }
+                        // Every value expression is staged in column order. A NULL value goes
+                        // through the connection's null policy, and other values are formatted by
+                        // the connection's type converter.
+                        SqlValue val = vals[c].Evaluate();
+                        if (SqlValueType.NULL == val.GetValueType()) {
+                            valParam.Add(BatchValidator.ApplyNullPolicy(null, GetNullValueCode()));
+                        } else {
+                            valParam.Add(converter.FormatObject(val.GetOriginalValue()));
                         }
                     }
                     DataRow2 row = SessionFactory.CreateSession();
