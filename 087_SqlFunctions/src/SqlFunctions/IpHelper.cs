@@ -35,15 +35,15 @@ internal static extern  int GetInterfaceInfo(System.IntPtr p0, ref int p1);
 
 
 /// <summary>
-/// Matching is case-insensitive and by substring. Because the test is &gt; 0, a name that matches
-/// at the very start of the entry name is not counted as a match.
+/// Matching is case-insensitive and by substring. A name that matches at the very start of the
+/// entry name is also counted as a match.
 /// </summary>
 internal static void ReleaseOrRenewAdapter(System.String adapterName, bool release){
 	int nRet=0;
 	AdapterNameTable ifTable = new AdapterNameTable();
 	adapterName = adapterName.ToUpper();
 	for(int i = 0; i < ifTable.Count(); i++) {
-		if(ifTable.Entries()[i].Name().ToUpper().IndexOf(adapterName, System.StringComparison.Ordinal) > 0) {
+		if(ifTable.Entries()[i].Name().ToUpper().IndexOf(adapterName, System.StringComparison.Ordinal) >= 0) {
 			if(release) {
 				// The entry view itself is passed as the native pointer to the matching table
 				// record.
@@ -175,7 +175,7 @@ internal static NetworkParameters GetNetworkParameters(){
 		}
 		// When there is no primary, the first fallback entry becomes the main server and the
 		// remaining entries start at its successor.
-		wa = wa.L();
+		wa = wa != null ? wa.L() : null;
 	}
 	result.otherDNSServers = IpHelper.GetOtherDnsServers(wa);
 	result.scopeId = networkParams.ScopeId();
