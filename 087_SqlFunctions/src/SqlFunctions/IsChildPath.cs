@@ -21,7 +21,9 @@ namespace SqlFunctions
 
 			try
 			{
-				res = newfile1.GetFullPath().StartsWith(newfile2.GetFullPath());
+				string parentPath = newfile1.GetFullPath();
+				string childPath = newfile2.GetFullPath();
+				res = childPath.StartsWith(parentPath) && (childPath.Length == parentPath.Length || parentPath.EndsWith(Path.DirectorySeparatorChar.ToString()) || parentPath.EndsWith(Path.AltDirectorySeparatorChar.ToString()) || childPath[parentPath.Length] == Path.DirectorySeparatorChar || childPath[parentPath.Length] == Path.AltDirectorySeparatorChar);
 			}
 			catch(System.Exception)
 			{
