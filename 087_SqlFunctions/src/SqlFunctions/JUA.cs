@@ -968,7 +968,6 @@ namespace SqlFunctions {
 			{
 				if (available > 0)
 				{
-					ReadPosition += available;
 					return available;
 				}
 
