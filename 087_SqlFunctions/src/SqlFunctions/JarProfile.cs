@@ -243,6 +243,7 @@ namespace SqlFunctions
                 catch (Exception)
                 {
                 }
+                cacheFile = null;
             }
         }
 
@@ -865,7 +866,7 @@ namespace SqlFunctions
                                         {
                                             if (StringUtil2.k(file, ".mf", true))
                                             {
-                                                manifestname = toolkit.T();
+                                                manifestname = toolkit.NK(s);
                                             }
                                         }
                                         /* End Else-If Statement */
