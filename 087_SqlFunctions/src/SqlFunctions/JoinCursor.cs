@@ -638,17 +638,17 @@ namespace SqlFunctions {
       }
       private void PrepareOuterTracking() {
          // The right side is tracked only for RIGHT and FULL. The left side is tracked for NONE,
-         // FULL and LEFT_ANTI, where unmatched left rows are emitted later.
+         // LEFT, FULL and LEFT_ANTI, where unmatched left rows are emitted later.
          if (joinType == JoinType.RIGHT || joinType == JoinType.FULL) {
             matchedRight = new Dictionary<int, Object>();
          }
-         if (joinType == JoinType.NONE || joinType == JoinType.FULL || joinType == JoinType.LEFT_ANTI) {
+         if (joinType == JoinType.NONE || joinType == JoinType.LEFT || joinType == JoinType.FULL || joinType == JoinType.LEFT_ANTI) {
             unmatchedLeft = new RowIndex();
             matchedLeft = new Dictionary<int, Object>();
          }
       }
       private void EmitRow(IRow row, int index, bool keyed) {
-         row.SetMaximum(index = index + 1);
+         row.SetMaximum(index);
          GetResultRows().Add(row);
          ConsumeLimit(false, keyed);
       }
