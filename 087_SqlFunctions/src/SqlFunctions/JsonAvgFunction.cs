@@ -64,10 +64,10 @@ namespace SqlFunctions
 					(enumerator as IDisposable).Dispose();
 				}
 			}
-			// With no counted values the sum, 0, is returned, which avoids dividing by zero.
+			// With no counted values SQL null is returned, which avoids dividing by zero.
 			if (count == 0)
 			{
-				return StringUtil2.gm(sum);
+				return null;
 			}
 			return StringUtil2.gm(sum / count);
 		}
