@@ -156,7 +156,7 @@ namespace SqlFunctions
 		///</summary>
 		public void ReadDocumentWithOptions(string reader, SynchronizedHashtable columns, string contentType, bool _autoDetectColumns){
 			ItemList<string> columnsList = new ItemList<string>();
-			columnsList.Add(contentType);
+			detectedFormat = contentType;
 			ReadDocumentCore(reader, columns, columnsList, _autoDetectColumns);
 		}
 
@@ -1335,7 +1335,7 @@ namespace SqlFunctions
 
 			// With delimited literals, the buffer is kept across array elements so the values
 			// build up as one delimited string.
-			if(!node.Equals("") || this.capturingNested || literalBehavior == JsonLiterals_Default){
+			if(!node.Equals("") || this.capturingNested || literalBehavior != JsonLiterals_PushDelimited){
 				ValueBuffer.SetLength(0); // reset column
 				ValueIsNull = true;
 			}
