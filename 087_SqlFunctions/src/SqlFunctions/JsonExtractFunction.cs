@@ -366,7 +366,7 @@ builder.oS(", ");
 string key=reader.c(i);
 string childPath=reader.H()+"['"+key+"']";
 string child=ReadFromNavigator(reader,childPath);
-builder.oS(key).oS(": ").oS(child);
+builder.oS("\"").oS(key).oS("\": ").oS(child);
 }
 builder.oS("}");
 return builder.ToString();
