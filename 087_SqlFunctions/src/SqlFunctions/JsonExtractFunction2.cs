@@ -127,9 +127,13 @@ namespace SqlFunctions
 									inBrackets = false;
 									string content = bracketContent.ToString();
 									// Content ending in a quote, as in ['name'], is appended as
-									// bare text with no brackets and no separating slash.
+									// a slash-separated name with no brackets.
 									if (previous == '\'')
 									{
+										if (xpath.L(xpath.P() - 1) != '/')
+										{
+											xpath.oS("/");
+										}
 										xpath.oS(content);
 									}
 									else if (StringUtil2.Qk(content) || content.StartsWith("last()") || content.StartsWith("@") || content.Equals("*"))
@@ -274,13 +278,13 @@ namespace SqlFunctions
 				}
 				else
 				{
-					if (result != null && result.Length > 0)
+					string item = this.SelectPath(node.P().H(position), segments, index);
+					if (item != null && result != null && result.Length > 0)
 					{
 						// A comma is added before each array element's result once something has
-						// been collected.
+						// been collected and the element yields a result.
 						result = string.Concat(result, ",");
 					}
-					string item = this.SelectPath(node.P().H(position), segments, index);
 					if (item != null)
 					{
 						if (result != null)
