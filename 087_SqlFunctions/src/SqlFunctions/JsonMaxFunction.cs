@@ -23,9 +23,9 @@ values[index]=Converter.GetValueAsString(arg,null);
 }
 }
 if (navigator!=null) {
-string path=values[1];
-path=JsonCountFunction.NormalizePath(path);
 try {
+string path=values.Length>1?values[1]:null;
+path=JsonCountFunction.NormalizePath(path);
 return GetMaxValue(navigator,path);
 }
 catch (System.Exception ex) {
