@@ -23,9 +23,9 @@ values[index]=Converter.GetValueAsString(arg,null);
 }
 }
 if (navigator!=null) {
-string path=values[1];
-path=JsonCountFunction.NormalizePath(path);
+string path=values.Length>1?values[1]:null;
 try {
+path=JsonCountFunction.NormalizePath(path);
 return GetMinValue(navigator,path);
 }
 catch (System.Exception ex) {
