@@ -27,9 +27,10 @@ namespace SqlFunctions
 				return null;
 			}
 			IEnumerator enumerator = JsonSumFunction2.SelectJsonValues(args).GetEnumerator();
-			// Starts at double.MaxValue, so any value replaces it. With no values, double.MaxValue
-			// itself is returned.
+			// Starts at double.MaxValue, so any value replaces it. With no values, null
+			// is returned.
 			double min = double.MaxValue;
+			bool found = false;
 			try
 			{
 				while (enumerator.MoveNext())
@@ -44,6 +45,7 @@ namespace SqlFunctions
 					try
 					{
 						double value = StringUtil2.j(text, 0d);
+						found = true;
 						if (value >= min)
 						{
 							continue;
@@ -55,7 +57,7 @@ namespace SqlFunctions
 						throw new LocalizedException(string.Concat("The value ", current, " is not a numeric."));
 					}
 				}
-				return StringUtil2.gm(min);
+				return found ? StringUtil2.gm(min) : null;
 			}
 			finally
 			{
