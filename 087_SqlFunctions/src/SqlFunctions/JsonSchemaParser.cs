@@ -88,6 +88,10 @@ namespace SqlFunctions {
 				// (the end of a nested object).
 				this.lastEndElement = name;
 			}
+			else
+			{
+				base.ProcessEndElement(name);
+			}
 		}
 
 		protected internal override void EmitPendingItems()
@@ -181,6 +185,7 @@ namespace SqlFunctions {
 					if (keyword == containerKeyword)
 					{
 						this.frames.G().SetDependentRequired(dependentRequired);
+						dependentRequired = new TypedHashtable<String, TypedList<String>>();
 						containerKey = this.frames.G().GetKey();
 						containerKeyword = GetKeyword(containerKey);
 					}
@@ -191,6 +196,7 @@ namespace SqlFunctions {
 							// Each dependentRequired key is mapped to the array values gathered
 							// for it.
 							dependentRequired.Put(name, arrayValues);
+							arrayValues = null;
 						}
 					}
 				}
@@ -381,6 +387,7 @@ namespace SqlFunctions {
 					if (StringUtil2.ge(CurrentValue))
 					{
 						current.Types = arrayValues != null && arrayValues.GetCount() > 0 ? arrayValues : null;
+						arrayValues = null;
 					}
 					else
 					{
@@ -450,6 +457,7 @@ namespace SqlFunctions {
 					if (StringUtil2.ge(CurrentValue))
 					{
 						this.frames.G().Definition.Types = arrayValues != null && arrayValues.GetCount() > 0 ? arrayValues : null;
+						arrayValues = null;
 					}
 					else
 					{
