@@ -566,7 +566,7 @@ namespace SqlFunctions
 					isPath = true;
 				}
 				ElementPath.AddColumnValue(path + "[nameElement]", (string)NameElementMap.GetValue(path), name);
-				if (ValueNameMap.ContainsKey(path))
+				if (ValueNameMap != null && ValueNameMap.ContainsKey(path))
 				{
 					ElementPath.AddColumnValue(path, (string)ValueNameMap.GetValue(path), CurrentValue);
 				}
