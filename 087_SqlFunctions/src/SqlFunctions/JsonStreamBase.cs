@@ -132,6 +132,13 @@ namespace SqlFunctions
 					break;
 
 				case STATE_ELEMENT:
+					if (moreChars && ch == '[' && ch2 == '\'')
+					{
+						state = STATE_BRACKETED_QUOTE;
+						sb.oS('/');
+						i++;
+						continue;
+					}
 					if (ch == '[')
 					{
 						state = STATE_BRACKET_CLOSE;
@@ -243,9 +250,10 @@ namespace SqlFunctions
 
 			path = sb.ToString();
 
-			// The check ignores case, so a path that already begins with "/JSON" is not prefixed a
-			// second time.
-			if (!path.ToLower().StartsWith("/json"))
+			// The check ignores case, so a path whose first segment is already "/JSON" is not
+			// prefixed a second time.
+			string lowerPath = path.ToLower();
+			if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
 			{
 				path = "/json" + path;
 			}
