@@ -833,6 +833,7 @@ namespace SqlFunctions
                             // the same code as any other.
                             position--;
                             ProcessChar();
+                            return;
                         }
                         else if (ch == ((char) 0x0022 /* " */))
                             state = 6;
@@ -887,7 +888,7 @@ namespace SqlFunctions
                                     position--;
                                     ProcessChar();
 
-                                    break;
+                                    return;
                                 default:
                                     state = 9;
                                     break;
@@ -1527,7 +1528,7 @@ namespace SqlFunctions
         }
 
         private void SetKindAndFlush(int mode, int kind) {
-            if (!buildDom && mode == 0) {
+            if (!buildDom && mode == 0 && pathStack != null) {
                 pathStack.SetLastKind(kind);
 
                 if (trackCurrentName) {
