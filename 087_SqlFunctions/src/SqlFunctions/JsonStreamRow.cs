@@ -570,7 +570,7 @@ namespace SqlFunctions
 					}
 					else
 					{
-						RowSink.Pop(Context);
+						RowSink.Push(Context);
 					}
 				}
 			}
