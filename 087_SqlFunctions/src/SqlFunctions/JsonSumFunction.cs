@@ -23,9 +23,9 @@ values[index]=Converter.GetValueAsString(arg,null);
 }
 }
 if (navigator!=null) {
-string path=values[1];
-path=JsonCountFunction.NormalizePath(path);
+string path=values.Length>1 ? values[1] : "";
 try {
+path=JsonCountFunction.NormalizePath(path);
 return SumPath(navigator,path);
 }
 catch (System.Exception ex) {
