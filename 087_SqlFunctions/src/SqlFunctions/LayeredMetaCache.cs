@@ -46,7 +46,10 @@ namespace SqlFunctions
 		/// </summary>
 		public override void ShutdownCache()
 		{
-			((MetaCache)this.m_store).ShutdownCache();
+			if (this.m_store is MetaCache Cache)
+			{
+				Cache.ShutdownCache();
+			}
 		}
 
 		/// <summary>
