@@ -1731,7 +1731,9 @@ namespace SqlFunctions {
 			}
 			// The namespace is looked up from the prefix. Attributes without a prefix always get
 			// "" as their namespace.
-			localName = this.ResolveAttributeNamespace(prefix);
+			if(!prefix.Equals("xml")) {
+				localName = this.ResolveAttributeNamespace(prefix);
+			}
 			return new RouteEntry(prefix, uri, localName, t);
 		}
 		/// <summary>
@@ -2356,6 +2358,11 @@ namespace SqlFunctions {
 					while(true) {
 						bool w = u == '>';
 						if(u == '&') {
+							if(!this.hasEntityValue) {
+								this.hasEntityValue = true;
+								this.entityBuffer.T(0);
+							}
+							this.tokenEnd = this.position - 1;
 							this.state = 15;
 							this.entityStart = this.position;
 							break;
