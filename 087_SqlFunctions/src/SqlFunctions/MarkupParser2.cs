@@ -709,7 +709,7 @@ namespace SqlFunctions
 			entityValue.n(0);
 			string name = entityBuffer.ToString();
 	
-			if((buildTree))
+			if(name.Length > 0)
 			{
 				if (name.Equals("lt")) entityValue.oS("<");
 				else if (name.Equals("gt")) entityValue.oS(">");
@@ -739,9 +739,9 @@ namespace SqlFunctions
 				}
 			}
 			// An entity that did not resolve is echoed back as written, with its ';' only if one
-			// ended it. Without a built tree, only the five predefined entities and character
-			// references are considered at all, and a character reference that fails to parse is
-			// echoed the same way.
+			// ended it. Only the five predefined entities and character references are
+			// considered at all, and a character reference that fails to parse is echoed the same
+			// way.
 			if(entityValue.P() == 0)
 			{
 				entityValue.oS('&');
@@ -854,6 +854,7 @@ namespace SqlFunctions
 				// declarations. It records the tag start offset, Position at the '>' and the line
 				// number.
 				CurrentNode = new ElementNode(CurrentNode,name,CurrentAttributes,NamespaceDecls,tagStart,Position,this,LineNumber);
+				NamespaceDecls = new ObjectList();
 			}
 	
 			// The attribute list now belongs to the element node, so a fresh list is started for
@@ -1021,6 +1022,10 @@ namespace SqlFunctions
 			NamespaceEntry entry = FindNamespace(prefix);
 			if(entry == null)
 			{
+				if(string.IsNullOrEmpty(prefix))
+				{
+					return "";
+				}
 				ExceptionFormatter error=new ExceptionFormatter(202,"Unknown element prefix (can't find namespace).");
 				// GetIgnoreBadElementPrefixes() is true if configured to ignore element prefixes;
 				if(!GetIgnoreBadElementPrefixes())
@@ -1269,8 +1274,8 @@ namespace SqlFunctions
 				}
 				else
 				{
-					// While capturing, entities in text are kept verbatim and not resolved or
-					// reported. Note that the '&' itself is not re-appended in this branch.
+					// While capturing, entities in text are kept verbatim, '&' included, and not
+					// resolved or reported.
 					if (!HasCapture())
 					{
 						ResolveEntity(ch);
@@ -1278,8 +1283,12 @@ namespace SqlFunctions
 					}
 					else
 					{
+						AppendText('&');
 						AppendText(entityBuffer.ToString());
-						AppendText(ch);
+						if (ch == ';')
+						{
+							AppendText(ch);
+						}
 						entityBuffer.n(0);
 					}
 					state=0;
@@ -1329,7 +1338,10 @@ namespace SqlFunctions
 						// Save verbatim.
 						nameBuffer.oS("&");
 						nameBuffer.oS(entityBuffer.ToString());
-						nameBuffer.oS(ch);
+						if (ch == ';')
+						{
+							nameBuffer.oS(ch);
+						}
 						entityBuffer.n(0);
 					}
 					state = 11;
@@ -1725,7 +1737,7 @@ namespace SqlFunctions
 						}
 						else
 						{
-							state = (ch == '=' ? 6 : 5);
+							state = (ch == '=' ? 6 : 3);
 						}
 					}
 				}
