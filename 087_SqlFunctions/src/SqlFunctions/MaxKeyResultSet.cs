@@ -264,7 +264,7 @@ namespace SqlFunctions {
       return this.resultSet.GetValue(a, b);
     }
     public int GetColumnCount() {
-      return this.resultSet.GetColumnCount();
+      return this.GetMetadata().Length;
     }
     public int GetRowsAffected() {
       return this.resultSet.GetRowsAffected();
