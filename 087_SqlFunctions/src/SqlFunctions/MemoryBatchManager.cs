@@ -368,6 +368,8 @@ namespace SqlFunctions
             for (int batchIndex = 0; batchIndex < batches.CM(); batchIndex++)
             {
                 MemoryBatchManager.TableBatch batch = batches.hx(batchIndex);
+                if (batch.GetOperations().CM() == 0)
+                    continue;
                 SqlStatementExecutor command = null;
                 try
                 {
@@ -396,8 +398,8 @@ namespace SqlFunctions
                         for (int index = 0; index < count; ++index)
                             list.hx(index).SetAffectedRows(0);
                         // With no results table, every operation of this batch reports 0 rows. The
-                        // break also skips any remaining tables of this statement type.
-                        break;
+                        // remaining tables of this statement type still run.
+                        continue;
                     }
                     ItemList<DataRow2> rows = resultsTable.GetSourceTables();
                     if (this.keepResults)
@@ -787,7 +789,7 @@ namespace SqlFunctions
                         value = ((SqlValueExpression)criteria.GetRight()).Evaluate();
                     else if (criteria.GetRight() is SqlFormulaColumn)
                         value = ((SqlFormulaColumn)criteria.GetRight()).Evaluate();
-                    if (!StringUtil2.ge(columnName))
+                    if (!StringUtil2.ge(columnName) && (parameter != null || value != null))
                     {
                         target.Add(new SqlGeneralColumn(columnName));
                         targetCriteria.Add(columnName);
@@ -858,9 +860,9 @@ namespace SqlFunctions
             public string BuildSql()
             {
                 TextBuilder columnList = new TextBuilder();
-                // Requires GetTableHandle to have been called first, which AddBatch always does
-                // before anything can run. The column list comes from the temp table, so it also
-                // includes filter columns.
+                // Requires GetTableHandle to have been called first, which AddBatch always does;
+                // batches without operations are not run. The column list comes from the temp
+                // table, so it also includes filter columns.
                 ColumnInfo[] columns = this.columnMap.ToColumnInfos();
                 for (int i = 0; i < columns.Length; i++)
                 {
