@@ -758,6 +758,10 @@ namespace SqlFunctions
 			int l = lastTableKey.Length - 1;
 			while (k >= 0)
 			{
+				if (l < 0)
+				{
+					return true;
+				}
 				char m = lastTableKey[l];
 				// A zero character in the key moves only the key index and leaves the name index
 				// where it is.
@@ -791,6 +795,10 @@ namespace SqlFunctions
 			k = d.Length - 1;
 			while (k >= 0)
 			{
+				if (l < 0)
+				{
+					return true;
+				}
 				char n = lastTableKey[l];
 				if (n == 0)
 				{
@@ -821,6 +829,10 @@ namespace SqlFunctions
 			k = c.Length - 1;
 			while (k >= 0)
 			{
+				if (l < 0)
+				{
+					return true;
+				}
 				char o = lastTableKey[l];
 				if (o == 0)
 				{
