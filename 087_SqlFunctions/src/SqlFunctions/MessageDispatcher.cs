@@ -28,10 +28,13 @@ internal sealed class MessageDispatcher : SessionBase, IDataSink {
         q.k(data);
 
         //See if we have a complete packet to send to the listener.
-        int packetLength = ByteUtility.G(q.e(), 0, 4);
-        // The count is compared against the payload length alone, not payload plus prefix, before
-        // one frame is handed on and its bytes are removed from the queue.
-        if (q.k() >= packetLength) {
+        // The count is compared against payload plus prefix before each frame is handed on and
+        // its bytes are removed from the queue.
+        while (q.k() >= 4) {
+            int packetLength = ByteUtility.G(q.e(), 0, 4);
+            if (q.k() < packetLength + 4) {
+                break;
+            }
             connectionInfo.yh(q.cp(4), host, port);
             // This removes the prefix and the payload together, so the next frame's prefix moves
             // to offset 0.
