@@ -132,9 +132,10 @@ namespace SqlFunctions {
 		  TextBuilder wp = new TextBuilder();
 		  AppendCondition(wp, qparams, "catalogname", catalog);
 		  AppendCondition(wp, qparams, "schemaname", schema);
+		  AppendCondition(wp, qparams, "tablename", table);
 		  AppendInCondition(wp, qparams, "tabletype", tableTypes);
-		  // The table argument takes no part in the cache query, so any cached row for the catalog
-		  // and schema counts as a hit, whatever table was asked for.
+		  // The table argument also filters the cache query, so only cached rows for the requested
+		  // table count as a hit.
 		  IResultSet rs = QueryCache(cachedb, "sys_tables", wp.ToString(), qparams);
 		  if (rs != null) {
 		    try {
@@ -161,6 +162,7 @@ namespace SqlFunctions {
 		    result = this.next.GetTables(catalog, schema, table, null);
 
 		    // cache it
+		    this.ClearCacheEntries("sys_tables", catalog, schema, table);
 		    this.CacheRows(cachedb, "sys_tables", wo, result);
 
 		    // filter cached data and return it
@@ -243,8 +245,8 @@ namespace SqlFunctions {
 		  TextBuilder wp = new TextBuilder();
 		  AppendCondition(wp, qparams, "catalogname", catalog);
 		  AppendCondition(wp, qparams, "schemaname", schema);
-		  // Only catalog and schema filter the cached rows; the procedure name takes no part, so a
-		  // hit returns every cached procedure in that scope.
+		  // Catalog, schema and the procedure name filter the cached rows.
+		  AppendCondition(wp, qparams, "procedurename", procedure);
 		  IResultSet rs = QueryCache(cachedb, "sys_sps", wp.ToString(), qparams);
 		  if (rs != null) {
 		    try {
@@ -274,9 +276,9 @@ namespace SqlFunctions {
 		  SpParameterInfoSerializer wo = new SpParameterInfoSerializer();
 		  QueryParameterCollection qparams = new QueryParameterCollection();
 		  TextBuilder wp = new TextBuilder();
-		  // Only the procedure name filters the cached parameters; catalog and schema take no
-		  // part, so parameters of procedures with the same name in other schemas are returned
-		  // together.
+		  // Catalog, schema and the procedure name filter the cached parameters.
+		  AppendCondition(wp, qparams, "catalogname", catalog);
+		  AppendCondition(wp, qparams, "schemaname", schema);
 		  AppendCondition(wp, qparams, "procedurename", procedure);
 		  IResultSet rs = QueryCache(cachedb, "sys_spparams", wp.ToString(), qparams);
 		  if (rs != null) {
