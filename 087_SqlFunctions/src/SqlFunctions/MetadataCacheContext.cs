@@ -307,6 +307,10 @@ namespace SqlFunctions
 					}
 					cache.SetTables(queryCatalog, querySchema, queryTable, cacheTableTypes, tables);
 					context.LogMessage(LocalizedMessages2.Format("Inserted table schema into MetaCache: Table: [{0}] TableType: [{1}] Success: {2} results", table?.ToString() ?? "<NULL>", cacheTableTypes == null ? "<NULL>" : cacheTableTypes[0], tables?.Length ?? 0), 2, "META", "Schema");
+					if (queryTable != table || querySchema != schema || queryCatalog != catalog)
+					{
+						tables = FilterByName(tables, queryCatalog == null ? catalog : null, querySchema == null ? schema : null, queryTable == null ? table : null);
+					}
 				}
 			}
 			// This also applies to results fetched live, which were queried with the widened type
@@ -337,6 +341,10 @@ namespace SqlFunctions
 				{
 					insertLock = cache.GetCachedObjectId("COLUMNS", catalog, schema, table);
 					columns = LoadColumns(catalog, schema, table);
+					if (IsFullMetadataType("Columns"))
+					{
+						columns = cache.GetColumns(catalog, schema, table);
+					}
 				}
 				if (columns != null)
 				{
@@ -1064,8 +1072,9 @@ namespace SqlFunctions
 			return null;
 		}
 		/// <summary>
-		/// The table query keys are widened by the same rules as in GetTables. The source fetch
-		/// here runs inside the TABLE id lock as well as ROOT.
+		/// The table query keys are widened by the same rules as in GetTables, and the result is
+		/// narrowed back to the requested names. The source fetch here runs inside the TABLE id
+		/// lock as well as ROOT.
 		/// </summary>
 		private TableInfo[] LoadTables(string catalog, string schema, string table, string[] tableTypes)
 		{
@@ -1118,7 +1127,7 @@ namespace SqlFunctions
 						TableInfo[] tables = source.GetTables(text, text2, text3, tableTypes);
 						cache.ClearCache(text, text2, text3, "SCHEMA", "TABLE");
 						cache.SetTables(text, text2, text3, tableTypes, tables);
-						return tables;
+						return FilterByName(tables, text == null ? catalog : null, text2 == null ? schema : null, text3 == null ? table : null);
 					}
 				}
 				finally
@@ -1215,6 +1224,27 @@ namespace SqlFunctions
 			{
 				TableInfo tableInfo = tables[i];
 				if (StringUtil2.Contains(tableTypes, tableInfo.GetTableType()))
+				{
+					filtered.Add(tableInfo);
+				}
+			}
+			return filtered.GetAll();
+		}
+		/// <summary>
+		/// This narrows a widened fetch to the requested names, matched ignoring case; a null name
+		/// matches any.
+		/// </summary>
+		private TableInfo[] FilterByName(TableInfo[] tables, string catalog, string schema, string table)
+		{
+			if (tables == null)
+			{
+				return null;
+			}
+			TableInfoCollection filtered = new TableInfoCollection();
+			for (int i = 0; i < tables.Length; i++)
+			{
+				TableInfo tableInfo = tables[i];
+				if ((catalog == null || StringUtil2.EqualsIgnoreCase(catalog, tableInfo.GetCatalogName())) && (schema == null || StringUtil2.EqualsIgnoreCase(schema, tableInfo.GetSchemaName())) && (table == null || StringUtil2.EqualsIgnoreCase(table, tableInfo.GetTableName())))
 				{
 					filtered.Add(tableInfo);
 				}
