@@ -436,7 +436,7 @@ namespace SqlFunctions
 								{
 									text = this.GetNameFromFile(prop);
 								}
-								if (!this.IsHidden(executableDef))
+								if (executableDef == null || !this.IsHidden(executableDef))
 								{
 									hashList = cacheManager.LoadFileObjects(location2);
 									// The schema list is fetched again for every visible file.
