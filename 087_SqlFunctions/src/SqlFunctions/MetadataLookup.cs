@@ -63,9 +63,9 @@ namespace SqlFunctions
 					// alias cannot be validated, only column name...
 					if (column.HasAlias())
 					{
-						// When an alias is present only the alias is matched, never the column
-						// name.
-						ordinal = schema.IndexOfColumn(null, column.GetAlias());
+						// When an alias is present it is ignored and the column name is
+						// matched.
+						ordinal = schema.IndexOfColumn(column.GetColumnName(), null);
 					}
 					else
 					{
