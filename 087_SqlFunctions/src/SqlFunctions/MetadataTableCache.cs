@@ -852,8 +852,7 @@ namespace SqlFunctions
 		{
 			if (this.m_next != null)
 			{
-				// The result of m_next is discarded, so this always returns null.
-				this.m_next.PrepareQuery(stmt);
+				return this.m_next.PrepareQuery(stmt);
 			}
 			return null;
 		}
@@ -871,8 +870,7 @@ namespace SqlFunctions
 		{
 			if (this.m_next != null)
 			{
-				// The result set from m_next is discarded, so this always returns null.
-				this.m_next.ExecuteQuery(stmt, QueryParameters,
+				return this.m_next.ExecuteQuery(stmt, QueryParameters,
 				  DateTimeKind);
 			}
 			return null;
@@ -1165,6 +1163,10 @@ namespace SqlFunctions
 
 			while (Length >= 0)
 			{
+				if (Offset < 0)
+				{
+					return true;
+				}
 				switch (this.m_lastKey[Offset])
 				{
 					case '\0':
@@ -1187,7 +1189,7 @@ namespace SqlFunctions
 			// the key belongs to a different table.
 			if (StringUtil2.ge(schema))
 			{
-				if (Offset > 0)
+				if (Offset >= 0)
 				{
 					switch (this.m_lastKey[Offset])
 					{
@@ -1204,6 +1206,10 @@ namespace SqlFunctions
 			Length = schema.Length - 1;
 			while (Length >= 0)
 			{
+				if (Offset < 0)
+				{
+					return true;
+				}
 				switch (this.m_lastKey[Offset])
 				{
 					case '\0':
@@ -1223,7 +1229,7 @@ namespace SqlFunctions
 
 			if (StringUtil2.ge(catalog))
 			{
-				if (Offset > 0)
+				if (Offset >= 0)
 				{
 					switch (this.m_lastKey[Offset])
 					{
@@ -1240,6 +1246,10 @@ namespace SqlFunctions
 			Length = catalog.Length - 1;
 			while (Length >= 0)
 			{
+				if (Offset < 0)
+				{
+					return true;
+				}
 				switch (this.m_lastKey[Offset])
 				{
 					case '\0':
@@ -1257,7 +1267,7 @@ namespace SqlFunctions
 				}
 			}
 
-			if (Offset > 0)
+			if (Offset >= 0)
 			{
 				switch (this.m_lastKey[Offset])
 				{
