@@ -92,7 +92,7 @@ namespace SqlFunctions {
 				}
 			}
 			// Nothing to rewrite when every MIN/MAX can already be pushed.
-			if(colRef == null) {
+			if(colRef == null || cols.Size() != statement.GetColumns().Size()) {
 				return null;
 			}
 			bool isMin = StringUtil.NamesEqual(func.GetColumnName(), MinName);
