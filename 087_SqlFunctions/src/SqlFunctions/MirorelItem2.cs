@@ -55,6 +55,13 @@ namespace SqlFunctions
 				return null;
 			}
 			MirorelItem2 copy = new MirorelItem2(source.IsCaseSensitive());
+			if (source.namespaces != null)
+			{
+				foreach(object prefix in source.namespaces)
+				{
+					copy.GetNamespaces().Add(prefix);
+				}
+			}
 			SynchronizedHashtable copyAttributes = copy.GetAttributes();
 			{
 				string name;
@@ -763,8 +770,10 @@ namespace SqlFunctions
 			TextBuilder builder = new TextBuilder();
 			for (int index = 0; index < values.GetCount(); index++)
 			{
-				// This cast assumes every slot holds a string or null.
-				string text = (string) values.GetAt(index);
+				// A slot may hold a string, a list or null; a list's values are joined by ", ", as
+				// in HashAttributeStore.ToString.
+				object value = values.GetAt(index);
+				string text = value is ObjectList ? string.Join(", ", ((ObjectList) value).ToArray()) : (string) value;
 				builder.oS("[").oS((object) index).oS("]").oS("=");
 				builder.oS(text);
 				builder.oS("\r\n");
