@@ -81,6 +81,10 @@ namespace SqlFunctions
 			{
 				throw new MirorelAbortException();
 			}
+			if (schema != null && key.IndexOf(':') == -1)
+			{
+				key = schemaPrefix + key;
+			}
 			record.RemoveAttributes(key);
 		}
 
