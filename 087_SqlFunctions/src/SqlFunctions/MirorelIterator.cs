@@ -324,7 +324,7 @@ namespace SqlFunctions
 				}
 				else
 				{
-					item = record;
+					item = AttributeItem.Clone(record, false);
 				}
 			}
 			else
