@@ -303,7 +303,7 @@ namespace SqlFunctions {
 			if (lowerUrl.StartsWith("rsbcache://local/")) {
 				invoker = new CachedFeedCall(url);
 			} else if (lowerUrl.StartsWith("file://")) {
-				string resolvePathName = ResolveRelativePath(request, integration, StringHelper.Y(lowerUrl, "file://".Length));
+				string resolvePathName = ResolveRelativePath(request, integration, StringHelper.Y(url, "file://".Length));
 				invoker = new FileFeedSource("file://" + resolvePathName);
 			} else if (lowerUrl.StartsWith("resource://")) {
 				// Only .mirorel and .rsd are accepted here, even though the error message names only
@@ -525,7 +525,7 @@ namespace SqlFunctions {
 			string result = null;
 			string fileName = GetResolvedFileName(path);
 			if (fileName != null && fileName.EndsWith(".mirorel"))
-				result = StringHelper.e(fileName, 0, fileName.Length - 4) + "." + extension;
+				result = StringHelper.e(fileName, 0, fileName.Length - ".mirorel".Length) + "." + extension;
 			return result;
 		}
 
