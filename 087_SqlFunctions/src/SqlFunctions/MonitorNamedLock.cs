@@ -47,30 +47,44 @@ namespace SqlFunctions
 					state = new MonitorNamedLock.LockState();
 					MonitorNamedLock.states.Put(this.name, state);
 				}
-				if (state.signaled)
+				lock (state)
 				{
-					state.signaled = false;
-					return;
+					if (state.signaled)
+					{
+						state.signaled = false;
+						return;
+					}
 				}
 			}
-			// After the timeout Wait returns whether or not it was pulsed; the caller proceeds
-			// either way, and the signal stays cleared.
+			// Wait until the signal can be taken; if the timeout passes first the caller does not
+			// proceed and ReplicateBusyException is thrown.
 			lock (state)
 			{
 				try
 				{
-					Monitor.Wait(state, timeout);
+					while (!state.signaled)
+					{
+						if (!Monitor.Wait(state, timeout))
+						{
+							break;
+						}
+					}
 				}
 				catch (Exception)
 				{
 					throw new ReplicateBusyException("Replicate is busy.");
 				}
+				if (!state.signaled)
+				{
+					throw new ReplicateBusyException("Replicate is busy.");
+				}
+				state.signaled = false;
 			}
 		}
 
 		/// <summary>
-		/// Marks the name free and wakes one waiter. The woken waiter does not clear signaled, so a
-		/// later Wait can also pass.
+		/// Marks the name free and wakes one waiter. The woken waiter clears signaled, so only one
+		/// caller passes.
 		/// </summary>
 		public override void Pulse()
 		{
@@ -80,9 +94,9 @@ namespace SqlFunctions
 				if (MonitorNamedLock.states.ContainsKey(key))
 				{
 					MonitorNamedLock.LockState state = MonitorNamedLock.states.Get(this.name);
-					state.signaled = true;
 					lock (state)
 					{
+						state.signaled = true;
 						Monitor.Pulse(state);
 					}
 				}
