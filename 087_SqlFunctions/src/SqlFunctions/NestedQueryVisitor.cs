@@ -50,7 +50,7 @@ namespace SqlFunctions
 			}
 			// Follows the whole join chain; each joined table is visited, including its nested
 			// queries.
-			while (a.HasJoin())
+			if (a.HasJoin())
 			{
 				SqlJoin SqlJoin = a.GetJoin();
 				Visit(SqlJoin.GetTable());
