@@ -94,7 +94,7 @@ namespace SqlFunctions
 
 					// Columns bound to an expanded view are rebound to the nested query by its
 					// alias.
-					if (original != table && table.IsNestedQueryTable())
+					if (!checkOnly && original != table && table.IsNestedQueryTable())
 					{
 						if (column is SqlWildcardColumn)
 						{
