@@ -21,7 +21,7 @@ namespace SqlFunctions
 		{
 			DateValue current = new DateValue();
 			current = new DateValue(current.GetYear(), current.GetMonth(), current.GetDay(), 0, 0, 0);
-			return new SqlValueExpression(SqlValueType.DATETIME, ((ProviderConnection2)Context).GetNamingRules().FormatDateTime(current));
+			return new SqlValueExpression(SqlValueType.DATETIME, Context.GetNamingRules().FormatDateTime(current));
 		}
 
 		public override SqlValueExpression EndValue()
