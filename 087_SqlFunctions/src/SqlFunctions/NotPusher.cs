@@ -104,9 +104,8 @@ namespace SqlFunctions
                         sqlConditionNode = new SqlCriteria(sqlCriteria.GetLeft(), EvdeFen.Sql.ComparisonType.IS_NOT, sqlCriteria.GetRight());
                         break;
                     case EvdeFen.Sql.ComparisonType.CUSTOM:
-                        // The custom operator is passed through unchanged, so this rebuilds the
-                        // criteria without negating it.
-                        sqlConditionNode = new SqlCriteria(sqlCriteria.GetLeft(), sqlCriteria.GetCustomOp(), sqlCriteria.GetRight());
+                        // A custom operator has no known inverse, so it stays wrapped in NOT.
+                        sqlConditionNode = new SqlConditionNot((SqlCriteria)condition);
                         break;
                 }
             }
