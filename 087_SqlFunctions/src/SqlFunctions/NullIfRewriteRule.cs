@@ -12,7 +12,7 @@ namespace SqlFunctions {
 
 		/*
 		 * Convert from:
-		 * NULLIF(a, b) --> CASE WHEN a <> b THEN a ELSE NULL END
+		 * NULLIF(a, b) --> CASE WHEN a = b THEN NULL ELSE a END
 		 */ 
 		public SqlExpression Rewrite(SqlColumn column) {
 			if(!StringUtil2.ch("NULLIF", column.GetColumnName())) return column;
@@ -23,10 +23,10 @@ namespace SqlFunctions {
 			// The leading null slot marks a searched CASE with no operand. The pairs that follow
 			// are condition and result, and the last entry is ELSE.
 			@params.Add(null);
-			SqlCriteria c = new SqlCriteria(formcol.GetParameters().Get(0), ComparisonType.NOT_EQUAL, formcol.GetParameters().Get(1));
+			SqlCriteria c = new SqlCriteria(formcol.GetParameters().Get(0), ComparisonType.EQUAL, formcol.GetParameters().Get(1));
 			@params.Add(c);
-			@params.Add(formcol.GetParameters().Get(0));
 			@params.Add(new SqlValueExpression(SqlValue.GetNullValueInstance()));
+			@params.Add(formcol.GetParameters().Get(0));
 
 			if(column.HasAlias()) {
 				return new SqlFormulaColumn("CASE", formcol.GetAlias(), @params);
