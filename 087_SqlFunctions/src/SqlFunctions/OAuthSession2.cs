@@ -838,8 +838,8 @@ namespace SqlFunctions {
 						throw OAuthMessages.CreateException("OAuthException", "Cryptographic packages not available, unable to compute HMAC.");
 					}
 				} else if (this.signatureMethod == RSA_SHA) {
-					// The signing key is computed once and then cached. Later calls reuse it until
-					// SetSigningKey replaces it.
+					// The signing key is computed for this request unless SetSigningKey supplied one.
+					// It is cleared once used, so the next request computes its own.
 					if (GetSigningKey() == null) {
 						RsaSigner signer = new RsaSigner();
 						signer.G(GetSignatureBaseString(method, uri));
@@ -854,6 +854,7 @@ namespace SqlFunctions {
 					}
 					try {
 						AddParameterIfAbsent("oauth_signature", StringUtil2.oY(GetSigningKey()));
+						SetSigningKey(null);
 					}
 					catch (Exception) {
 						throw OAuthMessages.CreateException("OAuthException", "Unable to set the oauth signature.");
