@@ -81,6 +81,7 @@ namespace SqlFunctions {
     private bool isDeleted;
     private TypedHashtable<string, string> values;
     private string nextXid;
+    private bool pendingRow;
     private string date;
     private int xidIndex = -1;
     private int dataIndex = -1;
@@ -138,7 +139,8 @@ namespace SqlFunctions {
         return false;
       }
 
-      if (source.Next()) {
+      while (pendingRow || source.Next()) {
+        pendingRow = false;
         // The positions of xid and data are looked up once, on the first row, and then reused for
         // every later row.
         if (xidIndex < 0 || dataIndex < 0) {
@@ -155,15 +157,14 @@ namespace SqlFunctions {
         // A table without keys can only report inserts and updates. Deletes and other records are
         // skipped by moving on to the next source row.
         if (!hasKeys && type != 0 && type != 1) {
-          // Skipping is done by recursion, so a long run of skipped records uses one stack frame
-          // per record.
-          return Next();
+          // Skipping continues the loop with the next source row.
+          continue;
         }
 
         // Records of kind 3 carry no row change, such as wal2json transaction markers, so they are
         // skipped.
         if (type == 3) {
-          return Next();
+          continue;
         }
 
         this.isDeleted = type == 2;
@@ -180,7 +181,7 @@ namespace SqlFunctions {
 
         // This is a transaction message, ignore it
         if (values.GetCount() == 0) {
-          return Next();
+          continue;
         }
 
         this.rowsAffected++;
@@ -301,14 +302,18 @@ namespace SqlFunctions {
         this.date = ((Wal2JsonDecoder)decoder).GetTimestamp();
       }
       
-      // For test_decoding, the commit time sits on the following COMMIT row. This moves the source
-      // forward one row and only reads it when its xid matches the current one.
+      // For test_decoding, the commit time sits on the following COMMIT row. This looks at the
+      // next source row and reads it when it is the COMMIT of the current xid; any other row is
+      // kept for Next.
       if (decoder is TestDecodingDecoder) {
-        source.Next();
-        nextXid = (string)source.GetValue(xidIndex);
-        if (StringUtil2.ch(nextXid, this.xid)) {
+        if (!pendingRow && source.Next()) {
+          nextXid = (string)source.GetValue(xidIndex);
           string x = (string)source.GetValue(dataIndex);
-          parseDataLine(x);
+          if (StringUtil2.ch(nextXid, this.xid) && x.StartsWith("COMMIT ")) {
+            parseDataLine(x);
+          } else {
+            pendingRow = true;
+          }
         }
       }
     }
@@ -416,7 +421,7 @@ namespace SqlFunctions {
       }
       int d = b + 1;
 
-      return StringHelper.e(a, c, d);
+      return StringHelper.e(a, c, Math.Max(c, d));
     }
   }
 
@@ -493,9 +498,14 @@ namespace SqlFunctions {
           char t = i < this.currentData.Length ? this.currentData[i] : ' ';
           if (t == '\'') {
             if (!inDoubleQuotes) {
-              inSingleQuotes = !inSingleQuotes;
-              if (!readingKey && inSingleQuotes) {
-                isQuotedValue = true;
+              if (inSingleQuotes && i + 1 < this.currentData.Length && this.currentData[i + 1] == '\'') {
+                append(readingKey, '\'', keyBuilder, valueBuilder);
+                i++;
+              } else {
+                inSingleQuotes = !inSingleQuotes;
+                if (!readingKey && inSingleQuotes) {
+                  isQuotedValue = true;
+                }
               }
             } else if (!inBrackets) {
               append(readingKey, '\'', keyBuilder, valueBuilder);
