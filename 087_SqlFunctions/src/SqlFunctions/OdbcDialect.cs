@@ -125,7 +125,7 @@ namespace SqlFunctions
 
         /// <summary>
         /// Skips procedures in the sys schema. The name is trimmed and its last two characters are
-        /// cut, using the length before trimming.
+        /// cut, using the length after trimming.
         /// </summary>
         protected internal override EvdeFen.Sql.SpInfo ReadProcedureInfo(DataRowCursor cursor, string catalog, string schema)
         {
@@ -135,15 +135,14 @@ namespace SqlFunctions
                 return null;
             }
             string procedureName = cursor.GetString("PROCEDURE_NAME");
-            // If trimming removed characters, the Substring length counts the untrimmed string and
-            // can exceed the trimmed one, which throws.
-            return new EvdeFen.Sql.SpInfo(catalog, procedureSchema, procedureName.Trim().Substring(0, procedureName.Length - 2), (string)null, (string)null, (System.Collections.Generic.IList<string>)null);
+            // The Substring length counts the trimmed string and never goes below zero.
+            return new EvdeFen.Sql.SpInfo(catalog, procedureSchema, procedureName.Trim().Substring(0, Math.Max(0, procedureName.Trim().Length - 2)), (string)null, (string)null, (System.Collections.Generic.IList<string>)null);
         }
 
         protected internal override EvdeFen.Sql.SpParameterInfo ReadProcedureParameterInfo(DataRowCursor cursor, string catalog, string schema, string procedure)
         {
             string procedureName = cursor.GetString("PROCEDURE_NAME");
-            procedureName = procedureName.Trim().Substring(0, procedureName.Length - 2);
+            procedureName = procedureName.Trim().Substring(0, Math.Max(0, procedureName.Trim().Length - 2));
             string procedureSchema = cursor.GetStringOrDefault("PROCEDURE_SCHEM", schema);
             if (StringUtil2.ch("sys", procedureSchema))
             {
