@@ -171,7 +171,7 @@ namespace SqlFunctions {
                 string catalogName = "EvdeFen";
                 string owner = (String)row["OWNER"];
                 string procedureName = (String)row["OBJECT_NAME"];
-                string argumentName = (String)row["ARGUMENT_NAME"];
+                string argumentName = row["ARGUMENT_NAME"] as string;
                 int typeCode = this.GetTypeCodeByName((String)row["DATA_TYPE"]);
                 // A null DATA_LENGTH falls back to 2000, the same default ReadColumnInfo uses.
                 int length = row["DATA_LENGTH"] == DBNull.Value ? 2000 : Convert.ToInt32(row["DATA_LENGTH"]);
@@ -262,8 +262,11 @@ namespace SqlFunctions {
             String sourceName = this.BuildTableName(RealDbDataAccessBase.TruncateTable(source, this.MaxIdentifierLength));
             String mergeSql = this.BuildMergeStatement(targetName, sourceName, columnNames, keyIndexes);
             this.PreWrite(target);
-            this.ExecuteNonQuery(new SQLQuery(new SqlParser(mergeSql, null, StatementType.UNKNOWN), 1), null, 0);
-            this.PostWrite(target);
+            try {
+                this.ExecuteNonQuery(new SQLQuery(new SqlParser(mergeSql, null, StatementType.UNKNOWN), 1), null, 0);
+            } finally {
+                this.PostWrite(target);
+            }
             // Only source tables that this connector created as temporary tables are truncated
             // after the merge. A failure to truncate is logged and does not undo the merge.
             if (this.tempTableNames != null && this.tempTableNames.Contains(source.GetName())) {
@@ -394,7 +397,7 @@ namespace SqlFunctions {
             this.CreateTempTableAs(tempTable, selectSql, null, true);
             // The unique index on the key columns means a duplicate key in selectSql makes this
             // statement fail.
-            TextBuilder builder = new TextBuilder("CREATE UNIQUE INDEX temp_index ON ").Append(BuildTableName(tempTable)).Append("(");
+            TextBuilder builder = new TextBuilder("CREATE UNIQUE INDEX temp_index_" + this.GetHashSuffix(table.GetCatalog(), table.GetSchema(), table.GetName()) + " ON ").Append(BuildTableName(tempTable)).Append("(");
             for (int i = 0; i < keyColumns.GetCount(); i++) {
                 String keyColumn = keyColumns.GetAt(i);
                 if (i > 0) {
@@ -1101,15 +1104,15 @@ namespace SqlFunctions {
             return cursor.GetString("COLUMN_NAME");
         }
         /// <summary>
-        /// Only string leaves are added, walking nested values recursively. Hashtable.Add throws if
-        /// the same key is already present.
+        /// Only string leaves are added, walking nested values recursively. A repeated key keeps
+        /// the last value found.
         /// </summary>
         private void AddDescriptionValues(Hashtable properties, NamedValue value) {
             if (value == null) {
                 return;
             }
             if (value.IsString()) {
-                properties.Add(StringUtil2.ToLower(value.GetKey()), value.AsString());
+                properties[StringUtil2.ToLower(value.GetKey())] = value.AsString();
                 return;
             }
             for (int count = value.GetCount(), i = 0; i < count; i++) {
