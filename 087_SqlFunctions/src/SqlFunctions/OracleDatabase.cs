@@ -281,11 +281,17 @@ namespace SqlFunctions
             string sourceName = BuildTableName(RealDbDataAccessBase.TruncateTable(source, tableNameMaxSize));
             string mergeSql = BuildMergeStatement(targetName, sourceName, columnNames, keyIndexes);
            
-            // Indexes and primary keys are disabled before the merge and enabled again after it.
-            // If ExecuteNonQuery throws, PostWrite is not reached.
+            // Indexes and primary keys are disabled before the merge and enabled again after it,
+            // even if ExecuteNonQuery throws.
             PreWrite(target);
-            ExecuteNonQuery(new SQLQuery(new SqlParser(mergeSql, null, StatementType.UNKNOWN), 1), null, 0);
-            PostWrite(target);
+            try
+            {
+                ExecuteNonQuery(new SQLQuery(new SqlParser(mergeSql, null, StatementType.UNKNOWN), 1), null, 0);
+            }
+            finally
+            {
+                PostWrite(target);
+            }
             
             // Only staging tables created by CreateTempTable are truncated after the merge. A
             // failure to truncate is logged and does not undo the merge.
@@ -367,7 +373,7 @@ namespace SqlFunctions
             {
 			    // Single quotes are doubled, because the schema and table names are put straight
 			    // into the SQL text as literals.
-			    sql.oS(" i.INDEX_OWNER='").oS(truncatedTable.GetSchema().Replace("'", "''")).oS("'");
+			    sql.oS(" i.TABLE_OWNER='").oS(truncatedTable.GetSchema().Replace("'", "''")).oS("'");
 		    }
 
 		    if(!StringUtil2.ge(truncatedTable.GetName()) && sql.P() > 0)
@@ -691,13 +697,14 @@ namespace SqlFunctions
                 // filtering on ROWNUM in the outer query, so the inner statement is left
                 // unchanged.
                 String query = "SELECT * FROM ( SELECT \"SQL\".* FROM ({0}) \"SQL\" ) WHERE ROWNUM {1}";
+                String offsetQuery = "SELECT * FROM ( SELECT \"SQL\".*, ROWNUM \"ROW_NUMBER\" FROM ({0}) \"SQL\" ) WHERE \"ROW_NUMBER\" {1}";
                 if(select.GetLimit() > 0 && select.GetOffset() > 0)
                 {
                     // When both limit and offset are set, the kept window is offset exclusive to
                     // offset plus limit inclusive. For example, offset 20 and limit 10 give "> 20
                     // and ... <= 30".
                     string range = "> " + select.GetOffset() + " and \"ROW_NUMBER\" <= " + (select.GetLimit()+select.GetOffset());
-                    query = StringUtil2.QG(query, new string[] {builder.Build(parser.GetStatement()), range});
+                    query = StringUtil2.QG(offsetQuery, new string[] {builder.Build(parser.GetStatement()), range});
                     return query;
                 }
                 
@@ -709,7 +716,7 @@ namespace SqlFunctions
                     if(select.GetOffset() > 0)
                     {
                         string offsetCondition = "> " + select.GetOffset();
-                        query = StringUtil2.QG(query, new string[] {builder.Build(parser.GetStatement()), offsetCondition});
+                        query = StringUtil2.QG(offsetQuery, new string[] {builder.Build(parser.GetStatement()), offsetCondition});
                         return query;
                     }
 
