@@ -142,6 +142,9 @@ namespace SqlFunctions {
           char c = buffer[position];
           if (c == ' ' || c == '\r' || c == '\n' || c == '\t') {
             position++;
+            if (stringBuilder.P() != 0) {
+              break;
+            }
           } else if (c == '=' || c == '(' || c == ')' || c == '\"') {
             // A special character only becomes a token when nothing is buffered yet. Otherwise the
             // buffered text is returned first and the character waits for the next call.
