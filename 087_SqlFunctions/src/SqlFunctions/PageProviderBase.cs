@@ -263,7 +263,7 @@ namespace SqlFunctions {
 					}
 				}
 			}
-			else {
+			else if (rows != null) {
 				using(var rowEnumerator = rows.i()) {
 					while (rowEnumerator.MoveNext()) {
 						DataRow2 row = rowEnumerator.Current;
