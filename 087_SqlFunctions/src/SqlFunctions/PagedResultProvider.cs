@@ -198,8 +198,8 @@ namespace SqlFunctions
             /* Begin If Statement */
             if (this.pendingPage)
             {
-                this.RequestPages(this.dataMode ? dataProvider : countProvider);
                 this.pendingPage = false;
+                this.RequestPages(this.dataMode ? dataProvider : countProvider);
             }
             /* End If Statement */
             this.RemoveDuplicates(batch);
@@ -248,7 +248,7 @@ namespace SqlFunctions
         private void RequestPages(PageProviderBase pageProvider)
         {
             /* Begin If Statement */
-            if ((object)countProvider is PrefetchingPageReader)
+            if ((object)pageProvider is PrefetchingPageReader)
             {
                 PrefetchingPageReader provider = (PrefetchingPageReader)((object)pageProvider);
                 lock (provider)
@@ -346,7 +346,7 @@ namespace SqlFunctions
                             resolved = false;
                             break;
                         }
-                        this.keyColumns.Add(key);
+                        this.keyColumns.Add(keys.ItemAt(m));
                     }
                     /* End For Statement */
                 }
@@ -370,7 +370,12 @@ namespace SqlFunctions
             /* Begin For Statement */
             for (; (i < batch.CM()) && (i < (this.duplicateCheckCount / 2)); i++)
             {
+                int before = batch.CM();
                 this.CheckDuplicate(batch, i, processed);
+                if (batch.CM() < before)
+                {
+                    i--;
+                }
             }
             /* End For Statement */
             i = this.duplicateCheckCount / 2;
@@ -383,8 +388,12 @@ namespace SqlFunctions
             /* Begin While Statement */
             while (i < batch.CM())
             {
+                int before = batch.CM();
                 this.CheckDuplicate(batch, i, processed);
-                i++;
+                if (batch.CM() == before)
+                {
+                    i++;
+                }
             }
             /* End While Statement */
             this.duplicateKeys = processed;
