@@ -131,16 +131,9 @@ namespace SqlFunctions
 		}
         public override void ResetDbType()
         {
-            // Restores every property to its default, not just the type, and also clears the
-            // explicit-type flag's effect only on dbType, not on the flag itself.
-            currentValue = null;
+            // Restores only the type to its default and clears the explicit-type flag.
             dbType = DbType.Object;
-            valueSize = -1;
-            ParameterName = null;
-            SourceColumn = null;
-            IsNullable = true;
-            SourceVersion = DataRowVersion.Current;
-            Direction = ParameterDirection.Input;
+            dbTypeExplicit = false;
         }
         internal static bool HasAtPrefix(string name)
 		{
@@ -167,7 +160,7 @@ namespace SqlFunctions
 			valueSize = -1;
 			// With a declared size, byte arrays are cut or zero-padded to it; for example 10 bytes
 			// with size 4 keep 4, and 2 bytes with size 4 become 4.
-			if (declaredSize != -1 && value != null && value is byte[])
+			if (declaredSize > 0 && value != null && value is byte[])
 			{
 				byte[] array = (byte[])value;
 				if (array.Length != declaredSize)
