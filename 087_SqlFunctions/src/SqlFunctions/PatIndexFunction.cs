@@ -58,9 +58,8 @@ namespace SqlFunctions
 				char c = text[i];
 				if (c == '_')
 				{
-					// '_' becomes ".+", which matches one or more characters rather than exactly
-					// one.
-					stringBuilder.oS(".+");
+					// '_' becomes ".", which matches exactly one character.
+					stringBuilder.oS(".");
 				}
 				else
 				{
@@ -70,6 +69,10 @@ namespace SqlFunctions
 			text = stringBuilder.ToString();
 			var regex = new System.Text.RegularExpressions.Regex(text,
 				System.Text.RegularExpressions.RegexOptions.Singleline);
+			if (a[1] == null)
+			{
+				return null;
+			}
 			var match = regex.Match(a[1]);
 			if (match.Success)
 			{
