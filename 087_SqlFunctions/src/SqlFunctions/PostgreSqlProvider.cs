@@ -371,8 +371,8 @@ namespace SqlFunctions {
 		}
 		/// <summary>
 		/// Host and port are required and throw when empty; database, user and password are added
-		/// only when non-empty. Values are appended as given, e.g. host "db" and port "5432" give
-		/// "Host=db;Port=5432;".
+		/// only when non-empty. Host, port and database are appended as given, e.g. host "db" and
+		/// port "5432" give "Host=db;Port=5432;"; user and password are quoted when needed.
 		/// </summary>
 		protected internal override string BuildConnectionString(TypedHashtable<string, string> b) {
 			TextBuilder aa = new TextBuilder();
@@ -392,13 +392,19 @@ namespace SqlFunctions {
 			}
 			string ae = b.Get("userid");
 			if (ae != null && ae.Length > 0) {
-				aa.oS("UserName=").oS(ae).oS(";");
+				aa.oS("UserName=").oS(QuoteConnectionValue(ae)).oS(";");
 			}
 			string af = b.Get("password");
 			if (af != null && af.Length > 0) {
-				aa.oS("Password=").oS(af).oS(";");
+				aa.oS("Password=").oS(QuoteConnectionValue(af)).oS(";");
 			}
 			return aa.ToString();
+		}
+		private static string QuoteConnectionValue(string b) {
+			if (b.IndexOfAny(new char[] {';', '=', '"', '\''}) < 0) {
+				return b;
+			}
+			return "\"" + b.Replace("\"", "\"\"") + "\"";
 		}
 		protected internal override ColumnInfo ReadColumnInfo(DataRowCursor b, ItemList<string> aa, string ab, string ac, string ad) {
 			return this.ReadColumnInfoFromSchema(b, ab, ac, ad, null);
