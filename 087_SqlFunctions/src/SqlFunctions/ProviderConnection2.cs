@@ -2362,6 +2362,7 @@ namespace SqlFunctions
             this.Properties = new TypedHashtable<string, object>();
             this.isOpen = false;
             this.baseAccess = null;
+            this.metadataAccess = null;
             this.caseRules = null;
             this.namingRules = null;
             this.dataAccessFactory = null;
@@ -4031,8 +4032,8 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Built once and cached until the connection is disposed. ResetConnection closes it but
-        /// does not clear the field, so a reopened connection reuses the old chain. Wrapping order:
+        /// Built once and cached until ResetConnection, which closes it and clears the field, so a
+        /// reopened connection builds a new chain. Wrapping order:
         /// logging around the base access, then the metadata cache, then pseudo tables, then
         /// user-defined views on the outside.
         /// </summary>
