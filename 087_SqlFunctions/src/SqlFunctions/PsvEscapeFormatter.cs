@@ -59,7 +59,7 @@ namespace SqlFunctions {
 
 			// The count is read only when exactly one argument is given. With two or more, the
 			// default of 8 stands.
-			if (args.Length == 1) {
+			if ((args != null) && (args.Length == 1)) {
 				try {
 					count = StringUtil2.z(args[0], 8);
 				}
