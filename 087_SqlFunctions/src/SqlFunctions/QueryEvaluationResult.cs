@@ -181,7 +181,7 @@ namespace SqlFunctions {
 				}
 
 			} else if (to == ResultInfo.None) {
-				if (resultInfo == ResultInfo.None || resultInfo == ResultInfo.Partial) {
+				if (resultInfo == ResultInfo.None) {
 					return;
 				}
 			}
