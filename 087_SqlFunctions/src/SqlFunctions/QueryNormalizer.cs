@@ -154,7 +154,7 @@ namespace SqlFunctions
 			// WHERE.
 			c.WhereClause = (SqlConditionNode)SqlRewriteHelpers.CombineConditions(c.WhereClause, SqlRewriteHelpers.RewriteExpression(d.GetCriteria(), null, outerRewriter));
 			c.HavingClause = (SqlConditionNode)SqlRewriteHelpers.RewriteExpression(c.HavingClause, null, rewriter);
-			c.HavingClause = (SqlConditionNode)SqlRewriteHelpers.CombineConditions(c.HavingClause, ((SqlSelectStatement)d).GetHavingClause());
+			c.HavingClause = (SqlConditionNode)SqlRewriteHelpers.CombineConditions(c.HavingClause, SqlRewriteHelpers.RewriteExpression(((SqlSelectStatement)d).GetHavingClause(), null, outerRewriter));
 			for (int j = 0; j < c.OrderByList.Size(); j++)
 			{
 				SqlOrderSpec SqlOrderSpec = c.OrderByList.Get(j);
