@@ -385,7 +385,7 @@ namespace SqlFunctions
 			{
 				if (!destColumns[j].GetColumnName().Equals(columnName))
 				{
-					if (j > 0)
+					if (builder3.GetLength() > "SELECT ".Length)
 					{
 						builder3.Append(", ");
 					}
@@ -486,7 +486,7 @@ namespace SqlFunctions
 			{
 				if (!destColumns[j].GetColumnName().Equals(columnName))
 				{
-					if (j > 0)
+					if (builder3.GetLength() > "SELECT ".Length)
 					{
 						builder3.Append(", ");
 					}
@@ -999,8 +999,8 @@ namespace SqlFunctions
 			{
 				Connection = SqlDialect.CreateConnection2(text2);
 				OnConnectionOpened(Connection);
-				// When doMetaConnect is false the connection object is created but neither opened
-				// nor logged here, and AutoCommit is left as it was.
+				// When doMetaConnect is false the connection is opened below but not logged here,
+				// and AutoCommit is left as it was.
 				if (doMetaConnect && IsDefaultConnection)
 				{
 					if (ConfigureSettings().IncludeViews && loggerObject != null)
@@ -1031,6 +1031,17 @@ namespace SqlFunctions
 					}
 					LogConnectionInfo();
 					AutoCommit = true;
+				}
+				if (!doMetaConnect && Connection.State == ConnectionState.Closed)
+				{
+					try
+					{
+						Connection.Open();
+					}
+					catch (Exception ex)
+					{
+						throw new ProviderException("EnsureConnection", StringUtil2.Format("Connection open failed: {0}", ex.Message), ex);
+					}
 				}
 			}
 			// Connection properties are parsed once. Later reconnects reuse the first parse even
@@ -3476,9 +3487,9 @@ namespace SqlFunctions
 			}
 			if (direction == 1 || direction == 2 || direction == 3)
 			{
-				// RETURN_VALUE with direction 3 or 2 is bound as ReturnValue rather than
-				// InputOutput.
-				if ("RETURN_VALUE".Equals(name) && (direction == 3 || direction == 2))
+				// RETURN_VALUE with direction 3 or 1 is bound as ReturnValue rather than
+				// Output.
+				if ("RETURN_VALUE".Equals(name) && (direction == 3 || direction == 1))
 				{
 					parameter.Direction = System.Data.ParameterDirection.ReturnValue;
 					return;
@@ -5050,6 +5061,7 @@ namespace SqlFunctions
 				previousQuery = null;
 				affectedRows = null;
 				batchCount = 0;
+				owner.updateErrors = null;
 			}
 
 			public int[] ExecuteBatch()
