@@ -1137,9 +1137,8 @@ cacheTable = this.ApplyCaseToTable(ReplicateStatement.GetTable());
  return this.keyColumn; }
 
  protected override ColumnInfoCollection GetColumnMetadata(SqlTable a) {
- // The lookup uses the lowercased bare name. GetStatementColumns keys its map by the lowercased
- // valid name, so a table whose two forms differ gets null.
- String b = a.GetName().ToLower();
+ // The lookup uses the lowercased valid name, the same key that GetStatementColumns uses for its map.
+ String b = a.GetValidName().ToLower();
  if(this.tableColumns.ContainsKey(b)) { return this.tableColumns.Get(b); }
  return null;
  }
