@@ -96,8 +96,8 @@ namespace SqlFunctions {
 				parameters.Add(new QueryParameter("table", (object)table));
 			}
 			// With no type filter, tables and views are queried separately with the type lists
-			// loaded at connect time, then concatenated.
-			if (types == null) {
+			// loaded at connect time, then concatenated; without loaded lists one unfiltered query runs.
+			if (types == null && tableTypes != null && viewTypes != null) {
 				TableInfo[] tables = QueryTables("SELECT * FROM sys_tables " + where, tableTypes, parameters);
 				TableInfo[] views = QueryTables("SELECT * FROM sys_tables " + where, viewTypes, parameters);
 				return ConcatTables(tables, views);
