@@ -303,8 +303,7 @@ namespace SqlFunctions
 					text.oS("AutoTruncateStrings").oS(",");
 				if(WithTruncate)
 					text.oS("TruncateTableData").oS(",");
-				if(ContinueOnError)
-					text.oS("ContinueOnError").oS(",");
+				text.oS("ContinueOnError").oS(ContinueOnError ? "" : "=False").oS(",");
 				if(ReplaceInvalidDatesWithNull)
 					text.oS("ReplaceInvalidDatesWithNull").oS(",");
 				if(DropExisting)
