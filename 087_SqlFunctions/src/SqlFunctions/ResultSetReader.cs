@@ -91,12 +91,12 @@ namespace SqlFunctions
         public override void Close()
         {
             // Raises the procedure completed event at most once, when the result set is a
-            // procedure result and no completion was seen yet. The event has no null check, so a
-            // handler must be attached first.
+            // procedure result and no completion was seen yet. It is skipped when no handler is
+            // attached.
             if (resultSet is ISPResultSet && procedureResultSet == null)
             {
                 procedureResultSet = (ISPResultSet)resultSet;
-                this.procedureCompleted.Invoke(procedureResultSet, new EventArgs());
+                this.procedureCompleted?.Invoke(procedureResultSet, new EventArgs());
             }
             if (!IsClosed())
             {
@@ -337,7 +337,7 @@ namespace SqlFunctions
 
         public override char GetChar(int ordinal)
         {
-            return GetTypedValue<char>(ordinal, 2);
+            return GetTypedValue<string>(ordinal, 16)[0];
         }
 
         public override DateTime GetDateTime(int ordinal)
