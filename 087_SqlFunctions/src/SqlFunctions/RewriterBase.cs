@@ -33,8 +33,11 @@ namespace SqlFunctions {
                 }
             }
 
-            if (expression is SqlFormulaColumn && !ResolveFunction((SqlFormulaColumn)expression, plan).IsServerSideFunction()) {
-                isSimple = false;
+            if (expression is SqlFormulaColumn) {
+                IFunction function = ResolveFunction((SqlFormulaColumn)expression, plan);
+                if (function == null || !function.IsServerSideFunction()) {
+                    isSimple = false;
+                }
             }
 
             if (isSimple && expression is SqlColumn) {
@@ -383,10 +386,11 @@ namespace SqlFunctions {
                             // is re-aggregated.
                             SqlColumn clone = CloneWithUniqueAlias(column);
                             alias = clone.GetAlias();
-                            // The return value is ignored here. A clone that ProcessColumn rejects
-                            // still gets its alias mapped, even though no inner column was added
-                            // for it.
-                            ProcessColumn(plan, clone, true, aggregateMap, table, outerColumns, innerColumns, hasWildcard, aggregates);
+                            // A clone that ProcessColumn rejects has no inner column, so the
+                            // whole map fails.
+                            if (!ProcessColumn(plan, clone, true, aggregateMap, table, outerColumns, innerColumns, hasWildcard, aggregates)) {
+                                return null;
+                            }
                         }
                     } else {
                         alias = match.GetAlias();
@@ -649,6 +653,9 @@ namespace SqlFunctions {
             }
 
             SqlCollection<SqlOrderSpec> orderBy = SubqueryOrderRewriter.RebindOrderBy(plan, inner.GetOrderBy(), innerTable, outerColumns, innerColumns, grouped ? AggregateMap : null, outer.GetColumns());
+            if (orderBy == null) {
+                return null;
+            }
             outer.SetOrderBy(orderBy);
 
             // Group-by columns not present in the inner output are added there, unless "*" already
@@ -694,6 +701,9 @@ namespace SqlFunctions {
             }
 
             SqlConditionNode newCriteria = HavingRewriter.RewriteHaving(plan, having, innerTable, outerColumns, innerColumns, grouped ? AggregateMap : null, outer.GetColumns());
+            if (newCriteria == null) {
+                return null;
+            }
 
             if (grouped) {
                 outer.SetHavingClause(newCriteria);
@@ -753,9 +763,9 @@ namespace SqlFunctions {
 
             SqlCollection<SqlColumn> hiddenColumns = new SqlCollection<SqlColumn>();
             foreach (SqlColumn column in result.GetColumns()) {
-                // Only columns with the hidden-alias prefix are kept in the final select list.
-                // Every other column is dropped.
-                if (column.GetAlias() != null && column.GetAlias().StartsWith("HPC0123456789")) {
+                // Columns with the hidden-alias prefix are dropped from the final select list.
+                // Every other column is kept.
+                if (column.GetAlias() == null || !column.GetAlias().StartsWith("HPC0123456789")) {
                     hiddenColumns.Add(column);
                 }
             }
@@ -788,6 +798,9 @@ namespace SqlFunctions {
             CollectSimpleColumns(having, unsupported, havingColumns, plan, true);
 
             TypedHashtable<SqlColumn, SqlColumn> aliasMap = BuildAliasMap(plan, havingColumns, table, outerColumns, innerColumns, aggregateMap, aggregates);
+            if (aliasMap == null) {
+                return null;
+            }
 
             return ReplaceColumns(having, aliasMap);
         }
@@ -841,6 +854,9 @@ namespace SqlFunctions {
             // BuildAliasMap may append hidden columns to innerColumns. That list belongs to the
             // inner statement, so SetColumns here sets the same list again.
             TypedHashtable<SqlColumn, SqlColumn> aliasMap = BuildAliasMap(plan, havingColumns, innerTable, outerColumns, innerColumns, null, new SqlCollection<SqlColumn>());
+            if (aliasMap == null) {
+                return null;
+            }
             inner.SetColumns(innerColumns);
 
             SqlConditionNode criteria = ReplaceColumns(having, aliasMap);

@@ -25,6 +25,8 @@ namespace SqlFunctions
 			foreach(SqlOrderSpec os in ordspecs)
 				RewriterBase.CollectSimpleColumns(os.GetExpr(), ranks, segment, engine, true);
 			TypedHashtable<SqlColumn, SqlColumn> map = RewriterBase.BuildAliasMap(engine, segment, tbl, incols, outcols, excols, fmcols);
+			if(map == null)
+				return null;
 			foreach(SqlOrderSpec os in ordspecs)
 			{
 				SqlOrderSpec no = new SqlOrderSpec(RewriterBase.SubstituteColumns(os.GetExpr(), map), os.GetOrder(), os.IsNullsFirst(), os.HasNulls());
@@ -61,6 +63,8 @@ namespace SqlFunctions
 			if(!RewriterBase.ProcessSelectList(engine, incols, nt, outcols, fmcols, null, nst.GetColumns()))
 				return null;
 			SqlCollection<SqlOrderSpec> specs = RebindOrderBy(engine, qst.GetOrderBy(), nt, outcols, fmcols, null, nst.GetColumns());
+			if(specs == null)
+				return null;
 			nst.SetOrderBy(specs);
 			return nst;
 		}
