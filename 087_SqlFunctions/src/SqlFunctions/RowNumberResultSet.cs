@@ -74,14 +74,14 @@ namespace SqlFunctions {
       return this.columns;
     }
     public object GetValue(int a) {
-      // This relies on columns having been built, so GetMetadata must be called before GetValue.
-      if (a == this.columns.Length - 1) {
+      // This builds columns through GetMetadata when they have not been built yet.
+      if (a == this.GetMetadata().Length - 1) {
         return this.rowNumber;
       }
       return resultSet.GetValue(a);
     }
     public object GetValue(int a, int b) {
-      if (a == this.columns.Length - 1) {
+      if (a == this.GetMetadata().Length - 1) {
         return this.rowNumber;
       }
       return this.resultSet.GetValue(a, b);
