@@ -32,7 +32,7 @@ namespace SqlFunctions
                 int segmentSize = 19;
                 int next = this.offset + segmentSize;
                 // A trailing partial row is skipped. For example, 40 values give two rows.
-                bool pastEnd = next >= this.values.Length;
+                bool pastEnd = next + segmentSize > this.values.Length;
                 if (pastEnd)
                 {
                     result = false;
