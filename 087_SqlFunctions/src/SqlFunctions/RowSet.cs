@@ -34,6 +34,10 @@ namespace SqlFunctions
 			if (!this.ContainsRow(row))
 			{
 				// Every key maps to the same shared marker, so only key presence carries meaning.
+				if (this.mode == 16 && !row.IsEmpty())
+				{
+					row = new DataValue2(settings.GetConverter(false).ConvertValue(row.GetSortKey()));
+				}
 				this.Insert(row, Present);
 			}
 		}
