@@ -293,9 +293,11 @@ namespace SqlFunctions
             }
             finally
             {
-                // The finally also runs when the error is rethrown; value is then null or the
-                // stale cached entry is replaced with null.
-                cachedValues.Put(key, value);
+                // The finally also runs when the error is rethrown; a null value is not cached.
+                if (value != null)
+                {
+                    cachedValues.Put(key, value);
+                }
             }
 
             return value.content;
