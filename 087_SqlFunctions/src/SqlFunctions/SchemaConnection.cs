@@ -253,8 +253,7 @@ namespace SqlFunctions {
 							flag = true;
 						}
 						// With no table given, one file is generated for each table seen in the
-						// columns. If columns is null at this point, the loop would dereference
-						// it.
+						// columns. If columns is null at this point, no file is generated.
 						if (table == null) {
 							string curCatalogName = null;
 							string curSchemaName = null;
@@ -263,7 +262,7 @@ namespace SqlFunctions {
 							// changes from the previous column. This gives one file per table only
 							// if the columns of each table arrive next to each other. For example,
 							// rows for A, A, B, A generate A, then B, then A again.
-							for (int i = 0; i < columns.Length; i++) {
+							for (int i = 0; columns != null && i < columns.Length; i++) {
 								ColumnInfo columnInfo = columns[i];
 								if (!StringUtil2.ch(curTableName, columnInfo.GetTableName()) || !StringUtil2.ch(curSchemaName, columnInfo.GetSchemaName()) || !StringUtil2.ch(curCatalogName, columnInfo.GetCatalogName())) {
 									GenerateSchemaFile(columnInfo.GetCatalogName(), columnInfo.GetSchemaName(), columnInfo.GetTableName());
