@@ -642,7 +642,7 @@ internal sealed class SchemaMetadataCache
         EvdeFen.Sql.ForeignKeyInfo fk = fks[n];
         // Type 1 keys rows by the foreign-key side, and any other type by the primary-key side.
         // Any type other than 1 or 2 is grouped here, but SaveForeignKeys stores nothing for it.
-        String catalog_name = ResolveCatalog(dbccatalog, type == 1 ? fk.GetFkCatalogName() : fk.GetPkSchemaName());
+        String catalog_name = ResolveCatalog(dbccatalog, type == 1 ? fk.GetFkCatalogName() : fk.GetPkCatalogName());
         String schema_name = ResolveSchema(dbcschema, type == 1 ? fk.GetFkSchemaName() : fk.GetPkSchemaName());
         String table_name = type == 1 ? fk.GetFkTableName() : fk.GetPkTableName();
         ItemList<EvdeFen.Sql.ForeignKeyInfo> fks_vector;
@@ -684,7 +684,7 @@ internal sealed class SchemaMetadataCache
     }
     else
     {
-      String dbc = BuildCacheKey(ResolveCatalog(dbccatalog, type == 1 ? fks[0].GetFkCatalogName() : fks[0].GetPkSchemaName()), ResolveSchema(dbcschema, type == 1 ? fks[0].GetFkSchemaName() : fks[0].GetPkSchemaName()), dbctable);
+      String dbc = BuildCacheKey(ResolveCatalog(dbccatalog, type == 1 ? fks[0].GetFkCatalogName() : fks[0].GetPkCatalogName()), ResolveSchema(dbcschema, type == 1 ? fks[0].GetFkSchemaName() : fks[0].GetPkSchemaName()), dbctable);
       SaveForeignKeys(dbc, type, fks);
     }
   }
