@@ -149,8 +149,8 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// A table with no type is filed under "TABLE". A type the provider did not list leaves
-        /// typeNode null, and the next call throws.
+        /// A table with no type is filed under "TABLE". A table of a type the provider did not
+        /// list is not cached.
         /// </summary>
         public void AddEntry(CacheMetadataKind kind, string name, object entry)
         {
@@ -170,7 +170,10 @@ namespace SqlFunctions
                 {
                     typeNode = (TableTypeNode)this.tableTypes.GetValue(str);
                 }
-                typeNode.AddEntry(name, entry);
+                if (typeNode != null)
+                {
+                    typeNode.AddEntry(name, entry);
+                }
             }
             else if (kind == CacheMetadataKind.Procedure)
             {
