@@ -252,9 +252,10 @@ namespace SqlFunctions {
                     };
                     NormalizeSelect(columns, rfMainTable, rfLeftCondition, joinType, parameters, metadata);
                     NormalizeSelect(columns, rfMainTable, rfRightCondition, joinType, parameters, metadata);
-                    // If both sides were rewritten the condition is rebuilt; if one side vanished
-                    // the other stands alone. When neither rule applies the node stays as is.
-                    if (rfLeftCondition[0] != leftExpression && rfRightCondition[0] != rightExpression) {
+                    // If either side was rewritten the condition is rebuilt; if one side vanished
+                    // the other stands alone, and if both vanished no criteria is left. When
+                    // neither side changed the node stays as is.
+                    if (rfLeftCondition[0] != null && rfRightCondition[0] != null && (rfLeftCondition[0] != leftExpression || rfRightCondition[0] != rightExpression)) {
                         rfMainCriteria[0] = new SqlCondition(rfLeftCondition[0], mainSqlCondition.GetLogicOp(), rfRightCondition[0]);
                         return;
                     } else if (rfLeftCondition[0] != null && rfRightCondition[0] == null) {
@@ -262,6 +263,9 @@ namespace SqlFunctions {
                         return;
                     } else if (rfRightCondition[0] != null && rfLeftCondition[0] == null) {
                         rfMainCriteria[0] = rfRightCondition[0];
+                        return;
+                    } else if (rfLeftCondition[0] == null && rfRightCondition[0] == null) {
+                        rfMainCriteria[0] = null;
                         return;
                     }
                 } else if (mainCriteria is SqlConditionNot && joinType == JoinType.LEFT_SEMI) {
