@@ -263,13 +263,13 @@ namespace SqlFunctions {
         {
           SqlExpression left = opexp.GetLeft();
           foreach (SqlColumn col in SelectFunction(left, collection, resolver)) {
-            list.Add(col);
+            list.Add(Normalizer.NormalizeColumn(col, collection));
           }
         }
         {
           SqlExpression right = opexp.GetRight();
           foreach (SqlColumn col in SelectFunction(right, collection, resolver)) {
-            // Only columns from the right operand are normalized against the statement's columns.
+            // Columns from both operands are normalized against the statement's columns.
             list.Add(Normalizer.NormalizeColumn(col, collection));
           }
         }
