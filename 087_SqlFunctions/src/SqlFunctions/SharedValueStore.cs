@@ -46,11 +46,14 @@ namespace SqlFunctions
         /// </summary>
         public string GetValue(string key)
         {
-            if (this.values.ContainsKey(key))
+            lock (this.values)
             {
-                return this.values.Get(key);
+                if (this.values.ContainsKey(key))
+                {
+                    return this.values.Get(key);
+                }
+                return null;
             }
-            return null;
         }
 
         public void SetNumber(string key, int value)
@@ -59,7 +62,10 @@ namespace SqlFunctions
 
         public void SetValue(string key, string value)
         {
-            this.values.Put(key, value);
+            lock (this.values)
+            {
+                this.values.Put(key, value);
+            }
         }
 
         public void Remove(string key)
