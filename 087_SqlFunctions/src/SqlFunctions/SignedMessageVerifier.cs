@@ -763,7 +763,7 @@ namespace SqlFunctions
 						}
 					}
 					object keyData = null;
-					bool isEcdsa = CertificateFactory.KS(certificateRecord.H.R.O).Contains("ECDSA");
+					bool isEcdsa = certificateRecord.W.buw.a.R.O.Equals("1.2.840.10045.2.1");
 					if (isEcdsa)
 					{
 						EccKeyData eccKey = new EccKeyData();
