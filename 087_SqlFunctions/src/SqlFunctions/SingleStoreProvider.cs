@@ -20,10 +20,13 @@ namespace SqlFunctions {
       DataRowCursor keys = ExecuteSimpleQuery(sql, null);
       while(keys.ReadNext())  {
         string keyColumn = keys.GetString("COLUMN_NAME");
+        if(!StringUtil2.ch(keys.GetString("KEY_NAME"), "PRIMARY"))  {
+          continue;
+        }
         for(int i = 0; i < columns.Length; i++)  {
           ColumnInfo column = columns[i];
-          // A column named in several keys is simply rebuilt again. Columns not named in any key
-          // keep the values base returned.
+          // A column named in several keys is simply rebuilt again. Columns not named in the primary
+          // key keep the values base returned.
           if(StringUtil2.ch(keyColumn, column.GetColumnName()))  {
             // This copies every attribute unchanged except the primary-key flag, which is set to
             // true.
