@@ -93,7 +93,7 @@ namespace SqlFunctions
 
 		public override void Visit(IQueryContext context)
 		{
-			if (IsWindowed())
+			if (IsWindowed() && orderSpecs != null)
 			{
 				// Parallel arrays, one entry per order spec: direction is 1 ascending and -1
 				// descending, null placement is 1 nulls-first and -1 otherwise.
