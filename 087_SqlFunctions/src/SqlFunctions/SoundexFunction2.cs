@@ -36,17 +36,27 @@ namespace SqlFunctions
 			string text;
 			char c = a[0][0];
 			text = c.ToString();
-			// Vowels, H, W, Y and non-letters add nothing. Repeated codes are not merged, so
-			// "BOBB" gives "B11".
-			for (int i = 1; i < a[0].Length && text.Length < 4; i++)
+			// Vowels, H, W, Y and non-letters add nothing. Adjacent repeated codes are merged,
+			// and the first letter's own code is not added, so "BOBB" gives "B100".
+			string last = "";
+			for (int i = 0; i < a[0].Length && text.Length < 4; i++)
 			{
+				string code = "";
 				switch (a[0][i])
 				{
+				case 'A':
+				case 'E':
+				case 'I':
+				case 'O':
+				case 'U':
+				case 'Y':
+					last = "";
+					break;
 				case 'B':
 				case 'F':
 				case 'P':
 				case 'V':
-					text += "1";
+					code = "1";
 					break;
 				case 'C':
 				case 'G':
@@ -56,22 +66,30 @@ namespace SqlFunctions
 				case 'S':
 				case 'X':
 				case 'Z':
-					text += "2";
+					code = "2";
 					break;
 				case 'D':
 				case 'T':
-					text = text + 3;
+					code = "3";
 					break;
 				case 'L':
-					text = text + 4;
+					code = "4";
 					break;
 				case 'M':
 				case 'N':
-					text = text + 5;
+					code = "5";
 					break;
 				case 'R':
-					text = text + 6;
+					code = "6";
 					break;
+				}
+				if (code.Length > 0)
+				{
+					if (i > 0 && code != last)
+					{
+						text += code;
+					}
+					last = code;
 				}
 			}
 			// Short codes are padded with zeros, so "A" becomes "A000".
