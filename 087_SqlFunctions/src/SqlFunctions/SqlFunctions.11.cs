@@ -307,7 +307,7 @@ namespace SqlFunctions
 			// Only plain columns in the select list are rewritten; a column that already carries a
 			// value parameter is left as it is, so running this modifier twice adds no second
 			// parameter for it.
-			if (_clause == EvdeFen.Sql.CLAUSE_TYPE.COLUMNS && column is EvdeFen.Sql.SqlGeneralColumn && !column.IsValueParameter())
+			if (parameters != null && _clause == EvdeFen.Sql.CLAUSE_TYPE.COLUMNS && column is EvdeFen.Sql.SqlGeneralColumn && !column.IsValueParameter())
 			{
 				EvdeFen.Sql.SqlValue value = column.EvaluateValue();
 				EvdeFen.Sql.SqlValueType valueType = value.GetValueType();
@@ -377,8 +377,8 @@ namespace SqlFunctions
 					// the parameter constructor.
 					parameter = new EvdeFen.Sql.QueryParameter(paramName, value.GetOriginalValue());
 				}
-				// This adds to the collection given to the constructor. A null collection is
-				// accepted there, but it fails here once a non-null literal turns up.
+				// This adds to the collection given to the constructor. With a null collection
+				// no literal is rewritten, so values stay inline.
 				parameters.Add(parameter);
 				return result;
 			}
