@@ -208,7 +208,10 @@ namespace SqlFunctions
 			}
 			if (x.GetInsert() != null)
 			{
-				rows_AFFECTED = this.ExecuteInsert(x.GetInsert(), c);
+				lock (VirtualDataAccess.SyncRoot)
+				{
+					rows_AFFECTED = this.ExecuteInsert(x.GetInsert(), c);
+				}
 			}
 			else if (x.GetCreateTable() != null)
 			{
@@ -340,14 +343,6 @@ namespace SqlFunctions
 		public void CreateTable(SqlCreateTableStatement a)
 		{
 			SqlTable sqlTable = a.GetTable();
-			// This existence check runs outside the lock that guards registration.
-			if (this.registry.Contains(sqlTable) && !a.GetCreateIfNotExists())
-			{
-				throw ErrorFactory2.d("ExecuteException", "The table [{0}] already exists.", new object[]
-				{
-					sqlTable.GetName()
-				});
-			}
 			ItemList<ColumnInfo> columns = new ItemList<ColumnInfo>();
 			int num = 0;
 
@@ -357,7 +352,19 @@ namespace SqlFunctions
 				ColumnInfo column = SqlMetadataHelpers.CreateColumn(null, null, sqlTable.GetName(), definition.ColumnName, definition.ColumnSize, num++, definition.GetDataTypeAsMIRORELType(), definition.IsKey, false, definition.IsNullable ? "true" : "false", "", "", definition.Scale, false, "false", false);
 				columns.Add(column);
 			}
-			this.RegisterTable(new ColumnMap2(sqlTable, columns));
+			// The existence check and the registration run under one lock, so an INSERT that
+			// creates the table cannot slip in between them.
+			lock (VirtualDataAccess.SyncRoot)
+			{
+				if (this.registry.Contains(sqlTable) && !a.GetCreateIfNotExists())
+				{
+					throw ErrorFactory2.d("ExecuteException", "The table [{0}] already exists.", new object[]
+					{
+						sqlTable.GetName()
+					});
+				}
+				this.RegisterTable(new ColumnMap2(sqlTable, columns));
+			}
 		}
 
 		private void RegisterTable(ColumnMap2 a)
