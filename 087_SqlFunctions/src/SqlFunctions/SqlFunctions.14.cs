@@ -216,6 +216,10 @@ namespace SqlFunctions
       PageSlot slot = slots[position];
       while (slot.state != 1)
       {
+        if (stopped)
+        {
+          return false;
+        }
         lock (slot)
         {
           SyncHelper.WaitOn(slot, 20);
@@ -414,6 +418,7 @@ namespace SqlFunctions
       {
         return;
       }
+      bool acquired = false;
       try
       {
         // Locking the slot array makes the writeIndex step and the slot choice one step for each
@@ -427,6 +432,7 @@ namespace SqlFunctions
           // Takes a permit first, then waits for any request still running in the chosen slot to
           // finish before the slot is reused.
           slotSemaphore.WaitOne();
+          acquired = true;
           while (slot.state == 1)
           {
             lock (slot)
@@ -447,11 +453,17 @@ namespace SqlFunctions
             slot.cursor.RetryInnerExecute();
             slot.execution = execution;
             slot.state = 1;
+            acquired = false;
           }
         }
       }
       catch (Exception ex)
       {
+        RemoveActiveToken(token);
+        if (acquired)
+        {
+          slotSemaphore.Release(1);
+        }
         LogError(ex);
         // Any failure is logged and wrapped in a ProviderException, which RunWorker catches and
         // turns into a stop.
@@ -1168,7 +1180,7 @@ namespace SqlFunctions
           }
           if (obj == null)
           {
-            obj = formula.Evaluate(evaluationContext, null);
+            obj = formula.Evaluate(GetEvaluationContext(), null);
           }
           ResultDataType resultDataType = formula.GetResultDataType(evaluationContext);
           // Only cast formulas keep their result type as the native type of the literal.
@@ -1241,6 +1253,14 @@ namespace SqlFunctions
             else
             {
               num = base._statement.GetParameterList().Size() + 1;
+              for (int num3 = base._statuses.i() - 1; num3 >= 0; num3--)
+              {
+                SqlModifierStatus outerStatus = base._statuses.Q(num3);
+                if (outerStatus.Statement != null && outerStatus.Statement.GetParameterList() != null)
+                {
+                  num = Math.Max(num, outerStatus.Statement.GetParameterList().Size() + 1);
+                }
+              }
             }
             SqlValueExpression sqlValueExpression2 = new SqlValueExpression("@" + num, sqlValueExpression.Evaluate());
             base._statement.GetParameterList().Add(sqlValueExpression2);
