@@ -657,8 +657,8 @@ namespace SqlFunctions
             {
                 // A new list is made for each row rather than reused, because the row object keeps
                 // a reference to the list handed to SetValues.
-                values = new ObjectList(columnIndexes.GetCount());
-                values.Resize(columnIndexes.GetCount());
+                values = new ObjectList(columnInfos.Length);
+                values.Resize(columnInfos.Length);
                 row.SetColumnIndexes(columnIndexes);
                 for (int i = 0; i < columnInfos.Length; i++)
                 {
