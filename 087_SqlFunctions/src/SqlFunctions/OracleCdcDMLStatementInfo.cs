@@ -123,7 +123,7 @@ namespace SqlFunctions
 			sql.Append(", CASE WHEN OPERATION = 'DELETE' THEN 0 ELSE 1 END AS ");
 			sql.Append("_cdatasync_active").Append(", ");
 			sql.Append("SEQUENCE#, ");
-			sql.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(COMMIT_TIMESTAMP,'yyyy-mm-dd\"T\"HH:MI:SS')) AS _cdatasync_start").Append(", ");
+			sql.Append("TO_UTC_TIMESTAMP_TZ(TO_CHAR(COMMIT_TIMESTAMP,'yyyy-mm-dd\"T\"HH24:MI:SS')) AS _cdatasync_start").Append(", ");
 			for (int i = 0; i < sqlColumns.Size(); i++)
 			{
 				sql.Append("CASE WHEN OPERATION = 'DELETE' THEN DBMS_LOGMNR.MINE_VALUE(UNDO_VALUE, ");
