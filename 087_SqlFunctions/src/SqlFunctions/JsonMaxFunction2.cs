@@ -28,8 +28,8 @@ namespace SqlFunctions
 			}
 			IEnumerator enumerator = JsonSumFunction2.SelectJsonValues(args).GetEnumerator();
 			double max = 0;
-			// found lets the first value win even when it is negative. With no values the result
-			// stays "0".
+			// found lets the first value win even when it is negative. With no values null is
+			// returned.
 			bool found = false;
 			try
 			{
@@ -58,7 +58,7 @@ namespace SqlFunctions
 						throw new LocalizedException(string.Concat("The value ", current, " is not a numeric."));
 					}
 				}
-				return StringUtil2.gm(max);
+				return found ? StringUtil2.gm(max) : null;
 			}
 			finally
 			{
