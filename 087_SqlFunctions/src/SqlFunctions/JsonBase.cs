@@ -352,7 +352,8 @@ namespace SqlFunctions
 			if(!node.StartsWith("/")){
 				node = "/" + node;
 			}
-			if(!node.ToLower().StartsWith("/json")){
+			string lowerNode = node.ToLower();
+			if(!(lowerNode == "/json" || lowerNode.StartsWith("/json/") || lowerNode.StartsWith("/json["))){
 				node = "/json" + node;
 			}
 			// trim trailing slash
