@@ -783,10 +783,10 @@ namespace SqlFunctions
 			}
 
 			// With no schema, the names match only if the key has nothing left at this position
-			// other than a zero character or its first character.
+			// other than a zero character.
 			if (StringUtil2.ge(d))
 			{
-				if (l > 0 && lastTableKey[l] != 0)
+				if (l >= 0 && lastTableKey[l] != 0)
 				{
 					return true;
 				}
@@ -820,7 +820,7 @@ namespace SqlFunctions
 			// The same check applies when no catalog is given.
 			if (StringUtil2.ge(c))
 			{
-				if (l > 0 && lastTableKey[l] != 0)
+				if (l >= 0 && lastTableKey[l] != 0)
 				{
 					return true;
 				}
@@ -853,7 +853,7 @@ namespace SqlFunctions
 
 			// After all three names match, any remaining non-zero character means the key has a
 			// longer prefix, so it counts as a different table.
-			if (l > 0 && lastTableKey[l] != 0)
+			if (l >= 0 && lastTableKey[l] != 0)
 			{
 				return true;
 			}
