@@ -354,12 +354,12 @@ namespace SqlFunctions
 			for (int i = 0; i < pattern.Length; i++)
 			{
 				char ch = pattern[i];
-				// '_' becomes ".+", which matches one or more characters rather than exactly one.
+				// '_' becomes ".", which matches exactly one character.
 				// Other characters pass into the regular expression unchanged, so regex
 				// metacharacters keep their regex meaning.
 				if (ch == '_')
 				{
-					builder.Append(".+");
+					builder.Append(".");
 				}
 				else
 				{
@@ -368,6 +368,10 @@ namespace SqlFunctions
 			}
 			pattern = builder.ToString();
 			Regex regex = new Regex(pattern, RegexOptions.Singleline);
+			if (IsNullValue(parameters[1]))
+			{
+				return null;
+			}
 			// The string being searched is the second argument, and the pattern is the first.
 			Match match = regex.Match(Converter.GetValueAsString(parameters[1], null));
 			if (match.Success)
