@@ -310,13 +310,13 @@ namespace SqlFunctions
       string user = connectionProperties.Get("user");
       if (user != null && user.Length > 0)
       {
-        sb.Append("User=").Append(user).Append(";");
+        sb.Append("User=").Append(QuoteConnectionValue(user)).Append(";");
       }
 
       string password = connectionProperties.Get("password");
       if (password != null && password.Length > 0)
       {
-        sb.Append("Password=").Append(password).Append(";");
+        sb.Append("Password=").Append(QuoteConnectionValue(password)).Append(";");
       }
 
       return sb.ToString();

@@ -565,12 +565,12 @@ namespace SqlFunctions
 			string user = properties.Get("user");
 			if (user != null && user.Length > 0)
 			{
-				connectionString.oS("User=").oS(user).oS(";");
+				connectionString.oS("User=").oS(QuoteConnectionValue(user)).oS(";");
 			}
 			string password = properties.Get("password");
 			if (password != null && password.Length > 0)
 			{
-				connectionString.oS("Password=").oS(password).oS(";");
+				connectionString.oS("Password=").oS(QuoteConnectionValue(password)).oS(";");
 			}
 			return connectionString.ToString();
 		}

@@ -631,11 +631,11 @@ namespace SqlFunctions {
                 user = properties.Get("userid");
             }
             if (user != null && user.Length > 0) {
-                builder.Append("User Id=").Append(user).Append(";");
+                builder.Append("User Id=").Append(QuoteConnectionValue(user)).Append(";");
             }
             string password = properties.Get("password");
             if (password != null && password.Length > 0) {
-                builder.Append("Password=").Append(password).Append(";");
+                builder.Append("Password=").Append(QuoteConnectionValue(password)).Append(";");
             }
             string dataSource = properties.Get("datasource");
             if (dataSource != null && dataSource.Length > 0) {

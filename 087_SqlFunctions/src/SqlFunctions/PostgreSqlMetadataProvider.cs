@@ -395,12 +395,12 @@ namespace SqlFunctions {
             
             string user= _om.Get("userid");
             if (user != null && user.Length > 0) {
-                sb.Append("UserName=").Append(user).Append(";");
+                sb.Append("UserName=").Append(QuoteConnectionValue(user)).Append(";");
             }
             
             string password= _om.Get("password");
             if (password != null && password.Length > 0) {
-                sb.Append("Password=").Append(password).Append(";");
+                sb.Append("Password=").Append(QuoteConnectionValue(password)).Append(";");
             }
             return sb.ToString();
         }

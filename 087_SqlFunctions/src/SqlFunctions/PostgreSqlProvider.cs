@@ -400,12 +400,6 @@ namespace SqlFunctions {
 			}
 			return aa.ToString();
 		}
-		private static string QuoteConnectionValue(string b) {
-			if (b.IndexOfAny(new char[] {';', '=', '"', '\''}) < 0) {
-				return b;
-			}
-			return "\"" + b.Replace("\"", "\"\"") + "\"";
-		}
 		protected internal override ColumnInfo ReadColumnInfo(DataRowCursor b, ItemList<string> aa, string ab, string ac, string ad) {
 			return this.ReadColumnInfoFromSchema(b, ab, ac, ad, null);
 		}

@@ -80,6 +80,19 @@ namespace SqlFunctions
 
 		protected internal abstract string BuildConnectionString(TypedHashtable<string, string> properties);
 
+		/// <summary>
+		/// A value holding ';', '=' or a quote is wrapped in double quotes, with inner double
+		/// quotes doubled, so it stays one value in the built connection string.
+		/// </summary>
+		protected internal static string QuoteConnectionValue(string value)
+		{
+			if (value.IndexOfAny(new char[] {';', '=', '"', '\''}) < 0)
+			{
+				return value;
+			}
+			return "\"" + value.Replace("\"", "\"\"") + "\"";
+		}
+
 		protected internal abstract DataProvider CreateDialect(string providerName, string connectionString, TypedHashtable<string, string> properties);
 
 		protected internal abstract CatalogSchemaModifier CreateQueryModifier();

@@ -361,11 +361,11 @@ namespace SqlFunctions {
 			}
 			string userId = properties.Get("userid");
 			if (userId != null && userId.Length > 0) {
-				builder.Append("UserName=").Append(userId).Append(";");
+				builder.Append("UserName=").Append(QuoteConnectionValue(userId)).Append(";");
 			}
 			string password = properties.Get("password");
 			if (password != null && password.Length > 0) {
-				builder.Append("Password=").Append(password).Append(";");
+				builder.Append("Password=").Append(QuoteConnectionValue(password)).Append(";");
 			}
 			return builder.ToString();
 		}

@@ -711,12 +711,12 @@ namespace SqlFunctions {
       }
 
       if (!StringUtil2.IsNullOrEmpty(user_id)) {
-        code.Append("User Id=").Append(user_id).Append(";");
+        code.Append("User Id=").Append(QuoteConnectionValue(user_id)).Append(";");
       }
 
       string password = @params.Get("password");
       if (!StringUtil2.IsNullOrEmpty(password)) {
-        code.Append("Password=").Append(password).Append(";");
+        code.Append("Password=").Append(QuoteConnectionValue(password)).Append(";");
       }
 
       return code.ToString();
