@@ -952,17 +952,27 @@ namespace SqlFunctions
 			char c = text[0];
 			string code = c.ToString();
 			// The first letter is kept as it is. Following letters are coded 1 to 6, and vowels
-			// and letters with no code are skipped. Repeated codes are not merged, and the code
-			// stops once it reaches four characters.
-			for (int i = 1; i < text.Length && code.Length < 4; i++)
+			// and letters with no code are skipped. Adjacent repeated codes are merged, the first
+			// letter's own code is not added, and the code stops once it reaches four characters.
+			string last = "";
+			for (int i = 0; i < text.Length && code.Length < 4; i++)
 			{
+				string digit = "";
 				switch (text[i])
 				{
+				case 'A':
+				case 'E':
+				case 'I':
+				case 'O':
+				case 'U':
+				case 'Y':
+					last = "";
+					break;
 				case 'B':
 				case 'F':
 				case 'P':
 				case 'V':
-					code += "1";
+					digit = "1";
 					break;
 				case 'C':
 				case 'G':
@@ -972,22 +982,30 @@ namespace SqlFunctions
 				case 'S':
 				case 'X':
 				case 'Z':
-					code += "2";
+					digit = "2";
 					break;
 				case 'D':
 				case 'T':
-					code += "3";
+					digit = "3";
 					break;
 				case 'L':
-					code += "4";
+					digit = "4";
 					break;
 				case 'M':
 				case 'N':
-					code += "5";
+					digit = "5";
 					break;
 				case 'R':
-					code += "6";
+					digit = "6";
 					break;
+				}
+				if (digit.Length > 0)
+				{
+					if (i > 0 && digit != last)
+					{
+						code += digit;
+					}
+					last = digit;
 				}
 			}
 			// Short codes are padded with zeros to four characters, so "A" gives "A000".
