@@ -797,8 +797,8 @@ namespace SqlFunctions
             ObjectList row = null;
             bool flag = false;
             while (resultSet.Next()) {
-                row = new ObjectList(columnIndexes.GetCount());
-                row.Resize(columnIndexes.GetCount());
+                row = new ObjectList(metadata.Length + 1);
+                row.Resize(metadata.Length + 1);
                 for (int k = 0; k < metadata.Length; k++) {
                     object value = resultSet.GetValue(k, 16);
                     if (!(value is string)) {
