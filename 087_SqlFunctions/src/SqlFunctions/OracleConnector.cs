@@ -462,8 +462,8 @@ namespace SqlFunctions {
             // inserted in front afterwards. The filter must not come out empty, because the prefix
             // already ends with WHERE.
             if (!StringUtil2.IsNullOrEmpty(target.GetSchema())) {
-                sql.Append(" i.INDEX_OWNER=:INDEX_OWNER");
-                parameters.Add(new QueryParameter("INDEX_OWNER", target.GetSchema()));
+                sql.Append(" i.TABLE_OWNER=:TABLE_OWNER");
+                parameters.Add(new QueryParameter("TABLE_OWNER", target.GetSchema()));
             }
             if (!StringUtil2.IsNullOrEmpty(target.GetName()) && sql.GetLength() > 0) {
                 sql.Append(" AND ");
