@@ -69,8 +69,8 @@ namespace SqlFunctions {
 		}
 
 		/// <summary>
-		/// Bits store the difference from each flag's default, so a zero word means every flag is
-		/// at its default. Flags 0 and 1 default to on and the rest to off. Flags 64 and above are
+		/// A clear bit reads flags 0 and 1 as off and every other flag as on; a set bit reads the
+		/// opposite. Callers rely on unset flags above 1 reading on. Flags 64 and above are
 		/// ignored, and GetFlag reports them as off.
 		/// </summary>
 		public static void SetFlag(int flag, bool value) {
