@@ -225,7 +225,7 @@ namespace OAuthClient
 		private readonly ValueConverter converter = new ValueConverter();
 		private VariableDictionary<string, string> values = new VariableDictionary<string, string>();
 		private string xid, date;
-		private bool isDeleted;
+		private bool isDeleted, pendingRow;
 		private int rowsAffected;
 
 		public ChangeResultSet(ColumnInfo[] columns, ColumnInfo[] tableColumns, RecordReader source, ChangeDecoder decoder)
@@ -251,8 +251,9 @@ namespace OAuthClient
 		// 087's Next: a table without keys reports only inserts and updates; other records and rows without columns are skipped.
 		public bool Next()
 		{
-			while (source != null && source.E())
+			while (source != null && (pendingRow || source.E()))
 			{
+				pendingRow = false;
 				xid = source.q("xid");
 				decoder.SetData(source.q("data"));
 				int type = decoder.ReadOperation();
@@ -304,11 +305,16 @@ namespace OAuthClient
 		// 087's GetCommitTime.
 		public object GetCommitTime() => converter.GetValueAsMIRORELDateTime(date, null);
 
-		// 087's LoadCommitTime: wal2json's timestamp, or test_decoding's next row when it is the COMMIT of the same xid.
+		// 087's LoadCommitTime: wal2json's timestamp, or test_decoding's next row when it is the COMMIT of the same xid (any
+		// other row is kept for Next).
 		public void LoadCommitTime()
 		{
 			if (decoder is Wal2JsonDecoder) date = ((Wal2JsonDecoder)decoder).Timestamp;
-			else if (source.E() && StringUtil2.kC(source.q("xid"), xid)) date = ReadCommitTime(source.q("data"));
+			else if (!pendingRow && source.E())
+			{
+				if (StringUtil2.kC(source.q("xid"), xid) && source.q("data").StartsWith("COMMIT ")) date = ReadCommitTime(source.q("data"));
+				else pendingRow = true;
+			}
 		}
 
 		// 087's parseDataLine: the value in the last closed group of "COMMIT xid (at <time>) ...".
