@@ -407,7 +407,7 @@ namespace OAuthClient
 			Item item = this.context.cd();
 			string text = d2.c();
 			string j = d2.j();
-			item.SetMetadata("atom", "http://www.w3.org/2005/Atom/");
+			item.SetMetadata("atom", "http://www.w3.org/2005/Atom");
 			bool flag = text.Equals(this.itemElementName);
 			if (flag)
 			{
