@@ -1075,6 +1075,7 @@ namespace OAuthClient
 		public static string ConfigFileName = "MelmeTro.config";
 		public GlobalProfile(string a)
 		{
+			this.path = a;
 		}
 		/// <summary>
 		/// Reads MelmeTroGlobalProfile child elements into a map keyed by lower-cased name; a missing
