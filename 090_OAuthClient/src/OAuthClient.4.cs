@@ -438,10 +438,10 @@ namespace OAuthClient {
 			if (args.Length < 1) {
 				throw new MIRORELException(StringUtil2.GetName(this), "You must set one parameter.");
 			}
-			// The attribute value is the candidate child, and args[0] is the parent path. Both are
+			// args[0] is the candidate child, and the attribute value is the parent path. Both are
 			// normalised before comparison.
-			PathSeparatorHolder path = new PathSeparatorHolder(value);
-			PathSeparatorHolder parent = new PathSeparatorHolder(args[0]);
+			PathSeparatorHolder path = new PathSeparatorHolder(args[0]);
+			PathSeparatorHolder parent = new PathSeparatorHolder(value);
 			bool isChild = false;
 			try {
 				// The test is a string-prefix check on normalised paths, so a path equal to its
