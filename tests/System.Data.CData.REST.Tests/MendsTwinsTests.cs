@@ -1,0 +1,40 @@
+using System.Data;
+using EvdeFen.Sql;
+using OAuthClient;
+using Xunit;
+
+namespace System.Data.CData.REST.Tests;
+
+// Mends of 090 twins of 087 faults (wave 2 of issue 72).
+public class MendsTwinsTests
+{
+    [Fact]
+    public void Test_decoding_rend_les_deux_insertions_d_une_meme_transaction()
+    {
+        ColumnInfo[] colonnes =
+        {
+            new ColumnInfo(1, "", "public", "ventes", "id", 11, 10, 0, 0, false, false, false, false, false, true, false, null, null, null),
+        };
+        var lignes = new DataTable();
+        lignes.Columns.Add("xid");
+        lignes.Columns.Add("data");
+        lignes.Rows.Add("10", "table public.ventes: INSERT: id[integer]:1");
+        lignes.Rows.Add("10", "table public.ventes: INSERT: id[integer]:2");
+        lignes.Rows.Add("10", "COMMIT 10 (at 2026-01-02 03:04:05.000000+00)");
+        var changes = new CommitTimeResultSet(new ChangeResultSet(colonnes, colonnes, new RecordReader(lignes), new TestDecodingDecoder("table public.ventes: ".Length)));
+        changes.GetMetadata();
+
+        var ids = new Collections.Generic.List<object>();
+        while (changes.Next()) ids.Add(changes.GetValue(0));
+
+        Assert.Equal(new object[] { 1, 2 }, ids);
+    }
+
+    [Theory]
+    [InlineData("/data", "/data/x", "true")]
+    [InlineData("/data/x", "/data", "false")]
+    public void IsChildPath_teste_le_parametre_sous_l_attribut(string attribute, string path, string expected)
+    {
+        Assert.Equal(expected, new IsChildPathFormatter().Format(attribute, new[] { path }));
+    }
+}
