@@ -30,6 +30,24 @@ public class MendsTwinsTests
         Assert.Equal(new object[] { 1, 2 }, ids);
     }
 
+    [Fact]
+    public void Test_decoding_lit_une_apostrophe_doublee_dans_un_texte()
+    {
+        ColumnInfo[] colonnes =
+        {
+            new ColumnInfo(1, "", "public", "ventes", "nom", 16, 50, 0, 0, false, false, false, false, false, true, false, null, null, null),
+        };
+        var lignes = new DataTable();
+        lignes.Columns.Add("xid");
+        lignes.Columns.Add("data");
+        lignes.Rows.Add("10", "table public.ventes: INSERT: nom[text]:'l''eau'");
+        var changes = new ChangeResultSet(colonnes, colonnes, new RecordReader(lignes), new TestDecodingDecoder("table public.ventes: ".Length));
+        changes.GetMetadata();
+
+        Assert.True(changes.Next());
+        Assert.Equal("l'eau", changes.GetValue(0));
+    }
+
     [Theory]
     [InlineData("/data", "/data/x", "true")]
     [InlineData("/data/x", "/data", "false")]

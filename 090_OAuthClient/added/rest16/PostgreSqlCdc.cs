@@ -452,7 +452,8 @@ namespace OAuthClient
 				{
 					char t = i < data.Length ? data[i] : ' ';
 					bool plain = !single && !dbl && !brackets;
-					if (t == '\'' && !dbl) { single = !single; if (!readingKey && single) quoted = true; }
+					if (t == '\'' && !dbl && single && i + 1 < data.Length && data[i + 1] == '\'') { (readingKey ? key : value).Append(t); i++; }
+					else if (t == '\'' && !dbl) { single = !single; if (!readingKey && single) quoted = true; }
 					else if (t == '"' && !single) dbl = !dbl;
 					else if ((t == '[' || t == ']') && !single && !dbl) { brackets = t == '['; if (t == ']' && readingKey) hasType = true; }
 					else if (t == ' ' && plain)
