@@ -6,16 +6,16 @@ using EvdeFen.Sql;
 // each rewrites a formula column to the CASE form the engine evaluates (a leading null slot marks a searched CASE,
 // condition and result pairs follow, the last entry is ELSE).
 namespace ODataProvider {
-    // 087's NullIfRewriteRule: NULLIF(a, b) --> CASE WHEN a <> b THEN a ELSE NULL END
+    // 087's NullIfRewriteRule: NULLIF(a, b) --> CASE WHEN a = b THEN NULL ELSE a END
     internal sealed class AliasRule : ColumnRule {
         public override SqlExpression Substitute(SqlColumn column) {
             if (!StringHelper.SQ("NULLIF", column.GetColumnName())) return column;
             SqlFormulaColumn formula = (SqlFormulaColumn)column;
             SqlCollection<SqlExpression> parameters = new SqlCollection<SqlExpression>();
             parameters.Add(null);
-            parameters.Add(new SqlCriteria(formula.GetParameters().Get(0), ComparisonType.NOT_EQUAL, formula.GetParameters().Get(1)));
-            parameters.Add(formula.GetParameters().Get(0));
+            parameters.Add(new SqlCriteria(formula.GetParameters().Get(0), ComparisonType.EQUAL, formula.GetParameters().Get(1)));
             parameters.Add(new SqlValueExpression(SqlValue.GetNullValueInstance()));
+            parameters.Add(formula.GetParameters().Get(0));
             return column.HasAlias() ? new SqlFormulaColumn("CASE", formula.GetAlias(), parameters) : new SqlFormulaColumn("CASE", parameters);
         }
 
