@@ -187,10 +187,10 @@ namespace ODataProvider {
                     EvdeFen.Sql.SqlConditionNode[] rightRef = new EvdeFen.Sql.SqlConditionNode[] { (EvdeFen.Sql.SqlConditionNode)right };
                     RewriteCondition(columns, tables, leftRef, joinType, limits, metadata);
                     RewriteCondition(columns, tables, rightRef, joinType, limits, metadata);
-                    // When both sides were rewritten, the AND or OR node is rebuilt. When one side
-                    // vanished into a join, only the other side is kept. In every other case the
-                    // node is left as it was.
-                    if (leftRef[0] != left && rightRef[0] != right) {
+                    // When either side was rewritten, the AND or OR node is rebuilt. When one side
+                    // vanished into a join, only the other side is kept; when both vanished, nothing
+                    // is. When neither side changed the node is left as it was.
+                    if (leftRef[0] != null && rightRef[0] != null && (leftRef[0] != left || rightRef[0] != right)) {
                         conditions[0] = new EvdeFen.Sql.SqlCondition(leftRef[0], logical.GetLogicOp(), rightRef[0]);
                         return;
                     } else if (leftRef[0] != null && rightRef[0] == null) {
@@ -198,6 +198,9 @@ namespace ODataProvider {
                         return;
                     } else if (rightRef[0] != null && leftRef[0] == null) {
                         conditions[0] = rightRef[0];
+                        return;
+                    } else if (leftRef[0] == null && rightRef[0] == null) {
+                        conditions[0] = null;
                         return;
                     }
                 } else if (condition is EvdeFen.Sql.SqlConditionNot && joinType == EvdeFen.Sql.JoinType.LEFT_SEMI) {
