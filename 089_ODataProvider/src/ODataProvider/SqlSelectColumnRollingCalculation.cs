@@ -227,7 +227,7 @@ namespace ODataProvider {
                 return inner.GetFunction(column);
             }
             public override bool GetAcceptSourceDateTimeString() {
-                return _acceptSourceDateTimeString;
+                return inner.GetAcceptSourceDateTimeString();
             }
             public override SqlFunctions.TypedHashtable<string, object> GetPreEvaluateValues() {
                 return inner.GetPreEvaluateValues();
