@@ -37,8 +37,8 @@ namespace ODataProvider {
 				}
 			}
 
-			// Walks the join chain here and visits each joined table in turn.
-			while (table.HasJoin()) {
+			// Visits the next joined table; its own visit walks the rest of the chain.
+			if (table.HasJoin()) {
 				SqlJoin join = table.GetJoin();
 				Visit(join.GetTable());
 				table = join.GetTable();
