@@ -57,7 +57,7 @@ namespace DataAccess
       }
       TextBuffer buffer = new TextBuffer();
       buffer.Append("<api:script xmlns:api=\"http://scripting.example/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://scripting.example/ns?v1\">\n\n");
-      buffer.Append("  <api:info title=\"" + text2 + "\" desc=\"" + description + "\" other:version=\"20\" ");
+      buffer.Append("  <api:info title=\"" + StringUtil.aL(text2) + "\" desc=\"" + description + "\" other:version=\"20\" ");
       buffer.Append(GetInfoAttributes());
       buffer.Append(">\n");
       buffer.Append("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
