@@ -1406,9 +1406,8 @@ namespace DataAccess {
 													if (dot > -1) {
 														seconds = int.Parse(StringSlicer.T(secondsText, 0, dot));
 														// The fraction keeps its dot, so "0" + ".5" is
-														// "0.5", which gives 500 ms. double.Parse here uses
-														// the current culture.
-														millis = (int)(1000.0 * double.Parse("0" + StringSlicer.T(secondsText, dot, secondsText.Length)));
+														// "0.5", which gives 500 ms, in the invariant culture.
+														millis = (int)(1000.0 * double.Parse("0" + StringSlicer.T(secondsText, dot, secondsText.Length), CultureInfo.InvariantCulture));
 													}
 													else {
 														seconds = int.Parse(secondsText);
