@@ -531,8 +531,8 @@ namespace DataAccess
     /// <returns>The value of the field.</returns>
     public override char GetChar(int i)
     {
-      // The char getter requests type code 2, the same as GetByte.
-      return this.ReadValue<char>(i, 2);
+      // The char is the first character of the field read as a string (type code 16).
+      return this.ReadValue<string>(i, 16)[0];
     }
 
     /// <summary>
