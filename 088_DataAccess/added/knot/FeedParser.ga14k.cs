@@ -138,7 +138,7 @@ namespace DataAccess
 			DataItem item = this.context.C();
 			string nodeName = node.w();
 			string nodeNamespace = node.GetNamespaceUri();
-			item.jt("atom", "http://www.w3.org/2005/Atom/");
+			item.jt("atom", "http://www.w3.org/2005/Atom");
 			if (nodeName.Equals(this.itemName))
 			{
 				if ((this.maxItems != -1 && this.itemCount >= this.maxItems) || this.errorCode != null || this.stopped)
