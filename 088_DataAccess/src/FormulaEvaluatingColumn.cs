@@ -183,7 +183,7 @@ namespace DataAccess {
 			 }
 
 			 public override bool GetAcceptSourceDateTimeString() {
-				 return _acceptSourceDateTimeString;
+				 return inner.GetAcceptSourceDateTimeString();
 			 }
 
 			 public override SqlFunctions.TypedHashtable<string, object> GetPreEvaluateValues() {

@@ -604,7 +604,7 @@ namespace DataAccess
 
             public override bool GetAcceptSourceDateTimeString()
             {
-                return _acceptSourceDateTimeString;
+                return context.GetAcceptSourceDateTimeString();
             }
 
             public override SqlFunctions.TypedHashtable<string, object> GetPreEvaluateValues()
