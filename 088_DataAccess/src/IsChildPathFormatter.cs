@@ -15,9 +15,11 @@ namespace DataAccess {
 			var childPath = new ContentInspector(parameters[0]);
 			var isChild = false;
 			try {
-				// The test is a plain text prefix check of the attribute path against the
-				// parameter path, so "/ab" begins with "/a".
-				isChild = parentPath.GetPath().StartsWith(childPath.GetPath());
+				// The parameter path must begin with the attribute path and go on, if longer, past a
+				// separator, so "/a/b" is a child of "/a" and "/ab" is not.
+				string parent = parentPath.GetPath();
+				string child = childPath.GetPath();
+				isChild = child.StartsWith(parent) && (child.Length == parent.Length || parent.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) || parent.EndsWith(System.IO.Path.AltDirectorySeparatorChar.ToString()) || child[parent.Length] == System.IO.Path.DirectorySeparatorChar || child[parent.Length] == System.IO.Path.AltDirectorySeparatorChar);
 			}catch (Exception) {
 				isChild = false;
 			}
