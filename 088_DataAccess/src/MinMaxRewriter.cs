@@ -104,8 +104,9 @@ namespace DataAccess
 						innerColumns.Add(innerColumn);
 					}
 				}
-				// No collected aggregates means every item was server-side, so no rewrite.
-				if (col == null)
+				// No collected aggregates means every item was server-side, so no rewrite; nor when
+				// some were, since the rewritten query would drop them.
+				if (col == null || innerColumns.Size() != query.GetColumns().Size())
 				{
 					return null;
 				}
