@@ -336,7 +336,7 @@ namespace DataAccess
                     j = DataItem.i(h, false);
                     h.XtL("*");
                 } else {
-                    j = h;
+                    j = DataItem.Y(h, false);
                 }
             } else {
                 // Need to copy the original item because the 'h' item can be filtered
