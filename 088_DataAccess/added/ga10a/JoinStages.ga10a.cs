@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The stage of EquiJoinRule (src/EquiJoinRule.cs, which 230.cs builds for FullOuterJoin), which no part of 088 holds:
 	/// A FULL JOIN B becomes SELECT * FROM ((A LEFT JOIN B) UNION (A RIGHT JOIN B)) q0, each branch with the query's
-	/// columns, filters, grouping, order and paging, the outer query without them. Ported from 087's readable twin
+	/// columns, filters and grouping, the outer query without them but with the order and paging of the union. Ported from 087's readable twin
 	/// FullJoinRewriter (087_SqlFunctions/src/SqlFunctions/ConcatColumnRewriter.cs) under 088's stage names
 	/// (NormalizationStage, TableAliasVisitor, CriteriaChecks.p: 087's SqlRewriteHelpers.AddJoin).
 	/// </summary>
@@ -51,9 +51,6 @@ namespace DataAccess
 			select.SetHavingClause(null);
 			select.SetGroupByClause(new SqlCollection<SqlExpression>(), false);
 			select.SetCriteria(null);
-			select.SetOrderBy(new SqlCollection<SqlOrderSpec>());
-			select.SetLimitExpr(null);
-			select.SetOffsetExpr(null);
 		}
 
 		private SqlTable BuildJoinChain(SqlTable table, SqlCollection<SqlJoin> joins, JoinType joinType)
@@ -74,9 +71,9 @@ namespace DataAccess
 			branch.SetHavingClause(select.GetHavingClause());
 			branch.SetGroupByClause(select.GetGroupBy(), select.GetEachGroupBy());
 			branch.SetCriteria(select.GetCriteria());
-			branch.SetLimitExpr(select.GetLimitExpr());
-			branch.SetOffsetExpr(select.GetOffsetExpr());
-			branch.SetOrderBy(select.GetOrderBy());
+			branch.SetLimitExpr(null);
+			branch.SetOffsetExpr(null);
+			branch.SetOrderBy(new SqlCollection<SqlOrderSpec>());
 			return branch;
 		}
 	}
