@@ -5,8 +5,8 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
-	/// <summary>The faults mended in the Connect driver's code and in its copies here: FULL JOIN paging and ISCHILD.</summary>
-	public class MendsTwinsTests
+	/// <summary>FULL JOIN paging and ISCHILD's direction.</summary>
+	public class FullJoinAndIsChildTests
 	{
 		[Fact]
 		public void ALimitedFullJoinLimitsTheUnion()

@@ -4,8 +4,8 @@ using Xunit;
 
 namespace System.Data.CData.OData.Tests;
 
-// The faults that 087's mends fixed, in this driver's twins: NULLIF's CASE form and EXISTS joins.
-public class MendsTwinsTests
+// NULLIF's CASE form and EXISTS joins.
+public class NullIfAndExistsRewriteTests
 {
     [Fact]
     public void NullIf_devient_CASE_WHEN_a_egal_b_THEN_NULL_ELSE_a()

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// Mends of 090 twins of 087 faults (wave 2 of issue 72).
-public class MendsTwinsTests
+// test_decoding changes read through the change result sets, and ischildpath's direction.
+public class TestDecodingChangeAndIsChildTests
 {
     [Fact]
     public void Test_decoding_rend_les_deux_insertions_d_une_meme_transaction()

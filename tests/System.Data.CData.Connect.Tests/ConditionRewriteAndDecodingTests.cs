@@ -5,7 +5,7 @@ using Xunit;
 namespace System.Data.CData.Connect.Tests;
 
 // NULLIF, NOT pushing, nested query walking, test_decoding text values and ODBC procedure names.
-public class MendsGroup6Tests
+public class ConditionRewriteAndDecodingTests
 {
     [Fact]
     public void NullIf_devient_CASE_WHEN_a_egal_b_THEN_NULL_ELSE_a()

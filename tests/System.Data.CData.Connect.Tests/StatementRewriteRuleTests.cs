@@ -4,8 +4,8 @@ using Xunit;
 
 namespace System.Data.CData.Connect.Tests;
 
-// Group 1's mends: the statement rewrites, the cache's column name filter and the date comparisons.
-public class MendsGroup1Tests
+// The statement rewrites, the cache's column name filter and the date comparisons.
+public class StatementRewriteRuleTests
 {
     private static string Reecrire(ChainedNormalizer regle, string sql)
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace System.Data.CData.Connect.Tests;
 
 // JSON and XML readers, JSON functions, LEAST, HEX and ISCHILD on plain input.
-public class MendsGroup4Tests
+public class JsonXmlReaderAndFunctionTests
 {
     [Theory]
     [InlineData(0, "42")]

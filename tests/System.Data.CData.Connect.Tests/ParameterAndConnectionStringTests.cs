@@ -5,7 +5,7 @@ using Xunit;
 namespace System.Data.CData.Connect.Tests;
 
 // PATINDEX, ConnectParameter, RowNumberResultSet and the PostgreSQL connection string.
-public class MendsGroup7Tests
+public class ParameterAndConnectionStringTests
 {
     [Fact]
     public void PATINDEX_souligne_vaut_un_seul_caractere_et_null_donne_null()

@@ -7,7 +7,7 @@ using Xunit;
 namespace System.Data.CData.Connect.Tests;
 
 // FROM_UNIXTIME, the radix and striphtml formatters and the file lock on plain input.
-public class MendsGroup3Tests
+public class UnixTimeFormatterAndFileLockTests
 {
     [Fact]
     public void FROM_UNIXTIME_d_un_NULL_rend_NULL()
@@ -26,7 +26,7 @@ public class MendsGroup3Tests
     [Fact]
     public void Une_lecture_expiree_ne_bloque_pas_l_ecriture_suivante()
     {
-        string chemin = Path.Combine(Path.GetTempPath(), "mends3-" + Guid.NewGuid().ToString("N"));
+        string chemin = Path.Combine(Path.GetTempPath(), "filelock-" + Guid.NewGuid().ToString("N"));
         FileLock verrou = new FileLock(chemin);
         try
         {

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace System.Data.CData.Connect.Tests;
 
-// Group 8 mends: SOUNDEX codes, EXISTS joins and client-side functions over an aliased column.
-public class MendsGroup8Tests
+// SOUNDEX codes, EXISTS joins and client-side functions over an aliased column.
+public class SoundexExistsAndClientFunctionTests
 {
     [Theory]
     [InlineData("Pfister", "P236")]

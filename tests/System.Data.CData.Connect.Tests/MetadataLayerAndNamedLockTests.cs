@@ -7,12 +7,12 @@ using Xunit;
 namespace System.Data.CData.Connect.Tests;
 
 // The metadata layers over the Connect driver's stand-in server, and the replication's named lock.
-public class MendsGroup5Tests : IDisposable
+public class MetadataLayerAndNamedLockTests : IDisposable
 {
     private readonly ConnectServer serveur = new ConnectServer("lecteur", "secret");
     private readonly ConnectConnection connexion;
 
-    public MendsGroup5Tests()
+    public MetadataLayerAndNamedLockTests()
     {
         foreach (string nom in new[] { "ventes", "clients" })
         {

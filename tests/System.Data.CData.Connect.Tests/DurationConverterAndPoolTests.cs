@@ -5,8 +5,8 @@ using Xunit;
 
 namespace System.Data.CData.Connect.Tests;
 
-// Faults mended in ConnectionTypeConverter, ConverterTable and ConnectionPool.
-public class MendsGroup2Tests
+// ConnectionTypeConverter's durations, ConverterTable's type slots and the connection pool's shutdown.
+public class DurationConverterAndPoolTests
 {
     [Fact]
     public void Une_duree_a_fraction_de_seconde_se_lit_aussi_en_culture_francaise()
