@@ -331,13 +331,9 @@ namespace DataAccess
 
             // We copy the item because, if we share it (eg. don't copy), we will get sync error if we add another item.
             DataItem j=null;
-            if (d.jxy != null && d.jxy.jql) {
-                if (ExecutionFlags.V(40)) {
-                    j = DataItem.i(h, false);
-                    h.XtL("*");
-                } else {
-                    j = DataItem.Y(h, false);
-                }
+            if (d.jxy != null && d.jxy.jql && ExecutionFlags.V(40)) {
+                j = DataItem.i(h, false);
+                h.XtL("*");
             } else {
                 // Need to copy the original item because the 'h' item can be filtered
                 j = DataItem.Y(h, false);

@@ -838,9 +838,6 @@ namespace SqlFunctions
 			sqlSelectStatement2.SetHavingClause(sqlSelectStatement.GetHavingClause());
 			sqlSelectStatement2.SetGroupByClause(sqlSelectStatement.GetGroupBy(), sqlSelectStatement.GetEachGroupBy());
 			sqlSelectStatement2.SetCriteria(sqlSelectStatement.GetCriteria());
-			sqlSelectStatement2.SetLimitExpr(null);
-			sqlSelectStatement2.SetOffsetExpr(null);
-			sqlSelectStatement2.SetOrderBy(new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec>());
 			return sqlSelectStatement2;
 		}
 	}

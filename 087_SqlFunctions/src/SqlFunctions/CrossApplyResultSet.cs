@@ -57,7 +57,6 @@ namespace SqlFunctions {
 
       bool found = Advance();
       // When no combination remains, the source is moved and the cursors restart.
-      needsSourceRow = !found;
       while (!found) {
         if (!NextSourceRow()) {
           break;

@@ -313,19 +313,12 @@ namespace SqlFunctions
 				feed.ProcessRecord(caller, record);
 			}
 			AttributeItem item = null;
-			// A record from a read-only request may be reused by the producer, so it is copied, or
-			// with flag 40 moved out, before queuing.
-			if (caller.options != null && caller.options.IsReadOnly)
+			// The producer may reuse the record, so it is copied before queuing; a read-only
+			// request with flag 40 moves it out instead.
+			if (caller.options != null && caller.options.IsReadOnly && ResourceSettings.GetFlag(40))
 			{
-				if (ResourceSettings.GetFlag(40))
-				{
-					item = AttributeItem.Duplicate(record, false);
-					record.RemoveAttributes("*");
-				}
-				else
-				{
-					item = AttributeItem.Clone(record, false);
-				}
+				item = AttributeItem.Duplicate(record, false);
+				record.RemoveAttributes("*");
 			}
 			else
 			{

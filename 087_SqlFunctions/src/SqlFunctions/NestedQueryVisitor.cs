@@ -48,13 +48,11 @@ namespace SqlFunctions
 					this.errors.Add(ex2);
 				}
 			}
-			// Follows the whole join chain; each joined table is visited, including its nested
-			// queries.
+			// Visits the next joined table; its own visit walks the rest of the chain.
 			if (a.HasJoin())
 			{
 				SqlJoin SqlJoin = a.GetJoin();
 				Visit(SqlJoin.GetTable());
-				a = SqlJoin.GetTable();
 			}
 		}
 

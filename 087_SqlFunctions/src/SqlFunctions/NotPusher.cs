@@ -87,8 +87,10 @@ namespace SqlFunctions
                         sqlConditionNode = new SqlCriteria(sqlCriteria.GetLeft(), EvdeFen.Sql.ComparisonType.EQUAL, sqlCriteria.GetRight());
                         break;
                     case EvdeFen.Sql.ComparisonType.LIKE:
-                    // LIKE and FALSE have no inverse operator here, so they stay wrapped in NOT.
+                    // LIKE, FALSE and custom operators have no inverse operator here, so they stay
+                    // wrapped in NOT.
                     case EvdeFen.Sql.ComparisonType.FALSE:
+                    case EvdeFen.Sql.ComparisonType.CUSTOM:
                         sqlConditionNode = new SqlConditionNot((SqlCriteria)condition);
                         break;
                     case EvdeFen.Sql.ComparisonType.IS_NOT:
@@ -102,10 +104,6 @@ namespace SqlFunctions
                         break;
                     case EvdeFen.Sql.ComparisonType.IS:
                         sqlConditionNode = new SqlCriteria(sqlCriteria.GetLeft(), EvdeFen.Sql.ComparisonType.IS_NOT, sqlCriteria.GetRight());
-                        break;
-                    case EvdeFen.Sql.ComparisonType.CUSTOM:
-                        // A custom operator has no known inverse, so it stays wrapped in NOT.
-                        sqlConditionNode = new SqlConditionNot((SqlCriteria)condition);
                         break;
                 }
             }

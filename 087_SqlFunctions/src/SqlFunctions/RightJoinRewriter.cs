@@ -94,7 +94,7 @@ namespace SqlFunctions
 		{
 			bool contains = false;
 
-			if (table != null && (table.HasJoin() || table.IsNestedJoinTable()))
+			if (table != null)
 			{
 				if (table.IsNestedJoinTable())
 				{

@@ -258,14 +258,8 @@ namespace SqlFunctions {
                     if (rfLeftCondition[0] != null && rfRightCondition[0] != null && (rfLeftCondition[0] != leftExpression || rfRightCondition[0] != rightExpression)) {
                         rfMainCriteria[0] = new SqlCondition(rfLeftCondition[0], mainSqlCondition.GetLogicOp(), rfRightCondition[0]);
                         return;
-                    } else if (rfLeftCondition[0] != null && rfRightCondition[0] == null) {
-                        rfMainCriteria[0] = rfLeftCondition[0];
-                        return;
-                    } else if (rfRightCondition[0] != null && rfLeftCondition[0] == null) {
-                        rfMainCriteria[0] = rfRightCondition[0];
-                        return;
-                    } else if (rfLeftCondition[0] == null && rfRightCondition[0] == null) {
-                        rfMainCriteria[0] = null;
+                    } else if (rfLeftCondition[0] == null || rfRightCondition[0] == null) {
+                        rfMainCriteria[0] = rfLeftCondition[0] ?? rfRightCondition[0];
                         return;
                     }
                 } else if (mainCriteria is SqlConditionNot && joinType == JoinType.LEFT_SEMI) {

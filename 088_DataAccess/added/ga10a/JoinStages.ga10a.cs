@@ -71,9 +71,6 @@ namespace DataAccess
 			branch.SetHavingClause(select.GetHavingClause());
 			branch.SetGroupByClause(select.GetGroupBy(), select.GetEachGroupBy());
 			branch.SetCriteria(select.GetCriteria());
-			branch.SetLimitExpr(null);
-			branch.SetOffsetExpr(null);
-			branch.SetOrderBy(new SqlCollection<SqlOrderSpec>());
 			return branch;
 		}
 	}

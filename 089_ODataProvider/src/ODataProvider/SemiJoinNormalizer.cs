@@ -193,14 +193,8 @@ namespace ODataProvider {
                     if (leftRef[0] != null && rightRef[0] != null && (leftRef[0] != left || rightRef[0] != right)) {
                         conditions[0] = new EvdeFen.Sql.SqlCondition(leftRef[0], logical.GetLogicOp(), rightRef[0]);
                         return;
-                    } else if (leftRef[0] != null && rightRef[0] == null) {
-                        conditions[0] = leftRef[0];
-                        return;
-                    } else if (rightRef[0] != null && leftRef[0] == null) {
-                        conditions[0] = rightRef[0];
-                        return;
-                    } else if (leftRef[0] == null && rightRef[0] == null) {
-                        conditions[0] = null;
+                    } else if (leftRef[0] == null || rightRef[0] == null) {
+                        conditions[0] = leftRef[0] ?? rightRef[0];
                         return;
                     }
                 } else if (condition is EvdeFen.Sql.SqlConditionNot && joinType == EvdeFen.Sql.JoinType.LEFT_SEMI) {

@@ -41,7 +41,6 @@ namespace ODataProvider {
 			if (table.HasJoin()) {
 				SqlJoin join = table.GetJoin();
 				Visit(join.GetTable());
-				table = join.GetTable();
 			}
 		}
 
