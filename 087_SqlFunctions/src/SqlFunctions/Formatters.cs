@@ -167,7 +167,7 @@ namespace SqlFunctions
 			return "<mirorel:info title='[rss:attr | sqlescape()]' desc='Converts the attribute value to an SQL-escaped, single-line string.'><ns prefix=String         name=http://www.melmetro.com/formatters/string /><input name='dbtype' desc='The database type to encode. The allowed values are SQL or SQLite. Default is SQL.' default='SQL' values='SQL,SQLite' /><output desc='An SQL-escaped version of the attribute value.'/></mirorel:info>";
 		}
 		public override string Format(string value, string[] args) {
-			dbType = 0;
+			int dbType = 0;
 			if (args != null && args.Length != 0 && args[0].ToLower().Equals("sqlite")) {
 				dbType = 1;
 			}
@@ -207,7 +207,7 @@ namespace SqlFunctions
 						if (result.Length > 0) {
 							result = result + separator + " ";
 						}
-						result = result + EscapeChar(c) + " ";
+						result = result + EscapeChar(c, dbType) + " ";
 						continue;
 				}
 				if (!inLiteral) {
@@ -226,7 +226,7 @@ namespace SqlFunctions
 			}
 			return result;
 		}
-		private string EscapeChar(char c) {
+		private string EscapeChar(char c, int dbType) {
 			switch (dbType) {
 				default:
 					return "";
@@ -257,8 +257,6 @@ namespace SqlFunctions
 			'E',
 			'F'
 		};
-
-		private int dbType;
 	}
 	internal class SquareRootFormatter : AttributeFormatterBase, TableLoader {
 		public string GetInfoXml() {
@@ -291,7 +289,6 @@ namespace SqlFunctions
 		public override string Format(string value, string[] args) {
 			string result = value;
 			if (value.Length > 0) {
-				value = value.Trim();
 				int openIndex = result.IndexOf('<');
 				int closeIndex = openIndex < 0 ? -1 : result.IndexOf('>', openIndex);
 				while (openIndex >= 0 && closeIndex > 0 && closeIndex > openIndex) {
