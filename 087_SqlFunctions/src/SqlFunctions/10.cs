@@ -948,72 +948,7 @@ namespace SqlFunctions
 				return "0000";
 			}
 			string text = Converter.GetValueAsString(parameters[0], null);
-			text = text.ToUpper();
-			char c = text[0];
-			string code = c.ToString();
-			// The first letter is kept as it is. Following letters are coded 1 to 6, and vowels
-			// and letters with no code are skipped. Adjacent repeated codes are merged, the first
-			// letter's own code is not added, and the code stops once it reaches four characters.
-			string last = "";
-			for (int i = 0; i < text.Length && code.Length < 4; i++)
-			{
-				string digit = "";
-				switch (text[i])
-				{
-				case 'A':
-				case 'E':
-				case 'I':
-				case 'O':
-				case 'U':
-				case 'Y':
-					last = "";
-					break;
-				case 'B':
-				case 'F':
-				case 'P':
-				case 'V':
-					digit = "1";
-					break;
-				case 'C':
-				case 'G':
-				case 'J':
-				case 'K':
-				case 'Q':
-				case 'S':
-				case 'X':
-				case 'Z':
-					digit = "2";
-					break;
-				case 'D':
-				case 'T':
-					digit = "3";
-					break;
-				case 'L':
-					digit = "4";
-					break;
-				case 'M':
-				case 'N':
-					digit = "5";
-					break;
-				case 'R':
-					digit = "6";
-					break;
-				}
-				if (digit.Length > 0)
-				{
-					if (i > 0 && digit != last)
-					{
-						code += digit;
-					}
-					last = digit;
-				}
-			}
-			// Short codes are padded with zeros to four characters, so "A" gives "A000".
-			while (code.Length < 4)
-			{
-				code += "0";
-			}
-			return code;
+			return SoundexFunction2.Encode(text.ToUpper());
 		}
 	}
 

@@ -1150,14 +1150,9 @@ namespace SqlFunctions
             }
             lock (slotPools)
             {
-                ItemEnumerator poolKeys = slotPools.GetKeyReader();
-                while (poolKeys.lA())
+                if (user != null && slotPools.ContainsKey(user))
                 {
-                    string key = (string)poolKeys.lV();
-                    if (key == user)
-                    {
-                        (slotPools.Get(key)).Clear();
-                    }
+                    (slotPools.Get(user)).Clear();
                 }
             }
         }

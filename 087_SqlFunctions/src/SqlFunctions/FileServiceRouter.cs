@@ -353,11 +353,12 @@ return ("unknown");
  /// back unchanged and unresolved.
  /// </summary>
  public string GetContainingDirectory(string path) {
-  FileEntry entry=new FileEntry(ResolvePath(path));
+  string resolved=ResolvePath(path);
+  FileEntry entry=new FileEntry(resolved);
   if (entry.IsFile()) 
 {
    // The directory is taken from the resolved path and then made absolute.
-   path=Path.GetDirectoryName(ResolvePath(path));
+   path=Path.GetDirectoryName(resolved);
    path=Path.GetFullPath(path);
   }
  return (path);

@@ -352,8 +352,7 @@ namespace SqlFunctions
 			if(!node.StartsWith("/")){
 				node = "/" + node;
 			}
-			string lowerNode = node.ToLower();
-			if(!(lowerNode == "/json" || lowerNode.StartsWith("/json/") || lowerNode.StartsWith("/json["))){
+			if(!JsonStreamBase.StartsWithJsonSegment(node)){
 				node = "/json" + node;
 			}
 			// trim trailing slash

@@ -250,10 +250,7 @@ namespace SqlFunctions
 
 			path = sb.ToString();
 
-			// The check ignores case, so a path whose first segment is already "/JSON" is not
-			// prefixed a second time.
-			string lowerPath = path.ToLower();
-			if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
+			if (!StartsWithJsonSegment(path))
 			{
 				path = "/json" + path;
 			}
@@ -297,6 +294,16 @@ namespace SqlFunctions
 				result.Put(newPath, lowerCase ? name.ToLower() : name);
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// Whether the path's first segment is already "/json"; the check ignores case, so such a
+		/// path is not prefixed a second time.
+		/// </summary>
+		internal static bool StartsWithJsonSegment(string path)
+		{
+			string lowerPath = path.ToLower();
+			return lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[");
 		}
 
 		/// <summary>

@@ -57,10 +57,7 @@ namespace SqlFunctions
 			MirorelItem2 copy = new MirorelItem2(source.IsCaseSensitive());
 			if (source.namespaces != null)
 			{
-				foreach(object prefix in source.namespaces)
-				{
-					copy.GetNamespaces().Add(prefix);
-				}
+				copy.GetNamespaces().AppendAll(source.namespaces);
 			}
 			SynchronizedHashtable copyAttributes = copy.GetAttributes();
 			{

@@ -135,14 +135,21 @@ namespace SqlFunctions
                 return null;
             }
             string procedureName = cursor.GetString("PROCEDURE_NAME");
-            // The Substring length counts the trimmed string and never goes below zero.
-            return new EvdeFen.Sql.SpInfo(catalog, procedureSchema, procedureName.Trim().Substring(0, Math.Max(0, procedureName.Trim().Length - 2)), (string)null, (string)null, (System.Collections.Generic.IList<string>)null);
+            return new EvdeFen.Sql.SpInfo(catalog, procedureSchema, TrimProcedureSuffix(procedureName), (string)null, (string)null, (System.Collections.Generic.IList<string>)null);
+        }
+
+        // Removes the two-character suffix of the trimmed name, so "MyProc;1" becomes "MyProc";
+        // the length counts the trimmed name and never goes below zero.
+        protected static string TrimProcedureSuffix(string procedureName)
+        {
+            string trimmed = procedureName.Trim();
+            return trimmed.Substring(0, Math.Max(0, trimmed.Length - 2));
         }
 
         protected internal override EvdeFen.Sql.SpParameterInfo ReadProcedureParameterInfo(DataRowCursor cursor, string catalog, string schema, string procedure)
         {
             string procedureName = cursor.GetString("PROCEDURE_NAME");
-            procedureName = procedureName.Trim().Substring(0, Math.Max(0, procedureName.Trim().Length - 2));
+            procedureName = TrimProcedureSuffix(procedureName);
             string procedureSchema = cursor.GetStringOrDefault("PROCEDURE_SCHEM", schema);
             if (StringUtil2.ch("sys", procedureSchema))
             {

@@ -391,13 +391,14 @@ namespace SqlFunctions {
         /// table always reuses one name, and the table is dropped before it is recreated.
         /// </summary>
         public override SqlTable GetDeletedRowTable(SqlTable table, String selectSql, ItemList<String> keyColumns) {
-            String tempName = "t_temp_delete_" + this.GetHashSuffix(table.GetCatalog(), table.GetSchema(), table.GetName());
+            String hashSuffix = this.GetHashSuffix(table.GetCatalog(), table.GetSchema(), table.GetName());
+            String tempName = "t_temp_delete_" + hashSuffix;
             SqlTable tempTable = new SqlTable(table.GetCatalog(), table.GetSchema(), tempName);
             this.DropTable(tempTable, true);
             this.CreateTempTableAs(tempTable, selectSql, null, true);
             // The unique index on the key columns means a duplicate key in selectSql makes this
             // statement fail.
-            TextBuilder builder = new TextBuilder("CREATE UNIQUE INDEX temp_index_" + this.GetHashSuffix(table.GetCatalog(), table.GetSchema(), table.GetName()) + " ON ").Append(BuildTableName(tempTable)).Append("(");
+            TextBuilder builder = new TextBuilder("CREATE UNIQUE INDEX temp_index_" + hashSuffix + " ON ").Append(BuildTableName(tempTable)).Append("(");
             for (int i = 0; i < keyColumns.GetCount(); i++) {
                 String keyColumn = keyColumns.GetAt(i);
                 if (i > 0) {

@@ -132,8 +132,7 @@ namespace SqlFunctions
         public override void ResetDbType()
         {
             // Restores only the type to its default and clears the explicit-type flag.
-            dbType = DbType.Object;
-            dbTypeExplicit = false;
+            SetDbTypeInternal(DbType.Object, false);
         }
         internal static bool HasAtPrefix(string name)
 		{

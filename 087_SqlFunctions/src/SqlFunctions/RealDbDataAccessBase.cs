@@ -949,6 +949,23 @@ namespace SqlFunctions
 			}
 		}
 
+		// Some factories hand back an already open connection, so Open is called only when the
+		// state is Closed.
+		private void OpenIfClosed()
+		{
+			if (Connection.State == ConnectionState.Closed)
+			{
+				try
+				{
+					Connection.Open();
+				}
+				catch (Exception ex)
+				{
+					throw new ProviderException("EnsureConnection", StringUtil2.Format("Connection open failed: {0}", ex.Message), ex);
+				}
+			}
+		}
+
 		/// <summary>
 		/// Precondition: Connection must be null, otherwise this throws. The order matters: cache
 		/// settings may supply a connection, then the dialect is created, and then a connection is
@@ -1029,32 +1046,13 @@ namespace SqlFunctions
 							});
 						}
 					}
-					// Some factories hand back an already open connection, so Open is called only
-					// when the state is Closed.
-					if (Connection.State == ConnectionState.Closed)
-					{
-						try
-						{
-							Connection.Open();
-						}
-						catch (Exception ex)
-						{
-							throw new ProviderException("EnsureConnection", StringUtil2.Format("Connection open failed: {0}", ex.Message), ex);
-						}
-					}
+					OpenIfClosed();
 					LogConnectionInfo();
 					AutoCommit = true;
 				}
-				if (!doMetaConnect && Connection.State == ConnectionState.Closed)
+				if (!doMetaConnect)
 				{
-					try
-					{
-						Connection.Open();
-					}
-					catch (Exception ex)
-					{
-						throw new ProviderException("EnsureConnection", StringUtil2.Format("Connection open failed: {0}", ex.Message), ex);
-					}
+					OpenIfClosed();
 				}
 			}
 			// Connection properties are parsed once. Later reconnects reuse the first parse even

@@ -20,24 +20,26 @@ namespace SqlFunctions
 
 		public virtual bool ContainsRow(IComparableValue row)
 		{
-			// In mode 16 a non-empty probe is converted to the settings' value form before lookup;
-			// empty probes are looked up as given.
+			return this.ContainsKey(ToKey(row));
+		}
+
+		// In mode 16 a non-empty row is converted to the settings' value form, both when stored
+		// and when looked up; empty rows are used as given.
+		private IComparableValue ToKey(IComparableValue row)
+		{
 			if (this.mode == 16 && !row.IsEmpty())
 			{
 				row = new DataValue2(settings.GetConverter(false).ConvertValue(row.GetSortKey()));
 			}
-			return this.ContainsKey(row);
+			return row;
 		}
 
 		public void AddIfAbsent(IComparableValue row)
 		{
-			if (!this.ContainsRow(row))
+			row = ToKey(row);
+			if (!this.ContainsKey(row))
 			{
 				// Every key maps to the same shared marker, so only key presence carries meaning.
-				if (this.mode == 16 && !row.IsEmpty())
-				{
-					row = new DataValue2(settings.GetConverter(false).ConvertValue(row.GetSortKey()));
-				}
 				this.Insert(row, Present);
 			}
 		}

@@ -763,7 +763,7 @@ namespace SqlFunctions
 						}
 					}
 					object keyData = null;
-					bool isEcdsa = certificateRecord.W.buw.a.R.O.Equals("1.2.840.10045.2.1");
+					bool isEcdsa = certificateRecord.W.buw.a.R.O.Equals(CngEccKey.EcPublicKeyOid);
 					if (isEcdsa)
 					{
 						EccKeyData eccKey = new EccKeyData();

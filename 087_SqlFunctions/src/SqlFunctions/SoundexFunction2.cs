@@ -33,16 +33,24 @@ namespace SqlFunctions
 			}
 			// Uppercasing first lets the letter cases below match either case.
 			a[0] = a[0].ToUpper();
+			return Encode(a[0]);
+		}
+
+		/// <summary>
+		/// The code of an upper-case, non-empty text; the SQL SOUNDEX function uses it too.
+		/// </summary>
+		internal static string Encode(string upper)
+		{
 			string text;
-			char c = a[0][0];
+			char c = upper[0];
 			text = c.ToString();
 			// Vowels, H, W, Y and non-letters add nothing. Adjacent repeated codes are merged,
 			// and the first letter's own code is not added, so "BOBB" gives "B100".
 			string last = "";
-			for (int i = 0; i < a[0].Length && text.Length < 4; i++)
+			for (int i = 0; i < upper.Length && text.Length < 4; i++)
 			{
 				string code = "";
-				switch (a[0][i])
+				switch (upper[i])
 				{
 				case 'A':
 				case 'E':

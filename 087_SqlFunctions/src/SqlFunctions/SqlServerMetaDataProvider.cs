@@ -214,10 +214,8 @@ internal class SqlServerMetaDataProvider : OdbcDialect
 		{
 			procedureType = "FUNCTION";
 		}
-		// Removes the two-character suffix, so "MyProc;1" becomes "MyProc". The length counts the
-		// trimmed name and never goes below zero.
-		return new EvdeFen.Sql.SpInfo(catalog, procedureSchema, procedureName.Trim().Substring(0, Math.Max(0, procedureName.Trim().Length -
-		 2)), procedureType, (string)null, (System.Collections.Generic.IList<string>)null);
+		// Removes the two-character suffix, so "MyProc;1" becomes "MyProc".
+		return new EvdeFen.Sql.SpInfo(catalog, procedureSchema, TrimProcedureSuffix(procedureName), procedureType, (string)null, (System.Collections.Generic.IList<string>)null);
 	}
 	protected internal override EvdeFen.Sql.ColumnInfo ReadColumnInfo(DataRowCursor row, ItemList<string> names, string catalog, string schema, string table)
 	{
