@@ -484,7 +484,7 @@ namespace SqlFunctions
 										IComparableValue tag = ((ICondition)hgr).ResolveValue(inSet);
 										if (this.outTypes != null)
 										{
-											tag = DataValue.ConvertTo(tag, this.outTypes[num], this.outFormats[num], this.plan.GetSettings());
+											tag = DataValue.ConvertTo(tag, this.inTypes[num], this.inFormats[num], this.plan.GetSettings());
 											num++;
 										}
 										result.AddValue(tag);
@@ -561,6 +561,8 @@ namespace SqlFunctions
 					return null;
 				ItemList<SqlExpression> outerList = new ItemList<SqlExpression>();
 				int[] array = new int[this.columns.Size()];
+				for (int k = 0; k < array.Length; k++)
+					array[k] = -1;
 				int num = 0;
 				using (ItemEnumerator2<ColumnReference> keys = this.columns.GetItemEnumerator())
 				{
@@ -626,13 +628,10 @@ namespace SqlFunctions
 					SqlCollection<SqlExpression> list = new SqlCollection<SqlExpression>();
 					for (int i = 0; i < outerExprs.Length; i++)
 					{
-						if (array[i] >= 0)
-						{
-							list.Clear();
-							list.Add(outerExprs[i]);
-							SqlFormulaColumn func = new SqlFormulaColumn(predx.GetFunctionName(), list);
-							outerExprs[i] = func;
-						}
+						list.Clear();
+						list.Add(outerExprs[i]);
+						SqlFormulaColumn func = new SqlFormulaColumn(predx.GetFunctionName(), list);
+						outerExprs[i] = func;
 					}
 				}
 
