@@ -718,7 +718,7 @@ namespace SqlFunctions
           }
           else
           {
-            if (this.hasColumnXPaths && this.InSelection && this.columnXPaths.ContainsKey((object) str2))
+            if (this.hasColumnXPaths && this.InSelection && this.columnXPaths.ContainsKey((object) key2))
             {
               s1 = key2;
             }
@@ -1319,8 +1319,8 @@ namespace SqlFunctions
     }
 
     /// <summary>
-    /// Doubles all three length arrays together, so they always stay the same size. Only the
-    /// entries below depth are copied, since the entry at depth is written next.
+    /// Doubles all three length arrays together, so they always stay the same size. The entries up
+    /// to and including depth are copied, since the entry above depth is written next.
     /// </summary>
     private void GrowPathArrays()
     {
@@ -1328,7 +1328,7 @@ namespace SqlFunctions
       int[] numArray1 = new int[num];
       int[] numArray2 = new int[num];
       int[] numArray3 = new int[num];
-      for (int index = 0; index < this.depth; ++index)
+      for (int index = 0; index <= this.depth; ++index)
       {
         numArray1[index] = this.AttributePathLengths[index];
         numArray2[index] = this.ElementPathLengths[index];
