@@ -335,7 +335,7 @@ namespace SqlFunctions
 		}
 		public LocalDateValue ConvertToUtc(object zone)
 		{
-			return new LocalDateValue(DateTime.UtcNow);
+			return new LocalDateValue(value.ToUniversalTime());
 		}
 		public override string Format(string format)
 		{
@@ -481,6 +481,7 @@ namespace SqlFunctions
 							int top;
 							while ((top = ExpressionParser.PopInt(operators)) > 10)
 							{
+								lastOperator = top;
 								ExpressionParser.ApplyOperator(operands, top, options);
 							}
 						}
@@ -582,10 +583,10 @@ namespace SqlFunctions
 			}
 			if (token.Equals("-") || token.Equals("−"))
 			{
-				// A minus that follows a value (token type 2) or a bracket is subtraction (42).
-				// After another operator, or at the start, it is unary negation (11). Previous
+				// A minus that follows a value (token type 2) or a closing bracket is subtraction (42).
+				// After another operator, an opening bracket, or at the start, it is unary negation (11). Previous
 				// operator code 100000 marks the start.
-				if (previousType == 2 || previousOperator < 10)
+				if (previousType == 2 || previousOperator == 2)
 				{
 					return 42;
 				}
