@@ -368,7 +368,7 @@ namespace SqlFunctions
                     // not replaced.
                     if ((object)enumerator.Current == (object)oldNode)
                     {
-                        Remove((IComparableValue)oldNode);
+                        ((IList<IComparableValue>)this).RemoveAt(num);
                         f(num, (IComparableValue)newNode);
                         return;
                     }
