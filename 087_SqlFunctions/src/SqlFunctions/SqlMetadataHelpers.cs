@@ -485,7 +485,7 @@ namespace SqlFunctions {
 				while (enumerator.MoveNext()) {
 					PseudoColumn pseudoColumn = enumerator.Current;
 
-					if (StringUtil2.ch(pseudoColumn.Name, columnName) || pseudoColumn.Kind != PseudoColumnKind.Range || pseudoColumn.Kind == PseudoColumnKind.All) {
+					if (StringUtil2.ch(pseudoColumn.Name, columnName) || pseudoColumn.Kind == PseudoColumnKind.All) {
 						return true;
 					}
 				}
@@ -526,7 +526,7 @@ namespace SqlFunctions {
 
 		public static string BuildForeignKeyName(ColumnInfo column, string refTable, string refColumn, string targetCatalog, string targetSchema) {
 
-			return BuildForeignKeyNameFull(column.GetCatalogName(), column.GetSchemaName(), column.GetTableName(), column.GetColumnName(), refTable, refColumn, targetCatalog, targetSchema);
+			return BuildForeignKeyNameFull(column.GetCatalogName(), column.GetSchemaName(), column.GetTableName(), column.GetColumnName(), targetCatalog, targetSchema, refTable, refColumn);
 		}
 
 		public static string BuildForeignKeyNameFull(string catalog, string schema, string reftable, string refcolumn, string internalforeigncatalog, string internalforeignschema, string foreigntable, string foreigncolumn) {
