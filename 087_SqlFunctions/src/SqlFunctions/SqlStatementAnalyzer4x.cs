@@ -361,6 +361,10 @@ namespace SqlFunctions
 
     private ColumnLookupList GetCurrentSchema(EvdeFen.Sql.SqlTable p_table, bool p_includeScalarTables)
     {
+      if (p_table == null)
+      {
+        throw ErrorFactory2.d("StatementAnalyze", "Unable to find the table.");
+      }
       ColumnLookupList infos = new ColumnLookupList(_level);
       // A derived table's columns are renamed to the subquery's column aliases, marked as nullable
       // and read-only, and given the derived table's alias as their table name.
@@ -423,11 +427,11 @@ namespace SqlFunctions
       while (savedAnalyzer != null)
       {
         EvdeFen.Sql.SqlTable table = savedAnalyzer.GetTables().FindMatch(p_tableAlias);
-        // Falls back to the outer resolver when the alias is not found. The loop only steps once,
-        // because it keeps reading this resolver's link.
-        if (table == null && _p_outerLink != null)
+        // Falls back to the outer resolver when the alias is not found, walking each enclosing
+        // resolver in turn.
+        if (table == null && savedAnalyzer._p_outerLink != null)
         {
-          savedAnalyzer = _p_outerLink;
+          savedAnalyzer = savedAnalyzer._p_outerLink;
         }
         else
         {
@@ -464,6 +468,7 @@ namespace SqlFunctions
       // Share
       analyzer._p_conn = _p_conn;
       analyzer._tableCache = _tableCache;
+      analyzer._p_outerLink = this;
 
       return analyzer;
     }
