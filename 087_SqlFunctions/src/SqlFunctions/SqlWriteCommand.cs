@@ -43,6 +43,8 @@ namespace SqlFunctions
         public void Report(IStateHolder c)
         {
             bool d = false;
+            this.attempt = 0;
+            this.lastError = null;
             ParallelPageProvider.JobContext e = (ParallelPageProvider.JobContext)c.GetState();
             while (this.attempt < this.maxRetries)
             {
@@ -77,6 +79,8 @@ namespace SqlFunctions
                         }
                         this.ExecuteOperation(e);
                         this.transientRetries = this.transientRetries + 1;
+                        d = true;
+                        break;
                     }
                     else
                     {
