@@ -81,10 +81,9 @@ namespace SqlFunctions {
             // Set up our result table, which we do not expect to use much
             sch = new System.Data.DataTable();
 
-            // This loop runs over columns.Length while the SQL loop runs over
-            // indirectColumns.Length; both index indirectColumns, so indirectColumns must be at
-            // least as long as columns.
-            for (int i = 0; i < columns.Length; i++) {
+            // This loop runs over indirectColumns.Length, the same as the SQL loop, so each
+            // placeholder written there gets a matching parameter here.
+            for (int i = 0; i < indirectColumns.Length; i++) {
                 if (indirectColumns[i] != -1) {
                     ColumnInfo ci = columns[indirectColumns[i]];
 
