@@ -16,7 +16,7 @@ namespace SqlFunctions
 			base.BeforePrepare();
 			// Runs after the base checks, so the operation is refused only on an initialized
 			// connection whose parsed statement is a DELETE.
-			if (IsInitialized && !Connection.CL(CacheOperations.UpsertFlag) && Parser.GetDelete() != null)
+			if (IsInitialized && !Connection.CL(CacheOperations.DeleteFlag) && Parser.GetDelete() != null)
 			{
 				throw ErrorFactory2.d("DeleteStatement", "The provider does not allow the \"{0}\" operation.", new object[1]
 				{
