@@ -523,6 +523,7 @@ namespace SqlFunctions
 		/// </returns>
 		public string GetAuthTagHex()
 		{
+			this.authTagHex.v();
 			if (this.authTagHex.a() <= 0)
 			{
 				if (authTag.a() > 0)
@@ -1432,7 +1433,7 @@ namespace SqlFunctions
 
 			// State 1 means the IV was still being gathered from decryption input, so an encrypt
 			// call must start from scratch instead of going on with it.
-			if (!encrypt && state == 1)
+			if (encrypt && state == 1)
 			{
 				state = 0;
 			}
