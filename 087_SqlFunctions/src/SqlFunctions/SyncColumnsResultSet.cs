@@ -31,12 +31,12 @@ namespace SqlFunctions {
     /// the column name
     /// </returns>
     public string FindKeyColumn() {
-      // When no key column is found, the source columns stay cached in columns, so GetMetadata
-      // then returns them without the sync columns.
-      if (this.columns == null) {
-        this.columns = this.resultSet.GetMetadata();
-      }
+      // The source columns are read without being cached, so GetMetadata still adds the sync
+      // columns.
       EvdeFen.Sql.ColumnInfo[] a = this.columns;
+      if (a == null) {
+        a = this.resultSet.GetMetadata();
+      }
       for (int b = 0; b < a.Length; b++) {
         if (a[b].GetIsKey()) {
           this.keyColumn = a[b].GetColumnName();
@@ -92,10 +92,12 @@ namespace SqlFunctions {
       return this.columns;
     }
     public object GetValue(int a) {
-      // Only the first added column reads false; the other two are passed to the source at their
-      // own indexes.
+      // Only the first added column reads false; the other two read null.
       if (a == this.resultSet.GetColumnCount()) {
         return false;
+      }
+      if (a > this.resultSet.GetColumnCount()) {
+        return null;
       }
       return this.resultSet.GetValue(a);
     }
@@ -103,13 +105,16 @@ namespace SqlFunctions {
       if (a == this.resultSet.GetColumnCount()) {
         return false;
       }
+      if (a > this.resultSet.GetColumnCount()) {
+        return null;
+      }
       return this.resultSet.GetValue(a, b);
     }
     /// <summary>
-    /// The count adds one while the metadata adds three columns.
+    /// The count adds the three columns that the metadata adds.
     /// </summary>
     public int GetColumnCount() {
-      return this.resultSet.GetColumnCount() + 1;
+      return this.resultSet.GetColumnCount() + 3;
     }
     public int GetRowsAffected() {
       return this.resultSet.GetRowsAffected();
