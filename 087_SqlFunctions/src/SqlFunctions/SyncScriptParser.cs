@@ -88,7 +88,7 @@ namespace SqlFunctions
             {
                 if (this.values != null)
                 {
-                    this.values.Add(new ColumnValue(this.columnName, text.ToString(), columnType));
+                    this.values.Add(new ColumnValue(this.columnName, text == null ? "" : text.ToString(), columnType));
                 }
             }
             else if (StringHelper.n(name, "after"))
