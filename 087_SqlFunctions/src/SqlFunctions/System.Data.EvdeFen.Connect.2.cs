@@ -114,7 +114,7 @@ namespace SqlFunctions
             int read = this.Source.a(buffer, offset, count);
             if (read > 0)
             {
-                Position += count;
+                Position += read;
             }
             return read;
         }
