@@ -118,8 +118,9 @@ namespace SqlFunctions
 				connection.WriteMetaLog("Query data from BulkRows table:" + table.GetFullName(), 3);
 				return new CachedRowReader(table2.GetTable(location.Table, false));
 			}
-			EvdeFen.Sql.IDataStatement statement = CreateDataStatement(table);
-			EvdeFen.Sql.IResultSet resultSet = GetDataAccess(table).ExecuteQuery(statement, null, 0);
+			connection.WriteMetaLog("Query data from BulkRows table:" + table.GetFullName(), 3);
+			EvdeFen.Sql.IDataStatement statement = location.Access.CreateStatement(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("SELECT * FROM " + QuoteName(location)), 1));
+			EvdeFen.Sql.IResultSet resultSet = location.Access.ExecuteQuery(statement, null, 0);
 			return new ResultSetRowReader(statement, resultSet);
 		}
 
