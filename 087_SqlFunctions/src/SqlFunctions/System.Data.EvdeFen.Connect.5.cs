@@ -148,7 +148,7 @@ namespace SqlFunctions
 
 	internal class SchemaMetadataProvider : MethodBinder, ITokenSource
 	{
-		private bool needIni;
+		private volatile bool needIni;
 		private ILogger log;
 		private object lockObj;
 		public SchemaMetadataProvider(object target) : base(target, 2)
@@ -209,14 +209,14 @@ namespace SqlFunctions
 				{
 					if (!needIni)
 					{
-						// The flag is set before the methods are bound. If binding throws, later
-						// calls will not try again.
-						needIni = true;
+						// The flag is set only after both methods are bound. If binding throws,
+						// a later call tries again.
 						H(0, "listSchemas", new Type[0]);
 						H(1, "getSchema", new Type[1]
 						{
 						typeof(string)
 						});
+						needIni = true;
 					}
 				}
 			}
@@ -268,21 +268,24 @@ namespace SqlFunctions
 		public void AddBatch(SqlParser parser, QueryParameterCollection parameters)
 		{
 			SqlStatement sqlStatement = null;
+			int option = 0;
 			// Only one of the two rewrites runs per statement: an update is checked first, so when
 			// both options are set the update option wins. An insert is rewritten only when no
-			// update applies. Both branches pass updateOption to handleValue below, so
-			// insertOption only decides whether an insert is looked at.
+			// update applies. Each branch passes its own option to handleValue below.
 			if (updateOption > 0 && parser.GetUpdate() != null)
 			{
 				sqlStatement = parser.GetUpdate();
+				option = updateOption;
 			}
 			else if (insertOption > 0 && parser.GetInsert() != null)
 			{
 				sqlStatement = parser.GetInsert();
+				option = insertOption;
 			}
 			if (sqlStatement != null)
 			{
 				SqlStatement sqlStatement2 = null;
+				int dropped = 0;
 				SqlCollection<SqlColumn> columns = sqlStatement.GetColumns();
 				for (int x = 0; x < columns.Size(); x++)
 				{
@@ -322,7 +325,7 @@ namespace SqlFunctions
 					}
 					// handleValue returns the same reference when it leaves a value alone, so this
 					// reference comparison finds only the columns it actually changed.
-					obj2 = handleValue(obj, updateOption);
+					obj2 = handleValue(obj, option);
 					if (obj2 != obj)
 					{
 						// The statement is cloned once, lazily, on the first changed column, so a
@@ -338,6 +341,7 @@ namespace SqlFunctions
 						{
 							sqlStatement2.GetParameterList().Remove((SqlValueExpression)sqlColumn.GetValueExpr());
 							sqlStatement2.GetColumns().Remove(sqlColumn);
+							dropped++;
 						}
 						else if (sqlColumn.IsValueParameter())
 						{
@@ -360,9 +364,9 @@ namespace SqlFunctions
 								}
 								sqlValue = SqlValue.GetEmptyStringInstance();
 							}
-							// The replacement is set at index x in the clone. That index holds
-							// only while no earlier column has been removed from the clone.
-							sqlStatement2.GetColumns().Set(x, new SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(sqlValue)));
+							// The replacement is set at index x in the clone, less the number of
+							// earlier columns already removed from the clone.
+							sqlStatement2.GetColumns().Set(x - dropped, new SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(sqlValue)));
 						}
 					}
 				}
