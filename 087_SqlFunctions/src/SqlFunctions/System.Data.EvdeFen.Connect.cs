@@ -117,8 +117,9 @@ namespace SqlFunctions
                 if (StringUtil.NamesEqual(topTable.GetName(), bottomTable.GetName()))
                 {
                     // Flag value 2 is the schema-only mode, as the trace text in ExecuteLeg shows.
-                    // When both legs read the same table, the bottom leg is only described here,
-                    // not read.
+                    // When both legs read the same table, the bottom leg is only described here
+                    // and is run fully once the top leg is done.
+                    bottomDeferred = true;
                     flags = 2;
                 }
             }
@@ -375,7 +376,7 @@ namespace SqlFunctions
             }
 
             return
-                converter.ConvertValue(converter.FormatObject(value), bottomColumns[index].GetDataType(), bottomColumns[index].GetScale());
+                converter.ConvertValue(converter.FormatObject(value), topColumns[index].GetDataType(), topColumns[index].GetScale());
         }
 
         int HashRow(IRow row)
