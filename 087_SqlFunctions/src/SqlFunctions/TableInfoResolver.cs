@@ -60,7 +60,10 @@ namespace SqlFunctions
 			}
 			else if (a is SqlXsertStatement || a is SqlUpdateStatement || a is SqlDeleteStatement)
 			{
-				a.SetTable(this.ResolveTable(a.GetTable(), d));
+				if (d != null)
+				{
+					a.SetTable(this.ResolveTable(a.GetTable(), d));
+				}
 				SqlQueryStatement SqlQueryStatement;
 				if (a is SqlXsertStatement)
 				{
