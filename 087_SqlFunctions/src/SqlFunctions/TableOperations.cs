@@ -321,7 +321,9 @@ namespace SqlFunctions
             // UPDATE SET D.name=S.name WHEN NOT MATCHED THEN INSERT (id, name) VALUES (S.id,
             // S.name); When no key condition was built, the rows are matched on equality of all
             // non-key columns instead.
-            mergeSql.Append("MERGE INTO ").Append(targetName).Append(" AS ").Append(targetAlias).Append(" USING ").Append(" ").Append(sourceName).Append(" AS ").Append(sourceAlias).Append(" ON (").Append(keyCondition.GetLength() > 0 ? keyCondition : nonKeyCondition).Append(")").Append(" WHEN MATCHED THEN").Append(" UPDATE SET ").Append(updateSet).Append(" WHEN NOT MATCHED THEN").Append(" INSERT (").Append(insertColumns).Append(")").Append(" VALUES (").Append(insertValues).Append(");");
+            mergeSql.Append("MERGE INTO ").Append(targetName).Append(" AS ").Append(targetAlias).Append(" USING ").Append(" ").Append(sourceName).Append(" AS ").Append(sourceAlias).Append(" ON (").Append(keyCondition.GetLength() > 0 ? keyCondition : nonKeyCondition).Append(")");
+            if (updateSet.GetLength() > 0) { mergeSql.Append(" WHEN MATCHED THEN").Append(" UPDATE SET ").Append(updateSet); }
+            mergeSql.Append(" WHEN NOT MATCHED THEN").Append(" INSERT (").Append(insertColumns).Append(")").Append(" VALUES (").Append(insertValues).Append(");");
             SqlParser parser = SqlParser.Parse(mergeSql.ToString());
             SQLQuery query = new SQLQuery(parser, 1);
             IDataStatement dataStatement = null;
