@@ -115,8 +115,9 @@ namespace SqlFunctions {
                     host.DD();
                     new Thread(new ThreadStart(ResolveRemoteHostThread)).Start();
                     // The lookup runs on another thread that takes the same lock; the host pump
-                    // must let it in, and the loop ends only once remoteAddress is set.
-                    while (remoteAddress == null) { ((JsonReaderBase)host).b(); }
+                    // must let it in, and the loop ends once remoteAddress is set or the lookup
+                    // thread stores an error in host.coo.
+                    while (remoteAddress == null && host.coo == null) { ((JsonReaderBase)host).b(); }
                 } finally {
                     // Clearing the token makes any lookup thread that starts late return at once
                     // without writing results.
@@ -700,17 +701,12 @@ namespace SqlFunctions {
                         operationReady=dataAvailable=true;
                         try { OnClosed(); }
                         catch (CngException error) {
-                            // Error 303 with a configured file path that does not exist ends setup
-                            // through HandleError instead of rethrowing.
-                            if (error.f() == 303 && ((JsonReaderBase)host).c().Length > 0 && !System.IO.File.Exists(((JsonReaderBase)host).c()))
-                            {
-                                // log file not found - shutdown
-                                try { DetachFilter(); }
-                                catch {} // ignore
-                                base.HandleError(error);
-                                return;
-                            }
-                            throw error; // rethrow
+                            // Any setup error, such as error 303 for a missing log file, ends
+                            // setup through HandleError.
+                            try { DetachFilter(); }
+                            catch {} // ignore
+                            base.HandleError(error);
+                            return;
                         }
 
                         // Setup may replace the socket through OnClosed; receiving starts only if
