@@ -94,7 +94,7 @@ namespace SqlFunctions
             }
             else
             {
-                bool dateTimeToTime = dataType == 6 && targetType == 17;
+                bool dateTimeToTime = dataType == 6 && targetType == 17 && !StringUtil2.IsNullOrEmpty(value);
                 if (dateTimeToTime)
                 {
                     DateValue dateTime = (DateValue)this.source.ConvertValue(value, 6, scale);
