@@ -294,21 +294,19 @@ namespace SqlFunctions
 			timestampType.Prefix = null;
 			timestampType.all = null;
 			mappings.Add(timestampType);
-			// Only ProviderDbType and ColumnSize are set on extraType; the other assignments
-			// change varcharType, and the same varcharType object is added to the list a second
-			// time.
+			// An extra VARCHAR mapping for provider type 9 with a column size of 16.
 			ColumnTypeInfo extraType = new ColumnTypeInfo();
-			varcharType.TypeName = "VARCHAR";
+			extraType.TypeName = "VARCHAR";
 			extraType.ProviderDbType = 9;
 			extraType.ColumnSize = 16;
-			varcharType.CreateFormat = "VARCHAR";
-			varcharType.CreateParameters = "length";
-			varcharType.DataType = "VARCHAR";
-			varcharType.IsFixedLength = false;
-			varcharType.IsFixedPrecisionScale = true;
-			varcharType.Prefix = null;
-			varcharType.all = null;
-			mappings.Add(varcharType);
+			extraType.CreateFormat = "VARCHAR";
+			extraType.CreateParameters = "length";
+			extraType.DataType = "VARCHAR";
+			extraType.IsFixedLength = false;
+			extraType.IsFixedPrecisionScale = true;
+			extraType.Prefix = null;
+			extraType.all = null;
+			mappings.Add(extraType);
 			return mappings;
 		}
 
@@ -394,9 +392,9 @@ namespace SqlFunctions
 				}
 			}
 			TextBuilder sql = new TextBuilder();
-			// With no key columns, rows are matched on all non-key values. The UPDATE SET list is
-			// empty if every column is a key.
-			sql.oS("MERGE INTO ").oS(targetName).oS(" AS ").oS(targetAlias).oS(" USING ").oS(" ").oS(sourceName).oS(" AS ").oS(sourceAlias).oS(" ON (").oS((keyCondition.P() > 0) ? keyCondition : valueCondition).oS(")").oS(" WHEN MATCHED THEN").oS(" UPDATE SET ").oS(updateSet).oS(" WHEN NOT MATCHED THEN").oS(" INSERT (").oS(insertColumns).oS(")").oS(" VALUES (").oS(insertValues).oS(");");
+			// With no key columns, rows are matched on all non-key values. The WHEN MATCHED clause
+			// is omitted if every column is a key.
+			sql.oS("MERGE INTO ").oS(targetName).oS(" AS ").oS(targetAlias).oS(" USING ").oS(" ").oS(sourceName).oS(" AS ").oS(sourceAlias).oS(" ON (").oS((keyCondition.P() > 0) ? keyCondition : valueCondition).oS(")").oS((updateSet.P() > 0) ? (" WHEN MATCHED THEN UPDATE SET " + updateSet.ToString()) : "").oS(" WHEN NOT MATCHED THEN").oS(" INSERT (").oS(insertColumns).oS(")").oS(" VALUES (").oS(insertValues).oS(");");
 			SQLQuery query = new SQLQuery(SqlParser.Parse(sql.ToString()), 1);
 			IDataStatement statement = null;
 			IResultSet resultSet = null;
