@@ -1916,15 +1916,15 @@ internal sealed class TlsHandshake : StreamFilter
           schemeNames += schemeName;
         }
       }
-      string storeName = ByteUtility.vK(localCertificate.k());
-      int[] storeTypes = new int[]{localCertificate.f()};
+      string storeName = localCertificate != null ? ByteUtility.vK(localCertificate.k()) : null;
+      int[] storeTypes = new int[]{localCertificate != null ? localCertificate.f() : 0};
       string[] storeNames = new string[]{storeName};
-      string[] passwords = new string[]{localCertificate.X()};
-      string[] subjects = new string[]{localCertificate.HH()};
+      string[] passwords = new string[]{localCertificate != null ? localCertificate.X() : null};
+      string[] subjects = new string[]{localCertificate != null ? localCertificate.HH() : null};
       RaiseClientHello(suiteNames, schemeNames, storeTypes, storeNames, passwords, subjects);
       if (storeNames[0] != null && passwords[0] != null && subjects[0] != null)
       {
-        if (storeTypes[0] != localCertificate.f() || !storeNames[0].Equals(storeName) || !passwords[0].Equals(localCertificate.X()) || !subjects[0].Equals(localCertificate.HH()))
+        if (localCertificate == null || storeTypes[0] != localCertificate.f() || !storeNames[0].Equals(storeName) || !passwords[0].Equals(localCertificate.X()) || !subjects[0].Equals(localCertificate.HH()))
         {
           localCertificate = new Certificate(storeTypes[0], storeNames[0], passwords[0], subjects[0]);
           pendingState.LocalCertificate = localCertificate;
