@@ -62,8 +62,8 @@ internal ulong ValidLifetime()
 [System.Runtime.CompilerServices.SpecialName]
 internal ulong PreferredLifetime()
 {
-	// This reads the value at LeaseLifetimeOffset, not the one at PreferredLifetimeOffset.
-	return (ulong)this.ReadLong(LeaseLifetimeOffset, 4);
+	// This reads the value at PreferredLifetimeOffset.
+	return (ulong)this.ReadLong(PreferredLifetimeOffset, 4);
 }
 [System.Runtime.CompilerServices.SpecialName]
 internal uint PrefixLength()
