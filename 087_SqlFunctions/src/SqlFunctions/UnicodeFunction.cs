@@ -19,7 +19,12 @@ namespace SqlFunctions
 			{
 				return 0;
 			}
-			return (int)SqlFunctionBase.Converter.GetValueAsString(args[0], null)[0];
+			string text = SqlFunctionBase.Converter.GetValueAsString(args[0], null);
+			if (string.IsNullOrEmpty(text))
+			{
+				return 0;
+			}
+			return (int)text[0];
 		}
 	}
 }
