@@ -60,8 +60,9 @@ namespace SqlFunctions
 
 		public override bool Absolute(int position)
 		{
-			if (position < 0 || position >= rowIndex)
+			if (position < 0 || position >= GetCount())
 				return false;
+			rowIndex = position;
 			return true;
 		}
 
@@ -96,7 +97,7 @@ namespace SqlFunctions
 		{
 			if (rows == null)
 				return 0;
-			return rows.ItemAt(rowIndex).GetCount();
+			return columns.Length;
 		}
 
 		public override int GetRowsAffected() 
