@@ -115,6 +115,9 @@ namespace SqlFunctions {
           }
         }
       }
+      if (_next == null) {
+        return allColumns.n();
+      }
       // When no view columns are found, the next source alone answers.
       if (allColumns.CM() == 0) {
         return _next.GetColumns(catalog, schema, table);
