@@ -194,9 +194,9 @@ namespace SqlFunctions
                     return null;
                 }
 
-                // Only a single wait is made; after a pulse or an interrupt the count is checked
-                // again below instead of looping.
-                if (tasks.CM() <= 0)
+                // The wait is repeated after a pulse or an interrupt until a task is queued or the
+                // pool is shut down.
+                while (tasks.CM() <= 0 && !shutdown)
                 {
                     if (IsTracing())
                     {
@@ -206,8 +206,8 @@ namespace SqlFunctions
                     MonitorHelper.WaitMonitor(busyLock);
                 }
 
-                // Null here means the wake came from Shutdown, an interrupt or another worker
-                // taking the task first; the caller's worker then exits instead of waiting again.
+                // Null here means the wake came from Shutdown; the caller's worker then exits
+                // instead of waiting again.
                 if (tasks.CM() <= 0)
                 {
                     return null;
@@ -517,8 +517,7 @@ namespace SqlFunctions
 
 
             /// <summary>
-            /// Runs on the worker thread after its loop has ended, whether from shutdown or an
-            /// empty queue.
+            /// Runs on the worker thread after its loop has ended on shutdown.
             /// </summary>
             private void Ended()
             {
