@@ -202,7 +202,7 @@ namespace SqlFunctions
 		{
 			// Only columns bound to an inner column can be range checked; formula columns always
 			// report false.
-			if (bindings != null && bindings[index].InnerIndex > -1 && _innerRS is IRangeChecker && ((IRangeChecker)_innerRS).IsInRange(index, length))
+			if (bindings != null && bindings[index].InnerIndex > -1 && _innerRS is IRangeChecker && ((IRangeChecker)_innerRS).IsInRange(bindings[index].InnerIndex, length))
 			{
 				return true;
 			}
@@ -211,7 +211,16 @@ namespace SqlFunctions
 
 		public bool TryReadBuffer(int index, out byte[] buffer, out int offset, out int length, out Encoding encoding)
 		{
-			return ((IRangeChecker)_innerRS).TryReadBuffer(index, out buffer, out offset, out length, out encoding);
+			int innerIndex = bindings != null ? bindings[index].InnerIndex : index;
+			if (innerIndex < 0)
+			{
+				buffer = null;
+				offset = 0;
+				length = 0;
+				encoding = null;
+				return false;
+			}
+			return ((IRangeChecker)_innerRS).TryReadBuffer(innerIndex, out buffer, out offset, out length, out encoding);
         }
 
 		private void BuildMetadata(SqlCollection<SqlColumn> columnList)
