@@ -144,7 +144,7 @@ namespace SqlFunctions {
                             // Indexes by the parent's occurrence count, two levels below the top
                             // because the base class has already pushed this element.
                             this.PathBuilder.AppendIndex(this.repeatStack.CountAt(this.repeatStack.Depth() - 2));
-                            string z = this.ValueBuffer.ToString();
+                            string z = this.PathBuilder.ToString();
                             this.PathBuilder.TruncateToMark();
                             if(this.aggregatePaths.ContainsKey(z)) {
                                 if(this.nodeStack.IsEmpty() || !this.nodeStack.ContainsName(z)) {
