@@ -6,7 +6,7 @@ namespace SqlFunctions {
     public string Describe() {
       return
         "<mirorel:info title='[rss:attr | " + StringUtil2.Qx(this) + "([inputformat])]' desc='Returns the year component of the date represented by the attribute value.'>" +
-        "<ns prefix='Date'           name=http://www.vendor.example/formatters/date />" +
+        "<ns prefix='Date'           name='http://www.vendor.example/formatters/date' />" +
         "<input name='inputformat' desc='The optional input format specifier. Default is autodetected.'/>" +
         "<output desc='The year.'/>" +
                 "</mirorel:info>";
