@@ -1560,6 +1560,10 @@ namespace SqlFunctions
 			// useZip64 writes 8-byte sizes.
 			if (this.currentEntry.IsZip64() || (!foundMarker))
 			{
+				if (foundMarker)
+				{
+					base.M.Reset();
+				}
 				G((int)0x08074b50);
 				G((int)this.currentEntry.GetCompressedSize());
 				if (useZip64)
