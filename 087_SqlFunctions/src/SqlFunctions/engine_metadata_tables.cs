@@ -160,6 +160,11 @@ namespace SqlFunctions
                     for (int i = 0; (fkeys != null && (i < fkeys.Length)); i++)
                     {
                         ForeignKeyInfo fkInfo = fkeys[i];
+                        if (pair.pattern != null)
+                        {
+                            if (!StringUtil2.Qu(pair.pattern, fkInfo.GetFkColumnName())) continue;
+                        }
+                        else if (pair.J != null && !StringUtil2.ch(pair.J, fkInfo.GetFkColumnName())) continue;
 
                         ObjectList metadataRow = new ObjectList(this.columns.Length);
                         metadataRow.Resize(this.columns.Length);
@@ -373,9 +378,8 @@ namespace SqlFunctions
             {
                 ForeignKeyInfo fkInfo = fkeys[i];
 
-                // A row whose catalog or schema is null is kept even when a pattern is set,
-                // because only non-null names are matched. No pattern check is made on the table
-                // name here.
+                // A row whose catalog, schema or table name is null is kept even when a pattern is
+                // set, because only non-null names are matched.
                 if (catalogPair.pattern != null)
                 {
                     string key = (rKey == 2) ? fkInfo.GetPkCatalogName() : fkInfo.GetFkCatalogName();
@@ -385,6 +389,11 @@ namespace SqlFunctions
                 {
                     string key = (rKey == 2) ? fkInfo.GetPkSchemaName() : fkInfo.GetFkSchemaName();
                     if (key != null && !StringUtil2.Qu(schemaPair.pattern, key)) continue;
+                }
+                if (tablePair.pattern != null)
+                {
+                    string key = (rKey == 2) ? fkInfo.GetPkTableName() : fkInfo.GetFkTableName();
+                    if (key != null && !StringUtil2.Qu(tablePair.pattern, key)) continue;
                 }
 
                 ObjectList metadataRow = new ObjectList(columns.Length);
