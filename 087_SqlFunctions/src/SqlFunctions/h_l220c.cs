@@ -169,8 +169,8 @@ namespace SqlFunctions
         /// <summary>
         /// The first scan runs without the lock as a fast path, but its result is thrown away
         /// because the locked scan repeats the search. So only the locked scan decides, and at most
-        /// one table per name is ever added. Entries are shared by every connection, and the lookup
-        /// is by name only.
+        /// one table per name and option values is ever added. Entries are shared by every
+        /// connection with the same option values, and the lookup is by name and option values.
         /// </summary>
         private static MetadataTable FindOrCreateTable(string catalog, string schema, string table, MetadataOptions options)
         {
@@ -178,7 +178,7 @@ namespace SqlFunctions
             for (int i = 0; i < MetadataDataAccess.tables.CM(); i++)
             {
                 MetadataTable candidate = MetadataDataAccess.tables.hx(i);
-                if (candidate != null && StringUtil2.ch(candidate.TableName, table))
+                if (candidate != null && StringUtil2.ch(candidate.TableName, table) && candidate.options.UpperCaseIdentifiers == options.UpperCaseIdentifiers && candidate.options.ReportMetadataExceptions == options.ReportMetadataExceptions)
                 {
                     found = candidate;
                     break;
@@ -189,7 +189,7 @@ namespace SqlFunctions
                 for (int i = 0; i < MetadataDataAccess.tables.CM(); i++)
                 {
                     MetadataTable candidate = MetadataDataAccess.tables.hx(i);
-                    if (candidate != null && StringUtil2.ch(candidate.TableName, table))
+                    if (candidate != null && StringUtil2.ch(candidate.TableName, table) && candidate.options.UpperCaseIdentifiers == options.UpperCaseIdentifiers && candidate.options.ReportMetadataExceptions == options.ReportMetadataExceptions)
                     {
                         found = candidate;
                         break;
@@ -197,10 +197,9 @@ namespace SqlFunctions
                 }
                 if (found == null)
                 {
-                    // Cached tables keep the options object of the connection that created them.
-                    // Later callers with different UpperCaseIdentifiers or
-                    // ReportMetadataExceptions settings get the first caller's column definitions.
-                    found = MetadataDataAccess.GetFactory().CreateTable(catalog, schema, table, options);
+                    // Cached tables keep a copy of the option values of the connection that
+                    // created them, so later option changes on a connection do not alter them.
+                    found = MetadataDataAccess.GetFactory().CreateTable(catalog, schema, table, new MetadataOptions { ReportMetadataExceptions = options.ReportMetadataExceptions, UpperCaseIdentifiers = options.UpperCaseIdentifiers });
                     MetadataDataAccess.tables.Add(found);
                 }
             }
