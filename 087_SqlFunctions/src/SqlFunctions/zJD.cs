@@ -396,9 +396,9 @@ namespace SqlFunctions {
 						}
 					}
 				} else {
-					// The lookup name is the column's alias, so a named column is matched to a
-					// parameter through its alias.
-					String name=sc.GetAlias();
+					// The lookup name is the column's name, so a named column is matched to a
+					// parameter through its name.
+					String name=sc.GetColumnName();
 					String alias=sc.GetAlias();
 
 					bool found = false;
@@ -786,7 +786,7 @@ namespace SqlFunctions {
 					if (pair==null) {
 						break;
 					}
-					provider.SetConnectionProperty(pair.CatalogName, pair.TableName);
+					provider.SetConnectionProperty(pair.SchemaName, pair.TableName);
 				}
 			} catch(Exception) {}
 			IDataAccess access;
