@@ -30,7 +30,7 @@ namespace System.Data.CData.Connect {
         private NonQueryEventHandler _nonQueryEvent;
         private ReaderQueryEventHandler _readerQueryEvent;
         private QueryParameterCollection _parameterCache = new QueryParameterCollection();
-        private Dictionary<string, SqlParser> _sqlParsers = new Dictionary<string, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+        private Dictionary<string, SqlParser> _sqlParsers = new Dictionary<string, SqlParser>(StringComparer.Ordinal);
 
         public ConnectCommand() : this(null, null) {
         }
@@ -438,8 +438,8 @@ namespace System.Data.CData.Connect {
         }
 
         /// <summary>
-        /// Parsed statements are cached by text, ignoring case with the current culture, so two
-        /// texts that differ only in case share one parser.
+        /// Parsed statements are cached by exact text, so two texts that differ only in case
+        /// get separate parsers.
         /// </summary>
         internal override SqlParser GetSqlParser(String commandText) {
             string key = commandText;
