@@ -1579,9 +1579,13 @@ namespace System.Data.CData.Connect
 
       else if(key.StartsWith("_persist_"))
       {
-        // At this point value is still null, so the key is recorded with the empty string that
-        // Convert.ToString returns for a null object, and the key is reported as found.
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        // A stored value is returned when present; otherwise value stays null. Either way the key
+        // is reported as found.
+        string stored;
+        if (UndocumentedProperties.TryGetValue(key, out stored))
+        {
+          value = stored;
+        }
         return true;
       }
 
