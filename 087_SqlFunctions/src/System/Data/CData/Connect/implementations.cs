@@ -37,8 +37,13 @@ namespace System.Data.CData.Connect
 		/// </summary>
 		public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value, Type destType)
 		{
-			// Only string values come through; any other value, including a builder instance, is
-			// returned as null.
+			// A builder instance is returned as its connection string text; string values come
+			// through as they are, and any other value is returned as null.
+			ConnectConnectionStringBuilder builder = value as ConnectConnectionStringBuilder;
+			if (builder != null)
+			{
+				return builder.ConnectionString;
+			}
 			return value as string;
 		}
 
