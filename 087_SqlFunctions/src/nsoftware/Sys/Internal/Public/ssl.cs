@@ -333,8 +333,8 @@ namespace nsoftware.Sys.Internal.Public
 		public string pszName;
 		[MarshalAs(UnmanagedType.LPWStr)]
 		public string pszAlgid;
-		public UInt64 dwLegacyKeySpec;
-		public UInt64 dwFlags;
+		public UInt32 dwLegacyKeySpec;
+		public UInt32 dwFlags;
 	} ;
 
 	[StructLayout(LayoutKind.Sequential)]
