@@ -219,6 +219,8 @@ namespace DataAccess
 
 		private string fileName = "";
 
+		private string mimeFileName = "";
+
 		private string ediFileName = "";
 
 		private MimeContent ediData = new MimeContent();
@@ -2450,7 +2452,7 @@ namespace DataAccess
 					throw new EdiException(774, message);
 				}
 				// Once the attachments are stored, the combined payload file is deleted.
-				new TempFile(fileName).Delete();
+				new TempFile(mimeFileName).Delete();
 			}
 		}
 
@@ -2482,6 +2484,7 @@ namespace DataAccess
 			compressionType = 0;
 			mdnMessageId = null;
 			requestType = 0;
+			mimeFileName = "";
 			// With UseCryptoAPI, a sender signature algorithm preset by the caller is kept across
 			// requests.
 			if (!useCryptoApi)
@@ -2723,6 +2726,7 @@ namespace DataAccess
 							TempFile mimeFile = new TempFile(fileName + ".mime");
 							DictionaryUtil.CopyFile(source, mimeFile);
 							fileName = mimeFile.GetFullPath();
+							mimeFileName = fileName;
 							mimeParser.SetBodyBytes(StringUtil2.StringToBytes(fileName));
 							mimeParser.ProcessFileSource();
 						}
