@@ -49,9 +49,9 @@ namespace DataAccess {
 			if (this.wantsOperations || this.fullWatch)
 				sb.Append("versions_operation AS \"_cdatasync_operation\", ");
 
-			// Reformats the version start time and tags it as GMT. The 12-hour HH in the TO_CHAR
-			// mask is read back as HH24.
-			sb.Append("FROM_TZ(TO_TIMESTAMP(TO_CHAR(versions_starttime, 'yyyy-mm-dd\"T\"HH:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS \"")
+			// Reformats the version start time and tags it as GMT. The TO_CHAR mask uses HH24
+			// to match the mask it is read back with.
+			sb.Append("FROM_TZ(TO_TIMESTAMP(TO_CHAR(versions_starttime, 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS \"")
 			  .Append("_cdatasync_start").Append('"');
 
 			sb.Append(" FROM ").Append(oldVersion.TableName).Append(" VERSIONS BETWEEN SCN ");
