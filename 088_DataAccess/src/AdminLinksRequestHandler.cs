@@ -80,7 +80,7 @@ namespace DataAccess
 				{
 					if (path.GetLength() > 0)
 					{
-						path.Append("&");
+						path.Append(StringUtil.IsNullOrEmpty(context.GetInput("maxresults")) ? "?" : "&");
 					}                    ;
 					path.Append("pageToken=").Append(StringUtil.UrlEncode(context.GetInput("nextPageToken")));
 				}                ;
