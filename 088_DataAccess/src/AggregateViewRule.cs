@@ -1154,11 +1154,11 @@ namespace DataAccess
 										IRowItem value = ((BoundaryEvaluator)boundary).LoadValue(row);
 										// During InitializeConversions keyTypes is still null, so
 										// the sample keys are built without conversion; after
-										// that, each boundary cell is converted to the type of the
-										// matching key cell.
+										// that, each boundary cell is converted to the boundary
+										// type, the same type the stored key cells use.
 										if (keyTypes != null)
 										{
-											value = ColumnValueHelper.S(value, this.keyTypes[index], this.keyLengths[index], predicates.GetContext());
+											value = ColumnValueHelper.S(value, this.boundaryTypes[index], this.boundaryLengths[index], predicates.GetContext());
 											index++;
 										}
 										key.AddCell(value);
@@ -1214,10 +1214,11 @@ namespace DataAccess
 			}
 			public void Prepend(IRowList row)
 			{
-				// With nothing buffered there is no group to match; current keeps whatever it held
-				// before, so GetSequence can still return rows from an earlier probe.
+				// With nothing buffered there is no group to match, so current is reset and
+				// GetSequence returns no rows.
 				if (GetLength() == 0)
 				{
+					this.current = null;
 					return;
 				}
 				// The probe key is built from the boundary side of the predicates, and the stored
@@ -1343,14 +1344,16 @@ namespace DataAccess
 				if (function.HasFunction())
 				{
 					EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression> arguments = new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlExpression>();
-					for (int expressionIndex = 0; expressionIndex < columnExpressions.Length; expressionIndex++)
+					int expressionIndex = 0;
+					for (int positionIndex = 0; positionIndex < positions.Length; positionIndex++)
 					{
-						if (positions[expressionIndex] >= 0)
+						if (positions[positionIndex] >= 0)
 						{
 							arguments.Clear();
 							arguments.Add(columnExpressions[expressionIndex]);
 							EvdeFen.Sql.SqlFormulaColumn formula = new EvdeFen.Sql.SqlFormulaColumn(function.GetFunctionName(), arguments);
 							columnExpressions[expressionIndex] = formula;
+							expressionIndex++;
 						}
 					}
 				}
