@@ -233,8 +233,8 @@ namespace DataAccess
 			return StringUtil2.Gd(name, AlgorithmNames.KexGssGroup14Sha256) || StringUtil2.Gd(name, AlgorithmNames.KexGssGroup16Sha512) || StringUtil2.Gd(name, AlgorithmNames.KexGssNistp256Sha256) || StringUtil2.Gd(name, AlgorithmNames.KexGssCurve25519Sha256) || StringUtil2.Gd(name, AlgorithmNames.KexGssGroup14Sha1) || StringUtil2.Gd(name, AlgorithmNames.KexGssGexSha1);
 		}
         /// <summary>
-        /// Returns only the cipher names the backend reports as available. "none" is always first,
-        /// which FilterAlgorithms relies on to default to it when no list is requested.
+        /// Returns only the cipher names the backend reports as available. "none" is always first;
+        /// FilterCipherAlgorithms uses CipherAlgorithmOrder when no list is requested.
         /// </summary>
         public static string[] GetCipherAlgorithms()
 		{
@@ -322,7 +322,8 @@ namespace DataAccess
 			return (string[])new ObjectList3 { "none", "zlib", "zlib@openssh.com" }.ToArray(typeof(string));
 		}
         /// <summary>
-        /// "none" is first here too, for the same fallback. Each MAC family, including its -96 and
+        /// "none" is first here too; FilterMacAlgorithms uses MacAlgorithmOrder when no list is
+        /// requested. Each MAC family, including its -96 and
         /// etm variants, depends on one backend check.
         /// </summary>
         public static string[] GetMacAlgorithms()
@@ -393,6 +394,10 @@ namespace DataAccess
 		}
         public static string[] FilterCipherAlgorithms(string[] algorithms)
 		{
+			if (algorithms == null || algorithms.Length == 0)
+			{
+				algorithms = AlgorithmNames.CipherAlgorithmOrder;
+			}
 			return AlgorithmNames.FilterAlgorithms(algorithms, "cipher", AlgorithmNames.GetCipherAlgorithms());
 		}
         public static string[] FilterKeyExchangeAlgorithms(string[] algorithms)
@@ -401,6 +406,10 @@ namespace DataAccess
 		}
         public static string[] FilterMacAlgorithms(string[] algorithms)
 		{
+			if (algorithms == null || algorithms.Length == 0)
+			{
+				algorithms = AlgorithmNames.MacAlgorithmOrder;
+			}
 			return AlgorithmNames.FilterAlgorithms(algorithms, "message authentication code", AlgorithmNames.GetMacAlgorithms());
 		}
         public static string[] FilterHostKeyAlgorithms(string[] algorithms)
@@ -456,7 +465,8 @@ namespace DataAccess
 		{
 			ObjectList3 list = new ObjectList3();
 			// A null or empty request is treated as "no preference". It yields "none" when the
-			// supported list starts with it, which holds for cipher, MAC and compression. Key
+			// supported list starts with it, which holds for compression; the cipher and MAC
+			// wrappers substitute their preference order for an empty request. Key
 			// exchange, host key and signature lists never start with "none", so they throw.
 			if (requested != null && requested.Length != 0)
 			{
