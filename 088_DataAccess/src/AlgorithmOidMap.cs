@@ -72,7 +72,7 @@ namespace DataAccess
             new AlgorithmOidMap("DES", "1.3.14.3.2.7"),
             new AlgorithmOidMap("3DES", "1.2.840.113549.3.7"),
             new AlgorithmOidMap("DESCBC", "1.3.14.3.2.7"),
-            new AlgorithmOidMap("3DESCBC", "1.3.14.3.2.7"),
+            new AlgorithmOidMap("3DESCBC", "1.2.840.113549.3.7"),
             new AlgorithmOidMap("DES_EDE3_CBC", "1.2.840.113549.3.7"),
             new AlgorithmOidMap("AES", "2.16.840.1.101.3.4.1.2"),
             new AlgorithmOidMap("AESCBC128", "2.16.840.1.101.3.4.1.2"),
