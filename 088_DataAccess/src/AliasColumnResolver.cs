@@ -36,8 +36,8 @@ namespace DataAccess
 			}
 			string tableKey = null;
 			SqlTable table = column.GetTable();
-			// A column without a table alias falls back to the default table.
-			if (table == null || StringUtil.IsNullOrEmpty(table.GetAlias()))
+			// A column without a table alias or name falls back to the default table.
+			if (table == null || (StringUtil.IsNullOrEmpty(table.GetAlias()) && StringUtil.IsNullOrEmpty(table.GetName())))
 			{
 				table = defaultTable;
 			}
