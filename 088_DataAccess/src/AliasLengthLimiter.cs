@@ -522,7 +522,14 @@ namespace DataAccess
 				SqlConditionNode newCriteria = null;
 				if (matchingCrit.GetOperator() == ComparisonType.EQUAL)
 				{
-					newCriteria = CombineEquals(crit, matchingCrit);
+					if (crit.GetOperator() == ComparisonType.EQUAL)
+					{
+						newCriteria = CombineEquals(crit, matchingCrit);
+					}
+					else if (crit.GetOperator() == ComparisonType.IN)
+					{
+						newCriteria = CombineEqualsWithIn(matchingCrit, crit);
+					}
 				}
 				else if (matchingCrit.GetOperator() == ComparisonType.IN)
 				{
