@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using EvdeFen;
 using EvdeFen.Sql;
 namespace DataAccess {
@@ -155,7 +156,7 @@ namespace DataAccess {
             }
             // When the query filter is empty, the extra filter is returned alone with no leading
             // ';'.
-            return this.criteriaFilter + ((this.criteriaFilter.Equals("") ? "" : ";") + this.extraFilter);
+            return this.criteriaFilter + ((this.criteriaFilter.Equals("") || this.extraFilter.Equals("") ? "" : ";") + this.extraFilter);
         }
 
         public string GetDimensionFilters()
@@ -444,7 +445,7 @@ namespace DataAccess {
             }
             if (node is SqlConditionNot)
             {
-                this.postFilters.Add(new TypedValue2((SqlCondition)node, OperationRank.Where));
+                this.postFilters.Add(new TypedValue2((SqlExpression)node, OperationRank.Where));
                 return;
             }
             SqlCriteria sqlCriteria = (SqlCriteria)node;
@@ -899,7 +900,8 @@ namespace DataAccess {
             string[] parts = this.SplitFilter(filter);
             // The list check runs before the numeric check, so "1,2" becomes an in-list of strings
             // rather than a number.
-            if (parts[1].IndexOf(",") != -1)
+            // A comma written as "\," belongs to the value and does not start a list item.
+            if (Regex.IsMatch(parts[1], "(?<!\\\\),"))
             {
                 tree.SetValue(path + "filter/fieldName", parts[0], JsonNodeBase<JsonNode>.StringValueKind);
                 string[] values = StringUtil.Split(parts[1], ",");
@@ -915,6 +917,7 @@ namespace DataAccess {
                 }
                 return;
             }
+            parts[1] = parts[1].Replace("\\,", ",");
             tree.SetValue(path + "filter/fieldName", parts[0], JsonNodeBase<JsonNode>.StringValueKind);
             if (StringUtil.IsNumeric(parts[1]))
             {
@@ -1038,6 +1041,14 @@ namespace DataAccess {
             {
                 if (expression is SqlConditionNot)
                 {
+                    if (((SqlConditionNot)expression).GetCondition() is SqlCondition)
+                    {
+                        if (isDimension)
+                        {
+                            this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
+                        }
+                        return true;
+                    }
                     this.AppendCriteria(((SqlConditionNot)expression).GetCondition(), buffer, isFilterText, true, isDimension, SqlLogicalOperator.Unknown);
                 }
                 else
@@ -1078,6 +1089,7 @@ namespace DataAccess {
                                 throw;
                             }
                         }
+                        this.skipEscaping = false;
                         if (comparison == ComparisonType.IN && StringUtil.ToBoolean(column.Column.GetExtraInfo(ProfileResolverBase.DimensionFilterKey), false))
                         {
                             value.Name = AnalyticsRequestBuilder.JoinValues(value.Arguments);
@@ -1107,6 +1119,10 @@ namespace DataAccess {
                             string filterOperator = this.GetFilterOperator(comparison, entry, valueBuffer, negated);
                             if (filterOperator == null)
                             {
+                                if (isDimension)
+                                {
+                                    this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
+                                }
                                 result = true;
                             }
                             else
@@ -1378,9 +1394,24 @@ namespace DataAccess {
                     // either was skipped. It is trimmed afterwards.
                     string separator = (logicOp == SqlLogicalOperator.And) ? ";" : ",";
                     TextBuffer groupBuffer = new TextBuffer();
+                    ItemList2<TypedValue2> outerFilters = this.postFilters;
+                    this.postFilters = new ItemList2<TypedValue2>();
                     bool leftSkipped = this.AppendSimpleCriteria(sqlCondition.GetLeft(), groupBuffer, isFilterText, false, logicOp);
                     groupBuffer.Append(separator);
                     bool rightSkipped = this.AppendSimpleCriteria(sqlCondition.GetRight(), groupBuffer, isFilterText, false, logicOp);
+                    ItemList2<TypedValue2> sideFilters = this.postFilters;
+                    this.postFilters = outerFilters;
+                    // For an OR with a skipped side, the whole OR is evaluated locally in place
+                    // of the filters of its sides.
+                    if (logicOp == SqlLogicalOperator.Or && (leftSkipped || rightSkipped))
+                    {
+                        this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
+                        return true;
+                    }
+                    for (int k = 0; k < sideFilters.Size(); k++)
+                    {
+                        this.postFilters.Add(sideFilters.GetAt(k));
+                    }
                     // An OR with a skipped side is dropped entirely, because pushing only half of
                     // an OR would drop matching rows. For AND, the side that was pushed can stay.
                     if (!leftSkipped && !rightSkipped || logicOp == SqlLogicalOperator.And)
@@ -1423,7 +1454,14 @@ namespace DataAccess {
             {
                 if (expression is SqlConditionNot)
                 {
-                    this.AppendSimpleCriteria(((SqlConditionNot)expression).GetCondition(), buffer, isFilterText, true, SqlLogicalOperator.Unknown);
+                    if (((SqlConditionNot)expression).GetCondition() is SqlCondition)
+                    {
+                        skipped = true;
+                    }
+                    else
+                    {
+                        this.AppendSimpleCriteria(((SqlConditionNot)expression).GetCondition(), buffer, isFilterText, true, SqlLogicalOperator.Unknown);
+                    }
                 }
                 else
                 {
@@ -1453,6 +1491,7 @@ namespace DataAccess {
                                 throw;
                             }
                         }
+                        this.skipEscaping = false;
                         // An IN list becomes one comma-joined value. Further down, each item
                         // becomes a separate "ga:name op item" joined by ',', which is an OR.
                         if (comparison == ComparisonType.IN)
@@ -1630,7 +1669,7 @@ namespace DataAccess {
                                         this.webPropertyId = filterValue;
                                     }
                                 }
-                                if (!isFilterText || !this.requestedColumns.Contains(entry.Name))
+                                if (!skipped && (!isFilterText || !this.requestedColumns.Contains(entry.Name)))
                                 {
                                     // Only a leading "ga:" is removed from the value, because the
                                     // column name below always gets its own prefix.
@@ -1703,8 +1742,8 @@ namespace DataAccess {
             AnalyticsRequestBuilder.ColumnKind kind = entry.Kind;
             if (kind == AnalyticsRequestBuilder.ColumnKind.Dimension)
             {
-                // Once skipEscaping is set by an IN on a dimension-filter column, every later
-                // dimension comparison is also forced to "==", whatever its operator.
+                // skipEscaping is set only while handling an IN on a dimension-filter column, so
+                // that IN is sent as "==".
                 if (comparison == ComparisonType.EQUAL || this.skipEscaping)
                 {
                     result = "==";
