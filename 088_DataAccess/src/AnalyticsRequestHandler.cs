@@ -55,6 +55,7 @@ namespace DataAccess
 			string accessToken = context.GetInput("oauthaccesstoken");
 			this.IgnorePermissionsException = StringUtil.ToBoolean(context.GetInput("ignorePermissionsException"), false);
 			this.apiVersion = context.GetInput("ApiVersion");
+			this.schemaName = context.GetInput("schema");
 			this.stateStore = (DisposableRegistry)context.GetObject("statestore");
 			if ((this.stateStore != null))
 			{
@@ -377,7 +378,7 @@ namespace DataAccess
 				// element starts empty.
 				StringUtil.CopyValues(row, outputRow, false);
 				row.RemoveAll("*");
-				if (service.ToLower().Equals("reporting") && !StringUtil.ContainsText(row.GetValue("operation"), "UserActivity", false))
+				if (service.ToLower().Equals("reporting") && !StringUtil.ContainsText(outputRow.GetValue("operation"), "UserActivity", false))
 				{
 					this.ProcessReportRow(context, outputRow);
 					return;
@@ -388,7 +389,7 @@ namespace DataAccess
 					return;
 				}                ;
 				string collectionName = "";
-				if (StringUtil.ContainsText(row.GetValue("operation"), "PropertiesList", false))
+				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "PropertiesList", false))
 				{
 					// With IncludeZeroRows set, a properties list emits no rows. Instead its names
 					// and page token are fed back into the builder.
@@ -399,19 +400,19 @@ namespace DataAccess
 					}                    ;
 					collectionName = "properties";
 				}                ;
-				if (StringUtil.ContainsText(row.GetValue("operation"), "googleAdsLinks", false))
+				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "googleAdsLinks", false))
 				{
 					collectionName = "googleAdsLinks";
 				}                ;
-				if (StringUtil.ContainsText(row.GetValue("operation"), "firebaseLinks", false))
+				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "firebaseLinks", false))
 				{
 					collectionName = "firebaseLinks";
 				}                ;
-				if (StringUtil.ContainsText(row.GetValue("operation"), "dataStreams", false))
+				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "dataStreams", false))
 				{
 					collectionName = "dataStreams";
 				}                ;
-				if (StringUtil.ContainsText(row.GetValue("operation"), "AccountSummaries", false))
+				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "AccountSummaries", false))
 				{
 					collectionName = "AccountSummaries";
 				}                ;
@@ -616,8 +617,11 @@ namespace DataAccess
 			{
 				string value = row.GetValueAt("dimensionvalues_value", i);
 				this.SetColumnValue(context, this.dimensionNames.GetAt(i), value, dimensions);
-				context.SetOutput("startdate", context.GetInputAt("startdate", this.GetDateRangeIndex(this.dimensionNames.GetAt(i), value)));
-				context.SetOutput("enddate", context.GetInputAt("enddate", this.GetDateRangeIndex(this.dimensionNames.GetAt(i), value)));
+				if (i == 0 || StringUtil.EqualsIgnoreCase(this.dimensionNames.GetAt(i), "daterange"))
+				{
+					context.SetOutput("startdate", context.GetInputAt("startdate", this.GetDateRangeIndex(this.dimensionNames.GetAt(i), value)));
+					context.SetOutput("enddate", context.GetInputAt("enddate", this.GetDateRangeIndex(this.dimensionNames.GetAt(i), value)));
+				}
 			}			
 			if (dimensions.GetLength() > 0)
 			{
@@ -647,13 +651,14 @@ namespace DataAccess
 			count = row.GetValueCount("metrics_values");
 			// With two date ranges, metrics_values holds both ranges one after the other, and one
 			// output row is pushed per range. For example, 6 values give range 0 indexes 0 to 2
-			// and range 1 indexes 3 to 5. The metrics buffer is not reset between ranges.
+			// and range 1 indexes 3 to 5. The metrics buffer is reset for each range.
 			if (rangeCount == 2)
 			{
 				count = count / 2;
 			}                ;
 			for (int range = 0; range < rangeCount; range++)
 			{
+				metrics = new TextBuffer();
 				for (int i = 0; (i < count); i++)
 				{
 					int index = (range == 0 ? i : i + count);
