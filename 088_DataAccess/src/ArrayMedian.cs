@@ -26,7 +26,7 @@ namespace DataAccess
 				int middle = (numbers.Length - 1) / 2;
 				median = numbers[middle];
 			}
-			else
+			else if (numbers.Length > 0)
 			{
 				int half = numbers.Length / 2;
 				median = numbers[half - 1].Add(numbers[half]).Divide(BigNumber.ValueOf(2L));
