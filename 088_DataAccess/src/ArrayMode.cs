@@ -57,7 +57,7 @@ namespace DataAccess
 			// When every element is distinct there is no mode, and an index beyond the number of
 			// modes also returns "". For example, 1, 2, 2, 3, 3 has modes 2 and 3, so index 2
 			// returns "3".
-			if (counts.GetCount() == values.Length || numbers.Length < index)
+			if (values == null || counts.GetCount() == values.Length || numbers.Length < index)
 			{
 				return "";
 			}
