@@ -6,7 +6,7 @@ namespace DataAccess {
 
 		public override string Evaluate(string[] args) {
 			// No argument, or a null one, gives "0".
-			if (args.Length == 0 || args[0] == null) {
+			if (args.Length == 0 || args[0] == null || args[0].Length == 0) {
 				return "" + (int)(0);
 			}
 			// Returns the UTF-16 code of the first character, so it can exceed 127: "é" gives
