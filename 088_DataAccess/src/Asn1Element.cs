@@ -65,6 +65,7 @@ namespace DataAccess
 				if (!this.Indefinite && this.ContentLength == 0)
 				{
 					this.Complete = true;
+					this.endOffset = offset;
 					return offset;
 				}
 				if (this.ValidateTag)
