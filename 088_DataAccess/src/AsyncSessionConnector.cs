@@ -44,7 +44,7 @@ namespace DataAccess
 		
 		/// <summary>
 		/// Unmatched option names fall through to the FTP client. LogOptions and LogDebug go to the
-		/// base, whose result is discarded, so a get on them returns an empty string.
+		/// base, whose result is returned.
 		/// </summary>
 		protected internal override System.String ProcessSetting(SettingRequest request)
 		{
@@ -110,11 +110,11 @@ namespace DataAccess
 			}
 			else if (request.Matches("LogOptions"))
 			{
-				base.ProcessSetting(request);
+				result = base.ProcessSetting(request);
 			}
 			else if (request.Matches("LogDebug"))
 			{
-				base.ProcessSetting(request);
+				result = base.ProcessSetting(request);
 			}
 			else
 			{
