@@ -56,7 +56,7 @@ namespace DataAccess
       try
       {
         // Exceptions are swallowed because a throw from a finalizer would end the process.
-        this.Dispose(true);
+        this.Dispose(false);
       }
       catch
       {
@@ -76,14 +76,17 @@ namespace DataAccess
       try
       {
         // Cleanup errors are swallowed so that base disposal and finalizer suppression still run.
-        this.ReleaseResources();
+        if (disposing)
+        {
+          this.ReleaseResources();
+        }
       }
       catch
       {
       }
 
-      // The base class always gets true here, whatever value of disposing was passed in.
-      base.Dispose(true);
+      // The base class gets the same value of disposing that was passed in.
+      base.Dispose(disposing);
       GC.SuppressFinalize(this);
     }
 
