@@ -75,6 +75,7 @@ namespace DataAccess
 			if (sqlStatement != null)
 			{
 				SqlStatement sqlStatement2 = null;
+				int removedCount = 0;
 				SqlCollection<SqlColumn> columns = sqlStatement.GetColumns();
 				for (int i = 0; i < columns.Size(); i++)
 				{
@@ -115,9 +116,9 @@ namespace DataAccess
 							obj = val2.GetOriginalValue();
 						}
 					}
-					// The update value is passed here even on the insert path. Returning the same
+					// The options for the chosen statement kind are passed here. Returning the same
 					// object means no rule applied.
-					object obj2 = ApplyValueOptions(obj, updateOptions);
+					object obj2 = ApplyValueOptions(obj, (sqlStatement == parser.GetUpdate()) ? updateOptions : insertOptions);
 					if (obj2 == obj)
 					{
 						continue;
@@ -134,6 +135,7 @@ namespace DataAccess
 						// consistent.
 						sqlStatement2.GetParameterList().Remove((SqlValueExpression)(object)sqlColumn.GetValueExpr());
 						sqlStatement2.GetColumns().Remove(sqlColumn);
+						removedCount++;
 					}
 					else if (sqlColumn.IsValueParameter())
 					{
@@ -156,7 +158,7 @@ namespace DataAccess
 							}
 							val3 = SqlValue.GetEmptyStringInstance();
 						}
-						sqlStatement2.GetColumns().Set(i, new SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(val3)));
+						sqlStatement2.GetColumns().Set(i - removedCount, new SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(val3)));
 					}
 				}
 				if (sqlStatement2 != null)
