@@ -56,6 +56,10 @@ namespace DataAccess
 		public void Reset()
 		{
 			this.ResetBuffer();
+			for (uint index = 0u; index < this.hashSizeSum; index += 1u)
+			{
+				this.hash[(int)index] = 0u;
+			}
 			this.cyclicBufferPos = 0u;
 			// Positions start at 1, with bufferStart lowered by 1 so the absolute index is
 			// unchanged. This keeps 0 free to mean an empty link.
