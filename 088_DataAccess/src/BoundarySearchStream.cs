@@ -35,7 +35,7 @@ namespace DataAccess
 
 				// In strict mode a match counts only when it is followed by '-', CR, LF, a space
 				// or a tab. This stops "--abc" from matching inside "--abcd".
-				if (!_FilterMIME || -1 == boundaryPos || _Buffer.Length <= boundaryPos + _Boundary.Length)
+				if (!_FilterMIME || -1 == boundaryPos || _BufSize <= boundaryPos + _Boundary.Length)
 					break;
 
 				byte trailingChar = _Buffer[boundaryPos + _Boundary.Length];
