@@ -229,11 +229,14 @@ namespace DataAccess
 			}
 			catch (EdiException ex)
 			{
+				// Error 135 means the forward would block, and count becomes the bytes SendData
+				// delivered, cF().
 				if (ex.n() != 135)
 				{
 					throw ex;
 				}
 				receiveEnabled = false;
+				count = cF();
 			}
 			lock (incoming)
 			{

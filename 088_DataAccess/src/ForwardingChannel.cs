@@ -76,7 +76,19 @@ namespace DataAccess
 		{
 			if (channel != null && !channel.IsEofSent())
 			{
-				channel.SendData(data);
+				try
+				{
+					channel.SendData(data);
+				}
+				catch (EdiException ex)
+				{
+					// On would-block, the channel's send window holds the bytes it took.
+					if (ex.n() == 135)
+					{
+						rs(channel.GetSendWindow());
+					}
+					throw;
+				}
 			}
 		}
 
