@@ -223,7 +223,14 @@ namespace DataAccess
                 // the size becomes size + 1. The buffer is replaced and never shrunk.
                 if (size >= this.ReceiveBuffer.Length)
                 {
-                    this.ReceiveBuffer = new byte[size + 1];
+                    byte[] larger = new byte[size + 1];
+                    int unread = WrapIndex(this.WritePos, -this.ReadPos);
+                    int scanned = WrapIndex(this.ScanPos, -this.ReadPos);
+                    CopyFromBuffer(larger, unread);
+                    this.ReceiveBuffer = larger;
+                    this.ReadPos = 0;
+                    this.ScanPos = scanned;
+                    this.WritePos = unread;
                 }
                 this.readChunkSize = size;
                 if (this.AutoProcess)
