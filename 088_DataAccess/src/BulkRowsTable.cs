@@ -100,10 +100,13 @@ namespace DataAccess {
 				connection.ReportMessage("Query data from BulkRows table:" + sqlTable.GetFullName(), 3);
 				return new RowSetReader(((PseudoTableMetadataAccess)resolved.Access).D(resolved.Table, false));
 			}
-			// Non-local tables resolve a second time inside CreateSelectStatement and again in
-			// GetAccess; with a "#CACHE" suffix each resolve creates a new session.
-			EvdeFen.Sql.IDataStatement statement = CreateSelectStatement(sqlTable);
-			return new ResultSetReader(statement, GetAccess(sqlTable).ExecuteQuery(statement, null, 0));
+			// Non-local tables build and run the query on the access resolved above, so a "#CACHE"
+			// suffix uses one session for both.
+			connection.ReportMessage("Query data from BulkRows table:" + sqlTable.GetFullName(), 3);
+			TextBuffer buffer = new TextBuffer();
+			buffer.Append("SELECT * FROM ").Append(GetQuotedName(resolved));
+			EvdeFen.Sql.IDataStatement statement = resolved.Access.CreateStatement(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(buffer.ToString()), 1));
+			return new ResultSetReader(statement, resolved.Access.ExecuteQuery(statement, null, 0));
 		}
 
 		public void UpdateRows(EvdeFen.Sql.SqlTable sqlTable, ObjectList rows) {
