@@ -1274,7 +1274,7 @@ namespace DataAccess {
                     if (state.GetStepIndex() >= steps.Count) {
                         return true;
                     }
-                } else {
+                } else if (state.GetStepIndex() < steps.Count) {
                     XPathStep step = (XPathStep)steps[state.GetStepIndex()];
                     if (state.Matches(node, step)) {
                         // Matching the last step accepts the node. Any earlier match pushes a new
