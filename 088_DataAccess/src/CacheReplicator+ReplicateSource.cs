@@ -111,7 +111,7 @@ namespace DataAccess
                             try
                             {
                                 PrepareDeletedExecutor(executor, e, deletedQuery);
-                                owner.ExecuteReplicateQuery(executor, deletedQuery);
+                                deletedRows += owner.ExecuteReplicateQuery(executor, deletedQuery);
                             }
                             catch (Exception)
                             {
