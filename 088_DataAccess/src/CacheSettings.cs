@@ -470,6 +470,10 @@ namespace DataAccess
 			{
 				buffer.Append("ContinueOnError").Append(",");
 			}
+			else
+			{
+				buffer.Append("ContinueOnError").Append("=False").Append(",");
+			}
 			if (ReplaceInvalidDatesWithNull)
 			{
 				buffer.Append("ReplaceInvalidDatesWithNull").Append(",");
