@@ -232,7 +232,7 @@ namespace DataAccess
 		{
 			if (this.cacheStore is SchemaMetadataProvider)
 			{
-				((SchemaMetadataProvider) this.cacheStore).GetCacheStamp();
+				return ((SchemaMetadataProvider) this.cacheStore).GetCacheStamp();
 			}
 			return 0L;
 		}
