@@ -89,6 +89,9 @@ namespace DataAccess {
         /// </summary>
         /// <remarks>Constant results are cached internally for performance purposes.</remarks>
         public override bool ResultIsConstant() {
+            if (expression != null && !expression.ResultIsConstant()) {
+                return false;
+            }
             for (int i = 0; i < whenThenClauses.Count(); i++) {
                 if (!whenThenClauses.Get(i).ResultIsConstant()) {
                     return false;
