@@ -169,6 +169,9 @@ namespace DataAccess {
 			}
 			if (targetType == 12) {
 			  CoreTypeConverter.Default.FormatForOutput(value);
+			  if (value is long) {
+				return (long)value;
+			  }
 			  // The fractional part is dropped by flooring, so -1.5 becomes -2, not -1.
 			  return Convert.ToInt64(Math.Floor(Convert.ToDouble(value)));
 			}
