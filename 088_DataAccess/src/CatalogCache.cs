@@ -70,8 +70,8 @@ namespace DataAccess
 			}
 			else
 			{
-				// Throws if the schema is not cached, since GetSchema returns null.
-				GetSchema(schema).ApplyChange(kind, name);
+				// Ignored if the schema is not cached, since GetSchema returns null.
+				GetSchema(schema)?.ApplyChange(kind, name);
 			}
 		}
 
