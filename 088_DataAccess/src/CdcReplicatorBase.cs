@@ -105,7 +105,7 @@ namespace DataAccess {
           && a.GetQuery().GetQuery().GetSelect() != null) {
         SqlTable d = a.GetQuery().GetQuery().GetSelect().GetTable();
         ProviderInfo info = GetCdcInfo(d.GetCatalog(), d.GetSchema(), d.GetName());
-        if (info.GetIsEnabled()) {
+        if (info != null && info.GetIsEnabled()) {
           // rewrite query
           string schema = null;
           string table = null;
