@@ -92,6 +92,7 @@ namespace DataAccess
 				{
 					// In simple and tracking modes the version column takes the last slot.
 					versionIndex = f - 1;
+					columnMap[versionIndex] = a.Length - 1;
 					for (int j = 0; j < a.Length - 1; j++)
 					{
 						h[i] = new MetaInfo(i, a[j].GetCatalogName(), a[j].GetSchemaName(), a[j].GetTableName(), a[j].GetTableName(), a[j].GetColumnName(), a[j].GetColumnName(), a[j].GetDataType(), a[j].GetBinaryDataType(), a[j].GetColumnSize(), a[j].GetPrecision(), a[j].GetScale(), false, false, false, true, false, false, false, a[j].GetDescription(), a[j].GetReference(), InfoUtilities.GetExtraInfo(a[j]));
