@@ -508,9 +508,10 @@ namespace DataAccess
 							else
 								{
 									byte[]usageValue = null;
-									if( request.GetInt() != 0 )
+									int usage = CertificateHelper.Az( request.GetText() );
+									if( usage != 0 )
 										{
-											usageValue = new Asn1BitString{ Content = StringUtil2.IntToBytes( request.GetInt(), 2 ) }.GetEncoded();
+											usageValue = new Asn1BitString{ Content = StringUtil2.IntToBytes( usage, 2 ) }.GetEncoded();
 										}
 									SetCustomExtension( "2.5.29.15", usageValue );
 								}
