@@ -159,6 +159,7 @@ namespace DataAccess
 				LogMessage(5, "Failed to rollback transaction, error message: {0}", new Object[]{StringUtil.sw(exc)});
 				throw exc;
 			}
+			inTransaction = false;
 		}
 
 		/// <summary>
