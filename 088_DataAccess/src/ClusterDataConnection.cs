@@ -348,11 +348,12 @@ namespace DataAccess
             bool switched = false;
             int index = serverIndex;
             int counter = index + 1;
-            while (counter % servers.tG() != index % servers.tG()) {
+            int count = servers != null ? servers.tG() : ports.tG();
+            while (counter % count != index % count) {
                 // The index is moved before the test, because TestConnection reads Server and Port
                 // through this object. If every server fails, the index is left on the last server
                 // tried.
-                this.serverIndex = counter % servers.tG();
+                this.serverIndex = counter % count;
                 ++counter;
                 try {
                     dataAccess.TestConnection();
@@ -362,7 +363,7 @@ namespace DataAccess
             }
 
             if (switched) {
-                string server = (string) servers.yG(serverIndex);
+                string server = servers != null ? (string) servers.yG(serverIndex) : inner.GetConnectionProperty("Server");
                 string port = ports != null ? (string) ports.yG(serverIndex) : inner.GetConnectionProperty("Port");
                 var logger = this.inner.GetLogger();
                 if (logger != null)
