@@ -421,9 +421,10 @@ namespace DataAccess
 					}
 					else
 					{
-						certificateIndex = FindCertificate(((RecipientInfoStructure)envelope.r.rr(j)).G, keyId, certificates, matchedIssuer);
-						if (certificateIndex >= 0)
+						int foundIndex = FindCertificate(((RecipientInfoStructure)envelope.r.rr(j)).G, keyId, certificates, matchedIssuer);
+						if (foundIndex >= 0)
 						{
+							certificateIndex = foundIndex;
 							listMatched = true;
 							matchedIndex = j;
 							issuer = ((CertificateHandle)certificates[certificateIndex]).GetSubjectName();
@@ -436,9 +437,10 @@ namespace DataAccess
 					}
 					if (!listMatched && !serialMatched && !keyIdMatched)
 					{
-						certificateIndex = FindCertificate(((RecipientInfoStructure)envelope.r.rr(j)).G, keyId, certificates, matchedIssuer);
-						if (certificateIndex >= 0)
+						int foundIndex = FindCertificate(((RecipientInfoStructure)envelope.r.rr(j)).G, keyId, certificates, matchedIssuer);
+						if (foundIndex >= 0)
 						{
+							certificateIndex = foundIndex;
 							listMatched = true;
 							matchedIndex = j;
 							issuer = ((CertificateHandle)certificates[certificateIndex]).GetSubjectName();
@@ -547,7 +549,7 @@ namespace DataAccess
 							IntPtr handle = certificate.GetStoreHandle();
 							CryptoService crypto = new CryptoService();
 							crypto.InitializeRsaFromHandle(handle);
-							contentKey = crypto.RsaDecryptOaep(encryptedKey, oaep, label, hashName, hashName);
+							contentKey = crypto.RsaDecryptOaep(encryptedKey, oaep, label, hashName, maskHashName);
 						}
 						else
 						{
