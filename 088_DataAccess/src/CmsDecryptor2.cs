@@ -80,8 +80,10 @@ internal sealed class CmsDecryptor2
 				{
 					array = decoder.Y(array, num2, num);
 					num = array.Length;
+					num2 = 0;
 				}
-				AppendAndDecode(array, 0, num);
+				AppendAndDecode(array, num2, num);
+				num2 = 0;
 				// Reading stops once the recipient set has been fully decoded, so the encrypted
 				// content itself is never read.
 				if (builder.T.A is EnvelopedDataStructure envelopedData && envelopedData.r.Complete)
