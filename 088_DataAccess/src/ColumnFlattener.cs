@@ -264,26 +264,28 @@ namespace DataAccess {
 
           columnName = candidate;
 
-          column = columnIndex.b();
+          lock (columnIndex) {
+            column = columnIndex.b();
 
-          // A column number past the mapped paths may already exist under this name in a shared
-          // index, so that number is reused.
-          if (column > columnsByPath.f()) {
-            if (columnIndex.ContainsKey(candidate)) {
-              column = (int)columnIndex.T(candidate);
-            }
-          }
-
-          // If the name is taken, numeric suffixes are tried from 2 up ("name2", "name3") until
-          // one is free.
-          if (!TryRegisterColumn(columnName, column)) {
-            int suffix = 2;
-
-            while (!TryRegisterColumn(columnName + suffix, column)) {
-              suffix ++;
+            // A column number past the mapped paths may already exist under this name in a shared
+            // index, so that number is reused.
+            if (column > columnsByPath.f()) {
+              if (columnIndex.ContainsKey(candidate)) {
+                column = (int)columnIndex.T(candidate);
+              }
             }
 
-            columnName = columnName + suffix;
+            // If the name is taken, numeric suffixes are tried from 2 up ("name2", "name3") until
+            // one is free.
+            if (!TryRegisterColumn(columnName, column)) {
+              int suffix = 2;
+
+              while (!TryRegisterColumn(columnName + suffix, column)) {
+                suffix ++;
+              }
+
+              columnName = columnName + suffix;
+            }
           }
 
           MapPath(path, column);
@@ -377,7 +379,9 @@ namespace DataAccess {
 
         if (!HasParent()) {
           for (int i = 0; i < rows.Y(); i ++) {
-            rows.S(i).w(null, column);
+            if (rows.S(i).f() > column) {
+              rows.S(i).w(null, column);
+            }
           }
         }
       }
