@@ -209,8 +209,8 @@ namespace DataAccess {
 				bytesAckedInAvoidance += a.Size;
 				//congestion window size can only increase in unit of mss per RTT
 				if (bytesAckedInAvoidance >= congestionWindow) {
+					bytesAckedInAvoidance -= congestionWindow;
 					congestionWindow += this.maxDatagramSize;
-					bytesAckedInAvoidance -= this.maxDatagramSize;			
 				}
 			}
 			Log("On packet acked");
