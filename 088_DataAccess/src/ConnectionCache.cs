@@ -70,9 +70,8 @@ namespace DataAccess
 			}
 			else
 			{
-				// GetCatalog returns null for an uncached catalog, so this call expects the
-				// catalog to be present.
-				GetCatalog(catalog).Apply(kind, schema, name);
+				// GetCatalog returns null for an uncached catalog, which has nothing to drop.
+				GetCatalog(catalog)?.Apply(kind, schema, name);
 			}
 		}
 
