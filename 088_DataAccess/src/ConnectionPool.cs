@@ -80,13 +80,14 @@ namespace DataAccess
 				return null;
 			}
 			Sql sql;
+			long deadline = poolSettings.ConnectionTimeout + Clock.GetTime();
 			while (true)
 			{
 				lock (syncRoot)
 				{
 					// A new connection is created only when none is idle and the pool is below
 					// MaxSize. Otherwise the thread waits for an idle one, looping until it gets
-					// one.
+					// one or the timeout passes.
 					if (idleCount == 0 && totalCount < poolSettings.MaxSize)
 					{
 						sql = CreateConnection();
@@ -94,7 +95,7 @@ namespace DataAccess
 					}
 					sql = TakeIdle(poolSettings.ConnectionTimeout);
 				}
-				if (sql != null)
+				if (sql != null || disposed || (poolSettings.ConnectionTimeout > 0 && deadline <= Clock.GetTime()))
 				{
 					break;
 				}
@@ -157,7 +158,7 @@ namespace DataAccess
 			}
 			else
 			{
-				sql.CloseConnection();
+				DestroyConnection(sql);
 			}
 		}
 
@@ -177,6 +178,7 @@ namespace DataAccess
 			{
 				foreach (Sql item in idleQueue)
 				{
+					semaphore.WaitOne(0);
 					try
 					{
 						DestroyConnection(item);
@@ -416,6 +418,7 @@ namespace DataAccess
 			{
 				DestroyConnection(stale);
 				allConnections.Add(sql);
+				Interlocked.Increment(ref totalCount);
 			}
 			return sql;
 		}
