@@ -206,6 +206,9 @@ namespace DataAccess {
                         finished = true;
                     } else if(c == 0) {
                         finished = true;
+                    } else if(Char.IsWhiteSpace(c)) {
+                        // Whitespace before the value is skipped; whitespace alone still gives an empty value.
+                        kvp.Location = "";
                     } else {
                         state = 5; // StateUnquotedValue
                         this.buffer.Append(c);
