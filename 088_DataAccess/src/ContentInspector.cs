@@ -181,7 +181,8 @@ internal partial class ContentInspector
 		try
 		{
 			// A target with no usable path throws inside the try and yields false.
-			this.fileInfo.MoveTo(a.GetFullPath());
+			System.IO.File.Move(this.fileInfo.FullName, a.GetFullPath());
+			this.fileInfo.Refresh();
 		}
 		catch (System.Exception)
 		{
