@@ -186,6 +186,10 @@ namespace DataAccess
         public void SetJsonElementPrefix(string d)
         {
             jsonElementPrefix = d;
+            if (ediStandard == 6)
+            {
+                ((X12Reader) writer).SetTagNames(d);
+            }
         }
 
         public bool IsCheckIsaQualifiers()
@@ -240,6 +244,10 @@ namespace DataAccess
         public void SetOutputCommentsToJson(bool d)
         {
             outputCommentsToJson = d;
+            if (ediStandard == 6)
+            {
+                ((X12Reader) writer).SetEmitDescriptions(d);
+            }
         }
 
         public SchemaLoader GetSchemaCollection()
