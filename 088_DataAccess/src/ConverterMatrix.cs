@@ -18,8 +18,8 @@ namespace DataAccess
 		/// <param name="allColumnCount">The number of columns.</param>
 		public ConverterMatrix(int allColumnCount)
 		{
-			// The table has one slot per column and supported type; with 19 slots per column but
-			// indexes up to 19, the next column's slot 0 is shared.
+			// The table has one slot per column and supported type; with 20 slots per column,
+			// indexes 0 to 19 stay within the column.
 			table = new IValueMapper[allColumnCount * supportedTypeCount];
 		}
 		
@@ -31,7 +31,7 @@ namespace DataAccess
 		/// <returns>The conversion information of the column value.</returns>
 		public IValueMapper GetConverter(int ordinal, int type)
 		{
-			// Example: ordinal 2 with type 16 gives 2*19+14 = 52.
+			// Example: ordinal 2 with type 16 gives 2*20+14 = 54.
 			return table[ordinal * supportedTypeCount + GetTypeIndex(type)];
 		}
 
@@ -97,6 +97,6 @@ namespace DataAccess
 		/// <summary>
 		/// It is a numerical value that means the number of supported data types.
 		/// </summary>
-		private static int supportedTypeCount = 19;
+		private static int supportedTypeCount = 20;
 	}
 }
