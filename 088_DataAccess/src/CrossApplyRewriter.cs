@@ -327,7 +327,9 @@ namespace DataAccess
 
 				}
 				return new SqlTable(table.GetCatalog(), table.GetSchema(),
-						table.GetName(), table.GetAlias(), join );
+						table.GetName(), table.GetAlias(), join,
+						table.GetNestedJoin(), table.GetQuery(), table
+								.GetTableValueFunction(), null, null);
 			}
 			finally
 			{
