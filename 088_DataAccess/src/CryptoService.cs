@@ -823,11 +823,13 @@ namespace DataAccess {
 				{
 					try
 					{
-						// If HashDrbgProvider construction throws, the previous provider remains,
-						// which may be null or of another type.
+						// If HashDrbgProvider construction throws, the system RNG is used instead.
 						this.provider = new HashDrbgProvider();
 					}
-					catch (CryptographicException) { }
+					catch (CryptographicException)
+					{
+						this.provider = new System.Security.Cryptography.RNGCryptoServiceProvider();
+					}
 				}
 			}
 			else if (lowered.Equals("rng"))
