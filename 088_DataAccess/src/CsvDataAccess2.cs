@@ -250,8 +250,8 @@ namespace DataAccess {
         public EvdeFen.Sql.PreparedResult PrepareQuery(IDataStatement stmt) {
             if (next != null)
                 return next.PrepareQuery(stmt);
-            // The statement is kept so that ExecuteQuery can take the query from it. Once set, it
-            // wins over the statement that is passed in.
+            // The statement is kept so that ExecuteQuery knows a statement was prepared. The query
+            // itself is always taken from the statement that is passed to ExecuteQuery.
             preparedStatement = stmt;
             return null;
         }
@@ -265,9 +265,8 @@ namespace DataAccess {
         /// <return>The results.</return>
         public IResultSet ExecuteQuery(IDataStatement stmt, QueryParameterCollection parameters, int queryMode) {
             SQLQuery query = stmt.GetQuery();
-            // The prepared statement's query takes priority. After a prepare, the stmt argument is
-            // used only for nothing beyond GetQuery.
-            EvdeFen.Sql.SqlParser q = preparedStatement == null ? query.GetQuery() : preparedStatement.GetQuery().GetQuery();
+            // The query is always taken from the given statement.
+            EvdeFen.Sql.SqlParser q = query.GetQuery();
             if (q.GetCreateTable() != null) {
                 CreateTable(q.GetCreateTable());
             }
@@ -286,6 +285,7 @@ namespace DataAccess {
                 }
                 if (q.GetDrop() != null) {
                     // DROP deletes the configured file no matter which table it names.
+                    _close();
                     Delete(filePath);
                 }
             }
@@ -330,8 +330,8 @@ namespace DataAccess {
         /// Disconnect from csv path.
         /// </summary>
         public void Disconnect() {
-            // Closing the writer flushes any buffered rows, because _write is always called with
-            // flush set to false.
+            // Closing the writer flushes any output still buffered, such as a header line written
+            // without a flush.
             _close();
         }
 
@@ -354,10 +354,10 @@ namespace DataAccess {
         /// </summary>
         /// <param name="createTableStmt">createTableStmt.</param>
         private void CreateTable(SqlCreateTableStatement createTableStmt) {
-            // When the file already exists, nothing is written. Only the IF NOT EXISTS form raises
-            // the "already exists" error; the plain form returns without doing anything.
+            // When the file already exists, nothing is written. Only the plain form raises the
+            // "already exists" error; the IF NOT EXISTS form returns without doing anything.
             if (StringUtil.C(filePath)) {
-                if(createTableStmt.GetCreateIfNotExists()) {
+                if(!createTableStmt.GetCreateIfNotExists()) {
                     // Table already exists.
                     throw new ProviderException("csv", "Table already exists");
                 }
@@ -392,7 +392,7 @@ namespace DataAccess {
             // The values are written in parameter order. Nothing checks that they match the header
             // columns.
             string str = StringUtil.QC(new ObjectList() { values }, separator, false);
-            _write(str, false);
+            _write(str, true);
             return 1;
         }
 
