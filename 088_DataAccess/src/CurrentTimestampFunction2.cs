@@ -4,7 +4,7 @@ namespace DataAccess {
 		/// Unlike the other functions here, this Describe is virtual.
 		/// </summary>
 		public virtual string Describe() {
-			return "<mirorel:info title='CURRENT_TIMESTAMP()' desc='Returns the current time stamp of the database system as a datetime value. This value is equal to GETDATE and SYSDATETIME.'><ns prefix=SqlDate         name=http://www.vendor.example/formatters/string /><output desc='Returns the current system time stamp as a datetime value.' xs:type='datetime'/></mirorel:info>";
+			return "<mirorel:info title='CURRENT_TIMESTAMP()' desc='Returns the current time stamp of the database system as a datetime value. This value is equal to GETDATE and SYSDATETIME.'><ns prefix='SqlDate'         name='http://www.vendor.example/formatters/string' /><output desc='Returns the current system time stamp as a datetime value.' xs:type='datetime'/></mirorel:info>";
 		}
 
 		/// <summary>
