@@ -439,8 +439,8 @@ namespace DataAccess {
       }
       ItemList2<ConnectionProperties2> rows = null;
       ILineReader reader = null;
-      // Full operation results stream through a line reader, but only when the operation has
-      // failed; other results hand over their row list.
+      // Full operation results stream through a line reader, but only when HasFailed reports
+      // that a page was read; other results hand over their row list.
       if (operation is IFullOperationResult) {
         if (operation.HasFailed()) {
           reader = ((IFullOperationResult)operation).GetLineReader();
@@ -502,7 +502,7 @@ namespace DataAccess {
           // The first row's DELETEBY value lists the key columns. Each is bracketed, with ']'
           // doubled, so "a,b]" becomes "[a], [b]]]". Without keys, all columns from the table's
           // schema are selected.
-          if (rows.tG() > 0) {
+          if (rows != null && rows.tG() > 0) {
             string deleteBy = rows.yG(0).dL("DELETEBY");
             if (!StringUtil.IsNullOrEmpty(deleteBy)) {
               foreach (string column in StringUtil.CX(deleteBy, true, ',')) {
@@ -653,15 +653,15 @@ namespace DataAccess {
       return schema;
     }
     /// <summary>
-    /// Trims one trailing '/' and then a trailing "db.rsc" from the base path before joining. For
+    /// Trims a trailing "db.rsc" and then one trailing '/' from the base path before joining. For
     /// example "cat/db.rsc" and "x.rsd" give "cat/x.rsd". An empty base returns the path alone.
     /// </summary>
     protected internal static string CombinePath(string basePath, string path) {
-      if (basePath.EndsWith("/")) {
-        basePath = StringSlicer.T(basePath, 0, basePath.Length - 1);
-      }
       if (basePath.EndsWith("db.rsc")) {
         basePath = StringSlicer.T(basePath, 0, basePath.Length - "db.rsc".Length);
+      }
+      if (basePath.EndsWith("/")) {
+        basePath = StringSlicer.T(basePath, 0, basePath.Length - 1);
       }
       if (path.StartsWith("/")) {
         return basePath + path;
