@@ -869,7 +869,7 @@ namespace DataAccess
 				// name.
 				if (text != null && text.Length > 2 && text.Trim().StartsWith("{") && text.EndsWith("}"))
 				{
-					sqlParser = SqlParser.Parse(StringSlicer.Slice(text, 1, text.Length - 1).Trim(), dialect);
+					sqlParser = SqlParser.Parse(StringSlicer.Slice(text.Trim(), 1, text.Trim().Length - 1).Trim(), dialect);
 				}
 				else
 				{
