@@ -445,7 +445,7 @@ namespace DataAccess
             int total = CountSegments();
             for (int i = 0; i < total; i++)
             {
-                string name = this.SegmentNameAt(i).ToLower();
+                string name = this.SegmentNameAt(i);
                 if (name != null)
                 {
                     name = name.ToLower();
@@ -1161,7 +1161,7 @@ namespace DataAccess
         public ColumnInfo GetColumnInfo()
         {
             int[] sizes = ColumnSizing.a(TypeNames.a(definition.GetDataTypeAsMIRORELType()), definition.ColumnSize, null);
-            return new MetaInfo(ordinal, "", "", "", "", definition.ColumnName, definition.ColumnName, TypeNames.a(definition.GetDataTypeAsMIRORELType()), 0, sizes[0], sizes[1], sizes[2], false, false, false, true, true, false, false, null, null, null);
+            return new MetaInfo(ordinal, "", "", "", "", definition.ColumnName, alias ?? definition.ColumnName, TypeNames.a(definition.GetDataTypeAsMIRORELType()), 0, sizes[0], sizes[1], sizes[2], false, false, false, true, true, false, false, null, null, null);
         }
     }
 }
@@ -1224,14 +1224,15 @@ namespace DataAccess
             // A false result means every enumerator for this source row is spent, so the next call
             // must fetch a fresh source row first.
             needsRow = !found;
-            if (needsRow)
+            while (needsRow)
             {
                 found = FetchNextRow();
                 if (found)
                 {
                     // Once FetchNextRow has put every enumerator back on the pending stack, a
                     // source row whose column yields entries produces its first combined row here.
-                    AdvanceEnumerators();
+                    found = AdvanceEnumerators();
+                    needsRow = !found;
                 }
             }
             if (found)
