@@ -359,10 +359,10 @@ namespace DataAccess {
                 } 
               } else {
                 record.KeyValues[i] = (string)resultSet.GetValue(i, 16);
-                // The map key is the key values joined with no separator, so ("1","23") and
-                // ("12","3") both give "123" and the later row replaces the earlier one in the
-                // map.
-                key += record.KeyValues[i];
+                // The map key is each key value prefixed with its length and a colon, so
+                // ("1","23") and ("12","3") give different keys.
+                string part = record.KeyValues[i] ?? "";
+                key += part.Length + ":" + part;
               } 
             } 
             // Put keeps only the last row for a given key, so duplicate keys count once in the
