@@ -440,6 +440,8 @@ internal sealed class DataConnection : TcpListenerBase {
     if (compressor != null) {
       LogDebug("DI ModeZ enabled for receiving file. ModeZLevel = " + GetCompressionLevel());
     }
+    resultCode = 0;
+    resultDescription = "";
     NotifyTransferStarted(0);
     // Receiving is enabled only after the session has been told that the transfer started.
     eF(true);
@@ -501,8 +503,8 @@ internal sealed class DataConnection : TcpListenerBase {
               // socket is no longer active.
               while (sendStream != null && (count = sendStream.NQ(buffer, 0, buffer.Length)) > 0 && Wd() == true) {
                 if (compressor != null) {
-                  buffer = compressor.i(buffer, 0, count);
-                  Y(buffer, 0, buffer.Length, 3);
+                  byte[] zipped = compressor.i(buffer, 0, count);
+                  Y(zipped, 0, zipped.Length, 3);
                 }
                 else {
                   Y(buffer, 0, count, 3);
