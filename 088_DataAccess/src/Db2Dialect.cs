@@ -140,11 +140,14 @@ namespace DataAccess
 							tokenizer.EnsureNextToken("TYPE");
 							DataTypeDefinition dataTypeDefinition = DialectUtilities.ParseDataType(tokenizer, Db2Dialect.dataTypeNames);
 							sqlColumnDefinition.DataType = dataTypeDefinition.GetDataType();
-							// Only the first type factor (the size) is kept, so any scale given in
-							// an ALTER is dropped.
+							// The first type factor is the size and the second, if given, is the scale.
 							if (dataTypeDefinition.GetFactors().Length >= 1)
 							{
 								sqlColumnDefinition.ColumnSize = dataTypeDefinition.GetFactors()[0];
+							}
+							if (dataTypeDefinition.GetFactors().Length >= 2)
+							{
+								sqlColumnDefinition.Scale = dataTypeDefinition.GetFactors()[1];
 							}
 							sqlCollection2.Add(sqlColumnDefinition);
 							return new AlterColumnAction(sqlCollection2);
@@ -240,8 +243,7 @@ namespace DataAccess
 				sqlColumnDefinition.Scale = dataTypeDefinition.GetFactors()[1];
 			}
 			sqlToken = tokenizer.LookaheadToken2();
-			// PRIMARY KEY is only recognised when it comes before NOT NULL. In the reverse order,
-			// the second clause is left unconsumed.
+			// PRIMARY KEY is recognised either before or after NOT NULL.
 			if (sqlToken.Equals("PRIMARY"))
 			{
 				tokenizer.NextToken();
@@ -254,6 +256,13 @@ namespace DataAccess
 				tokenizer.NextToken();
 				tokenizer.EnsureNextToken("NULL");
 				sqlColumnDefinition.IsNullable = false;
+			}
+			sqlToken = tokenizer.LookaheadToken2();
+			if (!sqlColumnDefinition.IsKey && sqlToken.Equals("PRIMARY"))
+			{
+				tokenizer.NextToken();
+				tokenizer.EnsureNextToken("KEY");
+				sqlColumnDefinition.IsKey = true;
 			}
 			return sqlColumnDefinition;
 		}
