@@ -648,7 +648,7 @@ namespace DataAccess
                         {
                             TextBuffer textBuffer = new TextBuffer();
                             textBuffer.Append(rebuildOptions.QuoteIdentifierWithDot(target.Type));
-                            textBuffer.Append(rebuildOptions.QuoteIdentifierWithDot(target.Size2));
+                            textBuffer.Append(".").Append(rebuildOptions.QuoteIdentifierWithDot(target.Size2));
                             textBuffer.Append(".").Append(rebuildOptions.QuoteIdentifierWithDot(target.Scale));
                             textBuffer.Append(".").Append(rebuildOptions.QuoteIdentifierWithDot(target.Flag));
                             fkReference = textBuffer.ToString();
