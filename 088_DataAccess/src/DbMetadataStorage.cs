@@ -545,11 +545,12 @@ namespace DataAccess{
 				//determine the table/schema/catalog's status
 				string tableStatus = null;
 				// Combines the per-type statuses through aggregateTableStatus. One missing type
-				// row makes the whole result null, unless a later type has a status.
+				// row makes the whole result null.
 				for(int i=0; i<tableTypes.Length; i++)
 				{
 					String status = GetFetchStatus(realDbRead, catalogName, schemaName, null, "SCHEMA", tableTypes[i]);
 					tableStatus = aggregateTableStatus(tableStatus, status);
+					if(tableStatus==null) break;
 				}
 				if(tableStatus==null)
 				{//the upper cache structure does not exist, return null directly
@@ -793,17 +794,17 @@ namespace DataAccess{
 				if(indexes!=null && indexes.Length>0)
 					return indexes;
 				string status;
-				// The instance-name overload has no "Indexes" branch and throws for any name it
-				// does not list, so this path throws when the flag is set.
+				// InsertIndexInfo always writes index status per table, so the flag path also
+				// reads the keyed row.
 				if(ProviderHelpers.QueryFullMetadataContains(connection, "Indexes"))
 				{
-					status = GetFetchStatus(realDbRead, "Indexes", null, null);
+					status = GetFetchStatus(realDbRead, catalogName, schemaName, tableName, "TABLE", "INDEX");
 				}
 				else
 				{
-					// The status is read under subtype "INDEXES", while InsertIndexInfo writes
-					// subtype "INDEX". The subtype strings are compared exactly.
-					status = GetFetchStatus(realDbRead, catalogName, schemaName, tableName, "TABLE", "INDEXES");
+					// The status is read under subtype "INDEX", the subtype InsertIndexInfo
+					// writes. The subtype strings are compared exactly.
+					status = GetFetchStatus(realDbRead, catalogName, schemaName, tableName, "TABLE", "INDEX");
 				}
 
 				if(StringUtil.Iq("E", status))
@@ -1898,7 +1899,7 @@ namespace DataAccess{
 		private static string aggregateTableStatus(string existingOne, string newOne)
 		{
 			// Worked example over types in order: ["E","F"] gives "F", ["F","E"] gives "F",
-			// ["F",null] gives null, [null,"E"] gives "E".
+			// and ["F",null] or [null,"E"] gives null, as the caller stops at the first null.
 			if(newOne==null) return null;
 			if(newOne.Equals("E") && existingOne==null) 
 				return "E";
@@ -2067,7 +2068,7 @@ namespace DataAccess{
 				{
 					pStmt = statusTable.CreateInsertQuery(null, null, null, "TABLE", "COLUMNS", "E");
 				}
-				else if(columnInfos!=null && columnInfos.Length > 0)
+				else if(columnInfos!=null && columnInfos.Length > 0 && tableName==null)
 				{
 					pStmt = statusTable.CreateInsertQuery(null, null, null, "TABLE", "COLUMNS", "F");
 				}
