@@ -62,7 +62,8 @@ namespace DataAccess
             }
             else if (statement is SqlXsertStatement || statement is SqlUpdateStatement || statement is SqlDeleteStatement)
             {
-                statement.SetTable(this.QualifyTable(statement.GetTable(), metadata));
+                if (metadata != null)
+                    statement.SetTable(this.QualifyTable(statement.GetTable(), metadata));
 
                 SqlQueryStatement what;
                 if (statement is SqlXsertStatement)
