@@ -97,19 +97,24 @@ namespace DataAccess
                 StringBuilder sb = new StringBuilder();
 
                 // skip over any ignored text like 'BEGIN;  DROP....etc
-                while (data[offset] != '\'')
+                while (offset < data.Length && data[offset] != '\'')
                     ++offset;
+
+                if (offset >= data.Length)
+                    throw tokenizer.MalformedSql(SqlErrors.w("Expected quoted data after FROM but statement ended prematurely."));
                 
                 // Step past the opening quote so it is not copied into the value.
                 offset++;
 
-                // If no closing quote follows, indexing runs past the end of the text and throws
-                // IndexOutOfRangeException rather than a SQL error.
-                while (data[offset] != '\'')
+                // If no closing quote follows, the statement is reported as malformed SQL.
+                while (offset < data.Length && data[offset] != '\'')
                 {
                     sb.Append(data[offset]);
                     offset++;
                 }
+
+                if (offset >= data.Length)
+                    throw tokenizer.MalformedSql(SqlErrors.w("Expected closing quote but statement ended prematurely."));
 
                 // Step past the closing quote so the tokenizer resumes after the quoted text.
                 offset++;
@@ -384,10 +389,12 @@ namespace DataAccess
 
                     columnDefinition.DataType = dataType.GetDataType();
 
-                    // Only the first type factor is kept as the size. For numeric(10,2) the size
-                    // is 10 and the scale is dropped.
+                    // The first type factor is kept as the size and the second as the scale. For
+                    // numeric(10,2) the size is 10 and the scale is 2.
                     if (dataType.GetFactors().Length >= 1)
                         columnDefinition.ColumnSize = dataType.GetFactors()[0];
+                    if (dataType.GetFactors().Length >= 2)
+                        columnDefinition.Scale = dataType.GetFactors()[1];
 
                     columnDefinitions.Add(columnDefinition);
                     // No support of USING expression at the moment
