@@ -115,6 +115,7 @@ namespace DataAccess
             IntPtr ptr6 = IntPtr.Zero;
             IntPtr ptr7 = IntPtr.Zero;
             CngNativeMethods.df[] pParameters = new CngNativeMethods.df[3];
+            GCHandle parametersHandle = new GCHandle();
             byte[] destinationArray = null;
             if (CngNativeMethods.a(out zero, CngNativeMethods.G, (string) null, 0) != 0)
             {
@@ -214,6 +215,7 @@ namespace DataAccess
                     pSecretAppend.L = pParameters.Length;
                     // Native code reads the parameter array by address; it must stay in place
                     // until both derive calls finish.
+                    parametersHandle = GCHandle.Alloc(pParameters, GCHandleType.Pinned);
                     pSecretAppend.G = Marshal.UnsafeAddrOfPinnedArrayElement(pParameters, 0);
                     pSecretAppend.O = 0;
                 }
@@ -239,6 +241,10 @@ namespace DataAccess
             {
                 // Unmanaged strings, buffers, secret and key handles are released on every path,
                 // the provider last.
+                if (parametersHandle.IsAllocated)
+                {
+                    parametersHandle.Free();
+                }
                 if (ptr7 != IntPtr.Zero)
                 {
                     Marshal.FreeCoTaskMem(ptr7);
