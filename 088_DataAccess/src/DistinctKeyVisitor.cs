@@ -98,7 +98,7 @@ namespace DataAccess
         sqlSelectStatement.SetDistinct(false);
       }
       // DISTINCT is also redundant when every GROUP BY entry matches a selected column by alias.
-      // Non-column group expressions are counted as matching.
+      // Non-column group expressions keep DISTINCT.
       if (sqlSelectStatement.IsDistinct() && sqlSelectStatement.GetGroupBy().Size() > 0)
       {
         int num = 0;
@@ -106,8 +106,7 @@ namespace DataAccess
         {
           if (!(sqlExpression is SqlColumn))
           {
-            num++;
-            continue;
+            break;
           }
           bool flag = false;
           SqlColumn sqlColumn = (SqlColumn) sqlExpression;
