@@ -274,6 +274,7 @@ namespace DataAccess {
 					// Each question is a name followed by 4 bytes of type and class.
 					offset = ReadDomainName(data, offset, queriedName) + 4;
 				}
+				lock (syncRoot) {
 				bestServer = "";
 				bestPreference = 65535;
 				for (int a = 0; a < answerCount; a++) {
@@ -306,6 +307,7 @@ namespace DataAccess {
 				}
 				this.mailServer = bestServer;
 				this.statusMessage = "OK";
+				}
 				return;
 			}
 			ReadDomainName(data, offset, queriedName);
