@@ -2570,12 +2570,17 @@ namespace DataAccess {
         string newName = newFile.GetName();
 
         TempFile oldFolder = new TempFile(oldDirectory);
+        string oldName = new TempFile(oldFilename).GetName();
         TempFile[] oldFiles = oldFolder.ListFiles();
         for (int i = 0; i < oldFiles.Length; i++) {
           string fileName = oldFiles[i].GetName();
-          // Each file keeps its text from the first dot onward, for example "abc.log.txt" becomes
-          // the new name plus ".log.txt".
-          string extension = StringUtil2.Substring(fileName, fileName.IndexOf('.'));
+          // Only the log files of this message, named after the old log path, are moved.
+          if (!fileName.StartsWith(oldName + ".", StringComparison.Ordinal)) {
+            continue;
+          }
+          // Each file keeps its text after the old name, for example "abc.log.txt" becomes the new
+          // name plus ".log.txt", also when the name holds dots, as "{id@host.com}" does.
+          string extension = StringUtil2.Substring(fileName, oldName.Length);
 
           TempFile target = new TempFile(GetFileStoreDirectory(), newName + extension);
           if (!target.GetName().Equals(fileName)) {
@@ -2689,9 +2694,10 @@ namespace DataAccess {
       else {
         ReceiptMessageId = messageId;
         ReceiptTimestamp = timestamp;
-        // This branch uses receipt without checking it. A signal with no Error, PullRequest or
-        // Receipt leaves it null.
-        receipt.SetSecond(refToMessageId);
+        // A signal with no Error, PullRequest or Receipt leaves receipt null.
+        if (receipt != null) {
+          receipt.SetSecond(refToMessageId);
+        }
       }
     }
 
