@@ -274,8 +274,8 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// Composite children are added as the same objects, not copied, so the copy shares them
-        /// with this element.
+        /// Composite children are cloned as well, so the copy does not share them with this
+        /// element.
         /// </summary>
         public override object Clone()
         {
@@ -288,7 +288,7 @@ namespace DataAccess
             {
                 for (int i = 0; i < this.GetSize(); i++)
                 {
-                    copy.AddChildWithSchema(GetChild(i));
+                    copy.AddChildWithSchema((EdiElement) GetChild(i).Clone());
                 }
             }
             else
