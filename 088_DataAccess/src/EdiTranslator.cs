@@ -88,6 +88,7 @@ namespace DataAccess {
             segmentSuffix = 3;
             openState = 0;
             customDelimiters = false;
+            delimiters = null;
             useSchemaId = false;
             preserveWhitespace = false;
             allowShortIsa = false;
@@ -246,6 +247,7 @@ namespace DataAccess {
             // CloseStreamAfterTranslate says. A caller-supplied stream is closed only when that
             // option is true.
             bool closeOutput = closeStreamAfterTranslate;
+            bool translated = false;
             try {
                 // An output stream already set takes precedence over outputFile. When there is
                 // neither, bytes accumulate in outputBuffer (see OnData).
@@ -265,6 +267,7 @@ namespace DataAccess {
                     ParseText(inputData);
                 }
                 this.ValidateEndOfInput();
+                translated = true;
             }
             finally {
                 // Cleared in finally so a failed translation does not leave the component
@@ -273,9 +276,15 @@ namespace DataAccess {
                 if (closeOutput && outputStream != null) {
                     try {
                         outputStream.uZ();
-                        outputStream = null;
                     }
-                    catch (IOException) {
+                    catch (IOException ex) {
+                        // A failed translation keeps its own error rather than the close error.
+                        if (translated) {
+                            throw new EdiException(ex, 1000, "Failed to close output stream: " + EdiException.J(ex));
+                        }
+                    }
+                    finally {
+                        outputStream = null;
                     }
                 }
             }
