@@ -677,7 +677,7 @@ namespace DataAccess {
                                 EdiDocumentNode cObject = eObject.getChild(j);
                                 EdiElement vCom = new EdiElement();
                                 vCom.SetRawValue(stripPrefix(cObject.getName()));
-                                vCom.SetValue(cObject.getValue());
+                                vCom.SetValue(cObject.getChildCount() <= 0 ? cObject.getValue() : cObject.getChild(0).getValue());
                                 vEle.AddChildWithSchema(vCom);
                             }
                         } else {
