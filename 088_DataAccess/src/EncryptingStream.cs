@@ -13,6 +13,7 @@ namespace DataAccess
     private Stream inner;
     private byte[] buffer;
     private int count;
+    private bool closed;
 
     public EncryptingStream(Stream stream, byte[] key)
     {
@@ -71,6 +72,9 @@ namespace DataAccess
     {
       // Must run before the inner stream closes; if Close never runs, the file lacks its final
       // cipher output.
+      if (this.closed)
+        return;
+      this.closed = true;
       this.FlushBuffer(true);
       this.inner.Close();
       base.Close();
