@@ -481,8 +481,9 @@ namespace DataAccess
         }
         if (script == null)
         {
-          script = new MirorelScriptRunner(null);
-          script.ParseScript(rsdId.Directory, rsdId.FileName, rsdId.Script, null, null);
+          MirorelScriptRunner parsed = new MirorelScriptRunner(null);
+          parsed.ParseScript(rsdId.Directory, rsdId.FileName, rsdId.Script, null, null);
+          script = parsed;
         }
         script.BindRecord(engine);
       }
