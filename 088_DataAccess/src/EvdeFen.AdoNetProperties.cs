@@ -549,7 +549,7 @@ namespace DataAccess
                 ,"OAuthJWTCertType"
                 ,"OAuth JWT Cert Type"
                 ,"string"
-                ,"GOOGLEJSONBLJOB"
+                ,"GOOGLEJSONBLOB"
                 ,"GOOGLEJSONBLOB,USER,MACHINE,PFXFILE,PFXBLOB,JKSFILE,JKSBLOB,PEMKEY_FILE,PEMKEY_BLOB,PUBLIC_KEY_FILE,PUBLIC_KEY_BLOB,SSHPUBLIC_KEY_FILE,SSHPUBLIC_KEY_BLOB,P7BFILE,PPKFILE,XMLFILE,XMLBLOB,GOOGLEJSON"
                 ,"The type of key store containing the JWT Certificate."
                 ,"false"
