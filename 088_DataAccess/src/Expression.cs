@@ -89,6 +89,7 @@ namespace DataAccess
 								// 1), which is removed without being pushed back.
 								while ((popped = Expression.PopInt(operators)) > 10)
 								{
+									lastOperator = popped;
 									Expression.ApplyOperator(operands, popped, flags);
 								}
 							}
@@ -187,7 +188,7 @@ namespace DataAccess
 			{
 				// "-" is unary unless it follows an operand token or a closing parenthesis; "−"
 				// (U+2212) is accepted as minus.
-				if (previousType != 2 && previousCode >= 10)
+				if (previousType != 2 && (previousCode >= 10 || (previousType == 1 && previousCode == 1)))
 				{
 					return 11;
 				}
