@@ -132,6 +132,7 @@ internal sealed partial class FtpServer : SecureServer {
     if (j < 0) {
       throw new EdiException(202, "DefaultTimeout must be a positive value.");
     }
+    idleTimeout = j;
     base.SetThrottleLevel(j);
   }
 
