@@ -294,8 +294,7 @@ namespace DataAccess
 
         /// <summary>
         /// This checks the inner object, not the connection, and returns null when the inner object
-        /// is missing. If the connection is null, a failure here throws a null reference error
-        /// instead of the original error.
+        /// is missing. If the connection is null, a failure here goes straight to the caller.
         /// </summary>
         public IDataStatement CreateStatement(SQLQuery sqlQuery)
         {
@@ -303,7 +302,7 @@ namespace DataAccess
                 try {
                     return this.inner.CreateStatement(sqlQuery);
                 } catch (Exception exc) {
-                    if (this.connection.ShouldFailover(exc, this.inner)) {
+                    if (this.connection != null && this.connection.ShouldFailover(exc, this.inner)) {
                         this.inner.Disconnect();
                         this.inner.Connect();
                         return this.inner.CreateStatement(sqlQuery);
@@ -403,7 +402,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// Without a cluster connection, Reset does nothing.
+        /// Without a cluster connection, Reset passes straight through.
         /// </summary>
         public void Reset()
         {
@@ -415,12 +414,15 @@ namespace DataAccess
                 } catch (Exception exc) {
                     if (this.connection.ShouldFailover(exc, this.inner)) {
                         this.inner.Disconnect();
-                        // The retry calls Reset without reconnecting first.
+                        // The retry calls Reset after reconnecting.
+                        this.inner.Connect();
                         this.inner.Reset();
                     } else {
                         throw;
                     }
                 }
+            } else if (this.inner != null) {
+                this.inner.Reset();
             }
         }
 
@@ -466,14 +468,14 @@ namespace DataAccess
         {
             if (connection != null) {
                 try {
-                    // A commit retried on another server runs in a fresh session, so work from
-                    // before the failover is not part of what gets committed.
+                    // A commit is not retried on another server: a fresh session holds none of the
+                    // work from before the failover, so the error goes to the caller.
                     this.inner.CommitTransaction();
                 } catch (Exception e) {
                     if (this.connection.ShouldFailover(e, this.inner)) {
                         this.inner.Disconnect();
                         this.inner.Connect();
-                        this.inner.CommitTransaction();
+                        throw;
                     } else {
                         throw;
                     }
