@@ -69,11 +69,13 @@ namespace DataAccess
 	        {
 	            return true;
 	        }
-	        // The prefix test does not check for a separator boundary: with base "/data",
-	        // "/database" starts with "/data" and counts as inside.
+	        // The prefix test checks for a separator boundary: with base "/data",
+	        // "/database" starts with "/data" but counts as outside.
 	        path = NormalizePath(path.ToLower(System.Globalization.CultureInfo.InvariantCulture));
 	        basePath = NormalizePath(basePath.ToLower(System.Globalization.CultureInfo.InvariantCulture));
-	        return !path.StartsWith(basePath, System.StringComparison.Ordinal);
+	        return !(path.Equals(basePath) ||
+	                 path.StartsWith(basePath.EndsWith("/", System.StringComparison.Ordinal) ? basePath : basePath + "/",
+	                                 System.StringComparison.Ordinal));
 	    }
 	    
 	    public static bool IsAbsolutePath(string path)
@@ -663,14 +665,14 @@ namespace DataAccess
 	            queue.Add(packet);
 	            return;
 	        }
-	        if (((PacketBuffer3)CollectionHelper.GetLast(queue)).GetInt32(1) < priority)
+	        if (((PacketBuffer3)CollectionHelper.GetLast(queue)).GetInt32(1) <= priority)
 	        {
 	            queue.Add(packet);
 	            return;
 	        }
 	        for (int index = queue.Count - 2; index >= 0; index--)
 	        {
-	            if (((PacketBuffer3)queue[index]).GetInt32(1) < priority)
+	            if (((PacketBuffer3)queue[index]).GetInt32(1) <= priority)
 	            {
 	                queue.InsertAt(packet, (index + 1));
 	                return;
@@ -791,9 +793,9 @@ namespace DataAccess
 	            }
 	            else
 	            {
-	                // For version 5 and above, disposition 1 gives 1, 0 gives 0, and any other
-	                // value gives 3.
-	                if (disposition == 1)
+	                // For version 5 and above, disposition 1 gives 1 when offset is zero, 0 gives
+	                // 0, and any other case gives 3.
+	                if (disposition == 1 && offset == 0)
 	                {
 	                    flags = 1;
 	                }
@@ -890,12 +892,14 @@ namespace DataAccess
 
 	        byte[] converted = null;
 	        // Replacement is only used when transferMode is 1. length is then the size after
-	        // conversion, but writing still begins at start in the converted array.
+	        // conversion, and writing begins at 0 in the converted array.
 	        if (transferMode == 1 && CanReplace(pattern, replacement))
 	        {
-	            converted = ReplaceBytesInArray(data, pattern, replacement, length);
+	            byte[] source = new byte[length];
+	            ArrayUtil.Copy(data, start, source, 0, length);
+	            converted = ReplaceBytesInArray(source, pattern, replacement, length);
 	            length = converted.Length;
-	            packet.WriteLengthPrefixed(converted, start, length);
+	            packet.WriteLengthPrefixed(converted, 0, length);
 	        }
 	        else
 	        {
