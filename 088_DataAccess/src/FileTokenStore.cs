@@ -54,16 +54,16 @@ namespace DataAccess
     {
       this.EnsureParentDirectory();
       string lockPath = this.GetLockPath();
-      string result = StringUtil.q((string) null, this.path);
       long timeMillis = Clock.UnixTimeMillis();
       // Each wait window is timeout milliseconds long. A StringUtil.M value newer than the window
       // start opens a new window. A window that passes without one ends with StringUtil.x on the
       // lock path, and then a new window starts.
       long deadline = Clock.UnixTimeMillis() + timeout;
       // Before the loop, a lock path whose StringUtil.M value is older than one timeout is passed
-      // to StringUtil.x. The loop repeats until StringUtil.q yields a non-empty string.
+      // to StringUtil.x. The loop repeats until the lock file is created here.
       if (StringUtil.M(lockPath) < timeMillis - timeout)
         StringUtil.x(lockPath);
+      string result = new ContentInspector(lockPath).Create() ? lockPath : "";
       while (result.Equals(""))
       {
         StringUtil.S(FileTokenStore.lockObject, 50, true);
@@ -80,7 +80,7 @@ namespace DataAccess
           deadline = Clock.UnixTimeMillis() + timeout;
         }
         else
-          result = StringUtil.q((string) null, this.path);
+          result = new ContentInspector(lockPath).Create() ? lockPath : "";
       }
     }
 
