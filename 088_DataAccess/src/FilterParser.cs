@@ -74,7 +74,10 @@ namespace DataAccess
 			if (dnAttributes)
 			{
 				text2 = StringUtil2.o(attribute, 0, num);
-				text = StringUtil2.GO(attribute, num + 4);
+				if (attribute.Length > num + 3)
+				{
+					text = StringUtil2.GO(attribute, num + 4);
+				}
 			}
 			else
 			{
