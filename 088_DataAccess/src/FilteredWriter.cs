@@ -55,7 +55,13 @@ namespace DataAccess
 		{
 			try
 			{
-				c.x(buffer, count);
+				byte[] data = buffer;
+				if (offset != 0)
+				{
+					data = new byte[count];
+					Buffer.BlockCopy(buffer, offset, data, 0, count);
+				}
+				c.x(data, count);
 			}
 			catch (IOException)
 			{
