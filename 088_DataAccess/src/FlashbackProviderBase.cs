@@ -127,8 +127,10 @@ namespace DataAccess {
 					if (cr != null) {
 						// The value compared with "version" in the WHERE clause becomes the new
 						// lower SCN bound. Text that doesn't parse keeps the loaded minimum.
-						QueryParameter versionP = ProviderHelpers.FindMatchingParameter(parameters, (SqlValueExpression)ProviderHelpers.FindLikeValue(cr, "version", false));
-						vsr.MinimumVersion = StringUtil.ParseLong(versionP.GetValueAsString(), vsr.MinimumVersion);
+						SqlValueExpression versionV = (SqlValueExpression)ProviderHelpers.FindLikeValue(cr, "version", false);
+						QueryParameter versionP = versionV == null ? null : ProviderHelpers.FindMatchingParameter(parameters, versionV);
+						if (versionP != null)
+							vsr.MinimumVersion = StringUtil.ParseLong(versionP.GetValueAsString(), vsr.MinimumVersion);
 					}
 
 					string query = this.BuildSelectQuery(vsr, meta);
