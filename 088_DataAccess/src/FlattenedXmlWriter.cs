@@ -24,7 +24,7 @@ internal class FlattenedXmlWriter : XmlStream {
 
 	protected internal bool TrackPaths = false;
 
-	private bool joinWithNewLines = false;
+	private bool joinWithNewLines = true;
 
 	protected internal PathTree CurrentNode = new PathTree();
 
