@@ -140,6 +140,18 @@ namespace DataAccess
               }
             }
           }
+          if (tableFilter.FilterValue != null)
+          {
+            string tableName = (direction == 2 ? foreignKey.GetPkTableName() : foreignKey.GetFkTableName());
+            if (tableName != null)
+            {
+              if (!StringUtil.aj(tableFilter.FilterValue,
+                tableName))
+              {
+                continue;
+              }
+            }
+          }
           ObjectList row = new ObjectList(Columns.Length);
           row.D(Columns.Length);
           row.S(CatalogNameIndex, foreignKey.GetFkCatalogName());
