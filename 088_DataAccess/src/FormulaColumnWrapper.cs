@@ -1165,7 +1165,7 @@ namespace DataAccess
     }
     protected override IQueryResultSink ResolveChild(IBindingResult<IQueryContext> node, IQueryContext context)
     {
-      if (node is StatementNode<IConnectionHost>)
+      if (node is StatementNode<IQueryContext>)
       {
           ((StatementNode<IQueryContext>)node).Prepare(this.GetResult());
       }
