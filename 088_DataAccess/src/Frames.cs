@@ -251,7 +251,7 @@ namespace DataAccess {
 		}
 
 		public override void WriteTo(PacketBuffer2 d) {
-			if (FrameType == 0) {
+			if (this.frameType == 0x1D) {
 				d.WriteInt8(0x1D);
 				d.WriteVarInt(ErrorCode);
 				d.WriteBytes2(ReasonBytes);
