@@ -193,26 +193,35 @@ namespace DataAccess
 
 		/// <summary>
 		/// Columns come from the original table, so the temp table must have the same columns in
-		/// the same order. Table names are used unquoted here, unlike in the upsert.
+		/// the same order. Table names are shortened and quoted as in the upsert.
 		/// </summary>
 		private string MakeMergeSQL(SqlTable originalTable, SqlTable tempTable)
 		{
 			ColumnInfo[] columnInfos = GetColumns(originalTable.GetCatalog(), originalTable.GetSchema(), originalTable.GetName(), null);
 
-			TextBuffer sb = new TextBuffer();
-			sb.Append("INSERT INTO ").Append(originalTable.GetName());
-			sb.Append(" SELECT ");
-			// Writes a comma-separated list of the quoted column names, with no comma before the
-			// first one.
+			TextBuffer cols = new TextBuffer();
+			bool first = true;
+			// Writes a comma-separated list of the quoted writable column names, with no comma
+			// before the first one.
 			for (int i = 0; i < columnInfos.Length; i++)
 			{
-				if (i != 0)
+				if (columnInfos[i].GetIsReadonly())
 				{
-					sb.Append(", ");
+					continue;
 				}
-				sb.Append(QuoteIdentifier(columnInfos[i].GetColumnName()));
+				if (!first)
+				{
+					cols.Append(", ");
+				}
+				first = false;
+				cols.Append(QuoteIdentifier(columnInfos[i].GetColumnName()));
 			}
-			sb.Append(" FROM ").Append(tempTable.GetName());
+
+			TextBuffer sb = new TextBuffer();
+			sb.Append("INSERT INTO ").Append(GetQuotedTableName(RealDbDataAccess.ShortenTableNameStatic(originalTable, maxTableNameLength)));
+			sb.Append(" (").Append(cols.ToString()).Append(")");
+			sb.Append(" SELECT ").Append(cols.ToString());
+			sb.Append(" FROM ").Append(GetQuotedTableName(RealDbDataAccess.ShortenTableNameStatic(tempTable, maxTableNameLength)));
 
 			return sb.ToString();
 		}
