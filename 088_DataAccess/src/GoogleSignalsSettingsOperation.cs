@@ -47,10 +47,11 @@ namespace DataAccess
 				odataParser.ReadJsonText(clientResponse.Send(rest), "/json/");
 			} catch (ProviderException ex) {
 				// A 404 is turned into KeyNotFoundException. Any other provider error is
-				// swallowed, and the query returns no row.
+				// passed on to the caller.
 				if (StringUtil.EqualsIgnoreCase(ex.GetMessageText(), "HTTP protocol error. 404 Not Found.")){
 					throw new KeyNotFoundException("404 Not Found");
 				}
+				throw;
 			}
 		}
 
