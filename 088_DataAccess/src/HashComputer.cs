@@ -82,7 +82,7 @@ namespace DataAccess
 		{
 			try
 			{
-				this.Algorithm.TransformBlock(data, offset, count, data, 0);
+				this.Algorithm.TransformBlock(data, offset, count, data, offset);
 			}
 			catch (CryptographicException ex)
 			{
