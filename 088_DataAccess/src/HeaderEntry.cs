@@ -46,7 +46,12 @@ namespace DataAccess
 
 		public override object Clone()
 		{
-			return MemberwiseClone();
+			HeaderEntry copy = (HeaderEntry)MemberwiseClone();
+			copy.name = new ByteBuffer2();
+			copy.name.M(name.f());
+			copy.value = new ByteBuffer2();
+			copy.value.M(value.f());
+			return copy;
 		}
 
 		/// <summary>
