@@ -1151,7 +1151,7 @@ namespace DataAccess {
 			}
 			pos = 0;
 			int timeStart = input.IndexOf('T');
-			if (timeStart > 0 && timeStart < hourEnd) {
+			if (timeStart >= 0 && timeStart < hourEnd) {
 				pos = timeStart + 1;
 			}
 			string minutesText = null;
@@ -1213,6 +1213,9 @@ namespace DataAccess {
 								throw ErrorFactory.Y("ParseException", "Error parsing date value [{0}].", new object[] {
 									input
 								});
+							}
+							if (text.Length % 2 == 1) {
+								text = "0" + text;
 							}
 							char[] offsetChars = new char[4];
 							for (int j = 0; j < 4; j++) {
