@@ -127,7 +127,7 @@ namespace SqlFunctions
 		protected internal override void BeforePrepare()
 		{
 			base.BeforePrepare();
-			if (IsInitialized && !Connection.CL(CacheOperations.DeleteFlag) && Parser.GetUpsert() != null)
+			if (IsInitialized && !Connection.CL(CacheOperations.UpsertFlag) && Parser.GetUpsert() != null)
 			{
 				throw ErrorFactory2.d("UpsertStatement", "The provider does not allow the \"{0}\" operation.", new object[1]
 				{
