@@ -1171,7 +1171,15 @@ namespace SqlFunctions
 			int fractionDigits = Math.Min(length, decimals);
 			// Adding 1.0 before scaling keeps leading zeros in the fraction: 0.05 with two digits
 			// gives 1.05 * 100 = 105, text "105", and dropping the first character leaves "05".
-			return sign + digits + StrFunction.ToText(StrFunction.ToLong((fraction + 1.0) * Math.Pow(10.0, (double)fractionDigits))).Substring(1);
+			// The scaled value is rounded. When fewer digits than decimals fit and they round up
+			// to 1.0, one is carried into the integer part, which was rounded only to decimals.
+			long scale = StrFunction.ToLong(Math.Pow(10.0, (double)fractionDigits));
+			long scaled = StrFunction.ToLong(Math.Round((fraction + 1.0) * scale, MidpointRounding.AwayFromZero));
+			if (scaled >= 2 * scale && fraction < 1.0)
+			{
+				digits = StrFunction.ToText(integerPart + 1) + ".";
+			}
+			return sign + digits + StrFunction.ToText(scaled).Substring(1);
 		}
 
 		private static long ToLong(double value)
