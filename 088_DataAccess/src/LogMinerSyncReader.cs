@@ -65,10 +65,9 @@ namespace DataAccess
                 sql.Append("CASE OPERATION WHEN 'DELETE' THEN 'D' WHEN 'INSERT' THEN 'I' WHEN 'UPDATE' THEN 'U' END AS ").Append("_cdatasync_operation").Append(", ");
             }
             sql.Append("SEQUENCE#, ");
-            // Reformats COMMIT_TIMESTAMP through text and stamps it as GMT. The first pattern uses
-            // 12-hour HH while the second parses HH24, so an afternoon 15:04:05 is written as
-            // 03:04:05 before parsing.
-            sql.Append("FROM_TZ(TO_TIMESTAMP(TO_CHAR(COMMIT_TIMESTAMP, 'yyyy-mm-dd\"T\"HH:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS _cdatasync_start").Append(", ");
+            // Reformats COMMIT_TIMESTAMP through text and stamps it as GMT. Both patterns use
+            // HH24, so an afternoon 15:04:05 keeps its hour.
+            sql.Append("FROM_TZ(TO_TIMESTAMP(TO_CHAR(COMMIT_TIMESTAMP, 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS _cdatasync_start").Append(", ");
 
             for (int index = 0; index < columns.tG(); index++)
             {
