@@ -12,7 +12,7 @@ namespace DataAccess
 		public string Invoke(string[] values, string[] args) // Process
 		{
 			BigNumber median = BigNumber.Zero;
-			BigNumber[] numbers = new BigNumber[values.Length];
+			BigNumber[] numbers = new BigNumber[values == null ? 0 : values.Length];
 			// Empty elements count as 0 and are included in the median.
 			for (int i = 0; values != null && i < values.Length; i++)
 			{
