@@ -16,8 +16,8 @@ namespace DataAccess
 			{
 				throw ErrorFactory.Create(StringUtil.GetFunctionName(this), "You must set one parameter.");
 			}
-			// A null input yields "0" instead of an error.
-			if (args[0] == null)
+			// A null or empty input yields "0" instead of an error.
+			if (args[0] == null || args[0].Length == 0)
 			{
 				return 0.ToString();
 			}

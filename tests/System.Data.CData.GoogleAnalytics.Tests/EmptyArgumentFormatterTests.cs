@@ -20,9 +20,10 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
-		public void TheAsciiCodeOfEmptyTextIsZero()
+		public void TheCharacterCodeOfEmptyTextIsZero()
 		{
 			Assert.Equal("0", new AsciiFunction2().Evaluate(new[] { "" }));
+			Assert.Equal("0", new Unicode2().Evaluate(new[] { "" }));
 		}
 	}
 }
