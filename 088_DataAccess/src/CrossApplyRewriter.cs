@@ -198,7 +198,8 @@ namespace DataAccess
 						{
 							return new SqlTable(table.GetCatalog(), table
 									.GetSchema(), table.GetName(),
-									table.GetAlias(), join );
+									table.GetAlias(), join, table.GetNestedJoin(),
+									table.GetQuery(), table.GetTableValueFunction(), null, null);
 						}
 					}
 				}
