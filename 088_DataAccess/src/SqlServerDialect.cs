@@ -134,14 +134,16 @@ namespace DataAccess
                 SqlColumnDefinition columnDefinition = new SqlColumnDefinition();
                 columnDefinition.ColumnName = DialectUtilities.ParseIdentifierName(token, this);
 
-                // The new type comes straight after the column name. Only the first factor is kept
-                // as the size, and the scale is dropped.
+                // The new type comes straight after the column name. The first factor is kept as
+                // the size and the second as the scale.
                 DataTypeDefinition dataType = DialectUtilities.ParseDataType(tokenizer, null);
 
                 columnDefinition.DataType = dataType.GetDataType();
 
                 if (dataType.GetFactors().Length >= 1)
                     columnDefinition.ColumnSize = dataType.GetFactors()[0];
+                if (dataType.GetFactors().Length >= 2)
+                    columnDefinition.Scale = dataType.GetFactors()[1];
 
                 columnDefinitions.Add(columnDefinition);
 
