@@ -27,7 +27,7 @@ namespace DataAccess {
             this.Comment = "";
             this.Tag = "";
             this.Alias = "*";
-            this.Locale = "GOOGLEJSONBLJOB";
+            this.Locale = "GOOGLEJSONBLOB";
             this.Format = "";
             this.Encoding = "";
             // Pagesize defaults to 10000, Timeout to 60 and Max Rows to -1. These are the only
@@ -108,7 +108,7 @@ namespace DataAccess {
                                                 } else {
                                                     bool flag11 = StringUtil3.Compare(f, "OAuth JWT Cert Type") == 0;
                                                     if(flag11) {
-                                                        this.Locale = "GOOGLEJSONBLJOB";
+                                                        this.Locale = "GOOGLEJSONBLOB";
                                                         result = true;
                                                     } else {
                                                         bool flag12 = StringUtil3.Compare(f, "OAuth JWT Issuer") == 0;

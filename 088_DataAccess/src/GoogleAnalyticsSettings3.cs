@@ -43,7 +43,7 @@ namespace DataAccess {
       Comment = "";
       Tag = "";
       Alias = "*";
-      Locale = "GOOGLEJSONBLJOB";
+      Locale = "GOOGLEJSONBLOB";
       this.Format = "";
       Encoding = "";
       Template = "";
@@ -161,7 +161,7 @@ namespace DataAccess {
         return true;
       }
       if (NameComparer.Compare(name, "OAuth JWT Cert Type") == 0) { 
-        Locale = "GOOGLEJSONBLJOB";
+        Locale = "GOOGLEJSONBLOB";
         return true;
       }
       if (NameComparer.Compare(name, "OAuth JWT Issuer") == 0) { 
