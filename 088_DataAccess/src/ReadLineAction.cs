@@ -27,7 +27,7 @@ namespace DataAccess {
 				fileName = service.du(path);
 				stream = (StreamWrapper)service.HL(path, "r", false);
 				int lineNumber = 1;
-				var reader = AttributeKeys.J(stream, request.dN("encoding").ToUpper());
+				var reader = AttributeKeys.J(stream, StringUtil.II(request.dN("encoding"), "UTF-8").ToUpper());
 				// These three separators are split by the reader's ReadLine. Any other separator
 				// string is found by scanning chunks.
 				if (StringUtil.Ip("\n", separator)

@@ -41,7 +41,7 @@ namespace DataAccess {
 			bool force = ValueParser.ParseBool(request.dN("force"));
 			string data = request.dN("data");
 
-			string encoding = request.dN("encoding").ToUpper();
+			string encoding = StringUtil.II(request.dN("encoding"), "UTF-8").ToUpper();
 			// The open mode is "w", plus "+" for append, plus "f" for force. Append with force
 			// gives "w+f".
 			string openMode = "w";
