@@ -737,9 +737,7 @@ namespace SqlFunctions
     public String Compute (String[] values,String[] args)
     {
       double median=0;
-      double[] numbers=new double[values.Length];
-      // The loop guards against null, but values.Length is read earlier when the array is
-      // allocated, so a null array fails there first.
+      double[] numbers=new double[values==null?0:values.Length];
       for (int i=0;values!=null&&i<values.Length;i++)
       {
         numbers[i]=StringUtil2.j(values[i],0.0d);
@@ -752,7 +750,7 @@ namespace SqlFunctions
         int middle=(numbers.Length-1)/2;
         median=numbers[middle];
       }
-      else
+      else if (numbers.Length>0)
       {
         int half=numbers.Length/2;
         median=(numbers[half-1]+numbers[half])/2;
