@@ -825,20 +825,20 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Drops one trailing "/" and a trailing "db.rsc" before joining, e.g. "data/db.rsc" and
+        /// Drops a trailing "db.rsc" and then one trailing "/" before joining, e.g. "data/db.rsc" and
         /// "a.rsd" give "data/a.rsd". A blank base yields the file name alone; a file name starting
         /// with "/" is appended without an extra separator.
         /// </summary>
         protected internal static string CombinePath(string basePath, string fileName)
         {
-            if (basePath.EndsWith("/"))
-            {
-                basePath = StringHelper.e(basePath, 0, basePath.Length - 1);
-            }
-
             if (basePath.EndsWith("db.rsc"))
             {
                 basePath = StringHelper.e(basePath, 0, basePath.Length - "db.rsc".Length);
+            }
+
+            if (basePath.EndsWith("/"))
+            {
+                basePath = StringHelper.e(basePath, 0, basePath.Length - 1);
             }
 
             if (fileName.StartsWith("/"))
