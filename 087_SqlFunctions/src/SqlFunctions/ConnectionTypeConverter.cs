@@ -1273,6 +1273,9 @@ namespace SqlFunctions {
                         // The offset is right-padded with zeros to four digits. Example: "+05"
                         // becomes "0500", that is 5 hours and 0 minutes; "-0530" becomes -5 hours
                         // and -30 minutes.
+                        if (remainder.Length % 2 == 1) {
+                            remainder = "0" + remainder;
+                        }
                         char[] cs = new char[4];
                         for (int i = 0; i < 4; i++) {
                             if (i < remainder.Length) {
