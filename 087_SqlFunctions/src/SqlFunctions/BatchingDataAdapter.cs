@@ -26,26 +26,29 @@ namespace SqlFunctions
 		{
 			try
 			{
-				Dispose(true);
+				Dispose(false);
 			}
 			catch
 			{
 			}
 		}
 		/// <summary>
-		/// Always disposes the base as if disposing was true, whatever the caller passed, and stops
+		/// Disposes the base with the value of disposing that was passed in, and stops
 		/// finalization afterwards.
 		/// </summary>
 		protected sealed override void Dispose(bool disposing)
 		{
 			try
 			{
-				ReleaseResources();
+				if (disposing)
+				{
+					ReleaseResources();
+				}
 			}
 			catch
 			{
 			}
-			base.Dispose(true);
+			base.Dispose(disposing);
 			GC.SuppressFinalize(this);
 		}
 		protected virtual void ReleaseResources()
