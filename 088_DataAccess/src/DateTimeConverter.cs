@@ -83,7 +83,7 @@ namespace DataAccess
 				object obj = base.Formatter.ConvertTo(value, dataType, scale);
 				return base.ValueFormatter.FormatForOutput(obj);
 			}
-			if (dataType == 6 && targetType == 17)
+			if (dataType == 6 && targetType == 17 && !StringUtil.IsNullOrEmpty(value))
 			{
 				DateTimeValue dateTime = (DateTimeValue)base.Formatter.ConvertTo(value, 6, scale);
 				int hours = dateTime.GetHour();
