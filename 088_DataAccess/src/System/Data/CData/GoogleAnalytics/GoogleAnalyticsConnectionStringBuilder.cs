@@ -63,8 +63,7 @@ namespace System.Data.CData.GoogleAnalytics {
 						builder.Append(key, this[key] == null ? null : Convert.ToString(this[key], CultureInfo.InvariantCulture));
 					}
 				}
-				// Only hidden names in the accepted list are written out. A "_persist_" entry
-				// recorded by TryGetValue is not part of this list, so it is never written.
+				// Only hidden names in the accepted list are written out.
 				foreach (string key in ProviderUndocumentedPropertyList) {
 					string propName = key.ToLowerInvariant();
 					if (UndocumentedProperties.ContainsKey(propName)) {
@@ -981,7 +980,10 @@ namespace System.Data.CData.GoogleAnalytics {
 				}
 				return true;
 			} else if(key.StartsWith("_persist_")) {
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				string stored;
+				if (UndocumentedProperties.TryGetValue(key, out stored)) {
+					value = stored;
+				}
 				return true;
 			}
 			return false;
