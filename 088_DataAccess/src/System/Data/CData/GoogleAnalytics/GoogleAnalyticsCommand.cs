@@ -86,7 +86,7 @@ namespace System.Data.CData.GoogleAnalytics{
 		/// <param name="transaction">The GoogleAnalyticsTransaction in which the GoogleAnalyticsCommand executes.</param>
 		public GoogleAnalyticsCommand(string commandText, GoogleAnalyticsConnection connection, GoogleAnalyticsTransaction transaction)
 		{
-			_sqlParsers = new Dictionary<string, SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+			_sqlParsers = new Dictionary<string, SqlParser>(StringComparer.Ordinal);
 			
 			Connection = connection;
 			CommandText = commandText;
@@ -622,8 +622,8 @@ namespace System.Data.CData.GoogleAnalytics{
 		}
 
 		/// <summary>
-		/// Parsed statements are cached per command text. The dictionary ignores case, so texts
-		/// that differ only in case share one parser.
+		/// Parsed statements are cached per exact command text, so texts that differ only in case
+		/// get separate parsers.
 		/// </summary>
 		internal override SqlParser GetSqlParser(string commandText)
 		{
