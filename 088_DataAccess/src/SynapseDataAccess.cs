@@ -264,7 +264,8 @@ namespace DataAccess
 				}
 			}
 			// Above 510 columns, the update MERGE runs first, then the insert MERGE, both with the
-			// same ON condition.
+			// same ON condition. The update MERGE is left out when every column is a match column,
+			// because its SET list would be empty.
 			if (paramArrayOfColumnInfo.Length > 510)
 			{
 				TextBuffer localTextBuffer6 = new TextBuffer();
@@ -276,15 +277,18 @@ namespace DataAccess
 				localTextBuffer7.Append("MERGE INTO ").Append(str3).Append(" AS ").Append(str4).Append(" USING ").Append(" ").Append(str1).Append(" AS ").Append(str2);
 				localTextBuffer7.Append(" ON (").Append(localTextBuffer1.GetLength() > 0 ? localTextBuffer1 : localTextBuffer2).Append(")").Append(" WHEN NOT MATCHED THEN").Append(" INSERT (").Append(localTextBuffer4).Append(")").Append(" VALUES (").Append(localTextBuffer5).Append(");");
 
-				SQLQuery localSQLQuery1 = new SQLQuery(SqlParser.Parse(localTextBuffer6.ToString()), 1);
+				SQLQuery localSQLQuery1 = localTextBuffer3.GetLength() > 0 ? new SQLQuery(SqlParser.Parse(localTextBuffer6.ToString()), 1) : null;
 				SQLQuery localSQLQuery2 = new SQLQuery(SqlParser.Parse(localTextBuffer7.ToString()), 1);
 
 				IDataStatement localIDataStatement1 = null;
 				IResultSet localIResultSet1 = null;
 				try
 				{
-					localIDataStatement1 = paramDataAccess.CreateStatement(localSQLQuery1);
-					localIResultSet1 = paramDataAccess.ExecuteQuery(localIDataStatement1, new QueryParameterCollection());
+					if (localSQLQuery1 != null)
+					{
+						localIDataStatement1 = paramDataAccess.CreateStatement(localSQLQuery1);
+						localIResultSet1 = paramDataAccess.ExecuteQuery(localIDataStatement1, new QueryParameterCollection());
+					}
 
 					localIDataStatement1 = paramDataAccess.CreateStatement(localSQLQuery2);
 					localIResultSet1 = paramDataAccess.ExecuteQuery(localIDataStatement1, new QueryParameterCollection());
