@@ -65,7 +65,7 @@ namespace DataAccess
             int read = this.Source.Read(buffer, offset, count);
             if (read > 0)
             {
-                this.Position += count;
+                this.Position += read;
             }
             return read;
         }
