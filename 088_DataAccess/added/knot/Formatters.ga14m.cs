@@ -2034,9 +2034,16 @@ namespace DataAccess
       int digits=Math.Min(length,decimals);
       // Adding 1 before scaling keeps leading zeros of the fraction; the leading "1" is then cut
       // off. Example: fraction 0.05, digits 2 gives (1.05*100)=105, "105".Substring(1)="05". A
-      // fraction that rounds up to 1.0 yields "200", giving "00" with no carry into the integer
-      // part.
-      return sign+result+ToText((long)((fraction+1)*Math.Pow(10,digits))).Substring(1);
+      // fraction that rounds up to 1.0 yields "200"; one is then carried into the integer part and
+      // the digits become "00".
+      long scale=(long)Math.Pow(10,digits);
+      long scaled=(long)Math.Round((fraction+1)*scale,MidpointRounding.AwayFromZero);
+      if (scaled>=2*scale)
+      {
+        result=ToText(integerPart+1)+".";
+        scaled-=scale;
+      }
+      return sign+result+ToText(scaled).Substring(1);
     }
     private long Truncate(double value)
     {
