@@ -212,10 +212,10 @@ namespace ODataProvider {
         }
 
         protected internal override string BuildSelectQuery(TableVersions versions, ColumnInfo[] columns) {
-            // The 12-hour HH of the TO_CHAR mask is read back as HH24, as the twin's.
+            // The TO_CHAR mask uses HH24 to match the mask it is read back with.
             return "SELECT versions_startscn AS \"version\", " + Columns(columns) + ", CASE versions_operation when 'D' THEN 0 ELSE 1 END AS \"_cdatasync_active\", "
                 + (includeOperation || keepHistory ? "versions_operation AS \"_cdatasync_operation\", " : "")
-                + "FROM_TZ(TO_TIMESTAMP(TO_CHAR(versions_starttime, 'yyyy-mm-dd\"T\"HH:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS \"_cdatasync_start\""
+                + "FROM_TZ(TO_TIMESTAMP(TO_CHAR(versions_starttime, 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'yyyy-mm-dd\"T\"HH24:MI:SS'), 'GMT') AS \"_cdatasync_start\""
                 + VersionsFrom(versions);
         }
     }
