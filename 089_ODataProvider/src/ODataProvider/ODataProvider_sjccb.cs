@@ -252,13 +252,13 @@ namespace ODataProvider
 		}
 
 		/// <summary>
-		/// The statement given to PrepareQuery, when one is held, decides the command kind; the
-		/// statement passed here then only supplies the query when nothing was prepared.
+		/// The statement passed here always supplies the query; a statement given to PrepareQuery
+		/// only marks that one was prepared.
 		/// </summary>
 		public virtual IResultSet ExecuteQuery(IDataStatement stmt, QueryParameterCollection parameter, int fetchSize)
 		{
 			SQLQuery query = stmt.GetQuery();
-			SqlParser parser = this.preparedStatement == null ? query.GetQuery() : this.preparedStatement.GetQuery().GetQuery();
+			SqlParser parser = query.GetQuery();
 
 			if (parser.GetCreateTable() != null)
 			{
