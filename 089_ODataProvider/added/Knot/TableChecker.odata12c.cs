@@ -104,7 +104,7 @@ namespace ODataProvider {
                     if (joined != null) {
                         join = new SqlJoin(join.GetJoinType(), joined, join.GetCondition(), join.IsEach(), join.HasOuter());
                         if (!table.HasCrossApply()) {
-                            return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join);
+                            return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join, table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), null, null);
                         }
                     }
                 }
@@ -165,7 +165,7 @@ namespace ODataProvider {
                     SqlTable nested = new SqlTable(null, null, TABLE_ALIAS_PREFIX + count++, alias, join, null, select, null, null, null);
                     join = new SqlJoin(JoinType.INNER, nested, null);
                 }
-                return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join);
+                return new SqlTable(table.GetCatalog(), table.GetSchema(), table.GetName(), table.GetAlias(), join, table.GetNestedJoin(), table.GetQuery(), table.GetTableValueFunction(), null, null);
             } finally {
                 tableNames.RemoveAt(tableNames.Count - 1);
                 columnNames.RemoveAt(columnNames.Count - 1);
