@@ -130,6 +130,8 @@ namespace ODataProvider
 
                 if (dataType.GetFactors().Length >= 1)
                     columnDefinition.ColumnSize = dataType.GetFactors()[0];
+                if (dataType.GetFactors().Length >= 2)
+                    columnDefinition.Scale = dataType.GetFactors()[1];
 
                 columnDefinitions.Add(columnDefinition);
 
