@@ -1586,11 +1586,13 @@ namespace System.Data.CData.OData {
         }
         return true;
       }
-      // Keys with the "_persist_" prefix, matched after lower-casing, are always accepted. They
-      // are recorded with the string form of the null value set above, which Convert.ToString
-      // turns into an empty string.
+      // Keys with the "_persist_" prefix, matched after lower-casing, are always accepted. A
+      // stored value is returned when present; otherwise value stays null.
       if (key.StartsWith("_persist_")) {
-        UndocumentedProperties.Add(key, Convert.ToString(value));
+        string stored;
+        if (UndocumentedProperties.TryGetValue(key, out stored)) {
+          value = stored;
+        }
         return true;
       }
       return false;
