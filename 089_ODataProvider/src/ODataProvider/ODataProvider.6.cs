@@ -121,6 +121,9 @@ namespace ODataProvider {
     }
     
     public override bool ResultIsConstant() {
+      if (this.operand != null && !this.operand.ResultIsConstant()) {
+        return false;
+      }
       for (int i = 0; i < this.whenClauses.Ux(); i++) {
         if (!this.whenClauses.VI(i).ResultIsConstant()) {
           return false;
