@@ -1093,8 +1093,16 @@ namespace OAuthClient
 
             // Adding 1 before scaling keeps leading zeros. For example, 0.05 with 2 digits gives
             // 105, and dropping the first character leaves "05". For 123.45 with 1 digit, 0.45
-            // rounds to about 0.5, then 1.5×10 gives 15, so the result is "123.5".
-            return prefix + result + LongToString((long)((decimalpart + 1) * Math.Pow(10, zeros))).Substring(1);
+            // rounds to about 0.5, then 1.5×10 gives 15, so the result is "123.5". A fraction
+            // that rounds up to 1.0 gives "200"; one is then carried into the integral part.
+            long scale = ToLong(Math.Pow(10, zeros));
+            long scaled = ToLong(Math.Round((decimalpart + 1) * scale, MidpointRounding.AwayFromZero));
+            if (scaled >= 2 * scale)
+            {
+                result = LongToString(integral + 1) + ".";
+                scaled -= scale;
+            }
+            return prefix + result + LongToString(scaled).Substring(1);
 		}
 
         private static long ToLong(double p)
