@@ -907,16 +907,16 @@ namespace OAuthClient
 
         protected internal static string CombinePath(string basePath, string path)
         {
-            // One trailing slash is removed first, and then a trailing "db.rsc". For example,
+            // A trailing "db.rsc" is removed first, and then one trailing slash. For example,
             // "/res/db.rsc" and "x" give "/res/x". A path that starts with "/" is appended as it
             // is, and an empty base path returns the path unchanged.
-            if (basePath.EndsWith("/"))
-            {
-                basePath = StringHelper.Substring(basePath, 0, basePath.Length - 1);
-            }
             if (basePath.EndsWith("db.rsc"))
             {
                 basePath = StringHelper.Substring(basePath, 0, basePath.Length - "db.rsc".Length);
+            }
+            if (basePath.EndsWith("/"))
+            {
+                basePath = StringHelper.Substring(basePath, 0, basePath.Length - 1);
             }
             if (path.StartsWith("/"))
             {
