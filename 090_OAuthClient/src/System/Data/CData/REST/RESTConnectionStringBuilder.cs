@@ -247,10 +247,13 @@ namespace System.Data.CData.REST {
 				}
 				return true;
 			}
-			// Keys with the "_persist_" prefix are accepted and recorded with the current value,
-			// which is null at this point.
+			// Keys with the "_persist_" prefix are accepted. A stored value is returned when
+			// present; otherwise value stays null.
 			if (key.StartsWith("_persist_")) {
-				UndocumentedProperties.Add(key, Convert.ToString(value));
+				string stored;
+				if (UndocumentedProperties.TryGetValue(key, out stored)) {
+					value = stored;
+				}
 				return true;
 			}
 			return false;
