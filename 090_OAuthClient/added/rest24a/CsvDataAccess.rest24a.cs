@@ -75,10 +75,10 @@ namespace OAuthClient
 		}
 
 		// 089's ExecuteQuery: CREATE TABLE writes the header, a prepared INSERT a row of its parameters, a SELECT reads the
-		// file, DROP deletes it; the prepared statement, when there is one, decides the kind.
+		// file, DROP deletes it; the given statement always decides the kind.
 		public IResultSet ExecuteQuery(IDataStatement statement, QueryParameterCollection parameters, int behavior)
 		{
-			SqlParser parser = preparedStatement == null ? statement.GetQuery().GetQuery() : preparedStatement.GetQuery().GetQuery();
+			SqlParser parser = statement.GetQuery().GetQuery();
 			if (parser.GetCreateTable() != null)
 			{
 				if (File.Exists(filename))
