@@ -115,7 +115,7 @@ namespace DataAccess
         for (int index = 0; index < foreignKeys.Length; index++)
         {
           ForeignKeyInfo foreignKey = foreignKeys[index];
-          // An entry whose catalog or schema name is null is not rejected by the pattern filter.
+          // An entry whose catalog, schema or table name is null is not rejected by the pattern filter.
           if (catalogFilter.FilterValue != null)
           {
             string catalogName = (direction == 2 ? foreignKey.GetPkCatalogName() : foreignKey.GetFkCatalogName());

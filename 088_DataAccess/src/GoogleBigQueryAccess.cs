@@ -192,8 +192,8 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Columns come from the original table, so the temp table must have the same columns in
-		/// the same order. Table names are shortened and quoted as in the upsert.
+		/// Columns come from the original table, so the temp table must have its writable columns;
+		/// the INSERT names them. Table names are shortened and quoted as in the upsert.
 		/// </summary>
 		private string MakeMergeSQL(SqlTable originalTable, SqlTable tempTable)
 		{

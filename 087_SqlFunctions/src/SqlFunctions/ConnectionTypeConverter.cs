@@ -1270,9 +1270,9 @@ namespace SqlFunctions {
                             throw ErrorFactory2.d("ParseException", "Error parsing date value [{0}].", new object[] { s });
                         }
 
-                        // The offset is right-padded with zeros to four digits. Example: "+05"
-                        // becomes "0500", that is 5 hours and 0 minutes; "-0530" becomes -5 hours
-                        // and -30 minutes.
+                        // An odd digit count gets a leading zero, then the offset is right-padded
+                        // with zeros to four digits. Example: "+5" and "+05" become "0500", that is
+                        // 5 hours and 0 minutes; "-0530" becomes -5 hours and -30 minutes.
                         if (remainder.Length % 2 == 1) {
                             remainder = "0" + remainder;
                         }

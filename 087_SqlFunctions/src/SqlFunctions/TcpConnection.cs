@@ -173,8 +173,8 @@ namespace SqlFunctions {
                 try {
                     host.DD();
                     System.Threading.Tasks.Task.Run(() => ResolveLocalHostThread());
-                    // Unlike the remote lookup, this loop also ends when the lookup thread stores
-                    // an error in host.coo.
+                    // Like the remote lookup, this loop also ends when the lookup thread stores an
+                    // error in host.coo.
                     while (localAddress == null && host.coo == null) { ((JsonReaderBase)host).b(); }
                 } finally {
                     localLookupToken = null;

@@ -62,7 +62,6 @@ internal ulong ValidLifetime()
 [System.Runtime.CompilerServices.SpecialName]
 internal ulong PreferredLifetime()
 {
-	// This reads the value at PreferredLifetimeOffset.
 	return (ulong)this.ReadLong(PreferredLifetimeOffset, 4);
 }
 [System.Runtime.CompilerServices.SpecialName]

@@ -183,7 +183,7 @@ namespace SqlFunctions
         /// Waits for a pending task and removes it from the queue.
         /// </summary>
         /// <returns>
-        /// The next pending task, or null if the pool is shut down or no task is left.
+        /// The next pending task, or null once the pool is shut down.
         /// </returns>
         private IErrorReporter TakePendingTask(Worker w)
         {
