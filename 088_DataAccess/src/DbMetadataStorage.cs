@@ -793,19 +793,9 @@ namespace DataAccess{
 				}
 				if(indexes!=null && indexes.Length>0)
 					return indexes;
-				string status;
-				// InsertIndexInfo always writes index status per table, so the flag path also
-				// reads the keyed row.
-				if(ProviderHelpers.QueryFullMetadataContains(connection, "Indexes"))
-				{
-					status = GetFetchStatus(realDbRead, catalogName, schemaName, tableName, "TABLE", "INDEX");
-				}
-				else
-				{
-					// The status is read under subtype "INDEX", the subtype InsertIndexInfo
-					// writes. The subtype strings are compared exactly.
-					status = GetFetchStatus(realDbRead, catalogName, schemaName, tableName, "TABLE", "INDEX");
-				}
+				// InsertIndexInfo always writes index status per table under subtype "INDEX", with
+				// or without the full-metadata flag. The subtype strings are compared exactly.
+				string status = GetFetchStatus(realDbRead, catalogName, schemaName, tableName, "TABLE", "INDEX");
 
 				if(StringUtil.Iq("E", status))
 				{

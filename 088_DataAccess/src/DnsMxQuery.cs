@@ -275,38 +275,38 @@ namespace DataAccess {
 					offset = ReadDomainName(data, offset, queriedName) + 4;
 				}
 				lock (syncRoot) {
-				bestServer = "";
-				bestPreference = 65535;
-				for (int a = 0; a < answerCount; a++) {
-					TextBuilder serverName = new TextBuilder();
-					offset = ReadDomainName(data, offset, serverName);
-					if (offset + 10 > data.Length) {
-						break;
-					}
-					int recordType = StringUtil2.ReadBigEndian(data, offset, 2);
-					offset += 2;
-					int recordClass = StringUtil2.ReadBigEndian(data, offset, 2);
-					offset += 2;
-					int ttl = StringUtil2.ReadBigEndian(data, offset, 4);
-					offset += 4;
-					int dataLength = StringUtil2.ReadBigEndian(data, offset, 2);
-					offset += 2;
-					// Only Internet-class MX records whose data fits in the packet are reported;
-					// the lowest preference is kept as mailServer.
-					if (recordType == 15 && recordClass == 1 && dataLength >= 2 && offset + dataLength <= data.Length) {
-						int preference = StringUtil2.ReadBigEndian(data, offset, 2);
-						serverName = new TextBuilder();
-						ReadDomainName(data, offset + 2, serverName);
-						if (preference < bestPreference) {
-							bestPreference = preference;
-							bestServer = serverName.ToText();
+					bestServer = "";
+					bestPreference = 65535;
+					for (int a = 0; a < answerCount; a++) {
+						TextBuilder serverName = new TextBuilder();
+						offset = ReadDomainName(data, offset, serverName);
+						if (offset + 10 > data.Length) {
+							break;
 						}
-						OnMxResult(id, queriedName.ToText(), serverName.ToText(), preference, ttl, responseCode, "OK", flag);
+						int recordType = StringUtil2.ReadBigEndian(data, offset, 2);
+						offset += 2;
+						int recordClass = StringUtil2.ReadBigEndian(data, offset, 2);
+						offset += 2;
+						int ttl = StringUtil2.ReadBigEndian(data, offset, 4);
+						offset += 4;
+						int dataLength = StringUtil2.ReadBigEndian(data, offset, 2);
+						offset += 2;
+						// Only Internet-class MX records whose data fits in the packet are reported;
+						// the lowest preference is kept as mailServer.
+						if (recordType == 15 && recordClass == 1 && dataLength >= 2 && offset + dataLength <= data.Length) {
+							int preference = StringUtil2.ReadBigEndian(data, offset, 2);
+							serverName = new TextBuilder();
+							ReadDomainName(data, offset + 2, serverName);
+							if (preference < bestPreference) {
+								bestPreference = preference;
+								bestServer = serverName.ToText();
+							}
+							OnMxResult(id, queriedName.ToText(), serverName.ToText(), preference, ttl, responseCode, "OK", flag);
+						}
+						offset += dataLength;
 					}
-					offset += dataLength;
-				}
-				this.mailServer = bestServer;
-				this.statusMessage = "OK";
+					this.mailServer = bestServer;
+					this.statusMessage = "OK";
 				}
 				return;
 			}

@@ -87,8 +87,7 @@ namespace DataAccess {
             componentType = 1;
             segmentSuffix = 3;
             openState = 0;
-            customDelimiters = false;
-            delimiters = null;
+            ClearDelimiters();
             useSchemaId = false;
             preserveWhitespace = false;
             allowShortIsa = false;

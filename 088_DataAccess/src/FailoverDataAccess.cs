@@ -475,10 +475,8 @@ namespace DataAccess
                     if (this.connection.ShouldFailover(e, this.inner)) {
                         this.inner.Disconnect();
                         this.inner.Connect();
-                        throw;
-                    } else {
-                        throw;
                     }
+                    throw;
                 }
             } else {
                 this.inner.CommitTransaction();

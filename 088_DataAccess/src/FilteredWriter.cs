@@ -55,13 +55,7 @@ namespace DataAccess
 		{
 			try
 			{
-				byte[] data = buffer;
-				if (offset != 0)
-				{
-					data = new byte[count];
-					Buffer.BlockCopy(buffer, offset, data, 0, count);
-				}
-				c.x(data, count);
+				c.Qj(buffer, offset, count);
 			}
 			catch (IOException)
 			{
