@@ -50,8 +50,8 @@ namespace DataAccess {
 
             data = context.GetInputValue("data");
             mode = context.GetInputValue("mode");
-            // A missing encoding input defaults to UTF-8.
-            encoding = (context.GetInputValue("encoding") ?? "UTF-8").ToUpper();
+            // A missing or empty encoding input defaults to UTF-8.
+            encoding = StringUtil.II(context.GetInputValue("encoding"), "UTF-8").ToUpper();
             if (mode == null)
             {
                 mode = "";
