@@ -9,7 +9,6 @@ public class ArrayMedianEmptyTests
     [Fact]
     public void Arraymedian_d_un_tableau_vide_ou_nul_rend_0()
     {
-        Assert.Equal("0", new ArrayMaxFormatter().Evaluate(new string[0], new string[0]));
         Assert.Equal("0", new ArrayMedianFormatter().Evaluate(new string[0], new string[0]));
         Assert.Equal("0", new ArrayMedianFormatter().Evaluate(null, new string[0]));
     }

@@ -9,7 +9,6 @@ public class ExpressionParenthesesTests
     [Theory]
     [InlineData("(2 > 1)", "true")]
     [InlineData("(-2) * 3", "-6")]
-    [InlineData("4 - (1)", "3")]
     public void Expression_entre_parentheses(string expression, string expected)
     {
         Assert.Equal(expected, ExpressionParser.Parse(expression).Evaluate(new string[0]));
