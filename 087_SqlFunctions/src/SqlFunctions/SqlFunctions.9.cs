@@ -584,8 +584,8 @@ namespace SqlFunctions
 			if (token.Equals("-") || token.Equals("−"))
 			{
 				// A minus that follows a value (token type 2) or a closing bracket is subtraction (42).
-				// After another operator, an opening bracket, or at the start, it is unary negation (11). Previous
-				// operator code 100000 marks the start.
+				// After another operator, an opening bracket, or at the start, it is unary negation
+				// (11). Previous operator code 100000 marks the start.
 				if (previousType == 2 || previousOperator == 2)
 				{
 					return 42;

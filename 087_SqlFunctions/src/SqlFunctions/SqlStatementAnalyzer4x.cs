@@ -461,8 +461,8 @@ namespace SqlFunctions
 
     protected internal ColumnResolver2 CreateChild()
     {
-      // The child shares the connection and the table cache but has no statement or metadata
-      // source. The caller sets the statement.
+      // The child shares the connection and the table cache and links back to this resolver, but
+      // has no statement or metadata source. The caller sets the statement.
       ColumnResolver2 analyzer = new ColumnResolver2();
 
       // Share
