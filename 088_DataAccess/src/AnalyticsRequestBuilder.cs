@@ -154,8 +154,7 @@ namespace DataAccess {
                     this.extraFilter = StringSlicer.Substring(this.extraFilter, 0, this.extraFilter.Length - 1);
                 }
             }
-            // When the query filter is empty, the extra filter is returned alone with no leading
-            // ';'.
+            // When either filter is empty, the other is returned alone with no ';'.
             return this.criteriaFilter + ((this.criteriaFilter.Equals("") || this.extraFilter.Equals("") ? "" : ";") + this.extraFilter);
         }
 
@@ -1687,10 +1686,7 @@ namespace DataAccess {
                                         }
                                         buffer.Append("ga:" + entry.Name + filterOperator + item);
                                     }
-                                    if (!skipped)
-                                    {
-                                        this.filterMap.Put(StringUtil.NormalizeKey(entry.Name), new ColumnFilter(entry.Name, filterValue, comparison, new ColumnInfo("", "")));
-                                    }
+                                    this.filterMap.Put(StringUtil.NormalizeKey(entry.Name), new ColumnFilter(entry.Name, filterValue, comparison, new ColumnInfo("", "")));
                                 }
                                 else
                                 {

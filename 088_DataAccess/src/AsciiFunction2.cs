@@ -5,7 +5,7 @@ namespace DataAccess {
 		}
 
 		public override string Evaluate(string[] args) {
-			// No argument, or a null one, gives "0".
+			// No argument, or a null or empty one, gives "0".
 			if (args.Length == 0 || args[0] == null || args[0].Length == 0) {
 				return "" + (int)(0);
 			}

@@ -108,11 +108,7 @@ namespace DataAccess
 					this.ftpClient.SetMaskSensitive(request.GetBool());
 				}
 			}
-			else if (request.Matches("LogOptions"))
-			{
-				result = base.ProcessSetting(request);
-			}
-			else if (request.Matches("LogDebug"))
+			else if (request.Matches("LogOptions") || request.Matches("LogDebug"))
 			{
 				result = base.ProcessSetting(request);
 			}

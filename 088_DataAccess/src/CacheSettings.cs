@@ -466,14 +466,7 @@ namespace DataAccess
 			{
 				buffer.Append("TruncateTableData").Append(",");
 			}
-			if (ContinueOnError)
-			{
-				buffer.Append("ContinueOnError").Append(",");
-			}
-			else
-			{
-				buffer.Append("ContinueOnError").Append("=False").Append(",");
-			}
+			buffer.Append("ContinueOnError").Append((!ContinueOnError) ? "=False" : "").Append(",");
 			if (ReplaceInvalidDatesWithNull)
 			{
 				buffer.Append("ReplaceInvalidDatesWithNull").Append(",");

@@ -207,7 +207,8 @@ namespace DataAccess {
                     } else if(c == 0) {
                         finished = true;
                     } else if(Char.IsWhiteSpace(c)) {
-                        // Whitespace before the value is skipped; whitespace alone still gives an empty value.
+                        // Whitespace before the value is skipped; whitespace alone still gives an
+                        // empty value.
                         kvp.Location = "";
                     } else {
                         state = 5; // StateUnquotedValue
