@@ -68,11 +68,7 @@ namespace SqlFunctions {
 				// bytes throws. A shorter one leaves the rest zero.
 				ArrayUtility.Copy(initVector, 0, iv, 0, initVector.Length);
 			}
-			ReleaseKeys();
-			if (algorithmHandle != IntPtr.Zero) {
-				BCryptNative.CloseAlgorithmProvider(algorithmHandle, 0);
-				algorithmHandle = IntPtr.Zero;
-			}
+			Dispose(false);
 			status = BCryptNative.OpenAlgorithmProvider(out algorithmHandle, "AES", null, 0);
 			if (status != 0) {
 				throw new CngException(1003, "Cannot open AES algorithm provider.");
@@ -134,11 +130,7 @@ namespace SqlFunctions {
 		/// as the whole. For example, a 64-byte key gives two 32-byte AES-256 keys.
 		/// </summary>
 		public void SetKeyMaterial(byte[] key, int blockLength) {
-			ReleaseKeys();
-			if (algorithmHandle != IntPtr.Zero) {
-				BCryptNative.CloseAlgorithmProvider(algorithmHandle, 0);
-				algorithmHandle = IntPtr.Zero;
-			}
+			Dispose(false);
 			cipherMode = XtsMode;
 			messageBlockLength = blockLength;
 			if (xtsSupported) {

@@ -18,10 +18,7 @@ namespace SqlFunctions {
 			}
 		}
 		protected override void Dispose(bool disposing) {
-			if (hashHandle != IntPtr.Zero) {
-				BCryptNative.DestroyHash(hashHandle);
-				hashHandle = IntPtr.Zero;
-			}
+			Initialize();
 			base.Dispose(disposing);
 		}
 		protected BCryptHmac(string algorithm, byte[] key) {

@@ -70,7 +70,7 @@ namespace SqlFunctions
             TextBuilder builder = new TextBuilder();
             builder.oS("<api:script xmlns:api=\"http://apiscript.com/ns?v1\" xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" xmlns:other=\"http://apiscript.com/ns?v1\">\n\n");
             // The table name is XML-escaped before it is inserted into the attribute.
-            builder.oS("  <api:info title=\"" + System.Security.SecurityElement.Escape(tableName) + "\" desc=\"" + description + "\" other:version=\"20\" ");
+            builder.oS("  <api:info title=\"" + StringUtil2.cj(tableName, true) + "\" desc=\"" + description + "\" other:version=\"20\" ");
             builder.oS(GetInfoAttributes());
             builder.oS(">\n");
             builder.oS("    <!-- You can modify the name, type, and column size here.  The name must match the values in the api:script block below -->\n");
