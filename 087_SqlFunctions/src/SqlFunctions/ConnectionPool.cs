@@ -166,15 +166,7 @@ namespace SqlFunctions
                             connection.SetExpiresAt((long)this.settings.lifetime + SystemHelpers.NowUnixMillis());
                             connection.SetState(DefaultConnectionHolder.StateIdle);
                             connection.GetReadAccess().Reset();
-                            Queue<DefaultConnectionHolder> queue = this.idle;
-                            lock (queue)
-                            {
-                                this.idle.Enqueue(connection);
-                                System.Threading.Interlocked.Increment(ref this.idleCount);
-                            }
-                            // The semaphore is released only after the enqueue, so a woken waiter
-                            // always finds a queued item.
-                            this.available.Release();
+                            this.EnqueueIdle(connection);
                         }
                     }
                 }
@@ -266,13 +258,7 @@ namespace SqlFunctions
                                     else
                                     {
                                         // Re-queued directly so the expiry is left as it was.
-                                        Queue<DefaultConnectionHolder> queue = this.idle;
-                                        lock (queue)
-                                        {
-                                            this.idle.Enqueue(connection);
-                                            System.Threading.Interlocked.Increment(ref this.idleCount);
-                                        }
-                                        this.available.Release();
+                                        this.EnqueueIdle(connection);
                                     }
                                 }
                             }
@@ -285,6 +271,19 @@ namespace SqlFunctions
                 }
             }
             return result;
+        }
+
+        private void EnqueueIdle(DefaultConnectionHolder connection)
+        {
+            Queue<DefaultConnectionHolder> queue = this.idle;
+            lock (queue)
+            {
+                this.idle.Enqueue(connection);
+                System.Threading.Interlocked.Increment(ref this.idleCount);
+            }
+            // The semaphore is released only after the enqueue, so a woken waiter
+            // always finds a queued item.
+            this.available.Release();
         }
 
         private DefaultConnectionHolder WaitForIdle(int timeout)

@@ -85,7 +85,11 @@ namespace SqlFunctions
 		public EvdeFen.Sql.IDataStatement CreateDataStatement(EvdeFen.Sql.SqlTable table)
 		{
 			connection.WriteMetaLog("Query data from BulkRows table:" + table.GetFullName(), 3);
-			TableLocation location = Locate(table);
+			return CreateDataStatement(Locate(table));
+		}
+
+		private EvdeFen.Sql.IDataStatement CreateDataStatement(TableLocation location)
+		{
 			TextBuilder builder = new TextBuilder();
 			builder.oS("SELECT * FROM ").oS(QuoteName(location));
 			EvdeFen.Sql.SQLQuery query = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(builder.ToString()), 1);
@@ -110,16 +114,15 @@ namespace SqlFunctions
 		public RowReaderBase OpenCursor(EvdeFen.Sql.SqlTable table)
 		{
 			TableLocation location = Locate(table);
+			connection.WriteMetaLog("Query data from BulkRows table:" + table.GetFullName(), 3);
 			// Virtual tables are read straight from memory. Any other access goes through a SELECT
 			// * statement and result set, which the returned reader owns.
 			if (location.Access is VirtualDataAccess)
 			{
                 VirtualDataAccess table2 = (VirtualDataAccess)location.Access;
-				connection.WriteMetaLog("Query data from BulkRows table:" + table.GetFullName(), 3);
 				return new CachedRowReader(table2.GetTable(location.Table, false));
 			}
-			connection.WriteMetaLog("Query data from BulkRows table:" + table.GetFullName(), 3);
-			EvdeFen.Sql.IDataStatement statement = location.Access.CreateStatement(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse("SELECT * FROM " + QuoteName(location)), 1));
+			EvdeFen.Sql.IDataStatement statement = CreateDataStatement(location);
 			EvdeFen.Sql.IResultSet resultSet = location.Access.ExecuteQuery(statement, null, 0);
 			return new ResultSetRowReader(statement, resultSet);
 		}
