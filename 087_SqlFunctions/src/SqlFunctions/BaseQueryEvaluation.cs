@@ -514,9 +514,7 @@ namespace SqlFunctions
                 // Check the parameters
                 foreach (SqlExpression param in formExpr.GetParameters())
                 {
-                    // The type test on expr is always true inside this branch, so every parameter
-                    // is checked as a sub-expression.
-                    if (expr is SqlFormulaColumn && !IsSubExpressionSupported(param))
+                    if (!IsSubExpressionSupported(param))
                     {
                         return false;
                     }

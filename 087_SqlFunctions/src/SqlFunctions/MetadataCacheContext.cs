@@ -307,10 +307,10 @@ namespace SqlFunctions
 					}
 					cache.SetTables(queryCatalog, querySchema, queryTable, cacheTableTypes, tables);
 					context.LogMessage(LocalizedMessages2.Format("Inserted table schema into MetaCache: Table: [{0}] TableType: [{1}] Success: {2} results", table?.ToString() ?? "<NULL>", cacheTableTypes == null ? "<NULL>" : cacheTableTypes[0], tables?.Length ?? 0), 2, "META", "Schema");
-					if (queryTable != table || querySchema != schema || queryCatalog != catalog)
-					{
-						tables = FilterByName(tables, queryCatalog == null ? catalog : null, querySchema == null ? schema : null, queryTable == null ? table : null);
-					}
+				}
+				if (queryTable != table || querySchema != schema || queryCatalog != catalog)
+				{
+					tables = FilterByName(tables, queryCatalog == null ? catalog : null, querySchema == null ? schema : null, queryTable == null ? table : null);
 				}
 			}
 			// This also applies to results fetched live, which were queried with the widened type

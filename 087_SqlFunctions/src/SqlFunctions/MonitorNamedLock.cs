@@ -34,8 +34,8 @@ namespace SqlFunctions
 		public override void Wait(int timeout)
 		{
 			MonitorNamedLock.LockState state;
-			// Lookup, creation and taking the signal happen under one global lock, so only one
-			// caller can claim a free name.
+			// Lookup and creation happen under one global lock, so all callers of a name share one
+			// state. The signal is taken under that state's lock, so only one caller claims it.
 			lock (MonitorNamedLock.syncRoot)
 			{
 				if (MonitorNamedLock.states.ContainsKey(this.name))
@@ -46,14 +46,6 @@ namespace SqlFunctions
 				{
 					state = new MonitorNamedLock.LockState();
 					MonitorNamedLock.states.Put(this.name, state);
-				}
-				lock (state)
-				{
-					if (state.signaled)
-					{
-						state.signaled = false;
-						return;
-					}
 				}
 			}
 			// Wait until the signal can be taken; if the timeout passes first the caller does not

@@ -370,9 +370,7 @@ namespace SqlFunctions
             /* Begin For Statement */
             for (; (i < batch.CM()) && (i < (this.duplicateCheckCount / 2)); i++)
             {
-                int before = batch.CM();
-                this.CheckDuplicate(batch, i, processed);
-                if (batch.CM() < before)
+                if (this.CheckDuplicate(batch, i, processed))
                 {
                     i--;
                 }
@@ -388,9 +386,7 @@ namespace SqlFunctions
             /* Begin While Statement */
             while (i < batch.CM())
             {
-                int before = batch.CM();
-                this.CheckDuplicate(batch, i, processed);
-                if (batch.CM() == before)
+                if (!this.CheckDuplicate(batch, i, processed))
                 {
                     i++;
                 }
@@ -402,13 +398,14 @@ namespace SqlFunctions
         /// <summary>
         /// This method removes the duplicated row.
         /// </summary>
-        private void CheckDuplicate(ItemList<DataRow2> list, int index, TypedHashtable<string, string> processed)
+        /// <returns>true if the row was removed from the list, false otherwise.</returns>
+        private bool CheckDuplicate(ItemList<DataRow2> list, int index, TypedHashtable<string, string> processed)
         {
             DataRow2 row = list.hx(index);
             /* Begin If Statement */
             if (StringUtil2.cS(row.UM("@isschema"), false))
             {
-                return;
+                return false;
             }
             /* End If Statement */
             bool found = false;
@@ -433,13 +430,13 @@ namespace SqlFunctions
                 /* Begin If Statement */
                 if (this.duplicateKeys.ContainsKey(uniquekey))
                 {
-                    list.Remove(row);
-                    return;
+                    return list.Remove(row);
                 }
                 /* End If Statement */
                 processed.Put(uniquekey, uniquekey);
             }
             /* End If Statement */
+            return false;
         }
         #endregion
 

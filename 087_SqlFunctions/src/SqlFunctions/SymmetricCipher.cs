@@ -524,12 +524,9 @@ namespace SqlFunctions
 		public string GetAuthTagHex()
 		{
 			this.authTagHex.v();
-			if (this.authTagHex.a() <= 0)
+			if (authTag.a() > 0)
 			{
-				if (authTag.a() > 0)
-				{
-					CryptoHelpers.StoreEncodedBlock(authTag.e(), authTag.a(), this.authTagHex);
-				}
+				CryptoHelpers.StoreEncodedBlock(authTag.e(), authTag.a(), this.authTagHex);
 			}
 			return this.authTagHex.s();
 		}
