@@ -76,6 +76,10 @@ namespace DataAccess {
 		public EvdeFen.Sql.IDataStatement CreateSelectStatement(EvdeFen.Sql.SqlTable sqlTable) {
 			connection.ReportMessage("Query data from BulkRows table:" + sqlTable.GetFullName(), 3);
 			ResolvedTable resolved = ResolveTable(sqlTable);
+			return CreateSelectStatement(resolved);
+		}
+
+		private EvdeFen.Sql.IDataStatement CreateSelectStatement(ResolvedTable resolved) {
 			TextBuffer buffer = new TextBuffer();
 			buffer.Append("SELECT * FROM ").Append(GetQuotedName(resolved));
 			EvdeFen.Sql.SQLQuery sQLQuery = new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(buffer.ToString()), 1);
@@ -96,16 +100,13 @@ namespace DataAccess {
 
 		public ResultReader OpenReader(EvdeFen.Sql.SqlTable sqlTable) {
 			ResolvedTable resolved = ResolveTable(sqlTable);
+			connection.ReportMessage("Query data from BulkRows table:" + sqlTable.GetFullName(), 3);
 			if (resolved.Access is PseudoTableMetadataAccess) {
-				connection.ReportMessage("Query data from BulkRows table:" + sqlTable.GetFullName(), 3);
 				return new RowSetReader(((PseudoTableMetadataAccess)resolved.Access).D(resolved.Table, false));
 			}
 			// Non-local tables build and run the query on the access resolved above, so a "#CACHE"
 			// suffix uses one session for both.
-			connection.ReportMessage("Query data from BulkRows table:" + sqlTable.GetFullName(), 3);
-			TextBuffer buffer = new TextBuffer();
-			buffer.Append("SELECT * FROM ").Append(GetQuotedName(resolved));
-			EvdeFen.Sql.IDataStatement statement = resolved.Access.CreateStatement(new EvdeFen.Sql.SQLQuery(EvdeFen.Sql.SqlParser.Parse(buffer.ToString()), 1));
+			EvdeFen.Sql.IDataStatement statement = CreateSelectStatement(resolved);
 			return new ResultSetReader(statement, resolved.Access.ExecuteQuery(statement, null, 0));
 		}
 

@@ -127,25 +127,11 @@ namespace DataAccess
                 // Sql Server requires the word 'COLUMN' after alter table name
                 tokenizer.EnsureNextToken("COLUMN");
 
-                token = tokenizer.NextToken();
-
                 SqlCollection<SqlColumnDefinition> columnDefinitions = new SqlCollection<SqlColumnDefinition>();
-
-                SqlColumnDefinition columnDefinition = new SqlColumnDefinition();
-                columnDefinition.ColumnName = DialectUtilities.ParseIdentifierName(token, this);
 
                 // The new type comes straight after the column name. The first factor is kept as
                 // the size and the second as the scale.
-                DataTypeDefinition dataType = DialectUtilities.ParseDataType(tokenizer, null);
-
-                columnDefinition.DataType = dataType.GetDataType();
-
-                if (dataType.GetFactors().Length >= 1)
-                    columnDefinition.ColumnSize = dataType.GetFactors()[0];
-                if (dataType.GetFactors().Length >= 2)
-                    columnDefinition.Scale = dataType.GetFactors()[1];
-
-                columnDefinitions.Add(columnDefinition);
+                columnDefinitions.Add(DialectUtilities.ParseColumnDefinition(tokenizer, null, this));
 
                 return new AlterColumnAction(columnDefinitions);
             }
