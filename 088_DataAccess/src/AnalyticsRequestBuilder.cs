@@ -1407,42 +1407,36 @@ namespace DataAccess {
                         this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
                         return true;
                     }
-                    for (int k = 0; k < sideFilters.Size(); k++)
-                    {
-                        this.postFilters.Add(sideFilters.GetAt(k));
-                    }
+                    this.postFilters.AddAll(sideFilters);
                     // An OR with a skipped side is dropped entirely, because pushing only half of
                     // an OR would drop matching rows. For AND, the side that was pushed can stay.
-                    if (!leftSkipped && !rightSkipped || logicOp == SqlLogicalOperator.And)
+                    if (!leftSkipped && !rightSkipped)
                     {
-                        if (!leftSkipped && !rightSkipped)
+                        buffer.Append(groupBuffer);
+                    }
+                    else
+                    {
+                        if (groupBuffer.GetLength() > 0)
                         {
-                            buffer.Append(groupBuffer);
-                        }
-                        else
-                        {
-                            if (groupBuffer.GetLength() > 0)
+                            if (!leftSkipped & rightSkipped)
                             {
-                                if (!leftSkipped & rightSkipped)
+                                // The left side was kept, so the trailing ';' is removed.
+                                // Example: "ga:a==1;" becomes "ga:a==1".
+                                buffer.Append(StringSlicer.Slice(groupBuffer, 0, groupBuffer.GetLength() - 1));
+                            }
+                            else
+                            {
+                                if (leftSkipped && !rightSkipped)
                                 {
-                                    // The left side was kept, so the trailing ';' is removed.
-                                    // Example: "ga:a==1;" becomes "ga:a==1".
-                                    buffer.Append(StringSlicer.Slice(groupBuffer, 0, groupBuffer.GetLength() - 1));
+                                    // The right side was kept, so the leading ';' is removed.
+                                    buffer.Append(StringSlicer.Slice(groupBuffer, 1, groupBuffer.GetLength()));
                                 }
                                 else
                                 {
-                                    if (leftSkipped && !rightSkipped)
-                                    {
-                                        // The right side was kept, so the leading ';' is removed.
-                                        buffer.Append(StringSlicer.Slice(groupBuffer, 1, groupBuffer.GetLength()));
-                                    }
-                                    else
-                                    {
-                                        // Both sides of an AND were skipped, so the whole
-                                        // condition goes to local filtering.
-                                        this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
-                                        return true;
-                                    }
+                                    // Both sides of an AND were skipped, so the whole
+                                    // condition goes to local filtering.
+                                    this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
+                                    return true;
                                 }
                             }
                         }
