@@ -388,8 +388,9 @@ namespace DataAccess
 					this.EmitMetadataRow(context, outputRow);
 					return;
 				}                ;
+				string operation = outputRow.GetValue("operation");
 				string collectionName = "";
-				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "PropertiesList", false))
+				if (StringUtil.ContainsText(operation, "PropertiesList", false))
 				{
 					// With IncludeZeroRows set, a properties list emits no rows. Instead its names
 					// and page token are fed back into the builder.
@@ -400,19 +401,19 @@ namespace DataAccess
 					}                    ;
 					collectionName = "properties";
 				}                ;
-				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "googleAdsLinks", false))
+				if (StringUtil.ContainsText(operation, "googleAdsLinks", false))
 				{
 					collectionName = "googleAdsLinks";
 				}                ;
-				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "firebaseLinks", false))
+				if (StringUtil.ContainsText(operation, "firebaseLinks", false))
 				{
 					collectionName = "firebaseLinks";
 				}                ;
-				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "dataStreams", false))
+				if (StringUtil.ContainsText(operation, "dataStreams", false))
 				{
 					collectionName = "dataStreams";
 				}                ;
-				if (StringUtil.ContainsText(outputRow.GetValue("operation"), "AccountSummaries", false))
+				if (StringUtil.ContainsText(operation, "AccountSummaries", false))
 				{
 					collectionName = "AccountSummaries";
 				}                ;

@@ -63,14 +63,17 @@ namespace DataAccess
 		public void AddBatch(IDataStatement statement, SqlParser parser, QueryParameterCollection parameters)
 		{
 			SqlStatement sqlStatement = null;
+			int valueOptions = 0;
 			// Update rules take precedence when a statement has both an update and an insert form.
 			if (updateOptions > 0 && parser.GetUpdate() != null)
 			{
 				sqlStatement = parser.GetUpdate();
+				valueOptions = updateOptions;
 			}
 			else if (insertOptions > 0 && parser.GetInsert() != null)
 			{
 				sqlStatement = parser.GetInsert();
+				valueOptions = insertOptions;
 			}
 			if (sqlStatement != null)
 			{
@@ -118,7 +121,7 @@ namespace DataAccess
 					}
 					// The options for the chosen statement kind are passed here. Returning the same
 					// object means no rule applied.
-					object obj2 = ApplyValueOptions(obj, (sqlStatement == parser.GetUpdate()) ? updateOptions : insertOptions);
+					object obj2 = ApplyValueOptions(obj, valueOptions);
 					if (obj2 == obj)
 					{
 						continue;

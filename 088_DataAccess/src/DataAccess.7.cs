@@ -867,9 +867,10 @@ namespace DataAccess
 				// Text wrapped in braces, such as {call x}, has the braces removed and the rest is
 				// parsed as a statement. Any other text is kept unparsed as a stored procedure
 				// name.
-				if (text != null && text.Length > 2 && text.Trim().StartsWith("{") && text.EndsWith("}"))
+				string trimmed = (text != null) ? text.Trim() : null;
+				if (text != null && text.Length > 2 && trimmed.StartsWith("{") && text.EndsWith("}"))
 				{
-					sqlParser = SqlParser.Parse(StringSlicer.Slice(text.Trim(), 1, text.Trim().Length - 1).Trim(), dialect);
+					sqlParser = SqlParser.Parse(StringSlicer.Slice(trimmed, 1, trimmed.Length - 1).Trim(), dialect);
 				}
 				else
 				{

@@ -63,8 +63,8 @@ namespace DataAccess
       // to StringUtil.x. The loop repeats until the lock file is created here.
       if (StringUtil.M(lockPath) < timeMillis - timeout)
         StringUtil.x(lockPath);
-      string result = new ContentInspector(lockPath).Create() ? lockPath : "";
-      while (result.Equals(""))
+      bool locked = new ContentInspector(lockPath).Create();
+      while (!locked)
       {
         StringUtil.S(FileTokenStore.lockObject, 50, true);
         long now = Clock.UnixTimeMillis();
@@ -80,7 +80,7 @@ namespace DataAccess
           deadline = Clock.UnixTimeMillis() + timeout;
         }
         else
-          result = new ContentInspector(lockPath).Create() ? lockPath : "";
+          locked = new ContentInspector(lockPath).Create();
       }
     }
 
