@@ -14,8 +14,8 @@ public static class MultiSelectTreeViewAttached
 		new PropertyMetadata(null, DoubleClickCommandValueChanged));
     
     /// <summary>
-    /// Handlers are added on every value change, including a change to null. Each change replaces
-    /// the previous subscription, so only one is kept.
+    /// The handler is added on every value change, including a change to null. Each change replaces
+    /// the previous subscription, so only one is kept, and a DataContext change leaves it in place.
     /// </summary>
     private static void DoubleClickCommandValueChanged(DependencyObject e, DependencyPropertyChangedEventArgs n)
     {
@@ -24,25 +24,7 @@ public static class MultiSelectTreeViewAttached
 		    // The handler reads the command again on each click, so a later rebinding is picked up
 		    // without resubscribing.
 		    msTV.MouseDoubleClick -= OnMouseDoubleClick;
-		    msTV.DataContextChanged -= OnDataContextChanged;
 		    msTV.MouseDoubleClick += OnMouseDoubleClick;
-		    msTV.DataContextChanged += OnDataContextChanged;
-	    }
-    }
-
-    /// <summary>
-    /// A DataContext change renews both handlers, so double-click keeps running the command
-    /// under the new DataContext.
-    /// </summary>
-    private static void OnDataContextChanged(object e, DependencyPropertyChangedEventArgs n)
-    {
-	    if (e is MultipleSelectionTreeView msTV)
-	    {
-		    // The single subscription is removed and added again, so exactly one remains.
-		    msTV.MouseDoubleClick -= OnMouseDoubleClick;
-		    msTV.DataContextChanged -= OnDataContextChanged;
-		    msTV.MouseDoubleClick += OnMouseDoubleClick;
-		    msTV.DataContextChanged += OnDataContextChanged;
 	    }
     }
 
