@@ -9,6 +9,7 @@ using MyIdentity.BI.Service;
 using MyIdentity.Service.Classe;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.PersistanceConfiguration.Fabrique;
+using MyKernel.BI.Securite.Classe;
 using MyKernel.BI.Service.Authentification;
 using MyPersistance.FW.Persistance.Interface;
 using TelbeZa.BI.Classe;
@@ -582,6 +583,27 @@ namespace TelbeZa.Helpers
             }
 
             return resultBuilder.ToString();
+        }
+
+        /// <summary>
+        /// Recherche les groupes dont le nom contient le texte recherché.
+        /// </summary>
+        /// <param name="groupes">les groupes parmi lesquels chercher</param>
+        /// <param name="recherche">le texte recherché</param>
+        /// <returns>Les groupes retrouvés</returns>
+        internal static List<UtilisateurGroupe> RechercherGroupes(IEnumerable<UtilisateurGroupe> groupes, string recherche)
+        {
+            // Matching is a case-insensitive substring test, so "adm" matches both "Admin" and
+            // "Sysadmins".
+            var list = groupes.Where(u => u.Nom.Contains(recherche, StringComparison.OrdinalIgnoreCase)).ToList();
+            // A single name equal to the search text is taken even when other names also contain it.
+            var exacts = list.Where(u => string.Equals(u.Nom, recherche, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (exacts.Count == 1)
+            {
+                list = exacts;
+            }
+
+            return list;
         }
     }
 }

@@ -77,33 +77,31 @@ public sealed class ManagerLangue {
                 // as a member name.
                 if (!string.IsNullOrEmpty(xmlEtat) && Enum.TryParse(xmlEtat, out EnumLangue langue)) {
                     etat = langue;
-                }else if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, EnumLangueHelper.GetIsoCulture(EnumLangue.Francais), StringComparison.OrdinalIgnoreCase)) {
-                    etat = EnumLangue.Francais; 
                 }
                 else {
-                    etat = EnumLangue.Anglais;
+                    etat = GetLangueSelonCulture();
                 }
             }
             else {
-                if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, EnumLangueHelper.GetIsoCulture(EnumLangue.Francais), StringComparison.OrdinalIgnoreCase)) {
-                    etat = EnumLangue.Francais; 
-                }
-                else {
-                    etat = EnumLangue.Anglais;
-                }
+                etat = GetLangueSelonCulture();
             }
         }
         catch (Exception) {
             
-            if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, EnumLangueHelper.GetIsoCulture(EnumLangue.Francais), StringComparison.OrdinalIgnoreCase)) {
-                etat = EnumLangue.Francais; 
-            }
-            else {
-                etat = EnumLangue.Anglais;
-            }
+            etat = GetLangueSelonCulture();
             
         }
         return etat;
+    }
+
+    /// <summary>
+    /// French when the current culture is French, English otherwise.
+    /// </summary>
+    private static EnumLangue GetLangueSelonCulture() {
+        if (string.Equals(CultureInfo.CurrentCulture.TwoLetterISOLanguageName, EnumLangueHelper.GetIsoCulture(EnumLangue.Francais), StringComparison.OrdinalIgnoreCase)) {
+            return EnumLangue.Francais;
+        }
+        return EnumLangue.Anglais;
     }
 
     /// <summary>

@@ -50,16 +50,24 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
             CreerDossier(PathHelper.GetNomDossier(fichier));
         }
 
-        if (_fichierSource.ContainsEntry(fichier))
+        AjouterOuRemplacerEntree(fichier, write);
+
+        return RetourAvecErreur.OperationReussie;
+    }
+
+    /// <summary>
+    /// UpdateEntry replaces an entry that already exists; otherwise the entry is added.
+    /// </summary>
+    private void AjouterOuRemplacerEntree(string nomEntree, WriteDelegate write)
+    {
+        if (_fichierSource.ContainsEntry(nomEntree))
         {
-            _fichierSource.UpdateEntry(fichier, write);
+            _fichierSource.UpdateEntry(nomEntree, write);
         }
         else
         {
-            _fichierSource.AddEntry(fichier, write);
+            _fichierSource.AddEntry(nomEntree, write);
         }
-
-        return RetourAvecErreur.OperationReussie;
     }
 
     protected override void CreerDossier(string dossier)
@@ -1076,10 +1084,7 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
 
                 // UpdateEntry replaces an entry that already exists. Saving the same item twice in
                 // one session keeps a single entry, and the last delegate wins.
-                if(_fichierSource.ContainsEntry(confDataFile))
-                    _fichierSource.UpdateEntry(confDataFile, write);
-                else
-                    _fichierSource.AddEntry(confDataFile, write);
+                AjouterOuRemplacerEntree(confDataFile, write);
             }
 
             return RetourAvecErreur.OperationReussie;
@@ -1523,10 +1528,7 @@ public sealed partial class ServicePersistanceMySystemZip : ServicePersistanceMy
         {
             WriteDelegate write = groupe.EnregistrerFichierBinaire;
             string nomEntree = ConfigurationMySystemLocal.GetNomFichierDossierTemp(EnumTypeStockageFichier.Binaire);
-            if (_fichierSource.ContainsEntry(nomEntree))
-                _fichierSource.UpdateEntry(nomEntree, write);
-            else
-                _fichierSource.AddEntry(nomEntree, write);
+            AjouterOuRemplacerEntree(nomEntree, write);
         }
         catch (Exception ex)
         {

@@ -21,13 +21,7 @@ namespace MyKernel.RUI.VueModele
             // bindings and the selection; only items out of place raise Move. With duplicate equal
             // values, the search starts at the current position so placed copies are skipped.
             var liste = collectionGlobal.OrderBy(h => h, comparer).ToList();
-            for (int i = 0; i < liste.Count; i++)
-            {
-                int oldIndex = i;
-                while (!EqualityComparer<T>.Default.Equals(collectionGlobal[oldIndex], liste[i])) oldIndex++;
-                if (oldIndex != i)
-                    collectionGlobal.Move(oldIndex, i);
-            }
+            DeplacerSelonOrdre(collectionGlobal, liste);
         }
 
         /// <summary>
@@ -52,10 +46,21 @@ namespace MyKernel.RUI.VueModele
                 sorted = collection.OrderByDescending(func).ToList();
             }
 
-            for (int i = 0; i < sorted.Count; i++)
+            DeplacerSelonOrdre(collection, sorted);
+        }
+
+        /// <summary>
+        /// Déplace les éléments de la collection pour qu'ils suivent l'ordre de la liste triée
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="collection"></param>
+        /// <param name="ordre"></param>
+        private static void DeplacerSelonOrdre<T>(ObservableCollection<T> collection, List<T> ordre)
+        {
+            for (int i = 0; i < ordre.Count; i++)
             {
                 int oldIndex = i;
-                while (!EqualityComparer<T>.Default.Equals(collection[oldIndex], sorted[i])) oldIndex++;
+                while (!EqualityComparer<T>.Default.Equals(collection[oldIndex], ordre[i])) oldIndex++;
                 if (oldIndex != i)
                     collection.Move(oldIndex, i);
             }

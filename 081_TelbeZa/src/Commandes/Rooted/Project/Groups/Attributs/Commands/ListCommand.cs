@@ -82,14 +82,8 @@ internal static class ListCommand
 				return Task.FromResult(500);
 			}
 			// Matching is a case-insensitive substring test, so "adm" matches both "Admin" and
-			// "Sysadmins".
-			List<UtilisateurGroupe> list = persistanceProjet.Projet.GestionUtilisateurs.Groupes.Where((UtilisateurGroupe u) => u.Nom.Contains(valueForOption, StringComparison.OrdinalIgnoreCase)).ToList();
-			// A single name equal to the search text is taken even when other names also contain it.
-			List<UtilisateurGroupe> exact = list.Where((UtilisateurGroupe u) => string.Equals(u.Nom, valueForOption, StringComparison.OrdinalIgnoreCase)).ToList();
-			if (exact.Count == 1)
-			{
-				list = exact;
-			}
+			// "Sysadmins"; a single exact name is taken even when other names also contain it.
+			List<UtilisateurGroupe> list = TelbeZa.Helpers.Helper.RechercherGroupes(persistanceProjet.Projet.GestionUtilisateurs.Groupes, valueForOption);
 			// More than one match is an error that lists the matching names, one per line, so the
 			// user can narrow the search.
 			if (list.Count > 1)

@@ -85,15 +85,9 @@ internal static class ListCommand
                 return Task.FromResult(500);
             }
 
-            // The match is a case-insensitive substring, so "dev" also finds "DevOps"; one match
-            // is required.
-            var groupes = persistance.Projet.GestionUtilisateurs.Groupes.Where(u => u.Nom.Contains(search, StringComparison.OrdinalIgnoreCase)).ToList();
-            // A single name equal to the search text is taken even when other names also contain it.
-            var exacts = groupes.Where(u => string.Equals(u.Nom, search, StringComparison.OrdinalIgnoreCase)).ToList();
-            if (exacts.Count == 1)
-            {
-                groupes = exacts;
-            }
+            // The match is a case-insensitive substring, so "dev" also finds "DevOps", and a single
+            // exact name wins; one match is required.
+            var groupes = Helper.RechercherGroupes(persistance.Projet.GestionUtilisateurs.Groupes, search);
 
             // Several matches are refused rather than choosing one, and their names are listed one
             // per line so the search can be narrowed.
