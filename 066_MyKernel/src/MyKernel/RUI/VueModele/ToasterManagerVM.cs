@@ -79,10 +79,7 @@
                          {
                              lock (toastersCoolDown)
                              {
-                                 if (toastersCoolDown.TryGetValue(contenu, out Timer? enCours) && ReferenceEquals(enCours, sender))
-                                 {
-                                     toastersCoolDown.Remove(contenu);
-                                 }
+                                 toastersCoolDown.Remove(contenu);
                              }
                              ((Timer)sender!).Dispose();
                          };

@@ -33,11 +33,11 @@ public static class DiffusionCenterVersionHelper
         }
         else
         {
-            var c = version.ToArray().Reverse().TakeWhile(char.IsNumber).Reverse();
-            if (int.TryParse(string.Concat(c), out int derniereVersion))
+            string chiffres = string.Concat(version.ToArray().Reverse().TakeWhile(char.IsNumber).Reverse());
+            if (int.TryParse(chiffres, out int derniereVersion))
             {
-                temp = version.Substring(0, version.Length - c.Count()) +
-                       (++derniereVersion).ToString().PadLeft(c.Count(), '0');
+                temp = version.Substring(0, version.Length - chiffres.Length) +
+                       (++derniereVersion).ToString().PadLeft(chiffres.Length, '0');
             }
             else
             {
