@@ -180,8 +180,12 @@ namespace DataAccess
 					DataFrame frame;
 					frame = new DataFrame();
 					frame.SetData((read == chunk.Length) ? chunk : StringUtil2.a(chunk, 0, read));
-					SendFrame(streamId, frame, -1, (read < chunk.Length));
+					SendFrame(streamId, frame, -1, false);
 				}
+				DataFrame lastFrame;
+				lastFrame = new DataFrame();
+				lastFrame.SetData(new byte[0]);
+				SendFrame(streamId, lastFrame, -1, true);
 			}
 			catch (Exception ex)
 			{
