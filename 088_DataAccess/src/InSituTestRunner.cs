@@ -358,6 +358,7 @@ namespace DataAccess
 			}
 
 			try {
+				xmlParser.ValidatePath(TransmissionPath + "/Settings/MDN");
 				test.fiw = ParseBool(GetAttributeValue(TransmissionPath + "/Settings/MDN", "Signed"));
 
 				if (test.fiw) {
@@ -473,6 +474,7 @@ namespace DataAccess
 			catch (Exception copyError)
 			{
 				errors += copyError.Message;
+				return errors;
 			}
 
 			try
