@@ -1,7 +1,7 @@
 using System;
 namespace DataAccess {
 	/// <summary>
-	/// Returns the first string only when every character is lowercase.
+	/// Returns the first string only when every letter is lowercase and there is at least one letter.
 	/// </summary>
 	internal class IsLowerFormatter : FormatterBase, IFormatter {
 		public new string Describe() {
@@ -14,14 +14,18 @@ namespace DataAccess {
 			if (StringUtil.IsNullOrEmpty(value)) {
 	            return ifNotLower;
 			}
+			var hasLetter = false;
 			for (var i = 0; i < value.Length; i++) {
-				// Every character must be lowercase, so digits or spaces, as in "abc1", give
-				// ifnotlower.
-				if (!char.IsLower(value[i])) {
-					return ifNotLower;
+				// Only letters must be lowercase, so digits or spaces, as in "abc1", are
+				// skipped.
+				if (char.IsLetter(value[i])) {
+					if (!char.IsLower(value[i])) {
+						return ifNotLower;
+					}
+					hasLetter = true;
 				}
 			}
-			return ifLower;
+			return hasLetter ? ifLower : ifNotLower;
 		}
 	}
 }
