@@ -1,7 +1,7 @@
 using System;
 namespace DataAccess {
 	/// <summary>
-	/// Returns the first string only when every character is uppercase.
+	/// Returns the first string only when every letter is uppercase and there is at least one letter.
 	/// </summary>
 	internal class IsUpperFormatter : FormatterBase, IFormatter {
 		public new string Describe() {
@@ -14,13 +14,15 @@ namespace DataAccess {
 			if (StringUtil.IsNullOrEmpty(value)) {
 	            return ifNotUpper;
 			}
+			var hasLetter = false;
 			for (var i = 0; i < value.Length; i++) {
-				// Every character must be uppercase, so "AB1" or "A B" give ifnotupper.
-				if (!char.IsUpper(value[i])) {
+				// Every letter must be uppercase, so "AB1" or "A B" give ifupper.
+				if (char.IsLetter(value[i]) && !char.IsUpper(value[i])) {
 					return ifNotUpper;
 				}
+				hasLetter |= char.IsLetter(value[i]);
 			}
-			return ifUpper;
+			return hasLetter ? ifUpper : ifNotUpper;
 		}
 	}
 }
