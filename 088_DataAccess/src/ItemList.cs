@@ -59,7 +59,7 @@ internal partial class ItemList<T> : System.Collections.ArrayList
 
 	public virtual void SetAt(int d, T e)
 	{
-		InsertAt(e, d);
+		SetItem(e, d);
 	}
 
 	public virtual void SetItem(T d, int e)
@@ -102,7 +102,7 @@ internal partial class ItemList<T> : System.Collections.ArrayList
 			{
 				d.Append(", ");
 			}
-			d.Append(this[e].ToString());
+			d.Append(this[e]);
 		}
 		d.Append(']');
 		return d.ToString();
