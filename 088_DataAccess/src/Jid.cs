@@ -105,7 +105,7 @@ namespace DataAccess
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return StringComparer.OrdinalIgnoreCase.GetHashCode(BareJid);
 		}
 	}
 }
