@@ -1439,6 +1439,7 @@ namespace DataAccess
                     // The offset used up this whole batch, so the next batch is fetched without a
                     // reset.
                     SetFiltered(false);
+                    fetched = GetRows();
                 }
             }
             catch (CancelledException)
