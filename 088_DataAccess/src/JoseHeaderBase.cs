@@ -182,6 +182,7 @@ namespace DataAccess
 				cert.q("-----BEGIN CERTIFICATE-----", "");
 				cert.q("-----END CERTIFICATE-----", "");
 				cert.q("\r\n", "");
+				cert.q("\n", "");
 				cert.q();
 				output.x(cert.f());
 				output.V('"');
