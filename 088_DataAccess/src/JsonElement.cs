@@ -143,6 +143,11 @@ namespace DataAccess
 			if (!hasChildren && StringUtil.IsNullOrEmpty(this.GetElementName())) 
 			{
 				buffer.Append(indent);
+				if (this.GetElementKind() == JsonElement.LiteralKind && !StringUtil.IsNullOrEmpty(this.GetElementValue())) 
+				{
+					buffer.Append(this.FormatValue());
+					return;
+				}
 				if (this.GetElementKind() == JsonElement.LiteralKind) 
 				{
 					buffer.Append("\"");
