@@ -1124,7 +1124,7 @@ namespace DataAccess
 						rawStartDepth = level;
 						// When the raw path was registered by depth, capture starts one level up,
 						// so the enclosing token is included in the captured sub-document.
-						if (repeatDepth == rawDepth + 1)
+						if (rawDepth >= 0 && repeatDepth == rawDepth + 1)
 						{
 							rawStartDepth--;
 						}
