@@ -273,6 +273,7 @@ namespace DataAccess
             this.TrackDepth(this.keyword);
             if (!this.inSchema)
             {
+                base.CloseElement(element);
                 return;
             }
             this.AddOnClose(element);
@@ -414,9 +415,10 @@ namespace DataAccess
             {
                 if (this.keyword == this.parentKeyword)
                 {
-                    // The shared map is assigned by reference, so later entries are added to a
-                    // schema that already holds it.
+                    // The map is handed to the frame and a fresh one is started, so later entries
+                    // do not reach a schema that already holds it.
                     this.frames.k().SetDependentRequired(this.dependentRequired);
+                    this.dependentRequired = new KeyValueMap<string, ItemList<string>>();
                     this.parentKey = this.frames.k().GetKey();
                     this.parentKeyword = this.GetKeywordCode(this.parentKey);
                     return;
@@ -443,7 +445,14 @@ namespace DataAccess
             }
             else if (this.keyword == KeywordRef)
             {
-                this.currentSchema.ResolvedName = this.ResolveReference();
+                if (this.currentSchema != null)
+                {
+                    this.currentSchema.ResolvedName = this.ResolveReference();
+                }
+                else if (this.frames.w() != 0)
+                {
+                    this.frames.k().Schema.ResolvedName = this.ResolveReference();
+                }
             }
             else
             {
