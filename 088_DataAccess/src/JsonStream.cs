@@ -575,7 +575,7 @@ namespace DataAccess
 					xPathRepeatingElement = true;
 				}
 				valueBuffer.AddPrefixedColumn(xPath + "[nameElement]", (string)NameElementMap.Get(xPath), value);
-				if (ValueNameMap.ContainsKey(xPath))
+				if (ValueNameMap != null && ValueNameMap.ContainsKey(xPath))
 				{
 					valueBuffer.AddPrefixedColumn(xPath, (string)ValueNameMap.Get(xPath), currentValue);
 				}
