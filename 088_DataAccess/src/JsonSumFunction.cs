@@ -26,10 +26,10 @@ namespace DataAccess {
       }
 
       if (element != null) {
-        string path = args[1];
-        path = Hg.w(path);
+        string path = args.Length >= 2 ? args[1] : "";
 
         try {
+          path = Hg.w(path);
           // Unlike JSON_MAX and JSON_MIN, this returns the sum directly, so a path with no match
           // gives 0.
           return GetValueByXMLPath(element, path);
