@@ -250,6 +250,8 @@ namespace DataAccess
                             kind=ch < 128?JsonTokenizer.charClasses[ch]: 8;
                         }
                         this.FlushToken(0);
+                        if (this.offset > this.text.Length)
+                            this.offset=this.text.Length;
                         this.state=13;
                         return;
                     }
@@ -269,6 +271,8 @@ namespace DataAccess
                         if (word.Equals("true") || word.Equals("false") || word.Equals("null"))
                         {
                             this.FlushToken(0);
+                            if (this.offset > this.text.Length)
+                                this.offset=this.text.Length;
                             this.state=13;
                         }
                         else
