@@ -63,12 +63,12 @@ namespace DataAccess
 				SqlCollection<SqlColumnDefinition> newColumnDefinitionArrayList = new SqlCollection<SqlColumnDefinition>();
 				foreach (ColumnInfo column in columnInfos)
 				{
-					// Columns whose names start with Offset, Timestamp or Partition are left out
-					// of the rebuilt definition. The check is a prefix match, so a user column
-					// such as "OffsetX" is dropped too.
-					if (!StringUtil.IsStartWithIgnoreCase(column.GetColumnName(), "Offset") &&
-						!StringUtil.IsStartWithIgnoreCase(column.GetColumnName(), "Timestamp") &&
-						!StringUtil.IsStartWithIgnoreCase(column.GetColumnName(), "Partition"))
+					// Columns named Offset, Timestamp or Partition are left out
+					// of the rebuilt definition. The check is an exact name match, so a user column
+					// such as "OffsetX" is kept.
+					if (!string.Equals(column.GetColumnName(), "Offset", StringComparison.OrdinalIgnoreCase) &&
+						!string.Equals(column.GetColumnName(), "Timestamp", StringComparison.OrdinalIgnoreCase) &&
+						!string.Equals(column.GetColumnName(), "Partition", StringComparison.OrdinalIgnoreCase))
 					{
 						SqlColumnDefinition definition = ColumnDefinitionFactory.ToColumnDefinition(column);
 						newColumnDefinitionArrayList.Add(definition);
