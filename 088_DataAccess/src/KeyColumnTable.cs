@@ -173,6 +173,19 @@ namespace DataAccess
           for (int index = 0; foreignKeys != null && index < foreignKeys.Length; index++)
           {
             ForeignKeyInfo foreignKey = foreignKeys[index];
+            if (columnFilter.FilterValue != null)
+            {
+              if (!StringUtil.aj(columnFilter.FilterValue,
+                foreignKey.GetFkColumnName()))
+              {
+                continue;
+              }
+            }
+            else if (columnFilter.EscapedValue != null && !StringUtil.Iq(columnFilter.EscapedValue,
+              foreignKey.GetFkColumnName()))
+            {
+              continue;
+            }
             ObjectList row = new ObjectList(Columns.Length);
             row.D(Columns.Length);
             row.S(CatalogNameIndex, foreignKey.GetFkCatalogName());
