@@ -415,9 +415,9 @@ namespace DataAccess
 					AppendField(null, dn, log);
 					body.Gx((EncodeString(dn)));
 					body.GM(searchScope);
-					body.GM(sizeLimit);
+					body.GM(derefAliases);
+					body.GG(sizeLimit);
 					body.GG(timeLimit);
-					body.GG(derefAliases);
 					body.Gv(!includeValues);
 					FilterParser filter = new FilterParser((EncodeString(searchFilter)),0);
 					body.GQ(filter.GetRoot());
@@ -515,7 +515,7 @@ namespace DataAccess
 					body.S(extendedName, 128);
 					if (extendedValue != null && extendedValue.Length != 0)
 					{
-						body.S(extendedValue, 128);
+						body.S(extendedValue, 129);
 					}
 					break;
 			}
@@ -903,7 +903,7 @@ namespace DataAccess
 
 		public void SetTypesOnly(bool value)
 		{
-			includeValues = value;
+			includeValues = !value;
 		}
 
 		public void SetScope(int value)
@@ -967,6 +967,10 @@ namespace DataAccess
 			{
 				codec.g((byte[])values[i]);
 				codec.LD(2);
+				if (i > 0)
+				{
+					text.Py(' ');
+				}
 				text.Py(StringUtil2.xR((byte[])oids[i]));
 				text.Py(' ');
 				byte[] encoded = codec.D();
