@@ -125,6 +125,10 @@ internal sealed class LineEncodedStream : DataStream
 	public override void Reset()
 	{
 		chunkBuffer = null;
+		state = 0;
+		endOfStream = false;
+		chunkLength = 0L;
+		chunkPosition = 0L;
 		source.Reset();
 	}
 
