@@ -17,11 +17,11 @@ internal class ListAccountSummariesProcedure : AnalyticsRequestHandler, CacheHan
 		string url = null;
 		stateStore = (DisposableRegistry) context.dH("statestore");
 
-		// This assumes an attribute builder is always registered; unlike in ListAccountsProcedure,
-		// there is no null check.
-		KeyValueMap<string, ColumnFilter> filters = ((AnalyticsRequestBuilder)(object) stateStore.FindHandler("attrBuilder")).GetFilterMap();
+		// As in ListAccountsProcedure, an attribute builder may be absent; the unfiltered list is then requested.
+		AnalyticsRequestBuilder attrBuilder = (AnalyticsRequestBuilder)(object) stateStore.FindHandler("attrBuilder");
+		KeyValueMap<string, ColumnFilter> filters = attrBuilder != null ? attrBuilder.GetFilterMap() : null;
 
-		if (filters.ContainsKey((object) "name")) {
+		if (filters != null && filters.ContainsKey((object) "name")) {
 			url = AnalyticsRequestHandler.AdminApiUrl + filters.J("name").GetValue();
 			hasName = true;
 		}
