@@ -375,7 +375,7 @@ namespace DataAccess
             {
                 QueryParameterCollection parameters = new QueryParameterCollection();
                 parameters.Add(new QueryParameter("@1", scn));
-                string archivedSql = "SELECT MIN(FIRST_CHANGE#) FROM V$ARCHIVED_LOG WHERE STATUS = 'A' and NEXT_CHANGE# > ? order by SEQUENCE#";
+                string archivedSql = "SELECT MIN(FIRST_CHANGE#) FROM V$ARCHIVED_LOG WHERE STATUS = 'A' and NEXT_CHANGE# > ?";
                 statement = this.provider.CreateStatement(new SQLQuery(SqlParser.Parse(archivedSql), 1));
                 result = this.provider.ExecuteQuery(statement, parameters, 0);
                 string firstChange;
