@@ -22,7 +22,7 @@ internal partial class LookupCache
 			return b;
 		}
 		string d = a.ToUpper();
-		if (values.ContainsKey(d))
+		if (values != null && values.ContainsKey(d))
 		{
 			b = values.Get(d);
 		}
