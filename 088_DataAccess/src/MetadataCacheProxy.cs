@@ -458,7 +458,7 @@ namespace DataAccess
 				}
 				// Filtering happens after the ROOT lock is released. The cache keeps the wider,
 				// unfiltered set.
-				if (array != tabletypes)
+				if (array != tabletypes && array2 != null)
 				{
 					array2 = this.FilterTablesByType(array2, tabletypes);
 				}
