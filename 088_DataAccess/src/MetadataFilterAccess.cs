@@ -23,6 +23,8 @@ namespace DataAccess {
     catalog = StringUtil.II(catalog, host.GetCatalogName());
     schema = StringUtil.II(schema, host.GetSchemaName());
     ColumnInfo[] columns = support.GetColumnInfos(catalog, schema, table);
+    // A named column keeps only that column of the table.
+    if (columns != null && !StringUtil.IsNullOrEmpty(column)) columns = System.Array.FindAll(columns, c => StringUtil.Iq(column, c.GetColumnName()));
     if (columns != null) return columns;
    }
    if (_next != null)
