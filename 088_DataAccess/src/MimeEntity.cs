@@ -101,7 +101,7 @@ namespace DataAccess {
   });
 			DictionaryHelper.Put(mimeTypes, "bmp", new string[2] {
    "image/bmp",
-   transferEncodings[1]
+   transferEncodings[2]
   });
 			DictionaryHelper.Put(mimeTypes, "com", new string[2] {
    "application/octet-stream",
@@ -121,7 +121,7 @@ namespace DataAccess {
   });
 			DictionaryHelper.Put(mimeTypes, "gif", new string[2] {
    "image/gif",
-   transferEncodings[1]
+   transferEncodings[2]
   });
 			DictionaryHelper.Put(mimeTypes, "gz", new string[2] {
    "application/gzip",
