@@ -490,9 +490,8 @@ namespace DataAccess {
                     if (r.Equals("")) {
                          j = true;
                     }
-                    // d.K is dereferenced here before the null check below, so a null d.K would
-                    // throw when this branch runs.
-                    if (ServerModeRules.IsSupportedOperation(5) && d.K.Equals("*")) {
+                    // A null d.K does not match the "*" pattern here.
+                    if (ServerModeRules.IsSupportedOperation(5) && "*".Equals(d.K)) {
                         j = true;
                     }
                 }
@@ -743,12 +742,21 @@ namespace DataAccess {
             // positions.
             if (d == null) {
                 values = new ObjectList();
+                this.emptySlots = new ItemList<int>();
+                hasEmptySlots = false;
             } else {
                 for (int e = 0; e < d.f(); e++) {
                     string g=!caseSensitive ? AttributeKeys.b((string) d.h(e)) : (string) d.h(e);
                     int h=FindIndex(g, !caseSensitive);
                     if (h != -1 && values.f() > h) {
                         values.w(null, h);
+                        int i = hasEmptySlots ? this.emptySlots.IndexOf(h) : -1;
+                        if (i >= 0) {
+                            this.emptySlots.a(i);
+                            if (this.emptySlots.Y() == 0) {
+                                hasEmptySlots = false;
+                            }
+                        }
                     }
                 }
             }
@@ -760,8 +768,18 @@ namespace DataAccess {
         public override string ToString() {
             TextBuffer j=new TextBuffer();
             for (int d = 0; d < values.f(); d++) {
-                // This cast fails if a slot holds an ObjectList.
-                string e=(string) values.h(d);
+                // A slot holding an ObjectList is shown as its values joined by commas.
+                string e;
+                object v = values.h(d);
+                if (v is ObjectList) {
+                    e = "";
+                    int n = 0;
+                    foreach (object p in (ObjectList) v) {
+                        e += (n++ > 0 ? ", " : "") + p;
+                    }
+                } else {
+                    e = (string) v;
+                }
                 j.Append("[").Append(d).Append("]").Append("=");
                 j.Append(e);
                 j.Append("\r\n");
