@@ -92,7 +92,7 @@ namespace DataAccess
 
             DataItem e=b.GetRow();
             // The source and this row must have the same case sensitivity.
-            if (e.l() ^ a.IsCaseSensitive()) {
+            if (e.l() ^ row.l()) {
                 throw new ProviderException("mirorel:item", "You can only copy from similar items.");
             }
             if (e.l()) {
