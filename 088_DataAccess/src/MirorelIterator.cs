@@ -283,14 +283,13 @@ namespace DataAccess
             int m=ReadInto(l, 0, l.Length);
             if (ExecutionFlags.V(41)) {
                 DataItem p=k.C();
-                // All h slots are passed on, even when fewer items were read, so trailing entries
-                // can be null.
-                for(int r=0;r<l.Length;r++){
+                // Only the m slots that were read are passed on.
+                for(int r=0;r<m;r++){
                     p.U(l[r], false);
                     k.xF(p);
                 }
             } else {
-                for(int t=0;t<l.Length;t++){
+                for(int t=0;t<m;t++){
                     k.xF(l[t]);
                 }
             }
@@ -305,6 +304,11 @@ namespace DataAccess
             shutdownFlag.RequestShutdown();
             SetStopError(d);
             SetState(2); // Stopping
+
+            // The worker thread cannot wait for itself; it finishes once the call unwinds.
+            if (System.Threading.Thread.CurrentThread == thread) {
+                return;
+            }
 
             lock (this.syncRoot) {
                 long k=Clock.Y();
@@ -536,9 +540,9 @@ namespace DataAccess
             }
 
             lock(this.syncRoot) {
-                // The thread is created once. A stopped iterator whose thread is nulled would be
+                // The thread is created once. A stopped iterator whose thread is nulled is not
                 // started again.
-                if (thread == null)
+                if (thread == null && state == 0)
                 {
                     if (sample != null)
                     {
