@@ -43,13 +43,13 @@ namespace DataAccess {
 			// A comment is matched as element "!--" with end "-->", so its body arrives in args
 			// and is wrapped in one comment-colored span.
 			if (element == "!--" && endTag == "-->") {
-				html = html + "<span style='color:" + colors["comment"] + "'>&lt;--" + args + "--&gt; </span>";
+				html = html + "<span style='color:" + colors["comment"] + "'>&lt;--" + args.Replace("<", "&lt;").Replace(">", "&gt;") + "--&gt; </span>";
 			}else {
 				html = html + "<span style='color:" + colors["tag"] + "'>" + startTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
-				html = html + "<span style='color:" + colors["element"] + "'>" + element + "</span>";
+				html = html + "<span style='color:" + colors["element"] + "'>" + element.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
 				// Tags with no arguments skip the attribute span entirely.
 				if (args != "") {
-					html = html + "<span style='color:" + colors["args"] + "'>" + this.attributeValueRegex.Replace(args, new MatchEvaluator(ColorizeAttributeValue)) + "</span>";
+					html = html + "<span style='color:" + colors["args"] + "'>" + this.attributeValueRegex.Replace(args.Replace("<", "&lt;").Replace(">", "&gt;"), new MatchEvaluator(ColorizeAttributeValue)) + "</span>";
 				}
 				html = html + "<span style='color:" + colors["tag"] + "'>" + endTag.Replace("<", "&lt;").Replace(">", "&gt;") + "</span>";
 			}
