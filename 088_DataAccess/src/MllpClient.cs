@@ -208,9 +208,24 @@ namespace DataAccess
       {
         this.OnWarning(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
         // The parser goes back to searching for a start block character, and the partial block is
-        // dropped. An open output file is not closed here.
+        // dropped. An open output file is closed here.
         this.state = 0;
         this.receiveDeadline = -1L;
+        this.pendingData.Clear();
+        if (this.fileStream != null)
+        {
+          try
+          {
+            this.fileStream.Close();
+          }
+          catch (Exception)
+          {
+          }
+          finally
+          {
+            this.fileStream = null;
+          }
+        }
       }
     }
 
@@ -309,9 +324,8 @@ namespace DataAccess
               break;
             }
             this.NotifyBlockStart();
-            // An output file is opened only when a file name is set. The file is written only if
-            // no output stream is set.
-            if (this.GetOutputFileName().Length > 0)
+            // An output file is opened only when a file name is set and no output stream is set.
+            if (this.GetOutputFileName().Length > 0 && this.GetOutputStream() == null)
               this.fileStream = new FileByteStream(this.GetOutputFileName());
             // This steps past the start character, so the content begins with the next byte.
             ++index;
