@@ -125,7 +125,7 @@ namespace DataAccess
             }
             // Tells the owner that a transfer is starting, before any file is opened.
             this.server.NotifyBlockEnd(this.GetConnectionId());
-            if (this.GetOutputFileName().Length > 0)
+            if (this.GetOutputFileName().Length > 0 && this.GetOutputStream() == null)
               this.fileStream = new FileByteStream(this.GetOutputFileName());
             ++index;
             this.state = 2;
@@ -257,10 +257,25 @@ namespace DataAccess
 
     /// <summary>
     /// Called by the server's timeout sweep. The parser returns to searching for a start character.
-    /// Buffered partial bytes and any open file are left untouched.
+    /// Buffered partial bytes are dropped and any open file is closed.
     /// </summary>
     public void ResetState()
     {
+      if (this.fileStream != null)
+      {
+        try
+        {
+          this.fileStream.Close();
+        }
+        catch (Exception)
+        {
+        }
+        finally
+        {
+          this.fileStream = null;
+        }
+      }
+      this.pendingData.Clear();
       this.receiveDeadline = -1L;
       this.bytesReceived = -1L;
       this.state = 0;
