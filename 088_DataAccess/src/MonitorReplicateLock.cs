@@ -59,8 +59,11 @@ namespace DataAccess
             {
                 try
                 {
-                    // Wait for a wake up.
-                    Wait(state, timeout);
+                    // Wait for a wake up, and consume the signal that woke us.
+                    if (Monitor.Wait(state, timeout))
+                    {
+                        state.isSignaled = false;
+                    }
                 }
                 catch (System.Exception)
                 {
