@@ -372,8 +372,11 @@ namespace DataAccess
 			// after decoding the main part holds no data, so assemble it
 			try
 			{
+				byte[] source = mainPart.Data;
 				WritePart(mainPart, false);
-				return mainPart.Data;
+				byte[] body = mainPart.Data;
+				mainPart.Data = source;
+				return body;
 			}
 			catch (EdiException)
 			{
@@ -864,7 +867,7 @@ namespace DataAccess
 				pHdr.SetText(TextEncoder.Y(pHdr.GetText()));
 			}
 
-			int part_index = parts.Count - 1;
+			int part_index = parts.Count;
 			if (p == mainPart)
 				part_index = -1;
 
