@@ -42,9 +42,10 @@ namespace DataAccess
 					if (StringUtil.EqualsIgnoreCase(formula.GetColumnName(), "INDEXOF"))
 					{
 						SqlFormulaColumn instr = new SqlFormulaColumn("INSTR", formula.GetAlias(), formula.GetParameters(), formula.HasAlias(), formula.GetOverClause());
-						// The rewritten column is returned without the base visit, so its
-						// arguments are not normalized further.
-						return new SqlOperationColumn(new SqlOperationExpression(SqlOperationType.MINUS, instr, new SqlValueExpression(SqlValueType.NUMBER, "1")));
+						// The rewritten column goes through the base visit, so its
+						// arguments are normalized as well.
+						SqlColumn rewritten = new SqlOperationColumn(new SqlOperationExpression(SqlOperationType.MINUS, instr, new SqlValueExpression(SqlValueType.NUMBER, "1")));
+						return base.Visit(rewritten);
 					}
 				}
 				return base.Visit(column);
@@ -71,7 +72,7 @@ namespace DataAccess
 					if (StringUtil.EqualsIgnoreCase(formula.GetColumnName(), "INDEXOF"))
 					{
 						SqlFormulaColumn instr = new SqlFormulaColumn("INSTR", formula.GetAlias(), formula.GetParameters(), formula.HasAlias(), formula.GetOverClause());
-						return new SqlOperationExpression(SqlOperationType.MINUS, instr, new SqlValueExpression(SqlValueType.NUMBER, "1"));
+						return base.Visit(new SqlOperationExpression(SqlOperationType.MINUS, instr, new SqlValueExpression(SqlValueType.NUMBER, "1")));
 					}
 				}
 				return base.Visit(expression);
