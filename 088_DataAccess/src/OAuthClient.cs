@@ -940,10 +940,12 @@ namespace DataAccess
         {
           pair.Clear();
           SplitInto((string)parts.f(i), '='.ToString(), pair);
+          string part = (string)parts.f(i);
+          int eq = part.IndexOf('=');
           // A segment with no "=" still counts, with an empty value. Empty segments such as those
           // from "&&" produce no pair when the splitter returns no parts.
           if (pair.f() >= 1)
-            pairs.Add((string)pair.f(0) + '=' + (pair.f() < 2 ? "" : (string)pair.f(1)));
+            pairs.Add((string)pair.f(0) + '=' + (eq < 0 ? "" : StringSlicer.T(part, eq + 1)));
         }
       }
 
@@ -1031,9 +1033,10 @@ namespace DataAccess
         }
         else if (signatureMethod == 1)
         {
-          // With no RSA key set, the signer's output is stored through SetRsaKey. Later requests
-          // then reuse that stored value rather than signing again.
-          if (GetRsaKey() == null)
+          // With no RSA key set, the signer's output is used for this request only, so each
+          // request is signed again.
+          byte[] rsaSignature = GetRsaKey();
+          if (rsaSignature == null)
           {
             RsaJwsSigner signer = new RsaJwsSigner();
             signer.M(GetSignatureBaseString(method, url));
@@ -1046,14 +1049,14 @@ namespace DataAccess
 
             signer.Y();
 
-            SetRsaKey(signer.V());
+            rsaSignature = signer.V();
           }
 
           try
           {
             // The RSA branch sends the stored key bytes, encoded by StringUtil.Mn, as the
             // signature.
-            AddParameterIfMissing("oauth_signature", StringUtil.Mn(GetRsaKey()));
+            AddParameterIfMissing("oauth_signature", StringUtil.Mn(rsaSignature));
           }
           catch (Exception)
           {
@@ -1779,8 +1782,11 @@ namespace DataAccess
     {
       // The user and password are cleared from the connection properties before the config is
       // built. They travel only in the form body.
-      connectionProperties.cH("password", null);
-      connectionProperties.cH("user", null);
+      if (connectionProperties != null)
+      {
+        connectionProperties.cH("password", null);
+        connectionProperties.cH("user", null);
+      }
       HttpRequestConfig config = GetRequestConfig(connectionProperties, requestConfig);
       config.SetLogger(logger);
       config.GetSensitiveUrlParams().Add("client_id");
