@@ -129,8 +129,8 @@ internal partial class ObjectList : System.Collections.ArrayList
 			{
 				a.Append(", ");
 			}
-			// Every element must be non-null here.
-			a.Append(this[d].ToString());
+			// A null element contributes no text.
+			a.Append(this[d]);
 		}
 		a.Append(']');
 		return a.ToString();
