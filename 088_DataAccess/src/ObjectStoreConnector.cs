@@ -390,7 +390,10 @@ namespace DataAccess
 			}
             finally
             {
-                contentCache.Put(table, cached);
+                if (cached != null)
+                {
+                    contentCache.Put(table, cached);
+                }
             }
 
 			return cached.text;
