@@ -544,7 +544,7 @@ namespace DataAccess
 			}
 			if (StringUtil.Iq("decimal", aa))
 			{
-				return 8;
+				return 7;
 			}
 			if (StringUtil.Iq("date", aa))
 			{
