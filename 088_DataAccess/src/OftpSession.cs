@@ -1427,8 +1427,9 @@ namespace DataAccess
 			{
 				stream.Close();
 				TempFile resultFile = new TempFile(currentFile);
-				DictionaryUtil.MoveFile(currentFile, Path.Combine(resultFile.GetParent(), fileName + ".processed"));
-				encodedFilePath = resultFile.GetFullPath();
+				string processedPath = Path.Combine(resultFile.GetParent(), fileName + ".processed");
+				DictionaryUtil.MoveFile(currentFile, processedPath);
+				encodedFilePath = new TempFile(processedPath).GetFullPath();
 				stream = null;
 			}
 			else
@@ -1545,7 +1546,7 @@ namespace DataAccess
 			}
 			finally
 			{
-				if (source != null && ((ChannelBase)server).GetCloseStreamAfterTransfer())
+				if (source != null && (uploadStream == null || processedFilePath.Length > 0 || ((ChannelBase)server).GetCloseStreamAfterTransfer()))
 				{
 					try
 					{
@@ -1725,7 +1726,7 @@ namespace DataAccess
 		private void HandleAuthenticationChallenge()
 		{
 			int length = PacketBuffer.JoinBytes(packet[5], packet[6]);
-			byte[] data = StringUtil2.Slice(packet, 7, 7 + length);
+			byte[] data = StringUtil2.Slice(packet, 7, length);
 			CmsMessage message = new CmsMessage(new SmimeLogAdapter(this), new object());
 			try
 			{
