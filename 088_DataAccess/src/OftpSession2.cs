@@ -1399,8 +1399,9 @@ namespace DataAccess
 			{
 				aa.uZ();
 				TempFile fs = new TempFile(fc);
-				DictionaryUtil.R(fc, System.IO.Path.Combine(fs.h(), ab + ".processed"));
-				exchange_buffer_temp_file = fs.Pw();
+				string processed = System.IO.Path.Combine(fs.h(), ab + ".processed");
+				DictionaryUtil.R(fc, processed);
+				exchange_buffer_temp_file = new TempFile(processed).Pw();
 				aa = null;
 			}
 			else o_exchange_buffer_file = fc;
@@ -1492,7 +1493,7 @@ namespace DataAccess
 			}
 			finally
 			{
-				if (fs != null && base.N) 
+				if (fs != null && (this.sourceStream == null || o_exchange_buffer_file.Length > 0 || base.N)) 
 				{
 					try 
 					{
@@ -1663,7 +1664,7 @@ namespace DataAccess
 		private void ProcessChallenge()
 		{
 			int ac = PacketBuffer.JoinBytes(incoming[1], incoming[2]);
-			byte[] ab = StringUtil2.a(incoming, 3, 7 + ac);
+			byte[] ab = StringUtil2.a(incoming, 3, ac);
 			CmsMessage c1 = new CmsMessage(new SmimeLogAdapter(this), new object());
 			try
 			{
@@ -1790,6 +1791,7 @@ namespace DataAccess
 			if (answer_reason_code.Length > 0)
 			{
 				this.SendCommandAndWait(CMD_SFNA);
+				received_file = false;
 				return;
 			}
 			this.FireStartTransfer(TRANSFER_RECEIVE, incoming_names, secured_incoming.GetFileName(), secured_incoming.GetFormattedDate(date_format), secured_incoming.GetDestination(), secured_incoming.GetOriginator());
