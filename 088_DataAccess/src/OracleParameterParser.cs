@@ -18,9 +18,9 @@ namespace DataAccess {
       entries = new KeyValueMap<string, ParameterEntry>();
       OracleParameterParser.ParameterTokenizer tokenizer = new OracleParameterParser.ParameterTokenizer(text);
       string key;
-      // A null token means end of input. A token that is not followed by "=" throws through
-      // Expect.
-      while ((key = tokenizer.ReadToken()) != null) {
+      // A null or empty token means end of input. A token that is not followed by "=" throws
+      // through Expect.
+      while (!StringUtil.IsNullOrEmpty(key = tokenizer.ReadToken())) {
         this.Expect(tokenizer, "=");
         object value = ParseValue(tokenizer);
         if (key == null || key.Length <= 0 || value == null) {
