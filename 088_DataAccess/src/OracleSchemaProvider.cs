@@ -188,7 +188,7 @@ DataRow row=parameters.Rows[index];
 string catalogName="EvdeFen";
 string owner=(string)row["OWNER"];
 string objectName=(string)row["OBJECT_NAME"];
-string argumentName=(string)row["ARGUMENT_NAME"];
+string argumentName=row["ARGUMENT_NAME"] as string;
 int dataType=MapTypeNameToCode((string)row["DATA_TYPE"]);
 // A missing DATA_LENGTH defaults to 2000, and a missing RADIX defaults to 0.
 int length=row["DATA_LENGTH"]==(object)DBNull.Value?2000:System.Convert.ToInt32(row["DATA_LENGTH"]);
@@ -292,8 +292,11 @@ string sql=BuildMergeStatement(targetName,sourceName,columnNames,keyIndexes);
 // Indexes on the target are switched off before the MERGE and switched back on after it. The temp
 // source is then emptied.
 ReleaseTableAccess(target);
+try{
 o(new SQLQuery(new SqlParser(sql,null,StatementType.UNKNOWN),1),null,0);
+}finally{
 PrepareTableAccess(target);
+}
 TruncateTempTable(source);
 }
 public
@@ -330,8 +333,11 @@ insertValues.Append("B.").Append(QuoteIdentifier(columnName));
 // found in keyColumns form the join, using case-insensitive lookup.
 string sql="MERGE /*+ APPEND */ INTO "+targetName+" A USING "+sourceName+" B ON ("+onClause.ToString()+")"+(setClause.GetLength()>0?" WHEN MATCHED THEN UPDATE SET "+setClause.ToString():"")+" WHEN NOT MATCHED THEN INSERT ("+insertColumns.ToString()+") VALUES ("+insertValues.ToString()+")";
 ReleaseTableAccess(target);
+try{
 o(new SQLQuery(new SqlParser(sql,null,StatementType.UNKNOWN),1),null,0);
+}finally{
 PrepareTableAccess(target);
+}
 TruncateTempTable(source);
 }
 public
@@ -370,19 +376,19 @@ if(insert){
 return"INSERT INTO "+target+" SELECT * FROM "+source;
 }
 TextBuffer sql=new TextBuffer();
-sql.Append("UPDATE ").Append(target).Append(" SET _cdatasync_active = 0, _cdatasync_end = ( SELECT _cdatasync_start FROM ").Append(source).Append(" WHERE ");
+sql.Append("UPDATE ").Append(target).Append(" SET ").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 0, ").Append(QuoteIdentifier("_cdatasync_end")).Append(" = ( SELECT ").Append(QuoteIdentifier("_cdatasync_start")).Append(" FROM ").Append(source).Append(" WHERE ");
 for(int index=0;index<keys.Length;index++){
 if(index!=0){
 sql.Append(" AND ");
 }
 sql.Append(source).Append(".").Append(keys[index]).Append(" = ").Append(target).Append(".").Append(keys[index]);
 }
-sql.Append(") WHERE ").Append(target).Append("._cdatasync_active = 1 AND ");
+sql.Append(") WHERE ").Append(target).Append(".").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 1 AND ");
 for(int keyIndex=0;keyIndex<keys.Length;keyIndex++){
 if(keyIndex!=0){
 sql.Append(" AND ");
 }
-sql.Append(target).Append(".").Append(keys[keyIndex]).Append(" = ( SELECT ").Append(keys[keyIndex]).Append(" FROM ").Append(source).Append(" WHERE ").Append(source).Append(".").Append(keys[keyIndex]).Append(" = ").Append(target).Append(".").Append(keys[keyIndex]).Append(");");
+sql.Append(target).Append(".").Append(keys[keyIndex]).Append(" = ( SELECT ").Append(keys[keyIndex]).Append(" FROM ").Append(source).Append(" WHERE ").Append(source).Append(".").Append(keys[keyIndex]).Append(" = ").Append(target).Append(".").Append(keys[keyIndex]).Append(")");
 }
 return
 sql.ToString();
@@ -436,7 +442,7 @@ sql.Append(" AND ");
 }
 sql.Append("\"A\".").Append(QuoteIdentifier(keys[joinIndex])).Append(" = \"B\".").Append(QuoteIdentifier(keys[joinIndex]));
 }
-sql.Append(" WHERE \"A\".").Append(QuoteIdentifier("_cdatasync_start")).Append(" = \"B\".\"T\" AND \"A\".").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 1;");
+sql.Append(" WHERE \"A\".").Append(QuoteIdentifier("_cdatasync_start")).Append(" = \"B\".\"T\" AND \"A\".").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 1");
 return sql.ToString();
 }
 // The end value for a closed target row is the latest _cdatasync_start among the source rows with
@@ -455,7 +461,7 @@ sql.Append(" AND ");
 }
 // DISTINCT turns duplicate source keys into one value for the comparison, instead of returning
 // several rows.
-sql.Append(targetName).Append(".").Append(QuoteIdentifier(keys[filterIndex])).Append(" = ( SELECT DISTINCT ").Append(QuoteIdentifier(keys[filterIndex])).Append(" FROM ").Append(sourceName).Append(" WHERE ").Append(sourceName).Append(".").Append(QuoteIdentifier(keys[filterIndex])).Append(" = ").Append(targetName).Append(".").Append(QuoteIdentifier(keys[filterIndex])).Append(");");
+sql.Append(targetName).Append(".").Append(QuoteIdentifier(keys[filterIndex])).Append(" = ( SELECT DISTINCT ").Append(QuoteIdentifier(keys[filterIndex])).Append(" FROM ").Append(sourceName).Append(" WHERE ").Append(sourceName).Append(".").Append(QuoteIdentifier(keys[filterIndex])).Append(" = ").Append(targetName).Append(".").Append(QuoteIdentifier(keys[filterIndex])).Append(")");
 }
 return
 sql.ToString();
@@ -907,8 +913,8 @@ return (bool)value?1: 0;
 }
 }else if(dataType==9)
 {
-    // Type code 9 is always sent as its string form. A null value throws here.
-    return value.ToString();
+    // Type code 9 is always sent as its string form. A null value stays null.
+    return value==null?null:value.ToString();
 }
 return
 base.ConvertValue(value,dataType,targetType);
