@@ -70,13 +70,16 @@ namespace DataAccess
         /// </summary>
         public OrderedStore Clone()
         {
-            OrderedDictionary orderedDictionary = new OrderedDictionary(entries.Count);
-            IDictionaryEnumerator dictionaryEnumerator = entries.GetEnumerator();
-            while (dictionaryEnumerator.MoveNext())
+            lock (entries)
             {
-                orderedDictionary.Add(dictionaryEnumerator.Key, dictionaryEnumerator.Value);
+                OrderedDictionary orderedDictionary = new OrderedDictionary(entries.Count);
+                IDictionaryEnumerator dictionaryEnumerator = entries.GetEnumerator();
+                while (dictionaryEnumerator.MoveNext())
+                {
+                    orderedDictionary.Add(dictionaryEnumerator.Key, dictionaryEnumerator.Value);
+                }
+                return new OrderedStore(orderedDictionary);
             }
-            return new OrderedStore(orderedDictionary);
         }
 	}
 }
