@@ -12,7 +12,7 @@ namespace DataAccess {
 
     public byte[] ApplyHeaderProtection(byte[] sample) {
 
-      if (EmptyBytes.hmp) {
+      if (EmptyBytes.hmp && cipher.Hz() == 4867) {
         throw new EdiException("ChaCha is not supported in FIPS compliance mode.");
       }
 
