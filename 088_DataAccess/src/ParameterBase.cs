@@ -272,7 +272,8 @@ namespace DataAccess
     public override void ResetDbType()
     {
       // This resets more than the type: the value, name, source column, nullability, version and
-      // direction all go back to defaults, and TypeExplicit is left as it was.
+      // direction all go back to defaults, and TypeExplicit is cleared.
+      this.TypeExplicit = false;
       this.RawValue = null;
       this.ParamDbType = DbType.Object;
       this.FixedSize = -1;
