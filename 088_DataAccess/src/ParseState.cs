@@ -389,7 +389,7 @@ namespace DataAccess
 				}
 				case 32:
 				{
-					this.parent.parent.segment.AddField(this.field);
+					this.parent.segment.AddField(this.field);
 					break;
 				}
 				case 29:
