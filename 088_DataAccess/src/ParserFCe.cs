@@ -84,6 +84,8 @@ namespace DataAccess
 		public override string Decrypt(string a)
 		{
 			byte[] b = StringUtil.Me(a);
+			cipher.U(key);
+			cipher.M(iv);
 			cipher.R(b);
 			cipher.p();
 			return StringUtil.YC(cipher.Y(), "utf-8");
