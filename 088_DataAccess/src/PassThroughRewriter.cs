@@ -379,7 +379,10 @@ namespace DataAccess
                     {
                         SqlColumn clone = CloneWithNewAlias(column);
                         alias = clone.GetAlias();
-                        ProcessColumn(analyzer, clone, true, aggregateMap, table, outerColumns, innerColumns, hasWildcard, aggregateColumns);
+                        if (!ProcessColumn(analyzer, clone, true, aggregateMap, table, outerColumns, innerColumns, hasWildcard, aggregateColumns))
+                        {
+                            return null;
+                        }
                     }
                 }
                 else
