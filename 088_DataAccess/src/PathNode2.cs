@@ -209,6 +209,7 @@ namespace DataAccess
 				this.cursors.Clear();
 			}
 			this.cursors = null;
+			this.cursorIndex = -1;
 			this.parent = null;
 			if (this.children != null)
 			{
