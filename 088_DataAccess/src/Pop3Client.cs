@@ -1398,7 +1398,7 @@ namespace DataAccess
 
 		/// <summary>
 		/// An empty user or password clears the header, but type 0 then rebuilds it anyway. The
-		/// Basic value is built from the password first and then the user name.
+		/// Basic value is built from the user name first and then the password.
 		/// </summary>
 		private void UpdateAuthorization()
 		{
@@ -1409,7 +1409,7 @@ namespace DataAccess
 			switch (authType)
 			{
 			case 0:
-				authorization = "Basic " + StringUtil2.a(1, password + ":" + userName);
+				authorization = "Basic " + StringUtil2.a(1, userName + ":" + password);
 				break;
 			}
 		}
