@@ -43,9 +43,9 @@ namespace DataAccess {
                 }
                 else {
                     for (int index = 0; (index < this.items.f()); index = (index + 1)) {
-                        // The length check is > 1, not > 0. If the first id is a single character,
-                        // no comma follows it, so "7" and "12" join as "712".
-                        profileIds.Append(((profileIds.GetLength() > 1) ? "," : "")).Append(((DataItem)(this.items.f(index))).U("id"));
+                        // The length check is > 0, so a comma follows every id, including a
+                        // single-character first id; "7" and "12" join as "7,12".
+                        profileIds.Append(((profileIds.GetLength() > 0) ? "," : "")).Append(((DataItem)(this.items.f(index))).U("id"));
                     }
                 }
             }
