@@ -2903,8 +2903,8 @@ namespace DataAccess {
           for (int i = 0; i < ((SearchableCollection<EvdeFen.Sql.ColumnInfo>)extraColumns).GetCount(); i++) {
             EvdeFen.Sql.ColumnInfo extra = extraColumns.GetColumn(i);
             // An extra column with no table name is added to every table. One that has a table
-            // name is added only when the requested table matches that extra column's name.
-            if (StringUtil.IsNullOrEmpty(extra.GetTableName()) || (!StringUtil.IsNullOrEmpty(table) && StringUtil.Iq(table, extra.GetColumnName()))) {
+            // name is added only when the requested table matches that extra column's table name.
+            if (StringUtil.IsNullOrEmpty(extra.GetTableName()) || (!StringUtil.IsNullOrEmpty(table) && StringUtil.Iq(table, extra.GetTableName()))) {
               result.Append(EvdeFen.Sql.ColumnInfo.CreateFrom(extra, ordinal++, last.GetCatalogName(), last.GetSchemaName(), last.GetTableName(), last.GetTableAlias(), extra.GetColumnName(), extra.GetColumnAlias(),
                   extra.GetDataType(), extra.GetBinaryDataType(), extra.GetColumnSize(), extra.GetPrecision(), extra.GetScale(), extra.GetIsDbGenerated(), extra.GetIsOwnedByDB(), extra.GetIsHidden(),
                   extra.GetIsNullable(), extra.GetIsReadonly(), extra.GetIsKey(), extra.GetIsAutoIncrement(), extra.GetDescription(), extra.GetReference()));
