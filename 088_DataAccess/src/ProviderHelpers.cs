@@ -1001,23 +1001,23 @@ internal partial class ProviderHelpers {
 				if (criteria.GetRight() is SqlGeneralColumn && criteria.GetLeft() is SqlValueExpression) {
 					AddColumnToBuilder((SqlGeneralColumn) criteria.GetRight(), left, columns, nameKey);
 					AddValueToBuilder((SqlValueExpression) criteria.GetLeft(), right);
-					ReverseComparison(op);
+					ReverseComparison(ref op);
 				}
 			}
 		}
 		return left.GetColumnType() != ProviderHelpers.DataKind.Unknown && right.GetColumnType() != ProviderHelpers.DataKind.Unknown;
 	}
-	public static void ReverseComparison(ComparisonType op) {
+	public static void ReverseComparison(ref ComparisonType op) {
 		if (op == ComparisonType.BIGGER) {
 			op = ComparisonType.SMALLER;
 		}
-		if (op == ComparisonType.SMALLER) {
+		else if (op == ComparisonType.SMALLER) {
 			op = ComparisonType.BIGGER;
 		}
-		if (op == ComparisonType.BIGGER_EQUAL) {
+		else if (op == ComparisonType.BIGGER_EQUAL) {
 			op = ComparisonType.SMALLER_EQUAL;
 		}
-		if (op == ComparisonType.SMALLER_EQUAL) {
+		else if (op == ComparisonType.SMALLER_EQUAL) {
 			op = ComparisonType.BIGGER_EQUAL;
 		}
 	}
