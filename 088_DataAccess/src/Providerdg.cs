@@ -573,6 +573,10 @@ namespace DataAccess
 			Worker worker = workers[slot];
 			while (worker.state != 1)
 			{
+				if (stopping)
+				{
+					return false;
+				}
 				lock (worker)
 				{
 					LockHelper.f(worker, 20);
@@ -732,13 +736,24 @@ namespace DataAccess
 					{
 						int next = System.Threading.Interlocked.Increment(ref writeIndex);
 						Worker worker = workers[next % workers.Length];
-						slots.WaitOne();
-						while (worker.state == 1)
+						while (!slots.WaitOne(200))
+						{
+							if (stopping)
+							{
+								return;
+							}
+						}
+						while (worker.state == 1 && !stopping)
 						{
 							lock (worker)
 							{
 								LockHelper.f(worker, 20);
 							}
+						}
+						if (stopping)
+						{
+							slots.Release();
+							return;
 						}
 						lock (worker)
 						{
