@@ -185,7 +185,10 @@ namespace DataAccess
 				{
 					ephemeralKey.n(GetPrimaryMpi());
 				}
-				WrapOrUnwrapSessionKey(sessionkeydata, false, GetSecondaryMpi(), ecKey, ephemeralKey, fingerprint, kdfParameters);
+				// The secondary field starts with its length byte, which is not part of the wrapped key.
+				byte[] wrappedKey = new byte[GetEncodedLength() - 1];
+				Array.Copy(GetSecondaryMpi(), 1, wrappedKey, 0, wrappedKey.Length);
+				WrapOrUnwrapSessionKey(sessionkeydata, false, wrappedKey, ecKey, ephemeralKey, fingerprint, kdfParameters);
 			}
 			else
 			{
@@ -356,7 +359,9 @@ namespace DataAccess
 			{
 				ReadMpi(publicKeyData);
 				// An unknown algorithm leaves both fields empty instead of failing at this point.
-				ReadRawBytes(secondaryData, ReadUnsignedInt(1));
+				int wrappedLength = ReadUnsignedInt(1);
+				ContainedPacket.WriteUnsignedInt(secondaryData, wrappedLength, 1);
+				ReadRawBytes(secondaryData, wrappedLength);
 			}
 		}
 		public override string ToString()
