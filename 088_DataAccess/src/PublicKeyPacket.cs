@@ -309,9 +309,10 @@ namespace DataAccess
 			{
 				SshKeyBlob ecKey = (SshKeyBlob)keyParameters;
 				// Some curves store a prefixed point. Which algorithm is set depends on n(): 18
-				// when it is true, 22 otherwise. This branch leaves the curve id unchanged.
+				// when it is true, 22 otherwise. This branch also sets the curve id.
 				if (ecKey.CC() || ecKey.n())
 				{
+					SetCurveId(ecKey.bmw);
 					byte[] point = OpenPgpUtil.AddEdPointPrefix(ecKey.bmu);
 					SetEcPoint(point, point.Length);
 					SetAlgorithm(ecKey.n() ? (byte)18 : (byte)22);
