@@ -54,7 +54,7 @@ namespace DataAccess
 			int rb = this.NextByte();
 			if (rb == -1)
 			{
-				return rb;
+				return 0;
 			}
 			b[off] = (byte)rb;
 			rb = 1;
