@@ -145,7 +145,7 @@ namespace DataAccess
 					throw new EdiException(512, "Failed to parse RequiredInsertCount");
 				}
 				long maxValue;
-				maxValue = decoderTable.MaxSize + maxEntries;
+				maxValue = decoderTable.GetInsertCount() + maxEntries;
 				requiredInsertCount = ((maxValue / fullRange) * (fullRange)) + (encodedInsertCount) - 1L;
 				if (requiredInsertCount > maxValue)
 				{
@@ -184,7 +184,7 @@ namespace DataAccess
 					long index;
 					index = ReadPrefixedInteger(reader, 6);
 					HeaderField field;
-					field = isStatic ? staticTable.GetEntry((int) (index)) : decoderTable.GetEntry((int) (index));
+					field = isStatic ? staticTable.GetEntry((int) (index)) : decoderTable.GetEntry((int) (baseIndex - 1L - index));
 					name = field.GetName();
 					value = field.GetValue();
 					if (!isStatic)
@@ -208,7 +208,7 @@ namespace DataAccess
 					isStatic = (first & 16) == 16;
 					long index;
 					index = ReadPrefixedInteger(reader, 4);
-					name = isStatic ? (staticTable.GetEntry((int) (index))).GetName() : (decoderTable.GetEntry((int) (index))).GetName();
+					name = isStatic ? (staticTable.GetEntry((int) (index))).GetName() : (decoderTable.GetEntry((int) (baseIndex - 1L - index))).GetName();
 					value = DecodeString(reader, 7);
 					if (!isStatic)
 					{
@@ -235,7 +235,7 @@ namespace DataAccess
 				headers.Add(name);
 				headers.Add(value);
 			}
-			if (!referencesDynamic && requiredInsertCount > 0)
+			if (requiredInsertCount > 0)
 			{
 				WritePrefixedInteger(decoderStream, 128, streamId, 7);
 				connection.Log(3, "[Decoder Instruction]: Section Acknowledgement", "Info");
