@@ -248,7 +248,7 @@ namespace DataAccess
 
                     if (result)
                     {
-                        result = IsJoinChainValid(right);
+                        result = IsJoinChainValid(j.GetTable());
                     }
                 }
                 else
