@@ -368,21 +368,21 @@ namespace DataAccess {
                 InitialPacket initial = (InitialPacket)packet;
                 cryptoState.SetCurrentData(initial.GetSourceConnectionId());
             } else if (packet is RetryPacket) {
-                lossDetector = new LossDetector(this);
                 RetryPacket retry = (RetryPacket)packet;
-                cryptoState.SetCurrentData(retry.GetSourceConnectionId());
                 if (state != 1) {
                     CloseWithError(1002, "Ignore duplicated RETRY packet.");
                     return;
                 }
                 byte[] retryHeader = retry.GetRetryHeader();
                 byte[] integrityTag = retry.GetIntegrityTag();
-                byte[] previousData = cryptoState.GetPreviousData();
-                byte[] expectedTag = tls.EncryptPayload(previousData, retryHeader);
+                byte[] originalData = cryptoState.GetCurrentData();
+                byte[] expectedTag = tls.EncryptPayload(originalData, retryHeader);
                 if (!ByteBuilder.bP(integrityTag, expectedTag)) {
                     this.ReportRetryFailure("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
                     return;
                 }
+                cryptoState.SetCurrentData(retry.GetSourceConnectionId());
+                lossDetector = new LossDetector(this);
                 token = retry.GetToken();
                 state = 2;
                 SendHandshakeData(null);
@@ -479,7 +479,7 @@ namespace DataAccess {
                         if (stream == null) {
                             if (streams.HasClosedId(streamFrame.StreamId)) {
                                 LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.StreamId + ", ignore it");
-                                return;
+                                break;
                             }
                             LogVerbose("Open stream: " + streamFrame.StreamId);
                             stream = streams.CreateStream(streamFrame.StreamId);
@@ -679,7 +679,7 @@ namespace DataAccess {
             if (alarmTime == 0) {
                 return 20;
             }
-            return System.Math.Min(20, (int)(ArrayUtil.o() - alarmTime));
+            return System.Math.Min(20, (int)(alarmTime - ArrayUtil.o()));
         }
 
         private bool SendForSpace(int space, bool force) {
@@ -1088,6 +1088,7 @@ namespace DataAccess {
                         if (frame is StreamFrame) {
                             StreamFrame streamFrame = (StreamFrame)frame;
                             QuicStream stream = streams.GetStream(streamFrame.StreamId);
+                            if (stream == null) continue;
                             stream.OnFrameLost(streamFrame);
                             ScheduleStream(stream);
                         } else {
