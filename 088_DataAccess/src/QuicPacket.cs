@@ -261,7 +261,7 @@ namespace DataAccess {
 		/// </summary>
 		protected internal void SerializeEncrypted(PacketBuffer2 d, int e, PacketProtectionKeys g) {
 			byte[] i = EncodeFrames();
-			int j = i.Length + GetPacketNumberSize() + 16;
+			int j = i.Length + GetPacketNumberLength(PacketNumber, g) + 16;
 			d.WriteVarInt(j);
 			try {
 				WriteProtectedPayload(d, e, i, g);
@@ -408,9 +408,9 @@ namespace DataAccess {
 
 		// truncate the packet number
 		private int GetPacketNumberLength(long d, PacketProtectionKeys e) {
-			long g = e.packetNumber >= 0
+			long g = (e.packetNumber >= 0
 				? (d - e.packetNumber)
-				: d + 1;
+				: d + 1) * 2;
 
 			int i = 1;
 			while (g > 1) {
