@@ -117,6 +117,7 @@ namespace DataAccess
 				if (reader != null)
 				{
 					reader.uZ();
+					reader = null;
 				}
 			}
 		}
@@ -197,6 +198,12 @@ namespace DataAccess
 
         public void WriteData(byte[] data, int offset, int count)
         {
+            if (offset != 0)
+            {
+                byte[] chunk = new byte[count];
+                Array.Copy(data, offset, chunk, 0, count);
+                data = chunk;
+            }
             l(data, count, this.K, hdn);
         }
 
