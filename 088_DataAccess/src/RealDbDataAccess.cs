@@ -413,7 +413,8 @@ namespace DataAccess {
 
     /// <summary>
     /// Opens the connection and binds it to this instance. On failure, a connection that this
-    /// instance owns is closed and cleared, so the next attempt can start again from scratch.
+    /// instance owns and did not already hold is closed and cleared, so the next attempt can start
+    /// again from scratch.
     /// </summary>
     public virtual void Connect() {
       RealDbDataAccess parentAccess = GetParent();
@@ -423,13 +424,14 @@ namespace DataAccess {
         return;
       }
 
+      bool wasHeld = dbConnection != null;
       try {
         OpenConnection(true);
       }
       catch (Exception ex) {
         LogFormat(errorLogLevel, "Opening connection is failed. Error:", StringUtil.sw(ex));
 
-        if (this.ownsConnection && dbConnection != null) {
+        if (this.ownsConnection && dbConnection != null && !wasHeld) {
           try {
             dbConnection.Close();
           }
@@ -1085,7 +1087,7 @@ namespace DataAccess {
               AddProcedureParameter(command, parameter, null, index + 1);
             }
             else {
-              AddProcedureParameter(command, parameter, infos[index], index + 1);
+              AddProcedureParameter(command, parameter, index < infos.Length ? infos[index] : null, index + 1);
             }
           }
         }
@@ -1877,22 +1879,24 @@ namespace DataAccess {
 
       string sourceName = GetQuotedTableName(source);
       string timeColumn = QuoteIdentifier(timeCheckColumn);
-      TextBuffer maxQuery = new TextBuffer().Append("SELECT MAX(").Append(timeColumn).Append(") ").Append(timeColumn).Append(" FROM ").Append(sourceName).Append(" GROUP BY ").Append(keyColumns.ToString());
+      TextBuffer maxQuery = new TextBuffer().Append("SELECT ").Append(keyColumns.ToString()).Append(", MAX(").Append(timeColumn).Append(") ").Append(timeColumn).Append(" FROM ").Append(sourceName).Append(" GROUP BY ").Append(keyColumns.ToString());
       TextBuffer selectQuery = new TextBuffer();
       selectQuery.Append("SELECT ");
+      int selectStart = selectQuery.GetLength();
       for (int index = 0; index < columns.Length; index++) {
-        // The time column is skipped in the select list. If it is the first column, the list
-        // begins with a leading ", ".
+        // The time column is skipped in the select list.
         if (!columns[index].GetColumnName().Equals(timeCheckColumn)) {
-          if (index > 0) {
+          if (selectQuery.GetLength() > selectStart) {
             selectQuery.Append(", ");
           }
           selectQuery.Append("B.").Append(QuoteIdentifier(columns[index].GetColumnName()));
         }
       }
-      // The join is on the time value only, so two keys that share the same maximum time value
-      // bring in each other's rows as well.
+      // The join is on the key columns and the time value, so each key gets only its newest rows.
       selectQuery.Append(" FROM (").Append(maxQuery).Append(") A INNER JOIN ").Append(sourceName).Append(" B ON A.").Append(timeColumn).Append(" = B.").Append(timeColumn);
+      foreach (string key in keyColumns.ToString().Split(new string[] { ", " }, StringSplitOptions.None)) {
+        selectQuery.Append(" AND A.").Append(key).Append(" = B.").Append(key);
+      }
 
       string tempName = "t_temp_all_rows_" + GenerateTempName(target.GetCatalog(), target.GetSchema(), target.GetName());
       SqlTable tempTable = new SqlTable(target.GetCatalog(), target.GetSchema(), tempName);
@@ -1944,18 +1948,22 @@ namespace DataAccess {
 
       string sourceName = GetQuotedTableName(source);
       string timeColumn = QuoteIdentifier(timeCheckColumn);
-      TextBuffer maxQuery = new TextBuffer().Append("SELECT MAX(").Append(timeColumn).Append(") ").Append(timeColumn).Append(" FROM ").Append(sourceName).Append(" S WHERE S.").Append(QuoteIdentifier("_cdatasync_deleted")).Append(" = ").Append(ConvertValue(false, 3, 0).ToString()).Append(" GROUP BY ").Append(keyColumns.ToString());
+      TextBuffer maxQuery = new TextBuffer().Append("SELECT ").Append(keyColumns.ToString()).Append(", MAX(").Append(timeColumn).Append(") ").Append(timeColumn).Append(" FROM ").Append(sourceName).Append(" S WHERE S.").Append(QuoteIdentifier("_cdatasync_deleted")).Append(" = ").Append(ConvertValue(false, 3, 0).ToString()).Append(" GROUP BY ").Append(keyColumns.ToString());
       TextBuffer selectQuery = new TextBuffer();
       selectQuery.Append("SELECT ");
+      int selectStart = selectQuery.GetLength();
       for (int index = 0; index < columns.Length; index++) {
         if (!columns[index].GetColumnName().Equals(timeCheckColumn)) {
-          if (index > 0) {
+          if (selectQuery.GetLength() > selectStart) {
             selectQuery.Append(", ");
           }
           selectQuery.Append("B.").Append(QuoteIdentifier(columns[index].GetColumnName()));
         }
       }
       selectQuery.Append(" FROM (").Append(maxQuery).Append(") A INNER JOIN ").Append(sourceName).Append(" B ON A.").Append(timeColumn).Append(" = B.").Append(timeColumn);
+      foreach (string key in keyColumns.ToString().Split(new string[] { ", " }, StringSplitOptions.None)) {
+        selectQuery.Append(" AND A.").Append(key).Append(" = B.").Append(key);
+      }
 
       string tempName = "t_temp_insert_update_" + GenerateTempName(target.GetCatalog(), target.GetSchema(), target.GetName());
       SqlTable tempTable = new SqlTable(target.GetCatalog(), target.GetSchema(), tempName);
@@ -1979,8 +1987,7 @@ namespace DataAccess {
 
     /// <summary>
     /// Marks target rows as deleted using the newest source rows that carry the deleted flag.
-    /// keyNames is filled only from target key metadata. When configured keys are used it stays
-    /// empty, so no join condition is produced.
+    /// keyNames is filled from the configured keys or from target key metadata.
     /// </summary>
     public virtual void MergeDeletedRows(SqlTable source, ColumnInfo[] columns, string timeCheckColumn, SqlTable target, ConnectionSettings settings) {
       TextBuffer keyColumns = new TextBuffer();
@@ -1991,6 +1998,7 @@ namespace DataAccess {
             keyColumns.Append(", ");
           }
           keyColumns.Append(QuoteIdentifier(key));
+          keyNames.Add(QuoteIdentifier(key));
         }
       }
       else {
@@ -2008,7 +2016,7 @@ namespace DataAccess {
 
       string sourceName = GetQuotedTableName(source);
       string timeColumn = QuoteIdentifier(timeCheckColumn);
-      TextBuffer maxQuery = new TextBuffer().Append("SELECT MAX(").Append(timeColumn).Append(") ").Append(timeColumn).Append(" FROM ").Append(sourceName).Append(" GROUP BY ").Append(keyColumns.ToString());
+      TextBuffer maxQuery = new TextBuffer().Append("SELECT ").Append(keyColumns.ToString()).Append(", MAX(").Append(timeColumn).Append(") ").Append(timeColumn).Append(" FROM ").Append(sourceName).Append(" GROUP BY ").Append(keyColumns.ToString());
       TextBuffer selectQuery = new TextBuffer();
       selectQuery.Append("SELECT ");
       for (int index = 0; index < columns.Length; index++) {
@@ -2019,6 +2027,9 @@ namespace DataAccess {
       }
       string deletedColumn = QuoteIdentifier("_cdatasync_deleted");
       selectQuery.Append(" FROM (").Append(maxQuery).Append(") A INNER JOIN ").Append(sourceName).Append(" B ON A.").Append(timeColumn).Append(" = B.").Append(timeColumn).Append(" AND B.").Append(deletedColumn).Append(" = ").Append(ConvertValue(true, 3, 0).ToString());
+      foreach (string key in keyNames) {
+        selectQuery.Append(" AND A.").Append(key).Append(" = B.").Append(key);
+      }
       // A subclass may first put the source rows into a table. The base version returns null, and
       // the raw subquery is used directly.
       SqlTable mergeTable = GetMergeSourceTable(target, selectQuery.ToString(), keyNames);
@@ -3725,7 +3736,7 @@ namespace DataAccess {
       }
 
       if (!hasReturnValue) {
-        QueryParameter returnValue = FindParameter(parameters, "RETURN_VALUE");
+        QueryParameter returnValue = (parameters == null) ? null : FindParameter(parameters, "RETURN_VALUE");
         if (returnValue != null) {
           if (returnValue.GetDirection() == 3 || returnValue.GetDirection() == 1) {
             result.Add(returnValue);
