@@ -390,7 +390,10 @@ namespace DataAccess
 						string description = (!StringUtil.IsNullOrEmpty(info.Description)) ? info.Description : null;
 						if (useInputCatalogAndSchema && !StringUtil.IsNullOrEmpty(catalog) && !StringUtil.IsNullOrEmpty(schema))
 						{
-							procedures.Append(new SpInfo(catalog, schema, name, "PROCEDURE", hidden, description, extraInfo));
+							if (matches)
+							{
+								procedures.Append(new SpInfo(catalog, schema, name, "PROCEDURE", hidden, description, extraInfo));
+							}
 							continue;
 						}
 						// Schemas are looked up lazily and only once per call, then reused for
@@ -480,7 +483,7 @@ namespace DataAccess
 						{
 							name = GetScriptName(fileName);
 						}
-						if (IsHidden(info))
+						if (info != null && IsHidden(info))
 						{
 							continue;
 						}
