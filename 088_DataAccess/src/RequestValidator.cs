@@ -872,15 +872,16 @@ namespace DataAccess {
 
 			for (int childCount = expected.GetChildCount(), i = 0; i < childCount; i++) {
 				string path = expected.GetPath();
+				string submittedPath = submitted.GetPath();
 				expected.SetPath(path + "/[" + (i + 1) + "]");
-				submitted.SetPath(path + "/[" + (i + 1) + "]");
+				submitted.SetPath(submittedPath + "/[" + (i + 1) + "]");
 				if (ignoreOrder) {
 					// With ignoreorder, unnamed array items whose values differ are paired by
 					// searching the siblings. The value comparison there ignores case.
 					if (!NodeNameMatcher.T(submitted.GetName(), expected.GetName()) || (submitted.GetName().Equals("") && expected.GetName().Equals("") && !StringUtil.EqualsIgnoreCase(submitted.GetValue(), expected.GetValue()))) {
-						submitted.SetPath(path);
+						submitted.SetPath(submittedPath);
 						for (int submittedCount = submitted.GetChildCount(), k = 0; k < submittedCount; k++) {
-							submitted.SetPath(path + "/[" + (k + 1) + "]");
+							submitted.SetPath(submittedPath + "/[" + (k + 1) + "]");
 							if (NodeNameMatcher.T(submitted.GetName(), expected.GetName())) {
 								if (MatchesAny(skipElements, expected.GetName()) || StringUtil.EqualsIgnoreCase(submitted.GetValue(), expected.GetValue())) {
 									break;
@@ -888,13 +889,13 @@ namespace DataAccess {
 								throw new TimeParseException("Element values do not match. Expected element " + expected.GetName() +
 									" to have value " + expected.GetValue() + ", but instead found " + submitted.GetValue() + ".");
 							}
-							submitted.SetPath(path);
+							submitted.SetPath(submittedPath);
 						}
 					}
 				}
 				CompareJson(submitted, expected, caseSensitive, ignoreOrder, skipElements);
 				expected.SetPath(path);
-				submitted.SetPath(path);
+				submitted.SetPath(submittedPath);
 			}
 		}
 
