@@ -72,6 +72,10 @@ namespace DataAccess
 						}
 						Run(request);
 						reauthCount++;
+						attemptCount = 0;
+						waitTime = RetryingRequest.GetRetryWaitTime(context);
+						runSuccess = true;
+						break;
 					}
 					else
 					{
