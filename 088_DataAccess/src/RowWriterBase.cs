@@ -222,6 +222,7 @@ namespace DataAccess
                                 string text = value + "";
                                 bool[] truncated = new bool[1];
                                 truncated[0] = false;
+                                bool tooLarge = targetColumn.GetColumnSize() != -1 && text.Length > targetColumn.GetColumnSize() / settings.v;
                                 if (targetColumn.GetColumnSize() != -1 && settings.a(2))
                                 {
                                     // The column size is divided by settings.v before truncating.
@@ -230,7 +231,7 @@ namespace DataAccess
                                     value = this.Database.TruncateString(text, targetColumn.GetColumnSize() / settings.v, truncated);
                                 }
 
-                                if (this.Logger != null)
+                                if (this.Logger != null && tooLarge)
                                 {
                                     // The warning is logged once per column per transfer. The
                                     // warned array is created lazily, only when a value is first
@@ -252,7 +253,7 @@ namespace DataAccess
 
                                 // If strict mode is on and the string was not truncated, the row
                                 // fails rather than being written oversized.
-                                if (!truncated[0] && settings.D(1))
+                                if (!truncated[0] && settings.D(1) && tooLarge)
                                 {
                                     throw new Exception("Warning: The size of string data for the column '" + targetColumn.GetColumnName() + "' with size '" + text.Length + "' is too large.");
                                 }
