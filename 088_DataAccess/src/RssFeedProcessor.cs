@@ -228,13 +228,16 @@ namespace DataAccess
                 var h = (string) d;
                 e = (StreamWrapper) ((IServiceLocator) a.xl("file.service")).HL(h, "r", false);
                 parser = new FeedParser(a);
-                // Read returns -1 at the end of the stream. Each chunk of up to 2048 bytes is
-                // decoded and fed to the parser on its own.
+                // Read returns -1 at the end of the stream. Chunks of up to 2048 bytes are
+                // collected, then decoded and fed to the parser as a whole.
+                var m = new System.IO.MemoryStream();
                 while ((g = e.Read(f)) != -1)
                 {
-                    var j = StringSplitter.g(f, 0, g);
-                    parser.Y(j);
+                    m.Write(f, 0, g);
                 }
+                var n = m.ToArray();
+                var j = StringSplitter.g(n, 0, n.Length);
+                parser.Y(j);
                 // Parser errors are collected and raised once the whole file has been fed.
                 if (parser.Y() != null)
                 {
@@ -451,6 +454,7 @@ namespace DataAccess
                 e.jvb.Append("<!" + b + ">");
                 ScriptExecutor.b(e);
                 d.x(e);
+                lastPrint = null;
             }
             catch (ProviderException g) {
                 errors = errors + "Code: " + g.GetErrorCode() + "\nMessage: " + ErrorFormatter.a(g) + "\n";
@@ -471,6 +475,7 @@ namespace DataAccess
                 e.jvb.Append("<?" + b + "?>");
                 ScriptExecutor.b(e);
                 d.x(e);
+                lastPrint = null;
             }
             catch (ProviderException g) {
                 errors = errors + "Code: " + g.GetErrorCode() + "\nMessage: " + ErrorFormatter.a(g) + "\n";
