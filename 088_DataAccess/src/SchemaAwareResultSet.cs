@@ -84,6 +84,10 @@ namespace DataAccess
 			}
 			if (!_innerRS.Next())
 			{
+				if (currentRows != null && rowIndex < currentRows.tG())
+				{
+					return false;
+				}
 				// Keeps pulling batches while the operation reports more, skipping empty ones; a
 				// batch that opens with a schema row ends this result and is left for NextResult.
 				while (true)
