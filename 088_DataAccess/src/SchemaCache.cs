@@ -236,7 +236,7 @@ namespace DataAccess
 		{
 			ItemList2<object> results = new ItemList2<object>();
 			ItemList2<string> keys = new ItemList2<string>();
-			if (typeNames == null)
+			if (typeNames == null || (typeNames.Length > 0 && typeNames[0] == null))
 			{
 			    lock (tableTypes)
 			    {
