@@ -549,7 +549,7 @@ namespace DataAccess
                     // The state is marked Full only when the request was unrestricted along every
                     // dimension the server supports. After that, GetPrimaryKeys may answer wider
                     // searches from cache.
-                    if ((onlyForTable == null && settings.UseCache) ? onlyForCatalog == null : (!settings.AllowFallback || onlyForSchema == null))
+                    if (onlyForTable == null && (!settings.UseCache || onlyForCatalog == null) && (!settings.AllowFallback || onlyForSchema == null))
                         settings.SchemaState = CacheScope.Full;
                 }
                 else {
@@ -739,7 +739,7 @@ namespace DataAccess
 
                         // For type 1, the grouping key comes from the foreign key side of each
                         // entry. For any other type, it comes from the primary key side.
-                        string curCatalog = ResolveCatalog(onlyForCatalog, type == 1 ? entry.GetFkCatalogName() : entry.GetPkSchemaName());
+                        string curCatalog = ResolveCatalog(onlyForCatalog, type == 1 ? entry.GetFkCatalogName() : entry.GetPkCatalogName());
                         string curSchema = ResolveSchema(onlyForSchema, type == 1 ? entry.GetFkSchemaName() : entry.GetPkSchemaName());
                         string curTable = type == 1 ? entry.GetFkTableName() : entry.GetPkTableName();
 
@@ -776,7 +776,7 @@ namespace DataAccess
                     }
                 }
                 else {
-                    string key = BuildKey(ResolveCatalog(onlyForCatalog, type == 1 ? entries[0].GetFkCatalogName() : entries[0].GetPkSchemaName()),
+                    string key = BuildKey(ResolveCatalog(onlyForCatalog, type == 1 ? entries[0].GetFkCatalogName() : entries[0].GetPkCatalogName()),
                                         ResolveSchema(onlyForSchema, type == 1 ? entries[0].GetFkSchemaName() : entries[0].GetPkSchemaName()),
                                         onlyForTable);
                     StoreForeignKeys(key, type, entries);
