@@ -6,7 +6,7 @@ namespace DataAccess
 {
 	internal class SchemaProvider : MethodInvoker, IKeyNameProvider
 	{
-		private bool initialized;
+		private volatile bool initialized;
 
 		private ILogger logger;
 
@@ -66,7 +66,7 @@ namespace DataAccess
 
 		/// <summary>
 		/// Double-checked lock so slots 0 and 1 are bound once even under concurrent first use. The
-		/// flag is set before binding, so a Bind failure is not retried.
+		/// flag is set once binding ends, even when it fails, so a Bind failure is not retried.
 		/// </summary>
 		private void EnsureBound()
 		{
@@ -76,9 +76,15 @@ namespace DataAccess
 				{
 					if (!initialized)
 					{
-						initialized = true;
-						Bind(0, "listSchemas", new Type[0]);
-						Bind(1, "getSchema", new Type[1] { typeof(string) });
+						try
+						{
+							Bind(0, "listSchemas", new Type[0]);
+							Bind(1, "getSchema", new Type[1] { typeof(string) });
+						}
+						finally
+						{
+							initialized = true;
+						}
 					}
 				}
 			}
