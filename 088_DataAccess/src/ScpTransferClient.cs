@@ -426,7 +426,7 @@ namespace DataAccess
                             this.NotifyFileStart(0, text2, "", aa2, array2);
                             // Directory header format is "D<mode> 0 <name>\n"; the size is always
                             // 0 for directories.
-                            string str2 = "D" + array2[0] + " 0 " + ScpTransferClient.QuotePath(str) + "\n";
+                            string str2 = "D" + array2[0] + " 0 " + str + "\n";
                             this.n(this.channel, StringUtil2.xI(str2));
                             this.UploadDirectory(aa, text2, aa2);
                             str2 = "E\n";
@@ -524,7 +524,7 @@ namespace DataAccess
                 " ",
                 ae,
                 " ",
-                ScpTransferClient.QuotePath(ac),
+                ac,
                 "\n"
             });
             this.n(this.channel, StringUtil2.xI(str2));
@@ -622,8 +622,9 @@ namespace DataAccess
                             {
                                 aa = this.uploadStream.uP();
                             }
-                            catch (IOException)
+                            catch (IOException ex)
                             {
+                                throw new EdiException(305, "Cannot read file: " + EdiException.J(ex));
                             }
                             this.UpdateFileTime("", true);
                             this.SendStream(this.uploadStream, "", ScpTransferClient.GetFileName(text), ScpTransferClient.GetParentPath(text), aa);
@@ -943,9 +944,10 @@ namespace DataAccess
                                     }
                                 }
                                 this.UpdateFileTime(this.currentLocalFile, false);
-                                // Only error 201 is rethrown from here to end the whole download;
-                                // other stored errors are handled on the next loop pass.
-                                if (this.O != null && this.O.n() == 201)
+                                // Error 201, or any stored error in a single-file download, is
+                                // rethrown from here to end the whole download; other stored
+                                // errors are handled on the next loop pass.
+                                if (this.O != null && (this.O.n() == 201 || !flag))
                                 {
                                     throw this.O;
                                 }
