@@ -695,6 +695,14 @@ namespace DataAccess
             {
                 if (this.pendingEntries.Count == 0 || this.gyp.IsClosed())
                 {
+                    if (this.pendingEntries.Count == 0 && !this.IsEofSent())
+                    {
+                        this.SendClose();
+                        while (!this.IsEofSent())
+                        {
+                            this.gyp.uA();
+                        }
+                    }
                     break;
                 }
                 ChannelOptions current = (ChannelOptions)this.pendingEntries[0];
@@ -728,7 +736,7 @@ namespace DataAccess
                                         this.directoryMode
                                     };
                                     this.gyp.ReportFileList(this.subsystemName, 0, current.Label, "", current.Name, modes);
-                                    string command = "D" + modes[0] + " 0 " + QuoteIfNeeded(current.Description) + ByteConstants.X;
+                                    string command = "D" + modes[0] + " 0 " + current.Description + ByteConstants.X;
                                     this.SendData(StringUtil2.xI(command));
                                 }
                                 else
@@ -759,7 +767,7 @@ namespace DataAccess
                                         throw new EdiException(1103, "SCP protocol error. " + timeResponse + ".");
                                     }
                                 }
-                                string fileCommand = "C" + fileModes[0] + " " + current.RemoteWindow + " " + QuoteIfNeeded(current.Name) + ByteConstants.X;
+                                string fileCommand = "C" + fileModes[0] + " " + current.RemoteWindow + " " + current.Name + ByteConstants.X;
                                 this.SendData(StringUtil2.xI(fileCommand));
                                 string fileResponse = this.ReadResponse(false);
                                 if (!StringUtil2.TQ(fileResponse))
@@ -803,19 +811,19 @@ namespace DataAccess
                                 {
                                     count = current.InputSource.NQ(chunk, 0, chunk.Length);
                                 }
-                                catch (Exception)
+                                catch (Exception readError)
                                 {
+                                    throw new EdiException(readError);
                                 }
-                                // A read failure leaves count at 0, so an empty chunk is sent and
-                                // the loop tries again.
+                                // A read failure stops this file with an error.
                                 if (count >= 0)
                                 {
                                     this.SendDataChunk(chunk, 0, count);
                                     this.gyp.rs(0);
                                     this.bytesTransferred += count;
                                     // Every time the total reaches a multiple of 256 KiB (262144
-                                    // bytes), the loop is re-entered through OnClosed.
-                                    if (this.bytesTransferred % 262144L == 0L)
+                                    // bytes), OnClosed is called when the session is not active.
+                                    if (this.bytesTransferred % 262144L == 0L && !this.isActive)
                                     {
                                         this.OnClosed();
                                     }
