@@ -40,6 +40,7 @@ namespace DataAccess
 		public void Sort()
 		{
 			this.items.Sort(new System.Comparison<TItem>(this.Compare));
+			this.ResetIndex();
 		}
 		
 		public void FilterBy(ItemList2<FilterCriterion> pAttrs)
@@ -122,9 +123,9 @@ namespace DataAccess
 		{
 			if(null != pColumnName)
 			{
-				if(this.ContainsKey(pColumnName))
+				if(pColumns.ContainsKey(pColumnName))
 				{
-					this.items.Add(GetByKey(pColumnName));
+					this.items.Add(pColumns.GetByKey(pColumnName));
 					this.keyIndex = null;
 				}
 			}
@@ -151,11 +152,13 @@ namespace DataAccess
 		public void Append(TItem pElement)
 		{
 			this.items.Add(pElement);
+			this.ResetIndex();
 		}
 		
 		public void RemoveItem(TItem pElement)
 		{
 			this.items.Remove(pElement);
+			this.ResetIndex();
 		}
 		
 		public virtual string GetExtraInfo3(int pIndex, string pAttrName)
@@ -224,6 +227,7 @@ namespace DataAccess
 			if(-1 < pIndex && pIndex < this.items.Size())
 			{
 				this.items.SetAt(pIndex, pItem);
+				this.ResetIndex();
 			}
 			else
 			{
