@@ -797,14 +797,20 @@ namespace DataAccess
 				// other levels the entry is removed right after the callback.
 				if (logLevel == 0)
 				{
-					pendingRemovals.Add(id);
+					lock (this.syncRoot)
+					{
+						pendingRemovals.Add(id);
+					}
 				}
 
 				OnClosing((string)id, logLevel, events);
 				
-				if (logLevel != 0 && connections.ContainsKey(id))
+				lock (this.syncRoot)
 				{
-					connections.Remove(id);
+					if (logLevel != 0 && connections.ContainsKey(id))
+					{
+						connections.Remove(id);
+					}
 				}
 			}
 		}
