@@ -53,7 +53,7 @@ namespace DataAccess
 				resolvedElements = new ObjectList3();
 				if (inheritsParent && segment != null)
 				{
-					AppendElements(excludedElements, segment.GetExpandedElementNames(), false);
+					AppendElements(resolvedElements, segment.GetExpandedElementNames(), false);
 				}
 				// Pulls in the already resolved list of the sibling usage at the referenced
 				// position, resolving it first if needed.
