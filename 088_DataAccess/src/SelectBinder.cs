@@ -136,13 +136,13 @@ namespace DataAccess {
                     // inserted at the star's position, counting upward, and only the first column
                     // of each name that is not used in a condition is taken.
                     if (columnName.Equals("*")) {
+                        int position = column.GetPosition();
                         foreach (ExpressionCollection collection in ownColumns.Values) {
                             // A name bound to more than one active column cannot be expanded or
                             // matched unambiguously.
                             if (collection.HasMultipleActive()) {
                                 ThrowAmbiguousColumn(column.GetColumnName(), column.GetTable2());
                             }
-                            int position = column.GetPosition();
                             parentColumns.RemoveColumn(column);
                             ItemEnumerator<BoundarySpec> inner = collection.GetNodes().Iterator();
                             try {
@@ -162,10 +162,10 @@ namespace DataAccess {
                         continue;
                     }
                     {
-                        // Other enclosing columns are matched by table name plus column name, and
+                        // Other enclosing columns are matched by table alias plus column name, and
                         // take the binding of this query's column. This is the same table.column
                         // form that MakeKey builds.
-                        string key = tableName + "." + columnName;
+                        string key = column.GetTableAlias() + "." + columnName;
                         if (ownColumns.ContainsKey(key)) {
                             ExpressionCollection collection = ownColumns.Get(key);
                             if (collection.HasMultipleActive()) {
@@ -402,14 +402,16 @@ namespace DataAccess {
                     }
                     if (evaluateLocally) {
                         if (IsWindowTableFunction(name)) {
-                            node = WindowFunction.CreateWindow(formula, parent);
-                            formula = ((WindowFunction) node).GetFormula();
+                            if (node == null) {
+                                node = WindowFunction.CreateWindow(formula, parent);
+                                formula = ((WindowFunction) node).GetFormula();
+                            }
                         } else {
                             IFormula compiled = FilterSpec.Instance.Build(formula);
                             FormulaEvaluationContext formulaContext = host.GetFormulaContext();
                             node = new FormulaEvaluatingColumn(formula, compiled, name, parent, formulaContext);
                         }
-                    } else {
+                    } else if (node == null) {
                         // Otherwise the function becomes a table-list node, and its arguments are
                         // bound with no parent, so they do not inherit its flags.
                         node = new TableList(name, parent);
