@@ -206,21 +206,20 @@ namespace DataAccess
 			}
 			else if (request.Matches("LogOptions"))
 			{
-				// These four are delegated to the base; its return value is discarded, so a get on
-				// them returns an empty string.
-				base.GetOrSetOption(request);
+				// These four are delegated to the base, and its answer is returned.
+				result = base.GetOrSetOption(request);
 			}
 			else if (request.Matches("LogDebug"))
 			{
-				base.GetOrSetOption(request);
+				result = base.GetOrSetOption(request);
 			}
 			else if (request.Matches("RequireEncrypt"))
 			{
-				base.GetOrSetOption(request);
+				result = base.GetOrSetOption(request);
 			}
 			else if (request.Matches("RequireSign"))
 			{
-				base.GetOrSetOption(request);
+				result = base.GetOrSetOption(request);
 			}
 			else
 			{
