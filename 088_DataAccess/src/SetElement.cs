@@ -80,7 +80,7 @@ namespace DataAccess {
       if (lines != null) {
         for (int i = 0; i < lines.Length; i++) {
           string line = lines[i];
-          if (!StringUtil.IsNullOrEmpty(line)) {
+          if (!StringUtil.IsNullOrEmpty(line) && line.Trim().Length > 0) {
             int equalsIndex = line.IndexOf('=');
             // A line with no '=' or starting with '=' (index 0) is rejected, so every assignment
             // has a non-empty name.
