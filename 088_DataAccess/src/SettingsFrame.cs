@@ -56,18 +56,25 @@ namespace DataAccess
 			PacketBuffer2 reader;
 			reader = new PacketBuffer2(payload);
 			long id;
-			id = reader.GetDataLength();
-			if (id == 6)
+			while (reader.GetRemaining() > 0)
 			{
-				maxFieldSectionSize = reader.GetDataLength();
-			}
-			else if (id == 1)
-			{
-				qpackMaxTableCapacity = reader.GetDataLength();
-			}
-			else if (id == 7)
-			{
-				qpackMaxBlockedStreams = reader.GetDataLength();
+				id = reader.GetDataLength();
+				if (id == 6)
+				{
+					maxFieldSectionSize = reader.GetDataLength();
+				}
+				else if (id == 1)
+				{
+					qpackMaxTableCapacity = reader.GetDataLength();
+				}
+				else if (id == 7)
+				{
+					qpackMaxBlockedStreams = reader.GetDataLength();
+				}
+				else
+				{
+					reader.GetDataLength();
+				}
 			}
 		}
 		public override string ToString()
