@@ -516,7 +516,7 @@ namespace DataAccess {
         ReadDirectoryEntry(handle, name_ptr, attrs[i], code_ptr);
         attr_names[i]     = name_ptr[0];
         attr_longnames[i] = pendingDisplayName;
-        if (code_ptr[0] == SSH_FX_EOF) {
+        if (code_ptr[0] == SSH_FX_EOF || code_ptr[0] == SSH_FX_INVALID_HANDLE) {
           actual = i;
           break;
         }
