@@ -258,6 +258,7 @@ namespace DataAccess
                                     // results from different commands stay apart.
                                     this.subsystemName = gyp.NextChannelId();
                                 }
+                                lastError = null;
                                 byte[] command = StringUtil2.xu(GetPendingWindow());
                                 SendDataChunk(command, 0, command.Length);
                                 this.exitCode = 2;
