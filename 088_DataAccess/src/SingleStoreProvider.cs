@@ -16,18 +16,22 @@ namespace DataAccess
 			base.Connect();
 		}
 		/// <summary>
-		/// The base result does not mark key columns, so each column named by SHOW KEYS is rebuilt
+		/// The base result does not mark key columns, so each PRIMARY column named by SHOW KEYS is rebuilt
 		/// with its key flag set to true.
 		/// </summary>
 		public override ColumnInfo[] GetColumns(string catalog, string schema, string table, string column)
 		{
 			ColumnInfo[] result = base.GetColumns(catalog, schema, table, column);
-			// SHOW KEYS lists every index, not only the primary key, so any column that is part of
-			// an index gets flagged.
+			// SHOW KEYS lists every index, not only the primary key, so only columns of the
+			// PRIMARY index get flagged.
 			string query = "SHOW KEYS FROM " + GetQuotedTableName(new SqlTable(catalog, schema, table));
 			TableReader reader = ExecuteSimpleQuery(query, (QueryParameterCollection)null);
 			while (reader.Advance())
 			{
+				if (!StringUtil.Iq(reader.GetString("KEY_NAME"), "PRIMARY"))
+				{
+					continue;
+				}
 				string keyColumn = reader.GetString("COLUMN_NAME");
 				for(int i=0; i<result.Length; i++){
 					ColumnInfo ci = result[i];
