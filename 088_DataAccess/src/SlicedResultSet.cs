@@ -586,6 +586,11 @@ namespace DataAccess
 			public void Release()
 			{
 				ClearRows();
+				if (metadataResult != null)
+				{
+					metadataResult.Close();
+					metadataResult = null;
+				}
 			}
 
 			// IResultSet
@@ -647,6 +652,7 @@ namespace DataAccess
 					finally
 					{
 						metadataResult.Close();
+						metadataResult = null;
 					}
 				}
 				else
