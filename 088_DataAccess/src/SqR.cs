@@ -197,9 +197,10 @@ namespace DataAccess
                                     }
                                     else if (dataType == (int)System.Data.DbType.Date || dataType == 6)
                                     {
-                                        DateTimeValue t24 = (DateTimeValue)v.GetParameterValue();
-                                        // q(1) is applied to the parameter's own value object, not
-                                        // to a copy taken by this method.
+                                        DateTimeValue src = (DateTimeValue)v.GetParameterValue();
+                                        DateTimeValue t24 = new DateTimeValue(src.J(), src.f(), src.b());
+                                        // q(1) is applied to a copy taken by this method, not to
+                                        // the parameter's own value object.
                                         t24.q(1);
                                         DateTimeValue s2 = new DateTimeValue(t24.J(), t24.f(), t24.b());
                                         transValue = new SqlValueExpression(v.GetParameterName(), new SqlValue(v.GetParameterDataType(), s2, SqlValue.DEFAULTDATETIMEFORMATS));
@@ -602,9 +603,12 @@ namespace DataAccess
                 {
                     if (args[0].GetStaticBinding().GetValueType() == SqlValueType.NULL && args.Length > 1)
                     {
-                        // This assumes the second argument has a static binding. It has no
-                        // fallback to a dynamic one.
-                        resultType = args[1].GetStaticBinding().GetDataType();
+                        // The second argument's static binding is used, with a fallback to its
+                        // dynamic one.
+                        if (args[1].GetStaticBinding() != null)
+                            resultType = args[1].GetStaticBinding().GetDataType();
+                        else if (args[1].GetDynamicBinding() != null)
+                            resultType = args[1].GetDynamicBinding().GetDataType();
                     }
                     else
                     {
