@@ -563,9 +563,8 @@ internal sealed class SqlFunctionResolver : IFunctionResolver
                         if (result.yG(j) is SqlJoin)
                         {
                             SqlJoin join = (SqlJoin) result.yG(j);
-                            // This dereferences table without a null check, so it relies on
-                            // columns that reach here having a table.
-                            if (StringUtil.Iq(table.GetAlias(), join.GetTable().GetAlias()))
+                            // A column without a table cannot match a join's table alias.
+                            if (table != null && StringUtil.Iq(table.GetAlias(), join.GetTable().GetAlias()))
                             {
                                 return true;
                             }
@@ -632,13 +631,12 @@ internal sealed class SqlFunctionResolver : IFunctionResolver
         {
             return new IsNullFunction();
         }
-        // Here the name checked is "BIG_COUNT", while CreateFallbackFunction checks "COUNT_BIG";
-        // the two strings are not the same.
+        // Here the name checked is "COUNT_BIG", the same string CreateFallbackFunction checks.
         if (StringSlicer.o(name, "COUNT"))
         {
             return new CountFunction(!noTable);
         }
-        if (StringSlicer.o(name, "BIG_COUNT"))
+        if (StringSlicer.o(name, "COUNT_BIG"))
         {
             return new CountBigFunction(!noTable);
         }
