@@ -622,6 +622,8 @@ namespace DataAccess
             int j = this.currentTableKey.Length - 1;
 
             while (i >= 0) {
+                if (j < 0)
+                    return true;
                 char c = this.currentTableKey[j];
                 if (c == '\0') {
                     j--;
@@ -645,6 +647,8 @@ namespace DataAccess
             i = schema.Length - 1;
 
             while (i >= 0) {
+                if (j < 0)
+                    return true;
                 char c = this.currentTableKey[j];
                 if (c == '\0') {
                     j--;
@@ -668,6 +672,8 @@ namespace DataAccess
             i = catalog.Length - 1;
 
             while (i >= 0) {
+                if (j < 0)
+                    return true;
                 char c = this.currentTableKey[j];
                 if (c == '\0') {
                     j--;
