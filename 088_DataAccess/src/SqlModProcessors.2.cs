@@ -470,6 +470,8 @@ namespace DataAccess
 								foreach (SqlColumn current2 in tableColumns.J(text)) {
 									sqlCollection.Add(current2);
 								}
+							} else {
+								sqlCollection.Add(sqlColumn);
 							}
 						} else if (tableColumns.f() > 0) {
 							using (ItemEnumerator<string> enumerator = tableOrder.i()) {
@@ -480,6 +482,8 @@ namespace DataAccess
 									}
 								}
 							}
+						} else {
+							sqlCollection.Add(sqlColumn);
 						}
 					} else {
 						sqlCollection.Add(sqlColumn);
