@@ -456,8 +456,8 @@ namespace DataAccess
 				{
 					// Constant columns are supported only when the source option
 					// SourceResolvesConstantColumns is set. The option defaults to false.
-					ProviderConnection nconn = (ProviderConnection)this.connection;
-					return nconn.GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
+					ProviderConnection nconn = this.connection as ProviderConnection;
+					return nconn != null && nconn.GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
 				}
 				
 			}
@@ -573,7 +573,7 @@ namespace DataAccess
 					SqlExpression par = (SqlExpression)pars.Get(i);
 					if (expr is SqlFormulaColumn) 
 					{
-						if (!CanEvaluateCriteria(par)) 
+						if (!CanEvaluateCriteria(par) || (par is SqlFormulaColumn && !CanEvaluateExpression(par))) 
 						{
 							return false;
 						}
