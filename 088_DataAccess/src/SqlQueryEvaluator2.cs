@@ -38,7 +38,7 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 		/// <summary>
 		/// Criteria specifically for evaluation as being potentially but unsupported by provider.
 		/// </summary>
-		private readonly ItemList2<SqlCriteria> inCriteria = new ItemList2<SqlCriteria>();
+		private ItemList2<SqlCriteria> inCriteria = new ItemList2<SqlCriteria>();
 
 		/// <summary>
 		/// Aggregate flags, filled by SetCapabilities from the connection's feature flags.
@@ -101,13 +101,14 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 		}
 
 		/// <summary>
-		/// Resets the per-query state. Tips and UnsupportedOperations are not reset here, so
-		/// entries from earlier calls on this instance are carried into later results.
+		/// Resets the per-query state, including tips and UnsupportedOperations.
 		/// </summary>
 		private IQueryEvaluationResult Evaluate(SQLQuery query) {
 			CurrentQuery = query;
 			result = new QueryEvaluationResult(ResultInfo.Complete);
 			UnsupportedElements = null;
+			UnsupportedOperations = new KeyValueMap<OperationRank, ItemList2<object>>();
+			tips = null;
 			// Only command type 1 is analysed; any other command type, or a statement without a
 			// select part, is reported as Complete.
 			if (query.GetCommandType() == 1) {
@@ -210,6 +211,7 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 				}
 				// Runs after the condition checks because ResolveCriterionValue, through
 				// IsCriterionPushable, looks at UnsupportedElements filled above.
+				inCriteria = new ItemList2<SqlCriteria>();
 				CollectPushableCriteria(statement.GetCriteria());
 				for (int i = 0; i < inCriteria.tG(); i++) {
 					SqlCriteria criteria = inCriteria.yG(i);
@@ -387,9 +389,9 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 			} else if (column is SqlGeneralColumn) {
 				return true;
             } else if (column is SqlConstantColumn) {
-                // Assumes the connection is a ProviderConnection; any other connection type makes
-                // this cast throw.
-                return ((ProviderConnection)Connection).GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
+                // Only a ProviderConnection can resolve constant columns; any other connection
+                // type reports them as unsupported.
+                return (Connection is ProviderConnection) && ((ProviderConnection)Connection).GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
 			} else {
 				return false;
 			}
@@ -487,7 +489,7 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 				SqlCollection<SqlExpression> parameters = formula.GetParameters();
 				foreach (SqlExpression parameter in parameters) {
 					if (expr is SqlFormulaColumn) {
-						if (!(IsConditionSupported(parameter))) {
+						if (!(parameter is SqlFormulaColumn ? IsExpressionSupported(parameter) : IsConditionSupported(parameter))) {
 							return false;
 						}
 					}
@@ -554,8 +556,25 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 					}
 					// The probe goes through the host's evaluator, which may be this same
 					// instance. That call re-enters Evaluate and resets UnsupportedElements and
-					// CurrentQuery.
-					if (((IConnectionHost)Connection).GetQueryEvaluation().CanExecute(new SQLQuery(new SqlParser(Select), 1)).GetResultInfo() == ResultInfo.Complete) {
+					// CurrentQuery, so the per-query state is saved and put back around it.
+					QueryEvaluationResult outerResult = result;
+					SQLQuery outerQuery = CurrentQuery;
+					ItemList2<Object> outerElements = UnsupportedElements;
+					KeyValueMap<OperationRank, ItemList2<object>> outerOperations = UnsupportedOperations;
+					KeyValueMap<Object, Object> outerTips = tips;
+					ItemList2<SqlCriteria> outerCriteria = inCriteria;
+					bool probeComplete;
+					try {
+						probeComplete = ((IConnectionHost)Connection).GetQueryEvaluation().CanExecute(new SQLQuery(new SqlParser(Select), 1)).GetResultInfo() == ResultInfo.Complete;
+					} finally {
+						result = outerResult;
+						CurrentQuery = outerQuery;
+						UnsupportedElements = outerElements;
+						UnsupportedOperations = outerOperations;
+						tips = outerTips;
+						inCriteria = outerCriteria;
+					}
+					if (probeComplete) {
 						if (whereCriteria is SqlConditionInSelect) {
 							return new QuantifierState(QuantifierState.Nf.InSelect);
 						}
