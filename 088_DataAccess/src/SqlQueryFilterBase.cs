@@ -26,6 +26,7 @@ internal abstract class SqlQueryFilterBase : IQueryRewriter {
 
 		if (parser.GetStatementType() == StatementType.SELECT) {
 			tableName = parser.GetStatement().GetTableName().ToLower();
+			try {
 			// Criteria are collected from a clone so the visitor cannot alter the query being
 			// rewritten.
 			CollectCriteria((SqlParser) parser.Clone());
@@ -39,9 +40,12 @@ internal abstract class SqlQueryFilterBase : IQueryRewriter {
 				rewrittenQueries.Clear();
 			}
 
-			// Per-query state is cleared because the same instance handles successive queries.
-			columnValues.Clear();
-			criteriaMap.Clear();
+			} finally {
+				// Per-query state is cleared because the same instance handles successive queries.
+				rewrittenQueries.Clear();
+				columnValues.Clear();
+				criteriaMap.Clear();
+			}
 		}
 
 		return result;
