@@ -437,7 +437,12 @@ namespace DataAccess {
 
       EvdeFen.Sql.SqlTable tempTable = new EvdeFen.Sql.SqlTable(catalog, schema, NormalizeIdentifier(tempName));
       TextBuffer script = BuildTempTableScript(source, tempTable, forceNew);
-      ExecuteStatement(new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(script.ToString(), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0, settings.CommandTimeout);
+      if (settings != null) {
+        ExecuteStatement(new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(script.ToString(), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0, settings.CommandTimeout);
+      }
+      else {
+        Execute(new EvdeFen.Sql.SQLQuery(new EvdeFen.Sql.SqlParser(script.ToString(), null, EvdeFen.Sql.StatementType.UNKNOWN), 1), null, 0);
+      }
       return tempTable;
     }
 
@@ -450,9 +455,16 @@ namespace DataAccess {
       parameters.Add(new EvdeFen.Sql.QueryParameter("table_qualifier", catalog));
       TableReader reader = ExecuteSimpleQuery(sql, parameters);
       ItemList2<EvdeFen.Sql.PrimaryKeyInfo> keys = new ItemList2<EvdeFen.Sql.PrimaryKeyInfo>();
-      while (reader.Advance()) {
-        EvdeFen.Sql.PrimaryKeyInfo key = CreatePrimaryKeyInfo(reader);
-        keys.Add(key);
+      try {
+        while (reader.Advance()) {
+          EvdeFen.Sql.PrimaryKeyInfo key = CreatePrimaryKeyInfo(reader);
+          keys.Add(key);
+        }
+      }
+      finally {
+        if (reader != null) {
+          reader.Close();
+        }
       }
 
       return (EvdeFen.Sql.PrimaryKeyInfo[]) keys.ToArray(typeof(EvdeFen.Sql.PrimaryKeyInfo));
@@ -733,7 +745,7 @@ namespace DataAccess {
     }
 
     override protected internal string BuildMaxValueQuery(string columnName, string catalog, string schema, string table) {
-      SqlBuilder builder = SqlBuilder.CreateBuilder("Sqlite");
+      SqlBuilder builder = SqlBuilder.CreateBuilder((EvdeFen.Sql.Dialect) SqlServerDialect2.Instance);
       builder.SetBuildOptions(EvdeFen.Sql.RebuildOptions.SQL);
       builder.SetStatement(new EvdeFen.Sql.SqlSelectStatement(builder.GetDialectProcessor()));
       builder.SetLimitOrTop(new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValueType.NUMBER, "1"), null);
