@@ -630,7 +630,7 @@ namespace DataAccess {
         // When values are not stored case-sensitively, column definitions get NOCASE collation so
         // comparisons ignore case.
         if (!typeMapper.storeValueAsCaseSensitive) {
-          result = (SqlColumnDefinition)definition.Clone();
+          result = (SqlColumnDefinition)result.Clone();
           result.COLLATE = "NOCASE";
         }
         return result;
