@@ -84,10 +84,9 @@ namespace DataAccess
 
 			ad = new DataTable();
 
-			// This loop reads ac[an] for every an below ab.Length, so ac needs at least as many
-			// entries as ab. It must visit the same non-skipped positions as the loop above, in
-			// the same order.
-			for (int an = 0; an < ab.Length; ++an)
+			// This loop reads ac[an] for every position in ac. It must visit the same non-skipped
+			// positions as the loop above, in the same order.
+			for (int an = 0; an < ac.Length; ++an)
 			{
 				if (ac[an] != -1)
 				{
@@ -308,7 +307,7 @@ namespace DataAccess
 				// NOCASE so that comparisons and keys on it ignore ASCII case.
 				if (!typeMapper.storeValueAsCaseSensitive)
 				{
-					sqlColumnDef = (SqlColumnDefinition) aa.Clone();
+					sqlColumnDef = (SqlColumnDefinition) sqlColumnDef.Clone();
 					sqlColumnDef.COLLATE = "NOCASE";
 				}
 
