@@ -535,12 +535,16 @@ namespace DataAccess {
 				{
 					return null;
 				}
-				// Key values are placed by their position in the key list, starting at slot 0, not
-				// looked up by column name.
+				// Key values are placed in the slot of the column named at the same position in the
+				// key name list.
 				for (int j = 0; j < keyValueList.tG(); j++)
 				{
-					value = this.ConvertValue(keyValueList.yG(j), keyTypeList.yG(j));
-					record.values[j] = value;
+					string keyName = this.keyNames.yG(j);
+					if (indexByName.ContainsKey(keyName))
+					{
+						value = this.ConvertValue(keyValueList.yG(j), keyTypeList.yG(j));
+						record.values[indexByName.J(keyName)] = value;
+					}
 				}
 			}
 			else
