@@ -608,14 +608,14 @@ namespace DataAccess {
 				}
 				// Column info is fetched once per normalized table key and kept for the executor's
 				// lifetime.
-				if (!this.tableColumns.ContainsKey(tableKey)) {
+				if (tableKey != null && !this.tableColumns.ContainsKey(tableKey)) {
 					if (this.statementAccess == null) {
 						this.tableColumns.Put(tableKey, new ColumnInfoCollection(base.Connection.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName())));
 					} else {
 						this.tableColumns.Put(tableKey, new ColumnInfoCollection(this.statementAccess.GetColumns(table.GetCatalog(), table.GetSchema(), table.GetName(), null)));
 					}
 				}
-				if (hasSchemaFlag && !multiTable) {
+				if (hasSchemaFlag && !multiTable && tableKey != null) {
 					schema = (ColumnInfoCollection) this.tableColumns.Get(tableKey);
 				}
 				SqlBuilder builder = SqlBuilder.CreateBuilder();
@@ -860,7 +860,7 @@ namespace DataAccess {
 				} else {
 					events = nameEvents;
 				}
-				if (((RealDbDataAccess) (mapper)).GetTransformEvents() != null) {
+				if (mapper is RealDbDataAccess && ((RealDbDataAccess) (mapper)).GetTransformEvents() != null) {
 					events = new TransformEventChain(events, ((RealDbDataAccess) (mapper)).GetTransformEvents());
 				}
 			}
