@@ -72,8 +72,8 @@ namespace DataAccess {
             for (int i = 0; i < block.Count(); i++)
             {
               SqlParser parsed = SqlParser.Parse(block.GetChange(i).Build());
-              // The batch is created from the first parsed statement and is not cleared after
-              // ExecuteBatch. A later block that runs alone still executes the batch again below.
+              // The batch is created from the first parsed statement and is cleared after
+              // ExecuteBatch below, so a later block does not execute it again.
               if (batch == null)
               {
                 batch = this.Connection.CreateBatchOperation(parsed.GetStatement());
@@ -115,6 +115,7 @@ namespace DataAccess {
               }
             }
           }
+          batch = null;
         }
         syncIndex++;
       }
