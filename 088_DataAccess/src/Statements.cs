@@ -134,11 +134,11 @@ namespace DataAccess
         /// READASNULL | UPDATETONULL | INSERTASNULL = 0x10000 + 0x100 + 0x1 = 0x10101. This is used
         /// when no option string is given.
         /// </summary>
-        public static readonly ColumnOptions NullModes = new ColumnOptions(0x00010100); //65793
+        public static readonly ColumnOptions NullModes = new ColumnOptions(0x00010101); //65793
         /// <summary>
         /// READASEMPTY | UPDATETOEMPTY | INSERTASEMPTY = 0x20000 + 0x200 + 0x2 = 0x20202.
         /// </summary>
-        public static readonly ColumnOptions EmptyModes = new ColumnOptions(0x00020200); //131586
+        public static readonly ColumnOptions EmptyModes = new ColumnOptions(0x00020202); //131586
 
         /// <summary>
         /// The two maps must stay mirror images. NAME2VALUE keys are upper case because InitTok
