@@ -723,8 +723,8 @@ namespace DataAccess
         {
             if (StringUtil.CC(procedureName, ".mirorel", true))
             {
-                // Removes the last four characters, which are the ".mirorel" suffix.
-                return StringSlicer.T(procedureName, 0, procedureName.Length - 4);
+                // Removes the last eight characters, which are the ".mirorel" suffix.
+                return StringSlicer.T(procedureName, 0, procedureName.Length - 8);
             }
             return procedureName;
         }
@@ -742,12 +742,15 @@ namespace DataAccess
             KeyValueMap<string, EvdeFen.Sql.SqlValueExpression> qpcMap = new KeyValueMap<string, EvdeFen.Sql.SqlValueExpression>();
             // Null entries are skipped. If two names differ only in case, the later one replaces
             // the earlier.
-            foreach (EvdeFen.Sql.QueryParameter qp in queryParameters)
+            if (queryParameters != null)
             {
-                if (qp != null)
+                foreach (EvdeFen.Sql.QueryParameter qp in queryParameters)
                 {
-                    string qpname = qp.GetName();
-                    qpcMap.x(qpname.ToLower(), new EvdeFen.Sql.SqlValueExpression(qpname));
+                    if (qp != null)
+                    {
+                        string qpname = qp.GetName();
+                        qpcMap.x(qpname.ToLower(), new EvdeFen.Sql.SqlValueExpression(qpname));
+                    }
                 }
             }
             return BuildCallStatement(dialect, procedureTable, parameters, qpcMap);
