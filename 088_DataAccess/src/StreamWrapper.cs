@@ -50,9 +50,8 @@ namespace DataAccess
 		/// <summary>Return the number of bytes between the current position and the end of the stream.</summary>
 		public virtual int Remaining()
 		{
-			// The mask keeps the low 28 bits, so the result is never negative; a gap of 0x10000005
-			// bytes yields 5.
-			return (int) ((this.BaseStream.Length - this.BaseStream.Position) & 268435455);
+			// A gap larger than int.MaxValue bytes yields int.MaxValue.
+			return (int) Math.Min(this.BaseStream.Length - this.BaseStream.Position, (long) int.MaxValue);
 		}
 		
 		/// <summary>Skip over data.</summary>
