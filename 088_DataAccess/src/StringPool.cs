@@ -75,9 +75,8 @@ namespace DataAccess
 		{
 			System.Int32 h = seed + length;
 			h += s.CodeAt(start) ^ h << 7;
-			// The bound is length, not start + length, so with a nonzero start later characters
-			// are not hashed.
-			for (int i = start + 1; i < length; i++) 
+			// The bound is start + length, so the whole run is hashed whatever its start.
+			for (int i = start + 1; i < start + length; i++) 
 			{
 				h += s.CodeAt(i) ^ h << 7;
 			}
