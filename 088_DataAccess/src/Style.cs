@@ -13,9 +13,9 @@ namespace DataAccess
 			{
 				throw new ProviderException(StringUtil.GetFunctionName(this), "You must set one parameter.");
 			}
-			// The style argument is inserted verbatim, without quotes, and the value is inserted
+			// The style argument is inserted verbatim inside a quoted attribute, and the value is inserted
 			// without escaping.
-			return "<span style=" + args[0] + ">" + value + "</span>";
+			return "<span style=\"" + args[0] + "\">" + value + "</span>";
 		}
 	}
 }
