@@ -80,7 +80,7 @@ namespace DataAccess
 			{
 				if (this.currentValues != null)
 				{
-					this.currentValues.Add(new ColumnValue(this.currentTableName, this.currentTxt.ToString(), currentValueFlags));
+					this.currentValues.Add(new ColumnValue(this.currentTableName, this.currentTxt == null ? "" : this.currentTxt.ToString(), currentValueFlags));
 				}
 			}
 			else if (StringSlicer.EqualsIgnoreCase(lname, "after"))
@@ -791,6 +791,7 @@ namespace DataAccess
 				{
 					if (logger != null)
 						logger.Log(EvdeFen.Sql.LoggingLevel.NORMAL, LogEntry2.Blank.WithPayload("UserDefinedViewWriter"), "Closing the user defined view failed. Error: {0}", StringUtil.sw(e));
+					this.GetFile().ReleaseWriteLock();
 					throw;
 				}
 				this.buffer.Truncate(0);
