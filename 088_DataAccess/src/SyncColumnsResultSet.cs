@@ -250,7 +250,7 @@ namespace DataAccess
 		{
 			// This is checked before columnInfo is used, which is null until GetMetadata runs.
 			if (ordinal == resultSet.GetColumnCount()) {
-				return false;
+				return GetValue(ordinal, GetMetadata()[ordinal].GetDataType());
 			} else {
 				return GetValue(ordinal, columnInfo[ordinal].GetDataType());
 			}
