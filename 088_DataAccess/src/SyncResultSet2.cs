@@ -95,6 +95,7 @@ namespace DataAccess
 				return false;
 			}
 			ChangeRecord record = new ChangeRecord();
+			nextRecord:
 			if (this.pending == null || this.pending.Count == 0)
 			{
 				if (this.sourceResultSet.Next())
@@ -109,11 +110,10 @@ namespace DataAccess
 					}
 					string data = (string)this.sourceResultSet.GetValue(this.dataOrdinal);
 					this.pending = this.changeParser.ParseLog(data);
-					// A source row that decodes to nothing is skipped by recursing. A long run of
-					// such rows deepens the stack.
+					// A source row that decodes to nothing is skipped by reading the next one.
 					if (this.pending.Count == 0)
 					{
-						return this.Next();
+						goto nextRecord;
 					}
 				}
 			}
@@ -134,12 +134,12 @@ namespace DataAccess
 			// and 4 pass.
 			if (!this.hasKeys && record.operation != 0 && record.operation != 1 && record.operation != 4)
 			{
-				return this.Next();
+				goto nextRecord;
 			}
 			// Operation 3 is never returned.
 			if (record.operation == 3)
 			{
-				return this.Next();
+				goto nextRecord;
 			}
 			// A commit record (operation 4) is counted only for the JSON parser.
 			if (record.operation != 4 || this.changeParser is Wal2JsonParser)
