@@ -800,7 +800,7 @@ namespace DataAccess {
 				int questionNodeType = json.i();
 				JsonNode answers = GetNode(json, "/json/Answer");
 				JsonNode additional = GetNode(json, "/json/Additional");
-				JsonNode authority = GetNode(json, "/json/authority");
+				JsonNode authority = GetNode(json, "/json/Authority");
 				line="\t\tquestions = " + questions.Lc();
 				line=line + ", answers = " + answers.Lc();
 				line=line + ", authority records = " + authority.Lc();
