@@ -28,15 +28,18 @@ namespace DataAccess
 		public void Store(string name, object value)
 		{
 			string key = SchemaCache2.ToUpperOrEmpty(name);
-			if (tables.Contains(key))
+			lock (tables)
 			{
-				// Replacing moves the entry to the end of the insertion order.
-				tables.Remove(key);
-				tables.Add(key, value);
-			}
-			else
-			{
-				tables.Add(key, value);
+				if (tables.Contains(key))
+				{
+					// Replacing moves the entry to the end of the insertion order.
+					tables.Remove(key);
+					tables.Add(key, value);
+				}
+				else
+				{
+					tables.Add(key, value);
+				}
 			}
 		}
 
