@@ -1075,6 +1075,7 @@ namespace DataAccess
 				}
 				this.connectPending = true;
 			}
+			bool connectFailed = true;
 			try
 			{
 				bool flag4 = !this.CurrentSocket.Connected;
@@ -1148,6 +1149,7 @@ namespace DataAccess
 				// OnSocketConnected runs even after a bind or connect failure. It sees the socket
 				// is not connected and reports CloseReason.
 				this.DirectBuffer = (this.Host.iV ? new byte[this.ReceiveBuffer.Length] : null);
+				connectFailed = this.CloseReason != null;
 				this.OnSocketConnected(this.CurrentSocket);
 			}
 			catch
@@ -1159,7 +1161,7 @@ namespace DataAccess
 			bool flag11 = this.GetIPVersion() == 3;
 			if (flag11)
 			{
-				bool flag12 = this.CloseReason == null;
+				bool flag12 = !connectFailed;
 				if (flag12)
 				{
 					this.happyEyeballs.SetHasResult(true);
