@@ -128,7 +128,7 @@ namespace DataAccess
                             }
                             catch (Exception ex)
                             {
-                                TableHelper.RollbackVerifyTransaction(Database, true, settings.q, Logger, ex);
+                                TableHelper.RollbackVerifyTransaction(Database, false, settings.q, Logger, ex);
                                 throw;
                             }
                         }
@@ -209,7 +209,7 @@ namespace DataAccess
                             }
                             catch (Exception ex)
                             {
-                                TableHelper.RollbackVerifyTransaction(Database, true, settings.q, Logger, ex);
+                                TableHelper.RollbackVerifyTransaction(Database, false, settings.q, Logger, ex);
                                 throw;
                             }
                         }
@@ -293,6 +293,7 @@ namespace DataAccess
                     try
                     {
                         bool hookFlag = true;
+                        lock (Database.GetDbConnection())
                         try
                         {
                             try
