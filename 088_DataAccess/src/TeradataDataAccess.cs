@@ -504,15 +504,23 @@ namespace DataAccess
 				}
 				else if (paramColumnInfo2.GetDataType() == 7)
 				{
-					// For DataType 7 the larger precision and the larger scale are kept, so old
+					// For DataType 7 the larger integer digits and the larger scale are kept, so old
 					// (18,4) and new (10,2) give (18,4).
-					if (paramColumnInfo1.GetPrecision() > paramColumnInfo2.GetPrecision())
+					var localScale = paramColumnInfo1.GetScale() > paramColumnInfo2.GetScale() ? paramColumnInfo1.GetScale() : paramColumnInfo2.GetScale();
+					var localDigits1 = paramColumnInfo1.GetPrecision() - paramColumnInfo1.GetScale();
+					var localDigits2 = paramColumnInfo2.GetPrecision() - paramColumnInfo2.GetScale();
+					var localPrecision = (localDigits1 > localDigits2 ? localDigits1 : localDigits2) + localScale;
+					if (localPrecision > 38)
 					{
-						localSqlColumnDefinition.ColumnSize = string.Concat(paramColumnInfo1.GetPrecision());
+						localPrecision = 38;
 					}
-					if (paramColumnInfo1.GetScale() > paramColumnInfo2.GetScale())
+					if (localPrecision > paramColumnInfo2.GetPrecision())
 					{
-						localSqlColumnDefinition.Scale = string.Concat(paramColumnInfo1.GetScale());
+						localSqlColumnDefinition.ColumnSize = string.Concat(localPrecision);
+					}
+					if (localScale > paramColumnInfo2.GetScale())
+					{
+						localSqlColumnDefinition.Scale = string.Concat(localScale);
 					}
 				}
 				localSqlCollection.Add(localSqlColumnDefinition);
