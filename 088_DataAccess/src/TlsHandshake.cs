@@ -523,7 +523,7 @@ namespace DataAccess {
 				callbacks.v(chain, certificate.GetIssuerName(), certificate.GetSubjectName(), message, accept);
 				return accept[0];
 			}
-			return true;
+			return status == TlsHelper.ZeroCounter;
 		}
 
 		private void CompleteHandshake(EdiException error) {
@@ -552,7 +552,7 @@ namespace DataAccess {
 				serverEvents.e("", chain, certificate.GetIssuerName(), certificate.GetSubjectName(), message, accept);
 				return accept[0];
 			}
-			return true;
+			return status == TlsHelper.ZeroCounter;
 		}
 
 		private void WaitForHandshake() {
@@ -2297,7 +2297,7 @@ namespace DataAccess {
 							break;
 						}
 					}
-					if (index == 0) {
+					if (index < 0) {
 						FailWithAlert(47, warning);
 					}
 				}
@@ -2432,7 +2432,7 @@ namespace DataAccess {
 							}
 						}
 					}
-					if (!this.IsResumed()) {
+					if (this.IsResumed()) {
 						break;
 					}
 				}
