@@ -359,7 +359,7 @@ namespace DataAccess {
                 if (hashAlgorithm == null || !algorithm.Equals(hashAlgorithmName)) {
                     if (EmptyBytes.hmp)
                         hashAlgorithm = CryptoFactory.LV(algorithm, 2); // FIPS
-                    if (UsePlatformHash)
+                    else if (UsePlatformHash)
                         hashAlgorithm = CryptoFactory.LV(algorithm, 3); // Platform
                     else
                         hashAlgorithm = CryptoFactory.LV(algorithm, 1); // .NET
@@ -687,10 +687,10 @@ namespace DataAccess {
             codec.Lf(8);
             try {
                 codec.Y();
+                result.b(codec.w());
             } catch (EdiException) {
                 result.b(EmptyBytes.hmj);
             }
-            result.b(codec.w());
         }
 
         protected internal void CreateLocalFile() {
