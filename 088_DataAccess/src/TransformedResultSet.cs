@@ -46,9 +46,9 @@ namespace DataAccess
 		/// <param name="resultSet">Target ResultSet object.</param>
 		public TransformedResultSet(ITransformEvents sqlEvents, SqlParser query, IResultSet resultSet)
 		{
-			// The metadata is read once here, so ordinalMap is sized to the source column count; a
-			// transform that returns more columns than the source would overflow it in
-			// GetMetadata.
+			// The metadata is read once here, so ordinalMap is first sized to the source column
+			// count; GetMetadata resizes it to the transformed column count when a transform
+			// returns columns.
 			this.query = query;
 			transformEvents = sqlEvents;
 			this.resultSet = resultSet;
@@ -114,6 +114,7 @@ namespace DataAccess
 				}
 				else {
 					columns = eventArgs.TransformedColumns;
+					ordinalMap = new int[eventArgs.TransformedColumns.Length];
 					// Each output column is matched back to a source column by case-insensitive
 					// name; an output name with no match keeps the default entry 0 and reads the
 					// first source column.
