@@ -362,7 +362,7 @@ internal class UnionResultReader : PushdownResultSetReader, ICursorBinder, IJoin
 
 	/// <summary>
 	/// Values pass through unchanged when the types match. Otherwise the value is formatted as text
-	/// and converted to the bottom column's type and scale.
+	/// and converted to the top column's type and scale.
 	/// </summary>
 	private object ConvertValue(int index, object value)
 	{
@@ -370,7 +370,7 @@ internal class UnionResultReader : PushdownResultSetReader, ICursorBinder, IJoin
 		{
 			return value;
 		}
-		return converter.ConvertTo(converter.FormatForOutput(value), bottomColumns[index].GetDataType(), bottomColumns[index].GetScale());
+		return converter.ConvertTo(converter.FormatForOutput(value), topColumns[index].GetDataType(), topColumns[index].GetScale());
 	}
 
 	public void BindCursor(IResultCursor resultCursor)
@@ -487,7 +487,7 @@ private sealed class RecursiveResultSet : IResultSet, IResultCursor
 
 	public bool HasMoreRows()
 	{
-		return (queue.Count() == 0);
+		return (queue.Count() > 0);
 	}
 
 	public bool Previous()
