@@ -89,7 +89,7 @@ namespace DataAccess {
 								queryParameter.SetValue(value);
 								// The parameter type comes from the target column, not from the
 								// result set column.
-								queryParameter.SetDataType(rsColumns[sqlParameterToRowColumnIndex[i]].GetDataType());
+								queryParameter.SetDataType(rsColumns[rsColumnIndexes[sqlParameterToRowColumnIndex[i]]].GetDataType());
 								
 								if (Logger != null) {
 									if (sb == null) {
