@@ -222,7 +222,20 @@ namespace DataAccess {
                 }
                 return l1 >= l2;
             }
-            // TimestampCompare falls through to here and returns false.
+            if (dataType == TimestampCompare) {
+                DateTimeValue zdt1 = converter.GetValueAsTimestamp(value1, null);
+                DateTimeValue zdt2 = converter.GetValueAsTimestamp(value2, null);
+                if (zdt1 == null || zdt2 == null) {
+                    return false;
+                }
+                long l1 = zdt1.GetTicks();
+                long l2 = zdt2.GetTicks();
+                if (!orEqual) {
+                    return l1 > l2;
+                }
+                return l1 >= l2;
+            }
+            // Unhandled type codes fall through to here and return false.
             return false;
         }
 
@@ -260,6 +273,19 @@ namespace DataAccess {
             if (dataType == DateTimeCompare) {
                 DateTimeValue zdt1 = converter.GetValueAsMIRORELDateTime(value1, null);
                 DateTimeValue zdt2 = converter.GetValueAsMIRORELDateTime(value2, null);
+                if (zdt1 == null || zdt2 == null) {
+                    return false;
+                }
+                long l1 = zdt1.GetTicks();
+                long l2 = zdt2.GetTicks();
+                if (!orEqual) {
+                    return l1 < l2;
+                }
+                return l1 <= l2;
+            }
+            if (dataType == TimestampCompare) {
+                DateTimeValue zdt1 = converter.GetValueAsTimestamp(value1, null);
+                DateTimeValue zdt2 = converter.GetValueAsTimestamp(value2, null);
                 if (zdt1 == null || zdt2 == null) {
                     return false;
                 }
