@@ -746,7 +746,7 @@ namespace DataAccess
     {
       if (null == buffer)
       {
-        throw new ArgumentNullException(ErrorFactory.a("DataReader buffer is null."));
+        return this.GetString(i).Length;
       }
 
       string value = this.GetString(i);
