@@ -384,7 +384,7 @@ namespace SqlFunctions
 			string text2 = QuoteIdentifier(columnName);
 			// Gives one row per key group holding the highest columnName value, for example keys
 			// (id) with versions 3 and 7 for id 1 giving 7.
-			TextBuilder builder2 = new TextBuilder().Append("SELECT MAX(").Append(text2).Append(") ")
+			TextBuilder builder2 = new TextBuilder().Append("SELECT ").Append(builder.ToString()).Append(", MAX(").Append(text2).Append(") ")
 				.Append(text2)
 				.Append(" FROM ")
 				.Append(text)
@@ -405,14 +405,18 @@ namespace SqlFunctions
 					builder3.Append("B.").Append(QuoteIdentifier(destColumns[j].GetColumnName()));
 				}
 			}
-			// Rows are matched back only by the columnName value and not by key. That value must
-			// be unique across the source for each key to yield one row.
+			// Rows are matched back by key and columnName value, so each key gets only its newest
+			// rows.
 			builder3.Append(" FROM (").Append(builder2).Append(") A INNER JOIN ")
 				.Append(text)
 				.Append(" B ON A.")
 				.Append(text2)
 				.Append(" = B.")
 				.Append(text2);
+			foreach (string key in builder.ToString().Split(new string[] { ", " }, StringSplitOptions.None))
+			{
+				builder3.Append(" AND A.").Append(key).Append(" = B.").Append(key);
+			}
 			string table = "t_temp_all_rows_" + GetHashSuffix(destTable.GetCatalog(), destTable.GetSchema(), destTable.GetName());
 			EvdeFen.Sql.SqlTable destTable2 = new EvdeFen.Sql.SqlTable(destTable.GetCatalog(), destTable.GetSchema(), table);
 			// An existing table with the same hashed name is dropped first so CREATE ... AS does
@@ -483,7 +487,7 @@ namespace SqlFunctions
 			string text2 = QuoteIdentifier(columnName);
 			// The deleted flag is filtered inside the MAX subquery. A key whose newest row is a
 			// deletion therefore falls back to its newest non-deleted row.
-			TextBuilder builder2 = new TextBuilder().Append("SELECT MAX(").Append(text2).Append(") ")
+			TextBuilder builder2 = new TextBuilder().Append("SELECT ").Append(builder.ToString()).Append(", MAX(").Append(text2).Append(") ")
 				.Append(text2)
 				.Append(" FROM ")
 				.Append(text)
@@ -512,6 +516,10 @@ namespace SqlFunctions
 				.Append(text2)
 				.Append(" = B.")
 				.Append(text2);
+			foreach (string key in builder.ToString().Split(new string[] { ", " }, StringSplitOptions.None))
+			{
+				builder3.Append(" AND A.").Append(key).Append(" = B.").Append(key);
+			}
 			string table = "t_temp_insert_update_" + GetHashSuffix(destTable.GetCatalog(), destTable.GetSchema(), destTable.GetName());
 			EvdeFen.Sql.SqlTable destTable2 = new EvdeFen.Sql.SqlTable(destTable.GetCatalog(), destTable.GetSchema(), table);
 			// Unlike MergeUpdatedRows, this name is shortened to fit MaxIdentifierLength before
@@ -585,7 +593,7 @@ namespace SqlFunctions
 			}
 			string text = BuildTableName(destTable01);
 			string text2 = QuoteIdentifier(columnName);
-			TextBuilder builder2 = new TextBuilder().Append("SELECT MAX(").Append(text2).Append(") ")
+			TextBuilder builder2 = new TextBuilder().Append("SELECT ").Append(builder.ToString()).Append(", MAX(").Append(text2).Append(") ")
 				.Append(text2)
 				.Append(" FROM ")
 				.Append(text)
@@ -616,6 +624,10 @@ namespace SqlFunctions
 				.Append(text3)
 				.Append(" = ")
 				.Append(this.ConvertValue(true, 3, 0).ToString());
+			foreach (string key in keyColumns)
+			{
+				builder3.Append(" AND A.").Append(key).Append(" = B.").Append(key);
+			}
 			// A dialect may stage the deleted rows in a table. With the base null result, the
 			// select text is embedded in the UPDATE as a derived table.
 			EvdeFen.Sql.SqlTable destTable2 = GetDeletedRowTable(destTable, builder3.ToString(), keyColumns);
