@@ -923,8 +923,9 @@ namespace SqlFunctions
 		}
 
 		/// <summary>
-		/// On failure the connection is closed only if this instance owns it. The field is then set
-		/// to null so that OpenConnection's "already open" guard allows a later retry.
+		/// On failure the connection is closed only if this instance owns it and did not already
+		/// hold it. The field is then set to null so that OpenConnection's "already open" guard
+		/// allows a later retry.
 		/// </summary>
 		public virtual void Connect()
 		{
@@ -934,6 +935,7 @@ namespace SqlFunctions
 				realDBDataAccess.Connect();
 				return;
 			}
+			bool wasHeld = Connection != null;
 			try
 			{
 				OpenConnection(doMetaConnect: true);
@@ -943,7 +945,7 @@ namespace SqlFunctions
 				LogMessage(ErrorLogLevel, "Opening connection is failed. Error:", new string[] { StringUtil2.GetErrorMessage(ex) });
 				// A connection handed in through cache settings is not owned here and is left open
 				// for its owner.
-				if (OwnsConnection && Connection != null)
+				if (OwnsConnection && Connection != null && !wasHeld)
 				{
 					try
 					{
