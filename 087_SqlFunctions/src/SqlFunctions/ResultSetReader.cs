@@ -468,9 +468,10 @@ namespace SqlFunctions
 
         public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
         {
+            // A null buffer asks only for the total length of the text.
             if (buffer == null)
             {
-                throw new ArgumentNullException(ErrorFactory2.b("DataReader buffer is null."));
+                return GetString(ordinal).Length;
             }
             string text = GetString(ordinal);
             if (string.IsNullOrEmpty(text))
