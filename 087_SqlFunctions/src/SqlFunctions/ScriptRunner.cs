@@ -233,6 +233,7 @@ namespace SqlFunctions
         c.S.oS("<!" + a + ">");
         KeywordFactory.CreateKeyword(c);
         b.Y(c);
+        currentPrint = null;
       }
       catch (ProviderException d)
       {
@@ -261,6 +262,7 @@ namespace SqlFunctions
         c.S.oS("<?" + a + "?>");
         KeywordFactory.CreateKeyword(c);
         b.Y(c);
+        currentPrint = null;
       }
       catch (ProviderException d)
       {
