@@ -5,7 +5,7 @@ namespace SqlFunctions
 {
 
   /// <summary>
-  /// Reads a feed file at basePath plus fileName and passes it to a FeedParser in chunks.
+  /// Reads a feed file at basePath plus fileName and passes it to a FeedParser.
   /// </summary>
   sealed class FileFeedSource: ICallbackInvoker
   { void ICallbackInvoker.Execute(RequestContext context, bool b) { this.Load(context, b); }
@@ -35,13 +35,15 @@ namespace SqlFunctions
           String g = c;
           d = (DataStream)((IFileService) a.GetService("file.service")).OpenStream(g,"r",false);
           this.parser = new FeedParser(a);
-          // Each pass reads up to 2048 bytes until the stream returns -1. Each chunk is decoded
-          // and parsed separately.
+          // Each pass reads up to 2048 bytes until the stream returns -1. The chunks are
+          // collected, then decoded and parsed as a whole.
+          MemoryStream m = new MemoryStream();
           while ((f = d.O(e)) != -1)
           {
-            String i = ByteCodec.r(e,0,f);
-            this.parser.Parse(i);
+            m.Write(e,0,f);
           }
+          Byte[] n = m.ToArray();
+          this.parser.Parse(ByteCodec.r(n,0,n.Length));
 
           // Parser errors are raised only after the whole file has been read.
           if (this.parser.GetErrorCode() != null)
