@@ -656,9 +656,9 @@ namespace SqlFunctions
         {
             if (name != null)
             {
-                if (ContainsName(name))
+                if (other.ContainsName(name))
                 {
-                    items.Add(GetItemByName(name));
+                    items.Add(other.GetItemByName(name));
                     nameIndex = null;
                 }
             }
