@@ -578,6 +578,7 @@ namespace SqlFunctions
         public void Sort()
         {
             items.SortBy(new Comparison<T>(CompareItems));
+            InvalidateIndex();
         }
 
         public void FilterBy(ItemList<LikePattern> patterns)
@@ -684,11 +685,13 @@ namespace SqlFunctions
         public void AddItem(T item)
         {
             items.Add(item);
+            InvalidateIndex();
         }
 
         public void RemoveItem(T item)
         {
             items.Remove(item);
+            InvalidateIndex();
         }
 
         public virtual string GetExtraInfo(int index, string key)
@@ -750,6 +753,7 @@ namespace SqlFunctions
             if (index > -1 && index < items.ItemCount())
             {
                 items.SetAt(index, item);
+                InvalidateIndex();
             }
             else
             {
