@@ -125,6 +125,7 @@ namespace SqlFunctions
                     string tableName = column.GetTable2().GetName();
                     if (columnName.Equals("*"))
                     {
+                        int rank = ((ICondition)column).GetResultIndex();
                         foreach (ColumnMap.ColumnEntry entry in inner.Values)
                         {
                             // An inner entry backed by more than one non-aggregate node cannot be
@@ -133,7 +134,6 @@ namespace SqlFunctions
                             {
                                 ThrowAmbiguousColumn(column.GetColumnName(), column.GetTable2());
                             }
-                            int rank = ((ICondition)column).GetResultIndex();
                             outer.RemoveEntry(column);
                             using (ItemEnumerator2<ColumnNode> sources = entry.GetNodes().i())
                             {
