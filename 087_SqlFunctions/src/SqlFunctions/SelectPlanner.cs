@@ -150,7 +150,7 @@ namespace SqlFunctions
                         }
                         continue;
                     }
-                    string key = string.Concat(tableName, ".", columnName);
+                    string key = string.Concat(column.GetAlias4(), ".", columnName);
                     if (inner.ContainsKey(key))
                     {
                         ColumnMap.ColumnEntry match = inner.hM(key);
