@@ -420,8 +420,11 @@ namespace SqlFunctions
                     {
                         if (IsWindowName(name))
                         {
-                            node = WindowFunctionBase.CreateWindowFunction(formula, parent);
-                            formula = ((WindowFunctionBase)node).GetFormulaColumn();
+                            if (node == null)
+                            {
+                                node = WindowFunctionBase.CreateWindowFunction(formula, parent);
+                                formula = ((WindowFunctionBase)node).GetFormulaColumn();
+                            }
                         }
                         else
                         {
@@ -430,7 +433,7 @@ namespace SqlFunctions
                             node = new FormulaColumn(formula, compiled, name, parent, evaluationContext);
                         }
                     }
-                    else
+                    else if (node == null)
                     {
                         node = new ValueList(name, parent);
                         detached = true;
