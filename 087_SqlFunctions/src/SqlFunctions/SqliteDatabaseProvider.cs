@@ -243,10 +243,7 @@ namespace SqlFunctions {
                 // SQLite does not support changing case-sensitivity after column definition
                 // Use NOCASE for CaseSensitive=False and nothing for CaseSensitive=True, as this is the SQLite default 
                 if (!TypeResolver.StoreValueAsCaseSensitive) {
-                    // The clone is taken from the original definition, not from the result of
-                    // base.Visit, so any change the base visitor made is dropped whenever NOCASE
-                    // is applied.
-                    d2 = (SqlColumnDefinition)d.Clone();
+                    d2 = (SqlColumnDefinition)d2.Clone();
                     d2.COLLATE = "NOCASE";
                 }
                 return d2;
