@@ -255,6 +255,7 @@ namespace SqlFunctions
 					{
 						Logger.Log (1, "UserDefinedViewWriter", "Closing the user defined view failed. Error: {0}", new string []{StringUtil2.QA(e)});
 					}
+					GetSession ().X();
 					throw e;
 				}
 				Buffer.n (0);
