@@ -253,7 +253,7 @@ namespace SqlFunctions
 					{
 						SqlSelectStatement select = new SqlSelectStatement((Dialect)null);
 						select.SetColumns(keyColumns);
-						select.SetTable(Table);
+						select.SetTable(table);
 						parser = new SqlParser((SqlStatement)select);
 						tableColumns.Put(table.GetName().ToLower(), new ColumnInfoCollection(columns));
 					}
