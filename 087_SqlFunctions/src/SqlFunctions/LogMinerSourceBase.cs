@@ -425,8 +425,7 @@ namespace SqlFunctions
 
 				// Get the list of archived redo log files needed to read the changes from now up to the required previous point
 				String archiveSql =
-					"SELECT MIN(FIRST_CHANGE#) FROM V$ARCHIVED_LOG WHERE STATUS = 'A' and NEXT_CHANGE# > ? " +
-					"order by SEQUENCE#";
+					"SELECT MIN(FIRST_CHANGE#) FROM V$ARCHIVED_LOG WHERE STATUS = 'A' and NEXT_CHANGE# > ?";
 				stmt = this.oracleCdcHandler.CreateStatement(new SQLQuery(SqlParser.Parse(archiveSql), 1));
 				rs = this.oracleCdcHandler.ExecuteQuery(stmt, qpcs, 0);
 
