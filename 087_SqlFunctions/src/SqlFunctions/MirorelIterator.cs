@@ -285,6 +285,9 @@ namespace SqlFunctions
 			cancellation.v();
 			SetStopException(ex);
 			SetState(2);
+			// The worker cannot wait for itself; it finishes once the call unwinds.
+			if (System.Threading.Thread.CurrentThread == worker)
+				return;
 			lock (syncRoot)
 			{
 				long started = SystemHelpers.NowUnixMillis();
