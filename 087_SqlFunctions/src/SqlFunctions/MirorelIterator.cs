@@ -522,7 +522,7 @@ namespace SqlFunctions
 			}
 			lock (syncRoot)
 			{
-				if (worker == null)
+				if (worker == null && state == 0)
 				{
 					if (inputItem != null)
 					{
