@@ -767,11 +767,12 @@ namespace SqlFunctions {
 				for (int c = 0; c < postData.GetCount(); c++) {
 					tmp.Clear();
 					SplitInto((String)postData.Fetch(c), "=", tmp);
+					String part = (String)postData.Fetch(c);
+					int eq = part.IndexOf('=');
 					if (tmp.GetCount() >= 1) {
 						// Query and body pairs are added exactly as received, without re-encoding.
-						// A pair such as "a=b=c" keeps only "a=b", because only the first two
-						// split pieces are used.
-						queryParameters.Add((string) tmp.Fetch(0) + "=" + (tmp.GetCount() < 2 ? "" : (string) tmp.Fetch(1)));
+						// The value is everything after the first "=", so "a=b=c" keeps "b=c".
+						queryParameters.Add((string) tmp.Fetch(0) + "=" + (eq < 0 ? "" : part.Substring(eq + 1)));
 					}
 				}
 			}
