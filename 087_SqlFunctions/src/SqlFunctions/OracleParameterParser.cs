@@ -21,7 +21,8 @@ namespace SqlFunctions {
       Tokenizer parser = new Tokenizer(parameters);
 
       string name;
-      while ((name = parser.NextToken()) != null) {
+      // A null or empty token, as trailing whitespace gives, ends the input.
+      while (!StringUtil2.ge(name = parser.NextToken())) {
         skipToken(parser, "=");
         object value = readParameterValue(parser);
 
