@@ -3538,7 +3538,7 @@ namespace SqlFunctions
             ac.k(ag);
             // API-call extension columns are appended after the table's last column. Their
             // ordinals continue from that column. Only global entries, which have no table name,
-            // or ones whose column name matches the requested table are added.
+            // or ones whose table name matches the requested table are added.
             if (!(ab is MetadataDataAccess) && aa.IsLocked && ac.a() > 0) {
                 ColumnInfoCollection ar = this.GetExtensionColumns();
                 if (ar != null) {
@@ -3546,7 +3546,7 @@ namespace SqlFunctions
                     int at = @as.GetOrdinal();
                     for (int au = 0; au < ar.a(); au = au + 1) {
                         ColumnInfo av = ar.GetColumn(au);
-                        if (StringUtil2.ge(av.GetTableName()) || !StringUtil2.ge(z) && StringUtil2.ch(z, av.GetColumnName())) {
+                        if (StringUtil2.ge(av.GetTableName()) || !StringUtil2.ge(z) && StringUtil2.ch(z, av.GetTableName())) {
                             ac.Q(ColumnInfo.CreateFrom(av, at++, @as.GetCatalogName(), @as.GetSchemaName(), @as.GetTableName(), @as.GetTableAlias(), av.GetColumnName(), av.GetColumnAlias(), av.GetDataType(), av.GetBinaryDataType(), av.GetColumnSize(), av.GetPrecision(), av.GetScale(), av.GetIsDbGenerated(), av.GetIsOwnedByDB(), av.GetIsHidden(), av.GetIsNullable(), av.GetIsReadonly(), av.GetIsKey(), av.GetIsAutoIncrement(), av.GetDescription(), av.GetReference()));
                         }
                     }
