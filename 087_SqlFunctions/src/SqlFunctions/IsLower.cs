@@ -17,13 +17,15 @@ namespace SqlFunctions
         return IfFalse;
       }
 
+      bool hasLetter = false;
       for(int i=0; i<attrval.Length; i++) {
-        if(!char.IsLower(attrval[i])) {
+        if(char.IsLetter(attrval[i]) && !char.IsLower(attrval[i])) {
           return IfFalse;
         }
+        hasLetter |= char.IsLetter(attrval[i]);
       }
 
-      return IfTrue;
+      return hasLetter ? IfTrue : IfFalse;
     }
 
 	}

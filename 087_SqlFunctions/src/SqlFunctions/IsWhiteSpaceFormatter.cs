@@ -29,7 +29,7 @@ namespace SqlFunctions {
   } // IsWhiteSpaceFormatter
 
   /// <summary>
-  /// Chooses between two caller-supplied strings by testing every character of the value with
+  /// Chooses between two caller-supplied strings by testing every letter of the value with
   /// Char.IsUpper.
   /// </summary>
   internal class IsUpperFormatter : AttributeFormatterBase, TableLoader {
@@ -45,10 +45,12 @@ namespace SqlFunctions {
       String ifUpper = (args != null && args.Length >= 1) ? args[0] : "true";
       String ifNotUpper = (args != null && args.Length > 1) ? args[1] : "false";
       if (StringUtil2.ge(value)) return ifNotUpper;
+      bool hasLetter = false;
       for (int i = 0; i < value.Length; i++) {
-        if (!Char.IsUpper(value[i])) return ifNotUpper;
+        if (Char.IsLetter(value[i]) && !Char.IsUpper(value[i])) return ifNotUpper;
+        hasLetter |= Char.IsLetter(value[i]);
       }
-      return ifUpper;
+      return hasLetter ? ifUpper : ifNotUpper;
     }
   } // IsUpperFormatter
   /// <summary>
