@@ -921,7 +921,7 @@ namespace SqlFunctions
 						nestedStartDepth = stackIndex;
 						// When the capture was started by nestedDepth, the start is moved back one
 						// level so the captured document includes its opening container.
-						if(relativeDepth == nestedDepth + 1){
+						if(nestedDepth >= 0 && relativeDepth == nestedDepth + 1){
 							nestedStartDepth--;
 						}
 						if(nestedFormat == FormatXml){
