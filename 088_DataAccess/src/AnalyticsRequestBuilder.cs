@@ -1075,7 +1075,7 @@ namespace DataAccess {
                         }
                         try
                         {
-                            if (!ProviderHelpers.TryAddCriteria(sqlCriteria, column, value, this.schema, comparison, null) && comparison != ComparisonType.IS)
+                            if (!ProviderHelpers.TryAddCriteria(sqlCriteria, column, value, this.schema, ref comparison, null) && comparison != ComparisonType.IS)
                             {
                                 this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
                                 return true;
@@ -1471,7 +1471,7 @@ namespace DataAccess {
                         ColumnBinding value = new ColumnBinding();
                         try
                         {
-                            if (!ProviderHelpers.TryAddCriteria(sqlCriteria, column, value, this.schema, comparison, null))
+                            if (!ProviderHelpers.TryAddCriteria(sqlCriteria, column, value, this.schema, ref comparison, null))
                             {
                                 this.postFilters.Add(new TypedValue2(expression, OperationRank.Where));
                                 return true;

@@ -984,7 +984,7 @@ internal partial class ProviderHelpers {
 		descriptor.SetColumnType(ProviderHelpers.DataKind.List);
 		return descriptor;
 	}
-	public static bool TryAddCriteria(SqlCriteria criteria, IColumnDescriptor left, IColumnDescriptor right, ColumnInfoCollection columns, ComparisonType op, string nameKey) {
+	public static bool TryAddCriteria(SqlCriteria criteria, IColumnDescriptor left, IColumnDescriptor right, ColumnInfoCollection columns, ref ComparisonType op, string nameKey) {
 		// A column compared with a single value or an IN list is handled with the column on either
 		// side. Other shapes leave both descriptors untouched, so the result depends on their
 		// earlier state.
