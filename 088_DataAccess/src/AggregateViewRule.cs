@@ -72,7 +72,12 @@ namespace DataAccess
 				}
 			}
 
-			EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec> orderBy = OrderByRewriter.RewriteOrderBy(analyzer, inner.GetOrderBy(), innerTable, outerColumns, innerColumns, callGroupBy? AggregateFunctions: null, outer.GetColumns());            outer.SetOrderBy(orderBy);
+			EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec> orderBy = OrderByRewriter.RewriteOrderBy(analyzer, inner.GetOrderBy(), innerTable, outerColumns, innerColumns, callGroupBy? AggregateFunctions: null, outer.GetColumns());
+			if (orderBy == null)
+			{
+				return null;
+			}
+			outer.SetOrderBy(orderBy);
 
 			if (callGroupBy)
 			{
@@ -133,6 +138,10 @@ namespace DataAccess
 			}
 
 			EvdeFen.Sql.SqlConditionNode condition = HavingRewriter.RewriteHaving(analyzer, having, innerTable, outerColumns, innerColumns, callGroupBy? AggregateFunctions: null, outer.GetColumns());
+			if (condition == null)
+			{
+				return null;
+			}
 			// With grouping in the outer query the rewritten condition stays a HAVING; without it
 			// the condition becomes a plain WHERE.
 			if (callGroupBy)
@@ -251,6 +260,10 @@ namespace DataAccess
 			ItemList2<object> operations = analyzer.GetOperations(EvdeFen.Sql.OperationRank.Having);
 			QueryRewriter.CollectServerSideColumns(having, operations, columns, analyzer, true);
 			KeyValueMap<EvdeFen.Sql.SqlColumn, EvdeFen.Sql.SqlColumn> columnMap = PassThroughRewriter.BuildColumnAliases(analyzer, columns, table, outerColumns, innerColumns, functionMap, resultColumns);
+			if (columnMap == null)
+			{
+				return null;
+			}
 			return ReplaceColumns(having, columnMap);
 		}
 		protected override EvdeFen.Sql.SqlQueryStatement BuildStatement(StatementOperationAnalyzer contextParameter, FormulaQuery buildData)
@@ -304,6 +317,10 @@ namespace DataAccess
 			outer.SetTable(innerTable);
 
 			KeyValueMap<EvdeFen.Sql.SqlColumn, EvdeFen.Sql.SqlColumn> columnMap = PassThroughRewriter.BuildColumnAliases(contextParameter, columns, innerTable, outerColumns, innerColumns, null, new EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn>());
+			if (columnMap == null)
+			{
+				return null;
+			}
 			inner.SetColumns(innerColumns);
 			EvdeFen.Sql.SqlConditionNode criteria = ReplaceColumns(having, columnMap);
 			outer.SetCriteria(criteria);
@@ -342,6 +359,10 @@ namespace DataAccess
 			}
 
 			KeyValueMap<EvdeFen.Sql.SqlColumn, EvdeFen.Sql.SqlColumn> columnMap = PassThroughRewriter.BuildColumnAliases(analyzer, columns, table, outerColumns, innerColumns, functionMap, resultColumns);
+			if (columnMap == null)
+			{
+				return null;
+			}
 
 			foreach (EvdeFen.Sql.SqlOrderSpec spec in orderBy)
 			{
@@ -427,6 +448,10 @@ namespace DataAccess
 			}
 
 			EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlOrderSpec> orderBy = RewriteOrderBy(contextParameter, inner.GetOrderBy(), innerTable, outerColumns, innerColumns, null, outer.GetColumns());
+			if (orderBy == null)
+			{
+				return null;
+			}
 			outer.SetOrderBy(orderBy);
 
 			return outer;
