@@ -28,6 +28,13 @@ namespace DataAccess
 
         public void WriteBuffer(byte[] buffer, int offset, int count)
         {
+            if (buffer != null && offset != 0 && count > 0)
+            {
+                byte[] copy = new byte[count];
+                ArrayUtil.Copy(buffer, offset, copy, 0, count);
+                buffer = copy;
+            }
+
             RaiseData(buffer, count, archivePath, bytesProcessed);
         }
 
