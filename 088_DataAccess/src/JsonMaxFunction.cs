@@ -26,12 +26,10 @@ namespace DataAccess {
       }
 
       if (element != null) {
-        // The reader mode reads args[1] without checking its length, so a one-argument call lands
-        // in the catch below and yields null.
-        string path = args[1];
-        path = Hg.w(path);
+        string path = args.Length >= 2 ? args[1] : "";
 
         try {
+          path = Hg.w(path);
           return GetJSONValueByXML(element, path);
         } catch (Exception ex) {
           IDataConnection conn = context.GetConnection();

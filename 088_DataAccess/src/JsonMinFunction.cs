@@ -25,12 +25,10 @@ namespace DataAccess {
       }
 
       if (element != null) {
-        // A one-argument call in reader mode fails on args[1] and ends up in the null-returning
-        // catch.
-        string path = args[1];
-        path = Hg.w(path);
+        string path = args.Length >= 2 ? args[1] : "";
 
         try {
+          path = Hg.w(path);
           return GetJSONValueByXML(element, path);
         } catch (Exception ex) {
           IDataConnection conn = context.GetConnection();
