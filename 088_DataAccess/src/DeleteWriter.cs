@@ -42,7 +42,7 @@ namespace DataAccess {
 		
 						TableHelper.CommitVerifyTransaction(Database, false, ibinput.q, Logger);
 					} catch (Exception e) {
-						TableHelper.RollbackVerifyTransaction(Database, true, ibinput.q, Logger, e);
+						TableHelper.RollbackVerifyTransaction(Database, false, ibinput.q, Logger, e);
 						throw;
 					} finally {
 						TableHelper.NoOpHook(Database, bModified);

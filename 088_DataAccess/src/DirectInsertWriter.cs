@@ -59,7 +59,7 @@ namespace DataAccess {
 					} catch (Exception e) {
 						// Any failure rolls back and rethrows, so the command is still disposed by
 						// the outer finally.
-						TableHelper.RollbackVerifyTransaction(Database, true, ibinput.q, Logger, e);
+						TableHelper.RollbackVerifyTransaction(Database, false, ibinput.q, Logger, e);
 						throw;
 					} finally {
 						TableHelper.NoOpHook(Database, bModified);

@@ -43,7 +43,7 @@ namespace DataAccess
                         TableHelper.CommitVerifyTransaction(Database, false, settings.q, Logger);
                     } catch (Exception ex)
                     {
-                        TableHelper.RollbackVerifyTransaction(Database, true, settings.q, Logger, ex);
+                        TableHelper.RollbackVerifyTransaction(Database, false, settings.q, Logger, ex);
                         throw;
                     } finally {
                         TableHelper.NoOpHook(Database, hookFlag);
