@@ -950,13 +950,21 @@ namespace DataAccess
 			}
 			else if (cur.GetDataType() == 7)
 			{
-				if ((existBefore.GetPrecision() > cur.GetPrecision()))
+				int scale = existBefore.GetScale() > cur.GetScale() ? existBefore.GetScale() : cur.GetScale();
+				int digitsBefore = existBefore.GetPrecision() - existBefore.GetScale();
+				int digitsCur = cur.GetPrecision() - cur.GetScale();
+				int precision = (digitsBefore > digitsCur ? digitsBefore : digitsCur) + scale;
+				if (precision > 38)
 				{
-					definition.ColumnSize = Convert.ToString(existBefore.GetPrecision());
+					precision = 38;
 				}
-				if ((existBefore.GetScale() > cur.GetScale()))
+				if ((precision > cur.GetPrecision()))
 				{
-					definition.Scale = Convert.ToString(existBefore.GetScale());
+					definition.ColumnSize = Convert.ToString(precision);
+				}
+				if ((scale > cur.GetScale()))
+				{
+					definition.Scale = Convert.ToString(scale);
 				}
 			}
 
