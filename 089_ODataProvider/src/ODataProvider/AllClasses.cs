@@ -248,7 +248,7 @@ namespace ODataProvider
         }
 
         /// <summary>
-        /// The base column list carries no key flag here. Each column named in SHOW KEYS is rebuilt
+        /// The base column list carries no key flag here. Each PRIMARY column named in SHOW KEYS is rebuilt
         /// with the key argument set to true, and every other field is copied unchanged.
         /// </summary>
         public override EvdeFen.Sql.ColumnInfo[] GetColumns(string catalog, string schema, string table, string column)
@@ -260,6 +260,10 @@ namespace ODataProvider
             // once. Rebuilding it again only sets the same flag a second time.
             while (reader.Read())
             {
+                if (!StringUtil.TL(reader.GetString("KEY_NAME"), "PRIMARY"))
+                {
+                    continue;
+                }
                 string keyColumn = reader.GetString("COLUMN_NAME");
                 for (int index = 0; index < columns.Length; index++)
                 {
