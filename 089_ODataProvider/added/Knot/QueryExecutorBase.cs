@@ -268,7 +268,8 @@ namespace ODataProvider {
             if (column is SqlSubQueryColumn) return SubQuerySupported;
             if (column is SqlGeneralColumn) return true;
             if (column is SqlConstantColumn) {
-                return ((ODataConnection2)iyn).GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
+                ODataConnection2 odataConnection = iyn as ODataConnection2;
+                return odataConnection != null && odataConnection.GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
             }
             return false;
         }

@@ -379,10 +379,10 @@ namespace ODataProvider
             }
             if (col is SqlConstantColumn)
             {
-                // This cast assumes the connection is an ODataConnection2; constant columns are
-                // pushed down only when the source option says it resolves them, and the default
-                // is false.
-                return ((ODataConnection2)connection).GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
+                // Constant columns are pushed down only when the connection is an ODataConnection2
+                // whose source option says it resolves them, and the default is false.
+                ODataConnection2 odataConnection = connection as ODataConnection2;
+                return odataConnection != null && odataConnection.GetBoolOption(DbOptions.SourceResolvesConstantColumns, false);
             }
             return false;
         }
