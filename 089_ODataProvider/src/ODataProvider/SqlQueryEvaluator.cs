@@ -498,8 +498,8 @@ namespace ODataProvider
                 foreach (SqlExpression parameter in sqlFormulaColumn.GetParameters())
                 {
                     // Parameters are checked as conditions, so a subquery argument is judged by
-                    // the subquery rules.
-                    if (expr is SqlFormulaColumn && !IsConditionSupported(parameter))
+                    // the subquery rules; a nested formula is also checked as an expression.
+                    if (!IsConditionSupported(parameter) || (parameter is SqlFormulaColumn && !IsExpressionSupported(parameter)))
                     {
                         return false;
                     }
