@@ -582,16 +582,14 @@ namespace ODataProvider {
 				connectionIds.A(intialPacket.GetDestinationId());
 			}
 			else if (packet is RetryPacket) {
-				// A Retry resets packet number spaces, so the next Initial starts fresh.
-				packetSpaces = new PacketSpaceManager(this);
 				RetryPacket retryPacket = (RetryPacket) packet;
-				connectionIds.A(retryPacket.GetDestinationId());
 				// Only a Retry received while still connecting is accepted. A second Retry is
 				// reported as an error and ignored.
 				if (state != StateConnecting) {
 					CloseWithError(1002, "Ignore duplicated RETRY packet.");
 					return;
 				}
+				connectionIds.A(retryPacket.GetDestinationId());
 				byte[] originalConnectionID = retryPacket.N();
 				byte[] retryIntegrityTag = retryPacket.d();
 				byte[] destinationConnectionID = connectionIds.C();
@@ -603,6 +601,8 @@ namespace ODataProvider {
 					Trace("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
 					return;
 				}
+				// A Retry resets packet number spaces, so the next Initial starts fresh.
+				packetSpaces = new PacketSpaceManager(this);
 				// The Retry token is carried in every Initial packet built after this point.
 				retryToken = retryPacket.C();
 				state = StateRetry;
