@@ -721,10 +721,9 @@ namespace ODataProvider {
 					if (targetStream == null) {
 						if (streams.X(stream.r)) {
 							LogVerbose("Recv STREAM frame for an old stream: " + stream.r + ", ignore it");
-							// A frame for a stream that is already closed returns from the method.
-							// Later frames in the packet are skipped, and the activity timers are
-							// not updated.
-							return;
+							// A frame for a stream that is already closed is skipped; later frames
+							// in the packet are still handled.
+							break;
 						} else {
 							LogVerbose("Open stream: " + stream.r);
 							targetStream = streams.m(stream.r);
