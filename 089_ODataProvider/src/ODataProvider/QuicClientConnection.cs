@@ -975,7 +975,7 @@ namespace ODataProvider {
 			if (inFightTimeout == 0) {
 				return 20;
 			} else {
-				return System.Math.Min(20, (int) (Clock2.Now2() - inFightTimeout));
+				return System.Math.Min(20, (int) (inFightTimeout - Clock2.Now2()));
 			}
 		}
 
