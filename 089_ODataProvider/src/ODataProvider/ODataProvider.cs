@@ -561,7 +561,7 @@ namespace ODataProvider {
 
         protected internal void WriteEncryptedPayload(PacketBuffer buffer, int headerStart, ProtectionKeys keys) {
             var payload = SerializeFrames();
-            var length = payload.Length + GetEncodedPacketNumberSize() + 16;
+            var length = payload.Length + GetPacketNumberLength(PacketNumber, keys) + 16;
             buffer.t(length);
             try {
                 ProtectAndWrite(buffer, headerStart, payload, keys);
