@@ -669,7 +669,7 @@ namespace ODataProvider {
         }
 
         private int GetPacketNumberLength(long packetNumber, ProtectionKeys keys) {
-            var range = ((keys.R >= 0) ? (packetNumber - keys.R) : (packetNumber + 1));
+            var range = ((keys.R >= 0) ? (packetNumber - keys.R) : (packetNumber + 1)) * 2;
             var bits = 1L;
             while (range > 1) {
                 range >>= 1;
