@@ -72,8 +72,8 @@ namespace ODataProvider {
             return keys;
         }
 
-        /// <summary>"SELECT B.columns FROM (SELECT MAX(op) op FROM staging [filter] GROUP BY keys) A INNER JOIN staging B ON
-        /// A.op = B.op": the newest staged row of each key, without the operation column unless it is kept.</summary>
+        /// <summary>"SELECT B.columns FROM (SELECT keys, MAX(op) op FROM staging [filter] GROUP BY keys) A INNER JOIN staging B ON
+        /// A.op = B.op AND A.key = B.key ...": the newest staged row of each key, without the operation column unless it is kept.</summary>
         private string NewestRows(SqlTable staging, ColumnInfo[] stagingColumns, string operationColumn, ItemList2<string> keys, string filter, bool keepOperation) {
             string table = BuildTableName(staging);
             string operation = QuoteIdentifier(operationColumn);
@@ -85,8 +85,12 @@ namespace ODataProvider {
                     first = false;
                 }
             }
-            return select.Append(" FROM (SELECT MAX(").Append(operation).Append(") ").Append(operation).Append(" FROM ").Append(table).Append(filter ?? "")
-                .Append(" GROUP BY ").Append(string.Join(", ", keys)).Append(") A INNER JOIN ").Append(table).Append(" B ON A.").Append(operation).Append(" = B.").Append(operation).ToString();
+            select.Append(" FROM (SELECT ").Append(string.Join(", ", keys)).Append(", MAX(").Append(operation).Append(") ").Append(operation).Append(" FROM ").Append(table).Append(filter ?? "")
+                .Append(" GROUP BY ").Append(string.Join(", ", keys)).Append(") A INNER JOIN ").Append(table).Append(" B ON A.").Append(operation).Append(" = B.").Append(operation);
+            foreach (string key in keys) {
+                select.Append(" AND A.").Append(key).Append(" = B.").Append(key);
+            }
+            return select.ToString();
         }
 
         /// <summary>The rows staged in a temporary table keyed as the target, merged into the target, the temporary table
