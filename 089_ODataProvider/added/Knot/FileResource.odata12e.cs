@@ -193,6 +193,7 @@ namespace ODataProvider {
             }
             try {
                 NewPrintNode(parent, text);
+                currentPrint = null;
             }
             catch (ConnectorException e) {
                 errors = errors + "Code: " + e.GetSourceCode() + "\n" + "Message: " + ExceptionFormatter.N(e) + "\n";
