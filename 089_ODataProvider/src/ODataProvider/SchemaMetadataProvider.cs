@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace ODataProvider {
 	internal class SchemaMetadataProvider : ProxyBase, INameList {
-		private bool initialized;
+		private volatile bool initialized;
 
 		private ILogger logger;
 
@@ -67,13 +67,17 @@ namespace ODataProvider {
 			}
 			lock (this.syncRoot) {
 				if (!this.initialized) {
-					// The flag is set before binding, so a binding that throws is not retried on
-					// later calls.
-					this.initialized = true;
-					this.N(0, "listSchemas", System.Array.Empty<System.Type>());
-					this.N(1, "getSchema", new System.Type[] {
-						typeof(string)
-					});
+					// The flag is set once binding ends, even when it fails, so a binding that
+					// throws is not retried on later calls.
+					try {
+						this.N(0, "listSchemas", System.Array.Empty<System.Type>());
+						this.N(1, "getSchema", new System.Type[] {
+							typeof(string)
+						});
+					}
+					finally {
+						this.initialized = true;
+					}
 				}
 			}
 		}
