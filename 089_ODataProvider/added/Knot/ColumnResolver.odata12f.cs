@@ -78,11 +78,11 @@ namespace ODataProvider {
             }
             foreach (IRowSource2 column in columns) {
                 if (column.GetTableName().Equals("*")) {
+                    int position = column.GetLevel();
                     foreach (NodeCollection collection in ownColumns.Values) {
                         if (collection.HasMultipleActive()) {
                             Ox(column.GetTableName(), column.GetTable());
                         }
-                        int position = column.GetLevel();
                         parentColumns.RemoveColumn(column);
                         foreach (IRowSource2 candidate in collection.GetNodes()) {
                             if (!candidate.IsRoot()) {
