@@ -67,7 +67,7 @@ namespace ODataProvider {
         }
 
         /// <summary>The enclosing query's columns take this query's: a star becomes this query's columns at its position, another
-        /// column the one of the same table and name; the columns of this query's conditions join the enclosing index.</summary>
+        /// column the one of the same table alias and name; the columns of this query's conditions join the enclosing index.</summary>
         private void MergeIntoParent(ColumnIndex parentColumns, ColumnIndex ownColumns, int depth) {
             if (parentColumns == null) {
                 return;
@@ -93,7 +93,7 @@ namespace ODataProvider {
                     }
                     continue;
                 }
-                string key = column.GetTable().GetName() + "." + column.GetTableName();
+                string key = column.GetAlias2() + "." + column.GetTableName();
                 if (ownColumns.ContainsKey(key)) {
                     NodeCollection collection = ownColumns.Get(key);
                     if (collection.HasMultipleActive()) {
