@@ -220,14 +220,15 @@ namespace ODataProvider {
                     }
                     if (evaluateLocally) {
                         if (IsWindowTableFunction(name)) {
-                            node = WindowFunction.Create(formula, parent);
-                            formula = ((WindowFunction)node).GetFormulaColumn();
+                            if (node == null) {
+                                node = WindowFunction.Create(formula, parent);
+                                formula = ((WindowFunction)node).GetFormulaColumn();
+                            }
                         } else {
                             node = new FunctionFormulaColumn(formula, host.GetFormulaBuilder().Build(formula), name, parent, host.GetFormulaContext());
                         }
-                    } else {
-                        // Otherwise the function is sent as it stands (a window node made above too, as in both twins); its
-                        // arguments are bound without it as their parent.
+                    } else if (node == null) {
+                        // Otherwise the function is sent as it stands; its arguments are bound without it as their parent.
                         node = new SimpleTerm(name, parent);
                         detached = true;
                     }
