@@ -524,7 +524,7 @@ namespace ODataProvider {
         }
         private static string StripScriptExtension(string name) {
             if (StringUtil.EndsWith(name, ".mirorel", true)) {
-                return StringUtil2.Substring(name, 0, name.Length - 4);
+                return StringUtil2.Substring(name, 0, name.Length - 8);
             }
             return name;
         }
