@@ -534,10 +534,12 @@ namespace ODataProvider {
         /// </summary>
         public static SqlCallSPStatement BuildCallStatement(Dialect dialect, SqlTable table, StoredProcedureParameterCollection parameters, QueryParameterCollection queryParameters) {
             KeyValueMap<string, SqlValueExpression> named = new KeyValueMap<string, SqlValueExpression>();
-            foreach (QueryParameter parameter in queryParameters) {
-                if (parameter != null) {
-                    string name = parameter.GetName();
-                    named.Put(name.ToLower(), new SqlValueExpression(name));
+            if (queryParameters != null) {
+                foreach (QueryParameter parameter in queryParameters) {
+                    if (parameter != null) {
+                        string name = parameter.GetName();
+                        named.Put(name.ToLower(), new SqlValueExpression(name));
+                    }
                 }
             }
             return BuildCallFromNamed(dialect, table, parameters, named);
