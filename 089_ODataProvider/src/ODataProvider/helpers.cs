@@ -1119,8 +1119,7 @@ namespace ODataProvider {
 		/// <summary>
 		/// The closing brace is added only when at least one view was written. An existing file is
 		/// deleted first, and a close with nothing written just deletes it. The session is released
-		/// afterwards even when the write fails, though write errors are rethrown before that
-		/// point.
+		/// afterwards, and also before a write error is rethrown.
 		/// </summary>
 		public void Close() {
 			if ((this.buffer != null) && (this.buffer.W() > 0)) {
@@ -1135,6 +1134,7 @@ namespace ODataProvider {
 					if (this.logger != null) {
 						this.logger.Log(LoggingLevel.Normal, LogModules.U.C("UserDefinedViewWriter"), "Closing the user defined view failed. Error: {0}", StringUtil.CJ(ex));
 					}
+					this.LockView().g();
 					throw;
 				}
 				this.buffer.C(0);
