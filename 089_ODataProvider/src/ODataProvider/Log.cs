@@ -118,6 +118,7 @@ namespace ODataProvider
                 return false;
             }
             ChangeRecord next = new ChangeRecord();
+            nextRecord:
             if (nextRows == null || nextRows.Count == 0) {
                 if (innerResultSet.Next()) {
                     // The xid and data columns are looked up by name only once, on the first row
@@ -132,7 +133,7 @@ namespace ODataProvider
                     if (nextRows.Count == 0) {
                         // A source row that decodes to nothing, such as a "(no-tuple-data)" entry,
                         // is skipped by reading the next row.
-                        return Next();
+                        goto nextRecord;
                     }
                 }
             }
@@ -150,10 +151,10 @@ namespace ODataProvider
             // Without keys, deletes cannot be reported, so only inserts, updates and commits are
             // kept.
             if (!hasKeys && next.Kind != 0 && next.Kind != 1 && next.Kind != 4) {
-                return Next();
+                goto nextRecord;
             }
             if (next.Kind == 3) {
-                return Next();
+                goto nextRecord;
             }
             // Commits count toward rows affected only when the JSON parser is in use.
             if (next.Kind != 4 || logParser is Wal2JsonParser) {
