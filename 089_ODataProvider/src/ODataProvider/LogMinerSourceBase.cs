@@ -551,7 +551,7 @@ namespace ODataProvider
             {
                 QueryParameterCollection parameters = new QueryParameterCollection();
                 parameters.Add(new QueryParameter("@1", scn));
-                String archivedQuery = "SELECT MIN(FIRST_CHANGE#) FROM V$ARCHIVED_LOG WHERE STATUS = 'A' and NEXT_CHANGE# > ? and STANDBY_DEST = 'NO' order by SEQUENCE#";
+                String archivedQuery = "SELECT MIN(FIRST_CHANGE#) FROM V$ARCHIVED_LOG WHERE STATUS = 'A' and NEXT_CHANGE# > ? and STANDBY_DEST = 'NO'";
                 statement = Connection.CreateStatement(new SQLQuery(SqlParser.Parse(archivedQuery), 1));
                 result = Connection.ExecuteQuery(statement, parameters, 0);
                 if (result.Next())
