@@ -178,7 +178,7 @@ namespace ODataProvider
 
         /// <summary>
         /// When the deadline passes, the partial block is abandoned by moving back to state 0 and
-        /// disarming the deadline. The file stream is left open.
+        /// disarming the deadline. Buffered partial bytes are dropped and the file stream is closed.
         /// </summary>
         internal override void CheckTimeouts(int connlistindex)
         {
@@ -192,6 +192,21 @@ namespace ODataProvider
                             " part of the current incoming transfer may be invalid and will be ignored.");
                     this.state = 0;
                     this.timeoutDeadline = -1L;
+                    this.ackNakData.o();
+                    if (this.fileStream != null)
+                    {
+                        try
+                        {
+                            this.fileStream.hV();
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        finally
+                        {
+                            this.fileStream = null;
+                        }
+                    }
                 }
             }
         }

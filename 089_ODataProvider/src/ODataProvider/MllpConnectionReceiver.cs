@@ -278,6 +278,21 @@ namespace ODataProvider
             this.timeoutDeadline = -1L;
             this.bytesReceived = -1L;
             this.state = 0;
+            this.ackNakData.o();
+            if (this.fileStream != null)
+            {
+                try
+                {
+                    this.fileStream.hV();
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
+                    this.fileStream = null;
+                }
+            }
         }
 
     // Public / Module Methods (Inspection Methods)
