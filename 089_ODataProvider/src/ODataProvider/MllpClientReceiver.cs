@@ -311,10 +311,10 @@ namespace ODataProvider
                             {
                                 // This is not an ACK or NAK, so it is the start of a data block.
                                 // Skipping one byte skips only the start character; the other
-                                // three bytes become data. When an output file name is set, the
-                                // file is opened here for each block.
+                                // three bytes become data. When an output file name is set and no
+                                // output stream is, the file is opened here for each block.
                                 NotifyHeaderReceived();
-                                if (GetFileName().Length > 0)
+                                if (GetFileName().Length > 0 && GetOutputStream() == null)
                                     this.fileStream = new FileOutputStream(GetFileName());
                                 ++ri;
                                 this.state = 2;

@@ -140,7 +140,7 @@ namespace ODataProvider
                             else
                             {
                                 server.NotifyHeaderReceived(base.f());
-                                if (GetFileName().Length > 0)
+                                if (GetFileName().Length > 0 && GetStream() == null)
                                     this.fileStream = new FileOutputStream(GetFileName());
                                 // For a data block only the start character is skipped, so the
                                 // following bytes are treated as data.
