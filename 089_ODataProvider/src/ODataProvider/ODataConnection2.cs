@@ -2981,7 +2981,7 @@ namespace ODataProvider {
             metaColumns.S(patternList);
             // API call columns are appended after the last column, continuing its ordinal.
             // Example: if the last ordinal is 7, the added columns get 8, 9 and so on. Only
-            // columns without a table name, or whose column name matches the requested table, are
+            // columns without a table name, or whose table name matches the requested table, are
             // added.
             if (!(dataAccess is MetadataConnection) && pSm.IsNullable && metaColumns.t() > 0) {
                 var pHr = this.GetApiCallColumns();
@@ -2993,7 +2993,7 @@ namespace ODataProvider {
                     for (int i = 0; i < pHr.t(); i++) {
                         EvdeFen.Sql.ColumnInfo ctCi = pHr.S(i);
 
-                        if (StringUtil.Nm(ctCi.GetTableName()) || (!StringUtil.Nm(table) && StringUtil.TL(table, ctCi.GetColumnName()))) {
+                        if (StringUtil.Nm(ctCi.GetTableName()) || (!StringUtil.Nm(table) && StringUtil.TL(table, ctCi.GetTableName()))) {
                             metaColumns.g(EvdeFen.Sql.ColumnInfo.CreateFrom(ctCi, num4++, column.GetCatalogName(), column.GetSchemaName(), column.GetTableName(), column.GetTableAlias(), ctCi.GetColumnName(), ctCi.GetColumnAlias(), ctCi.GetDataType(), ctCi.GetBinaryDataType(), ctCi.GetColumnSize(), ctCi.GetPrecision(), ctCi.GetScale(), ctCi.GetIsDbGenerated(), ctCi.GetIsOwnedByDB(), ctCi.GetIsHidden(), ctCi.GetIsNullable(), ctCi.GetIsReadonly(), ctCi.GetIsKey(), ctCi.GetIsAutoIncrement(), ctCi.GetDescription(), ctCi.GetReference()));
                         }
                     }
