@@ -1425,8 +1425,9 @@ namespace ODataProvider
             {
                 stream.hV();
                 SchemaPath file = new SchemaPath(currentPath);
-                CollectionHelper.B(currentPath, System.IO.Path.Combine(file.y(), sourcePath + ".processed"));
-                encodedFilePath = file.uu();
+                string processedPath = System.IO.Path.Combine(file.y(), sourcePath + ".processed");
+                CollectionHelper.B(currentPath, processedPath);
+                encodedFilePath = new SchemaPath(processedPath).uu();
                 stream = null;
             }
             else

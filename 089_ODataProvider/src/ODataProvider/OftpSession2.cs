@@ -1741,8 +1741,9 @@ namespace ODataProvider
 			{
 				input.hV();
 				SchemaPath result = new SchemaPath(currentFile);
-				CollectionHelper.B(currentFile, System.IO.Path.Combine(result.y(), fileName + ".processed"));
-				this.encodedFileName = result.uu();
+				string processedPath = System.IO.Path.Combine(result.y(), fileName + ".processed");
+				CollectionHelper.B(currentFile, processedPath);
+				this.encodedFileName = new SchemaPath(processedPath).uu();
 				input = null;
 			}
 			else
