@@ -1729,7 +1729,7 @@ namespace ODataProvider
         private void HandleAuthentication()
         {
             int length = PacketBuffer2.MakeWord(packet[5], packet[6]);
-            byte[] encrypted = StringHelper.FD(packet, 7, 7 + length);
+            byte[] encrypted = StringHelper.FD(packet, 7, length);
             CmsEnvelope decryptor = new CmsEnvelope(new SmimeLogger(this), new object());
             PacketBuffer2 response;
             try

@@ -2053,7 +2053,7 @@ namespace ODataProvider
 		private void HandleAuthChallenge()
 		{
 			int length = PacketBuffer2.MakeWord(this.packet[1], this.packet[2]);
-			byte[] challenge = StringHelper.FD(this.packet, 3, 7 + length);
+			byte[] challenge = StringHelper.FD(this.packet, 3, length);
 			CmsEnvelope envelope = new CmsEnvelope(new SmimeLogger(this), new object());
 			try
 			{
