@@ -184,7 +184,7 @@ namespace ODataProvider {
             if (topColumns[index].GetDataType() == bottomColumns[index].GetDataType()) {
                 return value;
             }
-            return converter.Convert(converter.Format(value), bottomColumns[index].GetDataType(), bottomColumns[index].GetScale());
+            return converter.Convert(converter.Format(value), topColumns[index].GetDataType(), topColumns[index].GetScale());
         }
 
         protected override void SetPageWatcher(IResultSet result, INextPageWatcher watcher) {
