@@ -823,26 +823,31 @@ namespace OAuthClient
     }
 
     /// <summary>
-    /// Reads only the first identifier and value pair. Any further settings in the same frame are
-    /// ignored, and unknown identifiers leave the defaults in place.
+    /// Reads every identifier and value pair. Unknown identifiers have their value skipped and
+    /// leave the defaults in place.
     /// </summary>
     protected internal override void DecodePayload()
     {
       BinaryBuffer bbw = new BinaryBuffer(this.payload);
-      long num = bbw.S();
-      if (num == 6L)
+      while (bbw.x() > 0)
       {
-        this.maxFieldSectionSize = bbw.S();
-      }
-      else if (num == 1L)
-      {
-        this.qpackMaxTableCapacity = bbw.S();
-      }
-      else
-      {
-        if (num != 7L)
-          return;
-        this.qpackMaxBlockedStreams = bbw.S();
+        long num = bbw.S();
+        if (num == 6L)
+        {
+          this.maxFieldSectionSize = bbw.S();
+        }
+        else if (num == 1L)
+        {
+          this.qpackMaxTableCapacity = bbw.S();
+        }
+        else if (num == 7L)
+        {
+          this.qpackMaxBlockedStreams = bbw.S();
+        }
+        else
+        {
+          bbw.S();
+        }
       }
     }
 
