@@ -167,8 +167,8 @@ namespace OAuthClient
     }
 
     /// <summary>
-    /// Reads the body in 5 MB chunks as DATA frames. The last argument to SendFrame is true once a
-    /// chunk comes up short, so an exact multiple of the buffer size is never marked as final.
+    /// Reads the body in 5 MB chunks as DATA frames, then finishes the stream with an empty DATA
+    /// frame.
     /// </summary>
     public void SendBody(long a, DataStream bzz, bool c)
     {
@@ -186,8 +186,11 @@ namespace OAuthClient
           // A full chunk shares the reused buffer instead of a copy, so the frame must be encoded
           // before the next read overwrites it.
           dataFrame.SetData(i == buffer.Length ? buffer : StringUtil.P(buffer, 0, i));
-          this.SendFrame(a, dataFrame, -1, i < buffer.Length);
+          this.SendFrame(a, dataFrame, -1, false);
         }
+        Http3DataFrame lastFrame = new Http3DataFrame();
+        lastFrame.SetData(new byte[0]);
+        this.SendFrame(a, lastFrame, -1, true);
       }
       catch (Exception ex)
       {
