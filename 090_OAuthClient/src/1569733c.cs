@@ -1137,7 +1137,7 @@ namespace OAuthClient
           // 1 T Index (6+)
           bool isStatic = (num9 & 64) == 64;
           int index = ToIndex(ReadInteger(byteBuffer, 6));
-          QpackEntry http3Header = isStatic ? this.staticTable.B(index) : this.decoderTable.B(index);
+          QpackEntry http3Header = isStatic ? this.staticTable.B(index) : this.decoderTable.B(ToIndex(num2 - 1L - index));
           str1 = http3Header.g();
           str2 = http3Header.x();
           if (!isStatic)
@@ -1163,7 +1163,7 @@ namespace OAuthClient
           }
           else
           {
-            str1 = this.decoderTable.B(num12).g();
+            str1 = this.decoderTable.B(ToIndex(num2 - 1L - num12)).g();
             flag = true;
           }
           str2 = this.ReadString(byteBuffer, 7);
@@ -1186,10 +1186,8 @@ namespace OAuthClient
         c.Add(str1);
         c.Add(str2);
       }
-      // Only sections that touched the dynamic table need a Section Acknowledgement. The flag is
-      // left unset for relative references, so those sections with a nonzero count are still
-      // acknowledged.
-      if (!flag && num1 > 0L)
+      // Every section with a nonzero Required Insert Count is acknowledged.
+      if (num1 > 0L)
       {
         // 1 Stream ID (7+)
         WriteInteger(inst, 128, l, 7);
