@@ -580,7 +580,7 @@ namespace OAuthClient
 			for (int i = 0; i < lines.Length; i++)
 			{
 				string line = lines[i];
-				if (string.IsNullOrEmpty(line))
+				if (string.IsNullOrWhiteSpace(line))
 				{
 					continue;
 				}
