@@ -194,10 +194,11 @@ namespace OAuthClient
 			Interlocked.Increment(ref readIndex);
 			int index   = readIndex % slots.Length;
 			ThreadedPageProvider.PageSlot slot = slots[index];
-			// Waits until the worker has started a request on the next slot; this loop has no
-			// timeout.
+			// Waits until the worker has started a request on the next slot, or has stopped.
 			while (slot.State != 1)
 			{
+					if (stopping)
+						return false;
 					lock(slot)
 					  ThreadWaiter.H(slot, 20);
 			}
@@ -402,15 +403,24 @@ namespace OAuthClient
 					int num      = Interlocked.Increment(ref dispatchIndex);
 					ThreadedPageProvider.PageSlot slot = slots[num % slots.Length];
 
-					// Blocks until a slot count is free; this may wait until FetchPage releases
-					// one.
-					slotSemaphore.WaitOne();
+					// Waits until a slot count is free; this may wait until FetchPage releases
+					// one, or until a stop is requested.
+					while (!slotSemaphore.WaitOne(200))
+					{
+						if (stopping)
+							return;
+					}
 
 					// Waits for the reader to finish the slot's previous page before reusing it.
-					while (slot.State == 1)
+					while (slot.State == 1 && !stopping)
 					{
 						lock(slot)
 							ThreadWaiter.H(slot, 20);
+					}
+					if (stopping)
+					{
+						slotSemaphore.Release();
+						return;
 					}
 
 					lock (slot)
