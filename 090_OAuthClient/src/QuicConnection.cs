@@ -588,11 +588,7 @@ namespace OAuthClient
 			}
 			else if (packet is RetryPacket)
 			{
-				// A fresh space manager drops the packet numbering and sent-packet tracking of the
-				// first Initial, since the handshake restarts after a retry.
-				R = new SpaceManager(this);
 				RetryPacket retryPacket = (RetryPacket)packet;
-				cvg.SetNextKey(((PacketHeader)retryPacket).E());
 				// A second RETRY, or one arriving after the state has left 1, is refused.
 				if (cvl != 1)
 				{
@@ -601,9 +597,9 @@ namespace OAuthClient
 				}
 				byte[] retryData = retryPacket.c();
 				byte[] integrityTag = retryPacket.D();
-				byte[] key = cvg.GetPreviousKey();
-				// The integrity tag is recomputed over the retry data with the previous connection
-				// id and compared with MemoryBuffer.hh; on mismatch nothing else in this method
+				byte[] key = cvg.GetNextKey();
+				// The integrity tag is recomputed over the retry data with the original destination
+				// connection id and compared with MemoryBuffer.hh; on mismatch nothing else in this method
 				// runs.
 				byte[] expectedTag = w.r(key, retryData);
 				if (!MemoryBuffer.hh(integrityTag, expectedTag))
@@ -611,6 +607,10 @@ namespace OAuthClient
 					HandleRetryFailure("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
 					return;
 				}
+				cvg.SetNextKey(((PacketHeader)retryPacket).E());
+				// A fresh space manager drops the packet numbering and sent-packet tracking of the
+				// first Initial, since the handshake restarts after a retry.
+				R = new SpaceManager(this);
 				// The retry token is kept for every later Initial, and state 2 resends the
 				// ClientHello carrying it.
 				cvu = retryPacket.E();
@@ -759,13 +759,12 @@ namespace OAuthClient
 					QuicStream stream = y.x(streamFrame.I);
 					if (stream == null)
 					{
-						// Data for a stream that was already closed is dropped. This returns from
-						// the whole method, so later frames in the same packet and the ack
-						// bookkeeping at the end are skipped.
+						// Data for a stream that was already closed is dropped; later frames in
+						// the same packet and the ack bookkeeping at the end still run.
 						if (y.t(streamFrame.I))
 						{
 							LogVerbose("Recv STREAM frame for an old stream: " + streamFrame.I + ", ignore it");
-							return;
+							break;
 						}
 						LogVerbose("Open stream: " + streamFrame.I);
 						stream = y.Y(streamFrame.I);
@@ -1066,7 +1065,7 @@ namespace OAuthClient
 
 		/// <summary>
 		/// Before handshake confirmation the loop never sleeps. Afterwards it waits at most 20 ms,
-		/// less when the ack manager reports recent activity. Example: 7 ms since then gives 7.
+		/// less when the ack manager's alarm is due sooner. Example: an alarm 7 ms ahead gives 7.
 		/// </summary>
 		private int GetSleepTime()
 		{
@@ -1074,12 +1073,12 @@ namespace OAuthClient
 			{
 				return 0;
 			}
-			long lastTime = cvh.H();
-			if (lastTime == 0)
+			long alarmTime = cvh.H();
+			if (alarmTime == 0)
 			{
 				return 20;
 			}
-			return System.Math.Min(20, (int)(BufferCopier.Y() - lastTime));
+			return System.Math.Min(20, (int)(alarmTime - BufferCopier.Y()));
 		}
 
 		/// <summary>
