@@ -82,6 +82,7 @@ namespace OAuthClient
 		// 087's RealDbDataAccessBase.Connect.
 		public virtual void Connect()
 		{
+			bool wasHeld = anr != null;
 			try
 			{
 				Initialize(true);
@@ -89,7 +90,7 @@ namespace OAuthClient
 			catch (Exception ex)
 			{
 				N(ame, "Opening connection is failed. Error:", StringUtil2.wZ(ex));
-				if (OwnsConnection && anr != null)
+				if (OwnsConnection && anr != null && !wasHeld)
 				{
 					try { anr.Close(); }
 					catch (Exception) { }
