@@ -285,11 +285,12 @@ namespace OAuthClient {
 									}
 									string remark = StringUtil2.Tk(tMethod.jra) ? null : tMethod.jra;
 									// When UseInputCatAndScheInProcedures is set and both a
-									// catalog and a schema were given, the procedure is reported
-									// once under them, and the spName filter is not applied on
-									// this path.
+									// catalog and a schema were given, a procedure that passes the
+									// name filter is reported once under them.
 									if ((useInputCatAndScheInProcedures) && (!StringUtil2.Tk(catalogName)) && (!StringUtil2.Tk(schemaName))) {
-										tCache.u(new SpInfo(catalogName, schemaName, tName, "PROCEDURE", isHidden, remark, extraInfo));
+										if (foundTable) {
+											tCache.u(new SpInfo(catalogName, schemaName, tName, "PROCEDURE", isHidden, remark, extraInfo));
+										}
 									} else {
 										// Matching schemas are resolved once and reused for every
 										// script. A procedure that passes the name filter is
@@ -365,9 +366,8 @@ namespace OAuthClient {
 								} else {
 									tName = GetFileBaseName(tFilename);
 								}
-								// IsHiddenMethod reads method.jri directly, so a script with no
-								// method block reaches it with a null method.
-								if (!IsHiddenMethod(tMethod)) {
+								// A script with no method block is visible.
+								if (tMethod == null || !IsHiddenMethod(tMethod)) {
 									result = s.P(tScript);
 									SchemaInfo[] schemas = this.GetMatchingSchemas(catalogName, schemaName);
 									if (result != null) {
