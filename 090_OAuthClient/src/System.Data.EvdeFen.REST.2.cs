@@ -325,13 +325,14 @@ namespace OAuthClient
                 string target = path;
                 stream = (BinaryValue)((MelmeTro.MIRORELFileService)context.EA("file.service")).Open(target, "r", false);
                 this.parser = new FeedParser(context);
-                // Each chunk is converted to text separately, so the conversion must handle a
-                // chunk boundary that falls inside a multi-byte character.
+                // The chunks are collected and converted to text as a whole, so a chunk boundary
+                // inside a multi-byte character does not split it.
+                System.IO.MemoryStream content = new System.IO.MemoryStream();
                 while ((count = stream.k(buffer)) != -1)
                 {
-                    string chunk = StreamFactory.i(buffer, 0, count);
-                    this.parser.q(chunk);
+                    content.Write(buffer, 0, count);
                 }
+                this.parser.q(StreamFactory.i(content.ToArray()));
                 if (this.parser.S() != null)
                 {
                     throw new MelmeTro.MIRORELException(this.parser.S(), this.parser.l());
