@@ -596,6 +596,7 @@ namespace OAuthClient
                 printNode.n.nwd("<!" + text + ">");
                 ContextRegistry.E(printNode);
                 parent.x(printNode);
+                this.lastPrint = null;
             }
             catch (MelmeTro.MIRORELException ex)
             {
@@ -621,6 +622,7 @@ namespace OAuthClient
                 printNode.n.nwd("<?" + text + "?>");
                 ContextRegistry.E(printNode);
                 parent.x(printNode);
+                this.lastPrint = null;
             }
             catch (MelmeTro.MIRORELException ex)
             {
