@@ -285,7 +285,7 @@ namespace OAuthClient
 
 		/// <summary>
 		/// Uses double-checked locking so the methods are bound only once, even when several
-		/// threads call at the same time.
+		/// threads call at the same time. The flag is set once binding ends, even when it fails.
 		/// </summary>
 		private void EnsureMethodsBound()
 		{
@@ -299,16 +299,22 @@ namespace OAuthClient
 				{
 					return;
 				}
-				this.initialized = true;
-				this.BindMethod(0, "listSchemas", new Type[0]);
-				this.BindMethod(1, "getSchema", new Type[]
+				try
 				{
-					typeof(string)
-				});
+					this.BindMethod(0, "listSchemas", new Type[0]);
+					this.BindMethod(1, "getSchema", new Type[]
+					{
+						typeof(string)
+					});
+				}
+				finally
+				{
+					this.initialized = true;
+				}
 			}
 		}
 
-		private bool initialized;
+		private volatile bool initialized;
 
 		private EvdeFen.Sql.ILogger logger;
 
