@@ -552,11 +552,10 @@ namespace OAuthClient {
 			protected override SqlColumnDefinition Visit(SqlColumnDefinition definition) {
 				SqlColumnDefinition column = base.Visit(definition);
 
-				// When V.ams is false, the column definition is cloned from the original
-				// definition, not from the base-visited result, and given NOCASE collation. Any
-				// change the base visit made is lost in that case.
+				// When V.ams is false, the base-visited column definition is cloned and given
+				// NOCASE collation.
 				if (!V.ams) {
-					column = (SqlColumnDefinition)definition.Clone();
+					column = (SqlColumnDefinition)column.Clone();
 					column.COLLATE = "NOCASE";
 				}
 				return column;
