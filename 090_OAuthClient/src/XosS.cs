@@ -79,7 +79,7 @@ namespace OAuthClient {
 
 			if(state == 3 && OAuthClient.StringHelper.i(localName, currentColumn)) {
 				if(currentChanges != null) {
-					currentChanges.Add(new OAuthClient.ChangeRecord(currentColumn, this.text.ToString(), currentType));
+					currentChanges.Add(new OAuthClient.ChangeRecord(currentColumn, this.text == null ? "" : this.text.ToString(), currentType));
 				}
 			} else if(OAuthClient.StringHelper.i(localName, "after")) {
 				// Closing after clears the current builder, so the next before or after starts a
