@@ -850,6 +850,7 @@ namespace OAuthClient {
 					if(this.logger != null) {
 						this.logger.Log(1, OAuthClient.LogCategory.Unspecified.WithMessage("UserDefinedViewWriter"), "Closing the user defined view failed. Error: {0}", new object[]{OAuthClient.StringUtil2.wZ(ex)});
 					}
+					this.Lock().ExitWriteLock();
 					throw;
 				}
 				buffer.t(0);
