@@ -288,11 +288,22 @@ namespace OAuthClient {
       // than", so a tick that lands exactly on the deadline does not fire.
       if (GetTimeoutDeadline() > 0 && BufferCopier.CurrentTimeMillis() > GetTimeoutDeadline()) {
         this.OnError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
-        // Returning to state 0 throws away the partial block, so the next bytes must begin with a
-        // start block character. Clearing the deadline keeps the error from repeating on every
-        // tick.
+        // Returning to state 0 throws away the partial block and its buffered bytes, so the next
+        // bytes must begin with a start block character, and the open file is closed. Clearing the
+        // deadline keeps the error from repeating on every tick.
         blockState = 0;
         timeoutDeadline = -1;
+        headerBuffer.Clear();
+        if (fileSink != null) {
+          try {
+            fileSink.Close();
+          }
+          catch (Exception) {
+          }
+          finally {
+            fileSink = null;
+          }
+        }
       }
     }
 

@@ -283,11 +283,22 @@ namespace OAuthClient {
     /// resets the blockState variable to 0.
     /// </summary>
     public void ClearTimeout() {
-      // Called when the server expires the timeout. Returning to state 0 drops the partial block;
-      // fileSink and outputData are left unchanged.
+      // Called when the server expires the timeout. Returning to state 0 drops the partial block
+      // and its buffered bytes, and closes fileSink.
       timeoutDeadline = -1;
       bytesReceived = -1;
       blockState = 0;
+      headerBuffer.Clear();
+      if (fileSink != null) {
+        try {
+          fileSink.Close();
+        }
+        catch (Exception) {
+        }
+        finally {
+          fileSink = null;
+        }
+      }
     }
 
     /// <summary>
