@@ -1599,9 +1599,10 @@ namespace OAuthClient
 				input.An();
 
 				FileInfoPath resultFile = new FileInfoPath(obj);
-				ArrayHelper.t(obj, System.IO.Path.Combine(resultFile.E(), fileName + ".processed"));
+				string processedPath = System.IO.Path.Combine(resultFile.E(), fileName + ".processed");
+				ArrayHelper.t(obj, processedPath);
 
-				processedFileName = resultFile.ED();
+				processedFileName = new FileInfoPath(processedPath).ED();
 				input = null;
 			}
 			else
