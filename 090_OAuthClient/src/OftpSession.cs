@@ -1974,7 +1974,7 @@ namespace OAuthClient
 			int length = OftpPacket.H(packet[5], packet[6]);
 
 			// challenge data
-			byte[] encrypted = StringUtil.P(packet, 7, (7 + length));
+			byte[] encrypted = StringUtil.P(packet, 7, length);
 
 			// ------------------------------------------------------------
 			// Handle PKCS#7 decoding of the Authentication Challenge.
