@@ -550,14 +550,16 @@ namespace OAuthClient {
 			if (StringUtil2.IsNullOrEmpty(value)) {
 				return ifFalse;
 			}
+			bool hasLetter = false;
 			for (int i = 0; i < value.Length; i++) {
-				// Every character must be lowercase, so digits, spaces and punctuation also fail.
-				// For example, "abc" passes and "abc1" fails.
-				if (!Char.IsLower(value[i])) {
+				// Only letters must be lowercase, so digits, spaces and punctuation are skipped.
+				// For example, "abc" and "abc1" pass and "1" fails.
+				if (Char.IsLetter(value[i]) && !Char.IsLower(value[i])) {
 					return ifFalse;
 				}
+				hasLetter |= Char.IsLetter(value[i]);
 			}
-			return ifTrue;
+			return hasLetter ? ifTrue : ifFalse;
 		}
 	}
 	 class IsDigitFormatter : NonNullFormatterBase, MIRORELFormatter {
@@ -608,13 +610,15 @@ namespace OAuthClient {
 			if (StringUtil2.IsNullOrEmpty(value)) {
 				return ifFalse;
 			}
+			bool hasLetter = false;
 			for (int i = 0; i < value.Length; i++) {
-				// Every character must be uppercase, so "ABC" passes and "AB C" fails.
-				if (!Char.IsUpper(value[i])) {
+				// Only letters must be uppercase, so "ABC" and "AB C" pass and " " fails.
+				if (Char.IsLetter(value[i]) && !Char.IsUpper(value[i])) {
 					return ifFalse;
 				}
+				hasLetter |= Char.IsLetter(value[i]);
 			}
-			return ifTrue;
+			return hasLetter ? ifTrue : ifFalse;
 		}
 	}
 	 /// <summary>
