@@ -1180,9 +1180,9 @@ namespace OAuthClient
 				{
 					inRawValue = true;
 					rawStartDepth = level;
-					// At the automatic nesting level, capture starts one level higher so the
-					// element's own key is part of the raw output.
-					if (recordLevel == nestingLevel + 1)
+					// At the automatic nesting level, when one is set, capture starts one level
+					// higher so the element's own key is part of the raw output.
+					if (nestingLevel >= 0 && recordLevel == nestingLevel + 1)
 					{
 						rawStartDepth--;
 					}
