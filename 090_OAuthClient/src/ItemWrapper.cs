@@ -91,7 +91,7 @@ namespace OAuthClient {
 			Item source = other.GetRecord();
 			// Vector-based and hash-based records store attributes differently, so a copy is
 			// allowed only between the same kind.
-			if (source.IsVectorBased() ^ item.IsVectorItem()) {
+			if (source.IsVectorBased() ^ this.record.IsVectorBased()) {
 				throw new MIRORELException("mirorel:item", "You can only copy from similar items.");
 			}
 			if (source.IsVectorBased()) {
