@@ -589,10 +589,9 @@ namespace ODataProvider {
 					CloseWithError(1002, "Ignore duplicated RETRY packet.");
 					return;
 				}
-				connectionIds.A(retryPacket.GetDestinationId());
 				byte[] originalConnectionID = retryPacket.N();
 				byte[] retryIntegrityTag = retryPacket.d();
-				byte[] destinationConnectionID = connectionIds.C();
+				byte[] destinationConnectionID = connectionIds.N();
 				// verify Retry Integrity Tag which is last 128 bits of the Retry Packet
 				byte[] hmacResult = crypto.N(destinationConnectionID, originalConnectionID);
 				// A Retry whose integrity tag does not match is dropped, and the connection keeps
@@ -601,6 +600,7 @@ namespace ODataProvider {
 					Trace("Failed to verify RETRY INTEGRITY TAG. Abort the connection.");
 					return;
 				}
+				connectionIds.A(retryPacket.GetDestinationId());
 				// A Retry resets packet number spaces, so the next Initial starts fresh.
 				packetSpaces = new PacketSpaceManager(this);
 				// The Retry token is carried in every Initial packet built after this point.
