@@ -1714,6 +1714,7 @@ namespace OAuthClient
 						{
 							StreamFrame streamFrame = (StreamFrame)frame;
 							QuicStream stream = y.x(streamFrame.I);
+							if (stream == null) continue;
 							stream.r(streamFrame);
 							ScheduleStream(stream);
 						}

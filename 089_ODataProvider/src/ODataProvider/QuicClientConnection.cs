@@ -1505,6 +1505,7 @@ namespace ODataProvider {
 						if (frame is global::StreamFrame) {
 							global::StreamFrame streamFrame = (global::StreamFrame) frame;
 							QuicStream stream = streams.l(streamFrame.r);
+							if (stream == null) continue;
 							stream.H(streamFrame);
 							ScheduleStream(stream);
 						} else {
