@@ -1105,7 +1105,7 @@ namespace OAuthClient
         // Rebuilds the full count from the encoded value and the number of entries inserted so
         // far. Example: with 300 inserted, MaxEntries 128 and encoded 45, the limit is 428 and the
         // result is 256+44=300, which is accepted because it is not above 428.
-        long num8 = decoderTable.J + num6;
+        long num8 = decoderTable.l() + num6;
         num1 = num8 / num7 * num7 + num3 - 1L;
         if (num1 > num8)
         {
