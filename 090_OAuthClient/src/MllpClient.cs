@@ -393,9 +393,9 @@ namespace OAuthClient {
               }
               else {
                 NotifyUnknownData();
-                // A new file sink is opened for each data block when an output path is configured.
-                // An output stream set at the same time takes priority in WriteReceivedData.
-                if (GetOutputFilePath().Length > 0) {
+                // A new file sink is opened for each data block when an output path is configured
+                // and no output stream is set.
+                if (GetOutputFilePath().Length > 0 && GetOutputStream() == null) {
                   fileSink = new FileByteSink(GetOutputFilePath());
                 }
                 // Moves past the start block character, so the payload begins at the next byte.

@@ -166,9 +166,8 @@ namespace OAuthClient {
               }
               else {
                 server.NotifyEolReceived(GetConnectionId());
-                if (GetOutputFilePath().Length > 0) {
-                  // A file sink is opened per block when a path is set; WriteReceivedData prefers
-                  // an output stream when one is also set.
+                if (GetOutputFilePath().Length > 0 && GetOutputStream() == null) {
+                  // A file sink is opened per block when a path is set and no output stream is set.
                   fileSink = new FileByteSink(GetOutputFilePath());
                 }
                 // Skips the start block character so that it does not become part of the payload.
