@@ -1734,7 +1734,7 @@ namespace OAuthClient
 			}
 			finally
 			{
-				if (source != null && server.sh())
+				if (source != null && (uploadStream == null || encodedFilePath.Length > 0 || server.sh()))
 				{
 					try
 					{

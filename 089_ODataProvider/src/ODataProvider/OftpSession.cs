@@ -1549,7 +1549,7 @@ namespace ODataProvider
             {
                 if (stream != null)
                 {
-                    if (host.Lw())
+                    if (uploadStream == null || processedFilePath.Length > 0 || host.Lw())
                     {
                         try
                         {

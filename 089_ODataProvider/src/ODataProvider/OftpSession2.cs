@@ -1849,7 +1849,7 @@ namespace ODataProvider
             }
             finally
             {
-                if (input != null && this.cfn)
+                if (input != null && (this.ceh == null || this.processedFilePath.Length > 0 || this.cfn))
                 {
                     try
                     {
