@@ -256,8 +256,8 @@ namespace ODataProvider
             EvdeFen.Sql.ColumnInfo[] columns = base.GetColumns(catalog, schema, table, column);
             string sql = "SHOW KEYS FROM " + bD(EvdeFen.Sql.SqlTable.CreateBuilder(catalog, schema, table).Build());
             RowReader reader = this.u(sql, (EvdeFen.Sql.QueryParameterCollection)null);
-            // SHOW KEYS lists one row per key column per index, so a column can match more than
-            // once. Rebuilding it again only sets the same flag a second time.
+            // SHOW KEYS lists every index, not only the primary key, so only columns of the
+            // PRIMARY index get flagged.
             while (reader.Read())
             {
                 if (!StringUtil.TL(reader.GetString("KEY_NAME"), "PRIMARY"))
