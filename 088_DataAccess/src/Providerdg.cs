@@ -446,6 +446,7 @@ namespace DataAccess
 		private Worker[] workers;
 
 		private bool stopping;
+		private Exception pumpError;
 
 		private bool completed;
 
@@ -575,6 +576,11 @@ namespace DataAccess
 			{
 				if (stopping)
 				{
+					// A pump that stopped on an error ends the read with that error, not with fewer rows.
+					if (pumpError != null)
+					{
+						throw pumpError;
+					}
 					return false;
 				}
 				lock (worker)
@@ -824,6 +830,7 @@ namespace DataAccess
 				}
 				catch (Exception exception)
 				{
+					pumpError = exception;
 					stopping = true;
 					LogError(exception);
 					break;
