@@ -60,7 +60,7 @@ namespace DataAccess
                 try
                 {
                     // Wait for a wake up, and consume the signal that woke us.
-                    if (Monitor.Wait(state, timeout))
+                    if (Wait(state, timeout))
                     {
                         state.isSignaled = false;
                     }
@@ -100,9 +100,9 @@ namespace DataAccess
 			}
 		}
 
-        private static void Wait(object target, int timeout)
+        private static bool Wait(object target, int timeout)
         {
-            Monitor.Wait(target, timeout);
+            return Monitor.Wait(target, timeout);
         }
 
         private static void Pulse(object target)
