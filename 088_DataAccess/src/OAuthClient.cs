@@ -1054,8 +1054,8 @@ namespace DataAccess
 
           try
           {
-            // The RSA branch sends the stored key bytes, encoded by StringUtil.Mn, as the
-            // signature.
+            // The RSA branch sends the set RSA key bytes, or this request's fresh signature, encoded
+            // by StringUtil.Mn, as the signature.
             AddParameterIfMissing("oauth_signature", StringUtil.Mn(rsaSignature));
           }
           catch (Exception)
