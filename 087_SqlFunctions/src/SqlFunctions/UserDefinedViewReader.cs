@@ -265,7 +265,7 @@ namespace SqlFunctions
 				StringUtil2.gg (FilePath);
 			}
 				
-			// The session is released even after a save failure has been logged, but a release
+			// A failed save releases the session in its catch above and rethrows; here a release
 			// failure is only logged, not rethrown.
 			try 
 			{
