@@ -131,7 +131,6 @@ namespace DataAccess {
                 while (enumerator.MoveNext()) {
                     BoundarySpec column = enumerator.Current;
                     string columnName = column.GetColumnName();
-                    string tableName = column.GetTable2().GetName();
                     // A star from the enclosing query is replaced by this query's columns. Each is
                     // inserted at the star's position, counting upward, and only the first column
                     // of each name that is not used in a condition is taken.

@@ -122,7 +122,6 @@ namespace SqlFunctions
                 {
                     ColumnNode column = columnEnumerator.Current;
                     string columnName = column.GetColumnName();
-                    string tableName = column.GetTable2().GetName();
                     if (columnName.Equals("*"))
                     {
                         int rank = ((ICondition)column).GetResultIndex();
