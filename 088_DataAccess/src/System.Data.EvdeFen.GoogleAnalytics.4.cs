@@ -13,7 +13,7 @@ namespace DataAccess
         protected internal override void BeforePrepare()
         {
             base.BeforePrepare();
-            if (ivg && !((QueryExecutor)(this)).Connection.Sd(OperationNames.DeleteFlag) && ((QueryExecutor)(this)).Parser.GetDelete() != null)
+            if (ivg && !((QueryExecutor)(this)).Connection.Sd(OperationNames.ExecuteFlag) && ((QueryExecutor)(this)).Parser.GetDelete() != null)
                 throw ErrorFactory.Y("DeleteStatement", "The provider does not allow the \"{0}\" operation.", new object[] { "DELETE" });
         }
         protected internal override int GetInsertMode(EvdeFen.Sql.IDataMetadata metadata, EvdeFen.Sql.SqlStatement statement)
