@@ -945,8 +945,7 @@ namespace DataAccess
                                 }
                                 this.UpdateFileTime(this.currentLocalFile, false);
                                 // Error 201, or any stored error in a single-file download, is
-                                // rethrown from here to end the whole download; other stored
-                                // errors are handled on the next loop pass.
+                                // rethrown from here to end the whole download.
                                 if (this.O != null && (this.O.n() == 201 || !flag))
                                 {
                                     throw this.O;
