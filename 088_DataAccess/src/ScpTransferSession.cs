@@ -821,12 +821,6 @@ namespace DataAccess
                                     this.SendDataChunk(chunk, 0, count);
                                     this.gyp.rs(0);
                                     this.bytesTransferred += count;
-                                    // Every time the total reaches a multiple of 256 KiB (262144
-                                    // bytes), OnClosed is called when the session is not active.
-                                    if (this.bytesTransferred % 262144L == 0L && !this.isActive)
-                                    {
-                                        this.OnClosed();
-                                    }
                                     byte[] sent = StringUtil2.a(chunk, 0, count);
                                     // For example, 512 of 2048 bytes gives 25. A zero-length file
                                     // reports -1 so there is no division by zero.
