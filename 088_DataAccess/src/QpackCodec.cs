@@ -133,7 +133,6 @@ namespace DataAccess
 			maxEntries = maxTableCapacity / 32L;
 			long fullRange;
 			fullRange = 2L * maxEntries;
-			bool referencesDynamic;
 			if (encodedInsertCount == 0)
 			{
 				requiredInsertCount = 0L;
@@ -168,7 +167,6 @@ namespace DataAccess
 			{
 				baseIndex = requiredInsertCount - deltaBase - 1;
 			}
-			referencesDynamic = false;
 			while (reader.GetRemaining() > 0)
 			{
 				string name;
@@ -187,10 +185,6 @@ namespace DataAccess
 					field = isStatic ? staticTable.GetEntry((int) (index)) : decoderTable.GetEntry((int) (baseIndex - 1L - index));
 					name = field.GetName();
 					value = field.GetValue();
-					if (!isStatic)
-					{
-						referencesDynamic = true;
-					}
 				}
 				else if ((first & 240) == 16)
 				{
@@ -200,7 +194,6 @@ namespace DataAccess
 					field = decoderTable.GetEntry((int) (index));
 					name = field.GetName();
 					value = field.GetValue();
-					referencesDynamic = true;
 				}
 				else if ((first & 192) == 64)
 				{
@@ -210,10 +203,6 @@ namespace DataAccess
 					index = ReadPrefixedInteger(reader, 4);
 					name = isStatic ? (staticTable.GetEntry((int) (index))).GetName() : (decoderTable.GetEntry((int) (baseIndex - 1L - index))).GetName();
 					value = DecodeString(reader, 7);
-					if (!isStatic)
-					{
-						referencesDynamic = true;
-					}
 				}
 				else if ((first & 240) == 0)
 				{
@@ -221,7 +210,6 @@ namespace DataAccess
 					index = baseIndex + ReadPrefixedInteger(reader, 3);
 					name = (decoderTable.GetEntry((int) (index))).GetName();
 					value = DecodeString(reader, 7);
-					referencesDynamic = true;
 				}
 				else if ((first & 224) == 32)
 				{

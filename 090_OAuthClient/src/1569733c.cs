@@ -1092,7 +1092,6 @@ namespace OAuthClient
       // 256.
       long num6 = this.localMaxTableCapacity / 32L;
       long num7 = 2L * num6;
-      bool flag;
       if (num3 == 0L)
       {
         num1 = 0L;
@@ -1126,7 +1125,6 @@ namespace OAuthClient
       {
         num2 = num1 - num5 - 1L;
       }
-      flag = false;
       while (byteBuffer.x() > 0)
       {
         String str1 = "";
@@ -1140,8 +1138,6 @@ namespace OAuthClient
           QpackEntry http3Header = isStatic ? this.staticTable.B(index) : this.decoderTable.B(ToIndex(num2 - 1L - index));
           str1 = http3Header.g();
           str2 = http3Header.x();
-          if (!isStatic)
-            flag = true;
         }
         else if ((num9 & 240) == 16)
         {
@@ -1150,7 +1146,6 @@ namespace OAuthClient
           QpackEntry http3Header = this.decoderTable.B(j);
           str1 = http3Header.g();
           str2 = http3Header.x();
-          flag = true;
         }
         else if ((num9 & 192) == 64)
         {
@@ -1164,7 +1159,6 @@ namespace OAuthClient
           else
           {
             str1 = this.decoderTable.B(ToIndex(num2 - 1L - num12)).g();
-            flag = true;
           }
           str2 = this.ReadString(byteBuffer, 7);
         }
@@ -1174,7 +1168,6 @@ namespace OAuthClient
           int num13 = ToIndex(num2 + ReadInteger(byteBuffer, 3));
           str1 = this.decoderTable.B(num13).g();
           str2 = this.ReadString(byteBuffer, 7);
-          flag = true;
         }
         else
         {
