@@ -446,20 +446,6 @@ namespace DataAccess {
 			return g;
 		}
 
-		// checks the number of bytes required to encode the packet number
-		private int GetPacketNumberSize() {
-			if (PacketNumber <= 0xff)
-				return 1;
-			if (PacketNumber <= 0xffff)
-				return 2;
-			if (PacketNumber <= 0xffffff)
-				return 3;
-			if (PacketNumber <= 0xffffffff)
-				return 4;
-
-			return -1;
-		}
-
 		// writes all the frames
 		private byte[] EncodeFrames() {
 			PacketBuffer2 buf = new PacketBuffer2();

@@ -707,26 +707,6 @@ namespace ODataProvider {
             return nonce;
         }
 
-        private int GetEncodedPacketNumberSize() {
-            if (PacketNumber <= 255) {
-                return 1;
-            }
-
-            if (PacketNumber <= 65535L) {
-                return 2;
-            }
-
-            if (PacketNumber <= 16777215) {
-                return 3;
-            }
-
-            if (PacketNumber <= 4294967295L) {
-                return 4;
-            }
-
-            return -1;
-        }
-
         private byte[] SerializeFrames() {
             var frameBuffer = new PacketBuffer();
             for (var i = 0; i < Frames.Count; i++) {
