@@ -23,7 +23,7 @@ namespace DataAccess {
       while (!StringUtil.IsNullOrEmpty(key = tokenizer.ReadToken())) {
         this.Expect(tokenizer, "=");
         object value = ParseValue(tokenizer);
-        if (key == null || key.Length <= 0 || value == null) {
+        if (value == null) {
           break;
         }
         ParameterEntry entry = new ParameterEntry(key.ToUpper(), value);

@@ -28,7 +28,7 @@ namespace SqlFunctions {
 
         // An empty or missing value ends parsing quietly, so any parameters after it are dropped
         // without an error.
-        if (name == null || name.Length <= 0 || value == null) {
+        if (value == null) {
           break; // Exit the Loop
         }
 
