@@ -97,7 +97,7 @@ namespace SqlFunctions
 				for (int i = 0; i < lines.Length; i++)
 				{
 					string line = lines[i];
-					if (!StringUtil2.IsEmpty(line) && line.Trim().Length > 0)
+					if (!StringUtil2.IsNullOrWhitespace(line))
 					{
 						int num = line.IndexOf('=');
 						if (num <= 0)
