@@ -763,17 +763,11 @@ namespace SqlFunctions {
 			if (vData.Length > 0) {
 				ObjectList postData = new ObjectList();
 				SplitInto(vData, "&", postData);
-				ObjectList tmp = new ObjectList();
 				for (int c = 0; c < postData.GetCount(); c++) {
-					tmp.Clear();
-					SplitInto((String)postData.Fetch(c), "=", tmp);
 					String part = (String)postData.Fetch(c);
-					int eq = part.IndexOf('=');
-					if (tmp.GetCount() >= 1) {
-						// Query and body pairs are added exactly as received, without re-encoding.
-						// The value is everything after the first "=", so "a=b=c" keeps "b=c".
-						queryParameters.Add((string) tmp.Fetch(0) + "=" + (eq < 0 ? "" : part.Substring(eq + 1)));
-					}
+					// Query and body pairs are added exactly as received, without re-encoding.
+					// The value is everything after the first "=", so "a=b=c" keeps "b=c".
+					queryParameters.Add(part.IndexOf('=') < 0 ? part + "=" : part);
 				}
 			}
 
