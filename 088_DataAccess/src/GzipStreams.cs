@@ -30,9 +30,7 @@ namespace DataAccess
         {
             if (buffer != null && offset != 0 && count > 0)
             {
-                byte[] copy = new byte[count];
-                ArrayUtil.Copy(buffer, offset, copy, 0, count);
-                buffer = copy;
+                buffer = StringUtil2.Slice(buffer, offset, count);
             }
 
             RaiseData(buffer, count, archivePath, bytesProcessed);

@@ -200,9 +200,7 @@ namespace DataAccess
         {
             if (offset != 0)
             {
-                byte[] chunk = new byte[count];
-                Array.Copy(data, offset, chunk, 0, count);
-                data = chunk;
+                data = StringUtil2.Slice(data, offset, count);
             }
             l(data, count, this.K, hdn);
         }
