@@ -927,6 +927,30 @@ namespace DataAccess
 		}
 
 		/// <summary>
+		/// Widens a decimal definition: the larger integer digits and the larger scale are kept, up to
+		/// precision 38, so old (18,4) and new (10,2) give (18,4).
+		/// </summary>
+		protected static void WidenDecimal(SqlColumnDefinition definition, ColumnInfo existBefore, ColumnInfo cur)
+		{
+			int scale = existBefore.GetScale() > cur.GetScale() ? existBefore.GetScale() : cur.GetScale();
+			int digitsBefore = existBefore.GetPrecision() - existBefore.GetScale();
+			int digitsCur = cur.GetPrecision() - cur.GetScale();
+			int precision = (digitsBefore > digitsCur ? digitsBefore : digitsCur) + scale;
+			if (precision > 38)
+			{
+				precision = 38;
+			}
+			if ((precision > cur.GetPrecision()))
+			{
+				definition.ColumnSize = Convert.ToString(precision);
+			}
+			if ((scale > cur.GetScale()))
+			{
+				definition.Scale = Convert.ToString(scale);
+			}
+		}
+
+		/// <summary>
 		/// Alters the destination table by changing data type to one of the existing columns in the table.
 		/// </summary>
 		/// <param name="st1"> destination table name. </param>
@@ -950,22 +974,7 @@ namespace DataAccess
 			}
 			else if (cur.GetDataType() == 7)
 			{
-				int scale = existBefore.GetScale() > cur.GetScale() ? existBefore.GetScale() : cur.GetScale();
-				int digitsBefore = existBefore.GetPrecision() - existBefore.GetScale();
-				int digitsCur = cur.GetPrecision() - cur.GetScale();
-				int precision = (digitsBefore > digitsCur ? digitsBefore : digitsCur) + scale;
-				if (precision > 38)
-				{
-					precision = 38;
-				}
-				if ((precision > cur.GetPrecision()))
-				{
-					definition.ColumnSize = Convert.ToString(precision);
-				}
-				if ((scale > cur.GetScale()))
-				{
-					definition.Scale = Convert.ToString(scale);
-				}
+				WidenDecimal(definition, existBefore, cur);
 			}
 
 			definitions.Add(definition);

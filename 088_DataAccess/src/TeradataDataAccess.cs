@@ -504,24 +504,7 @@ namespace DataAccess
 				}
 				else if (paramColumnInfo2.GetDataType() == 7)
 				{
-					// For DataType 7 the larger integer digits and the larger scale are kept, so old
-					// (18,4) and new (10,2) give (18,4).
-					var localScale = paramColumnInfo1.GetScale() > paramColumnInfo2.GetScale() ? paramColumnInfo1.GetScale() : paramColumnInfo2.GetScale();
-					var localDigits1 = paramColumnInfo1.GetPrecision() - paramColumnInfo1.GetScale();
-					var localDigits2 = paramColumnInfo2.GetPrecision() - paramColumnInfo2.GetScale();
-					var localPrecision = (localDigits1 > localDigits2 ? localDigits1 : localDigits2) + localScale;
-					if (localPrecision > 38)
-					{
-						localPrecision = 38;
-					}
-					if (localPrecision > paramColumnInfo2.GetPrecision())
-					{
-						localSqlColumnDefinition.ColumnSize = string.Concat(localPrecision);
-					}
-					if (localScale > paramColumnInfo2.GetScale())
-					{
-						localSqlColumnDefinition.Scale = string.Concat(localScale);
-					}
+					WidenDecimal(localSqlColumnDefinition, paramColumnInfo1, paramColumnInfo2);
 				}
 				localSqlCollection.Add(localSqlColumnDefinition);
 
