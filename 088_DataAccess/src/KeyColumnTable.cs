@@ -50,6 +50,17 @@ namespace DataAccess
       base.InitializeColumns();
     }
 
+    // A plain filter value is matched with StringUtil.aj; otherwise an escaped value is
+    // compared with Iq; with neither, every column passes.
+    private static bool MatchesColumnFilter(FilterResult columnFilter, string columnName)
+    {
+      if (columnFilter.FilterValue != null)
+      {
+        return StringUtil.aj(columnFilter.FilterValue, columnName);
+      }
+      return columnFilter.EscapedValue == null || StringUtil.Iq(columnFilter.EscapedValue, columnName);
+    }
+
     public override ItemList2<ConnectionProperties2> QueryRows(EvdeFen.Sql.IDataAccess dataAccess, EvdeFen.Sql.SqlQueryStatement statement, EvdeFen.Sql.QueryParameterCollection parameters)
     {
       ProviderConnection connection = (ProviderConnection)(((MetadataDataAccess)dataAccess).GetConnection());
@@ -112,18 +123,7 @@ namespace DataAccess
             for (int index = 0; index < primaryKeys.Length; index++)
             {
               PrimaryKeyInfo primaryKey = primaryKeys[index];
-              // A plain filter value is matched with StringUtil.aj; otherwise an escaped value is
-              // compared with Iq; with neither, every column passes.
-              if (columnFilter.FilterValue != null)
-              {
-                if (!StringUtil.aj(columnFilter.FilterValue,
-                  primaryKey.GetColumnName()))
-                {
-                  continue;
-                }
-              }
-              else if (columnFilter.EscapedValue != null && !StringUtil.Iq(columnFilter.EscapedValue,
-                primaryKey.GetColumnName()))
+              if (!MatchesColumnFilter(columnFilter, primaryKey.GetColumnName()))
               {
                 continue;
               }
@@ -173,16 +173,7 @@ namespace DataAccess
           for (int index = 0; foreignKeys != null && index < foreignKeys.Length; index++)
           {
             ForeignKeyInfo foreignKey = foreignKeys[index];
-            if (columnFilter.FilterValue != null)
-            {
-              if (!StringUtil.aj(columnFilter.FilterValue,
-                foreignKey.GetFkColumnName()))
-              {
-                continue;
-              }
-            }
-            else if (columnFilter.EscapedValue != null && !StringUtil.Iq(columnFilter.EscapedValue,
-              foreignKey.GetFkColumnName()))
+            if (!MatchesColumnFilter(columnFilter, foreignKey.GetFkColumnName()))
             {
               continue;
             }
