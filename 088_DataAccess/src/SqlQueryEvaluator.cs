@@ -573,7 +573,7 @@ namespace DataAccess
 					SqlExpression par = (SqlExpression)pars.Get(i);
 					if (expr is SqlFormulaColumn) 
 					{
-						if (!CanEvaluateCriteria(par) || (par is SqlFormulaColumn && !CanEvaluateExpression(par))) 
+						if (!(par is SqlFormulaColumn ? CanEvaluateExpression(par) : CanEvaluateCriteria(par))) 
 						{
 							return false;
 						}

@@ -497,9 +497,9 @@ namespace ODataProvider
                 }
                 foreach (SqlExpression parameter in sqlFormulaColumn.GetParameters())
                 {
-                    // Parameters are checked as conditions, so a subquery argument is judged by
-                    // the subquery rules; a nested formula is also checked as an expression.
-                    if (!IsConditionSupported(parameter) || (parameter is SqlFormulaColumn && !IsExpressionSupported(parameter)))
+                    // A nested formula is checked as an expression; other parameters are checked as
+                    // conditions, so a subquery argument is judged by the subquery rules.
+                    if (!(parameter is SqlFormulaColumn ? IsExpressionSupported(parameter) : IsConditionSupported(parameter)))
                     {
                         return false;
                     }
