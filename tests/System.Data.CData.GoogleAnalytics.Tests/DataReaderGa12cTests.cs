@@ -58,5 +58,14 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.False(reader.HasRows);
 			Assert.Throws<ProviderException>(() => reader.Read());
 		}
+
+		[Fact]
+		public void ANullBufferGivesTheFieldLengthInCharacters()
+		{
+			GoogleAnalyticsDataReader reader = Open(false);
+			Assert.True(reader.Read());
+
+			Assert.Equal(3L, reader.GetChars(0, 0, null, 0, 0));
+		}
 	}
 }
