@@ -202,8 +202,7 @@ namespace DataAccess
                                         // q(1) is applied to a copy taken by this method, not to
                                         // the parameter's own value object.
                                         t24.q(1);
-                                        DateTimeValue s2 = new DateTimeValue(t24.J(), t24.f(), t24.b());
-                                        transValue = new SqlValueExpression(v.GetParameterName(), new SqlValue(v.GetParameterDataType(), s2, SqlValue.DEFAULTDATETIMEFORMATS));
+                                        transValue = new SqlValueExpression(v.GetParameterName(), new SqlValue(v.GetParameterDataType(), t24, SqlValue.DEFAULTDATETIMEFORMATS));
                                     }
 
                                     // Other literal types leave the criterion unchanged.
