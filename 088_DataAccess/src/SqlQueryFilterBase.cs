@@ -37,7 +37,6 @@ internal abstract class SqlQueryFilterBase : IQueryRewriter {
 
 			if (rewrittenQueries.tG() > 0) {
 				result = rewrittenQueries.T(typeof(SQLQuery));
-				rewrittenQueries.Clear();
 			}
 
 			} finally {
