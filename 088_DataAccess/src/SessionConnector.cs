@@ -204,21 +204,9 @@ namespace DataAccess
 					this.Engine.SetMaskSensitive(request.GetBool());
 				}
 			}
-			else if (request.Matches("LogOptions"))
+			else if (request.Matches("LogOptions") || request.Matches("LogDebug") || request.Matches("RequireEncrypt") || request.Matches("RequireSign"))
 			{
 				// These four are delegated to the base, and its answer is returned.
-				result = base.GetOrSetOption(request);
-			}
-			else if (request.Matches("LogDebug"))
-			{
-				result = base.GetOrSetOption(request);
-			}
-			else if (request.Matches("RequireEncrypt"))
-			{
-				result = base.GetOrSetOption(request);
-			}
-			else if (request.Matches("RequireSign"))
-			{
 				result = base.GetOrSetOption(request);
 			}
 			else
