@@ -219,6 +219,18 @@ namespace DataAccess
         }
 
         /// <summary>
+        /// Sends the channel close and waits until its end of file is out.
+        /// </summary>
+        private void CloseAndWaitForEof()
+        {
+            this.SendClose();
+            while (!this.IsEofSent())
+            {
+                this.gyp.uA();
+            }
+        }
+
+        /// <summary>
         /// Resumes whichever transfer loop is in progress. It does nothing unless the session is
         /// active.
         /// </summary>
@@ -275,11 +287,7 @@ namespace DataAccess
                 }
                 if (this.lastError != null)
                 {
-                    this.SendClose();
-                    while (!this.IsEofSent())
-                    {
-                        this.gyp.uA();
-                    }
+                    this.CloseAndWaitForEof();
                     break;
                 }
                 try
@@ -697,11 +705,7 @@ namespace DataAccess
                 {
                     if (this.pendingEntries.Count == 0 && !this.IsEofSent())
                     {
-                        this.SendClose();
-                        while (!this.IsEofSent())
-                        {
-                            this.gyp.uA();
-                        }
+                        this.CloseAndWaitForEof();
                     }
                     break;
                 }
@@ -871,11 +875,7 @@ namespace DataAccess
                     this.pendingEntries.RemoveAt(0);
                     if (this.pendingEntries.Count == 0)
                     {
-                        this.SendClose();
-                        while (!this.IsEofSent())
-                        {
-                            this.gyp.uA();
-                        }
+                        this.CloseAndWaitForEof();
                     }
                     this.exitCode = 0;
                 }
