@@ -241,11 +241,11 @@ namespace DataAccess {
 		}
 
 		/// <summary>
-		/// Subtraction may overflow for distant hashes, so only the sign after a nonzero result is
+		/// Compares the hash codes; only the sign of a nonzero result is
 		/// meaningful for ordering.
 		/// </summary>
 		protected virtual int CompareHash(IRowItem other) {
-			return this.GetHashCode() - other.GetHashCode();
+			return this.GetHashCode().CompareTo(other.GetHashCode());
 		}
 
 		public virtual int CompareTo(IRowItem other, IQueryContext context) {
@@ -282,7 +282,7 @@ namespace DataAccess {
 			if ((object)this == other) {
 				return 0;
 			}
-			for (int i = 0; i < this.tG(); i++) {
+			for (int i = 0; i < this.tG() && i < ((ExpressionList)other).tG(); i++) {
 				IRowItem item = this.GetRowAt(i);
 				IRowItem otherItem = other.GetRowAt(i);
 				int num = item.CompareTo(otherItem, context);
