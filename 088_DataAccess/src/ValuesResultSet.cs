@@ -137,7 +137,8 @@ internal class ValuesResultSet : IResultSet
 		{
 			return null;
 		}
-		return rows.GetAt(position)[index];
+		object[] row = rows.GetAt(position);
+		return (row == null || index >= row.Length) ? null : row[index];
 	}
 
 	public object GetValue(int index, int dataType)
