@@ -40,7 +40,7 @@ namespace DataAccess
         /// Duplicates are ignored. The marker fills the map value slot because null cannot be
         /// stored there.
         /// </summary>
-        public void AddValue(IRowItem item) { if (!ContainsValue(item)) { Put(item, Marker); } }
+        public void AddValue(IRowItem item) { if (!ContainsValue(item)) { Put((dataType == 16 && !item.IsNull()) ? (IRowItem)new TypedValue((Object)context.GetEvaluator(false).FormatValue(item.GetValue())) : item, Marker); } }
 
         public Object GetValue() { return null; }
 
