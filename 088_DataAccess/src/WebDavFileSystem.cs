@@ -90,8 +90,9 @@ namespace DataAccess {
 				this.ResolveId(parent.f(), id, false);
 				if (id.k() > 0) {
 					bool found = false;
+					string parentId = id.f();
 					do {
-						this.D(id.f());
+						this.D(parentId);
 						for (int index = 0; index < this.E().Count; index++) {
 							PropertyEntry entry = (PropertyEntry)this.E()[index];
 							childPath.M(parent.f());
