@@ -968,11 +968,17 @@ namespace DataAccess
 				this.SendRaw(null, 0, 0);
 			}
 			
-			while (this.sending)
-				this.uA();
-			lock (this.syncRoot)
+			while (true)
 			{
-				this.sending = true;
+				lock (this.syncRoot)
+				{
+					if (!this.sending)
+					{
+						this.sending = true;
+						break;
+					}
+				}
+				this.uA();
 			}
 			try
 			{
