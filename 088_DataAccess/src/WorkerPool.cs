@@ -59,7 +59,13 @@ internal class WorkerPool
 		/// </summary>
 		public void WorkLoop()
 		{
-			pool.runState = 1;
+			lock (pool.queueLock)
+			{
+				if (pool.runState == 0)
+				{
+					pool.runState = 1;
+				}
+			}
 			NotifyCommit();
 			while (statement != null && pool.runState != 2)
 			{
@@ -368,14 +374,14 @@ internal class WorkerPool
 			{
 				return null;
 			}
-			if (queue.GetCount() <= 0)
+			while (queue.GetCount() <= 0 && !isShutdown)
 			{
 				if (IsDiagnosticsEnabled())
 				{
 					WriteDiagnostic("[{0}] {1}", worker.GetLabel(), " <wait> ");
 				}
-				// Waits for at most one signal. If the queue is still empty on waking, the null
-				// return ends this worker.
+				// Waits until a statement is queued or the pool shuts down. If the queue is empty
+				// after that, the null return ends this worker.
 				ThreadSignal.WaitForSignal(queueLock);
 			}
 			if (queue.GetCount() <= 0)
