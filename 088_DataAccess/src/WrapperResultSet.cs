@@ -153,7 +153,7 @@ namespace DataAccess {
         public bool CanRead(int b, int d)
         {
             if (bindings != null && bindings[b].Index > -1) {
-                if (_innerRS is IByteReader && ((IByteReader) _innerRS).CanRead(b, d)) {
+                if (_innerRS is IByteReader && ((IByteReader) _innerRS).CanRead(bindings[b].Index, d)) {
                     return true;
                 }
             }
@@ -161,7 +161,7 @@ namespace DataAccess {
         }
 
         public bool ReadBytes(int b, out byte[] d, out int e, out int g, out Encoding h) {
-            return ((IByteReader) _innerRS).ReadBytes(b, out d, out e, out g, out h);
+            return ((IByteReader) _innerRS).ReadBytes(bindings[b].Index, out d, out e, out g, out h);
         }
 
         private void BuildColumns(SqlCollection<SqlColumn> b) {
