@@ -828,7 +828,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 				// Handler kinds 0 and 7 store a space in the release position, and NUL separators
 				// are also stored as spaces. Every position keeps its place, so the string has a
 				// fixed layout that Complete rebuilds as "UNA" + text.
-				if (this.innerHandler.GetHandlerKind() == 0 || this.innerHandler.GetHandlerKind() == 7)
+				if (this.innerHandler != null && (this.innerHandler.GetHandlerKind() == 0 || this.innerHandler.GetHandlerKind() == 7))
 				{
 					release = ' ';
 				}
