@@ -149,7 +149,8 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Adds top-level values that were captured outside any repeat to every record. It runs at
+		/// Adds top-level values that were captured outside any repeat to every record that has not
+		/// received them yet. It runs at
 		/// most once per batch, and EmitRecords resets the flag after each batch.
 		/// </summary>
 		private void ApplyStoredValues()
@@ -158,7 +159,7 @@ namespace DataAccess
 			{
 				return;
 			}
-			for (int index = 0; index < records.f(); index++)
+			for (int index = appliedRecords; index < records.f(); index++)
 			{
 				pendingIndices.Clear();
 				var enumerator = textValues.R();
@@ -302,6 +303,7 @@ namespace DataAccess
 			{
 				records.Clear();
 				valuesApplied = false;
+				appliedRecords = keepLast ? 1 : 0;
 				if (keepLast)
 				{
 					records.Add(lastRecord);
@@ -891,6 +893,15 @@ namespace DataAccess
 							ObjectList merged = new ObjectList();
 							ObjectList pending = (ObjectList)pendingRecords.f(recordIndex);
 							merged.b(currentRecord);
+							for (int cell = 0; cell < merged.f(); cell++)
+							{
+								if (merged.f(cell) is ObjectList)
+								{
+									ObjectList copy = new ObjectList();
+									copy.b((ObjectList)merged.f(cell));
+									merged.w(copy, cell);
+								}
+							}
 							int size = pending.f();
 							if (size > currentRecord.f())
 							{
@@ -1306,6 +1317,7 @@ namespace DataAccess
 		private bool hasConcatColumns;
 		private bool matchAttributePredicates;
 		private bool valuesApplied;
+		private int appliedRecords;
 		private ColumnIndex columnIndex;
 		private IFieldSetter fieldSetter;
 		protected internal CacheContext elementFactory;
