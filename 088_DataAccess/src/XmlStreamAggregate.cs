@@ -191,7 +191,7 @@ namespace DataAccess
                         if (HasTrailingIndex2)
                         {
                             PathState.AppendIndex(ElementPath.IndexAt(ElementPath.Count() - 2));
-                            String ac = ValueBuffer2.ToString();
+                            String ac = PathState.ToString();
                             PathState.EndSegment();
                             if (this.aggregateSelectors.ContainsKey(ac))
                             {
