@@ -441,6 +441,7 @@ namespace DataAccess {
 	  domCursor = null;
 	  Attributes.Clear();
 	  NamespaceTable.Clear();
+	  elementStack.Clear();
 	  nameCache = new NameCache();
 	  InputBuffer = new System.Text.StringBuilder();
       a("utf-8");
@@ -779,15 +780,14 @@ namespace DataAccess {
     }
     
     /// <summary>
-    /// Digits are marked as name starts in charClasses even when the value is false; the table is
-    /// copied only for true.
+    /// Digits are marked as name starts only for true, in this parser's own copy of the table.
     /// </summary>
     public void SetAllowLeadingDigit(bool chars) {
-      if (chars)
+      if (chars) {
         EnsureOwnCharClasses();
-
-      for (int i=48; i < 58; i++) {
-        charClasses[i] |= 2;
+        for (int i=48; i < 58; i++) {
+          charClasses[i] |= 2;
+        }
       }
       allowLeadingDigit = chars;
     }
@@ -1302,7 +1302,7 @@ namespace DataAccess {
         namespaceScope.T(ns);
         for (int i = 0; i < Attributes.Count; i++) {
           HtmlAttribute attr = (HtmlAttribute)Attributes[i];
-          if (attr != null && prefix.Equals(attr.V())) {
+          if (attr != null && prefix.Length > 0 && prefix.Equals(attr.V())) {
             attr.x(uri);
           }
         }
@@ -1720,10 +1720,10 @@ namespace DataAccess {
             valueStart = position;
             break;
           }
-          // Inside a script element a '<' followed by a name is not markup: textStart and position
-          // step back so the characters are rescanned as text in state 0.
+          // Inside a script element a '<' followed by a name is not markup: textStart moves back to
+          // the '<' and position steps back so the characters are rescanned as text in state 0.
           if (inScript) {
-            textStart--;
+            textStart = elementOffset;
             parseState = 0;
             position--;
             break;
@@ -1847,6 +1847,7 @@ namespace DataAccess {
           if (ch == '>') {
             tokenEnd = position;
             valueEnd = position - 1;
+            textStart = position;
             EndAttribute();
             if (InputBuffer[position - 2] == '/') {
               EmptyElement();
@@ -1911,6 +1912,11 @@ namespace DataAccess {
         case 7: {
           bool isClose = ch == '>';
           if (ch == '&') {
+            if (!valueHasEntities) {
+              valueHasEntities = true;
+              valueBuilder.g(0);
+            }
+            valueEnd = position - 1;
             parseState = 15;
             entityStart = position;
             break;
@@ -2227,10 +2233,10 @@ namespace DataAccess {
 
         case 31:
           // With HTMLComments, "--" followed by whitespace also ends the comment, and a third '-'
-          // returns to the one-dash state. Otherwise XML requires '>' right after "--".
+          // keeps the two-dash state. Otherwise XML requires '>' right after "--".
           if (htmlComments) {
             if (ch == '-') {
-              parseState = 19;
+              parseState = 31;
               break;
             }
             if (char.IsWhiteSpace(ch)) {
@@ -2239,6 +2245,16 @@ namespace DataAccess {
                 valueEnd = position - 3;
                 EndComment();
               }
+              break;
+            }
+            // After "--" and whitespace the comment was reported already: a '>' closes the
+            // declaration and any other char is rescanned as text.
+            if (char.IsWhiteSpace(InputBuffer[position - 2])) {
+              if (ch != '>') {
+                position--;
+              }
+              textStart = position;
+              parseState = 8;
               break;
             }
           }
