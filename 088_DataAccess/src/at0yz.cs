@@ -83,7 +83,7 @@ namespace DataAccess {
 			int i = 0;
 			int count = 0;
 			for (; i < columns.Length; i++) {
-			  if (!StringUtil.Iq(columns[i].GetColumnName(), settings.I)) {
+			  if (i != trackingIndex) {
 				visible[count++] = columns[i];
 			  }
 			}
