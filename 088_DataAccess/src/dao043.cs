@@ -1104,7 +1104,17 @@ namespace DataAccess
 				// follow the new key.
 				conn.SetHostKey(CertAuth);
 				conn.ClearAdditionalKeys();
-				conn.SetPublicKeyList(GetPublicKeyAlgorithmsFor(CertAuth));
+				string[] certAlgos = GetCertificateAlgorithms(CertAuth);
+				string[] offered;
+				try
+				{
+					offered = certAlgos == null ? publicKeyAlgorithms : AlgorithmNames.FilterAlgorithms(publicKeyAlgorithms, "public key", certAlgos);
+				}
+				catch (EdiException)
+				{
+					offered = new string[0];
+				}
+				conn.SetPublicKeyList(offered);
 			}
 		}
 		
