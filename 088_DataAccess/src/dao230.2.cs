@@ -86,9 +86,10 @@ namespace DataAccess {
                 // The file is retried every 20 ms until the deadline passes. A writer in another
                 // process holds it with FileShare.None, which makes opening fail with an
                 // IOException.
-                long f = Clock.CurrentTimeMillis() + d; while (f > Clock.CurrentTimeMillis()) { try { stream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read); if (stream != null) break; } catch (System.IO.IOException) { LockHelper.Wait(syncRoot, 20); } }
+                long f = Clock.CurrentTimeMillis() + d; while (f > Clock.CurrentTimeMillis()) { if (readerCount > 0) { readerCount++; return; } try { stream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read); if (stream != null) break; } catch (System.IO.IOException) { LockHelper.Wait(syncRoot, 20); } }
+                if (stream != null) { readerCount++; return; }
             }
-            if (stream == null) throw new ProviderException("ProcessReaderWriterLock", "This operation returned because the timeout period expired."); readerCount++;
+            this.processLock.ReleaseReaderLock(); throw new ProviderException("ProcessReaderWriterLock", "This operation returned because the timeout period expired.");
         }
         /// <summary>
         /// The file handle is closed only when the last reader releases.
@@ -100,7 +101,7 @@ namespace DataAccess {
             // A write-only handle with FileShare.None keeps out readers and writers in every other
             // process. The in-process writer lock is taken first.
             while (f > Clock.CurrentTimeMillis()) { try { stream = new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Write, System.IO.FileShare.None); if (stream != null) break; } catch (System.IO.IOException) { lock (syncRoot) { LockHelper.Wait(syncRoot, 20); } } }
-            if (stream == null) throw new ProviderException("ProcessReaderWriterLock", "This operation returned because the timeout period expired.");
+            if (stream == null) { this.processLock.ReleaseWriterLock(); throw new ProviderException("ProcessReaderWriterLock", "This operation returned because the timeout period expired."); }
         }
         public void ReleaseWriteLock() { processLock.ReleaseWriterLock(); if (stream != null) { stream.Close(); stream = null; } else { throw new ProviderException("ProcessReaderWriterLock", "This operation was invalid since there's no write lock."); }
         }
@@ -248,7 +249,7 @@ namespace DataAccess {
             // The culture argument is ignored here. Parsing always uses the invariant culture, so
             // localized AM/PM designators only match through the culture pattern loops in
             // ParseTime.
-            int k = b.Length; DateTimeValue parsed = new DateTimeValue(System.DateTime.ParseExact(b, d, (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture)); TimeValue m = FromHmsSeconds(parsed.GetHour(), parsed.GetMinute(), parsed.GetSecond(), parsed.GetMillisecond()); RememberFormat(k, d); return m;
+            int k = b.Length; DateTimeValue parsed = new DateTimeValue(System.DateTimeOffset.ParseExact(b, d, (IFormatProvider)System.Globalization.CultureInfo.InvariantCulture).DateTime); TimeValue m = FromHmsSeconds(parsed.GetHour(), parsed.GetMinute(), parsed.GetSecond(), parsed.GetMillisecond()); RememberFormat(k, d); return m;
         }
         public static TimeValue Parse(string b) { return ParseWithOptions(b, defaultParseOptions); }
         public static TimeValue ParseWithOptions(string b, TimeValue.ParseOptions d) {
@@ -280,7 +281,7 @@ namespace DataAccess {
                                 case '-': case 'z': case 'Z': e.State = 32; break; default: if (y == 'a' || y == 'A' || y == 'p' || y == 'P') { e.State = 64; }
                                     else if (y != 0) throw CreateParseError(b); break; } } break; case 32:
 
-bool ac = false; if ((ac = y == '-') || y == '+') { z = ReadNumber(b, e); y = ReadSeparator(b, e); if (y == ':') t = (short)(z * 100 + ReadNumber(b, e)); else t = (short)z; if (ac) t = (short)-t; u |= 32; e.State = 65536; } else if (y == 'z' || y == 'Z') { t = 0; u |= 32; e.State = 65536; } else throw CreateParseError(b); break;
+bool ac = false; if ((ac = y == '-') || y == '+') { z = ReadNumber(b, e); int zl = e.TokenLength; y = ReadSeparator(b, e); if (y == ':') t = (short)(z * 100 + ReadNumber(b, e)); else t = (short)(zl > 0 && zl <= 2 ? z * 100 : z); if (ac) t = (short)-t; u |= 32; e.State = 65536; } else if (y == 'z' || y == 'Z') { t = 0; u |= 32; e.State = 65536; } else throw CreateParseError(b); break;
                     // 'p' or 'P' followed by 'm' adds 12 hours through AdjustHour. 'a'/'A' adds
                     // nothing, so "12:00am" stays hour 12.
                     case 64: char ad = y; y = ReadSeparator(b, e); if (y == 'm' || y == 'M') { if (ad == 'p' || ad == 'P') s = 12; }
