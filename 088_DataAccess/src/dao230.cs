@@ -489,12 +489,12 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// The unhashed list is searched before the hashed one. When a tag occurs in both, the
-		/// unhashed copy is returned.
+		/// The hashed list is searched before the unhashed one. When a tag occurs in both, the
+		/// hashed copy is returned.
 		/// </summary>
 		private ContainedPacket FindSubpacket(int tag)
 		{
-			ObjectList3 list = GetUnhashedSubpackets();
+			ObjectList3 list = GetHashedSubpackets();
 			for (int i = 0; i < list.Count; i++)
 			{
 				ContainedPacket packet = (ContainedPacket)list[i];
@@ -503,7 +503,7 @@ namespace DataAccess
 					return packet;
 				}
 			}
-			list = GetHashedSubpackets();
+			list = GetUnhashedSubpackets();
 			for (int j = 0; j < list.Count; j++)
 			{
 				ContainedPacket packet2 = (ContainedPacket)list[j];
