@@ -530,7 +530,7 @@ System.Collections.IEnumerator keys = DictionaryUtil.h(gsf);
 while (keys.MoveNext()) {
 string key = (string) keys.Current;
 SessionChannelBase channel = (SessionChannelBase) DictionaryUtil.Y(channels, key);
-if (failure!=null) {
+if (failure!=null && channel!=null) {
 channel.SetError(failure.n(), failure.q());
 }
 if (channel is ExecChannel) { if (channel!=null && channel.IsActive2() && channel.GetExitCode()!=0) channel.OnClosed(); }
