@@ -85,7 +85,7 @@ namespace DataAccess
             prev.Next = next;
             next.Previous = prev;
             this.first = prev;
-            return false;
+            return true;
         }
         public ObjectList3 RemoveRanges(long[] rs)
         {
@@ -854,7 +854,7 @@ namespace DataAccess
             var time = ArrayUtil.CurrentTimeMillis();
             if (is1RTT)
             {
-                if (!this.SendAckNow && (this.AckAlarm == 0 || this.AckAlarm < time)) return null;
+                if (!this.SendAckNow && (this.AckAlarm == 0 || this.AckAlarm > time)) return null;
                 if (!this.SendAckNow && this.AckAlarm != 0)
                 {
                     hr.LogReceive("Sending ACK because the ACK timer expired");
@@ -1365,6 +1365,13 @@ namespace DataAccess
                 this.AckRanges[i * 2] = s;
                 this.AckRanges[i * 2 + 1] = l;
             }
+            if (this.frameType == 0x03)
+            {
+                // ECT0, ECT1 and ECN-CE counts
+                p.GetDataLength();
+                p.GetDataLength();
+                p.GetDataLength();
+            }
         }
         public override void WriteTo(PacketBuffer2 p)
         {
@@ -1633,7 +1640,7 @@ namespace DataAccess
             this.StreamId = p.GetDataLength();
             this.Offset = HasOffset() ? p.GetDataLength() : 0;
             this.DataLength = HasLength() ? (int)p.GetDataLength() : -1;
-            if (this.DataLength > 0)
+            if (this.DataLength >= 0)
             {
                 this.Data = p.ReadBytes(this.DataLength);
             }
