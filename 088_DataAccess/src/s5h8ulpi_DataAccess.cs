@@ -1036,15 +1036,21 @@ namespace DataAccess {
       int index = 0;
       KeyValueMap<string, string> currentKeys = new KeyValueMap<string, string>();
       while ((index < rows.tG() && index < ((duplicateCheckCount / 2)))) {
+        int countBefore = rows.tG();
         CheckDuplicate(rows, index, currentKeys);
-        index += 1;
+        if (rows.tG() == countBefore) {
+          index += 1;
+        }
       }
       index = duplicateCheckCount / 2;
       if (rows.tG() >= index) {
         index = rows.tG() - index;
         while ((index < rows.tG())) {
+          int countBefore = rows.tG();
           CheckDuplicate(rows, index, currentKeys);
-          index += 1;
+          if (rows.tG() == countBefore) {
+            index += 1;
+          }
         }
       }
       previousKeys = currentKeys;
