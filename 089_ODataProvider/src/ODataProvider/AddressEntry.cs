@@ -70,7 +70,7 @@ namespace ODataProvider
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked(this.address.GetHashCode() * 31 + this.rank);
         }
 
         public override object Clone()
