@@ -19,6 +19,7 @@ namespace ODataProvider
     {
         private static ObjectList dataTypeRows;
         private static ObjectList schemaCollections;
+        private static bool schemaCollectionsFromConnection;
         private static string[] standardCollections = new string[] { SchemaCollections.w, SchemaCollections.h, SchemaCollections.X, SchemaCollections.s };
 
         internal InfoMessageHandler InfoHandler;
@@ -1502,10 +1503,10 @@ namespace ODataProvider
         ObjectList GetSchemaCollections()
         {
             // Built once and then shared by every instance. The catalog and user collections are
-            // added only when the first caller has an open provider connection whose data access
-            // is relational. Whatever that first caller has decides the list for all later
+            // added only when the first caller with an open provider connection has relational
+            // data access. Whatever that caller has decides the list for all later
             // connections.
-            if (schemaCollections == null)
+            if (schemaCollections == null || !schemaCollectionsFromConnection)
             {
                 ObjectList collections = new ObjectList();
                 collections.Add(new PVP(SchemaCollections.w, new PVQ[0]));
@@ -1583,8 +1584,8 @@ namespace ODataProvider
 				}));
                 collections.Add(new PVP(SchemaCollections.s, new PVQ[0]));
                 collections.Add(new PVP(SchemaCollections.X, new PVQ[0]));
-                // This needs ProviderConnection. If the first call happens before Open, the
-                // Catalogs and Users collections stay out of the cached list for good.
+                // This needs ProviderConnection. A list built before Open is rebuilt on later
+                // calls until one is made with a provider connection.
                 if (ProviderConnection != null && ProviderConnection.GetDataAccess() is IRelationalDataAccess)
                 {
                     collections.Add(new PVP(SchemaCollections.O, new PVQ[]
@@ -1597,6 +1598,7 @@ namespace ODataProvider
 					}));
                 }
                 schemaCollections = collections;
+                schemaCollectionsFromConnection = ProviderConnection != null;
             }
             return schemaCollections;
         }
