@@ -1126,7 +1126,7 @@ namespace ODataProvider
                         // Lz is the number of bytes already written. Only the unsent tail of the
                         // frame is queued. For example, if 400 of 1000 bytes went out, the
                         // remaining 600 are queued.
-                        this.pendingSendBuffer.Ma(array, base.Lz(), array.Length);
+                        this.pendingSendBuffer.Ma(array, base.Lz(), array.Length - base.Lz());
                         this.LogInfo("TCP would block. " + Lz() + " out of " + array.Length + " bytes sent successfully.");
                     }
                     else
@@ -1170,7 +1170,7 @@ namespace ODataProvider
             }
             catch (ProtocolException ex)
             {
-                if (ex.m() == 135 && base.Lz() > 0)
+                if (ex.m() == 135)
                 {
                     this.pendingSendBuffer.Ma(array, base.Lz(), array.Length - base.Lz());
                     this.LogInfo("Successfully sent " + Lz() + " leftover bytes; " + this.pendingSendBuffer.E() + " bytes still remain.");
@@ -1456,6 +1456,7 @@ namespace ODataProvider
                             // A disposition covers the range from first to last, inclusive.
                             // Without a last value it covers only first.
                             long last = disposition.HasStateSet() ? disposition.Reset() : first;
+                            AmqpMessage firstMessage = null;
                             for (long id = first; id <= last; id += 1L)
                             {
                                 AmqpMessage message = session.Td(id);
@@ -1470,7 +1471,14 @@ namespace ODataProvider
                                     this.OnErrorOccurred(600, "Malformed disposition frame received.");
                                     return;
                                 }
-                                this.HandleLinkFrame(session, message.GetLink(), frame);
+                                if (firstMessage == null)
+                                {
+                                    firstMessage = message;
+                                }
+                            }
+                            if (firstMessage != null)
+                            {
+                                this.HandleLinkFrame(session, firstMessage.GetLink(), frame);
                             }
                             return;
                         }
@@ -2096,9 +2104,9 @@ namespace ODataProvider
             {
                 throw new ProtocolException(600, "AMQP peer doesn't support any SASL mechanisms.");
             }
-            // ANONYMOUS is required when AuthScheme is 1 and PLAIN otherwise. Mechanism names are
-            // compared without regard to case.
-            string protocolCaps = (this.authScheme == 1) ? "ANONYMOUS" : "PLAIN";
+            // ANONYMOUS is required when AuthScheme is 1, EXTERNAL when it is 3 and PLAIN
+            // otherwise. Mechanism names are compared without regard to case.
+            string protocolCaps = (this.authScheme == 1) ? "ANONYMOUS" : (this.authScheme == 3) ? "EXTERNAL" : "PLAIN";
 
             bool found = false;
             for (int i = 0; i < str.Length; i++)
