@@ -1122,9 +1122,8 @@ namespace ODataProvider
 			{
 				return false;
 			}
-			// Child 0 is read without a null check, so a modified outcome without that field will
-			// fail here.
-			return this.GetChild(0).GetBoolean();
+			// An absent or null child 0 is reported as false.
+			return this.GetBooleanOrDefault(this.GetChild(0), false);
 		}
 
 		public bool ChildCount()
@@ -1133,7 +1132,7 @@ namespace ODataProvider
 			{
 				return false;
 			}
-			return this.GetChild(1).GetBoolean();
+			return this.GetBooleanOrDefault(this.GetChild(1), false);
 		}
 
 		public string GetModifiedAnnotations(bool simplified)
@@ -1142,7 +1141,12 @@ namespace ODataProvider
 			{
 				return "";
 			}
-			return this.GetChild(2).ToJson(simplified);
+			AmqpValue annotations = this.GetChild(2);
+			if (annotations == null || annotations.IsNull())
+			{
+				return "";
+			}
+			return annotations.ToJson(simplified);
 		}
 
 		public void SetInReceiveHandler(bool value)
