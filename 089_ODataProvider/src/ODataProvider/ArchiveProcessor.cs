@@ -264,6 +264,7 @@ return true;
 try {
 var names = new string[1];
 names[0] = archiveName;
+EnsureDirectory(archiveName);
 var proceed = PrepareOutputFile(names, 0, false);
 archiveName = names[0];
 if (proceed) {
