@@ -202,7 +202,8 @@ namespace ODataProvider
       BatchOperation result = new BatchOperation(null, stxPItem.Ux());
 
       // add results
-      entry.AddOperation(result);
+      if (stxPItem.Ux() > 0)
+        entry.AddOperation(result);
       operations.Add(result);
 
       // Advanced statements produce one row per matched key, so one queued statement can write
