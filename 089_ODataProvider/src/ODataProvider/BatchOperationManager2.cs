@@ -74,6 +74,7 @@ namespace ODataProvider {
 			}
 			if (sqlStatement != null) {
 				SqlStatement sqlStatement2 = null;
+				int removed = 0;
 				SqlCollection<SqlColumn> columns = sqlStatement.GetColumns();
 				for (int i = 0; i < columns.Size(); i++) {
 					SqlColumn sqlColumn = columns.Get(i);
@@ -110,6 +111,7 @@ namespace ODataProvider {
 						if (obj2 == BatchOperationManager2.removeMarker) {
 							sqlStatement2.GetParameterList().Remove(sqlColumn.GetValueExpr());
 							sqlStatement2.GetColumns().Remove(sqlColumn);
+							removed++;
 						} else if (sqlColumn.IsValueParameter()) {
 							queryParameter.SetValue(obj2);
 						} else {
@@ -124,7 +126,7 @@ namespace ODataProvider {
 								}
 								rvalue = SqlValue.GetEmptyStringInstance();
 							}
-							sqlStatement2.GetColumns().Set(i, new SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(rvalue)));
+							sqlStatement2.GetColumns().Set(i - removed, new SqlGeneralColumn(sqlColumn.GetColumnName(), sqlColumn.GetAlias(), new SqlValueExpression(rvalue)));
 						}
 					}
 				}
@@ -152,8 +154,8 @@ namespace ODataProvider {
 			this.affectedRows = new int[num];
 			this.errors = new ConnectorException[num];
 			// The result table and key columns are taken from the first queued statement, so the
-			// batch is assumed to target a single table; an empty batch reaches VI(0) here.
-			if (!this.resultTableCreated) {
+			// batch is assumed to target a single table; an empty batch skips this step.
+			if (!this.resultTableCreated && num > 0) {
 				this.InitializeResultTable(this.parsers.VI(0));
 			}
 			bool isInsert = false;
