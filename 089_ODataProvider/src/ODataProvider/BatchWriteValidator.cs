@@ -137,14 +137,15 @@ namespace ODataProvider
 			}
 			else if ("".Equals(value))
 			{
-				// With bit 8 or bit 2 set, an empty string comes back as null.
+				// With bit 8 set, an empty string comes back as null. With bit 2 set, it becomes the null
+				// placeholder.
 				if ((flags & 8) > 0)
 				{
 					return null;
 				}
 				if ((flags & 2) > 0)
 				{
-					value = null;
+					value = ProviderBase2.SyncRoot;
 				}
 			}
 			return value;
