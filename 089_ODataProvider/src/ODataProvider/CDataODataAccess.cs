@@ -335,7 +335,7 @@ namespace ODataProvider
           reqCopy.BackupManager = 0;
           LogInternal(VerbosityInformation, (ILogModule)LogModules.Default.Get(GetLogSource()), "The 'ROWS BACKUP MANAGER' is disabled, because it requires create table, drop table and rename table capabilities.", Array.Empty<object>());
         }
-        if (GetCapabilities().txSupport)
+        if (mCapabilities.txSupport)
         {
           reqCopy.TransactionMode = options.TransactionMode;
         }
