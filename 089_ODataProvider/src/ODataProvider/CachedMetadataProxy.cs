@@ -564,7 +564,7 @@ namespace ODataProvider
 				text6 = null;
 				text7 = null;
 			}
-			array = this.innerDataAccess.GetColumns(text5, text6, text7, text4);
+			array = this.innerDataAccess.GetColumns(text5, text6, text7, flag ? null : text4);
 			// When the server was asked for only some columns of a table, the result is partial.
 			// It is returned without being stored, so it never sits in the store as the full
 			// column list. The ROOT monitor is still released by the finally block.
@@ -1527,6 +1527,9 @@ namespace ODataProvider
 			// The same full-metadata widening as in GetColumns, except that here the parameters
 			// themselves are cleared.
 			bool flag2 = this.IsFullMetadataQueried("Columns");
+			string text5 = text;
+			string text6 = text2;
+			string text7 = text3;
 			if (flag2)
 			{
 				text = null;
@@ -1538,7 +1541,7 @@ namespace ODataProvider
 			try
 			{
 				Monitor.Enter(obj2, ref flag3);
-				ColumnInfo[] columns = this.innerDataAccess.GetColumns(text, text2, text3, text4);
+				ColumnInfo[] columns = this.innerDataAccess.GetColumns(text, text2, text3, flag2 ? null : text4);
 				// A partial column request is returned filtered and is not stored, which matches
 				// GetColumns.
 				if (!flag2 && !StringUtil.Nm(text4))
@@ -1550,8 +1553,12 @@ namespace ODataProvider
 					cache.Va(text, text2, text3, "TABLE", "COLUMNS");
 					cache.bG(text, text2, text3, columns);
 				}
-				// In full-metadata mode, the returned columns belong to every table. Only the name
-				// filter is applied here, not a per-table filter.
+				// In full-metadata mode, the returned columns belong to every table. Re-reading the
+				// store narrows them to the requested table before the name filter is applied.
+				if (flag2)
+				{
+					columns = cache.Jc(text5, text6, text7);
+				}
 				if (flag2 && !StringUtil.Nm(text4))
 				{
 					return this.FilterByColumnName(columns, text4);
