@@ -644,6 +644,9 @@ namespace ODataProvider
 			this.FirstSectionRun = false;
 			ItemEmitted = false;
 			ItemCount = 0;
+			FeedSaved = false;
+			Paged = false;
+			PageNumber = 1;
 			ClearResult = false;
 			ClearInput = false;
 			ClearMeta = false;
