@@ -34,6 +34,10 @@ namespace ODataProvider
 	  protected internal bool capturing = false;
 
 	  /// <summary>
+	  /// the registered path whose end tag finishes the current capture. </summary>
+	  private string captureXpath;
+
+	  /// <summary>
 	  /// The character encoding type </summary>
 	  private string encoding = "utf-8";
 
@@ -64,6 +68,7 @@ namespace ODataProvider
 		  // The first matching registration starts capture; one match is enough.
 		  if (StringUtil2.f((string)xpath, curPath))
 		  {
+			this.captureXpath = curPath;
 			this.capturing = true;
 			return;
 		  }
@@ -76,7 +81,7 @@ namespace ODataProvider
 		origElementName = StripPrefix(origElementName);
 
 		// ok at the end of the element, stop recording and store the recorded data.
-		if (capturing)
+		if (capturing && pathBuffer.ToString().Equals(captureXpath))
 		{
 		  try
 		  {
