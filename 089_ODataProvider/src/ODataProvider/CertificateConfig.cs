@@ -1161,7 +1161,9 @@ namespace ODataProvider {
 					return;
 				}
 			}
-			customExtensions.Add(new CustomExtension(oid, value, false));
+			if (value != null && value.Length != 0) {
+				customExtensions.Add(new CustomExtension(oid, value, false));
+			}
 		}
 
 		/// <summary>
