@@ -115,9 +115,9 @@ namespace ODataProvider {
                 else if (masker != 0) {
                     builder.OGI(masker);
                 }
-                // With max still at -1, the length never counts as under the limit, so the loop
-                // stops after the first character it keeps. The min value is never enforced here.
-                if (builder.W() >= this.max) {
+                // A max of -1 means no length limit, so the loop runs over the whole input.
+                // The min value is never enforced here.
+                if (this.max >= 0 && builder.W() >= this.max) {
                     break;
                 }
             }
