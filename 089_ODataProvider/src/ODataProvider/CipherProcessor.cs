@@ -745,7 +745,7 @@ namespace ODataProvider
 				if(processingState != (encrypt ? 2 : 3)) { processingState = 0; }
 			}
 
-			if(!encrypt && processingState == 1) {
+			if(encrypt && processingState == 1) {
 				processingState = 0;
 			}
 
