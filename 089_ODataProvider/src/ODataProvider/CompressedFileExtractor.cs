@@ -74,7 +74,7 @@ namespace ODataProvider
         {
 			// Once a header or .Z name has been prepared, the size comes from the open stream;
 			// otherwise the size of the file at the output path is used, or -1 if there is none.
-			if (_getDecompressedSize){
+			if (_getDecompressedSize && _outputTar != null){
 				return _outputTar.B();
 			}
 			SchemaPath t = new SchemaPath(GetHashAlgorithm());
@@ -200,6 +200,7 @@ namespace ODataProvider
 			// A name replaces any byte-array source, and the old stream is closed so the next
 			// operation reopens it from the new name.
 			_exposedBytes = null;
+			_getDecompressedSize = false;
 
 			if (_outputTar != null)
 			{
@@ -320,6 +321,7 @@ namespace ODataProvider
 				{
 					// generally ignorable
 				}
+				_outputTar = null;
 				
 				RethrowError(ex);
 			}
@@ -461,7 +463,7 @@ namespace ODataProvider
 			if (IsBusy()){
 				Fail(125, "Component is busy.");
 			}
-            if (archiveName.Equals("")){				
+            if ((archiveStream == null) && archiveName.Equals("")){				
                 if ((_exposedBytes == null) || (_exposedBytes.Length == 0)){
 					Fail(119, "A valid archive filename must be specified.");
                 }
