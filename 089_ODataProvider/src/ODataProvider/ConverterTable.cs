@@ -26,10 +26,9 @@ namespace ODataProvider {
         /// <param name="type">the input data type</param>
         /// <returns>arranged index.</returns>
         private int TypeIndex(int type) {
-            // Type -99 maps to 19, which falls in the next column's first slot. For the last
-            // column, it is past the end of the array.
+            // Type -99 maps to 1, a slot that no other type uses.
             if (type == -99) {
-                return 19;
+                return 1;
             }
             switch (type) {
                 case 1:
