@@ -20,6 +20,11 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 	/// Created in the static constructor and shared by every instance.
 	/// </summary>
 	private static KeyValueMap<string, string> PersistedSettings;
+	/// <summary>
+	/// Depth of expiry retries on the current thread; a retry is made only at depth 0.
+	/// </summary>
+	[ThreadStatic]
+	private static int ExpiryRetryDepth;
 
 	/// <summary>
 	/// Gets the current auto-commit state.<para/>It is backed by an attribute which must be specifically configured by the parent connection instance.
@@ -41,13 +46,13 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		{
 			// Only an expiry under token authentication is retried; any other error, or the same
 			// one under another auth mode, is rethrown unchanged.
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				// Setting the expiry span to one second makes GetTokenStatus report Expired on the
-				// next refresh, so the retried call forces a new token. The retry has no limit, so
-				// a source that keeps rejecting fresh tokens keeps recursing.
+				// next refresh, so the retried call forces a new token. The retry is made once, so
+				// a source that keeps rejecting fresh tokens gets the error.
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetAutoCommit();
+				return RetryAfterExpiry(() => GetAutoCommit());
 			}
 			throw;
 		}
@@ -73,10 +78,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				SetAutoCommit(useAutoCommit);
+				RetryActionAfterExpiry(() => SetAutoCommit(useAutoCommit));
 			}
 			else
 			{
@@ -100,10 +105,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				BeginTransaction();
+				RetryActionAfterExpiry(() => BeginTransaction());
 			}
 			else
 			{
@@ -127,10 +132,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				CommitTransaction();
+				RetryActionAfterExpiry(() => CommitTransaction());
 			}
 			else
 			{
@@ -154,10 +159,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				RollbackTransaction();
+				RetryActionAfterExpiry(() => RollbackTransaction());
 			}
 			else
 			{
@@ -189,10 +194,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetIsolationLevel();
+				return RetryAfterExpiry(() => GetIsolationLevel());
 			}
 			throw;
 		}
@@ -221,10 +226,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				SetIsolationLevel(requestedLevel);
+				RetryActionAfterExpiry(() => SetIsolationLevel(requestedLevel));
 			}
 			else
 			{
@@ -291,10 +296,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetTables(catalog, schemaName, tableName, tableType);
+				return RetryAfterExpiry(() => GetTables(catalog, schemaName, tableName, tableType));
 			}
 			throw;
 		}
@@ -321,10 +326,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetColumns(catalog, schemaName, tableName, columnName);
+				return RetryAfterExpiry(() => GetColumns(catalog, schemaName, tableName, columnName));
 			}
 			throw;
 		}
@@ -340,11 +345,23 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 	/// <returns>A DataTable with information about the available primary keys.</returns>
 	public override EvdeFen.Sql.PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schemaName, string tableName)
 	{
-		// No credential refresh and no expiry retry here, so an expired token reaches the caller
-		// as an error.
-		if (NextAccess != null)
+		// Credentials are refreshed first, and an expiry is retried once with a new token.
+		this.RefreshCredentialsFor(ConnectionStage.Metadata);
+		try
 		{
-			return NextAccess.GetPrimaryKeys(catalog, schemaName, tableName);
+			if (NextAccess != null)
+			{
+				return NextAccess.GetPrimaryKeys(catalog, schemaName, tableName);
+			}
+		}
+		catch (ConnectorException e)
+		{
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
+			{
+				Connection.SetProperty("credentialsexpiresin", "1");
+				return RetryAfterExpiry(() => GetPrimaryKeys(catalog, schemaName, tableName));
+			}
+			throw;
 		}
 		// Returns null, not an empty array, when there is no next layer.
 		return null;
@@ -360,9 +377,22 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 	/// <returns>A DataTable with information about the available foreign keys.</returns>
 	public override EvdeFen.Sql.ForeignKeyInfo[] GetForeignKeys(string catalog, string schemaName, string tableName, int type)
 	{
-		if (NextAccess != null)
+		this.RefreshCredentialsFor(ConnectionStage.Metadata);
+		try
 		{
-			return NextAccess.GetForeignKeys(catalog, schemaName, tableName, type);
+			if (NextAccess != null)
+			{
+				return NextAccess.GetForeignKeys(catalog, schemaName, tableName, type);
+			}
+		}
+		catch (ConnectorException e)
+		{
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
+			{
+				Connection.SetProperty("credentialsexpiresin", "1");
+				return RetryAfterExpiry(() => GetForeignKeys(catalog, schemaName, tableName, type));
+			}
+			throw;
 		}
 		return null;
 	}
@@ -386,10 +416,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetIndexes(catalog, schemaName, tableName);
+				return RetryAfterExpiry(() => GetIndexes(catalog, schemaName, tableName));
 			}
 			throw;
 		}
@@ -415,10 +445,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetProcedures(catalog, schemaName, procName);
+				return RetryAfterExpiry(() => GetProcedures(catalog, schemaName, procName));
 			}
 			throw;
 		}
@@ -444,10 +474,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetProcedureParameters(catalog, schemaName, procName);
+				return RetryAfterExpiry(() => GetProcedureParameters(catalog, schemaName, procName));
 			}
 			throw;
 		}
@@ -473,10 +503,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetFunctions(catalog, schemaName, procName);
+				return RetryAfterExpiry(() => GetFunctions(catalog, schemaName, procName));
 			}
 			throw;
 		}
@@ -502,10 +532,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return GetFunctionParameters(catalog, schemaName, procName);
+				return RetryAfterExpiry(() => GetFunctionParameters(catalog, schemaName, procName));
 			}
 			throw;
 		}
@@ -536,10 +566,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				return ExecuteQuery(stmt, parameters, maxRows);
+				return RetryAfterExpiry(() => ExecuteQuery(stmt, parameters, maxRows));
 			}
 			throw;
 		}
@@ -561,10 +591,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				TestConnection();
+				RetryActionAfterExpiry(() => TestConnection());
 			}
 			else
 			{
@@ -589,10 +619,10 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 		}
 		catch (ConnectorException e)
 		{
-			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection))
+			if (StringUtil.IsCausedBy(e, typeof(CredentialExpiredException)) && TokenSource.IsTokenAuth((EvdeFen.Sql.IDataConnection)Connection) && ExpiryRetryDepth == 0)
 			{
 				Connection.SetProperty("credentialsexpiresin", "1");
-				Connect();
+				RetryActionAfterExpiry(() => Connect());
 			}
 			else
 			{
@@ -956,6 +986,24 @@ internal partial class CredentialRetryConnection : DataConnectionBase, INextPage
 			return value;
 		}
 		return "";
+	}
+
+	private static T RetryAfterExpiry<T>(Func<T> call)
+	{
+		ExpiryRetryDepth++;
+		try
+		{
+			return call();
+		}
+		finally
+		{
+			ExpiryRetryDepth--;
+		}
+	}
+
+	private static void RetryActionAfterExpiry(Action call)
+	{
+		RetryAfterExpiry(() => { call(); return true; });
 	}
 
 	private void RequestNewToken()
