@@ -64,9 +64,9 @@ namespace ODataProvider
       if (needsNextRow)
       {
         hasRow = FetchNextRow();
-        if (hasRow)
+        while (hasRow && !this.AdvanceSources())
         {
-          this.AdvanceSources();
+          hasRow = FetchNextRow();
         }
       }
       if (hasRow)
