@@ -335,8 +335,8 @@ namespace ODataProvider
 
             var updPrColumLst = new SqlStringBuilder();
 
-            // The select and update lists are built from the source labels. Because the INSERT
-            // names no columns, they must line up with the target's column order.
+            // The select, insert and update lists are built from the source labels, whose names the
+            // target shares. dtsLabels are the key columns, which ON DUPLICATE KEY finds by itself.
             for (int i = 0; i < dtbLabels.Length; i++)
             {
                 string colName = dtbLabels[i].GetColumnName();
@@ -351,7 +351,7 @@ namespace ODataProvider
                 updPrColumLst.OGI(Ou(colName)).OGI("=").OGI("B.").OGI(Ou(colName));
             }
 
-            var sql = "INSERT INTO " + dt + " SELECT " + pColumLst.ToString() + " FROM " + db + " AS B ON DUPLICATE KEY UPDATE " + updPrColumLst.ToString();
+            var sql = "INSERT INTO " + dt + " (" + pColumLst.ToString() + ") SELECT " + pColumLst.ToString() + " FROM " + db + " AS B ON DUPLICATE KEY UPDATE " + updPrColumLst.ToString();
 
             var query = new SQLQuery(new SqlParser(sql, null, StatementType.UNKNOWN), 1);
 
