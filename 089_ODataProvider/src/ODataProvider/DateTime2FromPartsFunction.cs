@@ -155,8 +155,8 @@ namespace ODataProvider
                 throw ErrorMessages.CreateException("Function", ErrorMessages.Format("Fraction is not valid."), new object[0]);
             }
             DateTimeParts result = new DateTimeParts(year, month, day, hour, minute, second);
-            // The scaled fraction value is added as milliseconds.
-            result.AddMilliseconds(fractionValue);
+            // The scaled fraction value is converted from the given precision to milliseconds.
+            result.AddMilliseconds((long)(fractionValue * 1000.0 / Math.Pow(10, precision)));
             return result;
         }
     }
