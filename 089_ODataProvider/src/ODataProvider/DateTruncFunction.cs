@@ -81,10 +81,10 @@ namespace ODataProvider
             {
                 case DatePart.CC:
                     int y = dt.GetYear();
-                    // A century starts in its year 01, so 1999 gives 1901 and 2000 gives 2001.
+                    // A century starts in its year 01, so 2000 gives 1901 and 2001 gives 2001.
                     // Years up to 99 are kept as they are.
                     if (y > 99)
-                        y = (y / 100) * 100 + 1;
+                        y = ((y - 1) / 100) * 100 + 1;
                     return new DateTimeParts(y, 1, 1, 0,0,0);
                 case DatePart.YEAR:
                     return new DateTimeParts(dt.GetYear(), 1, 1, 0, 0, 0);
