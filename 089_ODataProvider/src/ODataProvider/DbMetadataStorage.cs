@@ -403,6 +403,9 @@ namespace ODataProvider {
                 for (int idx = 0; idx < tableTypes.Length; idx++) {
                     string typeStatus = this.GetStatus(connection, catalog, schema, null, "SCHEMA", tableTypes[idx]);
                     status = DbMetadataStorage.MergeStatus(status, typeStatus);
+                    if (status == null) {
+                        break;
+                    }
                 }
                 if (status == null) {
                     // Rows for a single table can exist without a status row, because InsertTables
@@ -643,7 +646,7 @@ namespace ODataProvider {
                 if (HashUtil.eo(this.i, "Indexes")) {
                     status = this.GetGlobalStatus(connection, "Indexes", null, null);
                 } else {
-                    status = this.GetStatus(connection, catalog, schema, table, "TABLE", "INDEXES");
+                    status = this.GetStatus(connection, catalog, schema, table, "TABLE", "INDEX");
                 }
                 if (StringUtil.TL("E", status)) {
                     return new IndexInfo[] { };
@@ -735,9 +738,9 @@ namespace ODataProvider {
                         }
                     }
                     ItemList2<string> subTypes = new ItemList2<string>();
-                    subTypes.Add("Catalogs");
-                    // The delete filters on subtype "Catalogs", while the insert below writes
-                    // subtype "CATALOG". The row that GetCatalogs reads is keyed by "CATALOG".
+                    subTypes.Add("CATALOG");
+                    // The delete and the insert below both use subtype "CATALOG", the key that
+                    // GetCatalogs reads.
                     query = this.statusTable.BuildStatusDeleteForTypes(null, null, null, "ROOT", subTypes);
                     try {
                         query.Execute(connection);
@@ -1361,7 +1364,7 @@ namespace ODataProvider {
                     }
                     // Only "E" is ever recorded. A non-empty list leaves no status row, and reads
                     // find the parameter rows instead.
-                    if (parameterInfos.Length == 0) {
+                    if (parameterInfos != null && parameterInfos.Length == 0) {
                         if (globalStatus) {
                             query = this.statusTable.BuildStatusInsert(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS", "E");
                         } else {
@@ -1545,9 +1548,8 @@ namespace ODataProvider {
             if (next == null) {
                 return null;
             }
-            // The current value is null only at the first step, or after an earlier step returned
-            // null. A null from a later type resets the merge, so that type becomes the start
-            // again.
+            // The current value is null only at the first step, because GetTables stops merging
+            // as soon as a step returns null.
             if (next.Equals("E") && current == null) {
                 return "E";
             }
@@ -1890,6 +1892,10 @@ namespace ODataProvider {
                 query = this.statusTable.BuildStatusSelect(null, null, null, "SCHEMA", "PROCEDURE");
             } else if (kind.Equals("SPParameters")) {
                 query = this.statusTable.BuildStatusSelect(null, null, null, "PROCEDURE", "PROCEDUREPARAMETERS");
+            } else if (kind.Equals("Functions")) {
+                query = this.statusTable.BuildStatusSelect(null, null, null, "SCHEMA", "FUNCTION");
+            } else if (kind.Equals("Indexes")) {
+                query = this.statusTable.BuildStatusSelect(null, null, null, "TABLE", "INDEX");
             } else {
                 throw new System.Exception("Unsupported.");
             }
@@ -2094,7 +2100,7 @@ namespace ODataProvider {
             } finally {
                 query.Close();
             }
-            if (parameterInfos.Length == 0) {
+            if (parameterInfos != null && parameterInfos.Length == 0) {
                 if (globalStatus) {
                     query = this.statusTable.BuildStatusInsert(null, null, null, "FUNCTION", "FUNCTIONPARAMETERS", "E");
                 } else {
