@@ -72,7 +72,7 @@ namespace ODataProvider
                     bool doTransResult = true;
                     try
                     {
-                        // This scope is opened with false while the rollback below passes true;
+                        // This scope is opened with false and the rollback below passes false too;
                         // keep the two calls matched when changing either one.
                         SqlTableHelper2.BeginTransactionScope(Provider, false, options.u, Logger);
                         try
@@ -92,7 +92,7 @@ namespace ODataProvider
                     }
                     catch (System.Exception e)
                     {
-                        SqlTableHelper2.RollbackTransactionScope(Provider, true, options.u, Logger, e);
+                        SqlTableHelper2.RollbackTransactionScope(Provider, false, options.u, Logger, e);
                         throw;
                     }
                     finally
