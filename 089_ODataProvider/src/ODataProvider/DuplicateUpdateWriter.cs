@@ -81,7 +81,7 @@ namespace ODataProvider
                 // For each destination column, the index of the result-set column with the same
                 // name, matched with options.m; -1 when there is no such column.
                 int[] mapReversed = new int[columns.Length];
-                for (int i = 0; i < columnMaps.Length; i++)
+                for (int i = 0; i < columns.Length; i++)
                 {
                     mapReversed[i] = SqlTableHelper2.FindColumnIndex(resultSet.GetMetadata(), columns[i].GetColumnName(), options.m);
                 }
