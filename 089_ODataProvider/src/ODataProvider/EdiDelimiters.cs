@@ -196,9 +196,9 @@ namespace ODataProvider
 
 		public bool IsDelimiter(char c)
 		{
-				// Includes the release character and the decimal mark, so both are escaped when
-				// values are written.
-				return c == GetSegmentTerminator() || c == GetElementSeparator() || c == GetRepetitionSeparator() || c == GetReleaseChar() || c == GetComponentSeparator() || c == GetDecimalMark() || c == GetSubElementSeparator();
+				// Includes the release character, so it is escaped when values are written. The
+				// decimal mark is not included, as it is written as is inside numeric values.
+				return c == GetSegmentTerminator() || c == GetElementSeparator() || c == GetRepetitionSeparator() || c == GetReleaseChar() || c == GetComponentSeparator() || c == GetSubElementSeparator();
 		}
 
 		//------------------------------------------------------------------------------
