@@ -268,18 +268,19 @@ namespace ODataProvider
 		  elementLabelNodeTraceVec.Clear();
 		}
 		elementLabelNodeTraceVec = null;
+		elementLabelNodeTraceVecIndex = -1;
 		prev = null;
 
 		if (chainedElements != null)
 		{
-		  // The map and the children are reset, but the chainedElements list itself stays
-		  // assigned.
+		  // The map and the children are reset, and then the chainedElements list is released.
 		  chainedElementsMap.Clear();
 		  chainedElementsMap = null;
 		  foreach (object thisRec in chainedElements)
 		  {
 			((ElementNode)thisRec).Reset();
 		  }
+		  chainedElements = null;
 		}
 	  }
 	}
