@@ -176,15 +176,14 @@ namespace ODataProvider
 						row.Capacity = 11;
 					}
 					this.AddEntryValues(row, entry, title, name);
-					// The name is recorded here, so a repeated title with a different name is not
-					// caught by the check above.
-					seenTitles.Add(name);
+					// The title is recorded here, so a repeated title is caught by the check above.
+					seenTitles.Add(title);
 					Session.pY();
 				}
 			}
 			if (!StringUtil.Nm(entry.Dq("_odataserviceurl")))
 			{
-				Connection.SetConnectionProperty("_odataserviceurl", entry.Dq("odata:_odataserviceurl"));
+				Connection.SetConnectionProperty("_odataserviceurl", entry.Dq("_odataserviceurl"));
 			}
 			ODataRequestBuilder.UpdateCsrfHeaders(UseCsrfToken, Connection, entry);
 		}
