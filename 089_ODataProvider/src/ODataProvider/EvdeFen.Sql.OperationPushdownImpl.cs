@@ -985,7 +985,7 @@ namespace ODataProvider {
 						if (NameComparer.K(o.GetTableName(), ne.GetColumnName())) {
 							hintContained = ne.GetIsKey();
 							if (!hintContained) {
-								break;
+								return false;
 							}
 						}
 					}
