@@ -59,8 +59,8 @@ namespace ODataProvider
 
         SqlCollection<SqlJoin> joins = select.GetJoins();
 
-        // Every join in the chain gets the same type: all LEFT for one half, all RIGHT for the
-        // other.
+        // The first join becomes LEFT for one half and RIGHT for the other; later joins keep
+        // their own types.
         SqlTable leftTable = BuildJoinTree(select.GetTable(), joins, JoinType.LEFT);
         SqlTable rightTable = BuildJoinTree(select.GetTable(), joins, JoinType.RIGHT);
 
@@ -98,10 +98,12 @@ namespace ODataProvider
           .SetParts(leftTable.GetParts()).SetAlias(leftTable.GetAlias()).SetJoin(null).SetNestedJoin(leftTable.GetNestedJoin()).SetQuery(leftTable.GetQuery()).SetTableValueFunction(leftTable.GetTableValueFunction()).SetCrossApply(leftTable.GetCrossApply()).SetPivot(leftTable.GetPivot()).Build();
 
         // build sub-joins
+        bool first = true;
         foreach (SqlJoin join in joins)
         {
           subquery =
-            ExpressionRewriter.H(subquery, join.GetTable(), joinType, join.HasOuter(), join.IsEach(), join.GetCondition());
+            ExpressionRewriter.H(subquery, join.GetTable(), first ? joinType : join.GetJoinType(), join.HasOuter(), join.IsEach(), join.GetCondition());
+          first = false;
         }
 
         return subquery;
