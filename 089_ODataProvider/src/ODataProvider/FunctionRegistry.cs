@@ -10,14 +10,17 @@ namespace ODataProvider
     class FunctionRegistry
     {
         /// <summary>
-        /// Built on first use. Nothing here locks, so two threads starting together may each build
-        /// the map.
+        /// Built on first use, under a lock, so no thread sees the map before it is full.
         /// </summary>
         private static FunctionMap<String, IFunction> Dict;
+
+        private static readonly object DictLock = new object();
 
         public static FunctionMap<String, IFunction> GetFunctions()
         {
 
+            lock (DictLock)
+            {
             if (Dict == null)
             {
                 // Names are matched without regard to case, using the current culture.
@@ -161,6 +164,7 @@ namespace ODataProvider
                 Dict.Add("MAKEDATE", new MakeDateFunction());
                 Dict.Add("SPLIT", new SplitFunction());
                 Dict.Add("STRING_COMPARE", new StringCompareFunction());
+            }
             }
 
             return Dict;
