@@ -764,7 +764,8 @@ namespace ODataProvider
          }
          catch (Exception e)
          {
-            _sqlEngine.RollbackTransaction();
+            if (transaction_started)
+               _sqlEngine.RollbackTransaction();
             throw new ConnectorException("Batch", ExceptionFormatter.GetMessage(e), e);
          }
          finally
