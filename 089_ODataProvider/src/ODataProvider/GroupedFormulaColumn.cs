@@ -52,7 +52,7 @@ namespace ODataProvider {
             return this.FindRow(target);
         }
         public void SetRowIndex(IRowCollection row, int limit) {
-            // Without a partition or an order child, the first row ever seen holds the value.
+            // Without a partition or an order child, the first row of the evaluation holds the value.
             // Every later row receives a copy of that value in this column's slot.
             if (this.partitionNode == null && orderNode == null) {
                 R();
@@ -114,6 +114,7 @@ namespace ODataProvider {
             if (orderNode == null) {
                 if (this.partitionNode == null) {
                     this.GetRow(firstRow);
+                    firstRow = null;
                     return null;
                 }
                 foreach (TrackedRow group in partitionMap.Values()) {
@@ -200,6 +201,9 @@ namespace ODataProvider {
             }
             // Buffered rows are dropped so the next evaluation starts empty.
             orderedRows.Clear();
+            if (this.partitionNode != null) {
+                partitionMap.Clear();
+            }
             return result;
         }
         public bool IsMerged() {
