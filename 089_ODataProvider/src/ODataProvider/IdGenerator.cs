@@ -2,8 +2,8 @@ namespace ODataProvider;
 
 internal class IdGenerator {
     public static string NewId() {
-        // The id is the GUID's 32-bit hash in hex, so it is at most 8 characters and not
-        // guaranteed unique.
-        return System.Guid.NewGuid().GetHashCode().ToString("x");
+        // The id is the full GUID in hex without separators, so it is 32 characters and
+        // unique in practice.
+        return System.Guid.NewGuid().ToString("N");
     }
 }
