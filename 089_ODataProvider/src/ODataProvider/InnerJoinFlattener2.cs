@@ -96,11 +96,11 @@ namespace ODataProvider {
                 join = m.GetJoin();
             }
             if (tels.y() > 0) {
-                p2 = tels.C(0);
+                p2 = tels.C(tels.y() - 1);
                 // The copies are linked again from the last table back to the first, so each copy
                 // points at the rebuilt next table rather than the original one.
                 for (int i = tels.y() - 1; i >= 1; i--) {
-                    SqlTable p3 = tels.C(i);
+                    SqlTable p3 = p2;
                     SqlTable p2_ = tels.C(i - 1);
                     SqlJoin j = p2_.GetJoin();
                     p2 = SqlTable.CreateBuilder(p2_.GetCatalog(), p2_.GetSchema(), p2_.GetName()).SetAlias(p2_.GetAlias()).SetJoin(new SqlJoin(j.GetJoinType(), p3, j.GetCondition(), j.IsEach(), j.HasOuter())).SetNestedJoin(p2_.GetNestedJoin()).SetQuery(p2_.GetQuery()).SetTableValueFunction(p2_.GetTableValueFunction()).SetCrossApply(p2_.GetCrossApply()).SetPivot(p2_.GetPivot()).Build();
@@ -118,15 +118,23 @@ namespace ODataProvider {
 
         /// <summary>
         /// Leaves that fail ExpressionRewriter.H are moved from the condition into where, joined
-        /// with AND. A side left empty collapses its SqlCondition into the other side, and node[0]
-        /// becomes null when nothing is left.
+        /// with AND. A condition that is not an AND moves whole, so its meaning is kept. A side left
+        /// empty collapses its SqlCondition into the other side, and node[0] becomes null when
+        /// nothing is left.
         /// </summary>
         private static void ExtractConditions(SqlConditionNode[] node, SqlConditionNode[] where) {
             SqlConditionNode j1 = node[0];
             SqlConditionNode j2 = node[0];
             SqlConditionNode k1 = where[0];
             SqlConditionNode k2 = where[0];
-            if (j1 is SqlCondition) {
+            if (j1 is SqlCondition && ((SqlCondition)j1).GetLogicOp() != SqlLogicalOperator.And) {
+                j2 = null;
+                if (k2 != null) {
+                    k2 = new SqlCondition(k1, SqlLogicalOperator.And, j1);
+                } else {
+                    k2 = j1;
+                }
+            } else if (j1 is SqlCondition) {
                 SqlCondition sc = (SqlCondition)node[0];
                 SqlConditionNode left = (SqlConditionNode)sc.GetLeft();
                 SqlConditionNode[] left_ = new[] { left };
