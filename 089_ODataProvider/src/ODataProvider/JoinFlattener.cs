@@ -35,7 +35,7 @@ namespace ODataProvider {
                     if (subQuery.GetTable() != null) { FlattenSelect((SqlSelectStatement)subQuery, resolver, metadata); }
                     rewritten.Add(column);
                 } else {
-                    SqlColumn resolved = (SqlColumn)ExpressionRewriter.H(column, null, resolver);
+                    SqlColumn resolved = (SqlColumn)ExpressionRewriter.H(column, null, resolver.ForClause(CLAUSE_TYPE.NONE));
                     rewritten.Add(resolved);
                 }
             }
@@ -66,14 +66,14 @@ namespace ODataProvider {
                     table = ExpressionRewriter.S(table, join, replaced);
                     join = replaced;
                 }
-                SqlConditionNode resolvedCondition = (SqlConditionNode)ExpressionRewriter.H(condition, null, resolver);
+                SqlConditionNode resolvedCondition = (SqlConditionNode)ExpressionRewriter.H(condition, null, resolver.ForClause(CLAUSE_TYPE.NONE));
                 if (condition != resolvedCondition) { table = ExpressionRewriter.S(table, join, new SqlJoin(join.GetJoinType(), join.GetTable(), resolvedCondition, join.IsEach(), join.HasOuter())); }
                 // The walk continues from the possibly rebuilt table, whose join chain was copied
                 // over unchanged.
                 join = joined.GetJoin();
             }
             select.SetTable(table);
-            if (select.GetCriteria() != null) { select.SetCriteria((SqlConditionNode)ExpressionRewriter.H(select.GetCriteria(), null, resolver)); }
+            if (select.GetCriteria() != null) { select.SetCriteria((SqlConditionNode)ExpressionRewriter.H(select.GetCriteria(), null, resolver.ForClause(CLAUSE_TYPE.NONE))); }
             // Each clause sets the resolver's mode before use, because the same resolver instance
             // is reused and keeps the last mode.
             if (select.GetHavingClause() != null) { select.SetHavingClause((SqlConditionNode)ExpressionRewriter.H(select.GetHavingClause(), null, resolver.ForClause(CLAUSE_TYPE.HAVING))); }
@@ -134,7 +134,9 @@ namespace ODataProvider {
             }
             public SqlExpression ResolveColumn (SqlExpression expression, SqlExpression parent) {
                 if (expression is SqlConditionExists) {
+                    CLAUSE_TYPE outer = this.clause;
                     this.owner.FlattenSelect((SqlSelectStatement)((SqlConditionExists)expression).GetSubQuery(), this, this.metadata);
+                    this.clause = outer;
                     return expression;
                 }
                 SqlGeneralColumn column = (SqlGeneralColumn)expression;
