@@ -183,7 +183,7 @@ namespace ODataProvider
           if (left.IsEvaluatable())
           {
             // TRUE AND x simplifies to x; FALSE AND x simplifies to false.
-            if (left.Evaluate().GetValueAsBool(true))
+            if (!left.Evaluate().IsNull() && left.Evaluate().GetValueAsBool(true))
             {
               result = Simplify(right);
             }
@@ -194,7 +194,7 @@ namespace ODataProvider
           }
           else if (right.IsEvaluatable())
           {
-            if (right.Evaluate().GetValueAsBool(true))
+            if (!right.Evaluate().IsNull() && right.Evaluate().GetValueAsBool(true))
             {
               result = Simplify(left);
             }
