@@ -162,7 +162,7 @@ namespace ODataProvider
 							// The parent's index is appended briefly to test trailing-index keys,
 							// then popped so indexedPath keeps its depth.
 							this.indexedPath.A(this.ElementStack.K(this.ElementStack.K() - 2));
-							string withIndex = this.RootPathSet.ToString();
+							string withIndex = this.indexedPath.ToString();
 							this.indexedPath.m();
 							if (this.aggregateMap.ContainsKey(withIndex))
 							{
