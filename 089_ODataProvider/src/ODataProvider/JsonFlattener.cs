@@ -141,7 +141,7 @@ namespace ODataProvider
 									this.arrayTracker.A(objectPath);
 									if (this.WildcardPaths)
 									{
-										this.pathTypes.N(objectPath, "array");
+										this.pathTypes.N(objectPath, "object");
 									}
 								}
 								else if (this.inArray2 && this.HasLimit())
