@@ -79,6 +79,7 @@ namespace ODataProvider
       currentToken = GetToken(element);
       TrackDepth(currentToken);
       if (!inSchema) {
+         base.HandleEndElement(element);
          return ;
       }
       // Schema handling runs before the base end handler. currentValue and the path must still
@@ -188,6 +189,7 @@ namespace ODataProvider
       else if (this.containerToken == TokenDependentRequired) {
          if (currentToken == this.containerToken) {
             entryStack.y().SetDependentRequired(dependentRequired);
+            dependentRequired = new KeyValueMap<string, ItemList<string>>();
             containerName = entryStack.y().GetName();
             this.containerToken = GetToken(containerName);
             return ;
@@ -209,7 +211,7 @@ namespace ODataProvider
          }
       }
       else if (currentToken == TokenRef) {
-         currentSchema.SourceId = ResolveReference();
+         this.SetSchemaValue(element);
       }
       else {
          this.SetSchemaValue(element);

@@ -50,8 +50,8 @@ namespace ODataProvider
       node.DependentSchemas.Add((object) schema);
    }
    /// <summary>
-   /// The map is stored by reference, not copied. JsonSchemaReader reuses a single
-   /// dependentRequired map, so every entry ends up sharing it.
+   /// The map is stored by reference, not copied. JsonSchemaReader starts a new
+   /// dependentRequired map after each call, so no two entries share one.
    /// </summary>
    public void SetDependentRequired(KeyValueMap<string, ItemList<string>> map) {
       node.DependentRequired = map;
