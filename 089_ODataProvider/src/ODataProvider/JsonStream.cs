@@ -643,7 +643,7 @@ namespace ODataProvider
                         string parentName = this.parser.l(index);
                         // Walks up past bracket entries to find the nearest real name. That name
                         // is used as the row's name column.
-                        while (parentName.Equals("[") || parentName.Equals("{"))
+                        while (parentName != null && (parentName.Equals("[") || parentName.Equals("{")))
                         {
                             index--;
                             parentName = this.GetNameAt(index, null);
@@ -715,7 +715,7 @@ namespace ODataProvider
                     entered = true;
                 }
                 this.elementStack.AddFieldWithPrefix(path + "[nameElement]", (string)this.AttributeNameMap.B(path), value);
-                if (this.ElementMap.ContainsKey(path))
+                if (this.HasElementMap && this.ElementMap.ContainsKey(path))
                 {
                     this.elementStack.AddFieldWithPrefix(path, (string)this.ElementMap.B(path), this.currentValue);
                 }
@@ -1573,9 +1573,10 @@ namespace ODataProvider
             }
             path = builder.ToString();
             // Every path is rooted at /json, which is the root name the matching code compares
-            // against. A path that already starts with /json (any letter case) is not given a
+            // against. A path whose first segment is already json (any letter case) is not given a
             // second prefix.
-            if (!path.ToLower().StartsWith("/json"))
+            string lowerPath = path.ToLower();
+            if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
             {
                 path = "/json" + path;
             }
