@@ -126,6 +126,11 @@ namespace ODataProvider
             {
                 // Syntax is (key=value)+
 
+                if (keyCandidate.Length <= 0)
+                {
+                    break;
+                }
+
                 // Key validation
                 Expect(tokenizer, "=");
 
