@@ -1307,7 +1307,7 @@ internal sealed class MarkupParser : ParserBase
 				}
 				else
 				{
-					this.state = (c == '=') ? AfterEquals : AfterAttributeName;
+					this.state = (c == '=') ? AfterEquals : InTag;
 				}
 			}
 		}
