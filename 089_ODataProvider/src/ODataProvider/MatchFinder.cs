@@ -45,6 +45,9 @@ namespace ODataProvider {
         }
         public void Start() {
             ResetState();
+            for (uint i = 0; i < hashSizeSum; i++) {
+                hashTable[i] = 0;
+            }
             cyclicPos = 0;
             // Passing -1 moves position to 1 and wraps bufferStart to uint.MaxValue. bufferStart +
             // position still addresses byte 0, and a stored position of 0 can mean an empty slot.
