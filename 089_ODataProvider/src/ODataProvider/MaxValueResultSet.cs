@@ -93,7 +93,7 @@ namespace ODataProvider {
                     ColumnInfo[] infoNodeleted = new ColumnInfo[info.Length - 1];
                     int i = 0, ti = 0;
                     while (i < info.Length) {
-                        if (!StringUtil.TL(info[i].GetColumnName(), connProps.W)) {
+                        if (i != deletedColumnIndex) {
                             infoNodeleted[ti++] = info[i];
                         }
                         i++;
@@ -132,6 +132,9 @@ namespace ODataProvider {
 
         /// <inheritdoc />
         public int GetColumnCount() {
+            if (includeDeleted) {
+                return resultSet.GetColumnCount() - 1;
+            }
             return resultSet.GetColumnCount();
         }
 
