@@ -144,6 +144,7 @@ internal sealed class MemoryDbStatement : StatementBase {
     if (tempTable != null) {
       SqlQueryStatement select = insert.GetSelect();
       IResultSet results = new QueryRunner().IO(ParentConnection, new SqlParser(select)).ExecuteQuery2(base.Parameters);
+      try {
       while (results.Next()) {
         SqlCollection<SqlColumn> columns = ExpandColumns(select);
         // The column count must match the temp table width exactly. Columns are copied by
@@ -159,6 +160,10 @@ internal sealed class MemoryDbStatement : StatementBase {
           row.K(i, value);
         }
         table.d(row);
+      }
+      }
+      finally {
+        results.Close();
       }
     }
     return (new ResultFactory(ParentConnection, null)).H(1).W();
