@@ -11,9 +11,10 @@ namespace ODataProvider {
 		/// <summary>
 		/// Static, so every MetadataCache shares it. Stores are keyed by the upper-cased connection
 		/// string, which means connections whose strings differ only in case share one store. Every
-		/// write to the map happens under lock on this field.
+		/// write to the map happens under lock on cachesLock.
 		/// </summary>
 		private static KeyValueMap<String, MetadataCache2> caches = new KeyValueMap<String, MetadataCache2>();
+		private static readonly Object cachesLock = new Object();
 		/// <summary>
 		/// connection must be assigned first, because ReadCacheDuration and GetCacheKey both read
 		/// it.
@@ -27,7 +28,7 @@ namespace ODataProvider {
 		}
 		public override void ReleaseCache() {
 			{
-				lock (caches) {
+				lock (cachesLock) {
 					if (caches.ContainsKey(this.cacheKey)) {
 						caches.N(this.cacheKey).AddRef();
 					}
@@ -36,7 +37,7 @@ namespace ODataProvider {
 		}
 		public override void RefreshCache() {
 			{
-				lock (caches) {
+				lock (cachesLock) {
 					if (caches.ContainsKey(this.cacheKey)) {
 						caches.N(this.cacheKey).ReleaseRef();
 					}
@@ -62,7 +63,7 @@ namespace ODataProvider {
 			// already hold the old store keep using it until they call GetStore again.
 			if (containerType.Equals("ROOT")) {
 				{
-					lock (caches) {
+					lock (cachesLock) {
 						if (caches.ContainsKey(this.cacheKey)) {
 							MetadataCache2 current = caches.N(this.cacheKey);
 							caches.N(this.cacheKey, current.ForkWith(this.connection, this.cacheDuration));
@@ -113,7 +114,7 @@ namespace ODataProvider {
 		/// </summary>
 		public override void VisitStart() {
 			{
-				lock (caches) {
+				lock (cachesLock) {
 					caches = new KeyValueMap<String, MetadataCache2>();
 				}
 			}
@@ -564,7 +565,7 @@ namespace ODataProvider {
 				return store;
 			}
 			{
-				lock (caches) {
+				lock (cachesLock) {
 					if (caches.ContainsKey(key)) {
 						return caches.N(key);
 					}
