@@ -819,7 +819,7 @@ namespace ODataProvider
                 {
                     ForeignKeyInfo k = _keys[i];
 
-                    String catalogName = (String)this.ResolveCatalogName(_catalogName, _type == 1 ? k.GetFkCatalogName() : k.GetPkSchemaName());
+                    String catalogName = (String)this.ResolveCatalogName(_catalogName, _type == 1 ? k.GetFkCatalogName() : k.GetPkCatalogName());
                     String schemaName = (String)this.ResolveSchemaName(_schemaName, _type == 1 ? k.GetFkSchemaName() : k.GetPkSchemaName());
                     String tableName = (String)(_type == 1 ? k.GetFkTableName() : k.GetPkTableName());
 
@@ -857,7 +857,7 @@ namespace ODataProvider
             }
             else
             {
-                String key = (String) BuildCacheKey(this.ResolveCatalogName(_catalogName, (_type == 1) ? _keys[0].GetFkCatalogName() : _keys[0].GetPkSchemaName()), this.ResolveSchemaName(_schemaName, (_type == 1) ? _keys[0].GetFkSchemaName() : _keys[0].GetPkSchemaName()), _tableName);
+                String key = (String) BuildCacheKey(this.ResolveCatalogName(_catalogName, (_type == 1) ? _keys[0].GetFkCatalogName() : _keys[0].GetPkCatalogName()), this.ResolveSchemaName(_schemaName, (_type == 1) ? _keys[0].GetFkSchemaName() : _keys[0].GetPkSchemaName()), _tableName);
                 this.StoreForeignKeys(key, _type, _keys);
             }
         }
