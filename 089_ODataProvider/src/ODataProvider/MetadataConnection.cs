@@ -26,7 +26,7 @@ namespace ODataProvider
             // false defaults.
             if (connection is IDataConnection2)
             {
-                this.connection = (ODataConnection2)connection;
+                this.connection = connection as ODataConnection2;
                 LoadOptions((IDataConnection2)connection);
             }
         }
