@@ -181,8 +181,8 @@ public override void NormalizeStatement(SqlStatement sql, EvdeFen.Sql.IDataMetad
 			parts.Criteria = (SqlConditionNode)ExpressionRewriter.H(parts.Criteria, null, nestedResolver);
 			parts.Criteria = (SqlConditionNode)ExpressionRewriter.B(parts.Criteria, ExpressionRewriter.H(sqlSelectStatement.GetCriteria(), null, baseResolver));
 			parts.HavingClause = (SqlConditionNode)ExpressionRewriter.H(parts.HavingClause, null, nestedResolver);
-			// The inner HAVING is combined as it stands, without resolution.
-			parts.HavingClause = (SqlConditionNode)ExpressionRewriter.B(parts.HavingClause, ((SqlSelectStatement)sqlSelectStatement).GetHavingClause());
+			// The inner HAVING is rebased onto the alias and then combined.
+			parts.HavingClause = (SqlConditionNode)ExpressionRewriter.B(parts.HavingClause, ExpressionRewriter.H(((SqlSelectStatement)sqlSelectStatement).GetHavingClause(), null, baseResolver));
 
 			int j;
 
