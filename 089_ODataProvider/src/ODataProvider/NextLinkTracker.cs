@@ -23,6 +23,7 @@ columns.Set("meta:nextpage", columns.Count());
 }
 itemCount = records.Count();
 this.ResetState();
+nestedLinks = new SqlStringBuilder();
 }
 public void TrackNextLink(string token) {
 if (token.Equals("__next") || token.Equals("odata.nextLink") || token.Equals("@odata.nextLink") || token.Equals("NextPageLink")) {
