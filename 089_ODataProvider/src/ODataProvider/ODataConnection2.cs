@@ -25,6 +25,7 @@ namespace ODataProvider {
         private EvdeFen.Sql.RebuildOptions rebuildOptions;
         private ArgumentList propertyOverrides;
         private bool isOpen;
+        private bool transportConnected;
         private IStringWriter logSink;
         private INameProvider nameProvider;
         private INameList connectionEvents;
@@ -117,12 +118,12 @@ namespace ODataProvider {
             }
         }
         /// <summary>
-        /// Resources are released only when the open step completed. The logger is dropped even on
-        /// that path, and a failure during release rethrows.
+        /// Resources are released only when the open step completed or the transport connected. The
+        /// logger is dropped even on that path, and a failure during release rethrows.
         /// </summary>
         public virtual void CloseConnection() {
             try {
-                if (isOpen) {
+                if (isOpen || transportConnected) {
                     DisconnectTransport();
                     ReleaseResources();
                 }
@@ -1722,6 +1723,7 @@ namespace ODataProvider {
             connectionProperties = new KeyValueMap<string, Object>();
             this.pseudoColumns = null;
             isOpen = false;
+            transportConnected = false;
             this.dataAccess = null;
             dataAccessCache = null;
             primaryConverter = null;
@@ -2229,6 +2231,7 @@ namespace ODataProvider {
                     this.dataAccess = CreateDataAccess();
                 }
                 this.dataAccess.Connect();
+                transportConnected = true;
             } catch (System.Exception e) {
                 ExecuteWithArgs(1, LogModules.Y, "Executed connect: Error: {0}", StringUtil.CJ(e));
                 WriteErrorCode(e, 2);
@@ -3619,14 +3622,14 @@ namespace ODataProvider {
             return GetLayeredAccess(true);
         }
         /// <summary>
-        /// Passing false toggles bit 16 of the metadata key with XOR, which selects a different
+        /// Passing false clears bit 16 of the metadata key, which selects a different
         /// cached chain. Example: 30 becomes 14, a chain without the user-defined view layer.
         /// </summary>
         private EvdeFen.Sql.IDataAccess GetLayeredAccess(bool b) {
             DataAccessCache lDataAccess = GetDataAccessCache();
             long b9 = lDataAccess.metadataKey;
             if(!b) {
-                b9 = b9 ^ DataAccessCache.transactionFlag;
+                b9 = b9 & ~DataAccessCache.transactionFlag;
             }
             return lDataAccess.GetAccess(b9);
         }
