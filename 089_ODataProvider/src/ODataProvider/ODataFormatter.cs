@@ -67,7 +67,7 @@ namespace ODataProvider {
                 }
             } else if (type.Equals("Edm.DateTimeOffset")) {
                 date = DateTimeParts.u(value);
-                if (!StringUtil.TL("ODATA", options.GetTableName())) {
+                if (!StringUtil.TL("ODATA", options.GetServerType())) {
                     return date.Oae(options.GetServerType());
                 } else {
                     return ToMsDateString(date);
@@ -499,8 +499,8 @@ namespace ODataProvider {
 
         /// <summary>
         /// Reverses FormatLiteral by removing the quote wrappers or the single-letter suffix, then
-        /// passes the result through StringUtil.NH. Suffix checks are case-sensitive, so only a
-        /// lower-case suffix such as "5l" is removed.
+        /// passes the result through StringUtil.NH. Suffix checks are case-sensitive, except the
+        /// Int64 suffix, which is removed in either case, e.g. "5L" or "5l".
         /// </summary>
         public static string ParseLiteral(string type, string value, double version, string prefix) {
 	        type = NormalizeEdmTypeName(type);
@@ -517,7 +517,7 @@ namespace ODataProvider {
 	            }
 	        } else if (type.Equals("edm.datetime") && value.IndexOf("datetime'") == 0 || type.Equals("edm.datetimeoffset") && value.IndexOf("datetimeoffset'") == 0 || type.Equals("edm.time") && value.IndexOf("time'") == 0 || type.Equals("edm.guid") && value.IndexOf("guid'") == 0 || type.Equals("edm.binary") && value.IndexOf("binary'") == 0 || type.Equals("edm.geography") && value.IndexOf("geography'") == 0 || type.Equals("edm.string") && value.IndexOf("'") == 0) { 
 	            value = StringUtil2.d(value, value.IndexOf("'") + 1, value.Length - 1);
-	        } else if (type.Equals("edm.int64") && value.EndsWith("l") || type.Equals("edm.decimal") && value.EndsWith("m") || type.Equals("edm.double") && value.EndsWith("d") || type.Equals("edm.single") && value.EndsWith("f") || type.Equals("edm.float") && value.EndsWith("f")) {
+	        } else if (type.Equals("edm.int64") && (value.EndsWith("l") || value.EndsWith("L")) || type.Equals("edm.decimal") && value.EndsWith("m") || type.Equals("edm.double") && value.EndsWith("d") || type.Equals("edm.single") && value.EndsWith("f") || type.Equals("edm.float") && value.EndsWith("f")) {
 	            value = StringUtil2.d(value, 0, value.Length - 1);
 	        }
 	        value = StringUtil.NH(value);
