@@ -1008,7 +1008,11 @@ namespace ODataProvider
             {
                 // Boolean columns treat "1", "y", "yes", "true" and "T" as true, with "1" matched
                 // exactly and the others through StringUtil2.f. All other text becomes false, and
-                // a null text throws here. Other types are passed through as strings.
+                // a null text stays null. Other types are passed through as strings.
+                if (text == null)
+                {
+                    return null;
+                }
                 if (text.Equals("1") || StringUtil2.f(text, "y") || StringUtil2.f(text, "yes") || StringUtil2.f(text, "true") || StringUtil2.f(text, "T"))
                 {
                     return true;
