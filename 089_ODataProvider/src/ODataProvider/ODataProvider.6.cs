@@ -329,9 +329,10 @@ namespace ODataProvider {
     }
     
     public override EvdeFen.Sql.ResultDataType GetResultDataType(EvdeFen.Sql.FormulaEvaluationContext context) {
-      // A null result type means that callers comparing types must handle null, for example
-      // ArithmeticFormula reads DataType from it.
-      return null;
+      // Constant strings report type 16, so callers comparing types, for example
+      // ArithmeticFormula, can read DataType from it.
+      int[] sizes = EdmTypeMapper.W(context.GetConnection(), 16, null, null, null, false);
+      return new EvdeFen.Sql.ResultDataType(16, sizes[0], sizes[1], sizes[2]);
     }
     
     public override bool ResultIsConstant() {
@@ -850,7 +851,21 @@ namespace ODataProvider {
           return leftTicks > rightTicks;
       }
 
-      // Date-only values (kind 5) are not ordered here, so BIGGER on them always gives false.
+      if (5 == kind) {
+        DateTimeParts leftDate = converter.t(a, null);
+        DateTimeParts rightDate = converter.t(b, null);
+        if (leftDate == null || rightDate == null) {
+          return false;
+        }
+        long leftTicks = leftDate.X();
+        long rightTicks = rightDate.X();
+        if (orEqual)
+          return leftTicks >= rightTicks;
+        else
+          return leftTicks > rightTicks;
+      }
+
+      // Any other kind gives false.
       return false;
     }
     
@@ -904,6 +919,20 @@ namespace ODataProvider {
         }
         long leftTicks = leftDateTime.X();
         long rightTicks = rightDateTime.X();
+        if (orEqual)
+          return leftTicks <= rightTicks;
+        else
+          return leftTicks < rightTicks;
+      }
+
+      if (5 == kind) {
+        DateTimeParts leftDate = converter.t(a, null);
+        DateTimeParts rightDate = converter.t(b, null);
+        if (leftDate == null || rightDate == null) {
+          return false;
+        }
+        long leftTicks = leftDate.X();
+        long rightTicks = rightDate.X();
         if (orEqual)
           return leftTicks <= rightTicks;
         else
