@@ -215,8 +215,8 @@ internal sealed class TableColumnsTable : SystemTable {
     this.Columns[IsReadOnlyColumn] = this.CreateBitColumn(IsReadOnlyColumn, "IsReadOnly");
     this.Columns[IsKeyColumn] = this.CreateBitColumn(IsKeyColumn, "IsKey");
     this.Columns[NumericPrecisionColumn] = this.CreateIntColumn(NumericPrecisionColumn, "NumericPrecision");
-    this.Columns[IsHiddenColumn] = this.CreateBitColumn(IsKeyColumn, "IsHidden");
-    this.Columns[IsArrayColumn] = this.CreateBitColumn(IsKeyColumn, "IsArray");
+    this.Columns[IsHiddenColumn] = this.CreateBitColumn(IsHiddenColumn, "IsHidden");
+    this.Columns[IsArrayColumn] = this.CreateBitColumn(IsArrayColumn, "IsArray");
     this.Columns[PseudoFlagColumn] = this.CreateColumn(PseudoFlagColumn, "IsPseudoColumn", true);
     this.Columns[IsOdbcTypeCodeColumn] = this.CreateColumn(IsOdbcTypeCodeColumn, "IsOdbcTypeCode", true);
     base.Initialize();
