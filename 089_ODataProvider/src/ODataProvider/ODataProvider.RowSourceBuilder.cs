@@ -21,9 +21,9 @@ namespace ODataProvider {
       }
 
       protected override JoinContext2 BuildFromChild (IChainNode<IQueryContext> pt,  IQueryContext ast) {
-         // The check tests for the IDataConnection2 node type but casts to the IQueryContext one,
-         // so the cast succeeds only where both hold.
-         if (pt is StatementNode<IDataConnection2>) {
+         // The check and the cast both use the IQueryContext node type,
+         // so every statement node is prepared against the current context.
+         if (pt is StatementNode<IQueryContext>) {
             StatementNode<IQueryContext> tp = (StatementNode<IQueryContext>) pt;
             tp.Prepare (GetResult ());
          }
