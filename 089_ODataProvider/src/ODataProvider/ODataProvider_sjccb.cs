@@ -346,10 +346,10 @@ namespace ODataProvider
 		private void CreateTable(SqlCreateTableStatement createTableNode)
 		{
 			// When TN reports the file already present, no header is written; an error is raised
-			// only if the statement carries the if-not-exists flag.
+			// unless the statement carries the if-not-exists flag.
 			if (StringUtil.TN(filename))
 			{
-				if (createTableNode.GetCreateIfNotExists())
+				if (!createTableNode.GetCreateIfNotExists())
 				{
 					throw new ConnectorException("csv", "Table already exists");
 				}
@@ -382,7 +382,7 @@ namespace ODataProvider
 				sb.Add(parameters.Get(i).GetOriginalValue());
 			}
 			string line = StringUtil.Nr(new ObjectList() { sb }, delimiter, false);
-			output(line, false);
+			output(line, true);
 			// One row is always reported as inserted.
 			return 1;
 		}
@@ -416,10 +416,10 @@ namespace ODataProvider
 				{
 					writer.MD(buffer, 0, length);
 				}
-				// Rows are taken before Ds is called, so anything the parser still holds when Ds
-				// runs does not appear in this list.
-				datalist = listWriter.GetRows();
+				// Rows are taken after Ds is called, so anything the parser still holds when Ds
+				// runs also appears in this list.
 				writer.Ds();
+				datalist = listWriter.GetRows();
 			}
 			finally
 			{
