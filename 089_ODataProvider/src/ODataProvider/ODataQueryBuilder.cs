@@ -1227,19 +1227,18 @@ namespace ODataProvider {
                                         // A collection predicate needs the column on the left, as
                                         // in col/any(x: x op value). When the literal is on the
                                         // left the operands are swapped, and the operator is
-                                        // mirrored together with the negation the code applies (gt
-                                        // to le, ge to lt, and so on).
+                                        // mirrored (gt to lt, ge to le, and so on).
                                         ComparisonOperand swap = right;
                                         right = left;
                                         left = swap;
                                         if (op.Equals("gt")) {
-                                            op = "le";
-                                        } else if (op.Equals("ge")) {
                                             op = "lt";
+                                        } else if (op.Equals("ge")) {
+                                            op = "le";
                                         } else if (op.Equals("lt")) {
-                                            op = "ge";
-                                        } else if (op.Equals("le")) {
                                             op = "gt";
+                                        } else if (op.Equals("le")) {
+                                            op = "ge";
                                         }
                                     }
                                     if (op.Equals("like")) {
