@@ -341,6 +341,7 @@ namespace ODataProvider {
         joinedTableFlags = new KeyValueMap<string, bool>();
       }
       SqlCollection<SqlColumn> columns = statement.GetColumns();
+      if (joins != null)
       foreach (SqlJoin join in joins) {
         string joinName = join.GetTableName();
         SqlTable joinTable = join.GetTable();
