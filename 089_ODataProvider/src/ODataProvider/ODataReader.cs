@@ -82,8 +82,8 @@ namespace ODataProvider
 			errorMatcher = ((context.DV("CustomErrorParser") == null) ? new ResponseMatcher(context) : ((ResponseMatcher)context.DV("CustomErrorParser")));
 			// The JSON setup must run after parentType, navigationType and NavigationName are
 			// read, because it builds its paths from them.
-			ConfigureJson(context);
 			ConfigureXml(context);
+			ConfigureJson(context);
 		}
 
 		public void SetBaseUrl(string url)
@@ -315,6 +315,7 @@ namespace ODataProvider
 				Context.ph().Lc("pushOnlyHeaders", "true");
 				AddHeaderRows(Context);
 				Context.pY();
+				headersPending = false;
 			}
 		}
 
@@ -395,7 +396,7 @@ namespace ODataProvider
 			ItemList2<string> repeatPaths = new ItemList2<string>();
 			ItemList2<string> subRepeatPaths = new ItemList2<string>();
 			// In JSON the navigation parent kinds are treated as their top-level equivalents. This
-			// rewrite persists, so it also affects ConfigureXml, which runs later.
+			// rewrite persists; ConfigureXml runs earlier, so it is not affected.
 			if (parentType.Equals("NavigationCollection"))
 			{
 				parentType = "EntitySet";
