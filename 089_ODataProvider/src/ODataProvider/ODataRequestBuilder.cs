@@ -1501,6 +1501,10 @@ namespace ODataProvider
       string[] collections = (!StringUtil.Nm(column.IsNavigationCollection)) ? StringUtil.TP(column.IsNavigationCollection, true, ',') : new string[] { "false" };
       for (int i = 0; i < entitySets.Length; i++)
       {
+        if (i >= properties.Length || i >= collections.Length)
+        {
+          break;
+        }
         string link = this.BuildNavigationLink(entitySets[i], Session, rows, properties[i], StringUtil.Tx(collections[i], false), contentType, indent, outerIndent);
         if (result.W() > 0 && contentType.ToLower().Contains("json"))
         {
@@ -2255,34 +2259,40 @@ namespace ODataProvider
         return;
       }
       Session.LU("EnsuringCSRF", "true");
-      if (StringUtil.Nm(Connection.GetConnectionProperty("_sapcsrftoken")) || StringUtil.Nm(Connection.GetConnectionProperty("_sapcookie")))
+      try
       {
-        // Removes the first X-CSRF-Token header already on the payload before fetching, so the
-        // fetch request does not send a stale token. The loop stops at the first match, so at most
-        // one entry is cleared.
-        for (int i = 0; i < Payload.Dc("header:name"); i++)
+        if (StringUtil.Nm(Connection.GetConnectionProperty("_sapcsrftoken")) || StringUtil.Nm(Connection.GetConnectionProperty("_sapcookie")))
         {
-          if (Payload.Lq("header:name", i).Equals("X-CSRF-Token"))
+          // Removes the first X-CSRF-Token header already on the payload before fetching, so the
+          // fetch request does not send a stale token. The loop stops at the first match, so at most
+          // one entry is cleared.
+          for (int i = 0; i < Payload.Dc("header:name"); i++)
           {
-            Payload.Mw("header:name", null, i);
-            Payload.Mw("header:value", null, i);
-            break;
+            if (Payload.Lq("header:name", i).Equals("X-CSRF-Token"))
+            {
+              Payload.Mw("header:name", null, i);
+              Payload.Mw("header:value", null, i);
+              break;
+            }
           }
+          Session.LV(new CsrfTokenFetchOperation(), Payload);
         }
-        Session.LV(new CsrfTokenFetchOperation(), Payload);
+        // Adds the header only once a token is cached. If the fetch produced nothing, the request
+        // goes out without it.
+        if (!StringUtil.Nm(Connection.GetConnectionProperty("_sapcsrftoken")))
+        {
+          Payload.Le("header:name", "X-CSRF-Token");
+          Payload.Le("header:value", Connection.GetConnectionProperty("_sapcsrftoken"));
+        }
+        if (!StringUtil.Nm(Connection.GetConnectionProperty("_sapcookie")))
+        {
+          HashUtil.u(Connection.GetConnectionProperty("_sapcookie"), Payload);
+        }
       }
-      // Adds the header only once a token is cached. If the fetch produced nothing, the request
-      // goes out without it.
-      if (!StringUtil.Nm(Connection.GetConnectionProperty("_sapcsrftoken")))
+      finally
       {
-        Payload.Le("header:name", "X-CSRF-Token");
-        Payload.Le("header:value", Connection.GetConnectionProperty("_sapcsrftoken"));
+        Session.LU("EnsuringCSRF", null);
       }
-      if (!StringUtil.Nm(Connection.GetConnectionProperty("_sapcookie")))
-      {
-        HashUtil.u(Connection.GetConnectionProperty("_sapcookie"), Payload);
-      }
-      Session.LU("EnsuringCSRF", null);
     }
     /// <summary>
     /// Runs the command with a listener and retries once with a fresh CSRF token when the server
@@ -2386,7 +2396,7 @@ namespace ODataProvider
       {
         return false;
       }
-      if (value.Equals("") && !AllowEmptyKeyUpdate)
+      if (value != null && value.Equals("") && !AllowEmptyKeyUpdate)
       {
         return false;
       }
