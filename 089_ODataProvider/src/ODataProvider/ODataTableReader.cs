@@ -664,9 +664,11 @@ namespace ODataProvider
 				{
 					break;
 				}
+				// The last link of a chain clears the pending chain but is still requested.
+				bool chained = !StringUtil.Nm(RabbitHoleLink) || nextPageUrl.StartsWith("rabbithole=");
 				string url = SetServerTimeZone(nextPageUrl);
 				nextPageUrl = "";
-				if (StringUtil.Nm(RabbitHoleLink) || url.Contains("$expand"))
+				if (!chained || url.Contains("$expand"))
 				{
 					break;
 				}
@@ -694,7 +696,13 @@ namespace ODataProvider
 				else
 				{
 					url = StringUtil2.d(url, 11);
+					RabbitHoleLink = "";
 				}
+			}
+			else if (RabbitHoleLink.Equals("rabbithole=" + url))
+			{
+				// The last chained link, already resolved to a plain URL, is requested now.
+				RabbitHoleLink = "";
 			}
 			// Without $expand the response is no longer a parent-with-navigation shape, so the
 			// push-navigation settings are cleared.
