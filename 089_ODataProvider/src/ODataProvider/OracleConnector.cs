@@ -835,7 +835,7 @@ internal class OracleConnector : DriverDataAccess
             }
         } else if (dataType == 9)
         {
-            return value.ToString();
+            return value == null ? null : value.ToString();
         }
         return base.ConvertValue(value, dataType, size);
     }
