@@ -216,8 +216,8 @@ namespace ODataProvider
                 string catalogName = "EvdeFen";
                 string owner = (string)row["OWNER"];
                 string objectName = (string)row["OBJECT_NAME"];
-                string argumentName = (string)row["ARGUMENT_NAME"];
-                int dataType = MapDataType((string)row["DATA_TYPE"]);
+                string argumentName = row["ARGUMENT_NAME"] as string;
+                int dataType = MapDataType((row["DATA_TYPE"] as string) ?? "");
                 // A missing DATA_LENGTH defaults to 2000, and a missing RADIX to 0.
                 int length = (row["DATA_LENGTH"] == (object)System.DBNull.Value) ? 2000 : System.Convert.ToInt32(row["DATA_LENGTH"]);
                 int parameterDirection = MapParameterDirection((string)row["IN_OUT"]);
@@ -431,8 +431,8 @@ namespace ODataProvider
             else
             {
                 StringBuilder builder = new StringBuilder();
-                // Column names here are not quoted, so the server's case folding applies to them.
-                builder.Append("UPDATE ").Append(target).Append(" SET _cdatasync_active = 0, _cdatasync_end = ( SELECT _cdatasync_start FROM ").Append(source).Append(" WHERE ");
+                // Key column names here are not quoted, so the server's case folding applies to them.
+                builder.Append("UPDATE ").Append(target).Append(" SET ").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 0, ").Append(QuoteIdentifier("_cdatasync_end")).Append(" = ( SELECT ").Append(QuoteIdentifier("_cdatasync_start")).Append(" FROM ").Append(source).Append(" WHERE ");
                 for (int index=0; index < keyColumns.Length;index++)
                 {
                     if (index != 0)
@@ -441,14 +441,14 @@ namespace ODataProvider
                     }
                     builder.Append(source).Append(".").Append(keyColumns[index]).Append(" = ").Append(target).Append(".").Append(keyColumns[index]);
                 }
-                builder.Append(") WHERE ").Append(target).Append("._cdatasync_active = 1 AND ");
+                builder.Append(") WHERE ").Append(target).Append(".").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 1 AND ");
                 for (int index=0; index < keyColumns.Length;index++)
                 {
                     if (index != 0)
                     {
                         builder.Append(" AND ");
                     }
-                    builder.Append(target).Append(".").Append(keyColumns[index]).Append(" = ( SELECT ").Append(keyColumns[index]).Append(" FROM ").Append(source).Append(" WHERE ").Append(source).Append(".").Append(keyColumns[index]).Append(" = ").Append(target).Append(".").Append(keyColumns[index]).Append(");");
+                    builder.Append(target).Append(".").Append(keyColumns[index]).Append(" = ( SELECT ").Append(keyColumns[index]).Append(" FROM ").Append(source).Append(" WHERE ").Append(source).Append(".").Append(keyColumns[index]).Append(" = ").Append(target).Append(".").Append(keyColumns[index]).Append(")");
                 }
                 return builder.ToString();
             }
@@ -516,7 +516,7 @@ namespace ODataProvider
                 }
                 // Only the source row with the largest _cdatasync_start per key, and still active,
                 // is inserted. Ties on that value insert more than one row.
-                builder.Append(" WHERE \"A\".").Append(QuoteIdentifier("_cdatasync_start")).Append(" = \"B\".\"T\" AND \"A\".").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 1;");
+                builder.Append(" WHERE \"A\".").Append(QuoteIdentifier("_cdatasync_start")).Append(" = \"B\".\"T\" AND \"A\".").Append(QuoteIdentifier("_cdatasync_active")).Append(" = 1");
                 return builder.ToString();
             }
             else
@@ -539,7 +539,7 @@ namespace ODataProvider
                     {
                         builder.Append(" AND ");
                     }
-                    builder.Append(targetName).Append(".").Append(QuoteIdentifier(keyColumns[index])).Append(" = ( SELECT DISTINCT ").Append(QuoteIdentifier(keyColumns[index])).Append(" FROM ").Append(sourceName).Append(" WHERE ").Append(sourceName).Append(".").Append(QuoteIdentifier(keyColumns[index])).Append(" = ").Append(targetName).Append(".").Append(QuoteIdentifier(keyColumns[index])).Append(");");
+                    builder.Append(targetName).Append(".").Append(QuoteIdentifier(keyColumns[index])).Append(" = ( SELECT DISTINCT ").Append(QuoteIdentifier(keyColumns[index])).Append(" FROM ").Append(sourceName).Append(" WHERE ").Append(sourceName).Append(".").Append(QuoteIdentifier(keyColumns[index])).Append(" = ").Append(targetName).Append(".").Append(QuoteIdentifier(keyColumns[index])).Append(")");
                 }
                 return builder.ToString();
             }
