@@ -588,9 +588,9 @@ internal sealed class PgpTransferableKey : AmqpObject {
                 return;
             }
             PgpUserIdPacket primary = null;
-            // The scan starts at index 1 and the candidate is replaced whenever B holds against
-            // it, so the first user id is never picked as primary when there are two or more.
-            for (int index = 1; index < userIds.Count; index++) {
+            // The scan starts at index 0 and the candidate is replaced whenever B holds against
+            // it.
+            for (int index = 0; index < userIds.Count; index++) {
                 userId = (PgpUserIdPacket)userIds[index];
                 if (primary == null || userId.B(primary)){
                     primary = userId;
