@@ -152,7 +152,7 @@ namespace ODataProvider
 					parameterType = StringUtil2.d(parameterType, 0, parameterType.Length - 1);
 					// A collection of a non-primitive type is only accepted as the first parameter
 					// of a bound operation; in any other position the overload is rejected.
-					if (!parameterType.StartsWith("Edm.") && !isBound || isBound && index > 0)
+					if (!parameterType.StartsWith("Edm.") && (!isBound || index > 0))
 					{
 						return false;
 					}
@@ -336,7 +336,7 @@ namespace ODataProvider
 								StructuralType nestedType = ODataRequestBuilder.FindNavigationBinding(schemas, property.T);
 								if (nestedType != null)
 								{
-									AddProperties(schema, schemas, entityTypeLookup, sortedEntityTypes, param, typeName, isCollectionParameter, isBoundParameter, includeAll, entitySet, (SchemaNode2) null, nestedType, prefix == null ? param.Id + "." : prefix + nestedType.Name + ".", isAdded);
+									AddProperties(schema, schemas, entityTypeLookup, sortedEntityTypes, param, typeName, isCollectionParameter, isBoundParameter, includeAll, entitySet, (SchemaNode2) null, nestedType, prefix == null ? param.Id + "." : prefix + property.J + ".", isAdded);
 								}
 								isAdded = true;
 							}
