@@ -74,7 +74,12 @@ namespace ODataProvider
 				// directory.
 				if (!file.N() && !file.uO())
 					{
-					file = new SchemaPath(dataDirectory + SchemaPath.uw().ToString() + certFile);
+					string resolvedFile = dataDirectory + SchemaPath.uw().ToString() + certFile;
+					file = new SchemaPath(resolvedFile);
+					if (file.N())
+						{
+						certFile = resolvedFile;
+						}
 					}
 				if (password != null)
 					{
