@@ -929,9 +929,9 @@ namespace ODataProvider
 					}
 				}
 				transformEvents = ((transformEvents == null) ? pkQ : new CompositeTransformEvents(transformEvents, pkQ));
-				// rw is cast to ChangeCaptureAccess whenever this block runs, so a mapper of
-				// another type throws here.
-				if (((ChangeCaptureAccess)rw).MG() != null)
+				// rw is cast to ChangeCaptureAccess only when it is one, so a mapper of
+				// another type skips this step.
+				if (rw is ChangeCaptureAccess && ((ChangeCaptureAccess)rw).MG() != null)
 				{
 					transformEvents = new CompositeTransformEvents(transformEvents, ((ChangeCaptureAccess)rw).MG());
 				}
