@@ -218,7 +218,7 @@ namespace ODataProvider
 
 		private void RequestPages(PageReaderBase provider)
 		{
-			PageReaderBase current = this.secondProvider;
+			PageReaderBase current = provider;
 			if (current is QyA)
 			{
 				QyA reader = (QyA)provider;
@@ -309,6 +309,7 @@ namespace ODataProvider
 								if (this.connection.GetBoolOption(EvdeFen.Sql.DbOptions.SourceResolvesAliases))
 								{
 									keyNames.m(column.GetAlias(), i);
+									keyName = column.GetAlias();
 								}
 								found = true;
 								break;
@@ -336,15 +337,24 @@ namespace ODataProvider
 			KeyValueMap<string, string> keys = new KeyValueMap<string, string>();
 			while (i < rows.Ux() && i < this.duplicateCheckCount / 2)
 			{
+				int before = rows.Ux();
 				this.CheckDuplicate(rows, i, keys);
-				i++;
+				if (rows.Ux() == before)
+				{
+					i++;
+				}
 			}
 			int num = this.duplicateCheckCount / 2;
 			if (rows.Ux() >= num)
 			{
 				for (i = rows.Ux() - num; i < rows.Ux(); i++)
 				{
+					int before = rows.Ux();
 					this.CheckDuplicate(rows, i, keys);
+					if (rows.Ux() < before)
+					{
+						i--;
+					}
 				}
 			}
 			this.seenKeys = keys;
