@@ -319,7 +319,7 @@ namespace ODataProvider
           generatingSchemas = true;
           string b = connection.GetConnectionProperty("GenerateSchemaFiles");
           bool w = connection.GetBoolProperty("_ignore_generateschemafiles", false);
-          if (StringUtil.EqualsIgnoreCase("OnUse", b) && !w)
+          if (StringUtil.EqualsIgnoreCase("OnUse", b) && !w && a != null)
           {
             // The lock is acquired only when it has an owner, and released in finally only if it
             // was acquired here.
