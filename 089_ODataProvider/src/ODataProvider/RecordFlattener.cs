@@ -101,11 +101,16 @@ namespace ODataProvider {
 			else {
 				currentNode = currentNode.GetParent();
 			}
-			// When a null is pending, the columns of the path being left are added to the pending
-			// list; the flag clears only if that list is still empty.
+			// When a null is pending, the columns of the path being left are removed from the pending
+			// list; the flag clears only if that list is then empty.
 			if (hasPendingNulls) {
-				foreach (int column in this.currentColumns) {
-					nullColumns.A(column);
+				if (this.currentColumns != null) {
+					foreach (int column in this.currentColumns) {
+						int pendingIndex = nullColumns.IndexOf(column);
+						if (pendingIndex >= 0) {
+							nullColumns.H(pendingIndex);
+						}
+					}
 				}
 				if (nullColumns.y() == 0) {
 					hasPendingNulls = false;
@@ -195,19 +200,21 @@ namespace ODataProvider {
 						candidate = StringUtil2.d(candidate, 1);
 					}
 					columnName = candidate;
-					index = columnMap.W();
-					// A candidate already in the map can reuse its existing column index instead
-					// of taking a new one at the end.
-					if (index > pathColumns.B() && columnMap.ContainsKey(candidate)) {
-						index = (int) columnMap.B(candidate);
-					}
-					// Repeated names get a number starting at 2, so a second "id" becomes "id2", a
-					// third "id3", until one is free.
-					if (!TryRegisterColumn(columnName, index)) {
-						int suffix = 2;
-						for (;!TryRegisterColumn(string.Concat(columnName, suffix), index);suffix++) {
+					lock (columnMap) {
+						index = columnMap.W();
+						// A candidate already in the map can reuse its existing column index instead
+						// of taking a new one at the end.
+						if (index > pathColumns.B() && columnMap.ContainsKey(candidate)) {
+							index = (int) columnMap.B(candidate);
 						}
-						columnName = string.Concat(columnName, suffix);
+						// Repeated names get a number starting at 2, so a second "id" becomes "id2", a
+						// third "id3", until one is free.
+						if (!TryRegisterColumn(columnName, index)) {
+							int suffix = 2;
+							for (;!TryRegisterColumn(string.Concat(columnName, suffix), index);suffix++) {
+							}
+							columnName = string.Concat(columnName, suffix);
+						}
 					}
 					MapPath(path, index);
 				}
