@@ -76,6 +76,7 @@ namespace ODataProvider
         private bool hasAggregatePaths;
         private bool hasAttributeFilters;
         private bool valuesMerged;
+        private int mergedCount;
         private IConstraintVisitor constraintVisitor;
         private ArgumentList parentPaths = new ArgumentList();
         protected internal IStreamContext factory;
@@ -134,6 +135,9 @@ namespace ODataProvider
             this.parser.FindValue("PreserveWhitespace=" + this.preserveWhitespace.ToString());
             this.includeUnmapped = includeUnmapped;
             this.columnPaths = this.NormalizeKeys(columns, null, true);
+            this.rootPaths.Clear();
+            this.wildcardPaths.Clear();
+            this.inRootRecord = false;
             // An empty root list or "/" makes the whole document a single record, which starts
             // immediately.
             if (roots.Ux() == 0 || roots.VI(0).Equals("/"))
@@ -165,6 +169,11 @@ namespace ODataProvider
             this.pendingItems.Clear();
             this.collectedItems = null;
             this.valuesMerged = false;
+            this.mergedCount = 0;
+            this.multiValues.Clear();
+            this.textValues.Clear();
+            this.columnIndexes.Clear();
+            this.indexMap.Clear();
             this.hasSkipPaths = this.skipPaths.N() > 0;
             this.hasWildcardPaths = this.wildcardPaths.N() > 0;
             this.hasColumnPaths = this.columnPaths != null && this.columnPaths.W() > 0;
@@ -335,6 +344,10 @@ namespace ODataProvider
                     if (i == parts.Length - 1 && parts[i].IndexOf('[') > 0)
                     {
                         int bracket = parts[i].IndexOf('[');
+                        if (colon > bracket)
+                        {
+                            colon = -1;
+                        }
                         path = path + "/" + StringUtil2.d(part, colon + 1, bracket);
                         string filter = StringUtil.Tb(StringUtil2.d(part, bracket), "\\s+|&quot;", "");
                         path += filter;
@@ -465,7 +478,7 @@ namespace ODataProvider
             {
                 return;
             }
-            for (int i = 0; i < this.items.W(); i++)
+            for (int i = this.mergedCount; i < this.items.W(); i++)
             {
                 this.nullIndexes.Clear();
                 KeyEnumerator enumerator = this.multiValues.v();
@@ -609,6 +622,7 @@ namespace ODataProvider
                 {
                     this.items.Add(last);
                 }
+                this.mergedCount = this.items.W();
             }
         }
         /// <summary>
@@ -836,6 +850,10 @@ namespace ODataProvider
                         // the record root then do not appear in column names.
                         this.pathBuffer.C(0);
                         this.pathBuffer.OGI(nodePath);
+                        for (int i = 0; i <= this.level; i++)
+                        {
+                            this.pathLengths[i] = this.nodeLengths[i];
+                        }
                         this.elementIndex = 0;
                     }
                 }
@@ -854,7 +872,10 @@ namespace ODataProvider
                     this.recordPathStack.Clear();
                     this.recordPathStack.Add(this.nestedPathBuffer.W());
                     this.nestedPathBuffer.OGI("/").OGI((this.useNamespacePrefix && !StringUtil.Nm(this.currentPrefix)) ? (this.currentPrefix + ":") : "").OGI(localName);
-                    this.CountElement(localName);
+                    if (!this.useNodePath)
+                    {
+                        this.CountElement(localName);
+                    }
                     if (this.outputMode == RecordReader.XmlMode)
                     {
                         if (this.nestedWriter == null)
@@ -868,6 +889,7 @@ namespace ODataProvider
                         this.nestedWriter.SetEmitDeclaration(false);
                     }
                 }
+                this.attributeFilter = "";
                 for (int j = 0; j < this.attributeCount; j++)
                 {
                     string column = null;
