@@ -353,7 +353,7 @@ namespace ODataProvider
         {
             int num = this.seed + c;
             num += (int)a.N(b) ^ num << 7;
-            for (int i = b + 1; i < c; i++)
+            for (int i = b + 1; i < b + c; i++)
             {
                 num += (int)a.N(i) ^ num << 7;
             }
