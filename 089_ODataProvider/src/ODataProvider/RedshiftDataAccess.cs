@@ -115,7 +115,7 @@ internal class RedshiftDataAccess : ChangeCaptureAccess {
 		v(StringUtil.rd("Invoking getProcedureParameters({0}, {1}, {2})", new string[] {r, z, aa}), ano);
 		
 		//Get metadata about sproc parameters in a user-defined schema
-		string @as = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
+		string @as = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.PARAMETERS.numeric_scale as numeric_scale, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
 		QueryParameterCollection ba = new QueryParameterCollection();
 		ba.Add(new QueryParameter("catalog", J));
 		if (!StringUtil.Nm(z)) {
@@ -664,7 +664,7 @@ internal class RedshiftDataAccess : ChangeCaptureAccess {
 		
 		int bp = this.K(r.GetString("parameter_mode"));
 		
-		return new SpParameterInfo(r.GetInt("ordinal_position"), StringUtil.rd("[{0}].[{1}].[{2}].[@{3}]", new string[] {z, bb, ba, bg}), z, bb, ba, bg, bp, bi, bo, TypeNameResolver.K(bi, bo), r.GetInt("numeric_scale"), false, false, ChangeCaptureAccess.Ks(bi), null, null);
+		return new SpParameterInfo(r.GetInt("ordinal_position"), StringUtil.rd("[{0}].[{1}].[{2}].[@{3}]", new string[] {z, bb, ba, bg}), z, bb, ba, bg, bp, bi, bo, TypeNameResolver.K(bi, bo), r.GetIntOrDefault("numeric_scale", 0), false, false, ChangeCaptureAccess.Ks(bi), null, null);
 	}
 
 	public override object ConvertValue(object r, int z, int aa) {
