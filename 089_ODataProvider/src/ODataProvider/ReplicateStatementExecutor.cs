@@ -1934,7 +1934,7 @@ namespace ODataProvider
 			/// </summary>
 			protected override ColumnSet GetTableDefinition(SqlTable table)
 			{
-				string table_name = table.GetName().ToLower();
+				string table_name = table.GetValidName().ToLower();
 				if (column_sets.ContainsKey(table_name))
 					return column_sets.N(table_name);
 				return null;
