@@ -299,11 +299,11 @@ namespace ODataProvider
 					// setting, with -1 as the fallback.
 					if (b.Dc("errormaxreqretries") > i)
 					{
-						rule.y(StringUtil.Tk(b.Dq("errormaxreqretries"), -1));
+						rule.y(StringUtil.Tk(b.Lq("errormaxreqretries", i), -1));
 					}
 					if (b.Dc("errorretrywaittime") > i)
 					{
-						rule.A(StringUtil.Tk(b.Dq("errorretrywaittime"), -1));
+						rule.A(StringUtil.Tk(b.Lq("errorretrywaittime", i), -1));
 					}
 					rule.Q(str);
 					retryPaths.Add(rule.A());
