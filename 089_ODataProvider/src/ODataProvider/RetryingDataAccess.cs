@@ -28,9 +28,10 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                // The retry re-enters this same method. Nothing here caps the retries, so a
-                // refreshed login that fails the same way again is refreshed and retried again.
-                return this.GetAutoCommit();
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                // The retry signs in again, which refreshes the token, and calls the inner access once
+                // more; a second failure is rethrown.
+                return this.inner.GetAutoCommit();
             }
             throw;
         }
@@ -49,7 +50,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                this.SetAutoCommit(autoCommit);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                this.inner.SetAutoCommit(autoCommit);
             }
             else {
                 throw;
@@ -68,7 +70,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                this.BeginTransaction();
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                this.inner.BeginTransaction();
             }
             else {
                 throw;
@@ -87,7 +90,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                this.CommitTransaction();
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                this.inner.CommitTransaction();
             }
             else {
                 throw;
@@ -106,7 +110,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                this.RollbackTransaction();
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                this.inner.RollbackTransaction();
             }
             else {
                 throw;
@@ -132,7 +137,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetIsolationLevel();
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetIsolationLevel();
             }
             throw;
         }
@@ -151,7 +157,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                this.SetIsolationLevel(level);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                this.inner.SetIsolationLevel(level);
             }
             else {
                 throw;
@@ -182,7 +189,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetCatalogs();
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetCatalogs();
             }
             throw;
         }
@@ -201,7 +209,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetSchemas(catalog);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetSchemas(catalog);
             }
             throw;
         }
@@ -219,7 +228,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetTables(catalog, schema, table, types);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetTables(catalog, schema, table, types);
             }
             throw;
         }
@@ -237,7 +247,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetColumns(catalog, schema, table, column);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetColumns(catalog, schema, table, column);
             }
             throw;
         }
@@ -273,7 +284,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetIndexes(catalog, schema, table);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetIndexes(catalog, schema, table);
             }
             throw;
         }
@@ -291,7 +303,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetProcedures(catalog, schema, procedure);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetProcedures(catalog, schema, procedure);
             }
             throw;
         }
@@ -309,7 +322,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetProcedureParameters(catalog, schema, procedure);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetProcedureParameters(catalog, schema, procedure);
             }
             throw;
         }
@@ -327,7 +341,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetFunctions(catalog, schema, function);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetFunctions(catalog, schema, function);
             }
             throw;
         }
@@ -345,7 +360,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.GetFunctionParameters(catalog, schema, function);
+                this.AuthenticateWith(ConnectionStage.Metadata);
+                return this.inner.GetFunctionParameters(catalog, schema, function);
             }
             throw;
         }
@@ -388,7 +404,12 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                return this.ExecuteQuery(statement, parameters, maxRows);
+                this.AuthenticateWith(ConnectionStage.Query);
+                IResultSet resultSet = this.inner.ExecuteQuery(statement, parameters, maxRows);
+                if ((resultSet != null)) {
+                    resultSet.AddNextPageWatcher(this);
+                }
+                return resultSet;
             }
             throw;
         }
@@ -406,7 +427,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                this.TestConnection();
+                this.AuthenticateWith(ConnectionStage.Query);
+                this.inner.TestConnection();
             }
             else {
                 throw;
@@ -426,7 +448,8 @@ internal sealed partial class RetryingDataAccess : OAuthManager, IDataAccess, IN
             if ((StringUtil.Ix(ex, typeof(ConcurrencyException)) 
                         && (this.GetInitiateMode() != 0))) {
                 this.ForceRefresh2();
-                this.Connect();
+                this.AuthenticateIfRequired();
+                this.inner.Connect();
             }
             else {
                 throw;
