@@ -25,6 +25,8 @@ namespace ODataProvider {
 		{
 			bool succeeded = false;
 			ParallelPageReader.PageJobContext context = (ParallelPageReader.PageJobContext)state.GetState();
+			attempt = 0;
+			lastError = null;
 
 			// maxAttempts is 1 until Initialize(connection) sets it to max retries plus one, so
 			// without it only one attempt runs.
@@ -60,6 +62,8 @@ namespace ODataProvider {
 						}
 						this.Execute(context);
 						this.transientRetries++;
+						succeeded = true;
+						break;
 					}
 					else
 					{
