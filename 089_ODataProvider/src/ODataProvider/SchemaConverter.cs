@@ -175,7 +175,7 @@ namespace ODataProvider
 			newCT.m(GetNotes(n));
 
 			// A segment declaration without complexType/sequence has no element children.
-			for (XmlNode child = n.hk("complexType/sequence").o(); child != null; child = child.C())
+			for (XmlNode child = n.hk("complexType/sequence") == null ? null : n.hk("complexType/sequence").o(); child != null; child = child.C())
 				{
 				if (child.y().Equals("element"))
 					{
@@ -208,7 +208,7 @@ namespace ODataProvider
 	
 		private XmlNode FindRecordInfo(XmlNode parentNode)
 			{
-			PathQuery query = new PathQuery("annotation/appInfo/recordInfo", "/");
+			PathQuery query = new PathQuery("annotation/appinfo/recordInfo", "/");
 			return parentNode.hp(query);
 			}
 	
