@@ -661,6 +661,9 @@ subpacket = new Packet2();
 subpacket.SetTag(type, critical);
 break;
 }
+if (critical) {
+subpacket.SetTag(type, true);
+}
 return subpacket;
 }
 public override string ToString() {
