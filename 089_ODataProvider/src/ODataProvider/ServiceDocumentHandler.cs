@@ -58,10 +58,10 @@ namespace ODataProvider {
 		/// </summary>
 		public void Write(char[] value, int start, int length) {
 	        if (this.error == null) {
-	            if (this.Format.Equals("JSON")) {
+	            if ("JSON".Equals(this.Format)) {
 	                this.jsonParser.X(value, start, length);
 	                this.jsonParser.H();
-	            } else if (this.Format.Equals("XML")) {
+	            } else if ("XML".Equals(this.Format)) {
 	                this.xmlParser.R(value, start, length);
 	            } else {
 	                this.error = LocalizedErrors.CreateError("500", "Invalid markup. Expected xml or json, but instead found [{0}].", new object[] {this.Format});
@@ -106,10 +106,10 @@ namespace ODataProvider {
                 }
                 this.entities.Add(this.feedEntity);
             }
-            // Rows are written only when sorting is on; with sorting off, no row is flushed at
-            // all.
+            // Entries are sorted by name only when sorting is on; rows are written either way.
             if (this.sortEntries) {
                 this.entities = SortByName(this.entities);    // Sort by table name
+            }
                 for (int i = 0; i < this.entities.y(); i++) {
 	                // The element's own attributes are written first, so the fixed
 	                // href/name/title/kind values written after them go to the same keys last.
@@ -166,7 +166,6 @@ namespace ODataProvider {
 
 		            this.FlushRow();
 	            }
-	        }
 	    }
 		/// <summary>
 		/// Text may come in several chunks, so it is added to the buffer until the element or
