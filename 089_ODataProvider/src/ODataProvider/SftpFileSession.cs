@@ -808,7 +808,7 @@ namespace ODataProvider {
                                                                                                                                                                 else {
                                                                                                                                                                     if (StringHelper.SQ(key, "length")) {
                                                                                                                                                                         try {
-                                                                                                                                                                            this.copyLength = int.Parse(value);
+                                                                                                                                                                            this.copyLength = long.Parse(value);
                                                                                                                                                                         } catch (System.Exception) {
                                                                                                                                                                             this.copyLength = 0;
                                                                                                                                                                         }
@@ -816,7 +816,7 @@ namespace ODataProvider {
                                                                                                                                                                     else {
                                                                                                                                                                         if (StringHelper.SQ(key, "writeoffset")) {
                                                                                                                                                                             try {
-                                                                                                                                                                                this.copyWriteOffset = int.Parse(value);
+                                                                                                                                                                                this.copyWriteOffset = long.Parse(value);
                                                                                                                                                                             } catch (System.Exception) {
                                                                                                                                                                                 this.copyWriteOffset = 0;
                                                                                                                                                                             }
