@@ -429,7 +429,7 @@ internal sealed class SftpSession : ServerSessionBase, ISftpHandler {
 			ReadDirEntry(bc,be,bg[bk],bd);
 			bh[bk]=be[0];
 			bi[bk]=lastLongname;
-			if (bd[0]==1) {
+			if (bd[0]==1 || bd[0]==9) {
 				bj=bk;
 				break;
 			}
@@ -726,9 +726,9 @@ internal sealed class SftpSession : ServerSessionBase, ISftpHandler {
 
 					for (int block=0; block<blockCount; block++) {
 						if (block==blockCount-1)
-							hash.H(PacketFactory.P(filePath,offset+block*blockSize,length-block*blockSize,algorithm));
+							hash.H(PacketFactory.P(filePath,offset+(long)block*blockSize,length-(long)block*blockSize,algorithm));
 						else
-							hash.H(PacketFactory.P(filePath,offset+block*blockSize,blockSize,algorithm));
+							hash.H(PacketFactory.P(filePath,offset+(long)block*blockSize,blockSize,algorithm));
 					}
 				} catch (Exception) {}
 
@@ -1266,6 +1266,7 @@ internal sealed class SftpSession : ServerSessionBase, ISftpHandler {
 					string msg="Can't read from file \""+gg.v()+"\": "+ProtocolException.K(tmp);
 
 					VL(305,msg);
+					ee[0]=4;
 				}
 			}
 
