@@ -188,16 +188,23 @@ namespace ODataProvider
                     switch (Phase)
                     {
                         case 0:
-                            // If no command is set, phase 0 is kept and nothing is sent.
+                            // If no command is set, nothing is sent; non-blocking mode keeps phase 0
+                            // and blocking mode returns at once.
                             if (!StringHelper.IsNullOrEmpty(base.GetCommand()))
                             {
                                 if (IsNonBlocking)
                                 {
                                     ChannelId = Owner.NextChannelId();
                                 }
+                                SetFinished(false);
+                                GetPromptMatcher().Clear();
                                 byte[] array = StringHelper.ToBytes(base.GetCommand());
                                 Send(array, 0, array.Length);
                                 Phase = 2;
+                            }
+                            else if (!IsNonBlocking)
+                            {
+                                Phase = 3;
                             }
                             break;
                         case 2:
