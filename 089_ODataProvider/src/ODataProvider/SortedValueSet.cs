@@ -35,6 +35,9 @@ internal class SortedValueSet : FunctionMap<IRowValue, object>, IRowValue {
     public void AddValue(IRowValue b)
 	{
 		if(!ContainsValue(b)) {
+			if(valueType==16 && !b.IsNull()) {
+				b = new ValueHolder(context.GetSubQuery(false).NG(b.GetValue()));
+			}
 			OF(b, present);
 		}
 	}
