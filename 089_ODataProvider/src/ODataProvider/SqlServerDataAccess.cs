@@ -1181,9 +1181,9 @@ namespace ODataProvider
 		static SqlServerDataAccess()
 		{
 			// These are the bounds that ConvertOutputValue enforces: 1753-01-01 00:00:00 to
-			// 9999-12-31 23:59:59. The upper bound has no fractional seconds, so later instants on
-			// the last day fall outside it.
-			MaxDateTime = new DateTime(9999, 12, 31, 23, 59, 59, 0);
+			// 9999-12-31 23:59:59.9999999. The upper bound includes fractional seconds, so every
+			// instant on the last day falls inside it.
+			MaxDateTime = DateTime.MaxValue;
 			MinDateTime = new DateTime(1753, 1, 1, 0, 0, 0, 0);
 		}
 		public SqlServerDataAccess(EvdeFen.Sql.IDataConnection connection) : base(connection)
