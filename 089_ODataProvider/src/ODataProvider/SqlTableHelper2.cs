@@ -647,7 +647,7 @@ namespace ODataProvider
                 return null;
 
             // A '+' is looked for first, and a '-' only when there is no '+'.
-            int period = (a.IndexOf('+') != -1) ? a.IndexOf('+') : a.IndexOf('-');
+            int period = (a.IndexOf('+') != -1) ? a.IndexOf('+') : a.LastIndexOf('-');
             if (period == -1) {
                 return a;
             }
