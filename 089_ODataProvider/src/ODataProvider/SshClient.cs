@@ -1089,6 +1089,7 @@ namespace ODataProvider
                     }
                     catch (Exception)
                     {
+                        result = 1;
                     }
                     accept[0] = (result == 0);
                     if (!StringHelper.ia(errors[0]))
