@@ -172,7 +172,7 @@ namespace ODataProvider
           this.OnPreBind();
           this.BindAndResolve();
           SQLQuery query = new SQLQuery(this.Parser, this.Options, (string) null, (string) null);
-          this.Statement = dataAccess.CreateStatement(query);
+          this.Statement = this.CreateDataStatement(dataAccess, query);
           this.Statement.SetQueryParameters(this.GetParameters2());
           this.PreparedQuery = dataAccess.PrepareQuery(this.Statement);
         }
@@ -645,7 +645,9 @@ namespace ODataProvider
         {
           int nameOffset = parameterName.StartsWith("@") ? 1 : 0;
           string name = queryParameter.GetName();
-          // A parameter with a null name throws here.
+          // A parameter with a null name is skipped.
+          if (name == null)
+            continue;
           int candidateOffset = name.StartsWith("@") ? 1 : 0;
           if (StringUtil.d(parameterName, nameOffset, name, candidateOffset))
             return queryParameter;
