@@ -110,7 +110,7 @@ namespace ODataProvider {
                 // s is the first slot after the source columns, and every added column is placed
                 // relative to it.
                 int s = tl;
-                if (!cdc) {
+                if (!cdc || this.usePost) {
                     ColumnInfo deletedBoolean = new MetaInfo(s, "", "", "", "",
                                                         "_cdatasync_active", "_cdatasync_active",
                                                         3, 0, 2, 0, 0, false,
@@ -193,12 +193,7 @@ namespace ODataProvider {
         /// <inheritdoc />
         public Object GetValue(int index) {
             // GetMetadata must have run first, because this relies on metadataCache and translate.
-            if (index == resultSet.GetColumnCount()) {
-                return false;
-            }
-            else {
-                return GetValue(index, metadataCache[index].GetDataType());
-            }
+            return GetValue(index, metadataCache[index].GetDataType());
         }
 
         /// <inheritdoc />
