@@ -823,7 +823,7 @@ namespace ODataProvider
 				try {
 					curAccess = curAccess.GetNext();
 				}
-				catch (Exception) {}
+				catch (Exception) { curAccess = null; }
 			}
 			return retVal;
 		}
