@@ -94,7 +94,7 @@ internal sealed class TableRuleRewriter : SqlModifier {
                 // subquery's alias, because the original table name no longer exists in the FROM
                 // clause.
                 if (((original != table) 
-                            && table.IsNestedQueryTable())) {
+                            && table.IsNestedQueryTable() && !checkOnly)) {
                     SqlTable aliasTable = SqlTable.CreateBuilder(table.GetAlias()).Build();
                     if ((column is SqlWildcardColumn)) {
                         return new SqlWildcardColumn(aliasTable);
