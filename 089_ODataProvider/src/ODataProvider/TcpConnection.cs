@@ -287,7 +287,7 @@ namespace ODataProvider
 
         /// <summary>
         /// For a literal IP address no lookup is done. For a host name, the caller blocks in the
-        /// dsd.ha() loop until ResolveRemoteHost sets remoteAddress.
+        /// dsd.ha() loop until ResolveRemoteHost sets remoteAddress or hdw records a failure.
         /// </summary>
         public void SetRemoteHost(string host)
         {
@@ -321,7 +321,7 @@ namespace ODataProvider
                 {
                     dsd.ek();
                     new System.Threading.Thread(new System.Threading.ThreadStart(ResolveRemoteHostWorker)).Start();
-                    while (remoteAddress == null)
+                    while (remoteAddress == null && dsd.hdw == null)
                     {
                         dsd.ha();
                     }
@@ -1190,6 +1190,7 @@ namespace ODataProvider
                 }
                 connecting = true;
             }
+            bool connected = false;
             try
             {
                 if (!Y.Connected)
@@ -1251,6 +1252,7 @@ namespace ODataProvider
                 // OnConnected runs whether or not Connect succeeded; it inspects Y.Connected and
                 // reports dsq on failure.
                 dsj = (dsd.SD ? new byte[dsi.Length] : null);
+                connected = Y.Connected;
                 OnConnected(Y);
             }
             catch
@@ -1262,7 +1264,7 @@ namespace ODataProvider
             {
                 return;
             }
-            if (dsq == null)
+            if (connected)
             {
                 happyEyeballs.SetResult(true);
                 happyEyeballs.SetPreferIPv6(remoteAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6);
@@ -1477,7 +1479,7 @@ namespace ODataProvider
                 try
                 {
                     // The remote host is resolved synchronously. The waiting loop in SetRemoteHost
-                    // only checks remoteAddress, so a failure here is visible only through hdw.
+                    // checks remoteAddress and hdw, so a failure here ends it through hdw.
                     System.Net.IPHostEntry hostEntry = System.Net.Dns.GetHostEntry(remoteHost);
                     remoteAddress = hostEntry.AddressList[0];
                     for (int i = 0; i < hostEntry.AddressList.Length; i++)
