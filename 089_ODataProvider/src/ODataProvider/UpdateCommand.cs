@@ -145,7 +145,7 @@ internal class UpdateCommand : InsertCommand {
     		            // read first, so the key query must also select those values.
     		            if (valueExpr is SqlGeneralColumn || valueExpr is SqlFormulaColumn) {
     		                this.hasColumnValueExpressions = true;
-    		                break;
+    		                continue;
     		            }
     		            // A subquery value cannot be resolved per row, so the statement runs as
     		            // one direct statement instead.
