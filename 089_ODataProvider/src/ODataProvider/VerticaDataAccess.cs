@@ -208,13 +208,13 @@ namespace ODataProvider {
 					whereClause.OGI(" AND ");
 				else
 					whereClause.OGI(" WHERE ");
-				// ftype 2 filters the schema on the foreign-key side and the table on the
-				// primary-key side. Any other value does the reverse. The ORDER BY follows the
+				// ftype 2 filters the schema and the table on the primary-key side. Any other
+				// value filters both on the foreign-key side. The ORDER BY follows the
 				// same choice below.
 				if (ftype == 2)
-					whereClause.OGI("foreign_keys.table_schema=").OGI("@schema");
-				else
 					whereClause.OGI("primary_keys.table_schema=").OGI("@schema");
+				else
+					whereClause.OGI("foreign_keys.table_schema=").OGI("@schema");
 				qc.Add(new QueryParameter("schema", schema));
 
 			}
@@ -303,9 +303,14 @@ namespace ODataProvider {
 			sb.Append(whereClause.ToString());
 
 			RowReader rdr = u(sb.ToString(), qc);
-			// The reader here is not closed after reading.
-			while (rdr.Read()) {
-				primaryKeys.Add(rdr.GetString("column_name"));
+			// The reader here is closed after reading.
+			try {
+				while (rdr.Read()) {
+					primaryKeys.Add(rdr.GetString("column_name"));
+				}
+			}
+			finally {
+				rdr.Close();
 			}
 			return primaryKeys;
 		}
