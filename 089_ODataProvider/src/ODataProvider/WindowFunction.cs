@@ -125,6 +125,7 @@ namespace ODataProvider
 
         protected override ColumnInfo CreateColumnInfo(IQueryContext context)
         {
+            base.CreateColumnInfo(context);
             // The metadata uses type code 11, the same code the scope value uses.
             return new MetaInfo(-1, "", "", "", "", GetText(), GetName2(), 11, 0, 11, 0, 0, false, false, false, true, true, false, false, null, null, null);
         }
