@@ -171,16 +171,16 @@ namespace ODataProvider {
 
     public bool CanDecode(int column, int kind) {
       // Decoding is passed to the inner set only for mapped columns. Formula columns never decode.
-      if (mappings != null && mappings[column].SourceIndex > -1 && _innerRS is IDecoder && ((IDecoder)_innerRS).CanDecode(column, kind)) {
+      if (mappings != null && mappings[column].SourceIndex > -1 && _innerRS is IDecoder && ((IDecoder)_innerRS).CanDecode(mappings[column].SourceIndex, kind)) {
         return true;
       }
       return false;
     }
 
     public bool TryDecode(int column, out byte[] buffer, out int offset, out int length, out Encoding encoding) {
-      // The same column index is passed to the inner set without mapping, so CanDecode should be
+      // The column index is mapped to its position in the inner set, so CanDecode should be
       // checked first.
-      return ((IDecoder)_innerRS).TryDecode(column, out buffer, out offset, out length, out encoding);
+      return ((IDecoder)_innerRS).TryDecode(mappings[column].SourceIndex, out buffer, out offset, out length, out encoding);
     }
 
     private void BuildColumns(SqlCollection<SqlColumn> sqlColumns) {
