@@ -466,6 +466,7 @@ namespace ODataProvider
 				{
 					writer.TL();
 				}
+				this.inHandlerSegment = false;
 				writer.Ta();
 				output.Append(writer.m(true));
 				return;
@@ -786,7 +787,7 @@ namespace ODataProvider
 			{
 				// The interchange and DXS handlers, kinds 0 and 7, have no release character, so a
 				// space holds its place.
-				char release = this.handler.GetHandlerKind() == 0 || this.handler.GetHandlerKind() == 7?' ' : delimiters.GetReleaseChar();
+				char release = this.handler != null && (this.handler.GetHandlerKind() == 0 || this.handler.GetHandlerKind() == 7)?' ' : delimiters.GetReleaseChar();
 				char repetition = delimiters.GetRepetitionSeparator();
 				if (repetition == 0)
 				{
