@@ -346,7 +346,7 @@ namespace ODataProvider
 					this.parent.parent.element.f(this.currentText);
 					break;
 				case 32:
-					this.parent.parent.segment.Tr(this.element);
+					this.parent.segment.Tr(this.element);
 					break;
 				case 29:
 					this.parent.element.TH();
