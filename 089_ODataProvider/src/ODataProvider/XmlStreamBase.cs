@@ -68,6 +68,10 @@ namespace ODataProvider
                     if (i == parts.Length - 1 && parts[i].IndexOf('[') > 0)
                     {
                         int bracket = parts[i].IndexOf('[');
+                        if (colon > bracket)
+                        {
+                            colon = -1;
+                        }
                         path = path + "/" + StringUtil2.d(part, colon + 1, bracket);
                         string condition = StringUtil.Tb(StringUtil2.d(part, bracket), "\\s+|&quot;", "");
                         path += condition;
