@@ -122,7 +122,13 @@ namespace ODataProvider
 
         public void WriteBlock(byte[] n, int x, int z)
         {
-            ReportProgress(n, z, archiveName, bytesProcessed);
+            byte[] block = n;
+            if (x != 0)
+            {
+                block = new byte[z];
+                Array.Copy(n, x, block, 0, z);
+            }
+            ReportProgress(block, z, archiveName, bytesProcessed);
         }
 
 		/// <summary>
