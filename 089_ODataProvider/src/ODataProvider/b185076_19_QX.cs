@@ -293,9 +293,13 @@ namespace ODataProvider
             }
             if (AutoTruncateStrings){
                 builder.OGI("AutoTruncateStrings").OGI(",");
+            } else {
+                builder.OGI("AutoTruncateStrings").OGI("=False").OGI(",");
             }
             if (AutoTruncateBinary){
                 builder.OGI("AutoTruncateBinary").OGI(",");
+            } else {
+                builder.OGI("AutoTruncateBinary").OGI("=False").OGI(",");
             }
             // WithTruncate is written under its alias "TruncateTableData". ResolveOptions accepts
             // either name.
@@ -304,6 +308,8 @@ namespace ODataProvider
             }
             if (ContinueOnError){
                 builder.OGI("ContinueOnError").OGI(",");
+            } else {
+                builder.OGI("ContinueOnError").OGI("=False").OGI(",");
             }
             if (ReplaceInvalidDatesWithNull){
                 builder.OGI("ReplaceInvalidDatesWithNull").OGI(",");
@@ -442,6 +448,8 @@ namespace ODataProvider
             }
             if (IncludeCDCMeta){
                 builder.OGI("IncludeCDCMeta").OGI("=").OGI(IncludeCDCMeta).OGI(",");
+            } else {
+                builder.OGI("IncludeCDCMeta").OGI("=False").OGI(",");
             }
             if (InsertOnly){
                 builder.OGI("InsertOnly").OGI("=").OGI(InsertOnly).OGI(",");
