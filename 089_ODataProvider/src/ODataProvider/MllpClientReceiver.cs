@@ -130,10 +130,10 @@ namespace ODataProvider
             else
             {
             	// Let the base class(es) examine the remaining properties
-            	base.SetOption(oPropA);
+            	return base.SetOption(oPropA);
             }
-            // After a set, and for options handled by the base class, an empty string is returned;
-            // the base result is discarded.
+            // After a set, an empty string is returned; options handled by the base class return
+            // the base result.
             return "";
         }
 
@@ -166,8 +166,9 @@ namespace ODataProvider
             // Private fields
             this.outputStream = null;
             this.outputFile = "";
-            // The ackNakData buffer is not cleared here, so any partial ACK/NAK bytes carry over
-            // into the next frame.
+            // The ackNakData buffer is cleared too, so no partial ACK/NAK bytes carry over into the
+            // next frame.
+            this.ackNakData.o();
             this.outputData.o();
             this.state = 0;
             this.bytesReceived = -1;
