@@ -1211,8 +1211,8 @@ namespace ODataProvider {
                 state = "Congestion Avoidance";
                 bytesAcked += packet.V;
                 if (bytesAcked >= congestionWindow) {
+                    bytesAcked -= congestionWindow;
                     congestionWindow += maxDatagramSize;
-                    bytesAcked -= maxDatagramSize;
                 }
             }
 
