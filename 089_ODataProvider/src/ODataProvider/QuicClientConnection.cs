@@ -427,6 +427,8 @@ namespace ODataProvider {
 						ha();
 					}
 					if (!IsConnected()) {
+						StopSenderThread();
+						hI(false);
 						throw new ProtocolException(201, "Connection timeout");
 					}
 					LogInfo("Connected to the remote server successfully");
@@ -1582,10 +1584,9 @@ namespace ODataProvider {
 			LogVerbose("Transport Parameter (Peer): " + peerSettings.ToString());
 			((FlowController) connectionFlow).UpdateSendWindow(peerSettings.g);
 			if (peerSettings.N != 0 || localSettings.N != 0) {
-				// The smaller of the local and peer idle timeouts is used. A result of 0 turns off
-				// both idle checking and the keep-alive ping, because they require a positive
-				// value.
-				idleTimeout = peerSettings.N < localSettings.N ? peerSettings.N : localSettings.N;
+				// The smaller of the local and peer idle timeouts is used, or the non-zero one when
+				// only one side sets a value.
+				idleTimeout = peerSettings.N == 0 || (localSettings.N != 0 && localSettings.N < peerSettings.N) ? localSettings.N : peerSettings.N;
 			} else {
 				idleTimeout = 0;
 			}
