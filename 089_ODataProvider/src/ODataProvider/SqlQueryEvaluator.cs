@@ -167,9 +167,9 @@ namespace ODataProvider
             if (query is SqlSelectStatement)
             {
                 SqlCollection<SqlTable> tables = ((SqlSelectStatement)query).GetTables();
-                // Comma joins are checked again here on the table count: with allowCommaJoins set,
-                // a FROM list of two or more tables still drops to Partial.
-                if (tables != null && tables.Size() > 1 && allowCommaJoins)
+                // Comma joins are checked again here on the table count: without allowCommaJoins,
+                // a FROM list of two or more tables drops to Partial.
+                if (tables != null && tables.Size() > 1 && !allowCommaJoins)
                 {
                     result.B(ResultInfo.Partial);
                 }
