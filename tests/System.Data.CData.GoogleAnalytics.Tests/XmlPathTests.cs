@@ -40,6 +40,15 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void AnUnquotedValueKeepsTheTextAroundAnEntity()
+		{
+			XmlTextParser parser = Parse("<a><b id=x&amp;y></b></a>");
+
+			Assert.True(parser.SelectPath("/a/b"));
+			Assert.Equal("x&y", parser.GetAttributeValue("id"));
+		}
+
+		[Fact]
 		public void AMissingStepFindsNothingAndValidatePathThrows()
 		{
 			XmlTextParser parser = Parse("<a><b/></a>");
