@@ -25,4 +25,12 @@ public class SqlFunctionTests
         Assert.Equal(5, charLength.Evaluate(null, new object[] { "héllo" }));
         Assert.Equal(3, charLength.Evaluate(null, new object[] { new byte[] { 1, 2, 3 } }));
     }
+
+    [Fact]
+    public void DateTime2FromPartsLitLaFractionSelonLaPrecision()
+    {
+        var result = (DateTimeParts)new DateTime2FromPartsFunction().Evaluate(null, new object[] { 2024, 3, 1, 10, 20, 30, 1234567, 7 });
+
+        Assert.Equal(new DateTime(2024, 3, 1, 10, 20, 30, 123), result.ToDateTime());
+    }
 }
