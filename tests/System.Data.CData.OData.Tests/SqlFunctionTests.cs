@@ -33,4 +33,12 @@ public class SqlFunctionTests
 
         Assert.Equal(new DateTime(2024, 3, 1, 10, 20, 30, 123), result.ToDateTime());
     }
+
+    [Fact]
+    public void DateTruncAuSiecleRamene2000En1901()
+    {
+        var result = (DateTimeParts)new DateTruncFunction().Evaluate(null, new object[] { new DateTime(2000, 6, 15), "CC" });
+
+        Assert.Equal(new DateTime(1901, 1, 1), result.ToDateTime());
+    }
 }
