@@ -27,4 +27,26 @@ public class MatchFinderTests
         Assert.Equal(9u, paires[n - 2]);
         Assert.Equal(8u, paires[n - 1]);
     }
+
+    [Fact]
+    public void UnSecondFluxNeVoitRienDuPremier()
+    {
+        var finder = new MatchFinder();
+        finder.MoveStart(4);
+        finder.SetRange(1 << 16, 4096, 273, 274);
+        var paires = new uint[2 * 274];
+        var octets = Text.Encoding.ASCII.GetBytes("abcdefgh-abcdefgh-xyz");
+        finder.Attach(new IO.MemoryStream(octets));
+        finder.Start();
+        for (int i = 0; i < octets.Length; i++)
+        {
+            finder.ReadValues(paires);
+        }
+        finder.Finish();
+
+        finder.Attach(new IO.MemoryStream(octets));
+        finder.Start();
+
+        Assert.Equal(0u, finder.ReadValues(paires));
+    }
 }
