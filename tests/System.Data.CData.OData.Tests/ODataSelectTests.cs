@@ -59,6 +59,16 @@ public class ODataSelectTests : IDisposable
     }
 
     [Fact]
+    public void Un_nom_nul_ne_touche_pas_les_lignes_suivantes()
+    {
+        magasin.Produits[0].Nom = null;
+
+        List<object[]> lignes = Lignes("SELECT Id, Nom FROM Produits ORDER BY Id");
+
+        Assert.Equal(new[] { "1 ", "2 a", "3 c" }, lignes.Select(l => l[0] + " " + l[1]));
+    }
+
+    [Fact]
     public void Un_GROUP_BY_rend_les_sommes_par_groupe()
     {
         List<object[]> lignes = Lignes("SELECT CategorieId, SUM(Prix) FROM Produits GROUP BY CategorieId");
