@@ -6,7 +6,8 @@ using Xunit;
 namespace System.Data.CData.OData.Tests;
 
 // The replication settings read from an options list (ReplicationOptions.ParseOptionsInto) and the column
-// definition of a cache table made from a source column (SqlTableHelper.ToColumnDefinition).
+// definition of a cache table made from a source column (SqlTableHelper.ToColumnDefinition), and a timestamp written
+// to a SQL Server cache (SqlServerDataAccess.ConvertOutputValue).
 public class ReplicationOptionsTests
 {
     [Fact]
@@ -34,5 +35,13 @@ public class ReplicationOptionsTests
         Assert.Equal("10", definition.ColumnSize);
         Assert.True(definition.IsKey);
         Assert.False(definition.IsNullable);
+    }
+
+    [Fact]
+    public void UnHorodatageDeLaDerniereSecondeDeLAn9999VaAuCacheSqlServer()
+    {
+        var date = new DateTime(9999, 12, 31, 23, 59, 59, 500);
+
+        Assert.Equal(date, new SqlServerDataAccess(null).ConvertOutputValue(date, ColumnInfo.DATA_TYPE_TIMESTAMP, 0));
     }
 }
