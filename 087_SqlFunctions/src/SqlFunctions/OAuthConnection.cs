@@ -6,10 +6,16 @@ namespace SqlFunctions
 	internal partial class OAuthConnection : DataAccessBase, EvdeFen.Sql.INextPageWatcher
 	{
 		/// <summary>
+		/// Depth of expiry retries on the current thread; a retry is made only at depth 0.
+		/// </summary>
+		[ThreadStatic]
+		private static int expiryRetryDepth;
+
+		/// <summary>
 		/// Every wrapped call follows the same pattern. Credentials are synced first. On a
 		/// credentials-expired error with OAuth in use, "credentialsexpiresin" is set to 1 so that
-		/// the next sync sees the token as expiring, and the call is repeated. Each retry syncs
-		/// again, and no retry limit is applied.
+		/// the next sync sees the token as expiring, and the call is repeated once; a second
+		/// expiry reaches the caller.
 		/// </summary>
 		public override bool GetAutoCommit()
 		{
@@ -23,10 +29,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.GetAutoCommit();
+					return OAuthConnection.RetryAfterExpiry(() => this.GetAutoCommit());
 				}
 				throw;
 			}
@@ -46,10 +52,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					this.SetAutoCommit(autoCommit);
+					OAuthConnection.RetryActionAfterExpiry(() => this.SetAutoCommit(autoCommit));
 				}
 				else
 				{
@@ -70,10 +76,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					this.BeginTransaction();
+					OAuthConnection.RetryActionAfterExpiry(() => this.BeginTransaction());
 				}
 				else
 				{
@@ -94,10 +100,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					this.CommitTransaction();
+					OAuthConnection.RetryActionAfterExpiry(() => this.CommitTransaction());
 				}
 				else
 				{
@@ -118,10 +124,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					this.RollbackTransaction();
+					OAuthConnection.RetryActionAfterExpiry(() => this.RollbackTransaction());
 				}
 				else
 				{
@@ -142,10 +148,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.GetIsolationLevel();
+					return OAuthConnection.RetryAfterExpiry(() => this.GetIsolationLevel());
 				}
 				throw;
 			}
@@ -165,10 +171,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					this.SetIsolationLevel(level);
+					OAuthConnection.RetryActionAfterExpiry(() => this.SetIsolationLevel(level));
 				}
 				else
 				{
@@ -213,10 +219,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.GetTables(catalog, schema, tableName, types);
+					return OAuthConnection.RetryAfterExpiry(() => this.GetTables(catalog, schema, tableName, types));
 				}
 				throw;
 			}
@@ -235,10 +241,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.GetColumns(catalog, schema, tableName);
+					return OAuthConnection.RetryAfterExpiry(() => this.GetColumns(catalog, schema, tableName));
 				}
 				throw;
 			}
@@ -246,22 +252,48 @@ namespace SqlFunctions
 		}
 
 		/// <summary>
-		/// Key lookups skip the credential sync and return null instead of an empty array.
+		/// Key lookups return null instead of an empty array.
 		/// </summary>
 		public override EvdeFen.Sql.PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string tableName)
 		{
-			if (this.innerDataAccess != null)
+			this.RefreshBeforeCall(ExecuteFlags.FeCommandExecute);
+			try
 			{
-				return this.innerDataAccess.GetPrimaryKeys(catalog, schema, tableName);
+				if (this.innerDataAccess != null)
+				{
+					return this.innerDataAccess.GetPrimaryKeys(catalog, schema, tableName);
+				}
+			}
+			catch (ProviderException e)
+			{
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				{
+					this.connection.a("credentialsexpiresin", "1");
+					return OAuthConnection.RetryAfterExpiry(() => this.GetPrimaryKeys(catalog, schema, tableName));
+				}
+				throw;
 			}
 			return null;
 		}
 
 		public override EvdeFen.Sql.ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string tableName, int direction)
 		{
-			if (this.innerDataAccess != null)
+			this.RefreshBeforeCall(ExecuteFlags.FeCommandExecute);
+			try
 			{
-				return this.innerDataAccess.GetForeignKeys(catalog, schema, tableName, direction);
+				if (this.innerDataAccess != null)
+				{
+					return this.innerDataAccess.GetForeignKeys(catalog, schema, tableName, direction);
+				}
+			}
+			catch (ProviderException e)
+			{
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				{
+					this.connection.a("credentialsexpiresin", "1");
+					return OAuthConnection.RetryAfterExpiry(() => this.GetForeignKeys(catalog, schema, tableName, direction));
+				}
+				throw;
 			}
 			return null;
 		}
@@ -278,10 +310,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.GetIndexes(catalog, schema, tableName);
+					return OAuthConnection.RetryAfterExpiry(() => this.GetIndexes(catalog, schema, tableName));
 				}
 				throw;
 			}
@@ -300,10 +332,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.GetProcedures(catalog, schema, procName);
+					return OAuthConnection.RetryAfterExpiry(() => this.GetProcedures(catalog, schema, procName));
 				}
 				throw;
 			}
@@ -322,10 +354,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.GetProcedureParameters(catalog, schema, procName);
+					return OAuthConnection.RetryAfterExpiry(() => this.GetProcedureParameters(catalog, schema, procName));
 				}
 				throw;
 			}
@@ -348,10 +380,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					return this.ExecuteQuery(statement, parameters, timeout);
+					return OAuthConnection.RetryAfterExpiry(() => this.ExecuteQuery(statement, parameters, timeout));
 				}
 				throw;
 			}
@@ -370,10 +402,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					this.TestConnection();
+					OAuthConnection.RetryActionAfterExpiry(() => this.TestConnection());
 				}
 				else
 				{
@@ -394,10 +426,10 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection))
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
-					this.Connect();
+					OAuthConnection.RetryActionAfterExpiry(() => this.Connect());
 				}
 				else
 				{
@@ -714,6 +746,24 @@ namespace SqlFunctions
 				return connectionProperty;
 			}
 			return "";
+		}
+
+		private static T RetryAfterExpiry<T>(Func<T> call)
+		{
+			OAuthConnection.expiryRetryDepth++;
+			try
+			{
+				return call();
+			}
+			finally
+			{
+				OAuthConnection.expiryRetryDepth--;
+			}
+		}
+
+		private static void RetryActionAfterExpiry(Action call)
+		{
+			OAuthConnection.RetryAfterExpiry(() => { call(); return true; });
 		}
 
 		private void RequestNewToken()
