@@ -56,7 +56,7 @@ namespace SqlFunctions {
             } catch(Exception) {
             }
 
-            dateTime.AddMilliseconds(fractionNanos);
+            dateTime.AddMilliseconds((long)(fractionNanos * 1000.0 / Math.Pow(10, precisionVal)));
             return dateTime;
         }
     }
