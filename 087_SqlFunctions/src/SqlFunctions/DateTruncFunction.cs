@@ -67,7 +67,7 @@ namespace SqlFunctions {
                 case 0: {
                     int century = dateTime.GetYear();
                     if(century > 99) {
-                        century = ((century / 100) * 100) + 1;
+                        century = (((century - 1) / 100) * 100) + 1;
                     }
 
                     return new DateValue(century, 1, 1, 0, 0, 0);
