@@ -620,7 +620,7 @@ namespace SqlFunctions {
           }
 
           ItemList<string> tables = new ItemList<string>();
-          tables.Add("Catalogs");
+          tables.Add("CATALOG");
           // The old status row is deleted before the new one is written, so there is at most one
           // catalog status at ROOT.
           is001 = statusTable.BuildDeleteByTypes(null, null, null, "ROOT", tables);
