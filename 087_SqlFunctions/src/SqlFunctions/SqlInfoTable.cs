@@ -229,8 +229,7 @@ namespace SqlFunctions {
 
     /// <summary>
     /// The whole GetNext chain is walked, not just until the first ExecModel is found. An exception
-    /// from GetNext is swallowed and leaves access unchanged, which would repeat the loop on that
-    /// item.
+    /// from GetNext ends the walk.
     /// </summary>
     private static bool SupportsEnhancedSql(ProviderConnection2 connection) {
       bool found = false;
@@ -242,6 +241,7 @@ namespace SqlFunctions {
         try {
           access = access.GetNext();
         } catch (Exception) {
+          access = null;
         }
       }
       return found;
