@@ -201,15 +201,15 @@ namespace SqlFunctions
 				{
 					whereClause.oS(" WHERE ");
 				}
-				// For foreignKeyType 2 the schema is matched on the foreign_keys side and the
-				// table on the primary_keys side. Any other value swaps both sides.
+				// For foreignKeyType 2 the schema and the table are matched on the primary_keys
+				// side. Any other value matches both on the foreign_keys side.
 				if (foreignKeyType == 2)
 				{
-					whereClause.oS("foreign_keys.table_schema=@table_schema");
+					whereClause.oS("primary_keys.table_schema=@table_schema");
 				}
 				else
 				{
-					whereClause.oS("primary_keys.table_schema=@table_schema");
+					whereClause.oS("foreign_keys.table_schema=@table_schema");
 				}
 				queryParameterCollection.Add(new QueryParameter("table_schema", schema));
 			}
