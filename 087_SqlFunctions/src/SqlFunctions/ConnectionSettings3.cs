@@ -638,11 +638,11 @@ namespace SqlFunctions
 				retryRule.e(c.pN("errorretryvalue", m));
 				if (c.Ux("errormaxreqretries") > m)
 				{
-					retryRule.O(StringUtil2.z(c.UM("errormaxreqretries"), -1));
+					retryRule.O(StringUtil2.z(c.pN("errormaxreqretries", m), -1));
 				}
 				if (c.Ux("errorretrywaittime") > m)
 				{
-					retryRule.v(StringUtil2.z(c.UM("errorretrywaittime"), -1));
+					retryRule.v(StringUtil2.z(c.pN("errorretrywaittime", m), -1));
 				}
 				retryRule.n(value);
 				errorRetryRules.Add(retryRule);
