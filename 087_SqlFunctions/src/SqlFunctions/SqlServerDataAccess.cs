@@ -21,8 +21,9 @@ namespace SqlFunctions {
     private static readonly DateTime MinDate;
 
     static SqlServerDataAccess() {
-      // Heuristic min and max date values for SQL Server.
-      MaxDate = new DateTime(9999, 12, 31, 23, 59, 59, 000);
+      // Heuristic min and max date values for SQL Server; the upper bound includes the
+      // fractional seconds of the last second.
+      MaxDate = DateTime.MaxValue;
       MinDate = new DateTime(1753, 1, 1, 0, 0, 0, 000);
     }
 
@@ -964,9 +965,8 @@ namespace SqlFunctions {
         case 27:
           if (result is DateTime) {
             DateTime dt = (DateTime)result;
-            // Dates outside the datetime range of 1753-01-01 to 9999-12-31 23:59:59 are either
-            // nulled or rejected. MaxDate has no milliseconds, so 9999-12-31 23:59:59.500 already
-            // counts as out of range.
+            // Dates outside the datetime range of 1753-01-01 to 9999-12-31 23:59:59.9999999 are
+            // either nulled or rejected.
             if (StringUtil2.IsAfter(dt, MaxDate) || StringUtil2.IsBefore(dt, MinDate)) {
               // With ReplaceInvalidDatesFlag set, an out-of-range date becomes NULL. Without it,
               // the conversion throws and the value is never sent.
