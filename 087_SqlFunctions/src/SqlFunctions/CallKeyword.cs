@@ -660,6 +660,9 @@ namespace SqlFunctions {
 			firstRun = false;
 			executed = false;
 			callCount = 0;
+			cacheFilled = false;
+			IsPaged = false;
+			CurrentPage = 1;
 			hasResultItem = false;
 			hasInputReference = false;
 			hasOutputItem = false;
