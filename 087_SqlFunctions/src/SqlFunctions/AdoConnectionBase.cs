@@ -23,6 +23,7 @@ namespace SqlFunctions {
     internal abstract DbConnectionStringBuilder ConnString { get; }
     internal abstract ProviderConnection2 DataConnection { get; }
     private static ObjectList schemaCollections;
+    private static bool schemaCollectionsFromConnection;
 
     /*
     I.  Delegates
@@ -1008,10 +1009,11 @@ namespace SqlFunctions {
 
     /// <summary>
     /// Built once and shared by every instance. Catalogs and users are only added when the first
-    /// caller had relational access, and later instances see that same list.
+    /// caller with an open connection had relational access, and later instances see that same
+    /// list. A list built before Open is rebuilt on later calls until one is made with a connection.
     /// </summary>
     private ObjectList GetSchemaCollectionDefinitions() {
-      if (AdoConnectionBase.schemaCollections == null) {
+      if (AdoConnectionBase.schemaCollections == null || !AdoConnectionBase.schemaCollectionsFromConnection) {
         ObjectList definitions = new ObjectList();
         TableDefinition newItem = new TableDefinition(SchemaCollections.H, new ColumnDefinition[0]);
         definitions.Add(newItem);
@@ -1104,6 +1106,7 @@ namespace SqlFunctions {
           definitions.Add(newItem);
         }
         AdoConnectionBase.schemaCollections = definitions;
+        AdoConnectionBase.schemaCollectionsFromConnection = this.innerConnection != null;
       }
       return AdoConnectionBase.schemaCollections;
     }
