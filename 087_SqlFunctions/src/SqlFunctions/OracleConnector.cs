@@ -172,7 +172,7 @@ namespace SqlFunctions {
                 string owner = (String)row["OWNER"];
                 string procedureName = (String)row["OBJECT_NAME"];
                 string argumentName = row["ARGUMENT_NAME"] as string;
-                int typeCode = this.GetTypeCodeByName((String)row["DATA_TYPE"]);
+                int typeCode = this.GetTypeCodeByName((row["DATA_TYPE"] as string) ?? "");
                 // A null DATA_LENGTH falls back to 2000, the same default ReadColumnInfo uses.
                 int length = row["DATA_LENGTH"] == DBNull.Value ? 2000 : Convert.ToInt32(row["DATA_LENGTH"]);
                 int direction = this.ParseParameterDirection((String)row["IN_OUT"]);
@@ -316,7 +316,7 @@ namespace SqlFunctions {
                 // have the same column order.
                 return "INSERT INTO " + target + " SELECT * FROM " + source;
             } else {
-                return "UPDATE " + target + " SET _cdatasync_active = 0, _cdatasync_end = ( SELECT _cdatasync_start FROM " + source + " WHERE " + source + "." + keyColumn + " = " + target + "." + keyColumn + ") WHERE " + target + "._cdatasync_active = 1 AND " + target + "." + keyColumn + " = ( SELECT " + keyColumn + " FROM " + source + " WHERE " + source + "." + keyColumn + " = " + target + "." + keyColumn + ");";
+                return "UPDATE " + target + " SET " + QuoteIdentifier("_cdatasync_active") + " = 0, " + QuoteIdentifier("_cdatasync_end") + " = ( SELECT " + QuoteIdentifier("_cdatasync_start") + " FROM " + source + " WHERE " + source + "." + keyColumn + " = " + target + "." + keyColumn + ") WHERE " + target + "." + QuoteIdentifier("_cdatasync_active") + " = 1 AND " + target + "." + keyColumn + " = ( SELECT " + keyColumn + " FROM " + source + " WHERE " + source + "." + keyColumn + " = " + target + "." + keyColumn + ")";
             }
         }
 
@@ -347,10 +347,10 @@ namespace SqlFunctions {
                     }
                 }
                 // Only source rows with _cdatasync_active = 1 are inserted.
-                builder.Append(" FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier("_cdatasync_active") + " = 1;");
+                builder.Append(" FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier("_cdatasync_active") + " = 1");
                 return builder.ToString();
             }
-            builder.Append("UPDATE " + targetName + " SET " + targetName + "." + QuoteIdentifier("_cdatasync_active") + " = 0, " + targetName + "." + QuoteIdentifier("_cdatasync_end") + " = ( SELECT " + QuoteIdentifier("_cdatasync_start") + " FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier(keyColumn) + " = " + targetName + "." + QuoteIdentifier(keyColumn) + ") WHERE " + targetName + "." + QuoteIdentifier("_cdatasync_active") + " = 1 AND " + targetName + "." + QuoteIdentifier(keyColumn) + " = ( SELECT " + QuoteIdentifier(keyColumn) + " FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier(keyColumn) + " = " + targetName + "." + QuoteIdentifier(keyColumn) + ");");
+            builder.Append("UPDATE " + targetName + " SET " + targetName + "." + QuoteIdentifier("_cdatasync_active") + " = 0, " + targetName + "." + QuoteIdentifier("_cdatasync_end") + " = ( SELECT " + QuoteIdentifier("_cdatasync_start") + " FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier(keyColumn) + " = " + targetName + "." + QuoteIdentifier(keyColumn) + ") WHERE " + targetName + "." + QuoteIdentifier("_cdatasync_active") + " = 1 AND " + targetName + "." + QuoteIdentifier(keyColumn) + " = ( SELECT " + QuoteIdentifier(keyColumn) + " FROM " + sourceName + " WHERE " + sourceName + "." + QuoteIdentifier(keyColumn) + " = " + targetName + "." + QuoteIdentifier(keyColumn) + ")");
             return builder.ToString();
         }
 
