@@ -100,7 +100,7 @@ namespace SqlFunctions {
 				procedure = StringUtil2.ToLower(procedure);
 			}
 			LogQuery(StringUtil2.Format("Invoking getProcedureParameters({0}, {1}, {2})", new string[]{catalog, schema, procedure}), RealDbDataAccessBase.DebugLogLevel);
-			string sql = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
+			string sql = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.PARAMETERS.numeric_scale as numeric_scale, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
 			QueryParameterCollection parameters = new QueryParameterCollection();
 			parameters.Add(new QueryParameter("catalog", ((object)databaseName)));
 			if (!StringUtil2.IsNullOrEmpty(schema)) {
@@ -386,7 +386,7 @@ namespace SqlFunctions {
 				size /= bytesPerCharacter;
 			}
 			int direction = GetParameterDirection(cursor.GetString("parameter_mode"));
-			return new SpParameterInfo(cursor.GetInt("ordinal_position"), StringUtil2.Format("[{0}].[{1}].[{2}].[@{3}]", new string[]{catalog, schemaName, procedureName, parameterName}), catalog, schemaName, procedureName, parameterName, direction, typeCode, size, DataTypeSizing.GetDisplaySize(typeCode, size), cursor.GetInt("numeric_scale"), false, false, RealDbDataAccessBase.GetTypeNameByCode(typeCode), null, null);
+			return new SpParameterInfo(cursor.GetInt("ordinal_position"), StringUtil2.Format("[{0}].[{1}].[{2}].[@{3}]", new string[]{catalog, schemaName, procedureName, parameterName}), catalog, schemaName, procedureName, parameterName, direction, typeCode, size, DataTypeSizing.GetDisplaySize(typeCode, size), cursor.GetIntOrDefault("numeric_scale", 0), false, false, RealDbDataAccessBase.GetTypeNameByCode(typeCode), null, null);
 		}
 
 		protected internal override object ConvertValue(object value, int typeCode, int dataType) {
