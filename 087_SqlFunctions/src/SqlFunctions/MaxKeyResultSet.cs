@@ -233,13 +233,13 @@ namespace SqlFunctions {
       if (this.columns == null) {
         if (this.removePositionColumn) {
           EvdeFen.Sql.ColumnInfo[] a = this.resultSet.GetMetadata();
-          // This assumes exactly one column matches the suffix; with none, the copy runs past the
-          // end of b.
+          // The column skipped is the one InitPositionOrdinal found, by alias or by name; with
+          // none found, the copy runs past the end of b.
           EvdeFen.Sql.ColumnInfo[] b = new EvdeFen.Sql.ColumnInfo[a.Length - 1];
           int c = 0;
           int d = 0;
           for (; c < a.Length; c++) {
-            if (!StringUtil2.ch(a[c].GetColumnName(), this.options.suffix)) {
+            if (c != this.positionOrdinal) {
               b[d++] = a[c];
             }
           }
