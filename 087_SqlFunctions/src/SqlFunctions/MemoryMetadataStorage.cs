@@ -14,9 +14,10 @@ namespace SqlFunctions
 		private EvdeFen.Sql.ILogger logger = null;
 		/// <summary>
 		/// Static, so every storage instance whose cache key is equal reads and writes the same
-		/// SchemaMetadataCache.
+		/// SchemaMetadataCache. Every write to the map happens under lock on cachesLock.
 		/// </summary>
 		private static TypedHashtable<String , SchemaMetadataCache> caches = new TypedHashtable<string, SchemaMetadataCache>();
+		private static readonly Object cachesLock = new Object();
 		protected internal String cacheKey = null;
 		protected internal ProviderConnection2 connection = null;
 
@@ -36,7 +37,7 @@ namespace SqlFunctions
 		/// never creates a cache.
 		/// </summary>
 		public override void ShutdownCache() {
-			lock (caches)
+			lock (cachesLock)
 			{
 				if (caches.ContainsKey(this.cacheKey))
 				{
@@ -46,7 +47,7 @@ namespace SqlFunctions
 		}
 
 		public override void ReleaseCache() {
-			lock (caches)
+			lock (cachesLock)
 			{
 				if (caches.ContainsKey(this.cacheKey))
 				{
@@ -70,7 +71,7 @@ namespace SqlFunctions
 			// The local variable cache still refers to the removed instance.
 			if (schemaName.Equals("ROOT"))
 			{
-				lock (caches)
+				lock (cachesLock)
 				{
 					if (caches.ContainsKey(this.cacheKey))
 					{
@@ -125,7 +126,7 @@ namespace SqlFunctions
 		/// GetOrCreateCache call builds a new cache from scratch.
 		/// </summary>
 		public override void Commit() {
-			lock (caches)
+			lock (cachesLock)
 			{
 				caches = new TypedHashtable<string, SchemaMetadataCache>();
 			}
@@ -663,7 +664,7 @@ namespace SqlFunctions
 			}
 			else
 			{
-				lock (caches)
+				lock (cachesLock)
 				{
 					if (caches.ContainsKey(key))
 					{
