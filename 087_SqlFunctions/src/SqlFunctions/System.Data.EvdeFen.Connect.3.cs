@@ -535,7 +535,11 @@ namespace SqlFunctions
 			if (type == 3)
 			{
 				// The strings "1", "y", "yes", "true" and "T" count as true. Every other string,
-				// including "0", counts as false. A null s throws here.
+				// including "0", counts as false. A null s stays null.
+				if (s == null)
+				{
+					return null;
+				}
 				if (s.Equals("1") || StringHelper.n(s, "y") || StringHelper.n(s, "yes") || StringHelper.n(s, "true") || StringHelper.n(s, "T"))
 				{
 					return true;
