@@ -261,9 +261,10 @@ namespace SqlFunctions {
     }
 
     private void CreateTable(SqlCreateTableStatement statement) {
-      // A table whose file exists is not created again.
+      // A table whose file exists is not created again; that is an error unless the statement
+      // carries the if-not-exists flag.
       if (StringUtil2.e(fileName)) {
-        if (statement.GetCreateIfNotExists()) {
+        if (!statement.GetCreateIfNotExists()) {
           throw new ProviderException("csv", "Table already exists");
         }
       }
@@ -286,7 +287,7 @@ namespace SqlFunctions {
         row.Add(parameters.Get(i).GetOriginalValue());
       }
       string text = StringUtil2.oH(new ObjectList { row }, delimiter, false);
-      Write(text, false);
+      Write(text, true);
       return 1;
     }
 
@@ -309,8 +310,9 @@ namespace SqlFunctions {
         while ((num = textReader.Read(buffer, 0, 4096)) > 0) {
           parser.CJ(buffer, 0, num);
         }
-        rows = rowBuilder.GetRows();
+        // Rows are taken after gB, so a last line the parser still holds is included.
         parser.gB();
+        rows = rowBuilder.GetRows();
       }
       finally {
         try {
