@@ -5,9 +5,15 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions {
     internal class FunctionRegistry {
+        /// <summary>
+        /// Built on first use, under a lock, so no thread sees the map before it is full.
+        /// </summary>
         private static FunctionTable<String, IFunction> functions;
 
+        private static readonly object functionsLock = new object();
+
         public static FunctionTable<String, IFunction> GetFunctions() {
+            lock(functionsLock) {
             if(functions == null) {
                 functions = new FunctionTable<String, IFunction>(
                         (IComparer<String>)StringComparer.CurrentCultureIgnoreCase);
@@ -159,6 +165,7 @@ namespace SqlFunctions {
                 functions.Jy("MAKEDATE", new MakeDateFunction());
 
                 functions.Jy("SPLIT", new SplitFunction());
+            }
             }
             return functions;
         }
