@@ -6,11 +6,11 @@ namespace SqlFunctions
 	internal class UniqueIdGenerator
 	{
         /// <summary>
-        /// Gives a 32-bit hash of a new GUID in hex, so distinct calls can produce the same value.
+        /// Gives a new GUID in hex without separators, 32 characters and unique in practice.
         /// </summary>
         public static string NewUniqueId()
         {
-            return Guid.NewGuid().GetHashCode().ToString("x");
+            return Guid.NewGuid().ToString("N");
         }
 	}
 }
