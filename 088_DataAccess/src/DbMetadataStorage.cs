@@ -920,7 +920,7 @@ namespace DataAccess{
 					}
 					//update the status for root
 					ItemList2<string> includedTypes = new ItemList2<string>();
-					includedTypes.Add("Catalogs");
+					includedTypes.Add("CATALOG");
 					// Deletes the old status first, because the status table has no unique key and
 					// a second insert would leave two rows for one level.
 					pStmt = this.statusTable.CreateDeleteByKeysQuery(null, null, null, "ROOT", includedTypes);
