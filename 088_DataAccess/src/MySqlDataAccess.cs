@@ -276,7 +276,7 @@ namespace DataAccess
 				selectList.Append(this.QuoteIdentifier(column));
 				updateList.Append(this.QuoteIdentifier(column)).Append("=").Append("B.").Append(this.QuoteIdentifier(column));
 			}
-			string sql = "INSERT INTO " + targetName + " SELECT " + selectList.ToString() + " FROM " + sourceName + " AS B ON DUPLICATE KEY UPDATE " + updateList.ToString();
+			string sql = "INSERT INTO " + targetName + " (" + selectList.ToString() + ") SELECT " + selectList.ToString() + " FROM " + sourceName + " AS B ON DUPLICATE KEY UPDATE " + updateList.ToString();
 			this.ExecuteQuery(new SQLQuery(new SqlParser(sql, null, StatementType.UNKNOWN), 1), null, 0);
 		}
 
