@@ -161,9 +161,10 @@ namespace DataAccess
 
         public bool IsAnySeparator(char character)
         {
-            // Unlike IsFieldDelimiter, this also matches the release character and the decimal
-            // mark. With a field unset, '\0' in the text matches too.
-            return character == GetSegmentTerminator() || character == this.GetElementSeparator() || character == GetRepetitionSeparator() || character == this.GetReleaseCharacter() || character == this.GetComponentSeparator() || character == this.GetDecimalMark() || character == GetSubElementSeparator();
+            // Unlike IsFieldDelimiter, this also matches the release character. The decimal mark
+            // is not matched, as it is written as is inside numeric values. With a field unset,
+            // '\0' in the text matches too.
+            return character == GetSegmentTerminator() || character == this.GetElementSeparator() || character == GetRepetitionSeparator() || character == this.GetReleaseCharacter() || character == this.GetComponentSeparator() || character == GetSubElementSeparator();
         }
 
         /// <summary>
