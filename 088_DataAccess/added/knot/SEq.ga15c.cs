@@ -232,8 +232,7 @@ namespace DataAccess {
 
     /// <summary>
     /// The whole GetNext chain is walked, not just until the first ExecModel is found. An exception
-    /// from GetNext is swallowed and leaves access unchanged, which would repeat the loop on that
-    /// item.
+    /// from GetNext is swallowed and ends the walk.
     /// </summary>
     private static bool SupportsEnhancedSql(ProviderConnection connection) {
       bool found = false;
@@ -245,6 +244,7 @@ namespace DataAccess {
         try {
           access = access.GetNext();
         } catch (Exception) {
+          access = null;
         }
       }
       return found;
