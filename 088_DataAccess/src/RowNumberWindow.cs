@@ -12,6 +12,7 @@ internal sealed class RowNumberWindow : WindowFunction {
             ReplaceArgument(null, new RowNumberWindow.WindowPlaceholder((BoundaryEvaluator)this));
         }
         protected override EvdeFen.Sql.ColumnInfo BuildColumnInfo(IQueryContext context) {
+            base.BuildColumnInfo(context);
             return new EvdeFen.Sql.MetaInfo(-1, "", "", "", "", this.GetFunctionName(), this.GetAlias2(), 11, 0, 11, 0, 0, false, false, false, true, true, false, false, null, null, null);
         }
         protected override IRowItem ComputeWithState(ItemList2<IRowItem> values, object state) {
