@@ -469,6 +469,7 @@ internal sealed class X12Reader : EdiWriterBase, IEdiSink
 				{
 					writer.EndArray();
 				}
+				this.trailerWritten = false;
 				writer.EndObject();
 				output.Append(writer.GetText(true));
 				return;
