@@ -215,6 +215,10 @@ namespace DataAccess
 				if (g == e.Length - 1 && e[g].IndexOf('[') > 0)
 				{
 					int j = e[g].IndexOf('[');
+					if (i > j)
+					{
+						i = -1;
+					}
 					b = b + "/" + StringSlicer.Range(k, i + 1, j);
 					String l = StringUtil.CL(StringSlicer.TailOf(k, j), "\\s+|&quot;", "");
 					b += l;
