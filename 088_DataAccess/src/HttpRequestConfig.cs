@@ -510,10 +510,10 @@ namespace DataAccess {
 					rule.SetValue(a.cQ("errorretrypath", i));
 					rule.SetColumnName(a.cQ("errorretryvalue", i));
 					if (a.ds("errormaxreqretries") > i) {
-						rule.SetCode(StringUtil.Kh(a.dL("errormaxreqretries"), -1));
+						rule.SetCode(StringUtil.Kh(a.cQ("errormaxreqretries", i), -1));
 					}
 					if (a.ds("errorretrywaittime") > i) {
-						rule.SetPosition(StringUtil.Kh(a.dL("errorretrywaittime"), -1));
+						rule.SetPosition(StringUtil.Kh(a.cQ("errorretrywaittime", i), -1));
 					}
 					rule.SetOperator(match);
 					errorRetryRules.Add(rule);
