@@ -38,6 +38,8 @@ namespace DataAccess
 		{
 			bool runSuccess = false;
 			ParallelPageReader.JobArguments request = (ParallelPageReader.JobArguments)dbCommand.GetState();
+			attemptCount = 0;
+			lastError = null;
 			// The loop only advances through NotifyRetry; a successful run breaks out, and an
 			// unrecognized ProviderException is rethrown at once.
 			while (attemptCount < maxRetries)
