@@ -927,8 +927,8 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Maps a subpacket tag to its class. Known classes set their own critical flag, so the
-		/// critical argument is applied only to unknown tags.
+		/// Maps a subpacket tag to its class. A critical argument marks known and unknown tags
+		/// alike as critical.
 		/// </summary>
 		private static ContainedPacket CreateSubpacket(int tag, bool critical)
 		{
@@ -1014,6 +1014,10 @@ namespace DataAccess
 				packet = new ContainedPacket();
 				packet.SetSubpacketTag(tag, critical);
 				break;
+			}
+			if (critical)
+			{
+				packet.SetSubpacketTag(tag, true);
 			}
 			return packet;
 		}
