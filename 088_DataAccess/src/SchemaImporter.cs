@@ -148,9 +148,8 @@ namespace DataAccess
 			segment.SetMinOccurs(ReadMinOccurs(node));
 			segment.SetMaxOccurs(ReadMaxOccurs(node));
 			segment.SetText(ReadNotes(node));
-			// Throws if the segment has no complexType/sequence, because SelectChild's result is
-			// used without a null check.
-			for (EdiDocumentNode child = node.SelectChild("complexType/sequence").GetFirstChild(); child != null; child = child.GetNextSibling())
+			// A segment without complexType/sequence has no element children.
+			for (EdiDocumentNode child = node.SelectChild("complexType/sequence") == null ? null : node.SelectChild("complexType/sequence").GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				if (child.GetLocalName().Equals("element"))
 				{
