@@ -16,8 +16,9 @@ namespace DataAccess {
 
     static SqlServerDataAccess() {
       // These bounds match the range of the SQL Server datetime type. ConvertValue checks values
-      // against them.
-      MaxDateTime = new System.DateTime(9999, 12, 31, 23, 59, 59, 0);
+      // against them. The upper bound includes fractional seconds, so every instant on the last
+      // day falls inside it.
+      MaxDateTime = System.DateTime.MaxValue;
       MinDateTime = new System.DateTime(1753, 1, 1, 0, 0, 0, 0);
     }
 
@@ -915,7 +916,7 @@ namespace DataAccess {
           result = base.ConvertValue(value, typeCode, options);
           if (result is System.DateTime) {
             System.DateTime date = (System.DateTime) result;
-            // Values outside 1753-01-01 to 9999-12-31 23:59:59 become null when
+            // Values outside 1753-01-01 to 9999-12-31 23:59:59.9999999 become null when
             // replaceInvalidDates is set. Otherwise they throw.
             if (StringUtil.IsAfter(date, MaxDateTime) || StringUtil.IsBefore(date, MinDateTime)) {
               if ((options & replaceInvalidDates) > 0) {
