@@ -787,7 +787,7 @@ namespace DataAccess
                     return (bool)value ? 1 : 0;
                 }
             } else if (dataType == 9) {
-                return value.ToString();
+                return value == null ? null : value.ToString();
             }
 
             return base.ConvertValue(value, dataType, size);
