@@ -189,7 +189,7 @@ string catalogName="EvdeFen";
 string owner=(string)row["OWNER"];
 string objectName=(string)row["OBJECT_NAME"];
 string argumentName=row["ARGUMENT_NAME"] as string;
-int dataType=MapTypeNameToCode((string)row["DATA_TYPE"]);
+int dataType=MapTypeNameToCode((row["DATA_TYPE"] as string)??"");
 // A missing DATA_LENGTH defaults to 2000, and a missing RADIX defaults to 0.
 int length=row["DATA_LENGTH"]==(object)DBNull.Value?2000:System.Convert.ToInt32(row["DATA_LENGTH"]);
 int parameterDirection=ParseParameterDirection((string)row["IN_OUT"]);
