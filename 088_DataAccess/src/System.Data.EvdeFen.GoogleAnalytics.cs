@@ -89,7 +89,7 @@ namespace DataAccess {
                 procedure = StringUtil.av(procedure);
             }
             n(StringUtil.YR("Invoking getProcedureParameters({0}, {1}, {2})", new string[]{catalog, schema, procedure}), RealDbDataAccess.api);
-            string sql = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
+            string sql = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.PARAMETERS.numeric_scale as numeric_scale, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
             EvdeFen.Sql.QueryParameterCollection parameters = new EvdeFen.Sql.QueryParameterCollection();
             // The catalog filter always uses the connection's database name and ignores the
             // catalog argument.
@@ -564,7 +564,7 @@ namespace DataAccess {
                 size /= bytesPerCharacter;
             }
             int mode = ParseParameterMode(reader.GetString("parameter_mode"));
-            return new EvdeFen.Sql.SpParameterInfo(reader.GetInt("ordinal_position"), StringUtil.YR("[{0}].[{1}].[{2}].[@{3}]", new string[]{catalog, procedureSchema, procedureName, parameterName}), catalog, procedureSchema, procedureName, parameterName, mode, dataType, size, ColumnSizing.q(dataType, size), reader.GetInt("numeric_scale"), false, false, RealDbDataAccess.GetTypeNameForCode(dataType), null, null);
+            return new EvdeFen.Sql.SpParameterInfo(reader.GetInt("ordinal_position"), StringUtil.YR("[{0}].[{1}].[{2}].[@{3}]", new string[]{catalog, procedureSchema, procedureName, parameterName}), catalog, procedureSchema, procedureName, parameterName, mode, dataType, size, ColumnSizing.q(dataType, size), reader.GetInt("numeric_scale", 0), false, false, RealDbDataAccess.GetTypeNameForCode(dataType), null, null);
         }
         public override object ConvertValue(object value, int dataType, int size) {
             // A non-bool value for type 3 becomes true only when it equals the boxed int 1. Other
