@@ -161,8 +161,9 @@ namespace DataAccess
         this.logLevel = request.GetIntValue();
       }
       else
-        base.ConfigureParameter(request);
-      // Set operations and options handled by the base class all return an empty string.
+        return base.ConfigureParameter(request);
+      // Set operations return an empty string; options handled by the base class return the base
+      // result.
       return "";
     }
 
@@ -192,6 +193,8 @@ namespace DataAccess
       this.outputStream = null;
       this.outputFileName = "";
       this.outputData.Clear();
+      // Partial ACK/NAK bytes are dropped too, so they are not joined to the next frame.
+      this.pendingData.Clear();
       this.state = 0;
       this.bytesReceived = -1;
       // The timeout resets to 0, so receive deadlines stay off until the option is set again.
