@@ -138,8 +138,9 @@ namespace DataAccess
         this.logLevel = request.GetIntValue();
       }
       else
-        base.ConfigureParameter(request);
-      // Set operations and options handled by the base class return an empty string.
+        return base.ConfigureParameter(request);
+      // Set operations return an empty string; options handled by the base class return the base
+      // result.
       return "";
     }
 
