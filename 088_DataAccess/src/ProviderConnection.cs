@@ -22,6 +22,7 @@ namespace DataAccess {
     EvdeFen.Sql.RebuildOptions rebuildOptions;
     ColumnIndex overrides;
     bool isOpen;
+    bool transportConnected;
     IProgressListener logSink;
     INameProvider nameProvider;
     IKeyNameProvider keyNameProvider;
@@ -139,12 +140,12 @@ namespace DataAccess {
     }
 
     /// <summary>
-    /// Disconnect and cleanup run only while open. The logger is always detached and dropped
-    /// afterwards, so the close message is the last one it records.
+    /// Disconnect and cleanup run only while open or once the transport connected. The logger is
+    /// always detached and dropped afterwards, so the close message is the last one it records.
     /// </summary>
     public virtual void CloseConnection() {
       try {
-        if (this.isOpen) {
+        if (this.isOpen || this.transportConnected) {
           this.Disconnect();
           this.ReleaseResources();
         }
@@ -1641,6 +1642,7 @@ namespace DataAccess {
       this.connectionProperties = new KeyValueMap<string, object>();
       this.pseudoColumnFilter = null;
       this.isOpen = false;
+      this.transportConnected = false;
       this.dataAccess = null;
       this.dataAccessFactory = null;
       this.logConverter = null;
@@ -2111,6 +2113,7 @@ namespace DataAccess {
           this.dataAccess = this.CreateDataAccess();
         }
         this.dataAccess.Connect();
+        this.transportConnected = true;
       } catch (Exception e) {
         this.LogEvent(1, LogEntry2.InfoConnect, "Executed connect: Error: {0}", StringUtil.sw(e));
         this.LogException(e, 2);
