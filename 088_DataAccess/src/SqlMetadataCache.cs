@@ -17,6 +17,8 @@ namespace DataAccess
         protected internal string cacheKey;
 
         static KeyValueMap<String, SchemaCache2> caches = new KeyValueMap<string, SchemaCache2>();
+        // Every access to caches locks on this object, since caches itself is replaced.
+        static readonly Object cachesLock = new Object();
 
         /// <summary>
         /// The host passed in must also be a ProviderConnection, or the cast throws. cacheDuration
@@ -37,14 +39,14 @@ namespace DataAccess
        /// </summary>
        public override void LoadCapabilities()
        {
-            lock (caches) {
+            lock (cachesLock) {
                  if (caches.ContainsKey(cacheKey)) caches.J(cacheKey).BeginScope();
             } 
        }
         
        public override void Reset() 
        {
-            lock (caches) {
+            lock (cachesLock) {
                  if (caches.ContainsKey(cacheKey)) caches.J(cacheKey).EndScope();
             } 
        }
@@ -67,7 +69,7 @@ namespace DataAccess
             // so readers still holding the old container are not disturbed. Nothing happens if no
             // container is stored yet.
             if (ownership .Equals("ROOT")) {
-                lock (caches) {
+                lock (cachesLock) {
                     if (caches.ContainsKey(cacheKey)) {
                         SchemaCache2 newScz = caches.J(cacheKey);
                         //create new cache to use, don't clear current one because might be in use
@@ -109,7 +111,7 @@ namespace DataAccess
         /// </summary>
         public override void LoadIndexes()
         {
-            lock (caches) {
+            lock (cachesLock) {
                 caches = new KeyValueMap<string, SchemaCache2>();
             }
             Log(2, "MemoryMetadataStorage ", "Reset cached objects.");
@@ -527,7 +529,7 @@ namespace DataAccess
             SchemaCache2 cache = caches.J(dbkey);
             if (cache != null)
                 return cache;
-            lock (caches) {
+            lock (cachesLock) {
                 if (caches.ContainsKey(dbkey))
                     return caches.J(dbkey);
 
