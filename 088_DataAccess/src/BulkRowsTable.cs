@@ -410,12 +410,16 @@ namespace DataAccess {
 
 		/// <summary>
 		/// Only boolean columns (type 3) are converted: "1" or the words y, yes, true and T map to
-		/// true, anything else to false. All other types pass the text through.
+		/// true, anything else to false, and a null text stays null. All other types pass the text
+		/// through.
 		/// </summary>
 		private Object getParameterValue(String text, int dataType, int options) {
 			int type = dataType;
 			if (type == 3) {
 				String value = text;
+				if (value == null) {
+					return null;
+				}
 				if (value.Equals("1") || StringSlicer.o(text, "y") || StringSlicer.o(text, "yes") || StringSlicer.o(text, "true") || StringSlicer.o(text, "T")) {
 					return true;
 				}
