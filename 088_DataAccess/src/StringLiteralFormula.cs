@@ -23,12 +23,13 @@ namespace DataAccess {
         }
 
         /// <summary>
-        /// Gets the datatype instance for this string literal, which is not set.
+        /// Gets the datatype instance for this string literal, type 16.
         /// </summary>
         public override ResultDataType GetResultDataType(FormulaEvaluationContext context) {
-            // Returns null, so callers that read DataType from the result (such as
-            // ArithmeticFormula) fail on a string literal operand.
-            return null;
+            // Constant strings report type 16, so callers that read DataType from the result
+            // (such as ArithmeticFormula) can use a string literal operand.
+            int[] sizes = TypeNames.GetDefaultPrecisionAndScale(context.GetConnection(), 16, null, null, null, false);
+            return new ResultDataType(16, sizes[0], sizes[1], sizes[2]);
         }
 
         /// <summary>
