@@ -418,9 +418,10 @@ namespace DataAccess {
                 int len;
                 while ((len = reader.Read(cbuf, 0, 4096)) > 0)
                     parser.HF(cbuf, 0, len);
-                // GetRows is taken before parser.du() is called. GetRows returns null when the
-                // file has no data rows, and ApplyColumnFilter receives that null.
-                ItemList<ObjectList> result = splitter.GetRows(); parser.du();
+                // GetRows is taken after parser.du() is called, so a last row without a newline is
+                // kept. GetRows returns null when the file has no data rows, and ApplyColumnFilter
+                // receives that null.
+                parser.du(); ItemList<ObjectList> result = splitter.GetRows();
                 return new ResultSetBuilder(host, null).ApplyColumnFilter(metaInfos, result).GetResultSet();
             } finally {
                 try {
