@@ -5,12 +5,12 @@ namespace DataAccess {
     class UniqueIdGenerator {
 
         /// <summary>
-        /// Return a short hexadecimal identifier.
+        /// Return a hexadecimal identifier.
         /// </summary>
         public static string NewId() {
-            // Only the 32-bit hash of a new GUID is used, so ids can repeat. The output has at
-            // most 8 hex digits, with no zero padding.
-            return System.Guid.NewGuid().GetHashCode().ToString("x");
+            // The id is the full GUID in hex without separators, so it is 32 characters and
+            // unique in practice.
+            return System.Guid.NewGuid().ToString("N");
         }
     }
 }
