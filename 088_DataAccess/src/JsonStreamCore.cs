@@ -188,7 +188,8 @@ namespace DataAccess
 				resultPath.Append("]");
 			}
 			string finalPath = resultPath.ToString();
-			if (!(finalPath.ToLower()).StartsWith("/json"))
+			string lowerPath = finalPath.ToLower();
+			if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
 			{
 				finalPath = "/json" + finalPath;
 			}
