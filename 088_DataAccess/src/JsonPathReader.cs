@@ -416,7 +416,8 @@ namespace DataAccess
 			{
 				path = "/" + path;
 			}
-			if (!path.ToLower().StartsWith("/json"))
+			string lowerPath = path.ToLower();
+			if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
 			{
 				path = "/json" + path;
 			}
