@@ -262,9 +262,9 @@ namespace DataAccess {
 					return num;
 				}
 			}
-			// Assumes other is an IValueSink with at least as many items as this list.
+			// Assumes other is an IValueSink; only the items both lists have are compared.
 			IValueSink sink = (IValueSink)other;
-			for (int i = 0; i < this.tG(); i++) {
+			for (int i = 0; i < this.tG() && i < ((ExpressionList)sink).tG(); i++) {
 				IRowItem item = this.GetRowAt(i);
 				IRowItem otherItem = sink.GetRowAt(i);
 				int num2 = item.CompareTo(otherItem, context);
