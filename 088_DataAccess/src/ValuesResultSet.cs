@@ -147,7 +147,8 @@ internal class ValuesResultSet : IResultSet
 		{
 			return null;
 		}
-		return rows.GetAt(position)[index];
+		object[] row = rows.GetAt(position);
+		return (row == null || index >= row.Length) ? null : row[index];
 	}
 
 	public int GetColumnCount()
