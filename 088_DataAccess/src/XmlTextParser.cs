@@ -1876,6 +1876,7 @@ namespace DataAccess {
             }
             tokenEnd = position;
             valueEnd = position - 1;
+            textStart = position;
             EndAttribute();
             if (InputBuffer[position - 2] == '/') {
               EmptyElement();
@@ -2000,10 +2001,10 @@ namespace DataAccess {
           break;
 
         case 13:
-          // "</" followed by a non-name start char is not an end tag; step back so it is scanned
-          // as text.
+          // "</" followed by a non-name start char is not an end tag; textStart moves back to the
+          // '<' and position steps back so it is scanned as text.
           if (InputBuffer[position - 2] == '/' && (charClasses[ch] & 2) == 0) {
-            textStart--;
+            textStart = elementOffset;
             parseState = 0;
             position--;
             break;
