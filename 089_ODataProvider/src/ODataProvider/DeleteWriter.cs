@@ -53,7 +53,7 @@ namespace ODataProvider
                     bool doTransResult = true;
                     try
                     {
-                        // The scope opens with false while the rollback passes true, the same
+                        // The scope opens with false and the rollback passes false too, the same
                         // pattern as the insert modes.
                         SqlTableHelper2.BeginTransactionScope(Provider, false, options.u, Logger);
                         try
@@ -71,7 +71,7 @@ namespace ODataProvider
                     }
                     catch (System.Exception e)
                     {
-                        SqlTableHelper2.RollbackTransactionScope(Provider, true, options.u, Logger, e);
+                        SqlTableHelper2.RollbackTransactionScope(Provider, false, options.u, Logger, e);
                         throw;
                     }
                     finally
