@@ -114,7 +114,7 @@ namespace ODataProvider
                     try
                     {
                         // The load phase opens its scope with false, the same as direct insert
-                        // mode, and its rollback again passes true.
+                        // mode, and its rollback passes false too.
                         SqlTableHelper2.BeginTransactionScope(Provider, false, options.u, Logger);
                         try
                         {
@@ -131,7 +131,7 @@ namespace ODataProvider
                     }
                     catch (System.Exception e)
                     {
-                        SqlTableHelper2.RollbackTransactionScope(Provider, true, options.u, Logger, e);
+                        SqlTableHelper2.RollbackTransactionScope(Provider, false, options.u, Logger, e);
                         throw;
                     }
                     finally
