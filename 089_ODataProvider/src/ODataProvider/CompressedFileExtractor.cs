@@ -35,7 +35,13 @@ namespace ODataProvider
 		/// </summary>
         public void WriteBlock(byte[] buffer, int offset, int count)
         {
-			ReportProgress(buffer, count, archiveName, bytesProcessed);
+			byte[] block = buffer;
+			if (offset != 0)
+			{
+				block = new byte[count];
+				Array.Copy(buffer, offset, block, 0, count);
+			}
+			ReportProgress(block, count, archiveName, bytesProcessed);
         }
         
         /// <summary>
