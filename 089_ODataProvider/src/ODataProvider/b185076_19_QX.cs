@@ -443,6 +443,9 @@ namespace ODataProvider
             if (!StringUtil.Nm(CreateWithoutPrimaryKey)){
                 builder.OGI("CreateWithoutPrimaryKey").OGI("=").OGI(CreateWithoutPrimaryKey).OGI(",");
             }
+            if (!EnforcePrimaryKeys){
+                builder.OGI("EnforcePrimaryKeys").OGI("=False").OGI(",");
+            }
             if (HistoryMode){
                 builder.OGI("HistoryMode").OGI("=").OGI(HistoryMode).OGI(",");
             }
