@@ -8,6 +8,12 @@ namespace ODataProvider
     /// </summary>
     internal sealed partial class DelegatingDataAccess : OAuthManager, EvdeFen.Sql.IDataAccess
     {
+        /// <summary>
+        /// Depth of TestConnection retries on the current thread; a retry is made only at depth 0.
+        /// </summary>
+        [System.ThreadStatic]
+        private static int TestRetryDepth;
+
         #region Implementation of interface IDataAccess
 
         /// <summary>
@@ -365,13 +371,21 @@ namespace ODataProvider
             catch (ConnectorException err)
             {
                 // The retry covers a ConcurrencyException when the initiate mode is not 0. The
-                // expiry span is set to one second to force a new token, and there is no retry
-                // limit.
-                if (StringUtil.IsCausedBy(err, typeof(ConcurrencyException)) && this.GetInitiateMode() != 0)
+                // expiry span is set to one second to force a new token, and the retry is made
+                // once, so a source that keeps failing gets the error.
+                if (StringUtil.IsCausedBy(err, typeof(ConcurrencyException)) && this.GetInitiateMode() != 0 && TestRetryDepth == 0)
                 {
                     // If you get a token error, update token and then resend post.
                     Connection.SetConnectionProperty("oauthexpiresin", "1");
-                    this.TestConnection();
+                    TestRetryDepth++;
+                    try
+                    {
+                        this.TestConnection();
+                    }
+                    finally
+                    {
+                        TestRetryDepth--;
+                    }
                 }
                 else
                 {
