@@ -357,8 +357,10 @@ namespace ODataProvider
       }
       catch (Exception ex)
       {
-        // Any failure rolls back the whole batch, including tables that had already succeeded.
-        this.model.RollbackTransaction();
+        // When this call started the transaction, any failure rolls back the whole batch,
+        // including tables that had already succeeded.
+        if (isAutoCommit)
+          this.model.RollbackTransaction();
         throw new ConnectorException("Batch", ExceptionFormatter.N(ex), ex);
       }
       finally
