@@ -120,9 +120,9 @@ namespace ODataProvider
             }
             else
             {
-            	base.SetOption(oPropA);
+            	return base.SetOption(oPropA);
             }
-            // Sets, and options passed to the base class, return an empty string.
+            // Sets return an empty string; options passed to the base class return the base result.
             return "";
         }
 
