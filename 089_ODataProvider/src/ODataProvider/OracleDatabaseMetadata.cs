@@ -1060,8 +1060,8 @@ namespace ODataProvider
             else if (dataType == 9)
             {
                 // Type 9 (declared as VARCHAR2(36) in the type mappings) is always sent as its
-                // string form. A null value here throws.
-                return value.ToString();
+                // string form. A null value stays null.
+                return value == null ? null : value.ToString();
             }
             else if (dataType == 17)
             {
