@@ -1340,6 +1340,12 @@ internal sealed class MarkupParser : ParserBase
 			}
 			this.state = AfterTag;
 		}
+		else if (c == '/')
+		{
+			// The '/' of " />" ends the tag; InTag closes the empty element at '>'.
+					EndAttribute();
+			this.state = InTag;
+		}
 		else
 		{
 					EndAttribute();
