@@ -409,7 +409,7 @@ namespace OAuthClient
                 {
                     access = access.GetNext();
                 }
-                catch (Exception) { }
+                catch (Exception) { access = null; }
             }
 
             return result;
