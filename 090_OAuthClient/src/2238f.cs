@@ -487,6 +487,7 @@ namespace OAuthClient
 					writer.Sc();
 				}
 
+				this.inTrailer = false;
 				writer.SM();
 				output.Append(writer.D(true));
 				return;
@@ -834,7 +835,7 @@ namespace OAuthClient
 			{
 				// For kinds 0 and 7 a space replaces the separator character; a zero release
 				// character also becomes a space so the delimiter string keeps fixed positions.
-				char separator = inner.CT() == 0 || inner.CT() == 7 ? ' ' : delimiters.S();
+				char separator = inner != null && (inner.CT() == 0 || inner.CT() == 7) ? ' ' : delimiters.S();
 				char release = delimiters.H();
 				if (release == 0)
 				{
@@ -1284,7 +1285,7 @@ namespace OAuthClient
 					parent.parent.element.o(content);
 					break;
 				case 32:
-					parent.parent.segment.Qj(element);
+					parent.segment.Qj(element);
 					break;
 				case 29:
 					parent.element.rb();
