@@ -375,6 +375,9 @@ namespace OAuthClient {
 					if (index == parts.Length-1 && parts[index].IndexOf('[') >= 1) {
 						int bracket;
 						bracket = parts[index].IndexOf('[');
+						if (colon > bracket) {
+							colon = -1;
+						}
 						xpath = xpath + "/" + StringHelper.S(part, colon+1, bracket);
 						string predicate;
 						predicate = StringUtil2.EL(StringHelper.S(part, bracket), "\\s+|&quot;", "");
