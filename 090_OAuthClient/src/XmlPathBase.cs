@@ -73,6 +73,9 @@ namespace OAuthClient
                     string segment = segments[i];
                     if (i == segments.Length - 1 && segments[i].IndexOf('[') > 0) {
                         int bracket = segments[i].IndexOf('[');
+                        if (colon > bracket) {
+                            colon = -1;
+                        }
                         path = path + "/" + StringHelper.S(segment, colon + 1, bracket);
                         string predicate = StringUtil2.EL(StringHelper.S(segment, bracket), "\\s+|&quot;", "");
                         path += predicate;
