@@ -19,6 +19,8 @@ namespace OAuthClient
 		{
 			bool succeeded = false;
 			PagedQueryReader.ExecutionContext context = (PagedQueryReader.ExecutionContext)executionContext.nmX();
+			this.attempt = 0;
+			this.lastError = null;
 			// maxAttempts is the configured retries plus one, so before Initialize only a single
 			// try is made.
 			while (this.attempt < this.maxAttempts)
@@ -52,6 +54,8 @@ namespace OAuthClient
 						}
 						this.Run(context);
 						this.recoveryCount++;
+						succeeded = true;
+						break;
 					}
 					else
 					{
