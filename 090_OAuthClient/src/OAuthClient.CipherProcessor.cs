@@ -975,7 +975,7 @@ internal class CipherProcessor:ConfigBase
 
             }
 
-            if (!encrypt && (this.processingState == 1)) {
+            if (encrypt && (this.processingState == 1)) {
                 this.processingState = 0;
             }
 
