@@ -77,11 +77,10 @@ namespace OAuthClient
 		private int HashForward(TextBuilder2 str, int pos, int len) {
 			int hash = this._base + len;
 
-			// The first character is folded in separately, then the loop runs to index len, so it
-			// covers all characters only when pos is 0.
+			// The first character is folded in separately, then the loop covers the rest.
 			hash += str.D(pos) ^ hash << 7;
 			
-			for (var i = pos + 1; i < len; i++) {
+			for (var i = pos + 1; i < pos + len; i++) {
 				hash += str.D(i) ^ hash << 7;
 			}
 
