@@ -122,7 +122,7 @@ namespace OAuthClient {
         }
 
         Y(StringUtil2.ut("Invoking getProcedureParameters({0}, {1}, {2})", new[]{catalog, schema, procedure}), amf);
-        string query = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
+        string query = "select information_schema.PARAMETERS.ordinal_position as ordinal_position, information_schema.PARAMETERS.specific_catalog as specific_catalog, information_schema.PARAMETERS.specific_schema as specific_schema, information_schema.PARAMETERS.parameter_mode as parameter_mode, information_schema.PARAMETERS.parameter_name as parameter_name, information_schema.PARAMETERS.data_type as data_type, information_schema.PARAMETERS.numeric_scale as numeric_scale, information_schema.routines.routine_name as specific_name from information_schema.PARAMETERS LEFT OUTER JOIN information_schema.routines ON information_schema.PARAMETERS.specific_name = information_schema.routines.specific_name Where information_schema.PARAMETERS.specific_catalog = @catalog";
         QueryParameterCollection parameters = new QueryParameterCollection();
         parameters.Add(new QueryParameter("catalog", (object)databaseName));
         if (!StringUtil2.Tk(schema))
@@ -724,7 +724,7 @@ namespace OAuthClient {
         }
 
         int direction = D(reader.q("parameter_mode"));
-        return new SpParameterInfo(reader.W("ordinal_position"), StringUtil2.ut("[{0}].[{1}].[{2}].[@{3}]", new[]{catalog, schemaName, procedureName, parameterName}), catalog, schemaName, procedureName, parameterName, direction, dataType, size, SchemaBuilder.GetAdjustedScale(dataType, size), reader.W("numeric_scale"), false, false, hj(dataType), null, null);
+        return new SpParameterInfo(reader.W("ordinal_position"), StringUtil2.ut("[{0}].[{1}].[{2}].[@{3}]", new[]{catalog, schemaName, procedureName, parameterName}), catalog, schemaName, procedureName, parameterName, direction, dataType, size, SchemaBuilder.GetAdjustedScale(dataType, size), reader.W("numeric_scale", 0), false, false, hj(dataType), null, null);
     }
 
     public override object ConvertReaderValue(object value, int dataType, int providerType)
