@@ -455,10 +455,13 @@ namespace OAuthClient {
 
 		/// <summary>
 		/// For type 3, "1", "y", "yes", "true" and "T" give true and anything else gives false. A
-		/// null value throws. Other types pass the string through unchanged.
+		/// null value stays null. Other types pass the string through unchanged.
 		/// </summary>
 		private Object ConvertValue(String value, int dataType, int flags) {
 			if (dataType == 3) {
+				if (value == null) {
+					return null;
+				}
 				if (value.Equals("1") || StringHelper.i(value, "y") || StringHelper.i(value, "yes") || StringHelper.i(value, "true") || StringHelper.i(value, "T")) {
 					return true;
 				}
