@@ -73,7 +73,8 @@ namespace OAuthClient {
       return this.constant;
     }
     public override ResultDataType GetResultDataType(FormulaEvaluationContext param1) {
-      return null;
+      int[] sizes = TimeConstants.l(param1.GetConnection(), 16, null, null, null, false);
+      return new ResultDataType(16, sizes[0], sizes[1], sizes[2]);
     }
     public override bool ResultIsConstant() {
       return true;
