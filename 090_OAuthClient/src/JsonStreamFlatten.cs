@@ -193,10 +193,7 @@ namespace OAuthClient
 									StructureTracker.Push(objectPath);
 									if (RecordTypes)
 									{
-										// Objects reached through the tracked path are recorded as
-										// "array", unlike the root case above, which records
-										// "object".
-										TypeMap.S(objectPath, "array");
+										TypeMap.S(objectPath, "object");
 									}
 								}
 								else if (IsArray && HasMaxDepth())
