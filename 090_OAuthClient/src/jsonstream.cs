@@ -553,7 +553,7 @@ namespace OAuthClient
             string parentName = this.Reader.NameAt(index);
             // Walks up past bracket entries to the nearest named parent, whose name fills the
             // mapped column.
-            while (parentName.Equals("[") || parentName.Equals("{"))
+            while (parentName != null && (parentName.Equals("[") || parentName.Equals("{")))
             {
               --index;
               parentName = this.GetElementName(index, (string) null);
