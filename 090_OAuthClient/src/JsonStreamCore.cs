@@ -203,7 +203,8 @@ namespace OAuthClient
         builder.Append("]");
       path = builder.ToString();
       // Keys always live under "/json"; the test ignores case, so "/JSON/x" is kept as given.
-      if (!path.ToLower().StartsWith("/json"))
+      string lowerPath = path.ToLower();
+      if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
         path = "/json" + path;
       if (path.EndsWith("/"))
         path = StringHelper.Substring(path, 0, path.Length - 1);
