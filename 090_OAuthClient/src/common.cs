@@ -794,7 +794,7 @@ namespace OAuthClient
     public static TimeValue ParseExact(string value, string format, bool strict, CultureInfo culture)
     {
       int length = value.Length;
-      DateParser parts = new DateParser(DateTime.ParseExact(value, format, System.Globalization.CultureInfo.InvariantCulture));
+      DateParser parts = new DateParser(DateTimeOffset.ParseExact(value, format, System.Globalization.CultureInfo.InvariantCulture).DateTime);
       TimeValue result = FromHourMinuteSecondMillis(parts.GetHour(), parts.GetMinute(), parts.GetSecond(), parts.GetMillisecond());
       RememberFormat(length, format);
       return result;
@@ -984,17 +984,17 @@ namespace OAuthClient
           if ((negativeOffset = ch == '-') || ch == '+')
           {
             number = ReadNumber(value, state);
+            int digits = state.DigitCount;
             ch = ReadSeparator(value, state);
             if (ch == ':')
             {
               // The offset is stored as hhmm in a short, so "+05:30" gives 530 and "+0530" read as
-              // one number gives the same. A bare "+5" gives 5, which later code reads as 5
-              // minutes.
+              // one number gives the same. A bare "+5" or "+05" is hours and gives 500.
               offset = (short) (number * 100 + ReadNumber(value, state));
             }
             else
             {
-              offset = (short) number;
+              offset = (short) (digits > 0 && digits <= 2 ? number * 100 : number);
             }
             if (negativeOffset)
             {
