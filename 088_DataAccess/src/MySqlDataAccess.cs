@@ -256,7 +256,7 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Same upsert as BuildUpsertSql, but the column list comes from the caller; targetColumns
+		/// Like BuildUpsertSql, but over the caller's columns, which the INSERT names; targetColumns
 		/// is not used.
 		/// </summary>
 		public override void MergeTablesByColumns(SqlTable source, SqlTable target, ColumnInfo[] columns, ColumnInfo[] targetColumns)

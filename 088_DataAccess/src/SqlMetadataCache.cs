@@ -17,7 +17,7 @@ namespace DataAccess
         protected internal string cacheKey;
 
         static KeyValueMap<String, SchemaCache2> caches = new KeyValueMap<string, SchemaCache2>();
-        // Every access to caches locks on this object, since caches itself is replaced.
+        // Every write to caches locks on this object, since caches itself is replaced.
         static readonly Object cachesLock = new Object();
 
         /// <summary>

@@ -150,8 +150,8 @@ namespace DataAccess
 
 		/// <summary>
 		/// Adds top-level values that were captured outside any repeat to every record that has not
-		/// received them yet. It runs at
-		/// most once per batch, and EmitRecords resets the flag after each batch.
+		/// received them yet. It runs at most once per batch, and EmitRecords resets the flag after
+		/// each batch.
 		/// </summary>
 		private void ApplyStoredValues()
 		{

@@ -77,8 +77,8 @@ namespace DataAccess {
 		if (metadata == null) {
 		  if (hideTrackingColumn) {
 			ColumnInfo[] columns = inner.GetMetadata();
-			// Assumes exactly one column matches settings.I; with no match the last column would
-			// overflow the shorter array.
+			// Assumes the tracking column was found (trackingIndex > -1); otherwise the last column
+			// would overflow the shorter array.
 			ColumnInfo[] visible = new ColumnInfo[columns.Length - 1];
 			int i = 0;
 			int count = 0;
