@@ -1052,8 +1052,7 @@ namespace ODataProvider {
 
             SqlTableHelper2.EndTransactionScope(Provider, false, opt.u, Logger);
           } catch (Exception ex) {
-            // The rollback scope is called with true although begin and end used false.
-            SqlTableHelper2.RollbackTransactionScope(Provider, true, opt.u, Logger, ex);
+            SqlTableHelper2.RollbackTransactionScope(Provider, false, opt.u, Logger, ex);
             throw;
           } finally {
             SqlTableHelper2.ReleaseConnection(Provider, releaseConnection);
