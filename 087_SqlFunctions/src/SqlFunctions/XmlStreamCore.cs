@@ -44,6 +44,9 @@ namespace SqlFunctions {
                     // Only a bracket on the last segment keeps its predicate.
                     if((g == (e.Length - 1)) && (e[g].IndexOf('[') > 0)) {
                         int l = e[g].IndexOf('[');
+                        if(i > l) {
+                            i = -1;
+                        }
                         b = b + "/" + StringHelper.e(k, i + 1, l);
                         string m = StringUtil2.oI(k.Substring(l), @"\s+|&quot;", "");
                         b = b + m;
