@@ -291,26 +291,14 @@ namespace ODataProvider
             if (SkipDeleted){
                 builder.OGI("SkipDeleted").OGI(",");
             }
-            if (AutoTruncateStrings){
-                builder.OGI("AutoTruncateStrings").OGI(",");
-            } else {
-                builder.OGI("AutoTruncateStrings").OGI("=False").OGI(",");
-            }
-            if (AutoTruncateBinary){
-                builder.OGI("AutoTruncateBinary").OGI(",");
-            } else {
-                builder.OGI("AutoTruncateBinary").OGI("=False").OGI(",");
-            }
+            builder.OGI("AutoTruncateStrings").OGI(AutoTruncateStrings ? "" : "=False").OGI(",");
+            builder.OGI("AutoTruncateBinary").OGI(AutoTruncateBinary ? "" : "=False").OGI(",");
             // WithTruncate is written under its alias "TruncateTableData". ResolveOptions accepts
             // either name.
             if (WithTruncate){
                 builder.OGI("TruncateTableData").OGI(",");
             }
-            if (ContinueOnError){
-                builder.OGI("ContinueOnError").OGI(",");
-            } else {
-                builder.OGI("ContinueOnError").OGI("=False").OGI(",");
-            }
+            builder.OGI("ContinueOnError").OGI(ContinueOnError ? "" : "=False").OGI(",");
             if (ReplaceInvalidDatesWithNull){
                 builder.OGI("ReplaceInvalidDatesWithNull").OGI(",");
             }
@@ -449,11 +437,7 @@ namespace ODataProvider
             if (HistoryMode){
                 builder.OGI("HistoryMode").OGI("=").OGI(HistoryMode).OGI(",");
             }
-            if (IncludeCDCMeta){
-                builder.OGI("IncludeCDCMeta").OGI("=").OGI(IncludeCDCMeta).OGI(",");
-            } else {
-                builder.OGI("IncludeCDCMeta").OGI("=False").OGI(",");
-            }
+            builder.OGI("IncludeCDCMeta").OGI("=").OGI(IncludeCDCMeta).OGI(",");
             if (InsertOnly){
                 builder.OGI("InsertOnly").OGI("=").OGI(InsertOnly).OGI(",");
             }
