@@ -712,15 +712,6 @@ namespace ODataProvider {
 						if (pj == null) {
 							return;
 						}
-						if (indexes[0] >= 0) {
-							for (int j = 0; j < indexes.Length; j++) {
-								if (indexes[j] < pj.GetChildren().y()) {
-									pj = pj.GetChild(indexes[j]);
-								} else {
-									return;
-								}
-							}
-						}
 					} else {
 						bool found = false;
 						int pos = -1;
@@ -734,13 +725,13 @@ namespace ODataProvider {
 							return;
 						}
 						pj = pj.GetChild(pos);
-						if (indexes[0] >= 0) {
-							for (int j = 0; j < indexes.Length; j++) {
-								if (indexes[j] < pj.GetChildren().y()) {
-									pj = pj.GetChild(indexes[j]);
-								} else {
-									return;
-								}
+					}
+					if (indexes[0] >= 0) {
+						for (int j = 0; j < indexes.Length; j++) {
+							if (indexes[j] < pj.GetChildren().y()) {
+								pj = pj.GetChild(indexes[j]);
+							} else {
+								return;
 							}
 						}
 					}
