@@ -267,9 +267,6 @@ names[0] = archiveName;
 EnsureDirectory(archiveName);
 var proceed = PrepareOutputFile(names, 0, false);
 archiveName = names[0];
-if (proceed) {
-EnsureDirectory(archiveName);
-}
 return proceed;
 }
 catch (IOException error) {
