@@ -136,7 +136,7 @@ namespace ODataProvider
 
                 object value = GetValue(tokenizer);
 
-                if (keyCandidate == null || keyCandidate.Length <= 0 || value == null)
+                if (value == null)
                 {
                     break;
                 }
