@@ -27,20 +27,25 @@ namespace DataAccess
 
         public virtual bool ContainsValue(IRowItem item)
         {
+            return ContainsKey(ToKey(item));
+        }
+
+        private IRowItem ToKey(IRowItem item)
+        {
             // Type code 16 values are matched by their formatted text, so differently typed equal
             // values collapse into one key.
             if (dataType == 16 && !item.IsNull())
             {
                 item = new TypedValue((Object)context.GetEvaluator(false).FormatValue(item.GetValue()));
             }
-            return ContainsKey(item);
+            return item;
         }
 
         /// <summary>
         /// Duplicates are ignored. The marker fills the map value slot because null cannot be
         /// stored there.
         /// </summary>
-        public void AddValue(IRowItem item) { if (!ContainsValue(item)) { Put((dataType == 16 && !item.IsNull()) ? (IRowItem)new TypedValue((Object)context.GetEvaluator(false).FormatValue(item.GetValue())) : item, Marker); } }
+        public void AddValue(IRowItem item) { IRowItem key = ToKey(item); if (!ContainsKey(key)) { Put(key, Marker); } }
 
         public Object GetValue() { return null; }
 

@@ -22,23 +22,24 @@ internal class SortedValueSet : FunctionMap<IRowValue, object>, IRowValue {
     
     
     public virtual bool ContainsValue(IRowValue b) {
+            return ContainsKey(ToKey(b));
+    }
+    
+    private IRowValue ToKey(IRowValue b) {
             // For type 16, values are converted to their string form before the lookup, so that
             // equal values match when compared.
             if(valueType==16 && !b.IsNull()) {
                 b = new ValueHolder(context.GetSubQuery(false).NG(b.GetValue()));
             }
-            
-            return ContainsKey(b);
+            return b;
     }
     
     
     public void AddValue(IRowValue b)
 	{
-		if(!ContainsValue(b)) {
-			if(valueType==16 && !b.IsNull()) {
-				b = new ValueHolder(context.GetSubQuery(false).NG(b.GetValue()));
-			}
-			OF(b, present);
+		IRowValue key = ToKey(b);
+		if(!ContainsKey(key)) {
+			OF(key, present);
 		}
 	}
 	
