@@ -28,8 +28,7 @@ namespace DataAccess {
         public override ResultDataType GetResultDataType(FormulaEvaluationContext context) {
             // Constant strings report type 16, so callers that read DataType from the result
             // (such as ArithmeticFormula) can use a string literal operand.
-            int[] sizes = TypeNames.GetDefaultPrecisionAndScale(context.GetConnection(), 16, null, null, null, false);
-            return new ResultDataType(16, sizes[0], sizes[1], sizes[2]);
+            return MetadataFormulas.CreateResultDataType(context, 16);
         }
 
         /// <summary>

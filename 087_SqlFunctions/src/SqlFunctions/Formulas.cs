@@ -72,8 +72,7 @@ namespace SqlFunctions {
     public override ResultDataType GetResultDataType(FormulaEvaluationContext param1) {
       // Constant strings report type 16, so callers comparing types, for example
       // ArithmeticFormula, can read DataType from it.
-      int[] sizes = SqlMetadataHelpers.ComputeColumnSizes(param1.GetConnection(), 16, null, null, null, false);
-      return new ResultDataType(16, sizes[0], sizes[1], sizes[2]);
+      return MetadataFormulas.CreateResultDataType(param1, 16);
     }
     public override bool ResultIsConstant() {
       return true;

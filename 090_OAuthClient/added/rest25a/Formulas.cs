@@ -73,8 +73,7 @@ namespace OAuthClient {
       return this.constant;
     }
     public override ResultDataType GetResultDataType(FormulaEvaluationContext param1) {
-      int[] sizes = TimeConstants.l(param1.GetConnection(), 16, null, null, null, false);
-      return new ResultDataType(16, sizes[0], sizes[1], sizes[2]);
+      return SchemaBuilder.CreateResultDataType(param1, 16);
     }
     public override bool ResultIsConstant() {
       return true;
