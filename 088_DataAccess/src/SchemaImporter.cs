@@ -149,7 +149,8 @@ namespace DataAccess
 			segment.SetMaxOccurs(ReadMaxOccurs(node));
 			segment.SetText(ReadNotes(node));
 			// A segment without complexType/sequence has no element children.
-			for (EdiDocumentNode child = node.SelectChild("complexType/sequence") == null ? null : node.SelectChild("complexType/sequence").GetFirstChild(); child != null; child = child.GetNextSibling())
+			EdiDocumentNode sequence = node.SelectChild("complexType/sequence");
+			for (EdiDocumentNode child = sequence == null ? null : sequence.GetFirstChild(); child != null; child = child.GetNextSibling())
 			{
 				if (child.GetLocalName().Equals("element"))
 				{

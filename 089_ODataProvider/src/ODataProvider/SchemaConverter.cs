@@ -175,7 +175,8 @@ namespace ODataProvider
 			newCT.m(GetNotes(n));
 
 			// A segment declaration without complexType/sequence has no element children.
-			for (XmlNode child = n.hk("complexType/sequence") == null ? null : n.hk("complexType/sequence").o(); child != null; child = child.C())
+			XmlNode sequence = n.hk("complexType/sequence");
+			for (XmlNode child = sequence == null ? null : sequence.o(); child != null; child = child.C())
 				{
 				if (child.y().Equals("element"))
 					{
