@@ -131,17 +131,17 @@ namespace DataAccess
 		
 		public string[] GetPublicKeyAlgorithms()
 		{
-			return GetPublicKeyAlgorithmsFor(certificate);
+			return GetPublicKeyAlgorithmsFor(certificate, true);
 		}
 		
-		public string[] GetPublicKeyAlgorithmsFor(CertificateHandle cert)
+		public string[] GetPublicKeyAlgorithmsFor(CertificateHandle cert, bool withAlternates)
 		{
 			ObjectList3 q = new ObjectList3();
 			
-			// Index 0 is the given certificate and indices 1..Count are the alternates, so the
-			// primary certificate's algorithms come first; duplicates are dropped, keeping
-			// first-seen order.
-			for (int i = 0; i < altCertificates.Count + 1; i++)
+			// Index 0 is the given certificate and indices 1..Count are the alternates (when they
+			// are asked for), so the primary certificate's algorithms come first; duplicates are
+			// dropped, keeping first-seen order.
+			for (int i = 0; i < (withAlternates ? altCertificates.Count : 0) + 1; i++)
 			{
 				string[] algos = GetCertificateAlgorithms(i == 0?cert:(CertificateHandle) altCertificates[i - 1]);
 				if (algos!=null)
@@ -1104,17 +1104,7 @@ namespace DataAccess
 				// follow the new key.
 				conn.SetHostKey(CertAuth);
 				conn.ClearAdditionalKeys();
-				string[] certAlgos = GetCertificateAlgorithms(CertAuth);
-				string[] offered;
-				try
-				{
-					offered = certAlgos == null ? publicKeyAlgorithms : AlgorithmNames.FilterAlgorithms(publicKeyAlgorithms, "public key", certAlgos);
-				}
-				catch (EdiException)
-				{
-					offered = new string[0];
-				}
-				conn.SetPublicKeyList(offered);
+				conn.SetPublicKeyList(GetPublicKeyAlgorithmsFor(CertAuth, false));
 			}
 		}
 		
