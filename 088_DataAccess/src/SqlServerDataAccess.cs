@@ -6,8 +6,6 @@ using EvdeFen.Sql;
 
 namespace DataAccess {
   class SqlServerDataAccess : RealDbDataAccess {
-    private static System.DateTime MaxDateTime;
-
     private static System.DateTime MinDateTime;
 
     private int serverEdition;
@@ -15,10 +13,8 @@ namespace DataAccess {
     private bool restoreAutoCommit;
 
     static SqlServerDataAccess() {
-      // These bounds match the range of the SQL Server datetime type. ConvertValue checks values
-      // against them. The upper bound includes fractional seconds, so every instant on the last
-      // day falls inside it.
-      MaxDateTime = System.DateTime.MaxValue;
+      // The lower bound of the SQL Server datetime type, which ConvertValue checks values against.
+      // No DateTime lies past its upper bound, 9999-12-31 23:59:59.9999999.
       MinDateTime = new System.DateTime(1753, 1, 1, 0, 0, 0, 0);
     }
 
@@ -916,9 +912,9 @@ namespace DataAccess {
           result = base.ConvertValue(value, typeCode, options);
           if (result is System.DateTime) {
             System.DateTime date = (System.DateTime) result;
-            // Values outside 1753-01-01 to 9999-12-31 23:59:59.9999999 become null when
-            // replaceInvalidDates is set. Otherwise they throw.
-            if (StringUtil.IsAfter(date, MaxDateTime) || StringUtil.IsBefore(date, MinDateTime)) {
+            // Values before 1753-01-01 become null when replaceInvalidDates is set. Otherwise they
+            // throw.
+            if (StringUtil.IsBefore(date, MinDateTime)) {
               if ((options & replaceInvalidDates) > 0) {
                 result = null;
                 break;

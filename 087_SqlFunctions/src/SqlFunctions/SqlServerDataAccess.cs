@@ -15,15 +15,12 @@ namespace SqlFunctions {
   /// </summary>
   internal class SqlServerDataAccess : RealDbDataAccessBase {
     /// <summary>
-    /// These bounds match the SQL Server datetime range and are used by ConvertValue.
+    /// The lower bound of the SQL Server datetime range, used by ConvertValue. No DateTime lies
+    /// past its upper bound, 9999-12-31 23:59:59.9999999.
     /// </summary>
-    private static readonly DateTime MaxDate;
     private static readonly DateTime MinDate;
 
     static SqlServerDataAccess() {
-      // Heuristic min and max date values for SQL Server; the upper bound includes the
-      // fractional seconds of the last second.
-      MaxDate = DateTime.MaxValue;
       MinDate = new DateTime(1753, 1, 1, 0, 0, 0, 000);
     }
 
@@ -965,9 +962,9 @@ namespace SqlFunctions {
         case 27:
           if (result is DateTime) {
             DateTime dt = (DateTime)result;
-            // Dates outside the datetime range of 1753-01-01 to 9999-12-31 23:59:59.9999999 are
-            // either nulled or rejected.
-            if (StringUtil2.IsAfter(dt, MaxDate) || StringUtil2.IsBefore(dt, MinDate)) {
+            // Dates before the datetime range, which starts on 1753-01-01, are either nulled or
+            // rejected.
+            if (StringUtil2.IsBefore(dt, MinDate)) {
               // With ReplaceInvalidDatesFlag set, an out-of-range date becomes NULL. Without it,
               // the conversion throws and the value is never sent.
               if ((flags & ReplaceInvalidDatesFlag) > 0) {

@@ -6,7 +6,6 @@ namespace ODataProvider
 {
 	internal class SqlServerDataAccess : DriverDataAccess
 	{
-		private static DateTime MaxDateTime;
 		private static DateTime MinDateTime;
 		private CdcProviderBase replicationStrategy;
 		private bool useChangeDataCapture = true;
@@ -869,9 +868,9 @@ namespace ODataProvider
 				if (result is DateTime)
 				{
 					DateTime dt = (DateTime)result;
-					// The bounds are set in the static constructor. A value outside them becomes
-					// null when NullInvalidDatesFlag is set and raises an error otherwise.
-					if (StringUtil.IsAfter(dt, MaxDateTime) || StringUtil.IsBefore(dt, MinDateTime))
+					// The bound is set in the static constructor. A value before it becomes null when
+					// NullInvalidDatesFlag is set and raises an error otherwise.
+					if (StringUtil.IsBefore(dt, MinDateTime))
 					{
 						if ((flags & ChangeCaptureAccess.NullInvalidDatesFlag) > 0)
 						{
@@ -1180,10 +1179,8 @@ namespace ODataProvider
 		}
 		static SqlServerDataAccess()
 		{
-			// These are the bounds that ConvertOutputValue enforces: 1753-01-01 00:00:00 to
-			// 9999-12-31 23:59:59.9999999. The upper bound includes fractional seconds, so every
-			// instant on the last day falls inside it.
-			MaxDateTime = DateTime.MaxValue;
+			// The lower bound that ConvertOutputValue enforces. No DateTime lies past the upper one,
+			// 9999-12-31 23:59:59.9999999.
 			MinDateTime = new DateTime(1753, 1, 1, 0, 0, 0, 0);
 		}
 		public SqlServerDataAccess(EvdeFen.Sql.IDataConnection connection) : base(connection)
