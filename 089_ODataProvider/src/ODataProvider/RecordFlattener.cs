@@ -255,20 +255,10 @@ namespace ODataProvider {
 		}
 		bool TryRegisterColumn(String name, int index) {
 			String key = lowerCase ? name.ToLower() : name;
-			bool exists;
-			if (sharedColumnMap) {
-				lock (columnMap) {
-					exists = columnMap.ContainsKey(key);
-					if (!exists) {
-						columnMap.S(key, index);
-					}
-				}
-			}
-			else {
-				exists = columnMap.ContainsKey(key);
-				if (!exists) {
-					columnMap.S(key, index);
-				}
+			// Both callers hold the lock on columnMap.
+			bool exists = columnMap.ContainsKey(key);
+			if (!exists) {
+				columnMap.S(key, index);
 			}
 			return !exists;
 		}
