@@ -947,28 +947,35 @@ namespace ODataProvider
 
     public override void Start()
     {
-      // A slot is taken before the request is sent and given back in GetMessages, so GetMessages
-      // must be called once for each Start or the semaphore count is lost.
+      // A slot is taken before the request is sent and given back in GetMessages, or here when
+      // Start fails, so GetMessages must be called once for each Start that succeeds or the
+      // semaphore count is lost.
       iteratorKey = AcquireIterator(this.loggingConnection, queryId);
       ResourceLocation location = null;
       ArgumentList args = null;
-      if (source is string) {
-        location = pageContext.ResolveLocation((string)source);
-      }
-      if (location != null || source is CommandBase) {
-        args = requestParams;
-        if (args == null) {
-          args = new ArgumentList();
+      try {
+        if (source is string) {
+          location = pageContext.ResolveLocation((string)source);
         }
-        // The slot number goes to the request as iterator@key, so the server side can tell
-        // parallel iterators of the same connection apart.
-        args.S("iterator@key", iteratorKey + "");
+        if (location != null || source is CommandBase) {
+          args = requestParams;
+          if (args == null) {
+            args = new ArgumentList();
+          }
+          // The slot number goes to the request as iterator@key, so the server side can tell
+          // parallel iterators of the same connection apart.
+          args.S("iterator@key", iteratorKey + "");
+        }
+        if (source is CommandBase) {
+          pageProvider = pageContext.OpenErrorStream(request, (CommandBase)source, args, limiter);
+        }
+        else if (location != null) {
+          pageProvider = pageContext.OpenResultStream(request, location, args, limiter);
+        }
       }
-      if (source is CommandBase) {
-        pageProvider = pageContext.OpenErrorStream(request, (CommandBase)source, args, limiter);
-      }
-      else if (location != null) {
-        pageProvider = pageContext.OpenResultStream(request, location, args, limiter);
+      catch (Exception) {
+        ReleaseIterator(this.loggingConnection, queryId, iteratorKey);
+        throw;
       }
       if (pageProvider != null) {
         // The queue size defaults to 5000 pages unless the connection sets
