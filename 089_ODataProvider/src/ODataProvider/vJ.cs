@@ -19,9 +19,11 @@ namespace ODataProvider {
       try {
         // The shared formatter's culture is reset on every call from the options, so each value is
         // formatted with the culture of the current options.
-        ConverterEngine.CultureFormatter.SetCulture(new CultureInfo(b.CultureName));
+        lock (ConverterEngine.CultureFormatter) {
+          ConverterEngine.CultureFormatter.SetCulture(new CultureInfo(b.CultureName));
 
-        return ConverterEngine.CultureFormatter.Format(a);
+          return ConverterEngine.CultureFormatter.Format(a);
+        }
       } catch (Exception e) {
         // Any failure, including an unknown culture name, is rethrown as a ConnectorException
         // carrying only the original message.
@@ -40,11 +42,13 @@ namespace ODataProvider {
       }
 
       try {
-        ConverterEngine.CultureFormatter.SetCulture(new CultureInfo(b.CultureName));
+        lock (ConverterEngine.CultureFormatter) {
+          ConverterEngine.CultureFormatter.SetCulture(new CultureInfo(b.CultureName));
 
-        // The formatted identifier is upper-cased so the same value always produces the same text
-        // whatever case it arrived in.
-        return ConverterEngine.CultureFormatter.Format(a).ToUpper();
+          // The formatted identifier is upper-cased so the same value always produces the same text
+          // whatever case it arrived in.
+          return ConverterEngine.CultureFormatter.Format(a).ToUpper();
+        }
       } catch (Exception e) {
         throw new ConnectorException("UUID2VarcharCast", e.Message);
       }
