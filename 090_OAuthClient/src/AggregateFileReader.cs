@@ -53,14 +53,19 @@ namespace OAuthClient
 				store.fd("AggregateIterator", state);
 			}
 			MelmeTro.MIRORELIterator iterator = state.Iterator;
-			// Skips past files that yield no rows. FileIndex is bumped only when the new iterator
-			// is empty, so a file with rows stays current.
+			// Skips past files that yield no rows. A file longer than a page keeps its reader in the
+			// state store under "ITERATOR" and its key (SelectOperation.PushRows), so it is started
+			// again for its next page; once that reader is gone the file is used up and FileIndex
+			// moves on.
 			while (!iterator.HasNext() && state.FileIndex < state.Uris.Length)
 			{
-				iterator = StartIterator(state);
-				if (!iterator.HasNext())
+				if (store.nmz("ITERATOR" + state.FileIndex) == null)
 				{
 					state.FileIndex++;
+				}
+				if (state.FileIndex < state.Uris.Length)
+				{
+					iterator = StartIterator(state);
 				}
 			}
 			// Every file is used up, so this call pushes nothing and chains no further call.
