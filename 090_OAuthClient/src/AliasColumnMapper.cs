@@ -166,6 +166,10 @@ namespace OAuthClient
 					}
 				}
 				string alias = table.GetAlias();
+				if (StringUtil2.Tk(alias))
+				{
+					alias = table.GetName();
+				}
 				result = new SqlSelectStatement(sqlCollection, null, null, null, null, false, SqlTable.CreateBuilder(alias).Build(), null, false, null, null, false, null);
 			}
 			else
