@@ -792,11 +792,11 @@ namespace OAuthClient {
 				// Only one frame may be on the wire at a time, and leftover bytes of a partly sent
 				// frame must go first. Without that, two frames could interleave and corrupt the
 				// stream.
-				while (this.sending || this.pendingSend.r () > 0) {
+				while (this.sending) {
 					ArrayHelper.H (this.gwt, 20);
 				}
-				this.sending = true;
 				FlushPendingBytes ();
+				this.sending = true;
 				try {
 					ng (frame.N ());
 				} catch (CryptoException ex) {
@@ -812,7 +812,7 @@ namespace OAuthClient {
 					// error is passed on to the caller.
 					if (ex.H () == 135 && base.sd () > 0) {
 						byte[] bytes = frame.N ();
-						this.pendingSend.P (bytes, base.sd (), bytes.Length);
+						this.pendingSend.P (bytes, base.sd (), bytes.Length - base.sd ());
 						LogInfo ("TCP would block. " + base.sd () + " out of " + bytes.Length + " bytes sent successfully.");
 					} else {
 						LogDebug ("Failed to send frame.", "Frame");
@@ -1069,6 +1069,7 @@ namespace OAuthClient {
 								return;
 							} else {
 								ProcessLinkFrame (session, delivery.W (), frame);
+								break;
 							}
 						}
 					} else if (type == 20L) {
@@ -1471,8 +1472,10 @@ namespace OAuthClient {
 			// already be partly on the wire.
 			if (delivery.Lr ().Length > delivery.W ().Z ()) {
 				AmqpFrame frame = NextTransferFrame (delivery);
-				((TransferFrame) (frame.W ())).B (true);
-				SendFrame (frame);
+				if (frame != null) {
+					((TransferFrame) (frame.W ())).B (true);
+					SendFrame (frame);
+				}
 			}
 			this.outgoingDeliveries.Remove (delivery);
 			delivery.W ().Ec (null);
