@@ -54,20 +54,25 @@ internal class AppendToFileOperation : MIRORELOperation {
               chunk = partial .ToArray ();
             }
             success = this .UploadChunk (context, this .parameters, chunk);
+            // A failed chunk ends the append: the stream is closed and the loop stops.
+            if (!success) {
+              this .input .nyK ();
+              break;
+            }
           } else {
             // End of input: the stream is closed and the loop stops.
             this .input .nyK ();
             break;
           }
         }
-      } catch (IOException) {}
+      } catch (IOException) { success = false; }
     } else {
       // Without a stream, Content is encoded to bytes and sent in one request.
       chunk = StringUtil2 .wk (this .parameters .GetContent ());
       success = this .UploadChunk (context, this .parameters, chunk);
     }
     context .GetOutputItem () .ClearAttrs ("*");
-    // Reports the result of the last chunk only.
+    // False when any chunk was not sent or the input could not be read.
     context .SetOutput ("Success", StringUtil2 .Tc (success));
     context .PushItem ();
   }

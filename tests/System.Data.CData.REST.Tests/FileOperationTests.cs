@@ -94,4 +94,50 @@ public class FileOperationTests
         }
         Assert.DoesNotContain(recueil.Items, i => i.ContainsKey("success"));
     }
+
+    // APPEND in 1 MB chunks: the first chunk gets no redirect, so it is not sent; the append stops there and fails.
+    [Fact]
+    public void Un_morceau_non_envoye_arrete_l_ajout_en_echec()
+    {
+        HttpListener ecoute = Ecoute.Ouvrir("/webhdfs/v1", out string url);
+        int requetes = 0;
+        Task boucle = Task.Run(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    var contexte = ecoute.GetContext();
+                    // Only the second request is redirected.
+                    if (++requetes == 2)
+                    {
+                        contexte.Response.StatusCode = 307;
+                        contexte.Response.RedirectLocation = url + "/donnees/total.csv/?op=APPEND&data=true";
+                    }
+                    contexte.Request.InputStream.CopyTo(IO.Stream.Null);
+                    contexte.Response.Close();
+                }
+            }
+            catch (Exception) { }
+        });
+        Recueil recueil = new Recueil();
+        try
+        {
+            ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(recueil), null, null, null, 8);
+            contexte.SetObject("stream:Stream", new IO.MemoryStream(new byte[1024 * 1024 + 1]));
+            MIRORELItem entree = contexte.CreateItem();
+            entree.SetAttr("baseurl", url);
+            entree.SetAttr("Path", "/donnees/total.csv");
+            entree.SetAttr("ChunkSize", "1");
+            entree.SetAttr("usehttpkeepalive", "false");
+            contexte.Call(new AppendToFileOperation(), entree, recueil);
+        }
+        finally
+        {
+            ecoute.Close();
+            boucle.Wait(5000);
+        }
+        Assert.Equal(1, requetes);
+        Assert.Equal("false", recueil.Items.Last()["success"]);
+    }
 }
