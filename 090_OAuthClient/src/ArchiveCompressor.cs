@@ -166,6 +166,7 @@ namespace OAuthClient
             if (archive != null)
             {
                 archive.An();
+                archive = null;
             }
         }
 
@@ -269,6 +270,12 @@ namespace OAuthClient
         /// <param name="count">The length of the data to add.</param>
         public void ReadBuffer(byte[] data, int offset, int count)
         {
+            if (offset != 0)
+            {
+                byte[] slice = new byte[count];
+                Array.Copy(data, offset, slice, 0, count);
+                data = slice;
+            }
             c(data, count, this.C, this.I);
         }
 
