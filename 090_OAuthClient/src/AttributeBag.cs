@@ -603,8 +603,12 @@ namespace OAuthClient
         public override string ToString () {
             TextBuilder2 builder = new TextBuilder2();
             for (int c = 0; c < values.Size(); c++) {
-                // The cast assumes each slot holds a single string or null.
-                string value = (string)values.Get(c);
+                // A slot may hold a single string, a list of strings (shown joined by commas), or
+                // null.
+                object value = values.Get(c);
+                if (value is ItemList2) {
+                    value = string.Join(", ", ((ItemList2)value).ToArray());
+                }
                 builder.Append("[").Append((object)c).Append("]").Append("=");
                 builder.Append(value);
                 builder.Append("\r\n");
