@@ -247,7 +247,7 @@ internal class AwsSigner {
             region = ToRegionAlias(region).ToLower();
         }
 
-        return ResolveRegion(region) + ".amazonaws." + RegionDomains.N(region);
+        return ResolveRegion(region) + ".amazonaws." + RegionDomains.N(region.ToLower());
     }
 
     /// <summary>
@@ -520,7 +520,13 @@ internal class AwsSigner {
                     "If access key and secret key are set, you must set URI to a valid AWS Service Endpoint. http(s)://<service name>.<region name>.amazonaws.com(/<endpoint>)");
             }
 
-            string[] labels = StringUtil2.LN(StringHelper.S(url, hostStart), ".");
+            string hostPart = StringHelper.S(url, hostStart);
+            int pathStart = hostPart.IndexOf('/');
+            if (pathStart != -1) {
+                hostPart = StringHelper.S(hostPart, 0, pathStart);
+            }
+
+            string[] labels = StringUtil2.LN(hostPart, ".");
             // At least four labels are needed so index Length-4 exists for the service.
             if (labels.Length < 4) {
                 throw new MelmeTro.MIRORELException(

@@ -26,4 +26,14 @@ public class AwsSignerTests
         Assert.EndsWith(", Signature=" + attendue, entete);
         Assert.Equal("e3b0c44298fc1c149afbf4c8996fb92427ae41e4649b934ca495991b7852b855", AwsSigner.ComputeSha256Hex(""));
     }
+
+    [Fact]
+    public void Les_points_du_chemin_ne_comptent_pas_dans_l_hote()
+    {
+        var reglages = new HttpRequestSettings();
+
+        AwsSigner.ApplySignature(reglages, "AKIDEXEMPLE", "secret", "https://s3.eu-west-1.amazonaws.com/seau/archive.tar.gz", "GET", "");
+
+        Assert.Contains("/eu-west-1/s3/aws4_request,", reglages.GetAuthorization());
+    }
 }
