@@ -48,6 +48,14 @@ namespace OAuthClient {
 
         private string authScheme;
 
+        private string[] authorizeUrls;
+
+        private string[] tokenUrls;
+
+        private string[] refreshTokenUrls;
+
+        private string[] adminConsentUrls;
+
         public string Tenant = "common";
 
         public string ServerUrl;
@@ -60,12 +68,13 @@ namespace OAuthClient {
             this.endpointVersion = item.GetAttr("oauthendpointversion");
             this.OAuthVersion = "2.0";
             string environment = StringUtil2.IfEmpty(item.GetAttr("AzureEnvironment"), "GLOBAL");
-            // These are static, so every new instance rewrites them for its own environment; the
-            // "{0}" placeholder is left for UpdateEndpoints to fill with the tenant.
-            AzureAdOAuth.AuthorizeUrls = new string[]{AuthEndpoints.GetAuthorizeUrl(environment, "{0}", 1), AuthEndpoints.GetAuthorizeUrl(environment, "{0}", 2), "{0}/adfs/oauth2/authorize"};
-            AzureAdOAuth.TokenUrls = new string[]{AuthEndpoints.GetTokenUrl(environment, "{0}", 1), AuthEndpoints.GetTokenUrl(environment, "{0}", 2), "{0}/adfs/oauth2/token"};
-            AzureAdOAuth.RefreshTokenUrls = new string[]{AuthEndpoints.GetTokenUrl(environment, "{0}", 1), AuthEndpoints.GetTokenUrl(environment, "{0}", 2), "{0}/adfs/oauth2/token"};
-            AzureAdOAuth.AdminConsentUrls = new string[]{AuthEndpoints.GetAdminConsentUrl(environment, "{0}", 1), AuthEndpoints.GetAdminConsentUrl(environment, "{0}", 2)};
+            // These are static, so every new instance rewrites them for its own environment and
+            // also keeps its own copy; the "{0}" placeholder is left for UpdateEndpoints to fill
+            // with the tenant.
+            this.authorizeUrls = AzureAdOAuth.AuthorizeUrls = new string[]{AuthEndpoints.GetAuthorizeUrl(environment, "{0}", 1), AuthEndpoints.GetAuthorizeUrl(environment, "{0}", 2), "{0}/adfs/oauth2/authorize"};
+            this.tokenUrls = AzureAdOAuth.TokenUrls = new string[]{AuthEndpoints.GetTokenUrl(environment, "{0}", 1), AuthEndpoints.GetTokenUrl(environment, "{0}", 2), "{0}/adfs/oauth2/token"};
+            this.refreshTokenUrls = AzureAdOAuth.RefreshTokenUrls = new string[]{AuthEndpoints.GetTokenUrl(environment, "{0}", 1), AuthEndpoints.GetTokenUrl(environment, "{0}", 2), "{0}/adfs/oauth2/token"};
+            this.adminConsentUrls = AzureAdOAuth.AdminConsentUrls = new string[]{AuthEndpoints.GetAdminConsentUrl(environment, "{0}", 1), AuthEndpoints.GetAdminConsentUrl(environment, "{0}", 2)};
             // Runs once here with the default tenant "common" so the URLs are set even if
             // LoadConnection finds no tenant.
             this.UpdateEndpoints();
@@ -138,6 +147,9 @@ namespace OAuthClient {
                 item.SetAttr("oauth_use_jwt", "false");
             }
             item.SetAttr("authscheme", "NONE");
+            if (StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipal") || StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipalCert")) {
+                this.GrantType = "CLIENT";
+            }
             if (this.GrantType != null && StringUtil2.EqualsIgnoreCase(this.GrantType, "CLIENT")) {
                 if (StringUtil2.EqualsIgnoreCase(this.endpointVersion, "2.0")) {
                     if (!StringUtil2.IsNullOrEmpty(this.Scope) && !this.Scope.Contains("/.default") && this.Scope.IndexOf("https://") > -1) {
@@ -158,9 +170,8 @@ namespace OAuthClient {
                     throw new MelmeTro.MIRORELException("500", "When the client credential grant type, the Tenant must be specified!");
                 }
             }
-            // Service principal schemes always use the client grant, whatever was set before.
+            // Service principal schemes send the client grant.
             if (StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipal") || StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipalCert")) {
-                this.GrantType = "CLIENT";
                 item.SetAttr("other_options", " ");
                 item.SetAttr("grant_type", "client");
                 return;
@@ -189,16 +200,16 @@ namespace OAuthClient {
                 if (!this.ServerUrl.ToLower().StartsWith("http:") && !this.ServerUrl.ToLower().StartsWith("https:")) {
                     this.ServerUrl = "https://" + this.ServerUrl;
                 }
-                this.AuthorizationUrl = StringUtil2.Format(AzureAdOAuth.AuthorizeUrls[index], new string[]{this.ServerUrl});
-                this.AccessTokenUrl = StringUtil2.Format(AzureAdOAuth.TokenUrls[index], new string[]{this.ServerUrl});
-                this.RefreshTokenUrl = StringUtil2.Format(AzureAdOAuth.RefreshTokenUrls[index], new string[]{this.ServerUrl});
+                this.AuthorizationUrl = StringUtil2.Format(this.authorizeUrls[index], new string[]{this.ServerUrl});
+                this.AccessTokenUrl = StringUtil2.Format(this.tokenUrls[index], new string[]{this.ServerUrl});
+                this.RefreshTokenUrl = StringUtil2.Format(this.refreshTokenUrls[index], new string[]{this.ServerUrl});
                 return;
             }
             // In admin-consent mode only the authorization URL changes; token and refresh URLs
             // stay on the normal endpoints.
-            this.AuthorizationUrl = this.adminConsent ? StringUtil2.Format(AzureAdOAuth.AdminConsentUrls[index], new string[]{this.Tenant}) : StringUtil2.Format(AzureAdOAuth.AuthorizeUrls[index], new string[]{this.Tenant});
-            this.AccessTokenUrl = StringUtil2.Format(AzureAdOAuth.TokenUrls[index], new string[]{this.Tenant});
-            this.RefreshTokenUrl = StringUtil2.Format(AzureAdOAuth.RefreshTokenUrls[index], new string[]{this.Tenant});
+            this.AuthorizationUrl = this.adminConsent ? StringUtil2.Format(this.adminConsentUrls[index], new string[]{this.Tenant}) : StringUtil2.Format(this.authorizeUrls[index], new string[]{this.Tenant});
+            this.AccessTokenUrl = StringUtil2.Format(this.tokenUrls[index], new string[]{this.Tenant});
+            this.RefreshTokenUrl = StringUtil2.Format(this.refreshTokenUrls[index], new string[]{this.Tenant});
         }
 
         protected internal override void ValidateCredentials() {
