@@ -55,9 +55,9 @@ namespace OAuthClient
 				// The x-ms-date and x-ms-version headers must be present before signing, because
 				// they are part of the string that gets signed.
 				additionalHeaders = AddDefaultHeaders(additionalHeaders);
-				// A content length of -1 means unknown and is signed as an empty line, not as
-				// "-1".
-				msg.SetAuthorization(ComputeSharedKey(accessKey, accountName, uri, verb, (contentLength == -1 ? "" : StringUtil2.TE(contentLength)), "", additionalHeaders));
+				// A content length of -1 means unknown and, like a length of zero, is signed as an
+				// empty line, not as "-1" or "0".
+				msg.SetAuthorization(ComputeSharedKey(accessKey, accountName, uri, verb, ((contentLength == -1 || contentLength == 0) ? "" : StringUtil2.TE(contentLength)), "", additionalHeaders));
 			}
 			else if (AuthEndpoints.IsConsentNeeded(isOAuth,"AzureStorageSAS", authscheme, AzureSharedAccessSignature))
 			{

@@ -10,7 +10,8 @@ namespace System.Data.CData.REST.Tests;
 
 // The Azure sign-in operations of the driver: a managed identity token of App Service (ManagedIdentityTokenOperation over
 // the HTTP chain, its endpoint named by MSI_ENDPOINT and answered here by a loopback HttpListener) and the x5t thumbprint
-// of a JWT certificate (AzureAuthBase.BuildJwtCertificate over RsaSigner).
+// of a JWT certificate (AzureAuthBase.BuildJwtCertificate over RsaSigner); the shared key of a storage request
+// (AzureStorageRequest.CreateRequest).
 [Collection("Variables d'environnement")]
 public class AzureTokenTests
 {
@@ -79,5 +80,21 @@ public class AzureTokenTests
         string x5t = AzureAuthBase.BuildJwtCertificate(connexion.DataConnection);
 
         Assert.Equal(Convert.ToBase64String(certificat.GetCertHash()).TrimEnd('=').Replace('+', '-').Replace('/', '_'), x5t);
+    }
+
+    [Fact]
+    public void Une_requete_a_cle_d_acces_sans_corps_signe_une_longueur_vide()
+    {
+        using RESTConnection connexion = new RESTConnection("URI=/tmp/rest-azure.json;Format=JSON");
+        connexion.DataConnection.SetConnectionProperty("authscheme", "AccessKey");
+        MIRORELItem item = ItemFactory.CreateEmptyItem();
+        item.SetAttr("AccessKey", Convert.ToBase64String(new byte[32]));
+        HeaderCollection entetes = new HeaderCollection();
+        entetes.t("x-ms-date", "Mon, 05 Mar 2018 10:00:00 GMT");
+        string url = "https://compte.dfs.core.windows.net/fs/dossier?resource=directory";
+
+        HttpRequestSettings requete = AzureStorageRequest.CreateRequest(connexion.DataConnection, item, url, "compte", "PUT", entetes, 0);
+
+        Assert.Equal(AzureStorageRequest.ComputeSharedKey(item.GetAttr("AccessKey"), "compte", url, "PUT", "", "", entetes), requete.GetAuthorization());
     }
 }
