@@ -567,6 +567,7 @@ namespace OAuthClient
       this.items = (ItemList<MIRORELItem>)source;
       this.columnMaps = null;
       this.BuildColumnMaps();
+      base.RestoreState(null);
       this.Absolute(-1);
     }
 
@@ -792,6 +793,16 @@ namespace OAuthClient
     public override void Initialize(VariableDictionary<string, ColumnInfoCollection> schemas)
     {
       base.Initialize(schemas);
+    }
+
+    public override void Close()
+    {
+      if (this.source != null && !this.KeepSource)
+      {
+        this.source.Close();
+      }
+      this.source = null;
+      base.Close();
     }
 
     public override int RowCount()
