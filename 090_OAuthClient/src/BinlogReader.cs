@@ -272,7 +272,7 @@ namespace OAuthClient {
 	  }
 
       if (integerPart) {
-		bool pad = builder.t() > 0;
+		bool pad = builder.t() > startLength;
 		for (int index = 0; index < groups; ++index) {
 		  int group = ByteReader2.d(bytes, leftoverBytes + index * 4);
 		  pad = this.AppendDigits(builder, 9, group, pad);
@@ -292,7 +292,8 @@ namespace OAuthClient {
 		BufferCopy.a(this.buffer, this.bufferPosition, intPart, 0, intBytes);
 		byte[] fracPart = new byte[fracBytes];
 		BufferCopy.a(this.buffer, this.bufferPosition + intBytes, fracPart, 0, fracBytes);
-		if ((intPart[0] & 128) == 0) {
+		byte[] head = intBytes > 0 ? intPart : fracPart;
+		if ((head[0] & 128) == 0) {
 		  negative = true;
 		  for (int index = 0; index < intPart.Length; ++index) {
 			intPart[index] = (byte) ~intPart[index];
@@ -303,7 +304,7 @@ namespace OAuthClient {
 		  }
 		}
 
-		intPart[0] = (byte) (intPart[0] & 127);
+		head[0] = (byte) (head[0] & 127);
 		TextBuilder2 text = new TextBuilder2(negative ? "-" : "");
 		int intDigits = this.AppendDecimalDigits(text, intPart, precision - scale, true);
 		if (intDigits == 0) {
@@ -858,39 +859,12 @@ namespace OAuthClient {
         case 5:
 			return this.ReadDouble();
         case 7:
+			return new FractionalTimestamp(this.ReadInt32(), 0);
         case 12: {
-			int month = 0;
-			int day = 0;
-			int hour = 0;
-			int minute = 0;
-			int second = 0;
-			int microsecond = 0;
-			int length = this.ReadByte();
-			if (length == 0) {
-			  return MysqlDateTime.Zero;
-			}
-
-			switch (length) {
-			  case 4:
-			  case 7:
-			  case 11:
-				int year = this.ReadUInt16();
-				month = this.ReadByte();
-				day = this.ReadByte();
-				if (length >= 7) {
-				  hour = this.ReadByte();
-				  minute = this.ReadByte();
-				  second = this.ReadByte();
-				}
-
-				if (length == 11) {
-				  microsecond = this.ReadInt32();
-				}
-
-				return new MysqlDateTime(year, month, day, hour, minute, second, microsecond);
-			  default:
-				throw new Exception("Invalid binary length for type " + type);
-			}
+			long packedValue = this.ReadInt64();
+			int datePart = (int) (packedValue / 1000000L);
+			int timePart = (int) (packedValue % 1000000L);
+			return new MysqlDateTime(datePart / 10000, (datePart % 10000) / 100, datePart % 100, timePart / 10000, (timePart % 10000) / 100, timePart % 100, 0);
 		}
 		case 8:
 			return this.ReadInt64();
