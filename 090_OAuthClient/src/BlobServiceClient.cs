@@ -209,7 +209,7 @@ namespace OAuthClient
 
 		public string GetContainerName()
 		{
-			return containerMarker.P();
+			return container.P();
 		}
 
 		public string GetEndpointSuffix()
@@ -1839,7 +1839,14 @@ namespace OAuthClient
 			{
 				ByteBuffer blockId = new ByteBuffer();
 				Yl(blockId);
-				PutBlock(uploadBlobName.P(), blockId.P(), this.h, chunk);
+				ByteBuffer encodedId = new ByteBuffer();
+				PutBlock(uploadBlobName.P(), blockId.P(), encodedId, chunk);
+				// The commit runs with the caller's EncodeBlockIds, so without it the list keeps
+				// the id in the form it was staged.
+				if (!savedEncode)
+				{
+					((MarkerState)blockList[blockList.Count - 1]).SetMarker(encodedId.P());
+				}
 				dbx += chunk.q();
 			}
 			finally
