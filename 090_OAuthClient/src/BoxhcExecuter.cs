@@ -62,24 +62,23 @@ namespace OAuthClient
 
 			if (!StringUtil2.Tk(this.newName))
 			{
-				// The value is wrapped in quotes without escaping, so a quote inside the input
-				// ends up in the JSON text as is.
-				jsonBuilder.AddPathWithType("/json/name", "\"" + this.newName + "\"", JsonValueType.v);
+				// The value is escaped and then wrapped in quotes.
+				jsonBuilder.AddPathWithType("/json/name", "\"" + StringUtil2.JsonEscape(this.newName) + "\"", JsonValueType.v);
 			}
 
 			if (!StringUtil2.Tk(this.description))
 			{
-				jsonBuilder.AddPathWithType("/json/description", "\"" + this.description + "\"", JsonValueType.v);
+				jsonBuilder.AddPathWithType("/json/description", "\"" + StringUtil2.JsonEscape(this.description) + "\"", JsonValueType.v);
 			}
 
 			if (!StringUtil2.Tk(this.parentId))
 			{
-				jsonBuilder.AddPathWithType("/json/parent/id", "\"" + this.parentId + "\"", JsonValueType.v);
+				jsonBuilder.AddPathWithType("/json/parent/id", "\"" + StringUtil2.JsonEscape(this.parentId) + "\"", JsonValueType.v);
 			}
 
 			if (!StringUtil2.Tk(this.canDownload))
 			{
-				jsonBuilder.AddPathWithType("/json/permissions/can_download", "\"" + this.canDownload + "\"", JsonValueType.v);
+				jsonBuilder.AddPathWithType("/json/permissions/can_download", "\"" + StringUtil2.JsonEscape(this.canDownload) + "\"", JsonValueType.v);
 			}
 
 			if (this.tagList != null && tagList.Length > 0)
@@ -87,7 +86,7 @@ namespace OAuthClient
 				var index = 0;
 				foreach (String tag in tagList)
 				{
-					jsonBuilder.AddPathWithType("/json/tags["+index+"]", "\"" + tag + "\"", JsonValueType.v);
+					jsonBuilder.AddPathWithType("/json/tags["+index+"]", "\"" + StringUtil2.JsonEscape(tag) + "\"", JsonValueType.v);
 					index++;
 				}
 			}
@@ -940,9 +939,9 @@ namespace OAuthClient
 			string url = context.GetInput("url");
 			if (!StringUtil2.Tk(this.lastKey))
 			{
-				// The key replaces everything after "&param=" in the URL. For
+				// The key replaces the value after "&param=" in the URL. For
 				// "...?a=1&start=5&x=2" with param "start" and key 9, the result is
-				// "...?a=1&start=9" and the trailing "&x=2" is dropped.
+				// "...?a=1&start=9&x=2".
 				string urlParam = "&" + this.urlParam + "=";
 				int posn = url.IndexOf(urlParam);
 				string newUrl = "";
@@ -950,7 +949,8 @@ namespace OAuthClient
 				// instead.
 				if (posn > 0)
 				{
-					newUrl = StringHelper.S(url, 0, posn + urlParam.Length) + this.lastKey;
+					int end = url.IndexOf('&', posn + urlParam.Length);
+					newUrl = StringHelper.S(url, 0, posn + urlParam.Length) + this.lastKey + (end >= 0 ? url.Substring(end) : "");
 				}
 				else
 				{
