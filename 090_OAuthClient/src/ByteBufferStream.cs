@@ -27,18 +27,18 @@ namespace OAuthClient
 
         public override void AppendBytes(byte[] data, int offset, int count)
         {
-            // The buffer is grown to exactly count + readPosition, keeping its old bytes; nothing
-            // is trimmed when it is already large enough.
-            if (count + readPosition > buffer.Length)
+            // The buffer is grown by exactly count bytes, keeping its old bytes.
+            int end = buffer.Length;
+            if (count > 0)
             {
                 byte[] copy = new byte[buffer.Length];
                 BufferCopier.H(buffer, 0, copy, 0, buffer.Length);
-                buffer = new byte[count + readPosition];
+                buffer = new byte[end + count];
                 BufferCopier.H(copy, 0, buffer, 0, copy.Length);
             }
-            // Writing starts at readPosition, and readPosition does not advance, so each append
-            // overwrites from the current read point rather than adding after earlier writes.
-            BufferCopier.H(data, offset, buffer, readPosition, count);
+            // Writing starts after the existing data, and readPosition does not advance, so each
+            // append adds after earlier writes and leaves unread data intact.
+            BufferCopier.H(data, offset, buffer, end, count);
         }
 
         public override int ReadNextByte()

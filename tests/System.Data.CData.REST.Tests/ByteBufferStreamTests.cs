@@ -4,7 +4,7 @@ using Xunit;
 namespace System.Data.CData.REST.Tests;
 
 // A stream over bytes in memory (src/ByteBufferStream.cs): its bytes are read in order then -1; a write goes in at the
-// read position, over what has not been read yet; a range read without a buffer skips the bytes.
+// end, after what has not been read yet; a range read without a buffer skips the bytes.
 public class ByteBufferStreamTests
 {
     [Fact]
@@ -20,7 +20,7 @@ public class ByteBufferStreamTests
     }
 
     [Fact]
-    public void Une_ecriture_remplace_ce_qui_reste_a_lire()
+    public void Une_ecriture_s_ajoute_apres_ce_qui_reste_a_lire()
     {
         ByteBufferStream flux = new ByteBufferStream(new byte[] { 1, 2, 3 });
         Assert.Equal(1, flux.ReadBlock(null, 0, 1));
@@ -28,7 +28,7 @@ public class ByteBufferStreamTests
         flux.WriteAll(new byte[] { 7, 8, 9 });
 
         byte[] lus = new byte[4];
-        Assert.Equal(3, flux.ReadBlock(lus, 0, 4));
-        Assert.Equal(new byte[] { 7, 8, 9, 0 }, lus);
+        Assert.Equal(4, flux.ReadBlock(lus, 0, 4));
+        Assert.Equal(new byte[] { 2, 3, 7, 8 }, lus);
     }
 }
