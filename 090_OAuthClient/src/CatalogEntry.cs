@@ -38,9 +38,12 @@ namespace OAuthClient
 					}
 					return;
 				}
-				// FindSchema returns null for an uncached schema, so this line throws in that
-				// case.
-				this.FindSchema(schema).SetFilter(kind, name);
+				// FindSchema returns null for an uncached schema, which is then ignored.
+				SchemaEntry found = this.FindSchema(schema);
+				if (found != null)
+				{
+					found.SetFilter(kind, name);
+				}
 				return;
 			}
 			else
