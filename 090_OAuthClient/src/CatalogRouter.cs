@@ -37,8 +37,12 @@ namespace OAuthClient
 					return;
 				}
 				// Returns null when the catalog is not cached, so a catalog that is not in the
-				// cache makes this call throw.
-				this.FindCatalog(catalog).ApplyAction(kind, schema, name);
+				// cache has nothing to invalidate.
+				CatalogEntry found = this.FindCatalog(catalog);
+				if (found != null)
+				{
+					found.ApplyAction(kind, schema, name);
+				}
 				return;
 			}
 			else
@@ -110,11 +114,13 @@ namespace OAuthClient
 			}
 			if (kind == ObjectKind.Catalog)
 			{
-				if (this.catalogs.ContainsKey(text))
+				OrderedMap map = this.catalogs.Clone();
+				if (map.ContainsKey(text))
 				{
-					this.catalogs.RemoveKey(text);
+					map.RemoveKey(text);
 				}
-				this.catalogs.AddEntry(text, (CatalogEntry)value);
+				map.AddEntry(text, (CatalogEntry)value);
+				this.catalogs = map;
 				return;
 			}
 			CatalogEntry entry = null;
@@ -128,7 +134,9 @@ namespace OAuthClient
 			// name.
 			entry = new CatalogEntry(new CatalogInfo(catalog, null), this.settings);
 			entry.Register(kind, schema, name, value);
-			this.catalogs.AddEntry(text, entry);
+			OrderedMap added = this.catalogs.Clone();
+			added.AddEntry(text, entry);
+			this.catalogs = added;
 		}
 
 		/// <summary>
