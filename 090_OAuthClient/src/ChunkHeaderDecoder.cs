@@ -128,7 +128,6 @@ namespace OAuthClient
 			case 131:
 				// This state ignores the chunk's contents and always moves on to the remaining
 				// flags.
-				x(0);
 				// opcode mask 8 = Auth
 				if((HeaderFlags &8) != 0)
 				{
