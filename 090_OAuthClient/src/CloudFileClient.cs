@@ -727,6 +727,7 @@ namespace OAuthClient
 		{
 			ByteBuffer headers = new ByteBuffer();
 			ByteBuffer savedHeaders = new ByteBuffer();
+			savedHeaders.Assign(GetOtherHeaders());
 			try
 			{
 				SetStreamingDownload(isContent);
@@ -735,7 +736,6 @@ namespace OAuthClient
 				if (TransferredBytes > 0)
 				{
 					headers.Assign(GetOtherHeaders());
-					savedHeaders.Assign(GetOtherHeaders());
 					// Keeps each header on its own line when other headers are already set.
 					if (headers.Length() > 0 && !headers.EndsWith("\r\n"))
 					{
@@ -1432,6 +1432,7 @@ namespace OAuthClient
 					// The digest buffer is reused to hold the joined part list read back from the
 					// session.
 					GetUploadedParts(digest);
+					SetContentType("application/json");
 					ResetWriter();
 					Writer.StartObject();
 					if (clientModifiedTime.Length() > 0)
