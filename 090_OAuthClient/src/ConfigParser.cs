@@ -319,7 +319,7 @@ namespace OAuthClient
 			case 11:
 				if (ConfigParser.IsLineBreak(ch))
 				{
-					this.state = 2;
+					this.state = 0;
 					return;
 				}
 				break;

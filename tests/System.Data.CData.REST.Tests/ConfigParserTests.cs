@@ -41,6 +41,29 @@ public class ConfigParserTests
     }
 
     [Fact]
+    public void Une_commande_inconnue_laisse_lire_l_include_qui_suit()
+    {
+        string dossier = Path.Combine(Path.GetTempPath(), "rest-config-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dossier);
+        try
+        {
+            string inclus = Path.Combine(dossier, "base.ini");
+            File.WriteAllText(inclus, "[base]\nnom=ventes\n");
+            string racine = Path.Combine(dossier, "krb5.conf");
+            File.WriteAllText(racine, "module greffon.so\ninclude " + inclus + "\n");
+            var journal = new Journal();
+
+            new ConfigParser(journal).ParseRootFile(racine);
+
+            Assert.Equal(new[] { "[base]", "nom", "=ventes", "fin" }, journal.Lignes);
+        }
+        finally
+        {
+            Directory.Delete(dossier, true);
+        }
+    }
+
+    [Fact]
     public void Un_fichier_absent_est_refuse()
     {
         var e = Assert.Throws<Exception>(() => new ConfigParser(new Journal()).ParseRootFile(Path.Combine(Path.GetTempPath(), "absent-" + Guid.NewGuid().ToString("N") + ".ini")));
