@@ -204,7 +204,7 @@ namespace OAuthClient
 			{
 				return;
 			}
-			lock (pools)
+			lock (syncRoot)
 			{
 				if (pools.ContainsKey(key))
 				{
@@ -212,7 +212,17 @@ namespace OAuthClient
 					// The pool is closed before it is removed, so a concurrent acquire sees it as
 					// closed and retries.
 					pool.Close();
-					pools.r(key);
+					VariableDictionary<string, ConnectionPool2> newPools = new VariableDictionary<string, ConnectionPool2>();
+					AttributeEnumerator enumerator = pools.W();
+					while (enumerator.nwb())
+					{
+						string existingKey = (string)enumerator.nwm();
+						if (!existingKey.Equals(key))
+						{
+							newPools.S(existingKey, pools.N(existingKey));
+						}
+					}
+					pools = newPools;
 					pool.CloseIdleConnections();
 				}
 			}
@@ -233,7 +243,7 @@ namespace OAuthClient
 				}
 				// The timer stops itself once no pool reports remaining work; EnsureCleanupTimer
 				// starts it again on the next acquire or release.
-				if (remaining == 0)
+				if (remaining == 0 && cleanupTimer != null)
 				{
 					cleanupTimer.Dispose();
 					cleanupTimer = null;
