@@ -135,7 +135,7 @@ namespace OAuthClient
 			}
 			else {
 				// Without pooling the connection is closed instead of kept.
-				connection.nQm();
+				DestroyConnection(connection);
 				return;
 			}
 		}
@@ -151,6 +151,7 @@ namespace OAuthClient
 		public void CloseIdleConnections() {
 			lock (idleQueue) {
 				foreach (PooledConnection connection in idleQueue) {
+					available.WaitOne(0);
 					try {
 						DestroyConnection(connection);
 					}
@@ -220,8 +221,8 @@ namespace OAuthClient
 			Boolean flag = false;
 			PooledConnection connection = null;
 			Int64 deadline = (Int64)timeout + BufferCopy.V();
-			// A timeout of 0 or less waits in 20 ms steps until a permit or close; a positive one
-			// stops at the deadline.
+			// A timeout of 0 or less waits in 20 ms steps until a permit, a close or room for a new
+			// connection; a positive one stops at the deadline.
 			while ((timeout <= 0 || timeout > 0 && deadline > BufferCopy.V()) && !closed) {
 				try {
 					if (timeout <= 0) {
@@ -231,6 +232,9 @@ namespace OAuthClient
 						flag = available.WaitOne(timeout);
 					}
 					if (flag) {
+						break;
+					}
+					if (timeout <= 0 && idleCount == 0 && totalCount < options.MaxSize) {
 						break;
 					}
 				}
@@ -338,6 +342,7 @@ namespace OAuthClient
 			lock (allConnections) {
 				DestroyConnection(old);
 				allConnections.Add(connection);
+				Interlocked.Increment(ref totalCount);
 			}
 			return connection;
 		}

@@ -40,6 +40,21 @@ public class ConnectionPoolTests
         Assert.NotSame(premiere, seconde);
         Assert.True(seconde.H());
     }
+
+    [Fact]
+    public void Sans_delai_d_attente_une_place_liberee_par_une_connexion_fermee_sert_a_qui_attend()
+    {
+        ConnectionPool2 pool = new ConnectionPool2("REST", "Location=/tmp/schemas;Format=JSON", "", new HeaderCollection(), new PoolOptions(0, 1, 60000, 0, 0, true, false), null);
+        PooledConnection premiere = pool.AcquireConnection();
+        Threading.Tasks.Task<PooledConnection> attente = Threading.Tasks.Task.Run(() => pool.AcquireConnection());
+        Threading.Thread.Sleep(200);
+
+        premiere.nQm();
+        pool.ReleaseConnection(premiere);
+
+        Assert.True(attente.Wait(TimeSpan.FromSeconds(10)));
+        Assert.NotSame(premiere, attente.Result);
+    }
 }
 
 // The driver's registry of pools (ConnectionPool): without UseConnectionPooling each acquire makes a connection of its
