@@ -59,7 +59,7 @@ namespace OAuthClient
         /// <param name="context">Context.</param>
         /// <param name="includeVIndex">True to include a column in the table
         /// that will contain the vector value.</param>
-        public ContextRowWriter(MIRORELContext context, bool includeVIndex) : this(context, false, false, null)
+        public ContextRowWriter(MIRORELContext context, bool includeVIndex) : this(context, includeVIndex, false, null)
         {
         }
 
