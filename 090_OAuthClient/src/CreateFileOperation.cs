@@ -42,7 +42,9 @@ internal class CreateFileOperation : MIRORELOperation {
     } else if (this .parameters .GetInputStream () != null) this .input = this .parameters .GetInputStream ();
     if (this .input != null) {
       try {
-        int read = this .input .j (chunk, 0, chunkSize);
+        int read = 0;
+        int n;
+        while (read < chunkSize && (n = this .input .j (chunk, read, chunkSize - read)) > 0) read += n;
         // A short read means everything is already read, so the input is closed and nulled and
         // nothing is appended.
         if (read != chunkSize) {
@@ -52,7 +54,9 @@ internal class CreateFileOperation : MIRORELOperation {
           this .input .nyK ();
           this .input = null;
         }
-      } catch (IOException) {}
+      } catch (IOException ex) {
+        throw new MIRORELException ("", "Error reading input: " + ex .Message);
+      }
     } else chunk = StringUtil2 .wk (this .parameters .GetContent ());
     if (redirected) {
       string location = (string) headers .k ("location");
