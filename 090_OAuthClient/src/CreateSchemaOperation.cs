@@ -69,8 +69,9 @@ namespace OAuthClient
 				{
 					stream.nyO(StringUtil2.wk(schema));
 				}
-				catch (System.Exception)
+				catch (System.Exception error)
 				{
+					throw ErrorMessages2.CreateException("", "Cannot create schema. {0}", new object[] { StringUtil2.wZ(error) });
 				}
 			}
 			else if (StringUtil2.Tk(fileName))
