@@ -104,9 +104,9 @@ namespace OAuthClient {
 	    ///  
 	    /// </summary>
 	    public override ColumnInfo[] GetColumns(String catalog, String schema, String table, String column) {
-		    // The column filter is always passed as null, so all columns of the table are returned
-		    // whatever column was asked for.
-		    return accessor.GetColumns(catalog, schema, table, null);
+		    // The column filter is passed on with the other arguments, as the driver's next access
+		    // may narrow the columns by it.
+		    return accessor.GetColumns(catalog, schema, table, column);
 	    }
 
 	    /// <summary>
