@@ -183,6 +183,7 @@ if (Settings.SkipTop != 0&&lineCount <= Settings.SkipTop) {
 values.Clear();
 return;
 }
+bool wasFirstRow = isFirstRow;
 try {
 if (ProcessHeader()) {
 return;
@@ -190,6 +191,12 @@ return;
 } catch (MelmeTro.MIRORELException ex) {
 Error = ex;
 return;
+}
+if (wasFirstRow) {
+for (this.columnIndex = 0; this.columnIndex < values.GetSize(); this.columnIndex++) {
+values.SetValue((object)CleanNumeric((string)values.GetValue(this.columnIndex)), this.columnIndex);
+}
+this.columnIndex = 0;
 }
 // skipNextRow consumes a header line that was not used for naming. Incomplete rows are neither
 // counted nor pushed.
@@ -289,10 +296,13 @@ Context.PushItem();
 
 /// <summary>
 /// Schema columns are mapped by position in schema.ini. A currency type marks the column numeric.
-/// This assumes numericColumns has at least as many slots as there are schema columns.
+/// numericColumns is grown to hold every schema column.
 /// </summary>
 private bool LoadSchemaColumns() {
 OAuthClient.ItemList<MelmeTro.MIRORELItem> schemaColumns = Settings.Schema.GetColumns();
+if (this.numericColumns.Length < schemaColumns.GetCount()) {
+System.Array.Resize(ref this.numericColumns, schemaColumns.GetCount());
+}
 int index = 0;
 foreach (MelmeTro.MIRORELItem column in schemaColumns.GetItems()) {
 if (OAuthClient.StringUtil2.EqualsIgnoreCase(column.GetAttr("DataTypeName"), "currency")) {
@@ -470,6 +480,9 @@ values.SetSize(columns.Count());
 values[resourceUriIndex] = (object)Settings.Uri;
 }
 if (Settings.UseRowNumbers&&rowNumberIndex !=-1) {
+if (columns.Count() > values.GetSize()) {
+values.SetSize(columns.Count());
+}
 values[rowNumberIndex] = (object)OAuthClient.StringUtil2.IntToString(rowCount);
 }
 output.SetValues((System.Collections.ArrayList)values);

@@ -123,6 +123,29 @@ public class CsvSelectTests : IDisposable
         Assert.Equal(new[] { "4:Est", "5:Ouest" }, Executer("SELECT id, region FROM ventes WHERE montant NOT IN (SELECT id FROM ventes WHERE id > 9) AND id > 3 ORDER BY id"));
     }
 
+    // A file without a header line: the input names its columns, montant as a decimal.
+    private const string SansEntete = "  <api:set item=\"_input\" attr=\"HDR\" value=\"false\" />\r\n"
+        + "  <api:set item=\"_input\" attr=\"colname#\" value=\"id\" />\r\n  <api:set item=\"_input\" attr=\"datatype#\" value=\"integer\" />\r\n"
+        + "  <api:set item=\"_input\" attr=\"colname#\" value=\"region\" />\r\n  <api:set item=\"_input\" attr=\"datatype#\" value=\"string\" />\r\n"
+        + "  <api:set item=\"_input\" attr=\"colname#\" value=\"montant\" />\r\n  <api:set item=\"_input\" attr=\"datatype#\" value=\"decimal\" />\r\n";
+
+    [Fact]
+    public void Sans_entete_les_montants_decimaux_se_lisent_nettoyes_des_la_premiere_ligne()
+    {
+        IO.File.WriteAllText(fichier, "1,Nord,$10.50\r\n2,Sud,$4.00\r\n");
+
+        Assert.Equal(new[] { "1:10.5", "2:4" }, Executer("SELECT id, montant FROM ventes ORDER BY id", null, SansEntete));
+    }
+
+    [Fact]
+    public void Sans_entete_un_fichier_se_lit_avec_les_numeros_de_ligne()
+    {
+        IO.File.WriteAllText(fichier, "1,Nord,10.5\r\n2,Sud,4\r\n");
+
+        Assert.Equal(new[] { "1:Nord", "2:Sud" }, Executer("SELECT id, region FROM ventes ORDER BY id", null,
+            SansEntete + "  <api:set item=\"_input\" attr=\"userownumbers\" value=\"true\" />\r\n"));
+    }
+
     [Fact]
     public void Derriere_la_licence_un_fichier_csv_absent_est_une_erreur()
     {
