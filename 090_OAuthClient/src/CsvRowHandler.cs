@@ -57,7 +57,7 @@ namespace OAuthClient
 			}
 			else
 			{
-				this.row.Add(value);
+				this.row.Add(this.mode == CsvRowHandler.ModeUnquote ? StringUtil2.TrimValue(StringUtil2.RemoveQuotes(value, this.delimiter)) : value);
 			}
 		}
 		public void ClearMessages()
