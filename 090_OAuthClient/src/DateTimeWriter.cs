@@ -174,10 +174,6 @@ namespace OAuthClient
             {
                 WriteFraction(builder, fields.Microseconds, fractionDigits);
             }
-            else
-            {
-                builder.nwd('\0');
-            }
         }
 
 
