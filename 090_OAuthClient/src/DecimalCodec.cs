@@ -48,7 +48,7 @@ namespace OAuthClient
             int intLength = Math.Max(1, ((precision != 0) ? fixedIntDigits : intDigits));
             int fracDigits = state.FractionDigits;
             int fracLength = ((precision != 0) ? scale : fracDigits);
-            int totalLength = ((!state.IsNegative) ? (intLength + ((fracDigits != 0) ? 1 : 0) + fracLength) : 1);
+            int totalLength = ((state.IsNegative) ? 1 : 0) + intLength + ((fracDigits != 0) ? 1 : 0) + fracLength;
             int result = 0;
             if (precision != 0)
             {
