@@ -55,6 +55,10 @@ namespace OAuthClient
         // exception, if thrown, is passed along at the end of processing.
         protected internal MelmeTro.MIRORELException lastError;
 
+        // a failed flush on close (the operation closes before CommitFiles closes again), thrown
+        // by CommitFiles rather than replace the input with incomplete output.
+        private MelmeTro.MIRORELException closeError;
+
         // named parameters coming through from the command...
         protected internal MelmeTro.MIRORELContext context;
 
@@ -268,6 +272,10 @@ namespace OAuthClient
         public virtual void CommitFiles()
         {
             Close();
+            if (closeError != null)
+            {
+                throw closeError;
+            }
             if (mutationType != WriteMutation.MutationType.Insert)
             {
                 StringUtil2.ch(itemSettings.GetAttr("InputStreamURI"));
@@ -347,8 +355,9 @@ namespace OAuthClient
                     inputStream.On();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                closeError = ex as MelmeTro.MIRORELException ?? new MelmeTro.MIRORELException("300", StringUtil2.wZ(ex));
             }
             try
             {
