@@ -311,7 +311,7 @@ namespace OAuthClient {
       if (StringUtil2.Tk(name)) {
         return name;
       }
-      return StringUtil2.EE(StringUtil2.EE(name));
+      return StringUtil2.EE(name);
     }
 
     /// <summary>
