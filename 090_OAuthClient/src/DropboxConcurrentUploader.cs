@@ -42,11 +42,13 @@ namespace OAuthClient
 					int read = StringUtil2.B(content, buffer);
 					if (read <= 0)
 					{
+						// Every chunk so far was full, so an empty chunk closes the session.
+						jobQueue.B(new DropboxAppendChunkJob(++jobCount, sessionId, new byte[0], offset, true, this.context));
 						break;
 					}
 					// A short read marks the last chunk; it is trimmed so only the bytes read are
-					// sent and the job closes the session. If the length is an exact multiple, no
-					// chunk is marked last.
+					// sent and the job closes the session. If the length is an exact multiple, an
+					// empty chunk is marked last.
 					if (read != chunkSize)
 					{
 						ByteBuffer2 trimmed = new ByteBuffer2();
@@ -57,6 +59,10 @@ namespace OAuthClient
 					// Offsets are given to the jobs up front, so they may run in any order; for 4
 					// MB chunks they are 0, 4194304, 8388608 and so on.
 					offset += (long)read;
+					if (read != chunkSize)
+					{
+						break;
+					}
 				}
 				// Polls every 20 ms until every queued job has reported completion or failure; the
 				// count includes failures.
