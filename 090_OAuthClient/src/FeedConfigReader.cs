@@ -256,7 +256,7 @@ namespace OAuthClient
 							// ReadAttribute moves the cursor, so it is repositioned before each
 							// configured path.
 							Navigate(l);
-							ReadAttribute(l, attributePaths[r], false, r, n);
+							ReadAttribute(l, Context.GetInput(attributePaths[r]), false, r, n);
 						}
 					}
 					
