@@ -50,7 +50,7 @@ namespace OAuthClient
 
 		public long GetUncompressedSize()
 		{
-			if (prepared) return reader.P();
+			if (prepared && reader != null) return reader.P();
 			FileInfoPath file = new FileInfoPath(GetSourceName());
 			if (file.q()) return file.k(); else return -1;
 		}
@@ -671,9 +671,6 @@ namespace OAuthClient
 
 	internal sealed class LzwCodec
 	{
-		private static int[] hashKeys = new int[69019];
-		private static int[] hashCodes = new int[69019];
-
 		public static void Compress(DataStream input, DataStream output, IDataReceiver receiver, long total)
 		{
 			output.KJ(31);
@@ -685,6 +682,8 @@ namespace OAuthClient
 			long bytesRead, shifted, accumulator;
 			int bitCount, prefixCode, value;
 			byte[] chunk;
+			int[] hashKeys = new int[69019];
+			int[] hashCodes = new int[69019];
 			for (int index = 0; index < 69019; index++)
 			{
 				hashKeys[index] = -1;
