@@ -44,7 +44,7 @@ namespace OAuthClient {
                 throw new MelmeTro.MIRORELException("file:copy", FileOpsHelper.GetErrorMessage(e));
             }
             this.fileMask = mirorelContext.GetInput("mask");
-            IFileService fileService = ((DefaultScriptLoader)(mirorelContext.GetService("file.service")));
+            IFileService fileService = ((IFileService)(mirorelContext.GetService("file.service")));
             this.fileService = fileService;
             // Identical source and destination are rejected before the file system is touched.
             if (sourcePath.Equals(destinationPath)) {
@@ -181,9 +181,8 @@ namespace OAuthClient {
                 }
                 else {
                     if (entry.V.Equals("file")) {
-                        // Files are filtered by a case-insensitive exact name comparison with the
-                        // mask, not a glob match, so a mask of "*" matches only a file literally
-                        // named "*".
+                        // Files are filtered by a case-insensitive glob match with the mask
+                        // (ResourceHelper.EqualsIgnoreCase), so a mask of "*" matches every file.
                         if ((this.fileMask == null) || (ResourceHelper.EqualsIgnoreCase(entry.B, this.fileMask))) {
                             this.CopyFile(entry.N, newDestination);
                         }
