@@ -41,9 +41,8 @@ namespace OAuthClient {
             }
             string data = mirorelContext.GetInput("data");
             string mode = mirorelContext.GetInput("mode");
-            // The encoding input is required here, because a null value would throw before the try
-            // block.
-            String encoding = mirorelContext.GetInput("encoding").ToUpper();
+            // A missing encoding input falls back to the documented default, UTF-8.
+            String encoding = (mirorelContext.GetInput("encoding") ?? "UTF-8").ToUpper();
             if (mode == null) {
                 mode = "";
             }

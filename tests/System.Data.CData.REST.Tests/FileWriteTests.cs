@@ -7,7 +7,8 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// The script operation file:write (FileWriteOperation) through a context whose file service opens local files.
+// The script operations file:write (FileWriteOperation) and file:create (FileCreateOperation) through a context whose
+// file service opens local files.
 public class FileWriteTests
 {
     // Answers the calls that file:write makes on its context and file service.
@@ -68,5 +69,23 @@ public class FileWriteTests
         var (contexte, _) = Contexte(".", "abc", "utf-8");
         var e = Assert.Throws<MIRORELException>(() => new FileWriteOperation().Exec(contexte));
         Assert.Contains("is not a valid file name", e.Message);
+    }
+
+    [Fact]
+    public void FileCreate_sans_encodage_ecrit_en_utf8_par_defaut()
+    {
+        string dossier = Directory.CreateTempSubdirectory("rest-filecreate").FullName;
+        try
+        {
+            string fichier = Path.Combine(dossier, "note.txt");
+            var (contexte, appels) = Contexte(fichier, "été", null);
+            appels.Service = new LocalFileService(null);
+            new FileCreateOperation().Exec(contexte);
+            Assert.Equal("été", File.ReadAllText(fichier));
+        }
+        finally
+        {
+            Directory.Delete(dossier, true);
+        }
     }
 }
