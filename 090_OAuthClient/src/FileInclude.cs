@@ -24,7 +24,7 @@ namespace OAuthClient {
 
         public void Resolve(ExecutionContext2 ctx) {
             handler = ctx.Ec(className);
-            ApplyLocation(ctx, handler, encoding, this.path);
+            ApplyLocation(ctx, handler, "", this.path);
         }
 
         public RootDirective GetLoaderSink() {
