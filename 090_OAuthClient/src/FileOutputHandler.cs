@@ -40,6 +40,7 @@ namespace OAuthClient
 		public void SetEncoding(string a)
 		{
 			encoding = a;
+			writer = new EncodingStreamWriter(fileStream, encoding);
 		}
 
 		public override void WriteString(string a)
