@@ -109,6 +109,7 @@ namespace OAuthClient
             }
             catch (System.IO.IOException)
             {
+                throw;
             }
         }
 
@@ -121,6 +122,7 @@ namespace OAuthClient
             }
             catch (System.IO.IOException)
             {
+                throw;
             }
         }
     }
