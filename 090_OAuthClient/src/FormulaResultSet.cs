@@ -189,7 +189,7 @@ namespace OAuthClient
     /// </summary>
     public bool CanStreamColumn(int column, int dataType)
     {
-      if (this.slots != null && this.slots[column].InnerOrdinal > -1 && this._innerRS is IBinaryColumnSource && ((IBinaryColumnSource)this._innerRS).CanStreamColumn(column, dataType))
+      if (this.slots != null && this.slots[column].InnerOrdinal > -1 && this._innerRS is IBinaryColumnSource && ((IBinaryColumnSource)this._innerRS).CanStreamColumn(this.slots[column].InnerOrdinal, dataType))
       {
         return true;
       }
@@ -198,7 +198,7 @@ namespace OAuthClient
 
     public bool ReadBinary(int column, out byte[] buffer, out int offset, out int length, out System.Text.Encoding encoding)
     {
-      return ((IBinaryColumnSource)this._innerRS).ReadBinary(column, out buffer, out offset, out length, out encoding);
+      return ((IBinaryColumnSource)this._innerRS).ReadBinary(this.slots[column].InnerOrdinal, out buffer, out offset, out length, out encoding);
     }
 
     /// <summary>
