@@ -46,7 +46,7 @@ namespace OAuthClient {
          // that are still empty.
          if (StringUtil2.Tk(settings.Token()) && !StringUtil2.Tk(context.GetInput("authtoken"))) settings.Token(context.GetInput("authtoken"));
          if (StringUtil2.Tk(settings.TokenSecret()) && !StringUtil2.Tk(context.GetInput("authkey"))) settings.TokenSecret(context.GetInput("authkey"));
-         if (StringUtil2.Tk(settings.Verifier()) && !StringUtil2.Tk(context.GetInput("oauthverifier"))) settings.Token(context.GetInput("oauthverifier"));
+         if (StringUtil2.Tk(settings.Verifier()) && !StringUtil2.Tk(context.GetInput("oauthverifier"))) settings.Verifier(context.GetInput("oauthverifier"));
          settings.Context(context);
          OAuthConnectionHelper.BuildAuthParams(settings, item);
          string grantType = settings.GrantType();
