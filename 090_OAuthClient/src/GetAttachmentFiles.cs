@@ -45,7 +45,7 @@ namespace OAuthClient
         output.SetAttr("filename", ListItemsBase.StripVersionPrefix(output.GetAttr("ows_fileleafref")));
         output.SetAttr("filesize", ListItemsBase.StripVersionPrefix(output.GetAttr("ows_file_x0020_size")));
         output.SetAttr("filetype", output.GetAttr("ows_file_x0020_type"));
-        output.SetAttr("checkincomment", ListItemsBase.StripVersionPrefix(output.GetAttr("ows_checkincomment")));
+        output.SetAttr("checkincomment", ListItemsBase.StripVersionPrefix(output.GetAttr("ows__checkincomment")));
         output.SetAttr("checkedoutto", ListItemsBase.StripVersionPrefix(output.GetAttr("ows_checkoutuser")));
 
         // The row is pushed only after the renamed attributes are set on it.
