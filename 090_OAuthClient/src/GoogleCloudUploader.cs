@@ -33,6 +33,11 @@ namespace OAuthClient
 			long position = 0L;
 			byte[] chunk = new byte[chunkSize];
 			int read = StringUtil2.B(content, chunk);
+			if (read <= 0)
+			{
+				this.SendChunk(sessionUrl, new byte[0], "bytes */0");
+				return;
+			}
 			while (read > 0)
 			{
 				if (read != chunkSize)
