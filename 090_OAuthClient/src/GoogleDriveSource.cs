@@ -138,9 +138,8 @@ namespace OAuthClient
                 // IncludeItemsFromAllDrives is set.
                 allDrives = StringUtil2.kd(connectionContext.GetConnectionProperty("IncludeItemsFromAllDrives"), false);
                 drives = allDrives ? ListSharedDrives(rootFolderId) : new ItemList<GoogleDriveSource.DriveNode>();
-                // A driveId set earlier is kept; otherwise the first path segment is matched
-                // against the shared-drive names.
-                driveId = StringUtil2.kq(driveId, FindDriveId(path, drives));
+                // The first path segment is matched against the shared-drive names on every call.
+                driveId = FindDriveId(path, drives);
                 // Adds a "SharedWithMe" pseudo folder under the root so shared items have a place
                 // in the tree.
                 drives.Add(new GoogleDriveSource.DriveNode("SharedWithMe", "SharedWithMe", new String[]
@@ -627,7 +626,10 @@ namespace OAuthClient
                         }
                     }
                     node.SetParentIds(parents);
-                    nodes.Add(node);
+                    lock(nodes)
+                    {
+                        nodes.Add(node);
+                    }
                     // Clears the output item after use so attributes from one record do not carry
                     // into the next.
                     output.ClearAttrs(null);
