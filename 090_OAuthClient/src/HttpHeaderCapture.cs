@@ -25,9 +25,9 @@ namespace OAuthClient
         }
         headers.S(a.ToLower(), d);
       }
-      // Only the exact-case "Content-Type" header is forwarded to the sink, and never when content
-      // type is ignored.
-      if (contentSink == null || ignoreContentType || !a.Equals("Content-Type")) {
+      // Only the "Content-Type" header, matched in any letter case, is forwarded to the sink,
+      // and never when content type is ignored.
+      if (contentSink == null || ignoreContentType || !StringUtil2.kC(a, "Content-Type")) {
         return;
       }
       contentSink.W(d);
