@@ -903,12 +903,11 @@ internal	partial class HttpRequestProcessor	{
 				}
 			} else if (StringHelper.i(method, "post")) {
 				string postType = StringUtil2.kq(this.settings.GetAcceptEncoding(), "URL");
-				// The form fields are appended to the URL and saved with SetUrl. Calling again on
-				// the same settings appends them again, so "/p" becomes "/p?a=1" and then
-				// "/p?a=1?a=1".
+				// The form fields are appended to the URL for this request only, so "/p" becomes
+				// "/p?a=1" and "/p?x=2" becomes "/p?x=2&a=1".
 				if (StringHelper.i(postType, "querystring")) {
-					string queryUrl = this.settings.GetUrl() + "?" + BuildQueryString(formFields);
-					this.settings.SetUrl(queryUrl);
+					string baseUrl = this.settings.GetUrl();
+					string queryUrl = baseUrl + (baseUrl.IndexOf('?') >= 0 ? "&" : "?") + BuildQueryString(formFields);
 					engine.rc(queryUrl);
 					engine.Z("GET");
 				} else {

@@ -22,6 +22,7 @@ public class HttpEngineTests
         public string CorpsRecu;
         public string TypeRecu;
         public string AutorisationRecue;
+        public string RequeteRecue;
         public readonly System.Collections.Generic.List<string> Chemins = new();
 
         public Serveur(int statut, string typeContenu, string reponse) : this((statut, typeContenu, reponse, null)) { }
@@ -36,6 +37,7 @@ public class HttpEngineTests
                 {
                     var contexte = ecoute.GetContext();
                     Chemins.Add(contexte.Request.Url.AbsolutePath);
+                    RequeteRecue = contexte.Request.RawUrl;
                     MethodeRecue = contexte.Request.HttpMethod;
                     TypeRecu = contexte.Request.ContentType;
                     AutorisationRecue = contexte.Request.Headers["Authorization"];
@@ -80,6 +82,22 @@ public class HttpEngineTests
         Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("ana:s3cret")), serveur.AutorisationRecue);
         Assert.Equal(200, requete.GetStatusCode());
         Assert.Equal("application/json; charset=utf-8", requete.GetContentType());
+    }
+
+    [Fact]
+    public void Un_post_en_chaine_de_requete_ajoute_les_champs_a_la_requete_de_l_url()
+    {
+        using var serveur = new Serveur(200, "text/plain", "ok");
+        var reglages = new HttpRequestSettings();
+        reglages.SetUrl(serveur.Url + "p?x=2");
+        reglages.SetAcceptEncoding("querystring");
+        var requete = new HttpRequestProcessor(reglages, false);
+        requete.AddFormField("a", "1");
+
+        new EventAdapter().Y(requete);
+
+        Assert.Equal("GET", serveur.MethodeRecue);
+        Assert.Equal("/p?x=2&a=1", serveur.RequeteRecue);
     }
 
     [Fact]
