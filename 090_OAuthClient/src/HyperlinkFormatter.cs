@@ -4,8 +4,8 @@ namespace OAuthClient
 	internal class HyperlinkFormatter : NonNullFormatterBase, MIRORELFormatter
 	{
 		/// <summary>
-		/// Builds a link to the first parameter. Neither the URL nor the text is escaped or
-		/// encoded.
+		/// Builds a link to the first parameter. The URL is HTML-escaped; the text is not, so it may
+		/// hold the markup of other HTML formatters.
 		/// </summary>
 		public override string Format(string a, string[] b)
 		{
@@ -13,7 +13,7 @@ namespace OAuthClient
 			{
 				throw new MIRORELException(StringUtil2.Iq(this), "You must set one parameter.");
 			}
-			return "<a href=\"" + b[0] + "\">" + a + "</a>";
+			return "<a href=\"" + System.Security.SecurityElement.Escape(b[0]) + "\">" + a + "</a>";
 		}
 
 		public string Info()
