@@ -34,6 +34,7 @@ namespace OAuthClient {
 		private bool hasAggregateColumnMap;
 		private bool hasAttributeFilters;
 		private bool globalValuesApplied;
+		private object globalsAppliedRow;
 		private IJoinSink joinSink;
 		protected internal MelmeTro.MIRORELContext context;
 		internal StreamClient parser;
@@ -498,6 +499,9 @@ namespace OAuthClient {
 				return;
 			}
 			for (int row = 0; row<rows.D(); row++) {
+				if ((object)rows.q(row) == globalsAppliedRow) {
+					continue;
+				}
 				pendingNullIndexes.Clear();
 				AttributeEnumerator keys;
 				keys = globalValues.W();
@@ -617,6 +621,7 @@ namespace OAuthClient {
 				if (keepLast) {
 					rows.Add(lastRow);
 				}
+				globalsAppliedRow = lastRow;
 			}
 		}
 		public int GetRowCount() {
@@ -815,7 +820,9 @@ namespace OAuthClient {
 						xmlPathLengths.Clear();
 						xmlPathLengths.Add(xmlPath.t());
 						xmlPath.nwd("/").nwd(keepNamespacePrefix && !StringUtil2.Tk(namespacePrefix) ? namespacePrefix+":" : "").nwd(name);
-						UpdateSiblingIndex(name);
+						if (!trackIndexes) {
+							UpdateSiblingIndex(name);
+						}
 						if (outputFormat == XmlOutput) {
 							if (xmlWriter == null) {
 								xmlWriter = new XmlItemWriter();
@@ -999,6 +1006,7 @@ namespace OAuthClient {
 							orderValue = (string)columnMap.k(currentPath+attributeFilter);
 						}
 					}
+					attributeFilter = "";
 				} else if (autoColumns && insideRow) {
 					if (!skipContainerElements || !containerPaths.ContainsKey(lookupPath)) {
 						column = BuildColumnName("/");
@@ -1070,6 +1078,13 @@ namespace OAuthClient {
 								} else if (nested.q(columnIndex) != null) {
 									object existing;
 									existing = merged.q(columnIndex);
+									if (existing is ItemList2) {
+										ItemList2 copy;
+										copy = new ItemList2();
+										copy.S((System.Collections.ICollection)(ItemList2)existing);
+										merged.i(copy, columnIndex);
+										existing = copy;
+									}
 									if (existing is ItemList2) {
 										if (nested.q(columnIndex) is ItemList2) {
 											((ItemList2)existing).S((System.Collections.ICollection)(ItemList2)nested.q(columnIndex));
