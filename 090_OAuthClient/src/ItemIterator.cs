@@ -273,7 +273,7 @@ namespace OAuthClient {
 					item.RemoveAttributes("*");
 				}
 				else {
-					queued = item;
+					queued = Item.CloneItem(item, false);
 				}
 			}
 			else {
@@ -438,7 +438,7 @@ namespace OAuthClient {
 				return;
 			}
 			lock (syncRoot) {
-				if (this.worker == null) {
+				if (this.worker == null && this.state != 3) {
 					if (input != null) {
 						Item source = ((ItemWrapper)input).GetRecord();
 						this.inputItem = source.CloneAttributes("*", true);
