@@ -576,7 +576,7 @@ namespace OAuthClient
 			catch (System.Exception)
 			{
 			}
-			return false;
+			return true;
 		}
 
 		public string BuildPropertyString(string connectionString, string mask)
