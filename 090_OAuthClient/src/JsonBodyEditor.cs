@@ -107,9 +107,9 @@ namespace OAuthClient
             int j = c.GetNodeType();
             bool i = false;
             foreach(string k in f) {
-                // This is a plain prefix test, so "/json/a" also matches a target "/json/ab" and
-                // descends into it.
-                if (k.StartsWith(a)) {
+                // A target matches when it is this path or lies below it, as "/json/a/b" or
+                // "/json/a[0]" do, so "/json/a" does not match a target "/json/ab".
+                if (k.Equals(a) || k.StartsWith(a + "/") || k.StartsWith(a + "[")) {
                     i = true;
                     break;
                 }
@@ -153,7 +153,7 @@ namespace OAuthClient
         private static void CollectPathsFor(FormattedFileParser a, String b, ItemQueue<string> e, ItemQueue<string> d, ItemQueue<int> f, string g) {
             a.SelectPath(b);
             int j = a.GetNodeType();
-            if (g.StartsWith(b)) {
+            if (g.Equals(b) || g.StartsWith(b + "/") || g.StartsWith(b + "[")) {
                 if (j == 1) {
                     string h = b + "/[{0}]";
                     for (int k = a.GetChildCount(), i = 0; i < k; i++) {
@@ -545,12 +545,11 @@ internal sealed class ValueFormatter: ParameterHandler {
                     if (!StringUtil2.IsBlank(d)) {
                         if (!StringUtil2.IsBlank(c.GetExtraInfo("other:filter"))) {
                             String e = c.GetColumnName();
-                            // If the input carries no value, the default is sent. If the input
-                            // equals the default, it is added only when no filter is registered
-                            // for the column yet.
+                            // If the input carries no value or equals the default, the default
+                            // is added only when no filter is registered for the column yet.
                             String f = a.GetAttr(e);
                             if (f==null) {
-                                AddParam(c, "=", d);
+                                AddParam(c, "=", d, true);
                             } else if (f.Equals(d)) {
                                 AddParam(c, "=", f, true);
                             }
@@ -647,9 +646,8 @@ internal sealed class ValueFormatter: ParameterHandler {
                 // parameters are collected before the result is known.
                 return r.GetLogicOp().Equals(EvdeFen.Sql.SqlLogicalOperator.And) && (ProcessCriteria(r.GetLeft()) && ProcessCriteria(r.GetRight()));
             } else if (a is EvdeFen.Sql.SqlConditionNot) {
-                // The result of NOT is ignored: its inner criteria are still sent as if they were
-                // not negated.
-                ProcessCriteria(((EvdeFen.Sql.SqlConditionNot) (a)).GetCondition());
+                // A negated condition cannot be pushed down, so the criteria tree is not sent.
+                return false;
             } else if (a is EvdeFen.Sql.SqlCriteria) {
                 EvdeFen.Sql.SqlCriteria banana=(EvdeFen.Sql.SqlCriteria) (a);
                 EvdeFen.Sql.ComparisonType Poacher=banana.GetOperator();

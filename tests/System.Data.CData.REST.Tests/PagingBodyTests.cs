@@ -54,6 +54,21 @@ public class PagingBodyTests
     }
 
     [Fact]
+    public void Un_element_de_tableau_change_garde_le_membre_voisin_dont_le_nom_commence_le_sien()
+    {
+        MIRORELItem requete = ItemFactory.CreateEmptyItem();
+        requete.SetAttr("ContentType", "application/json");
+        requete.SetAttr("data", "{\"page\":{\"id\":7,\"ids\":[1,2]}}");
+
+        JsonBodyEditor.SetJsonValue(requete, "/json/page/ids[1]", "3", JsonNodeKind<EmptyMarker>.F);
+
+        var page = Text.Json.Nodes.JsonNode.Parse(requete.GetAttr("data"))["page"];
+        Assert.Equal(7, (int)page["id"]);
+        Assert.Equal(1, (int)page["ids"][0]);
+        Assert.Equal("3", (string)page["ids"][1]);
+    }
+
+    [Fact]
     public void Un_corps_qui_n_est_pas_json_ne_se_modifie_pas()
     {
         MIRORELItem requete = ItemFactory.CreateEmptyItem();
