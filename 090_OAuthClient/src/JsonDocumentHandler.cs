@@ -39,7 +39,7 @@ namespace OAuthClient
 
 		public override void WriteValue(object a)
 		{
-			if (a != null && a is IItemReceiver)
+			if (a != null && a is IContextReceiver)
 				((JsonStream)documentBuilder).SetItemSink((IContextReceiver)a);
 		}
 
