@@ -72,7 +72,7 @@ namespace OAuthClient {
           bool artificiallyAdjusted = false;
           for (int i = 0; i < repeatElementCount; i++) {
             if (StringUtil2.kq(WorkItem.GetAttr("repeatelement", i), "").IndexOf(';') > 0) {
-              foreach (String repeatElement in StringUtil2.EY(WorkItem.GetAttr("repeatelement"), true, ";")) {
+              foreach (String repeatElement in StringUtil2.EY(WorkItem.GetAttr("repeatelement", i), true, ";")) {
                 repeatElementVector.Add(repeatElement);
               }
               artificiallyAdjusted = true;
