@@ -64,6 +64,8 @@ namespace OAuthClient
 			// Column keys keep a trailing "[0]" so a mapping for an exact array element still
 			// matches.
 			columnMap = RemapKeys(columns, true, null, useVectorItems && includeIndex);
+			recordPaths = new PathList();
+			wildcardPaths = new PathList();
 			if (paths.yC() == 0)
 			{
 				recordPaths.Add("/json");
@@ -2003,6 +2005,9 @@ namespace OAuthClient
 									object existing = merged.q(col);
 									if (existing is ItemList2)
 									{
+										// The record's list is copied, so each merged row adds to its own.
+										existing = new ItemList2((ItemList2)existing);
+										merged.i(existing, col);
 										if (repeatRow.q(col) is ItemList2)
 										{
 											((ItemList2)existing).S((ItemList2)repeatRow.q(col));
