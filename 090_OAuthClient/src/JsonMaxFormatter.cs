@@ -1,7 +1,7 @@
 namespace OAuthClient {
 	/// <summary>
-	/// JSON_MAX skips empty values. It returns 0, not null, when no values remain, so an empty
-	/// selection cannot be told from a real 0.
+	/// JSON_MAX skips empty values. It returns null when no values remain, so an empty
+	/// selection can be told from a real 0.
 	/// </summary>
 	internal class JsonMaxFormatter : FunctionBase, MelmeTro.MIRORELFormatter {
 		public string Info()
@@ -29,6 +29,8 @@ namespace OAuthClient {
 					}
 				}
 			}
+			if (!found)
+			{ return null; }
 			return StringUtil2.TV(max);
 		}
 	}
