@@ -1,6 +1,6 @@
 namespace OAuthClient {
 	/// <summary>
-	/// JSON_MIN skips empty values. When none remain the result is double.MaxValue, not null.
+	/// JSON_MIN skips empty values. When none remain the result is null.
 	/// </summary>
 	internal class JsonMinFormatter : FunctionBase, MelmeTro.MIRORELFormatter {
 		public string Info()
@@ -13,11 +13,13 @@ namespace OAuthClient {
 			{ return null; }
 			ItemList2 values = JsonSumFormatter.CollectValues(args);
 			double min = double.MaxValue;
+			bool found = false;
 			foreach (object value in values)  {
 				string text = (string)value;
 				if (!StringUtil2.Tk(text)) {
 					try {
 						double number = StringUtil2.ku(text, 0d);
+						found = true;
 						if (number < min)
 						{ min = number; }
 					}
@@ -26,7 +28,7 @@ namespace OAuthClient {
 					}
 				}
 			}
-			return StringUtil2.TV(min);
+			return found ? StringUtil2.TV(min) : null;
 		}
 	}
 }
