@@ -14,8 +14,8 @@ namespace OAuthClient
         private ItemList2 elements;
 
         /// <summary>
-        /// Node reached by the path being walked; reset to null at the end of each successful
-        /// AddPathWithType.
+        /// Node reached by the path being walked; reset to null at the end of each AddPathWithType,
+        /// also when the path is refused.
         /// </summary>
         private EmptyMarker current;
 
@@ -354,11 +354,14 @@ namespace OAuthClient
                         }
                     }
                 }
-                current = null;
             }
             catch (MelmeTro.MIRORELException ex)
             {
                 throw new TimeParseException("Error adding XPath: " + ex.GetDetails());
+            }
+            finally
+            {
+                current = null;
             }
         }
 

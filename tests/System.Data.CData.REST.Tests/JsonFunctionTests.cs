@@ -95,4 +95,14 @@ public class JsonPathWriterTests
     {
         Assert.Throws<TimeParseException>(() => new JsonPathWriter().AddPathWithType("/json/tags[x]", "y", JsonNodeKind<EmptyMarker>.F));
     }
+
+    [Fact]
+    public void Le_chemin_qui_suit_un_chemin_refuse_part_de_la_racine()
+    {
+        JsonPathWriter ecrivain = new JsonPathWriter();
+        Assert.Throws<TimeParseException>(() => ecrivain.AddPathWithType("/json/a/tags[x]", "y", JsonNodeKind<EmptyMarker>.F));
+        ecrivain.AddPathWithType("/json/nom", "B", JsonNodeKind<EmptyMarker>.F);
+
+        Assert.Equal("B", (string)Text.Json.Nodes.JsonNode.Parse(ecrivain.ToString())["nom"]);
+    }
 }
