@@ -121,11 +121,11 @@ namespace OAuthClient {
 			if(repeatCount > 0) {
 				ItemList<string> paths=new ItemList<string>();
 				for(int j=0;j < repeatCount;j++) {
-					// The test uses index j, but the split reads the first "repeatelement" value.
+					// The test and the split both read the j-th "repeatelement" value.
 					// Every parts entry is compared against the vertical table, and the last match
 					// becomes matchedPath.
 					if(StringUtil2.Coalesce(item.GetAttr("repeatelement",j),"").IndexOf(";")>0) {
-						string[] parts=StringUtil2.SplitTokens(item.GetAttr("repeatelement"),true,";");
+						string[] parts=StringUtil2.SplitTokens(item.GetAttr("repeatelement",j),true,";");
 						foreach(string part in parts) {
 							if(hasVertical) {
 								if(part.EndsWith("." + parentTable) || part.EndsWith("/" + parentTable) || (parentIsRoot && part.Equals("$."))) {
@@ -189,7 +189,7 @@ namespace OAuthClient {
 							string separator4=((!path.EndsWith(".") && !path.EndsWith("/"))?".":"");
 							path+=separator4 + verticalTable;
 						}
-						else if(isRelational || !path.StartsWith(verticalPrefix)) {
+						else if(isRelational || verticalPrefix.Length==0 || !path.StartsWith(verticalPrefix)) {
 							path=null;
 						}
 					}
@@ -324,7 +324,7 @@ namespace OAuthClient {
 			this.PumpIterator(item,pageSize,stateStore);
 		}
 		public void RunSimpleQuery(MelmeTro.MIRORELContext context,OAuthClient.JsonRowSource rowSource,MelmeTro.MIRORELItem item,MelmeTro.MIRORELCallback callback) {
-			this.RunMappedQuery(context,null,rowSource,item,null);
+			this.RunMappedQuery(context,null,rowSource,item,callback);
 		}
 		/// <summary>
 		/// Like RunDocumentQuery, but it collects paths in pathMap keyed by lower-case column name,
