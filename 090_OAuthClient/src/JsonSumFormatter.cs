@@ -74,6 +74,12 @@ namespace OAuthClient {
 					}
 					suffix.nwd(rest);
 					range = StringHelper.S(path, open+1, close);
+				} else {
+					string prefix = path.Replace('.', '/');
+					basePath.nwd(prefix);
+					if (prefix.EndsWith("/") == false && prefix.Length > 0) {
+						basePath.nwd("/");
+					}
 				}
 
 				bool all = false;

@@ -22,6 +22,12 @@ public class JsonFunctionTests
     }
 
     [Fact]
+    public void JsonSum_sans_plage_additionne_les_elements_du_chemin()
+    {
+        Assert.Equal("16.5", Call(new JsonSumFormatter(), "{\"x\":[100],\"totaux\":[10,2.5,4]}", "$.totaux"));
+    }
+
+    [Fact]
     public void JsonCount_ne_compte_pas_les_elements_sans_valeur()
     {
         Assert.Equal("3", Call(new JsonCountFormatter(), Commandes, "$.commandes[x].total"));
