@@ -62,7 +62,7 @@ namespace OAuthClient {
 						// character is removed after that prefix.
 						if(path.StartsWith("column:")) { this.WorkItem.SetAttr("columnspath",StringHelper.Substring(path,8));}
 						else if(path.StartsWith("columnname:")) { this.WorkItem.SetAttr("columnnamepath",StringHelper.Substring(path,11));}
-						else if(path.StartsWith("row:")) { this.WorkItem.SetAttr("rowspath",StringHelper.Substring(path,5));}
+						else if(path.StartsWith("row:")) { this.WorkItem.SetAttr("rowspath",StringHelper.Substring(path,4));}
 						else if(path.StartsWith("rowvalue:")) { this.WorkItem.SetAttr("rowvaluepath",StringHelper.Substring(path,9));}
 						else { this.WorkItem.SetAttr("rowspath",path);}
 					}
