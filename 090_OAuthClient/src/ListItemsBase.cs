@@ -14,8 +14,8 @@ namespace OAuthClient
         private MIRORELContext currentContext;
 
 		/// <summary>
-		/// This stays null until the first row arrives, and only that first row's key index is
-		/// kept.
+		/// Each Exec clears this, and it stays null until that run's first row arrives; only that
+		/// first row's key index is kept.
 		/// </summary>
 		private HeaderCollection keyIndex;
 
@@ -30,6 +30,7 @@ namespace OAuthClient
 		public bool emitItems = true;
 		public void Exec(MIRORELContext context) {
             currentContext = context;
+            keyIndex = null;
 
 			// Start constructing Web service request from base class
 			ListItemsClient wsRequest = new ListItemsClient(this);
