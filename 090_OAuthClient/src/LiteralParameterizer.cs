@@ -29,7 +29,7 @@ namespace OAuthClient
 							i = parameterIndex;
 						}
 						else
-							i = _statement.GetParameterList().Size() + 1;
+							i = parameterIndex = _statement.GetParameterList().Size() + 1;
 						
 						SqlValueExpression parameter = new SqlValueExpression($"@{i}", value.Evaluate());
 						_statement.GetParameterList().Add(parameter);
