@@ -166,7 +166,7 @@ namespace OAuthClient
 
         public void Write(int a, string b, string[] d, string e, string i, bool l)
         {
-            if(!channel.Accepts(e))
+            if(channel == null || !channel.Accepts(e))
             {
                 return;
             }
@@ -179,7 +179,7 @@ namespace OAuthClient
 
         public void Write(int a, string b, string[] d, bool e)
         {
-            if (! channel.HasTarget() || b == null)
+            if (channel == null || ! channel.HasTarget() || b == null)
 				return;
 			if (a != -1 && a > maxLevel)
 				return;
