@@ -1,10 +1,13 @@
+using System.Security;
 using MelmeTro;
 namespace OAuthClient
 {
 	internal class MailToFormatter : NonNullFormatterBase, MIRORELFormatter
 	{
 		/// <summary>
-		/// Builds a mailto link. A second parameter is added as the subject query unencoded.
+		/// Builds a mailto link. A second parameter is added as the subject query. The address and
+		/// the subject are HTML-escaped, not URL-encoded; the text is not, so it may hold the markup
+		/// of other HTML formatters.
 		/// </summary>
 		public override string Format(string a, string[] b)
 		{
@@ -14,9 +17,9 @@ namespace OAuthClient
 			}
 			if (b.Length > 1)
 			{
-				return "<a href=\"mailto:" + b[0] + "?subject=" + b[1] + "\">" + a + "</a>";
+				return "<a href=\"mailto:" + SecurityElement.Escape(b[0]) + "?subject=" + SecurityElement.Escape(b[1]) + "\">" + a + "</a>";
 			}
-			return "<a href=\"mailto:" + b[0] + "\">" + a + "</a>";
+			return "<a href=\"mailto:" + SecurityElement.Escape(b[0]) + "\">" + a + "</a>";
 		}
 
 		public string Info()
