@@ -760,6 +760,10 @@ namespace OAuthClient
             int keyIndex = lastTableKey.Length - 1;
             while (nameIndex >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char ch = lastTableKey[keyIndex];
                 // A '\0' moves only the key index, so the name keeps its position across the
                 // separator.
@@ -788,6 +792,10 @@ namespace OAuthClient
             nameIndex = schema.Length - 1;
             while (nameIndex >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char ch = lastTableKey[keyIndex];
                 if (ch == '\0')
                 {
@@ -812,6 +820,10 @@ namespace OAuthClient
             nameIndex = catalog.Length - 1;
             while (nameIndex >= 0)
             {
+                if (keyIndex < 0)
+                {
+                    return true;
+                }
                 char ch = lastTableKey[keyIndex];
                 if (ch == '\0')
                 {

@@ -65,6 +65,18 @@ public class MetadataCacheTests : IDisposable
     }
 
     [Fact]
+    public void Une_table_dont_le_nom_finit_par_celui_de_la_precedente_a_ses_propres_colonnes()
+    {
+        PooledConnection connexion = new PooledConnection("meta9");
+        connexion.SS("URI=" + dossier + ";AllowListExtraColumns=true");
+        MemoryMetadataStorage cache = (MemoryMetadataStorage)connexion.gR();
+
+        cache.SetColumns(null, null, null, new[] { new ColumnInfo("ventes", null, "id", null, 4, 10), new ColumnInfo("anciennesventes", null, "code", null, 4, 10) });
+
+        Assert.Equal("code", Assert.Single(cache.GetColumns("", "", "anciennesventes")).GetColumnName());
+    }
+
+    [Fact]
     public void Une_table_temporaire_est_refusee()
     {
 
