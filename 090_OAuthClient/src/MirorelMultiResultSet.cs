@@ -68,7 +68,7 @@ namespace OAuthClient
             }
             // When the current set runs dry, further pages are pulled; a page that starts with a
             // schema item ends this result set so NextResult can open the next one.
-            while (this.pageProvider.nmb())
+            while (this.batchIndex >= this.batch.yC() && this.pageProvider.nmb())
             {
                 ItemList<MIRORELItem> items = this.pageProvider.nmw();
                 // Empty pages are skipped rather than ending the read.
