@@ -166,8 +166,8 @@ namespace OAuthClient {
         logLevel = setting.GetInt();
       }
       else {
-        // Unknown names go to the base class, and the result is "" even for queries.
-        base.ApplySetting(setting);
+        // Unknown names go to the base class, and its result is returned.
+        return base.ApplySetting(setting);
       }
       return "";
     }
