@@ -23,9 +23,9 @@ namespace OAuthClient
 				"November",
 				"December"
 			};
-			// Unparsable input defaults to 1 here but is returned as is anyway, since it is not a
+			// Unparsable input defaults to 0 here so it is returned as is, since it is not a
 			// month number.
-			int num = StringUtil2.kW(a, 1);
+			int num = StringUtil2.kW(a, 0);
 			num--;
 			if (num < 0 || num >= array.Length)
 			{
