@@ -342,6 +342,7 @@ internal sealed class MqttClient : DataConnectionBase
         {
             if (kbox.P())
                 return protocolLevel_ + "";
+            protocolLevel_ = kbox.E();
         }
         else if (kbox.a("WillQoS"))
         {
@@ -1324,7 +1325,7 @@ internal sealed class MqttClient : DataConnectionBase
                 if (e.H() == 135
                         && BytesSent() > 0)
                 {
-                    outputBuffer_.P(packet.ToBytes(), BytesSent(), packet.ToBytes().Length);
+                    outputBuffer_.P(packet.ToBytes(), BytesSent(), packet.ToBytes().Length - BytesSent());
                     LogInfo("TCP would block. " + BytesSent() +
                                 " out of " + packet.ToBytes().Length + " bytes sent successfully.");
                     repubQState_ = 1;
