@@ -1038,9 +1038,9 @@ namespace OAuthClient {
 		value += (current & 255) << ((bytes.Length - 1 - index) * 8);
 	  }
 
-      if (precision % 2 == 1 && value > 0) {
-		value /= 10;
-	  }
+      // The bytes hold hundredths, ten-thousandths or millionths of a second; the value is returned
+      // in microseconds.
+      value *= length == 1 ? 10000 : length == 2 ? 100 : 1;
 
       return value;
     }

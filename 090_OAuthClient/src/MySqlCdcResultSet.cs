@@ -364,7 +364,7 @@ namespace OAuthClient {
         case 17:
           {
             MysqlTimeValue de = (MysqlTimeValue) ret;
-            return TimeValue.FromHourMinuteSecondMillis(de.Hours, de.Minutes, de.Seconds, de.Microseconds);
+            return TimeValue.FromHourMinuteSecondMillis(de.Hours, de.Minutes, de.Seconds, de.Microseconds / 1000);
           }
         case 5:
           if (ret is MysqlDateTime)
@@ -395,9 +395,9 @@ namespace OAuthClient {
             long epochTicks = 621355968000000000L;
             long ticksPerMilli = 10000L;
             // 621355968000000000 is the .NET tick count of 1970-01-01 UTC, and 10000 ticks make a
-            // millisecond. Fraction is added as milliseconds, e.g. Seconds=1, Fraction=500 gives
-            // epoch + 15,000,000 ticks.
-            return new DateParser(epochTicks + (ye.Seconds * 1000L) * ticksPerMilli + ye.Fraction * ticksPerMilli);
+            // millisecond. Fraction is in microseconds and is added as whole milliseconds, e.g.
+            // Seconds=1, Fraction=500000 gives epoch + 15,000,000 ticks.
+            return new DateParser(epochTicks + (ye.Seconds * 1000L) * ticksPerMilli + ye.Fraction / 1000 * ticksPerMilli);
           }
           return converter.GetValueAsMIRORELDateTime(ret, null);
         case 3:
