@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 using System.Linq;
 using System.Text;
 using StatementType = EvdeFen.Sql.StatementType;
@@ -569,7 +570,8 @@ namespace OAuthClient
 			{
 				throw new MIRORELException("MySQL", "You must provide a server to connect.");
 			}
-			builder.Append("Server=").Append(Server).Append(";");
+			DbConnectionStringBuilder.AppendKeyValuePair(builder, "Server", Server);
+			builder.Append(";");
 
 
 			string Port = ConnectionProperties.N("port");
@@ -578,27 +580,31 @@ namespace OAuthClient
 			{
 				throw new MIRORELException("MySQL", "To connect please provide a value for port.");
 			}
-			builder.Append("Port=").Append(Port).Append(";");
+			DbConnectionStringBuilder.AppendKeyValuePair(builder, "Port", Port);
+			builder.Append(";");
 
 			string DatabaseNm = ConnectionProperties.N("database");
 
 			if ((DatabaseNm != null && DatabaseNm.Length > 0))
 			{
-				builder.Append("Database=").Append(DatabaseNm).Append(";");
+				DbConnectionStringBuilder.AppendKeyValuePair(builder, "Database", DatabaseNm);
+				builder.Append(";");
 			}
 
 			string User = ConnectionProperties.N("user");
 
 			if ((User != null && User.Length > 0))
 			{
-				builder.Append("User=").Append(User).Append(";");
+				DbConnectionStringBuilder.AppendKeyValuePair(builder, "User", User);
+				builder.Append(";");
 			}
 
 			string Password = ConnectionProperties.N("password");
 
 			if ((Password != null && Password.Length > 0))
 			{
-				builder.Append("Password=").Append(Password).Append(";");
+				DbConnectionStringBuilder.AppendKeyValuePair(builder, "Password", Password);
+				builder.Append(";");
 			}
 			return builder.ToString();
 		}
@@ -984,7 +990,7 @@ namespace OAuthClient
 				wideUUIDType.a = "VARCHAR(36)";
 				wideUUIDType.A = 9;
 				wideUUIDType.V = 36;
-				wideUUIDType.w = "VARCHAR({0})";
+				wideUUIDType.w = "VARCHAR(36)";
 				wideUUIDType.T = null;
 				wideUUIDType.o = "UUID";
 				wideUUIDType.apm = false;
