@@ -449,6 +449,7 @@ try
 switch (gkm)
 {
 case 0:
+d = null;
 if (!StringUtil.al(Command()))
 {
 if (t)
@@ -458,6 +459,10 @@ q = y.Ib();
 byte[] commandBytes = StringUtil.aC(Command());
 o(commandBytes, 0, commandBytes.Length);
 gkm = 2;
+}
+else if (!t)
+{
+gkm = 3;
 }
 break;
 
