@@ -1058,8 +1058,8 @@ namespace OAuthClient
         DateParser date2 = StringUtil2.ParseDate(value, DateParser.Now(), infmt);
 
         // The attribute date is compared against the parameter date (or now), so a negative result
-        // means the attribute value is the earlier one.
-        return StringUtil2.IntToString(date2.CompareTo(date1));
+        // means the attribute value is the later one.
+        return StringUtil2.IntToString(date1.CompareTo(date2));
       }
       catch (Exception e1) {
         throw new MIRORELException(StringUtil2.GetFormatterName(this), StringUtil2.GetMessage(e1));

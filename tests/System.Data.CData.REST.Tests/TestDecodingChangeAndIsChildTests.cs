@@ -5,7 +5,7 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// test_decoding changes read through the change result sets, and ischildpath's direction.
+// test_decoding changes read through the change result sets, ischildpath's direction and datecompare's sign.
 public class TestDecodingChangeAndIsChildTests
 {
     [Fact]
@@ -54,5 +54,11 @@ public class TestDecodingChangeAndIsChildTests
     public void IsChildPath_teste_le_parametre_sous_l_attribut(string attribute, string path, string expected)
     {
         Assert.Equal(expected, new IsChildPathFormatter().Format(attribute, new[] { path }));
+    }
+
+    [Fact]
+    public void DateCompare_est_negatif_quand_l_attribut_est_apres_le_parametre()
+    {
+        Assert.Equal("-1", new DateCompareFormatter().Format("2024-03-02", new[] { "2024-03-01" }));
     }
 }
