@@ -568,12 +568,11 @@ namespace OAuthClient
             envelope.Append("\r\n      </u:Timestamp>");
             envelope.Append("\r\n      <o:UsernameToken>");
             envelope.Append("\r\n        <o:Username>");
-            // The user name and password are inserted into the XML as given, so markup characters
-            // in them change the envelope.
-            envelope.Append(userName);
+            // The user name and password are escaped before they are inserted into the XML.
+            envelope.Append(System.Security.SecurityElement.Escape(userName));
             envelope.Append("</o:Username>");
             envelope.Append("\r\n        <o:Password>");
-            envelope.Append(password);
+            envelope.Append(System.Security.SecurityElement.Escape(password));
             envelope.Append("</o:Password>");
             envelope.Append("\r\n      </o:UsernameToken>");
             envelope.Append("\r\n    </o:Security>");
