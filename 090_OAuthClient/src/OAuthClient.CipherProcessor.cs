@@ -1242,6 +1242,9 @@ internal class CipherProcessor:ConfigBase
                 case 4 :
                     mapped = 5;
                     break;
+                case 6 :
+                    mapped = 0;
+                    break;
                 case 8 :
                     mapped = 6;
                     break;
