@@ -1023,7 +1023,10 @@ namespace OAuthClient
 				}
 				// The byte already read must not be lost, so it becomes the first byte of the
 				// passthrough buffer.
-				dataBuffer[this.dataLength++] = (byte)(first[0] & 255);
+				if (count >= 1)
+				{
+					dataBuffer[this.dataLength++] = (byte)(first[0] & 255);
+				}
 				armorType = 99;
 			}
 			catch (IOException exc)
