@@ -714,7 +714,7 @@ private void RunTokenOperation (MelmeTro.MIRORELOperation operation) {
   // The timestamp is stamped before the request is sent. The expiry is therefore measured from the
   // start of the request, and a slow response makes the token count as older, not newer.
   connection.SetConnectionProperty("_persist_credentials_timestamp", (BufferCopy.V()) + "");
-  items = ExecuteRequest(null, null, null, 0, operation, new HeaderCollection(), 0, AccessKind.Query);
+  items = ExecuteRequest(null, null, null, 0, operation, new HeaderCollection(), 0, AccessKind.Internal);
   if (items.yC() > 0) {
     ApplyTokenResult(items.bf(0));
   }
