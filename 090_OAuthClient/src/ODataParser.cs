@@ -138,6 +138,8 @@ namespace OAuthClient
 					else
 					{
 						next = 83;
+						if(nested == null)
+							nested = new ODataEntry();
 					}
 					break;
 				case 82:

@@ -196,6 +196,24 @@ public class SoapRequestTests
             (role.GetValue("name"), role.GetValue("id"), role.GetValue("PermissionHigh"), role.GetValue("type")));
     }
 
+    private sealed class Entrees : IVisitor
+    {
+        public readonly List<ODataEntry> Liste = new();
+        public void Visit(ODataEntry entree) { Liste.Add(entree); }
+    }
+
+    [Fact]
+    public void Un_objet_sans_metadonnees_devient_une_entree_imbriquee()
+    {
+        var entrees = new Entrees();
+        new ODataParser(entrees, false).ParseXml("{\"d\":{\"results\":[{\"BasePermissions\":{\"High\":\"2147483647\"},\"Name\":\"Lecture\"}]}}");
+
+        var entree = Assert.Single(entrees.Liste);
+        var permissions = Assert.IsType<ODataEntry>(entree.PropertyValues[0]);
+        Assert.Equal(("BasePermissions", "Name", "Lecture"), ((string)entree.PropertyNames[0], (string)entree.PropertyNames[1], (string)entree.PropertyValues[1]));
+        Assert.Equal(("High", "2147483647"), ((string)permissions.PropertyNames[0], (string)permissions.PropertyValues[0]));
+    }
+
     [Fact]
     public void GetListColumns_rend_la_cle_d_abord_et_le_type_de_resultat_d_une_colonne_calculee()
     {
