@@ -104,6 +104,7 @@ namespace OAuthClient {
 			}
 		}
 		public void Copy(StorageItem source, StorageItem target) {
+			source = ResolveSharedItem(source);
 			HttpRequestSettings settings = new HttpRequestSettings(context.GetItem(), context.GetLogger());
 			
 			settings.SetAuthorization(@"Bearer " + context.GetAttribute(@"token")); 
@@ -120,6 +121,7 @@ namespace OAuthClient {
 			request.a();
 		}
 		public void Move(StorageItem source, StorageItem target) {
+			source = ResolveSharedItem(source);
 			HttpRequestSettings settings = new HttpRequestSettings(context.GetItem(), context.GetLogger());
 			settings.SetAuthorization(@"Bearer " + context.GetAttribute(@"token"));
 			settings.SetUrl(BuildItemUrl(source));
@@ -301,7 +303,7 @@ namespace OAuthClient {
 				
 				StorageItem node = new StorageItem(ConnectionType.SharedDrives, path, name, isFile, modified, created);
 				node.x(@"DriveId", driveId);
-				node.x(@"ResourceId", output.GetAttr(@"Id"));
+				node.x(@"ResourceId", output.GetAttr(@"id"));
 				if (isShared) {
 					node.x( @"IsSharedResource", @"true");
 				}
