@@ -74,7 +74,7 @@ namespace OAuthClient
         private string GetSSOLoginToken(HttpRequestSettings httpSettings) {
             // The client credentials grant uses the OAuth client id and secret, not the user's
             // login.
-            httpSettings.SetAuthorization("Basic: "+StringUtil2.Ef(oauthClientId+":"+oauthClientSecret));
+            httpSettings.SetAuthorization("Basic "+StringUtil2.Ef(oauthClientId+":"+oauthClientSecret));
             httpSettings.SetContentType("application/json");
             httpSettings.SetAccept("application/json");
             httpSettings.SetUrl(oauthTokenUrl);
