@@ -14,6 +14,7 @@ namespace OAuthClient {
 
         public OperationCall(MIRORELOperation oper) {
             operation = oper;
+            opName = null;
             baseName = ResourceHelper.GetOperationName(oper);
             displayName = "MIRORELOperation";
         }
@@ -42,12 +43,14 @@ namespace OAuthClient {
 
         /// <summary>
         /// Starts from an empty parameter item. Parameters from opName plus the SetSuffix text are
-        /// parsed only when the operation still has to be resolved by name.
+        /// parsed on every call when the operation was given by name.
         /// </summary>
         public void Execute(ExecutionContext2 ctx, bool hh) {
             paramsMirorelPath = new Item();
             if (operation == null) {
                 operation = ctx.EJ(baseName);
+            }
+            if (opName != null) {
                 ResourceHelper.ParseQueryString(opName + infoLibrary, paramsMirorelPath);
             }
             Invoke(operation, ctx);
