@@ -51,27 +51,30 @@ namespace OAuthClient
 		}
 
 		/// <summary>
-		/// Not locked. Callers lock on the OrderedMap object itself, which is not the lock that
-		/// these methods take.
+		/// Enumerates a copy of the entries taken under the lock that these methods take, so
+		/// callers that lock on the OrderedMap object itself still see a consistent set.
 		/// </summary>
 		public System.Collections.IDictionaryEnumerator GetEnumerator()
 		{
-			return this.dictionary.GetEnumerator();
+			return this.Clone().dictionary.GetEnumerator();
 		}
 
 		/// <summary>
-		/// Copies entries into a new map for copy-on-write swaps. The enumeration is not locked.
+		/// Copies entries into a new map for copy-on-write swaps. The enumeration is locked.
 		/// </summary>
 		public OrderedMap Clone()
 		{
-			OrderedDictionary orderedDictionary = new OrderedDictionary(this.dictionary.Count);
-			System.Collections.IDictionaryEnumerator enumerator = this.dictionary.GetEnumerator();
-			while (enumerator.MoveNext())
+			lock (this.dictionary)
 			{
-				System.Collections.DictionaryEntry dictionaryEntry = (System.Collections.DictionaryEntry)enumerator.Current;
-				orderedDictionary.Add(dictionaryEntry.Key, dictionaryEntry.Value);
+				OrderedDictionary orderedDictionary = new OrderedDictionary(this.dictionary.Count);
+				System.Collections.IDictionaryEnumerator enumerator = this.dictionary.GetEnumerator();
+				while (enumerator.MoveNext())
+				{
+					System.Collections.DictionaryEntry dictionaryEntry = (System.Collections.DictionaryEntry)enumerator.Current;
+					orderedDictionary.Add(dictionaryEntry.Key, dictionaryEntry.Value);
+				}
+				return new OrderedMap(orderedDictionary);
 			}
-			return new OrderedMap(orderedDictionary);
 		}
 
 		private OrderedDictionary dictionary;
