@@ -520,7 +520,7 @@ namespace OAuthClient
 						newe = NormalizePath(StringHelper.S(dit, dex+1), this.pathSeparator) + this.pathSeparator + e;
 						if(lowerCase)
 						{
-							e = e.ToLower();
+							newe = newe.ToLower();
 						}
 					}
 					// A leading '/' on the path normalizes to a leading '.', which is dropped so
@@ -688,7 +688,10 @@ namespace OAuthClient
 				{
 					for (int e = 0; e < pendingRows.H(); e++)
 					{
-						pendingRows.P(e).i(null, d);
+						if (pendingRows.P(e).D() > d)
+						{
+							pendingRows.P(e).i(null, d);
+						}
 					}
 				}
 			}
@@ -1030,6 +1033,9 @@ namespace OAuthClient
 			pendingRows.Clear(); // forget about any leftover unresolved rows, whatever
 
 			pathIndexes.Clear(); // forget about schematic data
+
+			nullRows.Clear();
+			hasPendingNulls = false;
 
 			if (currentIndexes != null)
 			{
