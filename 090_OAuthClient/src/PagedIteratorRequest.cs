@@ -19,6 +19,7 @@ namespace OAuthClient
         private ItemIterator iterator;
         private string queryId;
         private int iteratorKey;
+        private Semaphore semaphore;
         public PagedIteratorRequest(MetadataSource owner, MIRORELContext context, object requestKey, HeaderCollection requestOptions, SQLQuery query, ICompilable feed) : base(owner, context, requestKey, requestOptions)
         {
             this.feed = feed;
@@ -33,7 +34,7 @@ namespace OAuthClient
         {
             // The slot is taken before the request starts and released only in GetRowSourceItems,
             // so each run must be followed by a fetch or the slot and a semaphore count stay held.
-            this.iteratorKey = PagedIteratorRequest.AcquireIterator((IDataConnection)this.dataConnection, this.queryId);
+            this.iteratorKey = PagedIteratorRequest.AcquireIterator((IDataConnection)this.dataConnection, this.queryId, out this.semaphore);
             OperationDefinition operation = null;
             HeaderCollection options = null;
             if (this.requestKey is string)
@@ -97,7 +98,7 @@ namespace OAuthClient
             finally
             {
                 // Released even when reading throws, so a failed read does not keep a slot.
-                PagedIteratorRequest.ReleaseIteratorSlot((IDataConnection)this.dataConnection, this.queryId, this.iteratorKey);
+                PagedIteratorRequest.ReleaseIteratorSlot((IDataConnection)this.dataConnection, this.queryId, this.iteratorKey, this.semaphore);
             }
             return items;
         }
@@ -134,9 +135,9 @@ namespace OAuthClient
             }
             return result;
         }
-        private static int AcquireIterator(IDataConnection connection, string queryId)
+        private static int AcquireIterator(IDataConnection connection, string queryId, out Semaphore semaphore)
         {
-            Semaphore semaphore = null;
+            semaphore = null;
             string userConnection = connection.GetConnectionProperty("_userconnection");
             if (StringUtil2.Tk(userConnection))
             {
@@ -186,18 +187,10 @@ namespace OAuthClient
             }
             return slotTable.AcquireSlot();
         }
-        private static void ReleaseIteratorSlot(IDataConnection connection, string queryId, int slot)
+        private static void ReleaseIteratorSlot(IDataConnection connection, string queryId, int slot, Semaphore acquired)
         {
-            Semaphore semaphore = null;
+            Semaphore semaphore = acquired;
             string userConnection = connection.GetConnectionProperty("_userconnection");
-            string key = userConnection + ":" + queryId;
-            lock (PagedIteratorRequest.semaphores)
-            {
-                if (PagedIteratorRequest.semaphores.ContainsKey(key))
-                {
-                    semaphore = PagedIteratorRequest.semaphores.N(key);
-                }
-            }
             lock (PagedIteratorRequest.slotTables)
             {
                 if (PagedIteratorRequest.slotTables.ContainsKey(userConnection))
@@ -205,8 +198,8 @@ namespace OAuthClient
                     PagedIteratorRequest.slotTables.N(userConnection).ReleaseSlot(slot);
                 }
             }
-            // A semaphore removed in the meantime is not released, so only the current one is
-            // counted back.
+            // The semaphore that was acquired is counted back even if it was removed in the
+            // meantime, so a newer one under the same key is not over-released.
             if (semaphore != null)
             {
                 semaphore.Release(1);
@@ -235,7 +228,7 @@ namespace OAuthClient
                 while (keys2.nwb())
                 {
                     string key2 = (string)keys2.nwm();
-                    if (key2.StartsWith(userConnection + ":"))
+                    if (key2 == userConnection)
                     {
                         PagedIteratorRequest.slotTables.N(key2).Reset();
                     }
