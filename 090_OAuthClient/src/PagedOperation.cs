@@ -40,6 +40,7 @@ namespace OAuthClient
       }
       else
       {
+        this.itemCount = 0;
         context.Call(this.CreateOperation(), context.GetInputItem(), (MIRORELCallback) this, (MIRORELItem) null);
         // Rows that never filled a page are still held here, so they must be flushed after the
         // inner call returns or they would be lost.
