@@ -247,6 +247,7 @@ namespace OAuthClient
 								if (connection.HasOption(EvdeFen.Sql.DbOptions.SourceResolvesAliases))
 								{
 									keyNames.SetAt(sqlColumn.GetAlias(), j);
+									key = keyNames.GetAt(j);
 								}
 								flag2 = true;
 								break;
@@ -275,15 +276,24 @@ namespace OAuthClient
 			VariableDictionary<string, string> pageKeys = new VariableDictionary<string, string>();
 			while (n < items.GetCount() && n < this.duplicateCheckCount / 2)
 			{
+				int count = items.GetCount();
 				CheckDuplicate(items, n, pageKeys);
-				n++;
+				if (items.GetCount() == count)
+				{
+					n++;
+				}
 			}
 			int half = this.duplicateCheckCount / 2;
 			if (items.GetCount() >= half)
 			{
-				for (n = items.GetCount() - half; n < items.GetCount(); n++)
+				for (n = items.GetCount() - half; n < items.GetCount(); )
 				{
+					int count = items.GetCount();
 					CheckDuplicate(items, n, pageKeys);
+					if (items.GetCount() == count)
+					{
+						n++;
+					}
 				}
 			}
 			previousKeys = pageKeys;
