@@ -31,11 +31,11 @@ namespace OAuthClient {
 			TextBuilder2 builder = new TextBuilder2();
 			for (int i = 0; i < pattern.Length; i++) {
 				char ch = pattern[i];
-				// Each _ becomes ".+", so it matches one or more characters. Other characters are
+				// Each _ becomes ".", so it matches exactly one character. Other characters are
 				// copied as they are, so regex metacharacters in the pattern keep their regex
 				// meaning.
 				if (ch == '_')
-				{ builder.nwd(".+"); }
+				{ builder.nwd("."); }
 				else
 				{ builder.nwd(ch); }
 			}

@@ -57,4 +57,11 @@ public class SqlFunctionTests
         Assert.Equal("c", split.Format(new[] { "a,b,c" }, new[] { ",", "-1" }));
         Assert.Equal("", split.Format(new[] { "a,b,c" }, new[] { ",", "4" }));
     }
+
+    [Fact]
+    public void PatIndex_souligne_vaut_un_seul_caractere()
+    {
+        Assert.Equal("0", Call(new PatIndexFormatter(), "a_c%", "abbc"));
+        Assert.Equal("1", Call(new PatIndexFormatter(), "a_c%", "abc"));
+    }
 }
