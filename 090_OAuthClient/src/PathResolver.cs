@@ -33,16 +33,15 @@ namespace OAuthClient {
       if (isWriteOperation == true) {
         bool isValid = false;
         foreach (string filter in definedFilters) {
-          if (inputURI.EndsWith("." + filter.ToLower())) {
+          if (inputURI.ToLower().EndsWith("." + filter.ToLower())) {
             isValid = true;
             break;
           }
         }
 
         if (isValid == false) {
-          // On a write, the URI must end in "." plus one of the IncludeFiles extensions. The
-          // filters are lower-cased but the URI is not, so "OUT.CSV" does not match a "csv"
-          // filter.
+          // On a write, the URI must end in "." plus one of the IncludeFiles extensions. Both the
+          // filters and the URI are compared lower-cased, so "OUT.CSV" matches a "csv" filter.
           throw new TimeParseException("Only a single file may be specified at this time.");
         }
 
@@ -942,11 +941,11 @@ namespace OAuthClient {
           while (ai.MoveNext()) {
             StorageItem ri = ai.Current;
 
-            // Duplicates are removed by item name rather than by full path, so two files with the
-            // same name in different folders keep only the first one listed.
-            if (ri.IsFile() && !mapHelper.ContainsKey(ri.GetName())) {
+            // Duplicates are removed by full path, so two files with the same name in different
+            // folders are both kept.
+            if (ri.IsFile() && !mapHelper.ContainsKey(ri.GetFullPath())) {
               // Quick Un-Dupe
-              mapHelper.Put(ri.GetName(), "");
+              mapHelper.Put(ri.GetFullPath(), "");
 
               resultList.Add(ri.GetFullPath());
             }

@@ -4,7 +4,7 @@ using Xunit;
 namespace System.Data.CData.REST.Tests;
 
 // The file filter of a storage listing (FilteredNodeList): the files kept by the name rules of the query, the
-// implicit rules that exclude, and folders that are never filtered.
+// implicit rules that exclude, and folders that are never filtered; and the extension check of a write target.
 public class FileFilterTests
 {
     private static ItemList<FilterRule> Regles(params string[] motifs)
@@ -44,5 +44,14 @@ public class FileFilterTests
         var sansFiltre = new FilteredNodeList(null, null, false);
         sansFiltre.Add(Fichier("notes.txt"));
         Assert.Single(sansFiltre);
+    }
+
+    [Fact]
+    public void Une_cible_d_ecriture_en_majuscules_passe_le_filtre()
+    {
+        var options = new ItemWrapper(new Item());
+        options.SetWritable(true);
+        options.SetAttr("IncludeFiles", "csv");
+        Assert.Equal(new[] { "/donnees/OUT.CSV" }, PathResolver.ExpandPaths("/donnees/OUT.CSV", options, true, '*'));
     }
 }
