@@ -71,7 +71,7 @@ namespace OAuthClient {
   </soap:Body>
 </soap:Envelope>", testMode ? timeStrings[0] : "1970-01-01T00:00:00.000", // Test mode override
                                 testMode ? timeStrings[1] : "1970-01-01T00:05:00.000", // Test mode override
-                                System.Security.SecurityElement.Escape(this.userName), System.Security.SecurityElement.Escape(this.password), this.relyingPartyUrl, testMode ? StringUtil2.q() : "00000000-0000-0000-0000-000000000000", this.relyingPartyUrl, embededMode); // Test mode override
+                                System.Security.SecurityElement.Escape(this.userName), System.Security.SecurityElement.Escape(this.password), this.relyingPartyUrl, testMode ? StringUtil2.q() : "00000000-0000-0000-0000-000000000000", this.idpUrl, embededMode); // Test mode override
 
             var requestor = ProviderUtilities.CreateHttpSettings(dataConnection);
             requestor.SetUrl(this.idpUrl);
