@@ -33,6 +33,7 @@ internal class Pop3Client : FtpConnectionBase
 	private int maxHeaders=-1;
 	private DirEntryList recipients=new DirEntryList();
 	private int lastHeaderIndex=-1;
+	private bool maskNextCommand;
 	private string lastEncodedValue="";
 	private string subject="";
 	private string fromAddress="";
@@ -171,8 +172,9 @@ internal class Pop3Client : FtpConnectionBase
 		if(line!=null)
 		{
 			lock(this.gwt)
-				OnLog(0,MaskForLog(line));
+				OnLog(0,this.maskNextCommand?"********":MaskForLog(line));
 		}
+		this.maskNextCommand=false;
 		this.k(line,"\r\n");
 		lock(this.gwt)
 			OnLog(1,this.w);
@@ -350,6 +352,7 @@ private void RunAction(int action)
 						SendCommand(authCommand);
 						if (w.StartsWith("+ ", StringComparison.Ordinal))
 						{
+							this.maskNextCommand=true;
 							SendCommand(ir);
 						}
 					}
@@ -925,9 +928,8 @@ public virtual void ParseHeader(string HeaderName,string DecodedHeaderValue,stri
 {	
 	if(HeaderName.Length==0)
 	{
-		// Continuations are accepted one past the limit so the last kept header can still be
-		// completed.
-		if(maxHeaders==-1 || this.headers.Count<=maxHeaders)
+		// Continuations are accepted only when the header they follow was kept.
+		if(this.lastHeaderIndex>-1 && (maxHeaders==-1 || this.headers.Count<=maxHeaders))
 		{
 			MailHeader last=(MailHeader)ListHelper.D(headers);//last added
 			EncodedHeaderValue=EncodedHeaderValue.Trim();
@@ -944,6 +946,8 @@ public virtual void ParseHeader(string HeaderName,string DecodedHeaderValue,stri
 		this.headers.Add(new MailHeader(HeaderName,DecodedHeaderValue));
 		this.lastHeaderIndex=this.headers.Count-1;		
 	}
+	else
+		this.lastHeaderIndex=-1;
 	this.lastEncodedValue=EncodedHeaderValue;	
 	if(this.events!=null)
 		this.events.JR(HeaderName,DecodedHeaderValue);	
