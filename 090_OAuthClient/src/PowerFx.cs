@@ -460,9 +460,9 @@ namespace OAuthClient
 			else value2 = NumberParser.RoundDouble(length, value2);
 			
 			//After we have done our set of steps, retain and return the original precision
-            String formatString = (value2 == 0.0) ? "0" : "#";
+            String formatString = "0";
             // The decimal part of the format has one '0' per input decimal. For example, decLen 3
-            // gives "#.000", so 2.3 prints as "2.300", keeping the width of the input.
+            // gives "0.000", so 2.3 prints as "2.300", keeping the width of the input.
             if (decLen > 0) formatString = formatString + "." + (new ReplicateFormatter()).Evaluate(new String[] {"0", ""+decLen});
             return value2.ToString(formatString);
 		}

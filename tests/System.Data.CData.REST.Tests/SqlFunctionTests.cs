@@ -64,4 +64,10 @@ public class SqlFunctionTests
         Assert.Equal("0", Call(new PatIndexFormatter(), "a_c%", "abbc"));
         Assert.Equal("1", Call(new PatIndexFormatter(), "a_c%", "abc"));
     }
+
+    [Fact]
+    public void Round_garde_le_zero_devant_une_fraction()
+    {
+        Assert.Equal("0.460", Call(new RoundFormatter(), "0.456", "2"));
+    }
 }
