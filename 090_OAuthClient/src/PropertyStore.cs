@@ -11,26 +11,18 @@ namespace OAuthClient
 		public static PropertyStore GetOrCreate(string name)
 		{
 			PropertyStore result;
-			if (PropertyStore.stores.ContainsKey(name))
+			// The check and the creation run under one lock, so only one store is created per name.
+			lock (PropertyStore.syncRoot)
 			{
-				// The first check runs without the lock for speed; the check is repeated under the
-				// lock so that only one store is created per name.
-				result = PropertyStore.stores.N(name);
-			}
-			else
-			{
-				lock (PropertyStore.syncRoot)
+				if (PropertyStore.stores.ContainsKey(name))
 				{
-					if (PropertyStore.stores.ContainsKey(name))
-					{
-						result = PropertyStore.stores.N(name);
-					}
-					else
-					{
-						PropertyStore store = new PropertyStore();
-						PropertyStore.stores.S(name, store);
-						result = store;
-					}
+					result = PropertyStore.stores.N(name);
+				}
+				else
+				{
+					PropertyStore store = new PropertyStore();
+					PropertyStore.stores.S(name, store);
+					result = store;
 				}
 			}
 			return result;
