@@ -418,8 +418,7 @@ namespace OAuthClient
                         {
                             state = stateProtected;
                         }
-                        // The name bytes are appended to whatever name already holds. The shown
-                        // code never clears name, so later names build on earlier ones.
+                        // P replaces what name held, so it holds only the current list name.
                         name.P(token.g(), token.q());
                         if (state == stateName)
                         {
@@ -1296,6 +1295,13 @@ namespace OAuthClient
             eccFlags.SL(other.eccFlags);
             keyFile.SL(other.keyFile);
             protectedAt.SL(other.protectedAt);
+            extraNames.E();
+            extraValues.E();
+            for (int i = 0; i < other.extraNames.c(); i++)
+            {
+                extraNames.B(other.extraNames.Y(i));
+                extraValues.B(other.extraValues.Y(i));
+            }
             protectionParams.Clear();
             // Each protection parameter is copied with StringUtil.o, so the two instances do not
             // share the stored arrays.
