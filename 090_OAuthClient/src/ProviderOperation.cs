@@ -154,7 +154,7 @@ namespace OAuthClient {
                     // entry whose first character is ";" (IndexOf returns 0) takes the single-path
                     // branch.
                     if (StringUtil2.kq(item.GetAttr("repeatelement", i), "").IndexOf(RepeatSeparator) > 0) {
-                        foreach (string repPath in StringUtil2.EY(item.GetAttr("repeatelement"), true, RepeatSeparator)) {
+                        foreach (string repPath in StringUtil2.EY(item.GetAttr("repeatelement", i), true, RepeatSeparator)) {
                             if (isVertical) {
                                 if (repPath.EndsWith("/" + leaf)) {
                                     vPath = repPath;
