@@ -367,7 +367,10 @@ internal sealed class ProxyCredentials : PgpOperationBase
 		// Only Basic builds a header: "Basic " plus the encoded "user:password"; other methods
 		// keep the current header.
 		if(this.userName.Length==0 || this.password.Length==0)
+		{
 			this.AuthorizationHeader="";
+			return;
+		}
 		switch(this.authMethod)
 		{
 			case 0://Basic

@@ -18,6 +18,12 @@ public class ProxyCredentialsTests
     }
 
     [Fact]
+    public void Sans_identifiants_aucun_en_tete_Basic_n_est_envoye()
+    {
+        Assert.Equal("", new ProxyCredentials("proxy.local", 3128).GetAuthorizationHeader());
+    }
+
+    [Fact]
     public void La_detection_automatique_est_refusee()
     {
         Assert.Contains("Automatic proxy detection", Assert.ThrowsAny<Exception>(() => new ProxyCredentials("proxy.local", 3128, "", "", 0, true)).Message);
