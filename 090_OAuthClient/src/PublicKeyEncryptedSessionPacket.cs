@@ -192,7 +192,11 @@ namespace OAuthClient
                 }
                 // The roles are the reverse of Encrypt: here the recipient's private key meets the
                 // sender's ephemeral point.
-                ProcessSessionKey( sessionData, false, this.GetEncryptedValue2(), privateKey, ephemeralKey, fingerprint, kdfParameters );
+                // Value 2 begins with its one-byte length prefix, which is not part of the wrapped key.
+                byte[] storedValue = this.GetEncryptedValue2();
+                byte[] wrappedKey = new byte[ Math.Max( storedValue.Length - 1, 0 ) ];
+                Array.Copy( storedValue, Math.Min( 1, storedValue.Length ), wrappedKey, 0, wrappedKey.Length );
+                ProcessSessionKey( sessionData, false, wrappedKey, privateKey, ephemeralKey, fingerprint, kdfParameters );
             }
             else
             {
@@ -384,8 +388,13 @@ namespace OAuthClient
             else if ( this.publicKeyAlgorithm == 18 )
             {
                 this.E( this.encryptedValue1 );
-                // Value 2 is read using the count given by its one-byte length prefix.
-                this.E( this.encryptedValue2, this.P( 1 ) );
+                // Value 2 is read using the count given by its one-byte length prefix, and the
+                // prefix is kept in front of it as Encrypt stores it.
+                int wrappedLength = this.P( 1 );
+                ByteBuffer wrapped = new ByteBuffer();
+                this.E( wrapped, wrappedLength );
+                PacketPrinter.H( this.encryptedValue2, wrappedLength, 1 );
+                this.encryptedValue2.r( wrapped.u(), wrapped.N() );
             }
         }
 
