@@ -350,6 +350,7 @@ namespace OAuthClient
                 {
                     byte[] point;
                     point = PgpUtilities.Z( ecKey.d );
+                    this.SetCurveId( ecKey.bii );
                     this.SetEcPoint( point, point.Length );
                     this.SetPublicKeyAlgorithm( ecKey.F() ? ( byte ) 18 : ( byte ) 22 );
                 }
