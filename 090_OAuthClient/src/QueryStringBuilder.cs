@@ -33,6 +33,7 @@ namespace OAuthClient
       // A base URL that already has a query string is extended with "&" instead of a second "?".
       bool flag = !this.baseUrl.Contains("?");
       builder.nwd(flag ? "?" : "&");
+      flag = true;
       while (keys.nwb())
       {
         string str1 = (string) keys.nwm();
