@@ -46,6 +46,7 @@ namespace OAuthClient
 				} catch (Exception) {
 					throw exx;
 				}
+				throw exx;
 			}
 		} // End of Exec() method
 
