@@ -111,9 +111,9 @@ namespace OAuthClient {
                     stmt.Close();
                 }
             }
-			// Returns the cached instance, not the local one, so later setMinLsn calls change the
-			// cached entry.
-			return ((CdcInfo)tableCdcInfoDictionary.get(key));
+			// Returns the cached instance when one exists, so later setMinLsn calls change the
+			// cached entry. A table without a capture row gets the local, disabled instance.
+			return tableCdcInfoDictionary.ContainsKey(key) ? ((CdcInfo)tableCdcInfoDictionary.get(key)) : cdcInfo;
 		}
 
 		// Base method of data execution and management of comparison fields.
