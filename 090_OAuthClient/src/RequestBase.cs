@@ -31,6 +31,7 @@ namespace OAuthClient
 		public RequestBase(MelmeTro.MIRORELContext b)
 		{
 			this.context = b;
+			this.settings = new WebRequestBuilder();
 			this.handler = this.CreateTransport();
 			this.InitializeDecoder();
 		}
