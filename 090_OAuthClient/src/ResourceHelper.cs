@@ -377,8 +377,9 @@ namespace OAuthClient
 				}
 				if (!found && ResourceProvider.r() != null && ResourceProvider.r().x(lowerUrl.ToUpper()) != null)
 				{
-					url = "resource://" + url.ToUpper();
-					lowerUrl = url.ToLower();
+					string query = queryIndex != -1 ? StringHelper.S(url, queryIndex) : "";
+					url = "resource://" + lowerUrl.ToUpper() + query;
+					lowerUrl = StripQuery(url).ToLower();
 				}
 			}
 
@@ -394,8 +395,8 @@ namespace OAuthClient
 			}
 			else if (lowerUrl.StartsWith("file://"))
 			{
-				// The file path comes from the lower-cased URL, so its case is lost.
-				string filePath = CombinePathWithBase(context, basePath, StringHelper.S(lowerUrl, "file://".Length));
+				// The file path comes from the URL without its query, keeping its case.
+				string filePath = CombinePathWithBase(context, basePath, StringHelper.S(StripQuery(url), "file://".Length));
 				handler = new FileFeedSource("file://" + filePath);
 			}
 			else if (lowerUrl.StartsWith("resource://"))
@@ -647,7 +648,7 @@ namespace OAuthClient
 			// Only names ending in ".mirorel" are changed; all others give null.
 			if (fileName != null && fileName.EndsWith(".mirorel"))
 			{
-				result = StringHelper.S(fileName, 0, fileName.Length - 4) + "." + extension;
+				result = StringHelper.S(fileName, 0, fileName.Length - ".mirorel".Length) + "." + extension;
 			}
 			return result;
 		}
