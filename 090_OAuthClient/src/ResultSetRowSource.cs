@@ -53,7 +53,7 @@ namespace OAuthClient {
 		}
 
 		/// <summary>
-		/// A read error is treated as the end of the rows.
+		/// A read error is wrapped and thrown.
 		/// </summary>
 		public override bool MoveNext() {
 			if (resultSet == null)
@@ -61,8 +61,9 @@ namespace OAuthClient {
 			try {
 				return resultSet.Next();
 			}
-			catch (System.Exception e) {}
-			return false;
+			catch (System.Exception e) {
+				throw new MIRORELException("", StringUtil2.wZ(e), e);
+			}
 		}
 
 		public override String[] GetColumnNames() {
