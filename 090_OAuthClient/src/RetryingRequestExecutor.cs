@@ -126,12 +126,18 @@ namespace OAuthClient
         public ItemList<MIRORELItem> GetRowSourceItems()
         {
             bool flag = false;
+            bool rerun = false;
             ItemList<MIRORELItem> result = null;
             while (!this.IsExhausted())
             {
                 FilterCondition retryError = null;
                 try
                 {
+                    if (rerun)
+                    {
+                        rerun = false;
+                        this.RunInner();
+                    }
                     result = this.inner.GetRowSourceItems();
                     flag = true;
                     this.attempt = 0;
@@ -193,7 +199,7 @@ namespace OAuthClient
                     }
                     this.RecordRetry(retryError);
                     // Same here: a timed retry of the fetch reissues the request after the wait.
-                    this.RunInner();
+                    rerun = true;
                 }
             }
             if (flag)
