@@ -28,6 +28,7 @@ namespace OAuthClient {
 		/// </summary>
 		private void ResetRetries() {
 			attempt = 0;
+			firstError = null;
 			if (connection != null) {
 				waitTime = RetryingRequestExecutor.GetRetryWaitTime( connection);
 				maxRetries = RetryingRequestExecutor.GetMaxRetries( connection);
