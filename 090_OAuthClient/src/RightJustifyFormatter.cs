@@ -22,7 +22,7 @@ namespace OAuthClient
             }
 
             char wCharB = ' ';
-            if (lObjA.Length > 1)
+            if (lObjA.Length > 1 && lObjA[1].Length > 0)
             {
                 // Only the first character of the fill parameter is used.
                 wCharB = lObjA[1][0];
