@@ -325,7 +325,7 @@ namespace OAuthClient
 					// With GenerateSchemaFiles set to OnUse, a schema file is written for each
 					// distinct table in the column results, unless the hidden
 					// _ignore_generateschemafiles option turns this off.
-					if (StringUtil2.ky("OnUse", val) && !bDisable) {
+					if (StringUtil2.ky("OnUse", val) && !bDisable && results != null) {
 						// When the locator reports a non-null value it is switched before the
 						// files are written and switched back in the finally block, so the switch
 						// never outlives this call.
@@ -336,8 +336,8 @@ namespace OAuthClient
 						string last_catalog = null;
 						string last_schema = null;
 						string last_table = null;
-						// This loop reads results without a null check, so it expects that either
-						// the sys_tablecolumns script or the next data access returned columns.
+						// This loop runs only when either the sys_tablecolumns script or the next
+						// data access returned columns.
 						foreach (ColumnInfo finfo in results)
 						{
 							// Columns arrive grouped by table, so comparing only against the
