@@ -135,9 +135,11 @@ namespace OAuthClient {
 			}
 			if (context.GetConnectionType() == (ConnectionType.S3)) {
 				rd(255);
-				// S3 expects a URL; a null one would fail at StartsWith.
-				dd(@"URL=" + url);
-				rG(url.StartsWith(@"https://"));
+				// The URL and its scheme are applied only when one is configured.
+				if (!StringUtil2.Tk(url)) {
+					dd(@"URL=" + url);
+					rG(url.StartsWith(@"https://"));
+				}
 				// The signing region is auto-detected only when no region is configured.
 				dd(@"AutoDetectSigningRegion=" + StringUtil2.Tk(context.GetConnectionProperty(@"region")).ToString());
 				return;
