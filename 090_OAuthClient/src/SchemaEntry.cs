@@ -286,9 +286,8 @@ namespace OAuthClient
 		{
 			ItemList<object> items = new ItemList<object>();
 			ItemList<string> typeNames = new ItemList<string>();
-			// Only a null array lists every type here, unlike GetTypeGroups, which also accepts a
-			// null first element.
-			if (types == null)
+			// A null array or a null first element lists every type here, as in GetTypeGroups.
+			if (types == null || (types.Length > 0 && types[0] == null))
 			{
 				lock (this.typeGroups)
 				{
