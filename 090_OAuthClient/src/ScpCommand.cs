@@ -618,7 +618,9 @@ namespace OAuthClient {
 								try {
 									read = (current.Stream).mT(chunk, 0, chunk.Length);
 								}
-								catch(System.Exception) {}
+								catch(System.Exception readError) {
+									throw new CryptoException(readError);
+								}
 								if(read >= 0) {
 									o(chunk, 0, read);
 									(y).TA(0);
@@ -626,7 +628,7 @@ namespace OAuthClient {
 									// Every 256 KiB, e.g. after 262144 bytes, pending work is
 									// given a turn.
 									if(bytesTransferred % 262144L == 0L) {
-										this.ProcessPending();
+										(y).vO();
 									}
 									byte[] data = StringUtil.P(chunk, 0, read);
 									// Percent is -1 for an empty file to avoid dividing by zero;
