@@ -95,6 +95,11 @@ namespace OAuthClient
                     i++;
                     iterator.Push(Context);
                 }
+                if (!iterator.HasNext())
+                {
+                    // Remove the iterator from the cache once all rows have been read.
+                    stateCache.nbQ(iteratorKey);
+                }
             }
             catch (MIRORELException)
             {
