@@ -15,13 +15,13 @@ namespace OAuthClient
 			{
 				// With more than one parameter and a non-blank first one, the options start at
 				// index 1. A blank first parameter with extras falls through to the next branch.
-				if (b.Length > 1 && !StringUtil2.Tk(b[0]))
+				if (b != null && b.Length > 1 && !StringUtil2.Tk(b[0]))
 				{
 					return HashText(a, StringUtil2.Lt(b, 1), b[0]);
 				}
 				// With exactly one parameter, or a blank first parameter, it is used as the
 				// algorithm name with no options.
-				if (b.Length != 0)
+				if (b != null && b.Length != 0)
 				{
 					return HashText(a, new string[0], b[0]);
 				}
