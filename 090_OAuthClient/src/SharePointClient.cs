@@ -323,7 +323,7 @@ namespace OAuthClient
             GetContentType();
             AddSecurityCookies();
             // Only a put document call attaches upload content. A local file takes precedence over
-            // an in-memory request stream. The flag is cleared after every send, so content is
+            // an in-memory request stream. The flag is cleared once read here, so content is
             // never attached to a later request.
             if (sendingContent)
             {
@@ -338,6 +338,7 @@ namespace OAuthClient
                     SetKeepAlive(false);
                 }
             }
+            sendingContent = false;
             SendBytes(request.GetBytes());
             if (SiteUrlOverride.GetLength() > 0)
             {
@@ -355,7 +356,6 @@ namespace OAuthClient
                 SetHttpMethod(2);
             }
             response.SetText(GetResultText());
-            sendingContent = false;
         }
 
         /// <summary>
@@ -934,12 +934,12 @@ namespace OAuthClient
             TextBuilder queryOptions = new TextBuilder();
             VariableDictionary<string, string> info = new VariableDictionary<string, string>();
             RefreshCredentials();
-            // The folder part of fileName is everything before the last '/'. When set, it is
-            // appended to the Subfolder buffer and limits the query to that folder.
+            // The folder part of fileName is everything before the last '/'. When set, it
+            // replaces the Subfolder buffer and limits the query to that folder.
             string folder = StringHelper.Substring(fileName, 0, fileName.LastIndexOf("/") < 0 ? 0 : fileName.LastIndexOf("/"));
             if (!StringUtil2.IsEmpty(folder))
             {
-                subfolder.Append(base.ServerUrl.GetText());
+                subfolder.SetText(base.ServerUrl.GetText());
                 subfolder.Append(LibraryPath());
                 subfolder.Append("/");
                 subfolder.Append(folder);
