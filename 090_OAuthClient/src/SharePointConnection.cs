@@ -78,16 +78,18 @@ internal partial class SharePointConnection : IResponseCallback, IOutputStream {
     if (this .siteUrl .EndsWith ("/")) return this .siteUrl + "_api/web"; else return this .siteUrl + "/_api/web";
   }
   public void SendRequest (MIRORELContext context, string url, string method, string body) {
+    // Only GET and POST are handled, compared by StringUtil2.kC. The check comes before the try,
+    // whose catch keeps only errors of a 400 reply.
+    if (!StringUtil2 .kC ("GET", method) && !StringUtil2 .kC ("POST", method)) throw ResourceStrings .CreateException ("SharePoint Exception", "The " + method + " method is not supported.");
     HttpRequestProcessor processor = new HttpRequestProcessor (this .BuildRequestSettings (context, url));
     // Registers this object as the output stream, so OnChunkReceived receives the body.
     processor .B ((IOutputStream) this );
     try {
-      // Only GET and POST are handled, compared by StringUtil2.kC; for POST the body is set before
-      // the request is sent.
-      if (StringUtil2 .kC ("GET", method)) processor .V (method); else if (StringUtil2 .kC ("POST", method)) {
+      // For POST the body is set before the request is sent.
+      if (StringUtil2 .kC ("GET", method)) processor .V (method); else {
         processor .P (body);
         processor .V ("POST");
-      } else ResourceStrings .CreateException ("SharePoint Exception", "The " + method + " method is not supported.");
+      }
     } catch (MIRORELException ex) {
       // On a 400, an exception with an empty message is replaced by the stored parse error when
       // there is one; exceptions with any other status code are not rethrown here.

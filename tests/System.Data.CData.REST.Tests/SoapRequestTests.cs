@@ -214,6 +214,16 @@ public class SoapRequestTests
         Assert.Equal(("High", "2147483647"), ((string)permissions.PropertyNames[0], (string)permissions.PropertyValues[0]));
     }
 
+    // The site's REST helper sends only GET and POST; any other method is refused instead of sending nothing.
+    [Fact]
+    public void L_API_REST_du_site_refuse_une_methode_autre_que_GET_ou_POST()
+    {
+        var (contexte, _) = ContexteSharePoint("http://127.0.0.1:9/sites/ventes", null);
+        MIRORELException erreur = Assert.Throws<MIRORELException>(() =>
+            new SharePointConnection(contexte, null).SendRequest(contexte, "http://127.0.0.1:9/sites/ventes/_api/web", "PUT", null));
+        Assert.Contains("The PUT method is not supported.", erreur.Message);
+    }
+
     [Fact]
     public void GetListColumns_rend_la_cle_d_abord_et_le_type_de_resultat_d_une_colonne_calculee()
     {
