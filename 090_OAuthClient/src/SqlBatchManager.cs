@@ -252,7 +252,10 @@ namespace OAuthClient
 			BatchResult batch = new BatchResult(null, rows.yC());
 			// The result is kept both on its table, for matching against returned rows, and in
 			// batchResults, whose order gives the array from ExecuteBatch.
-			currentTable.AddResult(batch);
+			// A result with no staged rows is not kept on its table and keeps zero affected rows.
+			if (rows.yC() > 0) {
+				currentTable.AddResult(batch);
+			}
 			this.batchResults.Add(batch);
 			for (int i = 0; i < rows.yC(); i++) {
 				ItemList2 currentValues = rows.bf(i);
@@ -1140,16 +1143,15 @@ namespace OAuthClient
 					} else if (criteria.GetRight() is SqlFormulaColumn) {
 						fixedValue = ((SqlFormulaColumn)criteria.GetRight()).Evaluate();
 					}
-					// Comparisons with no column on either side are skipped and add nothing.
-					if (!StringUtil2.Tk(columnRef)) {
+					// Comparisons with no column on either side, or with no parameter or fixed
+					// value, are skipped and add nothing.
+					if (!StringUtil2.Tk(columnRef) && (parameterRef != null || fixedValue != null)) {
 						targetColumns.Add(new SqlGeneralColumn(columnRef));
 						pseudoColumns.Add(columnRef);
 						if (parameterRef != null) {
 							targetValues.Add(parameterRef);
 						} else {
-							// fixedValue is only read when no parameter was found, so a comparison
-							// of a column with an unhandled expression reaches here with
-							// fixedValue null.
+							// fixedValue is only read when no parameter was found.
 							if (fixedValue.GetValueType() == SqlValueType.NULL) {
 								targetValues.Add(null);
 							} else {
