@@ -398,6 +398,7 @@ namespace OAuthClient
 
     private void UpdateContentLength(DirEntryList a)
     {
+      this.contentLength = -1L;
       for (int index = 0; index < a.Count; index += 2)
       {
         if (StringUtil.hm((String)a[index], "content-length"))
@@ -1212,53 +1213,66 @@ namespace OAuthClient
       long originalInsertCount = decoderTable.l();
       while (c.x() > 0)
       {
-        byte num1 = c.l(c.t());
-        if ((num1 & 224) == 32)
+        int mark = c.t();
+        try
         {
-          // Handle the '001' Set Dynamic Table Capacity instruction(reading 5 bits integer).
-          long capacity = ReadInteger(c, 5);
-          // A zero local limit disables this check, so any capacity is accepted then.
-          if (capacity > localMaxTableCapacity && localMaxTableCapacity > 0)
+          byte num1 = c.l(c.t());
+          if ((num1 & 224) == 32)
           {
-            throw new CryptoException(513, "Dynamic Table Capacity(" + capacity + ") exceeds the Max Table Capacity(" + localMaxTableCapacity + ")");
+            // Handle the '001' Set Dynamic Table Capacity instruction(reading 5 bits integer).
+            long capacity = ReadInteger(c, 5);
+            // A zero local limit disables this check, so any capacity is accepted then.
+            if (capacity > localMaxTableCapacity && localMaxTableCapacity > 0)
+            {
+              throw new CryptoException(513, "Dynamic Table Capacity(" + capacity + ") exceeds the Max Table Capacity(" + localMaxTableCapacity + ")");
+            }
+            this.connection.Log(3, "[Encoder Instruction]: Set Dynamic Table Capacity: " + decoderTable.V() + " -> " + capacity, "Info");
+            decoderTable.P(capacity);
           }
-          this.connection.Log(3, "[Encoder Instruction]: Set Dynamic Table Capacity: " + decoderTable.V() + " -> " + capacity, "Info");
-          decoderTable.P(capacity);
-        }
-        else if ((num1 & 128) == 128)
-        {
-          // Handle the '1' Insert With Name Reference instruction(handle 6 bits integer).
-          bool isStatic = (num1 & 64) == 64;
-          int index0 = ToIndex(ReadInteger(c, 6));
-          String name = isStatic ? this.staticTable.B(index0).g() : this.decoderTable.B(index0).g();
-          String value = this.ReadString(c, 7);
-          this.decoderTable.u(name, value);
-          this.connection.Log(3, "[Encoder Instruction]: Insert With Name Reference: " + name + ":" + value, "Info");
-        }
-        else if ((num1 & 192) == 64)
-        {
-          // Handle the '01' Insert With Literal Name instruction.
-          String name = this.ReadString(c, 5);
-          String value = this.ReadString(c, 7);
-          this.decoderTable.u(name, value); // Insert header entry.
-          this.connection.Log(3, "[Encoder Instruction]: Insert With Literal Name: " + name + ":" + value, "Info");
-        }
-        else if ((num1 & 224) == 0)
-        {
-          // Handle the '000' Duplicate instruction.
-          int index = ToIndex(ReadInteger(c, 5));
-          QpackEntry entry = this.decoderTable.B(index);
-          this.decoderTable.u(entry.g(), entry.x()); // Insert header entry.
+          else if ((num1 & 128) == 128)
+          {
+            // Handle the '1' Insert With Name Reference instruction(handle 6 bits integer).
+            bool isStatic = (num1 & 64) == 64;
+            int index0 = ToIndex(ReadInteger(c, 6));
+            String name = isStatic ? this.staticTable.B(index0).g() : this.decoderTable.B(index0).g();
+            String value = this.ReadString(c, 7);
+            this.decoderTable.u(name, value);
+            this.connection.Log(3, "[Encoder Instruction]: Insert With Name Reference: " + name + ":" + value, "Info");
+          }
+          else if ((num1 & 192) == 64)
+          {
+            // Handle the '01' Insert With Literal Name instruction.
+            String name = this.ReadString(c, 5);
+            String value = this.ReadString(c, 7);
+            this.decoderTable.u(name, value); // Insert header entry.
+            this.connection.Log(3, "[Encoder Instruction]: Insert With Literal Name: " + name + ":" + value, "Info");
+          }
+          else if ((num1 & 224) == 0)
+          {
+            // Handle the '000' Duplicate instruction.
+            int index = ToIndex(ReadInteger(c, 5));
+            QpackEntry entry = this.decoderTable.B(index);
+            this.decoderTable.u(entry.g(), entry.x()); // Insert header entry.
 
-          this.connection.Log(3, "[Encoder Instruction]: Duplicate: " + entry.g() + ":" + entry.x(), "Info");
+            this.connection.Log(3, "[Encoder Instruction]: Duplicate: " + entry.g() + ":" + entry.x(), "Info");
+          }
+          else
+          {
+            throw new CryptoException(513, "Unknown Encoder instruction: " + num1.ToString());
+          }
         }
-        else
+        catch (Exception ex)
         {
-          throw new CryptoException(513, "Unknown Encoder instruction: " + num1.ToString());
+          // A rejected instruction is an error; one cut off at the end of the received bytes is
+          // kept and read again once more bytes arrive.
+          if (CryptoException.g(ex) == 513)
+            throw;
+          c.o(mark);
+          break;
         }
       }
       // Drops the bytes already read so the next call starts at the buffer's front. An instruction
-      // cut off mid-read raises an error instead of waiting for more data.
+      // cut off mid-read stays for the next call.
       c.r(0, c.t());
       ((ByteReader3)c).S();
 
