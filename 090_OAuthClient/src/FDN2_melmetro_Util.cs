@@ -857,12 +857,14 @@ namespace OAuthClient
 			{
 				overwrite = false;
 			}
+			a = this.ResolvePath(a);
+			b = this.ResolvePath(b);
 			bool flag2 = Directory.Exists(b);
 			if (flag2)
 			{
 				b = Path.Combine(b, Path.GetFileName(a));
 			}
-			// Copies the paths as given, without going through ResolvePath.
+			// Copies the paths after they go through ResolvePath.
 			File.Copy(a, b, overwrite);
 		}
 		public string ResolvePath(string a)
