@@ -336,6 +336,9 @@ namespace OAuthClient {
 		}
 
 		public void SetKeyIndex (Hashtable index) {
+			if (!this.writable) {
+				throw new ItemModifiedException();
+			}
 			HeaderCollection map = null;
 			if (index is HeaderCollection) {
 				map = (HeaderCollection)index;
@@ -351,6 +354,9 @@ namespace OAuthClient {
 		}
 
 		public void SetValues (ArrayList values) {
+			if (!this.writable) {
+				throw new ItemModifiedException();
+			}
 			ItemList2 list = null;
 			if (values is ItemList2) {
 				list = (ItemList2)values;
