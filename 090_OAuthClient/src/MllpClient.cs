@@ -237,9 +237,8 @@ namespace OAuthClient {
         logLevel = setting.GetInt();
       }
       else {
-        // Unknown names go to the base class, and this method then returns "" for them even when
-        // they were queries.
-        base.ApplySetting(setting);
+        // Unknown names go to the base class, and its answer is returned for them.
+        return base.ApplySetting(setting);
       }
       return "";
     }
