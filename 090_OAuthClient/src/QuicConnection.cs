@@ -513,6 +513,7 @@ namespace OAuthClient
 		{
 			try
 			{
+				bool wasConnected = IsConnected();
 				StopSenderThread();
 				if (sendClose)
 				{
@@ -533,7 +534,7 @@ namespace OAuthClient
 						vO();
 					}
 				}
-				else if (IsConnected())
+				else if (wasConnected)
 				{
 					// A peer-initiated close of a live connection surfaces as an exception
 					// carrying the peer's error code and reason; the finally block still tears
@@ -807,7 +808,13 @@ namespace OAuthClient
 				case 17:
 				{
 					MaxStreamDataFrame maxStreamData = (MaxStreamDataFrame)frame;
-					y.x(maxStreamData.w).u().q(maxStreamData.G);
+					QuicStream stream = y.x(maxStreamData.w);
+					if (stream == null)
+					{
+						FailConnection(1001, "Received a MAX_STREAM_DATA for an unknow stream: " + maxStreamData.w);
+						break;
+					}
+					stream.u().q(maxStreamData.G);
 					break;
 				}
 				case 18:
@@ -1812,9 +1819,8 @@ namespace OAuthClient
 			if (b.MaxIdleTimeout != 0 || cvf.MaxIdleTimeout != 0)
 			{
 				// The idle timeout is the smaller of the two sides' values, and 0 (disabled) when
-				// both are 0. If only one side sets it, the 0 of the other side wins the
-				// comparison.
-				cvr = ((b.MaxIdleTimeout < cvf.MaxIdleTimeout) ? b.MaxIdleTimeout : cvf.MaxIdleTimeout);
+				// both are 0. If only one side sets it, that side's value is used.
+				cvr = (b.MaxIdleTimeout == 0 || (cvf.MaxIdleTimeout != 0 && cvf.MaxIdleTimeout < b.MaxIdleTimeout)) ? cvf.MaxIdleTimeout : b.MaxIdleTimeout;
 			}
 			else
 			{
