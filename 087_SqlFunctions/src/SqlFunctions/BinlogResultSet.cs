@@ -354,7 +354,7 @@ namespace SqlFunctions
 					if (valObj is MySqlDateTime)
 					{
 						MySqlDateTime datetime = (MySqlDateTime)valObj;
-						DateValue dateTime = new DateValue(datetime.Year, datetime.Month, datetime.Day, datetime.Hour, datetime.Minute, datetime.Second, datetime.Microsecond);
+						DateValue dateTime = new DateValue(datetime.Year, datetime.Month, datetime.Day, datetime.Hour, datetime.Minute, datetime.Second, datetime.Microsecond / 1000);
 						// Shifted by the UTC offset reported for the value.
 						dateTime.AddSeconds(dateTime.GetUtcOffsetSeconds());
 						return dateTime;
