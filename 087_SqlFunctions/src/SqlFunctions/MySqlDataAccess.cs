@@ -857,7 +857,7 @@ namespace SqlFunctions
 			uuid.TypeName = "VARCHAR(36)";
 			uuid.ProviderDbType = 9;
 			uuid.ColumnSize = 36;
-			uuid.CreateFormat = "VARCHAR({0})";
+			uuid.CreateFormat = "VARCHAR(36)";
 			uuid.CreateParameters = null;
 			uuid.DataType = "UUID";
 			uuid.IsFixedLength = false;
