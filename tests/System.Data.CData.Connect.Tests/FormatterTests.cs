@@ -46,6 +46,12 @@ public class FormatterTests
         TableLoader f = new ChecksumFormatter();
         Assert.Throws<ProviderException>(() => f.Evaluate(new[] { "1", "2" }, new string[0]));
     }
+
+    [Fact]
+    public void Datecompare_est_negatif_quand_la_valeur_est_apres_le_parametre()
+    {
+        Assert.Equal("-1", Call(new DateCompareFormatter(), "2024-03-02", "2024-03-01"));
+    }
 }
 
 public class HashAndMatchFormatterTests

@@ -33,8 +33,9 @@ namespace SqlFunctions
 					if (args.Length != 0 && !StringUtil2.IsNullOrEmpty(args[0]))
 						other = DateValue.ParseFormat(args[0], inputFormat);
 				}
-				// The sign comes straight from CompareTo, with the input date on the left.
-				return StringUtil2.IntToString(StringUtil2.ParseDate(input, DateValue.Now(), inputFormat).CompareTo(other));
+				// The parameter date is on the left, so the sign is negative when the input date is
+				// the later one.
+				return StringUtil2.IntToString(other.CompareTo(StringUtil2.ParseDate(input, DateValue.Now(), inputFormat)));
 			}
 			catch (System.Exception ex)
 			{
