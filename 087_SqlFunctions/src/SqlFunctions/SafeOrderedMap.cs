@@ -54,27 +54,31 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Takes no lock; callers that walk the entries lock the map themselves, as
-        /// CatalogNode.GetSchemas does.
+        /// Enumerates a copy of the entries taken under the lock on the inner dictionary, so
+        /// callers that lock the map itself, as CatalogNode.GetSchemas does, still see a consistent
+        /// set.
         /// </summary>
         public IDictionaryEnumerator GetEnumerator()
         {
-            return this.dictionary.GetEnumerator();
+            return this.Clone().dictionary.GetEnumerator();
         }
 
         /// <summary>
-        /// Copies entries in order without locking, so invalidation can drop a key from the copy
+        /// Copies entries in order under the lock, so invalidation can drop a key from the copy
         /// and swap it in while readers keep the old map.
         /// </summary>
         public SafeOrderedMap Clone()
         {
-            OrderedDictionary copy = new OrderedDictionary(this.dictionary.Count);
-            IDictionaryEnumerator enumerator = this.dictionary.GetEnumerator();
-            while (enumerator.MoveNext())
+            lock (this.dictionary)
             {
-                copy.Add(enumerator.Key, enumerator.Value);
+                OrderedDictionary copy = new OrderedDictionary(this.dictionary.Count);
+                IDictionaryEnumerator enumerator = this.dictionary.GetEnumerator();
+                while (enumerator.MoveNext())
+                {
+                    copy.Add(enumerator.Key, enumerator.Value);
+                }
+                return new SafeOrderedMap(copy);
             }
-            return new SafeOrderedMap(copy);
         }
     }
 }
