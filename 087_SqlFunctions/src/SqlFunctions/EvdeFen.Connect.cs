@@ -933,7 +933,7 @@ namespace SqlFunctions
                         qualifiedName = NormalizePath(StringHelper.Y(nodePath, slash + 1), pathSeparator) + pathSeparator + columnName;
                         if (lowerCaseNames)
                         {
-                            columnName = columnName.ToLower();
+                            qualifiedName = qualifiedName.ToLower();
                         }
                     }
                     if (useFullPath && qualifiedName.StartsWith("."))
