@@ -5,7 +5,7 @@ using Xunit;
 
 namespace System.Data.CData.Connect.Tests;
 
-// ConnectionTypeConverter's durations, ConverterTable's type slots and the connection pool's shutdown.
+// ConnectionTypeConverter's durations, ConverterTable's type slots and the connection pool's shutdown and freed room.
 public class DurationConverterAndPoolTests
 {
     [Fact]
@@ -59,5 +59,26 @@ public class DurationConverterAndPoolTests
 
         Assert.True(enAttente.Wait(5000));
         Assert.Null(enAttente.Result);
+    }
+
+    [Fact]
+    public void Sans_delai_d_attente_une_place_liberee_sert_a_qui_attend()
+    {
+        var pool = new ConnectionPool("test", null, null, new SynchronizedHashtable(), new PoolSettings(0, 1, 0, 0, 0, false, false), new SourceFactice());
+        DefaultConnectionHolder premiere = pool.Acquire();
+
+        Task<DefaultConnectionHolder> enAttente = Task.Run(() => pool.Acquire());
+        Thread.Sleep(200);
+        pool.Release(premiere);
+
+        try
+        {
+            Assert.True(enAttente.Wait(5000));
+            Assert.NotSame(premiere, enAttente.Result);
+        }
+        finally
+        {
+            pool.Shutdown();
+        }
     }
 }

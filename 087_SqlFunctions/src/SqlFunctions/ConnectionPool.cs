@@ -291,7 +291,8 @@ namespace SqlFunctions
             bool signaled = false;
             DefaultConnectionHolder result = null;
             long deadline = (long)timeout + SystemHelpers.NowUnixMillis();
-            // A timeout of zero or less polls every 20 ms with no deadline, until shutdown.
+            // A timeout of zero or less polls every 20 ms with no deadline, until shutdown or until
+            // there is room to create a connection.
             while (!this.disposed && (timeout <= 0 || deadline > SystemHelpers.NowUnixMillis()))
             {
                 try
@@ -307,6 +308,10 @@ namespace SqlFunctions
                     }
                     bool done = signaled;
                     if (done)
+                    {
+                        break;
+                    }
+                    if (timeout <= 0 && this.idleCount == 0 && this.totalCount < this.settings.maxSize)
                     {
                         break;
                     }
