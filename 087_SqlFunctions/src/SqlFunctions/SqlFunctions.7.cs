@@ -153,6 +153,8 @@ namespace SqlFunctions
 
     private bool valuesMerged;
 
+    private int mergedCount;
+
     private SynchronizedHashtable outputColumns;
 
     protected internal ConnectionProperties RecordSink;
@@ -306,13 +308,14 @@ namespace SqlFunctions
     /// <summary>
     /// Copies values gathered outside any repeat element (document-level mappings and aggregates)
     /// into every record, so each row carries them. The valuesMerged flag keeps them from being
-    /// added twice to the same page.
+    /// added twice to the same page, and mergedCount skips a record held back from the last page,
+    /// which has them already.
     /// </summary>
     private void MergePendingValues()
     {
       if (this.valuesMerged)
         return;
-      for (int index = 0; index < this.Records.GetCount(); ++index)
+      for (int index = this.mergedCount; index < this.Records.GetCount(); ++index)
       {
         // StoreValue reads NullIndexes, so the list is reset for each record; a null slot from one
         // row must not affect the next.
@@ -446,6 +449,7 @@ namespace SqlFunctions
         this.valuesMerged = false;
         if (keepLast)
           this.Records.Add(rowWithNull);
+        this.mergedCount = this.Records.GetCount();
       }
     }
 
@@ -681,7 +685,8 @@ namespace SqlFunctions
           this.NestedDepths.Clear();
           this.NestedDepths.Add((object) this.fragmentPath.P());
           this.fragmentPath.oS("/").oS((this.useNamespacePrefix && !StringUtil2.ge(this.CurrentPrefix) ? this.CurrentPrefix + ":" : "")).oS(localName);
-          this.UpdateIndex(localName);
+          if (!this.useIndexedPaths)
+            this.UpdateIndex(localName);
           if (this.outputMode == XmlMappingHandler.XmlBuildMode)
           {
             if (this.fragmentBuilder == null)
@@ -691,6 +696,7 @@ namespace SqlFunctions
             this.fragmentBuilder.SetWriteDeclaration(false);
           }
         }
+        this.attributeFilter = "";
         for (int index2 = 0; index2 < this.ChildCount; ++index2)
         {
           string s1 = (string) null;
@@ -1024,10 +1030,15 @@ namespace SqlFunctions
                     object k = object2.Fetch(index2);
                     if (k is ObjectList)
                     {
+                      // The parent's list is copied first, so one nested row's values do not reach
+                      // the parent and the other rows.
+                      ObjectList copy = new ObjectList();
+                      copy.AppendAll((ICollection) (ObjectList) k);
+                      object2.SetAt((object) copy, index2);
                       if (object3.Fetch(index2) is ObjectList)
-                        ((ObjectList) k).AppendAll((ICollection) (ObjectList) object3.Fetch(index2));
+                        copy.AppendAll((ICollection) (ObjectList) object3.Fetch(index2));
                       else
-                        ((ObjectList) k).Add((object) (string) object3.Fetch(index2));
+                        copy.Add((object) (string) object3.Fetch(index2));
                     }
                     else
                     {
