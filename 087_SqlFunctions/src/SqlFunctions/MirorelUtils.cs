@@ -287,8 +287,9 @@ namespace SqlFunctions {
 					if (ScriptRegistry.ForDefaultConnection() != null) {
 						string script = ScriptRegistry.ForDefaultConnection().GetScript(lowerUrl.ToUpper());
 						if (script != null) {
-							url = "resource://" + url.ToUpper();
-							lowerUrl = url.ToLower();
+							string query = queryIndex != -1 ? StringHelper.Y(url, queryIndex) : "";
+							url = "resource://" + lowerUrl.ToUpper() + query;
+							lowerUrl = "resource://" + lowerUrl;
 						}
 					}
 				}
