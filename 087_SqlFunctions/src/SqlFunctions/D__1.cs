@@ -73,6 +73,11 @@ namespace SqlFunctions
             {
                 return true;
             }
+            // Unread rows of the current batch open the next result set, which NextResult reads.
+            if (rows != null && rowIndex < rows.CM())
+            {
+                return false;
+            }
             // Keeps polling the record status until a batch yields a row or the status is no
             // longer finished.
             while (true)
@@ -512,12 +517,18 @@ namespace SqlFunctions
         public ItemList<DataRow2> GetRecords()
         {
             bool succeeded = false;
+            bool rerun = false;
             ItemList<DataRow2> records = null;
             while (!IsExhausted())
             {
                 ExecutionError error = null;
                 try
                 {
+                    if (rerun)
+                    {
+                        rerun = false;
+                        RetryInnerExecute();
+                    }
                     records = inner.GetRecords();
                     succeeded = true;
                     attempts = 0;
@@ -544,8 +555,8 @@ namespace SqlFunctions
                             }
                         }
                         // A failed read needs the request issued again before the next GetRecords
-                        // try, so the inner step is rerun here and after each recorded error
-                        // below.
+                        // try, so the inner step is rerun here, and inside the next try after each
+                        // recorded error below.
                         RetryInnerExecute();
                         transientFailures++;
                         if (transientFailures >= 2)
@@ -570,7 +581,7 @@ namespace SqlFunctions
                     }
                     System.Threading.Thread.Sleep(waitMillis);
                     RecordRetry(error);
-                    RetryInnerExecute();
+                    rerun = true;
                 }
             }
             if (succeeded)
