@@ -18,7 +18,7 @@ namespace SqlFunctions {
 			char fillChar = ' ';
 
 			// Only the first character of the second argument is used, so "ab" pads with 'a'.
-			if (args.Length > 1)
+			if (args.Length > 1 && args[1].Length > 0)
 				fillChar = args[1][0];
 			int width = StringUtil2.z(args[0], 0);
 			// The sign of the width picks the side. For "ab", width 5 gives "ab   " and width -5
