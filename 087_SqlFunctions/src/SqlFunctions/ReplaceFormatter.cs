@@ -72,7 +72,7 @@ namespace SqlFunctions {
 			char fillChar = ' ';
 
 			// Only the first character of the second argument is used for padding.
-			if (args.Length > 1) fillChar = args[1][0];
+			if (args.Length > 1 && args[1].Length > 0) fillChar = args[1][0];
 			int width = StringUtil2.z(args[0], 0);
 			int l = Math.Abs(width);
 			if (value.Length < l) {
