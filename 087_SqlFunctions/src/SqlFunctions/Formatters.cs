@@ -531,7 +531,7 @@ namespace SqlFunctions
 			if (args.Length < 1) {
 				throw new ProviderException(StringUtil2.GetClassName(this), "You must set one parameter.");
 			}
-			return "<a href=\"" + args[0] + "\">" + value + "</a>";
+			return "<a href=\"" + System.Security.SecurityElement.Escape(args[0]) + "\">" + value + "</a>";
 		}
 	}
 	internal class ToLowerFormatter : AttributeFormatterBase, TableLoader {
@@ -551,9 +551,9 @@ namespace SqlFunctions
 				throw new ProviderException(StringUtil2.GetClassName(this), "You must set at least one parameter.");
 			}
 			if (args.Length > 1) {
-				return "<a href=\"mailto:" + args[0] + "?subject=" + args[1] + "\">" + value + "</a>";
+				return "<a href=\"mailto:" + System.Security.SecurityElement.Escape(args[0]) + "?subject=" + System.Security.SecurityElement.Escape(args[1]) + "\">" + value + "</a>";
 			}
-			return "<a href=\"mailto:" + args[0] + "\">" + value + "</a>";
+			return "<a href=\"mailto:" + System.Security.SecurityElement.Escape(args[0]) + "\">" + value + "</a>";
 		}
 	}
 	internal class MonthNameFormatter : AttributeFormatterBase, TableLoader {
@@ -576,7 +576,7 @@ namespace SqlFunctions
 				"November",
 				"December"
 			};
-			int month = StringUtil2.ToInt(value, 1);
+			int month = StringUtil2.ToInt(value, 0);
 			month--;
 			if (month < 0 || month >= months.Length) {
 				return value;
