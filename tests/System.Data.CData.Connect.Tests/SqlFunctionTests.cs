@@ -19,6 +19,12 @@ public class SqlFunctionTests
         Assert.Equal(1.5m, new ModFunction().Evaluate(null, new object[] { 7.5m, 3 }));
     }
 
+    [Fact]
+    public void ROUND_garde_le_zero_de_la_partie_entiere()
+    {
+        Assert.Equal("0.120", new RoundFunction2().Invoke(new[] { "0.123", "2" }));
+    }
+
     [Theory]
     [InlineData("db2", "ALTER c SET DATA TYPE decimal(10,2)")]
     [InlineData("sqlserver", "ALTER COLUMN c decimal(10,2)")]

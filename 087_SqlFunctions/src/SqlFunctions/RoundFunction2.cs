@@ -63,12 +63,11 @@ namespace SqlFunctions
 			{
 				rounded = NumericHelper.RoundToDigits(lengths[0], rounded);
 			}
-			// "0" keeps a zero result from printing as an empty string, because "#" drops a zero
-			// integer part.
-			string format = (rounded == 0.0) ? "0" : "#";
+			// "0" keeps a zero integer part, so 0.12 prints as "0.12" and not ".12".
+			string format = "0";
 			if (decimals > 0)
 			{
-				// For example, with 3 decimals the format becomes "#.000", so "2.345" rounded to 2
+				// For example, with 3 decimals the format becomes "0.000", so "2.345" rounded to 2
 				// places prints as "2.350".
 				format = format + "." + new ReplicateFunction2().Invoke(new string[]
 				{
