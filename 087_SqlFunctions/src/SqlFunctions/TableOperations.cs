@@ -516,9 +516,13 @@ namespace SqlFunctions
                 // options.root is used as a culture name, and an unknown name throws here. The
                 // exception is re-raised as a ProviderException carrying only its message. The
                 // culture is set on the shared default converter, so it stays in effect for later
-                // callers.
-                ConnectionTypeConverter.Default.SetCulture(new System.Globalization.CultureInfo(options.root));
-                return ConnectionTypeConverter.Default.FormatObject(value);
+                // callers; the lock keeps another cast from changing it before this value is
+                // formatted.
+                lock (ConnectionTypeConverter.Default)
+                {
+                    ConnectionTypeConverter.Default.SetCulture(new System.Globalization.CultureInfo(options.root));
+                    return ConnectionTypeConverter.Default.FormatObject(value);
+                }
             }
             catch (Exception ex)
             { throw new ProviderException("NumberValueCast", ex.Message); }
@@ -533,9 +537,12 @@ namespace SqlFunctions
             if (value == null) { return DBNull.Value; }
             try
             {
-                ConnectionTypeConverter.Default.SetCulture(new System.Globalization.CultureInfo(options.root));
-                // The formatted identifier is upper-cased with the current culture's rules.
-                return ConnectionTypeConverter.Default.FormatObject(value).ToUpper();
+                lock (ConnectionTypeConverter.Default)
+                {
+                    ConnectionTypeConverter.Default.SetCulture(new System.Globalization.CultureInfo(options.root));
+                    // The formatted identifier is upper-cased with the current culture's rules.
+                    return ConnectionTypeConverter.Default.FormatObject(value).ToUpper();
+                }
             }
             catch (Exception ex)
             { throw new ProviderException("UUID2VarcharCast", ex.Message); }
