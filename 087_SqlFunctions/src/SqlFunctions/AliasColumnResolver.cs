@@ -111,8 +111,9 @@ sealed class AliasColumnResolver : ColumnResolver
 	}
 
 	/// <summary>
-	/// Builds a select over the given columns, or only the key columns, from the table alias;
-	/// resolved aliases are used when a statement is given. Throws when infos is null or empty.
+	/// Builds a select over the given columns, or only the key columns, from the table alias, or
+	/// its name when it has none; resolved aliases are used when a statement is given. Throws
+	/// when infos is null or empty.
 	/// </summary>
 	public static SqlQueryStatement BuildSelect(ColumnInfo[] infos, SqlTable table, bool keysOnly, SqlStatement statement)
 	{
@@ -148,6 +149,10 @@ sealed class AliasColumnResolver : ColumnResolver
 				sqlCollection.Add(value);
 			}
 			string alias = table.GetAlias();
+			if (StringUtil2.ge(alias))
+			{
+				alias = table.GetName();
+			}
 			return new SqlSelectStatement(sqlCollection, null, null, null, null, false, new SqlTable(alias), null, false, null, null, false, null);
 		}
 		throw ErrorFactory2.d("MetadataSchemaMgr", "Unable to get schema.");
