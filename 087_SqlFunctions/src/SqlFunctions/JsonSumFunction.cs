@@ -101,6 +101,13 @@ suffixPath.oS("/");
 suffixPath.oS(rest);
 indexSpec=StringHelper.e(path,open+1,close);
 }
+ else {
+string prefix=path.Replace('.','/');
+basePath.oS(prefix);
+if (!prefix.EndsWith("/") && prefix.Length>0) {
+basePath.oS("/");
+}
+}
 bool allItems=false;
 bool isRange=false;
 int rangeStart=-1;
