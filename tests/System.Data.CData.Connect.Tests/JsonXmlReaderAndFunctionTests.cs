@@ -35,6 +35,14 @@ public class JsonXmlReaderAndFunctionTests
         Assert.Equal("3", new JsonSumFunction2().Invoke(new[] { json, "$.a[0..1]" }));
     }
 
+    [Fact]
+    public void Json_sum_sans_plage_additionne_les_elements_du_chemin()
+    {
+        const string json = "{\"x\":[100],\"a\":[10,2.5,4]}";
+        Assert.Equal(16.5, new JsonSumFunction().Evaluate(null, new object[] { json, "$.a" }));
+        Assert.Equal("16.5", new JsonSumFunction2().Invoke(new[] { json, "$.a" }));
+    }
+
     private sealed class TypedArgument : IFormula
     {
         private readonly int type;

@@ -75,7 +75,7 @@ namespace SqlFunctions
 				int open = path.IndexOf("[");
 				int close = path.IndexOf("]");
 				// Only the first "[" and the first "]" are looked at, and a path without both
-				// selects every child of the prefix.
+				// selects every child of the node the path names.
 				if (open != -1 && close != -1)
 				{
 					var head = StringHelper.e(path, 0, open).Replace('.', '/');
@@ -91,6 +91,15 @@ namespace SqlFunctions
 					}
 					suffix.oS(tail);
 					range = StringHelper.e(path, open + 1, close);
+				}
+				else
+				{
+					var head = path.Replace('.', '/');
+					prefix.oS(head);
+					if (!head.EndsWith("/") && head.Length > 0)
+					{
+						prefix.oS("/");
+					}
 				}
 				bool all = false;
 				bool isRange = false;
