@@ -1012,6 +1012,7 @@ namespace DataAccess {
               } else if ((((object) (column)) is EvdeFen.Sql.SqlGeneralColumn) && StringUtil.Iq(keyName, column.GetColumnName())) {
                 if (connection.GetDbOptionFlag(EvdeFen.Sql.DbOptions.SourceResolvesAliases)) {
                   keys.f(column.GetAlias(), keyIndex);
+                  keyName = column.GetAlias();
                 }
                 found = true;
                 break;
