@@ -40,13 +40,13 @@ namespace DataAccess {
         return 0;
       }
 
-      // Each '_' becomes ".+", which matches one or more characters. Other characters go into the
+      // Each '_' becomes ".", which matches exactly one character. Other characters go into the
       // regex unescaped, so regex metacharacters keep their regex meaning.
       TextBuffer pattern = new TextBuffer();
       for (int i = 0; i < arg1.Length; i++) {
         char currentChar = arg1[i];
         if (currentChar == '_') {
-          pattern.Append(".+");
+          pattern.Append(".");
         } else {
           pattern.Append(currentChar);
         }

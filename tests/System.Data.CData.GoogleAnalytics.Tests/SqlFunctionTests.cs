@@ -59,5 +59,12 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal(new DateTime(2024, 1, 1, 1, 30, 0), result.iN());
 			Assert.ThrowsAny<Exception>(() => new DateAddFunction().Evaluate(null, new object[] { "fortnight", 1, "2024-01-01" }));
 		}
+
+		[Fact]
+		public void PatIndexUnderscoreIsExactlyOneCharacter()
+		{
+			Assert.Equal(0, new PatIndexFunction().Evaluate(null, new object[] { "a_c%", "abbc" }));
+			Assert.Equal(1, new PatIndexFunction().Evaluate(null, new object[] { "a_c%", "abc" }));
+		}
 	}
 }
