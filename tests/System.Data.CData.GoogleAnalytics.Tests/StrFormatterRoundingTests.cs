@@ -3,7 +3,7 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
-	/// <summary>The STR formatter rounds its last fraction digit and carries into the integer part.</summary>
+	/// <summary>The STR formatter rounds its last fraction digit and carries into the integer part; ROUND keeps a zero integer part.</summary>
 	public class StrFormatterRoundingTests
 	{
 		[Theory]
@@ -12,6 +12,12 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		public void TheLastFractionDigitIsRounded(string number, string length, string decimals, string expected)
 		{
 			Assert.Equal(expected, new gYU().Evaluate(new[] { number, length, decimals }));
+		}
+
+		[Fact]
+		public void RoundKeepsTheZeroBeforeAFraction()
+		{
+			Assert.Equal("0.460", new gYb().Evaluate(new[] { "0.456", "2" }));
 		}
 	}
 }

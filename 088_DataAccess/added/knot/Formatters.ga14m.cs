@@ -1254,9 +1254,8 @@ namespace DataAccess
 				char c = text[i];
 				if (c == '_')
 				{
-					// '_' becomes ".+", which matches one or more characters rather than exactly
-					// one.
-					stringBuilder.Append(".+");
+					// '_' becomes ".", which matches exactly one character.
+					stringBuilder.Append(".");
 				}
 				else
 				{
@@ -1599,12 +1598,11 @@ namespace DataAccess
 			{
 				rounded = FormatterNumbers.RoundToDigits(lengths[0], rounded);
 			}
-			// "0" keeps a zero result from printing as an empty string, because "#" drops a zero
-			// integer part.
-			string format = (rounded == 0.0) ? "0" : "#";
+			// "0" keeps a zero integer part, so 0.46 prints as "0.460" rather than ".460".
+			string format = "0";
 			if (decimals > 0)
 			{
-				// For example, with 3 decimals the format becomes "#.000", so "2.345" rounded to 2
+				// For example, with 3 decimals the format becomes "0.000", so "2.345" rounded to 2
 				// places prints as "2.350".
 				format = format + "." + new gYX().Evaluate(new string[]
 				{
