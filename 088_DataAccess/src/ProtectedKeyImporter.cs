@@ -1262,6 +1262,13 @@ namespace DataAccess
 			eccFlags.ub(other.eccFlags);
 			keyFileName.ub(other.keyFileName);
 			protectedAt.ub(other.protectedAt);
+			extraNames.i();
+			extraValues.i();
+			for (int i = 0; i < other.extraNames.Y(); i++)
+			{
+				extraNames.f(other.extraNames.a(i));
+				extraValues.f(other.extraValues.a(i));
+			}
 			protectionParams.Clear();
 			for (int i = 0; i < other.protectionParams.Count; i++)
 			{
