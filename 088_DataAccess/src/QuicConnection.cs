@@ -334,12 +334,13 @@ namespace DataAccess {
 
         private void CloseConnection(bool local, ConnectionCloseFrame frame) {
             try {
+                bool wasConnected = this.IsConnected();
                 this.StopSenderThread();
                 if (local) {
                     SendPacket(CreateSingleFramePacket(frame));
                     state = 5;
                 } else {
-                    if (!this.IsConnected()) return;
+                    if (!wasConnected) return;
                     throw new EdiException((int)frame.ErrorCode, frame.GetDescription());
                 }
                 long delay = 3 * rttEstimator.GetPtoDuration(GetPeerTransportParameters() == null ? 0 : GetPeerTransportParameters().maxAckDelay);
@@ -1149,7 +1150,7 @@ namespace DataAccess {
             peerParameters = tls.GetPeerTransportParams();
             LogVerbose("Transport Parameter (Peer): " + peerParameters.ToString());
             connectionWindow.UpdateSendWindow(peerParameters.initialMaxData);
-            if (peerParameters.maxIdleTimeout != 0 || localParameters.maxIdleTimeout != 0) this.idleTimeout = peerParameters.maxIdleTimeout < localParameters.maxIdleTimeout ? peerParameters.maxIdleTimeout : localParameters.maxIdleTimeout;
+            if (peerParameters.maxIdleTimeout != 0 || localParameters.maxIdleTimeout != 0) this.idleTimeout = peerParameters.maxIdleTimeout == 0 || (localParameters.maxIdleTimeout != 0 && localParameters.maxIdleTimeout < peerParameters.maxIdleTimeout) ? localParameters.maxIdleTimeout : peerParameters.maxIdleTimeout;
             else this.idleTimeout = 0;
             streams.SetBidiLimit(localParameters.initialMaxStreamsBidi);
             streams.SetUniLimit(localParameters.initialMaxStreamsUni);
