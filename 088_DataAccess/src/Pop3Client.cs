@@ -1019,9 +1019,8 @@ namespace DataAccess
 		public virtual void AddHeader(string name, string value, string rawValue)
 		{
 			// Continuations use <= because they extend the last stored header rather than adding
-			// one. A continuation that arrives after the cap stops adding headers can still attach
-			// to the final stored one.
-			if (name.Length == 0 && (maxHeaders == -1 || headers.Count <= maxHeaders))
+			// one. A continuation of a header dropped by the cap is dropped with it.
+			if (name.Length == 0 && lastHeaderIndex > -1 && (maxHeaders == -1 || headers.Count <= maxHeaders))
 			{
 				CommandLine2 last = (CommandLine2)CollectionHelper.f(headers);
 				rawValue = rawValue.Trim();
@@ -1037,10 +1036,14 @@ namespace DataAccess
 					last.AppendWord(value);
 				}
 			}
-			else if (maxHeaders == -1 || headers.Count < maxHeaders)
+			else if (name.Length > 0 && (maxHeaders == -1 || headers.Count < maxHeaders))
 			{
 				headers.Add(new CommandLine2(name, value));
 				lastHeaderIndex = headers.Count - 1;
+			}
+			else
+			{
+				lastHeaderIndex = -1;
 			}
 			// The trimmed raw value of every line, stored or not, is kept so the next continuation
 			// can test for a preceding encoded word.
