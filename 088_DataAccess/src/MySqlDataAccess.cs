@@ -891,7 +891,7 @@ namespace DataAccess
 			uuidType.TypeName = "VARCHAR(36)";
 			uuidType.DataType = 9;
 			uuidType.MaxSize = 36;
-			uuidType.CreateFormat = "VARCHAR({0})";
+			uuidType.CreateFormat = "VARCHAR(36)";
 			uuidType.CreateParameters = null;
 			uuidType.GenericTypeName = "UUID";
 			uuidType.IsPreferred = false;
