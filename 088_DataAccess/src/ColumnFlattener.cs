@@ -254,7 +254,7 @@ namespace DataAccess {
             candidate = SanitizeName(StringSlicer.T(currentPath, lastSlash + 1), separator) + (separator + columnName);
 
             if (lowerCase) {
-              columnName = columnName.ToLower();
+              candidate = candidate.ToLower();
             }
           }
 

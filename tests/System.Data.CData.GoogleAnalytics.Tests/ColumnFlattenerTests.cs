@@ -16,6 +16,20 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void ANameTakenWithItsParentTakesTheNextParentInFront()
+		{
+			ColumnFlattener flattener = new ColumnFlattener();
+			flattener.PushPath("/row/A");
+			flattener.AddColumn("/row/A/id", "1");
+			flattener.PushPath("/row/B");
+			flattener.AddColumn("/row/B/id", "2");
+			flattener.PushPath("/row/X/B");
+			flattener.AddColumn("/row/X/B/id", "3");
+			Assert.True(flattener.GetColumnIndex().ContainsKey("b.id"));
+			Assert.True(flattener.GetColumnIndex().ContainsKey("x.b.id"));
+		}
+
+		[Fact]
 		public void AColumnNameHasItsJsonEscapesDecoded()
 		{
 			Assert.Equal("a\"b", StringUtil.aZ("a\\\"b"));
