@@ -18,7 +18,7 @@ namespace DataAccess
 
     public string Describe()
     {
-      return "<mirorel:info title=\"CreateSchema\" desc=\"Creates a schema file for the specified table.\">\r\n  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate. If not set the FileData output is used instead.\" />\r\n  <input name=\"FileStream\"      desc=\"OutputStream to write the created schema.\"  streamoutput=\"true\"  />\r\n  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\">\r\n  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n  <input name=\"DeleteOp\"        desc=\"The name of the op used for executing a delete.\"/>\r\n  <input name=\"GetDeletedOp\"    desc=\"The name of the op used for executing a getdeleted.\"/>\r\n  <output name=\"Result\"         desc=\"Returns Success or Failure.\"/>\r\n  <output name=\"FileData\"       desc=\"The generated schema encoded in base64. Only returned if FileName is not set.\"/>\r\n</mirorel:info>";
+      return "<mirorel:info title=\"CreateSchema\" desc=\"Creates a schema file for the specified table.\">\r\n  <input name=\"TableName\"       desc=\"The name of the table.\" required=\"True\"/>\r\n  <input name=\"FileName\"        desc=\"The full file path and name of the schema to generate. If not set the FileData output is used instead.\" />\r\n  <input name=\"FileStream\"      desc=\"OutputStream to write the created schema.\"  streamoutput=\"true\"  />\r\n  <input name=\"SimplifyNames\"   desc=\"Whether to output simple names for columns or not. Default is to simplify.\"/>\r\n  <input name=\"GetOp\"           desc=\"The name of the op used for executing a get.\"/>\r\n  <input name=\"PostOp\"          desc=\"The name of the op used for executing an insert.\"/>\r\n  <input name=\"MergeOp\"         desc=\"The name of the op used for executing an update.\"/>\r\n  <input name=\"DeleteOp\"        desc=\"The name of the op used for executing a delete.\"/>\r\n  <input name=\"GetDeletedOp\"    desc=\"The name of the op used for executing a getdeleted.\"/>\r\n  <output name=\"Result\"         desc=\"Returns Success or Failure.\"/>\r\n  <output name=\"FileData\"       desc=\"The generated schema encoded in base64. Only returned if FileName is not set.\"/>\r\n</mirorel:info>";
     }
     /// <summary>
     /// Permission checks run before any metadata is read; disk permission is checked only when a
@@ -102,7 +102,7 @@ namespace DataAccess
       // When a FileName is given, the table title comes from the file name rather than the catalog
       // name.
       Table = RenameTable(Table, Context.dN("FileName"));
-      // Columns are listed with a null catalog, so only schema and table narrow the lookup.
+      // Columns are listed under the same catalog, schema and table as the table info.
       ColumnInfo[] columns = GetColumnInfos(catalog, schema, tableName);
       try
       {
@@ -509,7 +509,7 @@ namespace DataAccess
 
     protected internal virtual ColumnInfo[] GetColumnInfos(string catalog, string schema, string table)
     {
-      return ProviderHelpers.ListColumns((IDataConnection)Connection, null, schema, table);
+      return ProviderHelpers.ListColumns((IDataConnection)Connection, catalog, schema, table);
     }
 
     protected internal virtual TableInfo GetTableInfo(string catalog, string schema, string tableName)
