@@ -39,9 +39,9 @@ namespace DataAccess
 
 		public override ColumnInfo[] GetColumns(string catalog, string schema, string table, string column)
 		{
-			// The column filter is not forwarded, so every column of the table is returned
-			// whatever the column argument holds.
-			return this.V.GetColumns(catalog, schema, table, null);
+			// The column filter is passed on with the other arguments, as the driver's next access
+			// may narrow the columns by it.
+			return this.V.GetColumns(catalog, schema, table, column);
 		}
 
 		public override ForeignKeyInfo[] GetForeignKeys(string catalog, string schema, string table, int kind)
