@@ -28,12 +28,14 @@ namespace DataAccess {
         }
 
         /// <summary>
-        /// Mappings are rebuilt for the new rows, and the cursor returns to before the first row.
+        /// Mappings are rebuilt for the new rows, the old page's cached binary values are dropped,
+        /// and the cursor returns to before the first row.
         /// </summary>
         internal override void ReloadSource(Object d) {
             this.rows = (ItemList2<ConnectionProperties2>) d;
             this.mappings = null;
             this.BuildMappings();
+            base.RestoreState(null);
             this.Absolute(-1);
         }
 
