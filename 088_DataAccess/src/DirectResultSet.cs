@@ -38,6 +38,7 @@ namespace DataAccess {
             if (this.lineReader != null && !this.KeepSource)
                 this.lineReader.SkipLine();
             this.lineReader = (ILineReader) a;
+            base.RestoreState(null);
             this.Absolute(-1);
         }
     }
