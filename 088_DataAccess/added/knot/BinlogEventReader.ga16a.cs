@@ -305,9 +305,10 @@ namespace DataAccess
             }
             if (integerPart)
             {
-                // Once the builder holds any text, including a leading minus sign, later integer
-                // groups are zero-padded to 9 digits. This keeps inner zeros such as 1000000000.
-                bool started = builder.Length > 0;
+                // Once a digit has been appended (a leading minus sign does not count), later
+                // integer groups are zero-padded to 9 digits. This keeps inner zeros such as
+                // 1000000000.
+                bool started = builder.Length > startLength;
                 for (int k = 0; k < groups; k++)
                 {
                     int group = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(leftoverBytes + k * 4));
@@ -337,8 +338,10 @@ namespace DataAccess
                 int digitCount;
                 // In this encoding the top bit of the first byte is set for non-negative values.
                 // When it is clear, the value is negative and every byte is inverted to get the
-                // magnitude back. The top bit is then cleared so it is not read as a digit.
-                if ((integerBytes[0] & 128) == 0)
+                // magnitude back. The top bit is then cleared so it is not read as a digit. With
+                // no integer digits the first byte is the fraction's.
+                byte[] head = integerSize > 0 ? integerBytes : fractionBytes;
+                if ((head[0] & 128) == 0)
                 {
                     negative = true;
                     for (int k = 0; k < integerBytes.Length; k++)
@@ -350,7 +353,7 @@ namespace DataAccess
                         fractionBytes[k] = (byte) ~fractionBytes[k];
                     }
                 }
-                integerBytes[0] = (byte) (integerBytes[0] & 127);
+                head[0] = (byte) (head[0] & 127);
                 text = new StringBuilder(negative ? "-" : "");
                 digitCount = AppendDecimalPart(text, integerBytes, precision - scale, true);
                 if (digitCount == 0)
@@ -1013,44 +1016,16 @@ namespace DataAccess
                         return new MySqlDateTime(year, month, day, 0, 0, 0, 0);
                     }
                 case 7:
+                    // The old TIMESTAMP is 4 little-endian bytes of seconds since the Unix epoch.
+                    return new MySqlTimestamp(ReadInt32(), 0);
                 case 12:
                     {
-                        int month = 0;
-                        int day = 0;
-                        int hour = 0;
-                        int minute = 0;
-                        int second = 0;
-                        int microsecond = 0;
-                        // A length prefix of 0 means an all-zero value. 4 holds the date only, 7
-                        // adds the time and 11 adds microseconds.
-                        int length = ReadUInt8();
-                        if (length == 0)
-                        {
-                            return MySqlDateTime.Zero;
-                        }
-                        switch (length)
-                        {
-                            case 4:
-                            case 7:
-                            case 11:
-                                {
-                                    int year = ReadUInt16();
-                                    month = ReadUInt8();
-                                    day = ReadUInt8();
-                                    if (length >= 7)
-                                    {
-                                        hour = ReadUInt8();
-                                        minute = ReadUInt8();
-                                        second = ReadUInt8();
-                                    }
-                                    if (length == 11)
-                                    {
-                                        microsecond = ReadInt32();
-                                    }
-                                    return new MySqlDateTime(year, month, day, hour, minute, second, microsecond);
-                                }
-                        }
-                        throw new Exception("Invalid binary length for type " + columnType);
+                        // The old DATETIME is 8 little-endian bytes holding the decimal number
+                        // YYYYMMDDhhmmss. Example: 20240105123000 gives 2024-01-05 12:30:00.
+                        long packedValue = ReadInt64();
+                        int datePart = (int) (packedValue / 1000000L);
+                        int timePart = (int) (packedValue % 1000000L);
+                        return new MySqlDateTime(datePart / 10000, (datePart % 10000) / 100, datePart % 100, timePart / 10000, (timePart % 10000) / 100, timePart % 100, 0);
                     }
                 case 18:
                     if (useNewTimeFormat)
