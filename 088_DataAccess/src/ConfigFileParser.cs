@@ -227,7 +227,7 @@ namespace DataAccess {
 
                 case 11:
                     if (IsEol(c)) {
-                        this.state = 2;
+                        this.state = 0;
                     }
                     break;
             }

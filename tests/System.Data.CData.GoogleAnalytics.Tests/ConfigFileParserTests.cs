@@ -42,6 +42,28 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void AnIncludeAfterAnUnknownCommandIsRead()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "ga4-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				File.WriteAllText(Path.Combine(folder, "realms.conf"), "[realms]\n EXAMPLE = kdc1\n");
+				string main = Path.Combine(folder, "main.conf");
+				File.WriteAllText(main, "module plugin.so\ninclude realms.conf\n");
+				RecordingWriter writer = new RecordingWriter();
+
+				new ConfigFileParser(writer).ParseFile(main);
+
+				Assert.Equal(new[] { "section realms", "tag EXAMPLE", "value kdc1", "end" }, writer.Calls);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
 		public void AMissingFileCannotBeOpened()
 		{
 			string path = Path.Combine(Path.GetTempPath(), "ga4-" + Guid.NewGuid().ToString("N") + ".conf");
