@@ -266,7 +266,8 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// A timeout of zero or less polls in 20 ms steps until a connection is released.
+		/// A timeout of zero or less polls in 20 ms steps until a connection is released or there is
+		/// room for a new one.
 		/// </summary>
 		private Sql TakeIdle(int timeout)
 		{
@@ -286,6 +287,10 @@ namespace DataAccess
 						flag = semaphore.WaitOne(timeout);
 					}
 					if (flag)
+					{
+						break;
+					}
+					if (timeout <= 0 && idleCount == 0 && totalCount < poolSettings.MaxSize)
 					{
 						break;
 					}
