@@ -25,7 +25,7 @@ namespace DataAccess
 			}
 			if (lowerUrl.StartsWith("file://"))
 			{
-				return new FileFeedSource("file://" + ResolveRelativePath(context, folder, lowerUrl.Substring("file://".Length)));
+				return new FileFeedSource("file://" + ResolveRelativePath(context, folder, url.Substring("file://".Length, lowerUrl.Length - "file://".Length)));
 			}
 			throw new ProviderException("mirorel:call", "The operation " + url + " can not be loaded.");
 		}
