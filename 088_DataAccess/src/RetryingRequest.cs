@@ -122,12 +122,18 @@ namespace DataAccess
 		public ItemList2<ConnectionProperties2> GetBatchResults()
 		{
 			bool succeeded = false;
+			bool rerun = false;
 			ItemList2<ConnectionProperties2> results = null;
 			while (!IsExhausted())
 			{
 				FilterException retryError = null;
 				try
 				{
+					if (rerun)
+					{
+						rerun = false;
+						ExecuteInner();
+					}
 					results = this.inner.GetBatchResults();
 					succeeded = true;
 					attempt = 0;
@@ -179,9 +185,9 @@ namespace DataAccess
 					}
 					Thread.Sleep(this.waitTime);
 					this.RecordRetry(retryError);
-					// The request is rerun after each wait so that the next fetch has fresh
-					// results.
-					ExecuteInner();
+					// The request is rerun after each wait, inside the next try, so that the next
+					// fetch has fresh results and a failed rerun is retried too.
+					rerun = true;
 				}
 			}
 			if (succeeded)
