@@ -27,7 +27,7 @@ return "<mirorel:info title='[rss:attr | " + StringUtil.Id(this) + "(integer_wid
       }
       char fillChar = ' ';
       // Only the first character of the second parameter is used as the fill.
-      if (param.Length > 1) { fillChar = param[1][0]; }
+      if (param.Length > 1 && param[1].Length > 0) { fillChar = param[1][0]; }
       int width = StringUtil.ToInteger(param[0], 0);
       int length = Math.Abs(width);
       // The absolute width is compared, so an attribute already at least that long is returned
@@ -817,7 +817,7 @@ return "<mirorel:info title='[rss:attr | rjust(integer_width[, character])]' des
       }
       char fillChar = ' ';
       // Only the first character of the second parameter is used as the fill.
-      if (param.Length > 1) { fillChar = param[1][0]; }
+      if (param.Length > 1 && param[1].Length > 0) { fillChar = param[1][0]; }
       int width = StringUtil.ToInteger(param[0], 0);
       int length = Math.Abs(width);
       if (attr.Length < length) {
