@@ -658,7 +658,7 @@ namespace DataAccess
 						value = ((SqlValueExpression)criteria.GetRight()).Evaluate();
 					else if (criteria.GetRight() is SqlFormulaColumn)
 						value = ((SqlFormulaColumn)criteria.GetRight()).Evaluate();
-					if (!StringUtil.IsNullOrEmpty(columnName))
+					if (!StringUtil.IsNullOrEmpty(columnName) && (parameter != null || value != null))
 					{
 						this.columns.Add(new SqlGeneralColumn(columnName));
 						this.criteriaColumns.Add(columnName);
