@@ -31,43 +31,51 @@ namespace DataAccess
 
 		public override void RunBatch()
 		{
-			// The slot is acquired before anything can fail, and it is released only in
-			// GetBatchResults; RunBatch without a later fetch keeps it held.
+			// The slot is released in GetBatchResults, or here when RunBatch fails; a RunBatch that
+			// succeeds without a later fetch keeps it held.
 			slot = AcquireIteratorSlot((IDataConnection)dataConnection, queryId);
-			ObjectLocation location = null;
-			ColumnIndex options = null;
-			if (source is string)
+			try
 			{
-				location = pageFactory.ResolveObject((string)source);
-			}
-			if (location != null || source is CacheHandlerBase)
-			{
-				options = parameters;
-				if (options == null)
+				ObjectLocation location = null;
+				ColumnIndex options = null;
+				if (source is string)
 				{
-					options = new ColumnIndex();
+					location = pageFactory.ResolveObject((string)source);
 				}
-				// The slot number is passed to the request as "iterator@key".
-				options.Y("iterator@key", "" + slot);
-			}
-			if (source is CacheHandlerBase)
-			{
-				iterator = pageFactory.CreateResultRequest(request, (CacheHandlerBase)source, options, resultApplier);
-			}
-			else if (location != null)
-			{
-				iterator = pageFactory.CreateRequest(request, location, options, resultApplier);
-			}
-			if (iterator != null)
-			{
-				// Queue size falls back to 5000 when the option is not set.
-				iterator.SetQueueSize(GetConnection().GetIntOption(EvdeFen.Sql.DbOptions.ParallelPageProviderQueueSize, 5000));
-				iterator.SetOverflowPolicy(1);
-				iterator.SetTimeout(-1);
-				if (resultApplier is IPageQueueSink)
+				if (location != null || source is CacheHandlerBase)
 				{
-					iterator.SetListener((IPageQueueSink)resultApplier);
+					options = parameters;
+					if (options == null)
+					{
+						options = new ColumnIndex();
+					}
+					// The slot number is passed to the request as "iterator@key".
+					options.Y("iterator@key", "" + slot);
 				}
+				if (source is CacheHandlerBase)
+				{
+					iterator = pageFactory.CreateResultRequest(request, (CacheHandlerBase)source, options, resultApplier);
+				}
+				else if (location != null)
+				{
+					iterator = pageFactory.CreateRequest(request, location, options, resultApplier);
+				}
+				if (iterator != null)
+				{
+					// Queue size falls back to 5000 when the option is not set.
+					iterator.SetQueueSize(GetConnection().GetIntOption(EvdeFen.Sql.DbOptions.ParallelPageProviderQueueSize, 5000));
+					iterator.SetOverflowPolicy(1);
+					iterator.SetTimeout(-1);
+					if (resultApplier is IPageQueueSink)
+					{
+						iterator.SetListener((IPageQueueSink)resultApplier);
+					}
+				}
+			}
+			catch (Exception)
+			{
+				ReleaseIteratorSlot(dataConnection, queryId, slot);
+				throw;
 			}
 		}
 
