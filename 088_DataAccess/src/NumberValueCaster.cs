@@ -19,9 +19,12 @@ namespace DataAccess
 			try
 			{
 				// The converter is a shared default instance, so the culture is set on every call
-				// and the formatting that follows depends on it.
-				CoreTypeConverter.Default.SetCulture(new CultureInfo(settings.T));
-				return CoreTypeConverter.Default.FormatForOutput(value);
+				// and the formatting that follows depends on it; both run under one lock.
+				lock (CoreTypeConverter.Default)
+				{
+					CoreTypeConverter.Default.SetCulture(new CultureInfo(settings.T));
+					return CoreTypeConverter.Default.FormatForOutput(value);
+				}
 			}
 			catch (Exception e)
 			{
