@@ -19,10 +19,13 @@ namespace DataAccess
 				return DBNull.Value;
 			try
 			{
-				CoreTypeConverter.Default.SetCulture(new CultureInfo(settings.T));
-				// Upper-casing is applied after culture formatting, so the output is the formatted
-				// text in upper case.
-				return CoreTypeConverter.Default.FormatForOutput(value).ToUpper();
+				lock (CoreTypeConverter.Default)
+				{
+					CoreTypeConverter.Default.SetCulture(new CultureInfo(settings.T));
+					// Upper-casing is applied after culture formatting, so the output is the formatted
+					// text in upper case.
+					return CoreTypeConverter.Default.FormatForOutput(value).ToUpper();
+				}
 			}
 			catch (Exception e)
 			{
