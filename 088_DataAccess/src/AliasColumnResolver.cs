@@ -125,8 +125,8 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Builds SELECT of all columns, or only key columns when keysOnly, from the given table
-		/// alias. Empty or null input throws.
+		/// Builds SELECT of all columns, or only key columns when keysOnly, from the given table's
+		/// alias, else its name. Empty or null input throws.
 		/// </summary>
 		public static SqlQueryStatement BuildSelect(ColumnInfo[] infos, SqlTable table, bool keysOnly, SqlStatement statement)
 		{
@@ -173,6 +173,10 @@ namespace DataAccess
 					}
 				}
 				string alias = table.GetAlias();
+				if (StringUtil.IsNullOrEmpty(alias))
+				{
+					alias = table.GetName();
+				}
 				return new SqlSelectStatement(sqlCollection, null, null, null, null, false, new SqlTable(alias), null, false, null, null, false, null);
 			}
 			throw ErrorFactory.Y("MetadataSchemaMgr", "Unable to get schema.");
