@@ -414,6 +414,7 @@ namespace DataAccess
 		}
 		private void ReadContentLength(ObjectList3 headers)
 		{
+			contentLength = -1;
 			for (int index = 0; index < headers.Count; index += 2)
 			{
 				if (StringUtil2.Gd((string)(headers[index]), "content-length"))
