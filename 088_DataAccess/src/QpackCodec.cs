@@ -248,53 +248,69 @@ namespace DataAccess
 			insertCount = decoderTable.GetInsertCount();
 			while (data.GetRemaining() > 0)
 			{
-				byte first;
-				first = data.GetByte(((PacketBuffer3)data).GetPosition());
-				if ((first & 224) == 32)
+				int mark;
+				mark = ((PacketBuffer3)data).GetPosition();
+				try
 				{
-					long capacity;
-					capacity = ReadPrefixedInteger(data, 5);
-					if (capacity < 0 || capacity > maxTableCapacity)
+					byte first;
+					first = data.GetByte(((PacketBuffer3)data).GetPosition());
+					if ((first & 224) == 32)
 					{
-						throw new EdiException(513, "Dynamic Table Capacity(" + capacity + ") exceeds the Max Table Capacity(" + maxTableCapacity + ")");
+						long capacity;
+						capacity = ReadPrefixedInteger(data, 5);
+						if (capacity < 0 || capacity > maxTableCapacity)
+						{
+							throw new EdiException(513, "Dynamic Table Capacity(" + capacity + ") exceeds the Max Table Capacity(" + maxTableCapacity + ")");
+						}
+						connection.Log(3, "[Encoder Instruction]: Set Dynamic Table Capacity: " + decoderTable.GetCapacity() + " -> " + capacity, "Info");
+						decoderTable.SetCapacity(capacity);
 					}
-					connection.Log(3, "[Encoder Instruction]: Set Dynamic Table Capacity: " + decoderTable.GetCapacity() + " -> " + capacity, "Info");
-					decoderTable.SetCapacity(capacity);
+					else if ((first & 128) == 128)
+					{
+						bool isStatic;
+						isStatic = (first & 64) == 64;
+						int index;
+						index = (int) (ReadPrefixedInteger(data, 6));
+						string name;
+						name = isStatic ? (staticTable.GetEntry(index)).GetName() : (decoderTable.GetEntry(index)).GetName();
+						string value;
+						value = DecodeString(data, 7);
+						decoderTable.AddEntry(name, value);
+						connection.Log(3, "[Encoder Instruction]: Insert With Name Reference: " + name + ":" + value, "Info");
+					}
+					else if ((first & 192) == 64)
+					{
+						string name;
+						name = DecodeString(data, 5);
+						string value;
+						value = DecodeString(data, 7);
+						decoderTable.AddEntry(name, value);
+						connection.Log(3, "[Encoder Instruction]: Insert With Literal Name: " + name + ":" + value, "Info");
+					}
+					else if ((first & 224) == 0)
+					{
+						int index;
+						index = (int) (ReadPrefixedInteger(data, 5));
+						HeaderField field;
+						field = (decoderTable.GetEntry(index));
+						decoderTable.AddEntry((field.GetName()), (field.GetValue()));
+						connection.Log(3, "[Encoder Instruction]: Duplicate: " + (field.GetName()) + ":" + (field.GetValue()), "Info");
+					}
+					else
+					{
+						throw new EdiException(513, "Unknown Encoder instruction: " + first);
+					}
 				}
-				else if ((first & 128) == 128)
+				catch (EdiException ex)
 				{
-					bool isStatic;
-					isStatic = (first & 64) == 64;
-					int index;
-					index = (int) (ReadPrefixedInteger(data, 6));
-					string name;
-					name = isStatic ? (staticTable.GetEntry(index)).GetName() : (decoderTable.GetEntry(index)).GetName();
-					string value;
-					value = DecodeString(data, 7);
-					decoderTable.AddEntry(name, value);
-					connection.Log(3, "[Encoder Instruction]: Insert With Name Reference: " + name + ":" + value, "Info");
-				}
-				else if ((first & 192) == 64)
-				{
-					string name;
-					name = DecodeString(data, 5);
-					string value;
-					value = DecodeString(data, 7);
-					decoderTable.AddEntry(name, value);
-					connection.Log(3, "[Encoder Instruction]: Insert With Literal Name: " + name + ":" + value, "Info");
-				}
-				else if ((first & 224) == 0)
-				{
-					int index;
-					index = (int) (ReadPrefixedInteger(data, 5));
-					HeaderField field;
-					field = (decoderTable.GetEntry(index));
-					decoderTable.AddEntry((field.GetName()), (field.GetValue()));
-					connection.Log(3, "[Encoder Instruction]: Duplicate: " + (field.GetName()) + ":" + (field.GetValue()), "Info");
-				}
-				else
-				{
-					throw new EdiException(513, "Unknown Encoder instruction: " + first);
+					// A rejected instruction is an error; one cut off at the end of the received bytes is
+					// kept and read again once more bytes arrive.
+					if (ex.GetCode() == 513)
+					{
+						throw;
+					}
+					data.SetPosition(mark);
+					break;
 				}
 			}
 			data.RemoveRange(0, ((PacketBuffer3)data).GetPosition());
