@@ -17,9 +17,9 @@ namespace DataAccess
                     if (!rValueExpr.IsParameter())
                     {
                         int paramId;
-                        // Ids come from _paramIdx when it has been set. Otherwise the next id
-                        // follows the current parameter count; for example 2 existing parameters
-                        // give "@3".
+                        // The first id follows the current parameter count, for example 2 existing
+                        // parameters give "@3"; _paramIdx keeps it, so later ids, also those of
+                        // nested statements, go on from there.
                         if (this._paramIdx != -1)
                         {
                             this._paramIdx++;
@@ -27,7 +27,7 @@ namespace DataAccess
                         }
                         else
                         {
-                            paramId = this._statement.GetParameterList().Size() + 1;
+                            paramId = this._paramIdx = this._statement.GetParameterList().Size() + 1;
                         }
                         SqlValueExpression paramExpr = new SqlValueExpression("@" + paramId, rValueExpr.Evaluate());
                         this._statement.GetParameterList().Add(paramExpr);
