@@ -58,8 +58,8 @@ namespace DataAccess
 				FileLogger logger = null;
 				int kind = LogHandle.ParseSinkKind(target);
 				string path = LogHandle.ResolvePath(target, kind);
-				// An empty or null path leaves logger null, so the returned handle has no logger
-				// and its setters and Emit calls would dereference null.
+				// An empty or null path leaves logger null; the returned handle's Emit calls then
+				// write nothing.
 				if (path != null && path.Length > 0)
 				{
 					// Keys are upper-cased so targets differing only in case share one logger.
@@ -173,7 +173,7 @@ namespace DataAccess
 		/// </summary>
 		public void EmitFiltered(int level, string message, string[] args, string category, string source, bool flush)
 		{
-			if (!this.logger.IsCategoryEnabled(category))
+			if (this.logger == null || !this.logger.IsCategoryEnabled(category))
 			{
 				return;
 			}
@@ -186,7 +186,7 @@ namespace DataAccess
 
 		public void EmitEntry(int level, string message, string[] args, bool flush)
 		{
-			if (!this.logger.IsEnabled() || message == null)
+			if (this.logger == null || !this.logger.IsEnabled() || message == null)
 			{
 				return;
 			}
