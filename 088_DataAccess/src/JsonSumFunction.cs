@@ -115,6 +115,12 @@ namespace DataAccess {
           }
           lastPath.Append(lastPathCandidate);
           arrayCandidate = StringSlicer.T(path, startArray + 1, endArray);
+        } else {
+          string firstPathCandidate = path.Replace('.', '/');
+          firstPath.Append(firstPathCandidate);
+          if (!firstPathCandidate.EndsWith("/") && firstPathCandidate.Length > 0) {
+            firstPath.Append("/");
+          }
         }
 
         bool useAllArray = false;
