@@ -66,5 +66,11 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			Assert.Equal(0, new PatIndexFunction().Evaluate(null, new object[] { "a_c%", "abbc" }));
 			Assert.Equal(1, new PatIndexFunction().Evaluate(null, new object[] { "a_c%", "abc" }));
 		}
+
+		[Fact]
+		public void JsonSumWithoutARangeSumsTheItemsOfItsPath()
+		{
+			Assert.Equal(16.5, new JsonSumFunction().Evaluate(null, new object[] { "{\"x\":[100],\"totals\":[10,2.5,4]}", "$.totals" }));
+		}
 	}
 }
