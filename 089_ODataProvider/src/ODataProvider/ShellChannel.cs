@@ -188,6 +188,7 @@ namespace ODataProvider
                     switch (Phase)
                     {
                         case 0:
+                            LastError = null;
                             // If no command is set, nothing is sent; non-blocking mode keeps phase 0
                             // and blocking mode returns at once.
                             if (!StringHelper.IsNullOrEmpty(base.GetCommand()))
