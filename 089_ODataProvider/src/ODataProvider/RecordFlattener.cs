@@ -193,7 +193,7 @@ namespace ODataProvider {
 						// name, so each pass widens the prefix by one more parent level.
 						candidate = string.Concat(NormalizePath(StringUtil2.d(basePath, slash + 1), columnSeparator), columnSeparator.ToString(), columnName);
 						if (lowerCase) {
-							columnName = columnName.ToLower();
+							candidate = candidate.ToLower();
 						}
 					}
 					if (fullPath && candidate.StartsWith(".")) {
@@ -275,14 +275,16 @@ namespace ODataProvider {
 		public void ClearField(String path) {
 			if (pathColumns.ContainsKey(path)) {
 				int index = pathColumns.N(path);
-				// The current node's row may be narrower than the column index, so it is cleared
-				// only when wide enough.
+				// The current node's row and the flattened rows may be narrower than the column
+				// index, so each is cleared only when wide enough.
 				if (currentNode.GetValues().W() > index) {
 					currentNode.GetValues().g(null, index);
 				}
 				if (!HasCurrentNode()) {
 					for (int i = 0; i < rows.y(); i++) {
-						rows.C(i).g(null, index);
+						if (rows.C(i).W() > index) {
+							rows.C(i).g(null, index);
+						}
 					}
 				}
 			}
@@ -491,6 +493,8 @@ namespace ODataProvider {
 			}
 			rows.Clear();
 			pathColumnLists.Clear();
+			nullColumns.Clear();
+			hasPendingNulls = false;
 			if (this.currentColumns != null) {
 				this.currentColumns.Clear();
 			}
