@@ -35,4 +35,17 @@ public class DeflateCodecTests
         byte[] avecQueue = { 7, 0x00, 0x00, 0xFF, 0xFF };
         Assert.Same(avecQueue, DeflateCodec.AppendTrailer(avecQueue));
     }
+
+    // The inflater's input stream (DeflateCodec2.FeedInput): later input goes after the bytes not yet read.
+    [Fact]
+    public void UneEntreeSuivanteSAjouteApresCeQuiResteALire()
+    {
+        ByteBufferStream flux = new ByteBufferStream(new byte[] { 1, 2, 3 });
+        Assert.Equal(1, flux.ReadByte());
+        flux.WriteAll(new byte[] { 7, 8, 9 });
+
+        byte[] lus = new byte[6];
+        Assert.Equal(5, flux.ReadAll(lus));
+        Assert.Equal(new byte[] { 2, 3, 7, 8, 9, 0 }, lus);
+    }
 }

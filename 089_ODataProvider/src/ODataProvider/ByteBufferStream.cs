@@ -1,7 +1,7 @@
 namespace ODataProvider {
 using System;
 /// <summary>
-/// Growable in-memory byte stream written at the current read position and read one byte at a time.
+/// Growable in-memory byte stream written after its existing bytes and read one byte at a time.
 /// </summary>
 internal sealed class ByteBufferStream: ByteSink {
 internal byte[] buffer;
@@ -14,14 +14,15 @@ Write(data, 0, data.Length);
 return ;
 }
 public override void Write(byte[] data, int offset, int count) {
-// Grows the buffer to readPosition plus count, keeping existing bytes.
-if ((count + readPosition)> buffer.Length) {
+// Grows the buffer by count, keeping existing bytes, and appends after them.
+var end = buffer.Length;
+if (count > 0) {
 var previous = new byte[buffer.Length];
 Array.Copy (buffer, 0, previous, 0, buffer.Length);
-buffer = new byte[count + readPosition];
+buffer = new byte[end + count];
 Array.Copy (previous, 0, buffer, 0, previous.Length);
 }
-Array.Copy (data, offset, buffer, readPosition, count);
+Array.Copy (data, offset, buffer, end, count);
 return ;
 }
 public override int ReadByte() {
