@@ -523,6 +523,7 @@ namespace ODataProvider {
 			try {
 				// The sender thread is stopped before the close frame is sent, so this thread is
 				// the only writer. Incoming packets are still processed during the wait below.
+				bool wasConnected = IsConnected();
 				StopSenderThread();
 				if (bTx) {
 					GenerateAndSendPacket(GeneralPacketFromFrame(connclose));
@@ -532,7 +533,7 @@ namespace ODataProvider {
 					// A close received from the peer raises its error code and reason. This
 					// happens only while connected. Otherwise the method returns quietly, and the
 					// finally block still marks the connection closed.
-					if (!IsConnected()) {
+					if (!wasConnected) {
 						return;
 					}
 					throw new ProtocolException((int) connclose.ErrorCode, connclose.ErrorDescription());
