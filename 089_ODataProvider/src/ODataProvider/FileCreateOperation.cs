@@ -40,7 +40,8 @@ namespace ODataProvider {
       }
       data = context.pp("data");
       mode = context.pp("mode");
-      encoding = context.pp("encoding").ToUpper();
+      // A missing encoding input falls back to the documented default, UTF-8.
+      encoding = (context.pp("encoding") ?? "UTF-8").ToUpper();
       if (mode == null) {
         mode = "";
       }
