@@ -1228,6 +1228,9 @@ namespace ODataProvider
                                         object existing = merged.W(j);
                                         if (existing is ObjectList)
                                         {
+                                            // The record's list is copied, so the merged rows do not share it.
+                                            existing = ((ObjectList)existing).Clone();
+                                            merged.g(existing, j);
                                             if (pending.W(j) is ObjectList)
                                             {
                                                 ((ObjectList)existing).K((ObjectList)pending.W(j));
