@@ -245,7 +245,7 @@ namespace ODataProvider
 			}
 			catch (Exception)
 			{
-				return false;
+				return true;
 			}
 			return false;
 		}
