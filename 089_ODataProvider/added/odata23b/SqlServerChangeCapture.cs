@@ -82,8 +82,8 @@ namespace ODataProvider {
                     stmt.Close();
                 }
             }
-            // A table without a capture row is not cached, so the lookup fails here as the twin's.
-            return cache[key];
+            // A table without a capture row is not cached and gets the local, disabled instance.
+            return cache.TryGetValue(key, out CdcInfo cached) ? cached : info;
         }
 
         /// <summary>The select rewritten to read the change table: a wildcard expanded to the captured columns (others dropped
