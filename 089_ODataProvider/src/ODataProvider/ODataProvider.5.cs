@@ -416,11 +416,12 @@ namespace ODataProvider
             {
                 try
                 {
-                    // A failure while advancing ends iteration quietly instead of throwing.
+                    // A failure while advancing is thrown, as in HasValue, not taken as the end.
                     return resultSet.Next();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    throw new ConnectorException("", StringUtil.CJ(ex), ex);
                 }
             }
             return false;
