@@ -559,10 +559,15 @@ namespace ODataProvider
     public ItemList2<DataRow2> GetMessages()
     {
       bool succeeded = false;
+      bool rerun = false;
       ItemList2<DataRow2> messages = null;
       while (!IsExhausted()) {
         FilterRule retryRule = null;
         try {
+          if (rerun) {
+            rerun = false;
+            this.ExecuteInner();
+          }
           messages = inner.GetMessages();
           succeeded = true;
           attempts = 0;
@@ -616,9 +621,9 @@ namespace ODataProvider
             this.waitTime *= 2;
           }
           RecordRetry(retryRule);
-          // The request is started again after the wait so that the next GetMessages call reads a
-          // fresh response.
-          this.ExecuteInner();
+          // The request is started again after the wait, inside the try, so that the next
+          // GetMessages call reads a fresh response and a failed start is retried too.
+          rerun = true;
         }
       }
       if (succeeded) {
