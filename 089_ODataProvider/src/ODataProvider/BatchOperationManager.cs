@@ -1040,9 +1040,9 @@ namespace ODataProvider
 
       private void CollectCriteria(EvdeFen.Sql.SqlConditionNode node, SqlCollection<SqlColumn> list, ItemList2<object> source, ItemList2<string> result)
       {
-        // Only comparisons that name a column become key columns. The column and its value are
-        // taken from either side of the comparison, and nested AND/OR nodes are walked from left
-        // to right.
+        // Only comparisons of a column with a parameter or a value become key columns. The
+        // column and its value are taken from either side of the comparison, and nested AND/OR
+        // nodes are walked from left to right.
         if (node is SqlCriteria)
         {
           SqlCriteria sqlCriteria = (SqlCriteria)node;
@@ -1068,7 +1068,7 @@ namespace ODataProvider
           else if (sqlCriteria.GetRight() is SqlFormulaColumn)
             sqlValue = ((SqlFormulaColumn)(sqlCriteria.GetRight())).Evaluate();
 
-          if (!StringUtil.Nm(columnName))
+          if (!StringUtil.Nm(columnName) && (sqlValueExpression != null || sqlValue != null))
           {
             list.Add(new SqlGeneralColumn(columnName));
             result.Add(columnName);
