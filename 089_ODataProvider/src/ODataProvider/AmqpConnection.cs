@@ -1096,14 +1096,14 @@ namespace ODataProvider
         {
             lock (this.s)
             {
-                // Waits until no other write is running and no leftover bytes are queued, so
+                // Waits until no other write is running and sends any leftover bytes first, so
                 // frames are never interleaved on the wire.
-                while (this.sending || this.pendingSendBuffer.E() > 0)
+                while (this.sending)
                 {
                     CollectionHelper.t(this.s, 20);
                 }
-                this.sending = true;
                 this.FlushPendingBytes();
+                this.sending = true;
                 try
                 {
                     this.Wo(frame.Encode());
@@ -1974,8 +1974,11 @@ namespace ODataProvider
             if (msg.GetEncodedBytes().Length > msg.GetLink().GetMaxMessageSize())
             {
                 AmqpFrame frame = this.NextTransferFrame(msg);
-                ((TransferPerformative)frame.GetBody()).SetAborted(true);
-                this.SendFrame(frame);
+                if (frame != null)
+                {
+                    ((TransferPerformative)frame.GetBody()).SetAborted(true);
+                    this.SendFrame(frame);
+                }
             }
             this.outgoingMessages.Remove(msg);
             msg.GetLink().SetCurrentMessage(null);
