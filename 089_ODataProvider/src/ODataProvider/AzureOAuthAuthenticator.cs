@@ -18,28 +18,28 @@ namespace ODataProvider
 
 		public string ConfiguredScope;
 
-		public static string[] AuthorizeUrlTemplates = new string[]
+		public string[] AuthorizeUrlTemplates = new string[]
 		{
 			"https://login.microsoftonline.com/{0}/oauth2/authorize",
 			"https://login.microsoftonline.com/{0}/oauth2/v2.0/authorize",
 			"{0}/adfs/oauth2/authorize"
 		};
 
-		public static string[] TokenUrlTemplates = new string[]
+		public string[] TokenUrlTemplates = new string[]
 		{
 			"https://login.microsoftonline.com/{0}/oauth2/token",
 			"https://login.microsoftonline.com/{0}/oauth2/v2.0/token",
 			"{0}/adfs/oauth2/token"
 		};
 
-		public static string[] RefreshUrlTemplates = new string[]
+		public string[] RefreshUrlTemplates = new string[]
 		{
 			"https://login.microsoftonline.com/{0}/oauth2/token",
 			"https://login.microsoftonline.com/{0}/oauth2/v2.0/token",
 			"{0}/adfs/oauth2/token"
 		};
 
-		public static string[] AdminConsentUrlTemplates = new string[]
+		public string[] AdminConsentUrlTemplates = new string[]
 		{
 			"https://login.microsoftonline.com/{0}/adminconsent",
 			"https://login.microsoftonline.com/{0}/v2.0/adminconsent"
@@ -170,7 +170,7 @@ namespace ODataProvider
 				settings.Lc("oauth_use_jwt", "false");
 			}
 			settings.Lc("authscheme", "NONE");
-			if (base.GrantType != null && StringUtil.TL(base.GrantType, "CLIENT"))
+			if (base.GrantType != null && StringUtil.TL(base.GrantType, "CLIENT") || StringUtil.TL(authScheme, "AzureServicePrincipal") || StringUtil.TL(authScheme, "AzureServicePrincipalCert"))
 			{
 				if (StringUtil.TL(endpointVersion, "2.0"))
 				{
