@@ -385,7 +385,7 @@ namespace OAuthClient {
           if (ret is MysqlDateTime)
           {
             MysqlDateTime ye = (MysqlDateTime)ret;
-            DateParser de = new DateParser(ye.Year, ye.Month, ye.Day, ye.Hour, ye.Minute, ye.Second, ye.Microsecond);
+            DateParser de = new DateParser(ye.Year, ye.Month, ye.Day, ye.Hour, ye.Minute, ye.Second, ye.Microsecond / 1000);
             de.x(de.EN());
             return de;
           }
