@@ -529,12 +529,14 @@ namespace OAuthClient
 			string user = settings.N("userid");
 			if (user != null && user.Length > 0)
 			{
-				sb.Append("UserName=").Append(user).Append(";");
+				DbConnectionStringBuilder.AppendKeyValuePair(sb, "UserName", user);
+				sb.Append(";");
 			}
 			string password = settings.N("password");
 			if (password != null && password.Length > 0)
 			{
-				sb.Append("Password=").Append(password).Append(";");
+				DbConnectionStringBuilder.AppendKeyValuePair(sb, "Password", password);
+				sb.Append(";");
 			}
 			return sb.ToString();
 		}
