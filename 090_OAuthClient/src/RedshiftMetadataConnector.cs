@@ -695,13 +695,13 @@ namespace OAuthClient {
         string user = properties.N("userid");
         if (user != null && user.Length > 0)
         {
-            builder.nwd("UserName=").nwd(user).nwd(";");
+            builder.nwd(new DbConnectionStringBuilder { { "UserName", user } }.ConnectionString).nwd(";");
         }
 
         string password = properties.N("password");
         if (password != null && password.Length > 0)
         {
-            builder.nwd("Password=").nwd(password).nwd(";");
+            builder.nwd(new DbConnectionStringBuilder { { "Password", password } }.ConnectionString).nwd(";");
         }
 
         return builder.ToString();
