@@ -732,7 +732,7 @@ namespace OAuthClient
 				envelope.ReplaceFirst("PARAM_STSENDPOINT", StsEndpoint.GetText());
 				envelope.ReplaceFirst("PARAM_CREATEDTIME", created.GetText());
 				envelope.ReplaceFirst("PARAM_EXPIREDTIME", expires.GetText());
-				envelope.ReplaceFirst("PARAM_USERNAME", GetCallback());
+				envelope.ReplaceFirst("PARAM_USERNAME", StringUtil2.EE(GetCallback()));
 				envelope.ReplaceFirst("PARAM_IDCRL_SERVICE_TARGET", serviceTarget.GetText());
 				envelope.ReplaceFirst("PARAM_IDCRL_POLICY", policy.GetText());
 				settings.SetAuthScheme(GetSchemeName(0));
@@ -846,7 +846,7 @@ namespace OAuthClient
 				envelope.Append("\r\n    </t:RequestSecurityToken>");
 				envelope.Append("\r\n  </s:Body>");
 				envelope.Append("\r\n</s:Envelope>");
-				envelope.ReplaceFirst("USERNAME", loginName.GetText());
+				envelope.ReplaceFirst("USERNAME", StringUtil2.EE(loginName.GetText()));
 				envelope.ReplaceFirst("TOURL", stsAuthUrl.GetText());
 				envelope.ReplaceFirst("PARAM_CREATEDTIME", ssoCreated.GetText());
 				envelope.ReplaceFirst("PARAM_EXPIREDTIME", ssoExpires.GetText());
