@@ -834,6 +834,7 @@ namespace OAuthClient
         this.source.Close();
       }
       this.source = (RowSource2)source;
+      base.RestoreState(null);
       this.Absolute(-1);
     }
   }
