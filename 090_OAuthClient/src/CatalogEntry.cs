@@ -132,22 +132,22 @@ namespace OAuthClient
 				{
 					entry = new SchemaEntry(new SchemaInfo((this.catalogInfo == null) ? null : this.catalogInfo.GetCatalogName(), schema, null), this.settings);
 					entry.AddItem(kind, name, value);
-					this.schemas.AddEntry(text, entry);
+					OrderedMap added = this.schemas.Clone();
+					added.AddEntry(text, entry);
+					this.schemas = added;
 				}
 				return;
 			}
 			string text2 = MetadataContainer.Y(name);
-			if (!this.schemas.ContainsKey(text2))
-			{
-				this.schemas.AddEntry(text2, new SchemaEntry((SchemaInfo)value, this.settings));
-			}
-			else
+			OrderedMap map = this.schemas.Clone();
+			if (map.ContainsKey(text2))
 			{
 				// Removing before adding avoids the exception OrderedDictionary throws on a
 				// duplicate key. Replacing the entry also discards its cached children.
-				this.schemas.RemoveKey(text2);
-				this.schemas.AddEntry(text2, new SchemaEntry((SchemaInfo)value, this.settings));
+				map.RemoveKey(text2);
 			}
+			map.AddEntry(text2, new SchemaEntry((SchemaInfo)value, this.settings));
+			this.schemas = map;
 		}
 
 		public ItemList<object> Fetch(ObjectKind kind, string schema, string name, string[] types)
