@@ -198,8 +198,8 @@ namespace OAuthClient {
                         while (b.MoveNext()) {
                             string j = b.GetString(e);
                             string l = b.GetString(g);
-                            body.AddPath("/json/entries[" + i + "]/from_path", "\"" + j + "\"");
-                            body.AddPath("/json/entries[" + i + "]/to_path", "\"" + l + "\"");
+                            body.AddPath("/json/entries[" + i + "]/from_path", StringUtil2.Ew(j));
+                            body.AddPath("/json/entries[" + i + "]/to_path", StringUtil2.Ew(l));
                             i++;
                         }
 
@@ -212,8 +212,8 @@ namespace OAuthClient {
                 SendMove(body.ToString(), a, "https://api.dropboxapi.com/2/files/move_batch_v2");
                 return;
             }
-            body.AddPath("/json/from_path", "\"" + fromPath + "\"");
-            body.AddPath("/json/to_path", "\"" + toPath + "\"");
+            body.AddPath("/json/from_path", StringUtil2.Ew(fromPath));
+            body.AddPath("/json/to_path", StringUtil2.Ew(toPath));
             SendMove(body.ToString(), a, "https://api.dropboxapi.com/2/files/move_v2");
         }
 
@@ -359,7 +359,7 @@ namespace OAuthClient {
             templateId = a.GetInput("template_id");
             connection = (IConnection)a.GetObject("connection");
             body = new JsonPathWriter();
-            body.AddPath("/json/path", "\"" + path + "\"");
+            body.AddPath("/json/path", StringUtil2.Ew(path));
             if (StringUtil2.Tk(addOrUpdateFields)) {
                 throw DropboxErrorMessages.CreateException("UpdateResource", "The input {0} is required for the {1}", new object[]{"AddorUpdateFields", "UpdateResource stored procedure"});
             }
@@ -383,8 +383,8 @@ namespace OAuthClient {
                     while (b.MoveNext()) {
                         string j = b.GetString(e);
                         string l = b.GetString(g);
-                        body.AddPath("/json/update_property_groups[0]/add_or_update_fields[" + i + "]/name", "\"" + j + "\"");
-                        body.AddPath("/json/update_property_groups[0]/add_or_update_fields[" + i + "]/value", "\"" + l + "\"");
+                        body.AddPath("/json/update_property_groups[0]/add_or_update_fields[" + i + "]/name", StringUtil2.Ew(j));
+                        body.AddPath("/json/update_property_groups[0]/add_or_update_fields[" + i + "]/value", StringUtil2.Ew(l));
                         i++;
                     }
 
@@ -396,9 +396,9 @@ namespace OAuthClient {
             }
 
             if (!StringUtil2.Tk(removeFields)) {
-                body.AddPath("/json/update_property_groups[0]/remove_fields[0]", "\"" + removeFields + "\"");
+                body.AddPath("/json/update_property_groups[0]/remove_fields[0]", StringUtil2.Ew(removeFields));
             }
-            body.AddPath("/json/update_property_groups[0]/template_id", "\"" + templateId + "\"");
+            body.AddPath("/json/update_property_groups[0]/template_id", StringUtil2.Ew(templateId));
             SendUpdate(body.ToString(), a);
         }
 
