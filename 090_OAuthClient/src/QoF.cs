@@ -501,8 +501,8 @@ public void Exec(MIRORELContext context) {
                 while (rows.MoveNext()) {
                     string from = rows.GetString(fromOrdinal);
                     string to = rows.GetString(toOrdinal);
-                    json.AddPath("/json/entries[" + index + "]/from_path", "\"" + from + "\"");
-                    json.AddPath("/json/entries[" + index + "]/to_path", "\"" + to + "\"");
+                    json.AddPath("/json/entries[" + index + "]/from_path", StringUtil2.Ew(from));
+                    json.AddPath("/json/entries[" + index + "]/to_path", StringUtil2.Ew(to));
                     index++;
                 }
             }
@@ -513,8 +513,8 @@ public void Exec(MIRORELContext context) {
         return;
     }
     json.AddPath("/json/allow_ownership_transfer", StringUtil2.Tc(allowOwnershipTransfer).ToLower());
-    json.AddPath("/json/from_path", "\"" + fromPath + "\"");
-    json.AddPath("/json/to_path", "\"" + toPath + "\"");
+    json.AddPath("/json/from_path", StringUtil2.Ew(fromPath));
+    json.AddPath("/json/to_path", StringUtil2.Ew(toPath));
     SendRequest(json.ToString(), context, "https://api.dropboxapi.com/2/files/copy_v2");
 }
 
@@ -581,7 +581,7 @@ public void Exec(MIRORELContext operationContext) {
         }
         requestBody = writer.ToString();
     } else {
-        requestBody = "{\n \"autorename\": " + StringUtil2.nY(StringUtil2.Tc(autoRename)) + ",\n    \"path\": \"" + path + "\"\n}";
+        requestBody = "{\n \"autorename\": " + StringUtil2.nY(StringUtil2.Tc(autoRename)) + ",\n    \"path\": " + StringUtil2.Ew(path) + "\n}";
     }
     SendRequest();
 }
@@ -669,7 +669,7 @@ private void DeletePath(string path, bool force, MIRORELContext context) {
 
 private void SendDelete(string path, MIRORELContext context) {
     DropboxRequestHandler handler = new DropboxRequestHandler(context);
-    handler.H("{\"path\":\"" + path + "\"}", "https://api.dropboxapi.com/2/files/permanently_delete");
+    handler.H("{\"path\":" + StringUtil2.Ew(path) + "}", "https://api.dropboxapi.com/2/files/permanently_delete");
     handler.hiv.WriteValue(this);
     ((StreamTransportBase) (handler.hiv)).D(false);
     try {
@@ -717,7 +717,7 @@ public void Exec(MIRORELContext context) {
                 int index = 0;
                 while (rows.MoveNext()) {
                     string entryPath = rows.GetString(pathOrdinal);
-                    json.AddPath("/json/entries[" + index + "]/path", "\"" + entryPath + "\"");
+                    json.AddPath("/json/entries[" + index + "]/path", StringUtil2.Ew(entryPath));
                     index++;
                 }
             }
@@ -727,7 +727,7 @@ public void Exec(MIRORELContext context) {
         SendRequest(json.ToString(), context, "https://api.dropboxapi.com/2/files/delete_batch");
         return;
     }
-    SendRequest("{\"path\": \"" + path + "\"}", context, "https://api.dropboxapi.com/2/files/delete_v2");
+    SendRequest("{\"path\": " + StringUtil2.Ew(path) + "}", context, "https://api.dropboxapi.com/2/files/delete_v2");
 }
 
 private void SendRequest(string body, MIRORELContext context, string url) {
@@ -925,7 +925,9 @@ public static string EscapeJson(string text) {
     TextBuilder2 builder = new TextBuilder2();
     for (int index = 0; index < text.Length; index++) {
         char ch = text[index];
-        if (ch >= ' ' && ch <= '~') {
+        if (ch == '"' || ch == '\\') {
+            builder.nwd('\\').nwd(ch);
+        } else if (ch >= ' ' && ch <= '~') {
             builder.nwd(ch);
         } else {
             builder.nwd("\\u");
