@@ -55,7 +55,7 @@ namespace OAuthClient
 			int append = mode.Equals("append") ? 1 : 0;
 			force = MelmeTro.MIRORELUtils.GetAsBool(context.GetInput("force"));
 			data = context.GetInput("data");
-			encoding = context.GetInput("encoding").ToUpper();
+			encoding = (context.GetInput("encoding") ?? "UTF-8").ToUpper();
 			// Open mode starts as "w"; "+" is added for append and "f" for force, e.g. append with
 			// force gives "w+f".
 			openMode = "w";

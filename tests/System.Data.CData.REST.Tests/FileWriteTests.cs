@@ -64,6 +64,23 @@ public class FileWriteTests
     }
 
     [Fact]
+    public void FileWrite_sans_encodage_ecrit_en_utf8_par_defaut()
+    {
+        string dossier = Directory.CreateTempSubdirectory("rest-filewrite").FullName;
+        try
+        {
+            string fichier = Path.Combine(dossier, "note.txt");
+            var (contexte, _) = Contexte(fichier, "été", null);
+            new FileWriteOperation().Exec(contexte);
+            Assert.Equal("été", File.ReadAllText(fichier));
+        }
+        finally
+        {
+            Directory.Delete(dossier, true);
+        }
+    }
+
+    [Fact]
     public void FileWrite_refuse_un_nom_de_fichier_point()
     {
         var (contexte, _) = Contexte(".", "abc", "utf-8");
