@@ -34,8 +34,8 @@ namespace OAuthClient
 				fileName = service.GetFileName(path);
 				stream = (BinaryValue)service.Open(path, "r", false);
 				int lineNumber = 1;
-				// The encoding input is upper-cased before use, so it must be present.
-				System.IO.TextReader reader = ResourceHelper.OpenReader(stream, context.GetInput("encoding").ToUpper());
+				// A missing encoding input falls back to the documented default, UTF-8.
+				System.IO.TextReader reader = ResourceHelper.OpenReader(stream, (context.GetInput("encoding") ?? "UTF-8").ToUpper());
 				// Any of the standard newline separators uses ReadLine, which splits on all of
 				// them, not only the one given.
 				if (StringUtil2.kN("\n", separator) || StringUtil2.kN("\r", separator) || StringUtil2.kN("\r\n", separator))
