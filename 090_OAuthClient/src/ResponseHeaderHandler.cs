@@ -30,9 +30,8 @@ internal sealed class ResponseHeaderHandler : HttpResponseHandler
 			}
 			headers.S(name.ToLower(), value);
 		}
-		// The Content-Type match is case-sensitive, so only that exact spelling sets the expected
-		// root.
-		if (consumer == null || ignoreContentType || !(name.Equals("Content-Type"))) {
+		// The Content-Type header, matched in any letter case, sets the expected root.
+		if (consumer == null || ignoreContentType || !StringUtil2.kC(name, "Content-Type")) {
 			return;
 		}
 		consumer.SetExpectedRoot(value);
