@@ -38,10 +38,10 @@ namespace OAuthClient
 		
 		// webimageurl repeats the encoded absolute URL of the item.
 		item.SetAttr("webimageurl", item.GetAttr("ows_encodedabsurl"));
-		item.SetAttr("sourceurl", item.GetAttr("ows_sourceurl"));
+		item.SetAttr("sourceurl", item.GetAttr("ows__sourceurl"));
 		item.SetAttr("filesize", ListItemsBase.StripVersionPrefix(item.GetAttr("ows_file_x0020_size")));
 		item.SetAttr("filetype", item.GetAttr("ows_file_x0020_type"));
-		item.SetAttr("checkincomment", ListItemsBase.StripVersionPrefix(item.GetAttr("ows_checkincomment")));
+		item.SetAttr("checkincomment", ListItemsBase.StripVersionPrefix(item.GetAttr("ows__checkincomment")));
 
 		// The row is pushed only after these attributes are set.
 		context.PushItem();
