@@ -28,6 +28,12 @@ namespace OAuthClient
 
 		public void ReadBuffer(byte[] data, int offset, int count)
 		{
+			if (offset != 0)
+			{
+				byte[] slice = new byte[count];
+				Array.Copy(data, offset, slice, 0, count);
+				data = slice;
+			}
 			c(data, count, C, I);
 		}
 
