@@ -22,7 +22,7 @@ namespace OAuthClient
             }
 
             char wCharB = ' ';
-            if (lObjArr.Length > 1)
+            if (lObjArr.Length > 1 && lObjArr[1].Length > 0)
             {
                 // Only the first character of the second parameter is used. For "-*", the fill is
                 // "-".
