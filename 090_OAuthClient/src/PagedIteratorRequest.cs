@@ -32,36 +32,45 @@ namespace OAuthClient
         }
         public override void GetRowSourceName()
         {
-            // The slot is taken before the request starts and released only in GetRowSourceItems,
-            // so each run must be followed by a fetch or the slot and a semaphore count stay held.
+            // The slot is taken before the request starts and released in GetRowSourceItems, or here
+            // when the start fails, so each run that starts must be followed by a fetch or the slot
+            // and a semaphore count stay held.
             this.iteratorKey = PagedIteratorRequest.AcquireIterator((IDataConnection)this.dataConnection, this.queryId, out this.semaphore);
             OperationDefinition operation = null;
             HeaderCollection options = null;
-            if (this.requestKey is string)
+            try
             {
-                operation = this.owner.W((string)this.requestKey);
-            }
-            if (operation != null || this.requestKey is MIRORELOperation)
-            {
-                options = this.requestOptions;
-                if (options == null)
+                if (this.requestKey is string)
                 {
-                    options = new HeaderCollection();
+                    operation = this.owner.W((string)this.requestKey);
                 }
-                // The slot number is passed to the operation so it can tell parallel iterators
-                // apart.
-                options.t("iterator@key", this.iteratorKey.ToString());
-            }
-            if (this.requestKey is MIRORELOperation)
-            {
-                this.iterator = this.owner.E(this.context, (MIRORELOperation)this.requestKey, options, this.feed);
-            }
-            else
-            {
-                if (operation != null)
+                if (operation != null || this.requestKey is MIRORELOperation)
                 {
-                    this.iterator = this.owner.c(this.context, operation, options, this.feed);
+                    options = this.requestOptions;
+                    if (options == null)
+                    {
+                        options = new HeaderCollection();
+                    }
+                    // The slot number is passed to the operation so it can tell parallel iterators
+                    // apart.
+                    options.t("iterator@key", this.iteratorKey.ToString());
                 }
+                if (this.requestKey is MIRORELOperation)
+                {
+                    this.iterator = this.owner.E(this.context, (MIRORELOperation)this.requestKey, options, this.feed);
+                }
+                else
+                {
+                    if (operation != null)
+                    {
+                        this.iterator = this.owner.c(this.context, operation, options, this.feed);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                PagedIteratorRequest.ReleaseIteratorSlot((IDataConnection)this.dataConnection, this.queryId, this.iteratorKey, this.semaphore);
+                throw;
             }
             if (this.iterator != null)
             {
