@@ -23,8 +23,11 @@ namespace OAuthClient
 
 			try
             {
-				SessionSettings.ity.sj(new CultureInfo(se.apa));
-                return SessionSettings.ity.Dy(obj);
+				lock (SessionSettings.ity)
+				{
+					SessionSettings.ity.sj(new CultureInfo(se.apa));
+					return SessionSettings.ity.Dy(obj);
+				}
 			} catch (Exception e)
             {
                 throw new MIRORELException("NumberValueCast", e.Message);
