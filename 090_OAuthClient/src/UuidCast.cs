@@ -17,8 +17,11 @@ namespace OAuthClient
 
             try
             {
-                SessionSettings.ity.sj(new CultureInfo(se.apa));
-                return SessionSettings.ity.Dy(obj).ToUpper();
+                lock (SessionSettings.ity)
+                {
+                    SessionSettings.ity.sj(new CultureInfo(se.apa));
+                    return SessionSettings.ity.Dy(obj).ToUpper();
+                }
 			} catch (Exception e)
             {
                 throw new MIRORELException("UUID2VarcharCast", e.Message);
