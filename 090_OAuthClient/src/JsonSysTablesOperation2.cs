@@ -58,9 +58,8 @@ namespace OAuthClient {
 					string[] paths=StringUtil2.SplitList(this.WorkItem.GetAttr("jsonpath"),";");
 					for(int i=0;i < paths.Length;i++) {
 						string path=paths[i];
-						// Only "column:" does not match its substring length of 8, so one extra
-						// character is removed after that prefix.
-						if(path.StartsWith("column:")) { this.WorkItem.SetAttr("columnspath",StringHelper.Substring(path,8));}
+						// Each prefix is removed by its own length, so "column:$.cols" gives "$.cols".
+						if(path.StartsWith("column:")) { this.WorkItem.SetAttr("columnspath",StringHelper.Substring(path,7));}
 						else if(path.StartsWith("columnname:")) { this.WorkItem.SetAttr("columnnamepath",StringHelper.Substring(path,11));}
 						else if(path.StartsWith("row:")) { this.WorkItem.SetAttr("rowspath",StringHelper.Substring(path,4));}
 						else if(path.StartsWith("rowvalue:")) { this.WorkItem.SetAttr("rowvaluepath",StringHelper.Substring(path,9));}
