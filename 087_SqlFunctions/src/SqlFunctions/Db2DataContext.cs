@@ -572,7 +572,7 @@ namespace SqlFunctions
       vc_uuid.TypeName = "VARCHAR(36)";
       vc_uuid.ProviderDbType = 9;
       vc_uuid.ColumnSize = 36;
-      vc_uuid.CreateFormat = "VARCHAR({0})";
+      vc_uuid.CreateFormat = "VARCHAR(36)";
       vc_uuid.CreateParameters = null;
       vc_uuid.DataType = "UUID";
       vc_uuid.IsFixedLength = false;

@@ -624,7 +624,7 @@ namespace SqlFunctions {
             ap.TypeName = "VARCHAR(36)";
             ap.ProviderDbType = 9;
             ap.ColumnSize = 36;
-            ap.CreateFormat = "VARCHAR({0})";
+            ap.CreateFormat = "VARCHAR(36)";
             ap.CreateParameters = null;
             ap.DataType = "UUID";
             ap.IsFixedLength = false;

@@ -586,7 +586,7 @@ namespace SqlFunctions {
 			uuidType.TypeName = "varchar(36)";
 			uuidType.ProviderDbType = 9;
 			uuidType.ColumnSize = 36;
-			uuidType.CreateFormat = "varchar({0})";
+			uuidType.CreateFormat = "varchar(36)";
 			uuidType.CreateParameters = null;
 			uuidType.DataType = "UUID";
 			uuidType.IsFixedLength = false;

@@ -262,12 +262,12 @@ namespace SqlFunctions {
       unsignedBigIntType.all = null;
       mappings.Add(unsignedBigIntType);
       ColumnTypeInfo uuidType = new ColumnTypeInfo();
-      // The type name includes the length. The 36 comes from ColumnSize through the "VARCHAR({0})"
-      // format.
+      // The type name includes the length, as does the create format, since the type takes no
+      // create parameters.
       uuidType.TypeName = "VARCHAR(36)";
       uuidType.ProviderDbType = 9;
       uuidType.ColumnSize = 36;
-      uuidType.CreateFormat = "VARCHAR({0})";
+      uuidType.CreateFormat = "VARCHAR(36)";
       uuidType.CreateParameters = null;
       uuidType.DataType = "UUID";
       uuidType.IsFixedLength = false;
