@@ -592,7 +592,7 @@ namespace DataAccess
             rc23.TypeName = "VARCHAR(36)";
             rc23.DataTypeCode = 9;
             rc23.MaxLength = 36;
-            rc23.CreateFormat = "VARCHAR({0})";
+            rc23.CreateFormat = "VARCHAR(36)";
             rc23.CreateParams = null;
             rc23.SourceType = "UUID";
             rc23.IsFixedSize = false;

@@ -352,7 +352,7 @@ namespace DataAccess
 			uuidType.G = "VARCHAR(36)";
 			uuidType.X = 0x9;
 			uuidType.N = 0x24;
-			uuidType.y = "VARCHAR({0})";
+			uuidType.y = "VARCHAR(36)";
 			uuidType.i = null;
 			uuidType.C = "UUID";
 			uuidType.Y = false;

@@ -851,7 +851,7 @@ namespace DataAccess {
             uuidType.G = "varchar(36)";
             uuidType.X = 9;
             uuidType.N = 36;
-            uuidType.y = "varchar({0})";
+            uuidType.y = "varchar(36)";
             uuidType.i = null;
             uuidType.C = "UUID";
             uuidType.Y = false;
