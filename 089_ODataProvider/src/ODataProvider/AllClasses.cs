@@ -610,7 +610,7 @@ namespace ODataProvider
             uuidType.D = "VARCHAR(36)";
             uuidType.V = 9;
             uuidType.U = 36;
-            uuidType.W = "VARCHAR({0})";
+            uuidType.W = "VARCHAR(36)";
             uuidType.J = null;
             uuidType.H = "UUID";
             uuidType.A = false;

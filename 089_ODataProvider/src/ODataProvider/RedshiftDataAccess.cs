@@ -974,7 +974,7 @@ internal class RedshiftDataAccess : ChangeCaptureAccess {
 		ce.D = "varchar(36)";
 		ce.V = 9;
 		ce.U = 36;
-		ce.W = "varchar({0})";
+		ce.W = "varchar(36)";
 		ce.J = null;
 		ce.H = "UUID";
 		ce.A = false;
