@@ -1006,7 +1006,7 @@ namespace OAuthClient {
         uuidType.a = "varchar(36)";
         uuidType.A = 9;
         uuidType.V = 36;
-        uuidType.w = "varchar({0})";
+        uuidType.w = "varchar(36)";
         uuidType.T = null;
         uuidType.o = "UUID";
         uuidType.apm = false;
