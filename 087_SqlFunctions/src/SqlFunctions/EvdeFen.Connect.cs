@@ -1019,7 +1019,10 @@ namespace SqlFunctions
                 {
                     for (int i = 0; i < pendingRows.GetCount(); i++)
                     {
-                        pendingRows.ItemAt(i).SetAt((object)null, index);
+                        if (pendingRows.ItemAt(i).GetCount() > index)
+                        {
+                            pendingRows.ItemAt(i).SetAt((object)null, index);
+                        }
                     }
                 }
             }
