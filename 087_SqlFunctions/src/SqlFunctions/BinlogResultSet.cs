@@ -363,11 +363,11 @@ namespace SqlFunctions
 					{
 						MySqlTimestamp datetime2 = (MySqlTimestamp)valObj;
 						// This is the number of .NET ticks from year 1 to the Unix epoch. Fraction
-						// is scaled as milliseconds. For example, Seconds=1 and Fraction=500 give
-						// epoch + 15,000,000 ticks.
+						// is in microseconds and is added as whole milliseconds. For example,
+						// Seconds=1 and Fraction=500000 give epoch + 15,000,000 ticks.
 						long springDateTicks = 621355968000000000L;
 						long ticksPerMilliSec = 10000;
-						return new DateValue(springDateTicks + datetime2.Seconds * 1000L * ticksPerMilliSec + datetime2.Fraction * ticksPerMilliSec);
+						return new DateValue(springDateTicks + datetime2.Seconds * 1000L * ticksPerMilliSec + datetime2.Fraction / 1000 * ticksPerMilliSec);
 					}
 					return converter.GetValueAsMIRORELDateTime(valObj, null);
 				case TYPE_BOOLEAN:
