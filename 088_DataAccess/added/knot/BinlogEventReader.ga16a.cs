@@ -1145,8 +1145,8 @@ namespace DataAccess
         }
         /// <summary>
         /// Precision 1-2 takes 1 byte, 3-4 takes 2 and 5-6 takes 3, all big-endian. Precision 0 or
-        /// out of range reads nothing and gives 0. Odd precisions store one extra digit, which is
-        /// removed by dividing by 10.
+        /// out of range reads nothing and gives 0. The bytes hold hundredths, ten-thousandths or
+        /// millionths of a second; the value is returned in microseconds.
         /// </summary>
         private int ReadFractionalSeconds(int precision)
         {
@@ -1170,11 +1170,7 @@ namespace DataAccess
                 byte current = data[k];
                 value += (current & 255) <<  (data.Length - 1 - k) * 8;
             }
-            if (precision % 2 == 1)
-            {
-                value /= 10;
-            }
-            return value;
+            return value * (size == 1 ? 10000 : size == 2 ? 100 : 1);
         }
         /// <summary>
         /// Bits run lowest first within each byte. Example: index 10 tests byte 1 with mask 4.

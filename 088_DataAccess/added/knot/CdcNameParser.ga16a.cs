@@ -329,8 +329,8 @@ namespace DataAccess
 					}
 					if (value is MySqlTimestamp seconds)
 					{
-						// Ticks of the Unix epoch plus the seconds, with the fraction as milliseconds.
-						return new DateTimeValue(621355968000000000L + (seconds.Seconds * 1000L + seconds.Fraction) * 10000L);
+						// Ticks of the Unix epoch plus the seconds, with the fraction's microseconds as milliseconds.
+						return new DateTimeValue(621355968000000000L + (seconds.Seconds * 1000L + seconds.Fraction / 1000) * 10000L);
 					}
 					return converter.GetValueAsMIRORELDateTime(value, null);
 				case 3:
