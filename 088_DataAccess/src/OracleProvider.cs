@@ -308,7 +308,7 @@ namespace DataAccess
 			typeInfo.TypeName = "VARCHAR2(36)";
 			typeInfo.DataType = 9;
 			typeInfo.ColumnSize = 36;
-			typeInfo.CreateFormat = "VARCHAR2({0})";
+			typeInfo.CreateFormat = "VARCHAR2(36)";
 			typeInfo.CreateParameters = null;
 			typeInfo.SqlTypeName = "UUID";
 			typeInfo.IgnoresLength = false;

@@ -983,7 +983,7 @@ namespace SqlFunctions {
             uuidType.TypeName = "VARCHAR2(36)";
             uuidType.ProviderDbType = 9;
             uuidType.ColumnSize = 36;
-            uuidType.CreateFormat = "VARCHAR2({0})";
+            uuidType.CreateFormat = "VARCHAR2(36)";
             uuidType.CreateParameters = null;
             uuidType.DataType = "UUID";
             uuidType.IsFixedLength = false;

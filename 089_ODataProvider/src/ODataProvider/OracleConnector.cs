@@ -322,7 +322,7 @@ internal class OracleConnector : DriverDataAccess
         uuidType.D = "VARCHAR2(36)";
         uuidType.V = 9;
         uuidType.U = 36;
-        uuidType.W = "VARCHAR2({0})";
+        uuidType.W = "VARCHAR2(36)";
         uuidType.J = null;
         uuidType.H = "UUID";
         uuidType.A = false;

@@ -1361,7 +1361,7 @@ namespace ODataProvider
             uuidMapping.NativeName = "VARCHAR2(36)";
             uuidMapping.DataType = 9;
             uuidMapping.MaxLength = 36;
-            uuidMapping.Definition = "VARCHAR2({0})";
+            uuidMapping.Definition = "VARCHAR2(36)";
             uuidMapping.LengthParameter = null;
             uuidMapping.SqlTypeName = "UUID";
             uuidMapping.IgnoreLength = false;
