@@ -210,7 +210,7 @@ namespace OAuthClient {
                     if (isVertical) {
                         if (repPath.Equals(vPath)) {
                             newXPath = newXPath + (!repPath.EndsWith("/") ? "/" : "") + leafPath;
-                        } else if (isRelational || !newXPath.StartsWith(relPath)) {
+                        } else if (isRelational || relPath.Length == 0 || !newXPath.StartsWith(relPath)) {
                             // Only the root node is kept; other repeat paths are dropped
                             if (newXPath.Length == 1) {
                                 newXPath = "/" + leaf + "/" + leafPath;
