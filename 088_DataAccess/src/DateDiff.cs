@@ -29,9 +29,9 @@ namespace DataAccess
 						other = DateTimeValue.Parse(args[0], inputFormat);
 					}
 				}
-				// The sign comes from CompareTo of the attribute date against the other date. An
-				// unparsable or empty attribute value falls back to now.
-				return StringUtil.FormatInt(StringUtil.ParseDateTime(value, DateTimeValue.Now(), inputFormat).CompareTo(other));
+				// The sign comes from CompareTo of the other date against the attribute date, so a
+				// later attribute date is negative. An unparsable or empty attribute value falls back to now.
+				return StringUtil.FormatInt(other.CompareTo(StringUtil.ParseDateTime(value, DateTimeValue.Now(), inputFormat)));
 			}
 			catch (Exception ex)
 			{

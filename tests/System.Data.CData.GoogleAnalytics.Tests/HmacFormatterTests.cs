@@ -48,8 +48,8 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		[Fact]
 		public void DateDiffTellsWhichDateIsLaterInTheInputFormat()
 		{
-			Assert.Equal("1", new DateDiff().Invoke("02/01/2020", new[] { "01/01/2020", "dd/MM/yyyy" }));
-			Assert.Equal("-1", new DateDiff().Invoke("2019-12-31", new[] { "2020-01-01" }));
+			Assert.Equal("-1", new DateDiff().Invoke("02/01/2020", new[] { "01/01/2020", "dd/MM/yyyy" }));
+			Assert.Equal("1", new DateDiff().Invoke("2019-12-31", new[] { "2020-01-01" }));
 		}
 
 		[Fact]
