@@ -635,6 +635,9 @@ namespace ODataProvider {
 			int pos = table.Length - 1;
 			int keyPos = this.lastTableKey.Length - 1;
 			while (pos >= 0) {
+				if (keyPos < 0) {
+					return true;
+				}
 				char c1 = this.lastTableKey[keyPos];
 				if (c1 == '\u0000') {
 					keyPos--;
@@ -656,6 +659,9 @@ namespace ODataProvider {
 			}
 			pos = schema.Length - 1;
 			while (pos >= 0) {
+				if (keyPos < 0) {
+					return true;
+				}
 				char c2 = this.lastTableKey[keyPos];
 				if (c2 == '\u0000') {
 					keyPos--;
@@ -677,6 +683,9 @@ namespace ODataProvider {
 			}
 			pos = catalog.Length - 1;
 			while (pos >= 0) {
+				if (keyPos < 0) {
+					return true;
+				}
 				char c3 = this.lastTableKey[keyPos];
 				if (c3 == '\u0000') {
 					keyPos--;
