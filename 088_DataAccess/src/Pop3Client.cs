@@ -1400,14 +1400,15 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// An empty user or password clears the header, but type 0 then rebuilds it anyway. The
-		/// Basic value is built from the user name first and then the password.
+		/// An empty user or password clears the header and no Basic value is built. The Basic value
+		/// is built from the user name first and then the password.
 		/// </summary>
 		private void UpdateAuthorization()
 		{
 			if (password.Length == 0 || userName.Length == 0)
 			{
 				authorization = "";
+				return;
 			}
 			switch (authType)
 			{
