@@ -388,7 +388,7 @@ namespace DataAccess
                         // written only when the catalog, schema or table differs from the previous
                         // column's, so rows must arrive grouped by table. The same table appearing
                         // in two separate runs would be generated twice.
-                        if (tableName == null)
+                        if (tableName == null && columns != null)
                         {
                             // Create one schema file for each table listed in the columns.
                             string lastCatalog = null;
@@ -405,7 +405,7 @@ namespace DataAccess
                                 }
                             }
                         }
-                        else
+                        else if (tableName != null)
                         {
                             this.CreateSchemaFile(catalog, schema, tableName);
                         }
