@@ -244,7 +244,7 @@ namespace DataAccess
 				while (enumerator.XtN())
 				{
 					string text = (string)enumerator.XtX();
-					if (text.StartsWith(userConnection + ":"))
+					if (text == userConnection)
 					{
 						slotPools.J(text).Reset();
 					}
