@@ -1179,9 +1179,7 @@ namespace ODataProvider
         KeyEnumerator poolKeys = slotPools.v();
         while (poolKeys.OUI()) {
           string poolKey = (string)poolKeys.OUL();
-          // Pools are keyed only by the connection name, without a colon, so this prefix test does
-          // not match those keys.
-          if (poolKey.StartsWith(userConnection + ":")) {
+          if (poolKey == userConnection) {
             slotPools.N(poolKey).Clear();
           }
         }
