@@ -242,14 +242,14 @@ namespace SqlFunctions
         }
 
         /// <summary>
-        /// Unlike GetTypeNodes, only a null array means all types; requested types the provider
-        /// does not know are skipped without failing.
+        /// As in GetTypeNodes, a null array or a null first element means all types; requested
+        /// types the provider does not know are skipped without failing.
         /// </summary>
         private ItemList<object> GetTables(string name, string[] types)
         {
             ItemList<object> list = new ItemList<object>();
             ItemList<string> typeKeys = new ItemList<string>();
-            if (types == null)
+            if (types == null || (types.Length > 0 && types[0] == null))
             {
                 lock (this.tableTypes)
                 {
