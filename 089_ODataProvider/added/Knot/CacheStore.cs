@@ -184,7 +184,7 @@ namespace ODataProvider {
             if (kind != CacheKind.Tables) return null;
             ItemList2<object> list = new ItemList2<object>();
             ItemList2<string> keys = new ItemList2<string>();
-            if (types == null) {
+            if (types == null || (types.Length > 0 && types[0] == null)) {
                 lock (tableTypes) { foreach (DictionaryEntry e in tableTypes) keys.Add((string)e.Key); }
             }
             else {
