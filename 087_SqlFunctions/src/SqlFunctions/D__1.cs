@@ -934,6 +934,7 @@ namespace SqlFunctions
         MirorelIterator iterator;
         string queryId;
         int slotKey;
+        System.Threading.Semaphore semaphore;
         public IteratorPageRequest(MetadataCacheManager provider, ConnectionProperties properties, object key, SynchronizedHashtable options, SQLQuery query, IFeedBase feedBase)
              : base(provider, properties, key, options)
         {
@@ -951,7 +952,7 @@ namespace SqlFunctions
             // block, and Step gives them back itself when it fails after taking them. Every
             // successful Step on this type must therefore be followed by a GetRecords call, or
             // the permit for this user and query stays held.
-            slotKey = AcquireIterator((IDataConnection)connection, queryId);
+            slotKey = AcquireIterator((IDataConnection)connection, queryId, out semaphore);
             try
             {
             SchemaLocation location = null;
@@ -998,7 +999,7 @@ namespace SqlFunctions
             }
             catch (Exception)
             {
-                ReleaseIterator((IDataConnection)connection, queryId, slotKey);
+                ReleaseIterator((IDataConnection)connection, queryId, slotKey, semaphore);
                 throw;
             }
         }
@@ -1022,7 +1023,7 @@ namespace SqlFunctions
             {
                 // Runs even when reading fails, so the permit and slot taken in Step are returned
                 // on every path out of GetRecords.
-                ReleaseIterator((IDataConnection)connection, queryId, slotKey);
+                ReleaseIterator((IDataConnection)connection, queryId, slotKey, semaphore);
             }
         }
         public static ItemList<string> GetActiveIteratorKeys(IDataConnection dataConnection)
@@ -1058,9 +1059,9 @@ namespace SqlFunctions
                 return maxThreads;
             }
         }
-        static int AcquireIterator(IDataConnection dataConnection, string query)
+        static int AcquireIterator(IDataConnection dataConnection, string query, out System.Threading.Semaphore semaphore)
         {
-            System.Threading.Semaphore semaphore = null;
+            semaphore = null;
             string user = dataConnection.GetConnectionProperty("_userconnection");
             if (StringUtil2.ge(user))
             {
@@ -1120,18 +1121,11 @@ namespace SqlFunctions
             int slot = pool.AcquireSlot();
             return slot;
         }
-        static void ReleaseIterator(IDataConnection dataConnection, string query, int slot)
+        static void ReleaseIterator(IDataConnection dataConnection, string query, int slot, System.Threading.Semaphore semaphore)
         {
-            System.Threading.Semaphore semaphore = null;
+            // The semaphore acquired is released even if a clear removed it in the meantime, so a
+            // newer one under the same key is not over-released.
             string user = dataConnection.GetConnectionProperty("_userconnection");
-            string key = user + ":" + query;
-            lock (semaphores)
-            {
-                if (semaphores.ContainsKey(key))
-                {
-                    semaphore = semaphores.Get(key);
-                }
-            }
             lock (slotPools)
             {
                 if (slotPools.ContainsKey(user))
