@@ -18,6 +18,8 @@ namespace DataAccess
 
 		private int slot;
 
+		private Semaphore semaphore;
+
 		public IteratorPageResult(EngineContext context, CacheContext cacheContext, object pageSource, ColumnIndex options, SQLQuery query, IResultApplier applier) : base(context, cacheContext, pageSource, options)
 		{
 			resultApplier = applier;
@@ -33,7 +35,7 @@ namespace DataAccess
 		{
 			// The slot is released in GetBatchResults, or here when RunBatch fails; a RunBatch that
 			// succeeds without a later fetch keeps it held.
-			slot = AcquireIteratorSlot((IDataConnection)dataConnection, queryId);
+			slot = AcquireIteratorSlot((IDataConnection)dataConnection, queryId, out semaphore);
 			try
 			{
 				ObjectLocation location = null;
@@ -74,7 +76,7 @@ namespace DataAccess
 			}
 			catch (Exception)
 			{
-				ReleaseIteratorSlot(dataConnection, queryId, slot);
+				ReleaseIteratorSlot(dataConnection, queryId, slot, semaphore);
 				throw;
 			}
 		}
@@ -99,7 +101,7 @@ namespace DataAccess
 			{
 				// Runs on every exit, including exceptions, so the semaphore and slot are always
 				// returned.
-				ReleaseIteratorSlot(dataConnection, queryId, slot);
+				ReleaseIteratorSlot(dataConnection, queryId, slot, semaphore);
 			}
 		}
 
@@ -142,9 +144,9 @@ namespace DataAccess
 		/// Semaphores are keyed by "user:query" with MaxThreads permits (default 5); a wait of more
 		/// than 120 s raises an error.
 		/// </summary>
-		private static int AcquireIteratorSlot(IDataConnection connection, string query)
+		private static int AcquireIteratorSlot(IDataConnection connection, string query, out Semaphore semaphore)
 		{
-			Semaphore semaphore = null;
+			semaphore = null;
 			string userConnection = connection.GetConnectionProperty("_userconnection");
 			if (StringUtil.IsNullOrEmpty(userConnection))
 			{
@@ -194,20 +196,13 @@ namespace DataAccess
 		}
 
 		/// <summary>
-		/// Works even when the entries were already removed; it only releases what still exists.
+		/// Works even when the entries were already removed: the semaphore that was acquired is
+		/// released even if a clear removed it, so a newer one under the same key is not
+		/// over-released.
 		/// </summary>
-		private static void ReleaseIteratorSlot(IDataConnection connection, string query, int slotIndex)
+		private static void ReleaseIteratorSlot(IDataConnection connection, string query, int slotIndex, Semaphore semaphore)
 		{
-			Semaphore semaphore = null;
 			string userConnection = connection.GetConnectionProperty("_userconnection");
-			string text = userConnection + ":" + query;
-			lock (semaphores)
-			{
-				if (semaphores.ContainsKey(text))
-				{
-					semaphore = semaphores.J(text);
-				}
-			}
 			lock (slotPools)
 			{
 				if (slotPools.ContainsKey(userConnection))
