@@ -939,6 +939,8 @@ namespace ODataProvider
 
     private int iteratorKey;
 
+    private Semaphore semaphore;
+
     public QueryPageIterator(EntityProvider q, IStreamContext e, object v, ArgumentList u, EvdeFen.Sql.SQLQuery g, IPageLimiter t) : base(q, e, v, u)
     {
       limiter = t;
@@ -955,7 +957,7 @@ namespace ODataProvider
       // A slot is taken before the request is sent and given back in GetMessages, or here when
       // Start fails, so GetMessages must be called once for each Start that succeeds or the
       // semaphore count is lost.
-      iteratorKey = AcquireIterator(this.loggingConnection, queryId);
+      iteratorKey = AcquireIterator(this.loggingConnection, queryId, out semaphore);
       ResourceLocation location = null;
       ArgumentList args = null;
       try {
@@ -979,7 +981,7 @@ namespace ODataProvider
         }
       }
       catch (Exception) {
-        ReleaseIterator(this.loggingConnection, queryId, iteratorKey);
+        ReleaseIterator(this.loggingConnection, queryId, iteratorKey, semaphore);
         throw;
       }
       if (pageProvider != null) {
@@ -1010,7 +1012,7 @@ namespace ODataProvider
       finally {
         // The slot is released even if reading fails. Because of this, all pages are read in a
         // single call.
-        ReleaseIterator(this.loggingConnection, queryId, iteratorKey);
+        ReleaseIterator(this.loggingConnection, queryId, iteratorKey, semaphore);
       }
     }
 
@@ -1053,9 +1055,9 @@ namespace ODataProvider
     /// throws. Because the timeout exception is thrown inside the try, it is wrapped as a failure
     /// to acquire.
     /// </summary>
-    private static int AcquireIterator(EvdeFen.Sql.IDataConnection z, string s)
+    private static int AcquireIterator(EvdeFen.Sql.IDataConnection z, string s, out Semaphore semaphore)
     {
-      Semaphore semaphore = null;
+      semaphore = null;
       string userConnection = z.GetConnectionProperty("_userconnection");
       if (StringUtil.Nm(userConnection)) {
 
@@ -1111,26 +1113,15 @@ namespace ODataProvider
       return pool.Acquire();
     }
 
-    private static void ReleaseIterator(EvdeFen.Sql.IDataConnection z, string s, int p)
+    /// <summary>
+    /// Releases the semaphore that was acquired, even if a clear removed it in the meantime, so a
+    /// newer one under the same key is not over-released.
+    /// </summary>
+    private static void ReleaseIterator(EvdeFen.Sql.IDataConnection z, string s, int p, Semaphore semaphore)
     {
-      Semaphore semaphore = null;
       string userConnection = z.GetConnectionProperty("_userconnection");
-      string key = userConnection + ":" + s;
-      KeyValueMap<string, Semaphore> semaphoreLock = semaphores;
-      bool locked = false;
-      try {
-        Monitor.Enter(semaphoreLock, ref locked);
-        if (semaphores.ContainsKey(key)) {
-          semaphore = semaphores.N(key);
-        }
-      }
-      finally {
-        if (locked) {
-          Monitor.Exit(semaphoreLock);
-        }
-      }
       KeyValueMap<string, IteratorSlotPool> poolLock = slotPools;
-      locked = false;
+      bool locked = false;
       try {
         Monitor.Enter(poolLock, ref locked);
         if (slotPools.ContainsKey(userConnection)) {
