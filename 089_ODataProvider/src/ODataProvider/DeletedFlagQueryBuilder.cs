@@ -49,8 +49,8 @@ namespace ODataProvider
                 ColumnInfo info = FindColumn(columnInfos, columns.VI(j));
                 string systemType = info != null ? info.GetExtraInfo("SystemDataType") : null;
                 // Date types 6 and 5 are parsed back from the mined text with the format from
-                // LogInfo that matches the type. A date type outside 1 to 4 takes the mined text
-                // as it is.
+                // LogInfo that matches the type. ClassifyDateType gives 1 to 4, an unknown name
+                // being taken as 1.
                 if (info != null && (info.GetDataType() == 6 || info.GetDataType() == 5))
                 {
                     int dateType = ClassifyDateType(systemType);
@@ -74,13 +74,6 @@ namespace ODataProvider
                         sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(columnName).OGI("') ").OGI(", '").OGI(Connection.LogInfo.akb).OGI("')");
                         sql.OGI("ELSE TO_TIMESTAMP(DBMS_LOGMNR.MINE_VALUE(REDO_VALUE, ");
                         sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(columnName).OGI("') ").OGI(", '").OGI(Connection.LogInfo.akb).OGI("')");
-                    }
-                    else
-                    {
-                        sql.OGI("CASE WHEN OPERATION = 'DELETE' THEN DBMS_LOGMNR.MINE_VALUE(UNDO_VALUE, ");
-                        sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(columnName).OGI("') ");
-                        sql.OGI("ELSE DBMS_LOGMNR.MINE_VALUE(REDO_VALUE, ");
-                        sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(columnName).OGI("') ");
                     }
 
                     sql.OGI("END AS ").OGI(columnName);
@@ -148,13 +141,6 @@ namespace ODataProvider
                         sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(keyName).OGI("') ").OGI(", '").OGI(Connection.LogInfo.akb).OGI("')");
                         sql.OGI("ELSE TO_TIMESTAMP(DBMS_LOGMNR.MINE_VALUE(REDO_VALUE, ");
                         sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(keyName).OGI("') ").OGI(", '").OGI(Connection.LogInfo.akb).OGI("')");
-                    }
-                    else
-                    {
-                        sql.OGI("CASE WHEN OPERATION = 'DELETE' THEN DBMS_LOGMNR.MINE_VALUE(UNDO_VALUE, ");
-                        sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(keyName).OGI("') ");
-                        sql.OGI("ELSE DBMS_LOGMNR.MINE_VALUE(REDO_VALUE, ");
-                        sql.OGI("'").OGI(schema).OGI(".").OGI(table).OGI(".").OGI(keyName).OGI("') ");
                     }
 
                     sql.OGI("END AS ").OGI(keyName);
