@@ -210,9 +210,6 @@ namespace ODataProvider
             inSchema = false;
          }
       }
-      else if (currentToken == TokenRef) {
-         this.SetSchemaValue(element);
-      }
       else {
          this.SetSchemaValue(element);
       }
