@@ -1037,9 +1037,7 @@ namespace DataAccess {
       int index = 0;
       KeyValueMap<string, string> currentKeys = new KeyValueMap<string, string>();
       while ((index < rows.tG() && index < ((duplicateCheckCount / 2)))) {
-        int countBefore = rows.tG();
-        CheckDuplicate(rows, index, currentKeys);
-        if (rows.tG() == countBefore) {
+        if (!CheckDuplicate(rows, index, currentKeys)) {
           index += 1;
         }
       }
@@ -1047,19 +1045,17 @@ namespace DataAccess {
       if (rows.tG() >= index) {
         index = rows.tG() - index;
         while ((index < rows.tG())) {
-          int countBefore = rows.tG();
-          CheckDuplicate(rows, index, currentKeys);
-          if (rows.tG() == countBefore) {
+          if (!CheckDuplicate(rows, index, currentKeys)) {
             index += 1;
           }
         }
       }
       previousKeys = currentKeys;
     }
-    private void CheckDuplicate(ItemList2<ConnectionProperties2> rows, int index, KeyValueMap<string, string> currentKeys) {
+    private bool CheckDuplicate(ItemList2<ConnectionProperties2> rows, int index, KeyValueMap<string, string> currentKeys) {
       ConnectionProperties2 row = rows.yG(index);
       if (StringUtil.Id(row.dL("@isschema"), false)) {
-        return;
+        return false;
       }
       bool hasKey = false;
       TextBuffer keyText = new TextBuffer();
@@ -1076,10 +1072,11 @@ namespace DataAccess {
         string key = keyText.ToString();
         if (previousKeys.ContainsKey(((object) (key)))) {
           rows.Remove(row);
-          return;
+          return true;
         }
         currentKeys.x(key, key);
       }
+      return false;
     }
   }
 }

@@ -337,9 +337,7 @@ namespace ODataProvider
 			KeyValueMap<string, string> keys = new KeyValueMap<string, string>();
 			while (i < rows.Ux() && i < this.duplicateCheckCount / 2)
 			{
-				int before = rows.Ux();
-				this.CheckDuplicate(rows, i, keys);
-				if (rows.Ux() == before)
+				if (!this.CheckDuplicate(rows, i, keys))
 				{
 					i++;
 				}
@@ -349,9 +347,7 @@ namespace ODataProvider
 			{
 				for (i = rows.Ux() - num; i < rows.Ux(); i++)
 				{
-					int before = rows.Ux();
-					this.CheckDuplicate(rows, i, keys);
-					if (rows.Ux() < before)
+					if (this.CheckDuplicate(rows, i, keys))
 					{
 						i--;
 					}
@@ -360,12 +356,12 @@ namespace ODataProvider
 			this.seenKeys = keys;
 		}
 
-		private void CheckDuplicate(ItemList2<DataRow2> rows, int index, KeyValueMap<string, string> keys)
+		private bool CheckDuplicate(ItemList2<DataRow2> rows, int index, KeyValueMap<string, string> keys)
 		{
 			DataRow2 row = rows.VI(index);
 			if (StringUtil.Tx(row.Dq("@isschema"), false))
 			{
-				return;
+				return false;
 			}
 			bool hasKey = false;
 			SqlStringBuilder builder = new SqlStringBuilder();
@@ -384,12 +380,14 @@ namespace ODataProvider
 				if (this.seenKeys.ContainsKey(text2))
 				{
 					rows.Remove(row);
+					return true;
 				}
 				else
 				{
 					keys.N(text2, text2);
 				}
 			}
+			return false;
 		}
 	}
 }
