@@ -106,10 +106,7 @@ namespace ODataProvider {
 			if (hasPendingNulls) {
 				if (this.currentColumns != null) {
 					foreach (int column in this.currentColumns) {
-						int pendingIndex = nullColumns.IndexOf(column);
-						if (pendingIndex >= 0) {
-							nullColumns.H(pendingIndex);
-						}
+						nullColumns.Remove(column);
 					}
 				}
 				if (nullColumns.y() == 0) {
