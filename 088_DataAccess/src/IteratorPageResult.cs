@@ -76,7 +76,7 @@ namespace DataAccess
 			}
 			catch (Exception)
 			{
-				ReleaseIteratorSlot(dataConnection, queryId, slot, semaphore);
+				ReleaseIteratorSlot(dataConnection, slot, semaphore);
 				throw;
 			}
 		}
@@ -101,7 +101,7 @@ namespace DataAccess
 			{
 				// Runs on every exit, including exceptions, so the semaphore and slot are always
 				// returned.
-				ReleaseIteratorSlot(dataConnection, queryId, slot, semaphore);
+				ReleaseIteratorSlot(dataConnection, slot, semaphore);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace DataAccess
 		/// released even if a clear removed it, so a newer one under the same key is not
 		/// over-released.
 		/// </summary>
-		private static void ReleaseIteratorSlot(IDataConnection connection, string query, int slotIndex, Semaphore semaphore)
+		private static void ReleaseIteratorSlot(IDataConnection connection, int slotIndex, Semaphore semaphore)
 		{
 			string userConnection = connection.GetConnectionProperty("_userconnection");
 			lock (slotPools)

@@ -69,7 +69,7 @@ namespace OAuthClient
             }
             catch (Exception)
             {
-                PagedIteratorRequest.ReleaseIteratorSlot((IDataConnection)this.dataConnection, this.queryId, this.iteratorKey, this.semaphore);
+                PagedIteratorRequest.ReleaseIteratorSlot((IDataConnection)this.dataConnection, this.iteratorKey, this.semaphore);
                 throw;
             }
             if (this.iterator != null)
@@ -107,7 +107,7 @@ namespace OAuthClient
             finally
             {
                 // Released even when reading throws, so a failed read does not keep a slot.
-                PagedIteratorRequest.ReleaseIteratorSlot((IDataConnection)this.dataConnection, this.queryId, this.iteratorKey, this.semaphore);
+                PagedIteratorRequest.ReleaseIteratorSlot((IDataConnection)this.dataConnection, this.iteratorKey, this.semaphore);
             }
             return items;
         }
@@ -196,9 +196,8 @@ namespace OAuthClient
             }
             return slotTable.AcquireSlot();
         }
-        private static void ReleaseIteratorSlot(IDataConnection connection, string queryId, int slot, Semaphore acquired)
+        private static void ReleaseIteratorSlot(IDataConnection connection, int slot, Semaphore semaphore)
         {
-            Semaphore semaphore = acquired;
             string userConnection = connection.GetConnectionProperty("_userconnection");
             lock (PagedIteratorRequest.slotTables)
             {

@@ -999,7 +999,7 @@ namespace SqlFunctions
             }
             catch (Exception)
             {
-                ReleaseIterator((IDataConnection)connection, queryId, slotKey, semaphore);
+                ReleaseIterator((IDataConnection)connection, slotKey, semaphore);
                 throw;
             }
         }
@@ -1023,7 +1023,7 @@ namespace SqlFunctions
             {
                 // Runs even when reading fails, so the permit and slot taken in Step are returned
                 // on every path out of GetRecords.
-                ReleaseIterator((IDataConnection)connection, queryId, slotKey, semaphore);
+                ReleaseIterator((IDataConnection)connection, slotKey, semaphore);
             }
         }
         public static ItemList<string> GetActiveIteratorKeys(IDataConnection dataConnection)
@@ -1121,7 +1121,7 @@ namespace SqlFunctions
             int slot = pool.AcquireSlot();
             return slot;
         }
-        static void ReleaseIterator(IDataConnection dataConnection, string query, int slot, System.Threading.Semaphore semaphore)
+        static void ReleaseIterator(IDataConnection dataConnection, int slot, System.Threading.Semaphore semaphore)
         {
             // The semaphore acquired is released even if a clear removed it in the meantime, so a
             // newer one under the same key is not over-released.

@@ -981,7 +981,7 @@ namespace ODataProvider
         }
       }
       catch (Exception) {
-        ReleaseIterator(this.loggingConnection, queryId, iteratorKey, semaphore);
+        ReleaseIterator(this.loggingConnection, iteratorKey, semaphore);
         throw;
       }
       if (pageProvider != null) {
@@ -1012,7 +1012,7 @@ namespace ODataProvider
       finally {
         // The slot is released even if reading fails. Because of this, all pages are read in a
         // single call.
-        ReleaseIterator(this.loggingConnection, queryId, iteratorKey, semaphore);
+        ReleaseIterator(this.loggingConnection, iteratorKey, semaphore);
       }
     }
 
@@ -1117,7 +1117,7 @@ namespace ODataProvider
     /// Releases the semaphore that was acquired, even if a clear removed it in the meantime, so a
     /// newer one under the same key is not over-released.
     /// </summary>
-    private static void ReleaseIterator(EvdeFen.Sql.IDataConnection z, string s, int p, Semaphore semaphore)
+    private static void ReleaseIterator(EvdeFen.Sql.IDataConnection z, int p, Semaphore semaphore)
     {
       string userConnection = z.GetConnectionProperty("_userconnection");
       KeyValueMap<string, IteratorSlotPool> poolLock = slotPools;
