@@ -235,14 +235,9 @@ namespace DataAccess
 			}
 			lock (slotPools)
 			{
-				DictionaryEnumerator enumerator = slotPools.R();
-				while (enumerator.XtN())
+				if (userConnection != null && slotPools.ContainsKey(userConnection))
 				{
-					string text = (string)enumerator.XtX();
-					if (text == userConnection)
-					{
-						slotPools.J(text).Reset();
-					}
+					slotPools.J(userConnection).Reset();
 				}
 			}
 		}

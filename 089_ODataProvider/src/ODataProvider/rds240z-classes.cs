@@ -1167,12 +1167,8 @@ namespace ODataProvider
       locked = false;
       try {
         Monitor.Enter(poolLock, ref locked);
-        KeyEnumerator poolKeys = slotPools.v();
-        while (poolKeys.OUI()) {
-          string poolKey = (string)poolKeys.OUL();
-          if (poolKey == userConnection) {
-            slotPools.N(poolKey).Clear();
-          }
+        if (userConnection != null && slotPools.ContainsKey(userConnection)) {
+          slotPools.N(userConnection).Clear();
         }
       }
       finally {
