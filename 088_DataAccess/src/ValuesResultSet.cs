@@ -143,12 +143,7 @@ internal class ValuesResultSet : IResultSet
 
 	public object GetValue(int index, int dataType)
 	{
-		if ((index < 0 || index >= GetColumnCount()))
-		{
-			return null;
-		}
-		object[] row = rows.GetAt(position);
-		return (row == null || index >= row.Length) ? null : row[index];
+		return GetValue(index);
 	}
 
 	public int GetColumnCount()
