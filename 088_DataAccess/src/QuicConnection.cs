@@ -1150,8 +1150,7 @@ namespace DataAccess {
             peerParameters = tls.GetPeerTransportParams();
             LogVerbose("Transport Parameter (Peer): " + peerParameters.ToString());
             connectionWindow.UpdateSendWindow(peerParameters.initialMaxData);
-            if (peerParameters.maxIdleTimeout != 0 || localParameters.maxIdleTimeout != 0) this.idleTimeout = peerParameters.maxIdleTimeout == 0 || (localParameters.maxIdleTimeout != 0 && localParameters.maxIdleTimeout < peerParameters.maxIdleTimeout) ? localParameters.maxIdleTimeout : peerParameters.maxIdleTimeout;
-            else this.idleTimeout = 0;
+            this.idleTimeout = peerParameters.maxIdleTimeout == 0 || (localParameters.maxIdleTimeout != 0 && localParameters.maxIdleTimeout < peerParameters.maxIdleTimeout) ? localParameters.maxIdleTimeout : peerParameters.maxIdleTimeout;
             streams.SetBidiLimit(localParameters.initialMaxStreamsBidi);
             streams.SetUniLimit(localParameters.initialMaxStreamsUni);
             streams.SetPeerBidiLimit(peerParameters.initialMaxStreamsBidi);

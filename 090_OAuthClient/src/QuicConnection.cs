@@ -1816,16 +1816,9 @@ namespace OAuthClient
 			b = w.rO();
 			LogVerbose("Transport Parameter (Peer): " + b.ToString());
 			cvk.q(b.InitialMaxData);
-			if (b.MaxIdleTimeout != 0 || cvf.MaxIdleTimeout != 0)
-			{
-				// The idle timeout is the smaller of the two sides' values, and 0 (disabled) when
-				// both are 0. If only one side sets it, that side's value is used.
-				cvr = (b.MaxIdleTimeout == 0 || (cvf.MaxIdleTimeout != 0 && cvf.MaxIdleTimeout < b.MaxIdleTimeout)) ? cvf.MaxIdleTimeout : b.MaxIdleTimeout;
-			}
-			else
-			{
-				cvr = 0L;
-			}
+			// The idle timeout is the smaller of the two sides' values, and 0 (disabled) when both
+			// are 0. If only one side sets it, that side's value is used.
+			cvr = (b.MaxIdleTimeout == 0 || (cvf.MaxIdleTimeout != 0 && cvf.MaxIdleTimeout < b.MaxIdleTimeout)) ? cvf.MaxIdleTimeout : b.MaxIdleTimeout;
 			y.E(cvf.InitialMaxStreamsBidi);
 			y.M(cvf.InitialMaxStreamsUni);
 			y.k(b.InitialMaxStreamsBidi);
