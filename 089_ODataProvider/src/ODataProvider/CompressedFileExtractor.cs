@@ -35,12 +35,7 @@ namespace ODataProvider
 		/// </summary>
         public void WriteBlock(byte[] buffer, int offset, int count)
         {
-			byte[] block = buffer;
-			if (offset != 0)
-			{
-				block = new byte[count];
-				Array.Copy(buffer, offset, block, 0, count);
-			}
+			byte[] block = offset != 0 ? StringHelper.FD(buffer, offset, count) : buffer;
 			ReportProgress(block, count, archiveName, bytesProcessed);
         }
         
