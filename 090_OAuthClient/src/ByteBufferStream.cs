@@ -31,10 +31,7 @@ namespace OAuthClient
             int end = buffer.Length;
             if (count > 0)
             {
-                byte[] copy = new byte[buffer.Length];
-                BufferCopier.H(buffer, 0, copy, 0, buffer.Length);
-                buffer = new byte[end + count];
-                BufferCopier.H(copy, 0, buffer, 0, copy.Length);
+                System.Array.Resize(ref buffer, end + count);
             }
             // Writing starts after the existing data, and readPosition does not advance, so each
             // append adds after earlier writes and leaves unread data intact.

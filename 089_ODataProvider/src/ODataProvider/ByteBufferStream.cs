@@ -17,10 +17,7 @@ public override void Write(byte[] data, int offset, int count) {
 // Grows the buffer by count, keeping existing bytes, and appends after them.
 var end = buffer.Length;
 if (count > 0) {
-var previous = new byte[buffer.Length];
-Array.Copy (buffer, 0, previous, 0, buffer.Length);
-buffer = new byte[end + count];
-Array.Copy (previous, 0, buffer, 0, previous.Length);
+Array.Resize (ref buffer, end + count);
 }
 Array.Copy (data, offset, buffer, end, count);
 return ;
