@@ -276,9 +276,7 @@ namespace OAuthClient
 			VariableDictionary<string, string> pageKeys = new VariableDictionary<string, string>();
 			while (n < items.GetCount() && n < this.duplicateCheckCount / 2)
 			{
-				int count = items.GetCount();
-				CheckDuplicate(items, n, pageKeys);
-				if (items.GetCount() == count)
+				if (!CheckDuplicate(items, n, pageKeys))
 				{
 					n++;
 				}
@@ -288,9 +286,7 @@ namespace OAuthClient
 			{
 				for (n = items.GetCount() - half; n < items.GetCount(); )
 				{
-					int count = items.GetCount();
-					CheckDuplicate(items, n, pageKeys);
-					if (items.GetCount() == count)
+					if (!CheckDuplicate(items, n, pageKeys))
 					{
 						n++;
 					}
@@ -300,12 +296,12 @@ namespace OAuthClient
 		    return;
 		}
 
-		private void CheckDuplicate(ItemList<MelmeTro.MIRORELItem> items, int index, VariableDictionary<string, string> pageKeys)
+		private bool CheckDuplicate(ItemList<MelmeTro.MIRORELItem> items, int index, VariableDictionary<string, string> pageKeys)
 		{
 			MelmeTro.MIRORELItem item = items.GetAt(index);
 			if (StringUtil2.ParseBool(item.GetAttr("@isschema"), false))
 			{
-				return;
+				return false;
 			}
 			bool flag = false;
 			TextBuilder2 keyBuilder = new TextBuilder2();
@@ -326,13 +322,14 @@ namespace OAuthClient
 				if (previousKeys.ContainsKey(key))
 				{
 					items.Remove(item);
+					return true;
 				}
 				else
 				{
 					pageKeys.Set(key, key);
 				}
 			}
-		    return;
+		    return false;
 		}
 	}
 }
