@@ -232,14 +232,9 @@ namespace OAuthClient
             }
             lock (PagedIteratorRequest.slotTables)
             {
-                AttributeEnumerator keys2 = PagedIteratorRequest.slotTables.W();
-                while (keys2.nwb())
+                if (userConnection != null && PagedIteratorRequest.slotTables.ContainsKey(userConnection))
                 {
-                    string key2 = (string)keys2.nwm();
-                    if (key2 == userConnection)
-                    {
-                        PagedIteratorRequest.slotTables.N(key2).Reset();
-                    }
+                    PagedIteratorRequest.slotTables.N(userConnection).Reset();
                 }
             }
         }
