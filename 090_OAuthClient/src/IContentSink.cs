@@ -1079,13 +1079,8 @@ namespace OAuthClient {
 									object existing;
 									existing = merged.q(columnIndex);
 									if (existing is ItemList2) {
-										ItemList2 copy;
-										copy = new ItemList2();
-										copy.S((System.Collections.ICollection)(ItemList2)existing);
-										merged.i(copy, columnIndex);
-										existing = copy;
-									}
-									if (existing is ItemList2) {
+										existing = new ItemList2((System.Collections.ICollection)(ItemList2)existing);
+										merged.i(existing, columnIndex);
 										if (nested.q(columnIndex) is ItemList2) {
 											((ItemList2)existing).S((System.Collections.ICollection)(ItemList2)nested.q(columnIndex));
 										} else {
