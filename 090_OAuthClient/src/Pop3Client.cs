@@ -33,7 +33,6 @@ internal class Pop3Client : FtpConnectionBase
 	private int maxHeaders=-1;
 	private DirEntryList recipients=new DirEntryList();
 	private int lastHeaderIndex=-1;
-	private bool maskNextCommand;
 	private string lastEncodedValue="";
 	private string subject="";
 	private string fromAddress="";
@@ -167,14 +166,13 @@ internal class Pop3Client : FtpConnectionBase
 	/// Sends a line (null only reads a response) and requires the reply to start with "+", so every
 	/// server error becomes an exception with code 171.
 	/// </summary>
-	private void SendCommand(string line)
+	private void SendCommand(string line, bool masked=false)
 	{
 		if(line!=null)
 		{
 			lock(this.gwt)
-				OnLog(0,this.maskNextCommand?"********":MaskForLog(line));
+				OnLog(0,masked?"********":MaskForLog(line));
 		}
-		this.maskNextCommand=false;
 		this.k(line,"\r\n");
 		lock(this.gwt)
 			OnLog(1,this.w);
@@ -352,8 +350,7 @@ private void RunAction(int action)
 						SendCommand(authCommand);
 						if (w.StartsWith("+ ", StringComparison.Ordinal))
 						{
-							this.maskNextCommand=true;
-							SendCommand(ir);
+							SendCommand(ir, true);
 						}
 					}
 					else
