@@ -102,28 +102,14 @@ namespace OAuthClient
 
         private void appendSingleCharacter(IDataStream output, string character)
         {
-            try
-            {
-                output.nwA(utf8.u(character));
-                output.nye();
-            }
-            catch (System.IO.IOException)
-            {
-                throw;
-            }
+            output.nwA(utf8.u(character));
+            output.nye();
         }
 
         private void append(IDataStream output, byte[] data)
         {
-            try
-            {
-                output.nwA(data);
-                output.nye();
-            }
-            catch (System.IO.IOException)
-            {
-                throw;
-            }
+            output.nwA(data);
+            output.nye();
         }
     }
 }
