@@ -20,18 +20,16 @@ namespace OAuthClient
 					SqlValueExpression value = (SqlValueExpression)expression;
 					if (!value.IsParameter())
 					{
-						int i;
 						// The first new parameter is numbered after those already in the
 						// statement; example: 2 existing gives @3.
 						if (parameterIndex != -1)
 						{
 							parameterIndex++;
-							i = parameterIndex;
 						}
 						else
-							i = parameterIndex = _statement.GetParameterList().Size() + 1;
+							parameterIndex = _statement.GetParameterList().Size() + 1;
 						
-						SqlValueExpression parameter = new SqlValueExpression($"@{i}", value.Evaluate());
+						SqlValueExpression parameter = new SqlValueExpression($"@{parameterIndex}", value.Evaluate());
 						_statement.GetParameterList().Add(parameter);
 						// The parameter is also added to each enclosing statement so the outer
 						// query holds every value.
