@@ -31,9 +31,8 @@ namespace OAuthClient
       TextBuilder2 builder = new TextBuilder2(this.baseUrl);
       AttributeEnumerator keys = this.parameters.W();
       // A base URL that already has a query string is extended with "&" instead of a second "?".
-      bool flag = !this.baseUrl.Contains("?");
-      builder.nwd(flag ? "?" : "&");
-      flag = true;
+      builder.nwd(this.baseUrl.Contains("?") ? "&" : "?");
+      bool flag = true;
       while (keys.nwb())
       {
         string str1 = (string) keys.nwm();
