@@ -85,7 +85,7 @@ namespace ODataProvider
 		{
 		  try
 		  {
-			 string curXpath = pathBuffer.ToString();
+			 string curXpath = captureXpath;
 			 // Repeated elements on the same path append to the same list, keeping document order.
 			 if (xpathToDataHash.ContainsKey(curXpath))
 			 {
