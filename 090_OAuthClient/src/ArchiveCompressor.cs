@@ -272,9 +272,7 @@ namespace OAuthClient
         {
             if (offset != 0)
             {
-                byte[] slice = new byte[count];
-                Array.Copy(data, offset, slice, 0, count);
-                data = slice;
+                data = StringUtil.P(data, offset, count);
             }
             c(data, count, this.C, this.I);
         }

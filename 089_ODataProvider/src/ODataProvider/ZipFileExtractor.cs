@@ -122,12 +122,7 @@ namespace ODataProvider
 
         public void WriteBlock(byte[] n, int x, int z)
         {
-            byte[] block = n;
-            if (x != 0)
-            {
-                block = new byte[z];
-                Array.Copy(n, x, block, 0, z);
-            }
+            byte[] block = x != 0 ? StringHelper.FD(n, x, z) : n;
             ReportProgress(block, z, archiveName, bytesProcessed);
         }
 
