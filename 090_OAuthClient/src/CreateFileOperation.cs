@@ -42,9 +42,7 @@ internal class CreateFileOperation : MIRORELOperation {
     } else if (this .parameters .GetInputStream () != null) this .input = this .parameters .GetInputStream ();
     if (this .input != null) {
       try {
-        int read = 0;
-        int n;
-        while (read < chunkSize && (n = this .input .j (chunk, read, chunkSize - read)) > 0) read += n;
+        int read = StringUtil2.B (this .input, chunk);
         // A short read means everything is already read, so the input is closed and nulled and
         // nothing is appended.
         if (read != chunkSize) {
