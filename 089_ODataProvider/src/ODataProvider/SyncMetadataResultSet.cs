@@ -137,7 +137,7 @@ namespace ODataProvider {
                     translate[endIndex] = s + 2;
                     metadataCache = meta;
                 }
-                else if (cdc && !this.usePost) {
+                else {
                     ColumnInfo operationColumn = new MetaInfo(s, "", "", "", "",
                                                         "_cdatasync_operation", "_cdatasync_operation",
                                                         16, 0, 100, 0, 0, false,
