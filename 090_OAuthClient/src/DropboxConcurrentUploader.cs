@@ -40,12 +40,6 @@ namespace OAuthClient
 					// another thread.
 					byte[] buffer = new byte[chunkSize];
 					int read = StringUtil2.B(content, buffer);
-					if (read <= 0)
-					{
-						// Every chunk so far was full, so an empty chunk closes the session.
-						jobQueue.B(new DropboxAppendChunkJob(++jobCount, sessionId, new byte[0], offset, true, this.context));
-						break;
-					}
 					// A short read marks the last chunk; it is trimmed so only the bytes read are
 					// sent and the job closes the session. If the length is an exact multiple, an
 					// empty chunk is marked last.
