@@ -80,7 +80,7 @@ namespace ODataProvider {
         /// </summary>
         private static bool ContainsRightJoin(EvdeFen.Sql.SqlTable joinTree) {
             bool hasRight = false;
-            if (joinTree != null && (joinTree.HasJoin() || joinTree.IsNestedJoinTable())) {
+            if (joinTree != null) {
                 if (joinTree.IsNestedJoinTable()) {
                     hasRight = ContainsRightJoin(joinTree.GetNestedJoin());
                 }
