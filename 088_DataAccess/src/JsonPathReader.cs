@@ -416,8 +416,7 @@ namespace DataAccess
 			{
 				path = "/" + path;
 			}
-			string lowerPath = path.ToLower();
-			if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
+			if (!JsonStreamCore.StartsWithJsonSegment(path))
 			{
 				path = "/json" + path;
 			}

@@ -188,8 +188,7 @@ namespace DataAccess
 				resultPath.Append("]");
 			}
 			string finalPath = resultPath.ToString();
-			string lowerPath = finalPath.ToLower();
-			if (!(lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[")))
+			if (!StartsWithJsonSegment(finalPath))
 			{
 				finalPath = "/json" + finalPath;
 			}
@@ -230,6 +229,13 @@ namespace DataAccess
 				retVal.Put(formattedKey, isCaseInsensitive ? value.ToLower() : value);
 			}
 			return retVal;
+		}
+
+		/// <summary>Whether the path already starts with the /json segment, in any letter case.</summary>
+		internal static bool StartsWithJsonSegment(string path)
+		{
+			string lowerPath = path.ToLower();
+			return lowerPath == "/json" || lowerPath.StartsWith("/json/") || lowerPath.StartsWith("/json[");
 		}
 		///
 		/// <param name="pathb"> The input path. </param>
