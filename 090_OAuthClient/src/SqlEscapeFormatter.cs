@@ -28,13 +28,14 @@ namespace OAuthClient
 		};
 
 		/// <summary>
-		/// Stays set once sqlite is seen, so a reused instance keeps SQLite encoding for later
-		/// calls without that parameter.
+		/// Set on each call from the first parameter: 1 selects SQLite encoding, 0 the default
+		/// SQL encoding.
 		/// </summary>
 		private int dbType;
 
 		public override string Format(string a, string[] b)
 		{
+			dbType = 0;
 			if (b != null && b.Length != 0 && b[0].ToLower().Equals("sqlite"))
 			{
 				dbType = 1;
