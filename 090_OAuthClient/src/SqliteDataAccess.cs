@@ -102,10 +102,9 @@ namespace OAuthClient {
 			ret.UpdatedRowSource = UpdateRowSource.None;
 
 			values = new DataTable();
-			// This loop runs over columns.Length and reads mapping[i], so mapping must be at least
-			// as long as columns. The parameter names must match the placeholder names built in
-			// the loop above.
-			for (int i = 0; i < columns.Length; i++) {
+			// This loop runs over mapping.Length, like the loop above. The parameter names must
+			// match the placeholder names built in the loop above.
+			for (int i = 0; i < mapping.Length; i++) {
 				if (mapping[i] != -1) {
 					ColumnInfo c = columns[mapping[i]];
 					var p = ret.CreateParameter();
