@@ -10,6 +10,8 @@ namespace OAuthClient
   {
     public XmlStreamAggregate writer;
 
+    private bool listsMerged;
+
     public StreamingRowOperation()
     {
     }
@@ -27,6 +29,7 @@ namespace OAuthClient
     public override void Initialize(MIRORELContext context)
     {
       this.writer = new XmlStreamAggregate(context);
+      this.listsMerged = false;
       this.H(context);
     }
 
@@ -40,7 +43,11 @@ namespace OAuthClient
     {
       // The second list is merged into the first before the writer is configured, so both sets of
       // names reach it.
-      this.hkc.B((System.Collections.Generic.ICollection<string>) this.hkd);
+      if (!this.listsMerged)
+      {
+        this.hkc.B((System.Collections.Generic.ICollection<string>) this.hkd);
+        this.listsMerged = true;
+      }
       this.writer.SetAggregateFilters(this.hjz);
       this.writer.SetPredicates(this.y);
       // A single entry uses Initialize, and more than one uses Configure.
