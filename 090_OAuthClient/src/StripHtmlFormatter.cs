@@ -13,18 +13,15 @@ namespace OAuthClient
 			string text = a;
 			if (a.Length > 0)
 			{
-				// Positions are first found in the trimmed copy but cut from the untrimmed text,
-				// so leading whitespace can shift the first cut.
-				a = a.Trim();
-				int num = a.IndexOf('<');
-				int num2 = a.IndexOf('>');
-				// Stops as soon as the first '>' comes before the first '<', leaving any later
-				// tags in place.
+				int num = text.IndexOf('<');
+				int num2 = num >= 0 ? text.IndexOf('>', num) : -1;
+				// Each '>' is looked for after the current '<', so a stray '>' earlier in the
+				// text does not end the loop.
 				while (num >= 0 && num2 > 0 && num2 > num)
 				{
 					text = StringHelper.S(text, 0, num) + StringHelper.S(text, num2 + 1);
 					num = text.IndexOf('<');
-					num2 = text.IndexOf('>');
+					num2 = num >= 0 ? text.IndexOf('>', num) : -1;
 				}
 			}
 			return text;
