@@ -14,7 +14,8 @@ namespace System.Data.CData.REST.Tests;
 // file's schema (a .rsd script: its info block lists the table's columns, its GET script reads the file with the
 // driver's json get operation). The connection opens and gives the tables and columns of that schema through GetSchema
 // (the first commit's data access chain: ScriptDataAccess over RsdConnection); a SELECT is refused by the licence check,
-// which stays in force (no key is made); bad SQL is refused by the parser before it. Behind the licence the tests begin
+// which stays in force (no key is made); bad SQL is refused by the parser before it, and two texts that differ only in
+// a literal's letter case are parsed apart. Behind the licence the tests begin
 // at the connection's data access chain (IConnection.Uf, the entry point that RESTCommand runs a statement on): the
 // enhanced SQL layer runs WHERE/ORDER BY and GROUP BY in the engine over the rows that the schema's script reads.
 public class RestConnectionTests : IDisposable
@@ -135,6 +136,15 @@ public class RestConnectionTests : IDisposable
 
         RESTException refus = Assert.Throws<RESTException>(() => commande.ExecuteReader());
         Assert.Contains("You must specify a connection object before executing the command.", refus.Message);
+    }
+
+    [Fact]
+    public void Deux_textes_qui_ne_different_que_par_la_casse_d_un_litteral_ont_chacun_leur_analyse()
+    {
+        using RESTCommand commande = new RESTCommand("SELECT id FROM ventes");
+        commande.GetSqlParser("SELECT id FROM ventes WHERE region = 'nord'");
+
+        Assert.Equal("SELECT id FROM ventes WHERE region = 'Nord'", commande.GetSqlParser("SELECT id FROM ventes WHERE region = 'Nord'").GetOriginal());
     }
 
     [Fact]

@@ -60,9 +60,9 @@ namespace System.Data.CData.REST
         private global::EvdeFen.Sql.QueryParameterCollection _parameterCache = new global::EvdeFen.Sql.QueryParameterCollection();
         private OAuthClient.VariableDictionary<string, string> _contextVariables = new OAuthClient.VariableDictionary<string, string>();
         public RESTCommand(string commandText, RESTConnection connection, RESTTransaction transaction) {
-            // Parsers are cached per command text with culture-aware case-insensitive keys, so two
-            // texts differing only in letter case share one parsed parser.
-            _sqlParsers = new System.Collections.Generic.Dictionary<string, global::EvdeFen.Sql.SqlParser>(StringComparer.CurrentCultureIgnoreCase);
+            // Parsers are cached per command text with ordinal keys, so texts differing only in
+            // letter case are parsed separately.
+            _sqlParsers = new System.Collections.Generic.Dictionary<string, global::EvdeFen.Sql.SqlParser>(StringComparer.Ordinal);
             Connection = connection;
             CommandText = commandText;
             Transaction = transaction;
@@ -404,7 +404,7 @@ namespace System.Data.CData.REST
             }
         }
         /// <summary>
-        /// A missing text is parsed once and stored; later calls with the same text, ignoring case,
+        /// A missing text is parsed once and stored; later calls with exactly the same text
         /// return the cached parser.
         /// </summary>
         internal override global::EvdeFen.Sql.SqlParser GetSqlParser(string commandText) {
