@@ -716,6 +716,7 @@ DropColumn(table,removed);
 if(Logger!=null){
 Logger.Log(DataAccessBase.amf,LogCategory.MetaSchema.WithLabel(this.CacheProvider.UA()),"The column [{0}] has been drop from the schema.",new object[]{removed.GetColumnAlias()});
 }
+changed=true;
 }catch(Exception ex){
 if(Logger!=null){
 Logger.Log(DataAccessBase.ame,LogCategory.MetaSchema.WithLabel(CacheProvider.UA()),"Unable to drop the column [{0}] from the schema. {1}",new object[]{removed.GetColumnAlias(),StringUtil2.wZ(ex)});
