@@ -78,7 +78,7 @@ internal class TablesParser : DataRequestBase, MIRORELOperation, IContextReceive
 					string[] arr = RepeatElements.l(typeof(string));
 					bool add = true;
 					foreach (string existingPath in arr) {
-						if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(existingPath)) {
+						if (context.GetOutputItem().GetAttr("repeatelement").StartsWith(existingPath + "/")) {
 							add = false;
 							break;
 						}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using MelmeTro;
 using OAuthClient;
 using Xunit;
@@ -7,7 +8,8 @@ using IO = System.IO;
 namespace System.Data.CData.REST.Tests;
 
 // The JSON get operation (JsonGetOperation over RequestProcessor, src/JsonGetOperation.cs and src/RequestProcessor.cs):
-// a local file read through the storages, one row per repeated element; no uri and no text is refused.
+// a local file read through the storages, one row per repeated element; no uri and no text is refused. The JSON tables
+// parser (src/TablesParser.cs) reports a sibling table whose name begins like another table's.
 public class JsonGetOperationTests
 {
     private sealed class Recueil : MIRORELCallback
@@ -49,6 +51,27 @@ public class JsonGetOperationTests
 
             // One row per element; the members of a row are JsonItemParserTests' (JsonRowsTests.cs).
             Assert.Equal(2, recueil.Items.Count);
+        }
+        finally
+        {
+            IO.File.Delete(fichier);
+        }
+    }
+
+    [Fact]
+    public void Une_table_soeur_dont_le_nom_commence_comme_une_autre_est_aussi_trouvee()
+    {
+        string fichier = IO.Path.Combine(IO.Path.GetTempPath(), "rest8c-tables-" + Guid.NewGuid().ToString("N") + ".json");
+        IO.File.WriteAllText(fichier, "{\"commandes\":[{\"id\":1}],\"commandesAnnulees\":[{\"id\":2}]}");
+        try
+        {
+            Recueil recueil = new Recueil();
+            ScriptContext contexte = Contexte(recueil);
+            contexte.GetExecution().x().AssignAttribute("uri", fichier);
+
+            new TablesParser().Exec(contexte);
+
+            Assert.Equal(new[] { "/json/commandes", "/json/commandesAnnulees" }, recueil.Items.Select(i => i["repeatelement"]));
         }
         finally
         {
