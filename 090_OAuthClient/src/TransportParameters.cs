@@ -108,6 +108,12 @@ internal sealed class TransportParameters
 				case 14:
 					this.ActiveConnectionIdLimit=(int)buf.r();
 					break;
+				case 15:
+					this.InitialSourceConnectionId=buf.xv((int)buf.S());
+					break;
+				case 16:
+					this.RetrySourceConnectionId=buf.xv((int)buf.S());
+					break;
 				default://unknown
 					// Unknown and preferred_address entries are skipped by their length prefix.
 					buf.xv((int)buf.S());
