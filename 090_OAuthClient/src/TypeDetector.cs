@@ -160,7 +160,7 @@ namespace OAuthClient
 				int spaceCount = 0;
 				int digitCount = 0;
 
-				if (isInteger || isLong || isDouble || isBoolean || isCurrency)
+				if (isInteger || isLong || isDouble || isBoolean || isCurrency || isDecimal)
 				{
 					for (int i = 0; i < value.Length; i++)
 					{
@@ -217,7 +217,7 @@ namespace OAuthClient
 						// A character that gets past the letter branch is not a letter, so the
 						// value cannot be a boolean.
 						isBoolean = false; // Not one of (T,t,F,f)
-						if (isCurrency || isInteger || isLong || isDouble)
+						if (isCurrency || isInteger || isLong || isDouble || isDecimal)
 						{
 							if (ch < '0' || ch > '9')
 							{
@@ -273,6 +273,7 @@ namespace OAuthClient
 										isInteger = false;
 										isLong = false;
 										isDouble = false;
+										isDecimal = false;
 
 										if (ch == ' ')
 										{
@@ -360,14 +361,15 @@ namespace OAuthClient
 					isDouble = false;
 					isLong = false;
 					isCurrency = false;
+					isDecimal = false;
 				}
 
 				if (isInteger)
 				{
-					// Int32 has at most 10 digits, and 11 when the minus sign is counted. At that
+					// Int32 has at most 10 digits; the sign is not counted. At that
 					// length the value is parsed to check for overflow: 2147483648 fails and
 					// becomes long.
-					int maxDigits = value[0] == minusSign ? 11 : 10; //Check For Min Value...
+					int maxDigits = 10; //Check For Min Value...
 					if (digitCount == maxDigits)
 					{
 						bool parsed = int.TryParse(value, System.Globalization.NumberStyles.Any, this.culture.NumberFormat, out int parsedInt);

@@ -10,7 +10,8 @@ namespace System.Data.CData.REST.Tests;
 // The response readers of the CSV operations' cluster: the buffering XML reader (XmlStreamFlatten over its path tree)
 // gives one item per repeated element, a child repeated inside it joined on one column, each repeat as its XML (as
 // 088's FlattenedXmlWriter, its twin, joins them); the column type detector (TypeDetector) types a column of dates by its formats, and refuses a text that
-// matches none of them when its parsing is strict; the name/value table reader (XmlStreamTable) makes a row of each
+// matches none of them when its parsing is strict; a text after an exponent number makes a text column, and a negative
+// integer past Int32 a long one; the name/value table reader (XmlStreamTable) makes a row of each
 // row element, the value after a name element going to the column of that name; the relational reader
 // (RelationalXmlBuilder) numbers the rows in their id column.
 public class CsvReadersTests
@@ -63,6 +64,25 @@ public class CsvReadersTests
         stricte.InferType("2024-01-05");
 
         Assert.NotEqual("date", stricte.GetTypeName());
+    }
+
+    [Fact]
+    public void Un_texte_apres_un_nombre_a_exposant_fait_de_la_colonne_du_texte()
+    {
+        TypeDetector colonne = new TypeDetector("mesure", new TypeDetectionOptions { AllowDecimal = true });
+        colonne.InferType("1e5");
+        colonne.InferType("inconnu");
+
+        Assert.Equal("string", colonne.GetTypeName());
+    }
+
+    [Fact]
+    public void Un_entier_negatif_hors_de_int32_fait_une_colonne_long()
+    {
+        TypeDetector colonne = new TypeDetector("solde");
+        colonne.InferType("-2147483649");
+
+        Assert.Equal("long", colonne.GetTypeName());
     }
 
     [Fact]
