@@ -17,7 +17,7 @@ namespace OAuthClient
 
     public void  Exec(MelmeTro.MIRORELContext oCtx) {
         ListItemsClient soapLib = new ListItemsClient(this);
-        string operationName = oCtx.GetOutputItem().GetAttr("operationname");
+        string operationName = oCtx.GetInputItem().GetAttr("operationname");
         // Move and rename operations identify the target without an item id, so itemid is only
         // required for other operations.
         bool isAttachmentOrDocumentOperation = StringUtil2.nullSafeEqualsIgnoreCase(operationName, "spsMoveAttachmentOrDocument") || StringUtil2.nullSafeEqualsIgnoreCase(operationName, "spsRenameAttachmentOrDocument");
