@@ -62,9 +62,9 @@ namespace OAuthClient
 
             try
             {
-                // The metadata lookup uses the list input, not library, and falls back to the
+                // The metadata lookup uses the library input, and falls back to the
                 // uploaded file name when name is empty.
-                XmlAttributeInfo newWsr = RequestDispatcher.loadAttachmentSettings(oCtx.GetInput("siteurl"), oCtx.GetInput("list"), StringUtil2.nullOrEmptyString(oCtx.GetInput("name")) ? wsr.kind : oCtx.GetInput("name"));
+                XmlAttributeInfo newWsr = RequestDispatcher.loadAttachmentSettings(oCtx.GetInput("siteurl"), oCtx.GetInput("library"), StringUtil2.nullOrEmptyString(oCtx.GetInput("name")) ? wsr.kind : oCtx.GetInput("name"));
                 soapLib.SetLibrary(newWsr.folder);
                 soapLib.ClearPaths();
                 VariableDictionary<string, string> returnMetadata = soapLib.GetDocumentInfo(newWsr.kind);
