@@ -65,7 +65,7 @@ namespace OAuthClient
 					num = list.Length;
 				}
 				Int32 num1 = num - 1;
-				while (list[length] == ' ') {
+				while (length < num && list[length] == ' ') {
 					length++;
 				}
 				while (list[num1] == ' ') {
