@@ -52,9 +52,9 @@ namespace OAuthClient
 				// should never get here, so no need for exception
 				return false;
 			}
-			// A key index past the row length means the key column cannot be read, so the row is
-			// refused with an error.
-			if (keyValues == null || keyIndex > keyValues.yC())
+			// A key index at or past the row length means the key column cannot be read, so the
+			// row is refused with an error.
+			if (keyValues == null || keyIndex >= keyValues.yC())
 			{
 				throw new MelmeTro.MIRORELException("300", "Set of values do not contain a value for the key column.");
 			}
