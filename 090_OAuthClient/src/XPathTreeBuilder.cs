@@ -463,8 +463,8 @@ namespace OAuthClient
                         }
                     }
                 }
-                // Cleared here and not in a finally block, so after an exception the next AddValue
-                // starts from the node where the failed path stopped.
+                // Cleared here and again in the finally block, so the next AddValue always starts
+                // its search at the top-level elements.
                 current = null;
             }
             catch (MelmeTro.MIRORELException ex)
@@ -472,6 +472,10 @@ namespace OAuthClient
                 // MIRORELException is rethrown as TimeParseException carrying its details; other
                 // exceptions pass through as they are.
                 throw new TimeParseException("Error adding XPath: " + ex.GetDetails());
+            }
+            finally
+            {
+                current = null;
             }
         }
 

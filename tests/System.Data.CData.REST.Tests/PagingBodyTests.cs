@@ -94,4 +94,17 @@ public class JsonTreeBodyTests
         Assert.Equal("42", (string)json["parent"]["id"]);
         Assert.Equal("Copie \"2\"", (string)json["name"]);
     }
+
+    [Fact]
+    public void Apres_un_chemin_refuse_le_chemin_suivant_repart_de_la_racine()
+    {
+        var corps = new XPathTreeBuilder();
+        corps.AddPath("/json/a/x", "1", JsonValueType.v);
+        Assert.Throws<TimeParseException>(() => corps.AddPath("/json/a[2]/y", "2", JsonValueType.v));
+        corps.AddPath("/json/b", "3", JsonValueType.v);
+
+        var json = Text.Json.Nodes.JsonNode.Parse(corps.ToString());
+
+        Assert.Equal("3", (string)json["b"]);
+    }
 }
