@@ -282,7 +282,7 @@ internal class XmlDiscoveryOperation : ProviderOperation, MIRORELOperation {
                   continue;
                 // xpath: library/country
                 // p: library/country/city, if the xpath is the beginning portion of p.  This is a child path of xpath.
-                if (p.StartsWith(xpath)) {
+                if (p.StartsWith(xpath + "/")) {
                   if (exclude.t() > 0)
                     exclude.nwd(ProviderOperation.RepeatSeparator);
                   if (p.EndsWith("/" + XmlPathBase.WildcardToken))
