@@ -64,9 +64,12 @@ namespace OAuthClient {
 						repeatIndex++;
 					}
 				}
-				// sqlParser is dereferenced here without a null check, unlike the default paging
-				// value computed above.
-				if (sqlParser.IsStoredProcedure()) {
+				// Without a parsed statement the URIs are read directly, as in ExecuteQuery.
+				if (sqlParser == null) {
+					XmlGetOperation3 operation = new XmlGetOperation3();
+					operation.SetUris(uris);
+					this.context.Call(operation, item, this);
+				} else if (sqlParser.IsStoredProcedure()) {
 					ColumnSource resultsInfo = GetProcedureResultColumns();
 					ApplyAggregateSplits(item, resultsInfo);
 					ExecuteWithMappings(this.context, resultsInfo, item, this, !cacheEnabled);
