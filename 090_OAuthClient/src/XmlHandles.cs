@@ -24,18 +24,18 @@ namespace OAuthClient
         }
       }
       public static void CloseHandle(String b) {
-        // The lookup here runs outside the lock, so a concurrent close of the same id can race
-        // with it.
-        if (b != null && handles.ContainsKey(b)) {
-          Object c = handles.k(b);
-          if (c is XmlWriterHandle) {
-            ((XmlWriterHandle)c).Flush();
-          }
-          lock (sync) {
+        // The lookup, flush and removal all run inside the lock, so a concurrent close of the
+        // same id cannot race with it.
+        lock (sync) {
+          if (b != null && handles.ContainsKey(b)) {
+            Object c = handles.k(b);
+            if (c is XmlWriterHandle) {
+              ((XmlWriterHandle)c).Flush();
+            }
             handles.Remove(b);
+          } else {
+            throw new TimeParseException("The handle '" + b + "' is invalid.");
           }
-        } else {
-          throw new TimeParseException("The handle '" + b + "' is invalid.");
         }
       }
       public static IXPathSource GetReaderHandle(MelmeTro.MIRORELContext b, String c) {
