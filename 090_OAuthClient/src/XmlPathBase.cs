@@ -69,13 +69,10 @@ namespace OAuthClient
             path = "";
             for (int i = 0; i < segments.Length; i++) {
                 if (!StringUtil2.Tk(segments[i])) {
-                    int colon = segments[i].IndexOf(':');
+                    int colon = segments[i].IndexOf('[') >= 0 ? segments[i].IndexOf(':', 0, segments[i].IndexOf('[')) : segments[i].IndexOf(':');
                     string segment = segments[i];
                     if (i == segments.Length - 1 && segments[i].IndexOf('[') > 0) {
                         int bracket = segments[i].IndexOf('[');
-                        if (colon > bracket) {
-                            colon = -1;
-                        }
                         path = path + "/" + StringHelper.S(segment, colon + 1, bracket);
                         string predicate = StringUtil2.EL(StringHelper.S(segment, bracket), "\\s+|&quot;", "");
                         path += predicate;
