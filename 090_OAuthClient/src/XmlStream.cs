@@ -22,6 +22,8 @@ namespace OAuthClient
 
         protected internal string PendingText;
 
+        private int pendingDepth;
+
         protected internal bool SkipValue;
 
         // Parsing flags
@@ -338,6 +340,7 @@ namespace OAuthClient
             // parked in PendingText and restored when the child ends.
             if (ValueBuffer.t() > 0) {
                 PendingText = ValueBuffer.ToString();
+                pendingDepth = NameStack.Size();
                 ValueBuffer.t(0);
             }
             // With forceEmpty, self-closing elements still emit an empty string instead of a null
@@ -360,7 +363,7 @@ namespace OAuthClient
                 String path = null;
                 // Only when the parent had no text of its own is the parent path marked as
                 // emitted, so it produces no value of its own at end.
-                if (PendingText == null) {
+                if (PendingText == null || NameStack.Size() != pendingDepth + 1) {
                     CurrentName = CurrentPath.ToString();
                     if (!EmittedPaths.Contains(CurrentName)) {
                         EmittedPaths.t(CurrentName, "");
@@ -484,6 +487,7 @@ namespace OAuthClient
             } else if (HasWildcardPaths && XPathBuilder.S(path, false)) {
                 String wildcardPath = XPathBuilder.S(path, LocalName, false);
                 if (EmittedPaths.ContainsKey(wildcardPath)) {
+                    RestorePendingText();
                     NameStack.Pop();
                     if (HasPredicates && PredicateMap.ContainsKey(path)) {
                         PredicateStack2.PopPredicates(path);
@@ -497,6 +501,7 @@ namespace OAuthClient
                 if (ValueBuffer.t() != 0) {
                     EmittedPaths.Remove(path);
                 } else {
+                    RestorePendingText();
                     NameStack.Pop();
                     if (HasPredicates && PredicateMap.ContainsKey(path)) {
                         PredicateStack2.PopPredicates(path);
@@ -515,11 +520,7 @@ namespace OAuthClient
             }
             SkipValue = false;
             ValueBuffer.t(0);
-            // Restores the parent's mixed-content text parked when this child started.
-            if (PendingText != null) {
-                ValueBuffer.nwd(PendingText);
-                PendingText = null;
-            }
+            RestorePendingText();
             NameStack.Pop();
             if (HasPredicates && PredicateMap.ContainsKey(path)) {
                 PredicateStack2.PopPredicates(path);
@@ -527,6 +528,17 @@ namespace OAuthClient
             // Path, name stack and predicate state are rolled back in the same order on every exit
             // path, keeping them at the same depth.
             CurrentPath.RollbackSeparator();
+        }
+
+        /// <summary>
+        /// Restores the parent's mixed-content text parked when this child started; a deeper
+        /// element ending leaves it parked.
+        /// </summary>
+        private void RestorePendingText() {
+            if (PendingText != null && NameStack.Size() == pendingDepth + 1) {
+                ValueBuffer.nwd(PendingText);
+                PendingText = null;
+            }
         }
 
         public void OnAttribute(string name, string value) {

@@ -193,6 +193,20 @@ public class XmlStreamTests
     }
 
     [Fact]
+    public void Le_texte_d_un_parent_mixte_reste_au_parent_quand_un_petit_enfant_se_ferme()
+    {
+        Recueil recueil = new Recueil();
+        XmlStream lecteur = Lecteur(recueil);
+
+        lecteur.WriteText("<commandes><commande><note>urgent<detail><ligne>x</ligne></detail></note></commande></commandes>");
+        lecteur.FlushPending();
+
+        Assert.Equal("urgent", recueil.Items[0]["note"]);
+        Assert.Equal("x", recueil.Items[0]["note.detail.ligne"]);
+        Assert.False(recueil.Items[0].ContainsKey("note.detail"));
+    }
+
+    [Fact]
     public void L_ecrivain_d_items_xml_donne_les_enfants_de_chaque_element_repete()
     {
         Recueil recueil = new Recueil();
