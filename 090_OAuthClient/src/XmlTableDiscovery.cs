@@ -82,8 +82,8 @@ namespace OAuthClient
             if (dataModel == 0)
             {
                 string[] sortableTables = tableNames.l(typeof(string));
-                // In the DOCUMENT model the names are sorted, and any name that starts with an
-                // already pushed table is skipped, so only top-level tables are pushed.
+                // In the DOCUMENT model the names are sorted, and any name that is an already
+                // pushed table or lies under one is skipped, so only top-level tables are pushed.
                 sortableTables = StringUtil2.wc(sortableTables);
                 if (sortableTables.Length > 0)
                 {
@@ -98,7 +98,7 @@ namespace OAuthClient
                         bool topLevel = true;
                         foreach (string parent in topLevelTables)
                         {
-                            if (tables.StartsWith(parent))
+                            if (tables.Equals(parent) || tables.StartsWith(parent.EndsWith("/") ? parent : parent + "/"))
                             {
                                 topLevel = false;
                                 break;
