@@ -326,13 +326,13 @@ namespace OAuthClient
             ThreadWaiter.Wait(this.syncRoot, 20);
           }
         }
+        if (stream == null)
+        {
+          threadLock.ReleaseReaderLock();
+          throw new MelmeTro.MIRORELException("ProcessReaderWriterLock", "This operation returned because the timeout period expired.");
+        }
+        readCount++;
       }
-
-      if (stream == null)
-      {
-        throw new MelmeTro.MIRORELException("ProcessReaderWriterLock", "This operation returned because the timeout period expired.");
-      }
-      readCount++;
     }
 
     /// <summary>
@@ -383,6 +383,7 @@ namespace OAuthClient
       }
       if (stream == null)
       {
+        threadLock.ReleaseWriterLock();
         throw new MelmeTro.MIRORELException("ProcessReaderWriterLock", "This operation returned because the timeout period expired.");
       }
     }
@@ -928,6 +929,14 @@ namespace OAuthClient
           else if (ch == ':')
           {
             state.State = 8;
+          }
+          else if (ch == '+' || ch == '-' || ch == 'z' || ch == 'Z')
+          {
+            state.State = 32;
+          }
+          else if (ch == 'a' || ch == 'A' || ch == 'p' || ch == 'P')
+          {
+            state.State = 64;
           }
           else if (ch != 0)
           {
