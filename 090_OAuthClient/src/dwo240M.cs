@@ -504,6 +504,10 @@ namespace OAuthClient
 						ProviderUtilities.SetStoredValue(ProviderUtilities.GetStateStore(context), "ShouldWeResetTheCache", "No");
 						table = ProviderUtilities.FetchTables(connection, null, schemaName, tableName, true, true);
 					}
+					else if (!CsvOperationBase.IsInsertOrCreateSchema(parser))
+					{
+						throw;
+					}
 				}
 				catch (MelmeTro.MIRORELException)
 				{
