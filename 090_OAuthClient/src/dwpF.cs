@@ -1060,7 +1060,7 @@ namespace OAuthClient
                         IntPtr ptr = cert.gX();
                         CryptoAlgorithm pRSA = new CryptoAlgorithm();
                         pRSA.g(ptr);
-                        key = pRSA.g(encryptedKey, useOaep, label, oaepMD, oaepMD);
+                        key = pRSA.g(encryptedKey, useOaep, label, oaepMD, oaepMGF);
                     }
                     else
                     {
