@@ -378,7 +378,7 @@ namespace OAuthClient {
 
                 string account = "onelake";
                 string fileSystem = parts[0];
-                path = StringUtil2.Join("/", parts, 2, parts.Length, false);
+                path = StringUtil2.Join("/", parts, 1, parts.Length, false);
 
                 settings.Put("ADLGen2Account", account);
                 settings.Put("ADLGen2FileSystem", fileSystem);
