@@ -605,7 +605,7 @@ namespace OAuthClient
           flag = true;
         }
         this.ValueBuilder.AddNamedValue(path + "[nameElement]", (string) this.ElementNameMap.Get(path), name);
-        if (this.ValueMap.ContainsKey((object) path))
+        if (this.ValueMap != null && this.ValueMap.ContainsKey((object) path))
           this.ValueBuilder.AddNamedValue(path, (string) this.ValueMap.Get(path), this.CurrentValue);
         if (!flag)
           return;

@@ -94,6 +94,22 @@ public class JsonStreamTests
     }
 
     [Fact]
+    public void Une_carte_des_noms_sans_carte_des_valeurs_nomme_les_membres_sous_un_chemin_joker()
+    {
+        ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(null), null, null, null, 8);
+        JsonStream lecteur = new JsonStream(contexte);
+        Recueil recueil = new Recueil();
+        lecteur.SetItemSink(recueil);
+        HeaderCollection noms = new HeaderCollection();
+        noms.Put("/json/data/%/%", "cle");
+        lecteur.SetElementNameMap(noms);
+
+        lecteur.ParseWithPath("{\"data\":{\"a\":{\"prix\":1},\"b\":{\"poids\":2}}}", "/json/data/%");
+
+        Assert.Equal(new[] { "prix", "poids" }, recueil.Items.Select(i => i["cle"][0]));
+    }
+
+    [Fact]
     public void Le_lecteur_aplati_donne_une_colonne_par_membre_d_un_objet_imbrique()
     {
         ScriptContext contexte = (ScriptContext)new FeedUrls(IO.Path.GetTempPath(), null).F(new ResultSink(null), null, null, null, 8);
