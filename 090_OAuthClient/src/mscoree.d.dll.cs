@@ -1693,7 +1693,7 @@ namespace OAuthClient {
                         }
                     }
                 }
-                else {
+                else if ((rows != null)) {
                     using (OAuthClient.ItemEnumerator<MelmeTro.MIRORELItem> enumerator = rows.a()) {
                         while (enumerator.MoveNext()) {
                             MelmeTro.MIRORELItem item = enumerator.Current;
