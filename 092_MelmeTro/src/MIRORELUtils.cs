@@ -56,7 +56,7 @@ namespace MelmeTro {
 				value = "";
 			}
 			try {
-				DateTime d = DateTime.Parse(value);
+				DateTime d = DateTime.Parse(value, null, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal);
 				// The "r" format gives the RFC1123 form, such as "Mon, 15 Jan 2024 10:30:00 GMT".
 				return d.ToString("r");
 			} catch (Exception e) {
