@@ -24,10 +24,9 @@ namespace ServerIdentity.ActionFilters
     {
         #region Private Member
         /// <summary>
-        /// Both fields are cached on the attribute instance at first use and reused by later calls
-        /// on that same instance.
+        /// _schemes is cached on the attribute instance at first use and reused by later calls
+        /// on that same instance; TempData is read from each request's context.
         /// </summary>
-        private ITempDataDictionary? _tempData;
         private IAuthenticationSchemeProvider? _schemes;
         #endregion
 
@@ -61,10 +60,10 @@ namespace ServerIdentity.ActionFilters
                 context.Result = new RedirectToRouteResult(ConstantesHelper.nameAccount);
             else
             {
-                _tempData ??= GetTempDataFromContext(context);
+                ITempDataDictionary? tempData = GetTempDataFromContext(context);
 
-                if (_tempData != null)
-                    _tempData[ConstantesTempData.GetKeyForMessageErreurAuthentification()] = messageLog;
+                if (tempData != null)
+                    tempData[ConstantesTempData.GetKeyForMessageErreurAuthentification()] = messageLog;
 
                 context.Result = newController.RedirectToAction(controller!, action!);
             }
@@ -76,13 +75,15 @@ namespace ServerIdentity.ActionFilters
         /// </summary>
         private async Task<bool> CheckIntegriteAsync(ActionExecutingContext context, string? expectedScheme)
         {
-            if (_tempData is null)
+            ITempDataDictionary? tempData = GetTempDataFromContext(context);
+
+            if (tempData is null)
             {
                 Redirectioner(context, nameof(MyIdentity.Server.AccountController.RedirigerToFournisseurIdentite), nameof(MyIdentity.Server.AccountController.RedirigerAfterToFournisseurRefuserADC), null);
                 return false;
             }
 
-            string? accountName = ConstantesTempData.GetAccountName(_tempData, null);
+            string? accountName = ConstantesTempData.GetAccountName(tempData, null);
 
             // The quoted name in this message is empty or blank, since that is the case being
             // handled.
@@ -140,8 +141,12 @@ namespace ServerIdentity.ActionFilters
 
 
             // Ordinal comparison, so scheme names that differ only in case do not match.
+            // The accepted scheme is stored in TempData for the action's challenge.
             if (expectedScheme == null || expectedScheme.Equals(nameScheme, StringComparison.Ordinal))
+            {
+                tempData[ConstantesTempData.KeyNomSchema] = nameScheme;
                 return true;
+            }
 
             Redirectioner(context, nameof(MyIdentity.Server.AccountController.RedirigerToFournisseurIdentite), nameof(MyIdentity.Server.AccountController.RedirigerAfterToFournisseurRefuserADC), null);
             return false;
@@ -150,9 +155,9 @@ namespace ServerIdentity.ActionFilters
 
         public override async Task OnActionExecutionAsync(ActionExecutingContext context, ActionExecutionDelegate next)
         {
-            _tempData ??= GetTempDataFromContext(context);
+            ITempDataDictionary? tempData = GetTempDataFromContext(context);
 
-            if (_tempData is null)
+            if (tempData is null)
             {
                 Redirectioner(context, nameof(MyIdentity.Server.AccountController.RedirigerToFournisseurIdentite), nameof(MyIdentity.Server.AccountController.RedirigerAfterToFournisseurRefuserADC), null);
                 return;
@@ -160,13 +165,18 @@ namespace ServerIdentity.ActionFilters
 
             try
             {
-                // "identityProvider" is passed to GetSchemeName as a second argument.
-                var schemeName = ConstantesTempData.GetSchemeName(_tempData, "identityProvider");
+                // No fallback is passed, so a missing scheme name reads as empty.
+                var schemeName = ConstantesTempData.GetSchemeName(tempData, null);
 
-                // With no scheme name in TempData, the scheme is built from the account; if that
-                // fails the redirect is already set and the action is skipped.
-                if (string.IsNullOrWhiteSpace(schemeName) && !await CheckIntegriteAsync(context, null))
+                // With no scheme name in TempData, the scheme is built from the account and the
+                // action runs on it; if that fails the redirect is already set and the action is
+                // skipped.
+                if (string.IsNullOrWhiteSpace(schemeName))
+                {
+                    if (await CheckIntegriteAsync(context, null))
+                        await next();
                     return;
+                }
 
                 if (_schemes is null)
                     _schemes = GetSchemesFromContext(context);
@@ -176,8 +186,6 @@ namespace ServerIdentity.ActionFilters
                     return;
                 }
 
-                // When schemeName was blank, it is still looked up here after CheckIntegriteAsync
-                // has succeeded.
                 AuthenticationScheme? scheme = await this._schemes.GetSchemeAsync(schemeName!);
 
                 // An unknown scheme is built from the account and must then match the requested
