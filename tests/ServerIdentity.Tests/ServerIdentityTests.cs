@@ -61,6 +61,17 @@ public class ServerIdentityTests : IDisposable
     }
 
     [Fact]
+    public async Task PageView_LeavesTheSiteCookiesInPlace()
+    {
+        using HttpClient client = _factory.CreateClient();
+
+        HttpResponseMessage reponse = await client.GetAsync("/Home/Error?errorId=inconnu");
+
+        string effacement = reponse.Headers.TryGetValues("Clear-Site-Data", out var valeurs) ? string.Join(",", valeurs) : "";
+        Assert.DoesNotContain("cookies", effacement);
+    }
+
+    [Fact]
     public async Task LicenceCache_IsClearedOnDelete()
     {
         using HttpClient client = _factory.CreateClient();

@@ -25,10 +25,9 @@ namespace ServerIdentity.ActionFilters
 
 
             // https://docs.microsoft.com/en-us/aspnet/core/security/anti-request-forgery#javascript-ajax-and-spas
-            if (!context.HttpContext.Response.Headers.ContainsKey("X-Frame-Options"))
+            if (!isAutoriserIframe && !context.HttpContext.Response.Headers.ContainsKey("X-Frame-Options"))
             {
-                // Added even when framing is allowed, since only the CSP headers depend on the
-                // iframe flag.
+                // Left out when framing is allowed, like the frame-ancestors rules.
                 context.HttpContext.Response.Headers.Append("X-Frame-Options", "SAMEORIGIN");
             }
 
@@ -56,9 +55,9 @@ namespace ServerIdentity.ActionFilters
             }
             if (!context.HttpContext.Response.Headers.ContainsKey("Clear-Site-Data"))
             {
-                // Sent with every view result, so the browser clears cache, cookies and storage
+                // Sent with every view result, so the browser clears its cache
                 // for the site on each page.
-                context.HttpContext.Response.Headers.Append("Clear-Site-Data", "\"cache\", \"cookies\", \"storage\", \"executionContexts\"");
+                context.HttpContext.Response.Headers.Append("Clear-Site-Data", "\"cache\"");
             }
         }
     }
