@@ -224,27 +224,30 @@ namespace OAuthClient {
 			// lookup, because the subclass makes HTTP calls while configuring.
 			ConfigureEndpoint();
 
-			string region;// AWS EC2 Instance's Region
-			// If the first region lookup throws, it is retried once with IMDSVersion=1; a second
-			// failure propagates.
-			try {
-				region = driver.hD();
+			// An explicit AWSRegion is used as given; only without it is the region looked up
+			// (the EC2 instance's). If the first lookup throws, it is retried once with
+			// IMDSVersion=1; a second failure propagates.
+			string region = connection.GetConnectionProperty("AWSRegion");
+			if(region == null || region.Length == 0) {
+				try {
+					region = driver.hD();
+				}
+				catch(System.Exception) {
+					driver.dd("IMDSVersion=1");
+					region = driver.hD();
+				}
 			}
-			catch(System.Exception) {
-				driver.dd("IMDSVersion=1");
-				region = driver.hD();
-			}
-
-			// An explicit AWSRegion overrides the region taken from the instance, but the lookup
-			// still runs and can still throw.
-			string cs17 = connection.GetConnectionProperty("AWSRegion");
-			if(cs17 == null || cs17.Length == 0) {
-				driver.rs(region);
-			} else {
-				driver.rs(cs17);
-			}
+			driver.rs(region);
 
 			driver.dd("SSLIncludeCertChain=true");
+		}
+
+		/// <summary>
+		/// Runs before each download or upload once initialized; a provider whose credentials
+		/// expire renews them here.
+		/// </summary>
+		protected internal virtual void RefreshCredentials()
+		{
 		}
 
 		protected internal virtual void ConfigureEndpoint()
@@ -283,6 +286,7 @@ namespace OAuthClient {
 				Initialize();
 				isInitialized = true;
 			}
+			RefreshCredentials();
 			try {
 				driver.rU(this.location.GetObjectPath(path));
 				entry = ContentHashEntry.FromBytes(driver.u());
@@ -298,8 +302,10 @@ namespace OAuthClient {
 			}
 			finally {
 				// The finally block also runs on a rethrow, when entry still holds the value read
-				// from the cache before the download.
-				tokenCache.S(key, entry);
+				// from the cache before the download; with nothing cached, nothing is stored.
+				if(entry != null) {
+					tokenCache.S(key, entry);
+				}
 			}
 			return entry.Content;
 		}
@@ -336,6 +342,7 @@ namespace OAuthClient {
 			}
 			string key = this.location.GetBucket(path);
 			string objectPath = this.location.GetObjectPath(path);
+			RefreshCredentials();
 
 			ContentHashEntry remote = null;
 			try {
@@ -586,6 +593,9 @@ namespace OAuthClient {
 		: OAuthClient.CloudStorageProvider {
 		public GoogleStorageProvider(EvdeFen.Sql.IDataConnection connection, string uri) : base(connection, uri, OAuthClient.CloudStorageProvider.CloudUri.GcsPrefixes) {}
 
+		private OAuthClient.GoogleStorageProvider.GoogleMetadataAuth auth;
+		private System.DateTime tokenExpiry;
+
 		/// <summary>
 		/// Authenticates with a token and project id read from the Google metadata server instead
 		/// of instance role credentials.
@@ -594,10 +604,25 @@ namespace OAuthClient {
 		{
 			driver.rm("GOOGLE_STORAGE");
 			
-			OAuthClient.GoogleStorageProvider.GoogleMetadataAuth auth = new OAuthClient.GoogleStorageProvider.GoogleMetadataAuth(connection);
+			auth = new OAuthClient.GoogleStorageProvider.GoogleMetadataAuth(connection);
 			auth.FetchMetadata();
+			tokenExpiry = System.DateTime.UtcNow.AddSeconds(auth.GetExpiresIn());
 			driver.dd("OAuthAuthorization=" + auth.GetAuthorizationHeader());
 			driver.dd("GoogleProjectId=" + auth.GetProjectId());
+		}
+
+		/// <summary>
+		/// Once the token's expires_in lifetime has passed, a new token is read from the metadata
+		/// server.
+		/// </summary>
+		protected internal override void RefreshCredentials()
+		{
+			if(System.DateTime.UtcNow < tokenExpiry) {
+				return;
+			}
+			auth.FetchMetadata();
+			tokenExpiry = System.DateTime.UtcNow.AddSeconds(auth.GetExpiresIn());
+			driver.dd("OAuthAuthorization=" + auth.GetAuthorizationHeader());
 		}
 
 		internal sealed class GoogleMetadataAuth {
@@ -616,6 +641,9 @@ namespace OAuthClient {
 			}
 			public string GetProjectId() {
 				return projectId;
+			}
+			public int GetExpiresIn() {
+				return expiresIn;
 			}
 			public void FetchMetadata() {
 				OAuthClient.HttpRequestSettings settings = OAuthClient.ProviderUtilities.CreateHttpSettings((OAuthClient.IConnection)connection);
