@@ -71,7 +71,7 @@ namespace DataAccess
 					num2 = list.Length;
 				}
 				int num3 = num2 - 1;
-				while (list[num] == ' ')
+				while (num < num2 && list[num] == ' ')
 				{
 					num++;
 				}
