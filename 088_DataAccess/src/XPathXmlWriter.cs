@@ -199,6 +199,10 @@ namespace DataAccess
 				// original.
 				throw new TimeParseException("Error adding XPath: " + ex.GetDetails());
 			}
+			finally
+			{
+				this.current = null;
+			}
 		}
 
 		public void Clear()
