@@ -203,6 +203,10 @@ namespace OAuthClient
 				// original.
 				throw new TimeParseException("Error adding XPath: " + ex.GetDetails());
 			}
+			finally
+			{
+				this.current = null;
+			}
 		}
 
 		public void Clear()
