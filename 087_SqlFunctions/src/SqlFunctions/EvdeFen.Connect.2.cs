@@ -264,6 +264,10 @@ namespace SqlFunctions {
 				// pass through unchanged.
 				throw new LocalizedException("Error adding XPath: " + ex.Q());
 			}
+			finally
+			{
+				this.currentNode = null;
+			}
 		}
 
 		/// <summary>
