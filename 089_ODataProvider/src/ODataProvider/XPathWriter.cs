@@ -285,8 +285,12 @@ namespace ODataProvider
 		catch (ConnectorException e)
 		{
 		  // ConnectorException details are carried into an HttpRequestException; other exceptions
-		  // pass out unchanged and leave previousValue set.
+		  // pass out unchanged.
 		  throw new HttpRequestException("Error adding XPath: " + e.GetDetails());
+		}
+		finally
+		{
+		  this.previousValue = null;
 		}
 	  }
 
