@@ -290,7 +290,7 @@ namespace OAuthClient {
 								if (path.Equals(jsonpath))
 									continue;
 
-								if (path.StartsWith(jsonpath)) {
+								if (path.StartsWith(jsonpath + "/")) {
 									if (subTableList.Length > 0)
 										subTableList.Append(";");
 									subTableList.Append(path);
