@@ -14,6 +14,7 @@ namespace ODataProvider
         private bool ignoreEmpty;
         protected internal bool IsOuterValue;
         protected internal string PendingText;
+        private int pendingDepth;
         protected internal bool IsEmptyElement;
         protected internal PathBuilder PathBuilder;
         protected internal SqlStringBuilder OutputBuffer;
@@ -285,6 +286,7 @@ namespace ODataProvider
             if (ValueBuffer.W() > 0)
             {
                 PendingText = ValueBuffer.ToString();
+                pendingDepth = ElementStack.Depth();
                 ValueBuffer.C(0);
             }
             // With ignoreEmpty, self-closing elements store the buffered text instead of null.
@@ -313,7 +315,7 @@ namespace ODataProvider
                 // The path here is still the parent's, because the new name is appended below.
                 // When no text came before this child, the parent is added to EmittedPaths, and
                 // EndElement then skips saving a value for it.
-                if (PendingText == null)
+                if (PendingText == null || ElementStack.Depth() != pendingDepth + 1)
                 {
                     PathKey = PathBuilder.ToString();
                     if (!EmittedPaths.Contains(PathKey))
@@ -481,6 +483,7 @@ namespace ODataProvider
                 // value.
                 if (EmittedPaths.ContainsKey(repeatPath))
                 {
+                    RestorePendingText();
                     ElementStack.Pop();
                     if (HasAttributePaths && AttributePaths.ContainsKey(path))
                     {
@@ -500,6 +503,7 @@ namespace ODataProvider
                 }
                 else
                 {
+                    RestorePendingText();
                     ElementStack.Pop();
                     if (HasAttributePaths && AttributePaths.ContainsKey(path))
                     {
@@ -526,18 +530,26 @@ namespace ODataProvider
             }
             IsEmptyElement = false;
             ValueBuffer.C(0);
-            // Restores the parent text parked in StartElement.
-            if (PendingText != null)
-            {
-                ValueBuffer.OGI(PendingText);
-                PendingText = null;
-            }
+            RestorePendingText();
             ElementStack.Pop();
             if (HasAttributePaths && AttributePaths.ContainsKey(path))
             {
                 AttributeConditions2.RemoveConditions(path);
             }
             PathBuilder.m();
+        }
+
+        /// <summary>
+        /// Restores the parent text parked in StartElement when its child ends; a deeper element
+        /// ending leaves it parked.
+        /// </summary>
+        private void RestorePendingText()
+        {
+            if (PendingText != null && ElementStack.Depth() == pendingDepth + 1)
+            {
+                ValueBuffer.OGI(PendingText);
+                PendingText = null;
+            }
         }
 
         public void AddAttribute(string name, string value)
