@@ -28,6 +28,7 @@ namespace DataAccess
         /// ends, so a parent with mixed content keeps its text.
         /// </summary>
         protected internal String PendingRoot;
+        private int pendingRootDepth;
         protected internal bool SuppressValue;
         protected internal PathBuilder CurrentPath;
         protected internal TextBuffer NodeBuffer;
@@ -243,6 +244,7 @@ namespace DataAccess
             if (ValueBuffer.GetLength() > 0)
             {
                 PendingRoot = ValueBuffer.ToString();
+                pendingRootDepth = ElementPath.Count();
                 ValueBuffer.Truncate(0);
                 SuppressValue = false;
             }
@@ -266,7 +268,7 @@ namespace DataAccess
             String x = null;
             // CurrentPath still holds the parent's path here, so recording it in SeenPaths marks
             // the parent as a container. This is skipped while the parent holds mixed text.
-            if (PendingRoot == null)
+            if (PendingRoot == null || ElementPath.Count() != pendingRootDepth + 1)
             {
                 this.CurrentNodePath = CurrentPath.ToString();
                 if (!this.SeenPaths.Contains(this.CurrentNodePath))
@@ -443,6 +445,7 @@ namespace DataAccess
                 String ab = PathBuilder.ReplaceLastSegment(v, this.CurrentName, false);
                 if (this.SeenPaths.ContainsKey(ab))
                 {
+                    RestorePendingRoot();
                     ElementPath.Pop();
                     if (HasIndexedPaths && IndexedPaths.ContainsKey(v))
                     {
@@ -460,6 +463,7 @@ namespace DataAccess
                 }
                 else
                 {
+                    RestorePendingRoot();
                     ElementPath.Pop();
                     if (HasIndexedPaths && IndexedPaths.ContainsKey(v))
                     {
@@ -483,12 +487,7 @@ namespace DataAccess
             }
             SuppressValue = false;
             ValueBuffer.Truncate(0);
-            // Restores the parent's text parked in StartElement.
-            if (PendingRoot != null)
-            {
-                ValueBuffer.Append(PendingRoot);
-                PendingRoot = null;
-            }
+            RestorePendingRoot();
             // State is unwound in reverse order of StartElement: ElementPath, then repeat filters,
             // then CurrentPath.
             ElementPath.Pop();
@@ -497,6 +496,19 @@ namespace DataAccess
                 RepeatPaths.Unregister(v);
             }
             CurrentPath.EndSegment();
+        }
+
+        /// <summary>
+        /// Restores the parent's text parked in StartElement when its child ends; a deeper element
+        /// ending leaves it parked.
+        /// </summary>
+        private void RestorePendingRoot()
+        {
+            if (PendingRoot != null && ElementPath.Count() == pendingRootDepth + 1)
+            {
+                ValueBuffer.Append(PendingRoot);
+                PendingRoot = null;
+            }
         }
 
         /// <summary>
