@@ -21,6 +21,7 @@ namespace SqlFunctions {
         protected internal OutputNodeBuilder xmlWriter;
         protected internal TextBuilder textBuffer;
         protected internal string currentPathKey, lastTagName, pendingText;
+        private int pendingDepth;
         protected internal ParentList wildcardPaths;
         protected internal SynchronizedHashtable matchCache;
         protected internal XmlStreamCore.ElementStack repeatStack;
@@ -182,6 +183,7 @@ namespace SqlFunctions {
             // EndElement, so a child's text never runs into its parent's value.
             if(this.textBuffer.P() > 0) {
                 this.pendingText = this.textBuffer.ToString();
+                this.pendingDepth = this.repeatStack.Depth();
                 this.textBuffer.n(0);
                 this.skipText = false;
             }
@@ -199,7 +201,7 @@ namespace SqlFunctions {
                 // When the parent had no direct text, its path is marked as written. EndElement
                 // then skips writing the parent as a plain value because it is acting as a
                 // container.
-                if(this.pendingText == null) {
+                if(this.pendingText == null || this.repeatStack.Depth() != this.pendingDepth + 1) {
                     this.currentPathKey = this.currentPath.ToString();
                     if(!this.writtenPaths.Contains(this.currentPathKey)) {
                         this.writtenPaths.Put(this.currentPathKey, "");
@@ -321,6 +323,7 @@ namespace SqlFunctions {
             } else if(this.hasWildcardPaths && XPathBuilder.IsWildcardPath(m, false)) {
                 string q = XPathBuilder.ReplaceLastSegment(m, this.localName, false);
                 if(this.writtenPaths.ContainsKey(q)) {
+                    this.RestorePendingText();
                     this.repeatStack.Pop();
                     if(this.hasRepeatPaths && this.repeatPaths.ContainsKey(m)) {
                         this.repeatPathIndex.RemoveRepeatPaths(m);
@@ -332,6 +335,7 @@ namespace SqlFunctions {
                 if(this.textBuffer.P() != 0) {
                     this.writtenPaths.Remove(m);
                 } else {
+                    this.RestorePendingText();
                     this.repeatStack.Pop();
                     if(this.hasRepeatPaths && this.repeatPaths.ContainsKey(m)) {
                         this.repeatPathIndex.RemoveRepeatPaths(m);
@@ -350,17 +354,24 @@ namespace SqlFunctions {
             }
             this.skipText = false;
             this.textBuffer.n(0);
-            // The parent's text that was buffered before this child is put back, so the parent's
-            // value continues after the child closes.
-            if(this.pendingText != null) {
-                this.textBuffer.oS(this.pendingText);
-                this.pendingText = null;
-            }
+            this.RestorePendingText();
             this.repeatStack.Pop();
             if(this.hasRepeatPaths && this.repeatPaths.ContainsKey(m)) {
                 this.repeatPathIndex.RemoveRepeatPaths(m);
             }
             this.currentPath.TruncateToMark();
+        }
+
+        /// <summary>
+        /// The parent's text that was buffered before this child is put back when the child
+        /// closes, so the parent's value continues after it; a deeper element closing leaves it
+        /// parked.
+        /// </summary>
+        private void RestorePendingText() {
+            if(this.pendingText != null && this.repeatStack.Depth() == this.pendingDepth + 1) {
+                this.textBuffer.oS(this.pendingText);
+                this.pendingText = null;
+            }
         }
 
         public void AppendValue(string i, string j) {
