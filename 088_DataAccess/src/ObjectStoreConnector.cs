@@ -308,28 +308,23 @@ namespace DataAccess
 			// only the provider and credential setup.
 			ConfigureTransfer();
 
-			string s;
-			// On any exception the call is repeated once after setting IMDSVersion=1; a second
+			// An explicit AWSRegion property is used as given; only without it is the region looked
+			// up. On any exception the call is repeated once after setting IMDSVersion=1; a second
 			// failure propagates out of Connect.
-			try
-			{
-				s = transferClient.q();
-			}
-			catch (Exception)
-			{
-				transferClient.Df("IMDSVersion=1");
-				s = transferClient.q();
-			}
-			// An explicit AWSRegion property takes precedence over the value obtained above.
 			string region = connection.GetConnectionProperty("AWSRegion");
 			if (region == null || region.Length == 0)
 			{
-				transferClient.Dc(s);
+				try
+				{
+					region = transferClient.q();
+				}
+				catch (Exception)
+				{
+					transferClient.Df("IMDSVersion=1");
+					region = transferClient.q();
+				}
 			}
-			else
-			{
-				transferClient.Dc(region);
-			}
+			transferClient.Dc(region);
 			transferClient.Df("SSLIncludeCertChain=true");
 		}
         protected internal virtual void ConfigureTransfer()
