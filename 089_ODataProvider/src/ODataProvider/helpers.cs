@@ -191,24 +191,20 @@ namespace ODataProvider {
 			// Authorization must be configured before the region lookup below, which may need the
 			// credentials source.
 			this.ConfigureAuthorization();
-			string defaultRegion;
-			// If the default region lookup fails, it is retried once with IMDSVersion=1. A second
-			// failure propagates.
-			try {
-				defaultRegion = this.Client.l();
-			}
-			catch (Exception) {
-				this.Client.Rm("IMDSVersion=1");
-				defaultRegion = this.Client.l();
-			}
 			string awsRegion = this.Connection.GetConnectionProperty("AWSRegion");
-			// An explicit AWSRegion takes precedence over the detected default.
+			// An explicit AWSRegion is used as given; only without it is the default region looked
+			// up. If that lookup fails, it is retried once with IMDSVersion=1. A second failure
+			// propagates.
 			if ((awsRegion == null) || (awsRegion.Length == 0)) {
-				this.Client.RI(defaultRegion);
+				try {
+					awsRegion = this.Client.l();
+				}
+				catch (Exception) {
+					this.Client.Rm("IMDSVersion=1");
+					awsRegion = this.Client.l();
+				}
 			}
-			else {
-				this.Client.RI(awsRegion);
-			}
+			this.Client.RI(awsRegion);
 			this.Client.Rm("SSLIncludeCertChain=true");
 		}
 		/// <summary>
