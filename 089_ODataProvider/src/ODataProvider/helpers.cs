@@ -253,7 +253,11 @@ namespace ODataProvider {
 				}
 			}
 			finally {
-				CloudStorageStore.contentCache.N(cacheKey, content);
+				// On a rethrow content still holds what the cache gave; with nothing cached, nothing
+				// is stored.
+				if (content != null) {
+					CloudStorageStore.contentCache.N(cacheKey, content);
+				}
 			}
 			return content.Text;
 		}
