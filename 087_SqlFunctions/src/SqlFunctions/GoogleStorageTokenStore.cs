@@ -11,6 +11,9 @@ namespace SqlFunctions
         public GoogleStorageTokenStore(IDataConnection con, string url)
             : base(con, url, StoreUri.GoogleStoragePrefixes) { }
 
+        private GoogleCredentials credentials;
+        private DateTime tokenExpiry;
+
 
         /// <summary>
         /// Replaces the S3 credential options with an OAuth bearer token and project id read from
@@ -20,13 +23,29 @@ namespace SqlFunctions
         {
             client.rp("GOOGLE_STORAGE");
 
-            GoogleCredentials cs = new GoogleCredentials(connection);
-            // A network fetch is made each time the client is set up, in other words once per
-            // store.
-            cs.Fetch();
+            credentials = new GoogleCredentials(connection);
+            // A network fetch is made each time the client is set up, and again whenever the
+            // token has expired.
+            credentials.Fetch();
+            tokenExpiry = DateTime.UtcNow.AddSeconds(credentials.GetExpiresIn());
 
-            client.rq("OAuthAuthorization=" + cs.GetAuthorization());
-            client.rq("GoogleProjectId=" + cs.GetProjectId());
+            client.rq("OAuthAuthorization=" + credentials.GetAuthorization());
+            client.rq("GoogleProjectId=" + credentials.GetProjectId());
+        }
+
+        /// <summary>
+        /// Once the token's expires_in lifetime has passed, a new token is read from the metadata
+        /// server.
+        /// </summary>
+        protected internal override void RefreshCredentials()
+        {
+            if (DateTime.UtcNow < tokenExpiry)
+            {
+                return;
+            }
+            credentials.Fetch();
+            tokenExpiry = DateTime.UtcNow.AddSeconds(credentials.GetExpiresIn());
+            client.rq("OAuthAuthorization=" + credentials.GetAuthorization());
         }
 
         internal sealed class GoogleCredentials
@@ -58,6 +77,14 @@ namespace SqlFunctions
             public string GetProjectId()
             {
                 return projectId;
+            }
+
+            /// <summary>
+            /// Returns the token's lifetime in seconds.
+            /// </summary>
+            public int GetExpiresIn()
+            {
+                return expiresIn;
             }
 
             /// <summary>
@@ -112,8 +139,7 @@ namespace SqlFunctions
                 tokenType = jp.O();
 
                 ((IJsonNavigator)jp).G("/json/expires_in");
-                // The lifetime is parsed but nothing here uses it, so the token is never
-                // refreshed.
+                // The lifetime decides when GoogleStorageTokenStore fetches a new token.
                 expiresIn = StringUtil2.z(jp.O(), 0);
 
                 ((IJsonNavigator)jp).G("/json/access_token");

@@ -218,6 +218,14 @@ namespace SqlFunctions
         }
 
         /// <summary>
+        /// Runs before each download or upload once set up; a store whose credentials expire
+        /// renews them here.
+        /// </summary>
+        protected internal virtual void RefreshCredentials()
+        {
+        }
+
+        /// <summary>
         /// Apply the Amazon s3-specific settings to the AmazonClient internal token
         /// store.
         /// </summary>
@@ -272,6 +280,7 @@ namespace SqlFunctions
                 G();
                 isInitialized = true;
             }
+            RefreshCredentials();
 
             try
             {
@@ -355,6 +364,7 @@ namespace SqlFunctions
                 G();
                 isInitialized = true;
             }
+            RefreshCredentials();
 
             string key = urlInfo.GetFullUri(cachePath);
             string path = urlInfo.GetOAuthSettingsPath(cachePath);
