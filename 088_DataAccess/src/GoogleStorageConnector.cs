@@ -9,6 +9,9 @@ namespace DataAccess
 
         }
 
+        private GoogleMetadataAuth appDefaultCreds;
+        private DateTime tokenExpiry;
+
         /// <summary>
         /// Overrides the S3 setup; Connect calls it after the proxy and timeout settings and before
         /// the region step.
@@ -17,10 +20,26 @@ namespace DataAccess
         {
             transferClient.DP("GOOGLE_STORAGE");
 
-            GoogleMetadataAuth appDefaultCreds = new GoogleMetadataAuth(connection);
+            appDefaultCreds = new GoogleMetadataAuth(connection);
             appDefaultCreds.Fetch();
+            tokenExpiry = DateTime.UtcNow.AddSeconds(appDefaultCreds.GetExpiresIn());
             transferClient.Df("OAuthAuthorization=" + appDefaultCreds.GetAuthorization());
             transferClient.Df("GoogleProjectId=" + appDefaultCreds.GetProjectId());
+        }
+
+        /// <summary>
+        /// Once the token's expires_in lifetime has passed, a new token is read from the metadata
+        /// server.
+        /// </summary>
+        protected internal override void RefreshCredentials()
+        {
+            if (DateTime.UtcNow < tokenExpiry)
+            {
+                return;
+            }
+            appDefaultCreds.Fetch();
+            tokenExpiry = DateTime.UtcNow.AddSeconds(appDefaultCreds.GetExpiresIn());
+            transferClient.Df("OAuthAuthorization=" + appDefaultCreds.GetAuthorization());
         }
 
         /// <summary>
@@ -49,6 +68,11 @@ namespace DataAccess
             public string GetProjectId()
             {
                 return projectId;
+            }
+
+            public int GetExpiresIn()
+            {
+                return expiresIn;
             }
 
             public void Fetch()

@@ -327,6 +327,15 @@ namespace DataAccess
 			transferClient.Dc(region);
 			transferClient.Df("SSLIncludeCertChain=true");
 		}
+
+        /// <summary>
+        /// Runs before each download or upload once connected; a connector whose credentials
+        /// expire renews them here.
+        /// </summary>
+        protected internal virtual void RefreshCredentials()
+        {
+        }
+
         protected internal virtual void ConfigureTransfer()
         {
             transferClient.DP("AMAZON_S3");
@@ -364,6 +373,7 @@ namespace DataAccess
 				this.Connect();
                 this.initialized = true;
 			}
+			RefreshCredentials();
 
 			try
 			{
@@ -432,6 +442,7 @@ namespace DataAccess
 				this.Connect();
 				this.initialized = true;
 			}
+			RefreshCredentials();
 
             string table = location.GetUrl(tableName);
             string path = location.GetSettingsPath(tableName);
