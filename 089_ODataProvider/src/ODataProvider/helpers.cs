@@ -208,6 +208,12 @@ namespace ODataProvider {
 			this.Client.Rm("SSLIncludeCertChain=true");
 		}
 		/// <summary>
+		/// Runs before each download or upload once initialized; a store whose credentials expire
+		/// renews them here.
+		/// </summary>
+		protected internal virtual void RefreshCredentials() {
+		}
+		/// <summary>
 		/// Overridden for Google Cloud Storage. Both branches enable role credentials, and the
 		/// instance-role branch also routes that retrieval through the firewall.
 		/// </summary>
@@ -238,6 +244,7 @@ namespace ODataProvider {
 				this.Initialize();
 				this.Initialized = true;
 			}
+			this.RefreshCredentials();
 			try {
 				this.Client.RF(this.location.GetSettingsPath(tableName));
 				content = CloudStorageStore.StoredContent.FromBytes(this.Client.j());
@@ -289,6 +296,7 @@ namespace ODataProvider {
 				this.Initialize();
 				this.Initialized = true;
 			}
+			this.RefreshCredentials();
 			string cacheKey = this.location.GetFullPath(tableName);
 			string settingsPath = this.location.GetSettingsPath(tableName);
 			CloudStorageStore.StoredContent remoteContent = null;
@@ -509,16 +517,31 @@ namespace ODataProvider {
 	internal sealed class GoogleStorageStore : CloudStorageStore {
 		public GoogleStorageStore(EvdeFen.Sql.IDataConnection connection, string url) : base(connection, url, CloudStorageStore.PathLocator.GsSchemes) {
 		}
+		private GoogleStorageStore.MetadataTokenFetcher fetcher;
+		private DateTime tokenExpiry;
 		/// <summary>
 		/// This queries the GCE metadata server during authorization, so it only works where that
 		/// server can be reached.
 		/// </summary>
 		protected internal override void ConfigureAuthorization() {
 			this.Client.RR("GOOGLE_STORAGE");
-			GoogleStorageStore.MetadataTokenFetcher fetcher = new GoogleStorageStore.MetadataTokenFetcher(this.Connection);
-			fetcher.FetchMetadata();
-			this.Client.Rm("OAuthAuthorization=" + fetcher.GetAuthorizationHeader());
-			this.Client.Rm("GoogleProjectId=" + fetcher.GetProjectId());
+			this.fetcher = new GoogleStorageStore.MetadataTokenFetcher(this.Connection);
+			this.fetcher.FetchMetadata();
+			this.tokenExpiry = DateTime.UtcNow.AddSeconds(this.fetcher.GetExpiresIn());
+			this.Client.Rm("OAuthAuthorization=" + this.fetcher.GetAuthorizationHeader());
+			this.Client.Rm("GoogleProjectId=" + this.fetcher.GetProjectId());
+		}
+		/// <summary>
+		/// Once the token's expires_in lifetime has passed, a new token is read from the metadata
+		/// server.
+		/// </summary>
+		protected internal override void RefreshCredentials() {
+			if (DateTime.UtcNow < this.tokenExpiry) {
+				return;
+			}
+			this.fetcher.FetchMetadata();
+			this.tokenExpiry = DateTime.UtcNow.AddSeconds(this.fetcher.GetExpiresIn());
+			this.Client.Rm("OAuthAuthorization=" + this.fetcher.GetAuthorizationHeader());
 		}
 		internal sealed class MetadataTokenFetcher {
 			public MetadataTokenFetcher(EvdeFen.Sql.IDataConnection connection) {
@@ -529,6 +552,9 @@ namespace ODataProvider {
 			}
 			public string GetProjectId() {
 				return this.projectId;
+			}
+			public int GetExpiresIn() {
+				return this.expiresIn;
 			}
 			public void FetchMetadata() {
 				RequestConfig config = HashUtil.WA((ODataConnection2)this.connection);
