@@ -61,17 +61,13 @@ namespace ODataProvider
             {
                 if (!StringUtil.Nm(parts[i]))
                 {
-                    int colon = parts[i].IndexOf(':');
+                    int colon = parts[i].IndexOf('[') >= 0 ? parts[i].IndexOf(':', 0, parts[i].IndexOf('[')) : parts[i].IndexOf(':');
                     string part = parts[i];
                     // Only the last segment keeps a bracket condition, with whitespace and &quot;
                     // removed. Example: "b[@t = &quot;x&quot;]" becomes "/b[@t=x]".
                     if (i == parts.Length - 1 && parts[i].IndexOf('[') > 0)
                     {
                         int bracket = parts[i].IndexOf('[');
-                        if (colon > bracket)
-                        {
-                            colon = -1;
-                        }
                         path = path + "/" + StringUtil2.d(part, colon + 1, bracket);
                         string condition = StringUtil.Tb(StringUtil2.d(part, bracket), "\\s+|&quot;", "");
                         path += condition;
