@@ -367,7 +367,7 @@ namespace OAuthClient {
 			for (int index = 0; index<parts.Length; index++) {
 				if (!StringUtil2.Tk(parts[index])) {
 					int colon;
-					colon = parts[index].IndexOf(':');
+					colon = parts[index].IndexOf('[') >= 0 ? parts[index].IndexOf(':', 0, parts[index].IndexOf('[')) : parts[index].IndexOf(':');
 					string part;
 					part = parts[index];
 					// A predicate on the last step is kept with its whitespace and &quot; removed,
@@ -376,9 +376,6 @@ namespace OAuthClient {
 					if (index == parts.Length-1 && parts[index].IndexOf('[') >= 1) {
 						int bracket;
 						bracket = parts[index].IndexOf('[');
-						if (colon > bracket) {
-							colon = -1;
-						}
 						xpath = xpath + "/" + StringHelper.S(part, colon+1, bracket);
 						string predicate;
 						predicate = StringUtil2.EL(StringHelper.S(part, bracket), "\\s+|&quot;", "");
