@@ -26,16 +26,18 @@ namespace OAuthClient
 
 		public static void CloseHandle(string p_handle)
 		{
-			if (p_handle != null && handles.ContainsKey(p_handle))
+			// The lookup, flush and removal all run inside the lock, so a concurrent close of the
+			// same handle cannot race with it.
+			lock (handleLock)
 			{
-				object handler = handles.k(p_handle);
-				if (handler is XmlWriterHandler)
+				if (p_handle != null && handles.ContainsKey(p_handle))
 				{
-					((XmlWriterHandler)handler).Flush();
-				}
+					object handler = handles.k(p_handle);
+					if (handler is XmlWriterHandler)
+					{
+						((XmlWriterHandler)handler).Flush();
+					}
 
-				lock (handleLock)
-				{
 					handles.Remove(p_handle);
 					return;
 				}
