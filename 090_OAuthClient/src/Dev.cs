@@ -22,12 +22,14 @@ namespace OAuthClient {
         }
 
         public static void CloseHandle(string handle) {
-            if (handle != null && Handles.ContainsKey(handle)) {
-                lock(handlesLock) {
+            // The lookup and removal run inside one lock, so a concurrent close of the same handle
+            // cannot race with it.
+            lock(handlesLock) {
+                if (handle != null && Handles.ContainsKey(handle)) {
                     Handles.Remove(handle);
+                } else {
+                    throw new TimeParseException("The handle '" + handle + "' is invalid.");
                 }
-            } else {
-                throw new TimeParseException("The handle '" + handle + "' is invalid.");
             }
         }
         public static FormattedFileParser GetReader(MIRORELContext context, string handle) {
