@@ -1002,9 +1002,9 @@ namespace SqlFunctions
 
                 try
                 {
-                    // Dropping a column does not set the changed flag, so the columns are not read
-                    // again after a drop alone.
+                    // A drop sets the changed flag too, so the columns are read again after it.
                     DropColumn(d, t);
+                    p = true;
                     if (logger != null)
                     {
                         logger.Log(RealDbDataAccessBase.DebugLogLevel, "", "[" + cache.Mt() + "|Q-Id]\t" + "[{1}|{2}] " + "The column [{0}] has been drop from the schema.", new string[] { t.GetColumnAlias(), "META", "Schema" }, "META", "Schema");
