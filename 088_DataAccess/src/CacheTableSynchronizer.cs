@@ -832,6 +832,7 @@ namespace DataAccess
 					try
 					{
 						DropColumn(st1, ci);
+						bRet = true;
 						if ((logger != null))
 						{
 							logger.Log(RealDbDataAccess.api, LogEntry2.MetaSchema.WithChannel(connection.GetUserName()), "The column [{0}] has been drop from the schema.", ci.GetColumnAlias());
@@ -848,8 +849,8 @@ namespace DataAccess
 				}
 			}
 
-			// The return value is true only for adds, renames or type and size changes. Drops
-			// alone return false, so the caller does not reread the columns.
+			// The return value is true for adds, renames, type and size changes and drops, so the
+			// caller rereads the columns after any of them.
 			return bRet;
 		}
 
