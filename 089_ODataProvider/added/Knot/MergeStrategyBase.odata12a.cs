@@ -359,8 +359,9 @@ namespace ODataProvider {
                     Log(ChangeCaptureAccess.LogLevelInfo, "Skip the drop column operation for column [{0}].", dropped.GetColumnName());
                     continue;
                 }
-                // A drop alone does not make the columns be read again.
+                // A drop too makes the columns be read again.
                 Alter(() => DropColumn(table, dropped), "The column [{0}] has been drop from the schema.", "Unable to drop the column [{0}] from the schema. {1}", dropped.GetColumnAlias());
+                changed = true;
             }
             return changed;
         }
