@@ -1583,6 +1583,12 @@ namespace DataAccess
 				case 14L:
 					activeConnectionIdLimit = (int)reader.GetPosition();
 					break;
+				case 15L:
+					initialSourceConnectionId = reader.ix((int)reader.GetDataLength());
+					break;
+				case 16L:
+					retrySourceConnectionId = reader.ix((int)reader.GetDataLength());
+					break;
 				default:
 					reader.ix((int)reader.GetDataLength());
 					break;
