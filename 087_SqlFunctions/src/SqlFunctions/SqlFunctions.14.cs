@@ -178,8 +178,9 @@ namespace SqlFunctions
             RemoveActiveToken(slot.pageToken);
           }
           slot.state = 2;
-          // Every WaitOne in FetchPage or StartPage is matched by this Release. If one is skipped,
-          // fewer slots can be in flight, and once all permits are used both threads block.
+          // Every WaitOne in FetchPage or StartPage is matched by this Release, or by StartPage's
+          // own Release when it stops waiting or fails. If one is skipped, fewer slots can be in
+          // flight, and once all permits are used both threads block.
           slotSemaphore.Release(1);
         }
         RecordPage(slot);
@@ -430,15 +431,26 @@ namespace SqlFunctions
           int position = Interlocked.Increment(ref writeIndex);
           PageSlot slot = slots[position % slots.Length];
           // Takes a permit first, then waits for any request still running in the chosen slot to
-          // finish before the slot is reused.
-          slotSemaphore.WaitOne();
+          // finish before the slot is reused; either wait ends once the reader stops.
+          while (!slotSemaphore.WaitOne(200))
+          {
+            if (stopped)
+            {
+              return;
+            }
+          }
           acquired = true;
-          while (slot.state == 1)
+          while (slot.state == 1 && !stopped)
           {
             lock (slot)
             {
               SyncHelper.WaitOn(slot, 20);
             }
+          }
+          if (stopped)
+          {
+            slotSemaphore.Release(1);
+            return;
           }
           lock (slot)
           {
