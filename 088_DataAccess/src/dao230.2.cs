@@ -268,7 +268,7 @@ namespace DataAccess {
             else if (y == ':') { m = z; u |= 2; e.State = 4; }
             else throw CreateParseError(b); for (; e.State != 65536; ) { int aa = e.State;
                 switch (aa) { case 2: m = ReadNumber(b, e); u |= 2; y = ReadSeparator(b, e); if (y == '.') e.State = 16; else if (y == ':') e.State = 4; else if (y != 0) throw CreateParseError(b); break;
-                    case 4: n = ReadNumber(b, e); u |= 4; y = ReadSeparator(b, e); if (y == '.') e.State = 16; else if (y == ':') e.State = 8; else if (y != 0) throw CreateParseError(b); break;
+                    case 4: n = ReadNumber(b, e); u |= 4; y = ReadSeparator(b, e); if (y == '.') e.State = 16; else if (y == ':') e.State = 8; else if (y == '+' || y == '-' || y == 'z' || y == 'Z') e.State = 32; else if (y == 'a' || y == 'A' || y == 'p' || y == 'P') e.State = 64; else if (y != 0) throw CreateParseError(b); break;
                     // After seconds, a '.' starts the fraction. A sign or 'z'/'Z' starts the
                     // offset, and 'a'/'p' starts an AM/PM marker. Any other character is an error.
                     case 8: p = ReadNumber(b, e); u |= 8; y = ReadSeparator(b, e); if (y == '.') e.State = 16; else { switch (y) { case '+':
