@@ -345,7 +345,7 @@ namespace DataAccess
 						}
 					}
 				}
-				else
+				else if (rows != null)
 				{
 					using (ItemEnumerator<ConnectionProperties2> enumerator = rows.i())
 					{
