@@ -251,6 +251,10 @@ namespace SqlFunctions
                 // localized exception.
                 throw new LocalizedException("Error adding XPath: " + ex.Q());
             }
+            finally
+            {
+                this.currentNode = null;
+            }
         }
 
         public void Reset()

@@ -194,6 +194,10 @@ namespace DataAccess
 			{
 				throw new ProviderException("JsonWriter Error", "Error adding XPath: " + e.Message, e);
 			}
+			finally
+			{
+				currentNode = null;
+			}
 		}
 	}
 }

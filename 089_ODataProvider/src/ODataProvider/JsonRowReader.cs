@@ -669,6 +669,8 @@ namespace ODataProvider {
 				current = null;
 			} catch (ConnectorException e) {
 				throw new HttpRequestException("Error adding XPath: " + e.GetDetails());
+			} finally {
+				current = null;
 			}
 		}
 
