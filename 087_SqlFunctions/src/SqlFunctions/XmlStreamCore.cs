@@ -39,14 +39,11 @@ namespace SqlFunctions {
             b = "";
             for(int g = 0; g < e.Length; g++) {
                 if(!StringUtil2.ge(e[g])) {
-                    int i = e[g].IndexOf(':');
+                    int i = e[g].IndexOf('[') >= 0 ? e[g].IndexOf(':', 0, e[g].IndexOf('[')) : e[g].IndexOf(':');
                     string k = e[g];
                     // Only a bracket on the last segment keeps its predicate.
                     if((g == (e.Length - 1)) && (e[g].IndexOf('[') > 0)) {
                         int l = e[g].IndexOf('[');
-                        if(i > l) {
-                            i = -1;
-                        }
                         b = b + "/" + StringHelper.e(k, i + 1, l);
                         string m = StringUtil2.oI(k.Substring(l), @"\s+|&quot;", "");
                         b = b + m;
