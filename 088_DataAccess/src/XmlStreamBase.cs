@@ -177,7 +177,7 @@ namespace DataAccess
 	/// <summary>
 	/// Backslashes become '/', '*' becomes WildcardChar, a leading '/' is added and a trailing one
 	/// removed, except for "/" itself. With d set, "[0]" is removed. In each non-empty piece, text
-	/// up to the first ':' is dropped, and only the last piece keeps its bracket predicate.
+	/// up to the first ':' before any '[' is dropped, and only the last piece keeps its bracket predicate.
 	/// </summary>
 	public static String NormalizePath(String b, bool d)
 	{
@@ -210,15 +210,11 @@ namespace DataAccess
 		{
 			if (!StringUtil.IsNullOrEmpty(e[g]))
 			{
-				int i = e[g].IndexOf(':');
+				int i = e[g].IndexOf('[') >= 0 ? e[g].IndexOf(':', 0, e[g].IndexOf('[')) : e[g].IndexOf(':');
 				String k = e[g];
 				if (g == e.Length - 1 && e[g].IndexOf('[') > 0)
 				{
 					int j = e[g].IndexOf('[');
-					if (i > j)
-					{
-						i = -1;
-					}
 					b = b + "/" + StringSlicer.Range(k, i + 1, j);
 					String l = StringUtil.CL(StringSlicer.TailOf(k, j), "\\s+|&quot;", "");
 					b += l;
