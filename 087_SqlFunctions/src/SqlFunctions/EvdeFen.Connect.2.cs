@@ -255,8 +255,6 @@ namespace SqlFunctions {
 						}
 					}
 				}
-				// Clearing the current node makes the next AddXPath start again from the roots.
-				this.currentNode = null;
 			}
 			catch(ProviderException ex)
 			{
@@ -266,6 +264,7 @@ namespace SqlFunctions {
 			}
 			finally
 			{
+				// Clearing the current node on every exit makes the next AddXPath start again from the roots.
 				this.currentNode = null;
 			}
 		}

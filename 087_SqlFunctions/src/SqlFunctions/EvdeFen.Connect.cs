@@ -242,8 +242,6 @@ namespace SqlFunctions
                         }
                     }
                 }
-                // Reset so the next AddXPath call starts again from the roots.
-                this.currentNode = null;
             }
             catch (ProviderException ex)
             {
@@ -253,6 +251,7 @@ namespace SqlFunctions
             }
             finally
             {
+                // Cleared on every exit, so the next AddXPath call starts again from the roots.
                 this.currentNode = null;
             }
         }
