@@ -39,11 +39,11 @@ namespace SqlFunctions {
             b = "";
             for(int g = 0; g < e.Length; g++) {
                 if(!StringUtil2.ge(e[g])) {
-                    int i = e[g].IndexOf('[') >= 0 ? e[g].IndexOf(':', 0, e[g].IndexOf('[')) : e[g].IndexOf(':');
                     string k = e[g];
+                    int l = k.IndexOf('[');
+                    int i = l >= 0 ? k.IndexOf(':', 0, l) : k.IndexOf(':');
                     // Only a bracket on the last segment keeps its predicate.
-                    if((g == (e.Length - 1)) && (e[g].IndexOf('[') > 0)) {
-                        int l = e[g].IndexOf('[');
+                    if((g == (e.Length - 1)) && (l > 0)) {
                         b = b + "/" + StringHelper.e(k, i + 1, l);
                         string m = StringUtil2.oI(k.Substring(l), @"\s+|&quot;", "");
                         b = b + m;
