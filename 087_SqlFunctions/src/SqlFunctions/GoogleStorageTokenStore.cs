@@ -26,10 +26,7 @@ namespace SqlFunctions
             credentials = new GoogleCredentials(connection);
             // A network fetch is made each time the client is set up, and again whenever the
             // token has expired.
-            credentials.Fetch();
-            tokenExpiry = DateTime.UtcNow.AddSeconds(credentials.GetExpiresIn());
-
-            client.rq("OAuthAuthorization=" + credentials.GetAuthorization());
+            FetchToken();
             client.rq("GoogleProjectId=" + credentials.GetProjectId());
         }
 
@@ -43,6 +40,15 @@ namespace SqlFunctions
             {
                 return;
             }
+            FetchToken();
+        }
+
+        /// <summary>
+        /// Reads a token from the metadata server, notes when it expires and sets it as the
+        /// client's OAuth authorization.
+        /// </summary>
+        private void FetchToken()
+        {
             credentials.Fetch();
             tokenExpiry = DateTime.UtcNow.AddSeconds(credentials.GetExpiresIn());
             client.rq("OAuthAuthorization=" + credentials.GetAuthorization());
