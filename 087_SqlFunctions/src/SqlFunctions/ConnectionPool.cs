@@ -86,7 +86,7 @@ namespace SqlFunctions
                     object obj = this.syncRoot;
                     lock (obj)
                     {
-                        bool canCreate = this.idleCount == 0 && this.totalCount < this.settings.maxSize;
+                        bool canCreate = this.CanCreate();
                         if (canCreate)
                         {
                             connection = this.CreateConnection();
@@ -286,6 +286,15 @@ namespace SqlFunctions
             this.available.Release();
         }
 
+        /// <summary>
+        /// True when no connection is idle and the pool is below its maximum size, so a new
+        /// connection may be created.
+        /// </summary>
+        private bool CanCreate()
+        {
+            return this.idleCount == 0 && this.totalCount < this.settings.maxSize;
+        }
+
         private DefaultConnectionHolder WaitForIdle(int timeout)
         {
             bool signaled = false;
@@ -311,7 +320,7 @@ namespace SqlFunctions
                     {
                         break;
                     }
-                    if (timeout <= 0 && this.idleCount == 0 && this.totalCount < this.settings.maxSize)
+                    if (noTimeout && this.CanCreate())
                     {
                         break;
                     }
