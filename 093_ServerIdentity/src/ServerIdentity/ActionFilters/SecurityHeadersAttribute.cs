@@ -19,21 +19,20 @@ namespace ServerIdentity.ActionFilters
             if (test is null)
                 return;
 
-            // True only for AccountController with IsAutoriserIframe set; it drops the
-            // frame-ancestors rules so the page can be framed.
+            // True only for AccountController with IsAutoriserIframe set; it drops
+            // X-Frame-Options and the frame-ancestors rules so the page can be framed.
             bool isAutoriserIframe = (context.Controller as Controllers.AccountController)?.IsAutoriserIframe == true;
 
 
-            // https://docs.microsoft.com/en-us/aspnet/core/security/anti-request-forgery#javascript-ajax-and-spas
-            if (!isAutoriserIframe && !context.HttpContext.Response.Headers.ContainsKey("X-Frame-Options"))
-            {
-                // Left out when framing is allowed, like the frame-ancestors rules.
-                context.HttpContext.Response.Headers.Append("X-Frame-Options", "SAMEORIGIN");
-            }
-
-            // https://www.w3.org/TR/CSP2/
             if (!isAutoriserIframe)
             {
+                // https://docs.microsoft.com/en-us/aspnet/core/security/anti-request-forgery#javascript-ajax-and-spas
+                if (!context.HttpContext.Response.Headers.ContainsKey("X-Frame-Options"))
+                {
+                    context.HttpContext.Response.Headers.Append("X-Frame-Options", "SAMEORIGIN");
+                }
+
+                // https://www.w3.org/TR/CSP2/
                 if (!context.HttpContext.Response.Headers.ContainsKey("Content-Security-Policy"))
                 {
                     context.HttpContext.Response.Headers.Append("Content-Security-Policy", "frame-ancestors 'self';");
