@@ -69,20 +69,12 @@ namespace ServerIdentity.ActionFilters
             }
         }
         /// <summary>
-        /// Returns true only when the account from TempData has a Graph provider configuration and
-        /// the scheme it builds matches expectedScheme; a null expectedScheme accepts any scheme
-        /// built.
+        /// Returns true only when the account from tempData (the request's TempData, which the
+        /// caller has already read) has a Graph provider configuration and the scheme it builds
+        /// matches expectedScheme; a null expectedScheme accepts any scheme built.
         /// </summary>
-        private async Task<bool> CheckIntegriteAsync(ActionExecutingContext context, string? expectedScheme)
+        private async Task<bool> CheckIntegriteAsync(ActionExecutingContext context, ITempDataDictionary tempData, string? expectedScheme)
         {
-            ITempDataDictionary? tempData = GetTempDataFromContext(context);
-
-            if (tempData is null)
-            {
-                Redirectioner(context, nameof(MyIdentity.Server.AccountController.RedirigerToFournisseurIdentite), nameof(MyIdentity.Server.AccountController.RedirigerAfterToFournisseurRefuserADC), null);
-                return false;
-            }
-
             string? accountName = ConstantesTempData.GetAccountName(tempData, null);
 
             // The quoted name in this message is empty or blank, since that is the case being
@@ -173,7 +165,7 @@ namespace ServerIdentity.ActionFilters
                 // skipped.
                 if (string.IsNullOrWhiteSpace(schemeName))
                 {
-                    if (await CheckIntegriteAsync(context, null))
+                    if (await CheckIntegriteAsync(context, tempData, null))
                         await next();
                     return;
                 }
@@ -190,7 +182,7 @@ namespace ServerIdentity.ActionFilters
 
                 // An unknown scheme is built from the account and must then match the requested
                 // name exactly before the action runs.
-                if (scheme is not null || await CheckIntegriteAsync(context, schemeName))
+                if (scheme is not null || await CheckIntegriteAsync(context, tempData, schemeName))
                     await next();
             }
             catch (Exception ex)
