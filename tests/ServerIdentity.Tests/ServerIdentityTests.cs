@@ -58,14 +58,6 @@ public class ServerIdentityTests : IDisposable
 
         Assert.Equal(HttpStatusCode.OK, reponse.StatusCode);
         Assert.Contains("<h1>Error</h1>", await reponse.Content.ReadAsStringAsync());
-    }
-
-    [Fact]
-    public async Task PageView_LeavesTheSiteCookiesInPlace()
-    {
-        using HttpClient client = _factory.CreateClient();
-
-        HttpResponseMessage reponse = await client.GetAsync("/Home/Error?errorId=inconnu");
 
         string effacement = reponse.Headers.TryGetValues("Clear-Site-Data", out var valeurs) ? string.Join(",", valeurs) : "";
         Assert.DoesNotContain("cookies", effacement);
