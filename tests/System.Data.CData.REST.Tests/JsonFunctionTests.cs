@@ -4,7 +4,7 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// The JSON aggregate functions (JSON_SUM, JSON_COUNT) over a JSONPath with an item range.
+// The JSON aggregate functions (JSON_SUM, JSON_COUNT) over a JSONPath, with or without an item range, and JSON_EXTRACT.
 public class JsonFunctionTests
 {
     private const string Commandes = "{\"commandes\":[{\"total\":10},{\"total\":2.5},{\"remise\":1},{\"total\":4}]}";
@@ -79,7 +79,7 @@ public class JsonPathKeyTests
 
 // The JSON body writer of the requests (JsonPathWriter): values put at paths make one JSON text (strings escaped, a
 // number's group separators dropped, booleans in lower case, missing array items as null); a path whose index is not
-// a number is refused.
+// a number is refused, and the next path starts again from the root.
 public class JsonPathWriterTests
 {
     [Fact]

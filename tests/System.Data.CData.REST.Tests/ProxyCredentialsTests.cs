@@ -4,7 +4,7 @@ using Xunit;
 namespace System.Data.CData.REST.Tests;
 
 // A proxy's settings (src/ProxyCredentials.cs): a host matching an entry of the bypass list (with its wildcards) goes
-// direct, and automatic proxy detection is refused.
+// direct, without credentials no Basic header is sent, and automatic proxy detection is refused.
 public class ProxyCredentialsTests
 {
     [Fact]

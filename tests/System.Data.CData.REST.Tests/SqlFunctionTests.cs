@@ -4,7 +4,7 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// The SQL functions that the REST provider runs as formatters (DATEADD, CEILING, split).
+// The SQL functions that the REST provider runs as formatters (DATEADD, CEILING, split, PATINDEX, ROUND).
 public class SqlFunctionTests
 {
     private static string Call(MIRORELFormatter f, params string[] args)
