@@ -17,8 +17,9 @@ public class ConfigParserTests
         public void SinkRecordKey(string key) { Lignes.Add("=" + key); }
     }
 
-    [Fact]
-    public void Un_fichier_inclus_est_lu_avant_la_suite_du_fichier()
+    // Writes base.ini and the root file (its text made from base.ini's path) in a temporary folder, parses the root
+    // file and returns the recorded lines; the folder is deleted afterwards.
+    private static List<string> Lire(string nomRacine, Func<string, string> texteRacine)
     {
         string dossier = Path.Combine(Path.GetTempPath(), "rest-config-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dossier);
@@ -26,13 +27,13 @@ public class ConfigParserTests
         {
             string inclus = Path.Combine(dossier, "base.ini");
             File.WriteAllText(inclus, "[base]\nnom=ventes\n");
-            string racine = Path.Combine(dossier, "serveur.ini");
-            File.WriteAllText(racine, "include " + inclus + "\n# commentaire\n[serveur]\nhote = localhost\nport=9089\n");
+            string racine = Path.Combine(dossier, nomRacine);
+            File.WriteAllText(racine, texteRacine(inclus));
             var journal = new Journal();
 
             new ConfigParser(journal).ParseRootFile(racine);
 
-            Assert.Equal(new[] { "[base]", "nom", "=ventes", "fin", "[serveur]", "hote", "=localhost", "port", "=9089", "fin" }, journal.Lignes);
+            return journal.Lignes;
         }
         finally
         {
@@ -41,26 +42,19 @@ public class ConfigParserTests
     }
 
     [Fact]
+    public void Un_fichier_inclus_est_lu_avant_la_suite_du_fichier()
+    {
+        List<string> lignes = Lire("serveur.ini", inclus => "include " + inclus + "\n# commentaire\n[serveur]\nhote = localhost\nport=9089\n");
+
+        Assert.Equal(new[] { "[base]", "nom", "=ventes", "fin", "[serveur]", "hote", "=localhost", "port", "=9089", "fin" }, lignes);
+    }
+
+    [Fact]
     public void Une_commande_inconnue_laisse_lire_l_include_qui_suit()
     {
-        string dossier = Path.Combine(Path.GetTempPath(), "rest-config-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dossier);
-        try
-        {
-            string inclus = Path.Combine(dossier, "base.ini");
-            File.WriteAllText(inclus, "[base]\nnom=ventes\n");
-            string racine = Path.Combine(dossier, "krb5.conf");
-            File.WriteAllText(racine, "module greffon.so\ninclude " + inclus + "\n");
-            var journal = new Journal();
+        List<string> lignes = Lire("krb5.conf", inclus => "module greffon.so\ninclude " + inclus + "\n");
 
-            new ConfigParser(journal).ParseRootFile(racine);
-
-            Assert.Equal(new[] { "[base]", "nom", "=ventes", "fin" }, journal.Lignes);
-        }
-        finally
-        {
-            Directory.Delete(dossier, true);
-        }
+        Assert.Equal(new[] { "[base]", "nom", "=ventes", "fin" }, lignes);
     }
 
     [Fact]
