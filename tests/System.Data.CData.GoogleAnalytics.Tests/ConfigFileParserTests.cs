@@ -17,23 +17,24 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			public void TrimPath(string path) { Calls.Add("value " + path); }
 		}
 
-		[Fact]
-		public void SectionsTagsAndAnIncludedFileOfTheSameFolderAreWritten()
+		/// <summary>
+		/// Writes realms.conf and main.conf (with the given text) in a temporary folder, parses main.conf and
+		/// returns the recorded calls; the folder is deleted afterwards.
+		/// </summary>
+		private static List<string> Parse(string mainText)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "ga4-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			try
 			{
-				// A bare name in an include line is looked up in the folder of the including file.
 				File.WriteAllText(Path.Combine(folder, "realms.conf"), "[realms]\n EXAMPLE = kdc1\n");
 				string main = Path.Combine(folder, "main.conf");
-				File.WriteAllText(main, "include realms.conf\n[libdefaults]\n default_realm = EXAMPLE.COM\n");
+				File.WriteAllText(main, mainText);
 				RecordingWriter writer = new RecordingWriter();
 
 				new ConfigFileParser(writer).ParseFile(main);
 
-				Assert.Equal(new[] { "section realms", "tag EXAMPLE", "value kdc1", "end",
-					"section libdefaults", "tag default_realm", "value EXAMPLE.COM", "end" }, writer.Calls);
+				return writer.Calls;
 			}
 			finally
 			{
@@ -42,25 +43,21 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		}
 
 		[Fact]
+		public void SectionsTagsAndAnIncludedFileOfTheSameFolderAreWritten()
+		{
+			// A bare name in an include line is looked up in the folder of the including file.
+			List<string> calls = Parse("include realms.conf\n[libdefaults]\n default_realm = EXAMPLE.COM\n");
+
+			Assert.Equal(new[] { "section realms", "tag EXAMPLE", "value kdc1", "end",
+				"section libdefaults", "tag default_realm", "value EXAMPLE.COM", "end" }, calls);
+		}
+
+		[Fact]
 		public void AnIncludeAfterAnUnknownCommandIsRead()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "ga4-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			try
-			{
-				File.WriteAllText(Path.Combine(folder, "realms.conf"), "[realms]\n EXAMPLE = kdc1\n");
-				string main = Path.Combine(folder, "main.conf");
-				File.WriteAllText(main, "module plugin.so\ninclude realms.conf\n");
-				RecordingWriter writer = new RecordingWriter();
+			List<string> calls = Parse("module plugin.so\ninclude realms.conf\n");
 
-				new ConfigFileParser(writer).ParseFile(main);
-
-				Assert.Equal(new[] { "section realms", "tag EXAMPLE", "value kdc1", "end" }, writer.Calls);
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
-			}
+			Assert.Equal(new[] { "section realms", "tag EXAMPLE", "value kdc1", "end" }, calls);
 		}
 
 		[Fact]
