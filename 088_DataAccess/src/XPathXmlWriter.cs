@@ -189,9 +189,6 @@ namespace DataAccess
 						}
 					}
 				}
-				// Each path starts again from the top level, so current is cleared once every step
-				// is applied.
-				this.current = null;
 			}
 			catch (ProviderException ex)
 			{
@@ -201,6 +198,7 @@ namespace DataAccess
 			}
 			finally
 			{
+				// Each path starts again from the top level, so current is cleared on every exit.
 				this.current = null;
 			}
 		}

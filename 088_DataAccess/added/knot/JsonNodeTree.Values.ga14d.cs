@@ -187,8 +187,6 @@ namespace DataAccess
 						}
 					}
 				}
-				// Each call starts again from the roots.
-				currentNode = null;
 			}
 			catch (ProviderException e)
 			{
@@ -196,6 +194,7 @@ namespace DataAccess
 			}
 			finally
 			{
+				// Each call starts again from the roots, on every exit.
 				currentNode = null;
 			}
 		}
