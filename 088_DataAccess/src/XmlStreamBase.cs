@@ -210,11 +210,11 @@ namespace DataAccess
 		{
 			if (!StringUtil.IsNullOrEmpty(e[g]))
 			{
-				int i = e[g].IndexOf('[') >= 0 ? e[g].IndexOf(':', 0, e[g].IndexOf('[')) : e[g].IndexOf(':');
 				String k = e[g];
-				if (g == e.Length - 1 && e[g].IndexOf('[') > 0)
+				int j = k.IndexOf('[');
+				int i = j >= 0 ? k.IndexOf(':', 0, j) : k.IndexOf(':');
+				if (g == e.Length - 1 && j > 0)
 				{
-					int j = e[g].IndexOf('[');
 					b = b + "/" + StringSlicer.Range(k, i + 1, j);
 					String l = StringUtil.CL(StringSlicer.TailOf(k, j), "\\s+|&quot;", "");
 					b += l;
