@@ -21,9 +21,7 @@ namespace DataAccess
             transferClient.DP("GOOGLE_STORAGE");
 
             appDefaultCreds = new GoogleMetadataAuth(connection);
-            appDefaultCreds.Fetch();
-            tokenExpiry = DateTime.UtcNow.AddSeconds(appDefaultCreds.GetExpiresIn());
-            transferClient.Df("OAuthAuthorization=" + appDefaultCreds.GetAuthorization());
+            FetchToken();
             transferClient.Df("GoogleProjectId=" + appDefaultCreds.GetProjectId());
         }
 
@@ -37,6 +35,15 @@ namespace DataAccess
             {
                 return;
             }
+            FetchToken();
+        }
+
+        /// <summary>
+        /// Reads a token from the metadata server, notes when it expires and hands its
+        /// authorization to the transfer client.
+        /// </summary>
+        private void FetchToken()
+        {
             appDefaultCreds.Fetch();
             tokenExpiry = DateTime.UtcNow.AddSeconds(appDefaultCreds.GetExpiresIn());
             transferClient.Df("OAuthAuthorization=" + appDefaultCreds.GetAuthorization());
