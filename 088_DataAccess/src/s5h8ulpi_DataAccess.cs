@@ -1011,7 +1011,6 @@ namespace DataAccess {
                 found = true;
               } else if ((((object) (column)) is EvdeFen.Sql.SqlGeneralColumn) && StringUtil.Iq(keyName, column.GetColumnName())) {
                 if (connection.GetDbOptionFlag(EvdeFen.Sql.DbOptions.SourceResolvesAliases)) {
-                  keys.f(column.GetAlias(), keyIndex);
                   keyName = column.GetAlias();
                 }
                 found = true;

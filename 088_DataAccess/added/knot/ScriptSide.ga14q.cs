@@ -138,7 +138,7 @@ namespace DataAccess
 
 	internal partial class ItemList<T>
 	{
-		/// <summary>Puts a value at an index (s5h8ulpi's key columns take a column's alias in place of its name): SetItem.</summary>
+		/// <summary>Puts a value at an index, in place of the one there: SetItem.</summary>
 		public void f(T value, int index) { SetItem(value, index); }
 	}
 
