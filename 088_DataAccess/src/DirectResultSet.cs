@@ -39,7 +39,6 @@ namespace DataAccess {
                 this.lineReader.SkipLine();
             this.lineReader = (ILineReader) a;
             base.RestoreState(null);
-            this.Absolute(-1);
         }
     }
 }

@@ -36,7 +36,6 @@ namespace DataAccess {
             this.mappings = null;
             this.BuildMappings();
             base.RestoreState(null);
-            this.Absolute(-1);
         }
 
         public void SetNullMarker(Object d) {
