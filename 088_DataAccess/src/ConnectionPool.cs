@@ -88,7 +88,7 @@ namespace DataAccess
 					// A new connection is created only when none is idle and the pool is below
 					// MaxSize. Otherwise the thread waits for an idle one, looping until it gets
 					// one or the timeout passes.
-					if (idleCount == 0 && totalCount < poolSettings.MaxSize)
+					if (HasRoomForNew())
 					{
 						sql = CreateConnection();
 						break;
@@ -266,6 +266,14 @@ namespace DataAccess
 		}
 
 		/// <summary>
+		/// True when no connection is idle and the pool is below MaxSize, so a new one may be created.
+		/// </summary>
+		private bool HasRoomForNew()
+		{
+			return idleCount == 0 && totalCount < poolSettings.MaxSize;
+		}
+
+		/// <summary>
 		/// A timeout of zero or less polls in 20 ms steps until a connection is released or there is
 		/// room for a new one.
 		/// </summary>
@@ -290,7 +298,7 @@ namespace DataAccess
 					{
 						break;
 					}
-					if (timeout <= 0 && idleCount == 0 && totalCount < poolSettings.MaxSize)
+					if (timeout <= 0 && HasRoomForNew())
 					{
 						break;
 					}
