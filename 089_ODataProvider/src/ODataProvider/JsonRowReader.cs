@@ -665,11 +665,10 @@ namespace ODataProvider {
 						}
 					}
 				}
-				// Each call starts again from the roots.
-				current = null;
 			} catch (ConnectorException e) {
 				throw new HttpRequestException("Error adding XPath: " + e.GetDetails());
 			} finally {
+				// Each call starts again from the roots, on every exit.
 				current = null;
 			}
 		}

@@ -279,8 +279,6 @@ namespace ODataProvider
 			  }
 			}
 		  }
-		  // clear out the previous value now that the xPath has been added
-		  this.previousValue = null;
 		}
 		catch (ConnectorException e)
 		{
@@ -290,6 +288,7 @@ namespace ODataProvider
 		}
 		finally
 		{
+		  // clear out the previous value on every exit, so the next xPath starts from the root
 		  this.previousValue = null;
 		}
 	  }
