@@ -339,11 +339,11 @@ namespace ODataProvider
                 // Empty segments from "//" are skipped, so "a//b" normalizes to "/a/b".
                 if (!StringUtil.Nm(parts[i]))
                 {
-                    int colon = parts[i].IndexOf('[') >= 0 ? parts[i].IndexOf(':', 0, parts[i].IndexOf('[')) : parts[i].IndexOf(':');
+                    int bracket = parts[i].IndexOf('[');
+                    int colon = bracket >= 0 ? parts[i].IndexOf(':', 0, bracket) : parts[i].IndexOf(':');
                     string part = parts[i];
-                    if (i == parts.Length - 1 && parts[i].IndexOf('[') > 0)
+                    if (i == parts.Length - 1 && bracket > 0)
                     {
-                        int bracket = parts[i].IndexOf('[');
                         path = path + "/" + StringUtil2.d(part, colon + 1, bracket);
                         string filter = StringUtil.Tb(StringUtil2.d(part, bracket), "\\s+|&quot;", "");
                         path += filter;

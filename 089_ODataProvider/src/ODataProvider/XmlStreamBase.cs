@@ -61,13 +61,13 @@ namespace ODataProvider
             {
                 if (!StringUtil.Nm(parts[i]))
                 {
-                    int colon = parts[i].IndexOf('[') >= 0 ? parts[i].IndexOf(':', 0, parts[i].IndexOf('[')) : parts[i].IndexOf(':');
+                    int bracket = parts[i].IndexOf('[');
+                    int colon = bracket >= 0 ? parts[i].IndexOf(':', 0, bracket) : parts[i].IndexOf(':');
                     string part = parts[i];
                     // Only the last segment keeps a bracket condition, with whitespace and &quot;
                     // removed. Example: "b[@t = &quot;x&quot;]" becomes "/b[@t=x]".
-                    if (i == parts.Length - 1 && parts[i].IndexOf('[') > 0)
+                    if (i == parts.Length - 1 && bracket > 0)
                     {
-                        int bracket = parts[i].IndexOf('[');
                         path = path + "/" + StringUtil2.d(part, colon + 1, bracket);
                         string condition = StringUtil.Tb(StringUtil2.d(part, bracket), "\\s+|&quot;", "");
                         path += condition;
