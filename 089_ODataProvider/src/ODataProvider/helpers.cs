@@ -526,9 +526,7 @@ namespace ODataProvider {
 		protected internal override void ConfigureAuthorization() {
 			this.Client.RR("GOOGLE_STORAGE");
 			this.fetcher = new GoogleStorageStore.MetadataTokenFetcher(this.Connection);
-			this.fetcher.FetchMetadata();
-			this.tokenExpiry = DateTime.UtcNow.AddSeconds(this.fetcher.GetExpiresIn());
-			this.Client.Rm("OAuthAuthorization=" + this.fetcher.GetAuthorizationHeader());
+			this.FetchToken();
 			this.Client.Rm("GoogleProjectId=" + this.fetcher.GetProjectId());
 		}
 		/// <summary>
@@ -539,6 +537,13 @@ namespace ODataProvider {
 			if (DateTime.UtcNow < this.tokenExpiry) {
 				return;
 			}
+			this.FetchToken();
+		}
+		/// <summary>
+		/// Reads the project id and a token from the metadata server, records when the token expires
+		/// and sets it as the client's OAuthAuthorization.
+		/// </summary>
+		private void FetchToken() {
 			this.fetcher.FetchMetadata();
 			this.tokenExpiry = DateTime.UtcNow.AddSeconds(this.fetcher.GetExpiresIn());
 			this.Client.Rm("OAuthAuthorization=" + this.fetcher.GetAuthorizationHeader());
