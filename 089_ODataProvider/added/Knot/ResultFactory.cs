@@ -82,7 +82,7 @@ namespace ODataProvider {
         }
 
         public IResultSet W(SqlParser parser, ColumnSet columns, ItemList2<DataRow2> rows, SqlTable table) {
-            SqlSelectStatement select = SelectOf(columns, new SqlTable(StringUtil.Nm(table.GetAlias()) ? table.GetName() : table.GetAlias()), parser.GetStatement());
+            SqlSelectStatement select = SelectOf(columns, new SqlTable(table.HasAlias() ? table.GetAlias() : table.GetName()), parser.GetStatement());
             ListResultSet result = new ListResultSet(connection, select, rows);
             result.SetColumnResolver(new PositionalColumnResolver(select.GetColumns(), columns.N()));
             result.Initialize(null);
