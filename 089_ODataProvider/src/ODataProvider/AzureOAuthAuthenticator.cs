@@ -170,7 +170,8 @@ namespace ODataProvider
 				settings.Lc("oauth_use_jwt", "false");
 			}
 			settings.Lc("authscheme", "NONE");
-			if (base.GrantType != null && StringUtil.TL(base.GrantType, "CLIENT") || StringUtil.TL(authScheme, "AzureServicePrincipal") || StringUtil.TL(authScheme, "AzureServicePrincipalCert"))
+			bool servicePrincipal = StringUtil.TL(authScheme, "AzureServicePrincipal") || StringUtil.TL(authScheme, "AzureServicePrincipalCert");
+			if (base.GrantType != null && StringUtil.TL(base.GrantType, "CLIENT") || servicePrincipal)
 			{
 				if (StringUtil.TL(endpointVersion, "2.0"))
 				{
@@ -195,7 +196,7 @@ namespace ODataProvider
 					throw new ConnectorException("500", "When the client credential grant type, the Tenant must be specified!");
 				}
 			}
-			if (StringUtil.TL(authScheme, "AzureServicePrincipal") || StringUtil.TL(authScheme, "AzureServicePrincipalCert"))
+			if (servicePrincipal)
 			{
 				base.GrantType = "CLIENT";
 				settings.Lc("other_options", " ");
