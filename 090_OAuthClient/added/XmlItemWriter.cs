@@ -193,9 +193,6 @@ namespace OAuthClient
 						}
 					}
 				}
-				// Each path starts again from the top level, so current is cleared once every step
-				// is applied.
-				this.current = null;
 			}
 			catch (MelmeTro.MIRORELException ex)
 			{
@@ -205,6 +202,8 @@ namespace OAuthClient
 			}
 			finally
 			{
+				// Cleared even after an exception, so the next call starts its search at the
+				// top-level elements.
 				this.current = null;
 			}
 		}

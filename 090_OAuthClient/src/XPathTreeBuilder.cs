@@ -463,9 +463,6 @@ namespace OAuthClient
                         }
                     }
                 }
-                // Cleared here and again in the finally block, so the next AddValue always starts
-                // its search at the top-level elements.
-                current = null;
             }
             catch (MelmeTro.MIRORELException ex)
             {
@@ -475,6 +472,8 @@ namespace OAuthClient
             }
             finally
             {
+                // Cleared even after an exception, so the next call starts its search at the
+                // top-level elements.
                 current = null;
             }
         }
