@@ -366,16 +366,16 @@ namespace OAuthClient {
 			xpath = "";
 			for (int index = 0; index<parts.Length; index++) {
 				if (!StringUtil2.Tk(parts[index])) {
+					int bracket;
+					bracket = parts[index].IndexOf('[');
 					int colon;
-					colon = parts[index].IndexOf('[') >= 0 ? parts[index].IndexOf(':', 0, parts[index].IndexOf('[')) : parts[index].IndexOf(':');
+					colon = bracket >= 0 ? parts[index].IndexOf(':', 0, bracket) : parts[index].IndexOf(':');
 					string part;
 					part = parts[index];
 					// A predicate on the last step is kept with its whitespace and &quot; removed,
 					// so "[@k = &quot;v&quot;]" becomes "[@k=v]", matching the filter form built
 					// from attributes.
-					if (index == parts.Length-1 && parts[index].IndexOf('[') >= 1) {
-						int bracket;
-						bracket = parts[index].IndexOf('[');
+					if (index == parts.Length-1 && bracket >= 1) {
 						xpath = xpath + "/" + StringHelper.S(part, colon+1, bracket);
 						string predicate;
 						predicate = StringUtil2.EL(StringHelper.S(part, bracket), "\\s+|&quot;", "");

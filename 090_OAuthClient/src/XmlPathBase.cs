@@ -69,10 +69,10 @@ namespace OAuthClient
             path = "";
             for (int i = 0; i < segments.Length; i++) {
                 if (!StringUtil2.Tk(segments[i])) {
-                    int colon = segments[i].IndexOf('[') >= 0 ? segments[i].IndexOf(':', 0, segments[i].IndexOf('[')) : segments[i].IndexOf(':');
+                    int bracket = segments[i].IndexOf('[');
+                    int colon = bracket >= 0 ? segments[i].IndexOf(':', 0, bracket) : segments[i].IndexOf(':');
                     string segment = segments[i];
-                    if (i == segments.Length - 1 && segments[i].IndexOf('[') > 0) {
-                        int bracket = segments[i].IndexOf('[');
+                    if (i == segments.Length - 1 && bracket > 0) {
                         path = path + "/" + StringHelper.S(segment, colon + 1, bracket);
                         string predicate = StringUtil2.EL(StringHelper.S(segment, bracket), "\\s+|&quot;", "");
                         path += predicate;
