@@ -605,9 +605,7 @@ namespace OAuthClient {
 			driver.rm("GOOGLE_STORAGE");
 			
 			auth = new OAuthClient.GoogleStorageProvider.GoogleMetadataAuth(connection);
-			auth.FetchMetadata();
-			tokenExpiry = System.DateTime.UtcNow.AddSeconds(auth.GetExpiresIn());
-			driver.dd("OAuthAuthorization=" + auth.GetAuthorizationHeader());
+			FetchToken();
 			driver.dd("GoogleProjectId=" + auth.GetProjectId());
 		}
 
@@ -620,6 +618,15 @@ namespace OAuthClient {
 			if(System.DateTime.UtcNow < tokenExpiry) {
 				return;
 			}
+			FetchToken();
+		}
+
+		/// <summary>
+		/// Reads the metadata server, notes when its token expires and passes the token's
+		/// Authorization header to the driver.
+		/// </summary>
+		private void FetchToken()
+		{
 			auth.FetchMetadata();
 			tokenExpiry = System.DateTime.UtcNow.AddSeconds(auth.GetExpiresIn());
 			driver.dd("OAuthAuthorization=" + auth.GetAuthorizationHeader());
