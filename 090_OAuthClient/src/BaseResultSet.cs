@@ -568,7 +568,6 @@ namespace OAuthClient
       this.columnMaps = null;
       this.BuildColumnMaps();
       base.RestoreState(null);
-      this.Absolute(-1);
     }
 
     public void SetNullMarker(object marker)
