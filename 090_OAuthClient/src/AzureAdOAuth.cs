@@ -147,7 +147,8 @@ namespace OAuthClient {
                 item.SetAttr("oauth_use_jwt", "false");
             }
             item.SetAttr("authscheme", "NONE");
-            if (StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipal") || StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipalCert")) {
+            bool servicePrincipal = StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipal") || StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipalCert");
+            if (servicePrincipal) {
                 this.GrantType = "CLIENT";
             }
             if (this.GrantType != null && StringUtil2.EqualsIgnoreCase(this.GrantType, "CLIENT")) {
@@ -171,7 +172,7 @@ namespace OAuthClient {
                 }
             }
             // Service principal schemes send the client grant.
-            if (StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipal") || StringUtil2.EqualsIgnoreCase(this.authScheme, "AzureServicePrincipalCert")) {
+            if (servicePrincipal) {
                 item.SetAttr("other_options", " ");
                 item.SetAttr("grant_type", "client");
                 return;
