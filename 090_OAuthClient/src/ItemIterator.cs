@@ -267,14 +267,9 @@ namespace OAuthClient {
 			Item queued = null;
 			// When the engine reuses item objects, the item must be copied or emptied before
 			// queueing. Otherwise the next output would overwrite an entry still in the queue.
-			if (source.Options != null && source.Options.ReuseItems) {
-				if (FeatureFlags.IsEnabled(40)) {
-					queued = Item.Duplicate(item, false);
-					item.RemoveAttributes("*");
-				}
-				else {
-					queued = Item.CloneItem(item, false);
-				}
+			if (source.Options != null && source.Options.ReuseItems && FeatureFlags.IsEnabled(40)) {
+				queued = Item.Duplicate(item, false);
+				item.RemoveAttributes("*");
 			}
 			else {
 				queued = Item.CloneItem(item, false);
