@@ -147,8 +147,8 @@ namespace OAuthClient
             }
         }
         /// <summary>
-        /// This is the single-target form of CollectPaths: only the branch that is a prefix of g is
-        /// split, and every other node is copied whole.
+        /// This is the single-target form of CollectPaths: only the branch that g is, or lies under,
+        /// is split, and every other node is copied whole.
         /// </summary>
         private static void CollectPathsFor(FormattedFileParser a, String b, ItemQueue<string> e, ItemQueue<string> d, ItemQueue<int> f, string g) {
             a.SelectPath(b);
@@ -548,10 +548,8 @@ internal sealed class ValueFormatter: ParameterHandler {
                             // If the input carries no value or equals the default, the default
                             // is added only when no filter is registered for the column yet.
                             String f = a.GetAttr(e);
-                            if (f==null) {
+                            if (f==null || f.Equals(d)) {
                                 AddParam(c, "=", d, true);
-                            } else if (f.Equals(d)) {
-                                AddParam(c, "=", f, true);
                             }
                         }
                         if (StringUtil2.ParseBool(c.GetExtraInfo("other:pseudocolumn"), false)) {
