@@ -114,32 +114,27 @@ namespace OAuthClient
 					next = 81;
 					break;
 				case 66:
+					// Any key inside a property opens the nested entry if none is open yet.
+					if(nested == null)
+						nested = new ODataEntry();
 					if(StringUtil2.nullSafeEqualsIgnoreCase(name, "__metadata"))
 					{
 						next = 82;
-						if(nested == null)
-							nested = new ODataEntry();
 					}
 					else if(StringUtil2.nullSafeEqualsIgnoreCase(name, "__deferred"))
 					{
 						next = 84;
-						if(nested == null)
-							nested = new ODataEntry();
 					}
 					else if(StringUtil2.nullSafeEqualsIgnoreCase(name, "results"))
 					{
 						// A results array inside a property marks the nested entry as a
 						// collection; each array element becomes an item.
-						if(nested == null)
-							nested = new ODataEntry();
 						nested.IsCollection = true;
 						next = 85;
 					}
 					else
 					{
 						next = 83;
-						if(nested == null)
-							nested = new ODataEntry();
 					}
 					break;
 				case 82:
