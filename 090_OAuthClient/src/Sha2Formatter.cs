@@ -20,12 +20,8 @@ namespace OAuthClient
 					return HashText(a, StringUtil2.Lt(b, 1), b[0]);
 				}
 				// With exactly one parameter, or a blank first parameter, it is used as the
-				// algorithm name with no options.
-				if (b != null && b.Length != 0)
-				{
-					return HashText(a, new string[0], b[0]);
-				}
-				return HashText(a, new string[0], "SHA-256");
+				// algorithm name with no options; with no parameters the algorithm is SHA-256.
+				return HashText(a, new string[0], text);
 			}
 			catch (Exception)
 			{
