@@ -194,8 +194,7 @@ namespace OAuthClient
                 // sender's ephemeral point.
                 // Value 2 begins with its one-byte length prefix, which is not part of the wrapped key.
                 byte[] storedValue = this.GetEncryptedValue2();
-                byte[] wrappedKey = new byte[ Math.Max( storedValue.Length - 1, 0 ) ];
-                Array.Copy( storedValue, Math.Min( 1, storedValue.Length ), wrappedKey, 0, wrappedKey.Length );
+                byte[] wrappedKey = StringUtil.P( storedValue, Math.Min( 1, storedValue.Length ), Math.Max( storedValue.Length - 1, 0 ) );
                 ProcessSessionKey( sessionData, false, wrappedKey, privateKey, ephemeralKey, fingerprint, kdfParameters );
             }
             else

@@ -167,7 +167,7 @@ public void SetOutputPath(string s) { outputPath = NormalizePath(s); if (!s.Equa
 /// currentWriter is cleared even when Finish throws, and the exception is wrapped.
 /// </summary>
 protected internal override void Abort() { if (currentWriter != null) { try { currentWriter.Finish(); } catch (System.Exception s) { throw new CryptoException(s); } finally { currentWriter = null; } } }
-public void ReadBuffer(byte[] s, int z, int aa) { if (s != null && aa > 0) { byte[] ab = new byte[aa]; BufferCopier.Copy(s, z, ab, 0, aa); s = ab; } RaiseDataEvent(s, aa, archiveName, bytesTransferred); }
+public void ReadBuffer(byte[] s, int z, int aa) { if (s != null && aa > 0) { s = StringUtil.P(s, z, aa); } RaiseDataEvent(s, aa, archiveName, bytesTransferred); }
 private bool mergeExtractedData;
 private OutputWriter currentWriter;
 /// <summary>
