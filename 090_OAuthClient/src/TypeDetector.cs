@@ -369,7 +369,7 @@ namespace OAuthClient
 					// Int32 has at most 10 digits; the sign is not counted. At that
 					// length the value is parsed to check for overflow: 2147483648 fails and
 					// becomes long.
-					int maxDigits = 10; //Check For Min Value...
+					int maxDigits = 10;
 					if (digitCount == maxDigits)
 					{
 						bool parsed = int.TryParse(value, System.Globalization.NumberStyles.Any, this.culture.NumberFormat, out int parsedInt);
