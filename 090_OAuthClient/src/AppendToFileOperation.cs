@@ -54,13 +54,10 @@ internal class AppendToFileOperation : MIRORELOperation {
               chunk = partial .ToArray ();
             }
             success = this .UploadChunk (context, this .parameters, chunk);
-            // A failed chunk ends the append: the stream is closed and the loop stops.
-            if (!success) {
-              this .input .nyK ();
-              break;
-            }
-          } else {
-            // End of input: the stream is closed and the loop stops.
+          }
+          // End of input or a failed chunk ends the append: the stream is closed and the loop
+          // stops.
+          if (read <= 0 || !success) {
             this .input .nyK ();
             break;
           }
