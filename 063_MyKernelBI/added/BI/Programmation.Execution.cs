@@ -1,6 +1,6 @@
 namespace MyKernel.BI.BI.Classe;
 
-// Written from the calls of the server's scheduler (082 ProgrammationScheduler).
+// Called by the server's scheduler (082 ProgrammationScheduler).
 public sealed partial class Programmation
 {
     /// <summary>A running planning is found by its name or by its identifier.</summary>

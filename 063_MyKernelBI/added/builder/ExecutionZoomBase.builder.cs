@@ -8,7 +8,7 @@ using MyKernel.BI.Moteur.MyEnum;
 namespace MyKernel.BI.Moteur.Classe.Zoom
 {
     /// <summary>
-    /// Exécution d'un zoom sur les enregistrements d'un modèle (written from its callers: 030's SourceReportBase
+    /// Exécution d'un zoom sur les enregistrements d'un modèle (030's SourceReportBase
     /// returns one per model, ExecutionZoomMultiReport derives from it, the zoom views of 034/066 dispose of it).
     /// </summary>
     public abstract class ExecutionZoomBase : IDisposable

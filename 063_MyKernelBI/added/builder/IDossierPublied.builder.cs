@@ -3,7 +3,7 @@ namespace MyKernel.BI.BI.Interface
     public static class IDossierPubliedBuilderExtensions
     {
         /// <summary>
-        /// Le nom d'origine (non traduit) d'un dossier publié (written from its caller in 030).
+        /// Le nom d'origine (non traduit) d'un dossier publié (used in 030).
         /// </summary>
         public static string GetNomOriginal(this IDossierPublied dossier)
             => dossier is INomTraduisible traduisible ? traduisible.GetNomOriginal() : dossier.Nom;

@@ -4,7 +4,7 @@ using MyKernel.BI.Securite.Classe;
 namespace MyKernel.BI.BI.Interface
 {
     /// <summary>
-    /// Calls of 030's report on its source model (written from their callers: the report reads the model through IModeleSource,
+    /// Calls of 030's report on its source model (the report reads the model through IModeleSource,
     /// the project and the filters belong to the kernel's Modele; a model of another kind has neither).
     /// </summary>
     public static class IModeleSourceBuilderExtensions

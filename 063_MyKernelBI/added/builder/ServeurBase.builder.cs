@@ -6,7 +6,7 @@ using MyPersistance.FW.Persistance.Interface;
 namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
-    /// Base d'un serveur de sources (written from its caller: 030's ServeurLocal): sa configuration, enregistrée sous
+    /// Base d'un serveur de sources (used by 030's ServeurLocal): sa configuration, enregistrée sous
     /// "Configuration" et copiée avec lui.
     /// </summary>
     public abstract partial class ServeurBase : IEnregistrable, ICopyable

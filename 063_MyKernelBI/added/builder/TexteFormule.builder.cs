@@ -3,7 +3,7 @@ namespace MyKernel.BI.BI.Classe
     public sealed partial class TexteFormule
     {
         /// <summary>
-        /// Formule dans la langue par défaut (written from its callers in 030/034, which give only the text).
+        /// Formule dans la langue par défaut (used in 030/034, which give only the text).
         /// </summary>
         public TexteFormule(string formule)
             : this()

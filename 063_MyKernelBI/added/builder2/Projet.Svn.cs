@@ -3,7 +3,7 @@ namespace MyKernel.BI.BI.Classe
     public partial class Projet
     {
         /// <summary>
-        /// Le projet est suivi sous SVN (written from its callers: the project options of 042 read and set it).
+        /// Le projet est suivi sous SVN (the project options of 042 read and set it).
         /// </summary>
         public bool IsSupportSVN { get; set; }
     }

@@ -5,7 +5,7 @@ global using EnumTokenDrive = MyKernel.BI.BI.Classe.EnumTypeToken;
 namespace MyKernel.BI.BI.Helper
 {
     /// <summary>
-    /// Les membres que GoogleDriveHelper demande (écrits depuis ses appels).
+    /// Les membres que GoogleDriveHelper demande.
     /// </summary>
     public static class GoogleDriveHelperExtensions
     {

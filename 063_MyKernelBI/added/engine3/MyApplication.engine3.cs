@@ -1,7 +1,7 @@
 namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
-    /// Written from its callers: the servers set IsServeur at start-up (024 Startup, 082 ProgramHelper), the
+    /// The servers set IsServeur at start-up (024 Startup, 082 ProgramHelper), the
     /// command line clears it (InitialiserAppHelperBI); the builder's engine reads it to name the server's
     /// parameters or the builder's preferences in its size-limit messages (031 ProcessusTableau).
     /// </summary>

@@ -14,7 +14,7 @@ namespace MyKernel.BI.Moteur
 {
     /// <summary>
     /// Écriture SQL de l'entrepôt d'un ETL (les écritures de MoteurSQL que 047's SortieETLDatawarehouseBase et
-    /// SortieETLParLigne appellent, absentes de l'instantané, écrites depuis ces appels) : la table de destination des
+    /// SortieETLParLigne appellent) : la table de destination des
     /// champs (création, suppression, colonnes ajoutées, supprimées ou retypées, clé primaire, index), sa lecture, et
     /// l'insertion, la mise à jour et la suppression d'une ligne, dont les valeurs passent en paramètres (nommés par
     /// ConnexionBaseDeDonnee.GetFormatNomParametre, dans l'ordre des champs). Le noyau n'écrit ni valeur ni filtre dans le

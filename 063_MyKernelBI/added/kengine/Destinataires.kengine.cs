@@ -4,7 +4,7 @@ using MyKernel.BI.Securite.Classe;
 namespace MyKernel.BI.Securite.Classe
 {
     /// <summary>
-    /// Membres des utilisateurs que la diffusion (069 DiffusionLocal) lit, écrits depuis ses appels.
+    /// Membres des utilisateurs que la diffusion (069 DiffusionLocal) lit.
     /// </summary>
     public sealed partial class Utilisateur
     {

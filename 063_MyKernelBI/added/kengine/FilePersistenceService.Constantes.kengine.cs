@@ -1,4 +1,4 @@
-// Noms de fichiers, extensions et clés de la persistance dossier (FilePersistenceService), écrits depuis leurs appels.
+// Noms de fichiers, extensions et clés de la persistance dossier (FilePersistenceService).
 // Les extensions reprennent celles de ServicePersistanceMySystemFichierBase pour la même sorte de fichier (ETL,
 // programmation) ; un nom ou une clé dont la valeur n'est pas dans l'instantané est son propre nom.
 namespace MyKernel.BI.Service.Persistance

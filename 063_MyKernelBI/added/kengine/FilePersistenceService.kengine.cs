@@ -16,7 +16,7 @@ using MyTranslation.FW;
 namespace MyKernel.BI.Service.Persistance
 {
     /// <summary>
-    /// Les membres de la persistance dossier que l'instantané n'a pas, écrits depuis leurs appels dans ses pièces : les
+    /// Les membres de la persistance dossier que ses pièces appellent : les
     /// fichiers d'un modèle (ses données « .mosyn » en XML ou « .mosml » en binaire, par version, ses droits dans le fichier
     /// de métadonnées « .json » que ChargerModele relit), d'un tableau de bord (« .mysy », « .mysyjso » et leurs formes
     /// binaires « enc »), les définitions d'ETL et de programmation (un fichier par nom dans leur dossier), les
@@ -751,7 +751,7 @@ namespace MyKernel.BI.BI.Classe
 
     public sealed partial class ConfigurationMySystemLocal
     {
-        // Dossiers et fichiers de la persistance dossier, écrits depuis leurs appels ; chacun est l'un des chemins que
+        // Dossiers et fichiers de la persistance dossier ; chacun est l'un des chemins que
         // la configuration tient déjà pour la même sorte de donnée, ou un dossier nommé d'après elle sous le projet.
 
         /// <summary>Métadonnées des connexions et des dictionnaires : le dossier d'import (celui des modèles).</summary>

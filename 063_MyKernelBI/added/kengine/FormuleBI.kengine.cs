@@ -6,7 +6,7 @@ using MyKernel.BI.Execution.Formule;
 namespace MyKernel.BI.BI.Interface
 {
     /// <summary>
-    /// Membres des formules que le moteur (064 RecuperateurValeurs*Helper) lit, écrits depuis ses appels.
+    /// Membres des formules que le moteur (064 RecuperateurValeurs*Helper) lit.
     /// </summary>
     public static class FormuleBIMoteurHelper
     {

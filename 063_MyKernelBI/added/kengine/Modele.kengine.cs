@@ -8,7 +8,7 @@ namespace MyKernel.BI.BI.Classe
     {
         /// <summary>
         /// Les champs du modèle : ses champs de destination (sans les dossiers de champs), ceux qui portent les
-        /// index et les clés (écrit depuis ses appels : 041 ProjetData, DictionnaireChampHelper).
+        /// index et les clés (appelé par 041 ProjetData, DictionnaireChampHelper).
         /// </summary>
         public IEnumerable<Champ> Champs => ChampDestinations.EnumererArbreChamp().OfType<Champ>();
     }

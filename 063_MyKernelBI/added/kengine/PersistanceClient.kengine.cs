@@ -6,7 +6,7 @@ using MyKernel.BI.Classe;
 namespace MyKernel.BI.Persistance.Classe
 {
     /// <summary>
-    /// Clés et noms de la persistance cliente (PersistanceMySystemClientLecture) écrits depuis leurs appels : une clé dont
+    /// Clés et noms de la persistance cliente (PersistanceMySystemClientLecture) : une clé dont
     /// la valeur n'est pas dans l'instantané est son propre nom ; USER est la clé de classe d'un utilisateur.
     /// </summary>
     internal static class Str

@@ -2,7 +2,7 @@ using MyKernel.BI.Persistance.MyEnum;
 using MyPersistance.FW.Persistance.Classe;
 
 // Noms d'entrées, extensions et clés de groupe de la persistance zip (ServicePersistanceMySystemZip) et de sa base
-// (ServicePersistanceMySystemFichierBase), écrits depuis leurs appels. Les extensions reprennent celles que la base
+// (ServicePersistanceMySystemFichierBase). Les extensions reprennent celles que la base
 // déclare (_EXTENSION_MODELECONF_XML, _EXTENSION_DISTRIBUTION_XML, ...) pour la même sorte de fichier ; une clé de
 // groupe dont la valeur n'est pas dans l'instantané est son propre nom.
 namespace MyKernel.BI.BI.Classe

@@ -2,8 +2,8 @@ using System;
 using System.Security.Cryptography;
 
 /// <summary>
-/// La dérivation manuelle vers laquelle FallbackDeriveBytes se replie quand Rfc2898DeriveBytes échoue (écrite depuis
-/// ses appels) : le flot de clé de PBKDF2 (RFC 2898, HMAC-SHA1, comme Rfc2898DeriveBytes par défaut), bloc après bloc,
+/// La dérivation manuelle vers laquelle FallbackDeriveBytes se replie quand Rfc2898DeriveBytes échoue :
+/// le flot de clé de PBKDF2 (RFC 2898, HMAC-SHA1, comme Rfc2898DeriveBytes par défaut), bloc après bloc,
 /// chaque appel de GetBytes continuant le flot là où le précédent l'a laissé.
 /// </summary>
 internal sealed class KeyStreamDeriveBytes : DeriveBytes

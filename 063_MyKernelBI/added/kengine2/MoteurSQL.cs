@@ -16,8 +16,8 @@ using MyTranslation.FW;
 namespace MyKernel.BI.Moteur
 {
     /// <summary>
-    /// Écriture SQL d'une préparation (la partie principale de MoteurSQL, absente de l'instantané, écrite depuis ses
-    /// appels : GenerateurListeEnregistrementKernel.GenererRequeteSQL, 042, 047) : le SELECT des colonnes des champs
+    /// Écriture SQL d'une préparation (la partie principale de MoteurSQL, appelée par
+    /// GenerateurListeEnregistrementKernel.GenererRequeteSQL, 042, 047) : le SELECT des colonnes des champs
     /// sources, dans l'ordre des champs du select, depuis les tables de la préparation et leurs jointures. Les filtres où
     /// et having et les formules calculées par le noyau le sont en mémoire par le générateur d'enregistrements. Un champ
     /// calculé en SQL et un filtre où dont tous les filtres actifs sont calculés en SQL sont écrits par InterpreteurSQL ;

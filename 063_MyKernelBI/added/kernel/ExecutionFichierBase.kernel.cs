@@ -6,7 +6,7 @@ using MyException.FW.Interface;
 namespace MyKernel.BI.Moteur.Classe;
 
 /// <summary>
-/// Les membres de l'exécution fichier que ses appelants demandent (écrits depuis leurs appels : FileExecutor,
+/// Les membres de l'exécution fichier que ses appelants demandent (appelés par FileExecutor,
 /// RequeteurTexte).
 /// </summary>
 public abstract partial class ExecutionFichierBase

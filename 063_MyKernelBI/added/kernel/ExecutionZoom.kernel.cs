@@ -16,7 +16,7 @@ using MyKernel.BI.Service.Requeteur.Interface;
 namespace MyKernel.BI.Moteur.Classe.Zoom
 {
     /// <summary>
-    /// Zoom sur les enregistrements d'un modèle du projet (written from its callers: 030's SourceReport creates it, the
+    /// Zoom sur les enregistrements d'un modèle du projet (030's SourceReport creates it, the
     /// zoom view models of 034/066 initialise its query and enumerate its records). The tables that the ticked fields
     /// need are those that the SQL preparation puts in its FROM clause.
     /// </summary>
@@ -94,7 +94,7 @@ namespace MyKernel.BI.Moteur.Classe.Zoom
     }
 
     /// <summary>
-    /// Zoom sur les enregistrements d'un modèle fichier lu en local (written from its callers: 030's local report source
+    /// Zoom sur les enregistrements d'un modèle fichier lu en local (030's local report source
     /// and 042's model editor create it over the file manager, ZoomBaseVM reads the file through it and stores the
     /// number of lines read). The whole file is read, so every field of the model is zoomed.
     /// </summary>

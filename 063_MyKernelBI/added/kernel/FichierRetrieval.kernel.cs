@@ -10,8 +10,8 @@ using MyKernel.BI.BI.Classe;
 using MyTranslation.FW;
 
 /// <summary>
-/// Les pièces du récupérateur de fichier local que le snapshot n'a pas (écrites depuis leurs appels dans
-/// FichierRetrieval.cs) : son accès local, le flux de chaque fichier de son chemin, la vérification de ce chemin et
+/// Les pièces du récupérateur de fichier local qu'appelle
+/// FichierRetrieval.cs : son accès local, le flux de chaque fichier de son chemin, la vérification de ce chemin et
 /// la libération de ses fichiers temporaires. Un chemin qui nomme un dossier en donne tous les fichiers, un nom avec
 /// des jokers (* ?) ceux du dossier qui y répondent (fichiers consolidés), par ordre de nom ; un fichier compressé
 /// est rendu tel quel.

@@ -6,7 +6,7 @@ using MyIdentity.BI.DTO;
 using MyKernel.BI.Securite.Classe;
 
 /// <summary>
-/// La session du serveur de licences (écrite depuis ses appels dans les sources de projet) : chaque lecture est celle
+/// La session du serveur de licences (appelée par les sources de projet) : chaque lecture est celle
 /// du service des utilisateurs de licence qu'elle ouvre.
 /// </summary>
 internal sealed partial class SimpleLicenseSession
@@ -46,7 +46,7 @@ internal static partial class UtilisateurGrayTraversal
 namespace MyKernel.BI.Securite.Classe
 {
     /// <summary>
-    /// Recherche d'un utilisateur (écrite depuis ses appels dans 063, 023 et 039).
+    /// Recherche d'un utilisateur (appelée dans 063, 023 et 039).
     /// </summary>
     public static class UtilisateurHelper
     {

@@ -1,7 +1,7 @@
 using Microsoft.Kiota.Abstractions.Authentication;
 
 /// <summary>
-/// Les pièces du fournisseur de jeton fixe que le snapshot n'a pas (écrites depuis ses appels) : le jeton gardé et
+/// Les pièces du fournisseur de jeton fixe : le jeton gardé et
 /// lu, et les hôtes admis (tous, faute de liste donnée).
 /// </summary>
 internal sealed partial class StaticTokenProvider

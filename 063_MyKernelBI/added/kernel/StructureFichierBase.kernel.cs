@@ -3,8 +3,7 @@ using MyException.FW.Classe;
 namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
-    /// Ce que les lecteurs de fichiers (TraitementTexte, TraitementXMLJson) demandent à leur structure (écrit depuis
-    /// leurs appels).
+    /// Ce que les lecteurs de fichiers (TraitementTexte, TraitementXMLJson) demandent à leur structure.
     /// </summary>
     public abstract partial class StructureFichierBase
     {

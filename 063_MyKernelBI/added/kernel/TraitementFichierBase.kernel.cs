@@ -8,7 +8,7 @@ using MyKernel.BI.Execution.Classe;
 namespace MyKernel.BI.Moteur.Classe
 {
     /// <summary>
-    /// Les deux lectures qu'ExecutionFichierBase demande à son lecteur (écrites depuis ses appels) : les
+    /// Les deux lectures qu'ExecutionFichierBase demande à son lecteur : les
     /// enregistrements du fichier pour les champs de destination, et la comparaison des colonnes lues avec le modèle.
     /// </summary>
     public abstract partial class TraitementFichierBase

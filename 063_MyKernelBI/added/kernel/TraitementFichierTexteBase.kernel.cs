@@ -16,7 +16,7 @@ namespace MyKernel.BI.Moteur.Classe
     }
 
     /// <summary>
-    /// Parcours des tables lues et des flux des fichiers (écrits depuis leurs appels dans les lecteurs de fichiers).
+    /// Parcours des tables lues et des flux des fichiers (appelés par les lecteurs de fichiers).
     /// </summary>
     internal static class LectureFichierHelper
     {

@@ -11,7 +11,7 @@ public interface ICle
 }
 
 /// <summary>
-/// Cache mémoire d'un type de valeur (écrit depuis ses classes dérivées de 063 et 039) : inactif tant que la
+/// Cache mémoire d'un type de valeur (dérivé dans 063 et 039) : inactif tant que la
 /// classe dérivée ne l'a pas activé (_IsActif) ; chaque entrée prend la priorité, la durée et la taille que la
 /// classe dérivée donne.
 /// </summary>

@@ -16,8 +16,8 @@ using MyKernel.BI.BI.MyEnum;
 namespace MyKernel.BI.Moteur.Classe;
 
 /// <summary>
-/// Les membres de la récupération web service que InterneGetStream et ses appelants demandent (écrits depuis
-/// leurs appels : ExecutionFichierBase, FileExecutor, ControleurActionsQuotidiennes).
+/// Les membres de la récupération web service que InterneGetStream et ses appelants demandent (appelés par
+/// ExecutionFichierBase, FileExecutor, ControleurActionsQuotidiennes).
 /// </summary>
 public sealed partial class RecuperationWebService
 {

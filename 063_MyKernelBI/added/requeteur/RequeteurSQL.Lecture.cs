@@ -16,7 +16,7 @@ using MyTranslation.FW;
 namespace MyKernel.BI.BI.Classe
 {
 	/// <summary>
-	/// Lecture d'une requête SQL par le connecteur de la base (écrit depuis ses appels dans
+	/// Lecture d'une requête SQL par le connecteur de la base (appelée dans
 	/// Service/Requeteur/RequeteurSQL.cs) : ouverture, en-têtes, enregistrements, nombre de lignes.
 	/// </summary>
 	public sealed partial class RequeteurSQL

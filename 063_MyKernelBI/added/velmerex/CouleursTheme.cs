@@ -3,7 +3,7 @@ using System.Drawing;
 namespace MyKernel.BI.Resources
 {
     /// <summary>
-    /// Les couleurs par défaut des thèmes (written from their callers: 035's palettes, themes and swatches). The trend
+    /// Les couleurs par défaut des thèmes (used by 035's palettes, themes and swatches). The trend
     /// colours are those of 035's PaletteTelbeZaV5.CouleursTendances (positive, negative, neutral); the others' values are
     /// not in the snapshot: Color.Empty (no colour).
     /// </summary>

@@ -3,7 +3,7 @@ using MyKernel.BI.BI.MyEnum;
 namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
-    /// Written from its callers (065 ConverterKernelHelper, 031 ProcessusReporting): the kind of
+    /// Used by 065 ConverterKernelHelper and 031 ProcessusReporting: the kind of
     /// execution being audited, the machine it runs on, its recipients and its execution id.
     /// </summary>
     public sealed partial class Audit

@@ -1,7 +1,7 @@
 namespace MyKernel.BI.BI.Classe
 {
     /// <summary>
-    /// Written from its callers (065 ConverterKernelHelper): the complementary audit parameters of
+    /// Used by 065 ConverterKernelHelper: the complementary audit parameters of
     /// one execution, at most one per kind of origin.
     /// </summary>
     public sealed partial class AuditParametres
