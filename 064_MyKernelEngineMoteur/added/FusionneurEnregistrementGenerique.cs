@@ -4,8 +4,8 @@ using MyKernel.BI.BI.MyEnum;
 
 namespace MyKernel.Engine.Moteur;
 
-// Les accesseurs des sous-classes du fusionneur et de la requête fusionnée que l'instantané n'a pas (leurs noms sont
-// ceux de ses appels), écrits depuis leurs usages dans FusionneurEnregistrementGenerique.
+// Les accesseurs des sous-classes du fusionneur et de la requête fusionnée (leurs noms sont
+// ceux de leurs usages dans FusionneurEnregistrementGenerique).
 public sealed partial class FusionneurEnregistrementGenerique
 {
     private sealed partial class Clef

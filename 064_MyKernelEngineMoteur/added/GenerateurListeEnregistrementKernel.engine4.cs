@@ -7,7 +7,7 @@ namespace MyKernel.Engine.Moteur
     public static partial class GenerateurListeEnregistrementKernel
     {
         /// <summary>
-        /// Written from its call in GenerateurListeEnregistrementKernel.2.cs: the position, among the
+        /// Called by GenererListeEnregistrementMultiPreparation: the position, among the
         /// columns read from a table, of the consolidated field's source that belongs to the table's
         /// source model, or -1 when that table holds none of its sources.
         /// </summary>

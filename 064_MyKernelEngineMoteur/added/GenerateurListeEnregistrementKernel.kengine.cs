@@ -9,7 +9,7 @@ using MyKernel.BI.Service.Requeteur;
 namespace MyKernel.Engine.Moteur
 {
     /// <summary>
-    /// Written from their calls in GenerateurListeEnregistrementKernel.cs.
+    /// Called by GenerateurListeEnregistrementKernel.cs.
     /// </summary>
     public static partial class GenerateurListeEnregistrementKernel
     {

@@ -6,7 +6,7 @@ using MyKernel.BI.BI.Interface;
 namespace MyKernel.Engine.Moteur;
 
 /// <summary>
-/// The choice of the covering queries (called by SelectionnerRequetes, written from its call): the fewest queries, taken
+/// The choice of the covering queries (called by SelectionnerRequetes): the fewest queries, taken
 /// in the order of the list, whose tables together hold every table of the fields read from the sources.
 /// </summary>
 public static partial class SelecteurRequete
