@@ -21,30 +21,30 @@ namespace MyKernel.BI.Service.Persistance;
 internal sealed partial class FilePersistenceService
 	: MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase
 {
-	internal FilePersistenceService(MyKernel.BI.BI.Classe.ConfigurationMySystemLocal a)
-		: base(a) { }
+	internal FilePersistenceService(MyKernel.BI.BI.Classe.ConfigurationMySystemLocal configuration)
+		: base(configuration) { }
 
-	protected override MyException.FW.Classe.RetourAvecErreur EnregistrerFichier(string a, MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier b, MyPersistance.FW.Persistance.Classe.DonneePersistanteBase g, bool i)
+	protected override MyException.FW.Classe.RetourAvecErreur EnregistrerFichier(string fichier, MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier typeStockageFichier, MyPersistance.FW.Persistance.Classe.DonneePersistanteBase donnee, bool addDirectoryByName)
 	{
 		// The lock is held for both the delete and the rewrite, so a reader using the same locker
 		// does not see the file missing between the two steps.
-		using (MyKernel.BI.Persistance.Helper.LockerFichier lockerFichier = new MyKernel.BI.Persistance.Helper.LockerFichier(a, false))
+		using (MyKernel.BI.Persistance.Helper.LockerFichier lockerFichier = new MyKernel.BI.Persistance.Helper.LockerFichier(fichier, false))
 		{
 			// The new content is written to a temporary file first, so the previous file stays
 			// in place when writing fails.
-			string fichierTemporaire = a + ".tmp";
+			string fichierTemporaire = fichier + ".tmp";
 			try
 			{
 				// A storage type other than XML or binary writes nothing and still reports success.
-				if (b == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML)
+				if (typeStockageFichier == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML)
 				{
 					using (System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(fichierTemporaire))
-						streamWriter.Write(MyPersistance.FW.Persistance.Classe.ConvertisseurToXML.ToXML(g));
+						streamWriter.Write(MyPersistance.FW.Persistance.Classe.ConvertisseurToXML.ToXML(donnee));
 				}
-				else if (b == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire)
+				else if (typeStockageFichier == MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire)
 				{
 					using (System.IO.Stream stream = MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase.GetStreamEnregistrer(fichierTemporaire))
-						MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase.EnregistrerBinaire(stream, g);
+						MyKernel.BI.Service.Persistance.ServicePersistanceMySystemFichierBase.EnregistrerBinaire(stream, donnee);
 				}
 			}
 			catch (System.Exception ex)
@@ -54,11 +54,11 @@ internal sealed partial class FilePersistenceService
 			}
 			// The old file is deleted before the new content is copied in; a failed delete is
 			// only logged, and the copy below then overwrites the file anyway.
-			if (MyFile.Data.Helper.FileHelper.IsFichierExiste(a))
+			if (MyFile.Data.Helper.FileHelper.IsFichierExiste(fichier))
 			{
 				try
 				{
-					MyFile.Data.Helper.FileHelper.SupprimerFichier(a);
+					MyFile.Data.Helper.FileHelper.SupprimerFichier(fichier);
 				}
 				catch (System.Exception ex)
 				{
@@ -67,20 +67,20 @@ internal sealed partial class FilePersistenceService
 			}
 			if (MyFile.Data.Helper.FileHelper.IsFichierExiste(fichierTemporaire))
 			{
-				System.IO.File.Copy(fichierTemporaire, a, true);
+				System.IO.File.Copy(fichierTemporaire, fichier, true);
 				System.IO.File.Delete(fichierTemporaire);
 			}
 			return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
 		}
 	}
 
-	protected override void CreerDossier(string a)
+	protected override void CreerDossier(string dossier)
 	{
-		if (!MyFile.Data.Helper.DirectoryHelper.IsDossierExiste(a))
-			MyFile.Data.Helper.DirectoryHelper.CreerDossier(a);
+		if (!MyFile.Data.Helper.DirectoryHelper.IsDossierExiste(dossier))
+			MyFile.Data.Helper.DirectoryHelper.CreerDossier(dossier);
 	}
 
-	public override MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire> ChargerProjet(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit a, bool b)
+	public override MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire> ChargerProjet(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit produit, bool isChargerModele)
 	{
 		System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
 		stopwatch.Start();
@@ -93,11 +93,11 @@ internal sealed partial class FilePersistenceService
 		// XML takes precedence over binary when both project files exist; with neither, the
 		// project is built from the cyritia ini file.
 		if (MyFile.Data.Helper.FileHelper.IsFichierExiste(base._Configuration.GetCheminFichierProject(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML)))
-			retour = this.bgk(groupePersistantDico, base._Configuration.GetCheminFichierProject(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML));
+			retour = this.LireFichierProjet(groupePersistantDico, base._Configuration.GetCheminFichierProject(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML));
 		else if (MyFile.Data.Helper.FileHelper.IsFichierExiste(base._Configuration.GetCheminFichierProject(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire)))
-			retour = this.bgk(groupePersistantDico, base._Configuration.GetCheminFichierProject(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire));
+			retour = this.LireFichierProjet(groupePersistantDico, base._Configuration.GetCheminFichierProject(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire));
 		else
-			retour = jie(groupePersistantDico, base._Configuration.GetCheminFichierCyritiaIni());
+			retour = ChargerProjetIni(groupePersistantDico, base._Configuration.GetCheminFichierCyritiaIni());
 		if (!retour.IsOperationReussie)
 			return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour);
 		GalroVik.FW.Helper.EnumLogHelper.Ecrire(GalroVik.FW.Helper.EnumJournalDiagnostic.Administrateur, () => GalroVik.FW.Helper.ChoixMessageLogHelper.TempsChargement(new GalroVik.FW.Classe.OperationChrono(OperationChronoHelper.ChargementsDesFichiersProjetDuMyCloud, stopwatch.Elapsed)));
@@ -107,9 +107,9 @@ internal sealed partial class FilePersistenceService
 		retour1 = this.ChargerDossiersPublied();
 		if (!retour1.IsOperationReussie)
 			return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour1);
-		bool flag2 = MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsDataAndCo(a)
+		bool flag2 = MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsDataAndCo(produit)
 #if PRODUITS_OBSOLETES
-			|| a == MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyFactFormData
+			|| produit == MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.MyFactFormData
 #endif
 			;
 		// An empty result means no published folders were found, which is not an error; nothing is
@@ -144,38 +144,38 @@ internal sealed partial class FilePersistenceService
 			GalroVik.FW.Helper.EnumLogHelper.Ecrire(GalroVik.FW.Helper.EnumJournalDiagnostic.Administrateur, () => GalroVik.FW.Helper.ChoixMessageLogHelper.TempsChargement(new GalroVik.FW.Classe.OperationChrono(OperationChronoHelper.ChargementDesDossiersPublies, stopwatch.Elapsed)));
 			stopwatch.Restart();
 		}
-		// When b is false, column defaults, correspondence tables and type definitions are not
+		// When isChargerModele is false, column defaults, correspondence tables and type definitions are not
 		// loaded at all, and only the partial load time is logged.
-		if (b)
+		if (isChargerModele)
 		{
-			retour = this.bgk(groupePersistantDico, hashSet, !MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsBuilderAndCo(a));
+			retour = this.ChargerArbreElements(groupePersistantDico, hashSet, !MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsBuilderAndCo(produit));
 			if (!retour.IsOperationReussie)
 				return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour);
 			retour = this.ChargerTablesDeCorrespondance(groupePersistantDico, "MyTableroles");
 			if (!retour.IsOperationReussie)
 				return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour);
-			if (MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsBuilderAndCo(a))
+			if (MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsBuilderAndCo(produit))
 			{
-				retour = this.bgl(groupePersistantDico);
+				retour = this.ChargerIndexTableauxDeBord(groupePersistantDico);
 				if (!retour.IsOperationReussie)
 					return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour);
 			}
-			if (MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsDataAndCo(a))
+			if (MyIdentity.BI.MyEditeur.MyEnum.EnumProduitHelper.GetIsDataAndCo(produit))
 			{
-				retour = this.bgk(groupePersistantDico);
+				retour = this.ChargerDictionnaireProjet(groupePersistantDico);
 				if (!retour.IsOperationReussie)
 					return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour);
 				// The type file is optional: when neither an XML nor a binary one exists, loading
 				// continues without error, and XML wins when both exist.
 				if (MyFile.Data.Helper.FileHelper.IsFichierExiste(base._Configuration.GetCheminFichierType(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML)))
 				{
-					retour = bgk(groupePersistantDico, base._Configuration.GetCheminFichierType(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML), MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML);
+					retour = ChargerFichierDansProjet(groupePersistantDico, base._Configuration.GetCheminFichierType(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML), MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.XML);
 					if (!retour.IsOperationReussie)
 						return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour);
 				}
 				else if (MyFile.Data.Helper.FileHelper.IsFichierExiste(base._Configuration.GetCheminFichierType(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire)))
 				{
-					retour = bgk(groupePersistantDico, base._Configuration.GetCheminFichierType(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire), MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire);
+					retour = ChargerFichierDansProjet(groupePersistantDico, base._Configuration.GetCheminFichierType(MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire), MyKernel.BI.Persistance.MyEnum.EnumTypeStockageFichier.Binaire);
 					if (!retour.IsOperationReussie)
 						return new MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(retour);
 				}
@@ -191,13 +191,13 @@ internal sealed partial class FilePersistenceService
 		return MyException.FW.Classe.RetourAvecErreurHelper.Create<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire>(groupePersistantDico.ToGroupePersistantBinaire());
 	}
 
-	public override MyException.FW.Classe.RetourAvecErreur ChargerDossierModele(MyPersistance.FW.Persistance.Classe.GroupePersistantDico a)
+	public override MyException.FW.Classe.RetourAvecErreur ChargerDossierModele(MyPersistance.FW.Persistance.Classe.GroupePersistantDico racine)
 	{
 		// A model folder is loaded with no default-value names and with the flag set to true.
-		return this.bgk(a, null, true);
+		return this.ChargerArbreElements(racine, null, true);
 	}
 
-	public override MyException.FW.Classe.RetourAvecErreur ChargerTablesDeCorrespondance(MyPersistance.FW.Persistance.Classe.GroupePersistantDico a, string b)
+	public override MyException.FW.Classe.RetourAvecErreur ChargerTablesDeCorrespondance(MyPersistance.FW.Persistance.Classe.GroupePersistantDico projet, string dernierecleACharger)
 	{
 		System.Collections.Generic.List<string> list;
 		string fullName = base._Configuration.GetCheminDossierLogs();
@@ -217,7 +217,7 @@ internal sealed partial class FilePersistenceService
 				if (!System.Linq.Enumerable.Any<string>(list))
 					list = System.Linq.Enumerable.ToList<string>(MyFile.Data.Helper.DirectoryHelper.EnumererFichiers(fullName, true, "*.xml"));
 				// The collection group is added even when no file matches, which leaves it empty.
-				MyPersistance.FW.Persistance.Classe.GroupePersistantList groupePersistantList = a.AjouterGroupeList("MyTableCorrespondanceCollectionData", list.Count);
+				MyPersistance.FW.Persistance.Classe.GroupePersistantList groupePersistantList = projet.AjouterGroupeList("MyTableCorrespondanceCollectionData", list.Count);
 				if (System.Linq.Enumerable.Any<string>(list))
 				{
 					foreach (string str in list)
@@ -225,7 +225,7 @@ internal sealed partial class FilePersistenceService
 						// Each table is loaded by file name without its extension; the first
 						// failure stops the loop and is returned, leaving the tables already added
 						// in the group.
-						MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire> retour = this.ChargerTableCorrespondance(MyFile.Data.Helper.PathHelper.GetNomFichier(str, false), b);
+						MyException.FW.Classe.RetourAvecErreur<MyPersistance.FW.Persistance.Classe.GroupePersistantBinaire> retour = this.ChargerTableCorrespondance(MyFile.Data.Helper.PathHelper.GetNomFichier(str, false), dernierecleACharger);
 						if (!retour.IsOperationReussie)
 							return MyException.FW.Classe.RetourAvecErreurHelper.ToRetourAvecErreur(retour);
 						groupePersistantList.Add(retour.Retour.ToGroupePersistantDico());

@@ -160,7 +160,7 @@ namespace MyKernel.BI.Service.Persistance
         /// <summary>
         /// Le fichier projet (Project.xml ou Project.bin) dans le groupe du projet.
         /// </summary>
-        private RetourAvecErreur bgk(GroupePersistantDico projet, string chemin)
+        private RetourAvecErreur LireFichierProjet(GroupePersistantDico projet, string chemin)
         {
             try
             {
@@ -176,7 +176,7 @@ namespace MyKernel.BI.Service.Persistance
         /// <summary>
         /// Le fichier des types (SelectionDefaut) dans la forme donnée.
         /// </summary>
-        private RetourAvecErreur bgk(GroupePersistantDico projet, string chemin, EnumTypeStockageFichier typeStockage)
+        private RetourAvecErreur ChargerFichierDansProjet(GroupePersistantDico projet, string chemin, EnumTypeStockageFichier typeStockage)
         {
             try
             {
@@ -205,7 +205,7 @@ namespace MyKernel.BI.Service.Persistance
         /// modèle de version 0 un groupe « Modele » (son nom, son dossier). Les noms de valeurs par défaut publiées et
         /// isAvecDonnees ne changent pas la lecture des fichiers (la règle qui les prend n'est pas dans l'instantané).
         /// </summary>
-        private RetourAvecErreur bgk(GroupePersistantDico projet, HashSet<string> nomsValeursDefaut, bool isAvecDonnees)
+        private RetourAvecErreur ChargerArbreElements(GroupePersistantDico projet, HashSet<string> nomsValeursDefaut, bool isAvecDonnees)
         {
             try
             {
@@ -274,14 +274,14 @@ namespace MyKernel.BI.Service.Persistance
         /// <summary>
         /// Le dictionnaire du projet (produits Data) : le fichier du dictionnaire, XML avant binaire, dans son groupe.
         /// </summary>
-        private RetourAvecErreur bgk(GroupePersistantDico projet)
+        private RetourAvecErreur ChargerDictionnaireProjet(GroupePersistantDico projet)
         {
             foreach (EnumTypeStockageFichier typeStockage in new[] { EnumTypeStockageFichier.XML, EnumTypeStockageFichier.Binaire })
             {
-                string chemin = _Configuration.jld(typeStockage);
+                string chemin = _Configuration.GetCheminFichierDictionnaire(typeStockage);
                 if (FileHelper.IsFichierExiste(chemin))
                 {
-                    return bgk(projet, chemin, typeStockage);
+                    return ChargerFichierDansProjet(projet, chemin, typeStockage);
                 }
             }
 
@@ -291,7 +291,7 @@ namespace MyKernel.BI.Service.Persistance
         /// <summary>
         /// Les tableaux de bord du projet (produits Builder) : l'index du dossier des tableaux de bord.
         /// </summary>
-        private RetourAvecErreur bgl(GroupePersistantDico projet)
+        private RetourAvecErreur ChargerIndexTableauxDeBord(GroupePersistantDico projet)
         {
             RetourAvecErreur<GroupePersistantBinaire> index = ChargerDashboardIndex();
             if (index.IsOperationReussie && !index.Retour.IsEmpty())
@@ -306,7 +306,7 @@ namespace MyKernel.BI.Service.Persistance
         /// Sans Project.xml ni Project.bin, le projet de l'ancien format (son fichier ini) n'est pas lu : sa lecture n'est
         /// pas dans l'instantané. L'erreur nomme le fichier projet attendu.
         /// </summary>
-        private RetourAvecErreur jie(GroupePersistantDico projet, string cheminIni) =>
+        private RetourAvecErreur ChargerProjetIni(GroupePersistantDico projet, string cheminIni) =>
             new RetourAvecErreur(false, string.Format(Traduction.rs_FichierNexistePas, _Configuration.GetCheminFichierProject(EnumTypeStockageFichier.XML)));
 
         #endregion
@@ -563,7 +563,7 @@ namespace MyKernel.BI.Service.Persistance
         {
             try
             {
-                string dossier = _Configuration.jlf();
+                string dossier = _Configuration.GetCheminDossierTraductions();
                 if (DirectoryHelper.IsDossierExiste(dossier))
                 {
                     foreach (string fichier in DirectoryHelper.EnumererFichiers(dossier, false).OrderBy(f => f, StringComparer.Ordinal))
@@ -755,16 +755,16 @@ namespace MyKernel.BI.BI.Classe
         // la configuration tient déjà pour la même sorte de donnée, ou un dossier nommé d'après elle sous le projet.
 
         /// <summary>Métadonnées des connexions et des dictionnaires : le dossier d'import (celui des modèles).</summary>
-        internal string jlh() => GetCheminDossierImport();
+        internal string GetCheminDossierMetaDonnees() => GetCheminDossierImport();
 
         /// <summary>Métadonnées partagées des connexions et des dictionnaires : le dossier ModeleEssential.</summary>
-        internal string jlg() => GetCheminDossierModele();
+        internal string GetCheminDossierMetaDonneesPartagees() => GetCheminDossierModele();
 
         /// <summary>Dossier des traductions du projet.</summary>
-        internal string jlf() => PathHelperDossier("Traductions");
+        internal string GetCheminDossierTraductions() => PathHelperDossier("Traductions");
 
         /// <summary>Fichier du dictionnaire du projet.</summary>
-        internal string jld(EnumTypeStockageFichier typeStockage) => MyFile.Data.Helper.PathHelper.Combiner(CheminMySystem,
+        internal string GetCheminFichierDictionnaire(EnumTypeStockageFichier typeStockage) => MyFile.Data.Helper.PathHelper.Combiner(CheminMySystem,
             "Dictionnaire" + (typeStockage == EnumTypeStockageFichier.Binaire ? ".dicb" : ".dicx"));
 
         /// <summary>Réglages propres au projet (identifiants de connexion, OneDrive, OAuth, Center) : le dossier du projet.</summary>

@@ -41,11 +41,11 @@ namespace MyKernel.BI.Service.Persistance
                     return new RetourAvecErreur<GroupePersistantBinaire>(default, false, Traduction.rs_CheminMySystemInvalide, null, false);
                 }
 
-                string cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + StringResources.arw(-2049170074));
-                string cheminMetaDataLocalBin = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + StringResources.arw(-2049120111));
-                string cheminMetaDataMySystem = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + _EXTENSION_GENERIQUE_BIN);
-                string cheminMetaDataMySystemBin = PathHelper.Combiner(base._Configuration.jlh(), type, nomConnexion, nomConnexion + _EXTENSION_GENERIQUE_GRAY);
-                string cheminMetaDataMySocietaire = PathHelper.Combiner(base._Configuration.jlg(), type, nomConnexion, nomConnexion + StringResources.arw(-2049118315));
+                string cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonnees(), type, nomConnexion, nomConnexion + StringResources.arw(-2049170074));
+                string cheminMetaDataLocalBin = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonnees(), type, nomConnexion, nomConnexion + StringResources.arw(-2049120111));
+                string cheminMetaDataMySystem = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonnees(), type, nomConnexion, nomConnexion + _EXTENSION_GENERIQUE_BIN);
+                string cheminMetaDataMySystemBin = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonnees(), type, nomConnexion, nomConnexion + _EXTENSION_GENERIQUE_GRAY);
+                string cheminMetaDataMySocietaire = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonneesPartagees(), type, nomConnexion, nomConnexion + StringResources.arw(-2049118315));
                 // The local files fill this group, which is kept apart from the outer group.
                 GroupePersistantDico donneePersistanteDico = new GroupePersistantDico(StringResources.arw(-2049168976));
 
@@ -157,7 +157,7 @@ namespace MyKernel.BI.Service.Persistance
                 donneePersistanteDicoInterne.AjouterValeur(nomDossier, StringResources.arw(-2049175298));
 
                 // Only the shared location is read here; no local file is looked at.
-                string cheminMetaDataMySocietaire = PathHelper.Combiner(base._Configuration.jlg(), type, nomDossier, nomDossier + StringResources.arw(-2049118315));
+                string cheminMetaDataMySocietaire = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonneesPartagees(), type, nomDossier, nomDossier + StringResources.arw(-2049118315));
 
                 if (FileHelper.IsFichierExiste(cheminMetaDataMySocietaire))
                 {
@@ -206,7 +206,7 @@ namespace MyKernel.BI.Service.Persistance
 
                 // Candidates are tried in order and the first file found ends the method, so a
                 // local file always hides the shared one.
-                string cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.jlh(), type, nomDico, nomDico + StringResources.arw(-2049169721));
+                string cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonnees(), type, nomDico, nomDico + StringResources.arw(-2049169721));
                 if (FileHelper.IsFichierExiste(cheminMetaDataLocal))
                 {
                     using (LockerFichier locker = new LockerFichier(cheminMetaDataLocal, true))
@@ -223,7 +223,7 @@ namespace MyKernel.BI.Service.Persistance
                     return RetourAvecErreurHelper.Create(result);
                 }
 
-                cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.jlh(), type, nomDico, nomDico + StringResources.arw(-2049169701));
+                cheminMetaDataLocal = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonnees(), type, nomDico, nomDico + StringResources.arw(-2049169701));
                 if (FileHelper.IsFichierExiste(cheminMetaDataLocal))
                 {
                     using (LockerFichier locker = new LockerFichier(cheminMetaDataLocal, true))
@@ -239,7 +239,7 @@ namespace MyKernel.BI.Service.Persistance
                 }
                 #endregion
 
-                string cheminMetaDataMySystem = PathHelper.Combiner(base._Configuration.jlg(), type, nomDico, nomDico + StringResources.arw(-2049120065));
+                string cheminMetaDataMySystem = PathHelper.Combiner(base._Configuration.GetCheminDossierMetaDonneesPartagees(), type, nomDico, nomDico + StringResources.arw(-2049120065));
                 if (FileHelper.IsFichierExiste(cheminMetaDataMySystem))
                 {
                     using (LockerFichier locker = new LockerFichier(cheminMetaDataMySystem, true))
@@ -279,7 +279,7 @@ namespace MyKernel.BI.Service.Persistance
                 }
                 string cheminMetaData;
                 // The file path depends only on the storage type.
-                cheminMetaData = base._Configuration.jld(typeChargement);
+                cheminMetaData = base._Configuration.GetCheminFichierDictionnaire(typeChargement);
 
                 // The write lock is held across the delete and the rewrite, so no reader sees a
                 // half-written file under this lock.
@@ -334,7 +334,7 @@ namespace MyKernel.BI.Service.Persistance
         {
             // The path is read outside the try so the corrupted-file message below can name the
             // folder.
-            string chemin = base._Configuration.jlf();
+            string chemin = base._Configuration.GetCheminDossierTraductions();
 
             try
             {
@@ -380,7 +380,7 @@ namespace MyKernel.BI.Service.Persistance
             try
             {
                 // The file name is the culture followed by the resource-string suffix.
-                string cheminMetaData = PathHelper.Combiner(base._Configuration.jlf(), culture + StringResources.arw(-2049170074));
+                string cheminMetaData = PathHelper.Combiner(base._Configuration.GetCheminDossierTraductions(), culture + StringResources.arw(-2049170074));
                 GroupePersistantDico result = new GroupePersistantDico(StringResources.arw(-2049155245));
                 if (FileHelper.IsFichierExiste(cheminMetaData))
                 {
@@ -430,7 +430,7 @@ namespace MyKernel.BI.Service.Persistance
                     DirectoryHelper.CreerDossier(base._Configuration.CheminMySystem);
                 }
 
-                string cheminMetaData = base._Configuration.jlf();
+                string cheminMetaData = base._Configuration.GetCheminDossierTraductions();
                 if (!DirectoryHelper.IsDossierExiste(cheminMetaData))
                 {
                     DirectoryHelper.CreerDossier(cheminMetaData);
