@@ -8,9 +8,9 @@ internal static partial class ComparerCache
     /// Both comparers are built from the same delegate, so INom and IIdentifiable items compare on
     /// the same string key; NomNameComparer below uses a different one.
     /// </summary>
-    internal static readonly IEqualityComparer<MyKernel.BI.BI.Interface.INom> NomKeyComparer = FabriqueEqualityComparer<MyKernel.BI.BI.Interface.INom>.Fabriquer<string>(ComparerHolder.Instance.cff);
-    internal static readonly IEqualityComparer<GalroVik.FW.Interface.IIdentifiable> IdentifiableKeyComparer = FabriqueEqualityComparer<GalroVik.FW.Interface.IIdentifiable>.Fabriquer<string>(ComparerHolder.Instance.cff);
-    internal static readonly IEqualityComparer<MyKernel.BI.BI.Interface.INom> NomNameComparer = FabriqueEqualityComparer<MyKernel.BI.BI.Interface.INom>.Fabriquer<string>(ComparerHolder.Instance.cfg);
+    internal static readonly IEqualityComparer<MyKernel.BI.BI.Interface.INom> NomKeyComparer = FabriqueEqualityComparer<MyKernel.BI.BI.Interface.INom>.Fabriquer<string>(ComparerHolder.Instance.GetCleIdentifiantOuNom);
+    internal static readonly IEqualityComparer<GalroVik.FW.Interface.IIdentifiable> IdentifiableKeyComparer = FabriqueEqualityComparer<GalroVik.FW.Interface.IIdentifiable>.Fabriquer<string>(ComparerHolder.Instance.GetCleIdentifiantOuNom);
+    internal static readonly IEqualityComparer<MyKernel.BI.BI.Interface.INom> NomNameComparer = FabriqueEqualityComparer<MyKernel.BI.BI.Interface.INom>.Fabriquer<string>(ComparerHolder.Instance.GetCleNom);
     [Serializable]
     private sealed partial class ComparerHolder
     {

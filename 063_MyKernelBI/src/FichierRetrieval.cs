@@ -33,9 +33,9 @@ internal sealed partial class FichierRetrieval : RecuperationFichierBase
         connection = myIdentifiantConnexion;
         // When a server path is set, it replaces the local file path in the configuration before
         // anything is read.
-        if (!this.cid().CheminFichierServeur.IsVide())
+        if (!this.GetAccesLocal().CheminFichierServeur.IsVide())
         {
-            this.cid().CheminFichier.Copy(this.cid().CheminFichierServeur, CopyArgs.Defaut);
+            this.GetAccesLocal().CheminFichier.Copy(this.GetAccesLocal().CheminFichierServeur, CopyArgs.Defaut);
         }
     }
 
@@ -44,8 +44,8 @@ internal sealed partial class FichierRetrieval : RecuperationFichierBase
         // Lazy enumeration starting in the -2 state; nothing is opened until the caller iterates.
         return new FichierRetrievalEnumerator(-2)
         {
-            cio = this,
-            ciq = returnStreamOnlyIfDecompressed
+            recuperation = this,
+            returnStreamOnlyIfDecompressed = returnStreamOnlyIfDecompressed
         };
     }
 
@@ -57,18 +57,18 @@ internal sealed partial class FichierRetrieval : RecuperationFichierBase
         return Task.FromResult((IRetourAvecErreur)Impersonator.Impersonner(new Func<RetourAvecErreur>(new FileRecoveryClosureThree
             {
                 owner = this,
-                resolvedPath = fileSource.Manager.GetCheminFichier(this.cid(), filePath).GetPath(false)
-            }.ciy), connection)
+                resolvedPath = fileSource.Manager.GetCheminFichier(this.GetAccesLocal(), filePath).GetPath(false)
+            }.VerifierChemin), connection)
             .Invoke());
     }
 
     /// <summary>
-    /// Cleanup goes through jjy; call Dispose once the streams from this instance are finished
+    /// Cleanup goes through LibererFichiersTemporaires; call Dispose once the streams from this instance are finished
     /// with.
     /// </summary>
     public override void Dispose()
     {
-        jjy();
+        LibererFichiersTemporaires();
     }
 
     [Serializable]

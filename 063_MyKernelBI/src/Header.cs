@@ -5,7 +5,7 @@ internal partial struct Header
 
     public Header(int value, byte flags)
     {
-        this.bfv(value);
+        this.SetValeur(value);
         this.flags = flags;
     }
 
@@ -16,14 +16,14 @@ internal partial struct Header
         if (obj is Header)
         {
             Header other = (Header)obj;
-            return this.bfv(other);
+            return this.IsEgal(other);
         }
         return false;
     }
 
     public static bool operator ==(Header left, Header right)
     {
-        return left.bfv(right);
+        return left.IsEgal(right);
     }
 
     public static bool operator !=(Header left, Header right)
@@ -34,11 +34,11 @@ internal partial struct Header
 
     public override int GetHashCode()
     {
-        return this.bfv().GetHashCode();
+        return this.GetValeur().GetHashCode();
     }
 
     public override string ToString()
     {
-        return this.bfv().ToString();
+        return this.GetValeur().ToString();
     }
 }

@@ -10,24 +10,24 @@ internal sealed partial class ModelLoader : IEnregistrable
     private readonly List<string> names;
 
     /// <summary>
-    /// The field setup in jjt runs before names is created and the provider is stored.
+    /// The field setup in ReinitialiserIdentifiantModele runs before names is created and the provider is stored.
     /// </summary>
     internal ModelLoader(MyKernel.BI.BI.Interface.IFournisseurModele fournisseurModele)
     {
-        jjt();
+        ReinitialiserIdentifiantModele();
         names = new List<string>();
-        cfh = fournisseurModele;
+        _fournisseurModele = fournisseurModele;
     }
 
     /// <summary>
     /// The arguments and flag are not used here; the result holds errors only when loading through
-    /// cfk fails.
+    /// ChargerAutorisationGray fails.
     /// </summary>
     public RetourAvecListErreur Charger(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool flag)
     {
-        jjt();
+        ReinitialiserIdentifiantModele();
         RetourAvecListErreur retour = new RetourAvecListErreur();
-        RetourAvecListErreur retourChargement = cfk(groupe);
+        RetourAvecListErreur retourChargement = ChargerAutorisationGray(groupe);
         // On success the returned list stays empty, so callers see an empty result.
         if (!retourChargement.IsOperationReussie)
         {

@@ -9,11 +9,11 @@ internal sealed partial class StaticTokenProvider : IAccessTokenProvider
     private string token;
 
     /// <summary>
-    /// The token is stored through cjc once, when the object is built.
+    /// The token is stored through SetToken once, when the object is built.
     /// </summary>
     public StaticTokenProvider(string accessToken)
     {
-        cjc(accessToken);
+        SetToken(accessToken);
     }
 
     /// <summary>
@@ -22,6 +22,6 @@ internal sealed partial class StaticTokenProvider : IAccessTokenProvider
     /// </summary>
     public Task<string> GetAuthorizationTokenAsync(Uri uri, Dictionary<string, object> additionalAuthenticationContext = null, CancellationToken cancellationToken = default)
     {
-        return Task.FromResult(cjc());
+        return Task.FromResult(GetToken());
     }
 }

@@ -5,10 +5,10 @@ internal static partial class ComparerCache
         /// <summary>
         /// Clé commune : l'identifiant d'un élément identifiable, sinon son nom.
         /// </summary>
-        internal string cff(object element) => element is GalroVik.FW.Interface.IIdentifiable identifiable
+        internal string GetCleIdentifiantOuNom(object element) => element is GalroVik.FW.Interface.IIdentifiable identifiable
             ? identifiable.Identifiant
             : (element as MyKernel.BI.BI.Interface.INom)?.Nom;
 
-        internal string cfg(MyKernel.BI.BI.Interface.INom element) => element.Nom;
+        internal string GetCleNom(MyKernel.BI.BI.Interface.INom element) => element.Nom;
     }
 }

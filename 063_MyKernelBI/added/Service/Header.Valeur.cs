@@ -1,10 +1,10 @@
 internal partial struct Header
 {
-    private void bfv(int nouvelleValeur) => value = nouvelleValeur;
+    private void SetValeur(int nouvelleValeur) => value = nouvelleValeur;
 
-    private int bfv() => value;
+    private int GetValeur() => value;
 
-    private bool bfv(Header autre) => value == autre.value && flags == autre.flags;
+    private bool IsEgal(Header autre) => value == autre.value && flags == autre.flags;
 
     /// <summary>
     /// Le genre d'emplacement que l'en-tête décrit : son octet d'indicateurs.

@@ -12,16 +12,16 @@ internal sealed partial class ModelLoader
     private const string CleModele = "Model";
     private const string CleChamps = "Fields";
 
-    private IFournisseurModele cfh;
+    private IFournisseurModele _fournisseurModele;
 
     internal string IdentifiantModeleGray { get; private set; }
 
-    private void jjt()
+    private void ReinitialiserIdentifiantModele()
     {
         IdentifiantModeleGray = string.Empty;
     }
 
-    private RetourAvecListErreur cfk(GroupePersistantDico groupe)
+    private RetourAvecListErreur ChargerAutorisationGray(GroupePersistantDico groupe)
     {
         IdentifiantModeleGray = groupe.GetProprieteAndRemove(CleModele, null, string.Empty);
         names.Clear();
@@ -34,14 +34,14 @@ internal sealed partial class ModelLoader
     /// <summary>
     /// Le modèle du projet désigné ; null s'il n'existe plus.
     /// </summary>
-    internal Modele cfk() => string.IsNullOrEmpty(IdentifiantModeleGray) ? null : cfh?.GetModele(IdentifiantModeleGray);
+    internal Modele TrouverModele() => string.IsNullOrEmpty(IdentifiantModeleGray) ? null : _fournisseurModele?.GetModele(IdentifiantModeleGray);
 
-    internal Modele GetModele() => cfk();
+    internal Modele GetModele() => TrouverModele();
 
     /// <summary>
     /// Les noms des champs interdits.
     /// </summary>
-    internal IEnumerable<string> jjs() => names;
+    internal IEnumerable<string> GetNomsChampsInterdits() => names;
 
     internal IEnumerable<string> GetObjetWs() => names;
 }

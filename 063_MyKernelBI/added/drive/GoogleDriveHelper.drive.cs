@@ -18,6 +18,6 @@ namespace MyKernel.BI.BI.Helper
         /// <summary>
         /// L'extension du dernier élément du chemin.
         /// </summary>
-        internal static string jol(this MyKernel.BI.BI.Classe.MyPath chemin) => chemin._GetExtension() ?? string.Empty;
+        internal static string GetExtensionFichier(this MyKernel.BI.BI.Classe.MyPath chemin) => chemin._GetExtension() ?? string.Empty;
     }
 }

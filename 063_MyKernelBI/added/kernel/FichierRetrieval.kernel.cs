@@ -18,16 +18,16 @@ using MyTranslation.FW;
 /// </summary>
 internal sealed partial class FichierRetrieval
 {
-    private AccesLocal cid() => (AccesLocal)_Configuration.AccesFichier;
+    private AccesLocal GetAccesLocal() => (AccesLocal)_Configuration.AccesFichier;
 
-    private void jjy()
+    private void LibererFichiersTemporaires()
     {
         foreach (KeyValuePair<string, FichierTemporaire> fichier in temporaryFiles)
             fichier.Value.Dispose();
         temporaryFiles.Clear();
     }
 
-    private string GetCheminResolu() => fileSource.Manager.GetCheminFichier(this.cid(), filePath).GetPath(false);
+    private string GetCheminResolu() => fileSource.Manager.GetCheminFichier(this.GetAccesLocal(), filePath).GetPath(false);
 
     /// <summary>
     /// Les fichiers du chemin ; null si le chemin ne nomme ni un fichier ni un dossier existant.
@@ -80,14 +80,14 @@ internal sealed partial class FichierRetrieval
     /// </summary>
     private sealed class FichierRetrievalEnumerator : IEnumerable<RetourAvecErreurDisposable<MyDisposable<Stream>>>
     {
-        public FichierRetrieval cio = null!;
-        public bool ciq;
+        public FichierRetrieval recuperation = null!;
+        public bool returnStreamOnlyIfDecompressed;
 
         public FichierRetrievalEnumerator(int etat)
         {
         }
 
-        public IEnumerator<RetourAvecErreurDisposable<MyDisposable<Stream>>> GetEnumerator() => cio.EnumererFlux().GetEnumerator();
+        public IEnumerator<RetourAvecErreurDisposable<MyDisposable<Stream>>> GetEnumerator() => recuperation.EnumererFlux().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -97,6 +97,6 @@ internal sealed partial class FichierRetrieval
         /// <summary>
         /// Le chemin résolu nomme-t-il un fichier (ou un dossier de fichiers) existant.
         /// </summary>
-        internal RetourAvecErreur ciy() => GetFichiers(resolvedPath) != null ? RetourAvecErreur.OperationReussie : FichierNonTrouve(resolvedPath);
+        internal RetourAvecErreur VerifierChemin() => GetFichiers(resolvedPath) != null ? RetourAvecErreur.OperationReussie : FichierNonTrouve(resolvedPath);
     }
 }

@@ -8,7 +8,7 @@ internal sealed partial class StaticTokenProvider
 {
     public AllowedHostsValidator AllowedHostsValidator { get; } = new AllowedHostsValidator();
 
-    private void cjc(string accessToken) => token = accessToken;
+    private void SetToken(string accessToken) => token = accessToken;
 
-    private string cjc() => token;
+    private string GetToken() => token;
 }

@@ -370,7 +370,7 @@ namespace MyKernel.BI.BI.Helper
                     Parents = new List<string> { parentPath }
                 };
 
-                var progression = await _service.Files.Create(fileMetadata, streamToUpload, pathFrom.jol().WindowsToGoogle()).UploadAsync();
+                var progression = await _service.Files.Create(fileMetadata, streamToUpload, pathFrom.GetExtensionFichier().WindowsToGoogle()).UploadAsync();
                 if (progression.Status != UploadStatus.Completed)
                 {
                     throw progression.Exception as GoogleApiException ?? new GoogleApiException(_service.Name, progression.Exception?.Message, progression.Exception);

@@ -102,7 +102,7 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
 
         foreach (ModelLoader variable in _UtilisateurGray.ModeleAutoriseList)
         {
-            Autorisations.Add(new Autorisation<Modele>(variable.cfk(), EnumAutorisation.AutorisedModification));
+            Autorisations.Add(new Autorisation<Modele>(variable.TrouverModele(), EnumAutorisation.AutorisedModification));
         }
     }
 
@@ -141,9 +141,9 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
             // Only fields not already holding a non-read-only permission on this group are added,
             // so a field gets no second write-level entry. Entries added in the loop above count,
             // so fields copied from the matching group are skipped here.
-            foreach (var a2 in variable.jjs().Where(IsChampSansRestrictionEcriture))
+            foreach (var a2 in variable.GetNomsChampsInterdits().Where(IsChampSansRestrictionEcriture))
             {
-                AutorisationsChamp.Add(new AutorisationModeleChamp(variable.cfk(), a2, EnumAutorisation.Interdit));
+                AutorisationsChamp.Add(new AutorisationModeleChamp(variable.TrouverModele(), a2, EnumAutorisation.Interdit));
             }
         }
     }
