@@ -86,7 +86,7 @@ namespace MyKernel.BI.Moteur
     /// </summary>
     internal static class ChampResolver
     {
-        internal static string bov(EnumAgregation agregation) => agregation switch
+        internal static string GetOuvertureAgregation(EnumAgregation agregation) => agregation switch
         {
             EnumAgregation.Moyenne => "AVG(",
             EnumAgregation.Maximum => "MAX(",
@@ -97,7 +97,7 @@ namespace MyKernel.BI.Moteur
             _ => "SUM("
         };
 
-        internal static RetourAvecErreur<string> bov(IChampSQL champ, IReadOnlyConnexion connexion, IReadOnlyBaseDeDonnee baseDeDonnee, EnumTypeExecution execution, ITableAliasProvider aliasProvider)
+        internal static RetourAvecErreur<string> GetAliasTable(IChampSQL champ, IReadOnlyConnexion connexion, IReadOnlyBaseDeDonnee baseDeDonnee, EnumTypeExecution execution, ITableAliasProvider aliasProvider)
         {
             Table table = champ.Owner as Table ?? aliasProvider.TablesAliasSQL.Keys.FirstOrDefault(x => x.Champs.Contains(champ as ChampBase));
             if (table != null && aliasProvider.TablesAliasSQL.TryGetValue(table, out string alias))
@@ -118,7 +118,7 @@ namespace MyKernel.BI.Moteur
         /// <summary>
         /// Un texte entre les délimiteurs de texte de la connexion, le délimiteur doublé à l'intérieur.
         /// </summary>
-        internal static string akm(ISyntaxeSQLOwner syntaxe, string texte)
+        internal static string DelimiterTexte(ISyntaxeSQLOwner syntaxe, string texte)
         {
             string gauche = syntaxe.ReadOnlySyntaxeSQL[EnumSyntaxeSQL.DelimTexteG];
             string droite = syntaxe.ReadOnlySyntaxeSQL[EnumSyntaxeSQL.DelimTexteD];
@@ -127,7 +127,7 @@ namespace MyKernel.BI.Moteur
 
         /// <param name="agregation">Agrégation posée autour de la formule (filtre having), ou null.</param>
         /// <param name="isTraductionFonctionSQLPossible">Les fonctions que la base doit traduire sont permises.</param>
-        internal static RetourConversionFormule akm(FormuleBase formule, IReadOnlyConnexion connexion, IReadOnlyBaseDeDonnee baseDeDonnee, int indentation, EnumAgregation? agregation, EnumTypeExecution execution, ITableAliasProvider aliasProvider, bool isTraductionFonctionSQLPossible = false)
+        internal static RetourConversionFormule TraduireFormule(FormuleBase formule, IReadOnlyConnexion connexion, IReadOnlyBaseDeDonnee baseDeDonnee, int indentation, EnumAgregation? agregation, EnumTypeExecution execution, ITableAliasProvider aliasProvider, bool isTraductionFonctionSQLPossible = false)
         {
             if (formule == null || !formule.IsFormuleEntierementCompatibleSQL(execution, isTraductionFonctionSQLPossible))
             {
@@ -137,7 +137,7 @@ namespace MyKernel.BI.Moteur
             try
             {
                 string sql = Convertir(formule, connexion, baseDeDonnee, execution, aliasProvider);
-                return new RetourConversionFormule(agregation.HasValue && agregation.Value.IsAgreged() ? ChampResolver.bov(agregation.Value) + sql + ")" : sql);
+                return new RetourConversionFormule(agregation.HasValue && agregation.Value.IsAgreged() ? ChampResolver.GetOuvertureAgregation(agregation.Value) + sql + ")" : sql);
             }
             catch (NotSupportedException)
             {
@@ -173,7 +173,7 @@ namespace MyKernel.BI.Moteur
                 case FormuleDecimal @decimal:
                     return @decimal.Element.ToString(CultureInfo.InvariantCulture);
                 case FormuleString texte when formule.Formule == EnumFormule.Texte:
-                    return akm(connexion, texte.Element);
+                    return DelimiterTexte(connexion, texte.Element);
             }
 
             List<string> p = Parametres(formule).Select(x => Convertir(x, connexion, baseDeDonnee, execution, aliasProvider)).ToList();

@@ -55,12 +55,12 @@ namespace MyKernel.BI.Moteur
       // This opens the aggregate function text. The closing parenthesis is added under the same
       // condition, so the output stays balanced.
       if (@do && b.IsNot(EnumAgregation.Aucune, EnumAgregation.Defaut))
-        @as.Append(ChampResolver.bov(b));
+        @as.Append(ChampResolver.GetOuvertureAgregation(b));
       if (a.Calcul == EnumCalcul.SQL)
       {
         // The formula is converted with indent 0 and no aggregation, because the aggregation
         // wrapper is added around it by this method.
-        RetourConversionFormule id = FormulaClosureCache.akm(a.FormuleTelbeZa, g, i, 0, null, u, x, true);
+        RetourConversionFormule id = FormulaClosureCache.TraduireFormule(a.FormuleTelbeZa, g, i, 0, null, u, x, true);
         if (id.IsOperationReussie)
           @as.Append(id.Retour);
         else
@@ -70,7 +70,7 @@ namespace MyKernel.BI.Moteur
       {
         // A field whose source field is SQL-calculated takes the source formula rather than a
         // table column.
-        RetourConversionFormule id = FormulaClosureCache.akm(Champ.ChampSource.FormuleTelbeZa, g, i, 0, null, u, x, true);
+        RetourConversionFormule id = FormulaClosureCache.TraduireFormule(Champ.ChampSource.FormuleTelbeZa, g, i, 0, null, u, x, true);
         if (id.IsOperationReussie)
           @as.Append(id.Retour);
         else
@@ -123,7 +123,7 @@ namespace MyKernel.BI.Moteur
         EnumAgregation? @as = null;
         if (a.Agregation.IsAgreged())
           @as = a.Agregation;
-        RetourConversionFormule by = FormulaClosureCache.akm(a.FormuleTelbeZa, b, g, i, @as, m, u, true);
+        RetourConversionFormule by = FormulaClosureCache.TraduireFormule(a.FormuleTelbeZa, b, g, i, @as, m, u, true);
         if (by.IsOperationReussie)
         {
           // The indent is ECHAPPEMENT repeated i times, so indent 2 gives eight spaces.
@@ -316,7 +316,7 @@ namespace MyKernel.BI.Moteur
         switch (b)
         {
           case EnumChamp.Texte:
-            return FormulaClosureCache.akm(g, a);
+            return FormulaClosureCache.DelimiterTexte(g, a);
           case EnumChamp.Booleen:
             // Booleans are upper-cased with the invariant culture and wrapped in the connection's
             // boolean delimiters.
@@ -397,7 +397,7 @@ namespace MyKernel.BI.Moteur
         i.Append("_BASE_INEXISTANTE_");
         return;
       }
-      RetourAvecErreur<string> x = ChampResolver.bov(a, b, g, m, u);
+      RetourAvecErreur<string> x = ChampResolver.GetAliasTable(a, b, g, m, u);
       // If the table alias cannot be resolved, nothing is appended, not even the column name.
       if (!x.IsOperationReussie)
         return;
@@ -438,7 +438,7 @@ namespace MyKernel.BI.Moteur
             {
               // A failed custom formula is silently omitted, which leaves the operator without a
               // left operand.
-              RetourConversionFormule id = FormulaClosureCache.akm(a.FormuleBase1, b, g, 0, EnumAgregation.Aucune, m, u);
+              RetourConversionFormule id = FormulaClosureCache.TraduireFormule(a.FormuleBase1, b, g, 0, EnumAgregation.Aucune, m, u);
               if (id.IsOperationReussie)
                 x.Append(id.Retour);
             }
@@ -447,7 +447,7 @@ namespace MyKernel.BI.Moteur
             AppendOperateur(a.Operateur, x);
             if (a.IsFormule2Perso)
             {
-              RetourConversionFormule @if = FormulaClosureCache.akm(a.FormuleBase2, b, g, 0, EnumAgregation.Aucune, m, u);
+              RetourConversionFormule @if = FormulaClosureCache.TraduireFormule(a.FormuleBase2, b, g, 0, EnumAgregation.Aucune, m, u);
               if (@if.IsOperationReussie)
                 x.Append(@if.Retour);
             }
@@ -470,14 +470,14 @@ namespace MyKernel.BI.Moteur
               x.Append("LEFT OUTER JOIN");
               x.Append(' ');
             }
-            x.Append(ChampResolver.bov(a.Champ2, b, g, m, u).Retour);
+            x.Append(ChampResolver.GetAliasTable(a.Champ2, b, g, m, u).Retour);
           }
         }
         else if (EnumTypeJointure.Classic != b.GetTypeJointure || a.Type != EnumJointure.Totale)
         {
           if (a.IsFormule1Perso)
           {
-            RetourConversionFormule @in = FormulaClosureCache.akm(a.FormuleBase1, b, g, 0, EnumAgregation.Aucune, m, u);
+            RetourConversionFormule @in = FormulaClosureCache.TraduireFormule(a.FormuleBase1, b, g, 0, EnumAgregation.Aucune, m, u);
             if (@in.IsOperationReussie)
               x.Append(@in.Retour);
           }
@@ -493,7 +493,7 @@ namespace MyKernel.BI.Moteur
           AppendOperateur(a.Operateur, x);
           if (a.IsFormule2Perso)
           {
-            RetourConversionFormule @is = FormulaClosureCache.akm(a.FormuleBase2, b, g, 0, EnumAgregation.Aucune, m, u);
+            RetourConversionFormule @is = FormulaClosureCache.TraduireFormule(a.FormuleBase2, b, g, 0, EnumAgregation.Aucune, m, u);
             if (@is.IsOperationReussie)
               x.Append(@is.Retour);
           }
