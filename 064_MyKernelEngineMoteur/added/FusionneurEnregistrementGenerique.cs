@@ -11,15 +11,15 @@ public sealed partial class FusionneurEnregistrementGenerique
     private sealed partial class Clef
     {
         /// <summary>Le type de la valeur de la clef.</summary>
-        internal EnumChamp fr() => _type;
+        internal EnumChamp GetTypeValeur() => _type;
 
-        internal void fr(EnumChamp type) => _type = type;
+        internal void SetTypeValeur(EnumChamp type) => _type = type;
 
         /// <summary>
         /// Replie une valeur dans la clef : un champ présent dans plusieurs requêtes de gauche donne une seule clef, dont
         /// la valeur est la première qui n'est pas nulle (avec son type).
         /// </summary>
-        internal void fr(EnumChamp type, object valeur)
+        internal void ReplierValeur(EnumChamp type, object valeur)
         {
             if (_valeur == null && valeur != null)
             {
@@ -29,33 +29,33 @@ public sealed partial class FusionneurEnregistrementGenerique
         }
 
         /// <summary>La valeur de la clef.</summary>
-        internal object ws() => _valeur;
+        internal object GetValeur() => _valeur;
     }
 
     private sealed partial class ChampFusion
     {
         /// <summary>Les positions (type, index dans l'enregistrement) du champ, une par requête qui le porte.</summary>
-        internal List<Tuple<EnumChamp, int>> wt() => _types;
+        internal List<Tuple<EnumChamp, int>> GetPositions() => _types;
     }
 
     private sealed partial class SensFusion
     {
         /// <summary>Les champs partagés de ce côté de la jonction, dans l'ordre de leur première position.</summary>
-        internal IReadOnlyList<ChampFusion> wu() => _tuples;
+        internal IReadOnlyList<ChampFusion> GetChamps() => _tuples;
 
         /// <summary>Vrai quand ce côté de la jonction peut toujours être fusionné.</summary>
-        internal bool gb() => _isTjrsFusionnable;
+        internal bool IsToujoursFusionnable() => _isTjrsFusionnable;
     }
 }
 
 internal static class RequeteFusionHelper
 {
     /// <summary>La largeur de l'enregistrement de la requête.</summary>
-    internal static int vc(this RequeteFusion requete) => requete.Get_TailleDeLenregistrement();
+    internal static int GetTailleEnregistrement(this RequeteFusion requete) => requete.Get_TailleDeLenregistrement();
 
     /// <summary>Les tags (champs partagés) reçus par la requête.</summary>
-    internal static IReadOnlyList<ITag> xo(this RequeteFusion requete) => requete.ObtenirTags();
+    internal static IReadOnlyList<ITag> GetTags(this RequeteFusion requete) => requete.ObtenirTags();
 
     /// <summary>Vrai quand la requête a reçu tous les tags attendus : elle peut être fusionnée.</summary>
-    internal static bool xn(this RequeteFusion requete) => requete.Retour_Nombre_De_Tags_Attendu_Obtenu();
+    internal static bool IsTagsAttendusObtenus(this RequeteFusion requete) => requete.Retour_Nombre_De_Tags_Attendu_Obtenu();
 }

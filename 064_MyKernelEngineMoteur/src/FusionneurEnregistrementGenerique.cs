@@ -58,15 +58,15 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
 
             // The left side of junction i is everything from query 0 to i, so every one of those
             // queries must allow merging.
-            var isGaucheTjrsFusionnable = isTjrsFusionnable || (isFusionnable && _requetes.Take(i + 1).All(e => e.xn()));
-            var isDroiteTjrsFusionnable = isTjrsFusionnable || (isFusionnable && _requetes[i + 1].xn());
+            var isGaucheTjrsFusionnable = isTjrsFusionnable || (isFusionnable && _requetes.Take(i + 1).All(e => e.IsTagsAttendusObtenus()));
+            var isDroiteTjrsFusionnable = isTjrsFusionnable || (isFusionnable && _requetes[i + 1].IsTagsAttendusObtenus());
             
-            var champsGauche = aGauche.OrderBy(e => e.wt().First().Item2).ToList();
+            var champsGauche = aGauche.OrderBy(e => e.GetPositions().First().Item2).ToList();
             _requetesParSens.Add(new SensFusion(i, true, isGaucheTjrsFusionnable,
                             champsGauche));
             _requetesParSens.Add(new SensFusion(i, false, isDroiteTjrsFusionnable,
                             aDroite.OrderBy(e => champsGauche.FindIndex(g => ChampFusion.XFabriqueEqualityComparer.Equals(g, e)))
-                                   .ThenBy(e => e.wt().First().Item2).ToList()));
+                                   .ThenBy(e => e.GetPositions().First().Item2).ToList()));
         }
     }
     
@@ -79,7 +79,7 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
             var startIndex = 0;
             for (var i = 0; i <= index; ++i)
             {
-                foreach (var tag in _requetes[i].xo())
+                foreach (var tag in _requetes[i].GetTags())
                 {
                     ChampFusion champ = null;
                     // Query 0 always creates its own fields; from the second query on, a tag whose
@@ -96,17 +96,17 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
                         dicoIdChamp.Add(tag.Id, champ);
                     }
                     else
-                        champ.wt().Add(Tuple.Create(tag.Type, tag.Index + startIndex));
+                        champ.GetPositions().Add(Tuple.Create(tag.Type, tag.Index + startIndex));
                 }
                 
-                startIndex += _requetes[i].vc();
+                startIndex += _requetes[i].GetTailleEnregistrement();
             }
         }
         else
         {
             // The right side is a single query, so its indexes stay unshifted; a repeated id there
             // throws from Dictionary.Add.
-            foreach (var tag in _requetes[index + 1].xo())
+            foreach (var tag in _requetes[index + 1].GetTags())
             {
                 var champ = new ChampFusion(tag.Id, tag.Type, tag.Index);
                 dicoIdChamp.Add(tag.Id, champ);
@@ -126,17 +126,17 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
         // An empty left record is as wide as all queries up to the junction; an empty right one
         // matches only the next query.
         return isGauche
-                    ? new Enregistrement(_requetes.Take(indexFusion + 1).Sum(e => e.vc()))
-                    : new Enregistrement(_requetes[indexFusion + 1].vc());
+                    ? new Enregistrement(_requetes.Take(indexFusion + 1).Sum(e => e.GetTailleEnregistrement()))
+                    : new Enregistrement(_requetes[indexFusion + 1].GetTailleEnregistrement());
     }
 
     private static List<Clef> SynthetiserClefs(Enregistrement enregistrement, SensFusion sens)
     {
         List<Clef> clefs = new();
-        foreach (var element in sens.wu())
+        foreach (var element in sens.GetChamps())
         {
             Clef clef = null;
-            foreach (var epsilon in element.wt())
+            foreach (var epsilon in element.GetPositions())
             {
                 if (clef == null)
                 {
@@ -146,7 +146,7 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
 
                 // A field present in several left queries folds each extra value into the same
                 // key.
-                clef.fr(epsilon.Item1, enregistrement[epsilon.Item2]);
+                clef.ReplierValeur(epsilon.Item1, enregistrement[epsilon.Item2]);
             }
 
             if (clef != null)
@@ -203,7 +203,7 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
         // comparing keys.
         if (zalralin == EnumFusionZalralin.GaucheEtDroite)
         {
-            if (!xGauche.gb() || !xDroite.gb())
+            if (!xGauche.IsToujoursFusionnable() || !xDroite.IsToujoursFusionnable())
                 return -1;
         }
         
@@ -222,10 +222,10 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
             Clef u2 = tuple.Item2;
             
             // Keys null on both records are skipped so later fields still decide the order.
-            if (u1.ws() == null && u2.ws() == null)
+            if (u1.GetValeur() == null && u2.GetValeur() == null)
                 continue;
             
-            var compare = Compare(u1.fr(), u2.fr(), u1.ws(), u2.ws());
+            var compare = Compare(u1.GetTypeValeur(), u2.GetTypeValeur(), u1.GetValeur(), u2.GetValeur());
             
             if (compare != 0)
                 return compare;
@@ -248,8 +248,8 @@ public sealed partial class FusionneurEnregistrementGenerique: IFusionneur<Enreg
 
         internal Clef(EnumChamp type, object valeur)
         {
-            fr(type);
-            fr(type, valeur);
+            SetTypeValeur(type);
+            ReplierValeur(type, valeur);
         }
 
         #endregion Constructeur
