@@ -1886,45 +1886,45 @@ namespace MyKernel.BI.BI.Classe
 
         public override string Cle => nameof(Modele);
 
-        private void ajouterHeritage(ChampBase a)
+        private void ajouterHeritage(ChampBase champ)
         {
-            AjouterChampDico(a);
+            AjouterChampDico(champ);
         }
 
-        private void ajouterHeritage(Table a)
+        private void ajouterHeritage(Table table)
         {
-            a.SetNiveauAEnregistrer(NiveauHeritageAEnregistrer);
+            table.SetNiveauAEnregistrer(NiveauHeritageAEnregistrer);
         }
-        private bool EstASauverTable(Table a)
+        private bool EstASauverTable(Table table)
         {
-            return NiveauHeritageAEnregistrer <= 0 || a.Heritage.GetNiveauHeritage() > 0;
+            return NiveauHeritageAEnregistrer <= 0 || table.Heritage.GetNiveauHeritage() > 0;
         }
-        private bool EstASauverJointure(Jointure a)
+        private bool EstASauverJointure(Jointure jointure)
         {
-            return a.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
+            return jointure.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
         }
-        private bool EstASauverLiensV(Jointure a)
+        private bool EstASauverLiensV(Jointure jointure)
         {
-            return a.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
-        }
-
-        private bool EstASauverRequete(Requete a)
-        {
-            return a.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer) || NiveauHeritageAEnregistrer == 0;
+            return jointure.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
         }
 
-        private bool EstASauverChampDest(ChampBase a)
+        private bool EstASauverRequete(Requete requete)
         {
-            return a.IsChampDestAEnregistrer(NiveauHeritageAEnregistrer);
+            return requete.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer) || NiveauHeritageAEnregistrer == 0;
         }
 
-        private bool EstASauverFiltre(FiltreBase a)
+        private bool EstASauverChampDest(ChampBase champ)
         {
-            return a.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
+            return champ.IsChampDestAEnregistrer(NiveauHeritageAEnregistrer);
         }
-        private bool EstASauverFiltreHaving(FiltreBase a)
+
+        private bool EstASauverFiltre(FiltreBase filtre)
         {
-            return a.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
+            return filtre.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
+        }
+        private bool EstASauverFiltreHaving(FiltreBase filtre)
+        {
+            return filtre.Heritage.IsNiveauAEnregistrer(NiveauHeritageAEnregistrer);
         }
         private Jointure creerDepuisGroupe__ConstruireJointureDepuisGroupe(GroupePersistantDico groupe)
         {

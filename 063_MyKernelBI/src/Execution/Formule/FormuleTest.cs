@@ -316,19 +316,19 @@ namespace MyKernel.BI.Execution.Formule
 		/// Main evaluation of the test. Only = and &lt;&gt; accept lists, composites and zones on
 		/// the right. The ordering operators compare the two operands as single values.
 		/// </summary>
-		internal override RetourAvecErreur<bool?> ParseBoolean(IChampResolver a)
+		internal override RetourAvecErreur<bool?> ParseBoolean(IChampResolver resolver)
 		{
 			switch (Operateur)
 			{
 				case EnumOperateur.EgalA:
 
-					return EvaluateEqualityByType(a);
+					return EvaluateEqualityByType(resolver);
 
 				case EnumOperateur.DifferentDe:
 
 					// Inequality is the negation of the whole list result. It is true only when no
 					// candidate on the right matches.
-					var op = EvaluateEqualityByType(a);
+					var op = EvaluateEqualityByType(resolver);
 					if (!op.IsOperationReussie)
 						return op;
 					return !op.Retour;
@@ -338,10 +338,10 @@ namespace MyKernel.BI.Execution.Formule
 					switch (Parametre1.GetChampType())
 					{
 						case EnumChamp.Texte:
-							var op1 = Parametre1.GetStringValue(a);
+							var op1 = Parametre1.GetStringValue(resolver);
 							if (!op1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op1);
-							var op2 = Parametre2.GetStringValue(a);
+							var op2 = Parametre2.GetStringValue(resolver);
 							if (!op2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op2);
 
@@ -349,10 +349,10 @@ namespace MyKernel.BI.Execution.Formule
 							// without evaluating the right one.
 							return CompareNullity(op1.Retour, op2.Retour) || CompareOrdinal(op1.Retour, op2.Retour) > 0;
 						case EnumChamp.Entier:
-							var opent1 = Parametre1.ParseInteger(a);
+							var opent1 = Parametre1.ParseInteger(resolver);
 							if (!opent1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent1);
-							var opent2 = Parametre2.ParseInteger(a);
+							var opent2 = Parametre2.ParseInteger(resolver);
 							if (!opent2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent2);
 
@@ -361,38 +361,38 @@ namespace MyKernel.BI.Execution.Formule
 							// false.
 							return CompareNullity(opent1.Retour, opent2.Retour) || opent1.Retour > opent2.Retour;
 						case EnumChamp.Decimal:
-							var opnum1 = Parametre1.ParseDecimal(a);
+							var opnum1 = Parametre1.ParseDecimal(resolver);
 							if (!opnum1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum1);
-							var opnum2 = Parametre2.ParseDecimal(a);
+							var opnum2 = Parametre2.ParseDecimal(resolver);
 							if (!opnum2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum2);
 
 							return CompareNullity(opnum1.Retour, opnum2.Retour) || opnum1.Retour > opnum2.Retour;
 						case EnumChamp.Date:
 						case EnumChamp.DateHeure:
-							var opdate1 = Parametre1.ParseDateTime(a);
+							var opdate1 = Parametre1.ParseDateTime(resolver);
 							if (!opdate1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate1);
-							var opdate2 = Parametre2.ParseDateTime(a);
+							var opdate2 = Parametre2.ParseDateTime(resolver);
 							if (!opdate2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate2);
 
 							return CompareNullity(opdate1.Retour, opdate2.Retour) || opdate1.Retour > opdate2.Retour;
 						case EnumChamp.Heure:
-							var optime1 = Parametre1.ParseTimeSpan(a);
+							var optime1 = Parametre1.ParseTimeSpan(resolver);
 							if (!optime1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime1);
-							var optime2 = Parametre2.ParseTimeSpan(a);
+							var optime2 = Parametre2.ParseTimeSpan(resolver);
 							if (!optime2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime2);
 
 							return CompareNullity(optime1.Retour, optime2.Retour) || optime1.Retour > optime2.Retour;
 						case EnumChamp.Booleen:
-							var opbool1 = Parametre1.ParseBoolean(a);
+							var opbool1 = Parametre1.ParseBoolean(resolver);
 							if (!opbool1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool1);
-							var opbool2 = Parametre2.ParseBoolean(a);
+							var opbool2 = Parametre2.ParseBoolean(resolver);
 							if (!opbool2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool2);
 
@@ -407,57 +407,57 @@ namespace MyKernel.BI.Execution.Formule
 					switch (Parametre1.GetChampType())
 					{
 						case EnumChamp.Texte:
-							var op1 = Parametre1.GetStringValue(a);
+							var op1 = Parametre1.GetStringValue(resolver);
 							if (!op1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op1);
-							var op2 = Parametre2.GetStringValue(a);
+							var op2 = Parametre2.GetStringValue(resolver);
 							if (!op2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op2);
 
 							// With >=, two nulls satisfy the test through CompareNullity.
 							return CompareNullity(op1.Retour, op2.Retour) || CompareOrdinal(op1.Retour, op2.Retour) >= 0;
 						case EnumChamp.Entier:
-							var opent1 = Parametre1.ParseInteger(a);
+							var opent1 = Parametre1.ParseInteger(resolver);
 							if (!opent1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent1);
-							var opent2 = Parametre2.ParseInteger(a);
+							var opent2 = Parametre2.ParseInteger(resolver);
 							if (!opent2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent2);
 
 							return CompareNullity(opent1.Retour, opent2.Retour) || opent1.Retour >= opent2.Retour;
 						case EnumChamp.Decimal:
-							var opnum1 = Parametre1.ParseDecimal(a);
+							var opnum1 = Parametre1.ParseDecimal(resolver);
 							if (!opnum1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum1);
-							var opnum2 = Parametre2.ParseDecimal(a);
+							var opnum2 = Parametre2.ParseDecimal(resolver);
 							if (!opnum2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum2);
 
 							return CompareNullity(opnum1.Retour, opnum2.Retour) || opnum1.Retour >= opnum2.Retour;
 						case EnumChamp.Date:
 						case EnumChamp.DateHeure:
-							var opdate1 = Parametre1.ParseDateTime(a);
+							var opdate1 = Parametre1.ParseDateTime(resolver);
 							if (!opdate1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate1);
-							var opdate2 = Parametre2.ParseDateTime(a);
+							var opdate2 = Parametre2.ParseDateTime(resolver);
 							if (!opdate2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate2);
 
 							return CompareNullity(opdate1.Retour, opdate2.Retour) || opdate1.Retour >= opdate2.Retour;
 						case EnumChamp.Heure:
-							var optime1 = Parametre1.ParseTimeSpan(a);
+							var optime1 = Parametre1.ParseTimeSpan(resolver);
 							if (!optime1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime1);
-							var optime2 = Parametre2.ParseTimeSpan(a);
+							var optime2 = Parametre2.ParseTimeSpan(resolver);
 							if (!optime2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime2);
 
 							return CompareNullity(optime1.Retour, optime2.Retour) || optime1.Retour >= optime2.Retour;
 						case EnumChamp.Booleen:
-							var opbool1 = Parametre1.ParseBoolean(a);
+							var opbool1 = Parametre1.ParseBoolean(resolver);
 							if (!opbool1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool1);
-							var opbool2 = Parametre2.ParseBoolean(a);
+							var opbool2 = Parametre2.ParseBoolean(resolver);
 							if (!opbool2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool2);
 
@@ -470,56 +470,56 @@ namespace MyKernel.BI.Execution.Formule
 					switch (Parametre1.GetChampType())
 					{
 						case EnumChamp.Texte:
-							var op1 = Parametre1.GetStringValue(a);
+							var op1 = Parametre1.GetStringValue(resolver);
 							if (!op1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op1);
-							var op2 = Parametre2.GetStringValue(a);
+							var op2 = Parametre2.GetStringValue(resolver);
 							if (!op2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op2);
 
 							return CompareNullity(op1.Retour, op2.Retour) || CompareOrdinal(op1.Retour, op2.Retour) < 0;
 						case EnumChamp.Entier:
-							var opent1 = Parametre1.ParseInteger(a);
+							var opent1 = Parametre1.ParseInteger(resolver);
 							if (!opent1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent1);
-							var opent2 = Parametre2.ParseInteger(a);
+							var opent2 = Parametre2.ParseInteger(resolver);
 							if (!opent2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent2);
 
 							return CompareNullity(opent1.Retour, opent2.Retour) || opent1.Retour < opent2.Retour;
 						case EnumChamp.Decimal:
-							var opnum1 = Parametre1.ParseDecimal(a);
+							var opnum1 = Parametre1.ParseDecimal(resolver);
 							if (!opnum1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum1);
-							var opnum2 = Parametre2.ParseDecimal(a);
+							var opnum2 = Parametre2.ParseDecimal(resolver);
 							if (!opnum2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum2);
 
 							return CompareNullity(opnum1.Retour, opnum2.Retour) || opnum1.Retour < opnum2.Retour;
 						case EnumChamp.Date:
 						case EnumChamp.DateHeure:
-							var opdate1 = Parametre1.ParseDateTime(a);
+							var opdate1 = Parametre1.ParseDateTime(resolver);
 							if (!opdate1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate1);
-							var opdate2 = Parametre2.ParseDateTime(a);
+							var opdate2 = Parametre2.ParseDateTime(resolver);
 							if (!opdate2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate2);
 
 							return CompareNullity(opdate1.Retour, opdate2.Retour) || opdate1.Retour < opdate2.Retour;
 						case EnumChamp.Heure:
-							var optime1 = Parametre1.ParseTimeSpan(a);
+							var optime1 = Parametre1.ParseTimeSpan(resolver);
 							if (!optime1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime1);
-							var optime2 = Parametre2.ParseTimeSpan(a);
+							var optime2 = Parametre2.ParseTimeSpan(resolver);
 							if (!optime2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime2);
 
 							return CompareNullity(optime1.Retour, optime2.Retour) || optime1.Retour < optime2.Retour;
 						case EnumChamp.Booleen:
-							var opbool1 = Parametre1.ParseBoolean(a);
+							var opbool1 = Parametre1.ParseBoolean(resolver);
 							if (!opbool1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool1);
-							var opbool2 = Parametre2.ParseBoolean(a);
+							var opbool2 = Parametre2.ParseBoolean(resolver);
 							if (!opbool2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool2);
 
@@ -531,56 +531,56 @@ namespace MyKernel.BI.Execution.Formule
 					switch (Parametre1.GetChampType())
 					{
 						case EnumChamp.Texte:
-							var op1 = Parametre1.GetStringValue(a);
+							var op1 = Parametre1.GetStringValue(resolver);
 							if (!op1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op1);
-							var op2 = Parametre2.GetStringValue(a);
+							var op2 = Parametre2.GetStringValue(resolver);
 							if (!op2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(op2);
 
 							return CompareNullity(op1.Retour, op2.Retour) || CompareOrdinal(op1.Retour, op2.Retour) <= 0;
 						case EnumChamp.Entier:
-							var opent1 = Parametre1.ParseInteger(a);
+							var opent1 = Parametre1.ParseInteger(resolver);
 							if (!opent1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent1);
-							var opent2 = Parametre2.ParseInteger(a);
+							var opent2 = Parametre2.ParseInteger(resolver);
 							if (!opent2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opent2);
 
 							return CompareNullity(opent1.Retour, opent2.Retour) || opent1.Retour <= opent2.Retour;
 						case EnumChamp.Decimal:
-							var opnum1 = Parametre1.ParseDecimal(a);
+							var opnum1 = Parametre1.ParseDecimal(resolver);
 							if (!opnum1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum1);
-							var opnum2 = Parametre2.ParseDecimal(a);
+							var opnum2 = Parametre2.ParseDecimal(resolver);
 							if (!opnum2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opnum2);
 
 							return CompareNullity(opnum1.Retour, opnum2.Retour) || opnum1.Retour <= opnum2.Retour;
 						case EnumChamp.Date:
 						case EnumChamp.DateHeure:
-							var opdate1 = Parametre1.ParseDateTime(a);
+							var opdate1 = Parametre1.ParseDateTime(resolver);
 							if (!opdate1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate1);
-							var opdate2 = Parametre2.ParseDateTime(a);
+							var opdate2 = Parametre2.ParseDateTime(resolver);
 							if (!opdate2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opdate2);
 
 							return CompareNullity(opdate1.Retour, opdate2.Retour) || opdate1.Retour <= opdate2.Retour;
 						case EnumChamp.Heure:
-							var optime1 = Parametre1.ParseTimeSpan(a);
+							var optime1 = Parametre1.ParseTimeSpan(resolver);
 							if (!optime1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime1);
-							var optime2 = Parametre2.ParseTimeSpan(a);
+							var optime2 = Parametre2.ParseTimeSpan(resolver);
 							if (!optime2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(optime2);
 
 							return CompareNullity(optime1.Retour, optime2.Retour) || optime1.Retour <= optime2.Retour;
 						case EnumChamp.Booleen:
-							var opbool1 = Parametre1.ParseBoolean(a);
+							var opbool1 = Parametre1.ParseBoolean(resolver);
 							if (!opbool1.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool1);
-							var opbool2 = Parametre2.ParseBoolean(a);
+							var opbool2 = Parametre2.ParseBoolean(resolver);
 							if (!opbool2.IsOperationReussie)
 								return new RetourAvecErreur<bool?>(opbool2);
 
@@ -596,23 +596,23 @@ namespace MyKernel.BI.Execution.Formule
 		/// <summary>
 		/// A test can only produce a boolean. Asking for any other type returns an error result.
 		/// </summary>
-		internal override RetourAvecErreur<string> GetStringValue(IChampResolver a)
+		internal override RetourAvecErreur<string> GetStringValue(IChampResolver resolver)
 		{
 			return new RetourAvecErreur<string>(Traduction.rs_CasNonPrevu, string.Empty);
 		}
-		internal override RetourAvecErreur<int?> ParseInteger(IChampResolver a)
+		internal override RetourAvecErreur<int?> ParseInteger(IChampResolver resolver)
 		{
 			return new RetourAvecErreur<int?>(Traduction.rs_CasNonPrevu, (string)null);
 		}
-		internal override RetourAvecErreur<decimal?> ParseDecimal(IChampResolver a)
+		internal override RetourAvecErreur<decimal?> ParseDecimal(IChampResolver resolver)
 		{
 			return new RetourAvecErreur<decimal?>(Traduction.rs_CasNonPrevu, (string)null);
 		}
-		internal override RetourAvecErreur<DateTime?> ParseDateTime(IChampResolver a)
+		internal override RetourAvecErreur<DateTime?> ParseDateTime(IChampResolver resolver)
 		{
 			return new RetourAvecErreur<DateTime?>(Traduction.rs_CasNonPrevu, (string)null);
 		}
-		internal override RetourAvecErreur<TimeSpan?> ParseTimeSpan(IChampResolver a)
+		internal override RetourAvecErreur<TimeSpan?> ParseTimeSpan(IChampResolver resolver)
 		{
 			return new RetourAvecErreur<TimeSpan?>(Traduction.rs_CasNonPrevu, (string)null);
 		}
@@ -654,14 +654,14 @@ namespace MyKernel.BI.Execution.Formule
 		/// kind. The search then recurses into the first operand, then the second. A test can
 		/// therefore appear alongside matches found deeper in its operands.
 		/// </summary>
-		internal override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? a)
+		internal override IEnumerable<FormuleBase> EnumerateFormulas(EnumFormule? typeFormule)
 		{
-			if (Parametre1.Formule == a || Parametre2.Formule == a)
+			if (Parametre1.Formule == typeFormule || Parametre2.Formule == typeFormule)
 				yield return this;
 
-			foreach (var fb in Parametre1.EnumerateFormulas(a))
+			foreach (var fb in Parametre1.EnumerateFormulas(typeFormule))
 				yield return fb;
-			foreach (var fb in Parametre2.EnumerateFormulas(a))
+			foreach (var fb in Parametre2.EnumerateFormulas(typeFormule))
 				yield return fb;
 		}
 

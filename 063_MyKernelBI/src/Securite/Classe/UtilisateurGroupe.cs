@@ -47,11 +47,11 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
         Nom = nom;
     }
 
-    internal UtilisateurGroupe(UtilisateurGrayBase groupe, IEnumerable<Utilisateur> enfants, IFournisseurModele g,
-        GestionUtilisateurs i)
-        : base(groupe, g, i)
+    internal UtilisateurGroupe(UtilisateurGrayBase groupe, IEnumerable<Utilisateur> enfants, IFournisseurModele fournisseurModele,
+        GestionUtilisateurs gestionUtilisateurs)
+        : base(groupe, fournisseurModele, gestionUtilisateurs)
     {
-        parentGestion = i;
+        parentGestion = gestionUtilisateurs;
         Nom = groupe.Nom;
         var list = enfants.ToList();
         Utilisateurs = list;
@@ -301,9 +301,9 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
         return MyKernel_BI_Resume_Securite_Groupe.PrefixeIdentifiantUtilisateurGroupe;
     }
 
-    private void EnregistrerEnfants(GroupePersistantDico a, EnumEnregistrerArgs b)
+    private void EnregistrerEnfants(GroupePersistantDico groupePersistant, EnumEnregistrerArgs args)
     {
-        switch (b)
+        switch (args)
         {
             // In this save mode the default group stores no member list, the admin group stores
             // all members, and other groups store only those passing IsUtilisateurAEnregistrer.
@@ -313,12 +313,12 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
                 {
                     if (IsGroupeAdmin)
                     {
-                        a.AjouterFromIList(Utilisateurs.Select(a1 => a1.Identifiant).Distinct().Where(a1 => a1 != null)
+                        groupePersistant.AjouterFromIList(Utilisateurs.Select(a1 => a1.Identifiant).Distinct().Where(a1 => a1 != null)
                             .ToList(), MyKernel_BI_Resume_Securite_Groupe.Enfants);
                     }
                     else
                     {
-                        a.AjouterFromIList(Utilisateurs.Where(IsUtilisateurAEnregistrer).Select(a1 => a1.Identifiant).Distinct().Where(a1 => a1 != null)
+                        groupePersistant.AjouterFromIList(Utilisateurs.Where(IsUtilisateurAEnregistrer).Select(a1 => a1.Identifiant).Distinct().Where(a1 => a1 != null)
                             .ToList(), MyKernel_BI_Resume_Securite_Groupe.Enfants);
                     }
                 }
@@ -327,17 +327,17 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
             default:
                 // Other save modes store every member identifier, deduplicated, with nulls not
                 // filtered.
-                a.AjouterFromIList(Utilisateurs.Select(a1 => a1.Identifiant).Distinct().ToList(),
+                groupePersistant.AjouterFromIList(Utilisateurs.Select(a1 => a1.Identifiant).Distinct().ToList(),
                     MyKernel_BI_Resume_Securite_Groupe.Enfants);
                 break;
         }
     }
 
-    private RetourAvecListErreur ChargerEnfants(GroupePersistantDico a)
+    private RetourAvecListErreur ChargerEnfants(GroupePersistantDico groupePersistant)
     {
         // The member list is read and removed from the dictionary, and only identifiers not
         // already held are appended.
-        var list = a.GetListAndRemove(MyKernel_BI_Resume_Securite_Groupe.Enfants);
+        var list = groupePersistant.GetListAndRemove(MyKernel_BI_Resume_Securite_Groupe.Enfants);
         if (list != null)
         {
             foreach (var item in list.Where(IsNouvelIdentifiant))
@@ -425,26 +425,26 @@ public sealed partial class UtilisateurGroupe : UtilisateurBase, IEnumerable, IN
         get { return MyKernel_BI_Resume_Securite_Groupe.Cle; }
     }
 
-    private bool IsChampSansRestrictionEcriture(string a)
+    private bool IsChampSansRestrictionEcriture(string identifiantChamp)
     {
         // True when no permission on this field is anything other than read-only. A field with no
         // permission at all counts as unrestricted.
-        return AutorisationsChamp.All(a1 => a1.AccessType.JeSuisEnLecture() || a1.ElementAutorised.Identifiant != a);
+        return AutorisationsChamp.All(a1 => a1.AccessType.JeSuisEnLecture() || a1.ElementAutorised.Identifiant != identifiantChamp);
     }
 
-    private bool IsUtilisateurAEnregistrer(Utilisateur a)
+    private bool IsUtilisateurAEnregistrer(Utilisateur utilisateur)
     {
         // A member is skipped only when both the group and the member have IsAD set.
-        return !IsAD || !a.IsAD;
+        return !IsAD || !utilisateur.IsAD;
     }
 
-    private bool IsNouvelIdentifiant(string a)
+    private bool IsNouvelIdentifiant(string identifiant)
     {
-        return !IdUtilisateursDuGroupe.Contains(a);
+        return !IdUtilisateursDuGroupe.Contains(identifiant);
     }
 
-    private Utilisateur GetUtilisateurParIdentifiant(string a)
+    private Utilisateur GetUtilisateurParIdentifiant(string identifiant)
     {
-        return parentGestion.GetUtilisateurByIdentifiant(a);
+        return parentGestion.GetUtilisateurByIdentifiant(identifiant);
     }
 }
