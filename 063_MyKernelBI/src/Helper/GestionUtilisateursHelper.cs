@@ -225,17 +225,17 @@ namespace MyKernel.BI.Helper
         }
 
         /// <summary>
-        /// Combines authorisations into a yes/no answer. The fallback b is returned when the list
+        /// Combines authorisations into a yes/no answer. The fallback valeurParDefaut is returned when the list
         /// is null, empty, or all Herited. Otherwise the result is true only if every non-Herited
         /// value is exactly Autorised; for example, {Herited, Autorised, AutorisedConsommation}
         /// gives false.
         /// </summary>
-        internal static bool EvaluateAutorisations(this IEnumerable<EnumAutorisation> a, bool b)
+        internal static bool EvaluateAutorisations(this IEnumerable<EnumAutorisation> autorisations, bool valeurParDefaut)
         {
-            var liste = a?.ToList();
+            var liste = autorisations?.ToList();
             if (liste == null || !liste.Any() || liste.All(x => x == EnumAutorisation.Herited))
             {
-                return b;
+                return valeurParDefaut;
             }
             if (liste.Where(x => x != EnumAutorisation.Herited).ToList().All(x => x == EnumAutorisation.Autorised))
             {
@@ -303,9 +303,9 @@ namespace MyKernel.BI.Helper
         /// A missing IsAdmin key counts as false, because Contains is checked before the value is
         /// read.
         /// </summary>
-        internal static bool IsGroupeActive(GroupePersistantDico a)
+        internal static bool IsGroupeActive(GroupePersistantDico groupe)
         {
-            return a.Contains(nameof(UtilisateurGroupe.IsAdmin)) && a.GetPropriete<bool>(nameof(UtilisateurGroupe.IsAdmin));
+            return groupe.Contains(nameof(UtilisateurGroupe.IsAdmin)) && groupe.GetPropriete<bool>(nameof(UtilisateurGroupe.IsAdmin));
         }
     }
 }

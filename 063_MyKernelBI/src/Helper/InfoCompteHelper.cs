@@ -101,79 +101,79 @@ namespace MyKernel.BI.Helper
         /// so the account holds only one provider's settings. If a new field is added, it must be
         /// cleared in every sibling method.
         /// </summary>
-        private static void AjouterConfigurationIdPActiveDirectory(this InfoCompte a, ConfigurationIdPActiveDirectory b)
+        private static void AjouterConfigurationIdPActiveDirectory(this InfoCompte infoCompte, ConfigurationIdPActiveDirectory configuration)
         {
-            a.IdentityProviderType = b.Type;
-            a.DomaineActiveDirectory = b.Domaine;
-            a.IdentifiantActiveDirectory = b.Identifiant;
-            a.MotDePasseActiveDirectory = b.MotDePasse;
-            a.IsOnlyFirstLevelActiveDirectory = b.IsOnlyFirstLevel;
+            infoCompte.IdentityProviderType = configuration.Type;
+            infoCompte.DomaineActiveDirectory = configuration.Domaine;
+            infoCompte.IdentifiantActiveDirectory = configuration.Identifiant;
+            infoCompte.MotDePasseActiveDirectory = configuration.MotDePasse;
+            infoCompte.IsOnlyFirstLevelActiveDirectory = configuration.IsOnlyFirstLevel;
 
-            a.TenantName = string.Empty;
-            a.TenantId = string.Empty;
-            a.ClientId = string.Empty;
-            a.ClientSecret = string.Empty;
-            a.DomainName = string.Empty;
+            infoCompte.TenantName = string.Empty;
+            infoCompte.TenantId = string.Empty;
+            infoCompte.ClientId = string.Empty;
+            infoCompte.ClientSecret = string.Empty;
+            infoCompte.DomainName = string.Empty;
 
-            a.LoginPolicy = string.Empty;
-            a.RopcPolicy = string.Empty;
+            infoCompte.LoginPolicy = string.Empty;
+            infoCompte.RopcPolicy = string.Empty;
         }
 
         /// <summary>
         /// IsOnlyFirstLevelActiveDirectory is not reset here, unlike in the B2C and Aucun methods,
         /// so a previous value carries over.
         /// </summary>
-        private static void AjouterConfigurationAzureActiveDirectory(this InfoCompte a, ConfigurationAzureActiveDirectory b)
+        private static void AjouterConfigurationAzureActiveDirectory(this InfoCompte infoCompte, ConfigurationAzureActiveDirectory configuration)
         {
-            a.IdentityProviderType = b.Type;
-            a.TenantName = b.TenantName;
-            a.TenantId = b.TenantId;
-            a.ClientId = b.ClientId;
-            a.ClientSecret = b.ClientSecret;
+            infoCompte.IdentityProviderType = configuration.Type;
+            infoCompte.TenantName = configuration.TenantName;
+            infoCompte.TenantId = configuration.TenantId;
+            infoCompte.ClientId = configuration.ClientId;
+            infoCompte.ClientSecret = configuration.ClientSecret;
             
-            a.DomainName = string.Empty;
+            infoCompte.DomainName = string.Empty;
 
-            a.LoginPolicy = string.Empty;
-            a.RopcPolicy = string.Empty;
+            infoCompte.LoginPolicy = string.Empty;
+            infoCompte.RopcPolicy = string.Empty;
 
-            a.DomaineActiveDirectory = string.Empty;
-            a.IdentifiantActiveDirectory = string.Empty;
-            a.MotDePasseActiveDirectory = string.Empty;
+            infoCompte.DomaineActiveDirectory = string.Empty;
+            infoCompte.IdentifiantActiveDirectory = string.Empty;
+            infoCompte.MotDePasseActiveDirectory = string.Empty;
         }
 
-        private static void AjouterConfigurationAzureB2C(this InfoCompte a, ConfigurationAzureB2C b)
+        private static void AjouterConfigurationAzureB2C(this InfoCompte infoCompte, ConfigurationAzureB2C configuration)
         {
-            a.IdentityProviderType = b.Type;
-            a.TenantName = b.TenantName;
-            a.TenantId = b.TenantId;
-            a.ClientId = b.ClientId;
-            a.ClientSecret = b.ClientSecret;
-            a.DomainName = b.DomainName;
-            a.LoginPolicy = b.LoginPolicy;
-            a.RopcPolicy = b.RopcPolicy;
+            infoCompte.IdentityProviderType = configuration.Type;
+            infoCompte.TenantName = configuration.TenantName;
+            infoCompte.TenantId = configuration.TenantId;
+            infoCompte.ClientId = configuration.ClientId;
+            infoCompte.ClientSecret = configuration.ClientSecret;
+            infoCompte.DomainName = configuration.DomainName;
+            infoCompte.LoginPolicy = configuration.LoginPolicy;
+            infoCompte.RopcPolicy = configuration.RopcPolicy;
 
-            a.DomaineActiveDirectory = string.Empty;
-            a.IdentifiantActiveDirectory = string.Empty;
-            a.MotDePasseActiveDirectory = string.Empty;
-            a.IsOnlyFirstLevelActiveDirectory = false;
+            infoCompte.DomaineActiveDirectory = string.Empty;
+            infoCompte.IdentifiantActiveDirectory = string.Empty;
+            infoCompte.MotDePasseActiveDirectory = string.Empty;
+            infoCompte.IsOnlyFirstLevelActiveDirectory = false;
         }
 
-        private static void AjouterConfigurationIdentityProviderAucun(this InfoCompte a, ConfigurationIdentityProviderAucun b)
+        private static void AjouterConfigurationIdentityProviderAucun(this InfoCompte infoCompte, ConfigurationIdentityProviderAucun configuration)
         {
-            a.IdentityProviderType = b.Type;
-            a.TenantName = string.Empty;
-            a.TenantId = string.Empty;
-            a.ClientId = string.Empty;
-            a.ClientSecret = string.Empty;
+            infoCompte.IdentityProviderType = configuration.Type;
+            infoCompte.TenantName = string.Empty;
+            infoCompte.TenantId = string.Empty;
+            infoCompte.ClientId = string.Empty;
+            infoCompte.ClientSecret = string.Empty;
             
-            a.DomainName = string.Empty;
-            a.LoginPolicy = string.Empty;
-            a.RopcPolicy = string.Empty;
+            infoCompte.DomainName = string.Empty;
+            infoCompte.LoginPolicy = string.Empty;
+            infoCompte.RopcPolicy = string.Empty;
 
-            a.DomaineActiveDirectory = string.Empty;
-            a.IdentifiantActiveDirectory = string.Empty;
-            a.MotDePasseActiveDirectory = string.Empty;
-            a.IsOnlyFirstLevelActiveDirectory = false;
+            infoCompte.DomaineActiveDirectory = string.Empty;
+            infoCompte.IdentifiantActiveDirectory = string.Empty;
+            infoCompte.MotDePasseActiveDirectory = string.Empty;
+            infoCompte.IsOnlyFirstLevelActiveDirectory = false;
         }
     }
 }

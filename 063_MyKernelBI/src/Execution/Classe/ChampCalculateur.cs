@@ -51,10 +51,10 @@ namespace MyKernel.BI.Execution.Classe
         }
 
         internal bool _IsACalculer => _isACalculer;
-        private void _SetIsACalculer(bool a) => _isACalculer = a;
+        private void _SetIsACalculer(bool valeur) => _isACalculer = valeur;
 
         internal bool _IsIgnored => _isIgnored;
-        private void _SetIsIgnored(bool a) => _isIgnored = a;
+        private void _SetIsIgnored(bool valeur) => _isIgnored = valeur;
 
         public FormuleBase FormuleTelbeZa => _formuleExecution;
 
@@ -71,9 +71,9 @@ namespace MyKernel.BI.Execution.Classe
         /// </summary>
         public bool IsEgalAChamp(Champ champ) => ReferenceEquals(_formuleOwner, champ);
         internal bool _GetIsIndexUsed() => _isIndexUsed;
-        internal void _SetIsIndexUsed(bool a) => _isIndexUsed = a;
+        internal void _SetIsIndexUsed(bool valeur) => _isIndexUsed = valeur;
         internal int _GetIndex() => _index;
-        internal void _SetIndex(int a) => _index = a;
+        internal void _SetIndex(int valeur) => _index = valeur;
 
         internal ChampCalculateur? _GetChampDependance() => _champDependance;
         private void _SetChampDependance(ChampCalculateur champDependance) => _champDependance = champDependance;

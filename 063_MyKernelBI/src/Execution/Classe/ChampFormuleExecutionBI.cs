@@ -45,12 +45,12 @@ namespace MyKernel.BI.Execution.Classe
         public FormuleBase FormuleTelbeZa => _formuleTelbeZa;
 
         public EnumCalcul Calcul => _calcul;
-        private void _SetCalcul(EnumCalcul a) => _calcul = a;
+        private void _SetCalcul(EnumCalcul valeur) => _calcul = valeur;
 
         public EnumChamp Type => _type;
 
         public EnumAgregation Agregation => _agregation;
-        private void _SetAgregation(EnumAgregation a) => _agregation = a;
+        private void _SetAgregation(EnumAgregation valeur) => _agregation = valeur;
 
         public void SetAgregation(EnumAgregation agreg)
         {
