@@ -362,9 +362,9 @@ namespace MyKernel.BI.BI.Classe
 
         }
 
-        private void ChargerObjet(GroupePersistantDico p, string nomPropriete, out FiltreGroupe root, EnumEnregistrerArgs args, bool isChargerDepuisGray)
+        private void ChargerObjet(GroupePersistantDico groupe, string nomPropriete, out FiltreGroupe root, EnumEnregistrerArgs args, bool isChargerDepuisGray)
         {
-            List<FiltreBase> filtres = p.GetListAndRemove(isChargerDepuisGray, args, nomPropriete, null, ChargerFiltre);
+            List<FiltreBase> filtres = groupe.GetListAndRemove(isChargerDepuisGray, args, nomPropriete, null, ChargerFiltre);
             root = null;
 
             foreach (FiltreBase filtre1 in filtres)
@@ -498,12 +498,12 @@ namespace MyKernel.BI.BI.Classe
             yield return this.Champ2;
         }
 
-        private RetourAvecListErreur ChargerJointure(GroupePersistantDico p, EnumEnregistrerArgs args, bool isChargerDepuisGray)
+        private RetourAvecListErreur ChargerJointure(GroupePersistantDico groupe, EnumEnregistrerArgs args, bool isChargerDepuisGray)
         {
             // These identifiers have to be read before the field lookups below, since every lookup
             // path depends on them.
-            this.Field1Id = p.GetProprieteAndRemove(nameof(this.Field1Id), string.Empty);
-            this.Field2Id = p.GetProprieteAndRemove(nameof(this.Field2Id), string.Empty);
+            this.Field1Id = groupe.GetProprieteAndRemove(nameof(this.Field1Id), string.Empty);
+            this.Field2Id = groupe.GetProprieteAndRemove(nameof(this.Field2Id), string.Empty);
 
             // A field that is already set, for example one assigned through a constructor, is not
             // looked up again.
@@ -511,15 +511,15 @@ namespace MyKernel.BI.BI.Classe
             {
                 // When both matrix keys are present, they take priority over the table and field
                 // identifiers.
-                if (p.Contains("IntModel1Id") && p.Contains("MtxModel1Id"))
+                if (groupe.Contains("IntModel1Id") && groupe.Contains("MtxModel1Id"))
                 {
                     if (m_owner is Modele model)
                     {
-                        this.Champ1 = model.GetChampMatriceByMatriceIdAndIntModelId(p.GetProprieteAndRemove("IntModel1Id"), p.GetProprieteAndRemove("MtxModel1Id"));
+                        this.Champ1 = model.GetChampMatriceByMatriceIdAndIntModelId(groupe.GetProprieteAndRemove("IntModel1Id"), groupe.GetProprieteAndRemove("MtxModel1Id"));
                     }
                     else
                     {
-                        this.Champ1 = m_owner.GetChampDestByIdentifiant<Champ>(p.GetProprieteAndRemove("MtxModel1Id"));
+                        this.Champ1 = m_owner.GetChampDestByIdentifiant<Champ>(groupe.GetProprieteAndRemove("MtxModel1Id"));
                     }
                 }
                 else if (!string.IsNullOrEmpty(Table1Id) && m_owner is Modele)
@@ -548,15 +548,15 @@ namespace MyKernel.BI.BI.Classe
 
             if (Champ2 == null)
             {
-                if (p.Contains("IntModel2Id") && p.Contains("MtxModel2Id"))
+                if (groupe.Contains("IntModel2Id") && groupe.Contains("MtxModel2Id"))
                 {
                     if (m_owner is Modele model)
                     {
-                        this.Champ2 = model.GetChampMatriceByMatriceIdAndIntModelId(p.GetProprieteAndRemove("IntModel2Id"), p.GetProprieteAndRemove("MtxModel2Id"));
+                        this.Champ2 = model.GetChampMatriceByMatriceIdAndIntModelId(groupe.GetProprieteAndRemove("IntModel2Id"), groupe.GetProprieteAndRemove("MtxModel2Id"));
                     }
                     else
                     {
-                        this.Champ2 = m_owner.GetChampDestByIdentifiant<Champ>(p.GetProprieteAndRemove("MtxModel2Id"));
+                        this.Champ2 = m_owner.GetChampDestByIdentifiant<Champ>(groupe.GetProprieteAndRemove("MtxModel2Id"));
                     }
                 }
                 else if (!string.IsNullOrEmpty(Table2Id) && m_owner is Modele)
@@ -585,7 +585,7 @@ namespace MyKernel.BI.BI.Classe
             {
                 this.IsFiltreJointureGeree = false;
 
-                string text = p.GetProprieteAndRemove("Text", string.Empty);
+                string text = groupe.GetProprieteAndRemove("Text", string.Empty);
                 Filtre filtre = new Filtre
                 {
                     EnteteLibelle = text,
@@ -600,7 +600,7 @@ namespace MyKernel.BI.BI.Classe
 
             // This runs after the gray text filter was added to FiltresSupp. If a persisted root
             // is found, it replaces FiltresSupp, and the filter added above is dropped.
-            this.ChargerObjet(p, nameof(FiltresSupp), out FiltreGroupe filtreGroupe, args, isChargerDepuisGray);
+            this.ChargerObjet(groupe, nameof(FiltresSupp), out FiltreGroupe filtreGroupe, args, isChargerDepuisGray);
             if (filtreGroupe != null)
             {
                 this.FiltresSupp = filtreGroupe;
@@ -616,9 +616,9 @@ namespace MyKernel.BI.BI.Classe
             return new RetourAvecListErreur();
         }
 
-        private void EnregistrerJointure(GroupePersistantDico p)
+        private void EnregistrerJointure(GroupePersistantDico groupe)
         {
-            LectureObjet(this.FiltresSupp, p, nameof(this.FiltresSupp));
+            LectureObjet(this.FiltresSupp, groupe, nameof(this.FiltresSupp));
         }
         #endregion
 
