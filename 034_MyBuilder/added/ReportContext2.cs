@@ -40,7 +40,7 @@ internal sealed class ReportContext2 : BuilderBaseDC
     /// Builds the context once per process. The workbook's zones and sheets are followed only
     /// when the Builder works on a workbook.
     /// </summary>
-    internal static RetourAvecErreur<ReportContext2> abt(ManagerProjetBuilder managerReport, bool isAvecTableur)
+    internal static RetourAvecErreur<ReportContext2> CreerContexte(ManagerProjetBuilder managerReport, bool isAvecTableur)
     {
         try
         {
@@ -61,17 +61,17 @@ internal sealed class ReportContext2 : BuilderBaseDC
 
     public override bool IsModePage() => false;
 
-    internal ManagerProjetBuilder jgx() => _managerProjetBuilder;
+    internal ManagerProjetBuilder GetManagerProjetBuilder() => _managerProjetBuilder;
 
     /// <summary>Closes what the designer has open and forgets the history (window closed, project refreshed).</summary>
-    internal void acf()
+    internal void FermerPopupEtViderHistorique()
     {
         ReportVM?.FermerPopup();
         UndoRedoManager.ViderUndoRedo();
     }
 
     /// <summary>Back to the sources: the report is left and the projects are shown again.</summary>
-    internal void abt(EventHandler contentRendered)
+    internal void RetournerAuxSources(EventHandler contentRendered)
     {
         ManagerConfigurationBuilderVM.ReinitialiserVueSources();
         if (contentRendered != null && AppHelper.MainApplication.MainWindow != null)
@@ -79,7 +79,7 @@ internal sealed class ReportContext2 : BuilderBaseDC
     }
 
     /// <summary>Opens a project file: it is imported as a local source and selected.</summary>
-    internal Task abt(string nomProjet)
+    internal Task OuvrirProjet(string nomProjet)
     {
         RetourAvecErreur<SourceLocale> resultat = _managerProjetBuilder.ImporterSource(nomProjet);
         if (!resultat.IsOperationReussie)
@@ -93,7 +93,7 @@ internal sealed class ReportContext2 : BuilderBaseDC
     }
 
     /// <summary>Loads the report that a cell's comment holds, its sources resolved from those given, and shows it.</summary>
-    internal Task abt(bool isMultiReport, string commentaire, Dictionary<string, SourceBase> sources)
+    internal Task AfficherReportDepuisCommentaire(bool isMultiReport, string commentaire, Dictionary<string, SourceBase> sources)
     {
         IPersistanceReport persistance = FabriquePersistanceReport.Fabriquer();
         RetourAvecErreur<Tuple<GroupePersistantDico, bool>> groupe = persistance.CreerGroupeDicoDepuisCommentaire(commentaire, false);
@@ -122,7 +122,7 @@ internal sealed class ReportContext2 : BuilderBaseDC
     /// Shows the update of the reports that an Office document links to: each link gives the
     /// sheet and address of a report (or of the report behind a chart) of the workbook.
     /// </summary>
-    internal async Task abt(TableurBase tableur, List<Tuple<bool, string, string>> liens, EventHandler contentRendered)
+    internal async Task MettreAJourReportsLies(TableurBase tableur, List<Tuple<bool, string, string>> liens, EventHandler contentRendered)
     {
         ReportUpdateVM vm = new ReportUpdateVM(tableur, _managerProjetBuilder, false, this, true);
         Func<RetourAvecErreur<Tuple<bool, List<IMyRange>>>> reportsLies = () =>
@@ -141,7 +141,7 @@ internal sealed class ReportContext2 : BuilderBaseDC
     }
 
     /// <summary>After the workbook's zones and sheets are read: the designer's view follows them when asked.</summary>
-    internal Task abu(bool isRafraichir)
+    internal Task ActualiserApresLectureTableur(bool isRafraichir)
     {
         if (isRafraichir)
             RafraichirEtatVisualisation();
@@ -149,7 +149,7 @@ internal sealed class ReportContext2 : BuilderBaseDC
     }
 
     /// <summary>Crosses (false) or consolidates (true) the report on screen into a multi-report.</summary>
-    internal IRetourAvecErreur jhh(bool isConsolidation)
+    internal IRetourAvecErreur CroiserOuConsolider(bool isConsolidation)
     {
         if (ReportVM == null)
             return RetourAvecErreur.OperationReussie;

@@ -42,7 +42,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
         // The filter predicate runs over the reports collection for every item, so any change to a
         // filter value takes effect only after ReportsView.Refresh().
         ListCollectionView listCollectionView = new ListCollectionView(this.reports);
-        listCollectionView.Filter = new Predicate<object>(this.cvn);
+        listCollectionView.Filter = new Predicate<object>(this.PasseFiltres);
         this.reportsView = listCollectionView;
         // The source choices are copied from AllSources once, at construction; sources added to
         // the configuration later do not appear here.
@@ -75,7 +75,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
         {
             this.filtreEmplacement = value;
             base.OnPropertyChanged(FiltreEmplacementPropertyName);
-            this.cvn(value);
+            this.ChangerEmplacement(value);
             this.ReportsView.Refresh();
             base.OnPropertyChanged(IsTousReportsSelectedPropertyName);
         }
@@ -99,7 +99,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
         {
             this.filtreSource = value;
             base.OnPropertyChanged(FiltreSourcePropertyName);
-            this.cvo(value);
+            this.ChangerSource(value);
             this.ReportsView.Refresh();
             base.OnPropertyChanged(IsTousReportsSelectedPropertyName);
         }
@@ -123,7 +123,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
         {
             this.filtreDossier = value;
             base.OnPropertyChanged(FiltreDossierPropertyName);
-            this.cvp(value);
+            this.ChangerDossier(value);
             this.ReportsView.Refresh();
             base.OnPropertyChanged(IsTousReportsSelectedPropertyName);
         }
@@ -229,7 +229,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
             this.selectedSource = value;
             base.OnPropertyChanged(SelectedSourcePropertyName);
             base.OnPropertyChanged(IsSourceFichierSelectedPropertyName);
-            this.jlj();
+            this.RemplirDossiers();
         }
     }
 
@@ -247,13 +247,13 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
         {
             return this.selectedDossier;
         }
-        // The folder setter calls cvo() with no argument, which is a different overload from the
-        // cvo(value) used by the source filter.
+        // The folder setter only refills the template choices (RemplirModeles); unlike the source
+        // filter's ChangerSource(value), it resets no filter.
         set
         {
             this.selectedDossier = value;
             base.OnPropertyChanged(SelectedDossierPropertyName);
-            this.cvo();
+            this.RemplirModeles();
         }
     }
 
@@ -307,7 +307,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
     /// <summary>
     /// Lets the selection control veto a change of data source. Only a single-item selection
     /// holding a source is checked; reselecting the current source is always accepted, and any
-    /// other list is never cancelled. For a new source the change is cancelled when cvn returns
+    /// other list is never cancelled. For a new source the change is cancelled when IsSourceSelectionnable returns
     /// false for it.
     /// </summary>
     public bool IsAnnulerSelection(IList selection)
@@ -321,7 +321,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
             }
             else
             {
-                result = !this.cvn(source);
+                result = !this.IsSourceSelectionnable(source);
             }
         }
         else
@@ -336,8 +336,8 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
         get
         {
             // The command is created on first access and cached, so every binding receives the
-            // same instance. Its CanExecute comes from jlk.
-            return this.appliquerCommand = (this.appliquerCommand ?? new DelegateCommand(new Action(this.cvp), new Func<bool>(this.jlk)));
+            // same instance. Its CanExecute comes from CanAppliquer.
+            return this.appliquerCommand = (this.appliquerCommand ?? new DelegateCommand(new Action(this.Appliquer), new Func<bool>(this.CanAppliquer)));
         }
     }
 
@@ -345,7 +345,7 @@ internal sealed partial class ReportsFilterVM : VueModeleBaseDC, IAuthentificati
     {
         get
         {
-            return this.fermerCommand = (this.fermerCommand ?? new DelegateCommand(new Action(this.cvq)));
+            return this.fermerCommand = (this.fermerCommand ?? new DelegateCommand(new Action(this.Fermer)));
         }
     }
 

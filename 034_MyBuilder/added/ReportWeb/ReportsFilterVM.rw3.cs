@@ -27,7 +27,7 @@ internal sealed partial class ReportsFilterVM
     /// The workbook's reports (one a sub-report of a multi-report) are listed with their location, source, folder
     /// and model, which the four filters then offer.
     /// </summary>
-    internal Task jli()
+    internal Task ChargerReports()
     {
         IsTravailEnCours = true;
         try
@@ -66,7 +66,7 @@ internal sealed partial class ReportsFilterVM
     {
         filtre.Clear();
         filtre.Add(new ValeurTexteVM(Traduction.rs_Tout, null));
-        foreach (string nom in reports.Where(cvn).Select(valeur).Where(nom => !string.IsNullOrEmpty(nom)).Distinct().OrderBy(nom => nom))
+        foreach (string nom in reports.Where(PasseFiltres).Select(valeur).Where(nom => !string.IsNullOrEmpty(nom)).Distinct().OrderBy(nom => nom))
         {
             filtre.Add(new ValeurTexteVM(nom, null));
         }
@@ -77,28 +77,28 @@ internal sealed partial class ReportsFilterVM
     /// <summary>
     /// A report is listed when it matches the four filters.
     /// </summary>
-    private bool cvn(object element) => element is ItemModificationVM report
+    private bool PasseFiltres(object element) => element is ItemModificationVM report
         && IsPasse(filtreEmplacement, report.Cellule.NomFeuille) && IsPasse(filtreSource, report.NomSourceComplet)
         && IsPasse(filtreDossier, report.Dossier) && IsPasse(filtreModele, report.Modele);
 
     /// <summary>
     /// A location chosen: the sources, folders and models offered are those of its reports.
     /// </summary>
-    private void cvn(ValeurTexteVM emplacement)
+    private void ChangerEmplacement(ValeurTexteVM emplacement)
     {
         filtreSource = filtreDossier = filtreModele = null;
         RemplirFiltres(filtreSources, r => r.NomSourceComplet);
-        cvo(filtreSource);
+        ChangerSource(filtreSource);
     }
 
-    private void cvo(ValeurTexteVM source)
+    private void ChangerSource(ValeurTexteVM source)
     {
         filtreDossier = filtreModele = null;
         RemplirFiltres(filtreDossiers, r => r.Dossier);
-        cvp(filtreDossier);
+        ChangerDossier(filtreDossier);
     }
 
-    private void cvp(ValeurTexteVM dossier)
+    private void ChangerDossier(ValeurTexteVM dossier)
     {
         filtreModele = null;
         RemplirFiltres(filtreModeles, r => r.Modele);
@@ -110,12 +110,12 @@ internal sealed partial class ReportsFilterVM
     /// <summary>
     /// A source may be chosen when its rules hold.
     /// </summary>
-    private bool cvn(NommableValeurVM<ISourceVM<SourceBase>> source) => source.Valeur != null && source.Valeur.Regles.All(regle => regle.IsRespected);
+    private bool IsSourceSelectionnable(NommableValeurVM<ISourceVM<SourceBase>> source) => source.Valeur != null && source.Valeur.Regles.All(regle => regle.IsRespected);
 
     /// <summary>
     /// A project source chosen: its published folders are offered, with their models.
     /// </summary>
-    private void jlj()
+    private void RemplirDossiers()
     {
         dossiers.Clear();
         modeles.Clear();
@@ -138,7 +138,7 @@ internal sealed partial class ReportsFilterVM
     /// <summary>
     /// A folder chosen: its models are offered.
     /// </summary>
-    private void cvo()
+    private void RemplirModeles()
     {
         modeles.Clear();
         foreach (var modele in selectedDossier?.Valeur?.ModelesAutorised ?? Enumerable.Empty<ModelePubliedVM>())
@@ -150,7 +150,7 @@ internal sealed partial class ReportsFilterVM
     /// <summary>
     /// The checked reports take the chosen source, folder and model, in their cells.
     /// </summary>
-    private void cvp()
+    private void Appliquer()
     {
         IsTravailEnCours = true;
         try
@@ -159,7 +159,7 @@ internal sealed partial class ReportsFilterVM
             string dossier = selectedDossier?.Valeur?.Nom ?? string.Empty;
             Modele? modele = selectedModele?.Valeur?.ObjetBinded;
             List<ItemModificationVM> coches = reports.Where(r => r.IsChecked).ToList();
-            ModificationParLotHelper.Execute(coches.Select(r => r.ObjetBinded), reportContext.jgx(), source.NomServeur, source.ObjetBinded.Nom,
+            ModificationParLotHelper.Execute(coches.Select(r => r.ObjetBinded), reportContext.GetManagerProjetBuilder(), source.NomServeur, source.ObjetBinded.Nom,
                 dossier, modele?.Identifiant ?? string.Empty, modele?.Nom ?? string.Empty);
             foreach (var report in coches)
             {
@@ -179,12 +179,12 @@ internal sealed partial class ReportsFilterVM
         }
     }
 
-    private bool jlk() => !IsTravailEnCours && selectedSource?.Valeur != null && reports.Any(r => r.IsChecked);
+    private bool CanAppliquer() => !IsTravailEnCours && selectedSource?.Valeur != null && reports.Any(r => r.IsChecked);
 
     /// <summary>
     /// The window closes and lets the workbook go.
     /// </summary>
-    private void cvq()
+    private void Fermer()
     {
         connexion?.Dispose();
         connexion = null;

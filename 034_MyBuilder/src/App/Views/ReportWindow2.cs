@@ -109,7 +109,7 @@ namespace App.Views
             // Base closing logic runs first, and the context's cleanup runs after it on every
             // close that reaches this method.
             base.OnClosing(e);
-            context.acf();
+            context.FermerPopupEtViderHistorique();
         }
 
         private void ContextMenuButton_Click(object sender, RoutedEventArgs e)

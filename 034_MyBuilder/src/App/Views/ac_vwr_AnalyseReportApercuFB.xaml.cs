@@ -30,7 +30,7 @@ namespace App.Views {
             base.OnContentRendered(e);
             // The preview load starts after first render so the window appears before the data
             // arrives.
-            await filtre.jli();
+            await filtre.ChargerReports();
         }
     }
 }

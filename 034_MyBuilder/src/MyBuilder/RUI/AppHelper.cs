@@ -516,7 +516,7 @@ namespace MyBuilder.RUI
             if (_produitVM == null)
             {
                 MyException.FW.Classe.RetourAvecErreur<ReportContext2> r2 =
-                    ReportContext2.abt(managerReport, true);
+                    ReportContext2.CreerContexte(managerReport, true);
                 if (!r2.IsOperationReussie) return r2;
 
                 _produitVM = r2.Retour;
@@ -623,7 +623,7 @@ namespace MyBuilder.RUI
                 MyKernel.RUI.Helper.MasqueAffichageVMHelper.Initialiser(tb.TraductionMasqueGeneral,
                     tb.SeparateurDecimal, tb.SeparateurMillier);
 
-                ReportUpdateVM vm = new ReportUpdateVM(tb, _produitVM.jgx(), isFiltre, _produitVM, true);
+                ReportUpdateVM vm = new ReportUpdateVM(tb, _produitVM.GetManagerProjetBuilder(), isFiltre, _produitVM, true);
                 await vm.Initialiser(null);
 
                 // GetReportLists runs while the connection is still open. The window shows
@@ -873,7 +873,7 @@ namespace MyBuilder.RUI
                 // Master reports use the master/detail zoom and return without opening FormZoom.
                 if (report2.ProprieteGenerale.IsMaitre)
                 {
-                    MasterDetailZoomBuilder zoom = new MasterDetailZoomBuilder(tb, anc, ancre, _produitVM.jgx(), _produitVM, false);
+                    MasterDetailZoomBuilder zoom = new MasterDetailZoomBuilder(tb, anc, ancre, _produitVM.GetManagerProjetBuilder(), _produitVM, false);
                     await zoom.ExecuterZoomAsync();
 
                     return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
@@ -916,7 +916,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.MajPowerPoint;
-                IRetourAvecErreur retour = await MajPourOffice.MiseAJourPowerPoint(isAvecSelection, contentRendered, _produitVM.abt);
+                IRetourAvecErreur retour = await MajPourOffice.MiseAJourPowerPoint(isAvecSelection, contentRendered, _produitVM.MettreAJourReportsLies);
 
                 if (isFermerTableur)
                 {
@@ -959,7 +959,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.MajWord;
-                IRetourAvecErreur retour = await MajPourOffice.MiseAJourWord(isAvecSelection, contentRendered, _produitVM.abt);
+                IRetourAvecErreur retour = await MajPourOffice.MiseAJourWord(isAvecSelection, contentRendered, _produitVM.MettreAJourReportsLies);
                 if (isFermerTableur)
                 {
                     while (MyTableur.FW.FW.Classe.FabriqueTableur.IsTableurOuvert(MyKernel.RUI.Commun.TableurRUI.TableurPourExecution))
@@ -1234,7 +1234,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.Deconnexion;
-                _produitVM.abt(contentRendered);
+                _produitVM.RetournerAuxSources(contentRendered);
                 return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
             }
             finally
@@ -1253,7 +1253,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.DeconnexionAvantProcessus;
-                _produitVM.acf();
+                _produitVM.FermerPopupEtViderHistorique();
                 return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
             }
             finally
@@ -1436,7 +1436,7 @@ namespace MyBuilder.RUI
         }
 
         /// <summary>
-        /// Both report runs share jhh and differ only by its flag (false here, true for secondary).
+        /// Both report runs share CroiserOuConsolider and differ only by its flag (false here, true for secondary).
         /// Each holds its own gate value.
         /// </summary>
         internal static IRetourAvecErreur ExecuterRapportsPrincipaux()
@@ -1445,7 +1445,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.ReqCroisementDonnees;
-                return _produitVM.jhh(false);
+                return _produitVM.CroiserOuConsolider(false);
             }
             finally
             {
@@ -1459,7 +1459,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.ReqConsolidation;
-                return _produitVM.jhh(true);
+                return _produitVM.CroiserOuConsolider(true);
             }
             finally
             {
@@ -1477,7 +1477,7 @@ namespace MyBuilder.RUI
             try
             {
                 _produit = ProduitBuilderVM.Open;
-                await _produitVM.abt(nomProjet);
+                await _produitVM.OuvrirProjet(nomProjet);
                 SplashScreenManager.ChangerMessage(ResourceStrings.diy(-1113803006) + nomProjet + ResourceStrings.diy(-1113802989));
                 ShowProduit();
                 SplashScreenManager.Arreter();
@@ -1530,7 +1530,7 @@ namespace MyBuilder.RUI
                     {
                         [identifiantProjet] = _produitVM.ManagerConfigurationVM.SelectedSourceProjet.ObjetBinded
                     };
-                    await _produitVM.abt(false, commentaire, sources);
+                    await _produitVM.AfficherReportDepuisCommentaire(false, commentaire, sources);
                     return MyException.FW.Classe.RetourAvecErreur.OperationReussie;
                 }
             }
@@ -1806,7 +1806,7 @@ namespace MyBuilder.RUI
 
             if (Application.Current.Windows.Count == 1)
             {
-                await _produitVM.abu(EditeurRUI.Produit != EnumProduit.Office || !_premierLancement);
+                await _produitVM.ActualiserApresLectureTableur(EditeurRUI.Produit != EnumProduit.Office || !_premierLancement);
             }
         }
 
