@@ -36,11 +36,11 @@ public partial class ChampComplementVM : ChampBaseComplementBaseVM, IReportChamp
         {
             yield return RegleChampObsolete;
             yield return RegleUtiliseChampObsolete;
-            if (ComplementModeleVM.fxg()?.MultiReportDC is null || Parent is null)
+            if (ComplementModeleVM.GetReportVm()?.MultiReportDC is null || Parent is null)
                 yield break;
             // The sub-report is found by the parent's name; if none matches, its fields' rules are
             // skipped.
-            var sousReportOrigine = MyKernel.BI.BI.Helper.NomHelper.GetByNomOrDefault(ComplementModeleVM.fxg().MultiReportDC.SousReports, Parent.Nom);
+            var sousReportOrigine = MyKernel.BI.BI.Helper.NomHelper.GetByNomOrDefault(ComplementModeleVM.GetReportVm().MultiReportDC.SousReports, Parent.Nom);
             if (sousReportOrigine is null)
                 yield break;
             // Each field of the source sub-report contributes its own rule, followed by the
