@@ -23,7 +23,7 @@ internal static class TotalDefaults
     /// <summary>
     /// The total a cell's value is read through when it has no cumulable total: the plain sum.
     /// </summary>
-    internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal ji() => SumTotalOff;
+    internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal GetTotalSomme() => SumTotalOff;
 
     internal static global::MyBuilder.Engine.Interface.IReadOnlyTotal GetTotalGeneral() => SumTotalOn;
 

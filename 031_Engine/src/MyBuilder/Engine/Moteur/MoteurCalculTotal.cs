@@ -839,28 +839,28 @@ public static partial class MoteurCalculTotal
         }
     }
 
-    private static EnumAgregation GetAgregationACalculer(bool avecAucuneAgregationSsTotaux, IChampIndicateur axa, IReadOnlyTotal? axb, bool AucuneAgregationReportFinal)
+    private static EnumAgregation GetAgregationACalculer(bool avecAucuneAgregationSsTotaux, IChampIndicateur champ, IReadOnlyTotal? total, bool AucuneAgregationReportFinal)
     {
         if (avecAucuneAgregationSsTotaux)
-            return axa.Agregation;
+            return champ.Agregation;
 
         // With no total-level aggregation, the field's own aggregation applies, except that Nombre
         // becomes Somme. Counts taken from subgroups are added together rather than counted again.
-        if (axb == null || axb.AgregationGenerale == EnumAgregation.Aucune)
+        if (total == null || total.AgregationGenerale == EnumAgregation.Aucune)
         {
-            if (axa.Agregation != EnumAgregation.NombreDe)
-                return axa.Agregation;
+            if (champ.Agregation != EnumAgregation.NombreDe)
+                return champ.Agregation;
 
             // Nombre is kept as is only for a final-report field whose values came through the
             // duplicate-splitting path.
-            if (!axa.IsChampDeReportFinal || !AucuneAgregationReportFinal)
+            if (!champ.IsChampDeReportFinal || !AucuneAgregationReportFinal)
                 return EnumAgregation.Somme;
 
-            return axa.Agregation;
+            return champ.Agregation;
         }
 
         // A total with its own general aggregation overrides the field's aggregation.
-        return axb.AgregationGenerale;
+        return total.AgregationGenerale;
     }
 
     private static (List<object>, bool) GetListEnregistrementsAgregationTotaux(int index, IEnumerable<Cellule> cellules, bool cumul)
@@ -1035,7 +1035,7 @@ public static partial class MoteurCalculTotal
         }
     }
 
-    private static void AlimenterLibelleTotal(Cellule x, bool avecAucuneAgregationSsTotaux, int axa, IReadOnlyTotal axb)
+    private static void AlimenterLibelleTotal(Cellule x, bool avecAucuneAgregationSsTotaux, int index, IReadOnlyTotal total)
     {
         if (x.EnregistrementsAgregationTotalSsTotal != null)
         {
@@ -1043,23 +1043,23 @@ public static partial class MoteurCalculTotal
             // the formatted group value. When the value is empty the leftover spaces are trimmed.
             if (avecAucuneAgregationSsTotaux)
             {
-                var axa2 = string.Empty;
-                if (x.Enregistrement?[axa] != null)
-                    axa2 = x.Enregistrement[axa].ToString();
+                var valeur = string.Empty;
+                if (x.Enregistrement?[index] != null)
+                    valeur = x.Enregistrement[index].ToString();
 
-                axa2 = RemplacerMasque(axa2, axb.Masque);
-                var axa3 = axb.Libelle.Remplacer(Constantes.TOTAL_AGREGATION_MASQUE, axa2, StringComparison.OrdinalIgnoreCase);
-                if (string.IsNullOrEmpty(axa2))
-                    axa3 = axa3.Trim();
+                valeur = RemplacerMasque(valeur, total.Masque);
+                var libelle = total.Libelle.Remplacer(Constantes.TOTAL_AGREGATION_MASQUE, valeur, StringComparison.OrdinalIgnoreCase);
+                if (string.IsNullOrEmpty(valeur))
+                    libelle = libelle.Trim();
 
-                x.EnregistrementsAgregationTotalSsTotal[axb][axa] = axa3;
+                x.EnregistrementsAgregationTotalSsTotal[total][index] = libelle;
                 return;
             }
 
             // Without mask mode, the raw group value is copied as is, and nothing is written when
             // it is null.
-            if (x.Enregistrement?[axa] != null)
-                x.EnregistrementsAgregationTotalSsTotal[axb][axa] = x.Enregistrement[axa];
+            if (x.Enregistrement?[index] != null)
+                x.EnregistrementsAgregationTotalSsTotal[total][index] = x.Enregistrement[index];
         }
     }
 
@@ -1069,39 +1069,39 @@ public static partial class MoteurCalculTotal
     /// </summary>
     private static string RemplacerMasque(string x, EnumMasqueAffichage y)
     {
-        var axa = x;
+        var resultat = x;
         switch (y)
         {
             case EnumMasqueAffichage.FormateMoisAnnee:
-                if (DateTime.TryParse(x, out var axb))
-                    axa = axb.ToString("MMMM yyyy");
+                if (DateTime.TryParse(x, out var dateMoisAnnee))
+                    resultat = dateMoisAnnee.ToString("MMMM yyyy");
 
                 break;
             case EnumMasqueAffichage.FormateDateCourt:
                 // The short form is the culture's long date pattern with the weekday part removed.
                 var formatDate = CultureInfo.CurrentCulture.DateTimeFormat.LongDatePattern.Remplacer("dddd", string.Empty, StringComparison.OrdinalIgnoreCase)?.Trim();
-                if (DateTime.TryParse(x, out var axb2))
-                    axa = axb2.ToString(formatDate);
+                if (DateTime.TryParse(x, out var dateCourte))
+                    resultat = dateCourte.ToString(formatDate);
 
                 break;
             case EnumMasqueAffichage.FormateDateMoyen:
-                if (DateTime.TryParse(x, out var axb3))
-                    axa = axb3.ToString("dd MMM yyyy");
+                if (DateTime.TryParse(x, out var dateMoyenne))
+                    resultat = dateMoyenne.ToString("dd MMM yyyy");
 
                 break;
             case EnumMasqueAffichage.FormateDateLong:
-                if (DateTime.TryParse(x, out var axb4))
-                    axa = axb4.ToString("dddd dd MMMM yyyy");
+                if (DateTime.TryParse(x, out var dateLongue))
+                    resultat = dateLongue.ToString("dddd dd MMMM yyyy");
 
                 break;
             case EnumMasqueAffichage.FormateMoisAnneeCourt:
-                if (DateTime.TryParse(x, out var axb5))
-                    axa = axb5.ToString("MMM yyyy");
+                if (DateTime.TryParse(x, out var dateMoisAnneeCourt))
+                    resultat = dateMoisAnneeCourt.ToString("MMM yyyy");
 
                 break;
         }
 
-        return axa;
+        return resultat;
     }
 
     /// <summary>

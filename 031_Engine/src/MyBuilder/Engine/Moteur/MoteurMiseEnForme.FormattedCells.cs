@@ -195,7 +195,7 @@ namespace MyBuilder.Engine.Moteur
                         // column positions of the fields. Its cell is collected so callers can
                         // handle it later.
                         var positions = new Dictionary<string, int>();
-                        // positions is keyed by ccd(), so two fields with the same ccd() value
+                        // positions is keyed by Identifiant, so two fields with the same Identifiant
                         // make this add fail or conflict.
                         EnumerableHelper.AddRange(positions,
                             state.Champs.Select((champ, position) => new KeyValuePair<string, int>(champ.Identifiant, position)));

@@ -239,7 +239,7 @@ namespace MyBuilder.Engine.Moteur
       if ((currentCellule.ReadOnlyTotauxLigne == null || currentCellule.ReadOnlyTotauxLigne.Count(x => !x.IsBaseSurSource) == 0)
           && (currentCellule.ReadOnlyTotauxColonne == null || currentCellule.ReadOnlyTotauxColonne.Count(x => !x.IsBaseSurSource) == 0))
       {
-        valeur = currentCellule.GetValeur(indexDansEnregistrement, TotalDefaults.ji());
+        valeur = currentCellule.GetValeur(indexDansEnregistrement, TotalDefaults.GetTotalSomme());
         return (valeur, masque);
       }
       // If both totals are null while cumulable totals exist, this branch dereferences a null
@@ -337,7 +337,7 @@ namespace MyBuilder.Engine.Moteur
             // exist. The value is always taken from the else branch.
             if (currentCellule.ReadOnlyTotauxLigne == null || currentCellule.ReadOnlyTotauxLigne.Count(x => !x.IsBaseSurSource) == 0)
             {
-              valeur = currentCellule.GetValeur(lineIndex, TotalDefaults.ji());
+              valeur = currentCellule.GetValeur(lineIndex, TotalDefaults.GetTotalSomme());
             }
             else
             {
