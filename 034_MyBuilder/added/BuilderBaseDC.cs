@@ -169,7 +169,7 @@ namespace MyBuilder.RUI.VueModele
 
         public WorkerManager GetAllChampReportVmActifs() => _workerManager;
 
-        public WorkerManager fmz() => _workerManager;
+        public WorkerManager GetWorkerManager() => _workerManager;
 
         /// <summary>Whether the rules check that the fields a report uses still exist in the workbook.</summary>
         public virtual bool GetObjetSupport() => ElementsTableur != null;

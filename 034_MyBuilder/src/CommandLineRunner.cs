@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 
 internal static partial class CommandLineRunner
 {
-    public static async Task ceq(string[] args, bool showProgress, EventHandler handler, bool overwriteExisting)
+    public static async Task ExecuterArgumentsAsync(string[] args, bool showProgress, EventHandler handler, bool overwriteExisting)
     {
         // A lone argument with the project extension that points to an existing path is opened
         // directly and skips command parsing.

@@ -9,11 +9,11 @@ internal sealed partial class RegleFiltreReportVM : FiltreVM
     /// </summary>
     private IEnumerable<RegleBase> ReglesLocales
     {
-        // The filter's own rule always comes first, followed by the rules from ars().
+        // The filter's own rule always comes first, followed by the rules from EnumererRegle().
         get
         {
             yield return RegleFiltreReport;
-            foreach (var regle in ars())
+            foreach (var regle in EnumererRegle())
                 yield return regle;
         }
     }

@@ -45,7 +45,7 @@ public sealed class CelluleVM : VueModeleBase<ReportExecutableBase>
     /// Adds the missing threshold of the given KPI function (SeuilHaut or SeuilBas) through
     /// the report's own command, which refuses a second threshold.
     /// </summary>
-    internal void fnt(EnumFonction fonction)
+    internal void AjouterSeuil(EnumFonction fonction)
     {
         ICommand commande = fonction == EnumFonction.SeuilHaut ? _reportVM.NouveauSeuilHautCommand : _reportVM.NouveauSeuilBasCommand;
         if (commande.CanExecute(null))
@@ -55,7 +55,7 @@ public sealed class CelluleVM : VueModeleBase<ReportExecutableBase>
     /// <summary>
     /// Opens the properties of the existing threshold field of the given KPI function.
     /// </summary>
-    internal void fnu(EnumFonction fonction)
+    internal void EditerSeuil(EnumFonction fonction)
     {
         var seuil = (fonction == EnumFonction.SeuilHaut ? _reportVM.SeuilHaut : _reportVM.SeuilBas).FirstOrDefault();
         if (seuil != null)

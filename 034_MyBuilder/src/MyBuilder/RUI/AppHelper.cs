@@ -224,7 +224,7 @@ namespace MyBuilder.RUI
             // Replays the startup arguments. The flag says whether the spreadsheet was opened by
             // this app, and the callback is the same ContentRendered handler used for the normal
             // start.
-            await CommandLineRunner.ceq(_args, _ouvertureExcelAvantReport, MainWindow_ContentRendered, true);
+            await CommandLineRunner.ExecuterArgumentsAsync(_args, _ouvertureExcelAvantReport, MainWindow_ContentRendered, true);
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace MyBuilder.RUI
                     return;
                 }
 
-                await CommandLineRunner.ceq(arguments, false,
+                await CommandLineRunner.ExecuterArgumentsAsync(arguments, false,
                     GalroVik.RUI.Vue.Fenetres.MyWindow.SetCurrentWindowsForeground, false);
             }, DispatcherPriority.Send);
         }

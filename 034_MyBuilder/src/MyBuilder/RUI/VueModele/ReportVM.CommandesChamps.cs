@@ -186,11 +186,11 @@ namespace MyBuilder.RUI.VueModele
         private void HandleSeuilDoubleClick(EnumFonction c)
         {
             if (c == EnumFonction.SeuilHaut && !SeuilHaut.Any())
-                this.CelluleVM.fnt(EnumFonction.SeuilHaut);
+                this.CelluleVM.AjouterSeuil(EnumFonction.SeuilHaut);
             else if (c == EnumFonction.SeuilBas && !SeuilBas.Any())
-                this.CelluleVM.fnt(EnumFonction.SeuilBas);
+                this.CelluleVM.AjouterSeuil(EnumFonction.SeuilBas);
             else if (c.IsIn(EnumFonction.SeuilBas, EnumFonction.SeuilHaut))
-                this.CelluleVM.fnu(c);
+                this.CelluleVM.EditerSeuil(c);
         }
 
         public ICommand VoirValeursChampReportCommand
@@ -242,7 +242,7 @@ namespace MyBuilder.RUI.VueModele
                 SourceReportProjetBuilder s = ObjetBinded.Source as SourceReportProjetBuilder;
                 GestionnaireFichierSource gestionnaire = s == null ? null : s.SourceProjet.Gestionnaire;
 
-                ChampValueLoader vm = new ChampValueLoader(c, ObjetBinded, baseDeDonnee, BuilderDC.fmz(), GetPreferenceBuilder(), gestionnaire);
+                ChampValueLoader vm = new ChampValueLoader(c, ObjetBinded, baseDeDonnee, BuilderDC.GetWorkerManager(), GetPreferenceBuilder(), gestionnaire);
                 WindowManager.ShowWindow(new FormVoirValeurChamp(vm), vm);
             }
             catch (Exception ex)
