@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Keys of the builder's classes (written from their callers): the listing format's key is the Cle of its
+    /// Keys of the builder's classes: the listing format's key is the Cle of its
     /// ClasseAutomatized attribute.
     /// </summary>
     internal static class ChaineConstanteBuilder

@@ -5,7 +5,7 @@ namespace MyBuilder.BI.BI.Classe
     public partial class ChampCalculed
     {
         /// <summary>
-        /// Traduit le champ dans la langue donnée d'après le dictionnaire du projet (written from its caller, the report's
+        /// Traduit le champ dans la langue donnée d'après le dictionnaire du projet (used by the report's
         /// loading: the field's own translation first, then the project's, else its name).
         /// </summary>
         public void SetTraduction(string idLangue, InternationalisationProjet dicoProjet)

@@ -11,8 +11,8 @@ namespace MyBuilder.BI.BI.Classe
         public IEnumerable<string> ReadOnlyParentesTotaux => GetTotaux().SelectMany(t => t.ReadOnlyParentesTotaux);
 
         /// <summary>
-        /// Les totaux du listing (ceux du report, pour un champ de listing) puis les sous-totaux du champ (written from its
-        /// caller GetTotauxReverse: "listing and subtotal totals come first").
+        /// Les totaux du listing (ceux du report, pour un champ de listing) puis les sous-totaux du champ (the order that its
+        /// caller GetTotauxReverse relies on: "listing and subtotal totals come first").
         /// </summary>
         private IEnumerable<IReadOnlyTotal> GetTotauxListingEtSousTotal()
         {

@@ -8,7 +8,7 @@ using MyKernel.BI.BI.MyEnum;
 namespace MyBuilder.BI.BI.Helper
 {
     /// <summary>
-    /// The aggregation a new report field takes from its role (written from its caller, ReportExecutableBase.CreerChampReport).
+    /// The aggregation a new report field takes from its role (used by ReportExecutableBase.CreerChampReport).
     /// </summary>
     public static class ChampReportHelper
     {

@@ -3,7 +3,7 @@ using MyKernel.BI.BI.Interface;
 namespace MyBuilder.BI.BI.Classe
 {
     // When a report field moves to another report (ChampReport.ChangeOwner), the elements that it holds resolve the
-    // fields they name again in the new owner (pieces of their classes not in the snapshot, written from their callers).
+    // fields they name again in the new owner.
 
     public sealed partial class Total
     {

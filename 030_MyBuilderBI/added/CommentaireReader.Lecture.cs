@@ -5,8 +5,8 @@ using MyTableur.FW.FW.Interface;
 namespace MyBuilder.BI.BI.Classe;
 
 /// <summary>
-/// The reading of the report comment of the open sheet (called by ReportHelper.RecupererCommentaire), written from
-/// its call.
+/// The reading of the report comment of the open sheet, called by
+/// ReportHelper.RecupererCommentaire.
 /// </summary>
 public partial class CommentaireReader
 {

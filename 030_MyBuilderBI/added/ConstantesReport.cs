@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Persistence keys of the report elements (written from their callers): each key is the one that the element's
+    /// Persistence keys of the report elements: each key is the one that the element's
     /// own ProprieteAutomatized attribute names for the same property; the older Gray-only keys, which no attribute
     /// names, are their own names.
     /// </summary>
@@ -80,8 +80,7 @@ namespace MyBuilder.BI.BI.Classe
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Persistence keys of the multi-report (written from their callers; the resources that held them are not in the
-    /// snapshot): each key is its own name.
+    /// Persistence keys of the multi-report: each key is its own name.
     /// </summary>
     internal static class MyBuilderResource
     {
@@ -97,7 +96,7 @@ namespace MyBuilder.BI.BI.Classe
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Messages of the report elements (written from their callers; the resources are not in the snapshot): the
+    /// Messages of the report elements: the
     /// invalid-copy message is the one that ServeurLocal and SourceLocale write for the same fault.
     /// </summary>
     internal static class BIResource

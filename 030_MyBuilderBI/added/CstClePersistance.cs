@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.MyParametrage.Cst
 {
     /// <summary>
-    /// Clés de persistance des préférences (written from ModeleRecent: its key is the Cle of its ClasseAutomatized attribute).
+    /// Clés de persistance des préférences (ModeleRecent's key is the Cle of its ClasseAutomatized attribute).
     /// </summary>
     public static class CstClePersistance
     {

@@ -6,7 +6,7 @@ namespace MyBuilder.BI.BI.Classe
     {
         /// <summary>
         /// A new format that keeps the first format's place (its Tag, which Copy leaves alone) and takes the source's
-        /// values (written from its callers: the pivot-table and listing formats build a fresh set of their styles, each
+        /// values (its callers, the pivot-table and listing formats, build a fresh set of their styles, each
         /// from the style of the first set and the same style of the source set).
         /// </summary>
         internal static Format CopierFormat(Format format, Format formatSource)

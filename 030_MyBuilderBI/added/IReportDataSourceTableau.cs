@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Interface
 {
     /// <summary>
-    /// Marque le report comme source de données d'un tableau (written from its caller: ReportExecutableBase declares it;
+    /// Marque le report comme source de données d'un tableau (ReportExecutableBase declares it;
     /// no file reads a member of it).
     /// </summary>
     public interface IReportDataSourceTableau

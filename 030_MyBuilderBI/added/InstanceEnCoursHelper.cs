@@ -10,7 +10,7 @@ using MyTableur.FW.FW.MyEnum;
 namespace MyBuilder.BI.BI.Classe;
 
 /// <summary>
-/// Keeps the sources of the open workbook inside it (written from its caller, ManagerInstanceEnCours), as the builder
+/// Keeps the sources of the open workbook inside it (for its caller, ManagerInstanceEnCours), as the builder
 /// keeps its reports there: in cell comments written by the report comment persistence, on the workbook's sheet named
 /// StringConstante.Provider, one row a source, its group (keyed by its persistence name) in the first column and its
 /// model complement in the second. The workbook read is the one given; the others are the open workbook.

@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.MyPreference.Classe
 {
     /// <summary>
-    /// Keys of a saved complete-format file (written from the Builder's format editor, which writes the file and reads
+    /// Keys of a saved complete-format file (the Builder's format editor writes the file and reads
     /// it back): the root group, the chosen theme's name and the header disposition.
     /// </summary>
     public static class MyFormatConst

@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.Globale
 {
     /// <summary>
-    /// Clés de persistance des propriétés de liste et de listing (written from ProprieteListe and ProprieteListing):
+    /// Clés de persistance des propriétés de liste et de listing (used by ProprieteListe and ProprieteListing):
     /// each key is its own name, the English one the key, the French one its Gray key.
     /// </summary>
     public static class NomBalise

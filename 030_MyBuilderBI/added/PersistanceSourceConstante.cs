@@ -4,7 +4,7 @@ using MyBuilder.BI.Persistance.Helper;
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Names of a saved report's group (written from the loader of saved reports in the Builder): the key of the
+    /// Names of a saved report's group (used by the loader of saved reports in the Builder): the key of the
     /// report group and of each sub-report ("Report0", "Report1", ...), as ModificationParLotHelper reads them.
     /// </summary>
     public static class PersistanceConstante

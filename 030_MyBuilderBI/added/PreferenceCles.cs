@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.MyPreference.Classe
 {
     /// <summary>
-    /// Clés de persistance des préférences (written from PreferenceBuilder, which keys by the member's name).
+    /// Clés de persistance des préférences (PreferenceBuilder keys them by the member's name).
     /// </summary>
     internal enum EnumCleProp
     {
@@ -9,7 +9,7 @@ namespace MyBuilder.BI.MyPreference.Classe
     }
 
     /// <summary>
-    /// Clé du groupe persisté des préférences (written from PreferenceBuilder.Cle, the member's name).
+    /// Clé du groupe persisté des préférences (PreferenceBuilder.Cle, the member's name).
     /// </summary>
     internal enum EnumCleFormat
     {

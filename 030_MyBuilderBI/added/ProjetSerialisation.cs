@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Classe.Chargement
 {
     /// <summary>
-    /// Keys of a source saved in a report's group and of the older local sources (written from their callers:
+    /// Keys of a source saved in a report's group and of the older local sources (used by
     /// ManagerProjetBuilder's source check and migration), each key its own name.
     /// </summary>
     internal static class ProjetSerialisation

@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Persistence keys of the pivot-table properties (written from their callers): each is the key that the
+    /// Persistence keys of the pivot-table properties: each is the key that the
     /// property's own ProprieteAutomatized attribute names (Cle, or CleGray for the older keys); the keys of the fixed
     /// sorts are the fixed-sort roots' own keys.
     /// </summary>
@@ -28,7 +28,7 @@ namespace MyBuilder.BI.BI.Classe
     }
 
     /// <summary>
-    /// Persistence keys of the totals (written from their callers): the class's key is the Cle of its
+    /// Persistence keys of the totals: the class's key is the Cle of its
     /// ClasseAutomatized attribute; the keys of the totals list and of the total position, per kind of total, which no
     /// attribute spells, are their own names.
     /// </summary>

@@ -3,8 +3,8 @@ using MyKernel.BI.BI.Classe;
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Clés (et clés Gray, TAG_ID_) sous lesquelles ReportHelper relit la source d'un report enregistré (written from its
-    /// callers: the server, project, folder, model identifier and model name are the keys under which
+    /// Clés (et clés Gray, TAG_ID_) sous lesquelles ReportHelper relit la source d'un report enregistré (the
+    /// server, project, folder, model identifier and model name are the keys under which
     /// ReportExecutableBase.PreEnregistrer writes them; the other keys are their own names, as the project's other keys).
     /// </summary>
     public abstract partial class ReportBase

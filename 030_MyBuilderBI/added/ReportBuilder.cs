@@ -11,8 +11,8 @@ using MyTableur.FW.FW.MyEnum;
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// The report of the builder (category ReportBuilder), in no part: written from its callers (FabriqueReport,
-    /// ReportExecutionCellule, PreferenceBuilder, 031's engine and FormatHelper, 037's dashboard engine). It is the report
+    /// The report of the builder (category ReportBuilder), used by FabriqueReport,
+    /// ReportExecutionCellule, PreferenceBuilder, 031's engine and FormatHelper, and 037's dashboard engine. It is the report
     /// base with its own pivot-table and listing formats (IReportFormat), made by the report factory for its category, as
     /// 035's ReportCenter is for the Center.
     /// </summary>

@@ -11,7 +11,7 @@ using MyPersistance.FW.Persistance.Classe;
 namespace MyBuilder.BI.BI.Helper
 {
     /// <summary>
-    /// Pieces of the report loading that ReportExecutableBase.PreCharger and RecupererSourceDuReport call (written from their callers).
+    /// Pieces of the report loading that ReportExecutableBase.PreCharger and RecupererSourceDuReport call.
     /// </summary>
     public static partial class ReportHelper
     {

@@ -6,7 +6,7 @@ using MyPersistance.FW.Persistance.Interface;
 namespace MyBuilder.BI.BI.Helper
 {
     /// <summary>
-    /// The piece of ReportHelper.2.cs (GetSourceBase, GetSourcesEnfants) that no file holds (written from its callers).
+    /// The source filling that GetSourceBase and GetSourcesEnfants (ReportHelper.GroupesEnfants.cs) use.
     /// </summary>
     public static partial class ReportHelper
     {

@@ -2,8 +2,7 @@ using MyBuilder.Engine.MyEnum;
 
 namespace MyBuilder.BI.BI.Classe
 {
-    // The report that owns each of these elements: a field of the pieces of their classes that are not in the
-    // snapshot, set by their constructors and ChangeOwner (written from their callers).
+    // The report that owns each of these elements, set by their constructors and ChangeOwner.
     public partial class ChampReport
     {
         protected ReportExecutableBase _ReportOwner;

@@ -5,8 +5,8 @@ using MyKernel.BI.Securite.Classe;
 namespace MyBuilder.BI
 {
     /// <summary>
-    /// The members of the report source that this server-side piece, written against another SourceReportBase, does not
-    /// have (written from the base's contract): a project hosted on the server has no logged user, as it has no model
+    /// The members of the report source that this server-side piece does not
+    /// have: a project hosted on the server has no logged user, as it has no model
     /// complement, and its records are not zoomed from there (the zoom of a project source, ExecutionZoomMySystem, is in
     /// no part).
     /// </summary>

@@ -11,7 +11,7 @@ using MyPersistance.FW.Persistance.Interface;
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Sort of a report field on indicators (written from its callers: ChampReport makes it for EnumTri.Indicateur,
+    /// Sort of a report field on indicators (ChampReport makes it for EnumTri.Indicateur,
     /// adds one ItemTriIndicateur per indicator and resolves them in the report that owns the field). Its items are
     /// saved as a list under the key Indicateurs.
     /// </summary>
@@ -56,7 +56,7 @@ namespace MyBuilder.BI.BI.Classe
     }
 
     /// <summary>
-    /// Fixed sort of a report field on the values of a named zone of the sheet (written from its callers: ChampReport
+    /// Fixed sort of a report field on the values of a named zone of the sheet (ChampReport
     /// makes it for EnumTri.FixerZone, the engine fills its values from the zone SelectedZone). The zone is saved
     /// under SelectedZone with the flags of TriFixerBase; its values are read from the zone at each run.
     /// </summary>

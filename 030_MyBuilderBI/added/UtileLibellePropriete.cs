@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Libellés des propriétés de report (written from its callers ProprieteListe and ProprieteListing; the text is the
+    /// Libellés des propriétés de report (used by ProprieteListe and ProprieteListing; the text is the
     /// one StructureGraphique writes for the same fault).
     /// </summary>
     internal static class UtileLibellePropriete

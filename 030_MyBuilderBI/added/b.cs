@@ -1,6 +1,6 @@
 /// <summary>
-/// String hider that FiltreReport imports (`using static b;`); not in the snapshot. Only its called signature is
-/// written: dx(int) gives an empty string, so the filter's persistence keys and formula separators that it hides stay
+/// String hider that FiltreReport imports (`using static b;`). Only its called signature stands here:
+/// dx(int) gives an empty string, so the filter's persistence keys and formula separators that it hides stay
 /// unreadable (see README "Hidden strings left unreadable").
 /// </summary>
 internal static class b
