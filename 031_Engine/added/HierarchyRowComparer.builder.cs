@@ -4,8 +4,8 @@ using MyBuilder.Engine.Interface;
 using MyKernel.BI.BI.Interface;
 
 /// <summary>
-/// The two members of the row comparer of a hierarchical fixed sort that its other piece (not in the snapshot) holds,
-/// written from their caller Compare(object[], object[]) and from the ranks that the constructor builds.
+/// The two members of the row comparer of a hierarchical fixed sort that Compare(object[], object[]) calls, over the
+/// ranks that the constructor builds.
 /// </summary>
 internal sealed partial class HierarchyRowComparer
 {
