@@ -1,7 +1,7 @@
 namespace MyBuilder.RUI.VueModele.Helper
 {
     /// <summary>
-    /// The Builder's view-model constants (written from their callers): the separator between the lines of a message
+    /// The Builder's view-model constants: the separator between the lines of a message
     /// that lists several fields.
     /// </summary>
     internal static class Constante

@@ -6,7 +6,7 @@ using MyTableur.FW.FW.MyEnum;
 namespace MyBuilder.RUI.VueModele.Ribbon
 {
     /// <summary>
-    /// The chart-type gallery of the chart settings (written from its caller, ProprieteGraphiqueVM): one category
+    /// The chart-type gallery of the chart settings (used by ProprieteGraphiqueVM): one category
     /// per chart family, 3D types included, labelled by the family's title, which each family gallery looks up.
     /// </summary>
     internal static class GalleryTypeGraphiqueHelper

@@ -2,7 +2,7 @@ using System.Globalization;
 using MyTranslation.FW;
 
 /// <summary>
-/// The Builder's view messages (the resources of its views, which are not in the snapshot): each text read by its
+/// The Builder's view messages: each text read by its
 /// name from the translation resources, in the current language.
 /// </summary>
 internal static class RessourceXaml_Builder
@@ -21,7 +21,7 @@ internal static class Keys
 namespace MyBuilder.RUI.Properties
 {
     /// <summary>
-    /// The Builder's messages (the resources of the project's Properties, which are not in the snapshot), read by
+    /// The Builder's messages, read by
     /// their names.
     /// </summary>
     internal static class Resources
