@@ -1,7 +1,7 @@
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Le titre d'un report en cellule, tel que LibelleReportHelper le lit (écrit depuis son appel).
+    /// Le titre d'un report en cellule, tel que LibelleReportHelper le lit.
     /// </summary>
     public sealed partial class ReportExecutionCellule
     {
