@@ -9,7 +9,7 @@ using MyTableur.FW.FW.MyEnum;
 namespace MyBuilder.Engine.Moteur
 {
     /// <summary>
-    /// Membres de la cellule que sa pièce manquante porte, écrits depuis leurs appelants.
+    /// Membres de la cellule que ses appelants lisent.
     /// </summary>
     public sealed partial class Cellule
     {

@@ -5,8 +5,8 @@ using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Helper;
 
 /// <summary>
-/// La comparaison d'une colonne de la clé de tri, pièce du comparateur que le snapshot n'a pas, écrite depuis son
-/// appelant selon la règle du tri des enregistrements (RecordSortComparer) : un champ sans tri ne départage rien, un tri
+/// La comparaison d'une colonne de la clé de tri, pièce du comparateur, selon
+/// la règle du tri des enregistrements (RecordSortComparer) : un champ sans tri ne départage rien, un tri
 /// croissant compare les valeurs selon le type du champ, tout autre tri les compare en sens inverse.
 /// </summary>
 internal sealed partial class HierarchicalSortComparer

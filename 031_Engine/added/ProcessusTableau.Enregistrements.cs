@@ -7,7 +7,7 @@ namespace MyBuilder.Engine.Processus
 {
 	/// <summary>
 	/// Les enregistrements d'un report calculé (CreationTableau.CreerSousTableauAsync, le sous-tableau qu'un report
-	/// parent lit), écrits depuis leur appel : les enregistrements de chacun de ses tableaux ; l'erreur du calcul est
+	/// parent lit) : les enregistrements de chacun de ses tableaux ; l'erreur du calcul est
 	/// laissée au récupérateur de valeurs, que l'appelant lit après.
 	/// </summary>
 	public partial class ProcessusTableau

@@ -26,8 +26,8 @@ using MyKernel.Engine.Moteur.Classe;
 using MyTableur.FW.FW.Classe;
 using MyTranslation.FW;
 
-// Pièces du calcul d'un report que ProcessusTableau appelle et qui ne sont pas dans l'instantané, écrites depuis leurs
-// appels : les filtres de l'exécution, la lecture des enregistrements par la couche de requête du noyau (063/064),
+// Pièces du calcul d'un report que ProcessusTableau appelle :
+// les filtres de l'exécution, la lecture des enregistrements par la couche de requête du noyau (063/064),
 // leur répartition par valeur de rupture et la construction du tableau de chaque groupe.
 
 /// <summary>

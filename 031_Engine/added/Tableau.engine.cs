@@ -1,7 +1,7 @@
 namespace MyBuilder.Engine.Moteur
 {
     /// <summary>
-    /// Membre du tableau que sa pièce manquante porte, écrit depuis ses appelants.
+    /// Membre du tableau que ses appelants lisent.
     /// </summary>
     public sealed partial class Tableau
     {
