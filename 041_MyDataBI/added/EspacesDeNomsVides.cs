@@ -1,4 +1,4 @@
-// Namespaces that the client persistence (src/Persistance/Classe/*.cs) imports but that no part of the snapshot fills,
+// Namespaces that the client persistence (src/Persistance/Classe/*.cs) imports but that no part fills,
 // and from which those files use no type: declared empty so that their using directives resolve (no type is added here).
 namespace GalroVik.FW.Classe.Arguments { }
 namespace MyCardex.Helper { }

@@ -7,7 +7,7 @@ using MyPersistance.FW.Persistance.Interface;
 namespace MyData.BI.Helper
 {
     /// <summary>
-    /// La liste d'une clé relue dans une collection à clés (écrit depuis son appel : ProjetData.ChargerValeursDico).
+    /// La liste d'une clé relue dans une collection à clés (pour ProjetData.ChargerValeursDico).
     /// </summary>
     public static class GroupePersistantDicoKeyedHelper
     {

@@ -4,7 +4,7 @@ using MyKernel.BI.Moteur;
 namespace MyData.BI.Persistance.Classe
 {
     /// <summary>
-    /// Ordonne les modèles par leur rang (écrit depuis son appel : SortModelesByRank) : un modèle passe après ceux qu'il lit.
+    /// Ordonne les modèles par leur rang (pour SortModelesByRank) : un modèle passe après ceux qu'il lit.
     /// </summary>
     internal sealed class ModeleRangComparer
     {

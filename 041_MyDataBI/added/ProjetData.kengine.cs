@@ -7,7 +7,7 @@ using MyKernel.BI.BI.Interface;
 namespace MyData.BI.Classe
 {
     /// <summary>
-    /// Les modèles du projet vus par la persistance cliente (écrit depuis ses appels : PersistanceMySystemClient.LectureEcriture).
+    /// Les modèles du projet vus par la persistance cliente (pour PersistanceMySystemClient.LectureEcriture).
     /// </summary>
     public partial class ProjetData : IProjet<Modele>
     {
