@@ -9,7 +9,7 @@ using MyTableur.FW.FW.MyEnum;
 namespace MyBuilder.Engine.Moteur
 {
     /// <summary>
-    /// Membres de la cellule que ses appelants lisent.
+    /// Membres de la cellule dont se servent ses appelants.
     /// </summary>
     public sealed partial class Cellule
     {

@@ -1,7 +1,7 @@
 namespace MyBuilder.Engine.Moteur
 {
     /// <summary>
-    /// Membre du tableau que ses appelants lisent.
+    /// Membre du tableau dont se servent ses appelants.
     /// </summary>
     public sealed partial class Tableau
     {
