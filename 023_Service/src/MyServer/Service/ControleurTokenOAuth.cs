@@ -68,7 +68,7 @@ namespace MyServer.Service
             return token;
         }
 
-#if DOUBLON // TokenInnovEval and TechniqueHelper are in no part; the form that ProjetServeur calls is ControleurTokenOAuth.2.cs's
+#if DOUBLON // TokenInnovEval and TechniqueHelper are in no part; the form that ProjetServeur calls is ControleurTokenOAuth.ProjectTokens.cs's
         internal static IEnumerable<TokenBase> EnumerateProjectTokens( string nomProjet)
         {
             yield return new TokenInnovEval(TechniqueHelper.GetUniqueId());
