@@ -1,4 +1,4 @@
-// The identity-provider pieces that the licence store's helpers (SQLiteLicenceHelper.4 and .6) call and no part holds.
+// The identity-provider pieces that the licence store's helpers (SQLiteLicenceHelper.LicencesAndCompteLoading.cs and .UsersAndGroups.cs) call and no part holds.
 using MyIdentity.BI.MyEnum;
 using MyIdentity.Server.EntityFramework;
 using MyIdentity.Server.Helper;

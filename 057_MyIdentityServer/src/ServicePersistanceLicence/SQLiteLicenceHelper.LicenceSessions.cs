@@ -179,7 +179,7 @@ namespace MyIdentity.Server.ServicePersistanceLicence
         }
 
 #if VALIDATION_LICENCE_SANS_SESSION
-        // Superseded by SQLiteLicenceHelper.15's ValidateLicenceAsync, which checks the user's sessions.
+        // Superseded by SQLiteLicenceHelper.ProjectSessionCheck.cs's ValidateLicenceAsync, which checks the user's sessions.
         internal static async Task<RetourAvecErreur<bool>> ValidateLicenceAsync(int idCompte, string login, string password, string sessionGuid, bool isPpasseAuthentificationWindows)
         {
 
