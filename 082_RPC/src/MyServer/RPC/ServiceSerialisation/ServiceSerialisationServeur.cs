@@ -99,7 +99,7 @@ namespace MyServer.RPC.ServiceSerialisation
             await ReleaseSession(context);
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionUpdateAndProjects.cs
         /// <summary>
         /// Désinitialiser le service ServiceSerialisationServeur
         /// </summary>
@@ -132,7 +132,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
 
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionUpdateAndProjects.cs
         /// <summary>
         /// Permet de tester la connexion a grpc dans tous les context.
         /// </summary>
@@ -162,7 +162,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualUpdatesAndProxy.cs
         /// <summary>
         /// Permet de tester la connexion avec le proxy.
         /// </summary>
@@ -187,7 +187,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.LicenceProcessingOutputAndProxy.cs
         /// <summary>
         /// Permet d'obtenir la clé d'enregistrement des extensions.
         /// </summary>
@@ -214,7 +214,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         /// <summary>
         /// Permet d'obtenir la clé de demande de désactivation des extensions.
         /// </summary>
@@ -238,7 +238,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.2.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.UsersExtensionsAndCompatibility.cs
         /// <summary>
         /// Permet d'activer les extensions.
         /// </summary>
@@ -268,7 +268,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualUpdatesAndProxy.cs
         /// <summary>
         /// Permet d'activer les extensions manuellement.
         /// </summary>
@@ -297,7 +297,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         /// <summary>
         /// Permet de désactiver les extensions.
         /// </summary>
@@ -325,7 +325,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         /// <summary>
         /// Permet d'obtenir la licance demander grace a sa clé.
         /// </summary>
@@ -349,7 +349,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualUpdatesAndProxy.cs
         /// <summary>
         /// Permet d’obtenir des informations sur un compte spécifique.
         /// </summary>
@@ -373,7 +373,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         /// <summary>
         /// Permet d'envoyer un message en attente de la l'intialisation de l'entrer du process MAT.
         /// </summary>
@@ -439,7 +439,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return l_Ret.ToProto();
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ChecksCallbackAndExtensions.cs
         /// <summary>
         /// Permet de savoir si une clé est encore valide.
         /// </summary>
@@ -467,7 +467,7 @@ namespace MyServer.RPC.ServiceSerialisation
 #endif
 
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ChecksCallbackAndExtensions.cs
         /// <summary>
         /// Permet d'obtenir la liste de tout les comptes.
         /// </summary>
@@ -498,7 +498,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return result;
         }
 #endif
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.LicenceProcessingOutputAndProxy.cs
         /// <summary>
         /// Permet d'obtenir la liste des compte systeme.
         /// </summary>
@@ -523,7 +523,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return result;
         }
 #endif
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         /// <summary>
         /// Permet d'obtenir les information de la présentation d'un compte.
         /// </summary>
@@ -546,7 +546,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return result;
         }
 #endif
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionUpdateAndProjects.cs
         /// <summary>
         /// Permet d'obtenir la listes des licences demander avec les cle
         /// </summary>
@@ -578,7 +578,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         /// <summary>
         /// Permet l'ajout d'un compte
         /// </summary>
@@ -607,7 +607,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return result;
         }
 #endif
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         /// <summary>
         /// Permet l'obtention des categories du compte.
         /// </summary>
@@ -636,7 +636,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return result;
         }
 #endif
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         /// <summary>
         /// Permet de mettre a jour les categories.
         /// </summary>
@@ -665,7 +665,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ChecksCallbackAndExtensions.cs
         public async override Task<RetourAvecErreurProto> SupprimerExtensions(SupprimerExtensionsRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -685,7 +685,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ChecksCallbackAndExtensions.cs
         public async override Task<RetourAvecErreurProto> ModifierExtensions(ModifierExtensionsRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -704,7 +704,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         public async override Task<RetourExtensionDTOProto> AjouterExtension(AjouterExtensionSerialisationRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -723,7 +723,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         public async override Task<RetourBoolProto> HasExtensionActive(HasExtensionActiveRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -742,7 +742,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionUpdateAndProjects.cs
         public async override Task<RetourSortieUpdateLicensesVersionProto> MettreAJourVersion(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -762,7 +762,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualUpdatesAndProxy.cs
         public async override Task<RetourSortieUpdateLicensesVersionProto> MettreAJourVersionManual(CleProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -780,7 +780,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.11.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionCompatibilityKeys.cs
         public async override Task<RetourStringProto> GetCleDemandeMettreAJourVersion(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -800,7 +800,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         public async override Task<RetourSortieTraitementLicenceProto> ProcessLicence(EntreeTraitementLicenceDTOProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -820,7 +820,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         public async override Task<RetourAvecErreurProto> SetConfigurationProxy(ConfigurationProxyProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -840,7 +840,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.LicenceProcessingOutputAndProxy.cs
         public async override Task<RetourConfigurationProxyProto> GetConfigurationProxy(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -858,7 +858,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ChecksCallbackAndExtensions.cs
         public async override Task<RetourBoolProto> GetIsNFR(Empty request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -895,7 +895,7 @@ namespace MyServer.RPC.ServiceSerialisation
             return lret;
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         public async override Task<RetourAvecErreurProto> UnsetPublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -913,7 +913,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         public async override Task<RetourStringProto> GetClePublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -931,7 +931,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         public async override Task<RetourBoolProto> GetIsPublicationManuelleEnAttente(NomCompteProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -950,7 +950,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualUpdatesAndProxy.cs
         public async override Task<RetourAvecErreurProto> SetPublicationManuelleEnAttente(SetPublicationManuelleEnAttenteRequest request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);
@@ -970,7 +970,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         public async override Task<ListeRetourUserLicenceDTOProto> AjouterUtilisateurs(ListeUserDTOProto request, ServerCallContext context)
         {
             RetourAvecErreur<ISerialisationSimple> l_Retour = GetSessionSerialisation(context);

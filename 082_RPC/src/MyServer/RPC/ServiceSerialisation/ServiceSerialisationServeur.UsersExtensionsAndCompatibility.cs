@@ -38,7 +38,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionUpdateAndProjects.cs
         /// <summary>
         /// The reply carries a list of ints. On failure the list payload is absent and only the
         /// error fields are filled.
@@ -57,7 +57,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualUpdatesAndProxy.cs
         public override async Task<RetourAvecErreurProto> ModifierUtilisateur(ModifierUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -72,7 +72,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         public override async Task<RetourAvecErreurProto> ModifierCompte(InfoCompteDTOProto request, ServerCallContext context)
         {
             try
@@ -87,7 +87,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         public override async Task<RetourAvecErreurProto> AjouterRetirerGroupeUtilisateur(AjouterRetirerGroupeUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -106,7 +106,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Gestion Groupe
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.11.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionCompatibilityKeys.cs
         /// <summary>
         /// On success the reply holds an int produced by the overload. On failure the int payload
         /// is left unset.
@@ -125,7 +125,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ChecksCallbackAndExtensions.cs
         public override async Task<RetourAvecErreurProto> RetirerGroupe(IdGroupeProto request, ServerCallContext context)
         {
             try
@@ -140,7 +140,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         public override async Task<RetourAvecErreurProto> ModifierLicenceGroupe(ModifierLicenceGroupeRequest request, ServerCallContext context)
         {
             try
@@ -159,7 +159,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Gestion Compte
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.LicenceProcessingOutputAndProxy.cs
         public override async Task<RetourAvecErreurProto> BloquerUtilisateur(BloquerUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -174,7 +174,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         public override async Task<RetourAvecErreurProto> ModifierIsActifUtilisateur(ModifierIsActifUtilisateurRequest request, ServerCallContext context)
         {
             try
@@ -189,7 +189,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         public override async Task<RetourAvecErreurProto> SupprimerCompte(InfoCompteDTOProto request, ServerCallContext context)
         {
             try
@@ -231,7 +231,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         /// <summary>
         /// The RPC name differs from the overload it calls. DeconnecterLicence delegates to
         /// DeconnecterSessionLicence.
@@ -250,7 +250,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.LicenceProcessingOutputAndProxy.cs
         public override async Task<RetourTupleBoolStringProto> ComparerVersionServeur(Empty request, ServerCallContext context)
         {
             try
@@ -267,7 +267,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         public override async Task<RetourAvecErreurProto> SupprimerSessionLicence(SupprimerSessionLicenceRequest request, ServerCallContext context)
         {
             try
@@ -286,7 +286,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Gestion Licence Embedded
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         public override async Task<RetourEmbeddedLicenceDTOProto> ActiverEmbedded(IdGroupeProto request, ServerCallContext context)
         {
             try
@@ -301,7 +301,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.4.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.LicenceProcessingOutputAndProxy.cs
         public override async Task<RetourAvecErreurProto> ModifierAffectationGroupeEmbedded(ModifierAffectationGroupeEmbeddedRequest request, ServerCallContext context)
         {
             try
@@ -316,7 +316,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         public override async Task<RetourListeEmbeddedLicenceDTOProto> MettreAJourLicencesEmbedded(MettreAJourLicencesEmbeddedRequest request, ServerCallContext context)
         {
             try
@@ -331,7 +331,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         /// <summary>
         /// Success returns a DateTime. On failure the reply comes from
         /// RetourAvecErreur&lt;DateTime&gt;, so no date value is meant to be read from it.
@@ -350,7 +350,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         /// <summary>
         /// Here the date is nullable, so a successful reply may still hold no date. Callers must
         /// check the error flag to tell "no date" apart from "failed".
@@ -369,7 +369,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         public override async Task<RetourNombreLicenceEmbeddedProto> GetNombreLicencesEmbedded(IdCompteProto request, ServerCallContext context)
         {
             try
@@ -384,7 +384,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.5.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.SessionsAndPendingPublication.cs
         public override async Task<RetourNombreConsultationEmbeddedProto> GetNombreConsultationsDuMois(GetNombreConsultationsDuMoisRequest request, ServerCallContext context)
         {
             try
@@ -399,7 +399,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.10.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ChecksCallbackAndExtensions.cs
         /// <summary>
         /// Exceptions here are converted to an error result but are not written to the journal.
         /// </summary>
@@ -436,7 +436,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionUpdateAndProjects.cs
         /// <summary>
         /// Failures here are returned without being logged.
         /// </summary>
@@ -453,7 +453,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.3.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.VersionUpdateAndProjects.cs
         public override async Task<RetourAvecErreurProto> ModifierProjet(ProjectDTOProto request, ServerCallContext context)
         {
             try
@@ -514,7 +514,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Utilisateur Additionnel
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.9.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualUpdatesAndProxy.cs
         /// <summary>
         /// Unlike the other overrides, this call has no try/catch. An exception from the overload
         /// is not turned into a RetourAvecListErreurProto and reaches gRPC as a failed call.
@@ -540,7 +540,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.8.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.AccountsAndLicenceProcessing.cs
         public override async Task<RetourAvecErreurProto> UpdateGroupName(UpdateGroupNameRequest request, ServerCallContext context)
         {
             try
@@ -555,7 +555,7 @@ namespace MyServer.RPC.ServiceSerialisation
         }
 #endif
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         public override async Task<RetourListUserLicenceDTOProto> GetUtilisateursDuCompte(IdCompteProto request, ServerCallContext context)
         {
             try

@@ -31,7 +31,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
         #region Méthodes
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.6.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.ManualLicenceInputAndGroups.cs
         public override async Task<RetourBoolProto> MettreAJourCategoriesEtGroupesSystemes(MettreAJourCategoriesEtGroupesSystemesRequest request, ServerCallContext context)
         {
             try

@@ -216,7 +216,7 @@ namespace MyServer.RPC.ServiceSerialisation
             }
         }
 
-#if DOUBLON // the same call stands in ServiceSerialisationServeur.7.cs
+#if DOUBLON // the same call stands in ServiceSerialisationServeur.EmbeddedAndUsers.cs
         public override async Task<RetourAvecErreurProto> ModifierLicenceGroupe(
             ModifierLicenceGroupeRequest request,
             ServerCallContext context)
