@@ -78,7 +78,7 @@ namespace MyDatabase.Interface.MyEnum
         CDataRest,
         CDataConnectCloud,
         CDataOData,
-        // Kinds named by MyKernel.BI (063), appended after the first commit's members (kernel-k-bi); MySql3..MySql9, MariaDb in that order (ParametreParDefautConnexionBdd tests the ranges).
+        // Kinds that MyKernel.BI (063) names, after the members above so their values stay; MySql3..MySql9, MariaDb in that order (ParametreParDefautConnexionBdd tests the ranges).
         AS400Jdbc,
         AS400Odbc,
         AccessJDBC,
