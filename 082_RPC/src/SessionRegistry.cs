@@ -56,7 +56,7 @@ internal static partial class SessionRegistry
     /// <summary>
     /// Registers the session's serialisation listener.
     /// </summary>
-    internal static void ali(CleSession cleSession, IServerStreamWriter<CallBackSerialisationResponse> writer)
+    internal static void AjouterEcouteurSerialisation(CleSession cleSession, IServerStreamWriter<CallBackSerialisationResponse> writer)
     {
         lock (serialisationLock)
             serialisationCallBacks[cleSession] = new SerialisationCallBackWriter(writer);
@@ -65,7 +65,7 @@ internal static partial class SessionRegistry
     /// <summary>
     /// Removes the session's serialisation listener.
     /// </summary>
-    internal static void alk(CleSession cleSession)
+    internal static void SupprimerEcouteurSerialisation(CleSession cleSession)
     {
         lock (serialisationLock)
             serialisationCallBacks.Remove(cleSession);

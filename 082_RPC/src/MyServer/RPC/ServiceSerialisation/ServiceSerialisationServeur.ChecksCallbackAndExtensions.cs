@@ -110,7 +110,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
                 // The session key is read from the call context, so a client can only act on its
                 // own session entry.
-                SessionRegistry.alk(cleSession);
+                SessionRegistry.SupprimerEcouteurSerialisation(cleSession);
 
                 return (await Task.FromResult(RetourAvecErreur.OperationReussie.ToProto()));
 			}
@@ -136,7 +136,7 @@ namespace MyServer.RPC.ServiceSerialisation
 
                 // Registration must come before the wait, or no callback could reach this writer
                 // while the stream is open.
-                SessionRegistry.ali(cleSession, writer);
+                SessionRegistry.AjouterEcouteurSerialisation(cleSession, writer);
 
                 // The call stays open until the client cancels it, so the writer remains
                 // registered for callbacks for the whole lifetime of the stream.
@@ -145,7 +145,7 @@ namespace MyServer.RPC.ServiceSerialisation
                 // This runs only when the wait above returns normally. If anything throws earlier,
                 // the catch below does not repeat this call, so the registration made above stays
                 // in place.
-                SessionRegistry.alk(cleSession);
+                SessionRegistry.SupprimerEcouteurSerialisation(cleSession);
 
                 return (await Task.FromResult(RetourAvecErreur.OperationReussie.ToProto()));
 			}
