@@ -23,6 +23,6 @@ internal sealed class ProgrammationCallBackWriter : CallBackWriter<CallBackRespo
         ExpeditionWriter = new ExpeditionStreamWriter(immutable);
         CommandeWriter = new CommandCallBackWriter(immutable);
         CreationTableauWriter = new MyServer.RPC.ServiceProgrammation.CreationTableauCallBackToProgrammationProxy(immutable);
-        ProgrammationWriter = new ProgrammationCallBackWriter2(immutable);
+        ProgrammationWriter = new ProgrammationServiceCallBackWriter(immutable);
     }
 }

@@ -8,9 +8,9 @@ using TelbeZa.RPC;
 /// Adapts the programmation callback interface onto a gRPC server stream; each callback becomes one
 /// CallBackResponseProgrammation message carrying exactly one populated event field.
 /// </summary>
-internal sealed class ProgrammationCallBackWriter2 : CallBackWriter<CallBackResponseProgrammation>, IServiceProgrammationCallBack
+internal sealed class ProgrammationServiceCallBackWriter : CallBackWriter<CallBackResponseProgrammation>, IServiceProgrammationCallBack
 {
-    public ProgrammationCallBackWriter2(IServerStreamWriter<CallBackResponseProgrammation> responseStream) : base(responseStream)
+    public ProgrammationServiceCallBackWriter(IServerStreamWriter<CallBackResponseProgrammation> responseStream) : base(responseStream)
     { }
 
     public void CallBack_LancerProgrammation(string idProgrammation, MyKernel.BI.Classe.Jeton jetonUti, DateTime lancement, string nomProgrammation)
