@@ -45,7 +45,7 @@ namespace MyServer.RPC
         /// <summary>
         /// The session of a call, with its token that names its project.
         /// </summary>
-        private static SessionPersistance ctx(CleSession cleSession) => new(SessionRegistry3.GetCallBackHandler(cleSession).GetJeton());
+        private static SessionPersistance ctx(CleSession cleSession) => new(PersistanceSessionRegistry.GetCallBackHandler(cleSession).GetJeton());
 
         private sealed record SessionPersistance(Jeton Projet);
     }

@@ -13,7 +13,7 @@ internal static class FabriquePersistanceMySystemServeur
 {
     internal static RetourAvecErreur<PersistanceMySystemClientServeur> Persistance(CleSession session)
     {
-        CallBackPersistanceHandler handler = SessionRegistry3.GetCallBackHandler(session);
+        CallBackPersistanceHandler handler = PersistanceSessionRegistry.GetCallBackHandler(session);
         if (handler == null)
             return new RetourAvecErreur<PersistanceMySystemClientServeur>(MyTranslation.FW.Traduction.rs_ErreurSessionServeur);
         var retour = FabriquePersistanceMySystemClient.FabriquerEtInitialiser(new ServicePersistanceCallBackBouchon(false), handler.ObtenirConfigurationMySystemLocal(), EnumProduit.Server, handler.GetJeton().NomUtilisateur, handler.GetJeton().NomProjet);

@@ -17,10 +17,10 @@ internal sealed class VerrouillageCollaboratifMySystem
     internal static readonly VerrouillageCollaboratifMySystem Instance = new VerrouillageCollaboratifMySystem();
 
     internal void VerrouillerProgrammation(string nom, GroupePersistantBinaire groupe, Jeton jeton) =>
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { AjouterProgrammation = new CallBack_AjouterProgrammationProto { Nom = nom ?? string.Empty, Groupe = groupe.ToProto() } });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { AjouterProgrammation = new CallBack_AjouterProgrammationProto { Nom = nom ?? string.Empty, Groupe = groupe.ToProto() } });
 
     internal void VerrouillerTous(string identifiant, GroupePersistantBinaire groupe, Jeton jeton) =>
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { EnregistrerProgrammation = new CallBack_EnregistrerProgrammationProto { Identifiant = identifiant ?? string.Empty, Groupe = groupe.ToProto(), JetonModificateur = jeton.ToProto() } });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { EnregistrerProgrammation = new CallBack_EnregistrerProgrammationProto { Identifiant = identifiant ?? string.Empty, Groupe = groupe.ToProto(), JetonModificateur = jeton.ToProto() } });
 }
 
 /// <summary>
@@ -43,19 +43,19 @@ internal static class CleSessionProgrammations
         {
             get
             {
-                SessionRegistry3.GetServeurSession(cleSession);
+                PersistanceSessionRegistry.GetServeurSession(cleSession);
                 return VerrouillageCollaboratifMySystem.Instance;
             }
         }
 
-        internal GestionProjetsSession GererProjets => new GestionProjetsSession(SessionRegistry3.GetServeurSession(cleSession).GetJeton().NomProjet);
+        internal GestionProjetsSession GererProjets => new GestionProjetsSession(PersistanceSessionRegistry.GetServeurSession(cleSession).GetJeton().NomProjet);
     }
 }
 
 internal sealed partial class ProjetCollaboratif
 {
     internal void RetirerProgrammation(string identifiant, Jeton jeton) =>
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { SupprimerProgrammation = new CallBack_SupprimerProgrammationProto { Identifiant = identifiant ?? string.Empty } });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { SupprimerProgrammation = new CallBack_SupprimerProgrammationProto { Identifiant = identifiant ?? string.Empty } });
 }
 
 internal static partial class ProgrammationScheduler

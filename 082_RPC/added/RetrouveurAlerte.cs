@@ -33,7 +33,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var session = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var retour = await Task.Run(() => CollectClasseursFromFolders(request.NomDiffusion, request.ListeFichiersExcel,
                     request.GpIdentifiantConnexion.ToGroupePersistantBinaire(), session.ObtenirConfigurationMySystemLocal(), session.GetJeton()));
                 if (!retour.TryGetRetour(out var classeurs))

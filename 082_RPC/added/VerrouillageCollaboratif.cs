@@ -35,7 +35,7 @@ internal sealed class VerrouillageCollaboratifTelbeZa
                 return;
             items[idItem] = jeton;
         }
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { VerrouillerItem = new CallBack_ItemProto { IdItem = idItem, JetonModificateur = jeton.ToProto() } });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { VerrouillerItem = new CallBack_ItemProto { IdItem = idItem, JetonModificateur = jeton.ToProto() } });
     }
 
     internal void DeverrouillerItemProjet(string idItem, Jeton jeton)
@@ -46,7 +46,7 @@ internal sealed class VerrouillageCollaboratifTelbeZa
                 return;
             items.Remove(idItem);
         }
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { DeverrouillerItem = new CallBack_ItemProto { IdItem = idItem, JetonModificateur = jeton.ToProto() } });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { DeverrouillerItem = new CallBack_ItemProto { IdItem = idItem, JetonModificateur = jeton.ToProto() } });
     }
 
     internal Dictionary<string, Jeton> GetItemsProjetVerrouilled()
@@ -75,7 +75,7 @@ internal sealed class VerrouillageCollaboratifTelbeZa
                 return;
             modelesPublies = jeton;
         }
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { VerrouillerModelesPublied = new CallBack_JetonModificateurProto { JetonModificateur = jeton.ToProto() } });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { VerrouillerModelesPublied = new CallBack_JetonModificateurProto { JetonModificateur = jeton.ToProto() } });
     }
 
     internal void DeverrouillerModelesPublied(Jeton jeton)
@@ -86,7 +86,7 @@ internal sealed class VerrouillageCollaboratifTelbeZa
                 return;
             modelesPublies = null;
         }
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { DeverrouillerModelesPublied = new Empty() });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { DeverrouillerModelesPublied = new Empty() });
     }
 
     internal Tuple<bool, Jeton> IsModelesPubliedVerrouilled()
@@ -104,7 +104,7 @@ internal sealed partial class ProjetCollaboratif
     internal static readonly ProjetCollaboratif Instance = new ProjetCollaboratif();
 
     internal void AjouterItemProjet(EnumItemProjetType type, string idItem, string idParent, Jeton jeton, GroupePersistantBinaire groupe, GroupePersistantBinaire droit) =>
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem
         {
             AjouterItemProjet = new CallBack_ItemProjetProto
             {
@@ -118,7 +118,7 @@ internal sealed partial class ProjetCollaboratif
         });
 
     internal void RenommerItem(string idItem, string nom, Jeton jeton) =>
-        SessionRegistry3.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { RenommerItem = new CallBack_RenommerItemProto { IdItem = idItem ?? string.Empty, Nom = nom ?? string.Empty } });
+        PersistanceSessionRegistry.NotifierProjet(jeton, new CallBackResponsePersistanceMySystem { RenommerItem = new CallBack_RenommerItemProto { IdItem = idItem ?? string.Empty, Nom = nom ?? string.Empty } });
 }
 
 /// <summary>
@@ -128,13 +128,13 @@ internal static class CleSessionCollaboratif
 {
     extension(CleSession cleSession)
     {
-        internal VerrouillageCollaboratifTelbeZa VerrouillageCollaboratifTelbeZa => VerrouillageCollaboratifTelbeZa.DuProjet(SessionRegistry3.GetServeurSession(cleSession).GetJeton().NomProjet);
+        internal VerrouillageCollaboratifTelbeZa VerrouillageCollaboratifTelbeZa => VerrouillageCollaboratifTelbeZa.DuProjet(PersistanceSessionRegistry.GetServeurSession(cleSession).GetJeton().NomProjet);
 
         internal ProjetCollaboratif Projet
         {
             get
             {
-                SessionRegistry3.GetServeurSession(cleSession);
+                PersistanceSessionRegistry.GetServeurSession(cleSession);
                 return ProjetCollaboratif.Instance;
             }
         }

@@ -63,7 +63,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
             _managerProjet = new ManagerProjetServer(MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server);
 
             //on active la connection
-            SessionRegistry3.AddUniqueHandle(this.EventUtilisateurContainerConnectedUnique);
+            PersistanceSessionRegistry.AddUniqueHandle(this.EventUtilisateurContainerConnectedUnique);
 
             ControleurETL.EtatETLChanged += EventMessageRecu;
 
@@ -96,7 +96,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
     {
         try
         {
-            SessionRegistry3.RemoveUniqueHandle(this.EventUtilisateurContainerConnectedUnique);
+            PersistanceSessionRegistry.RemoveUniqueHandle(this.EventUtilisateurContainerConnectedUnique);
 
             ControleurETL.EtatETLChanged -= EventMessageRecu;
 
@@ -204,7 +204,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
     {
         try
         {
-            return SessionRegistry3.IsConnected();
+            return PersistanceSessionRegistry.IsConnected();
         }
         catch (Exception ex)
         {
@@ -217,7 +217,7 @@ internal sealed partial class ConsoleSimpleService : ConsoleServiceBase, IConsol
     {
         try
         {
-            SessionRegistry3.DemanderUtilisateurDeconnecter();
+            PersistanceSessionRegistry.DemanderUtilisateurDeconnecter();
 
             return RetourAvecErreur.OperationReussie;
         }

@@ -660,14 +660,14 @@ internal static partial class ProgrammationScheduler
                     ModeleHelper.CallbackModeleTermined(modele, projet, persistance, etat, _nombreLignesLues, _nombreLignesInserees, _nombreLignesRejetees);
 
                     ItemPersistantBinaire itemModele = new ItemPersistantBinaire(modele.Identifiant, modele.Nom, modele.GetPathDossier(false), ((ItemProjetBase)modele.Parent)?.Identifiant, ((DonneePersistanteBase)modele.CreerGroupePourETL()).ToGroupePersistantBinaire());
-                    SessionRegistry3.EnregistrerItem(modele.Identifiant, modele.Nom, GroupePersistantBinaire.Empty, jeton, itemModele, EnumContexteEnregistrement.EnregistrementFinETL);
+                    PersistanceSessionRegistry.EnregistrerItem(modele.Identifiant, modele.Nom, GroupePersistantBinaire.Empty, jeton, itemModele, EnumContexteEnregistrement.EnregistrementFinETL);
 
                     // Models that depend on the finished one are saved again too, so their stored
                     // execution data follows the new state of the model.
                     foreach (Modele dependant in ItemProjetHelper.EnumererArbreModele(projet).Where(item => item.IsDependantDe(modele)))
                     {
                         ItemPersistantBinaire itemDependant = new ItemPersistantBinaire(dependant.Identifiant, dependant.Nom, dependant.GetPathDossier(false), ((ItemProjetBase)dependant.Parent)?.Identifiant, ((DonneePersistanteBase)dependant.CreerGroupePourETL()).ToGroupePersistantBinaire());
-                        SessionRegistry3.EnregistrerItem(dependant.Identifiant, dependant.Nom, GroupePersistantBinaire.Empty, jeton, itemDependant, EnumContexteEnregistrement.EnregistrementFinETL);
+                        PersistanceSessionRegistry.EnregistrerItem(dependant.Identifiant, dependant.Nom, GroupePersistantBinaire.Empty, jeton, itemDependant, EnumContexteEnregistrement.EnregistrementFinETL);
                     }
 #endif
                 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace ServiceServer.Tests;
 
 /// <summary>
-/// The project persistence's sessions and project-wide locks (SessionRegistry3, 082).
+/// The project persistence's sessions and project-wide locks (PersistanceSessionRegistry, 082).
 /// </summary>
 public class SessionsPersistanceTests
 {
@@ -16,28 +16,28 @@ public class SessionsPersistanceTests
         var premier = new Jeton("Ventes", "alice", EnumProduit.Data);
         var second = new Jeton("Ventes", "bruno", EnumProduit.Data);
 
-        SessionRegistry3.VerrouillerGestionETL(premier);
-        SessionRegistry3.VerrouillerGestionETL(second);
-        var (verrouille, detenteur) = SessionRegistry3.IsGestionETLVerrouilled();
+        PersistanceSessionRegistry.VerrouillerGestionETL(premier);
+        PersistanceSessionRegistry.VerrouillerGestionETL(second);
+        var (verrouille, detenteur) = PersistanceSessionRegistry.IsGestionETLVerrouilled();
         Assert.True(verrouille);
         Assert.Equal("alice", detenteur.NomUtilisateur);
 
         // Only the holder releases it; then the other session takes it.
-        SessionRegistry3.DeverrouillerGestionETL(second);
-        Assert.True(SessionRegistry3.IsGestionETLVerrouilled().Item1);
-        SessionRegistry3.DeverrouillerGestionETL(premier);
-        Assert.False(SessionRegistry3.IsGestionETLVerrouilled().Item1);
-        SessionRegistry3.VerrouillerGestionETL(second);
-        Assert.Equal("bruno", SessionRegistry3.IsGestionETLVerrouilled().Item2.NomUtilisateur);
-        SessionRegistry3.DeverrouillerGestionETL(second);
+        PersistanceSessionRegistry.DeverrouillerGestionETL(second);
+        Assert.True(PersistanceSessionRegistry.IsGestionETLVerrouilled().Item1);
+        PersistanceSessionRegistry.DeverrouillerGestionETL(premier);
+        Assert.False(PersistanceSessionRegistry.IsGestionETLVerrouilled().Item1);
+        PersistanceSessionRegistry.VerrouillerGestionETL(second);
+        Assert.Equal("bruno", PersistanceSessionRegistry.IsGestionETLVerrouilled().Item2.NomUtilisateur);
+        PersistanceSessionRegistry.DeverrouillerGestionETL(second);
     }
 
     [Fact]
     public void Une_session_non_ouverte_ne_s_abonne_ni_ne_se_maintient()
     {
         var cle = new CleSession("inconnue");
-        Assert.False(SessionRegistry3.EnregistrerSession(cle, null, null, null, null).IsOperationReussie);
-        Assert.False(SessionRegistry3.Ping(cle).IsOperationReussie);
-        Assert.Null(SessionRegistry3.GetCallBackHandler(cle));
+        Assert.False(PersistanceSessionRegistry.EnregistrerSession(cle, null, null, null, null).IsOperationReussie);
+        Assert.False(PersistanceSessionRegistry.Ping(cle).IsOperationReussie);
+        Assert.Null(PersistanceSessionRegistry.GetCallBackHandler(cle));
     }
 }

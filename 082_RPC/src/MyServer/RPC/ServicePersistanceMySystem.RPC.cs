@@ -31,7 +31,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
     {
         try
         {
-            var projet = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).ObtenirConfigurationMySystemLocal();
+            var projet = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).ObtenirConfigurationMySystemLocal();
             ProjetDashboardHelper.ViderCacheExtension();
             return await Task.FromResult(new RetourAvecErreurProto(DispatcherCenterAPIHelper.ViderCacheProjetAsync(projet.NomProjet).Result.ToProto()));
         }
@@ -54,7 +54,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
     {
         try
         {
-            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetHistoriqueLancementsFromLogAsync(request.TypeLog.ToEnum(), request.IdFilter);
+            var retour = await PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetHistoriqueLancementsFromLogAsync(request.TypeLog.ToEnum(), request.IdFilter);
             if (!retour.TryGetRetour(out var logs))
                 return new RetourListeLogHistoriqueLancementProto
                 {
@@ -81,8 +81,8 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
         try
         {
             var key = MyGrpcHelper.GetCleSession(context);
-            var configuration = SessionRegistry3.GetCallBackHandler(key).ObtenirConfigurationMySystemLocal();
-            var jeton = SessionRegistry3.GetCallBackHandler(key).GetJeton();
+            var configuration = PersistanceSessionRegistry.GetCallBackHandler(key).ObtenirConfigurationMySystemLocal();
+            var jeton = PersistanceSessionRegistry.GetCallBackHandler(key).GetJeton();
             var groupePersistant = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
             return await Task.Factory.StartNew(() =>
             {
@@ -113,14 +113,14 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
     {
         try
         {
-            var jeton = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton();
+            var jeton = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton();
             var oldPalettes = request.PalettesManager.ToGroupePersistantBinaire();
             var palettes = new VelmeRex.BI.Classe.Theme.PalettesManager();
             palettes.Charger(oldPalettes);
             var oldTheme = request.ThemeProjet.ToGroupePersistantBinaire();
             var theme = new VelmeRex.BI.Classe.Theme.ThemeProjet(palettes);
             theme.Charger(oldTheme);
-            var servicePersistanceMySystemFichierBase = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+            var servicePersistanceMySystemFichierBase = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
             var retour = await servicePersistanceMySystemFichierBase.EnregistrerPalettesProjet(oldPalettes, oldTheme, jeton);
             var retourProjet = ProjectServerCache.GetProjet(jeton.NomProjet);
             if (!retourProjet.TryGetRetour(out var projet))
@@ -138,7 +138,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
     {
         try
         {
-            var retour = await ProjectServerCache.GroupePersistantBinaireProjetAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet);
+            var retour = await ProjectServerCache.GroupePersistantBinaireProjetAsync(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet);
             return retour.ToProto();
         }
         catch (System.Exception ex)
@@ -152,7 +152,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
     {
         try
         {
-            var session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+            var session = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
             var jeton = session.GetJeton();
             return (await Task.Factory.StartNew(() =>
             {
@@ -187,7 +187,7 @@ public sealed partial class ServicePersistanceMySystemServeur : PersistanceMySys
     {
         try
         {
-            var nomProjet = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet;
+            var nomProjet = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet;
             var jeton = request.Jeton.ToJeton();
             return (await Task.Factory.StartNew(() =>
             {

@@ -106,7 +106,7 @@ namespace MyServer.RPC
             string nomFeuille = request.FeuilleLib;
             string adresseCellulesAlerteDistantes = request.CelluleLib;
             GroupePersistantBinaire groupe = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
-            var session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+            var session = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
             ConfigurationMySystemLocal configMySystem = session.ObtenirConfigurationMySystemLocal();
             Jeton jeton = session.GetJeton();
 
@@ -211,7 +211,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur<EnumVersionProjet> retour = SessionRegistry3.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().GetVersionProjet();
+                RetourAvecErreur<EnumVersionProjet> retour = PersistanceSessionRegistry.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().GetVersionProjet();
                 if (!retour.IsOperationReussie)
                     return Task.FromResult(new GetVersionProjetResponse { Erreur = Converter.ToProto(retour) });
                 EnumVersionProjetProto retourProto = retour.Retour switch
@@ -235,7 +235,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().GetIsAuditActived().ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().GetIsAuditActived().ToProto());
             }
             catch (Exception ex)
             {
@@ -247,7 +247,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().SetIsAuditActived(request.IsActived)
+                return Task.FromResult(PersistanceSessionRegistry.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().SetIsAuditActived(request.IsActived)
                     .ToProto());
             }
             catch (Exception ex)
@@ -260,7 +260,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().GetAuditDureeConservationEnJours()
+                return Task.FromResult(PersistanceSessionRegistry.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().GetAuditDureeConservationEnJours()
                     .ToProto());
             }
             catch (Exception ex)
@@ -273,7 +273,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().SetAuditDureeConservationEnJours(request.DureeConservation)
+                return Task.FromResult(PersistanceSessionRegistry.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().SetAuditDureeConservationEnJours(request.DureeConservation)
                     .ToProto());
             }
             catch (Exception ex)
@@ -286,7 +286,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().CopierFichiersDonneesPourModeleFichier(request.NomDossierDataUniqueSource, request.NomDossierDataUniqueDest)
+                return Task.FromResult(PersistanceSessionRegistry.GetServeurSession(MyGrpcHelper.GetCleSession(context)).GetProjetActif().CopierFichiersDonneesPourModeleFichier(request.NomDossierDataUniqueSource, request.NomDossierDataUniqueDest)
                     .ToProto());
             }
             catch (Exception ex)
@@ -301,7 +301,7 @@ namespace MyServer.RPC
             {
                 var persistance = request.Groupe.ToGroupePersistantBinaire();
                 var jeton = Converter.ToJeton(request.Jeton);
-                SessionRegistry3
+                PersistanceSessionRegistry
                     .AjouterDiffusionPersistanceMySystem(request.TypeDiffusion.ToEnum(), request.IsDossier,
                         request.Id,
                         request.IdParent, jeton, persistance);
@@ -319,7 +319,7 @@ namespace MyServer.RPC
             try
             {
                 var jeton = Converter.ToJeton(request.Jeton);
-                SessionRegistry3
+                PersistanceSessionRegistry
                     .VerrouillerDiffusion(request.IdDiffusion, jeton);
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
@@ -334,7 +334,7 @@ namespace MyServer.RPC
             try
             {
                 var jeton = Converter.ToJeton(request.Jeton);
-                SessionRegistry3
+                PersistanceSessionRegistry
                     .DeverrouillerDiffusion(request.IdDiffusion, jeton);
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
@@ -349,7 +349,7 @@ namespace MyServer.RPC
             try
             {
                 Jeton jeton = Converter.ToJeton(request.Jeton);
-                SessionRegistry3
+                PersistanceSessionRegistry
                     .VerrouillerDashBoard(request.IdDashboard, jeton);
 
 	            return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
@@ -365,7 +365,7 @@ namespace MyServer.RPC
             try
             {
                 Jeton jeton = Converter.ToJeton(request.Jeton);
-                SessionRegistry3
+                PersistanceSessionRegistry
                     .DeverrouillerDashBoard(request.IdDashboard, jeton);
 
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
@@ -380,7 +380,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var diffusionsVerrouillees = SessionRegistry3
+                var diffusionsVerrouillees = PersistanceSessionRegistry
                     .GetDiffusionsVerrouillees();
 
                 var response = new GetDiffusionsVerrouilledResponse();

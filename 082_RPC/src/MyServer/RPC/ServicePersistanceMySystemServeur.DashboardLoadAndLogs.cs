@@ -17,7 +17,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(await ProjectServerCache.ChargerDashboard(SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet, request.Nom, request.Dossier, request.Identifiant));
+                return MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(await ProjectServerCache.ChargerDashboard(PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton().NomProjet, request.Nom, request.Dossier, request.Identifiant));
             }
             catch (System.Exception ex)
             {
@@ -30,7 +30,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var retour = await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GethistoriqueLancementProgrammationFromLogAsync(request.IdFilter);
+                var retour = await PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GethistoriqueLancementProgrammationFromLogAsync(request.IdFilter);
                 return new RetourListeLogHistoriqueLancementProto { Retour = { retour.Retour.Select(l => new LogHistoriqueLancementProto()) }, Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour) };
             }
             catch (System.Exception ex)
@@ -44,7 +44,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().PurgeLog());
+                return MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(await PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().PurgeLog());
             }
             catch (System.Exception ex)
             {
@@ -57,7 +57,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var retour = await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerPalettesProjet();
+                var retour = await PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerPalettesProjet();
                 if (!retour.TryGetRetour(out var value))
                     return new ChargerPalettesProjetResponse { Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour) };
 
@@ -79,19 +79,19 @@ namespace MyServer.RPC
         public override async Task ConnecterConsolWeb(ConnecterConsolWebRequest request, IServerStreamWriter<CallBackResponsePersistanceMySystem> responseStream, ServerCallContext context)
         {
             var cleSession = global::GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context);
-            SessionRegistry3.AjouteCleSessionMirroir(cleSession, responseStream);
+            PersistanceSessionRegistry.AjouteCleSessionMirroir(cleSession, responseStream);
             var jeton = GetSessionService(cleSession).GetJeton();
             global::MyServer.Service.ServiceProjetsServeur.JournaliserActivite(MyIdentity.Server.MyEnum.EnumTypeActivite.CONNEXION_CONSOLEWEB, jeton, string.Empty);
             await global::GalroVik.RPC.Server.Helper.MyGrpcHelper.AwaitCancellation(context.CancellationToken);
             global::MyServer.Service.ServiceProjetsServeur.JournaliserActivite(MyIdentity.Server.MyEnum.EnumTypeActivite.DECONNEXION_CONSOLEWEB, jeton, string.Empty);
-            SessionRegistry3.SupprimeCleSessionMirroir(cleSession);
+            PersistanceSessionRegistry.SupprimeCleSessionMirroir(cleSession);
         }
 
         public override async Task<RetourListeLogDetailProto> GetDetailsFromLog(GetDetailsFromLogRequest request, ServerCallContext context)
         {
             try
             {
-                var retour = await SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetDetailsFromLogAsync(ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeLog), request.Date, request.IdFilter, request.IsProgrammation);
+                var retour = await PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetDetailsFromLogAsync(ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeLog), request.Date, request.IdFilter, request.IsProgrammation);
                 return new RetourListeLogDetailProto { Retour = { retour.Retour.Select(l => new TelbeZa.RPC.LogDetailProto()) }, Erreur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour) };
             }
             catch (System.Exception ex)

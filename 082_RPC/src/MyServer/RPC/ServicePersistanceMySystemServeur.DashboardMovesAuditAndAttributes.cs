@@ -70,7 +70,7 @@ namespace MyServer.RPC
             try
             {
                 Jeton token = request.JetonModificateur.ToJeton();
-                RetourAvecErreur retour =SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerDashboard(request.NomFichierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
+                RetourAvecErreur retour =PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerDashboard(request.NomFichierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
 
                 if (!retour.IsOperationReussie)
                 {
@@ -87,7 +87,7 @@ namespace MyServer.RPC
                 {
                     projet.OnDeplacerDashboard(dashboard, (DashboardGroupe)dashboardBase);
                 }
-                DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet, request.Identifiant);
+                DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet, request.Identifiant);
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -102,7 +102,7 @@ namespace MyServer.RPC
             try
             {
                 Jeton token = request.JetonModificateur.ToJeton();
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerDossierDashboard(request.NomDossierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerDossierDashboard(request.NomDossierADeplacer, request.NouveauPathRelatif, request.Identifiant, request.IdentifiantNouveauParent, request.JetonModificateur.ToJeton());
 
                 if (!retour.IsOperationReussie)
                 {
@@ -116,7 +116,7 @@ namespace MyServer.RPC
                     return Task.FromResult(projetLocal.ToProto());
                 }
                 projet.OnDeplacerDashboardGroupe(request.Identifiant, request.IdentifiantNouveauParent);
-                DispatcherCenterAPIHelper.ViderCacheProjetAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet);
+                DispatcherCenterAPIHelper.ViderCacheProjetAsync(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceExterneService().NomProjet);
 
                 return Task.FromResult(retour.ToProto());
             }
@@ -146,7 +146,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur retour= SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().BackUpGestionUtilisateurs();
+                RetourAvecErreur retour= PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().BackUpGestionUtilisateurs();
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -170,7 +170,7 @@ namespace MyServer.RPC
             try
             {
 
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditChamp(request.ListeDetailedFieldLogsDTOProto.Select(x => x.ToObjet()).ToList());
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditChamp(request.ListeDetailedFieldLogsDTOProto.Select(x => x.ToObjet()).ToList());
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -185,7 +185,7 @@ namespace MyServer.RPC
             try
             {
 
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDiffusionProgrammation(request.ListeDetailedDistributionLogsDTOProto.Select(x => x.ToObjet()).ToList());
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDiffusionProgrammation(request.ListeDetailedDistributionLogsDTOProto.Select(x => x.ToObjet()).ToList());
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -200,7 +200,7 @@ namespace MyServer.RPC
             try
             {
                 List<DetailedDashboardLogsDTO> listeDashboardLog = request.ListeDetailedDashboardLogsDTOProto.Select(x => x.ToObjet()).ToList();
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDashboard(listeDashboardLog);
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAuditDashboard(listeDashboardLog);
                 
                 return Task.FromResult(retour.ToProto());
             }
@@ -216,7 +216,7 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire gpIdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
-                RetourAvecErreur<List<GroupePersistantBinaire>> RetourDossiers = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ListerDossiersDashboards(gpIdentifiantConnexion, request.CheminRelatif);
+                RetourAvecErreur<List<GroupePersistantBinaire>> RetourDossiers = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ListerDossiersDashboards(gpIdentifiantConnexion, request.CheminRelatif);
 
                 return Task.FromResult(RetourDossiers.ToProto());
             }
@@ -232,7 +232,7 @@ namespace MyServer.RPC
         {
             string nomProjet= request.Nom;
 
-            RetourAvecListErreur retourActualiserConnexions = await Task.Run(() => SessionRegistry3.GetCallBackHandler(nomProjet).GetPersistanceMySystemOuLevee().ActualiserTokensConnexions());
+            RetourAvecListErreur retourActualiserConnexions = await Task.Run(() => PersistanceSessionRegistry.GetCallBackHandler(nomProjet).GetPersistanceMySystemOuLevee().ActualiserTokensConnexions());
 
             if (!retourActualiserConnexions.IsOperationReussie)
             {
@@ -246,8 +246,8 @@ namespace MyServer.RPC
 #if HORS_BUILD
         public override async Task<RetourAvecErreurProto> VerifierObsolescenceElements(NomProjetProtoRequest request, ServerCallContext context)
         {
-            RetourAvecErreur retourObsolence = await Task.Run(() => SessionRegistry3.GetCallBackHandler(request.Nom).GetPersistanceMySystemOuLevee().VerifierObsoletesModeles());
-            RetourAvecErreur retourPkObsolete = await Task.Run(() => SessionRegistry3.GetCallBackHandler(request.Nom).GetPersistanceMySystemOuLevee().VerifierPkIncoherentes());
+            RetourAvecErreur retourObsolence = await Task.Run(() => PersistanceSessionRegistry.GetCallBackHandler(request.Nom).GetPersistanceMySystemOuLevee().VerifierObsoletesModeles());
+            RetourAvecErreur retourPkObsolete = await Task.Run(() => PersistanceSessionRegistry.GetCallBackHandler(request.Nom).GetPersistanceMySystemOuLevee().VerifierPkIncoherentes());
             if (retourObsolence.Obsolescence.Count > 0 || retourPkObsolete.Retour is Dictionary<Relation, bool> dicRelationObsolete && dicRelationObsolete.Any(x => x.Value))
             {
                 return new RetourAvecErreur(false, MessageTraduitHelper.GetTraduitDepuisConstante(ConstanteTraduction.MessageErreurIncoherenceReportGenerationRetry)).ToProto();
@@ -260,7 +260,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur<GroupePersistantBinaire> retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetFichierConfigExport();
+                RetourAvecErreur<GroupePersistantBinaire> retour2 = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().GetFichierConfigExport();
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -274,7 +274,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAttribut(request.NomAttribut, request.Groupe.ToGroupePersistantBinaire(), request.TypeStockageFichier.ToEnum(), request.NiveauHeritage);
+                RetourAvecErreur retour2 = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerAttribut(request.NomAttribut, request.Groupe.ToGroupePersistantBinaire(), request.TypeStockageFichier.ToEnum(), request.NiveauHeritage);
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -288,7 +288,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ExporterFichierDiffused(request.FichierSource, request.CheminRel);
+                RetourAvecErreur retour2 = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ExporterFichierDiffused(request.FichierSource, request.CheminRel);
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -303,7 +303,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur retour2 = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ImporterFichierDiffused(request.CheminDossierMessenger, request.CheminRel, request.NomFichier);
+                RetourAvecErreur retour2 = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ImporterFichierDiffused(request.CheminDossierMessenger, request.CheminRel, request.NomFichier);
                 return Task.FromResult(retour2.ToProto());
             }
             catch (Exception ex)
@@ -317,7 +317,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur<List<string>> retourAvecErreur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsAttributs();
+                RetourAvecErreur<List<string>> retourAvecErreur = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsAttributs();
                 return Task.FromResult(new RecupererNomsAttributsResponse() { Retour = { retourAvecErreur.Retour }, Erreur = ((RetourAvecErreur)retourAvecErreur).ToProto() });
             }
             catch (Exception ex)
@@ -332,7 +332,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur<GroupePersistantBinaire> retourAvecErreur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerAttribut(request.NomAttribut, request.NiveauHeritage);
+                RetourAvecErreur<GroupePersistantBinaire> retourAvecErreur = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerAttribut(request.NomAttribut, request.NiveauHeritage);
                 return Task.FromResult(retourAvecErreur.ToProto());
             }
             catch (Exception ex)
@@ -345,7 +345,7 @@ namespace MyServer.RPC
 #if HORS_BUILD
         public override Task<RetourAvecErreurProto> MiseAJourIdentifiantModele(NomProjetProtoRequest request, ServerCallContext context)
         {
-            Jeton jetonSystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).CreateJetonSystemPersVersDbLocal();
+            Jeton jetonSystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).CreateJetonSystemPersVersDbLocal();
             return Task.FromResult(ModeleFilters.MiseAJourIdentifiantModele(request.Nom, jetonSystem).ToProto());
         }
 #endif
@@ -361,7 +361,7 @@ namespace MyServer.RPC
         {
             try
             {
-                SessionRegistry3.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.ImportExtension);
+                PersistanceSessionRegistry.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.ImportExtension);
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)
@@ -374,7 +374,7 @@ namespace MyServer.RPC
         {
             try
             {
-                SessionRegistry3.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.SuppressionExtension);
+                PersistanceSessionRegistry.ViderCacheProjet(request.NomProjet, request.JetonModificateur.ToJeton(), EnumProjetOrigineModification.SuppressionExtension);
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)
@@ -386,7 +386,7 @@ namespace MyServer.RPC
 #if DOUBLON
         public override async Task<RetourAvecErreurProto> PurgeLog(Empty request, ServerCallContext context)
         {
-            RetourAvecErreur retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().PurgerJournaux(ConstantesPurgeLog.CdeType, ConstantesPurgeLog.UserId, ConstantesPurgeLog.NomLog, ConstantesPurgeLog.HostMachine);
+            RetourAvecErreur retour = await PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().PurgerJournaux(ConstantesPurgeLog.CdeType, ConstantesPurgeLog.UserId, ConstantesPurgeLog.NomLog, ConstantesPurgeLog.HostMachine);
             return retour.ToProto();
         }
 #endif
@@ -395,7 +395,7 @@ namespace MyServer.RPC
         public override async Task<RetourAvecErreurProto> EnregistrerPalettesProjet(EnregistrerPalettesProjetProtoRequest request, ServerCallContext context)
         {
             var palettes = request.ListeSerie.Select(x => x.ToSeriePalette()).ToList();
-            var persistance = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+            var persistance = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
 
             RetourAvecErreur retour = await persistance.EnregistrerPalettesProjet(new RequestParam() ,palettes, request.JetonModificateur.ToJeton());
             return retour.ToProto();
@@ -405,7 +405,7 @@ namespace MyServer.RPC
 #if DOUBLON
         public override async Task<ChargerPalettesProjetResponse> ChargerPalettesProjet(Empty request, ServerCallContext context)
         {
-            RetourAvecErreur<List<SeriePalette>> retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerPalettesProjet(new RequestParam());
+            RetourAvecErreur<List<SeriePalette>> retour = await PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerPalettesProjet(new RequestParam());
             return new ChargerPalettesProjetResponse() { Retour = { retour.Retour.Select(x => x.ToProto()) }, Erreur = retour.ToProto() };
         }
 #endif

@@ -23,7 +23,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     {
         try
         {
-            var dictTmp = SessionRegistry3.GetDashboardsVerrouilled();
+            var dictTmp = PersistanceSessionRegistry.GetDashboardsVerrouilled();
             
             GetDashboardsVerrouilledResponse reponse = new();
             reponse.Retour.Add(dictTmp.ToDictionary(x => x.Key, x => MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(x.Value)));
@@ -55,7 +55,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             
             Jeton? jeton = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.Jeton);
 
-            return await SessionRegistry3.GetDashboardsModifiedAsync(sessionTmp, jeton);
+            return await PersistanceSessionRegistry.GetDashboardsModifiedAsync(sessionTmp, jeton);
         }
         catch (Exception ex)
         {
@@ -76,8 +76,8 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         try
         {
             var sessionServeur = MyGrpcHelper.GetCleSession(context);
-            var jeton = SessionRegistry3.GetCallBackHandler(sessionServeur).GetJeton();
-            SessionRegistry3.NotifierSMTP(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe), jeton);
+            var jeton = PersistanceSessionRegistry.GetCallBackHandler(sessionServeur).GetJeton();
+            PersistanceSessionRegistry.NotifierSMTP(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe), jeton);
 
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(MyException.FW.Classe.RetourAvecErreur.OperationReussie));
         }
@@ -95,7 +95,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     {
         try
         {
-             SessionRegistry3.VerrouillerEmailSiErreurMessenger(MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request));
+             PersistanceSessionRegistry.VerrouillerEmailSiErreurMessenger(MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request));
 
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(MyException.FW.Classe.RetourAvecErreur.OperationReussie));
         }
@@ -113,7 +113,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     {
         try
         {
-             SessionRegistry3.DeverrouillerEmailSiErreurMessenger(MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request));
+             PersistanceSessionRegistry.DeverrouillerEmailSiErreurMessenger(MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request));
             
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(MyException.FW.Classe.RetourAvecErreur.OperationReussie));
         }
@@ -132,7 +132,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
     {
         try
         {
-            var tuple = SessionRegistry3.HasElementToResend();
+            var tuple = PersistanceSessionRegistry.HasElementToResend();
             IsEmailSiErreurMessengerVerrouilledResponse reponse = new()
             {
                 Retour = new BoolJetonProto()
@@ -195,12 +195,12 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             var session = MyGrpcHelper.GetCleSession(context);
             var jeton = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.Jeton);
-            RetourAvecErreur<bool> retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().AjouterProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme,
+            RetourAvecErreur<bool> retour = PersistanceSessionRegistry.GetCallBackHandler(session).GetPersistanceClient().AjouterProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme,
                 MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToEnum(request.Type), jeton);
 
             if (retour.IsOperationReussie)
             {
-                SessionRegistry3.CallClientsPourNotificationProgrammation(request.NomProgrammation, jeton);
+                PersistanceSessionRegistry.CallClientsPourNotificationProgrammation(request.NomProgrammation, jeton);
             }
             
             return Task.FromResult(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(retour));
@@ -221,11 +221,11 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             var session = MyGrpcHelper.GetCleSession(context);
             var jeton = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.Jeton);
-            var retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().SupprimerProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme, jeton);
+            var retour = PersistanceSessionRegistry.GetCallBackHandler(session).GetPersistanceClient().SupprimerProgrammeToProgrammation(request.NomProgrammation, request.IdProgramme, request.NomProgramme, jeton);
 
             if (retour.IsOperationReussie)
             {
-                SessionRegistry3.CallClientsPourNotificationProgrammation(request.NomProgrammation, jeton);
+                PersistanceSessionRegistry.CallClientsPourNotificationProgrammation(request.NomProgrammation, jeton);
             }
             
             return Task.FromResult(MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToProto(retour));
@@ -376,7 +376,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             dashboardTmp.Charger(itemPersistantBinaireDashboard.Groupe);
             
             // CREATION du persistance distant du Dashboard
-            ConfigurationMySystemLocal configMySystemLocalDashboard = SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
+            ConfigurationMySystemLocal configMySystemLocalDashboard = PersistanceSessionRegistry.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
             RetourAvecErreurDisposable<MyKernel.BI.Persistance.Classe.PersistanceMySystemClientLecture> retourRecuperationPersistance = MyKernel.BI.Persistance.Fabrique.FabriquePersistanceMySystemClient.FabriquerEtInitialiser(new MyKernel.BI.Service.Persistance.ServicePersistanceCallBackBouchon(false), configMySystemLocalDashboard, MyIdentity.BI.MyEditeur.MyEnum.EnumProduit.Server, jetonModificateur.NomUtilisateur, jetonModificateur.NomProjet);
             if (!retourRecuperationPersistance.TryGetRetour(out var persistanceMySystemClientLecture))
             {
@@ -424,7 +424,7 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             ItemPersistantBinaire itemPersistantBinaireTmp = MyKernel.RPC.Client.Converters.ConverterKernelHelper.ToItemPersistantBinaire(request.Dossier);
             var session = MyGrpcHelper.GetCleSession(context);
-            CallBackPersistanceHandler persistanceTmp = SessionRegistry3.GetCallBackHandler(session);
+            CallBackPersistanceHandler persistanceTmp = PersistanceSessionRegistry.GetCallBackHandler(session);
             RetourAvecErreur<MyServer.Service.Classe.ProjetServeur> retourProjet = ProjectServerCache.GetProjet(persistanceTmp.GetJeton().NomProjet);
             if (!retourProjet.TryGetRetour(out var projetTmp))
             {
@@ -463,14 +463,14 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
         {
             var session = MyGrpcHelper.GetCleSession(context);
             Jeton jetonModificateur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.JetonModificateur);
-            RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().SupprimerDashboard(request.Nom, request.Parent, request.Identifiant, jetonModificateur, request.NiveauHeritage);
+            RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(session).GetPersistanceClient().SupprimerDashboard(request.Nom, request.Parent, request.Identifiant, jetonModificateur, request.NiveauHeritage);
             if (!retour.IsOperationReussie)
             {
                 return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
             }
 
             ProjectServerCache.SupprimerEtModifierReferencesDashboard(request.Identifiant, jetonModificateur.NomProjet);
-            DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal().NomProjet, request.Identifiant);
+            DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(PersistanceSessionRegistry.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal().NomProjet, request.Identifiant);
 
             return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
         }
@@ -492,14 +492,14 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
 
             var session = MyGrpcHelper.GetCleSession(context);
             Jeton jetonModificateur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.JetonModificateur);
-            RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().SupprimerDashboardDossier(request.Nom, request.Parent, listIdentifiants, jetonModificateur, request.IdentifiantDashboardDossier);
+            RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(session).GetPersistanceClient().SupprimerDashboardDossier(request.Nom, request.Parent, listIdentifiants, jetonModificateur, request.IdentifiantDashboardDossier);
             if (!retour.IsOperationReussie)
             {
                 return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
             }
 
             ProjectServerCache.SupprimerEtModifierReferencesDashboard(jetonModificateur.NomProjet, request.Parent, listIdentifiants, request.IdentifiantDashboardDossier);
-            ConfigurationMySystemLocal configurationMySystemLocal = SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
+            ConfigurationMySystemLocal configurationMySystemLocal = PersistanceSessionRegistry.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
             foreach (var idTmp in listIdentifiants)
             {
                 DispatcherCenterAPIHelper.SupprimerCacheDashboardAsync(configurationMySystemLocal.NomProjet, idTmp);
@@ -523,16 +523,16 @@ public sealed partial class ServicePersistanceMySystemServeur : TelbeZa.RPC.Pers
             var session = MyGrpcHelper.GetCleSession(context);
             Jeton jetonModificateur = MyIdentity.Service.Converters.ConverterIdentityHelper.ToJeton(request.JetonModificateur);
 
-            RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(session).GetPersistanceClient().RenommerDashboard(request.NomDossier, request.AncienNom, request.NouveauNom, request.IsDossier, request.Identifiant, jetonModificateur);
+            RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(session).GetPersistanceClient().RenommerDashboard(request.NomDossier, request.AncienNom, request.NouveauNom, request.IsDossier, request.Identifiant, jetonModificateur);
                 
             if (!retour.IsOperationReussie)
             {
                 return Task.FromResult<RetourAvecErreurProto>(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
             }
 
-            SessionRegistry3.ModifierNomDashboardInDetailsProjet(request.Identifiant, request.NouveauNom, jetonModificateur);
+            PersistanceSessionRegistry.ModifierNomDashboardInDetailsProjet(request.Identifiant, request.NouveauNom, jetonModificateur);
 
-            ConfigurationMySystemLocal configurationMySystemLocal = SessionRegistry3.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
+            ConfigurationMySystemLocal configurationMySystemLocal = PersistanceSessionRegistry.GetCallBackHandler(session).ObtenirConfigurationMySystemLocal();
             DispatcherCenterAPIHelper.ViderCacheProjetAsync(configurationMySystemLocal.NomProjet);
             return Task.FromResult(MyIdentity.Service.Converters.ConverterIdentityHelper.ToProto(retour));
         }

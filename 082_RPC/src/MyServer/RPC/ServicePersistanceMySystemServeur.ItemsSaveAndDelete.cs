@@ -47,7 +47,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
                 IRetourAvecErreur retour = servicePersistanceMySystem.EnregistrerProjectInf(groupe, ConverterMyPersistanceMySystemHelper.ToEnum(request.EnumTypeStockageMySystem));
 
@@ -65,14 +65,14 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 ItemPersistantBinaire connexion = ConverterKernelHelper.ToItemPersistantBinaire(request.Connexion);
                 GroupePersistantBinaire nouveauxDroits = ConverterKernelHelper.ToGroupePersistantBinaire(request.NouveauxDroits);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerConnexion(connexion, nouveauxDroits, ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem), jeton);
                 if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
                 if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrementConnexion, jeton, connexion.NomDossier + connexion.NomItem);
-                SessionRegistry3.EnregistrerPermission(connexion.IdentifiantItem, connexion.NomItem, nouveauxDroits, jeton, connexion);
+                PersistanceSessionRegistry.EnregistrerPermission(connexion.IdentifiantItem, connexion.NomItem, nouveauxDroits, jeton, connexion);
 
                 DispatcherCenterAPIHelper.ViderCacheProjetAsync(jeton.NomProjet);
 
@@ -90,7 +90,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 ItemPersistantBinaire modele = ConverterKernelHelper.ToItemPersistantBinaire(request.Modele);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
@@ -102,7 +102,7 @@ namespace MyServer.RPC
                     
                 if (request.IsEnregistrerAncetre == false || request.NumeroHeritageFichier == 0)
                 {
-                    SessionRegistry3.EnregistrerPermission(modele.IdentifiantItem, modele.NomItem, groupe, jeton, modele);
+                    PersistanceSessionRegistry.EnregistrerPermission(modele.IdentifiantItem, modele.NomItem, groupe, jeton, modele);
                 }
 
                 DispatcherCenterAPIHelper.ViderCacheProjetAsync(jeton.NomProjet);
@@ -121,14 +121,14 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 ItemPersistantBinaire item = ConverterKernelHelper.ToItemPersistantBinaire(request.Item);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 EnumTypeStockageFichier typeStockageFichier = ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageMySystem);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerInfoETLModele(item, typeStockageFichier, jeton);
 
                 // Announced as the end of an ETL run, the one context of a model's ETL data that the clients read.
-                SessionRegistry3.EnregistrerPermission(item.IdentifiantItem, item.NomItem, GroupePersistantBinaire.Empty, jeton, item, EnumContexteEnregistrement.EnregistrementFinETL);
+                PersistanceSessionRegistry.EnregistrerPermission(item.IdentifiantItem, item.NomItem, GroupePersistantBinaire.Empty, jeton, item, EnumContexteEnregistrement.EnregistrementFinETL);
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
             }
@@ -145,7 +145,7 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
-                CallBackPersistanceHandler servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
+                CallBackPersistanceHandler servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
                 
                 RetourAvecErreur<ProjetServeur> retourProjet = ProjectServerCache.GetProjet(request.Jeton.NomProjet);
                 if (RetourAvecErreurHelper.TryGetRetour<ProjetServeur>(retourProjet, out ProjetServeur projet) == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retourProjet));
@@ -160,7 +160,7 @@ namespace MyServer.RPC
                     ProjectServerCache.ViderCacheProjet(servicePersistanceMySystem.GetJeton().NomProjet);
                 }
 
-                Jeton configuration = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton();
+                Jeton configuration = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetJeton();
 
                 if (request.IsOcculterErreurCenterNonRenseigned == true)
                 {
@@ -200,7 +200,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 ItemPersistantBinaire dossier = ConverterKernelHelper.ToItemPersistantBinaire(request.Dossier);
                 GroupePersistantBinaire nouveauxDroits = ConverterKernelHelper.ToGroupePersistantBinaire(request.NouveauxDroits);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
@@ -208,7 +208,7 @@ namespace MyServer.RPC
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerDossier(dossier, nouveauxDroits, typeStockageFichier, jeton);
                 if(retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
                 if (ServiceProjetsServeur.Singleton.IsJournalActiviteActif) ServiceProjetsServeur.JournaliserActivite(EnumTypeActivite.EnregistrementDossier, jeton, dossier.NomDossier + dossier.NomItem);
-                SessionRegistry3.EnregistrerPermission(dossier.IdentifiantItem, dossier.NomItem, nouveauxDroits, jeton, dossier);
+                PersistanceSessionRegistry.EnregistrerPermission(dossier.IdentifiantItem, dossier.NomItem, nouveauxDroits, jeton, dossier);
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
             }
@@ -224,11 +224,11 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
 
-                SessionRegistry3.EnregistrerPermissionDiffusion(request.NomDiffusion, request.IdDiffusion, jeton, groupe, request.NomDossier);
+                PersistanceSessionRegistry.EnregistrerPermissionDiffusion(request.NomDiffusion, request.IdDiffusion, jeton, groupe, request.NomDossier);
 
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerDiffusion(request.NomDiffusion, request.NomDossier, request.IdDiffusion, groupe, jeton, request.NiveauHeritage, ConverterMyPersistanceMySystemHelper.ToEnum(request.TypeStockageFichier));
 
@@ -246,7 +246,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerInfoExpeditionDiffusion(request.NomDiffusion, request.NomDossier, groupe);
 
@@ -265,9 +265,9 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire groupe = ConverterKernelHelper.ToGroupePersistantBinaire(request.Groupe);
-                CallBackPersistanceHandler callBackPersistance = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
+                CallBackPersistanceHandler callBackPersistance = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context));
                 ServicePersistanceMySystemFichierBase servicePersistanceMySystem = callBackPersistance.GetPersistanceMySystemOuLevee();
-                SessionRegistry3.EnregistrerPermission(request.NomDossier, request.NomParent, groupe, callBackPersistance.GetTicketFilAriane());
+                PersistanceSessionRegistry.EnregistrerPermission(request.NomDossier, request.NomParent, groupe, callBackPersistance.GetTicketFilAriane());
 
                 RetourAvecErreur retour = servicePersistanceMySystem.EnregistrerDossierDiffusion(request.NomDossier, request.NomParent, groupe, request.TypeStockageFichier.ToEnum());
 
@@ -285,10 +285,10 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
 
-                SessionRegistry3.ModifierLibelle(request.Identifiant, request.NouveauNomDiffusion, jeton);
+                PersistanceSessionRegistry.ModifierLibelle(request.Identifiant, request.NouveauNomDiffusion, jeton);
 
                 RetourAvecErreur retour = servicePersistanceMySystem.RenommerDiffusion(request.NouveauNomDiffusion, request.AncienNomDiffusion, request.NomDossier, request.IsDossier, request.Identifiant, jeton);
 
@@ -306,12 +306,12 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerModele(request.Identifiant, request.IdParent, request.NomDossier, request.NomModele, request.NiveauHeritage, jeton, request.IsSupprimerDonnees);
                 if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
 
-                SessionRegistry3.SupprimerAssociation(EnumItemProjetType.Modele, request.Identifiant, request.IdParent, jeton);
+                PersistanceSessionRegistry.SupprimerAssociation(EnumItemProjetType.Modele, request.Identifiant, request.IdParent, jeton);
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
             }
@@ -327,12 +327,12 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerDossier(request.Identifiant, request.IdParent, request.NomDossierParent, request.NomDossier, jeton);
                 if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
 
-                SessionRegistry3.SupprimerAssociation(EnumItemProjetType.Dossier, request.Identifiant, request.IdParent, jeton);
+                PersistanceSessionRegistry.SupprimerAssociation(EnumItemProjetType.Dossier, request.Identifiant, request.IdParent, jeton);
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
             }
@@ -348,12 +348,12 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerConnexion(request.Identifiant, request.IdParent, request.NomDossierParent, request.NomConnexion, jeton);
                 if (retour.IsOperationReussie == false) return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
 
-                SessionRegistry3.SupprimerAssociation(EnumItemProjetType.Connexion, request.Identifiant, request.IdParent, jeton);
+                PersistanceSessionRegistry.SupprimerAssociation(EnumItemProjetType.Connexion, request.Identifiant, request.IdParent, jeton);
 
                 return Task.FromResult(ConverterIdentityHelper.ToProto(retour));
             }
@@ -371,9 +371,9 @@ namespace MyServer.RPC
             {
                 Jeton jeton = ConverterIdentityHelper.ToJeton(request.Jeton);
 
-                SessionRegistry3.SupprimerPermissionDepuisDescendant(request.Identifiant, request.IsDossier, jeton);
+                PersistanceSessionRegistry.SupprimerPermissionDepuisDescendant(request.Identifiant, request.IsDossier, jeton);
 
-                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = SessionRegistry3.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase servicePersistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(GalroVik.RPC.Server.Helper.MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
 
                 RetourAvecErreur retour = servicePersistanceMySystem.SupprimerDiffusion(request.Identifiant, request.NomDiffusion, request.NomDossier, request.IsDossier, request.NomDossierDonnees, request.IsSupprimerDonnees, jeton, request.NumeroHeritageFichier);
 

@@ -25,7 +25,7 @@ namespace MyServer.RPC
         {
             try
             {
-                (bool resultat, Jeton? jeton) = SessionRegistry3.IsTablesCorrespondancesVerrouilled();
+                (bool resultat, Jeton? jeton) = PersistanceSessionRegistry.IsTablesCorrespondancesVerrouilled();
                 // When no token comes back, the Jeton field is left unset. Clients tell "no
                 // holder" apart from a holder by whether the field is present.
                 return Task.FromResult(new IsTablesCorrespondancesVerrouilledResponse
@@ -58,7 +58,7 @@ namespace MyServer.RPC
         {
             try
             {
-                SessionRegistry3.DeverrouillerGestionETL(request.ToJeton());
+                PersistanceSessionRegistry.DeverrouillerGestionETL(request.ToJeton());
                 return Task.FromResult(MyException.FW.Classe.RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (System.Exception esz)
@@ -76,7 +76,7 @@ namespace MyServer.RPC
         {
             try
             {
-                SessionRegistry3.VerrouillerGestionETL(request.ToJeton());
+                PersistanceSessionRegistry.VerrouillerGestionETL(request.ToJeton());
                 return Task.FromResult(MyException.FW.Classe.RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (System.Exception esz)
@@ -90,7 +90,7 @@ namespace MyServer.RPC
         {
             try
             {
-                (bool resultat, Jeton? jeton) = SessionRegistry3.IsGestionETLVerrouilled();
+                (bool resultat, Jeton? jeton) = PersistanceSessionRegistry.IsGestionETLVerrouilled();
                 return Task.FromResult(new IsGestionETLVerrouilledResponse
                 {
                     Retour = new BoolJetonProto
@@ -104,7 +104,7 @@ namespace MyServer.RPC
             catch (System.Exception esy)
             {
                 GalroVik.FW.Helper.Journal.EcrireException(esy, null);
-                (bool resultat, Jeton? jeton) = SessionRegistry3.IsGestionETLVerrouilled();
+                (bool resultat, Jeton? jeton) = PersistanceSessionRegistry.IsGestionETLVerrouilled();
                 return Task.FromResult(new IsGestionETLVerrouilledResponse()
                 {
                     Retour = new BoolJetonProto
@@ -126,7 +126,7 @@ namespace MyServer.RPC
                 LogExpeditionCSV log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
                 // The session is resolved from the key carried in this call's context, so the CSV
                 // is written by that client's own engine.
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogExpeditionCSV(log, request.IsAvecBOM).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogExpeditionCSV(log, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -142,7 +142,7 @@ namespace MyServer.RPC
                 // The same error-log type serves both expedition and ETL errors. PathSpecial
                 // selects the target path.
                 LogDetailErreur log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogExpeditionErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogExpeditionErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -156,7 +156,7 @@ namespace MyServer.RPC
             try
             {
                 LogETLCSV log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogETLCSV(log, request.IsAvecBOM).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogETLCSV(log, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -172,7 +172,7 @@ namespace MyServer.RPC
                 // The same error-log type serves both expedition and ETL errors. PathSpecial
                 // selects the target path.
                 LogDetailErreur log = MyKernel.RPC.Client.Converters.ConverterMyPersistanceMySystemHelper.ToObjet(request.Log)!;
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogETLErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EcrireLogETLErrorCSV(log, request.IsAvecBOM, request.PathSpecial).ToProto());
             }
             catch (System.Exception esx)
             {
@@ -187,7 +187,7 @@ namespace MyServer.RPC
             {
                 // TypeLog picks which journal is cleared, and IsErreur picks the error journal
                 // rather than the normal one.
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ViderJournal(request.TypeLog.ToEnum(), request.IsErreur, request.IsAvecBOM).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ViderJournal(request.TypeLog.ToEnum(), request.IsErreur, request.IsAvecBOM).ToProto());
             }
             catch (System.Exception esz)
             {
@@ -205,7 +205,7 @@ namespace MyServer.RPC
         {
             // A missing DateTimeFin is passed to the engine as null. Protobuf message fields
             // default to null when unset.
-            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementFromLogAsync(request.IsAvecDesactive, request.IsTestEnregistrementLigneCommande, request.DateTimeFin?.ToDateTime());
+            var retour = await PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementFromLogAsync(request.IsAvecDesactive, request.IsTestEnregistrementLigneCommande, request.DateTimeFin?.ToDateTime());
             return retour.ToProto();
         }
 #endif
@@ -217,7 +217,7 @@ namespace MyServer.RPC
         /// </summary>
         public override async Task<RetourListeLogHistoriqueLancementProto> GethistoriqueLancementProgrammationFromLog(GethistoriqueLancementProgrammationFromLogRequest request, ServerCallContext context)
         {
-            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementProgrammationFromLogAsync();
+            var retour = await PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetHistoriqueLancementProgrammationFromLogAsync();
             return retour.ToProto();
         }
 #endif
@@ -230,7 +230,7 @@ namespace MyServer.RPC
         {
             // TypeLog is optional. When it is unset, null goes to the engine rather than a default
             // enum value.
-            var retour = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetDetailsFromLogAsync(request.TypeLog?.ToEnum(), request.IdLog);
+            var retour = await PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetEngine().GetDetailsFromLogAsync(request.TypeLog?.ToEnum(), request.IdLog);
             return retour.ToProto();
         }
 #endif
@@ -241,7 +241,7 @@ namespace MyServer.RPC
             {
                 // The session is fetched once and reused, so the project name and both engine
                 // calls refer to the same client session.
-                CallBackPersistanceHandler session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                CallBackPersistanceHandler session = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var projet = ProjectServerCache.GetProjet(session.GetCleSession().NomProjet).Retour;
                 // An unknown or unscanned project gives a response with only Erreur set and no
                 // Valeur. Callers must check Erreur before reading the result.
@@ -304,7 +304,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var projet = ProjectServerCache.GetProjet(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetCleSession().NomProjet).Retour;
+                var projet = ProjectServerCache.GetProjet(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetCleSession().NomProjet).Retour;
                 // As with the field lookup, a missing project gives an error-only response with
                 // Valeur unset.
                 if (projet == null)

@@ -33,7 +33,7 @@ using MyServer.Service;
 using MyPersistance.FW.Constante;
 using MyException.FW.Interface;
 using Grpc.Core;
-using static SessionRegistry3;
+using static PersistanceSessionRegistry;
 using GalroVik.FW.Classe;
 
 namespace MyServer.RPC

@@ -24,7 +24,7 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
                 Jeton jeton = request.Jeton.ToJeton();
-                RetourAvecErreur resultat = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                RetourAvecErreur resultat = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                         .GetPersistanceMySystemOuLevee()
                                                         .EnregistrerProgrammation(request.Nom,
                                                                                   request.Identifiant,
@@ -63,7 +63,7 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
 
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                     .GetPersistanceMySystemOuLevee()
                                                     .EnregistrerProgrammationExecution(request.Nom, groupe)
                                                     .ToProto());
@@ -79,7 +79,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                RetourAvecErreur result = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                     .GetPersistanceMySystemOuLevee()
                                                     .RenommerProgrammation(request.AncienNom,
                                                                             request.NouveauNom,
@@ -103,7 +103,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                     .GetPersistanceMySystemOuLevee()
                                                     .ChargerProgrammation(request.NomProgrammation, request.NiveauHeritage)
                                                     .ToProto());
@@ -119,7 +119,7 @@ namespace MyServer.RPC
         {
             try
             {
-                RetourAvecErreur<List<string>> result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                RetourAvecErreur<List<string>> result = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                                     .GetPersistanceMySystemOuLevee()
                                                                     .RecupererNomsProgrammations();
                 return Task.FromResult(new RecupererNomsProgrammationsResponse
@@ -143,7 +143,7 @@ namespace MyServer.RPC
             try
             {
                 Jeton jeton = request.Jeton.ToJeton();
-                RetourAvecErreur result = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                RetourAvecErreur result = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                     .GetPersistanceMySystemOuLevee()
                                                     .SupprimerProgrammation(request.Nom, 
                                                                             request.Identifiant,
@@ -342,7 +342,7 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                     .GetPersistanceMySystemOuLevee()
                                                     .IsFichierExiste(request.Dossier,
                                                                     request.CheminFichier,
@@ -363,7 +363,7 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                     .GetPersistanceMySystemOuLevee()
                                                     .IsCheminValide(request.Chemin,
                                                                     IdentifiantConnexion)
@@ -382,7 +382,7 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                 .GetPersistanceMySystemOuLevee()
                                                 .IsConsoFichierExiste(request.Dossier,
                                                                     request.Masque,
@@ -402,7 +402,7 @@ namespace MyServer.RPC
             {
                 GroupePersistantBinaire IdentifiantConnexion = request.GpIdentifiantConnexion.ToGroupePersistantBinaire();
 
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                 .GetPersistanceMySystemOuLevee()
                                                 .ListerFichiersServeur(
                                                     request.DossierServeur,
@@ -421,7 +421,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                 .GetPersistanceMySystemOuLevee()
                                                 .IsGestionUtilisateurPink()
                                                 .ToProto());
@@ -442,7 +442,7 @@ namespace MyServer.RPC
                 Jeton UtilisateurProprietaire = request.Proprietaire.ToJeton();
                 Jeton jeton = request.Jeton.ToJeton();
                 ConditionPersistanceBinaire condition = request.Condition?.ToConditionPersistanceBinaire();
-                RetourAvecErreurProto result = await SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                RetourAvecErreurProto result = await PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                                                                     .GetPersistanceMySystemOuLevee()
                                                                     .RetrouverAlertes(identifiantConnexion,
                                                                                         UtilisateurProprietaire,

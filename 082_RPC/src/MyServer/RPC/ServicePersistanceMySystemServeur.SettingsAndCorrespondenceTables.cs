@@ -43,16 +43,16 @@ namespace MyServer.RPC
                 // save then fails, they have already received the new group.
                 if (request.IsPrevenirAutreUsers)
                 {
-                    SessionRegistry3.EnregistrerTableAutresUsers(request.NomTable, groupe, jeton);
+                    PersistanceSessionRegistry.EnregistrerTableAutresUsers(request.NomTable, groupe, jeton);
                 }
 
                 // The result of this save is not checked. The cache clear and the
                 // OnEnregistrerItem notification below still run when retour carries an error, and
                 // the client only learns of the failure from the returned value.
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerTableCorrespondance(request.IsPrevenirAutreUsers, request.NomTable, groupe, request.TypeStockageMySystem.ToEnum(), jeton);
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerTableCorrespondance(request.IsPrevenirAutreUsers, request.NomTable, groupe, request.TypeStockageMySystem.ToEnum(), jeton);
                 // This call is not awaited. The reply can go back before the project cache is
                 // emptied, and any failure inside it is not caught by the handler.
-                DispatcherCenterAPIHelper.ViderCacheProjetAsync(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetInfosProjet().NomProjet);
+                DispatcherCenterAPIHelper.ViderCacheProjetAsync(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetInfosProjet().NomProjet);
                 // Raises the item-saved event on the project with empty strings for the unused
                 // fields, so listeners see the table under the TableCorrespondance variable name.
                 projet.OnEnregistrerItem(string.Empty, request.NomTable, new ItemPersistantBinaire(CacheClient.NomVariable.TableCorrespondance, request.NomTable, string.Empty, string.Empty, groupe));
@@ -72,8 +72,8 @@ namespace MyServer.RPC
                 Jeton jeton = request.Jeton.ToJeton();
                 // Only an exception from the lock check stops the delete, and the catch turns that
                 // exception into an error result. Any value the check might return is not used.
-                SessionRegistry3.VerifierSiTableEstVerrouille(request.TableNom, jeton);
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().SupprimerTableCorrespondance(request.TableNom, jeton).ToProto());
+                PersistanceSessionRegistry.VerifierSiTableEstVerrouille(request.TableNom, jeton);
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().SupprimerTableCorrespondance(request.TableNom, jeton).ToProto());
             }
             catch (Exception ex)
             {
@@ -90,8 +90,8 @@ namespace MyServer.RPC
                 Jeton jeton = request.Jeton.ToJeton();
                 // This lock check also receives the group being added. As with delete, only an
                 // exception prevents the add.
-                SessionRegistry3.VerifierSiTableEstVerrouille(request.TableNom, groupe, jeton);
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().AjouterTableCorrespondance(request.TableNom, groupe, request.TypeStockageMySystem.ToEnum(), jeton).ToProto());
+                PersistanceSessionRegistry.VerifierSiTableEstVerrouille(request.TableNom, groupe, jeton);
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().AjouterTableCorrespondance(request.TableNom, groupe, request.TypeStockageMySystem.ToEnum(), jeton).ToProto());
             }
             catch (Exception ex)
             {
@@ -104,7 +104,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().SupprimerFichierSource(request.NomFichier).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().SupprimerFichierSource(request.NomFichier).ToProto());
             }
             catch (Exception ex)
             {
@@ -117,7 +117,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerServeursFTP().ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerServeursFTP().ToProto());
             }
             catch (Exception ex)
             {
@@ -131,10 +131,10 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerServeursFTP(groupe);
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerServeursFTP(groupe);
                 // The in-memory registry is updated after the persisted save even if that save
                 // reported an error, so the two can differ until the next load.
-                SessionRegistry3.EnregistrerServeursFTP(groupe.ToGroupePersistantList(), MyGrpcHelper.GetCleSession(context));
+                PersistanceSessionRegistry.EnregistrerServeursFTP(groupe.ToGroupePersistantList(), MyGrpcHelper.GetCleSession(context));
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -165,7 +165,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerEmailErreurParDefaut(request.EnumProduit.ToEnum()).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerEmailErreurParDefaut(request.EnumProduit.ToEnum()).ToProto());
             }
             catch (Exception ex)
             {
@@ -179,10 +179,10 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerEmailErreurParDefaut(groupe, request.EnumProduit.ToEnum());
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerEmailErreurParDefaut(groupe, request.EnumProduit.ToEnum());
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
-                SessionRegistry3.EnregistrerEmailErreurParDefaut(groupe, MyGrpcHelper.GetCleSession(context));
+                PersistanceSessionRegistry.EnregistrerEmailErreurParDefaut(groupe, MyGrpcHelper.GetCleSession(context));
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -196,7 +196,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerIdentifiantConnexion().ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerIdentifiantConnexion().ToProto());
             }
             catch (Exception ex)
             {
@@ -210,10 +210,10 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire groupe = request.Groupe.ToGroupePersistantBinaire();
-                RetourAvecErreur retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerIdentifiantConnexion(groupe);
+                RetourAvecErreur retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerIdentifiantConnexion(groupe);
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
-                SessionRegistry3.EnregistrerIdentifiantConnexion(groupe, MyGrpcHelper.GetCleSession(context));
+                PersistanceSessionRegistry.EnregistrerIdentifiantConnexion(groupe, MyGrpcHelper.GetCleSession(context));
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -227,7 +227,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerProprietesOneDrives().ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerProprietesOneDrives().ToProto());
             }
             catch (Exception ex)
             {
@@ -241,10 +241,10 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire proprietes = request.Groupe.ToGroupePersistantBinaire();
-                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerProprietesOneDrives(proprietes);
+                var retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerProprietesOneDrives(proprietes);
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
-                SessionRegistry3.EnregistrerProprietesOneDrives(proprietes, MyGrpcHelper.GetCleSession(context));
+                PersistanceSessionRegistry.EnregistrerProprietesOneDrives(proprietes, MyGrpcHelper.GetCleSession(context));
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -259,7 +259,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerTokensOAuth().ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerTokensOAuth().ToProto());
             }
             catch (Exception ex)
             {
@@ -273,7 +273,7 @@ namespace MyServer.RPC
             try
             {
                 GroupePersistantBinaire proprietes = request.Groupe.ToGroupePersistantBinaire();
-                CallBackPersistanceHandler session = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                CallBackPersistanceHandler session = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var retour = session.GetPersistanceMySystemOuLevee().EnregistrerTokensOAuth(proprietes);
                 // Token groups are pulled out of the received settings only after the save call,
                 // so the save is handed the whole group. A null list means there are no tokens to
@@ -306,7 +306,7 @@ namespace MyServer.RPC
 
                 // Called with only the session key; the tokens were already registered one by one
                 // above.
-                SessionRegistry3.EnregistrerTokensOAuth(MyGrpcHelper.GetCleSession(context));
+                PersistanceSessionRegistry.EnregistrerTokensOAuth(MyGrpcHelper.GetCleSession(context));
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -320,7 +320,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerProprietesCenter().ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerProprietesCenter().ToProto());
             }
             catch (Exception ex)
             {
@@ -333,10 +333,10 @@ namespace MyServer.RPC
         {
             try
             {
-                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerProprietesCenter(request.CheminCenter);
+                var retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerProprietesCenter(request.CheminCenter);
                 // Same order as the FTP save: the persisted value is written first and the session
                 // registry second, with no check on retour in between.
-                SessionRegistry3.EnregistrerProprietesCenter(request.CheminCenter, MyGrpcHelper.GetCleSession(context));
+                PersistanceSessionRegistry.EnregistrerProprietesCenter(request.CheminCenter, MyGrpcHelper.GetCleSession(context));
                 return Task.FromResult(retour.ToProto());
             }
             catch (Exception ex)
@@ -352,7 +352,7 @@ namespace MyServer.RPC
             {
                 // The inheritance level from the request is passed through unchanged; only models
                 // take one, while connections and folders are renamed by path and names alone.
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerModele(request.PathDossier, request.AncienNom, request.NouveauNom, request.NiveauHeritage).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerModele(request.PathDossier, request.AncienNom, request.NouveauNom, request.NiveauHeritage).ToProto());
             }
             catch (Exception ex)
             {
@@ -365,7 +365,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerConnexion(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerConnexion(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
             }
             catch (Exception ex)
             {
@@ -378,7 +378,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerDossier(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerDossier(request.PathDossier, request.AncienNom, request.NouveauNom).ToProto());
             }
             catch (Exception ex)
             {
@@ -394,8 +394,8 @@ namespace MyServer.RPC
                 Jeton jeton = request.Jeton.ToJeton();
                 // Both the old and the new name go through the lock check, so the rename is
                 // refused if either name is held by another user.
-                SessionRegistry3.VerifierSiTableEstVerrouille(request.AncienNom, request.NouveauNom, jeton);
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerTableCorrespondance(request.AncienNom, request.NouveauNom, jeton).ToProto());
+                PersistanceSessionRegistry.VerifierSiTableEstVerrouille(request.AncienNom, request.NouveauNom, jeton);
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerTableCorrespondance(request.AncienNom, request.NouveauNom, jeton).ToProto());
             }
             catch (Exception ex)
             {
@@ -412,7 +412,7 @@ namespace MyServer.RPC
         {
             try
             {
-                SessionRegistry3.DeverrouillerTablesCorrespondances(request.ToJeton());
+                PersistanceSessionRegistry.DeverrouillerTablesCorrespondances(request.ToJeton());
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)
@@ -429,7 +429,7 @@ namespace MyServer.RPC
         {
             try
             {
-                SessionRegistry3.VerrouillerTablesCorrespondances(request.ToJeton());
+                PersistanceSessionRegistry.VerrouillerTablesCorrespondances(request.ToJeton());
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)

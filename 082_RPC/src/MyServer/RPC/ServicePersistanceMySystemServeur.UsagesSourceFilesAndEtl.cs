@@ -33,7 +33,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var sessionServeur = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var parametres = new ImpactEtDependanceAnalyseDetailParametres(request.Parametres.IdChamps.Select(x => (x.IdentifiantModele, x.IdentifiantChamp)).ToList(), request.Parametres.DepuisLe.ToDateTime().ToLocalTime(), request.Parametres.IdsDiffusions.ToList(), request.Parametres.IdsTableauxDeBord.ToList());
                 var tbdRetour = sessionServeur.GetPersistanceMySystemOuLevee().GetImpactEtDependanceDetailTableauDeBord(parametres);
                 if (!tbdRetour.IsOperationReussie)
@@ -111,7 +111,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
+                var retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context))
                     .GetPersistanceMySystemOuLevee().GetDetailErreursOfObjetFromLog(request.TypeLog.ToEnum(),
                         request.StartDateTime, request.IdFilter, request.NomObjet);
 
@@ -132,7 +132,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerFichierSource(request.NomFichier, request.CheminFichierSource, request.CheminDestinationMigration).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().DeplacerFichierSource(request.NomFichier, request.CheminFichierSource, request.CheminDestinationMigration).ToProto());
 
             }
             catch (Exception ex)
@@ -146,7 +146,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenomerDossierConfigurationSourceModel(request.OldIdModel,request.OldIdModel).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenomerDossierConfigurationSourceModel(request.OldIdModel,request.OldIdModel).ToProto());
 
             }
             catch (Exception ex)
@@ -160,7 +160,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ExporterFichierSource(request.FichierSource, request.CheminRel).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ExporterFichierSource(request.FichierSource, request.CheminRel).ToProto());
 
             }
             catch (Exception ex)
@@ -174,7 +174,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ImporterFichierSource(request.CheminDossierDonnee, request.CheminRel,request.NomFichier).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ImporterFichierSource(request.CheminDossierDonnee, request.CheminRel,request.NomFichier).ToProto());
 
             }
             catch (Exception ex)
@@ -189,7 +189,7 @@ namespace MyServer.RPC
             try
             {
                 var groupeAEnregistrer = request.Groupe.ToGroupePersistantBinaire();
-                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var sessionServeur = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var service = sessionServeur.GetPersistanceMySystemOuLevee();
                 var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
@@ -214,7 +214,7 @@ namespace MyServer.RPC
             try
             {
                 var groupeAEnregistre = request.Groupe.ToGroupePersistantBinaire();
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerETLExecution(request.NomETL, groupeAEnregistre).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().EnregistrerETLExecution(request.NomETL, groupeAEnregistre).ToProto());
 
             }
             catch (Exception ex)
@@ -229,7 +229,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerETL(request.CheminEtl, request.NomETL, request.NiveauHeritage).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().ChargerETL(request.CheminEtl, request.NomETL, request.NiveauHeritage).ToProto());
 
             }
             catch (Exception ex)
@@ -243,7 +243,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var retour = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsETLs();
+                var retour = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RecupererNomsETLs();
                 return Task.FromResult(new RecupererNomsETLsResponse
                 {
                     Retour = { retour.Retour },
@@ -261,7 +261,7 @@ namespace MyServer.RPC
         {
             try
             {
-                var sessionServeur = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
+                var sessionServeur = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context));
                 var service = sessionServeur.GetPersistanceMySystemOuLevee();
                 var projetServeurRetour = ProjectServerCache.GetProjet(sessionServeur.GetJeton().NomProjet);
                 if (!projetServeurRetour.TryGetRetour(out var projetServeur))
@@ -282,7 +282,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerETL(request.AncienNom, request.NouveauNom, request.IdentifiantETL).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().RenommerETL(request.AncienNom, request.NouveauNom, request.IdentifiantETL).ToProto());
             }
             catch (Exception ex)
             {

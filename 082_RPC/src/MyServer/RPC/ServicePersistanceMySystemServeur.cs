@@ -54,7 +54,7 @@ namespace MyServer.RPC
                 MyKernel.BI.Service.Log.FabriquePersistanceLog.Fabriquer().VerifierEtatBase(configuration.CheminMySystem);
 
                 CleSession cleSession = MyGrpcHelper.GetCleSession(context);
-                RetourAvecErreur retour = SessionRegistry3.EnregistrerSession(cleSession, jetonCourant, configuration, servicePersistance, null);
+                RetourAvecErreur retour = PersistanceSessionRegistry.EnregistrerSession(cleSession, jetonCourant, configuration, servicePersistance, null);
 
                 return Task.FromResult(retour.ToProto());
             }
@@ -69,19 +69,19 @@ namespace MyServer.RPC
         {
             CleSession cleSession = MyGrpcHelper.GetCleSession(context);
 
-            return Task.FromResult(SessionRegistry3.Ping(cleSession).ToProto());
+            return Task.FromResult(PersistanceSessionRegistry.Ping(cleSession).ToProto());
         }
 
         private static CallBackPersistanceHandler GetSessionService(CleSession cleSession)
         {
-            return SessionRegistry3.GetCallBackHandler(cleSession);
+            return PersistanceSessionRegistry.GetCallBackHandler(cleSession);
         }
 
         public override async Task Abonner(Empty empty, IServerStreamWriter<CallBackResponsePersistanceMySystem> responseStream, ServerCallContext context)
         {
             // Je recherche la CleSession correspondant à la session
             CleSession cleSession = MyGrpcHelper.GetCleSession(context);
-            SessionRegistry3.EnregistrerSession(cleSession, null, null, null, responseStream);
+            PersistanceSessionRegistry.EnregistrerSession(cleSession, null, null, null, responseStream);
             try
             {
                 await Task.Delay(System.Threading.Timeout.Infinite, context.CancellationToken);
@@ -100,7 +100,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().InitialiserFichier(request.Fichier, request.IsLecture).ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().InitialiserFichier(request.Fichier, request.IsLecture).ToProto());
             }
             catch (Exception ex)
             {
@@ -113,7 +113,7 @@ namespace MyServer.RPC
         {
             try
             {
-                return Task.FromResult(SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().FinaliserFichier().ToProto());
+                return Task.FromResult(PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee().FinaliserFichier().ToProto());
             }
             catch (Exception ex)
             {
@@ -129,7 +129,7 @@ namespace MyServer.RPC
 
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 ProduitLogiciel produit = request.Produit.ToEnum();
                 bool isChargerModele = request.IsChargerModele;
                 RetourAvecErreur<GroupePersistantBinaire> retour = persistanceMySystem.ChargerProjet(produit, isChargerModele);
@@ -152,7 +152,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 RetourAvecErreur<GroupePersistantBinaire> retour = persistanceMySystem.ChargerDossiersPublied();
 
                 return Task.FromResult(retour.ToProto());
@@ -168,7 +168,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 CheminDossierPourPersistance chemin = request.CheminEtNom.Chemin;
                 string nom = request.CheminEtNom.Nom;
                 bool isConnexionDatabase = request.IsConnexionDatabase;
@@ -201,7 +201,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 CheminDossierPourPersistance chemin = request.CheminEtNom.Chemin;
                 string nom = request.CheminEtNom.Nom;
                 RetourAvecErreur<List<GroupePersistantBinaire>> retour = persistanceMySystem.ChargerDictionnaire(chemin, nom);
@@ -219,7 +219,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 CheminDossierPourPersistance chemin = request.CheminEtNom.Chemin;
                 string nom = request.CheminEtNom.Nom;
                 var niveauHeritage = request.NiveauHeritage;
@@ -239,7 +239,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 string nomTable = request.NomTable;
                 string dernierecleACharger = request.DernierecleACharger;
                 RetourAvecErreur<GroupePersistantBinaire> retour = persistanceMySystem.ChargerTableCorrespondance(nomTable, dernierecleACharger);
@@ -257,7 +257,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 string nomDiffusion = request.NomDiffusion;
                 string nomDossier = request.NomDossier;
                 var niveauHeritage = request.NiveauHeritage;
@@ -290,7 +290,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 RetourAvecErreur<GroupePersistantBinaire> retour = persistanceMySystem.ChargerNomsDiffusions();
 
                 return Task.FromResult(retour.ToProto());
@@ -306,7 +306,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 string loginOuId = request.LoginOuId;
                 bool isFusionnerFiltre = request.IsFusionnerFiltre;
                 bool isGray = request.IsGray;
@@ -328,7 +328,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 List<string> listeIdUtilisateur = request.ListeIdUtilisateur.ToList();
                 List<string> listeIdGroupe = request.ListeIdGroupe.ToList();
                 bool isXML = request.IsXML;
@@ -346,7 +346,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 FichierOuDossierOuVide fichierXml = request.FichierXml;
                 RetourAvecErreur<GroupePersistantBinaire> retour = persistanceMySystem.ChargerUtilisateurs(fichierXml);
 
@@ -363,7 +363,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 RetourAvecErreur<Dictionary<string, string>> retour = persistanceMySystem.ChargerLanguesInternationalisation();
                 ChargerLanguesInternationalisationResponse response = new ChargerLanguesInternationalisationResponse();
                 response.Retour.Add(retour.Retour);
@@ -381,7 +381,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 string identifiantLangue = request.IdentifiantLangue;
                 RetourAvecErreur<GroupePersistantBinaire> retour = persistanceMySystem.ChargerTraductionProjet(identifiantLangue);
 
@@ -398,7 +398,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 RetourAvecErreur<GroupePersistantBinaire> retour = persistanceMySystem.ChargerTraductionsProjet();
 
                 return Task.FromResult(retour.ToProto());
@@ -415,7 +415,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 List<GroupePersistantBinaire> listeModele = request.ListeGroupe.ToListeGroupePersistantBinaire();
                 Jeton jeton = request.Jeton.ToJeton();
                 TypeStockageMySystem enumTypeStockageMySystem = request.EnumTypeStockageMySystem.ToEnum();
@@ -425,8 +425,8 @@ namespace MyServer.RPC
                 {
                     GroupePersistantList listeAEnregistrer = new GroupePersistantList(GalroVik.Libelles.rs_ChargerModele, listeModele.Count);
                     listeAEnregistrer.AddRange(listeModele.Select(p => new GroupePersistantDico(p)));
-                    SessionRegistry3.EcrireHistorique(listeAEnregistrer, jeton);
-                    SessionRegistry3.ReinitialiserAuditeurDonnee(jeton);
+                    PersistanceSessionRegistry.EcrireHistorique(listeAEnregistrer, jeton);
+                    PersistanceSessionRegistry.ReinitialiserAuditeurDonnee(jeton);
                 }
 
                 return Task.FromResult(retour.ToProto());
@@ -443,7 +443,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire groupeDictionnaire = request.Groupe.ToGroupePersistantBinaire();
                 TypeStockageMySystem enumTypeStockageMySystem = request.EnumTypeStockageMySystem.ToEnum();
                 RetourAvecErreur retour = persistanceMySystem.EnregistrerProjectDictionnaire(groupeDictionnaire, enumTypeStockageMySystem);
@@ -461,7 +461,7 @@ namespace MyServer.RPC
         {
             try
             {
-                ServicePersistanceMySystemFichierBase persistanceMySystem = SessionRegistry3.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
+                ServicePersistanceMySystemFichierBase persistanceMySystem = PersistanceSessionRegistry.GetCallBackHandler(MyGrpcHelper.GetCleSession(context)).GetPersistanceMySystemOuLevee();
                 GroupePersistantBinaire GroupeteInternationalisation = request.Groupe.ToGroupePersistantBinaire();
                 RetourAvecErreur retour = persistanceMySystem.EnregistrerProjectInternationalisation(GroupeteInternationalisation);
 

@@ -20,7 +20,7 @@ namespace MyServer.RPC.ServiceConsole
 {
     /// <summary>
     /// gRPC endpoint for the admin console. Every call follows the same pattern: take the session
-    /// key from the call context, delegate to SessionRegistry2, and map the result to a proto
+    /// key from the call context, delegate to ConsoleSessionRegistry, and map the result to a proto
     /// message. Exceptions are logged and sent back as an error payload inside a normal reply, so
     /// the client never sees a gRPC fault status from these handlers.
     /// </summary>
@@ -34,7 +34,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                SessionRegistry2.AddCispConsole(MyGrpcHelper.GetCleSession(context), null);
+                ConsoleSessionRegistry.AddCispConsole(MyGrpcHelper.GetCleSession(context), null);
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)
@@ -52,7 +52,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                SessionRegistry2.RemoveCispConsole(MyGrpcHelper.GetCleSession(context));
+                ConsoleSessionRegistry.RemoveCispConsole(MyGrpcHelper.GetCleSession(context));
                 return Task.FromResult(RetourAvecErreur.OperationReussie.ToProto());
             }
             catch (Exception ex)
@@ -73,14 +73,14 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // The stream is stored before waiting, so callbacks can be written to it while
                 // this call is suspended.
-                SessionRegistry2.SetStreamCallBackConsole(MyGrpcHelper.GetCleSession(context), responseStream);
+                ConsoleSessionRegistry.SetStreamCallBackConsole(MyGrpcHelper.GetCleSession(context), responseStream);
                 // Suspends until the client disconnects or cancels. Returning earlier would end
                 // the call and close the stream that is still registered.
                 await MyGrpcHelper.AwaitCancellation(context.CancellationToken);
                 // The overload without a stream detaches the listener for this session. It runs
                 // only when the wait returns normally, not when an exception reaches the catch
                 // below.
-                SessionRegistry2.SetStreamCallBackConsole(MyGrpcHelper.GetCleSession(context));
+                ConsoleSessionRegistry.SetStreamCallBackConsole(MyGrpcHelper.GetCleSession(context));
             }
             catch (Exception ex)
             {
@@ -97,7 +97,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // The version lookup returns a wrapped result, and only a success carries a usable
                 // string.
-                RetourAvecErreur<string> retour = SessionRegistry2.GetVersionWebServices(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetVersionWebServices(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     // A failed lookup and an exception both produce an empty version string, not
@@ -118,7 +118,7 @@ namespace MyServer.RPC.ServiceConsole
             try
             {
                 IsOperationEnCoursConsoleResponse response = new IsOperationEnCoursConsoleResponse();
-                RetourAvecErreur<OperationsEnCours> retour = SessionRegistry2.IsOperationEnCours(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<OperationsEnCours> retour = ConsoleSessionRegistry.IsOperationEnCours(MyGrpcHelper.GetCleSession(context));
                 // A reply carries either the error or the token list, never both. The client tells
                 // them apart by which field is set.
                 if(!retour.IsOperationReussie)
@@ -142,7 +142,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Stopping operations is delegated as is. The reply is only the success or error
                 // status from the registry.
-                return Task.FromResult(SessionRegistry2.ArreterLesOperations(MyGrpcHelper.GetCleSession(context)).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.ArreterLesOperations(MyGrpcHelper.GetCleSession(context)).ToProto());
             }
             catch (Exception ex)
             {
@@ -155,7 +155,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<OperationsEnCours> retour = SessionRegistry2.IsUtilisateurConnecter(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<OperationsEnCours> retour = ConsoleSessionRegistry.IsUtilisateurConnecter(MyGrpcHelper.GetCleSession(context));
                 IsOperationEnCoursConsoleResponse response;
                 // Same either/or shape as IsOperationsEnCours, but the error proto comes from
                 // TryGetErreurProto instead of an explicit success check.
@@ -185,7 +185,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Only records or requests disconnection of users. The reply says nothing about
                 // whether users have actually left.
-                return Task.FromResult(SessionRegistry2.SetDemandeDeconnexionDesUtilisateur(MyGrpcHelper.GetCleSession(context)).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetDemandeDeconnexionDesUtilisateur(MyGrpcHelper.GetCleSession(context)).ToProto());
             }
             catch (Exception ex)
             {
@@ -200,7 +200,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Proto3 string fields are never null; an unset path or account id arrives as an
                 // empty string. Any validation belongs to the registry.
-                return Task.FromResult(SessionRegistry2.MyServerAjouterProjet(MyGrpcHelper.GetCleSession(context), request.Chemin, request.IdCompte).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.MyServerAjouterProjet(MyGrpcHelper.GetCleSession(context), request.Chemin, request.IdCompte).ToProto());
             }
             catch (Exception ex)
             {
@@ -215,7 +215,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Projects are identified by name here, while adding one takes a path and an
                 // account id.
-                return Task.FromResult(SessionRegistry2.MyServerSupprimerProjet(MyGrpcHelper.GetCleSession(context), request.NomProjet).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.MyServerSupprimerProjet(MyGrpcHelper.GetCleSession(context), request.NomProjet).ToProto());
             }
             catch (Exception ex)
             {
@@ -229,7 +229,7 @@ namespace MyServer.RPC.ServiceConsole
             try
             {
                 // Changes the path of an existing project, which is selected by its current name.
-                return Task.FromResult(SessionRegistry2.MyServerModifierProjet(MyGrpcHelper.GetCleSession(context), request.NomProjet, request.NouveauChemin).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.MyServerModifierProjet(MyGrpcHelper.GetCleSession(context), request.NomProjet, request.NouveauChemin).ToProto());
             }
             catch (Exception ex)
             {
@@ -244,7 +244,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // The integer arrives unchecked. Zero, negative or very large values pass through
                 // to the registry as sent.
-                return Task.FromResult(SessionRegistry2.SetNbThreadsPourETL(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetNbThreadsPourETL(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -259,7 +259,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Same unchecked integer as the ETL thread count. Any range or unit rule lives in
                 // the registry.
-                return Task.FromResult(SessionRegistry2.SetMaxAllowedMemory(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetMaxAllowedMemory(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetCheminReferenceMySystem(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetCheminReferenceMySystem(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -285,7 +285,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetIsJournalActivite(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIsJournalActivite(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -300,7 +300,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Setting the log path is independent of enabling the activity log. Either can be
                 // changed first.
-                return Task.FromResult(SessionRegistry2.SetCheminJournalActivite(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetCheminJournalActivite(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -313,7 +313,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetAdresseServeurCenter(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetAdresseServeurCenter(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -326,7 +326,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetAdresseServeurAPI(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetAdresseServeurAPI(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -339,7 +339,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetAdresseServeurAuthentification(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetAdresseServeurAuthentification(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -354,7 +354,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // The RPC name says "server for Center", but the value is stored as the
                 // persistence server id used when listening for Center.
-                return Task.FromResult(SessionRegistry2.SetIdServeurPourPersistancePourEcouteCenter(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIdServeurPourPersistancePourEcouteCenter(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -368,7 +368,7 @@ namespace MyServer.RPC.ServiceConsole
             try
             {
                 // The port is forwarded without a range check here.
-                return Task.FromResult(SessionRegistry2.SetPortPourEcouteDuCenter(MyGrpcHelper.GetCleSession(context), request.Port).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetPortPourEcouteDuCenter(MyGrpcHelper.GetCleSession(context), request.Port).ToProto());
             }
             catch (Exception ex)
             {
@@ -383,7 +383,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // This flag is stored through SetIsObjectSSL and is separate from the
                 // certificate-based setting changed by SetSSL.
-                return Task.FromResult(SessionRegistry2.SetIsObjectSSL(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIsObjectSSL(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -399,7 +399,7 @@ namespace MyServer.RPC.ServiceConsole
                 // The conversion runs inside the try, so a language value that fails to convert
                 // ends as an error reply and never reaches the registry.
                 EnumLangue enumLangue = request.Langue.ToEnum();
-                return Task.FromResult(SessionRegistry2.ChangerLangue(MyGrpcHelper.GetCleSession(context), enumLangue).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.ChangerLangue(MyGrpcHelper.GetCleSession(context), enumLangue).ToProto());
             }
             catch (Exception ex)
             {
@@ -414,7 +414,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Boolean getters wrap failures in RetourBoolProto.Erreur. Valeur is meaningful
                 // only when Erreur is unset.
-                RetourAvecErreur<bool> retour = SessionRegistry2.IsActiverDiagnostics(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<bool> retour = ConsoleSessionRegistry.IsActiverDiagnostics(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     // The typed result is first turned into an untyped RetourAvecErreur so that it
@@ -433,7 +433,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetIsActiverDiagnostics(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIsActiverDiagnostics(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -446,7 +446,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<bool> retour = SessionRegistry2.IsInsererValeurDansETL(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<bool> retour = ConsoleSessionRegistry.IsInsererValeurDansETL(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourBoolProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -464,7 +464,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetIsInsererValeurDansETL(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIsInsererValeurDansETL(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -479,7 +479,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Counters come back as preformatted strings, so the console displays them without
                 // parsing.
-                RetourAvecErreur<string> retour = SessionRegistry2.GetNbObjetConstruitGC(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetNbObjetConstruitGC(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -497,7 +497,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<string> retour = SessionRegistry2.GetNbObjetLibereGC(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetNbObjetLibereGC(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -515,7 +515,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<string> retour = SessionRegistry2.GetNbObjetNonLibereGC(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetNbObjetNonLibereGC(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -534,7 +534,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Resets the GC instance counters, so the constructed, released and not-released
                 // values read afterwards start again from the reset.
-                return Task.FromResult(SessionRegistry2.ReinitialiserInstanceCompteurGCConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.ReinitialiserInstanceCompteurGCConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
             }
             catch (Exception ex)
             {
@@ -551,7 +551,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<string> retour = SessionRegistry2.GetNbObjetConstruitDisposable(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetNbObjetConstruitDisposable(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -569,7 +569,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<string> retour = SessionRegistry2.GetNbObjetLibereDisposable(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetNbObjetLibereDisposable(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -591,7 +591,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<string> retour = SessionRegistry2.GetNbObjetNonLibereDisposable(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetNbObjetNonLibereDisposable(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -609,7 +609,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.ReinitialiserInstanceCompteurDisposableConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.ReinitialiserInstanceCompteurDisposableConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
             }
             catch (Exception ex)
             {
@@ -625,7 +625,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Duration and call-count readings belong to the chronometer manager.
                 // ReinitialiserChronometreManager resets both.
-                RetourAvecErreur<string> retour = SessionRegistry2.GetDureeObjet(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetDureeObjet(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -643,7 +643,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<string> retour = SessionRegistry2.GetNbAppel(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetNbAppel(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -661,7 +661,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.ReinitialiserChronometreManagerConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.ReinitialiserChronometreManagerConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
             }
             catch (Exception ex)
             {
@@ -678,7 +678,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.GCConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.GCConsoleService(MyGrpcHelper.GetCleSession(context)).ToProto());
             }
             catch (Exception ex)
             {
@@ -692,7 +692,7 @@ namespace MyServer.RPC.ServiceConsole
             try
             {
                 // Returns the accumulated log messages as one string. ViderConsole clears them.
-                RetourAvecErreur<string> retour = SessionRegistry2.GetLogMessage(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<string> retour = ConsoleSessionRegistry.GetLogMessage(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourStringProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -710,7 +710,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.ViderLogMessage(MyGrpcHelper.GetCleSession(context)).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.ViderLogMessage(MyGrpcHelper.GetCleSession(context)).ToProto());
             }
             catch (Exception ex)
             {
@@ -723,7 +723,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<bool> retour = SessionRegistry2.GetIsMoteurCascade(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<bool> retour = ConsoleSessionRegistry.GetIsMoteurCascade(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourBoolProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -741,7 +741,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetIsMoteurCascade(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIsMoteurCascade(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -756,7 +756,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // The proto is converted to GroupePersistantBinaire inside the try, so a malformed
                 // server description becomes an error reply.
-                return Task.FromResult(SessionRegistry2.MyServerAjouterServeur(MyGrpcHelper.GetCleSession(context), request.Serveur.ToGroupePersistantBinaire()).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.MyServerAjouterServeur(MyGrpcHelper.GetCleSession(context), request.Serveur.ToGroupePersistantBinaire()).ToProto());
             }
             catch (Exception ex)
             {
@@ -771,7 +771,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // A server is removed by its string identifier, while adding one needs the full
                 // description.
-                return Task.FromResult(SessionRegistry2.MyServerRetirerServeur(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.MyServerRetirerServeur(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -784,7 +784,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                RetourAvecErreur<GroupePersistantBinaire> retour = SessionRegistry2.GetServeurActuel(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<GroupePersistantBinaire> retour = ConsoleSessionRegistry.GetServeurActuel(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourGroupePersistantBinaireProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -806,7 +806,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // Secondary servers come back as one GroupePersistantBinaire, not as a repeated
                 // field.
-                RetourAvecErreur<GroupePersistantBinaire> retour = SessionRegistry2.GetListeGroupePersistance(MyGrpcHelper.GetCleSession(context));
+                RetourAvecErreur<GroupePersistantBinaire> retour = ConsoleSessionRegistry.GetListeGroupePersistance(MyGrpcHelper.GetCleSession(context));
                 if (!retour.IsOperationReussie)
                 {
                     return Task.FromResult(new RetourGroupePersistantBinaireProto { Erreur = retour.ToRetourAvecErreur().ToProto() });
@@ -825,7 +825,7 @@ namespace MyServer.RPC.ServiceConsole
             try
             {
                 // Checks that the described persistence group exists. Nothing is registered.
-                return Task.FromResult(SessionRegistry2.TesterExistanceGroupePersistant(MyGrpcHelper.GetCleSession(context), request.Serveur.ToGroupePersistantBinaire()).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.TesterExistanceGroupePersistant(MyGrpcHelper.GetCleSession(context), request.Serveur.ToGroupePersistantBinaire()).ToProto());
             }
             catch (Exception ex)
             {
@@ -842,7 +842,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return (await SessionRegistry2.TestServeurCenter(MyGrpcHelper.GetCleSession(context))).ToProto();
+                return (await ConsoleSessionRegistry.TestServeurCenter(MyGrpcHelper.GetCleSession(context))).ToProto();
             }
             catch (Exception ex)
             {
@@ -855,7 +855,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return (await SessionRegistry2.TestServeurAPI(MyGrpcHelper.GetCleSession(context))).ToProto();
+                return (await ConsoleSessionRegistry.TestServeurAPI(MyGrpcHelper.GetCleSession(context))).ToProto();
             }
             catch (Exception ex)
             {
@@ -867,7 +867,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return (await SessionRegistry2.TestServeurAuthetification(MyGrpcHelper.GetCleSession(context))).ToProto();
+                return (await ConsoleSessionRegistry.TestServeurAuthetification(MyGrpcHelper.GetCleSession(context))).ToProto();
             }
             catch (Exception ex)
             {
@@ -885,7 +885,7 @@ namespace MyServer.RPC.ServiceConsole
             {
                 // The integer is cast straight to StoreName. C# allows values outside the defined
                 // members, so an unknown number reaches the registry as an undefined enum value.
-                return Task.FromResult(SessionRegistry2.SetIsSSL(MyGrpcHelper.GetCleSession(context), request.IsActif, request.SujetCertificat, (StoreName)request.StoreName).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIsSSL(MyGrpcHelper.GetCleSession(context), request.IsActif, request.SujetCertificat, (StoreName)request.StoreName).ToProto());
             }
             catch (Exception ex)
             {
@@ -899,7 +899,7 @@ namespace MyServer.RPC.ServiceConsole
             try
             {
                 // The boolean is forwarded unchanged. Its meaning is defined by the registry.
-                return Task.FromResult(SessionRegistry2.SetIsNFR(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetIsNFR(MyGrpcHelper.GetCleSession(context), request.Value).ToProto());
             }
             catch (Exception ex)
             {
@@ -942,7 +942,7 @@ namespace MyServer.RPC.ServiceConsole
         {
             try
             {
-                return Task.FromResult(SessionRegistry2.SetPort(MyGrpcHelper.GetCleSession(context), request.Port).ToProto());
+                return Task.FromResult(ConsoleSessionRegistry.SetPort(MyGrpcHelper.GetCleSession(context), request.Port).ToProto());
             }
             catch (Exception ex)
             {

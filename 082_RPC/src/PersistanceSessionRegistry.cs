@@ -5,7 +5,7 @@ using GalroVik.FW.Events;
 using MyKernel.BI.Classe;
 using MyServer.Service;
 
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     /// <summary>
     /// Objet de lock pour gérer la concurrence
@@ -83,7 +83,7 @@ internal static partial class SessionRegistry3
     /// The timer starts in the static constructor, so it begins firing on first use of the class;
     /// the interval is read once and AutoReset repeats it until disabled.
     /// </summary>
-    static SessionRegistry3()
+    static PersistanceSessionRegistry()
     {
         // Démarrer le timer
         timer = new System.Timers.Timer(GetTimerInterval());

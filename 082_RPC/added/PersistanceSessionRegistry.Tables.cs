@@ -10,7 +10,7 @@ using Jeton = MyKernel.BI.Classe.Jeton;
 /// A mapping table changed by a session: refused while another session holds the mapping tables, else announced to the
 /// project's other sessions; and the FTP servers that a session saved, announced the same way.
 /// </summary>
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     internal static void VerifierSiTableEstVerrouille(string nomTable, Jeton jeton)
     {
@@ -41,7 +41,7 @@ internal static partial class SessionRegistry3
         NotifierDepuis(cleSession, jeton => new CallBackResponsePersistanceMySystem { EnregistrerServeursFTP = new CallBack_GroupeJetonProto { Groupe = serveurs.ToGroupePersistantBinaire().ToProto(), Jeton = jeton.ToProto() } });
 }
 
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     /// <summary>
     /// A mapping table that a session saved, announced to the project's other sessions.
@@ -61,7 +61,7 @@ internal static class CacheClient
     }
 }
 
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     /// <summary>
     /// The OAuth tokens that a session saved, announced to the project's other sessions (they reload them).

@@ -16,7 +16,7 @@ using TelbeZa.RPC;
 /// The console sessions of ServiceConsoleServeur: Initialiser opens one ConsoleSimpleService per session key,
 /// each call of that session goes to it, and a key that opened none gets the session error.
 /// </summary>
-internal static partial class SessionRegistry2
+internal static partial class ConsoleSessionRegistry
 {
     internal static void AddCispConsole(CleSession cle, IServerStreamWriter<CallBackResponseConsole>? stream)
     {

@@ -13,7 +13,7 @@ using Jeton = MyKernel.BI.Classe.Jeton;
 /// Tells the other sessions of a project, through their callback streams, that an item of it was saved, renamed or
 /// deleted, with the rights that the item now carries, and the project settings that a session changed.
 /// </summary>
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     internal static void EnregistrerPermission(string idItem, string nomItem, GroupePersistantBinaire nouveauxDroits, Jeton jeton, ItemPersistantBinaire item = default,
         EnumContexteEnregistrement contexte = EnumContexteEnregistrement.EnregistrementData)

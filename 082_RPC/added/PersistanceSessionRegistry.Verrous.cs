@@ -14,7 +14,7 @@ using Jeton = MyKernel.BI.Classe.Jeton;
 /// The dashboards and diffusions that a session holds locked (one holder per item), the session's active project,
 /// and the notices of added diffusions, changed schedules and renamed dashboards sent to the project's other sessions.
 /// </summary>
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     private static readonly Dictionary<string, Jeton> dashboardsVerrouilles = new Dictionary<string, Jeton>();
 

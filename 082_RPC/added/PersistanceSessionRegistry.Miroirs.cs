@@ -7,7 +7,7 @@ using TelbeZa.RPC;
 /// <summary>
 /// The Web console's mirror of a session: the callbacks that the session receives are written to the console's stream too.
 /// </summary>
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     private static readonly Dictionary<CleSession, CallBackMiroir> miroirs = new Dictionary<CleSession, CallBackMiroir>();
 
@@ -32,7 +32,7 @@ internal static partial class SessionRegistry3
     private sealed class CallBackMiroir(IServerStreamWriter<CallBackResponsePersistanceMySystem> flux) : CallBackWriter<CallBackResponsePersistanceMySystem>(flux);
 }
 
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     /// <summary>
     /// A served project changed on the server's side: its cache is emptied and the sessions of the modifier's project, but the modifier's own, are told where the change comes from.

@@ -19,7 +19,7 @@ using Jeton = MyKernel.BI.Classe.Jeton;
 /// project-wide locks that one client holds at a time (ETL management, mapping tables, the
 /// resending of failed messenger e-mails).
 /// </summary>
-internal static partial class SessionRegistry3
+internal static partial class PersistanceSessionRegistry
 {
     #region Sessions
 

@@ -6,7 +6,7 @@ using MyPersistance.FW.Persistance.Classe;
 using MyServer.RPC.Converters;
 using TelbeZa.RPC;
 
-internal static partial class SessionRegistry2
+internal static partial class ConsoleSessionRegistry
 {
     private static readonly object _sync = new object();
 
