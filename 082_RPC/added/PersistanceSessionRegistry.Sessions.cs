@@ -100,25 +100,25 @@ internal static partial class PersistanceSessionRegistry
 
     internal static void RemoveUniqueHandle(EventHandler<GalroVik.FW.Events.EventArgs<Tuple<Jeton, bool>>> handler) => jetonModifie -= handler;
 
-    internal static void VerrouillerGestionETL(Jeton jeton) => Verrouiller(verrouAccesMultiples1, accesMultiples1, jeton);
+    internal static void VerrouillerGestionETL(Jeton jeton) => Verrouiller(verrouGestionETL, accesGestionETL, jeton);
 
-    internal static void DeverrouillerGestionETL(Jeton jeton) => Deverrouiller(verrouAccesMultiples1, accesMultiples1, jeton);
+    internal static void DeverrouillerGestionETL(Jeton jeton) => Deverrouiller(verrouGestionETL, accesGestionETL, jeton);
 
-    internal static (bool, Jeton) IsGestionETLVerrouilled() => IsVerrouille(verrouAccesMultiples1, accesMultiples1);
+    internal static (bool, Jeton) IsGestionETLVerrouilled() => IsVerrouille(verrouGestionETL, accesGestionETL);
 
-    internal static void VerrouillerTablesCorrespondances(Jeton jeton) => Verrouiller(verrouAccesMultiples2, accesMultiples2, jeton);
+    internal static void VerrouillerTablesCorrespondances(Jeton jeton) => Verrouiller(verrouTablesCorrespondances, accesTablesCorrespondances, jeton);
 
-    internal static void DeverrouillerTablesCorrespondances(Jeton jeton) => Deverrouiller(verrouAccesMultiples2, accesMultiples2, jeton);
+    internal static void DeverrouillerTablesCorrespondances(Jeton jeton) => Deverrouiller(verrouTablesCorrespondances, accesTablesCorrespondances, jeton);
 
-    internal static (bool, Jeton) IsTablesCorrespondancesVerrouilled() => IsVerrouille(verrouAccesMultiples2, accesMultiples2);
+    internal static (bool, Jeton) IsTablesCorrespondancesVerrouilled() => IsVerrouille(verrouTablesCorrespondances, accesTablesCorrespondances);
 
-    internal static void VerrouillerEmailSiErreurMessenger(Jeton jeton) => Verrouiller(verrouAccesMultiples3, accesMultiples3, jeton);
+    internal static void VerrouillerEmailSiErreurMessenger(Jeton jeton) => Verrouiller(verrouEmailSiErreurMessenger, accesEmailSiErreurMessenger, jeton);
 
-    internal static void DeverrouillerEmailSiErreurMessenger(Jeton jeton) => Deverrouiller(verrouAccesMultiples3, accesMultiples3, jeton);
+    internal static void DeverrouillerEmailSiErreurMessenger(Jeton jeton) => Deverrouiller(verrouEmailSiErreurMessenger, accesEmailSiErreurMessenger, jeton);
 
     internal static Tuple<bool, Jeton> HasElementToResend()
     {
-        var (verrouille, jeton) = IsVerrouille(verrouAccesMultiples3, accesMultiples3);
+        var (verrouille, jeton) = IsVerrouille(verrouEmailSiErreurMessenger, accesEmailSiErreurMessenger);
         return Tuple.Create(verrouille, jeton);
     }
 

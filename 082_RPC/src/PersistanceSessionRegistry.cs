@@ -45,26 +45,26 @@ internal static partial class PersistanceSessionRegistry
     /// <summary>
     /// Objet de lock pour gérer la concurrence
     /// </summary>
-    private static readonly object verrouAccesMultiples1 = new object();
+    private static readonly object verrouGestionETL = new object();
 
     /// <summary>
     /// Same pairing as the single-access fields, using the plural GestionAccesConcurrents type.
     /// </summary>
-    private static readonly GestionAccesConcurrents accesMultiples1 = new GestionAccesConcurrents();
+    private static readonly GestionAccesConcurrents accesGestionETL = new GestionAccesConcurrents();
 
     /// <summary>
     /// Objet de lock pour gérer la concurrence
     /// </summary>
-    private static readonly object verrouAccesMultiples2 = new object();
+    private static readonly object verrouTablesCorrespondances = new object();
 
-    private static readonly GestionAccesConcurrents accesMultiples2 = new GestionAccesConcurrents();
+    private static readonly GestionAccesConcurrents accesTablesCorrespondances = new GestionAccesConcurrents();
 
     /// <summary>
     /// Objet de lock pour gérer la concurrence
     /// </summary>
-    private static readonly object verrouAccesMultiples3 = new object();
+    private static readonly object verrouEmailSiErreurMessenger = new object();
 
-    private static readonly GestionAccesConcurrents accesMultiples3 = new GestionAccesConcurrents();
+    private static readonly GestionAccesConcurrents accesEmailSiErreurMessenger = new GestionAccesConcurrents();
 
     /// <summary>
     /// Objet de lock pour gérer la concurrence
