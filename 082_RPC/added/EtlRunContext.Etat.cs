@@ -12,7 +12,7 @@ using MyServer.RPC.ServiceETL;
 
 /// <summary>
 /// What ControleurETL and the ETL services read of a registered ETL run, over the fields its constructor sets: the
-/// user's token, the schedule (texte1), program (texte2) and schema (texte3), the simulation flag, the engine, the
+/// user's token, the schedule, program and schema, the simulation flag, the engine, the
 /// state, the start date and the task that ends the run.
 /// </summary>
 internal sealed partial class EtlRunContext
@@ -23,11 +23,11 @@ internal sealed partial class EtlRunContext
 
     internal Jeton JetonIdentification => jeton;
 
-    internal string IdProgrammation => texte1;
+    internal string IdProgrammation => idProgrammation;
 
-    internal string ProgramId => texte2;
+    internal string ProgramId => programId;
 
-    internal string IdSchema => texte3;
+    internal string IdSchema => idSchema;
 
     internal bool EstSimulation() => option;
 
@@ -62,7 +62,7 @@ internal sealed partial class EtlRunContext
     internal JetonEtatTraitement GetJetonEtatTraitement() => new JetonEtatTraitement(jeton, etatTraitement);
 
     internal string GetMasterDebugString(bool avecJeton) =>
-        $" {texte3} {etatTraitement} {lancement:yyyy-MM-dd HH:mm:ss}" + (avecJeton && jeton != null ? $" {jeton.NomUtilisateur}/{jeton.NomProjet}/{jeton.Produit}" : string.Empty);
+        $" {idSchema} {etatTraitement} {lancement:yyyy-MM-dd HH:mm:ss}" + (avecJeton && jeton != null ? $" {jeton.NomUtilisateur}/{jeton.NomProjet}/{jeton.Produit}" : string.Empty);
 }
 
 /// <summary>The ETL, callback and secondary server of a client's ETL session, as ControleurETL and the services read and replace them.</summary>

@@ -11,9 +11,9 @@ internal sealed partial class EtlRunContext
 {
     private readonly ServiceETLServeur serviceETL;
     private readonly Jeton jeton;
-    private readonly string texte1;
-    private readonly string texte2;
-    private readonly string texte3;
+    private readonly string idProgrammation;
+    private readonly string programId;
+    private readonly string idSchema;
     private readonly bool option;
     private readonly IETLSimple etl;
 
@@ -33,18 +33,17 @@ internal sealed partial class EtlRunContext
     private readonly List<string> messages;
 
     /// <summary>
-    /// Arguments are mapped to fields out of order: valeur2 goes to texte1, valeur3 to texte2 and
-    /// valeur4 to texte3.
+    /// Each argument is kept in the field of its name; the service goes to serviceETL.
     /// </summary>
-    internal EtlRunContext(ServiceETLServeur @immutable, Jeton valeur1, string valeur2, string valeur3, string valeur4, bool valeur5, IETLSimple valeur6)
+    internal EtlRunContext(ServiceETLServeur service, Jeton jeton, string idProgrammation, string programId, string idSchema, bool option, IETLSimple etl)
     {
-        serviceETL = @immutable;
-        etl = valeur6;
-        jeton = valeur1;
-        texte3 = valeur4;
-        texte1 = valeur2;
-        texte2 = valeur3;
-        option = valeur5;
+        serviceETL = service;
+        this.etl = etl;
+        this.jeton = jeton;
+        this.idSchema = idSchema;
+        this.idProgrammation = idProgrammation;
+        this.programId = programId;
+        this.option = option;
         messages = new List<string>();
     }
 }

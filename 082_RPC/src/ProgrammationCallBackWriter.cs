@@ -14,15 +14,15 @@ internal sealed class ProgrammationCallBackWriter : CallBackWriter<CallBackRespo
     internal readonly IServiceCommandeCallBack CommandeWriter;
     internal readonly IServerStreamWriter<ServiceCreationTableauCallBackProto> CreationTableauWriter;
     internal readonly IServiceProgrammationCallBack ProgrammationWriter;
-    internal ProgrammationCallBackWriter(IServerStreamWriter<CallBackResponseProgrammation> @immutable)
-        : base(immutable)
+    internal ProgrammationCallBackWriter(IServerStreamWriter<CallBackResponseProgrammation> responseStream)
+        : base(responseStream)
     {
         // Writers are built once per stream, and the fields are readonly, so a new client stream
         // needs a new instance.
-        EtlWriter = new MyServer.RPC.ServiceProgrammation.ETLCallBackToProgrammationProxy(immutable);
-        ExpeditionWriter = new ExpeditionStreamWriter(immutable);
-        CommandeWriter = new CommandCallBackWriter(immutable);
-        CreationTableauWriter = new MyServer.RPC.ServiceProgrammation.CreationTableauCallBackToProgrammationProxy(immutable);
-        ProgrammationWriter = new ProgrammationServiceCallBackWriter(immutable);
+        EtlWriter = new MyServer.RPC.ServiceProgrammation.ETLCallBackToProgrammationProxy(responseStream);
+        ExpeditionWriter = new ExpeditionStreamWriter(responseStream);
+        CommandeWriter = new CommandCallBackWriter(responseStream);
+        CreationTableauWriter = new MyServer.RPC.ServiceProgrammation.CreationTableauCallBackToProgrammationProxy(responseStream);
+        ProgrammationWriter = new ProgrammationServiceCallBackWriter(responseStream);
     }
 }
