@@ -34,10 +34,10 @@ internal sealed class EtlServiceProxy : IETLSimple
     /// </summary>
     private readonly IServiceETLCallBack callBack;
 
-    public EtlServiceProxy(CleSession valeur1, IServiceETLCallBack valeur2)
+    public EtlServiceProxy(CleSession cleSessionAppelant, IServiceETLCallBack callBackAppelant)
     {
-        cleSession = valeur1;
-        callBack = valeur2;
+        cleSession = cleSessionAppelant;
+        callBack = callBackAppelant;
     }
 
     /// <summary>
@@ -120,13 +120,13 @@ internal sealed class EtlServiceProxy : IETLSimple
         MyServer.RPC.ServiceETL.ControleurETL.UnregisterSession(cleSession);
     }
 
-    public RetourAvecErreur<int> InitialiserETL(int valeur1, RecuperateurValeurs valeur2, EnumParallelisation enumParallelisation, string cubeCourt, GroupePersistantBinaire valeur5, string cubeLong, string cubeEdn, string cubeDescription, string cubeNomFichierProjet, string cubeUrlFichierProjet, string texte1, string texte2, DateTime? cubeDateFichierProjet, string cube, EnumProduit cubeModeProduit, bool cubeAjouterDateDansNomDataWarehouse,
-        bool chargerImage, int valeur10, GroupePersistantBinaire? valeur11, bool @is, string csDataControlAGerer)
+    public RetourAvecErreur<int> InitialiserETL(int idETL, RecuperateurValeurs recuperateur, EnumParallelisation parallelisation, string nomConfiguration, GroupePersistantBinaire gpConfiguration, string launcherId, string launcherName, string launcherMachine, string programId, string programName, string schedulesId, string schedulesName, DateTime? schedulesStartDateTime, string cheminLogErreurSecondaire, EnumProduit produit, bool isAvecBOM,
+        bool isSimulation, int nbLigneALire, GroupePersistantBinaire? gpIdentifiantConnexion, bool isCreerTablesAVide, string dossierDestinationServeur)
     {
         try
         {
-            return InnerEtl.InitialiserETL(valeur1, valeur2, enumParallelisation, cubeCourt, valeur5, cubeLong, cubeEdn, cubeDescription, cubeNomFichierProjet, cubeUrlFichierProjet, texte1, texte2, cubeDateFichierProjet, cube, cubeModeProduit, cubeAjouterDateDansNomDataWarehouse, chargerImage, valeur10, valeur11,
-                @is, csDataControlAGerer);
+            return InnerEtl.InitialiserETL(idETL, recuperateur, parallelisation, nomConfiguration, gpConfiguration, launcherId, launcherName, launcherMachine, programId, programName, schedulesId, schedulesName, schedulesStartDateTime, cheminLogErreurSecondaire, produit, isAvecBOM, isSimulation, nbLigneALire, gpIdentifiantConnexion,
+                isCreerTablesAVide, dossierDestinationServeur);
         }
         catch (Exception e)
         {
@@ -134,11 +134,11 @@ internal sealed class EtlServiceProxy : IETLSimple
         }
     }
 
-    public RetourAvecErreur AjouterDossier(GroupePersistantBinaire valeur1, string valeur2)
+    public RetourAvecErreur AjouterDossier(GroupePersistantBinaire gDossier, string idParent)
     {
         try
         {
-            return InnerEtl.AjouterDossier(valeur1, valeur2);
+            return InnerEtl.AjouterDossier(gDossier, idParent);
         }
         catch (Exception e)
         {
@@ -185,11 +185,11 @@ internal sealed class EtlServiceProxy : IETLSimple
         }
     }
 
-    public RetourAvecErreur AjouterOneDrive(GroupePersistantBinaire valeur1)
+    public RetourAvecErreur AjouterOneDrive(GroupePersistantBinaire gOneDrive)
     {
         try
         {
-            return InnerEtl.AjouterOneDrive(valeur1);
+            return InnerEtl.AjouterOneDrive(gOneDrive);
         }
         catch (Exception e)
         {
