@@ -30,13 +30,13 @@ public sealed class EngineController : ControllerBase {
 	/// The single dependency is injected by the container. All calculation work is delegated to it,
 	/// and this controller only adapts its results to HTTP.
 	/// </summary>
-	public EngineController(ServiceCenterApiClient serviceCenterApiClient) => this.fp = serviceCenterApiClient;
+	public EngineController(ServiceCenterApiClient serviceCenterApiClient) => this.centerApiClient = serviceCenterApiClient;
 
 	#endregion
 
 	#region fields
 
-	private readonly ServiceCenterApiClient fp;
+	private readonly ServiceCenterApiClient centerApiClient;
 
 	#endregion
 
@@ -56,7 +56,7 @@ public sealed class EngineController : ControllerBase {
 		// and a thrown exception is logged and mapped the same way. Either way the client gets an
 		// error response instead of a file.
 		try {
-			var r = this.fp.ExportReport(calculId, reportId, format);
+			var r = this.centerApiClient.ExportReport(calculId, reportId, format);
 			if (!r.TryGetRetour(out var f)) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return r.ToActionResult(this);
@@ -82,7 +82,7 @@ public sealed class EngineController : ControllerBase {
 		[FromRoute, Required] long calculId,
 		[FromQuery(Name = "reportId"), Required] string reportId) {
 		try {
-			var r = fp.GenererCommentairePourBuilder(calculId, reportId);
+			var r = centerApiClient.GenererCommentairePourBuilder(calculId, reportId);
 			// When the service reports an error, valueText is not read. The error message is what
 			// reaches the log and the response.
 			if (!r.TryGetRetour(out var valueText)) {
@@ -109,7 +109,7 @@ public sealed class EngineController : ControllerBase {
 		// No result is returned. An exception is only written to the journal, so the client always
 		// sees success. A null body raises inside the try and is swallowed the same way.
 		try {
-			this.fp.DefineConditions(calculId, condition.ConditionId, condition.Values);
+			this.centerApiClient.DefineConditions(calculId, condition.ConditionId, condition.Values);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}
@@ -126,7 +126,7 @@ public sealed class EngineController : ControllerBase {
 		try {
 			// Each value is flattened into a (ChampId, Valeur) tuple before the call. A null Valeurs
 			// list throws inside the try and is only logged.
-			this.fp.DefineMaitreDetail(calculId, masterDetail.ReportId, masterDetail.Reinitialiser, masterDetail.Valeurs.Select(v => (v.ChampId, v.Valeur)).ToList());
+			this.centerApiClient.DefineMaitreDetail(calculId, masterDetail.ReportId, masterDetail.Reinitialiser, masterDetail.Valeurs.Select(v => (v.ChampId, v.Valeur)).ToList());
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}
@@ -142,7 +142,7 @@ public sealed class EngineController : ControllerBase {
 		// Deleting is fire-and-forget from the client's point of view. Errors, including an
 		// unknown id, are logged and never reported back.
 		try {
-			this.fp.DeleteCalculate(calculId);
+			this.centerApiClient.DeleteCalculate(calculId);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}
@@ -159,7 +159,7 @@ public sealed class EngineController : ControllerBase {
 	[EnableCors]
 	public ActionResult<ResultTextDTO> GetResultReportText([FromRoute, Required] long calculId, [FromRoute, Required] string reportId, [FromQuery(Name = "requestId"), Required] string requestId) {
 		try {
-			var r = this.fp.GetValeurTexte(calculId, reportId, requestId);
+			var r = this.centerApiClient.GetValeurTexte(calculId, reportId, requestId);
 			if (!r.TryGetRetour(out var valueText)) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return r.ToActionResult(this);
@@ -195,7 +195,7 @@ public sealed class EngineController : ControllerBase {
 					Error = jeton.MessageErreur
 				};
 			}
-			var r = fp.InitialisationCalcul(calculId, reportId, runCondition, projectName, utilisateur.UserName, utilisateur.VersionName, utilisateur.Membership, this.Licences().ToList());
+			var r = centerApiClient.InitialisationCalcul(calculId, reportId, runCondition, projectName, utilisateur.UserName, utilisateur.VersionName, utilisateur.Membership, this.Licences().ToList());
 			if (!r.TryGetRetour(out var result)) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return new RoundResultsDTO {
@@ -257,7 +257,7 @@ public sealed class EngineController : ControllerBase {
 		// The body may be omitted by the client. A null Parameters then throws inside the try, and
 		// the message ends up in Error.
 		try {
-			var r = this.fp.InitialiserCalculGrosVolume(calculId, parameters.ReportsContext, parameters.RefSerie, parameters.ChartParams, parameters.Reports, projectName, parameters.TranslationFactorySetting);
+			var r = this.centerApiClient.InitialiserCalculGrosVolume(calculId, parameters.ReportsContext, parameters.RefSerie, parameters.ChartParams, parameters.Reports, projectName, parameters.TranslationFactorySetting);
 			if (!r.TryGetRetour(out var list)) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return new RoundResultsDTO {
@@ -317,7 +317,7 @@ public sealed class EngineController : ControllerBase {
 		[FromQuery(Name = "projectName")] string projectName) {
 		// This endpoint has no try/catch, so an exception thrown by the service escapes to the
 		// framework pipeline. It does not come back as an Error DTO.
-		var r = fp.InitialiserCalculFormDepart(calculId, reportId, pathFile1, pathFile2, studyLabel, projectName);
+		var r = centerApiClient.InitialiserCalculFormDepart(calculId, reportId, pathFile1, pathFile2, studyLabel, projectName);
 		// AUnAttributNonNul is the failure test here. Retour is dereferenced only after it is
 		// false.
 		if (r.AUnAttributNonNul) {
@@ -371,7 +371,7 @@ public sealed class EngineController : ControllerBase {
 		try {
 			// A null body throws inside the try and is only logged, so the caller still receives
 			// success.
-			this.fp.Log(calculId, log.TabName);
+			this.centerApiClient.Log(calculId, log.TabName);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}
@@ -390,7 +390,7 @@ public sealed class EngineController : ControllerBase {
 	public ActionResult<string> Recalculate([FromRoute, Required] long calculId, [FromQuery(Name = "conditionId"), Required] string conditionId,
 		[FromQuery(Name = "reportId"), Required] string reportId, [FromQuery(Name = "downloadResults")] bool downloadResults) {
 		try {
-			var r = fp.Recalculer(calculId, conditionId, reportId, downloadResults);
+			var r = centerApiClient.Recalculer(calculId, conditionId, reportId, downloadResults);
 			if (!r.TryGetRetour(out var answer)) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return r.ToActionResult(this);
@@ -416,7 +416,7 @@ public sealed class EngineController : ControllerBase {
 		try {
 			// The last argument is always true for this endpoint. The body may be empty, in which
 			// case selectedCase is null.
-			this.fp.ReinitialiserCalcul(calculId, fileName, projectName, selectedCase, true);
+			this.centerApiClient.ReinitialiserCalcul(calculId, fileName, projectName, selectedCase, true);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}
@@ -437,7 +437,7 @@ public sealed class EngineController : ControllerBase {
 		try {
 			// The service result is returned as is. An exception is turned into a failed
 			// RetourSimple carrying the exception message.
-			return this.fp.RechargerSinitialiserCalcul(calculId, fileName, projectName, selectedCase, runCondition);
+			return this.centerApiClient.RechargerSinitialiserCalcul(calculId, fileName, projectName, selectedCase, runCondition);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 			return RetourSimple<bool>.CréerErreur(e.Message);
@@ -457,7 +457,7 @@ public sealed class EngineController : ControllerBase {
 	[EnableCors]
 	public bool RunControles([FromRoute, Required] long calculId, [FromQuery(Name = "roundId"), Required] string roundId, [FromQuery(Name = "downloadResults")] bool downloadResults) {
 		try {
-			var r = fp.EffectuerControles(calculId, roundId, downloadResults);
+			var r = centerApiClient.EffectuerControles(calculId, roundId, downloadResults);
 			// Returning false cannot tell "controls not validated" apart from "service error" or
 			// "exception". Only the log distinguishes them.
 			if (r.AUnAttributNonNul) {
@@ -484,7 +484,7 @@ public sealed class EngineController : ControllerBase {
 	[EnableCors]
 	public bool RunCondition([FromRoute, Required] long calculId, [FromQuery(Name = "conditionId"), Required] string conditionId, [FromQuery(Name = "reportId"), Required] string reportId, [FromQuery(Name = "downloadResults")] bool download, [FromQuery(Name = "recalculate")] bool recalculate) {
 		try {
-			var r = fp.ValiderCondition(calculId, conditionId, reportId, download, recalculate);
+			var r = centerApiClient.ValiderCondition(calculId, conditionId, reportId, download, recalculate);
 			if (r.AUnAttributNonNul) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return false;
@@ -508,7 +508,7 @@ public sealed class EngineController : ControllerBase {
 	public bool RunStart([FromRoute, Required] long calculId, [FromQuery(Name = "reportId"), Required] string questionnaireId, [FromQuery(Name = "downloadResults")] bool downloadResults) {
 		try {
 			// The query key is reportId, but it binds to questionnaireId.
-			var r = fp.EffectuerStart(calculId, questionnaireId, downloadResults);
+			var r = centerApiClient.EffectuerStart(calculId, questionnaireId, downloadResults);
 			if (r.AUnAttributNonNul) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return false;
@@ -534,7 +534,7 @@ public sealed class EngineController : ControllerBase {
 	public RoundResultsDTO RunOnBefore([FromRoute, Required] long calculId, [FromQuery(Name = "roundId"), Required] string roundId, [FromQuery(Name = "conditionId"), Required] string conditionId,
 		[FromQuery(Name = "downloadResults")] bool downloadResult, [FromQuery(Name = "projectName"), Required] string projectName) {
 		try {
-			var r = fp.ExecuterOnBefore(calculId, roundId, conditionId, downloadResult, projectName);
+			var r = centerApiClient.ExecuterOnBefore(calculId, roundId, conditionId, downloadResult, projectName);
 			if (!r.TryGetRetour(out var resultat)) {
 				Journal.EcrireErreur(r.MessageErreur);
 				return new RoundResultsDTO {
@@ -590,7 +590,7 @@ public sealed class EngineController : ControllerBase {
 	public void SettingUpCalcul([Required, FromRoute] long calculId, [FromQuery(Name = "project"), Required] string project, [FromQuery(Name = "logLimitSize")] double? logLimitSize) {
 		try {
 			// The third argument is always true. A null logLimitSize is passed through unchanged.
-			this.fp.SettingUpCalcul(calculId, project, true, logLimitSize);
+			this.centerApiClient.SettingUpCalcul(calculId, project, true, logLimitSize);
 		} catch (Exception e) {
 			Journal.EcrireException(e);
 		}

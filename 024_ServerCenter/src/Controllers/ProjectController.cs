@@ -25,9 +25,9 @@ namespace ServerCenter.Controllers
 
         #region Membre
     
-        private readonly ServiceCenterApiClient hz;
+        private readonly ServiceCenterApiClient centerApiClient;
 
-        private readonly ServiceVelmeRexAutorisationProjetClient ia;
+        private readonly ServiceVelmeRexAutorisationProjetClient autorisationProjetClient;
         
         #endregion
     
@@ -35,8 +35,8 @@ namespace ServerCenter.Controllers
     
         public ProjectController(ServiceCenterApiClient serviceCenterApiClient, ServiceVelmeRexAutorisationProjetClient serviceAutorisation)
         {
-            hz = serviceCenterApiClient;
-            ia = serviceAutorisation;
+            centerApiClient = serviceCenterApiClient;
+            autorisationProjetClient = serviceAutorisation;
         }
         
         #endregion
@@ -124,7 +124,7 @@ namespace ServerCenter.Controllers
                 {
                     // Liste vide, on cherche les projets sur le serveur d'API
                     var retour =
-                        hz.GetProjects(login.Value, int.Parse(tenant.Value), int.Parse(client.Value));
+                        centerApiClient.GetProjects(login.Value, int.Parse(tenant.Value), int.Parse(client.Value));
                     if(retour.TryGetRetour(out var liste))
                     {
                         // Ajouter au serveur de cache
@@ -155,7 +155,7 @@ namespace ServerCenter.Controllers
                 var userLoginClaim = User.Claims.FirstOrDefault(c => c.Type is "login" or ClaimTypes.Name);
                 var userNameClaim = User.Claims.FirstOrDefault(c => c.Type == "name");
 
-                var retourConfig = await hz.GetConfigurationExterneAsync();
+                var retourConfig = await centerApiClient.GetConfigurationExterneAsync();
                 if (!retourConfig.TryGetRetour(out var config))
                 {
                     return ControllerBaseHelper.GenererErreur(retourConfig, this, EnumStatusCode.ErreurInterne);
@@ -204,7 +204,7 @@ namespace ServerCenter.Controllers
                 var userLoginClaim = User.Claims.FirstOrDefault(c => c.Type is "login" or ClaimTypes.Name);
                 
                 // Récupérer les autorisations
-                var autorisations = ia.GetAutorisationProduitsParProjetID(projectId, userLoginClaim?.Value);
+                var autorisations = autorisationProjetClient.GetAutorisationProduitsParProjetID(projectId, userLoginClaim?.Value);
 
                 return new AutorisationsProduitDTO(autorisations);
             }
@@ -225,7 +225,7 @@ namespace ServerCenter.Controllers
                 var userLoginClaim = User.Claims.FirstOrDefault(c => c.Type is "login" or ClaimTypes.Name);
                 
                 // Récupérer les autorisations
-                var autorisations = ia.GetAutorisationModificationParDashboardID(projectId, dashboardId, userLoginClaim?.Value);
+                var autorisations = autorisationProjetClient.GetAutorisationModificationParDashboardID(projectId, dashboardId, userLoginClaim?.Value);
 
                 // Any exception from the authorization client, including one raised for an unknown
                 // project or dashboard, becomes an internal error response.

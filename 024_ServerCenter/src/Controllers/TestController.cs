@@ -22,7 +22,7 @@ namespace ServerCenter.Controllers
     {
         #region Membre
     
-        private readonly ServiceCenterApiClient jx;
+        private readonly ServiceCenterApiClient centerApiClient;
         
         #endregion
     
@@ -30,7 +30,7 @@ namespace ServerCenter.Controllers
     
         public TestController(ServiceCenterApiClient serviceCenterAPI)
         {
-            jx = serviceCenterAPI;
+            centerApiClient = serviceCenterAPI;
         }
         
         #endregion
@@ -86,7 +86,7 @@ namespace ServerCenter.Controllers
             var configuration = ApplicationServeurDedieCenter.GetConfiguration();
             try
             {
-                var retour = jx.TestConnexionServeurApi();
+                var retour = centerApiClient.TestConnexionServeurApi();
 
                 // The message reports OK or Erreur for the configured server and port; the error
                 // detail stays empty on this path.
