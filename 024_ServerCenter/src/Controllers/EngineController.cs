@@ -208,28 +208,28 @@ public sealed class EngineController : ControllerBase {
 			// dropped silently.
 			return new RoundResultsDTO {
 				CalculId = result.CalculId,
-				RoundOutputs = result.RoundOutputs.Select(ao => new RoundOutputValueDTO {
-					ControlValue = ao.ControlValue,
-					MaskInput = ao.MaskInput,
-					OutputFormat = ao.OutputFormat,
-					Value = ao.Value,
-					ValueType = ao.ValueType
+				RoundOutputs = result.RoundOutputs.Select(output => new RoundOutputValueDTO {
+					ControlValue = output.ControlValue,
+					MaskInput = output.MaskInput,
+					OutputFormat = output.OutputFormat,
+					Value = output.Value,
+					ValueType = output.ValueType
 				}).Infix(),
 				ReportsErroredIds = EngineController.ToList(result.ReportsNameInError),
-				RoundTabulations = result.RoundTabulations.Select(ap => new RoundTabulationDTO {
-					ColumnCount = ap.ColumnCount,
-					EnumArrondi = ap.EnumArrondi,
-					EnumFrequency = ap.EnumFrequency,
-					EnumPourMilling = ap.EnumPourMilling,
-					LabelPourValeur = ap.LabelPourValeur,
-					MaskInput = ap.MaskInput,
-					MasterCategoryId = ap.MasterCategoryId,
-					RowCount = ap.RowCount,
-					TabCell = ap.TabCell.Select(aq => new TabCellOutputDTO {
-						TotalEnfant = aq.TotalEnfant,
-						TotalPath = aq.TotalPath,
-						Values = aq.Values,
-						ValueType = aq.ValueType
+				RoundTabulations = result.RoundTabulations.Select(tabulation => new RoundTabulationDTO {
+					ColumnCount = tabulation.ColumnCount,
+					EnumArrondi = tabulation.EnumArrondi,
+					EnumFrequency = tabulation.EnumFrequency,
+					EnumPourMilling = tabulation.EnumPourMilling,
+					LabelPourValeur = tabulation.LabelPourValeur,
+					MaskInput = tabulation.MaskInput,
+					MasterCategoryId = tabulation.MasterCategoryId,
+					RowCount = tabulation.RowCount,
+					TabCell = tabulation.TabCell.Select(cell => new TabCellOutputDTO {
+						TotalEnfant = cell.TotalEnfant,
+						TotalPath = cell.TotalPath,
+						Values = cell.Values,
+						ValueType = cell.ValueType
 					}).Infix()
 				}).Infix(),
 				CalculationFinished = result.CalculationFinished
@@ -266,28 +266,28 @@ public sealed class EngineController : ControllerBase {
 			}
 			return new RoundResultsDTO {
 				CalculId = list.CalculId,
-				RoundOutputs = list.RoundOutputs.Select(ar => new RoundOutputValueDTO {
-					ControlValue = ar.ControlValue,
-					MaskInput = ar.MaskInput,
-					OutputFormat = ar.OutputFormat,
-					Value = ar.Value,
-					ValueType = ar.ValueType
+				RoundOutputs = list.RoundOutputs.Select(output => new RoundOutputValueDTO {
+					ControlValue = output.ControlValue,
+					MaskInput = output.MaskInput,
+					OutputFormat = output.OutputFormat,
+					Value = output.Value,
+					ValueType = output.ValueType
 				}).Infix(),
 				ReportsErroredIds = EngineController.ToList(list.ReportsNameInError),
-				RoundTabulations = list.RoundTabulations.Select(as1 => new RoundTabulationDTO {
-					ColumnCount = as1.ColumnCount,
-					EnumArrondi = as1.EnumArrondi,
-					EnumFrequency = as1.EnumFrequency,
-					EnumPourMilling = as1.EnumPourMilling,
-					LabelPourValeur = as1.LabelPourValeur,
-					MaskInput = as1.MaskInput,
-					MasterCategoryId = as1.MasterCategoryId,
-					RowCount = as1.RowCount,
-					TabCell = as1.TabCell.Select(at => new TabCellOutputDTO {
-						TotalEnfant = at.TotalEnfant,
-						TotalPath = at.TotalPath,
-						Values = at.Values,
-						ValueType = at.ValueType
+				RoundTabulations = list.RoundTabulations.Select(tabulation => new RoundTabulationDTO {
+					ColumnCount = tabulation.ColumnCount,
+					EnumArrondi = tabulation.EnumArrondi,
+					EnumFrequency = tabulation.EnumFrequency,
+					EnumPourMilling = tabulation.EnumPourMilling,
+					LabelPourValeur = tabulation.LabelPourValeur,
+					MaskInput = tabulation.MaskInput,
+					MasterCategoryId = tabulation.MasterCategoryId,
+					RowCount = tabulation.RowCount,
+					TabCell = tabulation.TabCell.Select(cell => new TabCellOutputDTO {
+						TotalEnfant = cell.TotalEnfant,
+						TotalPath = cell.TotalPath,
+						Values = cell.Values,
+						ValueType = cell.ValueType
 					}).Infix()
 				}).Infix(),
 				CalculationFinished = list.CalculationFinished
@@ -331,28 +331,28 @@ public sealed class EngineController : ControllerBase {
 		var (c, v, t) = r.Retour!.Value;
 		return new RoundResultsDTO {
 			CalculId = calculId,
-			RoundOutputs = v.Select(au => new RoundOutputValueDTO {
-				ControlValue = au.ControlValue,
-				MaskInput = au.MaskInput,
-				OutputFormat = au.OutputFormat,
-				Value = au.Value,
-				ValueType = au.ValueType
+			RoundOutputs = v.Select(output => new RoundOutputValueDTO {
+				ControlValue = output.ControlValue,
+				MaskInput = output.MaskInput,
+				OutputFormat = output.OutputFormat,
+				Value = output.Value,
+				ValueType = output.ValueType
 			}).Infix(),
 			ReportsErroredIds = EngineController.ToList(c),
-			RoundTabulations = t.Select(av => new RoundTabulationDTO {
-				ColumnCount = av.ColumnCount,
-				EnumArrondi = av.EnumArrondi,
-				EnumFrequency = av.EnumFrequency,
-				EnumPourMilling = av.EnumPourMilling,
-				LabelPourValeur = av.LabelPourValeur,
-				MaskInput = av.MaskInput,
-				MasterCategoryId = av.MasterCategoryId,
-				RowCount = av.RowCount,
-				TabCell = av.TabCell.Select(aw => new TabCellOutputDTO {
-					TotalEnfant = aw.TotalEnfant,
-					TotalPath = aw.TotalPath,
-					Values = aw.Values,
-					ValueType = aw.ValueType
+			RoundTabulations = t.Select(tabulation => new RoundTabulationDTO {
+				ColumnCount = tabulation.ColumnCount,
+				EnumArrondi = tabulation.EnumArrondi,
+				EnumFrequency = tabulation.EnumFrequency,
+				EnumPourMilling = tabulation.EnumPourMilling,
+				LabelPourValeur = tabulation.LabelPourValeur,
+				MaskInput = tabulation.MaskInput,
+				MasterCategoryId = tabulation.MasterCategoryId,
+				RowCount = tabulation.RowCount,
+				TabCell = tabulation.TabCell.Select(cell => new TabCellOutputDTO {
+					TotalEnfant = cell.TotalEnfant,
+					TotalPath = cell.TotalPath,
+					Values = cell.Values,
+					ValueType = cell.ValueType
 				}).Infix()
 			}).Infix()
 		};
@@ -545,28 +545,28 @@ public sealed class EngineController : ControllerBase {
 			// keeps its default.
 			return new RoundResultsDTO {
 				CalculId = resultat.CalculId,
-				RoundOutputs = resultat.RoundOutputs.Select(ax => new RoundOutputValueDTO {
-					ControlValue = ax.ControlValue,
-					MaskInput = ax.MaskInput,
-					OutputFormat = ax.OutputFormat,
-					Value = ax.Value,
-					ValueType = ax.ValueType
+				RoundOutputs = resultat.RoundOutputs.Select(output => new RoundOutputValueDTO {
+					ControlValue = output.ControlValue,
+					MaskInput = output.MaskInput,
+					OutputFormat = output.OutputFormat,
+					Value = output.Value,
+					ValueType = output.ValueType
 				}).Infix(),
 				ReportsErroredIds = EngineController.ToList(resultat.ReportsNameInError),
-				RoundTabulations = resultat.RoundTabulations.Select(ay => new RoundTabulationDTO {
-					ColumnCount = ay.ColumnCount,
-					EnumArrondi = ay.EnumArrondi,
-					EnumFrequency = ay.EnumFrequency,
-					EnumPourMilling = ay.EnumPourMilling,
-					LabelPourValeur = ay.LabelPourValeur,
-					MaskInput = ay.MaskInput,
-					MasterCategoryId = ay.MasterCategoryId,
-					RowCount = ay.RowCount,
-					TabCell = ay.TabCell.Select(az => new TabCellOutputDTO {
-						TotalEnfant = az.TotalEnfant,
-						TotalPath = az.TotalPath,
-						Values = az.Values,
-						ValueType = az.ValueType
+				RoundTabulations = resultat.RoundTabulations.Select(tabulation => new RoundTabulationDTO {
+					ColumnCount = tabulation.ColumnCount,
+					EnumArrondi = tabulation.EnumArrondi,
+					EnumFrequency = tabulation.EnumFrequency,
+					EnumPourMilling = tabulation.EnumPourMilling,
+					LabelPourValeur = tabulation.LabelPourValeur,
+					MaskInput = tabulation.MaskInput,
+					MasterCategoryId = tabulation.MasterCategoryId,
+					RowCount = tabulation.RowCount,
+					TabCell = tabulation.TabCell.Select(cell => new TabCellOutputDTO {
+						TotalEnfant = cell.TotalEnfant,
+						TotalPath = cell.TotalPath,
+						Values = cell.Values,
+						ValueType = cell.ValueType
 					}).Infix()
 				}).Infix()
 			};
