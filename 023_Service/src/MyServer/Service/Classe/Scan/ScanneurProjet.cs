@@ -122,7 +122,7 @@ public sealed class ScanneurProjet
                     itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.TableauDeBord,
                         dashboard.GetName(),
                         dashboard.IdDashboard,
-                        dashboard.ProprietairesDashboard.Select(oo => new MyKernel.BI.BI.Classe.AuditUtilisateur(oo.Login, oo.Prenom, oo.Nom, oo.Identifiant, oo.IsGroupe)).ToList(),
+                        dashboard.ProprietairesDashboard.Select(proprietaire => new MyKernel.BI.BI.Classe.AuditUtilisateur(proprietaire.Login, proprietaire.Prenom, proprietaire.Nom, proprietaire.Identifiant, proprietaire.IsGroupe)).ToList(),
                         []));
                 foreach (var diffusion in utilisationChamp.Diffusions)
                     itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Diffusion,
@@ -164,7 +164,7 @@ public sealed class ScanneurProjet
                     itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.TableauDeBord,
                         dashboard.GetName(),
                         dashboard.IdDashboard,
-                        dashboard.ProprietairesDashboard.Select(oo => new MyKernel.BI.BI.Classe.AuditUtilisateur(oo.Login, oo.Prenom, oo.Nom, oo.Identifiant, oo.IsGroupe)).ToList(),
+                        dashboard.ProprietairesDashboard.Select(proprietaire => new MyKernel.BI.BI.Classe.AuditUtilisateur(proprietaire.Login, proprietaire.Prenom, proprietaire.Nom, proprietaire.Identifiant, proprietaire.IsGroupe)).ToList(),
                         []));
                 foreach (var diffusion in utilisationModele.Diffusions)
                     itemImpacteds.Add(new MyKernel.BI.BI.Classe.ImpactEtDependanceItemImpacted(MyKernel.BI.BI.MyEnum.EnumImpactEtDependanceTypeItemImpacted.Diffusion,
