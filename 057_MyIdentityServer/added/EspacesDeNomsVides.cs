@@ -1,4 +1,4 @@
-// Namespaces that IdentityProviderEFHelper.GetParametreEF.cs imports but that no part of the snapshot fills, and from which it uses
+// Namespaces that IdentityProviderEFHelper.GetParametreEF.cs imports but that no part fills, and from which it uses
 // no type: declared empty so that its using directives resolve (no type is added to them here).
 namespace MyIdentity.Server.Implementation { }
 namespace MyIdentityProvider.Service.Implementation { }

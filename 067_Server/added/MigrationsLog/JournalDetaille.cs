@@ -7,7 +7,7 @@ namespace MyKernel.Server.MigrationsLog
 {
     /// <summary>
     /// The log store's tables as LogDbContext's model holds them (the detailed field, dashboard and distribution logs,
-    /// the parameters); the first-commit migrations of MigrationsLog belong to another store.
+    /// the parameters); the other migrations of MigrationsLog (Initial, AddSessionName) belong to another store.
     /// </summary>
     public partial class JournalDetaille : Microsoft.EntityFrameworkCore.Migrations.Migration
     {
