@@ -49,8 +49,7 @@ namespace MyDatabase.Interface.MyEnum
                 // Intersect keeps the order of the first sequence and drops duplicates, so the
                 // result follows the enum order, not the order of this list, and is recomputed on
                 // every enumeration.
-                IEnumerable<EnumConnexion> res = valeurs.Intersect(liaiseon);
-                return res;
+                return valeurs.Intersect(liaiseon);
             }
         }
     }
