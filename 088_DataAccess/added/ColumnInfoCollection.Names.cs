@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	internal partial class ColumnInfoCollection
 	{
-		/// <summary>The position of the column of that name (and alias, when given), -1 when none: IndexOfColumn under the name DataAccess.9.cs calls.</summary>
+		/// <summary>The position of the column of that name (and alias, when given), -1 when none: IndexOfColumn under the name DataAccess.ReplicateStatus.cs calls.</summary>
 		public int FindIndex(string columnName, string columnAlias) { return IndexOfColumn(columnName, columnAlias); }
 		// The names AliasColumnResolver and CacheTableSynchronizer call, one line each: 087's AliasColumnResolver
 		// calls IndexOfColumn(name, alias), IsKeyAt, GetColumnAlias2 and GetColumnName2 at the same places;

@@ -3,7 +3,7 @@ using System;
 namespace DataAccess
 {
 	/// <summary>
-	/// EmptyBytes is also the base of the protocol components that the wrappers of DataAccess.5.cs and the crypto,
+	/// EmptyBytes is also the base of the protocol components that the wrappers of DataAccess.Wrappers.cs and the crypto,
 	/// XML and mail code make with their context object (XmlTextParser, RsaProcessor, DigestProcessor, ...):
 	/// Qj reads ("Name") or sets ("Name=value") a setting, which each component handles before handing the rest to
 	/// its base (the base knows UseFIPSCompliantAPI, the process-wide FIPS switch hmp); yv is the component's error

@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The file service of the script operations ("file.service") over the local file system: the local twin of
-	/// HttpFileSystem (src/DataAccess.5.cs), which serves the same IServiceLocator over HTTP. A mode holds 'r' to read,
+	/// HttpFileSystem (src/DataAccess.Wrappers.cs), which serves the same IServiceLocator over HTTP. A mode holds 'r' to read,
 	/// 'w' to write, '+' to append and 'f' to force (the missing folders of a file written are made); a write without append
 	/// replaces the file when asked (truncate). The operations
 	/// (ReadFileAction, WriteFileAction, ReadLineAction, MoveAction, ...) cast the context's "file.service" to it.

@@ -2,7 +2,7 @@ using System;
 
 namespace DataAccess
 {
-	// The protocol components that the wrappers of src/DataAccess.5.cs make (ChannelWrapper, TransferWrapper,
+	// The protocol components that the wrappers of src/DataAccess.Wrappers.cs make (ChannelWrapper, TransferWrapper,
 	// StreamWrapper2, LineFormatterWrapper). No part holds them and no caller shows their protocol: they are declared
 	// with what the wrappers call, made with their owner (whose events they would raise) and context, keeping the
 	// values that the wrappers set; their settings (Qj) and Dispose are those of the component base EmptyBytes.

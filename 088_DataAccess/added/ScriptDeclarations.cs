@@ -1,7 +1,7 @@
 namespace DataAccess
 {
-	// Types of the script engine and the session layer that no part holds, declared for the interfaces of DataAccess.12.cs and
-	// DataAccess.11.cs that name them (IDocumentContext, IQueryHandler, IResultApplier, ISessionOperations, ...): no file in the
+	// Types of the script engine and the session layer that no part holds, declared for the interfaces of DataAccess.StructsAndInterfaces.cs and
+	// DataAccess.DelegatesAndInterfaces.cs that name them (IDocumentContext, IQueryHandler, IResultApplier, ISessionOperations, ...): no file in the
 	// build calls a member of them yet, so they hold none (each is partial for the members their callers will need). Without
 	// the first, the callers' ExecutionContext bound to System.Threading.ExecutionContext.
 
@@ -15,7 +15,7 @@ namespace DataAccess
 	{
 	}
 
-	/// <summary>The context of a change session (the session callbacks of DataAccess.11.cs).</summary>
+	/// <summary>The context of a change session (the session callbacks of DataAccess.DelegatesAndInterfaces.cs).</summary>
 	internal partial class SessionContext
 	{
 	}

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// The listeners that the component wrappers of src/DataAccess.5.cs hand their events to, and the event
+	// The listeners that the component wrappers of src/DataAccess.Wrappers.cs hand their events to, and the event
 	// interfaces that the components call on their owner: written from the calls (no implementer is in the repo;
 	// where no caller names a member the interface stays empty).
 

@@ -7,7 +7,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess {
 	// Moved unchanged out of CoreTypeConverter.cs (ga10a): the converters of a connection and of a database and their
-	// preferred formats, which take the knot's IConnectionHost (DataAccess.12.cs); out of the build with the knot.
+	// preferred formats, which take the knot's IConnectionHost (DataAccess.StructsAndInterfaces.cs); out of the build with the knot.
 	internal partial class CoreTypeConverter {
 		public static CoreTypeConverter CreateForConnection(IConnectionHost d) {
 			// Each connection gets its own copy of the shared default, so the settings below never

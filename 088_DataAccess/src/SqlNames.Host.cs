@@ -3,7 +3,7 @@ using DataAccess;
 namespace DataAccess
 {
 
-// Moved unchanged out of SqlNames.cs (ga10a): SameTable takes the knot's IConnectionHost (DataAccess.12.cs); out of the
+// Moved unchanged out of SqlNames.cs (ga10a): SameTable takes the knot's IConnectionHost (DataAccess.StructsAndInterfaces.cs); out of the
 // build with the knot.
 internal partial class SqlNames
 {

@@ -751,7 +751,7 @@ namespace DataAccess
 				throw new Exception(ErrorFactory.a("Invalid query [{0}].", new object[] { target }));
 			}
 
-			// A bracketed name part: "]" doubled, as DataAccess.10.cs quotes its key columns.
+			// A bracketed name part: "]" doubled, as DataAccess.DataAccessBase.cs quotes its key columns.
 			private static string Quote(string name)
 			{
 				return name == null ? null : name.Replace("]", "]]");

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ByteBuffer2's text operations under the names the XML canonicalizer (DataAccess.4.cs) and the AS4 component call
+	/// ByteBuffer2's text operations under the names the XML canonicalizer (DataAccess.XmlCanonicalization.cs) and the AS4 component call
 	/// them by, one line each over its own: a text's occurrences replaced (the escaping of &amp;, &lt; and &gt;), whether
 	/// the content equals or starts with a text, the position of a text, the content kept from one position up to another,
 	/// a text appended.

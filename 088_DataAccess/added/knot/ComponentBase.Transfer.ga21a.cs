@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// ComponentBase's members that SoapClient (DataAccess.3.cs) and TransferClient call beyond ComponentBase.Http.ga20a.cs and
+	// ComponentBase's members that SoapClient (DataAccess.Soap.cs) and TransferClient call beyond ComponentBase.Http.ga20a.cs and
 	// ComponentBase.Clients.ga21a.cs (twin: 087's HttpClientCore)
 	internal partial class ComponentBase
 	{

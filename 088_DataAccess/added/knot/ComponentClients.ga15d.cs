@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	// The listeners of two component wrappers (ReceiptClient over AS2Receiver, DocumentClient over SessionConnector) and the
 	// event interface ReceiptClient is listed under, written from the calls as WrapperListeners.cs writes those of
-	// src/DataAccess.5.cs's wrappers (no implementer is in the repo; where no caller names a member the interface stays empty).
+	// src/DataAccess.Wrappers.cs's wrappers (no implementer is in the repo; where no caller names a member the interface stays empty).
 
 	/// <summary>Events of the receipt wrapper ReceiptClient (no caller names them).</summary>
 	internal interface ReceiptClientBase

@@ -29,7 +29,7 @@ namespace DataAccess
 		void ResponseLine(string line);
 	}
 
-	/// <summary>The events of the TLS session (System.Data.EvdeFen.GoogleAnalytics.2.cs): alerts, data in and out,
+	/// <summary>The events of the TLS session (System.Data.EvdeFen.GoogleAnalytics.TlsOptions.cs): alerts, data in and out,
 	/// the handshake's start and end, the server's and the client's certificate to accept, messages.</summary>
 	internal interface ITlsEventSink
 	{
@@ -69,7 +69,7 @@ namespace DataAccess
 		void OnOutputData(byte[] data);
 	}
 
-	/// <summary>The events of the AS4 client (System.Data.EvdeFen.Googleanalytics.3.cs): its log, the signing and
+	/// <summary>The events of the AS4 client (System.Data.EvdeFen.Googleanalytics.As4Adapters.cs): its log, the signing and
 	/// encryption certificates it needs, errors, warnings, steps, progress, information, the message sent, chunks
 	/// received, the response code and the security tokens.</summary>
 	internal interface IAs4ClientListener

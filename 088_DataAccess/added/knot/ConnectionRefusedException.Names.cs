@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// The error code under the name DataAccess.6.cs's response handling reads it by (301 a redirect, the socket codes a lost connection).
+	// The error code under the name DataAccess.PoolAndErrors.cs's response handling reads it by (301 a redirect, the socket codes a lost connection).
 	internal partial class ConnectionRefusedException
 	{
 		public int J() { return GetErrorCode(); }

@@ -1,5 +1,5 @@
 // Signature-only hider: CryptoHashing.V decrypts the strings that the driver hides (the embedded OAuth client id and
-// secret of DataAccess.5.cs, OAuthRedirectHandler's protected data, FileUtilitiesOptions' key, ParserFCe's "PASSWORD"
+// secret of DataAccess.Wrappers.cs, OAuthRedirectHandler's protected data, FileUtilitiesOptions' key, ParserFCe's "PASSWORD"
 // cipher) and D is that cipher's other half. Neither is written: they decode nothing and give their result's empty value,
 // so what they hide stays unreadable (README, "Hidden strings left unreadable").
 namespace DataAccess

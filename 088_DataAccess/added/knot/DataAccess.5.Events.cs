@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// The component events of the wrappers in src/DataAccess.5.cs on the wrappers' own methods, one line each.
+	// The component events of the wrappers in src/DataAccess.Wrappers.cs on the wrappers' own methods, one line each.
 	// ConnectionWrapper lists the parser's events in alphabetical order of their names (characters, comment, end
 	// element, end prefix, error, entity, whitespace, meta, PI, section, start element, start prefix: the argument
 	// shapes of its list fit that order only); XmppAgentWrapper likewise (buddy, connected, connection status,
@@ -22,7 +22,7 @@ namespace DataAccess
 		void IEdiWriter.Xm(string uri, string localName, string qualifiedName, bool isEmpty) => OnFileSent(uri, localName, qualifiedName, isEmpty);
 		void IEdiWriter.tt(string prefix, string uri) => OnPairSent(prefix, uri);
 
-		// The names under which the response filters (DataAccess.6.cs) and the OAuth client read a document: a setting,
+		// The names under which the response filters (DataAccess.PoolAndErrors.cs) and the OAuth client read a document: a setting,
 		// input text, whether a path exists (then SetLabel selects it), an attribute and the text of the selected element.
 		public string LC(string setting) => QueryValue(setting);
 		public void Lk(string text) => Input(text);

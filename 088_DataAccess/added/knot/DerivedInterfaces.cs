@@ -134,7 +134,7 @@ namespace DataAccess
 
 namespace DataAccess
 {
-	// A member that callers call on IAggregateTarget of DataAccess.12.cs and that its implementer has.
+	// A member that callers call on IAggregateTarget of DataAccess.StructsAndInterfaces.cs and that its implementer has.
 
 	/// <summary>Implemented by AggregatedColumn.</summary>
 	internal partial interface IAggregateTarget

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The events of the DNS components (DataAccess.2.cs's TcpTransport and StreamTransport, the DnsClient of
+	/// The events of the DNS components (DataAccess.DnsAndCertificates.cs's TcpTransport and StreamTransport, the DnsClient of
 	/// System.Data.EvdeFen.CODE.internal_dns.DnsClient.version_big.cs), which take their owner as listener when it is one and
 	/// which no class implements (as the listeners of added/knot/ComponentListeners.cs): an error's code and text, a
 	/// transport's message with its host and port, the server certificate to accept (the answer in accept[0]), a query's

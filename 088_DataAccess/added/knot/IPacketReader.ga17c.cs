@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// PartialPacketStream's source and its own reading side (it implements both; its callers settle it). The name
-	// IByteReader is taken by the result sets' raw-bytes interface (CanRead/ReadBytes in DataAccess.12.cs), so
+	// IByteReader is taken by the result sets' raw-bytes interface (CanRead/ReadBytes in DataAccess.StructsAndInterfaces.cs), so
 	// PartialPacketStream.cs names this one IPacketReader.
 	internal interface IPacketReader
 	{

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>ProviderConnection's members under the short names QueryExecutionBase and the statements of
-	/// System.Data.EvdeFen.GoogleAnalytics.4.cs call, each read at the same call of 087's twin (zJD.cs, Statement.cs) on
+	/// System.Data.EvdeFen.GoogleAnalytics.StatementHandlers.cs call, each read at the same call of 087's twin (zJD.cs, Statement.cs) on
 	/// ProviderConnection2, whose readable member has the same role here.</summary>
 	partial class ProviderConnection
 	{

@@ -4,7 +4,7 @@ namespace DataAccess
 	/// The schema generation lock's names (ga14n) at the step where SchemaFileConnection and DataAccessBase2 take it
 	/// around writing schema files: U the test that also picks the per-connection lock in DataAccess.10's GetSchemaLocation
 	/// (GetError; 089's twin tests GetOwner at both places), f takes it for writing, E gives it back (087's twin
-	/// ReaderSession: e, L, X at the same steps); dao230.2.cs's class got the word partial.
+	/// ReaderSession: e, L, X at the same steps); dao230.TimeValues.cs's class got the word partial.
 	/// </summary>
 	internal partial class HybridReaderWriterLock
 	{

@@ -1,8 +1,8 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The engine's statement kinds under the names 088's statement dispatch calls (StatementFactory in DataAccess.7.cs,
-	/// the handlers of System.Data.EvdeFen.GoogleAnalytics.4.cs, QueryExecutionBase): files that name the engine's types in
+	/// The engine's statement kinds under the names 088's statement dispatch calls (StatementFactory in DataAccess.AggregatesAndModifiers.cs,
+	/// the handlers of System.Data.EvdeFen.GoogleAnalytics.StatementHandlers.cs, QueryExecutionBase): files that name the engine's types in
 	/// full and so do not see EvdeFen.Sql's own extensions (SqlParserStatementKinds, SqlStatementJoins) reach them here.
 	/// </summary>
 	internal static class SqlParserKinds

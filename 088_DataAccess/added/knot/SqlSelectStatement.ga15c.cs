@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The option of a SELECT that WildcardExpander (SqlModProcessors.2.cs) carries over to the statement it rebuilds: the
+	/// The option of a SELECT that WildcardExpander (SqlModProcessors.Wildcards.cs) carries over to the statement it rebuilds: the
 	/// engine's SqlSelectStatement holds none, so it is kept beside the statement (none until one is set).
 	/// </summary>
 	internal static class SqlSelectStatementOptions

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// DirectInsertWriter's/TempTableInsertWriter's short names of ITableBuilder's members (DataAccess.12.cs), by the calls' shapes:
+	// DirectInsertWriter's/TempTableInsertWriter's short names of ITableBuilder's members (DataAccess.StructsAndInterfaces.cs), by the calls' shapes:
 	// the base table, the selected columns, the table name logged, the caller's transaction, the batch DataTable.
 	internal static class TableBuilderNames
 	{

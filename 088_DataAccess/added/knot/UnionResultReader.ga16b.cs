@@ -1,5 +1,5 @@
 // UnionResultReader's cursor binding (the recursive CTE's queue bound to the union): the join session that takes a cursor,
-// IBindableJoinSession (DataAccess.12.cs), the one interface that declares BindCursor(IResultCursor).
+// IBindableJoinSession (DataAccess.StructsAndInterfaces.cs), the one interface that declares BindCursor(IResultCursor).
 global using ICursorBinder = DataAccess.IBindableJoinSession;
 
 namespace DataAccess
