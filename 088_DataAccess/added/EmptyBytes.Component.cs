@@ -48,7 +48,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The text encoding of the component's input and output, by name ("utf-8", ...), and LX() its name (its callers
-		/// pass it where a charset name is asked: Encoding.GetEncoding, a(name), WriteEncoded; ga12e).</summary>
+		/// pass it where a charset name is asked: Encoding.GetEncoding, a(name), WriteEncoded).</summary>
 		public void a(string encodingName)
 		{
 			encoding = System.Text.Encoding.GetEncoding(encodingName);

@@ -15,7 +15,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The callbacks of a secure connection that files and certificate hashes are handed to. TlsHandshake calls
-	/// (ga21e): Qd a log line, v the peer's certificate (encoded, two names, the validation status, the verdict in place);
+	/// them: Qd a log line, v the peer's certificate (encoded, two names, the validation status, the verdict in place);
 	/// the implementers name them OnMessage/ForwardMessage/OnProtocolSelected/OnError and OnTlsVerify/DispatchCertificates/
 	/// ValidateCertificate/OnMdnReceived (Http3Connection, TlsOptionsHandler, TlsHandshake2, StatusClient).</summary>
 	internal interface ICallbackSink

@@ -6,8 +6,8 @@ using System.Runtime.CompilerServices;
 using EvdeFen.Sql;
 
 namespace DataAccess {
-	// Moved unchanged out of CoreTypeConverter.cs (ga10a): the converters of a connection and of a database and their
-	// preferred formats, which take the knot's IConnectionHost (DataAccess.StructsAndInterfaces.cs); out of the build with the knot.
+	// The converters of a connection and of a database and their preferred formats, which take the connection as
+	// IConnectionHost (DataAccess.StructsAndInterfaces.cs).
 	internal partial class CoreTypeConverter {
 		public static CoreTypeConverter CreateForConnection(IConnectionHost d) {
 			// Each connection gets its own copy of the shared default, so the settings below never

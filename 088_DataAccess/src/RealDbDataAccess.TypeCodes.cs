@@ -1,7 +1,7 @@
 using System;
 
 namespace DataAccess {
-  // Moved unchanged out of RealDbDataAccess.cs (ga10a): a type code's name and the date test of a code, which built files call.
+  // A type code's name and the date test of a code, which other files call.
   internal abstract partial class RealDbDataAccess {
     public static string GetTypeNameForCode(int typeCode) {
       switch (typeCode) {

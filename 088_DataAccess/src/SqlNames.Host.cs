@@ -3,8 +3,7 @@ using DataAccess;
 namespace DataAccess
 {
 
-// Moved unchanged out of SqlNames.cs (ga10a): SameTable takes the knot's IConnectionHost (DataAccess.StructsAndInterfaces.cs); out of the
-// build with the knot.
+// SameTable, which takes the connection as IConnectionHost (DataAccess.StructsAndInterfaces.cs).
 internal partial class SqlNames
 {
   /// <summary>

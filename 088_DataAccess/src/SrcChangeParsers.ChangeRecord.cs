@@ -1,5 +1,5 @@
 namespace DataAccess {
-	// Moved unchanged out of SrcChangeParsers.cs (ga10c): the record that ChangeLogParser's decoders give.
+	// The record that ChangeLogParser's decoders give.
 	/// <summary>
 	/// Operation codes: 0 is insert, 1 is update, 2 is delete and 4 is commit. values is indexed
 	/// like the result set's metadata.

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
-	/// <summary>TlsHandshake as a client against .NET's TLS server (ga21e): the peer certificate's key type (CertificateHandle
+	/// <summary>TlsHandshake as a client against .NET's TLS server: the peer certificate's key type (CertificateHandle
 	/// read every key as type 255), the RSA check of the server's signature (RsaProvider took the signature for the hash) and
 	/// the ECDSA one (CryptoFactory.E hashed TLS's hash again).</summary>
 	public class TlsHandshakeTests

@@ -1,4 +1,4 @@
-// The MIME parts' names for what the driver holds under other names (ga12c): PathHelper is TempFile (a file path: its name,
+// The MIME parts' names for what the driver holds under other names: PathHelper is TempFile (a file path: its name,
 // its length) and ProtocolException is EdiException (the components' error: a code and a message, GetMessage of any error).
 global using PathHelper = DataAccess.TempFile;
 global using ProtocolException = DataAccess.EdiException;

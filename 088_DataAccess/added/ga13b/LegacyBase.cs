@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The S3/Google Storage component that LegacyAdapter derives from (ga13b), held by no part: made with nothing or with
+	/// The S3/Google Storage component that LegacyAdapter derives from, held by no part: made with nothing or with
 	/// the listener of its events, which ObjectStoreConnector passes as itself (both interfaces are it), as 089's twin
 	/// StorageClient passes its IStorageCallbacks to its LegacyBase. Its settings and object calls (D, E, h, b, ..., Di)
 	/// are in added/knot/LegacyBase.Storage.ga14n.cs.

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// ICallbackSink's members (ga21e) over AS2Receiver's methods of the same shape (in the build with AS2Receiver.cs since ga22a)
+	// ICallbackSink's members over AS2Receiver's methods of the same shape
 	internal partial class AS2Receiver
 	{
 		void ICallbackSink.Qd(string message) { NotifyFile(message); }

@@ -5,7 +5,7 @@ using System.IO.Compression;
 namespace DataAccess
 {
 	/// <summary>
-	/// What the archive reader tells JarProfileReader's ProfileExtractor while it extracts (ga14c): the files about to be
+	/// What the archive reader tells JarProfileReader's ProfileExtractor while it extracts: the files about to be
 	/// extracted, each file's start, its bytes (with writetoprogressevent), its end, and an error of a file, in the
 	/// shapes of ProfileExtractor's handlers, as 087's JarToolkit.cs holds them for 087's twin JarProfile.cs (Jot), and its
 	/// Close (JarOS.cs's CompressedStream closes its reader in CloseReader; ProfileExtractor's Close closes the archive).
@@ -26,7 +26,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The ZIP (JAR) archive of a connection's profile package (ga14c), held by no part, ported from 087's JoF (JarToolkit.cs,
+	/// The ZIP (JAR) archive of a connection's profile package, held by no part, ported from 087's JoF (JarToolkit.cs,
 	/// the reader of 087's twin JarProfile.cs, itself after 090's JarArchiveReader) over System.IO.Compression, under the
 	/// names ProfileExtractor calls: q(stream) opens it, R reads its directory, x the entry count, Y an entry's name by index
 	/// (q() the name last asked for, the current file), i a setting "name=value" (writetoprogressevent, WriteToFile: the files

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// AssemblyLoader (declared by no part, ga13d): a database provider's descriptor, 087's DataProvider
+	/// AssemblyLoader (declared by no part): a database provider's descriptor, 087's DataProvider
 	/// (087_SqlFunctions/src/SqlFunctions/DataProvider.cs). Its one subclass here, SqlAnywhereDatabaseInfo, is 087's
 	/// SqlAnywhereDescriptor member for member, so its override names pair with DataProvider's abstract members by place
 	/// (the same values, kinds and order): GetProviderName ProviderName, GetCatalogPrefix/GetSchemaPrefix/GetQuotePrefix/

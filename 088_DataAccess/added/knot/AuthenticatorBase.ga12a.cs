@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// AuthenticatorBase (held by no part of 088, ga12a): the base of the SASL mechanisms the mail and XMPP clients answer
+	/// AuthenticatorBase (held by no part of 088): the base of the SASL mechanisms the mail and XMPP clients answer
 	/// a server with (DigestAuthenticator, PlainAuth, XOAuth2Auth), from their calls: ComputeResponse(user, password,
 	/// authorization id) gives the response, encoded by encodingMode (SetEncodingMode, XmppClient's f: 1, Base64, as the
 	/// coded encodings of StringUtil2 number it; -1, the start, none), as DigestAuthenticator encodes and decodes with it.

@@ -4,7 +4,7 @@ using System.IO;
 namespace DataAccess
 {
 	/// <summary>
-	/// The static helpers that the crypto components call on Base64Encoder (ga14g): f(bytes, count, target) Base64 and U(text,
+	/// The static helpers that the crypto components call on Base64Encoder: f(bytes, count, target) Base64 and U(text,
 	/// target) back (DigestProcessor.GetDigest encodes a raw digest with f and decodes an encoded one with U), S(bytes, offset,
 	/// count, target) base64url and V(text, target) back (JoseHeaderBase writes its iv, tag and thumbprints with S, the "iv"
 	/// and "tag" of a JOSE header, and reads its raw header with V), x(path) a file's length (DigestProcessor's total for its

@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// BatchControl (ga16b): the bulk batch manager ProviderConnection.CreateBatchOperation makes when the statement's kind is
+	/// BatchControl: the bulk batch manager ProviderConnection.CreateBatchOperation makes when the statement's kind is
 	/// among the bulk modes. Ported from its readable twin 087's MemoryBatchManager (ProviderConnection2 makes it at the same
 	/// place): each batched row is staged in a table of the connection's local access (PseudoTableMetadataAccess, 087's
 	/// VirtualDataAccess), one table per target table and statement kind; ExecuteBatch runs one INSERT/UPSERT/UPDATE/DELETE

@@ -42,7 +42,7 @@ namespace DataAccess
 namespace DataAccess
 {
 	/// <summary>
-	/// The parsed statements of a pushed SELECT, as JoinExecutionContext.BuildSelectStatement (r) gives them (ga13a): its one
+	/// The parsed statements of a pushed SELECT, as JoinExecutionContext.BuildSelectStatement (r) gives them: its one
 	/// implementer, SelectRewriter2's ParsedStatements, holds one SqlParser per planned SQL fragment and a flag, the planner's
 	/// IsEmpty; DataAccess.cs reads NI as the parsers (the only SqlParser[] it has) and Nm as that flag (its only bool), one of
 	/// the two conditions under which it runs the statement directly.

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	/// <summary>ByteBuffer (DigestState) under the short names the JOSE and digest components call it by (ga14g).</summary>
+	/// <summary>ByteBuffer (DigestState) under the short names the JOSE and digest components call it by.</summary>
 	internal partial class ByteBuffer
 	{
 		/// <summary>Appends the bytes: DigestProcessor.AppendInput, JwsVerifier's and JweEncryptor's payload and SecurityConfiguration's output gather their input with it.</summary>

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace DataAccess
 {
-	/// <summary>ByteBuffer (DigestState) under the short names ProtectedKeyImporter calls it by as its token and S-expression builder (ga14l).</summary>
+	/// <summary>ByteBuffer (DigestState) under the short names ProtectedKeyImporter calls it by as its token and S-expression builder.</summary>
 	internal partial class ByteBuffer
 	{
 		/// <summary>Appends a character: EncodeKey's brackets and colons.</summary>

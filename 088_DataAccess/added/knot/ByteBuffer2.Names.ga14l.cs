@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	/// <summary>ByteBuffer2 under the short names ProtectedKeyImporter calls it by (ga14l).</summary>
+	/// <summary>ByteBuffer2 under the short names ProtectedKeyImporter calls it by.</summary>
 	internal partial class ByteBuffer2
 	{
 		/// <summary>The byte at an index: ImportKeyBytes tests the decrypted key's opening brackets.</summary>

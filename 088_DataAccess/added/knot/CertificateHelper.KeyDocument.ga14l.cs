@@ -9,7 +9,7 @@ using Org.BouncyCastle.X509;
 
 namespace DataAccess
 {
-	/// <summary>The keys of the certificate documents (PublicKeyInfo2) read, written and used to sign (ga14l), over BouncyCastle.</summary>
+	/// <summary>The keys of the certificate documents (PublicKeyInfo2) read, written and used to sign, over BouncyCastle.</summary>
 	internal static partial class CertificateHelper
 	{
 		/// <summary>Reads a PKCS#8 private key's bytes into the key, with its public part (D106 reads a PFX's EC (3) and EdDSA (4) keys so).</summary>

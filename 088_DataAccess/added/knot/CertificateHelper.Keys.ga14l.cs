@@ -8,7 +8,7 @@ using Org.BouncyCastle.X509;
 namespace DataAccess
 {
 	/// <summary>
-	/// The key model's helpers (ga14l): the key factory D106 asks for by algorithm, the SSH key blobs of the EC and EdDSA keys
+	/// The key model's helpers: the key factory D106 asks for by algorithm, the SSH key blobs of the EC and EdDSA keys
 	/// (SshTransport.ExtractKeyParameters), a certificate's key as PEM (CertificateHandle), and the stores' key objects read
 	/// from and written to BouncyCastle's key parameters (TokenStoreProvider and PfxCertificateStore).
 	/// </summary>

@@ -8,7 +8,7 @@ using Org.BouncyCastle.X509;
 namespace DataAccess
 {
 	/// <summary>
-	/// CertificateManager's CheckOCSP and CheckCRL settings (ga15c), over BouncyCastle: the certificate's revocation status at
+	/// CertificateManager's CheckOCSP and CheckCRL settings, over BouncyCastle: the certificate's revocation status at
 	/// the time point (its CertValidateTimePoint, now when empty), asked of its OCSP responder or read from its CRLs. The
 	/// issuer is the second certificate when it issued the first, else the chain's certificate whose subject is the issuer.
 	/// A revoked certificate is an error; so is one whose status cannot be had when strict (CertificateManager passes true).

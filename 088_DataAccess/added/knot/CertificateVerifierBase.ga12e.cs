@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// CertificateVerifierBase (held by no part, ga12e): the owner of a CertificateManager that hears its results. The manager
+	/// CertificateVerifierBase (held by no part): the owner of a CertificateManager that hears its results. The manager
 	/// fires each certificate of a validated chain (FireCertChain) and each one listed from a store (FireCertList) before
 	/// writing its output line; they reach the handlers CheckChain and AddCertificate, which CertificateStore (DataAccess.DnsAndCertificates.cs)
 	/// overrides to take a chain's status and to collect a store's subjects. The store list, progress, status and log events

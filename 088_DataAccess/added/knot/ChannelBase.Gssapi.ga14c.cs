@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	internal partial class ChannelBase
 	{
-		/// <summary>V(challenge, user) (ga14c): the last step of a GSSAPI sign-in (RFC 4752 3.1), after the Kerberos tokens of b:
+		/// <summary>V(challenge, user): the last step of a GSSAPI sign-in (RFC 4752 3.1), after the Kerberos tokens of b:
 		/// the server's base64 message, unwrapped in the sign-in's security context, offers its security layers; the answer
 		/// chooses none (1) with the user as authorization identity, wrapped and in base64. XmppClient sends it as its SASL
 		/// response at that step, as the SMTP client sends its AnswerGssapiChallenge(challenge, user). A refused step is error

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The hooks of a component (ga14c) that XmppClient and LdapSession override: a file offered to a remote user (eA) and
+	/// The hooks of a component that XmppClient and LdapSession override: a file offered to a remote user (eA) and
 	/// the stream that receives a file's data (eP, which XmppClient keeps as its receive stream), which no caller calls on
 	/// the base, which offers and keeps nothing, as its other event hooks (OnConnected, OnData) do nothing.
 	/// </summary>

@@ -1,10 +1,10 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ChannelBase under MailSession's readable names (ga12a), at the places where its short-named twins call the engine:
+	/// ChannelBase under MailSession's readable names, at the places where its short-named twins call the engine:
 	/// StoreError keeps an error for the action's end as OftpSession's SetLastError does (vQ; MailSession keeps a refused
 	/// recipient's error and goes on, and reads it back as pendingError in RunAction's finally, where OftpSession2 tests O),
-	/// CompleteAction is us and Interrupt uI (ga11 read them so at the same places of RunAction).
+	/// CompleteAction is us and Interrupt uI (at the same places of RunAction).
 	/// </summary>
 	internal partial class ChannelBase
 	{
@@ -51,7 +51,7 @@ namespace DataAccess
 
 namespace DataAccess
 {
-	/// <summary>The owner of a SyslogClient (its events, ga12a): y a message received (facility and severity with their names,
+	/// <summary>The owner of a SyslogClient (its events): y a message received (facility and severity with their names,
 	/// the timestamp, host name and text, whether it parsed, the raw bytes and the sender), and LogSession's lines of its TCP
 	/// part: NW a line at a level, Nc a coded line, tG and tI a line of a host, u and e the bytes of a host (LogSession's
 	/// LogBytes and LogBytesTagged), Kd a line at a level with no host. Its one caller each; no class implements it here.</summary>

@@ -7,7 +7,7 @@ namespace DataAccess
 	{
 		private NegotiateAuthentication saslContext;
 
-		/// <summary>b(mechanism, user, password, target, challenge) (ga11f): the next base64 token of an NTLM or Kerberos
+		/// <summary>b(mechanism, user, password, target, challenge): the next base64 token of an NTLM or Kerberos
 		/// sign-in, read from its callers (Pop3Client, ImapClient, XmppClient; the SMTP client names it BuildSaslToken): an
 		/// empty challenge starts the exchange (AUTH NTLM's first token, GSSAPI's with the service principal "POP3/host" as
 		/// target), the server's base64 challenge continues it. Over .NET's NegotiateAuthentication; with no user the

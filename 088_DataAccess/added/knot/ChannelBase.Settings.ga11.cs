@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ChannelBase's connection settings (ga11), each a value the component keeps under the names its callers use.
+	/// ChannelBase's connection settings, each a value the component keeps under the names its callers use.
 	/// The local address: eI/em set the host and port (StreamTransport binds the DNS socket so; TcpListenerBase
 	/// overrides both and writes the host to cjz), GetConnectionTimeout and GetIdleTimeout read them (TcpListenerBase
 	/// binds its listener to GetConnectionTimeout() and GetIdleTimeout(); OAuthAuthorizer's WebServerPort reads

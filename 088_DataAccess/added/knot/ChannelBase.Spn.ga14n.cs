@@ -2,12 +2,12 @@ namespace DataAccess
 {
 	internal partial class ChannelBase
 	{
-		/// <summary>The Kerberos service principal of a GSSAPI sign-in (ga14n), as SshServer overrides it with its KerberosSPN
+		/// <summary>The Kerberos service principal of a GSSAPI sign-in, as SshServer overrides it with its KerberosSPN
 		/// setting; no other component takes that setting, so none is set and XmppClient and the mail session fall back to
 		/// their "XMPP/host" and "SMTP/host".</summary>
 		public virtual string cs() { return ""; }
 
-		/// <summary>The mail session's name of the same principal (ga14n).</summary>
+		/// <summary>The mail session's name of the same principal.</summary>
 		public string GetServicePrincipal() { return cs(); }
 	}
 }

@@ -8,7 +8,7 @@ namespace DataAccess
 		private byte[] lineRead;
 		private volatile byte[] heldLine;
 
-		// A line received before yi waits for one (the SSH server connection's client version line; ga18a); yi takes it.
+		// A line received before yi waits for one (the SSH server connection's client version line); yi takes it.
 		internal void HoldLine(byte[] line) { heldLine = line; Wake(); }
 
 		// The session's state anew (SshTransport's ResetSession extends it, TerminalChannel and ChannelSession.ResetChannels call it): ResetState.
@@ -42,7 +42,7 @@ namespace DataAccess
 			{
 				while (lineRead == null)
 				{
-					// A line that came before the wait (an SSH server's client sends its version line first; ga18a).
+					// A line that came before the wait (an SSH server's client sends its version line first).
 					if (heldLine != null) { lineRead = heldLine; heldLine = null; break; }
 					uA();
 				}

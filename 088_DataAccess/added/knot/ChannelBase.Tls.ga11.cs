@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// IDataSink (held by no part, ga11): the filter a socket hands its traffic to once it is attached
+	/// IDataSink (held by no part): the filter a socket hands its traffic to once it is attached
 	/// (BufferedSocketConnection.AttachDataSink), from its callers there and in TcpSocket: WK on attaching, XZ the data to
 	/// send, yN the bytes received, Ld the state kept when it is released, LZ its close, sO whether it reads from the socket
 	/// into the ring itself, yX that read. The first-commit TLS layer TlsHandshake declares it, under other member names.
@@ -25,7 +25,7 @@ namespace DataAccess
 		int yX(byte[] buffer, int offset, int count);
 	}
 
-	// The transport under TlsHandshake (ga21e, from its calls): Nd hands decrypted data up (returns the bytes taken), XO
+	// The transport under TlsHandshake (from its calls): Nd hands decrypted data up (returns the bytes taken), XO
 	// sends records (mode, a tag value), uW reports application data sent, uc an error or warning, Lu the handshake's end,
 	// uL the layer's close (detach), LW one wait cycle while the handshake runs. The three implementers hold them in this
 	// order: BufferedSocketConnection's EnqueueData, SendTagged, SendStored, OnFailure, OnIdle, DetachDataSink, PumpReceive;
@@ -52,7 +52,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// ChannelBase's TLS start (ga11): Kf, and Li and StartSsl, its names in XmppClient and MailSession at the places where
+	/// ChannelBase's TLS start: Kf, and Li and StartSsl, its names in XmppClient and MailSession at the places where
 	/// Pop3Client calls Kf (after STLS/STARTTLS, or at once for implicit TLS), put a TLS layer over System.Net.Security's
 	/// SslStream on the connected socket as its data sink and wait for the handshake. The server's certificate is told to
 	/// OnResponse(certificate, subject, issuer, status, accept) with accept[0] set when the system finds it valid; the

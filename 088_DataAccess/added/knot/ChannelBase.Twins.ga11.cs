@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ChannelBase under the readable names of OftpSession and SecureServer (ga11), where their short-named twins
+	/// ChannelBase under the readable names of OftpSession and SecureServer, where their short-named twins
 	/// OftpSession2 and TcpListenerBase call the engine at the same places: SetLastError/LastError/RaiseLastError are
 	/// vQ/O/J (an action keeps its error in O and throws it once at its end), ClearBusy is us, DoEvents uA, GetSecureMode LP,
 	/// SetDefaultPort WW, SetReadLength Wt, LengthOf EmptyBytes.k; SecureServer sends through a connection's sendString

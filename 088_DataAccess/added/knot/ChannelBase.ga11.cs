@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ChannelBase's socket engine (ga11), written from the socket layer that calls it back (BufferedSocketConnection and
+	/// ChannelBase's socket engine, written from the socket layer that calls it back (BufferedSocketConnection and
 	/// TcpSocket, whose readable names say what each call is) and from the protocol classes at the places where
 	/// StreamConnection and MailSession use readable names. The connection is a TcpSocket made at the first connect (U);
 	/// its receive, connect and poll threads call back here: f(data, complete) hands received data to OnDataReceived,
@@ -521,11 +521,11 @@ namespace DataAccess
 
 		public virtual void OnWriteReady() { OnSessionClosing(); }
 
-		/// <summary>Wy(): the ready-to-send event under the protocol classes' name (ga11f: XmppClient tells it to its owner as
+		/// <summary>Wy(): the ready-to-send event under the protocol classes' name (XmppClient tells it to its owner as
 		/// its ready event sc, WebSocketClient sends its queued bytes on it).</summary>
 		public virtual void Wy() { }
 
-		/// <summary>WW(): the component's connect (ga11f: XmppClient overrides it with its login, WebSocketClient with a
+		/// <summary>WW(): the component's connect (XmppClient overrides it with its login, WebSocketClient with a
 		/// connect to its URL; here the plain connect).</summary>
 		public virtual void WW() { Connect(); }
 

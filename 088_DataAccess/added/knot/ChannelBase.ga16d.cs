@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ChannelBase's members that TcpListenerBase, SecureServer and XmppClient call (ga16d): the component's socket under the
+	/// ChannelBase's members that TcpListenerBase, SecureServer and XmppClient call: the component's socket under the
 	/// name its callers use (087's bdr and 089's BlockingPolicy at the same places: the local host handed on as it is set,
 	/// and, in 087's HttpClientCore, the read length as in ImapClient's TraceSwitch.sr), the TLS settings check that both
 	/// listeners run before they bind, and an int setting that XmppClient and FTPServer set.

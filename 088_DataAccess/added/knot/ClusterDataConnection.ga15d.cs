@@ -17,6 +17,6 @@ namespace DataAccess
 		SqlFunctions.ItemList<string> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames() { return ConnectionPropertyNames.ToEngine(ListConnectionPropertyNames()); }
 	}
 
-	// The inner host's names come back as the engine's list; ga15a's ItemList2 conversion (FunctionRegistry.ga15a.cs) makes the copy
+	// The inner host's names come back as the engine's list; the ItemList2 conversion (FunctionRegistry.ga15a.cs) makes the copy
 	// the wrappers return.
 }

@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	// ComponentBase's members that Http3Connection (its HTTP/3 transport) calls, written from those calls (090's twin
 	// 1569733c.cs is out on the same ClientBase members): the URL's host and port, the request's header text, the log, and
-	// the response as it comes in (o), kept as eX keeps an HTTP/1.1 response (ga20a).
+	// the response as it comes in (o), kept as eX keeps an HTTP/1.1 response.
 	internal partial class ComponentBase
 	{
 		// the body bytes of the response received so far (Http3Connection compares them with Content-Length)

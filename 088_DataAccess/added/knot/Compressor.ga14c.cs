@@ -5,7 +5,7 @@ using System.IO.Compression;
 namespace DataAccess
 {
 	/// <summary>
-	/// The zlib stream of the protocol components (ga14c), held by no part, over System.IO.Compression's ZLibStream: data
+	/// The zlib stream of the protocol components, held by no part, over System.IO.Compression's ZLibStream: data
 	/// sent is compressed and flushed at the end of each piece, so the peer can read it whole (x: each XMPP request after
 	/// "&lt;compress ...&gt;&lt;method&gt;zlib&lt;/method&gt;", XEP-0138; i: each chunk of an FTP MODE Z transfer, at the
 	/// level q sets, DataConnection's 0-9 taken to 0-6, before the first chunk); data received is inflated as it comes, a

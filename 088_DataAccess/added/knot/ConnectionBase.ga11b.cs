@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ConnectionBase (held by no part, ga11b): the component base between EmptyBytes and the connection components
+	/// ConnectionBase (held by no part): the component base between EmptyBytes and the connection components
 	/// (ChannelBase and the message components MultipartMessage, SmimeMessageBuilder, OcspStream, ... derive from it).
 	/// Its callers cast to it to reach what a subclass hides: J, the thread the component's events are bound to, is a
 	/// field here where ChannelBase's J() throws the kept error (OftpSession2 and ImapClient call J() and read
@@ -37,8 +37,8 @@ namespace DataAccess
 		/// turn (XmppClient: ReadProperty, EncryptedEdiWriter and ConversionOptions: ReadOrWriteOption, TcpListenerBase and
 		/// MllpClient: ConfigureParameter, LdapSession, ImapClient and TlsOptionsHandler: HandleOption, MailSession:
 		/// HandleProperty, Pop3Client: GetSetting, SshTransport, MultipartMessage and AS2Receiver: GetOrSetOption, FtpClient:
-		/// ApplySetting), each passing what it does not know to its base, and last to EmptyBytes.Qj (ga11's chain of
-		/// ChannelBase, moved here for the message components).</summary>
+		/// ApplySetting), each passing what it does not know to its base, and last to EmptyBytes.Qj (ChannelBase's chain,
+		/// here for the message components).</summary>
 		protected internal override string Qj(SettingRequest request) => ReadProperty(request);
 
 		protected internal virtual string ReadProperty(SettingRequest request) => ReadOrWriteOption(request);

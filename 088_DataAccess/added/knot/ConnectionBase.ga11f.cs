@@ -2,13 +2,13 @@ namespace DataAccess
 {
 	internal partial class ConnectionBase
 	{
-		/// <summary>E(): the start of an action whose answer is awaited (ga11f). Read from its callers: XmppClient calls it
+		/// <summary>E(): the start of an action whose answer is awaited. Read from its callers: XmppClient calls it
 		/// before its login, before its logout's exchanges and in ExpectResponse ("Prepares waiting for the response"), the DNS
 		/// client in OpenTransport before each query it sends, whose TCP transport names it ConnectBase; ChannelBase answers it
 		/// with EnsureIdle (the last errors forgotten, the timeout counted from now); a message component awaits nothing.</summary>
 		public virtual void E() { }
 
-		/// <summary>Xj(text, code, description, extra): the connection status event (ga11f), read from its raisers: WebSocketClient
+		/// <summary>Xj(text, code, description, extra): the connection status event, read from its raisers: WebSocketClient
 		/// tells "Websocket connection broken." with the close code, Http3Connection a failed connect's host, port and message,
 		/// XmppClient tells it to its owner as the connecting event (tP(host, port, message)). The subclasses override it under
 		/// their own names (LdapSession OnServerEvent, MllpClient OnTransferEvent, FtpClient ForwardError, the SMTP client

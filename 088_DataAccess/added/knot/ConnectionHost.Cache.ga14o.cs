@@ -27,7 +27,7 @@ namespace DataAccess
 		internal ProcedureInfoCollection n(string catalog, string schema, string procedure, bool includeHidden) => ListProcedures(catalog, schema, procedure, includeHidden);
 	}
 
-	/// <summary>087's CacheManager names at the same calls: G the cache provider, w the cache connection string (k, the local access, is ga14i's i).</summary>
+	/// <summary>087's CacheManager names at the same calls: G the cache provider, w the cache connection string (k, the local access, is i).</summary>
 	internal partial class CacheSettings2
 	{
 		// ReplicateTable's cache provider (087: GetBatchScheduler().G()).
@@ -41,7 +41,7 @@ namespace DataAccess
 namespace DataAccess
 {
 	/// <summary>The local access's table operations under the names the GoogleAnalytics insert/create/delete/drop handler calls,
-	/// each the one member of that shape (D, GetTable, is ga14i's; 087's MemoryBatchManager and insert path call the same operations on the batch
+	/// each the one member of that shape (D, GetTable, stands in PseudoTableMetadataAccess.ga14i.cs; 087's MemoryBatchManager and insert path call the same operations on the batch
 	/// scheduler's access).</summary>
 	partial class PseudoTableMetadataAccess
 	{

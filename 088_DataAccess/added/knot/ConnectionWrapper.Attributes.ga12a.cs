@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	internal partial class ConnectionWrapper
 	{
-		/// <summary>The i-th attribute's name and value under the XML stream readers' names (ga12a): XmlStream and
+		/// <summary>The i-th attribute's name and value under the XML stream readers' names: XmlStream and
 		/// XmlStreamBase write a step's predicate as "[@" + a(i) + "=" + w(i) + "]", XmlStreamAggregate keeps a(i) among the
 		/// attribute names and w(i) among their values.</summary>
 		public string a(int index) { return GetAttributeName(index); }

@@ -4,7 +4,7 @@ namespace DataAccess
 	{
 		/// <summary>
 		/// The digest size in bits of a hash or HMAC name as DigestProcessor names them (GetDigestSize divides it by 8 to get
-		/// the raw digest's bytes; ga14g); an HMAC's is its hash's, md5sha1 the 36 bytes of both.
+		/// the raw digest's bytes); an HMAC's is its hash's, md5sha1 the 36 bytes of both.
 		/// </summary>
 		public static int M(string name)
 		{

@@ -8,7 +8,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The signatures of the SSH and TLS key code by key object (RSAParameters, DSAParameters, or an SshKeyBlob for ECDSA and
-	/// EdDSA), the data hashed with the hash name inside (ga14l): SshTransport signs with U and verifies with V in the raw form it
+	/// EdDSA), the data hashed with the hash name inside: SshTransport signs with U and verifies with V in the raw form it
 	/// then splits into, or reads from, the two mpints of RFC 5656 3.1.2 (r and s side by side, each a coordinate's size; EdDSA's
 	/// own form, hash name null or ""); PortableCoreLib verifies TLS's DER DSA and ECDSA signatures over a hash it took with E,
 	/// signs such a hash with DSA by q and DER-encodes that raw signature with Lw; OAuthAuthorizer signs a JWT with U over RSAParameters and "sha256".
@@ -40,7 +40,7 @@ namespace DataAccess
 			return Verify(key, signature, data, hashName, DSASignatureFormat.IeeeP1363FixedFieldConcatenation);
 		}
 
-		// TLS's DER DSA and ECDSA signatures over the hash PortableCoreLib has already taken (ga21e: hashing it again failed them)
+		// TLS's DER DSA and ECDSA signatures over the hash PortableCoreLib has already taken (hashing it again would fail them)
 		public static bool E(object key, byte[] signature, byte[] hash, string hashName)
 		{
 			if (key is DSAParameters dsaParameters)
@@ -62,7 +62,7 @@ namespace DataAccess
 			using (RSA rsa = RSA.Create(key)) return rsa.Decrypt(data, oaep ? RSAEncryptionPadding.OaepSHA1 : RSAEncryptionPadding.Pkcs1);
 		}
 
-		/// <summary>A raw DSA signature of a hash PortableCoreLib took (its TLS DSA signer splits it into a 20-byte r and s; ga21e: U hashed it again).</summary>
+		/// <summary>A raw DSA signature of a hash PortableCoreLib took (its TLS DSA signer splits it into a 20-byte r and s; U would hash it again).</summary>
 		public static byte[] q(DSAParameters key, byte[] hash, string hashName)
 		{
 			using (DSA dsa = DSA.Create(key)) return dsa.CreateSignature(hash, DSASignatureFormat.IeeeP1363FixedFieldConcatenation);

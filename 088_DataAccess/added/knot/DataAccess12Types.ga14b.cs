@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// Types that only the interfaces of DataAccess.StructsAndInterfaces.cs name (ga14b). No file calls a member of them or of the interfaces
+	// Types that only the interfaces of DataAccess.StructsAndInterfaces.cs name. No file calls a member of them or of the interfaces
 	// that name them (IPathNavigator.LocateField, IFieldResolver.ResolveField, IPathRoot.GetRootInfo,
 	// IMergeHandler.MergeRows), and no part or twin holds them, so they hold none.
 

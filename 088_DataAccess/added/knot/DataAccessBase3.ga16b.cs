@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// DataAccessBase3 as a data access (ga16b): the engine's query executor over the next access of the chain
+	/// DataAccessBase3 as a data access: the engine's query executor over the next access of the chain
 	/// (ExtraInfoFormatter's and TableFunctionAccess's new DataAccessBase3(connection, access), AppConfig.V), and the
 	/// QueryContext the sub-queries, pushed joins and sliced queries find along the chain. Ported from its readable
 	/// twin 087's ExecModel, in the shape 089's port DebugLog gives it, under 088's names: IDataSession is QueryContext,

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The file of a mail message as SMTP sends it (ga14n): StreamConnection wraps the file in it for encoding 1, which the mail
+	/// The file of a mail message as SMTP sends it: StreamConnection wraps the file in it for encoding 1, which the mail
 	/// session asks for between DATA with the headers and the "." line, where it sends the body through its transform: SMTP's
 	/// transparency (RFC 5321 4.5.2), a '.' at the start of a line sent twice.
 	/// </summary>

@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// DefaultDeflater under the short names SshTransport compresses its packets by, paired with Deflater's members by shape and
 	/// order as ZlibCompressor drives them (per chunk: a look whether input is wanted, the input, then flush and drain until
-	/// flushed, then what is pending) (ga14l; DefaultDeflater got the word partial).
+	/// flushed, then what is pending).
 	/// </summary>
 	internal sealed partial class DefaultDeflater
 	{

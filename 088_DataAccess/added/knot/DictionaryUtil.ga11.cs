@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// DictionaryUtil's names for the socket layer and the protocol classes' waits (ga11): V(lock, ms) waits up to so many
+	/// DictionaryUtil's names for the socket layer and the protocol classes' waits: V(lock, ms) waits up to so many
 	/// milliseconds on the lock ("polls for 1 ms and then waits on syncRoot for up to 10 ms", TcpSocket; FtpClient,
 	/// TcpListenerBase and OAuthAuthorizer wait 20 ms in their loops), n() the running thread (TcpSocket's WorkerThread;
 	/// FtpClient and OAuthAuthorizer compare it with their event thread), b(host, ipv6) a host's address of the IPv6 or IPv4

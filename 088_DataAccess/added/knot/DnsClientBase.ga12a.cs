@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 namespace DataAccess
 {
 	/// <summary>
-	/// DnsClientBase (held by no part, ga12a): the UDP component base of the DNS clients (DnsMxQuery, DnsClient), QUIC
+	/// DnsClientBase (held by no part): the UDP component base of the DNS clients (DnsMxQuery, DnsClient), QUIC
 	/// (QuicConnection) and syslog (SyslogClient), ported from its readable twin, 087's UdpSocketChannel, under the names the
 	/// subclasses call: DnsMxQuery's readable ones (SetActive, IsActive, Send, SetRemoteHost, Timeout, WaitSignal, ...) and the
 	/// short ones of the others (sB/WG the active state, J/b a send, Kg/KM the remote host and port, iq/iV their setters,
@@ -571,7 +571,7 @@ namespace DataAccess
 
 namespace DataAccess
 {
-	/// <summary>The dispatcher a client QuicConnection hands the packets it sends to when it has one (ga12a; its one call:
+	/// <summary>The dispatcher a client QuicConnection hands the packets it sends to when it has one (its one call:
 	/// ProcessInboundPacket(the bytes, the host and port they are from)); no file makes a QuicConnection here.</summary>
 	internal interface ConnectionDispatcher
 	{

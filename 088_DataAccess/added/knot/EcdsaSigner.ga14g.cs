@@ -4,7 +4,7 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// The ECDSA signer of a JWT assertion (JwtAssertionBuilder's ES256, ES384 and ES512; ga14g), RsaJwsSigner's twin: the key
+	/// The ECDSA signer of a JWT assertion (JwtAssertionBuilder's ES256, ES384 and ES512), RsaJwsSigner's twin: the key
 	/// is the certificate EcKeyBuilder loaded (SetKey), the input text is signed with its private key over SHA-256, SHA-384 or
 	/// SHA-512 (hash algorithm 2, 3 or 4, as JwtAssertionBuilder names them; SHA-256 when none is set), and the signature is
 	/// R and S side by side (IEEE P1363), the form a JWS's ES signatures take (RFC 7518, 3.4).

@@ -10,7 +10,7 @@ namespace DataAccess
 	/// signature format, rt and yj sign and verify a hash, Nt and Xs sign and verify a message with EdDSA (prehash,
 	/// context), K derives OpenPGP's ECDH key with a peer key, P (EdDsaSignWithKey's) derives a key from the ECDH secret with a
 	/// peer key through a KDF code (087's CngEccKey.DeriveKey: 0-6 a hash, 7-11 its HMAC, 12 the TLS PRF, 99 the raw secret;
-	/// the managed side is EdDsaEngine.D, ga15b's; ga15a).
+	/// the managed side is EdDsaEngine.D).
 	/// </summary>
 	internal abstract class EdDsaProvider
 	{

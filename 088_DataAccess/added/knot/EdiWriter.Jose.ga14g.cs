@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	/// <summary>EdiWriter's JSON writing under the short names JoseHeaderBase.ToString calls (ga14g): Dr opens the header object, T writes a field of an encoding kind, DG closes it and x gives the text.</summary>
+	/// <summary>EdiWriter's JSON writing under the short names JoseHeaderBase.ToString calls: Dr opens the header object, T writes a field of an encoding kind, DG closes it and x gives the text.</summary>
 	internal sealed partial class EdiWriter
 	{
 		public void Dr() { BeginObject(); }

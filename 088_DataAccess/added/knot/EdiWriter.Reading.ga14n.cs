@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// EdiWriter's JSON reading side (ga14n) under the names the DNS client reads a DNS-over-HTTPS answer by, over the
+	/// EdiWriter's JSON reading side under the names the DNS client reads a DNS-over-HTTPS answer by, over the
 	/// drivers' shared reader EvdeFen.Sql.JsonTree, in the steps the other JSON readers of 088 take (JwtCertificateLoader's
 	/// JsonDocument b(true), R, J(), a/J(path), E(); GoogleStorageConnector's JsonReader V("StringProcessingOptions=1")):
 	/// n the text, l whether it is kept as a tree (the one caller asks for it; the tree is always kept), nn the string

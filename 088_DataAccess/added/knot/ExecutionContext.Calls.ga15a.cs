@@ -3,7 +3,7 @@ namespace DataAccess
 	internal partial class ExecutionContext
 	{
 		// 090's OperationLoader.LoadFeedFormatter (ForNode's format, FormatterCall's feed formatter): the engine's types (CoreOperationResolver:
-		// "MELMETRO." + name, the name), then the formatters' and feed formatters' namespaces, as ga15b's h/xx look up the other formatters
+		// "MELMETRO." + name, the name), then the formatters' and feed formatters' namespaces, as h/xx look up the other formatters
 		public IFeedFormatter a(string name)
 		{
 			CoreOperationResolver resolver = (CoreOperationResolver)CoreOperationResolver.GetInstance();
@@ -25,7 +25,7 @@ namespace DataAccess
 			Run(AttributeKeys.i(this, null, name), input, receiver, output, meta);
 		}
 
-		// 087's RequestContext.ExecuteCallable (MirorelIterator's command): an operation object run so, through its feed (ga15b's StreamItemSource, 087's OperationCall)
+		// 087's RequestContext.ExecuteCallable (MirorelIterator's command): an operation object run so, through its feed (StreamItemSource, 087's OperationCall)
 		public void g(CacheHandlerBase operation, DataItem input, IResultApplier receiver, DataItem output, DataItem meta)
 		{
 			Run(new StreamItemSource(operation), input, receiver, output, meta);

@@ -5,7 +5,7 @@ using System.Security.Cryptography.X509Certificates;
 namespace DataAccess
 {
 	/// <summary>
-	/// The platform's certificate stores (ga14g): CertificateHandle and CertificateManager make it for store types 0 and 1
+	/// The platform's certificate stores: CertificateHandle and CertificateManager make it for store types 0 and 1
 	/// (USER and MACHINE), and CertificateManager.ValidateChain loads location 0 or 1 with a store name ("Root", "CA") as the
 	/// store's bytes and finds a chain's anchor in it by issuer or subject (tP, reading the record's issuer and DER). Its
 	/// certificates are the store's, each entry's alias its thumbprint, so the key of a found certificate is that

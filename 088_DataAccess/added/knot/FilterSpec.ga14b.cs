@@ -1,4 +1,4 @@
-// FilterSpec, the driver's formula builder (ga14b): ProviderConnection.GetFormulaBuilder gives its shared d, SelectBinder
+// FilterSpec, the driver's formula builder: ProviderConnection.GetFormulaBuilder gives its shared d, SelectBinder
 // its Instance, WrapperResultSet, StatementColumnResolver, ResultSetBuilder and DataAccess_origin build with one, and
 // JsonFormulaBuilder and MetadataFormulaFactory override its CreateFormula of a constant and of a function column. Ported
 // from 087's readable twin FormulaBuilder2: a parsed expression made a formula, each operand built before its parent, the
@@ -131,7 +131,7 @@ namespace DataAccess
 			{
 				formulas.Add(Build(parameters.Get(i)));
 			}
-			// 087's BuildFormulaColumn: CAST first (ConstantFormula, 087's CastFormula; ga15a)
+			// 087's BuildFormulaColumn: CAST first (ConstantFormula, 087's CastFormula)
 			if (StringUtil.Iq("CAST", name))
 			{
 				return new ConstantFormula(column, formulas);

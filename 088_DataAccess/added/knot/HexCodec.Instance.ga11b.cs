@@ -3,7 +3,7 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// HexCodec's instance side (ga11b): a component that encodes and decodes data in one format, made with its listener
+	/// HexCodec's instance side: a component that encodes and decodes data in one format, made with its listener
 	/// and its owner's lock. The format (Lf, SetFormat, setFormat): 1 Base64 (the SMTP AUTH LOGIN exchange, CRAM-MD5's
 	/// challenge, the S/MIME boundary), 2 quoted-printable (ImapClient decodes a "quoted-printable" part with 2), 3 URL
 	/// (%XX; a space as %20, '*' kept, as ProfileManager's partner directory names are rewritten after it), 8 hexadecimal

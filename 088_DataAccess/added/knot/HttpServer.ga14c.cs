@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The local callback server of OAuthRedirectHandler (ga14c), held by no part: a SecureServer, as HttpGetHandler, the
+	/// The local callback server of OAuthRedirectHandler, held by no part: a SecureServer, as HttpGetHandler, the
 	/// callback listener of OAuthAuthorizer, is one, and as 087's OAuthCallbackListener (SqlFunctions.20.cs) drives its own
 	/// in the same steps. Its names as OAuthRedirectHandler calls them: Y the TLS start mode (3 none, 1 implicit before the
 	/// certificate of an https callback URL is loaded; ChannelBase's nP), l the most bytes one delivery holds and C line

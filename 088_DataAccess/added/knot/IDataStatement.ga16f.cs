@@ -5,7 +5,7 @@ namespace DataAccess
 	internal static class DataStatementVariables16f
 	{
 		// 088's own IDataStatement (src/EvdeFen/Sql/EvdeFen.Sql.cs) declares GetContextVariableNames, the engine's does not: the
-		// statements that keep context variables (DataStatement, WrappedStatement) list theirs, any other has none (as SetContextVariable, ga15c)
+		// statements that keep context variables (DataStatement, WrappedStatement) list theirs, any other has none (as SetContextVariable)
 		public static string[] GetContextVariableNames(this IDataStatement statement)
 		{
 			if (statement is DataStatement)

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// GisbSender's IEdiLogSink members under its readable names (moved out of IEdiLogSink.ga15d.cs by ga21b; Included since ga22d, when GisbSender.cs came into the build).
+	// GisbSender's IEdiLogSink members under its readable names.
 	internal sealed partial class GisbSender
 	{
 		void IEdiLogSink.LogMessage(string message) { NotifyMessage(message); }

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// PgpMimeProcessor's IEdiLogSink members under its readable names (moved out of IEdiLogSink.ga15d.cs by ga21b; Included since ga22d, when kV3aBwLHK2amp4Vmhe.cs came into the build).
+	// PgpMimeProcessor's IEdiLogSink members under its readable names.
 	internal sealed partial class PgpMimeProcessor
 	{
 		void IEdiLogSink.LogMessage(string message) { OnMessage(message); }

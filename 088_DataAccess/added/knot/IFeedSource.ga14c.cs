@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// Where RssFeedProcessor reads its feed from (ga14c): FileFeedSource, a feed file, implements it; RssFeedProcessor
+	/// Where RssFeedProcessor reads its feed from: FileFeedSource, a feed file, implements it; RssFeedProcessor
 	/// calls Load(context, false), the one member it calls, as 087's FileFeedSource answers its ICallbackInvoker's
 	/// Execute(context, b) with Load(context, b).
 	/// </summary>

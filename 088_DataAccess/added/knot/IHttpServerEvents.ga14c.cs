@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The events of HttpServer that its owner OAuthRedirectHandler implements (ga14c), under the handler's names, each the
+	/// The events of HttpServer that its owner OAuthRedirectHandler implements, under the handler's names, each the
 	/// SecureServer event of its shape (the server's connection events, as IServerCallbacks holds them): a client asking
 	/// to connect with the answer in accept[0] (OnStatusReceived), a connection's connect result (OnConnectionOpened), the
 	/// data received (OnDataReceived, the request the handler reads the tokens from), a connection closed

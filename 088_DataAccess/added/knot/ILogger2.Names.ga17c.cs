@@ -1,8 +1,7 @@
 namespace DataAccess
 {
 	// EncodedContentStream's log calls on ILogger2 under MessageCryptoProcessor's names (IsLoggingEnabled, WriteLogEntry;
-	// GetLogLevel is ga17a's Logger2Names'), on ILogger2's members as ga17a's ILogger2.ga17a.cs gives them (GI, Bt): this
-	// file builds once that one is in.
+	// GetLogLevel is Logger2Names'), on ILogger2's members as ILogger2.ga17a.cs gives them (GI, Bt).
 	internal static class ILogger2Names
 	{
 		public static bool IsLoggingEnabled(this ILogger2 logger) { return logger.GI(); }

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// IServerEvents (declared by no part, ga13d): the server side's TLS events, each with the connection id first (TlsHandshake
+	/// IServerEvents (declared by no part): the server side's TLS events, each with the connection id first (TlsHandshake
 	/// passes ""), which TlsHandshake raises on its listener beside ICallbackSink's client-side ones and SecureServer on its
 	/// parent. Its one implementer, TlsHandshake2, names them; the callers' names are paired by their argument shapes:
 	/// e and onRequest (id, bytes, three texts, accept) ForwardCertificateRequest, Q and onCommand (id, two texts, an int[] and

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The script's last element (mirorel:last), run once after an enum's or a call's items (ga14b): EnumerateNode takes
+	/// The script's last element (mirorel:last), run once after an enum's or a call's items: EnumerateNode takes
 	/// it from its children (Visit) and runs it or writes its code after the items (RenderLast, HandleCommand). Its form is
 	/// that of its sibling FirstElement (RssFeedProcessor.cs), as 087's LastKeyword is FirstKeyword's: directly inside a
 	/// call or an enum, with no attributes, its children run in order, a provider error told to the context and thrown.

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// LdapSession's connection events on the names ChannelBase raises them by (ga14c), one line each, as ComponentMaps.cs
+	/// LdapSession's connection events on the names ChannelBase raises them by, one line each, as ComponentMaps.cs
 	/// maps the components' error events (LdapSession's OnNotice and OnSecurityEvent are declared without `override`): its
 	/// events stand in its owner's order (oUc: KO, tN, KX, KN, then the results), the connection's events in theirs
 	/// (connected, connection status, disconnected, error), and the two (code, description) events besides the connection
@@ -19,7 +19,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The request an LDAP client waits for (ga14c): made with the message id sent (SendOperation), read by the reply loop
+	/// The request an LDAP client waits for: made with the message id sent (SendOperation), read by the reply loop
 	/// (E, the id a reply must carry when IgnoreUnidentifiedPackets is on), and marked done (q(true)) by the reply that ends
 	/// the operation, which WriteRequest waits for (q()).
 	/// </summary>
@@ -38,7 +38,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The events of LdapSession that its owner takes when it is one (ga14c), in the order and shapes LdapSession raises
+	/// The events of LdapSession that its owner takes when it is one, in the order and shapes LdapSession raises
 	/// them: connected (KO), connection status (tN), disconnected (KX), error (KN), an operation's result (Nr), a search
 	/// entry (Ky) and reference (Kt), a bind's result (Nv), a page of a paged search with its cancel flag (Xr), an extended
 	/// operation's response (F), a message sent or received with its dump (ty), and the group, user and computer an Active

@@ -11,7 +11,7 @@ using Amazon.S3.Model;
 namespace DataAccess
 {
 	/// <summary>
-	/// The listener's check of a server certificate (ga14n): ObjectStoreConnector.OnBytes(certificate, subject, issuer,
+	/// The listener's check of a server certificate: ObjectStoreConnector.OnBytes(certificate, subject, issuer,
 	/// status, accept), as 089's IStorageCallbacks.WriteContent that its twin CloudStorageStore answers.
 	/// </summary>
 	internal partial interface ILegacyOptions
@@ -20,7 +20,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The settings and object calls of the storage component (ga14n), under the names ObjectStoreConnector and
+	/// The settings and object calls of the storage component, under the names ObjectStoreConnector and
 	/// GoogleStorageConnector call, ported from 089's twin (added/Knot/LegacyBase.Storage.cs, over AWSSDK.S3) at the same
 	/// steps of 087's S3TokenStore (HttpClientSession): D the bucket, E https, h/b/i/f/T the firewall (TUNNEL, SOCKS4,
 	/// SOCKS5), DD/Du/DG/Dx/Db/Dy/DK the proxy (its SSL type is .NET's own), Dh the time-out in milliseconds, DP the

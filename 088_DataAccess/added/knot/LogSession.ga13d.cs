@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// LogSession's two connections (ga13d; declared by no part): O the TCP syslog server, a SecureServer (the calls
+	/// LogSession's two connections (declared by no part): O the TCP syslog server, a SecureServer (the calls
 	/// O.D(id) give the ChannelBase of a connection id, as SecureServer.GetConnection; O.vK switches it on and off, as
 	/// SetActive; it is cast to ChannelBase for its local host and port), dov the client connection that sends (its remote
 	/// host and port, cm/Vr and VX, name each line logged without a connection id; ResetServer connects it, vB).

@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// Firebird over ODBC, which ConnectionFactory makes when MV.f(providerName) holds (ga14j): 087's FirebirdDialect at the
+	/// Firebird over ODBC, which ConnectionFactory makes when MV.f(providerName) holds: 087's FirebirdDialect at the
 	/// same place of 087's DataAccessFactory, ported member for member over 088's ODBC back end (OdbcProvider, 087's
 	/// OdbcDialect): column and key metadata are read from the RDB$ system tables.
 	/// </summary>

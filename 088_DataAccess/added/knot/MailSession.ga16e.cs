@@ -4,7 +4,7 @@ using System.Text;
 
 namespace DataAccess
 {
-	/// <summary>The SMTP client's members that its file calls and no class holds (ga16e), after 090's SmtpSession.</summary>
+	/// <summary>The SMTP client's members that its file calls and no class holds, after 090's SmtpSession.</summary>
 	internal partial class MailSession
 	{
 		// 090's SmtpSession OnStatusChange sets base.T (Pop3Client and ImapClient set ckf) when the AuthMechanism is 6,
@@ -16,7 +16,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The Message-ID of a mail (ga16e): 090's SmtpSession and 089's twin call it (E/c, HashHelper N/H) and no part holds
+	/// The Message-ID of a mail: 090's SmtpSession and 089's twin call it (E/c, HashHelper N/H) and no part holds
 	/// it, so the one caller settles it: Generate hashes what makes the id unique (the sender object, the time and fresh
 	/// random bytes) with algorithm 6 MD5, 7 SHA-1 or 15 SHA-256 (StringUtil2.M's codes) into hex, and Format adds "@" and
 	/// the domain of the From address (the local host's name when it has none).

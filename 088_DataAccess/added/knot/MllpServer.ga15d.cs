@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The owner MllpServer raises its events on (the component that made it), each with the client connection's name first:
-	/// MllpServer's calls give each event's shape, as ga15e's MllpClientComponent is the client's (the same events).
+	/// MllpServer's calls give each event's shape, as MllpClientComponent is the client's (the same events).
 	/// </summary>
 	internal interface MllpServerComponent
 	{

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	/// <summary>The JSON reader under the names OAuthClient's token answer parser calls (ga14j), one line each.</summary>
+	/// <summary>The JSON reader under the names OAuthClient's token answer parser calls, one line each.</summary>
 	internal partial class JsonDocument
 	{
 		// Cleared before the next answer is read (087's OAuthSession2 clears its navigator at the same step).
@@ -21,7 +21,7 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>The XML reader (ConnectionWrapper) under the names OAuthClient's token answer parser calls (ga14j), one line each.</summary>
+	/// <summary>The XML reader (ConnectionWrapper) under the names OAuthClient's token answer parser calls, one line each.</summary>
 	internal partial class ConnectionWrapper
 	{
 		// The state of the last document ended before the next answer is read, as XmlTextParser.ParseFragmentCore ends it (FinishParsing) before a new fragment.

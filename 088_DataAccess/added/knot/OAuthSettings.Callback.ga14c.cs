@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The settings' names that OAuthRedirectHandler calls while it reads the browser's callback (ga14c), one line each over
+	/// The settings' names that OAuthRedirectHandler calls while it reads the browser's callback, one line each over
 	/// their own members, as 087's OAuthCallbackListener (SqlFunctions.20.cs) calls its OAuthContext at the same steps: l the
 	/// name of the verifier parameter (GetCallbackParamName), mY the callback's query parameters (GetUrlParams), mq the grant
 	/// type, o(token) the access token of an implicit grant (SetToken), xs its lifetime (SetExpiresIn). The error, its

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// OAuthSettings' values under the names that OAuthFlow and the Google procedures call (ga14j), one line each; each is
+	/// OAuthSettings' values under the names that OAuthFlow and the Google procedures call, one line each; each is
 	/// paired by 087's twin OAuthHelper (the same steps over OAuthContext's readable getters, in the same order) or by
 	/// 090's twin of the Google procedures (QoF.cs: OAuthAccessTokenExecutor, OAuthAuthorizationUrlHelper, GetOAuthAuthorizationUrl).
 	/// </summary>

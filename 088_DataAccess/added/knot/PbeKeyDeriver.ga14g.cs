@@ -6,7 +6,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The PKCS#12 key derivation (RFC 7292, appendix B) over BouncyCastle's generator, as PfxCertificateStore.DecryptContent
-	/// drives it for the pbeWithSHAAnd... content and key bags (ga14g): V sets the salt, C the hash ("SHA1"), a(password) the
+	/// drives it for the pbeWithSHAAnd... content and key bags: V sets the salt, C the hash ("SHA1"), a(password) the
 	/// password (as a BMPString, PKCS#12's form; "\0" the empty one with its terminator), R(iterations, bytes) derives the key (ID 1) and a(iterations, bytes) the IV (ID 2).
 	/// </summary>
 	internal sealed class PbeKeyDeriver

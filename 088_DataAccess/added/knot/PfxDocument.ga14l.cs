@@ -10,7 +10,7 @@ using Org.BouncyCastle.Security;
 namespace DataAccess
 {
 	/// <summary>
-	/// A certificate read into the parts its callers walk (ga14l): X.Y the certificate (q its DER, which CertificateHandle.GetChain
+	/// A certificate read into the parts its callers walk: X.Y the certificate (q its DER, which CertificateHandle.GetChain
 	/// writes as PEM), X.Y.f its TBSCertificate (OcspRequestBuilder's CertID: f.L.h the subject's DER for the name hash, f.t the
 	/// subject public key whose f is its BIT STRING for the key hash and dvq.Y its key bytes for a by-key responder id, f.E.Y the
 	/// serial; CertificateHandle reads the key's algorithm OID f.t.Y.B.Y and the signature algorithm's f.dvr.B.Y), over BouncyCastle.
@@ -99,7 +99,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// A key of a certificate document or of CertificateManager's CSR key list (ga14l): its alias (SetAlias; "CSRKey"), the key
+	/// A key of a certificate document or of CertificateManager's CSR key list: its alias (SetAlias; "CSRKey"), the key
 	/// pair over BouncyCastle's parameters, HasPrivateKey whether it holds the private part (CertificateManager refuses a
 	/// public-only CSRKey).
 	/// </summary>
@@ -115,7 +115,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// A certificate document (ga14l), as CertificateHandle loads a store's bytes into it: f(data, password) reads a PKCS#12 file or
+	/// A certificate document, as CertificateHandle loads a store's bytes into it: f(data, password) reads a PKCS#12 file or
 	/// PEM text (certificates and a private key) or one DER certificate; V(subject) picks the certificate whose subject holds the
 	/// text ("*" the first), V() gives it; LV() its certificates, Y(text) reads PEM certificates (GetChain's extra ones); g() whether
 	/// it holds a key, LL() that key; FindKey, AddKey and RemoveKey keep keys by alias (CertificateManager's CSRKey).

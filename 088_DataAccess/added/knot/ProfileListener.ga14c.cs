@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The owner of ProfileManager as its listener (ga14c): the partner directory a partner.cfg is read from, which the
+	/// The owner of ProfileManager as its listener: the partner directory a partner.cfg is read from, which the
 	/// listener may replace in directories[0] (LoadPartnerProfile), and the errors of its XML parser (OnError), the two
 	/// calls ProfileManager makes.
 	/// </summary>

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// The helpers' names that ProfileManager calls (ga14c), one line each over their own members.
+	// The helpers' names that ProfileManager calls, one line each over their own members.
 
 	internal partial class TempFile
 	{

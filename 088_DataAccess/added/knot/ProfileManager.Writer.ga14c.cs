@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ProfileManager's XML parser events under IEdiWriter's names (ga14c), one line each: its twelve callbacks stand in
+	/// ProfileManager's XML parser events under IEdiWriter's names, one line each: its twelve callbacks stand in
 	/// IEdiWriter's order and shapes (vL text .. tt namespace prefix), so each name is the callback at its place (the
 	/// parser's error yv reaches OnError through ComponentMaps.cs; the other eleven do nothing: "Only errors are forwarded
 	/// to the listener").

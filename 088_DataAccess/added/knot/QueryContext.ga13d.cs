@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// QueryContext (EvaluationContext, its alias; ga13d): the engine's query executor as a data access of the connection's
+	/// QueryContext (EvaluationContext, its alias): the engine's query executor as a data access of the connection's
 	/// chain, which the sub-queries look for along the chain (SubQueryValueExpression) and the pushed joins and sliced
 	/// queries run on: 087's IDataSession (ssl.cs; its implementer is 087's ExecModel, whose twin is DataAccessBase3
 	/// (DataAccessBase3.ga16b.cs)), as 089's ExecutionScope, under 088's callers' names, each paired by its arguments and result:

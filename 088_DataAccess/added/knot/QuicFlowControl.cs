@@ -33,7 +33,7 @@ namespace DataAccess
 			this.SendWindow2 = sendWindow;
 		}
 
-		// The answer the connection asks on STREAM_DATA_BLOCKED (ga15d): as on DATA_BLOCKED for the connection's window
+		// The answer the connection asks on STREAM_DATA_BLOCKED: as on DATA_BLOCKED for the connection's window
 		// (ShouldSendUpdate), true when a MAX_STREAM_DATA is due; false is logged as "the receive window is large enough".
 		public new bool AutoTuneReceiveWindow() { return ShouldSendUpdate(); }
 

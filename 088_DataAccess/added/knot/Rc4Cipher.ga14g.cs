@@ -3,7 +3,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 
 namespace DataAccess
 {
-	/// <summary>RC4 over BouncyCastle's engine (ga14g): i(data, key) runs the key stream over the data, which both encrypts and decrypts (PfxCertificateStore decrypts pbeWithSHAAnd128BitRC4 and ...40BitRC4 bags with it).</summary>
+	/// <summary>RC4 over BouncyCastle's engine: i(data, key) runs the key stream over the data, which both encrypts and decrypts (PfxCertificateStore decrypts pbeWithSHAAnd128BitRC4 and ...40BitRC4 bags with it).</summary>
 	internal static class Rc4Cipher
 	{
 		public static byte[] i(byte[] data, byte[] key)

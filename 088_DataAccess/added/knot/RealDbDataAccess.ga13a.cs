@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	internal abstract partial class RealDbDataAccess
 	{
-		// RunStatement under its subclasses' names (ga13a): RealDbDataAccess runs a text as RunStatement(new SQLQuery(new SqlParser(sql,
+		// RunStatement under its subclasses' names: RealDbDataAccess runs a text as RunStatement(new SQLQuery(new SqlParser(sql,
 		// null, UNKNOWN), 1), null, 0), and SqlServerDataAccess and SqliteProvider (Execute), OracleProvider (ExecuteSql) and
 		// MySqlDataAccess (ExecuteQuery), Db2Provider (ExecuteUpdate) and GoogleBigQueryAccess (ExecuteInternal) run their DDL,
 		// PRAGMA and MERGE texts in the same form, as statements.

@@ -3,7 +3,7 @@ namespace DataAccess
 	internal sealed partial class ExtraInfoFormatter
 	{
 		/// <summary>
-		/// The JSON reader's events (IChangeSink, as JsonDocument fires them) under ResultCollector's names (ga14b): an
+		/// The JSON reader's events (IChangeSink, as JsonDocument fires them) under ResultCollector's names: an
 		/// element's start begins a field (BeginField), a value's text is gathered (AppendText), an element's end records the
 		/// field and its text (RecordValue), as the collector pairs them; its OnNodeStart/OnNodeEnd are the bracket events,
 		/// which ParseQuery turns off (FireEventsOnBrackets=false). JSON has no prolog items, entity references or comments.

@@ -83,7 +83,7 @@ namespace DataAccess
 		}
 
 		// the signature first, then the hash: every caller passes them so (PortableCoreLib, C7xE1Mbo1hjG7Ch5iA9bVw__, OpenPgpUtil
-		// through RsaVerifyHash; ga21e)
+		// through RsaVerifyHash)
 		public bool B(byte[] signature, byte[] hash, string hashAlgorithm, bool usePss, string mgfHashAlgorithm, int saltLength, bool checkSaltLength)
 		{
 			string name = Name(hashAlgorithm);

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The schema generation lock's names (ga14n) at the step where SchemaFileConnection and DataAccessBase2 take it
+	/// The schema generation lock's names at the step where SchemaFileConnection and DataAccessBase2 take it
 	/// around writing schema files: U the test that also picks the per-connection lock in DataAccess.10's GetSchemaLocation
 	/// (GetError; 089's twin tests GetOwner at both places), f takes it for writing, E gives it back (087's twin
 	/// ReaderSession: e, L, X at the same steps); dao230.TimeValues.cs's class got the word partial.
@@ -21,7 +21,7 @@ namespace DataAccess
 		public static void dB(this CacheContext context, CacheHandlerBase handler) { context.Invoke(handler, null); }
 	}
 
-	/// <summary>The state of a table's schema file (ga14n): DataAccessBase2 skips generating it at 2, SchemaFileConnection at
+	/// <summary>The state of a table's schema file: DataAccessBase2 skips generating it at 2, SchemaFileConnection at
 	/// UpToDate; the other two as 089's twin SchemaFileState.</summary>
 	internal enum SchemaCheckResult
 	{
@@ -32,7 +32,7 @@ namespace DataAccess
 
 	internal static partial class TypeNames
 	{
-		/// <summary>A procedure parameter from its script row (ga14n), ported from 087's SqlMetadataHelpers.CreateProcedureParameter
+		/// <summary>A procedure parameter from its script row, ported from 087's SqlMetadataHelpers.CreateProcedureParameter
 		/// at the same call: direction IN/INPUT 1, INOUT 2, OUT/OUTPUT 4, RESULT_COLUMN 6, else 0; a blank type is string.</summary>
 		public static EvdeFen.Sql.SpParameterInfo x(string catalog, string schema, string procedure, string name, string direction, bool isNullable, bool isRequired, string dataType, string columnSize, string scale, string description, int ordinal, ItemList2<string> extraInfo)
 		{
@@ -51,7 +51,7 @@ namespace DataAccess
 			return new EvdeFen.Sql.SpParameterInfo(ordinal, "[" + catalog + "][" + schema + "][" + procedure + "][@" + name + "]", catalog, schema, procedure, name, kind, code, sizes[0], sizes[1], sizes[2], isNullable, isRequired, f(code), description, extraInfo);
 		}
 
-		/// <summary>Whether a table's schema file must be generated (ga14n), ported from 089's twin GetSchemaState: a table
+		/// <summary>Whether a table's schema file must be generated, ported from 089's twin GetSchemaState: a table
 		/// .rsd at the location or among the scripts is up to date, else the generic column or data script decides.</summary>
 		public static SchemaCheckResult b(string location, LookupCache scripts, string tableName)
 		{
@@ -79,7 +79,7 @@ namespace DataAccess
 
 	internal partial class LookupCache
 	{
-		/// <summary>Whether the embedded scripts hold a file (ga14n): SchemaFileConnection tests it beside the file on disk.</summary>
+		/// <summary>Whether the embedded scripts hold a file: SchemaFileConnection tests it beside the file on disk.</summary>
 		public bool V(string name) { return HasValue(name); }
 	}
 }

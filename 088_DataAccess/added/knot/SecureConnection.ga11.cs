@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// SecureConnection (held by no part, ga11): a connection SecureServer accepted. CreateConnection makes it with the
+	/// SecureConnection (held by no part): a connection SecureServer accepted. CreateConnection makes it with the
 	/// server, the accepted socket, the server's lock and the connection id; StartConnection starts it under its lock
 	/// (getSyncObject) with process(true, false); OftpSession, the FTP server's ResponseSink2 and MllpConnection derive
 	/// from it. It tells the server its events under the server's entry points, whose shapes match the connection's events

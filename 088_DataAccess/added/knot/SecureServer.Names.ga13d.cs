@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The helpers' Java-style names that SecureServer calls (ga13d), one line each over their own: a table's count, its
+	/// The helpers' Java-style names that SecureServer calls, one line each over their own: a table's count, its
 	/// keys (CloseAllConnections reads each connection by key) and put (a new connection under its id), a host name's
 	/// addresses (the allowed and blocked client lists compare them with the client's address), a list split at a
 	/// separator (the client lists at ","), a text's bytes in an encoding (SendEncodedText), the time in milliseconds (a
@@ -19,7 +19,7 @@ namespace DataAccess
 		public static System.Net.IPAddress[] getResolvedHostAddresses(string host) { return System.Net.Dns.GetHostAddresses(host); }
 
 		/// <summary>TcpListenerBase's local address and port of its listening socket (GetConnectionTimeout and GetIdleTimeout
-		/// read the local host and port, ga11; while listening, from the bound socket), as getHostAddress/getPort the remote.</summary>
+		/// read the local host and port; while listening, from the bound socket), as getHostAddress/getPort the remote.</summary>
 		public static string D(System.Net.Sockets.Socket socket) { return ((System.Net.IPEndPoint)socket.LocalEndPoint).Address.ToString(); }
 
 		public static int T(System.Net.Sockets.Socket socket) { return ((System.Net.IPEndPoint)socket.LocalEndPoint).Port; }

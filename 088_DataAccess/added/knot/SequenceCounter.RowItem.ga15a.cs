@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The counter as a row value, as 087's CountingValue is a DataValue2 (088's TypedValue): SqlHelpers' window column keeps
-	/// it in its rows, reads it with a cast and puts it back with ReplaceAt (the same members as ga15b's, with CloneCounter).
+	/// it in its rows, reads it with a cast and puts it back with ReplaceAt (the same members as SequenceCounter.cs's, with CloneCounter).
 	/// </summary>
 	internal abstract partial class SequenceCounter : IRowItem
 	{

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The TLS session cache of a server (ga14c), held by no part: SecureServer makes one (setup) and hands it to each
+	/// The TLS session cache of a server, held by no part: SecureServer makes one (setup) and hands it to each
 	/// connection it accepts (CreateConnection's setOptions), TlsHandshake takes it as its session store (SetSessionStore)
 	/// and keeps a new session in it (StoreSession: f) and looks a client's session id up in it (FindSession: V), so the
 	/// connections of one server resume each other's sessions. A session is kept under its id (TlsSession.J(), the id a

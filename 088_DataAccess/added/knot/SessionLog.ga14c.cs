@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The events of the JWT component (ga14c), which no part declares and no class of the first commit implements:
+	/// The events of the JWT component, which no part declares and no class of the first commit implements:
 	/// JwtProcessor and its encryptor and verifier (PrimaryLogForwarder, SecondaryLogForwarder) take their owner as their
 	/// listener when the owner is one ("owner is SessionLog") and tell it their status (QG), a certificate event (Qm), a
 	/// recipient (QI) and their two traces (BN, By), with the arguments JwtProcessor's ReportCode, ReportWarning,

@@ -1,4 +1,4 @@
-// SqlDataAccess's four rewrites (ga16b), which SqlDataAccess.RewriteQuery runs on a SELECT before it goes down the chain:
+// SqlDataAccess's four rewrites, which SqlDataAccess.RewriteQuery runs on a SELECT before it goes down the chain:
 // 087's HavingAliasModifier, ColumnAliasModifier, ServerFunctionModifier and EmptyColumnModifier (with the column mapping of
 // 087's Normalizer.NormalizeColumn), which no 088 file holds, as 089's port of them (Pdn.Modifiers.odata12g.cs) gives them over
 // the shared engine's SqlModifier, names compared as 088 compares them (StringUtil.Iq).

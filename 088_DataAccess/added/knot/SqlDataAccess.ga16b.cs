@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// SqlDataAccess (ga16b): the outer data access of the engine's chain, put around DataAccessBase3 (ExtraInfoFormatter,
+	/// SqlDataAccess: the outer data access of the engine's chain, put around DataAccessBase3 (ExtraInfoFormatter,
 	/// TableFunctionAccess, AppConfig.V). Ported from its readable twin 087's DataAccessWrapper (as 089's Pdn): every call
 	/// goes to the next access; a SELECT is rewritten first (HAVING aliases, select-list aliases, functions the source does
 	/// not evaluate, empty columns: SqlDataAccess.Modifiers.ga16b.cs) and its result is read back through the statement's

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The readable names StreamConnection calls on its buffers, streams and files (ga11), each one line over the member
+	/// The readable names StreamConnection calls on its buffers, streams and files, each one line over the member
 	/// the short-named classes call for the same work: the read buffer's clear/indexOf/toArray/skip/Add/append (Clear,
 	/// o, g, a(0, n): the prefix taken out, C), the local streams' write/writeLine/read/closeAll/UnderlyingStream (Write,
 	/// the terminator written after the data, Read with its -1 at the end, Close, the inner stream), the target file's

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	internal static partial class StringUtil
 	{
-		/// <summary>The name/value pairs of a query (ga14c): OAuthRedirectHandler reads the callback's query with
+		/// <summary>The name/value pairs of a query: OAuthRedirectHandler reads the callback's query with
 		/// V(query, keys, values, 1, {"&amp;", "="}, true), as 087's OAuthCallbackListener splits it at '&amp;' and each pair
 		/// at its first '=': the pairs split at separators[0] (empty ones left out when skipEmpty), each at its first
 		/// separators[1] (count 1: a value may hold '='), the name into keys and the value (empty without one) into values.</summary>
@@ -21,7 +21,7 @@ namespace DataAccess
 			}
 		}
 
-		/// <summary>A value URL-decoded once more (ga14c): with "&amp;melmetro=true" the callback's values come encoded twice, so
+		/// <summary>A value URL-decoded once more: with "&amp;melmetro=true" the callback's values come encoded twice, so
 		/// OAuthRedirectHandler decodes them a second time (087's OAuthCallbackListener: decodeTwice).</summary>
 		public static string My(string text) { return UrlDecode(text); }
 	}

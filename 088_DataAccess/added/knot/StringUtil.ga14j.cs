@@ -2,7 +2,7 @@ using System;
 
 namespace DataAccess
 {
-	/// <summary>StringUtil's members under the short names that the OAuth, HTTP and connection files call (ga14j).</summary>
+	/// <summary>StringUtil's members under the short names that the OAuth, HTTP and connection files call.</summary>
 	internal static partial class StringUtil
 	{
 		// A name URI-encoded ("ENSURE URI-ENCODED NAMES"): 087's StringUtil2.gz at the same steps (QueryResultSet.cs:263 where ListResultSet calls aR, SqlFunctions.7.cs where XmlRecordParser does).

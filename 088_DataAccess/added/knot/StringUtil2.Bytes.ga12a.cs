@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// StringUtil2's names of the protocol components (ga12a), each settled by its callers: U(separator, parts, start,
+	/// StringUtil2's names of the protocol components, each settled by its callers: U(separator, parts, start,
 	/// count) joins count parts (FtpClient an address's four numbers with ".", SshTransport two name parts with ""); xs a
 	/// number as hexadecimal (TlsHandshake logs "0x" + xs(value)); NewUniqueId a new unique text (AS2Sender's Message-ID
 	/// parts and MIC seed); GM the four-byte big-endian length at an offset (the SSH and SFTP packet length); Tx a number
@@ -29,7 +29,7 @@ namespace DataAccess
 		/// <summary>A text from an index on (the SMTP client's reply text after its code, as the three-argument form).</summary>
 		public static string Substring(string text, int start) { return text.Substring(start); }
 
-		/// <summary>The split (ga11f's E and M) under its readable name: DigestAuthenticator splits a qop list at "," trimmed,
+		/// <summary>The split (E and M) under its readable name: DigestAuthenticator splits a qop list at "," trimmed,
 		/// the certificate code an issuer's names at "," trimmed without empty pieces.</summary>
 		public static string[] Split(string text, string separators, bool trim) { return M(text, separators, trim); }
 

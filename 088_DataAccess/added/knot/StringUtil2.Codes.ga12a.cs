@@ -4,7 +4,7 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// The components' coded byte encodings (ga12a), by the numbers their callers pass: 1 Base64, 3 URL (%XX, HexCodec's
+	/// The components' coded byte encodings, by the numbers their callers pass: 1 Base64, 3 URL (%XX, HexCodec's
 	/// format 3), 6 MD5, 7 SHA-1, 8 lowercase hex, 14 base64url without padding, 15 SHA-256. CertificateHandle maps the
 	/// fingerprint names SHA1, SHA256 and MD5 to 7, 15 and 6; XmppClient's XEP-0078 digest is M(8, M(7, ...)), the hex of
 	/// the SHA-1, as its twin in 089 (StringHelper.d, which holds 7, 8 and 14) computes it; Pop3Client's APOP digest is

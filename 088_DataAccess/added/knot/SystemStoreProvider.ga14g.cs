@@ -6,7 +6,7 @@ using BcCms = Org.BouncyCastle.Asn1.Cms;
 namespace DataAccess
 {
 	/// <summary>
-	/// The PKCS#7 certificate store (ga14g): CertificateHandle and CertificateManager make it for store types 11 and 12
+	/// The PKCS#7 certificate store: CertificateHandle and CertificateManager make it for store types 11 and 12
 	/// (P7BFILE, P7BBLOB in CertificateHelper's type list), its certificates those of a certs-only SignedData, DER or PEM
 	/// (over BouncyCastle's reader). x() starts such a bundle as a CMS ContentInfo and a(bundle, certificate) adds a
 	/// certificate to it, as CertificateHandle.GetPkcs7Bundle writes its chain.

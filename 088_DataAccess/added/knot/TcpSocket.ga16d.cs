@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	/// <summary>TcpSocket under the names its owner calls it by through ChannelBase.TraceSwitch (ga16d).</summary>
+	/// <summary>TcpSocket under the names its owner calls it by through ChannelBase.TraceSwitch.</summary>
 	internal static class TcpSocketNames
 	{
 		// TcpListenerBase.eI (087's bdr.DE, 089's BlockingPolicy.IM): the local host, handed on as it is set.

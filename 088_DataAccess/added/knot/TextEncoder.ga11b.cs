@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 namespace DataAccess
 {
 	/// <summary>
-	/// TextCodec (held by no part, ga11b): a component's text codec, the field TextEncoder of ConnectionBase (090's twins
+	/// TextCodec (held by no part): a component's text codec, the field TextEncoder of ConnectionBase (090's twins
 	/// call it as the field j of their base ConfigBase, also through a cast to it). Texts go to bytes and back in the component's charset (S,
 	/// getBytes, DecodeBase64; i, x), Latin-1 while none is set (LdapSession: before version 3 the "other" encoding, xh,
 	/// with GetCharset giving w()). The charset is read under each caller's name (g, w, U, GetCharset) and set by D/C

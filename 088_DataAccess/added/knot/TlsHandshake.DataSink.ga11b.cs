@@ -1,8 +1,8 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The socket's data sink under the names the socket layer calls it by (IDataSink, ga11), one line each over the
-	/// readable member of TlsHandshake that does the same step (ga11b): the connection attached and the handshake begun
+	/// The socket's data sink under the names the socket layer calls it by (IDataSink), one line each over the
+	/// readable member of TlsHandshake that does the same step: the connection attached and the handshake begun
 	/// (WK), application data written (XZ), received bytes processed (yN), the connection's TLS details (Ld), the
 	/// close (LZ), and decrypted data waiting (sO) read out (yX).
 	/// </summary>

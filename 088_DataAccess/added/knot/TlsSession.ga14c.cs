@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// A TLS session to resume (ga14c), held by no part, read off its one user TlsHandshake: made with a session id and its
+	/// A TLS session to resume, held by no part, read off its one user TlsHandshake: made with a session id and its
 	/// secret (the client keeps the session it finished, the server stores it in its ServerOptions), given a session
 	/// ticket as the server's NewSessionTicket carries it (a: TLS 1.3, with the secret of the resumption, the ticket's
 	/// lifetime in seconds, age add and nonce, the server name and the cipher suite; f: TLS 1.2, RFC 5077), and read when a

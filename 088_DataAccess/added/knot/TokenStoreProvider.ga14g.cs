@@ -10,7 +10,7 @@ using Org.BouncyCastle.Security;
 namespace DataAccess
 {
 	/// <summary>
-	/// The PEM store and the base of the PFX store (ga14g). CertificateHandle.CreateStore makes it for store types 6 and up
+	/// The PEM store and the base of the PFX store. CertificateHandle.CreateStore makes it for store types 6 and up
 	/// (PEMKEY_FILE, PEMKEY_BLOB, PUBLIC_KEY_FILE, PUBLIC_KEY_BLOB, ... in CertificateHelper's type list; a *FILE type names
 	/// the file), CertificateManager for a CA bundle file (type 6), and PfxCertificateStore (D106.cs) derives from it: its
 	/// overrides and the fields it sets show the base's parts: dog the password, P the store's bytes, dof its type, doe the
@@ -135,7 +135,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The key algorithm under the names CertificateHandle.GetKeyType reads (RSA_RSA, X957_DSA, IdEcPublicKey, EdDSA),
-		/// by the public key's OID (ga21e: the OID's friendly name, "RSA", gave every key type 255).</summary>
+		/// by the public key's OID (not its friendly name: "RSA" would give every key type 255).</summary>
 		private static string KeyAlgorithmName(string oid)
 		{
 			switch (oid)
@@ -223,7 +223,7 @@ namespace DataAccess
 			return -1;
 		}
 
-		/// <summary>The private key object of the store's key (ga14l: the key model's RSA, DSA, EC or EdDSA private key, as PfxCertificateStore's override gives it), error 289 as GetPrivateKeyPem's.</summary>
+		/// <summary>The private key object of the store's key (the key model's RSA, DSA, EC or EdDSA private key, as PfxCertificateStore's override gives it), error 289 as GetPrivateKeyPem's.</summary>
 		public virtual PublicKeyInfo GetPrivateKey(string name)
 		{
 			object key;
@@ -238,7 +238,7 @@ namespace DataAccess
 			return CertificateHelper.ToPrivateKey(key is Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair pair ? pair.Private : (Org.BouncyCastle.Crypto.AsymmetricKeyParameter)key);
 		}
 
-		/// <summary>The public key object of the certificate found by subject ("*" any) or DER, the last that matches, null when none (ga14l: as PfxCertificateStore's override finds it).</summary>
+		/// <summary>The public key object of the certificate found by subject ("*" any) or DER, the last that matches, null when none (as PfxCertificateStore's override finds it).</summary>
 		public virtual AsymmetricKey FindCertificate(string name, byte[] keyID)
 		{
 			oER cert = null;
@@ -251,7 +251,7 @@ namespace DataAccess
 			return cert == null ? null : E(cert.doj);
 		}
 
-		/// <summary>A certificate's public key object (ga14l: PfxCertificateStore.FindCertificate returns E(certificate) of the entry it found).</summary>
+		/// <summary>A certificate's public key object (PfxCertificateStore.FindCertificate returns E(certificate) of the entry it found).</summary>
 		protected internal AsymmetricKey E(lll certificate)
 		{
 			return CertificateHelper.ToKeyObject(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.Encoded).GetPublicKey());

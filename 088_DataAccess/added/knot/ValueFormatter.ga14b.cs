@@ -1,4 +1,4 @@
-// The default formatter libraries of the script language that FormatterCall (Values.cs) makes (ga14b), held by no part of
+// The default formatter libraries of the script language that FormatterCall (Values.cs) makes, held by no part of
 // 088: ported from 087's readable twins, AttributeFunction ([item.attr], the value of an attribute), ItemTableFormatter
 // ([_feed], the items of a feed as an HTML page of tables) and ItemAttributesFunction ([item.*], an item's attributes as an
 // HTML table), over MirorelItemView's names (GetNames, GetValue, GetValueCount, GetValueAt) and StringUtil.aL (XML

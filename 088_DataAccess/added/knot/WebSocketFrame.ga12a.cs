@@ -3,7 +3,7 @@ using System;
 namespace DataAccess
 {
 	/// <summary>
-	/// WebSocketFrame (held by no part, ga12a; 089's WebSocketClient names it too): an RFC 6455 frame of WebSocketClient,
+	/// WebSocketFrame (held by no part; 089's WebSocketClient names it too): an RFC 6455 frame of WebSocketClient,
 	/// written from its calls. Made to send: (13, the RFC 6455 version; opcode; masked, as a client's frames are; the
 	/// data; its offset and count; the largest frame or -1), the frame carrying at most that many bytes and Y(i) the i()
 	/// continuation frames after it (opcode 0, the last one final), which SendFrame sends after z(), the frame's bytes;

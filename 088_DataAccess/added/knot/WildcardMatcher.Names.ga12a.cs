@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// WildcardMatcher's match (src/WildcardMatcher.cs) under the name and members the SSH, SCP, SFTP and server components
-	/// call (ga12a), one line each: a(text, pattern, ignoreCase) chooses by its flag (ScpTransferClient's and the SFTP
+	/// call, one line each: a(text, pattern, ignoreCase) chooses by its flag (ScpTransferClient's and the SFTP
 	/// masks' ignoreMaskCase); matches(host, pattern) is SecureServer's allowed and blocked client hosts, whose names have
 	/// no case (Matches); S(text, pattern) SshTransport's algorithm names and the SFTP listing's file name filter, matched
 	/// as written (MatchesCore).

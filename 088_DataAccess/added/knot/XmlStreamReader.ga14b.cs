@@ -1,4 +1,4 @@
-// XmlStreamReader, the XML reader that SyncBlockParser (an ICatalogBuilder) reads an UPDATEGRAM's <sync> blocks with (ga14b),
+// XmlStreamReader, the XML reader that SyncBlockParser (an ICatalogBuilder) reads an UPDATEGRAM's <sync> blocks with,
 // held by no part: 087's twin SyncScriptParser reads the same blocks with 087's XmlTextParser, made with its event handler,
 // and 088's XmlTextParser is that parser, made with its handler as an IEdiWriter. IEdiWriter and ICatalogBuilder hold the
 // same twelve events in the same order with the same signatures (where both name the parameters, they agree: the

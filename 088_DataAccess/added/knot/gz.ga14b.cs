@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// A constant's column, which takes the table of the join that reads it (ga14b): JoinCursorBase.BindTables gives the
+	/// A constant's column, which takes the table of the join that reads it: JoinCursorBase.BindTables gives the
 	/// root of each select item that is a gz its table by yc, where 087's twin JoinCursor.BindTableColumns calls
 	/// ValueColumnNode.SetTable at the same step; AliasedColumn, its one implementer, keeps that table by SetTable2.
 	/// </summary>
