@@ -3,7 +3,7 @@ using Xunit;
 
 namespace System.Data.CData.GoogleAnalytics.Tests;
 
-// The driver's public classes (in the build since the knot came in): a SELECT through GoogleAnalyticsCommand meets the
+// The driver's public classes: a SELECT through GoogleAnalyticsCommand meets the
 // licence check before any request leaves (bit 4 of the command's flags, ValidateLicense); no key is made, so it is refused,
 // and a runtime key given to the connection is refused as it is made.
 public class GoogleAnalyticsConnectionTests

@@ -7,7 +7,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 {
 	/// <summary>MultipartMessage's decode of a message held in bytes: the main headers and each part's run up to the blank line,
 	/// reading the body in between, and the part index of header events.</summary>
-	public class MultipartMessageGa12fTests
+	public class MultipartMessageDecodeTests
 	{
 		private const string Message = "MIME-Version: 1.0\r\nContent-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n" +
 			"--b1\r\nContent-Description: first\r\nContent-Type: text/plain\r\n\r\nhello\r\n--b1--\r\n";

@@ -5,7 +5,7 @@ using Xunit;
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
 	/// <summary>A command's reader (ResultSetReader2), made and read in the order GoogleAnalyticsCommand calls it.</summary>
-	public class DataReaderGa12cTests
+	public class CommandReaderTests
 	{
 		/// <summary>Two rows of the columns Name and Score.</summary>
 		private sealed class Rows : IResultSet

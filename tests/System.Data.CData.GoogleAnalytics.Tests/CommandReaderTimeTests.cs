@@ -5,7 +5,7 @@ using Xunit;
 namespace System.Data.CData.GoogleAnalytics.Tests
 {
 	/// <summary>A command's reader (ResultSetReader2) over one row holding a time, as CURRENT_TIME or CAST AS TIME give it.</summary>
-	public class DataReaderGa12dTests
+	public class CommandReaderTimeTests
 	{
 		private sealed class TimeRow : IResultSet
 		{
