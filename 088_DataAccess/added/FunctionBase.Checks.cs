@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The check that the SQL functions in the build over FunctionBase call, as 087's SqlFunctionBase holds it under a readable
-	/// name (moved here from added/knot/FunctionBase.Checks.cs, which keeps n, i, U and x): f ValidateArgCount (the number
+	/// name (added/knot/FunctionBase.Checks.cs holds n, i, U and x): f ValidateArgCount (the number
 	/// of arguments against the function's minimum and maximum).
 	/// </summary>
 	internal abstract partial class FunctionBase
@@ -40,7 +40,7 @@ namespace DataAccess
 			}
 		}
 
-		/// <summary>Null or a SQL NULL (moved here from added/knot/FunctionBase.Checks.cs).</summary>
+		/// <summary>Null or a SQL NULL.</summary>
 		protected bool n(object value)
 		{
 			return value == null || (value is EvdeFen.Sql.SqlValue && ((EvdeFen.Sql.SqlValue)value).GetValueType() == EvdeFen.Sql.SqlValueType.NULL);

@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace System.Data.CData.GoogleAnalytics
 {
 	/// <summary>
-	/// The reader over the result set of a Google Analytics command: the first commit's reader ResultSetReader2 under the
+	/// The reader over the result set of a Google Analytics command: ResultSetReader2 under the
 	/// names GoogleAnalyticsCommand calls. Its five calls after making a reader are ResultSetReader2's five members that
 	/// nothing else calls, in the order 087's twin ConnectCommand calls ConnectDataReader's (SetState(1) when the
 	/// statement was cancelled, SetOutputHandler, Closed, SetDataTypeExtension, Initialize) and 090's RESTCommand its

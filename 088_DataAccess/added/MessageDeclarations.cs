@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>The S/MIME (CMS) message component that CipherHandler and the AS2/OFTP sessions hold; the files in the build name
-	/// no member of it (its construction from a log adapter and lock, and its work, belong to files still out).</summary>
+	/// no member of it (its construction from a log adapter and lock, and its work, belong to files out of the build).</summary>
 	internal partial class CmsMessage
 	{
 	}

@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	// A parameter's text as a decimal, float or short, or the fallback when it is no such number (RealDbDataAccess's parameter
 	// conversion, beside Kq for a double and Kh for an int); a byte array's text in UTF-8 and back (RegistrationActivator's
-	// transferred data, OAuthFlow's private key), as sx. Out with their callers.
+	// transferred data, OAuthFlow's private key), as sx.
 	internal static partial class StringUtil
 	{
 		public static decimal Kb(string a, decimal b)

@@ -108,7 +108,7 @@ namespace DataAccess
 			return StringUtil2.FindHeader(GetResponseHeaders(), "x-ms-copy-status") == "pending" ? StringUtil2.FindHeader(GetResponseHeaders(), "x-ms-copy-id") : "";
 		}
 
-		// TransferClient.SplitPath for BlobFileSystem's calls, as DavClientBase's (TransferClient.cs is still out of the build);
+		// TransferClient.SplitPath for BlobFileSystem's calls, as DavClientBase's (TransferClient.cs is out of the build);
 		// drop it once TransferClient.cs builds
 		protected internal static class TransferClient
 		{

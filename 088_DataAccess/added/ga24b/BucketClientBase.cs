@@ -130,7 +130,7 @@ namespace DataAccess
 			return Api("b2_copy_file", body).GetProperty("fileId").GetString();
 		}
 
-		// TransferClient.SplitPath for BucketFileSystem's calls, as DavClientBase's (TransferClient.cs is still out of the build);
+		// TransferClient.SplitPath for BucketFileSystem's calls, as DavClientBase's (TransferClient.cs is out of the build);
 		// drop it once TransferClient.cs builds
 		protected internal static class TransferClient
 		{

@@ -103,7 +103,7 @@ namespace DataAccess
 			Send(ResourceUrl("", entry.J()), 5, body, "application/json")?.Dispose();
 		}
 
-		// TransferClient.SplitPath (src/TransferClient.cs, still out of the build) for WebDavFileSystem's calls: its body (uY, the text from an index, as Substring);
+		// TransferClient.SplitPath (src/TransferClient.cs, out of the build) for WebDavFileSystem's calls: its body (uY, the text from an index, as Substring);
 		// drop this nested class once TransferClient.cs builds
 		protected internal static class TransferClient
 		{

@@ -96,7 +96,7 @@ namespace DataAccess
 			return ResponseHeader("x-ms-copy-status") == "pending" ? ResponseHeader("x-ms-copy-id") : "";
 		}
 
-		// TransferClient.SplitPath for FileShareFileSystem's calls, as DavClientBase's (TransferClient.cs is still out of the
+		// TransferClient.SplitPath for FileShareFileSystem's calls, as DavClientBase's (TransferClient.cs is out of the
 		// build); drop it once TransferClient.cs builds
 		protected internal static class TransferClient
 		{

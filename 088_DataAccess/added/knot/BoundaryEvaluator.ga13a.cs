@@ -67,7 +67,7 @@ namespace DataAccess
 		// type attribute's text): the code of a type name, a's.
 		public static int GetTypeCode(string typeName) { return a(typeName); }
 
-		// DataAccess.7's names: the table whose columns it lists (ListColumns, which itself reduces a name by M) and the DUAL test
+		// DataAccess.AggregatesAndModifiers's names: the table whose columns it lists (ListColumns, which itself reduces a name by M) and the DUAL test
 		// under IncludeDualTable (087's SqlStatementAnalyzer4x asks SqlMetadataHelpers.IsDualTable(catalog, schema, name) there).
 		public static string NormalizeTableName(string tableName) { return M(tableName); }
 

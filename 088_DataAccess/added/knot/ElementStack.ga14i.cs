@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// DataAccess.8's enumerator stacks use ElementStack the way its other callers use a Java Stack (ElementStack.Generic.cs).
+	// DataAccess.CrossApply's enumerator stacks use ElementStack the way its other callers use a Java Stack (ElementStack.Generic.cs).
 	internal sealed partial class ElementStack<T>
 	{
 		// "while (!active.n())" pops until the stack is empty: Stack.empty().

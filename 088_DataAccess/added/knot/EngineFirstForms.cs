@@ -5,7 +5,7 @@ namespace DataAccess
 	// The engine's IDataAccess also asks for a table's columns without a column name, and its IBatchOperationMgr
 	// batches a parsed query alone (its first form): the driver's data accesses answer through their four-argument
 	// GetColumns (every column), as ClusterDataAccessBase does, and its batch managers through their later form with
-	// no data statement, as 089's managers do. These classes got the word partial.
+	// no data statement, as 089's managers do.
 	internal abstract partial class DataAccessBase
 	{
 		public ColumnInfo[] GetColumns(string catalog, string schema, string table) { return GetColumns(catalog, schema, table, null); }

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	internal partial class FilterException
 	{
-		// DataAccess.6 takes the matched filter error's code for the new FilterException(code, message): ProviderException.GetErrorCode.
+		// DataAccess.PoolAndErrors takes the matched filter error's code for the new FilterException(code, message): ProviderException.GetErrorCode.
 		public string D() => GetErrorCode();
 	}
 }

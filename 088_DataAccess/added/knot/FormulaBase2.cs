@@ -4,7 +4,7 @@
 // operand Get(i); the function the context resolves for the column, evaluated over the operands' values in the driver's
 // function context (FormulaContext), or read from the result when the source runs it; its result type is the function's
 // (or, for an aggregate of no fixed type, its first typed operand's) with the default sizes of that type (ColumnSizing.a).
-// Out with the knot: FormulaContext takes the connection as IConnectionHost (src/DataAccess.StructsAndInterfaces.cs).
+// FormulaContext takes the connection as IConnectionHost (src/DataAccess.StructsAndInterfaces.cs).
 using EvdeFen.Sql;
 
 namespace DataAccess

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The checks that the SQL functions over FunctionBase (src/FunctionBase.cs, moved from src/SqR.cs) call, as 087's SqlFunctionBase
+	/// The checks that the SQL functions over FunctionBase (src/FunctionBase.cs) call, as 087's SqlFunctionBase
 	/// (087_SqlFunctions/src/SqlFunctions/SqlFunctionBase.cs) holds them under readable names (f, ValidateArgCount, and n, IsNullValue (null or a SQL NULL),
 	/// are in the build: added/FunctionBase.Checks.cs): i
 	/// NullIfNotFinite (a result that is no finite number is null), U GetBoolDbOption (a flag of the connection's options,

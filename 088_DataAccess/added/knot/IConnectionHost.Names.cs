@@ -4,7 +4,7 @@ namespace DataAccess
 	/// The connection host's members under the short names the statement executors call on it: the same names that
 	/// they call on ProviderConnection, its implementer (`ProviderConnection.Names.cs`), each over the host's own
 	/// member of that shape (an option or setting with its default, the time formats, the date format, a session, the
-	/// event hub, an option's value, an instance of a type). DataAccess.StructsAndInterfaces.cs's interface got the word partial.
+	/// event hub, an option's value, an instance of a type).
 	/// </summary>
 	internal partial interface IConnectionHost
 	{

@@ -2,9 +2,9 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The schema generation lock's names at the step where SchemaFileConnection and DataAccessBase2 take it
-	/// around writing schema files: U the test that also picks the per-connection lock in DataAccess.10's GetSchemaLocation
+	/// around writing schema files: U the test that also picks the per-connection lock in DataAccess.DataAccessBase's GetSchemaLocation
 	/// (GetError; 089's twin tests GetOwner at both places), f takes it for writing, E gives it back (087's twin
-	/// ReaderSession: e, L, X at the same steps); dao230.TimeValues.cs's class got the word partial.
+	/// ReaderSession: e, L, X at the same steps).
 	/// </summary>
 	internal partial class HybridReaderWriterLock
 	{

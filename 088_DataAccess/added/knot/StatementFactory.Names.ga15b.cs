@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	internal static partial class TypeNames
 	{
-		// TypeNames.k(catalog, schema, table): the driver's sys_ tables, which DataAccess.7 hands to DataSourceQuery as ProviderConnection routes them to its system tables
+		// TypeNames.k(catalog, schema, table): the driver's sys_ tables, which DataAccess.AggregatesAndModifiers hands to DataSourceQuery as ProviderConnection routes them to its system tables
 		public static bool IsDataSourceTable(string catalog, string schema, string tableName) => k(catalog, schema, tableName);
 	}
 

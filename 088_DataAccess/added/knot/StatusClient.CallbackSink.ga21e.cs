@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// ICallbackSink's members over StatusClient's methods of the same shape (trial-only: StatusClient.cs is out)
+	// ICallbackSink's members over StatusClient's methods of the same shape (StatusClient.cs is out of the build)
 	internal partial class StatusClient
 	{
 		void ICallbackSink.Qd(string message) { OnError(message); }

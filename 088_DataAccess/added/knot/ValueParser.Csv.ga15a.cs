@@ -1,9 +1,9 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ValueParser as its CSV callers make it (DataAccess.8's CROSS APPLY split of a delimited value, CsvDataAccess2's file
+	/// ValueParser as its CSV callers make it (DataAccess.CrossApply's CROSS APPLY split of a delimited value, CsvDataAccess2's file
 	/// read in blocks): EvdeFen.Sql's CsvRecordParser under their names, as 089's CsvWriter maps it (its DelimitedStringReader
-	/// is DataAccess.8's twin): the constructor takes the handler, the field delimiter and whether whitespace is stripped; each
+	/// is DataAccess.CrossApply's twin): the constructor takes the handler, the field delimiter and whether whitespace is stripped; each
 	/// value goes to the handler's OnIdle and each record's end to its ResumeIdle; i writes a text, HF a piece of characters,
 	/// du ends it.
 	/// </summary>
