@@ -28,7 +28,7 @@ namespace DataAccess
 	{
 		public int Y() { return GetCount(); }
 		public T S(int d) { return GetAt(d); }
-		// Removes the item at d and gives it back (DataAccess_400's CollectAndValues takes the head of its queue with a(0)).
+		// Removes the item at d and gives it back (MetadataDataAccess.cs's CollectAndValues takes the head of its queue with a(0)).
 		public T a(int d) { T item = GetAt(d); DeleteAt(d); return item; }
 		public void a(T d, int e) { InsertAt(d, e); }
 		public bool V(T d) { return RemoveItem(d); }

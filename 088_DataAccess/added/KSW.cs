@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	/// <summary>A stage of a statement rewrite chain (NormalizationStage in src/230.cs), like 087's IStatementRewriter.</summary>
+	/// <summary>A stage of a statement rewrite chain (NormalizationStage in src/NormalizationPipeline.cs), like 087's IStatementRewriter.</summary>
 	internal interface KSW
 	{
 		void Run(SqlStatement sqlStatement, IDataMetadata metadata);

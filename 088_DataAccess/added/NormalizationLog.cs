@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The normalization chain's checks (src/230.cs): S switches the trace of each rule's output on the console (no caller
+	/// The normalization chain's checks (src/NormalizationPipeline.cs): S switches the trace of each rule's output on the console (no caller
 	/// turns it on); g tells an error after which the chain stops: a ProviderException other than "Normalization No
 	/// Support Exception" (the ambiguous column and table errors among them), as 087's Normalizer.IsAmbiguityError
 	/// decides. The column aliasing x (ColumnOrderingModifier) is in added/NormalizationLog.Columns.cs.

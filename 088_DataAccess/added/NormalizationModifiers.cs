@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The CriteriaWithNot rewrite (CriteriaNotStage of src/230.cs): NOT is pushed down to the comparisons by De Morgan's
+	/// The CriteriaWithNot rewrite (CriteriaNotStage of src/NormalizationPipeline.cs): NOT is pushed down to the comparisons by De Morgan's
 	/// laws (NOT (a AND b) is NOT a OR NOT b), a negated comparison takes the inverse operator (= and &lt;&gt;, &lt; and
 	/// &gt;=, &gt; and &lt;=, IN and NOT IN, IS and IS NOT), and NOT stays on what has no inverse (LIKE, EXISTS,
 	/// IN (SELECT ...)); a double NOT cancels. The engine's Connect twin is 087's NotPusher.
@@ -70,7 +70,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The FormulaAlias rewrite (FormulaAliasStage of src/230.cs): select columns without an alias that are constants,
+	/// The FormulaAlias rewrite (FormulaAliasStage of src/NormalizationPipeline.cs): select columns without an alias that are constants,
 	/// operations or sub-queries are named "Column0", "Column1", ... in the order of the list; a system variable
 	/// (@@name) is named after itself without the "@@". The engine's Connect twin is 087's UnaliasedColumnNamer.
 	/// </summary>
@@ -103,7 +103,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The MinimizeCriteria rewrite of queries (MinimizeCriteriaStage of src/230.cs): the parts of a condition whose value
+	/// The MinimizeCriteria rewrite of queries (MinimizeCriteriaStage of src/NormalizationPipeline.cs): the parts of a condition whose value
 	/// is known before execution are folded away. Under AND a true constant side leaves the other side and a false one
 	/// makes the whole condition false; under OR a true side makes it always true (no condition) and a false one leaves
 	/// the other side; NOT of a constant is folded; a comparison of two constants becomes its value. A WHERE or HAVING

@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// Runs a normalization stage on the queries nested in a statement (the stages of src/230.cs make it with themselves,
+	/// Runs a normalization stage on the queries nested in a statement (the stages of src/NormalizationPipeline.cs make it with themselves,
 	/// their error list and the metadata, then let the statement accept it): a sub-query in FROM, the tables of a
 	/// nested join and of the join chain, a sub-query column, EXISTS and IN (SELECT ...) conditions, a sub-query on
 	/// either side of a comparison. A failure is added to the errors (those of a comparison's sub-query are dropped)

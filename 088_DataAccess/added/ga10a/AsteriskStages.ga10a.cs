@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The first stage of ExpandAsteriskRule and the semi-join rules (src/ExpandAsteriskRule.cs, SemiAntiJoinInRule.cs, 230.cs),
+	/// The first stage of ExpandAsteriskRule and the semi-join rules (src/ExpandAsteriskRule.cs, SemiAntiJoinInRule.cs, NormalizationPipeline.cs),
 	/// which no part of 088 holds: a column qualified by a table alias (not by a schema or catalog) gets the table object
 	/// of the FROM list of that alias, in the select list, join conditions, WHERE, HAVING, GROUP BY and ORDER BY (in the
 	/// last three not a name that a select alias masks), inside EXISTS sub-queries and nested joins too. Ported from 087's
@@ -219,7 +219,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The stage after SubqueryRewriter in ExpandAsteriskRule and the semi-join and DISTINCT chains (src/ExpandAsteriskRule.cs,
-	/// 230.cs), which no part of 088 holds: * and t.* in a select list become the columns they stand for, those of a
+	/// NormalizationPipeline.cs), which no part of 088 holds: * and t.* in a select list become the columns they stand for, those of a
 	/// derived table's select list (two of the same alias are ambiguous) or, when asked (the third argument), the source
 	/// table's columns from the metadata without its pseudo columns; a * over no table, and one that cannot be expanded,
 	/// stay. Ported from 087's readable twin WildcardExpander (087_SqlFunctions/src/SqlFunctions/WildcardExpander.cs).

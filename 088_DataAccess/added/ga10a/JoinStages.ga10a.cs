@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The stage of EquiJoinRule (src/EquiJoinRule.cs, which 230.cs builds for FullOuterJoin), which no part of 088 holds:
+	/// The stage of EquiJoinRule (src/EquiJoinRule.cs, which NormalizationPipeline.cs builds for FullOuterJoin), which no part of 088 holds:
 	/// A FULL JOIN B becomes SELECT * FROM ((A LEFT JOIN B) UNION (A RIGHT JOIN B)) q0, each branch with the query's
 	/// columns, filters and grouping, the outer query without them but with the order and paging of the union. Ported from 087's readable twin
 	/// FullJoinRewriter (087_SqlFunctions/src/SqlFunctions/ConcatColumnRewriter.cs) under 088's stage names

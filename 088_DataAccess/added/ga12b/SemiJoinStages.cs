@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The stage of TableExprQueryStage and the semi-join rules (src/230.cs, SemiAntiJoinInRule.cs, SemiAntiJoinExistsRule.cs)
+	/// The stage of TableExprQueryStage and the semi-join rules (src/NormalizationPipeline.cs, SemiAntiJoinInRule.cs, SemiAntiJoinExistsRule.cs)
 	/// after ConditionWrapper, which no part of 088 holds: a sub-query in FROM, and a sub-query joined without joins of its
 	/// own, is folded into the outer SELECT when it can be (one table, no DISTINCT, window function or UNION, limits and
 	/// ORDER BY on one side only, ...), its select items put for the outer references to them, its WHERE, HAVING, GROUP BY,
@@ -408,7 +408,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The last stage of the semi-join rules and of CriteriaSubQueryStage (src/SemiAntiJoinInRule.cs,
-	/// SemiAntiJoinExistsRule.cs, 230.cs), which no part of 088 holds: a WHERE made of `column IN (SELECT column ...)` or
+	/// SemiAntiJoinExistsRule.cs, NormalizationPipeline.cs), which no part of 088 holds: a WHERE made of `column IN (SELECT column ...)` or
 	/// EXISTS (SELECT ...) conditions, under AND and a NOT of one, becomes joins of the main table with the sub-query's table
 	/// (LEFT SEMI for the semi/anti-join options, LEFT ANTI under NOT, INNER when both compared columns are the only key
 	/// of their tables or for CriteriaWithSubQuery), the sub-query's WHERE and limits taken over; a sub-query that

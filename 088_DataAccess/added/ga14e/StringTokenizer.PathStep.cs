@@ -3,18 +3,18 @@ global using PathStep = DataAccess.StringTokenizer;
 namespace DataAccess
 {
 	/// <summary>
-	/// StringTokenizer as PathStep, the tokenizer of a path's steps: C7xE1Mbo1hjG7Ch5iA9bVw__'s XPath reader makes one
+	/// StringTokenizer as PathStep, the tokenizer of a path's steps: RsaProcessor.cs's XPath reader makes one
 	/// empty, gives it the path and "/" (f(text, delimiters)), and reads steps while q() tells one is left, V() giving the
 	/// next, as PathNode3.SelectNode reads its step and then whether more follow.
 	/// </summary>
 	internal partial class StringTokenizer
 	{
-		// C7xE1Mbo1hjG7Ch5iA9bVw__: "new PathStep()", then f(text, "/").
+		// RsaProcessor.cs: "new PathStep()", then f(text, "/").
 		public StringTokenizer() : this("", "")
 		{
 		}
 
-		// C7xE1Mbo1hjG7Ch5iA9bVw__: the text and its delimiters, read from the start.
+		// RsaProcessor.cs: the text and its delimiters, read from the start.
 		public void f(string value, string delimiterChars)
 		{
 			text = value ?? "";
@@ -22,7 +22,7 @@ namespace DataAccess
 			position = 0;
 		}
 
-		// PathNode3.SelectNode, C7xE1Mbo1hjG7Ch5iA9bVw__'s loop: whether a token is left (f()), the next token (w()).
+		// PathNode3.SelectNode, RsaProcessor.cs's loop: whether a token is left (f()), the next token (w()).
 		public bool q() { return giveEmpty ? !ended : f(); }
 
 		// TransferClient's tokenizer gives empty tokens too (between two delimiters, and at the ends) once it is told so

@@ -1,7 +1,7 @@
 using Org.BouncyCastle.Cms;
 
 namespace DataAccess {
-    // The CmsMessage members RnifMessage (kV3aBwLHK2amp4Vmhe.cs) calls besides the OFTP/S/MIME ones
+    // The CmsMessage members RnifMessage (PgpMimeProcessor.cs) calls besides the OFTP/S/MIME ones
     internal partial class CmsMessage {
         // RnifMessage's bt(true) beside bP("sha-256"): 089's CmsEnvelope.Sh, SetIncludeCertificate (the signer's certificate in the signed data)
         public void bt(bool value) { SetIncludeCertificate(value); }

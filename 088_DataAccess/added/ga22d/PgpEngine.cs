@@ -5,7 +5,7 @@ using Org.BouncyCastle.Bcpg;
 using Org.BouncyCastle.Bcpg.OpenPgp;
 
 namespace DataAccess {
-    // PgpMimeProcessor's key reference (kV3aBwLHK2amp4Vmhe.cs ConfigureEngine): a secret key and a public key (binary or
+    // PgpMimeProcessor's key reference (PgpMimeProcessor.cs ConfigureEngine): a secret key and a public key (binary or
     // armored OpenPGP key data, RFC 4880 11.1/11.2), or one keyring file holding both, and the user id that picks the key.
     internal sealed class PgpKeyReference {
         private readonly byte[] secretData;
@@ -81,7 +81,7 @@ namespace DataAccess {
         }
     }
 
-    // PgpMimeProcessor's OpenPGP engine (kV3aBwLHK2amp4Vmhe.cs): the input encrypted for the recipient keys (Ln), signed with
+    // PgpMimeProcessor's OpenPGP engine (PgpMimeProcessor.cs): the input encrypted for the recipient keys (Ln), signed with
     // the keys (Li), signed and encrypted, or a detached signature checked with the signer keys (LC), over BouncyCastle's
     // OpenPGP (RFC 4880 5.2, 5.4, 5.9, 5.13); the signer and recipient identities go to the owner (an IEdiLogSink).
     internal sealed class PgpEngine {

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// A node's child replaced and its parent, under the names SelectBinder, o.cs and FormulaColumnWrapper.cs call on any node.
+	/// A node's child replaced and its parent, under the names SelectBinder, LogicalCondition.cs and FormulaColumnWrapper.cs call on any node.
 	/// Each family names the replacement otherwise: the expression nodes ReplaceArgument (FormulaColumnBase2's own), the item
 	/// lists ReplaceChild (a null old node appends, as SelectBinder binds a list's items with ReplaceArgument(null, item)), the
 	/// column nodes Attach (BoundColumn's and AddNode's "the parent is told which copy replaced the node"); the parent is

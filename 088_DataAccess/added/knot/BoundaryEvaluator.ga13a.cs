@@ -2,8 +2,8 @@ namespace DataAccess
 {
 	internal partial interface BoundaryEvaluator
 	{
-		// QueryExpressionBase's names of the constant test XO and the value XK (its own map pairs them so), which o.cs,
-		// SelectBinder and AggregateViewRule call on any node: o.cs folds two sides that have a value expression through LoadValue(null).
+		// QueryExpressionBase's names of the constant test XO and the value XK (its own map pairs them so), which LogicalCondition.cs,
+		// SelectBinder and AggregateViewRule call on any node: LogicalCondition.cs folds two sides that have a value expression through LoadValue(null).
 		bool HasValueExpression() => XO();
 
 		IRowItem LoadValue(IRowList row) => XK(row);

@@ -17,7 +17,7 @@ namespace DataAccess
 		/// <summary>The key factory of an algorithm, "RSA" or "DSA" (D106: Av(algorithm).rK(spec) is the private key of the spec).</summary>
 		public static KeySpecFactory Av(string algorithm) { return new KeySpecFactory(algorithm); }
 
-		/// <summary>An ECDSA key as the SshKeyBlob that dao043 and SshTransport cast ExtractKeyParameters' answer to: the curve and point of the public key (or of the secret, when only it is given) and the secret when given.</summary>
+		/// <summary>An ECDSA key as the SshKeyBlob that SshServer and SshTransport cast ExtractKeyParameters' answer to: the curve and point of the public key (or of the secret, when only it is given) and the secret when given.</summary>
 		public static object bb(EcdsaPrivateKey privateKey, EcKey publicKey)
 		{
 			SshKeyBlob blob = new SshKeyBlob();

@@ -85,7 +85,7 @@ namespace DataAccess
 		/// <summary>The timeout in seconds (DnsClient gives its TCP transport rc(uj())).</summary>
 		public int uj() { return u; }
 
-		/// <summary>The log level (QuicConnection logs verbose lines when uL() >= 2; SshTransport and dao043 override GetLogLevel/SetLogLevel).</summary>
+		/// <summary>The log level (QuicConnection logs verbose lines when uL() >= 2; SshTransport and SshServer override GetLogLevel/SetLogLevel).</summary>
 		public int uL() { return GetLogLevel(); }
 
 		public string p() { return logFile; }

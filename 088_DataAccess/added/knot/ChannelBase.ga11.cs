@@ -201,7 +201,7 @@ namespace DataAccess
 		public virtual void vs() { U(false, false); }
 
 		/// <summary>Sets the owner that takes the component's events, under each subclass's name in turn (XmppClient,
-		/// Pop3Client, ImapClient, OftpSession2 and dao043: vO, LdapSession: AttachHandler, FtpClient: AttachEventSink, the
+		/// Pop3Client, ImapClient, OftpSession2 and SshServer: vO, LdapSession: AttachHandler, FtpClient: AttachEventSink, the
 		/// SFTP server: SetEventSink, HtmlMailBuilder: SetOwner), each keeping it as its event sink before its base does.</summary>
 		public virtual void vO(object value) { AttachHandler(value); }
 

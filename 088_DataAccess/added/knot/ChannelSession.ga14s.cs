@@ -187,7 +187,7 @@ namespace DataAccess
 
 		// The session's own work (089's SshClient: OpenSession, Disconnect, the keep-alive).
 		/// <summary>Logs on: the socket, the version exchange and key exchange (SshTransport's ResetCryptoState, the server's
-		/// start in dao043), then the user authentication of "ssh-connection" (089's OpenSession). SftpFileSystem calls it
+		/// start in SshServer), then the user authentication of "ssh-connection" (089's OpenSession). SftpFileSystem calls it
 		/// before opening its "session" channel.</summary>
 		protected internal virtual void StartSftpSession()
 		{

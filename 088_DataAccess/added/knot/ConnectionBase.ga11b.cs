@@ -59,7 +59,7 @@ namespace DataAccess
 
 		private int logLevel;
 
-		/// <summary>The log level (ChannelBase logs a line when its level reaches it; SshTransport, dao043 and
+		/// <summary>The log level (ChannelBase logs a line when its level reaches it; SshTransport, SshServer and
 		/// EncryptedEdiWriter override GetLogLevel/SetLogLevel).</summary>
 		public int getLogLevel() { return logLevel; }
 

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The progress of RsaProcessor (C7xE1Mbo1hjG7Ch5iA9bVw__.cs): its status line (vc) and the bytes done with
+	/// The progress of RsaProcessor (RsaProcessor.cs): its status line (vc) and the bytes done with
 	/// their percent (vL), as 090's IProgressSink (OAuthClient.10.cs: ReportStep(code, description), ReportBytes(bytes,
 	/// percent)) holds them.
 	/// </summary>

@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The EmptyGroupBy rewrite (EmptyGroupByStage of src/230.cs): a GROUP BY () of one empty expression list is
+	/// The EmptyGroupBy rewrite (EmptyGroupByStage of src/NormalizationPipeline.cs): a GROUP BY () of one empty expression list is
 	/// dropped, in each branch of a union and in the nested queries first. The Connect twin is 087's
 	/// EmptyGroupByRemover.
 	/// </summary>
@@ -38,7 +38,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The CountDistinct rewrite (CountDistinctStage of src/230.cs): COUNT(DISTINCT x) in a select list with aggregates
+	/// The CountDistinct rewrite (CountDistinctStage of src/NormalizationPipeline.cs): COUNT(DISTINCT x) in a select list with aggregates
 	/// becomes the formula COUNT_DISTINCT(x) under the same alias, in each branch of a union and in the nested queries
 	/// first. The Connect twin is 087's CountDistinctRewriter.
 	/// </summary>
@@ -89,7 +89,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The UniqueAlias rewrite (UniqueAliasStage of src/230.cs): select columns and formulas sharing an alias get the
+	/// The UniqueAlias rewrite (UniqueAliasStage of src/NormalizationPipeline.cs): select columns and formulas sharing an alias get the
 	/// number of the others appended, from the last one back, so three "a" become "a", "a1", "a2"; in each branch of a
 	/// union and in the nested queries first. The Connect twin is 087's DuplicateAliasRenamer.
 	/// </summary>

@@ -14,7 +14,7 @@ namespace DataAccess
     public bool Nd(string name, bool defaultValue) => GetBoolSetting(name, defaultValue);
     public string ii() => GetUserConnectionId();
     public string ib() => GetLocationPath();
-    // Matched at the same call in a sibling file or 087's twin: at0yz's Sd(SysConnectionPropsFlag) is
+    // Matched at the same call in a sibling file or 087's twin: CacheTableStatement.cs's Sd(SysConnectionPropsFlag) is
     // CacheQueryStatement's HasPermission of it; the replicator's D/S list tables then views as 087's
     // ReplicateCommand.BuildSources calls ListTables/ListViews; rt() is what the other callers of
     // CacheSettings.Parse pass, GetDateFormat(); the log channel is the user connection id that 087's

@@ -5,7 +5,7 @@ namespace DataAccess
 		/// <summary>
 		/// The tips SqlQueryEvaluator2.ResolveCriterionValue gives an IN on a key column (no twin; the callers settle it): its
 		/// probe is "key = value" on one value, so the values of the sub-query or list go to the source one equality filter
-		/// each, which is what o.cs's BuildValueFilters does in Four mode (the one kind with a state that is not row-based).
+		/// each, which is what LogicalCondition.cs's BuildValueFilters does in Four mode (the one kind with a state that is not row-based).
 		/// </summary>
 		internal static class Nf
 		{

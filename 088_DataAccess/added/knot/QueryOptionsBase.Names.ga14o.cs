@@ -8,7 +8,7 @@ namespace DataAccess
 	/// </summary>
 	internal abstract partial class QueryOptionsBase
 	{
-		// o.cs's join criteria: 089's W (IsEnabled) and 087's m (the default-true flag) at the same place.
+		// LogicalCondition.cs's join criteria: 089's W (IsEnabled) and 087's m (the default-true flag) at the same place.
 		public bool IsEnabled() => IsCacheable();
 
 		// SelectRewriter2's native query passed through: 089's i (IsForwardOnly) and 087's O at the same place.

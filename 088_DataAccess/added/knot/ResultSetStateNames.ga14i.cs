@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// The callers' names of ResultSetState's members (s5h8ulpi_DataAccess.cs, not partial), by the calls' shapes.
+	// The callers' names of ResultSetState's members (JarProfileReader.cs, not partial), by the calls' shapes.
 	internal static class ResultSetStateNames
 	{
 		// BatchOperationManager reads the rows the statement just stored.

@@ -82,7 +82,7 @@ namespace DataAccess
 			return key.SignHash(hash, new HashAlgorithmName(name), RSASignaturePadding.Pkcs1);
 		}
 
-		// the signature first, then the hash: every caller passes them so (PortableCoreLib, C7xE1Mbo1hjG7Ch5iA9bVw__, OpenPgpUtil
+		// the signature first, then the hash: every caller passes them so (PortableCoreLib, RsaProcessor.cs, OpenPgpUtil
 		// through RsaVerifyHash)
 		public bool B(byte[] signature, byte[] hash, string hashAlgorithm, bool usePss, string mgfHashAlgorithm, int saltLength, bool checkSaltLength)
 		{

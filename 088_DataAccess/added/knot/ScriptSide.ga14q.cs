@@ -144,20 +144,20 @@ namespace DataAccess
 
 	internal partial class FileUtilitiesOptions
 	{
-		/// <summary>The shared unprotected options (s5h8ulpi's and CsvDataAccess2's plain files; 087's ProtectionContext.Disabled at the same call of JarProfile): Default.</summary>
+		/// <summary>The shared unprotected options (JarProfileReader.cs's and CsvDataAccess2's plain files; 087's ProtectionContext.Disabled at the same call of JarProfile): Default.</summary>
 		public static FileUtilitiesOptions w { get { return Default; } }
 	}
 
 	internal partial class FileWriter
 	{
-		/// <summary>A file opened for writing at a protection level (s5h8ulpi, CsvDataAccess2; 087's SecureFile.OpenFileForWrite at the same call of JarProfile): OpenProtectedWrite.</summary>
+		/// <summary>A file opened for writing at a protection level (JarProfileReader.cs, CsvDataAccess2; 087's SecureFile.OpenFileForWrite at the same call of JarProfile): OpenProtectedWrite.</summary>
 		public static System.IO.Stream C(FileUtilitiesOptions options, string path, int level, bool append) { return OpenProtectedWrite(options, path, level, append); }
 	}
 
 	internal static partial class AppConfig
 	{
 		/// <summary>
-		/// The operation types a driver registers by name, looked up before the core operations (s5h8ulpi's type lookup;
+		/// The operation types a driver registers by name, looked up before the core operations (JarProfileReader.cs's type lookup;
 		/// 087's ConfigHost.f at the same place of CoreOpTypeResolver): no file of 088 registers one.
 		/// </summary>
 		public static readonly KeyValueMap<string, System.Type> f = new KeyValueMap<string, System.Type>();

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The PKCS #7 signature of a JAR (its .RSA or .DSA block) over BouncyCastle's CMS (s5h8ulpi_DataAccess's GetSignerInfo
+	/// The PKCS #7 signature of a JAR (its .RSA or .DSA block) over BouncyCastle's CMS (JarProfileReader.cs's GetSignerInfo
 	/// and VerifySignatureFile; ported from 087's Joo, added/knot/JarToolkit.cs, which 087's JarProfile calls at the same
 	/// places): f("SignerCertsThumbprint=" + the block in Base64) gives the thumbprints (SHA-1, hex) of the certificates the
 	/// block carries, one a line; f("VerifyMessageSignature=" + the .SF file in Base64 + "," + the block in Base64) verifies

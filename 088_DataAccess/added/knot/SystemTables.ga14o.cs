@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// sys_tableTypes (DataAccess_400's system table lookup makes it as SEW): one row per table type and one per view type
+	/// sys_tableTypes (MetadataDataAccess.cs's system table lookup makes it as SEW): one row per table type and one per view type
 	/// of the connection's table type extension, TABLE and VIEW without one. Ported from 087's TableTypesTable
 	/// (engine_metadata_tables.cs), in the names of 088's MetadataTable (InitializeColumns, QueryRows, ...).
 	/// </summary>

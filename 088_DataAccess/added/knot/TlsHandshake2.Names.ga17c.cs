@@ -6,7 +6,7 @@ namespace DataAccess
 		// the server name TlsHandshake2 gives TLS: the connection's remote host (QuicConnection.Connect's host, Kg)
 		public static string Kw(this QuicConnection connection) { return connection.GetRemoteHost(); }
 
-		// the probe timeout, as man.cs's loss detector takes it (GetPtoDuration(0L)): TlsHandshake2's key-update wait
+		// the probe timeout, as QuicLossDetectionAndFrames.cs's loss detector takes it (GetPtoDuration(0L)): TlsHandshake2's key-update wait
 		public static long x(this RttEstimator rtt, long maxAckDelay) { return rtt.GetPtoDuration(maxAckDelay); }
 	}
 

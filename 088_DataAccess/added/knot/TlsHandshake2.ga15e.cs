@@ -11,7 +11,7 @@ namespace DataAccess
 {
 	internal sealed partial class TlsHandshake2
 	{
-		// man.cs's name of SetKeyPacketNumber: the largest packet number of a level, true for the packets sent (LossDetector), false for those received (AckManager)
+		// QuicLossDetectionAndFrames.cs's name of SetKeyPacketNumber: the largest packet number of a level, true for the packets sent (LossDetector), false for those received (AckManager)
 		public void UpdateLargestPacketNumber(int level, bool local, long packetNumber) { SetKeyPacketNumber(level, local, packetNumber); }
 
 		// the handshake keys of the packets sent and of those received, chosen by side as SetKeyPacketNumber chooses them at level 1

@@ -4,7 +4,7 @@ namespace DataAccess
 	{
 		extension(TransportParameters parameters)
 		{
-			// The peer's max_ack_delay field (maxAckDelay, as QuicConnection reads it) under the name CongestionControl and man.cs read.
+			// The peer's max_ack_delay field (maxAckDelay, as QuicConnection reads it) under the name CongestionControl and QuicLossDetectionAndFrames.cs read.
 			public int MaxAckDelay => parameters.maxAckDelay;
 		}
 	}
