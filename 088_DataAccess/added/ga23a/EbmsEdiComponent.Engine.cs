@@ -179,7 +179,7 @@ namespace DataAccess
 		public static string FromUtf8(byte[] data) { return xE(data); }
 	}
 
-	internal static class HtmlAttributeHasName23a
+	internal static class HtmlAttributeHasName
 	{
 		// ReadAttribute's name test (R: the name or its local name)
 		public static bool HasName(this HtmlAttribute attribute, string name) { return attribute.R(name); }

@@ -92,7 +92,7 @@ namespace DataAccess
 		}
 	}
 
-	internal static class PublicKeyInfo2Blob23a
+	internal static class PublicKeyInfo2Blob
 	{
 		extension(PublicKeyInfo2 key)
 		{

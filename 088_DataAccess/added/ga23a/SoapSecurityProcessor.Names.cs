@@ -102,7 +102,7 @@ namespace DataAccess
 		public int q() { return i; }
 	}
 
-	internal static class HtmlAttributeNames23a
+	internal static class HtmlAttributeNames
 	{
 		// The attribute's name test: the name or its local name
 		public static bool R(this HtmlAttribute attribute, string attributeName)

@@ -40,7 +40,7 @@ namespace DataAccess
 		}
 	}
 
-	internal static class TypedHashtableNames15c
+	internal static class TypedHashtableNames
 	{
 		// KeyValueMap.x (Put) on the engine's map, for the settings QueryExecutor3 and ExtraInfoFormatter hand to an SQLQuery
 		public static V x<K, V>(this SqlFunctions.TypedHashtable<K, V> map, K key, V value) { return map.Put(key, value); }

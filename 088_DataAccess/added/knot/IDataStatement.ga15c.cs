@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	internal static class DataStatementNames15c
+	internal static class DataStatementContextVariables
 	{
 		// 088's own IDataStatement (src/EvdeFen/Sql/EvdeFen.Sql.cs) declares SetContextVariable, the engine's does not: the
 		// statements that keep context variables (DataStatement, WrappedStatement) take them (Statements hands its own on)

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	internal static class DataStatementVariables16f
+	internal static class DataStatementVariableNames
 	{
 		// 088's own IDataStatement (src/EvdeFen/Sql/EvdeFen.Sql.cs) declares GetContextVariableNames, the engine's does not: the
 		// statements that keep context variables (DataStatement, WrappedStatement) list theirs, any other has none (as SetContextVariable)
