@@ -8,13 +8,13 @@ namespace DataAccess
 	// values that the wrappers set; their settings (Qj) and Dispose are those of the component base EmptyBytes.
 
 	/// <summary>The channel component of ChannelWrapper.</summary>
-	internal sealed class lUq : EmptyBytes
+	internal sealed class ChannelComponent : EmptyBytes
 	{
 		private readonly object owner;
 		private string fa;
 		private string j;
 
-		public lUq(object owner, object context) : base(context)
+		public ChannelComponent(object owner, object context) : base(context)
 		{
 			this.owner = owner;
 		}
@@ -24,7 +24,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The transfer component of TransferWrapper.</summary>
-	internal sealed class lUP : EmptyBytes
+	internal sealed class TransferComponent : EmptyBytes
 	{
 		private readonly object owner;
 		private string fa;
@@ -38,7 +38,7 @@ namespace DataAccess
 		private bool tFlag;
 		private string lText;
 
-		public lUP(object owner, object context) : base(context)
+		public TransferComponent(object owner, object context) : base(context)
 		{
 			this.owner = owner;
 		}
@@ -56,7 +56,7 @@ namespace DataAccess
 	}
 
 	/// <summary>The stream component of StreamWrapper2.</summary>
-	internal sealed class lUH : EmptyBytes
+	internal sealed class StreamComponent : EmptyBytes
 	{
 		private readonly object owner;
 		private bool sFlag;
@@ -64,7 +64,7 @@ namespace DataAccess
 		private byte[] dBytes;
 		private int wNumber;
 
-		public lUH(object owner, object context) : base(context)
+		public StreamComponent(object owner, object context) : base(context)
 		{
 			this.owner = owner;
 		}

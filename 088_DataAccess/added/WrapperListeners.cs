@@ -5,7 +5,7 @@ namespace DataAccess
 	// where no caller names a member the interface stays empty).
 
 	/// <summary>Listener of ReceiverWrapper (the signature processor's events).</summary>
-	internal interface gtA
+	internal interface ReceiverWrapperListener
 	{
 		void Y(int code, string message);
 		void Y(long position, int offset, int length, bool[] result);
@@ -14,13 +14,13 @@ namespace DataAccess
 	}
 
 	/// <summary>Listener of LineFormatterWrapper.</summary>
-	internal interface gtz
+	internal interface LineFormatterWrapperListener
 	{
 		void Y(int code, string message);
 	}
 
 	/// <summary>Listener of XmppAgentWrapper (the XMPP client's events).</summary>
-	internal interface gbo
+	internal interface XmppAgentWrapperListener
 	{
 		void Y(int index);
 		void Y(int code, string message);
@@ -42,7 +42,7 @@ namespace DataAccess
 	}
 
 	/// <summary>Listener of ChannelWrapper.</summary>
-	internal interface gbg
+	internal interface ChannelWrapperListener
 	{
 		void Y(int code, bool[] flags);
 		void Y(int count);
@@ -52,7 +52,7 @@ namespace DataAccess
 	}
 
 	/// <summary>Listener of TransferWrapper.</summary>
-	internal interface gbK
+	internal interface TransferWrapperListener
 	{
 		void Y(int code, bool[] flags);
 		void Y(int count);
@@ -63,7 +63,7 @@ namespace DataAccess
 	}
 
 	/// <summary>Listener of StreamWrapper2.</summary>
-	internal interface gbI
+	internal interface StreamWrapperListener
 	{
 		void t(byte[] data);
 		void m(byte[] data);
@@ -104,7 +104,7 @@ namespace DataAccess
 	}
 
 	/// <summary>Events of the line formatter component XmlEmitter (no caller names them).</summary>
-	internal interface ozc
+	internal interface LineFormatterEvents
 	{
 	}
 
@@ -113,23 +113,23 @@ namespace DataAccess
 	{
 	}
 
-	/// <summary>Events of the channel component lUq (no caller names them).</summary>
-	internal interface lzJ
+	/// <summary>Events of the channel component ChannelComponent (no caller names them).</summary>
+	internal interface ChannelComponentEvents
 	{
 	}
 
-	/// <summary>Events of the transfer component lUP (no caller names them).</summary>
-	internal interface lzM
+	/// <summary>Events of the transfer component TransferComponent (no caller names them).</summary>
+	internal interface TransferComponentEvents
 	{
 	}
 
-	/// <summary>Events of the stream component lUH (no caller names them).</summary>
-	internal interface lzY
+	/// <summary>Events of the stream component StreamComponent (no caller names them).</summary>
+	internal interface StreamComponentEvents
 	{
 	}
 
 	/// <summary>The side of a channel or transfer wrapper that its component reports to (no caller names a member).</summary>
-	internal interface lUR
+	internal interface WrapperComponentOwner
 	{
 	}
 

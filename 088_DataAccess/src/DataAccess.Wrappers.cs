@@ -255,19 +255,19 @@ internal partial class ConnectionWrapper : IEdiWriter, System.IDisposable {
 
 internal partial class ReceiverWrapper : SignatureListener, System.IDisposable {
 	private SignatureProcessor processor;
-	private gtA listener;
+	private ReceiverWrapperListener listener;
 
 	/// <summary>
 	/// Create a new ReceiverWrapper object.
 	/// </summary>
-	public ReceiverWrapper() : this((gtA)null) {}
+	public ReceiverWrapper() : this((ReceiverWrapperListener)null) {}
 
 	/// <summary>
 	/// Create a new ReceiverWrapper object.
 	/// </summary>
-	public ReceiverWrapper(gtA b) : this(b, null) {}
+	public ReceiverWrapper(ReceiverWrapperListener b) : this(b, null) {}
 
-	public ReceiverWrapper(gtA b, object gv) {
+	public ReceiverWrapper(ReceiverWrapperListener b, object gv) {
 		listener = b;
 		try {
 			processor = new SignatureProcessor(this, (gv == null ? this : gv));
@@ -314,21 +314,21 @@ internal partial class ReceiverWrapper : SignatureListener, System.IDisposable {
 	}
 };
 
-internal class LineFormatterWrapper : ozc, System.IDisposable {
+internal class LineFormatterWrapper : LineFormatterEvents, System.IDisposable {
 	private XmlEmitter emitter;
-	private gtz listener;
+	private LineFormatterWrapperListener listener;
 
 	/// <summary>
 	/// Create a new LineFormatterWrapper object.
 	/// </summary>
-	public LineFormatterWrapper() : this((gtz)null) {}
+	public LineFormatterWrapper() : this((LineFormatterWrapperListener)null) {}
 
 	/// <summary>
 	/// Create a new LineFormatterWrapper object.
 	/// </summary>
-	public LineFormatterWrapper(gtz b) : this(b, null) {}
+	public LineFormatterWrapper(LineFormatterWrapperListener b) : this(b, null) {}
 
-	public LineFormatterWrapper(gtz b, object gv) {
+	public LineFormatterWrapper(LineFormatterWrapperListener b, object gv) {
 		listener = b;
 		try {
 			emitter = new XmlEmitter(this, (gv == null ? this : gv));
@@ -364,19 +364,19 @@ internal class LineFormatterWrapper : ozc, System.IDisposable {
 
 internal partial class XmppAgentWrapper : IXmppEvents, ICallbackSink, System.IDisposable {
 	private XmppClient client;
-	private gbo jg;
+	private XmppAgentWrapperListener jg;
 
 	/// <summary>
 	/// Create a new XmppAgentWrapper object.
 	/// </summary>
-	public XmppAgentWrapper() : this((gbo)null) {}
+	public XmppAgentWrapper() : this((XmppAgentWrapperListener)null) {}
 
 	/// <summary>
 	/// Create a new XmppAgentWrapper object.
 	/// </summary>
-	public XmppAgentWrapper(gbo gv) : this(gv, null) {}
+	public XmppAgentWrapper(XmppAgentWrapperListener gv) : this(gv, null) {}
 
-	public XmppAgentWrapper(gbo gv, object b) {
+	public XmppAgentWrapper(XmppAgentWrapperListener gv, object b) {
 		jg = gv;
 		try {
 			client = new XmppClient(this, (b == null ? this : b));
@@ -520,24 +520,24 @@ internal partial class XmppAgentWrapper : IXmppEvents, ICallbackSink, System.IDi
 	}
 };
 
-internal class ChannelWrapper : lzJ, lUR, System.IDisposable {
-	private lUq channel;
-	private gbg listener;
+internal class ChannelWrapper : ChannelComponentEvents, WrapperComponentOwner, System.IDisposable {
+	private ChannelComponent channel;
+	private ChannelWrapperListener listener;
 
 	/// <summary>
 	/// Create a new ChannelWrapper object.
 	/// </summary>
-	public ChannelWrapper() : this((gbg)null) {}
+	public ChannelWrapper() : this((ChannelWrapperListener)null) {}
 
 	/// <summary>
 	/// Create a new ChannelWrapper object.
 	/// </summary>
-	public ChannelWrapper(gbg gv) : this(gv, null) {}
+	public ChannelWrapper(ChannelWrapperListener gv) : this(gv, null) {}
 
-	public ChannelWrapper(gbg gv, object b) {
+	public ChannelWrapper(ChannelWrapperListener gv, object b) {
 		listener = gv;
 		try {
-			channel = new lUq(this, (b == null ? this : b));
+			channel = new ChannelComponent(this, (b == null ? this : b));
 			channel.FA("");
 			channel.J("");
 		}
@@ -587,24 +587,24 @@ internal class ChannelWrapper : lzJ, lUR, System.IDisposable {
 	}
 };
 
-internal class TransferWrapper : lzM, lUR, System.IDisposable {
-	private lUP transfer;
-	private gbK listener;
+internal class TransferWrapper : TransferComponentEvents, WrapperComponentOwner, System.IDisposable {
+	private TransferComponent transfer;
+	private TransferWrapperListener listener;
 
 	/// <summary>
 	/// Create a new TransferWrapper object.
 	/// </summary>
-	public TransferWrapper() : this((gbK)null) {}
+	public TransferWrapper() : this((TransferWrapperListener)null) {}
 
 	/// <summary>
 	/// Create a new TransferWrapper object.
 	/// </summary>
-	public TransferWrapper(gbK gv) : this(gv, null) {}
+	public TransferWrapper(TransferWrapperListener gv) : this(gv, null) {}
 
-	public TransferWrapper(gbK gv, object b) {
+	public TransferWrapper(TransferWrapperListener gv, object b) {
 		listener = gv;
 		try {
-			transfer = new lUP(this, (b == null ? this : b));
+			transfer = new TransferComponent(this, (b == null ? this : b));
 			transfer.FA("");
 			transfer.AN(4);
 			transfer.w(0);
@@ -667,24 +667,24 @@ internal class TransferWrapper : lzM, lUR, System.IDisposable {
 	}
 };
 
-internal class StreamWrapper2 : lzY, System.IDisposable {
-	private lUH stream;
-	private gbI listener;
+internal class StreamWrapper2 : StreamComponentEvents, System.IDisposable {
+	private StreamComponent stream;
+	private StreamWrapperListener listener;
 
 	/// <summary>
 	/// Create a new StreamWrapper2 object.
 	/// </summary>
-	public StreamWrapper2() : this((gbI)null) {}
+	public StreamWrapper2() : this((StreamWrapperListener)null) {}
 
 	/// <summary>
 	/// Create a new StreamWrapper2 object.
 	/// </summary>
-	public StreamWrapper2(gbI gv) : this(gv, null) {}
+	public StreamWrapper2(StreamWrapperListener gv) : this(gv, null) {}
 
-	public StreamWrapper2(gbI gv, object b) {
+	public StreamWrapper2(StreamWrapperListener gv, object b) {
 		listener = gv;
 		try {
-			stream = new lUH(this, (b == null ? this : b));
+			stream = new StreamComponent(this, (b == null ? this : b));
 			stream.S(true);
 			stream.q(4);
 			stream.D(new byte[0]);

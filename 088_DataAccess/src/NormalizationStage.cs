@@ -8,7 +8,7 @@ namespace DataAccess
 	/// Base for a linked chain of stages: each stage runs its own work and then passes the same
 	/// statement and metadata to NextStage, so the order is fixed when the chain is built.
 	/// </summary>
-	internal abstract class NormalizationStage : KSW
+	internal abstract class NormalizationStage : INormalizationStage
 	{
 
 		protected internal readonly NormalizationStage NextStage;

@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess {
     internal class ScopeStack {
         public ScopeStack() {
-            this.scopes = new ItemList<SgX>();
+            this.scopes = new ItemList<ScopeFrame>();
             this.topIndex = -1;
         }
 
@@ -16,7 +16,7 @@ namespace DataAccess {
         }
 
         public void Push(string name) {
-            this.scopes.Add(new SgX(name, this.scopeFlag, this.scopeMode));
+            this.scopes.Add(new ScopeFrame(name, this.scopeFlag, this.scopeMode));
             this.topIndex++;
         }
 
@@ -68,7 +68,7 @@ namespace DataAccess {
             }
         }
 
-        private ItemList<SgX> scopes;
+        private ItemList<ScopeFrame> scopes;
 
         private int topIndex = -1;
 

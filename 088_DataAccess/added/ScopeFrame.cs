@@ -10,7 +10,7 @@ namespace DataAccess
 	/// V(key) an array, D and T step back to the parent (at the root they close the frame), f(name, value) adds a pair,
 	/// S closes the node, ToString the JSON text ("" for an empty object or array when empty ones are left out).
 	/// </summary>
-	internal sealed class SgX
+	internal sealed class ScopeFrame
 	{
 		private const int ObjectKind = 1;
 		private const int ArrayKind = 2;
@@ -60,7 +60,7 @@ namespace DataAccess
 		private Node current;
 		private bool closed = true;
 
-		public SgX(string name, bool escapeValues, bool omitEmpty)
+		public ScopeFrame(string name, bool escapeValues, bool omitEmpty)
 		{
 			this.name = name;
 			this.escapeValues = escapeValues;
