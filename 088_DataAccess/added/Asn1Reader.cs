@@ -171,11 +171,11 @@ namespace DataAccess
 	/// <summary>
 	/// An explicitly tagged ASN.1 value ([n] { inner }): the tag given at creation, and the inner element A.
 	/// </summary>
-	internal sealed class loH : Asn1Element
+	internal sealed class Asn1ExplicitTag : Asn1Element
 	{
 		internal Asn1Element A;
 
-		public loH(int tag)
+		public Asn1ExplicitTag(int tag)
 		{
 			ExpectedTag = tag;
 		}
@@ -227,12 +227,12 @@ namespace DataAccess
 	/// The mask generation algorithm of RSA OAEP and PSS (RFC 8017): SEQUENCE { algorithm OID, hash algorithm Y };
 	/// MGF1 with SHA-1 by default.
 	/// </summary>
-	internal sealed class loU : Asn1Element
+	internal sealed class MaskGenAlgorithm : Asn1Element
 	{
 		internal Asn1ObjectIdentifier algorithmOid = new Asn1ObjectIdentifier();
 		internal AlgorithmIdentifier Y = new AlgorithmIdentifier();
 
-		public loU()
+		public MaskGenAlgorithm()
 		{
 			ExpectedTag = 48;
 			algorithmOid.OidValue = "1.2.840.113549.1.1.8";
@@ -268,14 +268,14 @@ namespace DataAccess
 	/// The parameters of RSASSA-PSS (RFC 8017): SEQUENCE { [0] hash algorithm, [1] mask generation algorithm,
 	/// [2] salt length, [3] trailer field }, each optional, with SHA-1, MGF1-SHA-1, 20 and 1 by default.
 	/// </summary>
-	internal sealed class loz : Asn1Element
+	internal sealed class RsaPssParameters : Asn1Element
 	{
 		internal AlgorithmIdentifier hashAlgorithm = new AlgorithmIdentifier();
-		internal loU maskGenAlgorithm = new loU();
+		internal MaskGenAlgorithm maskGenAlgorithm = new MaskGenAlgorithm();
 		internal int saltLength = 20;
 		internal int trailerField = 1;
 
-		public loz()
+		public RsaPssParameters()
 		{
 			ExpectedTag = 48;
 			hashAlgorithm.algorithmOid.OidValue = "1.3.14.3.2.26";
@@ -326,7 +326,7 @@ namespace DataAccess
 			}
 			if (offset < data.Length && ReadByte(data, offset) == 161)
 			{
-				maskGenAlgorithm = new loU();
+				maskGenAlgorithm = new MaskGenAlgorithm();
 				maskGenAlgorithm.Decode(ReadTagged(data, ref offset, 161));
 			}
 			if (offset < data.Length && ReadByte(data, offset) == 162)

@@ -617,7 +617,7 @@ namespace DataAccess
 	internal sealed class PrivateKeyAlgorithm : Asn1ObjectIdentifier
 	{
 		internal AlgorithmIdentifier keyAlgorithm = new AlgorithmIdentifier();
-		internal loU parameters = new loU();
+		internal MaskGenAlgorithm parameters = new MaskGenAlgorithm();
 		internal AlgorithmIdentifier publicKeyAlgorithm = new AlgorithmIdentifier();
 		public PrivateKeyAlgorithm()
 		{
@@ -646,7 +646,7 @@ namespace DataAccess
 				Asn1Element element = new Asn1Element();
 				element.SetExpectedTag(161);
 				offset = element.DecodeFrom(data, offset);
-				this.parameters = new loU();
+				this.parameters = new MaskGenAlgorithm();
 				this.parameters.Decode(element.Content);
 			}
 			if (ReadByte(data, offset) == 162)
@@ -737,7 +737,7 @@ namespace DataAccess
 				}
 				else if (this.algorithmOid.OidValue.Equals("1.2.840.113549.1.1.10"))
 				{
-					this.parameterValue = new loz();
+					this.parameterValue = new RsaPssParameters();
 				}
 				else if (this.algorithmOid.OidValue.Equals("1.2.840.10045.2.1"))
 				{

@@ -116,7 +116,7 @@ namespace DataAccess
 
         internal PfxVersion Identifier = new PfxVersion();
 
-        internal loq Payload = new loq();
+        internal EncryptedContentInfo Payload = new EncryptedContentInfo();
     }
 
     internal class KeyIdentifierSequence : Asn1Element
@@ -496,7 +496,7 @@ namespace DataAccess
 
         internal Asn1ObjectIdentifier TypeId = new Asn1ObjectIdentifier();
 
-        internal loH Content2 = new loH(160);
+        internal Asn1ExplicitTag Content2 = new Asn1ExplicitTag(160);
     }
 
     internal sealed class KeyPurposeIdList : Asn1Constructed
@@ -1359,7 +1359,7 @@ namespace DataAccess
 
         internal ContentInfoData Attributes = new ContentInfoData();
 
-        internal loc Issuer = new loc();
+        internal CsrPublicKeyInfo Issuer = new CsrPublicKeyInfo();
 
         internal RawAttributeSet Validity = new RawAttributeSet();
     }

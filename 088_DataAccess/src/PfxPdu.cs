@@ -75,7 +75,7 @@ namespace DataAccess
 	internal sealed class AuthSafeSequence : Asn1Element
 	{
 		private bool contentChecked;
-		internal llX contentType = new llX();
+		internal MacDigestInfo contentType = new MacDigestInfo();
 		internal Asn1OctetString contentOid = new Asn1OctetString();
 		internal Asn1Integer content = new Asn1Integer();
 		public AuthSafeSequence()

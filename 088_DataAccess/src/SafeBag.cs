@@ -13,7 +13,7 @@ namespace DataAccess
 		/// <summary>
 		/// 160 is 0xA0, the context-specific constructed tag [0] wrapping the bag value.
 		/// </summary>
-		internal loH bagValue = new loH(160);
+		internal Asn1ExplicitTag bagValue = new Asn1ExplicitTag(160);
 		internal BagAttributeSet bagAttributes = new BagAttributeSet();
 		public SafeBag()
 		{

@@ -8,7 +8,7 @@ namespace DataAccess
 	internal sealed class SecretBag : Asn1Element
 	{
 		internal SecretBagOid secretTypeId = new SecretBagOid();
-		internal loH secretValue = new loH(160);
+		internal Asn1ExplicitTag secretValue = new Asn1ExplicitTag(160);
 		public SecretBag()
 		{
 			ExpectedTag = 48;

@@ -42,7 +42,7 @@ namespace DataAccess
 	internal sealed partial class CertBundleBuilder : Asn1Element
 	{
 		internal Asn1ObjectIdentifier f = new Asn1ObjectIdentifier();
-		internal loH T = new loH(160);
+		internal Asn1ExplicitTag T = new Asn1ExplicitTag(160);
 		private ContentSink sink;
 
 		public CertBundleBuilder()
@@ -114,13 +114,13 @@ namespace DataAccess
 	/// EncryptedContentInfo (RFC 5652 6.1), VersionedSequence's Payload: the content type, the content-encryption
 	/// algorithm q and the [0] IMPLICIT encrypted content V, whose bytes D106 decrypts (q.B.Y, q.f, V.Y).
 	/// </summary>
-	internal sealed class loq : Asn1Element
+	internal sealed class EncryptedContentInfo : Asn1Element
 	{
 		internal Asn1ObjectIdentifier ContentType = new Asn1ObjectIdentifier();
 		internal llH q = new llH();
 		internal TaggedInteger V = new TaggedInteger();
 
-		public loq()
+		public EncryptedContentInfo()
 		{
 			this.ExpectedTag = 48;
 		}
@@ -161,12 +161,12 @@ namespace DataAccess
 	/// SubjectPublicKeyInfo (RFC 5280 4.1), the third field of ParameterSequence, which is PKCS#10's
 	/// CertificationRequestInfo (version, subject, subjectPKInfo, [0] attributes): the algorithm and the key's bits.
 	/// </summary>
-	internal sealed class loc : Asn1Element
+	internal sealed class CsrPublicKeyInfo : Asn1Element
 	{
 		internal AlgorithmIdentifier Algorithm = new AlgorithmIdentifier();
 		internal Asn1BitString PublicKey = new Asn1BitString();
 
-		public loc()
+		public CsrPublicKeyInfo()
 		{
 			this.ExpectedTag = 48;
 		}
@@ -201,12 +201,12 @@ namespace DataAccess
 	/// DigestInfo, the first field of AuthSafeSequence, which is PKCS#12's MacData (mac, macSalt, iterations, RFC 7292
 	/// 4): the digest algorithm and the digest.
 	/// </summary>
-	internal sealed class llX : Asn1Element
+	internal sealed class MacDigestInfo : Asn1Element
 	{
 		internal AlgorithmIdentifier DigestAlgorithm = new AlgorithmIdentifier();
 		internal Asn1OctetString Digest = new Asn1OctetString();
 
-		public llX()
+		public MacDigestInfo()
 		{
 			this.ExpectedTag = 48;
 		}
