@@ -8,7 +8,7 @@ namespace DataAccess
     /// A connection host that spreads comma-separated Server and Port values over a cluster. It
     /// forwards everything else to the inner host.
     /// </summary>
-    internal partial class ClusterDataConnection : IConnectionHost, IDataConnection, IErrorSink, gqX
+    internal partial class ClusterDataConnection : IConnectionHost, IDataConnection, IErrorSink, ISwitchNotifier
     {
         private IConnectionHost inner;
         private int serverIndex;

@@ -514,7 +514,7 @@ namespace DataAccess {
             }
             IConnectionHost host = this.context.ys(
             );
-            gS plan;
+            IPushedSelectStatements plan;
             plan = executionContext.r(isLeftSemi,false,table);
             EvdeFen.Sql.SqlParser[] parsers = plan.NI(
             );

@@ -57,7 +57,7 @@ namespace DataAccess {
           errorItem.jN("message", "Exception caused when trying to execute the event " + eventName + ".\n" + ErrorFormatter.a(ex));
           errorItem.jN("script", eventName);
           errorItem.jN("type", "error");
-          errorItem.jN("timestamp", KbE.Y());
+          errorItem.jN("timestamp", ErrorEventTime.Timestamp());
           RaiseEvent(ContextBinder.n, errorItem, sender);
         }
       }

@@ -63,7 +63,7 @@ namespace DataAccess {
           errorItem.jN("message", "Exception caused when trying to execute the event " + queuedEvent.EventName + ".\n" + ErrorFormatter.a(ex));
           errorItem.jN("script", queuedEvent.EventName);
           errorItem.jN("type", "error");
-          errorItem.jN("timestamp", KbE.Y());
+          errorItem.jN("timestamp", ErrorEventTime.Timestamp());
           QueuedEvent errorEvent = new QueuedEvent(ContextBinder.n, errorItem, null, null, null);
           lock (queue) {
             queue.Add(errorEvent);

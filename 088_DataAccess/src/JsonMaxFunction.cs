@@ -29,7 +29,7 @@ namespace DataAccess {
         string path = args.Length >= 2 ? args[1] : "";
 
         try {
-          path = Hg.w(path);
+          path = JsonPathNormalizer.NormalizePath(path);
           return GetJSONValueByXML(element, path);
         } catch (Exception ex) {
           IDataConnection conn = context.GetConnection();

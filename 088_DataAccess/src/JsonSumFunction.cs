@@ -29,7 +29,7 @@ namespace DataAccess {
         string path = args.Length >= 2 ? args[1] : "";
 
         try {
-          path = Hg.w(path);
+          path = JsonPathNormalizer.NormalizePath(path);
           // Unlike JSON_MAX and JSON_MIN, this returns the sum directly, so a path with no match
           // gives 0.
           return GetValueByXMLPath(element, path);

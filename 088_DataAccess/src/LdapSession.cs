@@ -49,7 +49,7 @@ namespace DataAccess
 		private string listGroupsFilter = "objectclass=group";
 		private string listGroupMembersFilter = "objectclass=user";
 		private string listComputersFilter = "objectclass=computer";
-		private oUc owner;
+		private LdapSessionOwner owner;
 		private bool friendlyGuid;
 		private bool friendlySid;
 		private string usersDn = "";
@@ -59,9 +59,9 @@ namespace DataAccess
 
 		public LdapSession(object host, object context) : base(host, context)
 		{
-			if (host is oUc)
+			if (host is LdapSessionOwner)
 			{
-				owner = (oUc) host;
+				owner = (LdapSessionOwner) host;
 			}
 			InitializeDefaults();
 		}
@@ -131,9 +131,9 @@ namespace DataAccess
 
 		public override void AttachHandler(Object handler)
 		{
-			if (handler is oUc)
+			if (handler is LdapSessionOwner)
 			{
-				owner = (oUc) handler;
+				owner = (LdapSessionOwner) handler;
 			}
 			base.AttachHandler(handler);
 		}
@@ -337,7 +337,7 @@ namespace DataAccess
 
 		private void SendOperation(int operation)
 		{
-			B = ((ConnectionBase) this).a != 0L ? new otg(messageId) : null;
+			B = ((ConnectionBase) this).a != 0L ? new PendingLdapRequest(messageId) : null;
 			WriteRequest(operation, B);
 		}
 
@@ -345,7 +345,7 @@ namespace DataAccess
 		/// Each call takes the next message id. The log records messageId - 1, the id actually
 		/// sent.
 		/// </summary>
-		private void WriteRequest(int operation, otg tracker)
+		private void WriteRequest(int operation, PendingLdapRequest tracker)
 		{
 			ByteBuffer2 log = new ByteBuffer2();
 			// Response controls are cleared per request so they always belong to the latest

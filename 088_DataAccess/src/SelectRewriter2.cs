@@ -627,7 +627,7 @@ namespace DataAccess
 			return a;
 		}
 
-		private sealed class ParsedStatements : gS
+		private sealed class ParsedStatements : IPushedSelectStatements
 		{
 			private SqlParser[] parsers;
 			private bool complete;
@@ -1130,7 +1130,7 @@ namespace DataAccess
 		/// For a native-query table under this join state, the single string argument is passed
 		/// through unparsed. Any other count or type throws an exception.
 		/// </summary>
-		public gS BuildSelectStatement(bool a, bool d, SqlTable e)
+		public IPushedSelectStatements BuildSelectStatement(bool a, bool d, SqlTable e)
 		{
 			if (SelectBinder.IsNativeQueryTable(e) && GetQueryContext().GetJoinState().C())
 			{

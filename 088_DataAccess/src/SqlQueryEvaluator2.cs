@@ -576,10 +576,10 @@ internal class SqlQueryEvaluator2 : IQueryEvaluation {
 					}
 					if (probeComplete) {
 						if (whereCriteria is SqlConditionInSelect) {
-							return new QuantifierState(QuantifierState.Nf.InSelect);
+							return new QuantifierState(QuantifierState.KeyColumnKinds.InSelect);
 						}
 						if (isInList) {
-							return new QuantifierState(QuantifierState.Nf.InList);
+							return new QuantifierState(QuantifierState.KeyColumnKinds.InList);
 						}
 					}
 				}

@@ -156,10 +156,10 @@ namespace DataAccess
 	}
 
 	/// <summary>JSON_COUNT's path helper (JSON_SUM, JSON_MAX and JSON_MIN call it), after 087's JsonCountFunction.NormalizePath.</summary>
-	internal static class Hg
+	internal static class JsonPathNormalizer
 	{
 		/// <summary>A path not starting with "$" or "/json": with a "/" it goes under "/json/", else under "$.".</summary>
-		public static string w(string path)
+		public static string NormalizePath(string path)
 		{
 			if (!path.StartsWith("$") && !path.StartsWith("/json"))
 			{

@@ -47,7 +47,7 @@ namespace DataAccess
 	/// IsEmpty; DataAccess.cs reads NI as the parsers (the only SqlParser[] it has) and Nm as that flag (its only bool), one of
 	/// the two conditions under which it runs the statement directly.
 	/// </summary>
-	internal interface gS
+	internal interface IPushedSelectStatements
 	{
 		EvdeFen.Sql.SqlParser[] GetParsers();
 

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// 087's ISwitchNotifier, the fourth interface of 087's ClusterConnection (ClusterDataConnection's twin): nothing is called through it.
-	internal interface gqX
+	internal interface ISwitchNotifier
 	{
 	}
 

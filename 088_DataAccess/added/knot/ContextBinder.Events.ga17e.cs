@@ -24,10 +24,10 @@ namespace DataAccess
 		}
 	}
 
-	internal static class KbE
+	internal static class ErrorEventTime
 	{
 		// the timestamp of an error event (EventDispatcher, EventQueueWorker), 089's TimeUtil.W (087's ErrorLogger.Timestamp): local time to milliseconds
-		public static string Y() { return DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss.fff"); }
+		public static string Timestamp() { return DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss.fff"); }
 	}
 
 	internal static partial class AttributeKeys

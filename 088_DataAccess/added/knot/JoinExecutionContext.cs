@@ -25,7 +25,7 @@ namespace DataAccess
 		void SetSources(GroupedDictionary<string, IRowCounter> a, bool d);
 		PredicateMap GetJoinInfo(SqlTable a, int d);
 		void InitializeJoinPlanner(int a, int d);
-		gS BuildSelectStatement(bool a, bool d, SqlTable e);
+		IPushedSelectStatements BuildSelectStatement(bool a, bool d, SqlTable e);
 		void SetTableAlias(SqlTable a, string d);
 		SqlQueryStatement RewritePivot(SqlQueryStatement a, SqlTable d, string[] e);
 		void ExpandFromRoot(bool a, bool d, ItemList2<SqlTable> e, KeyValueMap<string, ItemList2<ColumnInfo>> g, ColumnInfo[] k, int l);
@@ -38,7 +38,7 @@ namespace DataAccess
 		IQueryContext Ne() { return GetQueryContext(); }
 		PredicateMap j(SqlTable a, int d) { return GetJoinInfo(a, d); }
 		void L(int a, int d) { InitializeJoinPlanner(a, d); }
-		gS r(bool a, bool d, SqlTable e) { return BuildSelectStatement(a, d, e); }
+		IPushedSelectStatements r(bool a, bool d, SqlTable e) { return BuildSelectStatement(a, d, e); }
 		void s(SqlTable a, string d) { SetTableAlias(a, d); }
 		SqlQueryStatement v(SqlQueryStatement a, SqlTable d, string[] e) { return RewritePivot(a, d, e); }
 		ConditionBatch Ny(SqlQueryStatement a) { return GetPivot(a); }

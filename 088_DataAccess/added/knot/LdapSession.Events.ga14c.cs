@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// LdapSession's connection events on the names ChannelBase raises them by, one line each, as ComponentMaps.cs
 	/// maps the components' error events (LdapSession's OnNotice and OnSecurityEvent are declared without `override`): its
-	/// events stand in its owner's order (oUc: KO, tN, KX, KN, then the results), the connection's events in theirs
+	/// events stand in its owner's order (LdapSessionOwner: KO, tN, KX, KN, then the results), the connection's events in theirs
 	/// (connected, connection status, disconnected, error), and the two (code, description) events besides the connection
 	/// status (OnServerEvent, ConnectionBase's Xj chain) and the error (OnStatusMessage) are the connect result (yF's chain)
 	/// and the close (yA's chain), each passed on after the base's own step. B is the request whose answer SendOperation
@@ -11,7 +11,7 @@ namespace DataAccess
 	/// </summary>
 	internal sealed partial class LdapSession
 	{
-		private otg B;
+		private PendingLdapRequest B;
 
 		public override void OnConnected(int code, string description) { base.OnConnected(code, description); OnNotice(code, description); }
 
@@ -23,12 +23,12 @@ namespace DataAccess
 	/// (E, the id a reply must carry when IgnoreUnidentifiedPackets is on), and marked done (q(true)) by the reply that ends
 	/// the operation, which WriteRequest waits for (q()).
 	/// </summary>
-	internal sealed class otg
+	internal sealed class PendingLdapRequest
 	{
 		private readonly int messageId;
 		private volatile bool done;
 
-		public otg(int messageId) { this.messageId = messageId; }
+		public PendingLdapRequest(int messageId) { this.messageId = messageId; }
 
 		public int E() { return messageId; }
 
@@ -44,7 +44,7 @@ namespace DataAccess
 	/// operation's response (F), a message sent or received with its dump (ty), and the group, user and computer an Active
 	/// Directory listing finds (tt, Xv, Xe).
 	/// </summary>
-	internal interface oUc
+	internal interface LdapSessionOwner
 	{
 		void KO(int code, string text);
 		void tN(string source, int code, string text);
