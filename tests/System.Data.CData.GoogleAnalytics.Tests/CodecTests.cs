@@ -162,7 +162,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		{
 			AlgorithmIdentifier pss = new AlgorithmIdentifier();
 			pss.algorithmOid.OidValue = "1.2.840.113549.1.1.10";
-			loz parameters = new loz();
+			RsaPssParameters parameters = new RsaPssParameters();
 			parameters.hashAlgorithm.algorithmOid.OidValue = "2.16.840.1.101.3.4.2.1";
 			parameters.hashAlgorithm.parameterValue.SetEnabled(false);
 			parameters.saltLength = 32;
@@ -171,7 +171,7 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 			AlgorithmIdentifier read = new AlgorithmIdentifier();
 			read.Decode(pss.GetEncoded());
 
-			loz readParameters = Assert.IsType<loz>(read.parameterValue);
+			RsaPssParameters readParameters = Assert.IsType<RsaPssParameters>(read.parameterValue);
 			Assert.Equal("2.16.840.1.101.3.4.2.1", readParameters.hashAlgorithm.algorithmOid.OidValue);
 			Assert.Equal(32, readParameters.saltLength);
 			Assert.Equal(1, readParameters.trailerField);
