@@ -11,13 +11,13 @@ namespace System.Data.CData.GoogleAnalytics.Tests
 		[InlineData("9.996", "10", "2", "10.00")]
 		public void TheLastFractionDigitIsRounded(string number, string length, string decimals, string expected)
 		{
-			Assert.Equal(expected, new gYU().Evaluate(new[] { number, length, decimals }));
+			Assert.Equal(expected, new StrFunction2().Evaluate(new[] { number, length, decimals }));
 		}
 
 		[Fact]
 		public void RoundKeepsTheZeroBeforeAFraction()
 		{
-			Assert.Equal("0.460", new gYb().Evaluate(new[] { "0.456", "2" }));
+			Assert.Equal("0.460", new RoundFunction2().Evaluate(new[] { "0.456", "2" }));
 		}
 	}
 }

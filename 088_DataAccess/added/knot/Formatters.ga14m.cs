@@ -4,11 +4,11 @@ using System.Globalization;
 namespace DataAccess
 {
 	/// <summary>DATEADD2 (087's DateAddFunction).</summary>
-	internal class gJc : FunctionBase2, IFormatter
+	internal class DateAddFunction2 : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static gJc() {
+		static DateAddFunction2() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -128,11 +128,11 @@ namespace DataAccess
 	}
 
 	/// <summary>DATEDIFF2 (087's DateDiffFunction).</summary>
-	internal class gJR : FunctionBase2, IFormatter
+	internal class DateDiffFunction2 : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static gJR() {
+		static DateDiffFunction2() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -232,7 +232,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DATEFROMPARTS (087's DateFromPartsFunction).</summary>
-	internal class gJE : FunctionBase2, IFormatter
+	internal class DateFromPartsFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
@@ -269,11 +269,11 @@ namespace DataAccess
 	}
 
 	/// <summary>DATENAME (087's DateNameFunction).</summary>
-	internal class gJA : FunctionBase2, IFormatter
+	internal class DateNameFunction2 : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static gJA() {
+		static DateNameFunction2() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -374,11 +374,11 @@ namespace DataAccess
 	}
 
 	/// <summary>DATEPART (087's DatePartFunction).</summary>
-	internal class gJU : FunctionBase2, IFormatter
+	internal class DatePartFunction2 : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static gJU() {
+		static DatePartFunction2() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -512,7 +512,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DATETIME2FROMPARTS (087's DateTime2FromPartsFunction).</summary>
-	internal class gJz : FunctionBase2, IFormatter
+	internal class DateTime2FromPartsFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
@@ -600,7 +600,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DATETIMEFROMPARTS (087's DateTimeFromPartsFunction).</summary>
-	internal class gMn : FunctionBase2, IFormatter
+	internal class DateTimeFromPartsFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
@@ -665,7 +665,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DAY2 (087's DayFunction).</summary>
-	internal class gMo : FunctionBase2, IFormatter
+	internal class DayFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// One formatter instance serves every DAY call. It gets no per-call state, only the date
@@ -685,7 +685,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DEGREES (087's DegreesFunction).</summary>
-	internal class gMl : FunctionBase2, IFormatter
+	internal class DegreesFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -707,7 +707,7 @@ namespace DataAccess
 	}
 
 	/// <summary>EOMONTH (087's EomonthFunction).</summary>
-	internal class gMS : FunctionBase2, IFormatter
+	internal class EoMonthFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -767,7 +767,7 @@ namespace DataAccess
 	}
 
 	/// <summary>ENDSWITH2 (087's EndsWithFunction).</summary>
-	internal class gMg : FunctionBase2, IFormatter
+	internal class EndsWithFunction2 : FunctionBase2, IFormatter
 	{
 		private static EndsWith endsWithFormatter = new EndsWith();
 
@@ -788,7 +788,7 @@ namespace DataAccess
 	}
 
 	/// <summary>EXP (087's ExpFunction).</summary>
-	internal class gMK : FunctionBase2, IFormatter
+	internal class ExpFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -810,7 +810,7 @@ namespace DataAccess
 	}
 
 	/// <summary>EXPR2 (087's ExprFunction).</summary>
-	internal class gMV : FunctionBase2, IFormatter
+	internal class ExprFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// The cache is per instance and keyed by the exact expression text. Nothing in this class
@@ -862,7 +862,7 @@ namespace DataAccess
 	}
 
 	/// <summary>FLOOR2 (087's FloorFunction2).</summary>
-	internal class gMI : FunctionBase2, IFormatter
+	internal class FloorFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -883,7 +883,7 @@ namespace DataAccess
 	}
 
 	/// <summary>FORMAT (087's FormatFunction).</summary>
-	internal class gMW : FunctionBase2, IFormatter
+	internal class FormatFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -916,17 +916,17 @@ namespace DataAccess
 	}
 
 	/// <summary>GETDATE (087's GetDateFunction2).</summary>
-	internal class gMX : CurrentTimestampFunction2, IFormatter
+	internal class GetDateFunction2 : CurrentTimestampFunction2, IFormatter
 	{
 	}
 
 	/// <summary>GETUTCDATE (087's GetUtcDateFunction2).</summary>
-	internal class gMH : gcl, IFormatter
+	internal class GetUtcDateFunction2 : SysUtcDateTimeFunction2, IFormatter
 	{
 	}
 
 	/// <summary>INDEXOF (087's IndexOfFunction2).</summary>
-	internal class gMt : FunctionBase2, IFormatter
+	internal class IndexOfFunction2 : FunctionBase2, IFormatter
 	{
 		private static IndexOfFormatter indexOfFormatter = new IndexOfFormatter();
 
@@ -958,7 +958,7 @@ namespace DataAccess
 	}
 
 	/// <summary>ISDATE (087's IsDateFunction2).</summary>
-	internal class gMb : FunctionBase2, IFormatter
+	internal class IsDateFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -1005,7 +1005,7 @@ namespace DataAccess
 	}
 
 	/// <summary>ISNULL (087's IsNullFunction).</summary>
-	internal class gMd : FunctionBase2, IFormatter
+	internal class IsNullFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -1024,7 +1024,7 @@ namespace DataAccess
 	}
 
 	/// <summary>LEFT (087's LeftFunction).</summary>
-	internal class gME : FunctionBase2, IFormatter
+	internal class LeftFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1056,7 +1056,7 @@ namespace DataAccess
 	}
 
 	/// <summary>LEN (087's LengthFunction).</summary>
-	internal class gMA : FunctionBase2, IFormatter
+	internal class LenFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1066,14 +1066,14 @@ namespace DataAccess
 			}
 			// The formatter is shared static state, so its Format method must not keep data
 			// between calls.
-			return gMA.lengthFormatter.Format(a[0], new string[0]);
+			return LenFunction2.lengthFormatter.Format(a[0], new string[0]);
 		}
 
 		private static StringLength lengthFormatter = new StringLength();
 	}
 
 	/// <summary>LOG (087's LogFunction).</summary>
-	internal class gMU : FunctionBase2, IFormatter
+	internal class LogFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1104,7 +1104,7 @@ namespace DataAccess
 	}
 
 	/// <summary>LOG10 (087's Log10Function).</summary>
-	internal class gMz : FunctionBase2, IFormatter
+	internal class Log10Function2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1123,7 +1123,7 @@ namespace DataAccess
 	}
 
 	/// <summary>LOWER (087's LowerFunction).</summary>
-	internal class gYn : FunctionBase2, IFormatter
+	internal class LowerFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1141,7 +1141,7 @@ namespace DataAccess
 	}
 
 	/// <summary>LTRIM (087's LeftTrimFunction).</summary>
-	internal class gYo : FunctionBase2, IFormatter
+	internal class LTrimFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1150,14 +1150,14 @@ namespace DataAccess
 				throw ErrorFactory.U(StringUtil.iH(this), "You must set one parameter.");
 			}
 			// An empty option array is passed because the formatter takes no options here.
-			return gYo.trimFormatter.Format(a[0], new string[0]);
+			return LTrimFunction2.trimFormatter.Format(a[0], new string[0]);
 		}
 
 		private static TrimLeadingFormatter trimFormatter = new TrimLeadingFormatter();
 	}
 
 	/// <summary>MONTH2 (087's MonthFunction).</summary>
-	internal class gYl : FunctionBase2, IFormatter
+	internal class MonthFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1166,14 +1166,14 @@ namespace DataAccess
 				throw ErrorFactory.U("MONTH", "You must set one parameter.");
 			}
 			// Exactly one argument is accepted, and the month comes back as a string.
-			return gYl.monthFormatter.Format(a[0], new string[0]);
+			return MonthFunction2.monthFormatter.Format(a[0], new string[0]);
 		}
 
 		private static MonthFormatter monthFormatter = new MonthFormatter();
 	}
 
 	/// <summary>NCHAR (087's NcharFunction).</summary>
-	internal class gYg : FunctionBase2, IFormatter
+	internal class NCharFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1205,7 +1205,7 @@ namespace DataAccess
 	}
 
 	/// <summary>PATINDEX (087's PatIndexFunction).</summary>
-	internal class gYS : FunctionBase2, IFormatter
+	internal class PatIndexFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Only a leading and/or trailing % is supported. The rest of the pattern is used as a
@@ -1276,7 +1276,7 @@ namespace DataAccess
 	}
 
 	/// <summary>PI (087's PiFunction).</summary>
-	internal class gYK : FunctionBase2, IFormatter
+	internal class PiFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1289,7 +1289,7 @@ namespace DataAccess
 	}
 
 	/// <summary>POWER (087's PowerFunction).</summary>
-	internal class gYV : FunctionBase2, IFormatter
+	internal class PowerFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1315,7 +1315,7 @@ namespace DataAccess
 	}
 
 	/// <summary>QUOTENAME (087's QuoteNameFunction2).</summary>
-	internal class gYI : FunctionBase2, IFormatter
+	internal class QuoteNameFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Wraps an identifier in delimiters and doubles any closing delimiter that appears inside
@@ -1382,7 +1382,7 @@ namespace DataAccess
 	}
 
 	/// <summary>RADIANS (087's RadiansFunction2).</summary>
-	internal class gYW : FunctionBase2, IFormatter
+	internal class RadiansFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1401,7 +1401,7 @@ namespace DataAccess
 	}
 
 	/// <summary>RAND2 (087's RandFunction2).</summary>
-	internal class gYq : FunctionBase2, IFormatter
+	internal class RandFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1420,7 +1420,7 @@ namespace DataAccess
 	}
 
 	/// <summary>REPLACE2 (087's ReplaceFunction2).</summary>
-	internal class gYP : FunctionBase2, IFormatter
+	internal class ReplaceFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1435,7 +1435,7 @@ namespace DataAccess
 			}
 			// The pattern is passed first and the replacement second. Behaviour for an empty
 			// pattern is left to the formatter.
-			return gYP.replaceFormatter.Format(a[0], new string[]
+			return ReplaceFunction2.replaceFormatter.Format(a[0], new string[]
 			{
 				a[1],
 				a[2]
@@ -1446,7 +1446,7 @@ namespace DataAccess
 	}
 
 	/// <summary>REPLICATE (087's ReplicateFunction2).</summary>
-	internal class gYX : FunctionBase2, IFormatter
+	internal class ReplicateFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1485,7 +1485,7 @@ namespace DataAccess
 	}
 
 	/// <summary>REVERSE (087's ReverseFunction2).</summary>
-	internal class gYH : FunctionBase2, IFormatter
+	internal class ReverseFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Reverses the characters of a string. A null input returns null.
@@ -1508,7 +1508,7 @@ namespace DataAccess
 	}
 
 	/// <summary>RIGHT (087's RightFunction2).</summary>
-	internal class gYt : FunctionBase2, IFormatter
+	internal class RightFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1541,7 +1541,7 @@ namespace DataAccess
 	}
 
 	/// <summary>ROUND2 (087's RoundFunction2).</summary>
-	internal class gYb : FunctionBase2, IFormatter
+	internal class RoundFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Rounds or truncates, keeping the same number of decimal places as the input text.
@@ -1604,7 +1604,7 @@ namespace DataAccess
 			{
 				// For example, with 3 decimals the format becomes "0.000", so "2.345" rounded to 2
 				// places prints as "2.350".
-				format = format + "." + new gYX().Evaluate(new string[]
+				format = format + "." + new ReplicateFunction2().Evaluate(new string[]
 				{
 					"0",
 					string.Concat(decimals)
@@ -1615,7 +1615,7 @@ namespace DataAccess
 	}
 
 	/// <summary>RTRIM (087's RightTrimFunction).</summary>
-	internal class gYd : FunctionBase2, IFormatter
+	internal class RTrimFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1624,14 +1624,14 @@ namespace DataAccess
 				throw ErrorFactory.U(StringUtil.iH(this), "You must set one parameter.");
 			}
 			// Exactly one argument is accepted. An empty option array is passed to the formatter.
-			return gYd.trimFormatter.Format(a[0], new string[0]);
+			return RTrimFunction2.trimFormatter.Format(a[0], new string[0]);
 		}
 
 		private static TrimTrailingFormatter trimFormatter = new TrimTrailingFormatter();
 	}
 
 	/// <summary>SIGN (087's SignFunction2).</summary>
-	internal class gYF : FunctionBase2, IFormatter
+	internal class SignFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Returns the sign as "-1", "0" or "1".
@@ -1662,7 +1662,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SIN (087's SinFunction2).</summary>
-	internal class gYJ : FunctionBase2, IFormatter
+	internal class SinFunction2 : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1681,7 +1681,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SMALLDATETIMEFROMPARTS (087's SmallDateTimeFromPartsFunction2).</summary>
-	internal class gYM : FunctionBase2, IFormatter
+	internal class SmallDateTimeFromPartsFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Builds a date and time to the minute from five integer parts, with seconds fixed at 0.
@@ -1746,7 +1746,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SOUNDEX (087's SoundexFunction2).</summary>
-	internal class gYY : FunctionBase2, IFormatter
+	internal class SoundexFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Builds a four-character code: the first character as given, then digits for the letters
@@ -1820,7 +1820,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SPACE (087's SpaceFunction2).</summary>
-	internal class gYc : FunctionBase2, IFormatter
+	internal class SpaceFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Returns a string of spaces of the given length.
@@ -1858,7 +1858,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SQRT2 (087's SqrtFunction2).</summary>
-	internal class gYR : FunctionBase2, IFormatter
+	internal class SqrtFunction2 : FunctionBase2, IFormatter
 	{
 		internal static byte[] ByteBuffer;
 
@@ -1882,7 +1882,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SQUARE (087's SquareFunction2).</summary>
-	internal class gYE : FunctionBase2, IFormatter
+	internal class SquareFunction2 : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Squares the value by multiplying it by itself.
@@ -1904,7 +1904,7 @@ namespace DataAccess
 	}
 
 	/// <summary>STARTSWITH2 (087's StartsWithFormatter).</summary>
-	internal class gYA : FunctionBase2, IFormatter
+	internal class StartsWithFunction2 : FunctionBase2, IFormatter
 	{
     private static StartsWithFormatter2 startsWith=new StartsWithFormatter2();
     public override string Evaluate(string[] args)
@@ -1920,7 +1920,7 @@ namespace DataAccess
 	}
 
 	/// <summary>STR (087's FloatToStringFormatter).</summary>
-	internal class gYU : FunctionBase2, IFormatter
+	internal class StrFunction2 : FunctionBase2, IFormatter
 	{ 
     public override string Evaluate(string[] args)
     {
@@ -2058,7 +2058,7 @@ namespace DataAccess
 	}
 
 	/// <summary>STUFF (087's StuffFormatter).</summary>
-	internal class gYz : FunctionBase2, IFormatter
+	internal class StuffFunction2 : FunctionBase2, IFormatter
 	{
     public override string Evaluate(string[] args)
     {
@@ -2106,7 +2106,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SUBSTRING2 (087's SubstringFormatter).</summary>
-	internal class gcn : FunctionBase2, IFormatter
+	internal class SubstringFunction2 : FunctionBase2, IFormatter
 	{
     public override string Evaluate(string[] args)
     {
@@ -2157,12 +2157,12 @@ namespace DataAccess
 	}
 
 	/// <summary>SYSDATETIME (087's SysDateTimeFormatter).</summary>
-	internal class gco : CurrentTimestampFunction2, IFormatter
+	internal class SysDateTimeFunction2 : CurrentTimestampFunction2, IFormatter
 	{ 
 	}
 
 	/// <summary>SYSUTCDATETIME (087's SysUtcDateTimeFormatter).</summary>
-	internal class gcl : FunctionBase2, IFormatter
+	internal class SysUtcDateTimeFunction2 : FunctionBase2, IFormatter
 	{ 
     public override string Evaluate(string[] args)
     {
@@ -2176,7 +2176,7 @@ namespace DataAccess
 	}
 
 	/// <summary>TAN (087's TangentFormatter).</summary>
-	internal class gcg : FunctionBase2, IFormatter
+	internal class TanFunction2 : FunctionBase2, IFormatter
 	{ 
     public override string Evaluate(string[] args)
     {

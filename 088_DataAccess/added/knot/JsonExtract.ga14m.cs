@@ -10,7 +10,7 @@ namespace DataAccess
 	/// are 087's by number (ObjectNodeType 100 a value, ArrayNodeType 101 an object, StringNodeType 102 an array; the parent
 	/// is the annotation, as JsonNode.J reads it). Not thread-safe per instance, as its twin.
 	/// </summary>
-	internal class gMM : FunctionBase2, IFormatter
+	internal class JsonExtractFunction2 : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, string> pathCache = new KeyValueMap<string, string>();
 
