@@ -99,9 +99,9 @@ namespace DataAccess
           SecretBag cField = (SecretBag)(qvar.bagValue.A);
           if (cField.secretTypeId.Y.Equals("1.2.840.113549.1.9.22.1"))
           {
-            lll certF = new lll();
+            StoreCertificate certF = new StoreCertificate();
             certF.Decode(((SecretBagValue)cField.secretValue.A).Y);
-            oER owner = new oER();
+            StoreCertificateEntry owner = new StoreCertificateEntry();
             owner.Y = GetAttributeValue(qvar.bagAttributes.Children, "1.2.840.113549.1.9.21");
             owner.i = GetAttributeValue(qvar.bagAttributes.Children, "1.2.840.113549.1.9.20");
             owner.doj = certF;
@@ -151,10 +151,10 @@ namespace DataAccess
 
     public override string GetCertificateData(string name, byte[] keyID)
     {
-      oER cert = null;
+      StoreCertificateEntry cert = null;
       for (int i = 0; i < doe.Count; i++)
       {
-        oER tempCert = (oER)doe[i];
+        StoreCertificateEntry tempCert = (StoreCertificateEntry)doe[i];
         if (name.Equals("*"))
           cert = tempCert;
         else if (CertificateHelper.AB(TokenStoreProvider.o(tempCert.doj)).IndexOf(CertificateHelper.AB(name), StringComparison.Ordinal) > -1)
@@ -535,18 +535,18 @@ namespace DataAccess
     {
       for (int i = 0; i < doe.Count; i++)
       {
-        lll certF = ((oER)doe[i]).doj;
-        list.WriteCertificateBoolLine(StringUtil2.S(V(certF), "CERTIFICATE"), TokenStoreProvider.o(certF), x(certF), a(certF), ContainsKey(((oER)(doe[i])).Y));
+        StoreCertificate certF = ((StoreCertificateEntry)doe[i]).doj;
+        list.WriteCertificateBoolLine(StringUtil2.S(V(certF), "CERTIFICATE"), TokenStoreProvider.o(certF), x(certF), a(certF), ContainsKey(((StoreCertificateEntry)(doe[i])).Y));
       }
     }
 
     public override AsymmetricKey FindCertificate(string name, byte[] keyID)
     {
-      oER cert = null;
+      StoreCertificateEntry cert = null;
       CertificateHelper.jT(doe);
       for (int i = 0; i < doe.Count; i++)
       {
-        oER tempCert = (oER)doe[i];
+        StoreCertificateEntry tempCert = (StoreCertificateEntry)doe[i];
         if (name.Equals("*"))
           cert = tempCert;
         else if (TokenStoreProvider.o(tempCert.doj).IndexOf(name, StringComparison.Ordinal) > -1)

@@ -159,10 +159,10 @@ namespace DataAccess
           _preEvaluateValues.Put("CURRENT_TIMESTAMP", new CurrentTimestampFunction().Evaluate(ctx, null));
           _preEvaluateValues.Put("CURRENT_DATE", new CurrentDateFunction().Evaluate(ctx, null));
           _preEvaluateValues.Put("CURRENT_TIME", new CurrentTimeFunction().Evaluate(ctx, null));
-          _preEvaluateValues.Put("SYSDATETIME", new bW().Evaluate(ctx, null));
-          _preEvaluateValues.Put("SYSUTCDATETIME", new bq().Evaluate(ctx, null));
-          _preEvaluateValues.Put("GETDATE", new Xc().Evaluate(ctx, null));
-          _preEvaluateValues.Put("GETUTCDATE", new XR().Evaluate(ctx, null));
+          _preEvaluateValues.Put("SYSDATETIME", new SysDateTimeFunction().Evaluate(ctx, null));
+          _preEvaluateValues.Put("SYSUTCDATETIME", new SysUtcDateTimeFunction().Evaluate(ctx, null));
+          _preEvaluateValues.Put("GETDATE", new GetDateFunction().Evaluate(ctx, null));
+          _preEvaluateValues.Put("GETUTCDATE", new GetUtcDateFunction().Evaluate(ctx, null));
         }
         catch (System.Exception)
         {

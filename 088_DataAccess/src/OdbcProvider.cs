@@ -519,7 +519,7 @@ namespace DataAccess
 
 		protected internal override AssemblyLoader CreateDialect(string aa, string ab, KeyValueMap<string, string> ac)
 		{
-			return new Kqq(aa);
+			return new ConfiguredNamedDialect(aa);
 		}
 
 		protected internal override NameAndTypeNormalizer CreateSqlModifier()

@@ -20,7 +20,7 @@ namespace DataAccess {
         long counter = StringUtil2.h(sample, 0, 4, true);
 
         byte[] nonce = StringUtil2.a(sample, 4, 12);
-        ((oSK)(object) headerCipher).f(headerProtectionKey, nonce, counter);
+        ((ChaCha20HeaderProtection)(object) headerCipher).f(headerProtectionKey, nonce, counter);
         sample = new byte[5];
       }
 

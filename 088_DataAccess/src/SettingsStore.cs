@@ -68,7 +68,7 @@ namespace DataAccess {
         }
       }
       catch (Exception ex) {
-        ((gbA) context.xl("log.service")).ZK(ex);
+        ((RunLogService) context.xl("log.service")).ZK(ex);
       }
       return names;
     }

@@ -72,7 +72,7 @@ namespace DataAccess {
       for (int i = 0; i < outputs.f(); i++) {
         // Any "*" output switches the response to the generic name/value item types instead of
         // per-field elements.
-        if (((KPV) outputs.f(i)).N.Equals("*")) {
+        if (((FeedInfoParameter) outputs.f(i)).N.Equals("*")) {
           anyAttributes = true;
         }
       }
@@ -82,7 +82,7 @@ namespace DataAccess {
       else {
         buffer.Append("<complexType name='" + responseName + "Item'>\r\n").Append("<sequence>\r\n");
         for (int i = 0; i < outputs.f(); i++) {
-          KPV output = (KPV) outputs.f(i);
+          FeedInfoParameter output = (FeedInfoParameter) outputs.f(i);
           string attrName = output.N;
           int count = 0;
           // A failed count is treated as zero.
@@ -105,7 +105,7 @@ namespace DataAccess {
       }
       buffer.Append("<element name='").Append(requestName).Append("'>\r\n").Append("<complexType><sequence>\r\n");
       for (int j = 0; j < inputs.f(); j++) {
-        KPV inputInfo = (KPV) inputs.f(j);
+        FeedInfoParameter inputInfo = (FeedInfoParameter) inputs.f(j);
         string attrName = inputInfo.N;
         int count = 0;
         try {
@@ -137,7 +137,7 @@ namespace DataAccess {
     /// <summary>
     /// Fields with no declared type default to xsd string.
     /// </summary>
-    private string GetXmlType(KPV attribute) {
+    private string GetXmlType(FeedInfoParameter attribute) {
       if (AttributeKeys.o(attribute.C)) {
         return "string";
       }

@@ -12,7 +12,7 @@ namespace DataAccess
 			{
 				return new NamedGenericLoader(name);
 			}
-			return new Kqq(name);
+			return new ConfiguredNamedDialect(name);
 		}
 
 		/// <summary>The same lookup under the short name the other CreateDialect overrides call (087: GetProvider at each).</summary>
@@ -64,16 +64,16 @@ namespace DataAccess
 		protected internal override AssemblyLoader CreateInstance() { return new NamedGenericLoader(providerName); }
 	}
 
-	/// <summary>087's ConfiguredNamedDialect under AssemblyLoader's names, Kqq as OdbcProvider and 087's ODBC twins (OdbcLegacyProvider,
+	/// <summary>087's ConfiguredNamedDialect under AssemblyLoader's names, as OdbcProvider and 087's ODBC twins (OdbcLegacyProvider,
 	/// a ConfiguredNamedDialect of "System.Data.Odbc") make it: the standard dialect (088's StandardSqlDialect, 087's SqlStandardDialect)
 	/// over the descriptor's rebuild options.</summary>
-	internal class Kqq : AssemblyLoader
+	internal class ConfiguredNamedDialect : AssemblyLoader
 	{
 		private string providerName;
 
 		private EvdeFen.Sql.Dialect dialect;
 
-		public Kqq(string name)
+		public ConfiguredNamedDialect(string name)
 		{
 			providerName = name;
 		}
@@ -121,6 +121,6 @@ namespace DataAccess
 
 		public override string FormatIdentity(string oldName, string newName) { return null; }
 
-		protected internal override AssemblyLoader CreateInstance() { return new Kqq(k()); }
+		protected internal override AssemblyLoader CreateInstance() { return new ConfiguredNamedDialect(k()); }
 	}
 }

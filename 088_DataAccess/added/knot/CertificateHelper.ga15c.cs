@@ -12,10 +12,10 @@ namespace DataAccess
 		// chain order, each after its issuer, so the end-entity certificate comes last
 		public static void jT(ObjectList3 entries)
 		{
-			List<oER> pending = new List<oER>();
+			List<StoreCertificateEntry> pending = new List<StoreCertificateEntry>();
 			for (int i = 0; i < entries.Count; i++)
 			{
-				pending.Add((oER)entries[i]);
+				pending.Add((StoreCertificateEntry)entries[i]);
 			}
 			entries.Clear();
 			while (pending.Count > 0)

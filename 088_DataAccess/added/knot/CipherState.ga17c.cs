@@ -166,7 +166,7 @@ namespace DataAccess
 	// PacketProtectionKeys' ChaCha20 header-protection transform (RFC 9001 5.4.4): f sets the key, the 12-byte nonce and
 	// the 32-bit block counter (both from the sample); TransformFinalBlock ciphers the five zero bytes into the mask with
 	// RFC 8439's ChaCha20 from that block on.
-	internal sealed class oSK : ICryptoTransform
+	internal sealed class ChaCha20HeaderProtection : ICryptoTransform
 	{
 		private readonly uint[] state = new uint[16];
 

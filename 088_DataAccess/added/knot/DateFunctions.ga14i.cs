@@ -5,8 +5,8 @@ namespace DataAccess
 	// GetDateFunction and GetUtcDateFunction, which FormulaContext's twin (SqlFunctions.12.cs) pre-evaluates the same way.
 
 	// SYSDATETIME: the same value as CURRENT_TIMESTAMP (087's SysDateTimeFunction).
-	internal class bW : FunctionBase {
-		public bW() : base("SYSDATETIME", 6, 0, 0) {
+	internal class SysDateTimeFunction : FunctionBase {
+		public SysDateTimeFunction() : base("SYSDATETIME", 6, 0, 0) {
 		}
 		public override object Evaluate(EvdeFen.Sql.FunctionEvaluationContext functionEvaluationContext, object[] args) {
 			this.f(args);
@@ -15,8 +15,8 @@ namespace DataAccess
 	}
 
 	// SYSUTCDATETIME: the current time in UTC (087's SysUtcDateTimeFunction: DateValue.Now().ToUtc()).
-	internal class bq : FunctionBase {
-		public bq() : base("SYSUTCDATETIME", 6, 0, 0) {
+	internal class SysUtcDateTimeFunction : FunctionBase {
+		public SysUtcDateTimeFunction() : base("SYSUTCDATETIME", 6, 0, 0) {
 		}
 		public override object Evaluate(EvdeFen.Sql.FunctionEvaluationContext functionEvaluationContext, object[] args) {
 			this.f(args);
@@ -25,8 +25,8 @@ namespace DataAccess
 	}
 
 	// GETDATE: the same value as CURRENT_TIMESTAMP (087's GetDateFunction).
-	internal class Xc : FunctionBase {
-		public Xc() : base("GETDATE", 6, 0, 0) {
+	internal class GetDateFunction : FunctionBase {
+		public GetDateFunction() : base("GETDATE", 6, 0, 0) {
 		}
 		public override object Evaluate(EvdeFen.Sql.FunctionEvaluationContext functionEvaluationContext, object[] args) {
 			this.f(args);
@@ -35,13 +35,13 @@ namespace DataAccess
 	}
 
 	// GETUTCDATE: a given date in UTC, else the current time in UTC (087's GetUtcDateFunction, base("GETUTCDATE", 6, 0, 1)).
-	internal class XR : FunctionBase {
-		public XR() : base("GETUTCDATE", 6, 0, 1) {
+	internal class GetUtcDateFunction : FunctionBase {
+		public GetUtcDateFunction() : base("GETUTCDATE", 6, 0, 1) {
 		}
 		public override object Evaluate(EvdeFen.Sql.FunctionEvaluationContext functionEvaluationContext, object[] args) {
 			this.f(args);
 			if (args == null || args.Length == 0) {
-				return new bq().Evaluate(functionEvaluationContext, args);
+				return new SysUtcDateTimeFunction().Evaluate(functionEvaluationContext, args);
 			}
 			DateTimeValue date = null;
 			if (args[0] is string) {

@@ -2,10 +2,10 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The ODBC descriptor that SqlServerOdbcMetadata's CreateDialect makes (087's OdbcProvider in SqlServerMetaDataProvider,
-	/// the provider "System.Data.Odbc"): 088 holds no SQL Server-typed descriptor, so it is the configured one, Kqq, that
+	/// the provider "System.Data.Odbc"): 088 holds no SQL Server-typed descriptor, so it is the configured one, ConfiguredNamedDialect, that
 	/// AssemblyLoader.Load gives for that name.
 	/// </summary>
-	internal sealed class DefaultProviderFactory : Kqq
+	internal sealed class DefaultProviderFactory : ConfiguredNamedDialect
 	{
 		public DefaultProviderFactory() : base("System.Data.Odbc")
 		{

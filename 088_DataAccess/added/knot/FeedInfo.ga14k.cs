@@ -12,12 +12,12 @@ namespace DataAccess
 	/// the script itself (eew), f()/a() the methods (s/m), q() the output prefix (f()), E an attribute (f(name, default)), j and
 	/// e the restricted users and roles (eet, eeu), jxe and jxf the declared namespace prefixes and URIs (eeh, eei), x the
 	/// element kept under each method (j), Y "info" mode (b), V the call's input (r), U a data script's input (n); T and X the
-	/// inputs and outputs (KPV, as WsdlGenerator reads them), Attributes the other:* attributes (OtherAttributes).
+	/// inputs and outputs (FeedInfoParameter, as WsdlGenerator reads them), Attributes the other:* attributes (OtherAttributes).
 	/// </summary>
 	internal sealed partial class FeedInfo
 	{
 		private readonly string name;
-		private readonly List<KPV> attributes = new List<KPV>();
+		private readonly List<FeedInfoParameter> attributes = new List<FeedInfoParameter>();
 		private readonly Dictionary<string, string> infoAttributes = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
 		private KeyValueMap<string, ParseNode> operations;
 		private string prefix = "";
@@ -30,7 +30,7 @@ namespace DataAccess
 		public string Properties = "";
 		/// <summary>The other:* attributes of the info, without their prefix (isinternal, IsHidden, ...).</summary>
 		public KeyValueMap<string, string> Attributes = new KeyValueMap<string, string>();
-		/// <summary>The inputs and the outputs (KPV).</summary>
+		/// <summary>The inputs and the outputs (FeedInfoParameter).</summary>
 		public ObjectList T = new ObjectList();
 		public ObjectList X = new ObjectList();
 		/// <summary>The file of the script.</summary>
@@ -89,15 +89,15 @@ namespace DataAccess
 				}
 				else if (kind == "input")
 				{
-					this.T.x(KPV.Read(values));
+					this.T.x(FeedInfoParameter.Read(values));
 				}
 				else if (kind == "output")
 				{
-					this.X.x(KPV.Read(values));
+					this.X.x(FeedInfoParameter.Read(values));
 				}
 				else if (kind == "attr")
 				{
-					this.attributes.Add(KPV.Read(values));
+					this.attributes.Add(FeedInfoParameter.Read(values));
 				}
 			}
 		}
@@ -208,7 +208,7 @@ namespace DataAccess
 			DataItem parameters = new DataItem();
 			for (int index = 0; index < this.T.f(); index++)
 			{
-				KPV input = (KPV)this.T.h(index);
+				FeedInfoParameter input = (FeedInfoParameter)this.T.h(index);
 				if (input.N == "*" || input.N.Length == 0)
 				{
 					continue;
@@ -244,7 +244,7 @@ namespace DataAccess
 		{
 			DataItem parameters = this.V(given, context);
 			DataItem posted = context.xT("_postdata");
-			foreach (KPV attribute in this.attributes)
+			foreach (FeedInfoParameter attribute in this.attributes)
 			{
 				if (attribute.N == "*" || attribute.N.Length == 0)
 				{
@@ -294,15 +294,15 @@ namespace DataAccess
 			text.Append(" Name".PadRight(16)).Append(string.IsNullOrEmpty(this.Title) ? this.name : this.Title).Append('\n');
 			text.Append(" Description".PadRight(16)).Append(this.Description).Append('\n');
 			text.Append(" Methods".PadRight(16)).Append(this.Methods).Append('\n');
-			List<KPV> inputs = new List<KPV>();
-			List<KPV> outputs = new List<KPV>();
+			List<FeedInfoParameter> inputs = new List<FeedInfoParameter>();
+			List<FeedInfoParameter> outputs = new List<FeedInfoParameter>();
 			for (int index = 0; index < this.T.f(); index++)
 			{
-				inputs.Add((KPV)this.T.h(index));
+				inputs.Add((FeedInfoParameter)this.T.h(index));
 			}
 			for (int index = 0; index < this.X.f(); index++)
 			{
-				outputs.Add((KPV)this.X.h(index));
+				outputs.Add((FeedInfoParameter)this.X.h(index));
 			}
 			Section(text, "Required Input Attributes", inputs.FindAll(p => p.Required));
 			Section(text, "Optional Input Attributes", inputs.FindAll(p => !p.Required));
@@ -311,14 +311,14 @@ namespace DataAccess
 			return text.ToString();
 		}
 
-		private static void Section(StringBuilder text, string title, List<KPV> parameters)
+		private static void Section(StringBuilder text, string title, List<FeedInfoParameter> parameters)
 		{
 			if (parameters.Count == 0)
 			{
 				return;
 			}
 			text.Append("\n ").Append(title).Append(" \n").Append(new string('-', title.Length + 2)).Append("\n\n");
-			foreach (KPV parameter in parameters)
+			foreach (FeedInfoParameter parameter in parameters)
 			{
 				text.Append(" ").Append(parameter.N.PadRight(15)).Append(parameter.Description);
 				if (parameter.Default != null)
@@ -338,7 +338,7 @@ namespace DataAccess
 	/// An input, output or data attribute of an info block (FeedInfo.T and X; WsdlGenerator reads N the name and C the type):
 	/// 087's CommandResult.Parameter, with the type (xs:type, as 087's FeedParser reads an info's inputs) that the WSDL writer reads.
 	/// </summary>
-	internal sealed class KPV
+	internal sealed class FeedInfoParameter
 	{
 		public string N = "";
 		public string C;
@@ -347,9 +347,9 @@ namespace DataAccess
 		public string Default;
 		public readonly List<string> Values = new List<string>();
 
-		internal static KPV Read(Dictionary<string, string> values)
+		internal static FeedInfoParameter Read(Dictionary<string, string> values)
 		{
-			KPV parameter = new KPV();
+			FeedInfoParameter parameter = new FeedInfoParameter();
 			foreach (KeyValuePair<string, string> entry in values)
 			{
 				string key = entry.Key.ToLowerInvariant();

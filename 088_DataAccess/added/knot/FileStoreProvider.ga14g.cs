@@ -29,9 +29,9 @@ namespace DataAccess
 			}
 			foreach (X509Certificate2 certificate in certificates)
 			{
-				lll entryCertificate = new lll();
+				StoreCertificate entryCertificate = new StoreCertificate();
 				entryCertificate.Decode(certificate.RawData);
-				oER entry = new oER();
+				StoreCertificateEntry entry = new StoreCertificateEntry();
 				entry.Y = certificate.Thumbprint;
 				entry.i = certificate.FriendlyName;
 				entry.doj = entryCertificate;

@@ -59,7 +59,7 @@ namespace DataAccess
 	}
 
 	// The run's log service (SettingsStore reports a failed listing to it), 090's MIRORELLogService.LogError: ZK reports an error
-	internal interface gbA
+	internal interface RunLogService
 	{
 		void ZK(Exception error);
 	}

@@ -125,10 +125,10 @@ namespace DataAccess
 			return base.ReadColumnValue(reader, ordinal, typeCode);
 		}
 
-		// 087's OdbcLegacyProvider, the ConfiguredNamedDialect of "System.Data.Odbc" (Kqq, as OdbcProvider makes it).
+		// 087's OdbcLegacyProvider, the ConfiguredNamedDialect of "System.Data.Odbc" (as OdbcProvider makes it).
 		protected internal override AssemblyLoader CreateDialect(string providerName, string connectionString, KeyValueMap<string, string> properties)
 		{
-			return new Kqq("System.Data.Odbc");
+			return new ConfiguredNamedDialect("System.Data.Odbc");
 		}
 
 		/// <summary>Parameters are written as positional ?, and rebuilt SQL never uses LIMIT or OFFSET.</summary>

@@ -146,10 +146,10 @@ namespace DataAccess
 			return "FireBird";
 		}
 
-		// 087's OdbcConnectionProvider, the ConfiguredNamedDialect of "System.Data.Odbc" (Kqq, as OdbcProvider makes it).
+		// 087's OdbcConnectionProvider, the ConfiguredNamedDialect of "System.Data.Odbc" (as OdbcProvider makes it).
 		protected internal override AssemblyLoader CreateDialect(string providerName, string connectionString, KeyValueMap<string, string> properties)
 		{
-			return new Kqq("System.Data.Odbc");
+			return new ConfiguredNamedDialect("System.Data.Odbc");
 		}
 
 		// The checks run in this order and the first match wins; VARCHAR, CHAR, CSTRING and anything unlisted are 16, both blob forms 1.

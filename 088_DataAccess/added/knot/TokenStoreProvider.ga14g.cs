@@ -14,7 +14,7 @@ namespace DataAccess
 	/// (PEMKEY_FILE, PEMKEY_BLOB, PUBLIC_KEY_FILE, PUBLIC_KEY_BLOB, ... in CertificateHelper's type list; a *FILE type names
 	/// the file), CertificateManager for a CA bundle file (type 6), and PfxCertificateStore (D106.cs) derives from it: its
 	/// overrides and the fields it sets show the base's parts: dog the password, P the store's bytes, dof its type, doe the
-	/// certificate entries (oER: alias Y, friendly name i, certificate doj), the static o (a certificate's subject) and V
+	/// certificate entries (StoreCertificateEntry: alias Y, friendly name i, certificate doj), the static o (a certificate's subject) and V
 	/// (its DER), x and a (its issuer and signature algorithm, which ListCertificates passes on next to o, as
 	/// CertificateManager's own list line names them). Its texts: "CERTIFICATE" blocks become the entries, the first private
 	/// key block is the key ("ENCRYPTED PRIVATE KEY" opened with the password), a store that holds no PEM block and is DER
@@ -70,19 +70,19 @@ namespace DataAccess
 
 		protected internal void AddCertificate(byte[] data)
 		{
-			lll certificate = new lll();
+			StoreCertificate certificate = new StoreCertificate();
 			certificate.Decode(data);
-			oER entry = new oER();
+			StoreCertificateEntry entry = new StoreCertificateEntry();
 			entry.doj = certificate;
 			doe.Add(entry);
 		}
 
 		public virtual ClientInfo tP(string subjectName, byte[] certData)
 		{
-			oER found = null;
+			StoreCertificateEntry found = null;
 			for (int i = 0; i < doe.Count && found == null; i++)
 			{
-				oER entry = (oER)doe[i];
+				StoreCertificateEntry entry = (StoreCertificateEntry)doe[i];
 				if (certData != null && certData.Length > 0 ? StringUtil2.z(certData, V(entry.doj)) : subjectName == "*" || CertificateHelper.AB(o(entry.doj)).IndexOf(CertificateHelper.AB(subjectName), StringComparison.Ordinal) > -1)
 				{
 					found = entry;
@@ -100,7 +100,7 @@ namespace DataAccess
 			string wanted = thumbprint.Replace(" ", "").Replace(":", "");
 			for (int i = 0; i < doe.Count; i++)
 			{
-				oER entry = (oER)doe[i];
+				StoreCertificateEntry entry = (StoreCertificateEntry)doe[i];
 				if (string.Equals(entry.doj.Certificate.Thumbprint, wanted, StringComparison.OrdinalIgnoreCase))
 				{
 					return Describe(entry);
@@ -110,7 +110,7 @@ namespace DataAccess
 		}
 
 		/// <summary>The record CertificateHandle reads: an empty one (the key alone, as a PEM key blob holds) when no certificate matched.</summary>
-		private ClientInfo Describe(oER entry)
+		private ClientInfo Describe(StoreCertificateEntry entry)
 		{
 			ClientInfo info = new ClientInfo();
 			info.SetResource(entry == null ? "" : entry.Y);
@@ -155,7 +155,7 @@ namespace DataAccess
 			CertificateHandle[] chain = new CertificateHandle[doe.Count];
 			for (int i = 0; i < doe.Count; i++)
 			{
-				chain[i] = new CertificateHandle(V(((oER)doe[i]).doj));
+				chain[i] = new CertificateHandle(V(((StoreCertificateEntry)doe[i]).doj));
 			}
 			return chain;
 		}
@@ -241,10 +241,10 @@ namespace DataAccess
 		/// <summary>The public key object of the certificate found by subject ("*" any) or DER, the last that matches, null when none (as PfxCertificateStore's override finds it).</summary>
 		public virtual AsymmetricKey FindCertificate(string name, byte[] keyID)
 		{
-			oER cert = null;
+			StoreCertificateEntry cert = null;
 			for (int i = 0; i < doe.Count; i++)
 			{
-				oER entry = (oER)doe[i];
+				StoreCertificateEntry entry = (StoreCertificateEntry)doe[i];
 				if (name.Equals("*") || o(entry.doj).IndexOf(name, StringComparison.Ordinal) > -1 || StringUtil2.z(keyID, V(entry.doj)))
 					cert = entry;
 			}
@@ -252,7 +252,7 @@ namespace DataAccess
 		}
 
 		/// <summary>A certificate's public key object (PfxCertificateStore.FindCertificate returns E(certificate) of the entry it found).</summary>
-		protected internal AsymmetricKey E(lll certificate)
+		protected internal AsymmetricKey E(StoreCertificate certificate)
 		{
 			return CertificateHelper.ToKeyObject(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.Encoded).GetPublicKey());
 		}
@@ -261,8 +261,8 @@ namespace DataAccess
 		{
 			for (int i = 0; i < doe.Count; i++)
 			{
-				lll certificate = ((oER)doe[i]).doj;
-				list.WriteCertificateBoolLine(StringUtil2.S(V(certificate), "CERTIFICATE"), o(certificate), x(certificate), a(certificate), ContainsKey(((oER)doe[i]).Y));
+				StoreCertificate certificate = ((StoreCertificateEntry)doe[i]).doj;
+				list.WriteCertificateBoolLine(StringUtil2.S(V(certificate), "CERTIFICATE"), o(certificate), x(certificate), a(certificate), ContainsKey(((StoreCertificateEntry)doe[i]).Y));
 			}
 		}
 
@@ -282,29 +282,29 @@ namespace DataAccess
 		public void Close() { sX(); }
 
 		/// <summary>A certificate's subject name (PfxCertificateStore finds a certificate by it).</summary>
-		public static string o(lll certificate) { return certificate.Certificate.Subject; }
+		public static string o(StoreCertificate certificate) { return certificate.Certificate.Subject; }
 
 		/// <summary>A certificate as PEM text (PfxCertificateStore.GetCertificateData gives it; CertificateHandle.GetFingerprint loads a handle of that text's bytes, type 9).</summary>
-		public static string J(lll certificate) { return StringUtil2.xh(StringUtil2.S(certificate.Encoded, "CERTIFICATE")); }
+		public static string J(StoreCertificate certificate) { return StringUtil2.xh(StringUtil2.S(certificate.Encoded, "CERTIFICATE")); }
 
 		/// <summary>A certificate's DER (PfxCertificateStore writes it as PEM and compares a key id with it).</summary>
-		public byte[] V(lll certificate) { return certificate.Encoded; }
+		public byte[] V(StoreCertificate certificate) { return certificate.Encoded; }
 
-		public string x(lll certificate) { return certificate.Certificate.Issuer; }
+		public string x(StoreCertificate certificate) { return certificate.Certificate.Issuer; }
 
-		public string a(lll certificate) { return certificate.Certificate.SignatureAlgorithm.FriendlyName ?? certificate.Certificate.SignatureAlgorithm.Value; }
+		public string a(StoreCertificate certificate) { return certificate.Certificate.SignatureAlgorithm.FriendlyName ?? certificate.Certificate.SignatureAlgorithm.Value; }
 	}
 
 	/// <summary>A store's certificate entry (PfxCertificateStore.ParseSafeContents): Y its alias (localKeyId), i its friendly name, doj the certificate.</summary>
-	internal sealed class oER
+	internal sealed class StoreCertificateEntry
 	{
 		public string Y = "";
 		public string i = "";
-		public lll doj;
+		public StoreCertificate doj;
 	}
 
 	/// <summary>A store's X.509 certificate: Decode takes its DER (PfxCertificateStore decodes a certBag's value with it), read over the platform's certificate.</summary>
-	internal sealed class lll
+	internal sealed class StoreCertificate
 	{
 		internal byte[] Encoded = new byte[0];
 		internal X509Certificate2 Certificate;
