@@ -31,7 +31,7 @@ namespace DataAccess
 	/// The cache's column definitions and table test under the names the cache writers call (CacheTableSynchronizer,
 	/// TableHelper, KafkaAccess, TeradataDataAccess; DataStatementBase, BulkRowsTable; SyncStatusManager): b,
 	/// ToColumnDefinition and CreateDefinition CreateColumnDefinition (a column's definition from its metadata), U
-	/// TableExists, o RenameTable ("rename the actual table") (src/ColumnDefinitionFactory.cs, now partial).
+	/// TableExists, o RenameTable ("rename the actual table") (src/ColumnDefinitionFactory.cs).
 	/// </summary>
 	internal partial class ColumnDefinitionFactory
 	{
@@ -49,7 +49,7 @@ namespace DataAccess
 
 namespace DataAccess
 {
-	/// <summary>The collected foreign keys under the name ProviderConnection reads them by (J: GetItems; src/ForeignKeyCollector.cs, now partial).</summary>
+	/// <summary>The collected foreign keys under the name ProviderConnection reads them by (J: GetItems; src/ForeignKeyCollector.cs).</summary>
 	internal partial class ForeignKeyCollector
 	{
 		public EvdeFen.Sql.ForeignKeyInfo[] J() { return GetItems(); }

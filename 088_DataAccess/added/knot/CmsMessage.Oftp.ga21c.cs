@@ -9,8 +9,7 @@ namespace DataAccess
 	// names, the same calls at the same places) use it for the OFTP 2 authentication challenge, the file's CMS layers and the
 	// signed EERP/NERP: data, stream or file in and out, over BouncyCastle's CMS, as the signing side (CmsMessage.Sign.ga17a).
 	// OftpSession2's i("3DES") and bP(hash name) stand where OftpSession calls SetEncryptionAlgorithm and
-	// SetSignatureHashAlgorithm, so i and bP are these (CmsMessage.ga17e had them as SetFromAddress and SetPadding, after the
-	// names of EngineOptions' and EngineSettingsAgent's setters, which forward their value and tell nothing of it).
+	// SetSignatureHashAlgorithm, so i and bP are these.
 	internal partial class CmsMessage
 	{
 		private readonly ObjectList3 recipientCertificates = new ObjectList3();
