@@ -256,9 +256,9 @@ namespace DataAccess
 			try
 			{
 			    if (EmptyBytes.hmp) {
-                    ((AesGcmCipherV2.dp)decryptor).Xv(nonce, authData.g(), tag, tag.Length * 8);
+                    ((AesGcmCipherV2.Decryptor)decryptor).Xv(nonce, authData.g(), tag, tag.Length * 8);
 			    } else {
-                    ((AesGcmCipher.rX)decryptor).Xv(nonce, authData.g(), tag, tag.Length * 8);
+                    ((AesGcmCipher.Decryptor)decryptor).Xv(nonce, authData.g(), tag, tag.Length * 8);
 			    }
 			}
 			catch (Exception ex)

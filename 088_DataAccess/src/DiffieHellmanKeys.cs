@@ -114,7 +114,7 @@ namespace DataAccess
             IntPtr ptr5 = IntPtr.Zero;
             IntPtr ptr6 = IntPtr.Zero;
             IntPtr ptr7 = IntPtr.Zero;
-            CngNativeMethods.df[] pParameters = new CngNativeMethods.df[3];
+            CngNativeMethods.BCryptBuffer[] pParameters = new CngNativeMethods.BCryptBuffer[3];
             GCHandle parametersHandle = new GCHandle();
             byte[] destinationArray = null;
             if (CngNativeMethods.a(out zero, CngNativeMethods.G, (string) null, 0) != 0)
@@ -184,7 +184,7 @@ namespace DataAccess
                     throw new EdiException(0x3ed, "Cannot do Diffie Hellman key exchange.");
                 }
                 uint pcbResult = 0;
-                CngNativeMethods.dt pSecretAppend = new CngNativeMethods.dt();
+                CngNativeMethods.BCryptBufferDesc pSecretAppend = new CngNativeMethods.BCryptBufferDesc();
                 // Only this KDF takes the hash name and the prepend and append buffers; other KDFs
                 // get an empty parameter list.
                 if (kdf == CngNativeMethods.bss)

@@ -234,8 +234,8 @@ namespace DataAccess {
         pseudoPacket.WriteBytes(packet);
         CipherState cipher = PacketProtectionKeys.CreateAes128Suite();
 
-        if ((cipher.T() is oHn)) {
-          ((oHn)(object) cipher.T()).Y(false);
+        if ((cipher.T() is INonceReuseGuard)) {
+          ((INonceReuseGuard)(object) cipher.T()).Y(false);
         }
 
         cipher.h(retryKey, EmptyBytes.hmj);

@@ -54,7 +54,7 @@ namespace DataAccess
 
 		/// <summary>A parameter of a key derivation (BCryptBuffer): its length G, its kind C, its value F.</summary>
 		[StructLayout(LayoutKind.Sequential)]
-		public struct df
+		public struct BCryptBuffer
 		{
 			public int G;
 			public int C;
@@ -63,7 +63,7 @@ namespace DataAccess
 
 		/// <summary>The parameter list of a key derivation (BCryptBufferDesc): its version O, its count L, the array G.</summary>
 		[StructLayout(LayoutKind.Sequential)]
-		public struct dt
+		public struct BCryptBufferDesc
 		{
 			public int O;
 			public int L;
@@ -104,7 +104,7 @@ namespace DataAccess
 		public static extern int Y(IntPtr privateKey, IntPtr publicKey, ref IntPtr secret, int flags);
 
 		[DllImport("bcrypt.dll", EntryPoint = "BCryptDeriveKey", CharSet = CharSet.Unicode)]
-		public static extern int Q(IntPtr secret, string kdf, ref dt parameters, byte[] derived, uint derivedLength, out uint result, uint flags);
+		public static extern int Q(IntPtr secret, string kdf, ref BCryptBufferDesc parameters, byte[] derived, uint derivedLength, out uint result, uint flags);
 
 		[DllImport("bcrypt.dll", EntryPoint = "BCryptDestroySecret")]
 		public static extern int a(IntPtr secret);

@@ -119,17 +119,17 @@ namespace DataAccess
 	// decryption (the caller settles no difference)
 	internal static class AesGcmCipher
 	{
-		internal sealed class rX : GcmDecryptTransform
+		internal sealed class Decryptor : GcmDecryptTransform
 		{
-			public rX(AesGcmTransformer cipher) : base(cipher) { }
+			public Decryptor(AesGcmTransformer cipher) : base(cipher) { }
 		}
 	}
 
 	internal static class AesGcmCipherV2
 	{
-		internal sealed class dp : GcmDecryptTransform
+		internal sealed class Decryptor : GcmDecryptTransform
 		{
-			public dp(AesGcmTransformer cipher) : base(cipher) { }
+			public Decryptor(AesGcmTransformer cipher) : base(cipher) { }
 		}
 	}
 
@@ -150,7 +150,7 @@ namespace DataAccess
 				SetTag(tag);
 				SetTagSize(tag.Length * 8);
 			}
-			return EmptyBytes.hmp ? new AesGcmCipherV2.dp(this) : new AesGcmCipher.rX(this);
+			return EmptyBytes.hmp ? new AesGcmCipherV2.Decryptor(this) : new AesGcmCipher.Decryptor(this);
 		}
 	}
 

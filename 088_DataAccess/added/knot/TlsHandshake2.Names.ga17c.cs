@@ -19,7 +19,7 @@ namespace DataAccess
 	// What TlsHandshake2 switches off (Y(false)) on a suite's AEAD before the retry integrity tag, whose key and nonce are
 	// fixed (RFC 9001 5.8): a cipher that refuses a reused nonce. Written as the caller tests it; CipherState's AEAD makes a
 	// fresh cipher per call, so it does not need it.
-	internal interface oHn
+	internal interface INonceReuseGuard
 	{
 		void Y(bool value);
 	}
