@@ -6,7 +6,7 @@ namespace DataAccess
 	/// The HL7 v2 standard (id 5; ConversionOptions/X12Reader/EdiXmlWriter's FhsSyntaxWriter, held by no part), written as its
 	/// siblings DxsStandard and EdifactStandard are: FHS/BHS/MSH headers, BTS/FTS trailers (a message has none), '|' '^' '~'
 	/// '\' '&amp;' delimiters read off the FHS after its tag, carriage return as the segment terminator. The field separator is
-	/// FHS-1 itself, so the parsed FHS/BHS/MSH hold field n at element n - 2. Trial-only, as its callers are out.
+	/// FHS-1 itself, so the parsed FHS/BHS/MSH hold field n at element n - 2. Out of the build, as its callers are.
 	/// </summary>
 	internal sealed class FhsSyntaxWriter : EdiWriterBase
 	{

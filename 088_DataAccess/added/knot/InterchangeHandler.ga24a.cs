@@ -6,7 +6,7 @@ namespace DataAccess
 	/// The X12 standard (id 0; ConversionOptions/X12Reader/EdiXmlWriter's InterchangeHandler, held by no part), written as its
 	/// siblings DxsStandard (X12's DXS/DXE envelope) and EdifactStandard are: ISA/GS/ST headers, SE/GE/IEA trailers, the
 	/// fixed-width ISA whose characters 3, 82, 104 and 105 are the element, repetition and component separators and the
-	/// segment terminator. Trial-only: the setters SetValidateTrailers, SetTrimValues, setAutoCreateIterate and setMaintainMode
+	/// segment terminator. Out of the build; the setters SetValidateTrailers, SetTrimValues, setAutoCreateIterate and setMaintainMode
 	/// (X12Reader, EdiXmlWriter) have no caller or twin that tells what they change, so they are not written.
 	/// </summary>
 	internal sealed class InterchangeHandler : EdiWriterBase
