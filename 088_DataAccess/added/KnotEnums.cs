@@ -71,9 +71,9 @@ namespace DataAccess
 		Supported
 	}
 
-	/// <summary>How closely a merged condition has to match. The three levels are dao232a_l's, in its order (CompareTo caps
+	/// <summary>How closely a merged condition has to match. The three levels are QueryPlanner.cs's, in its order (CompareTo caps
 	/// a level at DEFINE_ONE, a select-list comparison gets DEFINE_ZERO, a table's filter is read at DEFINE_TWO); Exact is
-	/// DEFINE_TWO (SqlHelpers reads the filter at Exact where dao232a_l reads it at DEFINE_TWO, and Intersect admits only
+	/// DEFINE_TWO (SqlHelpers reads the filter at Exact where QueryPlanner.cs reads it at DEFINE_TWO, and Intersect admits only
 	/// ONE and TWO), Full the level that keeps every criterion (FilterCondition's merge of two conditions' criteria).</summary>
 	internal enum MatchLevel
 	{

@@ -1,4 +1,4 @@
-// DigestState is the driver's ByteBuffer (src/GoogleAnalytics.SbRT.cs) under the short names of the protocol components:
+// DigestState is the driver's ByteBuffer (src/ByteBuffer.cs) under the short names of the protocol components:
 // 089's twin of S2kSpecifier.GenerateKey builds the key in its ByteBuffer where 088's builds it in a DigestState (R its
 // length, i its bytes, p(bytes, count) the first count bytes), and DigestProcessor appends to it (PQ), reads it (i) and
 // clears it (o) as a byte buffer. One type, a global using alias, as CommandWrapper and EvaluationContext are.

@@ -25,7 +25,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// ICondition.IsAggregate, which LogicalCondition.cs's comparison asks of its two sides (087's Critaria: GetLeft2().IsAggregate()) and
-	/// dao232a_l of a comparison's operands: ExpressionNode's IsAggregate (false) is FormulaColumnBase2's IsStandalone (false,
+	/// QueryPlanner.cs of a comparison's operands: ExpressionNode's IsAggregate (false) is FormulaColumnBase2's IsStandalone (false,
 	/// after the same MetaInfo maker), ExpressionGroup's (false) ValueList's IsVolatile, QueryNode's (its parent's; true for
 	/// SubQueryNode2) QueryExpressionBase's IsRootSource (its source's; true for SubQueryStatement).
 	/// </summary>

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// A node's cached value and its reset, which LogicalCondition.cs and dao232a_l.cs ask of any node, and two more of the column nodes'
+	/// A node's cached value and its reset, which LogicalCondition.cs and QueryPlanner.cs ask of any node, and two more of the column nodes'
 	/// parent flags. 087's twin (ICondition.maps.cs) reads the cached value of its three families as ExpressionNode's
 	/// GetResultType, QueryNode's GetDefaultValue and ExpressionGroup's GetNullValue, the members that stand at the same
 	/// places here: FormulaColumnBase2's GetCachedValue, QueryExpressionBase's GetNullValue and ValueList's GetNull (both

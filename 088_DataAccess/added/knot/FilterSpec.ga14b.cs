@@ -1,5 +1,5 @@
 // FilterSpec, the driver's formula builder: ProviderConnection.GetFormulaBuilder gives its shared d, SelectBinder
-// its Instance, WrapperResultSet, StatementColumnResolver, ResultSetBuilder and DataAccess_origin build with one, and
+// its Instance, WrapperResultSet, StatementColumnResolver, ResultSetBuilder and AlterColumnDialect.cs build with one, and
 // JsonFormulaBuilder and MetadataFormulaFactory override its CreateFormula of a constant and of a function column. Ported
 // from 087's readable twin FormulaBuilder2: a parsed expression made a formula, each operand built before its parent, the
 // first matching kind winning. The functions are those that 088 holds formulas for, as 089's twin FormulaFactory builds the

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// MultiplexedChannel's state and the names it reads from its bases, written from dao_crm.g.cs's calls: one default
+	/// MultiplexedChannel's state and the names it reads from its bases, written from MultiplexedChannel.cs's calls: one default
 	/// channel per ChannelType (0 shell, 1 exec, 2 SCP, 3 SFTP, as GetChannelTypeName numbers them), the session's channel
 	/// table and counters under the short names OpenNewChannel uses where SftpFileSystem opens its channel with the long ones,
 	/// the listener V (the owner, as SftpFileSystem takes its IFileSystemEvents) and IChannelContext's nine ends of operations.

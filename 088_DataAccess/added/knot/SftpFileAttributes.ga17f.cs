@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// SftpFileAttributes' fields under the short names MultiplexedChannel's Attr* settings read (dao_crm.g.cs), paired by
+	/// SftpFileAttributes' fields under the short names MultiplexedChannel's Attr* settings read (MultiplexedChannel.cs), paired by
 	/// what each setting names and the type it formats.
 	/// </summary>
 	internal sealed partial class SftpFileAttributes

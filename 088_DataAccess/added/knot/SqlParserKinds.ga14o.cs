@@ -34,7 +34,7 @@ namespace DataAccess
 
 	internal partial class GroupedDictionary<TKey, TValue>
 	{
-		// PredicateMap.PruneEmpty (dao232a_l.cs): "when every column would be removed" compares the removed count with x(), the map's size.
+		// PredicateMap.PruneEmpty (QueryPlanner.cs): "when every column would be removed" compares the removed count with x(), the map's size.
 		public int x() => Count;
 	}
 }
