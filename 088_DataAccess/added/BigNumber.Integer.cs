@@ -6,7 +6,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The whole-number side of BigNumber, as the key exchange and key code call it (SshTransport, DiffieHellmanKeys,
-	/// CryptoService, D106, PortableCoreLib, SecretKeyPacket, CmsDecryptor): the calls are those of an arbitrary-precision
+	/// CryptoService, PfxCertificateStore, PortableCoreLib, SecretKeyPacket, CmsDecryptor): the calls are those of an arbitrary-precision
 	/// integer (a sign and big-endian magnitude bytes; digits in a radix; the bytes in two's complement, which callers strip
 	/// of a leading zero; the power modulo a number; the bit length; the comparison).
 	/// </summary>

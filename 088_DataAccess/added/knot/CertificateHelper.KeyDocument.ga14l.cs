@@ -12,7 +12,7 @@ namespace DataAccess
 	/// <summary>The keys of the certificate documents (PublicKeyInfo2) read, written and used to sign, over BouncyCastle.</summary>
 	internal static partial class CertificateHelper
 	{
-		/// <summary>Reads a PKCS#8 private key's bytes into the key, with its public part (D106 reads a PFX's EC (3) and EdDSA (4) keys so).</summary>
+		/// <summary>Reads a PKCS#8 private key's bytes into the key, with its public part (PfxCertificateStore reads a PFX's EC (3) and EdDSA (4) keys so).</summary>
 		public static void U(PublicKeyInfo2 key, int type, byte[] pkcs8)
 		{
 			key.PrivateKey = PrivateKeyFactory.CreateKey(pkcs8);

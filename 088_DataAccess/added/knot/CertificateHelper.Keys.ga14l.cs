@@ -8,13 +8,13 @@ using Org.BouncyCastle.X509;
 namespace DataAccess
 {
 	/// <summary>
-	/// The key model's helpers: the key factory D106 asks for by algorithm, the SSH key blobs of the EC and EdDSA keys
+	/// The key model's helpers: the key factory PfxCertificateStore asks for by algorithm, the SSH key blobs of the EC and EdDSA keys
 	/// (SshTransport.ExtractKeyParameters), a certificate's key as PEM (CertificateHandle), and the stores' key objects read
 	/// from and written to BouncyCastle's key parameters (TokenStoreProvider and PfxCertificateStore).
 	/// </summary>
 	internal static partial class CertificateHelper
 	{
-		/// <summary>The key factory of an algorithm, "RSA" or "DSA" (D106: Av(algorithm).rK(spec) is the private key of the spec).</summary>
+		/// <summary>The key factory of an algorithm, "RSA" or "DSA" (PfxCertificateStore: Av(algorithm).rK(spec) is the private key of the spec).</summary>
 		public static KeySpecFactory Av(string algorithm) { return new KeySpecFactory(algorithm); }
 
 		/// <summary>An ECDSA key as the SshKeyBlob that SshServer and SshTransport cast ExtractKeyParameters' answer to: the curve and point of the public key (or of the secret, when only it is given) and the secret when given.</summary>
@@ -93,7 +93,7 @@ namespace DataAccess
 			throw new CryptographicException("Unsupported public key.");
 		}
 
-		/// <summary>A private key object of BouncyCastle's key (the stores' GetPrivateKey), RSA through the factory as D106 makes it.</summary>
+		/// <summary>A private key object of BouncyCastle's key (the stores' GetPrivateKey), RSA through the factory as PfxCertificateStore makes it.</summary>
 		internal static PublicKeyInfo ToPrivateKey(AsymmetricKeyParameter key)
 		{
 			if (key is RsaPrivateCrtKeyParameters rsa)
@@ -158,7 +158,7 @@ namespace DataAccess
 		private static Org.BouncyCastle.Math.BigInteger ToBig(BigNumber value) { return new Org.BouncyCastle.Math.BigInteger(value.k()); }
 	}
 
-	/// <summary>A key factory (CertificateHelper.Av): rK makes the private key of a key specification, RSA from RsaKeySequence (as the PKCS#1 element), DSA from DsaKeySequence, as D106 calls it for each.</summary>
+	/// <summary>A key factory (CertificateHelper.Av): rK makes the private key of a key specification, RSA from RsaKeySequence (as the PKCS#1 element), DSA from DsaKeySequence, as PfxCertificateStore calls it for each.</summary>
 	internal sealed class KeySpecFactory
 	{
 		private readonly string algorithm;

@@ -14,7 +14,7 @@ namespace DataAccess
 	/// <summary>
 	/// llH is the AlgorithmIdentifier (one type, a global using alias): CompressedData's compressionAlgorithm
 	/// (EncodedContentStream sets its B.Y to the zlib OID and turns its parameters f off), EncryptedContentInfo's
-	/// algorithm (D106 reads q.B.Y and q.f); B and f are its algorithmOid and parameterValue.
+	/// algorithm (PfxCertificateStore reads q.B.Y and q.f); B and f are its algorithmOid and parameterValue.
 	/// </summary>
 	internal partial class AlgorithmIdentifier
 	{
@@ -24,7 +24,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The data content (id-data, 1.2.840.113549.1.7.1): an OCTET STRING whose bytes are Y (D106 decodes a PKCS#12
+	/// The data content (id-data, 1.2.840.113549.1.7.1): an OCTET STRING whose bytes are Y (PfxCertificateStore decodes a PKCS#12
 	/// authSafe's and safe contents' bytes from it; EncodedContentStream puts an empty one in its CompressedData).
 	/// </summary>
 	internal sealed class NullContent : Asn1OctetString
@@ -34,7 +34,7 @@ namespace DataAccess
 	/// <summary>
 	/// A CMS ContentInfo (RFC 5652 3) and EncapsulatedContentInfo: the content type f and the [0] EXPLICIT content T,
 	/// whose element follows the type: data (NullContent), encryptedData (VersionedSequence: version and
-	/// EncryptedContentInfo, as D106 reads PKCS#12's encrypted safe contents), compressedData (TbsCertificate: version,
+	/// EncryptedContentInfo, as PfxCertificateStore reads PKCS#12's encrypted safe contents), compressedData (TbsCertificate: version,
 	/// compression algorithm and encapsulated content, as EncodedContentStream builds it), envelopedData (EnvelopedDataStructure,
 	/// as the CMS decryptors read it) and authEnvelopedData (AuthenticatedEnvelope), any other type a generic element.
 	/// Made with a ContentSink, it hands the data content's bytes to it once read (TbsCertificate passes its sink here).
@@ -112,7 +112,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// EncryptedContentInfo (RFC 5652 6.1), VersionedSequence's Payload: the content type, the content-encryption
-	/// algorithm q and the [0] IMPLICIT encrypted content V, whose bytes D106 decrypts (q.B.Y, q.f, V.Y).
+	/// algorithm q and the [0] IMPLICIT encrypted content V, whose bytes PfxCertificateStore decrypts (q.B.Y, q.f, V.Y).
 	/// </summary>
 	internal sealed class EncryptedContentInfo : Asn1Element
 	{

@@ -55,7 +55,7 @@ namespace DataAccess
 		public DsaParameterSet ut() { return parameters; }
 	}
 
-	/// <summary>The values of a DSA private key, in the order D106 passes them: x, p, q, g.</summary>
+	/// <summary>The values of a DSA private key, in the order PfxCertificateStore passes them: x, p, q, g.</summary>
 	internal sealed class DsaKeySequence : KeySequence
 	{
 		internal readonly BigNumber X;

@@ -6,7 +6,7 @@ global using ColumnProvider = DataAccess.BoundaryEvaluator;
 global using ColumnLink = DataAccess.CompositeNode;
 global using ColumnSource = DataAccess.BoundarySpec;
 // QueryContext and EvaluationContext are passed where the other is expected (CursorResultSet, FormulaColumnWrapper,
-// RowListSubQuery, StatementOperationAnalyzer, ValueListSubQuery, WD): one type; SelectRewriter2's IQueryResultSink is
+// RowListSubQuery, StatementOperationAnalyzer, ValueListSubQuery, ValueSet.cs): one type; SelectRewriter2's IQueryResultSink is
 // JoinExecutionContext (CursorResultSet, FormulaColumnWrapper).
 global using EvaluationContext = DataAccess.QueryContext;
 global using IQueryResultSink = DataAccess.JoinExecutionContext;

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// A map kept in the order of its keys by a comparer, held by no part: ValueSet (WD.cs), the values of an IN or
+	/// A map kept in the order of its keys by a comparer, held by no part: ValueSet (ValueSet.cs), the values of an IN or
 	/// EXISTS sub-query, derives from it with its ValueComparer and calls it an IDictionary that cannot hold null values (hence
 	/// its marker value); it asks ContainsKey and GetCount and stores with Put, and RowListSubQuery walks its Keys.
 	/// </summary>

@@ -23,7 +23,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// The PKCS#1 RSAPrivateKey element is also the store's RSA private key object (one type in both roles: D106 decodes
+	/// The PKCS#1 RSAPrivateKey element is also the store's RSA private key object (one type in both roles: PfxCertificateStore decodes
 	/// the element and hands its values to the key factory, SshTransport and PortableCoreLib cast GetPublicKeyInfo() to it).
 	/// It always holds the CRT values (PKCS#1 requires them), so RsaCrtKey, whose values the callers read after "is RsaCrtKey",
 	/// is this type (a global using alias): eG modulus, em private exponent, eF public exponent, eA p, eP q, ed dP, eZ dQ, uO qInv,
@@ -48,13 +48,13 @@ namespace DataAccess
 		public BigNumber uO() { return new BigNumber(1, Coefficient.Y); }
 	}
 
-	/// <summary>A key factory's key specification (D106 builds one of RsaKeySequence or DsaKeySequence and passes it to CertificateHelper.Av(algorithm).rK).</summary>
+	/// <summary>A key factory's key specification (PfxCertificateStore builds one of RsaKeySequence or DsaKeySequence and passes it to CertificateHelper.Av(algorithm).rK).</summary>
 	internal abstract class KeySequence
 	{
 	}
 
 	/// <summary>
-	/// The values of an RSA private key, in the order D106 reads them from the PKCS#1 element: modulus, public exponent,
+	/// The values of an RSA private key, in the order PfxCertificateStore reads them from the PKCS#1 element: modulus, public exponent,
 	/// private exponent, p, q, dP, dQ, qInv.
 	/// </summary>
 	internal sealed class RsaKeySequence : KeySequence

@@ -71,7 +71,7 @@ namespace DataAccess
 			}
 		}
 
-		// The curve of an algorithm OID (D106 reads a PKCS#8 key's algorithm, 1.3.101.112 or 1.3.101.113, this way before its secret).
+		// The curve of an algorithm OID (PfxCertificateStore reads a PKCS#8 key's algorithm, 1.3.101.112 or 1.3.101.113, this way before its secret).
 		public void l(string oid)
 		{
 			for (int code = 0; code <= 17; code++)
@@ -86,7 +86,7 @@ namespace DataAccess
 			throw new CryptographicException("Unsupported curve: " + oid);
 		}
 
-		// The public key from the secret (D106 writes bmu after it sets bmv).
+		// The public key from the secret (PfxCertificateStore writes bmu after it sets bmv).
 		public void J()
 		{
 			switch (bmw)

@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// A certificate store as CertificateHandle and CertificateManager use it, which no part declares (its implementers
-	/// TokenStoreProvider, PfxCertificateStore, SystemStoreProvider and FileStoreProvider; D106's overrides give the
+	/// TokenStoreProvider, PfxCertificateStore, SystemStoreProvider and FileStoreProvider; PfxCertificateStore's overrides give the
 	/// readable members' shapes): LoadStore opens it, tP and WH find a certificate's record (ClientInfo) by subject and
 	/// data or by thumbprint, Wc its chain, sN the store's attributes, st its native handle, the private key's PEM, key
 	/// object and type, the key's presence, the certificate data, ListCertificates writes its certificates to a manager;

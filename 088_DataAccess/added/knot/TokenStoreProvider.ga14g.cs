@@ -12,7 +12,7 @@ namespace DataAccess
 	/// <summary>
 	/// The PEM store and the base of the PFX store. CertificateHandle.CreateStore makes it for store types 6 and up
 	/// (PEMKEY_FILE, PEMKEY_BLOB, PUBLIC_KEY_FILE, PUBLIC_KEY_BLOB, ... in CertificateHelper's type list; a *FILE type names
-	/// the file), CertificateManager for a CA bundle file (type 6), and PfxCertificateStore (D106.cs) derives from it: its
+	/// the file), CertificateManager for a CA bundle file (type 6), and PfxCertificateStore (PfxCertificateStore.cs) derives from it: its
 	/// overrides and the fields it sets show the base's parts: dog the password, P the store's bytes, dof its type, doe the
 	/// certificate entries (StoreCertificateEntry: alias Y, friendly name i, certificate doj), the static o (a certificate's subject) and V
 	/// (its DER), x and a (its issuer and signature algorithm, which ListCertificates passes on next to o, as
