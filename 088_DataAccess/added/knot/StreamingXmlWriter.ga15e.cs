@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The source StreamingXmlWriter (230) reads from and writes to through DigestNameResolver's GetResolveXPathOnSet:
+	/// The source StreamingXmlWriter reads from and writes to through DigestNameResolver's GetResolveXPathOnSet:
 	/// its calls give the shapes (mX/my and mN/mt the two states it checks, Is/Ij the text it sends, Kr(-1, step, done)
 	/// the wait until done[0], mr the text read, Ie/Iu the end). No part implements it.
 	/// </summary>
@@ -19,7 +19,7 @@ namespace DataAccess
 		void Iu(bool value);
 	}
 
-	/// <summary>The sink StreamingXmlWriter (230) tells its level to (Ir) and each text with its level (vt).</summary>
+	/// <summary>The sink StreamingXmlWriter tells its level to (Ir) and each text with its level (vt).</summary>
 	internal interface IEventSink
 	{
 		void Ir(int level);
