@@ -5,6 +5,9 @@ using MyKernel.RUI.VueModele.Interface;
 
 namespace MyKernel.RUI.VueModele;
 
+/// <summary>
+/// Extensions sur les listes de tuiles
+/// </summary>
 public static partial class ListeTuileVMExtensions
 {
     /// <summary>
