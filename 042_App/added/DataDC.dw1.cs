@@ -11,10 +11,10 @@ namespace MyData.RUI.VueModele
         private sealed partial class DelegateCache
         {
             /// <summary>The project's items that hold unsaved changes.</summary>
-            internal bool hkf(ItemProjetBase item) => item.IsModified;
+            internal bool IsItemModifie(ItemProjetBase item) => item.IsModified;
 
             /// <summary>A released project gives up each item's lock.</summary>
-            internal void hkf(IItemProjetVM item) => item.DeverrouillerItem();
+            internal void DeverrouillerItem(IItemProjetVM item) => item.DeverrouillerItem();
         }
     }
 }

@@ -49,11 +49,8 @@ internal sealed class DiagramViewModel : VueModeleBaseDC
     public bool IsAfficherDependances { get; private set; }
     public bool IsAfficherToutesLesDependances { get; private set; }
 
-    /// <summary>Shows the element when the window opens.</summary>
-    internal void dbk(IElementObsolete element, bool onlyWindowsElement, bool isFocus) => SelectionnerEtOuvrirArboEtMettreFocus(element, onlyWindowsElement, isFocus);
-
     /// <summary>The diagram's selection: those items are selected, the others not.</summary>
-    internal void dbk(IEnumerable<ItemAnalyseBaseVM> selection)
+    internal void Selectionner(IEnumerable<ItemAnalyseBaseVM> selection)
     {
         var selectionnes = selection.ToList();
         foreach (var item in Items)
@@ -63,7 +60,7 @@ internal sealed class DiagramViewModel : VueModeleBaseDC
     internal void SelectionnerEtOuvrirArboEtMettreFocus(IElementObsolete element, bool onlyWindowsElement, bool isFocus)
     {
         AfficherElement(element, IsAfficherImpacts, IsAfficherToutesLesDependances);
-        dbk(Items.Where(item => item.ObjetBinded == element));
+        Selectionner(Items.Where(item => item.ObjetBinded == element));
     }
 
     /// <summary>

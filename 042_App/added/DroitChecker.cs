@@ -14,9 +14,7 @@ internal static class DroitChecker
     /// The right of the user logged on the project source: their own entry, else the highest of their application
     /// and directory groups' rights.
     /// </summary>
-    internal static EnumDroit cwh(Droit droit, SourceProjetClient sourceProjet, Projet projet) => droit.GetItemProjetDroitUtilisateur(sourceProjet, projet.GestionUtilisateurs);
-
-    internal static EnumDroit cwh(Droit droit, Utilisateur utilisateur, Projet projet) => GetDroit(droit, utilisateur, projet);
+    internal static EnumDroit GetDroitUtilisateurLogue(Droit droit, SourceProjetClient sourceProjet, Projet projet) => droit.GetItemProjetDroitUtilisateur(sourceProjet, projet.GestionUtilisateurs);
 
     internal static EnumDroit GetDroit(Droit droit, Utilisateur utilisateur, Projet projet) => droit.GetDroitUtilisateur(projet.GestionUtilisateurs, utilisateur);
 
@@ -24,8 +22,6 @@ internal static class DroitChecker
     /// A right from Modification upwards lets the user change the item or add to it.
     /// </summary>
     internal static bool CanEcriture(EnumDroit droit) => droit.IsDroitModification();
-
-    internal static bool cwh(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
 
     internal static bool EstAutoriseEdition(EnumDroit droit, IEnumerable<IPartageVM> partages) => CanEcriture(droit);
 

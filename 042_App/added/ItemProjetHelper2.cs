@@ -28,8 +28,6 @@ internal static class ItemProjetHelper2
 
     internal static IEnumerable<IItemProjetVM> EnumererRecursif(IEnumerable<IItemProjetVM> liste) => EnumererItems(liste);
 
-    internal static IEnumerable<IItemProjetVM> cxp(IEnumerable<IItemProjetVM> liste) => EnumererItems(liste);
-
     internal static IEnumerable<IItemProjetVM> GetDescendants(IEnumerable<IItemProjetVM> liste) => EnumererItems(liste);
 
     internal static IEnumerable<IItemProjetVM> GetDescendants(IDossierVM<Dossier> dossier) => EnumererItems(dossier.Liste);
@@ -46,9 +44,7 @@ internal static class ItemProjetHelper2
     /// <summary>
     /// True when the item is a database connection or lies inside one.
     /// </summary>
-    internal static bool cxp(IItemProjetVM<ItemProjetBase> item) => GetConnexionParent(item)?.ObjetBinded is ConnexionBaseDeDonnee;
-
-    internal static ConnexionItemVM cxp(IItemProjetVM item) => GetConnexionParent(item);
+    internal static bool IsDansConnexionBaseDeDonnee(IItemProjetVM<ItemProjetBase> item) => GetConnexionParent(item)?.ObjetBinded is ConnexionBaseDeDonnee;
 
     private static IEnumerable<IItemProjetVM> Remonter(IItemProjetVM item)
     {

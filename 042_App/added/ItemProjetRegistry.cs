@@ -11,15 +11,15 @@ internal static class ItemProjetRegistry
 {
     private static readonly Dictionary<string, ItemProjetBase> _items = new Dictionary<string, ItemProjetBase>();
 
-    internal static void eaj(IEnumerable<ItemProjetBase> items)
+    internal static void Enregistrer(IEnumerable<ItemProjetBase> items)
     {
         foreach (var item in items.Where(i => i?.Identifiant != null))
             _items[item.Identifiant] = item;
     }
 
-    internal static void eaj(IEnumerable<IItemProjetVM> liste) => eaj(ItemProjetHelper2.EnumererItems(liste).OfType<IItemProjetVM<ItemProjetBase>>().Select(vm => vm.ObjetBinded));
+    internal static void Enregistrer(IEnumerable<IItemProjetVM> liste) => Enregistrer(ItemProjetHelper2.EnumererItems(liste).OfType<IItemProjetVM<ItemProjetBase>>().Select(vm => vm.ObjetBinded));
 
-    internal static void AddOrUpdate(IEnumerable<IItemProjetVM> liste) => eaj(liste);
+    internal static void AddOrUpdate(IEnumerable<IItemProjetVM> liste) => Enregistrer(liste);
 
     internal static void ReplierTout(IEnumerable<IItemProjetVM> liste)
     {

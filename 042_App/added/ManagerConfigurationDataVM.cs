@@ -27,7 +27,7 @@ namespace MyData.RUI.VueModele
         }
 
         /// <summary>The project manager: servers, sources, language and preferences.</summary>
-        internal ManagerProjetClient hud() => ManagerConfigurationProjet;
+        internal ManagerProjetClient GetManagerProjet() => ManagerConfigurationProjet;
 
         /// <summary>The preferences that the filters and the model screen save.</summary>
         internal ManagerProjetClient GetConfigurationInterface() => ManagerConfigurationProjet;

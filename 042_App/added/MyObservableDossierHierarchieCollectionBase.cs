@@ -33,8 +33,6 @@ public sealed class MyObservableDossierHierarchieCollectionBase : MyObservableVu
 
     public IEnumerable<HierarchieVM> GetToutesLesHierarchies() => EnumererHierarchies();
 
-    internal IEnumerable<HierarchieVM> hut() => EnumererHierarchies();
-
     /// <summary>Puts the folders in name order (case ignored), in the project's list too.</summary>
     public void TrierDossiers()
     {

@@ -32,7 +32,7 @@ public sealed partial class ProjetDataDC
     /// <summary>The logged user's right on the project, read again from the project's rights.</summary>
     private void CalculerProprieteDroit()
     {
-        DroitUtilisateurLogued = DroitChecker.cwh(Droit, GetSourceProjetClient().UtilisateurLogged, ObjetBinded);
+        DroitUtilisateurLogued = DroitChecker.GetDroit(Droit, GetSourceProjetClient().UtilisateurLogged, ObjetBinded);
         MettreAJourAccesPublic();
         NotifierEtatCommandes();
     }
@@ -49,7 +49,7 @@ public sealed partial class ProjetDataDC
     /// <summary>After another user's execution, the models' icons and locks show their new state.</summary>
     private void ExecutionCfn(GroupePersistantBinaire nouveauxDroits, Jeton jetonModificateur)
     {
-        foreach (ItemModeleDataVM modele in ItemProjetHelper2.cxp(Liste).OfType<ItemModeleDataVM>())
+        foreach (ItemModeleDataVM modele in ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>())
         {
             modele.MettreAJourIconeModele();
             modele.MettreAJourVerrouillage();
@@ -59,7 +59,7 @@ public sealed partial class ProjetDataDC
     /// <summary>A folder's or data file's right for the logged user: hidden without any right, then its contents shown again.</summary>
     private void GererVisibiliteSelonGestionDroits(IDossierVM<Dossier> dossier)
     {
-        dossier.DroitUtilisateurLogued = DroitChecker.cwh(dossier.ObjetBinded.Droit, GetSourceProjetClient(), ObjetBinded);
+        dossier.DroitUtilisateurLogued = DroitChecker.GetDroitUtilisateurLogue(dossier.ObjetBinded.Droit, GetSourceProjetClient(), ObjetBinded);
         dossier.IsVisible = dossier.DroitUtilisateurLogued != EnumDroit.Aucun;
         MettreAJourProprieteDeveloppeur(dossier);
     }

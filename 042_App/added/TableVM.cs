@@ -70,7 +70,7 @@ namespace MyData.RUI.VueModele
         /// <summary>
         /// Path of the field tree's bring-into-view element, which the table's box binds.
         /// </summary>
-        public static readonly string jiv = ReflexionHelper<TableVM>.GetNomMembreAvecAjout(x => x.ElementIntoView);
+        public static readonly string ElementIntoViewPropertyName = ReflexionHelper<TableVM>.GetNomMembreAvecAjout(x => x.ElementIntoView);
 
         public TableVM(Table table, ConstructionModeleVM constructionModele, ISelecteur selecteur) : base(table, selecteur)
         {
@@ -227,7 +227,7 @@ namespace MyData.RUI.VueModele
             set
             {
                 this.elementIntoView = value;
-                this.OnPropertyChanged(jiv);
+                this.OnPropertyChanged(ElementIntoViewPropertyName);
             }
         }
 
@@ -411,12 +411,12 @@ namespace MyData.RUI.VueModele
         /// <summary>
         /// Whether the table carries a drop height, for which the free place is searched below.
         /// </summary>
-        public bool kly() => this.ObjetBinded.Haut.HasValue;
+        public bool HasHaut() => this.ObjetBinded.Haut.HasValue;
 
         /// <summary>
         /// Places the table's box at the free place that the diagram found.
         /// </summary>
-        public void jka(int x, int y) => this.SetXY(x, y);
+        public void Placer(int x, int y) => this.SetXY(x, y);
 
         /// <summary>
         /// The box's top changed: the box and the joins drawn to its fields move.

@@ -80,10 +80,10 @@ internal sealed partial class VisualisationRecordVM
     internal void ActiverExplorateurDonnees() => WindowManager.MettreAuPremierPlan(this);
 
     /// <summary>On closing, the requester's connection is closed.</summary>
-    internal void ecq() => _ExecutionSource.FermerConnexion();
+    internal void FermerConnexion() => _ExecutionSource.FermerConnexion();
 
     /// <summary>Sorts the records on a column; the same column again reverses the order.</summary>
-    internal void eck(string colonne)
+    internal void TrierSurColonne(string colonne)
     {
         int index = Colonnes?.IndexOf(colonne) ?? -1;
         if (index < 0)

@@ -116,7 +116,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                         string nomTable = ((Projet)_projetDataDC.ObjetBinded).GenererNomTableSQL(modele, null);
                         modele.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>(nomTable));
                     }
-                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.hut().FirstOrDefault<HierarchieVM>(h => h.Modele?.ObjetBinded == modele);
+                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.EnumererHierarchies().FirstOrDefault<HierarchieVM>(h => h.Modele?.ObjetBinded == modele);
                     if (hierarchieVM != null)
                     {
                         hierarchieVM.RaiseNomModeleCourtChanged();
@@ -148,12 +148,12 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                 }
                 break;
         }
-        ItemProjetRegistry.eaj(_projetDataDC.Liste);
+        ItemProjetRegistry.Enregistrer(_projetDataDC.Liste);
     }
 
     private bool IsModelePublie(Modele modele)
     {
-        return _projetDataDC.DossiersPublied.hut().Any(h => h.Modele?.ObjetBinded == modele);
+        return _projetDataDC.DossiersPublied.EnumererHierarchies().Any(h => h.Modele?.ObjetBinded == modele);
     }
 
     protected override void InternalUnDo()
@@ -179,7 +179,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                     {
                         modele.ConfigurationETL.SetNomTableSQL(new ValeurHeritable<string>(_ancienNomTableSQL));
                     }
-                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.hut().FirstOrDefault<HierarchieVM>(h => h.Modele?.ObjetBinded == modele);
+                    HierarchieVM hierarchieVM = _projetDataDC.DossiersPublied.EnumererHierarchies().FirstOrDefault<HierarchieVM>(h => h.Modele?.ObjetBinded == modele);
                     if (hierarchieVM != null)
                     {
                         hierarchieVM.RaiseNomModeleCourtChanged();
@@ -211,7 +211,7 @@ internal sealed partial class RenommageUndo : UndoRedoBase
                 }
                 break;
         }
-        ItemProjetRegistry.eaj(_projetDataDC.Liste);
+        ItemProjetRegistry.Enregistrer(_projetDataDC.Liste);
     }
 
     protected override bool InternalIsUtile()

@@ -173,7 +173,7 @@ namespace App.Views
             {
                 // Needed so containers survive scrolling; see OnCleanUpVirtualizedItem.
                 VirtualizingStackPanel.AddCleanUpVirtualizedItemHandler(GetTreeView(), OnCleanUpVirtualizedItem);
-                SetBinding(ElementIntoViewProperty, new Binding(TableVM.jiv) { Mode = BindingMode.OneWay });
+                SetBinding(ElementIntoViewProperty, new Binding(TableVM.ElementIntoViewPropertyName) { Mode = BindingMode.OneWay });
                 // Text search matches field names without regard to case.
                 TextSearch.SetTextPath(GetTreeView(), ChampBaseTableBaseVM.nomName);
                 GetTreeView().IsTextSearchEnabled = true;
@@ -326,17 +326,17 @@ namespace App.Views
             if (tvm != null)
             {
                 int h = tvm.Haut.GetValueOrDefault();
-                // Reserves 150 more in the height passed to FindFreeSlot when kly() is true. A
+                // Reserves 150 more in the height passed to FindFreeSlot when HasHaut() is true. A
                 // Haut of 200 searches for a slot of 350.
-                if (tvm.kly())
+                if (tvm.HasHaut())
                 {
                     h = h + 150;
                 }
                 if (tvm.Gauche == null)
                 {
                     // The slot coordinates are doubles cut to int by the cast, so 12.8 becomes 12.
-                    var r = parentListBox.FindFreeSlot(tvm.Hauteur, h, tvm.kly());
-                    tvm.jka(((int)r.X), ((int)r.Y));
+                    var r = parentListBox.FindFreeSlot(tvm.Hauteur, h, tvm.HasHaut());
+                    tvm.Placer(((int)r.X), ((int)r.Y));
                 }
             }
         }

@@ -79,7 +79,7 @@ namespace App.Views
         {
             // The plan is built only after rendering, when containers have actual sizes for the
             // layout pass.
-            GetModele().dbk(elementModifie, pasChangement, true);
+            GetModele().SelectionnerEtOuvrirArboEtMettreFocus(elementModifie, pasChangement, true);
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace App.Views
         private void DiagramControl_SelectionChanged(object sender, DiagramSelectionChangedEventArgs e)
         {
             AnalysisDiagramControl p = (AnalysisDiagramControl)sender;
-            this.GetModele().dbk(p.SelectedItems.Select(item => (ItemAnalyseBaseVM)item.DataContext));
+            this.GetModele().Selectionner(p.SelectedItems.Select(item => (ItemAnalyseBaseVM)item.DataContext));
         }
 
         /// <summary>

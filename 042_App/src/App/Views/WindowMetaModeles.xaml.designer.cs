@@ -49,7 +49,7 @@ namespace App.Views {
         }
         protected override void OnClosing(object sender, System.ComponentModel.CancelEventArgs args) {
             base.OnClosing(sender, args);
-            this.viewModel.ecq();
+            this.viewModel.FermerConnexion();
             this.DataContextChanged -= OnDataContextChanged;
             this.viewModel.DemandeRafraichissementColonnes -= OnColumnsRefreshRequested;
             this.viewModel.WorkerManager.LancerProcessusFermeture(args, this);
@@ -108,7 +108,7 @@ namespace App.Views {
         
         private void Grid_Sorting(object sender, System.Windows.Controls.DataGridSortingEventArgs args) {
             args.Handled = true;
-            this.viewModel.eck(args.Column.SortMemberPath);
+            this.viewModel.TrierSurColonne(args.Column.SortMemberPath);
         }
         
         private void FilterBox_IsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs args) {

@@ -443,7 +443,7 @@ namespace MyData.RUI.VueModele
             // Only items that match the cached predicate are counted; the count only chooses
             // between a message naming one item and a general message.
             var itemsModifies = ItemProjetHelper.EnumererArbreItemProjet(SelectedProjetData.ObjetBinded.Liste)
-                .Where(DelegateCache.ItemProjetPredicate ??= DelegateCache.Instance.hkf)
+                .Where(DelegateCache.ItemProjetPredicate ??= DelegateCache.Instance.IsItemModifie)
                 .ToList();
 
             // With exactly one matching item its name goes into the message; zero or several items
@@ -494,7 +494,7 @@ namespace MyData.RUI.VueModele
                     SelectedProjetData.VerrouillageProjet.SetPublicationModificationEtVerrouillage(false);
                     SelectedProjetData.VerrouillageProjet.SetTablesCorrespondanceVerrouillageForOther(false);
                     SelectedProjetData.VerrouillageProjet.SetGestionETLVerrouillageForOther(false);
-                    ItemProjetHelper2.cxp(SelectedProjetData.Liste).ForEach(DelegateCache.ItemProjetVMAction ??= DelegateCache.Instance.hkf);
+                    ItemProjetHelper2.EnumererItems(SelectedProjetData.Liste).ForEach(DelegateCache.ItemProjetVMAction ??= DelegateCache.Instance.DeverrouillerItem);
                 }
             }
 
@@ -518,7 +518,7 @@ namespace MyData.RUI.VueModele
             ManagerConfigurationDataVM.SelecteurSource.Deselectionner(true);
             // The server list is saved after the disconnect so that the new connection settings
             // are persisted.
-            ManagerConfigurationDataVM.hud().EnregistrerServeursProjets();
+            ManagerConfigurationDataVM.GetManagerProjet().EnregistrerServeursProjets();
             SelectedProjetData?.FermerExplorateurDonnees();
             SelectedProjetData?.FermerFenetreElementObsoletes();
             // The selection is cleared before the state is set to VueInitiale; that setter clears
@@ -613,7 +613,7 @@ namespace MyData.RUI.VueModele
 
         private void AfficherAPropos()
         {
-            var aPropos = new AProposDC(null, ManagerConfigurationDataVM.hud().ManagerLangue, null, true);
+            var aPropos = new AProposDC(null, ManagerConfigurationDataVM.GetManagerProjet().ManagerLangue, null, true);
             WindowManager.ShowWindow(new FormAPropos(aPropos, null, null), aPropos, true, true);
         }
 
@@ -624,7 +624,7 @@ namespace MyData.RUI.VueModele
         private void OuvrirPreference()
         {
             // With no selected project, no model under construction is passed to the preferences.
-            var preference = new PreferenceSettingsViewModel(ManagerConfigurationDataVM.hud(), UndoRedoManager, SelectedProjetData?.ConstructionModele);
+            var preference = new PreferenceSettingsViewModel(ManagerConfigurationDataVM.GetManagerProjet(), UndoRedoManager, SelectedProjetData?.ConstructionModele);
             WindowManager.ShowWindow(new SimpleWindow(preference), preference, true, true);
         }
 
@@ -692,7 +692,7 @@ namespace MyData.RUI.VueModele
 
                 // Server settings are saved even when nothing changed above, and a save failure is
                 // reported after the password was already changed on the server.
-                var retourEnregistrement = ManagerConfigurationDataVM.hud().EnregistrerServeursProjets();
+                var retourEnregistrement = ManagerConfigurationDataVM.GetManagerProjet().EnregistrerServeursProjets();
                 if (!retourEnregistrement.IsOperationReussie)
                 {
                     Prompt.ShowRetourAvecErreur(retourEnregistrement);

@@ -38,7 +38,7 @@ namespace MyData.RUI.VueModele
             (
                 jointure,
                 proprieteJointure,
-                construction.ProjetDataDC.DataDC.ManagerConfigurationDataVM.hud(),
+                construction.ProjetDataDC.DataDC.ManagerConfigurationDataVM.GetManagerProjet(),
                 null,
                 false,
                 new SelecteurUnique<IFiltreBaseVM>(string.Empty),

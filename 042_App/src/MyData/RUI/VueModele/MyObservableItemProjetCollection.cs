@@ -37,7 +37,7 @@ public sealed partial class MyObservableItemProjetCollection : MyObservableVueMo
         _option = option;
         // Items are handed to ItemProjetRegistry before PeuplerCollection runs, so that call sees
         // them before any of them is converted.
-        ItemProjetRegistry.eaj(items);
+        ItemProjetRegistry.Enregistrer(items);
         // Population runs last, once every field read by Convertir has been assigned.
         this.PeuplerCollection();
     }
@@ -56,7 +56,7 @@ public sealed partial class MyObservableItemProjetCollection : MyObservableVueMo
         };
         // The right is computed once the view item exists, from its own Droit together with the
         // client source and the project.
-        rslt.DroitUtilisateurLogued = DroitChecker.cwh(rslt.Droit, _sourceProjetClient, (MyKernel.BI.BI.Classe.Projet)_projetData);
+        rslt.DroitUtilisateurLogued = DroitChecker.GetDroitUtilisateurLogue(rslt.Droit, _sourceProjetClient, (MyKernel.BI.BI.Classe.Projet)_projetData);
         // An item on which the user has no right (Aucun) stays in the collection but is hidden,
         // not removed.
         rslt.IsVisible = rslt.DroitUtilisateurLogued != EnumDroit.Aucun;

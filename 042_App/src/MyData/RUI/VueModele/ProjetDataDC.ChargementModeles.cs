@@ -53,7 +53,7 @@ namespace MyData.RUI.VueModele
                     ItemModeleDataVM Model,
                     Func<IRetourAvecErreur> GetRetour)> items =
 
-            ItemProjetHelper2.cxp(Liste).OfType<ItemModeleDataVM>()
+            ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>()
             .Select(m => (m, new Func<IRetourAvecErreur>(() => ChargerModele(m))));
 
             // The orchestrator receives the deferred loads together with the constant 2.
@@ -85,11 +85,11 @@ namespace MyData.RUI.VueModele
         /// </summary>
         private void ChargerModelesCyritiaETMiseAJourModelesObsoletes()
         {
-            foreach (ItemModeleDataVM obj in ItemProjetHelper2.cxp(Liste).OfType<ItemModeleDataVM>())
+            foreach (ItemModeleDataVM obj in ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>())
             {
                 // The right is evaluated against the project source and the bound project, not
                 // only the model's own Droit.
-                obj.DroitUtilisateurLogued = DroitChecker.cwh(obj.Droit, GetSourceProjetClient(), ObjetBinded);
+                obj.DroitUtilisateurLogued = DroitChecker.GetDroitUtilisateurLogue(obj.Droit, GetSourceProjetClient(), ObjetBinded);
                 obj.IsVisible = obj.DroitUtilisateurLogued != MyKernel.BI.BI.MyEnum.EnumDroit.Aucun;
                 // This is an AND, so a licence check can only hide a model, never show one that
                 // the rights check hid.
@@ -169,7 +169,7 @@ namespace MyData.RUI.VueModele
         private void ReinitialiserChargementModelesDatawarehouse()
         {
             GalroVik.FW.Diagnostics.ConsoleHelper.WriteLine("ReinitialiserChargementModelesDatawarehouse");
-            foreach (ItemModeleDataVM item in ItemProjetHelper2.cxp(Liste).OfType<ItemModeleDataVM>())
+            foreach (ItemModeleDataVM item in ItemProjetHelper2.EnumererItems(Liste).OfType<ItemModeleDataVM>())
             {
                 item.ReinitialiserChargement();
 
@@ -535,7 +535,7 @@ namespace MyData.RUI.VueModele
                     {
                         // The matching hierarchy node is looked up before the project selection is
                         // cleared.
-                        HierarchieVM fisr = DossiersPublied.hut().FirstOrDefault(e => e.Modele?.IsSelected == true);
+                        HierarchieVM fisr = DossiersPublied.EnumererHierarchies().FirstOrDefault(e => e.Modele?.IsSelected == true);
                         this.GetSelecteurItemsProjet().Deselectionner(true);
                         if (fisr is not null)
                         {

@@ -162,7 +162,7 @@ namespace MyData.RUI.VueModele
             this.DataDC.ManagerConfigurationDataVM.LibelleChargementEnCours = Traduction.rs_ChargementProjetEnCours;
             // Rights are computed before the item collection is built, and the collection is
             // handed this instance.
-            this.DroitUtilisateurLogued = DroitChecker.cwh(this.Droit, this.GetSourceProjetClient().UtilisateurLogged, this.ObjetBinded);
+            this.DroitUtilisateurLogued = DroitChecker.GetDroit(this.Droit, this.GetSourceProjetClient().UtilisateurLogged, this.ObjetBinded);
 
             this.Liste = new MyObservableItemProjetCollection(this.ObjetBinded.Liste, this.GetUndoRedoManager(), this, this.GetSourceProjetClient(), this, this.ObjetBinded, this.GetSelecteurItemsProjet(), true);
             // First throws if the project has no datawarehouse connection, which aborts

@@ -40,7 +40,7 @@ namespace MyData.RUI.VueModele
                 if (SelectedItemProjet == null)
                     return GetConnexion();
 
-                if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)GetConnexion()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                if (ItemProjetHelper2.EnumererItems((IEnumerable<IItemProjetVM>)GetConnexion()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
                 {
                     // A selected project is not a folder, so its parent is used as the container
                     // instead.
@@ -51,7 +51,7 @@ namespace MyData.RUI.VueModele
                 return GetConnexion();
             }
 
-            if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)Liste).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+            if (ItemProjetHelper2.EnumererItems((IEnumerable<IItemProjetVM>)Liste).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
             {
                 var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
                 return (IDossierVM<Dossier>)dos;
@@ -183,7 +183,7 @@ namespace MyData.RUI.VueModele
                 // With no selection the connection goes at the project root, so it is allowed.
                 if (SelectedItemProjet == null)
                     return true;
-                if (ItemProjetHelper2.cxp(SelectedItemProjet))
+                if (ItemProjetHelper2.IsDansConnexionBaseDeDonnee(SelectedItemProjet))
                     return false;
 
                 // Only a data warehouse or folder that is not already inside a database connection
@@ -360,14 +360,14 @@ namespace MyData.RUI.VueModele
                     // that would receive the folder.
                     IItemProjetVM<ItemProjetBase> a_dossier = SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet ? SelectedItemProjet : SelectedItemProjet.Parent;
 
-                    if (ItemProjetHelper2.cxp(a_dossier))
+                    if (ItemProjetHelper2.IsDansConnexionBaseDeDonnee(a_dossier))
                         return false;
 
-                    return DroitChecker.cwh(a_dossier.DroitUtilisateurLogued, null);
+                    return DroitChecker.PeutModifier(a_dossier.DroitUtilisateurLogued, null);
                 }
                 // With no selection the folder goes at project level, so the project's own rights
                 // decide.
-                return DroitChecker.cwh(DroitUtilisateurLogued, null);
+                return DroitChecker.PeutModifier(DroitUtilisateurLogued, null);
             }
 
             return false;
@@ -394,7 +394,7 @@ namespace MyData.RUI.VueModele
             {
                 if (SelectedItemProjet == null)
                     vmItemProjetParent = GetConnexion();
-                else if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)GetConnexion()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                else if (ItemProjetHelper2.EnumererItems((IEnumerable<IItemProjetVM>)GetConnexion()).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
                 {
                     var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
                     vmItemProjetParent = (IDossierVM<Dossier>)dos;
@@ -404,7 +404,7 @@ namespace MyData.RUI.VueModele
             }
             else
             {
-                if (ItemProjetHelper2.cxp((IEnumerable<IItemProjetVM>)Liste).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
+                if (ItemProjetHelper2.EnumererItems((IEnumerable<IItemProjetVM>)Liste).OfType<IItemProjetVM<ItemProjetBase>>().Contains(SelectedItemProjet))
                 {
                     var dos = (SelectedItemProjet.ItemProjetType != EnumItemProjetType.Projet) ? SelectedItemProjet : SelectedItemProjet.Parent;
                     vmItemProjetParent = (IDossierVM<Dossier>)dos;
@@ -466,9 +466,9 @@ namespace MyData.RUI.VueModele
                 // Refreshes the tree of the active tab: the data warehouse root when that tab is
                 // selected, otherwise the project list.
                 if (IsOngletDatawareHouseSelected)
-                    ItemProjetRegistry.eaj(GetConnexion().Liste);
+                    ItemProjetRegistry.Enregistrer(GetConnexion().Liste);
                 else
-                    ItemProjetRegistry.eaj(Liste);
+                    ItemProjetRegistry.Enregistrer(Liste);
 
                 // Deselection de tous
                 foreach (var item in GetSelectedItemsProjet().ToList())
@@ -519,12 +519,12 @@ namespace MyData.RUI.VueModele
 
             if (item != null)
             {
-                if (ItemProjetHelper2.cxp(item))
+                if (ItemProjetHelper2.IsDansConnexionBaseDeDonnee(item))
                     return false;
 
                 // Whether the item belongs to a connection layer chooses between the licence rules
                 // for connection-based and file-based models.
-                var isCouche = ItemProjetHelper2.cxp((IItemProjetVM)item) != null;
+                var isCouche = ItemProjetHelper2.GetConnexionParent((IItemProjetVM)item) != null;
 
                 var infoExtensions = GetInfoExtensionsSelection();
 
@@ -539,17 +539,17 @@ namespace MyData.RUI.VueModele
                 {
                     case EnumItemProjetType.Projet:
                         // For a project, rights on its parent container decide.
-                        return DroitChecker.cwh(item.Parent.DroitUtilisateurLogued, null);
+                        return DroitChecker.PeutModifier(item.Parent.DroitUtilisateurLogued, null);
                     case EnumItemProjetType.Dossier:
                     case EnumItemProjetType.Connexion:
-                        return DroitChecker.cwh(item.DroitUtilisateurLogued, null);
+                        return DroitChecker.PeutModifier(item.DroitUtilisateurLogued, null);
                     // A data warehouse item only accepts a model while its own tab is selected.
                     case EnumItemProjetType.DataWareHouse: return IsOngletDatawareHouseSelected;
                 }
             }
             // With no target item, a model is possible only on the data warehouse tab and with
             // sufficient rights on this project.
-            return IsOngletDatawareHouseSelected && DroitChecker.cwh(DroitUtilisateurLogued, null);
+            return IsOngletDatawareHouseSelected && DroitChecker.PeutModifier(DroitUtilisateurLogued, null);
         }
 
         #endregion

@@ -78,7 +78,7 @@ namespace MyData.RUI.VueModele
 
                     // Resolves the stored model id against every data model of the project; an id
                     // that no longer matches yields null rather than an error.
-                    var modele = IdentifiableHelper.GetByIdentifiant<ItemModeleDataVM>(ItemProjetHelper2.cxp(projetData.Liste).OfType<ItemModeleDataVM>(), idmodele);
+                    var modele = IdentifiableHelper.GetByIdentifiant<ItemModeleDataVM>(ItemProjetHelper2.EnumererItems(projetData.Liste).OfType<ItemModeleDataVM>(), idmodele);
 
                     if (modele != null)
                     {
@@ -116,7 +116,7 @@ namespace MyData.RUI.VueModele
                     if (string.IsNullOrEmpty(idchamp))
                         return null;
 
-                    var modele = IdentifiableHelper.GetByIdentifiant<ItemModeleDataVM>(ItemProjetHelper2.cxp(projetData.Liste).OfType<ItemModeleDataVM>(), idmodele);
+                    var modele = IdentifiableHelper.GetByIdentifiant<ItemModeleDataVM>(ItemProjetHelper2.EnumererItems(projetData.Liste).OfType<ItemModeleDataVM>(), idmodele);
 
                     if (modele != null)
                     {
