@@ -32,11 +32,11 @@ namespace MyKernel.RUI.VueModele
         /// <summary>
         /// The formula with the names of its fields.
         /// </summary>
-        public string gcm() => MoteurTraductionChampFormule.TraduireIdentifiantEtNom(_TexteFormule, _Generateur, EnumSensTraductionChamp.IdentifiantVersNom, _TableCorrespondanceOwner);
+        public string GetTexteAvecNomsChamps() => MoteurTraductionChampFormule.TraduireIdentifiantEtNom(_TexteFormule, _Generateur, EnumSensTraductionChamp.IdentifiantVersNom, _TableCorrespondanceOwner);
 
         /// <summary>
         /// Stores a formula typed with field names.
         /// </summary>
-        public void gcm(string formule) => _TexteFormule.SetTexte(formule, _TexteFormule.Langue, EnumSensTraductionChamp.IdentifiantVersIdentifiantNom, _Generateur);
+        public void SetTexteAvecNomsChamps(string formule) => _TexteFormule.SetTexte(formule, _TexteFormule.Langue, EnumSensTraductionChamp.IdentifiantVersIdentifiantNom, _Generateur);
     }
 }

@@ -286,7 +286,7 @@ namespace MyKernel.RUI.VueModele
         /// After a destination field is renamed: the formulas shown with field names are read
         /// again and the configuration counts as modified.
         /// </summary>
-        public void djs()
+        public void MettreAJourApresRenommageChamp()
         {
             if (ChampsDestinations != null)
                 foreach (ChampLocalVM champ in ChampVMHelper.EnumererArbreChamp<ChampBaseLocalBaseVM>(ChampsDestinations).OfType<ChampLocalVM>())

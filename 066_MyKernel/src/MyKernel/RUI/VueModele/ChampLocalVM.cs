@@ -79,7 +79,7 @@ public sealed class ChampLocalVM : ChampBaseLocalBaseVM, IChampAvecRegleNomVM, I
         {
             base.Nom = value;
             // Every rename is pushed to the local configuration, even when the name is unchanged.
-            ConfigurationLocale.djs();
+            ConfigurationLocale.MettreAJourApresRenommageChamp();
         }
     }
 

@@ -347,8 +347,8 @@ namespace MyKernel.RUI.VueModele
         }
         private void IntegrerGroupePrecedentFiltre_Execute()
         {
-            GroupMoveAction umdr = new GroupMoveAction(SelectedFiltre as IFiltreBaseVM<FiltreBase>);
-            AjouterEtDoUndoRedo(umdr);
+            GroupMoveAction undoRedo = new GroupMoveAction(SelectedFiltre as IFiltreBaseVM<FiltreBase>);
+            AjouterEtDoUndoRedo(undoRedo);
         }
         /// <summary>
         /// Obtient la commande binder du boutton integrer le groupe
@@ -370,8 +370,8 @@ namespace MyKernel.RUI.VueModele
         }
         private void IntegrerGroupeSuivantFiltre_Execute()
         {
-            AddFilterToGroupCommand umdr = new AddFilterToGroupCommand(SelectedFiltre as IFiltreBaseVM<FiltreBase>);
-            AjouterEtDoUndoRedo(umdr);
+            AddFilterToGroupCommand undoRedo = new AddFilterToGroupCommand(SelectedFiltre as IFiltreBaseVM<FiltreBase>);
+            AjouterEtDoUndoRedo(undoRedo);
         }
 
         protected virtual bool NonFiltre_CanExecute()
@@ -381,8 +381,8 @@ namespace MyKernel.RUI.VueModele
         }
         private void NonFiltre_Execute()
         {
-            ToggleNotFiltreUndo umdr = new ToggleNotFiltreUndo(SelectedFiltre);
-            AjouterEtDoUndoRedo(umdr);
+            ToggleNotFiltreUndo undoRedo = new ToggleNotFiltreUndo(SelectedFiltre);
+            AjouterEtDoUndoRedo(undoRedo);
         }
         protected virtual bool EtOuFiltre_CanExecute()
         {
@@ -409,8 +409,8 @@ namespace MyKernel.RUI.VueModele
             }
             if (parent != null)
             {
-                ToggleOperatorAction umdr = new ToggleOperatorAction(parent);
-                AjouterEtDoUndoRedo(umdr);
+                ToggleOperatorAction undoRedo = new ToggleOperatorAction(parent);
+                AjouterEtDoUndoRedo(undoRedo);
                 if (GetFiltreFromTexteUpdate() != null)
                 {
                     //comme l'operateur n'est pas dans un sibling le textbindsource ne laisse pas de focus dessus
@@ -503,8 +503,8 @@ namespace MyKernel.RUI.VueModele
                 precedent = SelectedFiltre as IFiltreBaseVM<FiltreBase>;
 #pragma warning restore CS8604 // Existence possible d'un argument de référence null.
 
-            MoveFiltreUndo umdr = new MoveFiltreUndo(precedent, suivant, this);
-            AjouterEtDoUndoRedo(umdr);
+            MoveFiltreUndo undoRedo = new MoveFiltreUndo(precedent, suivant, this);
+            AjouterEtDoUndoRedo(undoRedo);
         }
         /// <summary>
         /// Obtient la commande binder du boutton creer groupe element de filtre.
@@ -527,7 +527,7 @@ namespace MyKernel.RUI.VueModele
         private void CreerGroupeFiltre_Execute()
         {
             //afin de rendre plus lisible on rajoute les parentheses ()
-            var nceit = GetIdentifiantGroupe();
+            var identifiantGroupe = GetIdentifiantGroupe();
 
             // As in the dissolve action, a selected operator gives the two items around it as the
             // bounds of the new group.
@@ -546,7 +546,7 @@ namespace MyKernel.RUI.VueModele
                 precedent = SelectedFiltre as IFiltreBaseVM<FiltreBase>;
 #pragma warning restore CS8604 // Existence possible d'un argument de référence null.
             // else rien
-            var filtreGroupeModele = new MyKernel.BI.BI.Classe.FiltreGroupe(nceit, ((IMyComposite<IFiltreBaseVM, FiltreGroupeVM, MyObservableFiltreBaseCollection>)precedent).Parent.ObjetBinded);
+            var filtreGroupeModele = new MyKernel.BI.BI.Classe.FiltreGroupe(identifiantGroupe, ((IMyComposite<IFiltreBaseVM, FiltreGroupeVM, MyObservableFiltreBaseCollection>)precedent).Parent.ObjetBinded);
             if (GetFiltreFromTexteUpdate() != null)
             {
                 // A group created from an operator keeps the operator of the surrounding group, so
@@ -556,8 +556,8 @@ namespace MyKernel.RUI.VueModele
             // UpdateListesFiltresEtVerifier is handed to the new group so that changes inside it
             // refresh the tab label and the field checks.
             var filtreGroupe = new FiltreGroupeVM(filtreGroupeModele, _Manager, _UndoRedoManager, SelecteurFiltre, UpdateListesFiltresEtVerifier, _Projet, true, GetIsFonctionSQLPossible(), GetTypeExecution(), string.Empty);
-            CreateGroupAction umdr = new CreateGroupAction(precedent, filtreGroupe, suivant);
-            AjouterEtDoUndoRedo(umdr);
+            CreateGroupAction undoRedo = new CreateGroupAction(precedent, filtreGroupe, suivant);
+            AjouterEtDoUndoRedo(undoRedo);
             // When the group was made from an operator, the first operator inside the new group is
             // selected, so a visible selection remains.
             if (isSelectedRestoreMiseEnForme)
@@ -616,8 +616,8 @@ namespace MyKernel.RUI.VueModele
                 // The selection is cleared before everything is removed, so it does not keep
                 // pointing at items that no longer exist.
                 SelecteurFiltre.Deselectionner(true);
-                SupprimerToutFiltre umdr = new SupprimerToutFiltre(FiltreGroupe, _Owner);
-                AjouterEtDoUndoRedo(umdr);
+                SupprimerToutFiltre undoRedo = new SupprimerToutFiltre(FiltreGroupe, _Owner);
+                AjouterEtDoUndoRedo(undoRedo);
             }
         }
         #endregion
@@ -657,12 +657,12 @@ namespace MyKernel.RUI.VueModele
         /// Without an undo manager the action is still applied but is not recorded, so it cannot be
         /// undone.
         /// </summary>
-        private void AjouterEtDoUndoRedo(UndoRedoBase umdr)
+        private void AjouterEtDoUndoRedo(UndoRedoBase undoRedo)
         {
             if (_UndoRedoManager != null)
-                _UndoRedoManager.AjouterEtDo(umdr);
+                _UndoRedoManager.AjouterEtDo(undoRedo);
             else
-                UndoRedoManager.Do(umdr);
+                UndoRedoManager.Do(undoRedo);
         }
         #endregion
 

@@ -40,7 +40,7 @@ namespace MyKernel.RUI.VueModele {
             _IsLostFocus = isLostFocus;
             // Starts the cached text from the committed formula, so an untouched editor compares
             // equal and commits nothing new.
-            _TextePourFormule = TexteFormule.gcm();
+            _TextePourFormule = TexteFormule.GetTexteAvecNomsChamps();
             _NomsConditions = nomsConditions;
             _IsModif = isModif;
         }
@@ -70,7 +70,7 @@ namespace MyKernel.RUI.VueModele {
                 if (_IsLostFocus) {
                     return _TextePourFormule;
                 }
-                return TexteFormule.gcm();
+                return TexteFormule.GetTexteAvecNomsChamps();
             }
             set {
                 // Equal values are ignored, so neither the events nor the modification callback
@@ -87,7 +87,7 @@ namespace MyKernel.RUI.VueModele {
                         if (_UndoRedoAction != null) {
                             // The undo/redo action receives the new text first and the previously
                             // committed text second, and is expected to apply the change itself.
-                            _UndoRedoAction(_TextePourFormule, TexteFormule.gcm());
+                            _UndoRedoAction(_TextePourFormule, TexteFormule.GetTexteAvecNomsChamps());
                         } else {
                             SetEffectifTextFormule(value);
                         }
@@ -117,8 +117,8 @@ namespace MyKernel.RUI.VueModele {
         /// what TexteFormule actually kept before the events are raised.
         /// </summary>
         public void SetEffectifTextFormule(string formule) {
-            TexteFormule.gcm(formule);
-            _TextePourFormule = TexteFormule.gcm();
+            TexteFormule.SetTexteAvecNomsChamps(formule);
+            _TextePourFormule = TexteFormule.GetTexteAvecNomsChamps();
             OnPropertyChanged(_FormuleName);
             RaiseMajFormuleRequested();
             RaiseOnFormuleChanged();
@@ -150,7 +150,7 @@ namespace MyKernel.RUI.VueModele {
                 return; 
             }
             if (_UndoRedoAction != null) {
-                _UndoRedoAction(_TextePourFormule, TexteFormule.gcm());
+                _UndoRedoAction(_TextePourFormule, TexteFormule.GetTexteAvecNomsChamps());
             } else {
                 SetEffectifTextFormule(_TextePourFormule);
             }

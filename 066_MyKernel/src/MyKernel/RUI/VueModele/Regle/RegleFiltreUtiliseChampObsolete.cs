@@ -70,8 +70,8 @@ namespace MyKernel.RUI.VueModele.Regle
 
             // Only the first obsolete field gets a replacement dialog. The field is non-null here,
             // so at least one is yielded.
-            var rcodc = new RemplacerChampObsoleteDC(GetChampsObsoletes().First(), filtre, undoRedo, false);
-            WindowManager.ShowWindow(new FormRemplacerElementObsolete(rcodc), rcodc);
+            var remplacerDC = new RemplacerChampObsoleteDC(GetChampsObsoletes().First(), filtre, undoRedo, false);
+            WindowManager.ShowWindow(new FormRemplacerElementObsolete(remplacerDC), remplacerDC);
         }
     }
 }

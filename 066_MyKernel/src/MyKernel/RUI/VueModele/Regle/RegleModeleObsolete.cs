@@ -38,8 +38,8 @@ namespace MyKernel.RUI.VueModele.Regle
 
         protected override void AfficherMessageExecute()
         {
-            var rcodc = new RemplacerChampObsoleteDC(_ModeleObsolete, null, null, true);
-            WindowManager.ShowWindow(new FormRemplacerElementObsolete(rcodc), rcodc);
+            var remplacerDC = new RemplacerChampObsoleteDC(_ModeleObsolete, null, null, true);
+            WindowManager.ShowWindow(new FormRemplacerElementObsolete(remplacerDC), remplacerDC);
         }
     }
 }

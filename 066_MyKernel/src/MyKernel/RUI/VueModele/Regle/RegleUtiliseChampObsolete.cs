@@ -68,8 +68,8 @@ namespace MyKernel.RUI.VueModele.Regle
             foreach (Champ champObsolete in GetChampsObsoletes())
             {
 
-                var rcodc = new RemplacerChampObsoleteDC(champObsolete, elementRemplacable, undoRedo, false);
-                WindowManager.ShowWindow(new FormRemplacerElementObsolete(rcodc), rcodc);
+                var remplacerDC = new RemplacerChampObsoleteDC(champObsolete, elementRemplacable, undoRedo, false);
+                WindowManager.ShowWindow(new FormRemplacerElementObsolete(remplacerDC), remplacerDC);
             }
         }
     }
