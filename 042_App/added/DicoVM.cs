@@ -20,6 +20,6 @@ namespace App.Views
 
         public IEnumerable<DictionaryValueViewModel> ValeursSelectionnees => Valeurs.Where(valeur => valeur.IsSelected);
 
-        internal void cat() => OnPropertyChanged(nameof(ValeursSelectionnees));
+        internal void NotifierValeursSelectionnees() => OnPropertyChanged(nameof(ValeursSelectionnees));
     }
 }

@@ -50,9 +50,9 @@ internal sealed class MoveTablesUndo : UndoRedoBase
 
     public override void Fusionner(UndoRedoBase e)
     {
-        if (e is MoveTablesUndo drcm)
+        if (e is MoveTablesUndo autre)
         {
-            foreach (var item in drcm._Tables2DepSourceDest)
+            foreach (var item in autre._Tables2DepSourceDest)
             {
                 // A table already tracked takes both its source and destination positions from the
                 // merged step.

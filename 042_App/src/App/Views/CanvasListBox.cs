@@ -76,51 +76,51 @@ namespace App.Views
         /// </summary>
         protected override DependencyObject GetContainerForItemOverride()
         {
-            TreeLinkItem mfe = new TreeLinkItem(this);
+            TreeLinkItem lien = new TreeLinkItem(this);
             // Binding
-            mfe.SetBinding(TreeLinkItem.FirstFieldProperty, new Binding(JointureVM.Champ1Name)
+            lien.SetBinding(TreeLinkItem.FirstFieldProperty, new Binding(JointureVM.Champ1Name)
             {
                 Mode =  BindingMode.OneWay
             });
-            mfe.SetBinding(TreeLinkItem.SecondFieldProperty, new Binding(JointureVM.Champ2Name)
+            lien.SetBinding(TreeLinkItem.SecondFieldProperty, new Binding(JointureVM.Champ2Name)
             {
                 Mode =  BindingMode.OneWay
             });
-            mfe.SetBinding(TreeLinkItem.LinkColorProperty, new Binding(JointureVM.ApercuCouleurName)
+            lien.SetBinding(TreeLinkItem.LinkColorProperty, new Binding(JointureVM.ApercuCouleurName)
             {
                 Mode = BindingMode.OneWay, Converter = GalroVik.RUI.Vue.Resources.Converters.ConverterMediaColorToBrush
             });
-            mfe.SetBinding(TreeLinkItem.IsVirtualLinkProperty, new Binding(JointureVM.IsLienVirtuelName)
+            lien.SetBinding(TreeLinkItem.IsVirtualLinkProperty, new Binding(JointureVM.IsLienVirtuelName)
             {
                 Mode = BindingMode.OneWay
             });
-            mfe.SetBinding(TreeLinkItem.IsExternal1Property, new Binding(JointureVM.IsExterne1Name)
+            lien.SetBinding(TreeLinkItem.IsExternal1Property, new Binding(JointureVM.IsExterne1Name)
             {
                 Mode = BindingMode.OneWay
             });
-            mfe.SetBinding(TreeLinkItem.IsExternal2Property, new Binding(JointureVM.IsExterne2Name)
+            lien.SetBinding(TreeLinkItem.IsExternal2Property, new Binding(JointureVM.IsExterne2Name)
             {
                 Mode = BindingMode.OneWay
             });
             // Selection is two-way so a change in the view model selects the link here, and
             // clicking a link updates the view model.
-            mfe.SetBinding(ListBoxItem.IsSelectedProperty, new Binding(SelectedBaseVM<Jointure>.IsSelectedName)
+            lien.SetBinding(ListBoxItem.IsSelectedProperty, new Binding(SelectedBaseVM<Jointure>.IsSelectedName)
             {
                 Mode = BindingMode.TwoWay
             });
-            mfe.SetBinding(TreeLinkItem.IsFilterVisibleProperty, new Binding(JointureVM.HasFiltreName)
+            lien.SetBinding(TreeLinkItem.IsFilterVisibleProperty, new Binding(JointureVM.HasFiltreName)
             {
                 Mode = BindingMode.OneWay
             });
-            mfe.SetBinding(TreeLinkItem.FilterTextProperty, new Binding(JointureVM.FiltreTexteName)
+            lien.SetBinding(TreeLinkItem.FilterTextProperty, new Binding(JointureVM.FiltreTexteName)
             {
                 Mode = BindingMode.OneWay
             });
-            mfe.SetBinding(TreeLinkItem.DifferentTypeInfoProperty, new Binding(JointureVM.InformationChampTypeDifferentName)
+            lien.SetBinding(TreeLinkItem.DifferentTypeInfoProperty, new Binding(JointureVM.InformationChampTypeDifferentName)
             {
                 Mode = BindingMode.OneWay
             });
-            mfe.SetBinding(TreeLinkItem.JoinRuleProperty, new Binding(JointureVM.RegleIndexJointureName)
+            lien.SetBinding(TreeLinkItem.JoinRuleProperty, new Binding(JointureVM.RegleIndexJointureName)
             {
                 Mode = BindingMode.OneWay
             });
@@ -135,7 +135,7 @@ namespace App.Views
 
             // Command bindings read a ScaleSize property on this list box; if it is null or lacks
             // the named member, the binding yields no command and the link's action stays unbound.
-            mfe.SetBinding(TreeLinkItem.JoinPropertiesCommandProperty, b);
+            lien.SetBinding(TreeLinkItem.JoinPropertiesCommandProperty, b);
             // Binding pour DeleteCommand
             var d = new Binding()
             {
@@ -144,7 +144,7 @@ namespace App.Views
                 Mode = BindingMode.OneWay
             };
 
-            mfe.SetBinding(TreeLinkItem.DeleteCommandProperty, d);
+            lien.SetBinding(TreeLinkItem.DeleteCommandProperty, d);
             // Binding pour ConvertCommand
             var c = new Binding()
             {
@@ -153,7 +153,7 @@ namespace App.Views
                 Mode =  BindingMode.OneWay
             };
 
-            mfe.SetBinding(TreeLinkItem.ConvertCommandProperty, c);
+            lien.SetBinding(TreeLinkItem.ConvertCommandProperty, c);
 
             // Binding pour ShowMultiQuery
             var e = new Binding()
@@ -162,7 +162,7 @@ namespace App.Views
                 Path = new PropertyPath("ScaleSize." + ConstructionModeleVM.ChampsDestinationsPropertyName),
                 Mode = BindingMode.OneWay
             };
-            mfe.SetBinding(TreeLinkItem.ShowMultiQueryProperty, e);
+            lien.SetBinding(TreeLinkItem.ShowMultiQueryProperty, e);
 
             // Binding pour VerifyJoinCommand
             var f = new Binding()
@@ -172,11 +172,11 @@ namespace App.Views
                 Mode = BindingMode.OneWay
             };
 
-            mfe.SetBinding(TreeLinkItem.VerifyJoinCommandProperty, f);
+            lien.SetBinding(TreeLinkItem.VerifyJoinCommandProperty, f);
             // The handler is attached once per container and never detached here, so it lives as
             // long as the container.
-            mfe.Selected += RoutedEventHandler;
-            return mfe;
+            lien.Selected += RoutedEventHandler;
+            return lien;
         }
 
         /// <summary>

@@ -15,11 +15,11 @@ namespace App.Views
         }
         private void ModeleAnalyseData_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (this.DataContext is ConstructionModeleVM xctxt)
+            if (this.DataContext is ConstructionModeleVM constructionModele)
             {
                 // Any mouse press in the list is previewed here before the list handles it and
                 // ends the source fields' highlighting.
-                xctxt.IsSurlignerChampsSourceActif = false;
+                constructionModele.IsSurlignerChampsSourceActif = false;
             }
         }
     }

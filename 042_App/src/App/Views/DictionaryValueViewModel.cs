@@ -137,7 +137,7 @@ internal sealed class DictionaryValueViewModel : VueModeleBase<ValeurDictionnair
             OnPropertyChanged(IsSelectedPropertyName);
             // The owning list is told after the notification, so it sees the new selection state
             // of this entry.
-            dico.cat();
+            dico.NotifierValeursSelectionnees();
         }
     }
 

@@ -657,9 +657,9 @@ namespace App.Views
         /// </summary>
         private static void OnIsOuvertChanged(DependencyObject e, DependencyPropertyChangedEventArgs n)
         {
-            DraggableResizableItem ietvm = (DraggableResizableItem)e;
-            ietvm.RaisePropertyChanged(DraggableResizableItem.HauteurAvecNanName);
-            ietvm.RaisePropertyChanged(DraggableResizableItem.CanResizeVerticalName);
+            DraggableResizableItem boite = (DraggableResizableItem)e;
+            boite.RaisePropertyChanged(DraggableResizableItem.HauteurAvecNanName);
+            boite.RaisePropertyChanged(DraggableResizableItem.CanResizeVerticalName);
         }
 
         public bool IsAutoSize
@@ -681,13 +681,13 @@ namespace App.Views
         /// </summary>
         private static void OnIsAutoSizeChanged(DependencyObject e, DependencyPropertyChangedEventArgs n)
         {
-            DraggableResizableItem ietvm = (DraggableResizableItem)e;
-            ietvm.RaisePropertyChanged(DraggableResizableItem.LargeurAvecNanName);
-            ietvm.RaisePropertyChanged(DraggableResizableItem.HauteurAvecNanName);
-            ietvm.RaisePropertyChanged(DraggableResizableItem.CanResizeHorizontalName);
-            ietvm.RaisePropertyChanged(DraggableResizableItem.CanResizeVerticalName);
-            ietvm.RaisePropertyChanged(DraggableResizableItem.IsAutoSizeLibelleName);
-            ietvm.RaisePropertyChanged(DraggableResizableItem.IsAutoSizePictoName);
+            DraggableResizableItem boite = (DraggableResizableItem)e;
+            boite.RaisePropertyChanged(DraggableResizableItem.LargeurAvecNanName);
+            boite.RaisePropertyChanged(DraggableResizableItem.HauteurAvecNanName);
+            boite.RaisePropertyChanged(DraggableResizableItem.CanResizeHorizontalName);
+            boite.RaisePropertyChanged(DraggableResizableItem.CanResizeVerticalName);
+            boite.RaisePropertyChanged(DraggableResizableItem.IsAutoSizeLibelleName);
+            boite.RaisePropertyChanged(DraggableResizableItem.IsAutoSizePictoName);
         }
 
         public static readonly string IsAutoSizeLibelleName = ReflexionHelper<DraggableResizableItem>.GetNomMembreAvecAjout(x => x.IsAutoSizeLibelle);

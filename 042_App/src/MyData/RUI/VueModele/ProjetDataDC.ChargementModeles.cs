@@ -535,14 +535,14 @@ namespace MyData.RUI.VueModele
                     {
                         // The matching hierarchy node is looked up before the project selection is
                         // cleared.
-                        HierarchieVM fisr = DossiersPublied.EnumererHierarchies().FirstOrDefault(e => e.Modele?.IsSelected == true);
+                        HierarchieVM hierarchieSelectionnee = DossiersPublied.EnumererHierarchies().FirstOrDefault(e => e.Modele?.IsSelected == true);
                         this.GetSelecteurItemsProjet().Deselectionner(true);
-                        if (fisr is not null)
+                        if (hierarchieSelectionnee is not null)
                         {
                             // The parent folder is opened so that the node that is about to be
                             // selected is visible.
-                            fisr.GetParent().IsOuvert = true;
-                            hmodele = fisr;
+                            hierarchieSelectionnee.GetParent().IsOuvert = true;
+                            hmodele = hierarchieSelectionnee;
                         }
                     }
                     if (hmodele != null)

@@ -244,14 +244,14 @@ namespace MyData.RUI.VueModele
 
             if (win.SelectedTypeConnexion.Valeur.EnumTypeConnexion == DatabaseType.WebService)
             {
-                var cwb = new ConnexionWebService(nom, (Dossier)connexionBaseDeDonneeParent.ObjetBinded);
+                var connexionWebService = new ConnexionWebService(nom, (Dossier)connexionBaseDeDonneeParent.ObjetBinded);
                 // Marked loaded so the new connection is treated as already in memory rather than
                 // fetched.
-                cwb.IsCharged = true;
+                connexionWebService.IsCharged = true;
 
-                ((Projet)ObjetBinded).GenererEtModifierId<ItemProjetBase>(cwb, false, cwb.Nom);
+                ((Projet)ObjetBinded).GenererEtModifierId<ItemProjetBase>(connexionWebService, false, connexionWebService.Nom);
 
-                var vm = new ConnexionItemVM(cwb, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
+                var vm = new ConnexionItemVM(connexionWebService, this, GetSourceProjetClient(), GetUndoRedoManager(), (IDossierVM<Dossier>)connexionBaseDeDonneeParent, ObjetBinded, GetSelecteurItemsProjet());
                 // The creator of a new connection edits it with administrator rights.
                 vm.DroitUtilisateurLogued = EnumDroit.Proprietaire;
 

@@ -78,8 +78,8 @@ public sealed partial class FormData
         // ouvrir la form de Diag au cas où !
         if (Diagnostics.IsActif)
         {
-            var psm = new FormDiagnostics(new DiagnosticsVM());
-            psm.Show();
+            var fenetre = new FormDiagnostics(new DiagnosticsVM());
+            fenetre.Show();
         }
 
         // The update check runs on a worker thread so rendering of the window is not held up by
@@ -227,8 +227,8 @@ public sealed partial class FormData
 
     private void OnOpenDiagnosticsClick(object sender, RoutedEventArgs e)
     {
-        var psm = new FormDiagnostics(new DiagnosticsVM());
-        psm.Show();
+        var fenetre = new FormDiagnostics(new DiagnosticsVM());
+        fenetre.Show();
     }
 
     private async void OnAsyncMenuClick(object sender, RoutedEventArgs e)
