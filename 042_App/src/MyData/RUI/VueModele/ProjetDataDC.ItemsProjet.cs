@@ -418,7 +418,7 @@ public sealed partial class ProjetDataDC : VueModeleBase<ProjetData>, IDossierVM
                     // Reached when the item type says ModeleDataConso but the view model is not an
                     // ItemModeleDataVM. This is an internal inconsistency rather than a user
                     // error.
-                    throw new InterneException(MyEnum.Résegré.bu_Element_selectionne__0__doit_etre_de_type__1_ + this.SelectedItemProjet.GetType()?.ToString());
+                    throw new InterneException(MyEnum.MessagesErreurInterne.bu_Element_selectionne__0__doit_etre_de_type__1_ + this.SelectedItemProjet.GetType()?.ToString());
                 }
             }
             else
