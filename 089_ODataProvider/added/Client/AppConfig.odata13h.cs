@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata13h): the operations that schema "OData"'s system scripts push (SchemaScriptManager),
+// The operations that schema "OData"'s system scripts push (SchemaScriptManager),
 // registered by name in AppConfig.I, which TypeResolver.LookupType reads before the core operations (as 090's
 // DataAccessFactory fills OperationTypes). The names are 089's own form, "odataado" + the work:
 // FeedParser.CreateJsonReader tests the call's _op against "odataadoListViews".

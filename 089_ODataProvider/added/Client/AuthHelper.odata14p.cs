@@ -2,7 +2,7 @@
 // LegacyAccessTokenFetcher of ODataProvider.3.cs), ported from their readable twin 090's OAuthSignatureBuilder, whose
 // operations call it at the same places (GetAuthorizationUrlOperation3: q/GetAuthorizationUrl, GetAccessTokenOperation:
 // u/MapJwtProperties, B/GetAccessToken, k/Authenticate), and its OAuth client 090's OAuthComponent (the requests:
-// 089's own OAuth client, OAuthClient.cs, was out when this was written; it builds since odata20b). The answers' parameters are the settings' CustomParameters, which
+// 089's own OAuth client is OAuthClient.cs). The answers' parameters are the settings' CustomParameters, which
 // the callers read back ("expires_in", "refresh_token", the rest as "OAuthParam:").
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The response notices that odata13a's ResponseHandler tells an IFeedSink (the body's charset, the OData version, the
+// The response notices that ResponseHandler tells an IFeedSink (the body's charset, the OData version, the
 // Content-Type, the characters) under the names FeedParser, ServiceDocumentHandler and ODataReader hold them by, in
 // the same order (ServiceDocumentHandler's SetCharset, SetContentType and Write, ODataReader's SetContentType and
 // FeedParser's Write are the interface's own names): the charset goes to the sink's parsers (FeedParser

@@ -1,5 +1,5 @@
 // The members that ODataQueryBuilder and EvdeFen.DataServices.Parser call under short names on existing 089
-// types (odata12v), written from their call sites; no twin in 087/088/090 holds the OData filter builder.
+// types, written from their call sites; no twin in 087/088/090 holds the OData filter builder.
 using System.Globalization;
 
 namespace ODataProvider {

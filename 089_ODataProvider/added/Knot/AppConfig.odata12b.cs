@@ -1,4 +1,3 @@
-// Written on 2026-12-14 (odata12b) for the connection knot.
 using System;
 
 namespace ODataProvider {
@@ -6,9 +5,8 @@ namespace ODataProvider {
         /// <summary>The driver's own operation types by name, looked up before the core operations (TypeResolver.LookupType;
         /// 090's twin reads DataAccessFactory.OperationTypes at the same place, which the provider definition fills with the
         /// driver's operations). No part holds this driver's provider definition, as for its options (i); the OData client's
-        /// operations that schema "OData"'s scripts push are put here by added/Client/AppConfig.odata13h.cs, out with the
-        /// client knot, so until it comes in the table names none and every name goes on to the core operations and the
-        /// formatters.</summary>
+        /// operations that schema "OData"'s scripts push are put here by added/Client/AppConfig.odata13h.cs; a name not in the table goes on to the core
+        /// operations and the formatters.</summary>
         public static readonly KeyValueMap<string, Type> I = new KeyValueMap<string, Type>();
     }
 }

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12h) for the connection knot. anz: the engine connection that a cache data access hands
+// anz: the engine connection that a cache data access hands
 // its change-capture sources (DataAccessBase.GetDataAccessor), DataConnection (087's MySqlDataAccess passes
 // this.DataConnection, 088's base.dataConnection at the same place). SupportsNamedParameters(name), the access's
 // answer whether the cache database takes a named parameter, that OracleDatabaseMetadata overrides with false: true

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12b) for the connection knot, from the callers named on each member.
+// Written from the callers named on each member.
 using System.Collections.Generic;
 using System.Data.Common;
 

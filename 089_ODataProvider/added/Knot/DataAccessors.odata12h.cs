@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12h) for the connection knot: the MySQL change-capture sources that DataAccessBase.GetDataAccessor
+// The MySQL change-capture sources that DataAccessBase.GetDataAccessor
 // makes, after their readable twins at the same place of 088's MySqlDataAccess (BinlogCdcSource(access, connection) and
 // ExtendedCdcSource(access, connection, two flags), which adds the sync columns; 087's MySqlCdcSource and MetadataCdcSource).
 // Only rw is written, the rows of changes of a replication SELECT (CdcProviderBase's one member, the one QueryNormalization

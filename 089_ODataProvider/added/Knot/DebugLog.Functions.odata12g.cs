@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12g) for the connection knot: the aggregates DebugLog registers on its connection when it is
+// The aggregates DebugLog registers on its connection when it is
 // made, after 087's ExecModel.RegisterFunctions and its eleven functions over CountMarker (NumericAggregateFunction for
 // AVG, STDEV, STDEVP, VAR, VARP and MEDIAN; SumFunction2, MaxFunction2, MinFunction2, CountFunction, CountBigFunction),
 // which no 089 file holds: declarations of server-side, row-dependent aggregates of one argument, whose value the source

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12g) for the connection knot: DebugLog as a data access, the engine's query executor that
+// DebugLog as a data access, the engine's query executor that
 // the access chain holds (CatalogQuerySource's new DebugLog(wrapper, access), SupportsEnhancedSql's `is DebugLog`) and
 // that the sub-queries, pushed joins and result builders find along the chain as their ExecutionScope. Its readable twin
 // is 087's ExecModel (its static trace is Plain.cs's aax/d/Enter/Leave, now the same class), ported member by member

@@ -1,4 +1,3 @@
-// Written on 2026-12-14 (odata12o) for the connection knot.
 using System;
 
 namespace ODataProvider {

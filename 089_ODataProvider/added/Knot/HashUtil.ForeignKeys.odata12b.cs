@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12b) for the connection knot: HashUtil.ey, the foreign keys that a column's reference names
+// HashUtil.ey, the foreign keys that a column's reference names
 // (ODataConnection2.GetForeignKeysFromColumns), ported from the readable twins at the same place, 088's
 // ProviderHelpers.ParseForeignKeys and 090's ProviderUtilities.GetForeignKeys, with the key names of 087's
 // SqlMetadataHelpers (BuildPrimaryKeyName, BuildForeignKeyNameFull; 090's TimeConstants.l/E): comma-separated

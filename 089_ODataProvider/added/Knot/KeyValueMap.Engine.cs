@@ -1,4 +1,4 @@
-// The way back of Collections.Engine.cs's copy (odata8): a driver's map handed to the engine where it keeps its own
+// The way back of Collections.Engine.cs's copy: a driver's map handed to the engine where it keeps its own
 // (ProcedureStatement gives its statement's query a settings map, its own or a new one) is a copy of its entries; and
 // the engine's lists by rank (IQueryEvaluationResult.GetUnsupportedOperations), which PushdownAnalyzer keeps as the
 // driver's map of the driver's lists, a copy with each list read as an ItemList2 (the map's values are those lists).

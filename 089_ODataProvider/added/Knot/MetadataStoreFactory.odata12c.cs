@@ -1,6 +1,6 @@
 // The metadata store that CachedMetadataProxy.Connect takes (u), after 087's MetaCacheFactory.Create: the connection's
 // in-memory store. 087 puts a database store under it when CacheMetadata is set (LayeredMetaCache over
-// DbMetadataStorage); 089 holds no layered store, so its DbMetadataStorage (built since odata14q) is not put under it.
+// DbMetadataStorage); 089 holds no layered store, so its DbMetadataStorage is not put under it.
 namespace ODataProvider {
     internal sealed class MetadataStoreFactory {
         public MetadataCacheBase u(IDataConnection2 connection) {

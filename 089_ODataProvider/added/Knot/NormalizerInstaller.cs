@@ -1,4 +1,4 @@
-// Written 2026-12-14 (odata12r): the engine's statement normalizer as 089 gives it (087's NormalizerInstaller installs its
+// The engine's statement normalizer as 089 gives it (087's NormalizerInstaller installs its
 // Normalizer over NormalizationPipeline). 089's statements reach it through SqlParser.Normalize (StatementBase.NormalizeParser,
 // NormalizeWith, Pdn.RewriteQuery); 089 holds no NormalizationPipeline, so a statement asked no normalization (the default
 // options, DEFAULT_NORMALIZATIONS, e.g. the sys_tables query of GetSchema) stays as it is; FixUniqueAlias (Pdn's) renames

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12g) for the connection knot: the four rewrites Pdn.RewriteQuery runs on a SELECT before it
+// The four rewrites Pdn.RewriteQuery runs on a SELECT before it
 // goes down the chain, ported from their readable twins in 087 (HavingAliasModifier, ColumnAliasModifier,
 // ServerFunctionModifier, EmptyColumnModifier, with the column mapping of 087's Normalizer.NormalizeColumn and its
 // ColumnMatcher/TableMatcher2, and 087's ColumnBuilder and ClauseAliasResolver where they rebuild a column without its

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12g) for the connection knot: Pdn, the outer data access of the engine's chain that
+// Pdn, the outer data access of the engine's chain that
 // CatalogQuerySource puts around DebugLog (new Pdn(wrapper, access)), from its readable twin 087's DataAccessWrapper:
 // every call goes to the next access; a SELECT is rewritten first (HAVING aliases, select-list aliases, functions the
 // source does not evaluate, empty columns: Pdn.Modifiers.odata12g.cs) and its result is read back through the

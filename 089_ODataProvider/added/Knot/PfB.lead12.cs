@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (lead12) for the connection knot: PfB, the operation that TypeResolver registers for
+// PfB, the operation that TypeResolver registers for
 // MELMETRO.COREOPS.INSTALLLICENSE (087 registers its licence download there, 088 its RegistrationActivator). 089 holds
 // no class of that role; this one stands in for the licence installation and always refuses, as LicenseChecker
 // refuses every key: it installs nothing and makes no key.

@@ -1,4 +1,4 @@
-// What ProcedureStatement calls beside its own file (odata8), each from its calls:
+// What ProcedureStatement calls beside its own file, each from its calls:
 // ConnectionMetadata, the metadata a statement normalizes and binds against: the connection's columns, tables,
 // views and procedure parameters, its catalog and schema (as 088's MetadataProvider gives them) (087's MetadataProvider, its readable twin, passes the same requests to its
 // connection); IDataMetadata.GetProcedureParameterMetadata (the later interface's member) asks it of a

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12b) for the connection knot: what PushedJoinResultSet.ExecutePushed
+// What PushedJoinResultSet.ExecutePushed
 // (EvdeFen.ADO.NET.OData.cs) calls and no part holds, each after the readable twin at the same place of 087's
 // PushdownReader.ExecutePushed and 088's DataAccess.cs.
 using EvdeFen.Sql;

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12o) for the connection knot: QPP, the data access of the driver's scripts, as 089 calls it
+// QPP, the data access of the driver's scripts, as 089 calls it
 // (ODataConnection2.GetConnectProperties reads sys_connect.rsd's rows with i, QueryCommandBase the columns of a table, and
 // AppConfig.H puts it under the query engine), after its readable twins 087's MetadataConnection and 088's
 // RelationalDataAccess, built the same way (new X(connection, null)) at the same places. i is their X/FetchRecords (the

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12b) for the connection knot: the value sets that EntityProvider hands a request's run
+// The value sets that EntityProvider hands a request's run
 // (ProviderBase2.RegisterEntries with a ConnectionOperation and a ParameterOperation), after the readable twins at the
 // same place: 090's BusContextBase.RegisterOperations with ConnectionPropertyProvider and 088's EngineContext with
 // SqlQueryItem (087 names them NullMarker.a, ConnectionContextValue and QueryContextValue). Each set is an item of the

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12b) for the connection knot: the three sys_* tables that SystemTableFactory makes and no
+// The three sys_* tables that SystemTableFactory makes and no
 // file of 089 holds, ported from their readable twins (087's LocalInfoConnect.cs IdentityTable and
 // ConnectionHierarchyTable, 088's ConnectionHierarchyTable.cs and LastResultInfoTable.cs) under this driver's names:
 // the connection's last statement is its QueryState (GetSchemaProvider, 087's ResultContext, 088's ResultSetState),

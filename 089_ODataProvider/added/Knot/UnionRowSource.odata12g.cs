@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12g) for the connection knot: UnionRowSource, the rows of a UNION that DebugLog.G gives the
+// UnionRowSource, the rows of a UNION that DebugLog.G gives the
 // join engine, ported from its readable twin 087's UnionSelectReader (System.Data.EvdeFen.Connect.cs) over 089's
 // PushedJoinResultSet (087's PushdownReader), whose base JoinExecutorBase drops repeated rows itself when told so (its
 // distinct flag: UNION does, UNION ALL does not; 087's reader hashed the rows). The hooks under 089's names: CreateResult

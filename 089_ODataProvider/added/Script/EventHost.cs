@@ -4,7 +4,7 @@
 // an object "stream:name" of the run. 087 also encodes a name that is not an item name and then reads the "@"
 // commands among the values (ProcessInputParameters: output formats, @info, @x-http-method into the run's meta
 // item); of these, @x-http-method (EntityProvider's GET, POST, MERGE, DELETE or GETDELETED) is put on the meta item
-// (odata13k) as 087 puts it when the meta's method is none, post or get (RequestContext.cs:547-562), under the name
+// as 087 puts it when the meta's method is none, post or get (RequestContext.cs:547-562), under the name
 // that 087's ProcessInputParameters reads that method by and its ScriptBlock filters the nested method scripts by
 // (GetValue(""), symbols.ScriptBlock.cs:241; a hidden name, not decoded): without it every method block of a script
 // ran; the rest waits on the interpreter.

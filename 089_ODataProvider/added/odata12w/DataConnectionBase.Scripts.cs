@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12w): the helpers of DataConnectionBase that RdsConnection calls, after its readable twin
+// The helpers of DataConnectionBase that RdsConnection calls, after its readable twin
 // 087's DataAccessBase (SchemaConnection's base): connection (its connection field), ExecuteScript (RunQuery, run as
 // 089's OAuthManager.ExecuteRequest runs a script), NormalizeCatalog/NormalizeSchema (ResolveCatalog/ResolveSchema),
 // GetSchemaLock (GetSchemaFileOptions), GetEntityProvider (GetQueryExecutor), GetScriptStore (GetSchemaSource: the

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12x): InputArgumentBuilder, the input arguments of a query that RdsConnection hands to
+// InputArgumentBuilder, the input arguments of a query that RdsConnection hands to
 // sys_data.rsd when the connection asks for them (DbOptions.RequiresInputArgs), after its twin 087's ArgumentBuilder
 // (only Build, 087's BuildValues, and what it runs): a query of another command type than a stored procedure gives the
 // values of its statement's columns (INSERT/UPSERT 1, UPDATE 2, DELETE 3, GETDELETED 4) and of its criteria (only

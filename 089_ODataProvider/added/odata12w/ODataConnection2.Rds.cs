@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12w): the names under which RdsConnection calls members that ODataConnection2 holds under
+// The names under which RdsConnection calls members that ODataConnection2 holds under
 // readable names of the same signature, each mapped as 087's SchemaConnection calls its ProviderConnection2 at the same
 // place (ProviderConnection2.names.cs: Cu, lB, Cf, Ct, H, w; vD, its Offline setting).
 using EvdeFen.Sql;

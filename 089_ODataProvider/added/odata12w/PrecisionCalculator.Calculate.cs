@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12x): PrecisionCalculator.Calculate, the type of a column that sys_tablecolumns reports
+// PrecisionCalculator.Calculate, the type of a column that sys_tablecolumns reports
 // (RdsConnection.BuildColumnInfos; 087's DataTypeDescriptor.GetResultType(type, size, precision, scale, key) at the same
 // place), in its plainest form: a part not given takes the type's default (TypeNameResolver.A), a text column has no
 // precision or scale and a text key column is held to MaxKeyColumnSize (default 255) as GetDisplaySize holds it.

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata12w): members RdsConnection calls under names that its twin 087's SchemaConnection calls
+// Members RdsConnection calls under names that its twin 087's SchemaConnection calls
 // at the same places under others (in brackets), mapped to what this driver holds or written as the twin does.
 using System;
 using EvdeFen.Sql;

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata13k): the script query that RdsConnection.ExecuteQuery hands its base (sys_data.rsd for a
+// The script query that RdsConnection.ExecuteQuery hands its base (sys_data.rsd for a
 // table, sys_call.rsd for a procedure), after its readable twin, 087's DataAccessBase.ExecuteStatement and
 // CreateResultSet (SqlFunctions.17.cs:441-700) in their plainest form: the statement's kind is the script's method (0 GET
 // for a SELECT or a procedure, 1 POST an INSERT or UPSERT, 2 MERGE an UPDATE or MERGE, 3 DELETE, 4 GETDELETED), the script

@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata13m): the access DelegatingDataAccess hands each call to (087's ForwardingDataAccess2
+// The access DelegatingDataAccess hands each call to (087's ForwardingDataAccess2
 // field), given with the connection as its readable twin RetryingDataAccess is made.
 namespace ODataProvider
 {

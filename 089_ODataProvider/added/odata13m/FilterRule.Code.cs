@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata13m): FilterRule.d, the code of a matched rule that ResponseReader gives its error when the
+// FilterRule.d, the code of a matched rule that ResponseReader gives its error when the
 // response names none (the code the rule was made with, ConnectorException's GetSourceCode; 088's twin reads its
 // FilterException's code at the same place).
 namespace ODataProvider {

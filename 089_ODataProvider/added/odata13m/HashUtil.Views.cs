@@ -1,4 +1,4 @@
-// Written on 2026-12-14 (odata13m): HashUtil.Z(context), NavigationViewWriter's check that the listing asks views (a
+// HashUtil.Z(context), NavigationViewWriter's check that the listing asks views (a
 // TableType input lists VIEW, case ignored, or there is no TableType input), after 090's twin ProviderUtilities.IsViewType;
 // HashUtil.C asks tables so (added/Client/EntitySetTableReader.Names.odata13i.cs).
 namespace ODataProvider {

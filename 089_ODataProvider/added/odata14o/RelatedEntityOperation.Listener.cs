@@ -1,5 +1,4 @@
-// RelatedEntityOperation (moved unchanged out of ODataProvider.4.cs into src/ODataProvider/RelatedEntityOperation.cs; the
-// class got the word partial) hears the rows of the operation it runs (ODataAssociationRemover, given itself as the
+// RelatedEntityOperation (src/ODataProvider/RelatedEntityOperation.cs, a partial class) hears the rows of the operation it runs (ODataAssociationRemover, given itself as the
 // listener) under its own name: ProcessEntry is OnRowRead, its one member of that signature.
 namespace ODataProvider {
 	internal partial class RelatedEntityOperation {

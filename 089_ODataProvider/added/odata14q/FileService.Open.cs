@@ -1,6 +1,6 @@
 // QwA.MT, the file service's stream to write a file, which FileCreateOperation calls (MT(file, flags, truncate): flags
 // 'w', '+' to append, 'f' to make the missing folders, as its mirorel:info tells of force), after 088's
-// FileSystemOpener.OpenStream, which 088's twin FileCreateOperation calls at the same place (odata14q).
+// FileSystemOpener.OpenStream, which 088's twin FileCreateOperation calls at the same place.
 using System.IO;
 
 namespace ODataProvider {

@@ -1,5 +1,5 @@
 // The members that src/ODataProvider/ODataProvider0.cs (StoredProcedureOperation, the run of a stored procedure
-// as an OData request) calls under readable names on existing 089 types (odata14q), each joined to the built
+// as an OData request) calls under readable names on existing 089 types, each joined to the built
 // member of the same work.
 using EvdeFen.Sql;
 

@@ -1,4 +1,4 @@
-// The rest of src/ODataProvider/JsonIndexedFlattener.cs (odata14r): its fields and constructor, which no file held.
+// The rest of src/ODataProvider/JsonIndexedFlattener.cs: its fields and constructor, which no file held.
 // Settled by its readable twin, 090's XmlStreamIndexed (same members in the same places).
 namespace ODataProvider
 {

@@ -1,5 +1,5 @@
 // The members that the flatteners (JsonFlattener, JsonIndexedFlattener, JsonAggregatesFlattener, XmlStreamFlattener)
-// call on RecordFlattener under short names (odata14r): their readable twins (090's JsonStreamFlatten, XmlStreamIndexed,
+// call on RecordFlattener under short names: their readable twins (090's JsonStreamFlatten, XmlStreamIndexed,
 // XmlStreamAggregate, XmlStreamFlatten) call 090's OutputFlattener at the same places, whose members RecordFlattener
 // holds under readable names.
 namespace ODataProvider

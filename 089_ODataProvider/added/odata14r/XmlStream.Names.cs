@@ -1,5 +1,5 @@
-// The members that JsonIndexedFlattener and XmlStreamFlattener call under short names on XmlStream's parts
-// (odata14r), each joined to the built member that their readable twins (090's XmlStreamIndexed, XmlStreamFlatten)
+// The members that JsonIndexedFlattener and XmlStreamFlattener call under short names on XmlStream's parts,
+// each joined to the built member that their readable twins (090's XmlStreamIndexed, XmlStreamFlatten)
 // call at the same place.
 namespace ODataProvider
 {

@@ -1,4 +1,4 @@
-// The rest of src/ODataProvider/XmlStreamFlattener.cs (odata14r): its fields and constructor, which no file held,
+// The rest of src/ODataProvider/XmlStreamFlattener.cs: its fields and constructor, which no file held,
 // and PathTree's public constructor. Settled by its readable twin, 090's XmlStreamFlatten (the same members in the
 // same places, over 090's XmlElementNode as PathTree).
 namespace ODataProvider

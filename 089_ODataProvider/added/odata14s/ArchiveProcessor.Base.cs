@@ -33,7 +33,7 @@ namespace ODataProvider {
         /// <summary>JL: a step of work (ArchiveProcessor after each chunk it copies, ArchiveExtractor2 per file listed; OAuthClient's
         /// override serves its pending response after the base's), 088's RuntimeSettings.Tick, which restarts the timer of the
         /// timeout: no timer runs here (its waits are in the files that stay out), so the base has nothing to do. It hides
-        /// ProtocolEngine's JL (a wait cycle) since ConnectionBase derives from ProtocolEngine (odata22b): a server connection
+        /// ProtocolEngine's JL (a wait cycle) since ConnectionBase derives from ProtocolEngine: a server connection
         /// (MllpConnectionReceiver) waits in no cycle of its own, and the components above keep their step.</summary>
         internal new virtual void JL(int code) {
         }

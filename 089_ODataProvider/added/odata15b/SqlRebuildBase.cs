@@ -67,7 +67,7 @@ namespace ODataProvider {
     }
 
     internal partial class SqlRebuildConfig {
-        // 087's BacktickSqlDialect(connection) (near14): the connection passed on to the ODBC access
+        // 087's BacktickSqlDialect(connection): the connection passed on to the ODBC access
         public SqlRebuildConfig(IDataConnection connection) : base(connection) {
         }
     }

@@ -187,7 +187,7 @@ namespace ODataProvider {
         }
     }
 
-    // A .NET stream that is only read (CountingInput here, odata20b's InflateDecoder input): what it cannot do refused
+    // A .NET stream that is only read (CountingInput here, InflateDecoder's input): what it cannot do refused
     internal abstract class ReadOnlyStream : Stream {
         public override bool CanRead { get { return true; } }
         public override bool CanSeek { get { return false; } }

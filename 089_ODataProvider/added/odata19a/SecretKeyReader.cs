@@ -1,5 +1,5 @@
 // SecretKeyReader, the GnuPG private-key file that SecretKeyPacket.LoadKeyDecoder binds to a secret-key packet: 088's
-// ProtectedKeyImporter (ga21c), under the names SecretKeyPacket calls: P(file) reads and parses the key's S-expression
+// ProtectedKeyImporter, under the names SecretKeyPacket calls: P(file) reads and parses the key's S-expression
 // (an optional "Key:" header first), A(passphrase) decrypts its protected part (openpgp-s2k3-sha1-aes-cbc,
 // openpgp-s2k3-sha1-aes256-cbc, openpgp-s2k3-ocb-aes, openpgp-native), N() the key type (1 RSA, 2 DSA, 3 curve,
 // 4 ElGamal), N/C/d/f(ref key) copy the key out, y(other) copies a reader; the static S is 088's DecryptProtectedSecret,

@@ -1,4 +1,4 @@
-// Written on 2026-12-15 (odata20b): AuthenticatorBase as an HTTP client component, the members that SharePointSamlAuthenticator
+// AuthenticatorBase as an HTTP client component, the members that SharePointSamlAuthenticator
 // calls, after their readable twin 088's ComponentBase (added/knot/ComponentBase.Http.ga20a.cs and .Clients.ga21a.cs, 087's
 // HttpClientCore), which 088's IdcrlClaimsProvider calls at the same places: the request body (aS), follow-redirects (OK),
 // the charset (EmptyBytes.a), the Authorization header (QA), the URL (rv), a GET (U), the cookies of the response (bx/Or),

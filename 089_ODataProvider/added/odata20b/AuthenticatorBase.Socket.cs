@@ -1,4 +1,4 @@
-// Written on 2026-12-15 (odata20b): AuthenticatorBase as a socket component, the members that WebSocketClient overrides and
+// AuthenticatorBase as a socket component, the members that WebSocketClient overrides and
 // calls. Their readable twins: 087's HttpClientCore (out of 087's build; an HTTP client over the component's own socket, whose
 // ResponseState T walks status line 0, headers 1, body 2, done 3, and which keeps the connection after a 101 upgrade),
 // 088's ComponentBase and ChannelBase members that 088's WebSocketClient calls at the same places (ComponentBase.Http.ga20a.cs,

@@ -1,5 +1,5 @@
-// Written on 2026-12-15 (odata20b): what CredentialRetryConnection names and no part holds, after its readable twins 087's
-// OAuthConnection (in 087's build since connect17) and 089's OAuthManager (the same token store, lease and log calls on the
+// What CredentialRetryConnection names and no part holds, after its readable twins 087's
+// OAuthConnection and 089's OAuthManager (the same token store, lease and log calls on the
 // driver connection). An expired token is the ConcurrencyException that ODataClient throws on a 401, as 089's
 // DelegatingDataAccess tests it at the same retry.
 global using CredentialExpiredException = ODataProvider.ConcurrencyException;

@@ -1,4 +1,4 @@
-// Written on 2026-12-15 (odata20b): HttpSession, the HTTP component that ConnectionSession pools, held by no part of 089 and
+// HttpSession, the HTTP component that ConnectionSession pools, held by no part of 089 and
 // written with the members ConnectionSession calls, after its readable twin 088's HttpDownloader (added/HttpDownloader.cs and
 // added/knot/HttpDownloader.Session.ga14n.cs), which 088's PersistentConnectionSession calls in the same steps: settings as
 // "Name=value" texts (Sm; a bare name reads one back, "ResetTransferredData" clears the data received), the URL, extra header

@@ -1,5 +1,5 @@
-// Written on 2026-12-15 (odata20b): what OAuthClient names beside what AuthenticatorBase already holds, after its readable
-// twin 088's OAuthAuthorizer (in 088's build since ga22b), whose calls stand at the same places: the request members of
+// What OAuthClient names beside what AuthenticatorBase already holds, after its readable
+// twin 088's OAuthAuthorizer, whose calls stand at the same places: the request members of
 // 088's ComponentBase (aq the auth scheme, eN/ey the user and password, vc the Authorization, WP the reset, rr the
 // Content-Type, Ol a log line, EmptyBytes.S a number) and its events under OAuthClient's names; LocalWebServer is 088's
 // HttpGetHandler (the local listener that catches the browser's redirect; here over the built TcpServerBase); X12Parser is
@@ -157,7 +157,7 @@ namespace ODataProvider {
         public long f() { return (long)(value.ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds; }
     }
 
-    // The token cache file's writer (OAuthClient.WriteFile) is odata21a's FileStreamWriter, made over a path and a mode
+    // The token cache file's writer (OAuthClient.WriteFile) is ZipEngine.odata21a.cs's FileStreamWriter, made over a path and a mode
 
     /// <summary>088's StringUtil2.xR at the same calls: a response body as text, one character a byte (Latin-1, as
     /// StringHelper.FromBytes).</summary>
@@ -316,7 +316,7 @@ namespace ODataProvider {
         // 088's TempFile.Y: the path
         public string K() { return path; }
 
-        // 088's TempFile.E, the file's modified time in milliseconds since 1970, is odata21a's X
+        // 088's TempFile.E, the file's modified time in milliseconds since 1970, is X
 
         // 088's TempFile.Ph: the file made, false when it was there (the lock file of the token cache)
         public bool R() {

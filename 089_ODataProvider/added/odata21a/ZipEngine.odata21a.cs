@@ -4,7 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 
-// The zip engine of ZipWriter and JarFile, ported from 088's (ga22c's ZipEngine.ga22c.cs, written from PKWARE's APPNOTE: local
+// The zip engine of ZipWriter and JarFile, ported from 088's (ZipEngine.ga22c.cs, written from PKWARE's APPNOTE: local
 // headers, stored or deflated data, the central directory and its end record; names in UTF-8; no ZIP64, no encryption
 // written) under the short names 089's callers give: mAB the seekable source, mmX an entry's header, mAE the central
 // directory, mUi the writer, mUh/mUV its callback, mUX/mUS the chosen entries, Histogram the indexes of a list.
@@ -166,14 +166,14 @@ namespace ODataProvider {
         public FileStreamWriter(SchemaPath file, string mode) : base(new FileStream(file.Z(), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read)) {
         }
 
-        // odata20b: the token cache file's writer (OAuthClient.WriteFile): "w" creates the file anew, "a" appends
+        // The token cache file's writer (OAuthClient.WriteFile): "w" creates the file anew, "a" appends
         public FileStreamWriter(string path, string mode) : base(new FileStream(path, mode == "a" ? FileMode.Append : FileMode.Create, FileAccess.Write)) {
         }
 
-        // odata20b: bytes written
+        // Bytes written
         public void v(byte[] data, int offset, int count) { w.Write(data, offset, count); }
 
-        // odata20b: closed
+        // Closed
         public void d() { Close(); }
     }
 

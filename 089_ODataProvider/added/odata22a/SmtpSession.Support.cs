@@ -1,5 +1,5 @@
-// What DigestAuthenticator.cs's SmtpSession calls besides its base, after 090's SmtpSupport/MailSupport (rest18a; 088's
-// MailSession and its knot): SmtpListener (the owner's events), AGE (a recipient), RecipientList (the recipients as headers),
+// What DigestAuthenticator.cs's SmtpSession calls besides its base, after 090's SmtpSupport/MailSupport (088's
+// MailSession): SmtpListener (the owner's events), AGE (a recipient), RecipientList (the recipients as headers),
 // the header folding of the charset codec, the header parser, the Message-ID and Date, SMTP's dot doubling and XOAUTH2.
 using System;
 using System.Collections;

@@ -1,5 +1,5 @@
 // What DigestAuthenticator.cs calls on TemplateWriter (088's HexCodec) besides ProfileManager's members, after 090's
-// CipherTransform (rest17b, DigestMd5Support.cs), DigestMd5Session's twin codec: strict, line breaks, the encoded data set,
+// CipherTransform (DigestMd5Support.cs), DigestMd5Session's twin codec: strict, line breaks, the encoded data set,
 // its decoding (1 Base64, 8 hexadecimal) and the decoded data.
 using System.Text;
 

@@ -1,5 +1,5 @@
 // What ParallelPageReader and RetryingInvoker call, after their readable twins 087's ParallelPageProvider/PageProviderBase
-// and 090's PagedQueryReader/RetryExecutor (rest19b) with its JobQueue and PagedResultBuffer. The five overrides are 087's
+// and 090's PagedQueryReader/RetryExecutor with its JobQueue and PagedResultBuffer. The five overrides are 087's
 // PageProviderBase hooks (IsFinished, GetName, FetchPage, Accept, Prepare) under ParallelPageReader's names, abstract here.
 // The job's state (PageJobContext) is 090's ExecutionContext: the request is StatementRequest (090's MirorelCallBinder, the
 // same argument order), so Statement is the script or operation (w), DataAccess the entity provider that runs it (jcw,

@@ -1,5 +1,5 @@
 // What CipherProcessor needs of its base and owner: its settings hook and error event under its own names on Buffers (090's
-// ConfigBase.ProcessProperty/ReportMessage, rest17a), and its owner's events (090's ILinkSink): the CipherWrapper, whose
+// ConfigBase.ProcessProperty/ReportMessage), and its owner's events (090's ILinkSink): the CipherWrapper, whose
 // ICipherEvents they are.
 namespace ODataProvider {
     internal partial class Buffers {

@@ -275,7 +275,7 @@ namespace ODataProvider {
         // 090's CipherUtil.V: a file's length
         public static long m(string path) { return new FileInfo(path).Length; }
 
-        // 090's CipherUtil.a: random bytes appended (a new IV), as PgpNames.g (odata17)
+        // 090's CipherUtil.a: random bytes appended (a new IV), as PgpNames.g
         public static void N(ByteBuffer2 output, int count) { PgpNames.g(output, count); }
 
         // 090's CipherUtil.W: the error of a cipher the FIPS mode refuses

@@ -13,7 +13,7 @@ namespace ODataProvider {
     }
 
     internal static partial class StringHelper {
-        // 088's StringUtil2.ReadNumber (k): the big-endian number in count bytes (the OFTP packet's length), as PgpNames.ReadBigEndian (odata19a)
+        // 088's StringUtil2.ReadNumber (k): the big-endian number in count bytes (the OFTP packet's length), as PgpNames.ReadBigEndian
         public static int MV(byte[] data, int offset, int count) { return PgpNames.ReadBigEndian(data, offset, count); }
     }
 
@@ -55,7 +55,7 @@ namespace ODataProvider {
         }
     }
 
-    // ByteSink.JI (088's DataStream.ReadChunk) and rL (088's DataStream.Write) are odata22d's
+    // ByteSink.JI (088's DataStream.ReadChunk) and rL (088's DataStream.Write) are CipherProcessor.Engine.cs's
 
     internal abstract partial class ByteSink {
         // The rest of the input, read in 64 KB blocks until a read gives nothing (ChunkSink.u, CompressingStream and
