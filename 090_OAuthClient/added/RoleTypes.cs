@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// <summary>
 	/// A stream of the components (a block of a stored stream, OpenBlock/StreamOpenAt): read a byte (-1 at the end), a
 	/// buffer or a range (the count read), written whole or in part, under the names of ByteBufferStream, its first
-	/// implementer in the build (dwpF.cs's streams name the same reads ReadByte/Read/ReadRange; FileByteSink, rest17a's, only writes).
+	/// implementer in the build (dwpF.cs's streams name the same reads ReadByte/Read/ReadRange; FileByteSink only writes).
 	/// </summary>
 	internal abstract partial class DataStream
 	{

@@ -4,8 +4,8 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	// Written for the data operations of DataAccessFactory's closure (src/OAuthClient.9.cs and the files it reaches,
-	// 2026-12-14, restdata8): their names for what the classes hold, one line each; the names only out-of-build files call
+	// For the data operations of DataAccessFactory's closure (src/OAuthClient.9.cs and the files it reaches):
+	// their names for what the classes hold, one line each; the names only out-of-build files call
 	// are in added/data5/knot/DataOps.knot.cs.
 
 	/// <summary>The response headers and cookies a request captured (XmlGetOperation3: S the headers, l the cookies).</summary>

@@ -1,5 +1,5 @@
 // What the XML DOM operations' files name (XmlHandles.cs, DOMSearch.cs, and the XPath walker XPathHelper of
-// src/OAuthClient.9.cs), written from their callers (restdata8; in the build with them since 2026-12-14, restdata9).
+// src/OAuthClient.9.cs), written from their callers.
 using System.IO;
 using System.Text;
 using System.Xml;

@@ -250,7 +250,7 @@ namespace OAuthClient
 		// 087 GetSysConnectionInfo: the default catalog and schema when the settings include them (t), else none.
 		protected internal virtual string[] GetSupportedFeatures() => LO().t ? GetDefaultCatalogAndSchema() : new string[2];
 
-		// 087 CreateDialect (abstract there): the last names of rest15a's GetConnectionTarget chain, which SqliteDataAccess,
+		// 087 CreateDialect (abstract there): the last names of the GetConnectionTarget chain (added/rest15a), which SqliteDataAccess,
 		// PostgreSqlProvider and AlloyDBDataAccess override.
 		protected internal virtual ConnectionTarget CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
 		protected internal virtual ConnectionTarget GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " makes no dialect.");

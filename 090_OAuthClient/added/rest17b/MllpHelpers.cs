@@ -1,11 +1,11 @@
 // The helpers MllpClient and MllpConnection call and no part of 090 holds, after 088's (MllpClient.ga15e's ByteBuffer
-// names, StringUtil2's SubArray/ToHex/BytesEqual; FileByteSink is rest17a's) and the table walk of MllpServer.
+// names, StringUtil2's SubArray/ToHex/BytesEqual; FileByteSink is added/rest17a's) and the table walk of MllpServer.
 using System;
 using System.Collections;
 using System.IO;
 
 namespace OAuthClient {
-  // 088's ByteBuffer (DigestState in 088's MllpConnection): a growing byte buffer, on rest17a's store (data)
+  // 088's ByteBuffer (DigestState in 088's MllpConnection): a growing byte buffer, its store data
   internal sealed partial class ByteQueue {
     // 088's ByteBuffer.Reset
     public void Clear() { data = new byte[0]; }
@@ -24,7 +24,7 @@ namespace OAuthClient {
     // 088's DataStream.Write (the whole buffer): ByteBufferStream's WriteAll
     public void Write(byte[] data) { WriteAll(data); }
 
-    // 088's DataStream.Close: An, rest17a's close (a file stream released)
+    // 088's DataStream.Close: An, DataStream's close (a file stream released)
     public virtual void Close() { An(); }
   }
 

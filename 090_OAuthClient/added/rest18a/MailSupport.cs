@@ -161,7 +161,7 @@ namespace OAuthClient {
     }
   }
 
-  // one byte a character and back: http5's StringUtil2.wY/Eb (the AWS signer's ISO-8859-1 helpers), under the names src calls
+  // one byte a character and back: StringUtil2.wY/Eb (the AWS signer's ISO-8859-1 helpers), under the names src calls
   internal static partial class StringUtil {
     // 088's StringUtil2.stringToByteArray: one byte a character
     internal static byte[] aC(string text) { return StringUtil2.wY(text); }

@@ -260,7 +260,7 @@ namespace OAuthClient
 		}
 	}
 
-	// 089's FileInputStream (088's FileReadStream2): a file opened for reading is rest17a's FileReaderStream
+	// 089's FileInputStream (088's FileReadStream2): a file opened for reading is FileReaderStream
 
 	// 089's SchemaPath: a file by its path
 	internal sealed partial class FileInfoPath
@@ -279,7 +279,7 @@ namespace OAuthClient
 		public static long H(long ticks) { return (long)(new DateTime(ticks, DateTimeKind.Local).ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds; }
 	}
 
-	// A .NET stream that is only read (InputAdapter here, rest22a's ChunkReader input): what it cannot do refused
+	// A .NET stream that is only read (InputAdapter here, ChunkReader's input): what it cannot do refused
 	internal abstract class ReadOnlyStream : Stream
 	{
 		public override bool CanRead { get { return true; } }

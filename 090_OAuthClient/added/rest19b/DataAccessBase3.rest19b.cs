@@ -48,10 +48,10 @@ namespace OAuthClient
 			return isFile ? full : full.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 		}
 
-		// 087's StringUtil2.G (connect17): the script's file name, as the registry lists it
+		// 087's StringUtil2.G: the script's file name, as the registry lists it
 		public static string GetScriptPath(MIRORELContext context, string name) { return name; }
 
-		// 087's StringUtil2.i (connect17): the object's name, the script's file name without its extension
+		// 087's StringUtil2.i: the object's name, the script's file name without its extension
 		public static string GetScriptName(MIRORELContext context, string name) { return name == null ? null : Path.GetFileNameWithoutExtension(name); }
 	}
 

@@ -1,5 +1,5 @@
 // What src/JarArchiver.cs (090's jar writer, 088's JarOutputStream) calls and no part of 090 holds: its base NativeArchiveEngine
-// (088's ZipComponentWriter, ga22c's, on rest18b's sru as 088's is on CompressorBase), its entry ZipEntryBase (088's ArchiveEntry),
+// (088's ZipComponentWriter, on sru as 088's is on CompressorBase), its entry ZipEntryBase (088's ArchiveEntry),
 // the zip writer ZipOutput (088's ZipStreamWriter) behind IZipOutput/ZipEntryInfo (088's IChannelProxy/ChannelHandle), and the
 // reader gpw (088's ZipDirectory, over System.IO.Compression's ZipArchive), each with only what JarArchiver and its base call.
 using System;

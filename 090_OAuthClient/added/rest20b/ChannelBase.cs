@@ -1,5 +1,5 @@
-// The rest of the SSH channels' base Channel (rest17b's, made with its name), as OAuthClient.2.cs's SessionChannel,
-// ShellChannel and ExecChannel call it: 089's ChannelBase (odata18c, 088's SessionChannelBase over SshChannel) under 090's
+// The rest of the SSH channels' base Channel (added/rest17b/Channel.cs), as OAuthClient.2.cs's SessionChannel,
+// ShellChannel and ExecChannel call it: 089's ChannelBase (088's SessionChannelBase over SshChannel) under 090's
 // short names. The connection a channel is started on, its run state and its sends; the hooks the connection calls as
 // messages arrive do nothing in the base, as in 089.
 namespace OAuthClient {

@@ -10,7 +10,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 namespace OAuthClient {
-  // 088's oUU (ga22b): the owner OAuthAuthorizer raises its events to; each member is settled by its one relay call
+  // 088's oUU: the owner OAuthAuthorizer raises its events to; each member is settled by its one relay call
   internal interface IAuthEventSink {
     void I(string path, string query, string[] headers, string[] body);
     void n(string[] urls, string[] commands);
@@ -65,7 +65,7 @@ namespace OAuthClient {
     public string E() { return tokens[position++]; }
   }
 
-  // 088's FileWriteStream: a file written anew ("w"), as rest17a's FileByteSink, over WrappedDataStream
+  // 088's FileWriteStream: a file written anew ("w"), as FileByteSink, over WrappedDataStream
   internal sealed class FileWriterStream : WrappedDataStream {
     public FileWriterStream(string path, string mode) : base(File.Create(path)) { }
 
@@ -139,7 +139,7 @@ namespace OAuthClient {
       }
     }
 
-    // 088's StringUtil2.R: base64url without padding (http5's PkceHelper.Base64Url)
+    // 088's StringUtil2.R: base64url without padding (PkceHelper.Base64Url)
     internal static string S(byte[] data) { return PkceHelper.Base64Url(data); }
 
     // 088's StringUtil2.h: Base64 (StringUtil2.EL)

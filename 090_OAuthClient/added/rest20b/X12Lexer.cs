@@ -1,5 +1,5 @@
-// X12Lexer: OAuthAuthorizer's JSON reader of token replies, JWT payloads and service account keys, 088's Scanner (ga22b,
-// 087's JsonStreamParser in its DOM mode) over EvdeFen.Sql's JsonTree, under 090's names.
+// X12Lexer: OAuthAuthorizer's JSON reader of token replies, JWT payloads and service account keys, 088's Scanner
+// (087's JsonStreamParser in its DOM mode) over EvdeFen.Sql's JsonTree, under 090's names.
 using System.Collections.Generic;
 using EvdeFen.Sql;
 

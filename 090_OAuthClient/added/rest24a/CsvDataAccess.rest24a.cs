@@ -260,7 +260,7 @@ namespace OAuthClient
 		}
 	}
 
-	// 088's ResultSetProcessor (ga21d): CsvDataAccess's replicator, the cache writer DataAccessBase.CreateColumnTypeChanger
+	// 088's ResultSetProcessor: CsvDataAccess's replicator, the cache writer DataAccessBase.CreateColumnTypeChanger
 	// makes, logging at the access's error level.
 	internal sealed class ky : TableReplicator
 	{

@@ -17,7 +17,7 @@ namespace OAuthClient
 
 		internal static string l(int encoding, string text)
 		{
-			// 6 the MD5 hash (one character a byte) and 8 lower-case hex (rest18a, for Pop3Client's APOP digest), as CipherTransform numbers them
+			// 6 the MD5 hash (one character a byte) and 8 lower-case hex (for Pop3Client's APOP digest), as CipherTransform numbers them
 			if (encoding == 6)
 			{
 				return System.Text.Encoding.Latin1.GetString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(text)));

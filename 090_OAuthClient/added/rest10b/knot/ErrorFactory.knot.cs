@@ -7,7 +7,7 @@ namespace OAuthClient
 	/// What src/OAuthClient_ErrorFactory.cs names and no part holds: the state of a persisted token that
 	/// CredentialAwareConnection.GetTokenState gives (no token, no lifetime or time stamp, valid, within the refresh
 	/// margin, past its lifetime; 087's OAuthManager.TokenState None, Unknown, Valid, ExpiringSoon, Expired), and the
-	/// names of its classes for their bases' slots, one line each. In the build with the file since rest19b, whose
+	/// names of its classes for their bases' slots, one line each. With the file,
 	/// added/rest19b/ErrorFactory.Parts.cs holds the classes' fields and constructors and ErrorFactory.Comparers.cs the
 	/// comparers' slots (IndexedList's Compare/GetKey/ThrowInvalidIndex/ThrowInvalidName on the file's sp/nnT/nns/nnf).
 	/// </summary>

@@ -1,17 +1,17 @@
-// Trial only (out of the build, see the csproj's OutOfBuild group); since rest15d it holds no slot any more (all are in
-// added/rest15d/DataAccessBase.Slots.cs with 087's base bodies). It held the slots of DataAccessBase that its out-of-build
+// Out of the build (see the csproj's OutOfBuild group); it holds no slot (all are in
+// added/rest15d/DataAccessBase.Slots.cs with 087's base bodies). It maps the slots of DataAccessBase that its out-of-build
 // subclasses (CsvDataAccess, SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess,
 // RedshiftMetadataConnector; DatabricksDataAccess, SnowflakeDataProvider, SynapseProvider and TeradataProvider on
-// DataAccessBase4) override and that added/rest15a and added/rest15c do not hold yet, each slot once under one name, the others' names
+// DataAccessBase4) override, each slot once under one name, the others' names
 // chained to it. The role of each slot is settled by 087's readable twin SqlFunctions/RealDbDataAccessBase.cs and its
-// subclasses, named in each comment. No body here does the work. In the build since rest15a (added/rest15a/): the
+// subclasses, named in each comment. No body here does the work. In added/rest15a/: the
 // settings (ConnectionSettings7, GetDefaultSettings ... GetConnectionSettings), the provider name (GetProviderName/
 // ProviderName, GetDataAccessName), the opening and closing of the connection (Connect, ConfigureSession, Disconnect,
 // GetConnectionTarget/GetProviderType/CreateProviderName, ConnectionTarget), the log (N, a, UA), hh, hL, the query
 // modifier (ConnectionOptions2, QueryVisitor, CreateKeyFilter ... CreateQueryVisitor, amr), the rebuild options
 // (GetRebuildOptions/CreateRebuildOptions, BuildOptions), the type mappings (TypeMapping, BuildTypeRegistry ...
-// BuildDataTypes), DataAccessBase4 (087's ReplicationDataAccess) and IsUnsignedIntegerType. In the build since rest15c
-// (added/rest15c/): ChangeTracker, ISyncHandler, RecordReader (087's DataRowCursor), the statements (Us, Y, CreateStatement,
+// BuildDataTypes), DataAccessBase4 (087's ReplicationDataAccess) and IsUnsignedIntegerType. In
+// added/rest15c/: ChangeTracker, ISyncHandler, RecordReader (087's DataRowCursor), the statements (Us, Y, CreateStatement,
 // ExecuteQuery with RenderStatement ... ConvertStatementToSql, BuildTableName, SetCommandTimeout, AddCommandParameter,
 // GetIdentifierPrefix, MapDbType, ConvertValue/ConvertReaderValue, GetLastInsertIdQuery ... BuildMaxValueQuery,
 // FormatQuery and the stored-procedure calls), the result sets (DataReaderResultSet with ReadValue/ReadCustomValue,
@@ -33,7 +33,7 @@
 //   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
 //   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
 // A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions)
-// and types no part holds (XDe, beZ, FullSyncHandler, ...). In the build since rest15d (added/rest15d/): ReplicationBase, ReplicationResult and TableReplicator with its helpers.
+// and types no part holds (XDe, beZ, FullSyncHandler, ...). In added/rest15d/: ReplicationBase, ReplicationResult and TableReplicator with its helpers.
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
@@ -41,6 +41,6 @@ namespace OAuthClient
 {
 	internal abstract partial class DataAccessBase
 	{
-		// All slots are in the build since rest15d (added/rest15d/DataAccessBase.Slots.cs).
+		// All slots are in added/rest15d/DataAccessBase.Slots.cs.
 	}
 }
