@@ -26,7 +26,7 @@ namespace ODataProvider {
         // ArchiveExtractor2.entries
         protected internal ObjectList2 O { get { return entries; } }
 
-        // ArchiveExtractor2.skipFlags (true: the entry is written; PrepareExtraction fills it, mUX.S sets it)
+        // ArchiveExtractor2.skipFlags (true: the entry is written; PrepareExtraction fills it, EntrySelection.S sets it)
         protected internal bool[] guc { get { return skipFlags; } set { skipFlags = value; } }
 
         // ArchiveExtractor2.entryPattern (the "|"-separated names left out)
@@ -87,14 +87,14 @@ namespace ODataProvider {
     }
 
     /// <summary>JarFile's base (088's ZipComponentWriter): ArchiveExtractor2 under the names JarFile calls and overrides.
-    /// EnsureManifestEntries writes the archive (each chosen entry through WriteEntry to a mUi), LoadManifestText opens it
+    /// EnsureManifestEntries writes the archive (each chosen entry through WriteEntry to a ZipStreamWriter), LoadManifestText opens it
     /// and loads its entries (H, its central directory), and an extraction (ArchiveExtractor2.ExtractAll) writes each entry's
     /// data through WriteEntryData to its file. Entries keep their time in milliseconds since 1970, as SchemaPath.W sets it.</summary>
-    internal abstract class UzX : ArchiveExtractor2, mUh {
+    internal abstract class UzX : ArchiveExtractor2, IWriterCallback {
         // 088's ZipComponentWriter.entryInfo: the archive's central directory
-        protected internal mAE H;
+        protected internal ZipDirectory H;
 
-        private mAB source;
+        private SeekableSource source;
 
         protected UzX(object events, object owner) : base(owner) {
             callbacks = events as ICommandBase;
@@ -112,13 +112,13 @@ namespace ODataProvider {
         // 088's ZipComponentWriter.WriteArchive (with EnsureManifestEntries' place): the chosen entries written to the output
         // stream, the archive file or, with neither, the progress event, as ZipWriter.SaveArchive writes
         public virtual void EnsureManifestEntries() {
-            mUi writer = null;
+            ZipStreamWriter writer = null;
             try {
                 if (!PrepareExtraction()) {
                     return;
                 }
                 state = 2;
-                writer = outputStream != null ? new mUi(outputStream, this, "") : archiveName.Equals("") ? new mUi(this, "") : new mUi(new FileStreamWriter(new SchemaPath(archiveName), "rw"), this, "");
+                writer = outputStream != null ? new ZipStreamWriter(outputStream, this, "") : archiveName.Equals("") ? new ZipStreamWriter(this, "") : new ZipStreamWriter(new FileStreamWriter(new SchemaPath(archiveName), "rw"), this, "");
                 writer.K();
                 for (int i = 0; i < O.Count; i++) {
                     if (skipFlags[i] && !cancelled) {
@@ -162,11 +162,11 @@ namespace ODataProvider {
             state = 1;
             try {
                 ReleaseResources();
-                H = new mAE();
+                H = new ZipDirectory();
                 H.N(OpenSource(), "");
                 O.Clear();
                 for (int i = 0; i < H.N(); i++) {
-                    mmX header = H.N(i);
+                    ZipEntryHeader header = H.N(i);
                     AddNewEntry();
                     TarEntry entry = (TarEntry)O[i];
                     entry.SetLinkName(header.s);
@@ -189,7 +189,7 @@ namespace ODataProvider {
         // ArchiveExtractor2.PrepareOutput (088's PrepareWriter): the source opened again for the loaded directory
         protected internal override void PrepareOutput() {
             if (H == null) {
-                H = new mAE();
+                H = new ZipDirectory();
                 H.N(OpenSource(), "");
             } else {
                 H.C(OpenSource());
@@ -271,30 +271,30 @@ namespace ODataProvider {
 
         // 088's WriterCallback.WriteBuffer (ZipArchiveWriter.WriteBuffer): with no output the archive's bytes go to the
         // progress event
-        void mUh.WriteBuffer(byte[] buffer, int offset, int count) {
+        void IWriterCallback.WriteBuffer(byte[] buffer, int offset, int count) {
             byte[] copy = new byte[count];
             Array.Copy(buffer, offset, copy, 0, count);
             ReportProgress(copy, count, archiveName, bytesProcessed);
         }
 
-        // 088's WriterCallback.WriteChunk (mUi.i's entries only; JarFile writes through IStreamController)
-        void mUh.WriteChunk(int index, byte[] buffer, int offset, int count) {
+        // 088's WriterCallback.WriteChunk (ZipStreamWriter.i's entries only; JarFile writes through IStreamController)
+        void IWriterCallback.WriteChunk(int index, byte[] buffer, int offset, int count) {
             bytesProcessed += count;
         }
 
         // 088's WriterCallback.OpenEntry
-        ByteSink mUh.OpenEntry(int index) { return new FileInputStream(((TarEntry)O[index]).GetFileName()); }
+        ByteSink IWriterCallback.OpenEntry(int index) { return new FileInputStream(((TarEntry)O[index]).GetFileName()); }
 
         // the archive (the caller's stream, else the file) opened once for reading
-        private mAB OpenSource() {
+        private SeekableSource OpenSource() {
             if (source == null) {
                 if (archiveStream != null) {
-                    source = new mAB(archiveStream);
+                    source = new SeekableSource(archiveStream);
                 } else {
                     if (archiveName.Equals("")) {
                         Fail(119, "A valid archive filename must be specified.");
                     }
-                    source = new mAB(archiveName, "r");
+                    source = new SeekableSource(archiveName, "r");
                 }
             }
             return source;

@@ -6,17 +6,17 @@ using System.Text;
 
 // The zip engine of ZipWriter and JarFile, ported from 088's (ZipEngine.ga22c.cs, written from PKWARE's APPNOTE: local
 // headers, stored or deflated data, the central directory and its end record; names in UTF-8; no ZIP64, no encryption
-// written) under the short names 089's callers give: mAB the seekable source, mmX an entry's header, mAE the central
-// directory, mUi the writer, mUh/mUV its callback, mUX/mUS the chosen entries, Histogram the indexes of a list.
+// written) under 088's names: SeekableSource the archive read, ZipEntryHeader an entry's header, ZipDirectory the central
+// directory, ZipStreamWriter the writer, IWriterCallback/WriterCallback its callback, EntrySelection/IEntrySelection the chosen entries, Histogram the indexes of a list.
 namespace ODataProvider {
     /// <summary>088's SeekableSource: the archive read at any position (a caller's stream, a file, bytes). E closes only what
     /// it opened itself: a caller's stream is left open (ZipWriter rewinds it before E).</summary>
-    internal sealed class mAB {
+    internal sealed class SeekableSource {
         private readonly Stream stream;
         private readonly bool owned;
 
         // 088's SeekableSource(DataStream): a caller's stream, read whole first when it can't seek
-        public mAB(ByteSink input) {
+        public SeekableSource(ByteSink input) {
             Stream inner = (Stream)input;
             if (inner != null && inner.CanSeek) {
                 stream = inner;
@@ -33,13 +33,13 @@ namespace ODataProvider {
         }
 
         // mode "r": the file opened for reading (others may still write it, as the update rewrites it)
-        public mAB(string path, string mode) {
+        public SeekableSource(string path, string mode) {
             stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             owned = true;
         }
 
         // 088's SeekableSource(byte[])
-        public mAB(byte[] data) {
+        public SeekableSource(byte[] data) {
             stream = new MemoryStream(data, false);
             owned = true;
         }
@@ -61,9 +61,9 @@ namespace ODataProvider {
         }
     }
 
-    /// <summary>088's ZipEntryHeader: an entry's header, read from a central directory or written by mUi (APPNOTE 4.3.7,
+    /// <summary>088's ZipEntryHeader: an entry's header, read from a central directory or written by ZipStreamWriter (APPNOTE 4.3.7,
     /// 4.3.12). The short names are the fields ZipWriter reads into its UpdateEntry.</summary>
-    internal sealed class mmX {
+    internal sealed class ZipEntryHeader {
         // the name
         internal string s = "";
         // the time in milliseconds since 1970 (0 for none)
@@ -88,15 +88,15 @@ namespace ODataProvider {
         internal uint externalAttributes;
         internal byte[] extra = new byte[0];
 
-        public mmX Copy() { return (mmX)MemberwiseClone(); }
+        public ZipEntryHeader Copy() { return (ZipEntryHeader)MemberwiseClone(); }
 
         // 088's ZipEntryHeader.GetLength (JarFile's H.H(i).mB()): the data's length
         public long mB() { return M; }
     }
 
-    // 088's IWriterCallback: what mUi asks of its component (the archive's bytes when it has no output, a file's data as it is
+    // 088's IWriterCallback: what ZipStreamWriter asks of its component (the archive's bytes when it has no output, a file's data as it is
     // read, a file's data stream, whether the run is cancelled)
-    internal interface mUh {
+    internal interface IWriterCallback {
         void WriteBuffer(byte[] buffer, int offset, int count);
         void WriteChunk(int index, byte[] buffer, int offset, int count);
         ByteSink OpenEntry(int index);
@@ -105,10 +105,10 @@ namespace ODataProvider {
 
     // 088's WriterCallback: ZipWriter's WriteBlock, its WriteEntryBlock (the data only with "writetoprogressevent"; the bytes
     // counted either way), its OpenEntryStream
-    internal sealed class mUV : mUh {
+    internal sealed class WriterCallback : IWriterCallback {
         private readonly ZipWriter owner;
 
-        public mUV(ZipWriter owner) { this.owner = owner; }
+        public WriterCallback(ZipWriter owner) { this.owner = owner; }
 
         public void WriteBuffer(byte[] buffer, int offset, int count) { owner.WriteBlock(buffer, offset, count); }
 
@@ -126,18 +126,18 @@ namespace ODataProvider {
         public bool IsCancelled() { return owner.cancelled; }
     }
 
-    // 088's EntrySelection as mAE reads it: which entries the update keeps, and their component
-    internal interface mUS {
+    // 088's EntrySelection as ZipDirectory reads it: which entries the update keeps, and their component
+    internal interface IEntrySelection {
         ZipWriter Owner { get; }
         bool IsSelected(int index);
     }
 
     // 088's EntrySelection: ex marks one entry, R all, S hands the choice to the component (ZipWriter's guc)
-    internal sealed class mUX : mUS {
+    internal sealed class EntrySelection : IEntrySelection {
         private readonly ZipWriter owner;
         private readonly bool[] selected;
 
-        public mUX(ZipWriter owner) { this.owner = owner; selected = new bool[owner.O.Count]; }
+        public EntrySelection(ZipWriter owner) { this.owner = owner; selected = new bool[owner.O.Count]; }
 
         public ZipWriter Owner { get { return owner; } }
 
@@ -180,13 +180,13 @@ namespace ODataProvider {
     /// <summary>088's ZipDirectory: N reads an archive's central directory (APPNOTE 4.3.16, 4.3.12), Open gives an entry's data
     /// (stored or deflated); C(selection, index) adds an entry of size 0 and N(selection, tempPath, input) rebuilds the archive
     /// with the chosen entries: those in it copied as they are, the new ones (no data offset yet, or added) written.</summary>
-    internal sealed class mAE {
-        private readonly List<mmX> headers = new List<mmX>();
+    internal sealed class ZipDirectory {
+        private readonly List<ZipEntryHeader> headers = new List<ZipEntryHeader>();
         private readonly List<int> added = new List<int>();
-        private mAB source;
+        private SeekableSource source;
 
         // 088's ZipDirectory.Open; the password is not needed to read the directory (no entry is decrypted here)
-        public void N(mAB input, string password) {
+        public void N(SeekableSource input, string password) {
             source = input;
             headers.Clear();
             added.Clear();
@@ -209,7 +209,7 @@ namespace ODataProvider {
                 if (U32(cd, p) != 0x02014b50) {
                     throw new IOException("Bad central directory.");
                 }
-                mmX h = new mmX();
+                ZipEntryHeader h = new ZipEntryHeader();
                 h.madeBy = U16(cd, p + 4);
                 h.flags = U16(cd, p + 8);
                 h.t = (h.flags & 1) != 0;
@@ -238,7 +238,7 @@ namespace ODataProvider {
         }
 
         // 088's ZipDirectory.SetSource
-        public void C(mAB input) { source = input; }
+        public void C(SeekableSource input) { source = input; }
 
         // 088's ZipDirectory.Finish: the source let go (its owner closes it)
         public void C() { source = null; }
@@ -247,17 +247,17 @@ namespace ODataProvider {
         public int N() { return headers.Count; }
 
         // 088's ZipDirectory.GetEntry
-        public mmX N(int index) { return headers[index]; }
+        public ZipEntryHeader N(int index) { return headers[index]; }
 
         // 088's ZipDirectory.GetName (JarFile's H.o)
         public string o(int index) { return headers[index].s; }
 
         // 088's ZipDirectory.GetFile (JarFile's H.H)
-        public mmX H(int index) { return headers[index]; }
+        public ZipEntryHeader H(int index) { return headers[index]; }
 
         // 088's ZipDirectory.OpenEntry: an entry's data, read whole from the source, inflated as it is read
         public ByteSink Open(int index) {
-            mmX h = headers[index];
+            ZipEntryHeader h = headers[index];
             byte[] local = ReadAt(h.Q, 30);
             byte[] data = ReadAt(h.Q + 30 + U16(local, 26) + U16(local, 28), (int)h.H);
             if (h.method == 0) {
@@ -270,7 +270,7 @@ namespace ODataProvider {
         }
 
         // 088's ZipDirectory.AddFile: an entry of size 0 (a directory, an empty file) that N writes
-        public void C(mUS selection, int index) {
+        public void C(IEntrySelection selection, int index) {
             added.Add(index);
         }
 
@@ -278,20 +278,20 @@ namespace ODataProvider {
         // output stream, archive file or, with neither, its progress event. A chosen entry in the archive (its data offset
         // is a header's) is copied, a new one written from its stream or file; a chosen entry of size 0 only when C added
         // it. Once the archive is written, the entries follow it; one left out is in none (data offset -1).
-        public void N(mUS selection, string tempPath, mAB input) {
+        public void N(IEntrySelection selection, string tempPath, SeekableSource input) {
             ZipWriter owner = selection.Owner;
-            mUV callback = new mUV(owner);
+            WriterCallback callback = new WriterCallback(owner);
             string folder = string.IsNullOrEmpty(tempPath) ? Path.GetTempPath() : tempPath;
             using (FileStream temp = new FileStream(Path.Combine(folder, Path.GetRandomFileName()), FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose)) {
-                mUi writer = new mUi((ByteSink)(Stream)temp, callback, tempPath);
-                List<mmX> written = new List<mmX>();
+                ZipStreamWriter writer = new ZipStreamWriter((ByteSink)(Stream)temp, callback, tempPath);
+                List<ZipEntryHeader> written = new List<ZipEntryHeader>();
                 writer.K();
                 for (int i = 0; i < owner.O.Count; i++) {
                     TarEntry entry = (TarEntry)owner.O[i];
-                    mmX h = null;
+                    ZipEntryHeader h = null;
                     long size = entry.GetEffectiveSize();
                     if (selection.IsSelected(i) && !owner.cancelled && (size != 0L || added.Contains(i))) {
-                        mmX old = headers.Find(x => x != null && entry.GetDataOffset() != -1L && x.Q == entry.GetDataOffset());
+                        ZipEntryHeader old = headers.Find(x => x != null && entry.GetDataOffset() != -1L && x.Q == entry.GetDataOffset());
                         if (old != null && !added.Contains(i)) {
                             h = writer.Copy(input, old);
                         } else {
@@ -324,7 +324,7 @@ namespace ODataProvider {
                 }
                 headers.Clear();
                 for (int i = 0; i < written.Count; i++) {
-                    mmX h = written[i];
+                    ZipEntryHeader h = written[i];
                     TarEntry entry = (TarEntry)owner.O[i];
                     entry.SetDataOffset(h == null ? -1L : h.Q);
                     entry.SetDeclaredSize(h == null ? -1L : h.M);
@@ -375,22 +375,22 @@ namespace ODataProvider {
     /// entry's data is deflated into a temporary file under tempPath first, so its local header carries its sizes and CRC-32
     /// (CrcTables.hes). As JarFile's IStreamController it is 087's ZipOutputWrapper: SetFilter puts the next entry, WriteBuffer
     /// writes its data, Begin closes it.</summary>
-    internal sealed class mUi : IStreamController {
+    internal sealed class ZipStreamWriter : IStreamController {
         private readonly ByteSink stream;
-        private readonly mUh callback;
+        private readonly IWriterCallback callback;
         private readonly string tempPath;
-        private readonly List<mmX> written = new List<mmX>();
+        private readonly List<ZipEntryHeader> written = new List<ZipEntryHeader>();
         private long position;
-        private mmX current;
+        private ZipEntryHeader current;
         private FileStream buffer;
         private Stream compressor;
         private uint crc;
         private string comment = "";
         private CompressionLevel level = CompressionLevel.Optimal;
 
-        public mUi(ByteSink output, mUh callback, string tempPath) : this(callback, tempPath) { stream = output; }
+        public ZipStreamWriter(ByteSink output, IWriterCallback callback, string tempPath) : this(callback, tempPath) { stream = output; }
 
-        public mUi(mUh callback, string tempPath) {
+        public ZipStreamWriter(IWriterCallback callback, string tempPath) {
             this.callback = callback;
             this.tempPath = string.IsNullOrEmpty(tempPath) ? Path.GetTempPath() : tempPath;
         }
@@ -403,15 +403,15 @@ namespace ODataProvider {
             if (current != null) {
                 Begin();
             }
-            current = new mmX();
+            current = new ZipEntryHeader();
             current.s = entry.Name.Replace('\\', '/');
             current.method = entry.Method == 8 ? 8 : 0;
             current.flags = 0x800;
             current.extra = entry.Extra ?? new byte[0];
             current.externalAttributes = (uint)entry.Attributes;
             current.D = entry.Attributes & 0xFF;
-            current.dosTime = mAE.ToDos(entry.Time == default(DateTime) ? DateTime.Now : entry.Time);
-            current.w = mAE.FromDos(current.dosTime);
+            current.dosTime = ZipDirectory.ToDos(entry.Time == default(DateTime) ? DateTime.Now : entry.Time);
+            current.w = ZipDirectory.FromDos(current.dosTime);
             buffer = new FileStream(Path.Combine(tempPath, Path.GetRandomFileName()), FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 4096, FileOptions.DeleteOnClose);
             compressor = current.method == 8 ? new System.IO.Compression.DeflateStream(buffer, level, true) : (Stream)buffer;
             crc = 0xFFFFFFFF;
@@ -449,7 +449,7 @@ namespace ODataProvider {
 
         // 088's ZipStreamWriter.WriteEntry: ZipWriter's entry (a directory without data, else its stream's data or its file's,
         // told to the callback chunk by chunk); size, its length beforehand, is not needed: the entry is written anew
-        public mmX i(mUh owner, bool isDirectory, int index, string name, int attributes, ByteSink data, long size, long modifiedTime) {
+        public ZipEntryHeader i(IWriterCallback owner, bool isDirectory, int index, string name, int attributes, ByteSink data, long size, long modifiedTime) {
             bool directory = isDirectory || (data == null && (attributes & 16) != 0);
             IStreamFilter entry = new IStreamFilter(directory && !name.EndsWith("/") && !name.EndsWith("\\") ? name + "/" : name);
             entry.A(8);
@@ -471,14 +471,14 @@ namespace ODataProvider {
                     }
                 }
             }
-            mmX header = current;
+            ZipEntryHeader header = current;
             Begin();
             return header;
         }
 
         // 088's ZipStreamWriter.CopyEntry: an entry of an older archive copied as it is, at its new offset
-        public mmX Copy(mAB input, mmX old) {
-            mmX h = old.Copy();
+        public ZipEntryHeader Copy(SeekableSource input, ZipEntryHeader old) {
+            ZipEntryHeader h = old.Copy();
             h.Q = position;
             input.d(old.Q);
             byte[] chunk = new byte[ArchiveProcessor.bufferSize];
@@ -500,7 +500,7 @@ namespace ODataProvider {
                 Begin();
             }
             long start = position;
-            foreach (mmX h in written) {
+            foreach (ZipEntryHeader h in written) {
                 byte[] name = Encoding.UTF8.GetBytes(h.s);
                 MemoryStream m = new MemoryStream();
                 BinaryWriter w = new BinaryWriter(m);
@@ -565,7 +565,7 @@ namespace ODataProvider {
         // 087's ZipOutputWrapper.SetVerbose: nothing to switch, each entry is held whole in its temporary file
         public void SetBuffered(bool buffered) { }
 
-        private static byte[] LocalHeader(mmX h) {
+        private static byte[] LocalHeader(ZipEntryHeader h) {
             byte[] name = Encoding.UTF8.GetBytes(h.s);
             MemoryStream m = new MemoryStream();
             BinaryWriter w = new BinaryWriter(m);
@@ -577,7 +577,7 @@ namespace ODataProvider {
         }
 
         // the fields local and central headers share, from "version needed" to the extra field's length
-        private static void Fields(BinaryWriter w, mmX h, byte[] name) {
+        private static void Fields(BinaryWriter w, ZipEntryHeader h, byte[] name) {
             w.Write((ushort)20);
             w.Write((ushort)h.flags);
             w.Write((ushort)h.method);

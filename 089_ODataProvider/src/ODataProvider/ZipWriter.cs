@@ -16,11 +16,11 @@ namespace ODataProvider
         /// <summary>
         /// Stream on the existing archive.
         /// </summary>
-        private mAB curFile = null;
+        private SeekableSource curFile = null;
         /// <summary>
         /// The Central Directory of the archive.
         /// </summary>
-        private mAE _otfMainDirectory;
+        private ZipDirectory _otfMainDirectory;
         private bool _inheritPermissions;
 
 		/// <summary>
@@ -267,13 +267,13 @@ namespace ODataProvider
         /// </summary>
         public override void SaveArchive()
         {
-			mUi out_p = null;
+			ZipStreamWriter out_p = null;
 			try {
 				if (!PrepareExtraction()) {
 					return;
 				}
 				state = 2;
-		    	mUV otf = new mUV(this);
+		    	WriterCallback otf = new WriterCallback(this);
 		    	out_p = CreateWriter(otf);
 		    	out_p.K();
 		    	for (int dirEntryCounter=0; dirEntryCounter<O.Count; dirEntryCounter++) {
@@ -352,7 +352,7 @@ namespace ODataProvider
 					ReleaseDirectory();
 				}
 				
-				_otfMainDirectory = new mAE();
+				_otfMainDirectory = new ZipDirectory();
 				_otfMainDirectory.N(OpenArchive(), GetPassword());
 				LoadEntries(_otfMainDirectory);
 				FinishWrite();
@@ -377,7 +377,7 @@ namespace ODataProvider
 					curFile.E();
 					curFile = null;
 				}
-				_otfMainDirectory = new mAE();
+				_otfMainDirectory = new ZipDirectory();
 				_otfMainDirectory.N(OpenArchive(), GetPassword());
 			}
 			else
@@ -421,7 +421,7 @@ namespace ODataProvider
 
 		/// <summary> Opens the existing archive for reading.
 		/// </summary>
-		public mAB OpenArchive(){
+		public SeekableSource OpenArchive(){
 			// The stream is opened once and then reused; a stream source wins over the byte array,
 			// which wins over the file name.
 			if (curFile != null){
@@ -430,14 +430,14 @@ namespace ODataProvider
 
 			try {
 				if (archiveStream != null) {
-                    curFile = new mAB(archiveStream);
+                    curFile = new SeekableSource(archiveStream);
 				} else if ((_exposedBytes == null) || (_exposedBytes.Length == 0)){
 					if (archiveName.Equals("")) {
 						Fail(119, "A valid archive filename must be specified.");
 					}
-			        curFile = new mAB(archiveName, "r");						
+			        curFile = new SeekableSource(archiveName, "r");						
 				} else {
-                    curFile = new mAB(_exposedBytes);
+                    curFile = new SeekableSource(_exposedBytes);
 				}
                 curFile.d(0L);
 			} catch (System.IO.IOException e) { 
@@ -485,19 +485,19 @@ namespace ODataProvider
 		/// <summary>
 		/// Creates the writer for the output archive.
 		/// </summary>
-		public mUi CreateWriter(mUh otf)
+		public ZipStreamWriter CreateWriter(IWriterCallback otf)
 		{
 			SchemaPath file = archiveName.Equals("") ? null : new SchemaPath(archiveName);
-			mUi writer = null;
+			ZipStreamWriter writer = null;
 			if (outputStream != null)
 			{
-				writer = new mUi(outputStream, otf, GetTempPath());
+				writer = new ZipStreamWriter(outputStream, otf, GetTempPath());
 			}
 			else if (file != null)
 			{
 				try
 				{
-					writer = new mUi(new FileStreamWriter(file, "rw"), otf, GetTempPath());
+					writer = new ZipStreamWriter(new FileStreamWriter(file, "rw"), otf, GetTempPath());
 				}
 				catch (System.IO.IOException e)
 				{
@@ -506,7 +506,7 @@ namespace ODataProvider
 			}
 			else
 			{
-				writer = new mUi(otf, GetTempPath());
+				writer = new ZipStreamWriter(otf, GetTempPath());
 			}
 			return writer;
 		}
@@ -530,12 +530,12 @@ namespace ODataProvider
 		/// <summary>
 		/// Fills the entry list from the central directory.
 		/// </summary>
-		private void LoadEntries(mAE directory)
+		private void LoadEntries(ZipDirectory directory)
 		{
 			O.Clear();
 			for (int count = directory.N(), i = 0; i < count; i++)
 			{
-				mmX header = directory.N(i);
+				ZipEntryHeader header = directory.N(i);
 				this.AddNewEntry();
 				UpdateEntry entry = (UpdateEntry)O[i];
 				if (header.w != 0L)
@@ -574,7 +574,7 @@ namespace ODataProvider
 				bytesProcessed = 0L;
 				totalSize = 0L;
 
-                mUX otfdata = new mUX(this);
+                EntrySelection otfdata = new EntrySelection(this);
 			    Histogram toSkip = new Histogram();
 				if (f){
 					for (int i = 0; i < O.Count; i++) {
@@ -626,13 +626,13 @@ namespace ODataProvider
 								// base.d() is true.
 								if (!(base.d()) || ((((UpdateEntry)O[toSkip.g(j)]).GetUserId() & 16) != 16))
 								{
-                                    _otfMainDirectory.C((mUS) otfdata,toSkip.g(j));
+                                    _otfMainDirectory.C((IEntrySelection) otfdata,toSkip.g(j));
 								}
 							}
 						} 
                     }
 					
-					_otfMainDirectory.N((mUS) otfdata, GetTempPath(), OpenArchive());
+					_otfMainDirectory.N((IEntrySelection) otfdata, GetTempPath(), OpenArchive());
 				} 
 				catch(UpdateAbortedException){}
 				FinishWrite();				
@@ -646,7 +646,7 @@ namespace ODataProvider
 		/// <summary>
 		/// Compresses one entry into the archive.
 		/// </summary>
-        private void CompressEntry(int a, mUi b, mUh c){
+        private void CompressEntry(int a, ZipStreamWriter b, IWriterCallback c){
             UpdateEntry e = (UpdateEntry) O[a];
             bool decompressSizeNull = AutoRename(e);
 
@@ -667,7 +667,7 @@ namespace ODataProvider
             }
 
 			try {
-				mmX res = b.i(c, decompressSizeNull, a, e.GetLinkName(), e.GetUserId(), e.ResolveDataStream(), e.GetEffectiveSize(), e.GetModifiedTime());
+				ZipEntryHeader res = b.i(c, decompressSizeNull, a, e.GetLinkName(), e.GetUserId(), e.ResolveDataStream(), e.GetEffectiveSize(), e.GetModifiedTime());
 
 				if (!cancelled)
 				{
