@@ -8,7 +8,7 @@ using System.Text;
 // the inflated data, the compressed bytes read are counted. One member is one entry. The trailer's CRC is not checked.
 namespace ODataProvider {
     // 088's IGzipEventSink (GzipStream's listener): the archive events ArchiveProcessor raises on its callbacks
-    internal interface myA : ICommandBase {
+    internal interface IGzipEventSink : ICommandBase {
     }
 
     internal sealed partial class IPassthroughStream {

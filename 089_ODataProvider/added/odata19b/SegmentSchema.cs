@@ -218,7 +218,7 @@ namespace ODataProvider
 		}
 
 		// 088's ComplexElementGroup.AddLeaf: a component named after the composite and its place (UNB1 gives UNB1.1, UNB1.2);
-		// its label is set only in strict mode (UXm.d), as the twin keeps the description as a pattern.
+		// its label is set only in strict mode (EdiValidationLog.d), as the twin keeps the description as a pattern.
 		public void R(int type, int minLength, int maxLength, bool optional, string description)
 		{
 			X12SegmentInfo component = new X12SegmentInfo();

@@ -16,10 +16,10 @@ namespace ODataProvider
 		private SegmentSchema definition;
 		private string text = "";
 		private EdiSegment segment;
-		private UVX eventSink;
+		private IEdiTranslatorEvents eventSink;
 
 		// 088's SegmentParser.SetEventSink: EdifactStandard gives its envelope parser none.
-		public void i(UVX sink)
+		public void i(IEdiTranslatorEvents sink)
 		{
 			eventSink = sink;
 		}
@@ -131,7 +131,7 @@ namespace ODataProvider
 	/// The events of a segment parser (088's IEdiTranslatorEvents): EdifactStandard gives its envelope parser none, and no
 	/// written caller raises one, so it names none.
 	/// </summary>
-	internal interface UVX
+	internal interface IEdiTranslatorEvents
 	{
 	}
 
@@ -176,7 +176,7 @@ namespace ODataProvider
 	/// 088's EdiValidationLog: EdifactStandard in strict mode keeps the description of the element just added as its label
 	/// (kind 1), the text validation messages name it by.
 	/// </summary>
-	internal static class UXm
+	internal static class EdiValidationLog
 	{
 		public static void d(int kind, X12SegmentInfo element, string description)
 		{

@@ -11,16 +11,16 @@ using System.Text;
 namespace ODataProvider {
     // 088's IZipEventSink (ZipArchiveWriter's listener): the archive events ArchiveProcessor raises on its callbacks; a
     // file's error goes through ICommandBase.rY (ArchiveProcessor.ConfirmError)
-    internal interface myS : ICommandBase {
+    internal interface IZipEventSink : ICommandBase {
     }
 
     // 088's IJarEventSink (JarOutputStream's listener)
-    internal interface mym : ICommandBase {
+    internal interface IJarEventSink : ICommandBase {
     }
 
     /// <summary>ZipWriter's base (088's ZipComponent): ArchiveExtractor2 under the names ZipWriter calls and overrides.</summary>
-    internal abstract class UEc : ArchiveExtractor2 {
-        protected UEc(object owner) : base(owner) {
+    internal abstract class ZipComponent : ArchiveExtractor2 {
+        protected ZipComponent(object owner) : base(owner) {
         }
 
         // ArchiveExtractor2.entries
@@ -90,13 +90,13 @@ namespace ODataProvider {
     /// EnsureManifestEntries writes the archive (each chosen entry through WriteEntry to a ZipStreamWriter), LoadManifestText opens it
     /// and loads its entries (H, its central directory), and an extraction (ArchiveExtractor2.ExtractAll) writes each entry's
     /// data through WriteEntryData to its file. Entries keep their time in milliseconds since 1970, as SchemaPath.W sets it.</summary>
-    internal abstract class UzX : ArchiveExtractor2, IWriterCallback {
+    internal abstract class ZipComponentWriter : ArchiveExtractor2, IWriterCallback {
         // 088's ZipComponentWriter.entryInfo: the archive's central directory
         protected internal ZipDirectory H;
 
         private SeekableSource source;
 
-        protected UzX(object events, object owner) : base(owner) {
+        protected ZipComponentWriter(object events, object owner) : base(owner) {
             callbacks = events as ICommandBase;
         }
 

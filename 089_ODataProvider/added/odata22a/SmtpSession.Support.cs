@@ -1,5 +1,5 @@
 // What DigestAuthenticator.cs's SmtpSession calls besides its base, after 090's SmtpSupport/MailSupport (088's
-// MailSession): SmtpListener (the owner's events), AGE (a recipient), RecipientList (the recipients as headers),
+// MailSession): SmtpListener (the owner's events), Recipient, RecipientList (the recipients as headers),
 // the header folding of the charset codec, the header parser, the Message-ID and Date, SMTP's dot doubling and XOAUTH2.
 using System;
 using System.Collections;
@@ -29,13 +29,13 @@ namespace ODataProvider {
     }
 
     // 090's Recipient: a recipient of a message: name, address, RCPT TO options and rank (0 To, 1 Cc, 2 Bcc)
-    internal sealed class AGE {
+    internal sealed class Recipient {
         internal string name, address, options;
         internal int rank;
 
-        public AGE() : this("", "", "", 0) { }
+        public Recipient() : this("", "", "", 0) { }
 
-        public AGE(string name, string address, string options, int rank) { this.name = name; this.address = address; this.options = options; this.rank = rank; }
+        public Recipient(string name, string address, string options, int rank) { this.name = name; this.address = address; this.options = options; this.rank = rank; }
 
         public int GetRank() { return rank; }
 
@@ -48,15 +48,15 @@ namespace ODataProvider {
         // 090's HeaderStore.F: the recipients of a rank replaced by the addresses of a header value ("Name <addr>, addr")
         public static void W(IList recipients, string value, int rank) {
             for (int n = recipients.Count - 1; n >= 0; n--) {
-                if (((AGE)recipients[n]).rank == rank) recipients.RemoveAt(n);
+                if (((Recipient)recipients[n]).rank == rank) recipients.RemoveAt(n);
             }
             foreach (Match m in Regex.Matches(value ?? "", @"(?:""[^""]*""|[^,""])+")) {
                 string item = m.Value.Trim();
                 if (item.Length == 0) continue;
                 int open = item.LastIndexOf('<');
                 int close = item.LastIndexOf('>');
-                if (open >= 0 && close > open) recipients.Add(new AGE(item.Substring(0, open).Trim().Trim('"'), item.Substring(open + 1, close - open - 1).Trim(), "", rank));
-                else recipients.Add(new AGE("", item, "", rank));
+                if (open >= 0 && close > open) recipients.Add(new Recipient(item.Substring(0, open).Trim().Trim('"'), item.Substring(open + 1, close - open - 1).Trim(), "", rank));
+                else recipients.Add(new Recipient("", item, "", rank));
             }
         }
 
@@ -64,7 +64,7 @@ namespace ODataProvider {
         public static string R(IList recipients, int rank) {
             StringBuilder sb = new StringBuilder();
             foreach (object item in recipients) {
-                AGE r = item as AGE;
+                Recipient r = item as Recipient;
                 if (r == null || r.rank != rank || r.address.Length == 0) continue;
                 if (sb.Length > 0) sb.Append(", ");
                 sb.Append(r.name.Length > 0 ? "\"" + r.name + "\" <" + r.address + ">" : r.address);

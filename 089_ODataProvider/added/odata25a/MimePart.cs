@@ -8,13 +8,13 @@ namespace ODataProvider {
     /// <summary>
     /// A MIME part of a SOAP with Attachments message as SoapSecurityProcessor reads it, 088's MimePart (added/ga23a)
     /// under 089's short names: its headers (AddHeaderLine from XmlSignatureHelper.X; Sr the Content-Type, t the Content-ID
-    /// test), its body written in blocks (S) into a Ucc under the options' folder (S(folder)), marked read (C(true), K),
+    /// test), its body written in blocks (S) into a MimePartData under the options' folder (S(folder)), marked read (C(true), K),
     /// and the SwA 1.1 steps over it: the attachment transform (m, v) and digest (B, u(digest, ...)), decryption (l the
     /// EncryptedData Type, u(key, algorithm, ...)).
     /// </summary>
     internal sealed class MimePart {
         private readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
-        private Ucc data = new Ucc("", "");
+        private MimePartData data = new MimePartData("", "");
         private bool complete;
         private string digestName = "sha1";
         private string transform = "";
@@ -51,7 +51,7 @@ namespace ODataProvider {
         // 088's MimePart.f(folder): the body is kept in a temporary file of that folder (in memory when "")
         public void S(string folder) {
             data.Dispose();
-            data = new Ucc(folder, "");
+            data = new MimePartData(folder, "");
         }
 
         // 088's MimePart.f() and i(bool): whether the body has been read
@@ -139,7 +139,7 @@ namespace ODataProvider {
 
         // 088's MimePart.Y(raw, ...): the transformed part (headers, then content) into the buffer, and a stream over it;
         // source and keepHeaders are not read: no caller or twin tells what they change
-        public ByteSink S(bool raw, Ucc source, ByteBuffer output, bool keepHeaders) {
+        public ByteSink S(bool raw, MimePartData source, ByteBuffer output, bool keepHeaders) {
             var head = new ByteBuffer2();
             o(head);
             output.H(head.C());
@@ -177,7 +177,7 @@ namespace ODataProvider {
             }
             headers.RemoveAll(h => string.Equals(h.Key, "Content-Transfer-Encoding", StringComparison.OrdinalIgnoreCase));
             data.Dispose();
-            data = new Ucc(data.Folder, "");
+            data = new MimePartData(data.Folder, "");
             data.Write(plain, 0, plain.Length);
             data.Rewind();
         }
@@ -187,14 +187,14 @@ namespace ODataProvider {
     /// 088's MimePartData: the body of a MimePart, a temporary file in the folder (in memory when the folder is ""),
     /// written in blocks, then rewound and read.
     /// </summary>
-    internal sealed class Ucc : IDisposable {
+    internal sealed class MimePartData : IDisposable {
         private Stream stream;
         private string path;
         private readonly string name;
 
         public string Folder { get; }
 
-        public Ucc(string folder, string name) {
+        public MimePartData(string folder, string name) {
             Folder = folder ?? "";
             this.name = name;
         }

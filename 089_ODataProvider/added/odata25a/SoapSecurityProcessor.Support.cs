@@ -31,7 +31,7 @@ namespace ODataProvider {
     /// A the key-wrap algorithm, Q the AgreementMethod, c the originator's public key (a SubjectPublicKeyInfo in base64),
     /// i its named curve, r the KeyDerivationMethod and T its digest.
     /// </summary>
-    internal sealed class UcX {
+    internal sealed class EncryptedKeyData {
         public string y = "";
         public string U = "";
         public string m = "";
@@ -61,14 +61,14 @@ namespace ODataProvider {
         }
 
         // 088's XmlDocumentLoader.a
-        public UcX b {
+        public EncryptedKeyData b {
             get {
                 XmlNode key = mH("/");
                 XmlNode agreement = XmlSignatureHelper.E(key, "AgreementMethod", Enc);
                 XmlNode derivation = XmlSignatureHelper.E(agreement, "KeyDerivationMethod", Enc11);
                 XmlNode originator = XmlSignatureHelper.E(agreement, "OriginatorKeyInfo", Enc);
                 string curve = XmlSignatureHelper.R(originator, "NamedCurve", Dsig11, "URI");
-                return new UcX {
+                return new EncryptedKeyData {
                     A = XmlSignatureHelper.R(key, "EncryptionMethod", Enc, "Algorithm"),
                     Q = XmlSignatureHelper.l(agreement, "Algorithm"),
                     r = XmlSignatureHelper.l(derivation, "Algorithm"),
@@ -123,12 +123,12 @@ namespace ODataProvider {
     }
 
     /// <summary>088's LoggingStream: the input, each byte read copied to the log under the extension, the headers first.</summary>
-    internal sealed class Ujd : ByteSink {
+    internal sealed class LoggingStream : ByteSink {
         private readonly ByteSink inner;
         private readonly EdiLogWriter log;
         private readonly string extension;
 
-        public Ujd(ByteSink input, EdiLogWriter log, string extension, string headers) {
+        public LoggingStream(ByteSink input, EdiLogWriter log, string extension, string headers) {
             inner = input;
             this.log = log;
             this.extension = extension ?? "";

@@ -3,7 +3,7 @@ using System.Runtime.Versioning;
 
 namespace ODataProvider {
   internal class ArrayEventRelay : ICommand, ICommandBase, IDisposable {
-    private UzX engine;
+    private ZipComponentWriter engine;
     private mhQ listener;
     public ArrayEventRelay() : this(null) {
     }
@@ -14,16 +14,16 @@ namespace ODataProvider {
     public ArrayEventRelay(mhQ sink, object owner) {
       listener = sink;
       try {
-        engine = new UzX(this, owner == null ? this : owner);
+        engine = new ZipComponentWriter(this, owner == null ? this : owner);
         engine.xw("");
         engine.xz(4);
         engine.o(0);
         engine.S(0);
-        ((UEc)engine).N("");
+        ((ZipComponent)engine).N("");
         engine.m("");
         engine.P(true);
         engine.d("");
-        ((UEc)engine).A(true);
+        ((ZipComponent)engine).A(true);
         engine.N("");
       }
       catch (ProtocolException) {

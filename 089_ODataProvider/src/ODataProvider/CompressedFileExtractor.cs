@@ -26,8 +26,8 @@ namespace ODataProvider
 		/// </summary>
         public CompressedFileExtractor(object n, object v) : base(v)
         {
-            if (n is myA)
-                callbacks = (myA)n;
+            if (n is IGzipEventSink)
+                callbacks = (IGzipEventSink)n;
         }
 
 		/// <summary>

@@ -828,7 +828,7 @@ namespace ODataProvider
 
             for (int i = 0; i < this.m_Recipients.Count; i++)
             {
-                AGE rec = this.GetRecipient(i);
+                Recipient rec = this.GetRecipient(i);
                 if (rec.GetAddress().Length == 0)
                     continue;
 
@@ -924,7 +924,7 @@ namespace ODataProvider
             this.SendCommand(ResponseDecoder.Q("VRFY ", this.GetToAddresses(), this.maxHeaderLength));
 
             this.m_Recipients.Clear();
-            this.m_Recipients.Add(new AGE("", base.J, "", 0));
+            this.m_Recipients.Add(new Recipient("", base.J, "", 0));
         }
 
         protected internal virtual void ClearMessage()
@@ -1195,10 +1195,10 @@ namespace ODataProvider
             return this.m_State;
         }
 
-        public AGE GetRecipient(int z)
+        public Recipient GetRecipient(int z)
         {
             this.EnsureRecipient(z);
-            return (AGE) this.m_Recipients[z];
+            return (Recipient) this.m_Recipients[z];
         }
         internal void EnsureRecipient(int z)
         {
@@ -1209,7 +1209,7 @@ namespace ODataProvider
 
             if (this.m_Recipients[z] == null)
             {
-                this.m_Recipients.u(new AGE(), z);
+                this.m_Recipients.u(new Recipient(), z);
             }
         }
 

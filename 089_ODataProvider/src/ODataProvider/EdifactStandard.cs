@@ -30,7 +30,7 @@ namespace ODataProvider
 				// Starts at syntax version "1" with identifier "UN". we restores the same values.
 				SetSyntaxVersion("1");
 				syntaxIdentifier = "UN";
-				parser.i((UVX)null);
+				parser.i((IEdiTranslatorEvents)null);
 				InitializeSegmentNames();
 				InitializeSchemas();
 		}
@@ -41,7 +41,7 @@ namespace ODataProvider
 		{
 				SetSyntaxVersion("1");
 				base.wI();
-				parser.i((UVX)null);
+				parser.i((IEdiTranslatorEvents)null);
 		}
 
 		//------------------------------------------------------------------------------
@@ -508,10 +508,10 @@ namespace ODataProvider
 		private void AddSimpleElement(SegmentSchema schema, string name, int type, int minLength, int maxLength, bool optional, string description)
 		{
 				schema.A(name, type, minLength, maxLength, optional, description);
-				// When l() is true, each new element also receives its description through UXm.d.
+				// When l() is true, each new element also receives its description through EdiValidationLog.d.
 				if(l())
 				{
-						UXm.d(1, (X12SegmentInfo)schema.t(schema.W() - 1), description);
+						EdiValidationLog.d(1, (X12SegmentInfo)schema.t(schema.W() - 1), description);
 				}
 		}
 
@@ -522,7 +522,7 @@ namespace ODataProvider
 				composite.R(type, minLength, maxLength, optional, description);
 				if(l())
 				{
-						UXm.d(1, (X12SegmentInfo)composite.A(composite.m() - 1), description);
+						EdiValidationLog.d(1, (X12SegmentInfo)composite.A(composite.m() - 1), description);
 				}
 		}
 

@@ -5,7 +5,7 @@ namespace ODataProvider
 	/// <summary>
 	/// Writes JAR archives, adding the META-INF folder and manifest entries.
 	/// </summary>
-	internal sealed class JarFile : UzX
+	internal sealed class JarFile : ZipComponentWriter
 	{
 		private byte[] ManifestMagic;
         private bool _haveManifest;
@@ -30,8 +30,8 @@ namespace ODataProvider
         {
             InitMagic();
             SetEncodingName("UTF-8");
-            if (n is mym)
-                callbacks = (mym)n;
+            if (n is IJarEventSink)
+                callbacks = (IJarEventSink)n;
         }
 
 		private byte[] InitialManifest(){

@@ -685,7 +685,7 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 		ByteSink input = inputStream;
 		if (ShouldLog("Incoming"))
 		{
-			input = new Ujd(input, logWriter, ".in", contentType.N());
+			input = new LoggingStream(input, logWriter, ".in", contentType.N());
 		}
 		mimeStream = new MimeStream(input, Buffers.hdo);
 		MimeStream stream = mimeStream;
@@ -1135,7 +1135,7 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 					try
 					{
 						var content = new ByteBuffer();
-						var options = new Ucc(partOptions.N(), "");
+						var options = new MimePartData(partOptions.N(), "");
 						LogErrorStream(part.S(false, options, content, false));
 					}
 					catch (System.IO.IOException ex)
@@ -1206,7 +1206,7 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 				if (key == null)
 				{
 					LogDebug("Decrypting Key: " + keyId);
-					UcX encryptedKey = ReadEncryptedKey(xml, ((string) encryptedKeyPaths[index]));
+					EncryptedKeyData encryptedKey = ReadEncryptedKey(xml, ((string) encryptedKeyPaths[index]));
 					NotifyRecipientKeyInfo(index, algorithm);
 					if (GetCertificate() == null)
 					{
@@ -1349,7 +1349,7 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 		}
 		return "";
 	}
-	private void DecryptKey(UcX encryptedKey, Envelope cert, string algorithm, ByteBuffer key)
+	private void DecryptKey(EncryptedKeyData encryptedKey, Envelope cert, string algorithm, ByteBuffer key)
 	{
 		if (!StringHelper.ia(encryptedKey.A) && IsKeyWrapAlgorithm(encryptedKey.A))
 		{
@@ -1363,7 +1363,7 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 		}
 		XmlSignatureHelper.H(encryptedKey.y, encryptedKey.U, cert, encryptedKey.m, encryptedKey.P, key);
 	}
-	private void DecryptKeyAgreement(UcX encryptedKey, Envelope cert, string algorithm, ByteBuffer key)
+	private void DecryptKeyAgreement(EncryptedKeyData encryptedKey, Envelope cert, string algorithm, ByteBuffer key)
 	{
 		byte[] publicKeyData = StringHelper.l(encryptedKey.c);
 		PrivateKey originatorKey = new PrivateKey();
@@ -1404,14 +1404,14 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 		}
 		key.B(keyBytes);
 	}
-	private UcX ReadEncryptedKey(XmlDocumentReader reader, string path)
+	private EncryptedKeyData ReadEncryptedKey(XmlDocumentReader reader, string path)
 	{
 		reader.mY(path);
 		XmlNode keyNode = reader.TZ();
 		XmlNode method = XmlSignatureHelper.E(keyNode, "EncryptionMethod", "http://www.w3.org/2001/04/xmlenc#");
 		var algorithm = XmlSignatureHelper.l(method, "Algorithm");
 		LogDebug("Algorithm: " + algorithm);
-		var encryptedKey = new UcX();
+		var encryptedKey = new EncryptedKeyData();
 		if (IsKeyWrapAlgorithm(algorithm))
 		{
 			var keyXml = reader.TO();

@@ -10,7 +10,7 @@ namespace ODataProvider
             IBlockWriter2
 	{
         private bool _mergeExtractedData = false;
-        private UzU curOut;
+        private OutputWriter curOut;
         private int _readLimit;
 		/// <summary>
 		/// The extraction path.
@@ -26,8 +26,8 @@ namespace ODataProvider
 		/// </summary>
         public ZipFileExtractor(object n, object x) : base(x)
         {
-            if (n is myh)
-                callbacks = (myh)n;
+            if (n is IExtractorEvents)
+                callbacks = (IExtractorEvents)n;
         }
 
 		public void SetReadLimit(int value)

@@ -5,7 +5,7 @@ namespace ODataProvider
 	/// <summary>
 	///	Creates and updates ZIP archives.
 	/// </summary>
-	internal sealed class ZipWriter : UEc, IBlockWriter2
+	internal sealed class ZipWriter : ZipComponent, IBlockWriter2
 	{
         /// <summary>
         /// Header encryption setting.
@@ -226,8 +226,8 @@ namespace ODataProvider
 		/// </summary>
         public ZipWriter(object n, object y) : base(y)
         {
-            if (n is myS)
-                callbacks = (myS)n;
+            if (n is IZipEventSink)
+                callbacks = (IZipEventSink)n;
         }
 
 		private bool AutoRename(UpdateEntry entry)
