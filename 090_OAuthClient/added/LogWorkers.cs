@@ -4,15 +4,15 @@ using System.IO;
 namespace OAuthClient
 {
 	/// <summary>A custom log sink (LogChannel sink type 5): receives each entry with its level.</summary>
-	internal interface QpG
+	internal interface ICustomLogSink
 	{
 		void Log(int level, string message);
 	}
 
 	/// <summary>The log worker of sink type 2: writes the entries to the standard output.</summary>
-	internal sealed class Qpy : LogWorker
+	internal sealed class ConsoleLogWorker : LogWorker
 	{
-		public Qpy(string location, string target, ItemList2 items) : base(location, target, items)
+		public ConsoleLogWorker(string location, string target, ItemList2 items) : base(location, target, items)
 		{
 		}
 
@@ -36,11 +36,11 @@ namespace OAuthClient
 	}
 
 	/// <summary>The log worker of sink type 5: hands the entries to the custom sink, if one is set.</summary>
-	internal sealed class Qph : LogWorker
+	internal sealed class CustomLogWorker : LogWorker
 	{
-		private readonly QpG sink;
+		private readonly ICustomLogSink sink;
 
-		public Qph(string location, string target, ItemList2 items, QpG sink) : base(location, target, items)
+		public CustomLogWorker(string location, string target, ItemList2 items, ICustomLogSink sink) : base(location, target, items)
 		{
 			this.sink = sink;
 		}
@@ -68,13 +68,13 @@ namespace OAuthClient
 	/// is renamed to target.1 (older ones shift to .2, .3 ... up to the number of backups kept) and a
 	/// new file is started.
 	/// </summary>
-	internal sealed class QkZ : LogWorker
+	internal sealed class FileLogWorker : LogWorker
 	{
 		private readonly long sizeLimit;
 		private readonly int maxFiles;
 		private StreamWriter writer;
 
-		public QkZ(string location, string target, long sizeLimit, int maxFiles, ItemList2 items) : base(location, target, items)
+		public FileLogWorker(string location, string target, long sizeLimit, int maxFiles, ItemList2 items) : base(location, target, items)
 		{
 			this.sizeLimit = sizeLimit;
 			this.maxFiles = maxFiles;

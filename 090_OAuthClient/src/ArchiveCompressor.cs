@@ -24,7 +24,7 @@ namespace OAuthClient
         /// <summary>
         /// The archive,
         /// </summary>
-        private srb archive = null;
+        private ArchiveInputReader archive = null;
         /// <summary>
         /// The block size.
         /// </summary>
@@ -411,13 +411,13 @@ namespace OAuthClient
             {
                 if ((gnw != null))
                 {
-                    archive = new srb(gnw);
+                    archive = new ArchiveInputReader(gnw);
                     archive.D(gnt);
                 }
                 else if (this.C.Length > 0)
                 {
                     FileInfoPath fileInfo = new FileInfoPath(this.C);
-                    archive = new srb(new FileReaderStream(this.C), fileInfo.k());
+                    archive = new ArchiveInputReader(new FileReaderStream(this.C), fileInfo.k());
                 }
             }
             catch (IOException ex)

@@ -149,9 +149,9 @@ namespace OAuthClient
 		private string AuthenticateSrp() { 
 			//generate new random a(small) and get A(big) 
 			int randomLength = 128; 
-			bbI smallA = new bbI(1, ProviderUtilities.GenerateRandomBytes(randomLength)).a(srpPrime); 
-			bbI largeA = srpGenerator.P(smallA, srpPrime); 
-			if (largeA.a(srpPrime).Equals(bbI.y)) { 
+			BigIntegerValue smallA = new BigIntegerValue(1, ProviderUtilities.GenerateRandomBytes(randomLength)).a(srpPrime); 
+			BigIntegerValue largeA = srpGenerator.P(smallA, srpPrime); 
+			if (largeA.a(srpPrime).Equals(BigIntegerValue.y)) { 
 				throw new MIRORELException("500", "A % N cannot be zero"); 
 			} 
 
@@ -192,8 +192,8 @@ namespace OAuthClient
 				settings.SetAttr("SecretBlock", parser.dp()); 
 				parser.OU("/json/ChallengeParameters/SRP_B"); 
 				settings.SetAttr("SRP_B", parser.dp()); 
-				bbI serverB = new bbI(settings.GetAttr("SRP_B"), 16); 
-				if(serverB.a(srpPrime).Equals(bbI.y)) 
+				BigIntegerValue serverB = new BigIntegerValue(settings.GetAttr("SRP_B"), 16); 
+				if(serverB.a(srpPrime).Equals(BigIntegerValue.y)) 
 				{ 
 					throw new MIRORELException("500", "SRP error, B % N cannot be zero"); 
 				} 
@@ -221,27 +221,27 @@ namespace OAuthClient
 		} 
 
 		//calc S using SRP submethods. 
-		private byte[] GetPasswordAuthenticationKey(bbI smallA, bbI largeA) { 
-			bbI serverB = new bbI(settings.GetAttr("SRP_B"), 16); 
+		private byte[] GetPasswordAuthenticationKey(BigIntegerValue smallA, BigIntegerValue largeA) { 
+			BigIntegerValue serverB = new BigIntegerValue(settings.GetAttr("SRP_B"), 16); 
 			//u = H(A, B) 
 			//hash of the two arrays concatenated 
 			byte[] uHash = ProviderUtilities.ComputeHash("SHA256", StringUtil2.ck(new byte[][]{largeA.S(), serverB.S()})); 
-			bbI u = new bbI(1, uHash); 
-			if(u.Equals (bbI.y)) { 
+			BigIntegerValue u = new BigIntegerValue(1, uHash); 
+			if(u.Equals (BigIntegerValue.y)) { 
 				throw new MIRORELException ("500","Hash of A and B cannot be zero"); 
 			} 
 			//inner hash of the pool id, the user id for SRP and the password 
 			byte[] userHash = ProviderUtilities.ComputeHash("SHA256", StringUtil2.uC(settings.GetAttr("UserPoolIdWithoutRegion") + settings.GetAttr("UserIdForSrp") + ":" + settings.GetAttr("password"), "utf-8")); 
-			bbI salt = new bbI(settings.GetAttr("SaltHex"), 16); //convert salt to bigint 
+			BigIntegerValue salt = new BigIntegerValue(settings.GetAttr("SaltHex"), 16); //convert salt to bigint 
 			//x = H(salt, inner hash), two arrays concatenated 
 			byte[] xHash = ProviderUtilities.ComputeHash("SHA256", StringUtil2.ck(new byte[][]{salt.S(), userHash})); 
 			//get x as bigint 
-			bbI x = new bbI(1, xHash); 
+			BigIntegerValue x = new BigIntegerValue(1, xHash); 
 			// k = H(N, g) 
 			byte[] kHash = ProviderUtilities.ComputeHash("SHA256", StringUtil2.ck(new byte[][]{srpPrime.S(), srpGenerator.S()})); 
-			bbI k = new bbI(1, kHash); 
+			BigIntegerValue k = new BigIntegerValue(1, kHash); 
 			// Final S = (B – k * g^x) ^ (a + ux) 
-			bbI s = serverB.S((k.x(srpGenerator.P(x, srpPrime)))) 
+			BigIntegerValue s = serverB.S((k.x(srpGenerator.P(x, srpPrime)))) 
 				.P(smallA.t(u.x(x)), srpPrime).a(srpPrime); 
 			//derive the key from u and S 
 			return DeriveKey(u.S(), s.S()); 
@@ -334,7 +334,7 @@ namespace OAuthClient
 		/// <summary>Gets the refresh token.</summary> 
 		public string GetRefreshToken() { return refreshToken; } 
 
-		private static bbI srpPrime = new bbI("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AAAC42DAD33170D04507A33A85521ABDF1CBA64ECFB850458DBEF0A8AEA71575D060C7DB3970F85A6E1E4C7ABF5AE8CDB0933D71E8C94E04A25619DCEE3D2261AD2EE6BF12FFA06D98A0864D87602733EC86A64521F2B18177B200CBBE117577A615D6C770988C0BAD946E208E24FA074E5AB3143DB5BFCE0FD108E4B82D120A93AD2CAFFFFFFFFFFFFFFFF", 16); 
-		private static bbI srpGenerator = bbI.j(2L); 
+		private static BigIntegerValue srpPrime = new BigIntegerValue("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AAAC42DAD33170D04507A33A85521ABDF1CBA64ECFB850458DBEF0A8AEA71575D060C7DB3970F85A6E1E4C7ABF5AE8CDB0933D71E8C94E04A25619DCEE3D2261AD2EE6BF12FFA06D98A0864D87602733EC86A64521F2B18177B200CBBE117577A615D6C770988C0BAD946E208E24FA074E5AB3143DB5BFCE0FD108E4B82D120A93AD2CAFFFFFFFFFFFFFFFF", 16); 
+		private static BigIntegerValue srpGenerator = BigIntegerValue.j(2L); 
 	} 
 } 

@@ -25,11 +25,11 @@ namespace OAuthClient {
                 else if (ScriptValueBlock.F.Matches(name)) {
                     keyword = new ScriptValueBlock(node);
                 }
-                else if (bQC.A.Matches(name)) {
-                    keyword = new bQC(node);
+                else if (SetcKeyword.A.Matches(name)) {
+                    keyword = new SetcKeyword(node);
                 }
-                else if (bQv.jup.Matches(name)) {
-                    keyword = new bQv(node);
+                else if (SetmKeyword.jup.Matches(name)) {
+                    keyword = new SetmKeyword(node);
                 }
                 else if (CallKeyword.CallKeywordInfo.Matches(name)) {
                     keyword = new CallKeyword(node);
@@ -46,17 +46,17 @@ namespace OAuthClient {
                 else if (ExecLastKeyword.definition.Matches(name)) {
                     keyword = new ExecLastKeyword(node);
                 }
-                else if (bXy.H.Matches(name)) {
-                    keyword = new bXy(node);
+                else if (UnsetKeyword.H.Matches(name)) {
+                    keyword = new UnsetKeyword(node);
                 }
                 else if (RestrictKeyword.Descriptor.Matches(name)) {
                     keyword = new RestrictKeyword(node);
                 }
-                else if (bDI.E.Matches(name)) {
-                    keyword = new bDI(node);
+                else if (IncludeKeyword.E.Matches(name)) {
+                    keyword = new IncludeKeyword(node);
                 }
-                else if (bDu.W.Matches(name)) {
-                    keyword = new bDu(node);
+                else if (IncludecKeyword.W.Matches(name)) {
+                    keyword = new IncludecKeyword(node);
                 }
                 else if (MapKeyword.definition.Matches(name)) {
                     keyword = new MapKeyword(node);
@@ -91,8 +91,8 @@ namespace OAuthClient {
                 else if (IfElement.IfKeyword.Matches(name)) {
                     keyword = new IfElement(node);
                 }
-                else if (bQr.O.Matches(name)) {
-                    keyword = new bQr(node);
+                else if (ThrowKeyword.O.Matches(name)) {
+                    keyword = new ThrowKeyword(node);
                 }
                 else if (FinallyElement.FinallyKeyword.Matches(name)) {
                     keyword = new FinallyElement(node);
@@ -109,10 +109,10 @@ namespace OAuthClient {
                 else if (byN.V.Matches(name)) {
                     keyword = new byN(node);
                 }
-                else if (bQT.n.Matches(name)) {
+                else if (PushKeyword.n.Matches(name)) {
                     // The same keyword becomes a CallKeyword with SetMaterialize(true) when any
                     // attribute's local name starts with "op" in any letter case; otherwise it
-                    // becomes bQT.
+                    // becomes PushKeyword.
                     bool hasOperation = false;
                     AttributeEnumerator attributes = node.jpm.j();
                     while (attributes.nwb()) {
@@ -127,7 +127,7 @@ namespace OAuthClient {
                         keyword = call;
                     }
                     else {
-                        keyword = new bQT(node);
+                        keyword = new PushKeyword(node);
                     }
                 }
                 else if (MatchKeyword.definition.Matches(name)) {
@@ -136,8 +136,8 @@ namespace OAuthClient {
                 else if (ContinueNode.Tag.Matches(name)) {
                     keyword = new ContinueNode(node);
                 }
-                else if (bsb.w.Matches(name)) {
-                    keyword = new bsb(node);
+                else if (DefaultKeyword.w.Matches(name)) {
+                    keyword = new DefaultKeyword(node);
                 }
                 else if (RootDirective.jtv.Matches(name)) {
                     keyword = new RootDirective(node);
@@ -145,8 +145,8 @@ namespace OAuthClient {
                 else if (ImportElement.ImportKeyword.Matches(name)) {
                     keyword = new ImportElement(node);
                 }
-                else if (bXh.d.Matches(name)) {
-                    keyword = new bXh(node);
+                else if (ValidateKeyword.d.Matches(name)) {
+                    keyword = new ValidateKeyword(node);
                 }
                 else if (FeedUrls.N().ContainsKey(name)) {
                     keyword = new bye(node);

@@ -25,7 +25,7 @@ namespace OAuthClient
 		private LogWorker worker;
 		private Thread workerThread; // Worker thread that writes data to the file.
         private IKeyValueSink listener; // Listener
-        private QpG messageFilter;
+        private ICustomLogSink messageFilter;
         private string linePrefix;
         private int sinkType;
         private string location;
@@ -76,7 +76,7 @@ namespace OAuthClient
 			listener = b;
 		}
 		
-		public void SetMessageFilter(QpG b)
+		public void SetMessageFilter(ICustomLogSink b)
 		{
 			messageFilter = b;
 		}
@@ -292,11 +292,11 @@ namespace OAuthClient
                 // Sink type 2 is stdout, type 5 is custom, and any other type writes to files with
                 // size and backup limits.
                 if (sinkType == 2)
-                    worker = new Qpy(location, target, items);
+                    worker = new ConsoleLogWorker(location, target, items);
                 else if (sinkType == 5)
-                    worker = new Qph(location, target, items, messageFilter);
+                    worker = new CustomLogWorker(location, target, items, messageFilter);
                 else
-                    worker = new QkZ(location, target, sizeLimit, maxFiles, items);
+                    worker = new FileLogWorker(location, target, sizeLimit, maxFiles, items);
 
             }
             // Now create and start the flush thread.

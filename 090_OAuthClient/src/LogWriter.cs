@@ -25,7 +25,7 @@ namespace OAuthClient
 			channel.SetListener(a);
 		}
 
-        public void SetMessageFilter(QpG a)
+        public void SetMessageFilter(ICustomLogSink a)
         {
             channel.SetMessageFilter(a);
         }

@@ -475,8 +475,8 @@ namespace OAuthClient {
 				int dataType = Jf(type);
 				String dataName = TimeConstants.nbR(dataType);
 
-				if (reader is beZ) {
-					string typeName = ((beZ)reader).GetDataTypeName(ci);
+				if (reader is IDataTypeNameReader) {
+					string typeName = ((IDataTypeNameReader)reader).GetDataTypeName(ci);
 
 					// if format is varchar(10), remove ending part:
 					if (typeName.IndexOf("(") >= 0) {
@@ -503,7 +503,7 @@ namespace OAuthClient {
 		}
 
 		protected internal override DbDataAdapter GetDataAdapter() {
-			return bek.E.CreateDataAdapter();
+			return SqliteConnectionFactory.E.CreateDataAdapter();
 		}
 
 		public static bool IsSqliteConnection(string connectionString) {

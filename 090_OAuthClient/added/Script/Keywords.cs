@@ -223,7 +223,7 @@ namespace OAuthClient
 
 	/// <summary>
 	/// The select of a value (mirorel:select value="..." or attr="item.name", also "switch"; 087's SelectBlock): every
-	/// case child (CaseKeyword) that matches the value runs; when none matched, the default child (bsb), which the
+	/// case child (CaseKeyword) that matches the value runs; when none matched, the default child (DefaultKeyword), which the
 	/// select takes out of its children as it is built, runs. A break inside ends the select.
 	/// </summary>
 	internal sealed class ScopeRules : BlockKeyword, IExecutable
@@ -231,7 +231,7 @@ namespace OAuthClient
 		internal static KeywordInfo U = new KeywordInfo("select", "mirorel:select", "api:select", "arc:select", new string[] { "switch" });
 		private ValueExpression valueExpression;
 		private ValueExpression attrExpression;
-		private bsb defaultBlock;
+		private DefaultKeyword defaultBlock;
 
 		public ScopeRules(ElementNode element) : base(element, U)
 		{
@@ -265,10 +265,10 @@ namespace OAuthClient
 		/// <summary>Takes the default child out of the children.</summary>
 		public void nyz(ElementNode child)
 		{
-			if (child.Q is bsb)
+			if (child.Q is DefaultKeyword)
 			{
 				this.node.j(child);
-				this.defaultBlock = (bsb)child.Q;
+				this.defaultBlock = (DefaultKeyword)child.Q;
 			}
 		}
 
@@ -324,11 +324,11 @@ namespace OAuthClient
 	}
 
 	/// <summary>The default branch of a select (mirorel:default; 087's DefaultBlock): it runs its children when no case of the select matched.</summary>
-	internal sealed class bsb : BlockKeyword
+	internal sealed class DefaultKeyword : BlockKeyword
 	{
 		internal static KeywordInfo w = new KeywordInfo("default", "mirorel:default", "api:default", "arc:default", System.Array.Empty<string>());
 
-		public bsb(ElementNode element) : base(element, w)
+		public DefaultKeyword(ElementNode element) : base(element, w)
 		{
 			ContextRegistry.E(element.H());
 			if (!ScopeRules.U.Matches(element.H().c()))

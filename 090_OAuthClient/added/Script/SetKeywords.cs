@@ -5,7 +5,7 @@ namespace OAuthClient
 {
 	// The set keywords that ContextRegistry builds and that no part of 090 holds, written after their twins of 087
 	// (src/SqlFunctions/symbols.SetNode.cs and symbols.SetContextNode.cs), which 087's KeywordFactory tests in the
-	// same places: set (ScriptValueBlock) and setc (bQC).
+	// same places: set (ScriptValueBlock) and setc (SetcKeyword).
 
 	/// <summary>
 	/// Sets an attribute (mirorel:set attr="name" value="..." or item="..."): of the named item (item="...", or the
@@ -252,12 +252,12 @@ namespace OAuthClient
 	}
 
 	/// <summary>Sets an attribute to the text that its children print, its value attribute aside (mirorel:setc).</summary>
-	internal sealed class bQC : ScriptValueBlock
+	internal sealed class SetcKeyword : ScriptValueBlock
 	{
 		internal static KeywordInfo A = new KeywordInfo("setc", "mirorel:setc", "api:setc", "arc:setc", System.Array.Empty<string>());
 		private string keywordName;
 
-		public bQC(ElementNode node) : base(node)
+		public SetcKeyword(ElementNode node) : base(node)
 		{
 			this.keywordName = A.r(node);
 		}
@@ -285,7 +285,7 @@ namespace OAuthClient
 	/// of the name (with its "item." part, or of the named item, or else of the current output item), or else the
 	/// whole named item; ns="xmlns:p=uri" removes a namespace declaration of the item.
 	/// </summary>
-	internal sealed class bXy : KeywordBase
+	internal sealed class UnsetKeyword : KeywordBase
 	{
 		internal static KeywordInfo H = new KeywordInfo("unset", "mirorel:unset", "api:unset", "arc:unset", System.Array.Empty<string>());
 		private string name;
@@ -294,7 +294,7 @@ namespace OAuthClient
 		private ValueExpression namespaceExpression;
 		private ElementNode node;
 
-		public bXy(ElementNode element)
+		public UnsetKeyword(ElementNode element)
 		{
 			this.node = element;
 			this.name = H.r(element);
@@ -408,7 +408,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>Stops the script with an error (mirorel:throw code="..." desc="..." details="..."; 087's ThrowStatement).</summary>
-	internal sealed class bQr : KeywordBase
+	internal sealed class ThrowKeyword : KeywordBase
 	{
 		internal static KeywordInfo O = new KeywordInfo("throw", "mirorel:throw", "api:throw", "arc:throw", System.Array.Empty<string>());
 		private string name;
@@ -417,7 +417,7 @@ namespace OAuthClient
 		private ValueExpression descriptionExpression;
 		private ElementNode node;
 
-		public bQr(ElementNode element)
+		public ThrowKeyword(ElementNode element)
 		{
 			this.node = element;
 			this.name = O.r(element);
@@ -503,7 +503,7 @@ namespace OAuthClient
 	/// Several sets at once (mirorel:setm item="..." ns="..."; 087's SetStatement): each line of its text is
 	/// name = value, the value bare, in double quotes or between triple quotes over several lines.
 	/// </summary>
-	internal sealed class bQv : KeywordBase
+	internal sealed class SetmKeyword : KeywordBase
 	{
 		internal static KeywordInfo jup = new KeywordInfo("setm", "mirorel:setm", "api:setm", "arc:setm", System.Array.Empty<string>());
 		private string name;
@@ -512,7 +512,7 @@ namespace OAuthClient
 		private string code;
 		private ElementNode node;
 
-		public bQv(ElementNode element)
+		public SetmKeyword(ElementNode element)
 		{
 			this.node = element;
 			this.name = jup.r(element);
@@ -635,7 +635,7 @@ namespace OAuthClient
 	/// the current meta item meanwhile. When the run keeps its items read-only, a copy of the named item is pushed and
 	/// the item itself emptied.
 	/// </summary>
-	internal sealed class bQT : KeywordBase
+	internal sealed class PushKeyword : KeywordBase
 	{
 		internal static KeywordInfo n = new KeywordInfo("push", "mirorel:push", "api:push", "arc:push", System.Array.Empty<string>());
 		private string keywordName;
@@ -646,7 +646,7 @@ namespace OAuthClient
 		private ValueExpression itemName;
 		private ElementNode element;
 
-		public bQT(ElementNode element)
+		public PushKeyword(ElementNode element)
 		{
 			this.element = element;
 			this.keywordName = n.r(element);
@@ -800,7 +800,7 @@ namespace OAuthClient
 	/// the current input item), the attribute must hold a value that is not empty; otherwise the script stops with
 	/// the code and message given, or "The ... setting is required.".
 	/// </summary>
-	internal sealed class bXh : KeywordBase
+	internal sealed class ValidateKeyword : KeywordBase
 	{
 		internal static KeywordInfo d = new KeywordInfo("validate", "mirorel:validate", "api:validate", "arc:validate", new string[] { "assert" });
 		private string name;
@@ -810,7 +810,7 @@ namespace OAuthClient
 		private ValueExpression messageExpression;
 		private ElementNode sourceNode;
 
-		public bXh(ElementNode element)
+		public ValidateKeyword(ElementNode element)
 		{
 			this.sourceNode = element;
 			this.name = d.r(element);
@@ -934,7 +934,7 @@ namespace OAuthClient
 	/// Copies a file into the output (mirorel:includec file="..."; 087's IncludeElement): a path with "~" is resolved
 	/// from the run's folder, another one from the folder of the script; without an output stream nothing is copied.
 	/// </summary>
-	internal sealed class bDu : KeywordBase
+	internal sealed class IncludecKeyword : KeywordBase
 	{
 		internal static KeywordInfo W = new KeywordInfo("includec", "mirorel:includec", "api:includec", "arc:includec", System.Array.Empty<string>());
 		private string name;
@@ -942,7 +942,7 @@ namespace OAuthClient
 		private ValueExpression fileExpression;
 		private string basePath;
 
-		public bDu(ElementNode element)
+		public IncludecKeyword(ElementNode element)
 		{
 			this.element = element;
 			this.name = W.r(element);
@@ -1060,7 +1060,7 @@ namespace OAuthClient
 	/// path; its root element is hung under the include element. With language="..." nothing runs: the file's text
 	/// is read by ReadContent. An include deeper than 200 levels (a script that includes itself) stops the run.
 	/// </summary>
-	internal sealed class bDI : KeywordBase
+	internal sealed class IncludeKeyword : KeywordBase
 	{
 		internal static KeywordInfo E = new KeywordInfo("include", "mirorel:include", "api:include", "arc:include", System.Array.Empty<string>());
 		private string tagName;
@@ -1070,7 +1070,7 @@ namespace OAuthClient
 		private string baseDirectory;
 		private readonly HeaderCollection cache = new HeaderCollection();
 
-		public bDI(ElementNode node)
+		public IncludeKeyword(ElementNode node)
 		{
 			this.element = node;
 			this.tagName = E.r(node);

@@ -9,24 +9,24 @@ namespace OAuthClient
 	/// a the modulus (never negative), P the power modulo, t sum, x product, S difference; S() its big-endian two's
 	/// complement bytes (a sign byte first when the top bit is set), IS its text in a radix.
 	/// </summary>
-	internal sealed class bbI
+	internal sealed class BigIntegerValue
 	{
-		public static readonly bbI y = new bbI(BigInteger.Zero);
+		public static readonly BigIntegerValue y = new BigIntegerValue(BigInteger.Zero);
 
 		private readonly BigInteger value;
 
-		private bbI(BigInteger value)
+		private BigIntegerValue(BigInteger value)
 		{
 			this.value = value;
 		}
 
-		public bbI(int sign, byte[] magnitude)
+		public BigIntegerValue(int sign, byte[] magnitude)
 		{
 			BigInteger number = new BigInteger(magnitude, true, true);
 			value = sign < 0 ? -number : sign == 0 ? BigInteger.Zero : number;
 		}
 
-		public bbI(string text, int radix)
+		public BigIntegerValue(string text, int radix)
 		{
 			if (radix == 16)
 			{
@@ -38,21 +38,21 @@ namespace OAuthClient
 			}
 		}
 
-		public static bbI j(long number) { return new bbI(new BigInteger(number)); }
+		public static BigIntegerValue j(long number) { return new BigIntegerValue(new BigInteger(number)); }
 
-		public bbI a(bbI modulus)
+		public BigIntegerValue a(BigIntegerValue modulus)
 		{
 			BigInteger rest = BigInteger.Remainder(value, modulus.value);
-			return new bbI(rest.Sign < 0 ? rest + modulus.value : rest);
+			return new BigIntegerValue(rest.Sign < 0 ? rest + modulus.value : rest);
 		}
 
-		public bbI P(bbI exponent, bbI modulus) { return new bbI(BigInteger.ModPow(value, exponent.value, modulus.value)).a(modulus); }
+		public BigIntegerValue P(BigIntegerValue exponent, BigIntegerValue modulus) { return new BigIntegerValue(BigInteger.ModPow(value, exponent.value, modulus.value)).a(modulus); }
 
-		public bbI t(bbI other) { return new bbI(value + other.value); }
+		public BigIntegerValue t(BigIntegerValue other) { return new BigIntegerValue(value + other.value); }
 
-		public bbI x(bbI other) { return new bbI(value * other.value); }
+		public BigIntegerValue x(BigIntegerValue other) { return new BigIntegerValue(value * other.value); }
 
-		public bbI S(bbI other) { return new bbI(value - other.value); }
+		public BigIntegerValue S(BigIntegerValue other) { return new BigIntegerValue(value - other.value); }
 
 		public byte[] S() { return value.ToByteArray(false, true); }
 
@@ -66,7 +66,7 @@ namespace OAuthClient
 			return (value.Sign < 0 ? "-" : "") + (hex.Length == 0 ? "0" : hex);
 		}
 
-		public override bool Equals(object other) { return other is bbI && ((bbI)other).value.Equals(value); }
+		public override bool Equals(object other) { return other is BigIntegerValue && ((BigIntegerValue)other).value.Equals(value); }
 
 		public override int GetHashCode() { return value.GetHashCode(); }
 	}

@@ -21,15 +21,15 @@ namespace OAuthClient
 	}
 
 	// 087's DataTypeNameReader: a reader that knows each column's native type name (SqliteDataAccess asks for it).
-	internal interface beZ
+	internal interface IDataTypeNameReader
 	{
 		string GetDataTypeName(int ordinal);
 	}
 
 	// 087's SqliteConnectionFactory: the ADO.NET factory registered for Community.CsharpSqlite.SQLiteClient (null without one).
-	internal sealed class bek
+	internal sealed class SqliteConnectionFactory
 	{
-		public static readonly bek E = new bek();
+		public static readonly SqliteConnectionFactory E = new SqliteConnectionFactory();
 
 		private static DbProviderFactory GetFactory() => DbProviderFactories.TryGetFactory("Community.CsharpSqlite.SQLiteClient", out DbProviderFactory factory) ? factory : null;
 

@@ -1,5 +1,5 @@
 // What src/ArchiveCompressor.cs (a BZip2 file's streams extracted one per call, 089's ArchiveExtractor) calls and no part of
-// 090 holds: its base sru (089's ArchiveProcessor, only the members ArchiveCompressor calls), its reader srb (089's
+// 090 holds: its base sru (089's ArchiveProcessor, only the members ArchiveCompressor calls), its reader ArchiveInputReader (089's
 // ArchiveInputReader, BZip2 over BouncyCastle's CBZip2InputStream as 089's), its listener sZr and the file helpers.
 using System;
 using System.IO;
@@ -175,7 +175,7 @@ namespace OAuthClient
 				}
 				if (goc == 0L) gny?.StoreFlagBlock(ConfigBase.Q, entryName, 0, 100);
 				// the archive reader stays open for its next entry
-				if (!(input is srb)) input.Close();
+				if (!(input is ArchiveInputReader)) input.Close();
 			}
 			catch (Exception error)
 			{
@@ -200,7 +200,7 @@ namespace OAuthClient
 	}
 
 	// 089's ArchiveInputReader: the BZip2 streams of a file, each read as one entry
-	internal sealed class srb : DataStream
+	internal sealed class ArchiveInputReader : DataStream
 	{
 		private readonly DataStream input;
 		private Stream bzip2;
@@ -208,8 +208,8 @@ namespace OAuthClient
 		private bool closeInput = true, streamDone;
 
 		// 089's ArchiveInputReader(ByteSink), (ByteSink, length)
-		public srb(DataStream input) { this.input = input; }
-		public srb(DataStream input, long length) : this(input) { inputLength = length; }
+		public ArchiveInputReader(DataStream input) { this.input = input; }
+		public ArchiveInputReader(DataStream input, long length) : this(input) { inputLength = length; }
 
 		// 089's ArchiveInputReader.A: the length given at making, 0 for a caller's stream
 		public long P() { return inputLength; }

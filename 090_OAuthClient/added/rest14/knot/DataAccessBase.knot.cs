@@ -31,9 +31,9 @@
 //   V(value, default) ToInt32OrDefault, M(value, default) ToBoolOrDefault; hj GetTypeNameByCode; Iq ReadTimeValue,
 //   amp StoreGmtDateTime, a(reader, index, amp) ReadDateTimeValue; amj/amk the lock kinds (087 aki/akj);
 //   hm/F SqliteDataAccess's primary/foreign key readers (087's SqliteDatabaseProvider.ReadSqlitePrimaryKeys/
-//   ReadSqliteForeignKeys); bek.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
+//   ReadSqliteForeignKeys); SqliteConnectionFactory.E 087's SqliteConnectionFactory.H (the SQLite ADO.NET factory).
 // A trial of the out-files with this file shows their bodies' calls on the base, CastContext (087's ParseOptions)
-// and types no part holds (XDe, beZ, FullSyncHandler, ...). In added/rest15d/: ReplicationBase, ReplicationResult and TableReplicator with its helpers.
+// and types no part holds (XDe, IDataTypeNameReader, FullSyncHandler, ...). In added/rest15d/: ReplicationBase, ReplicationResult and TableReplicator with its helpers.
 using System.Data;
 using System.Data.Common;
 using EvdeFen.Sql;
