@@ -4,7 +4,7 @@ using System.IO;
 namespace OAuthClient
 {
 	/// <summary>A test of a name in a directory (the directory and file filters of a listing, PathSeparatorHolder.u).</summary>
-	internal interface bur
+	internal interface INameFilter
 	{
 		bool GX(PathSeparatorHolder directory, string name);
 	}
@@ -102,7 +102,7 @@ namespace OAuthClient
 		}
 
 		/// <summary>The names in the folder that the filter accepts, null when the path is no folder.</summary>
-		public string[] u(bur filter)
+		public string[] u(INameFilter filter)
 		{
 			if (!Directory.Exists(this.path))
 			{

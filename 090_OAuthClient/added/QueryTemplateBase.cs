@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>The base of the SharePoint CAML query templates (CamlQueryTemplates).</summary>
-	internal interface Qrv
+	internal interface QueryTemplateBase
 	{
 	}
 
@@ -12,7 +12,7 @@ namespace OAuthClient
 	{
 		/// <summary>The comma-joined names of the columns that the UPDATE statement sets to NULL: SharePointUpdateOperation
 		/// sends them with empty values, which reset a SharePoint field to its default.</summary>
-		public static string r(this Qrv templates, SqlStatement statement)
+		public static string r(this QueryTemplateBase templates, SqlStatement statement)
 		{
 			List<string> noms = new List<string>();
 			foreach (SqlColumn col in statement.GetColumns())

@@ -41,10 +41,10 @@ namespace OAuthClient
 	internal interface De<TKey> { }
 
 	/// <summary>The shrouded (encrypted) key bag of a PKCS#12 entry (BagEntry.CertificateBag).</summary>
-	internal partial class shD { }
+	internal partial class ShroudedKeyBag { }
 
 	/// <summary>The plain key bag of a PKCS#12 entry (BagEntry.KeyBag).</summary>
-	internal partial class shs { }
+	internal partial class PlainKeyBag { }
 
 	/// <summary>The log sink of the Kerberos exchange that KerberosLogger implements.</summary>
 	internal interface IKerberosLogger { }

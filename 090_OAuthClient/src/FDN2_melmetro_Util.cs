@@ -630,7 +630,7 @@ namespace OAuthClient
 			return this.errorMessage;
 		}
 	}
-	sealed class DirectoryFilter : bur
+	sealed class DirectoryFilter : INameFilter
 	{
 		private string pattern = "*";
 		public DirectoryFilter()
@@ -647,7 +647,7 @@ namespace OAuthClient
 			return file.Z() && ResourceHelper.EqualsIgnoreCase(b, this.pattern);
 		}
 	}
-	sealed class FileFilter : bur
+	sealed class FileFilter : INameFilter
 	{
 		private string pattern = "*";
 		public FileFilter()

@@ -36,7 +36,7 @@ private string url;
        
 		// The list and the item id are both required, so the request is never built without them.
 		if (StringUtil2.Tk(listName) || StringUtil2.Tk(itemId)) {
-			throw new uf(
+			throw new QueryException(
 				"07007", 
 				"SharePointException", 
 				ResourceStrings.Format("Both a List and an ItemId must be specified to return Attachments.", new System.Object[]{}));

@@ -21,7 +21,7 @@ namespace OAuthClient
 
 			// objectType must be "web" or "list" as matched by StringUtil2.kC.
 			if (!StringUtil2.kC("web", objectType) && !StringUtil2.kC("list", objectType)) {
-				throw new uf("07007", "SharePointException",
+				throw new QueryException("07007", "SharePointException",
 						"An ObjectType value must be one of web/list.");
 			}
 

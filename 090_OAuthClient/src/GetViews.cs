@@ -25,7 +25,7 @@ namespace OAuthClient
 			String viewId = context.GetInput("viewid");
 
 			if (StringUtil2.Tk(listName)) {
-				throw new uf("07007", "SharePointException", ResourceStrings.Format("The List must be specified to return Views.",
+				throw new QueryException("07007", "SharePointException", ResourceStrings.Format("The List must be specified to return Views.",
 						new Object[] { }));
 			}
 

@@ -51,7 +51,7 @@ namespace OAuthClient
 
  private void ParsePfx(byte[] data)
  {
- syp pfx = new syp();
+ PfxPdu pfx = new PfxPdu();
  pfx.j(data);
  syf safes = new syf();
  if(pfx.u.Y.t is ssI)
@@ -81,10 +81,10 @@ namespace OAuthClient
  contents.j(data);
  for (int index = 0; index < contents.B(); index++)
  {
- syr bag = (syr) contents.E(index);
- if (bag.H.t is shX)
+ SafeBag bag = (SafeBag) contents.E(index);
+ if (bag.H.t is CertBag)
  {
- shX certBag = (shX) bag.H.t;
+ CertBag certBag = (CertBag) bag.H.t;
  if (certBag.H.y.Equals("1.2.840.113549.1.9.22.1"))
  {
  sDy certificate = new sDy();
@@ -96,20 +96,20 @@ namespace OAuthClient
  j.Add(entry);
  }
  }
- else if (bag.H.t is shD)
+ else if (bag.H.t is ShroudedKeyBag)
  {
  BagEntry shrouded = new BagEntry();
  shrouded.LocalKeyId = GetAttribute(bag.dql.R, "1.2.840.113549.1.9.21");
  shrouded.FriendlyName = GetAttribute(bag.dql.R, "1.2.840.113549.1.9.20");
- shrouded.CertificateBag = (shD) bag.H.t;
+ shrouded.CertificateBag = (ShroudedKeyBag) bag.H.t;
  keyEntries.Add(shrouded);
  }
- else if (bag.H.t is shs)
+ else if (bag.H.t is PlainKeyBag)
  {
  BagEntry plain = new BagEntry();
  plain.LocalKeyId = GetAttribute(bag.dql.R, "1.2.840.113549.1.9.21");
  plain.FriendlyName = GetAttribute(bag.dql.R, "1.2.840.113549.1.9.20");
- plain.KeyBag = (shs) bag.H.t;
+ plain.KeyBag = (PlainKeyBag) bag.H.t;
  keyEntries.Add(plain);
  }
  }
@@ -119,7 +119,7 @@ namespace OAuthClient
  {
  for (int index = 0; index < attributes.Count; index++)
  {
- shy attribute = (shy) attributes[index];
+ BagAttribute attribute = (BagAttribute) attributes[index];
  if (attribute.H.y.Equals(oid))
  {
  EncryptionParameters value = attribute.d.E(0);
@@ -250,7 +250,7 @@ namespace OAuthClient
  byte[] encodedParameters = parameters.N();
  shQ pbeParameters = new shQ();
  pbeParameters.j(encodedParameters);
- hLW keyDerivation = new hLW();
+ PbeKeyDeriver keyDerivation = new PbeKeyDeriver();
  keyDerivation.S(pbeParameters.H.n);
  keyDerivation.H("SHA1");
  keyDerivation.g(U);
@@ -262,7 +262,7 @@ namespace OAuthClient
  {
  if (ConfigBase.gwl)
  throw new CryptoException(4001, "Cannot open certificate store: RC4 is not supported in FIPS compliance mode.");
- return hLL.r(data, key);
+ return Rc4Cipher.r(data, key);
  }
  if (algorithm.Equals("1.2.840.113549.1.12.1.3") || algorithm.Equals("1.2.840.113549.1.12.1.4"))
  {
@@ -330,7 +330,7 @@ namespace OAuthClient
  }
  }
 
- private byte[] GetPrivateKeyInfo(shD bag)
+ private byte[] GetPrivateKeyInfo(ShroudedKeyBag bag)
  {
  byte[] decrypted = null;
  sQs keyInfo;
@@ -413,7 +413,7 @@ namespace OAuthClient
  {
  if (keyEntries.Count > 0)
  {
- shD bag = ((BagEntry) keyEntries[0]).CertificateBag;
+ ShroudedKeyBag bag = ((BagEntry) keyEntries[0]).CertificateBag;
  byte[] decrypted = null;
  string algorithm = bag.Q.d.y;
  EncryptionParameters parameters = bag.Q.dqq;
@@ -461,7 +461,7 @@ namespace OAuthClient
  keyAlgorithm = keyInfo.H.d.y;
  if (keyAlgorithm.Equals("1.2.840.113549.1.1.1"))
  {
- sQX rsaKey = new sQX();
+ RsaPrivateKey rsaKey = new RsaPrivateKey();
  rsaKey.j(keyInfo.drg.n);
  BigNumber2 modulus = new BigNumber2(1, rsaKey.drj.n);
  BigNumber2 publicExponent = new BigNumber2(1, rsaKey.y.n);
@@ -471,7 +471,7 @@ namespace OAuthClient
  BigNumber2 exponent1 = new BigNumber2(1, rsaKey.O.n);
  BigNumber2 exponent2 = new BigNumber2(1, rsaKey.e.n);
  BigNumber2 coefficient = new BigNumber2(1, rsaKey.i.n);
- hmL rsaParameters = new hme(modulus, publicExponent, privateExponent, prime1, prime2, exponent1, exponent2, coefficient);
+ KeySequence rsaParameters = new RsaKeySequence(modulus, publicExponent, privateExponent, prime1, prime2, exponent1, exponent2, coefficient);
  return JwtSigner.pL("RSA").Tb(rsaParameters);
  }
  if (keyAlgorithm.Equals("1.2.840.10040.4.1"))
@@ -484,7 +484,7 @@ namespace OAuthClient
  BigNumber2 primeP = new BigNumber2(1, dsaDomain.H.n);
  BigNumber2 subprimeQ = new BigNumber2(1, dsaDomain.y.n);
  BigNumber2 generator = new BigNumber2(1, dsaDomain.g.n);
- hmL dsaParameters = new hmv(privateValue, primeP, subprimeQ, generator);
+ KeySequence dsaParameters = new DsaKeySequence(privateValue, primeP, subprimeQ, generator);
  return JwtSigner.pL("DSA").Tb(dsaParameters);
  }
  if (keyAlgorithm.Equals("1.2.840.10045.2.1"))

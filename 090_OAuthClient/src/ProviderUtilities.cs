@@ -1997,7 +1997,7 @@ namespace OAuthClient
 				}
 				else
 				{
-					SqlTable qName = XpQ.k (new SqlTokenizer (tok.Name));
+					SqlTable qName = TableNameReader.k (new SqlTokenizer (tok.Name));
 					String tableName = qName.GetName ();
 					// Table names are normalized through the same builder and nY, so lookups match
 					// on a canonical form.

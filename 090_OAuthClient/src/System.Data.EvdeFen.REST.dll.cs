@@ -13,7 +13,7 @@ namespace OAuthClient
 		public static bool IsEnabled = false;
 		public static bool IsLoaded = false;
 
-		private DTe settings;
+		private ITypeSource settings;
 
 		private static string cachedName = null;
 
@@ -47,7 +47,7 @@ namespace OAuthClient
 			Context = feedUrls.F(new ResultSink(null), null, null, settings, options);
 		}
 
-		public BusContextBase(string folder, string name, DTe contextSettings, int contextOptions)
+		public BusContextBase(string folder, string name, ITypeSource contextSettings, int contextOptions)
 		{
 			options = contextOptions;
 			EnsureFeedUrls(folder, name);
@@ -106,7 +106,7 @@ namespace OAuthClient
 		{
 		}
 
-		public ProviderSettings(string folder, string name, DTe contextSettings, int contextOptions) : base(folder, name, contextSettings, contextOptions)
+		public ProviderSettings(string folder, string name, ITypeSource contextSettings, int contextOptions) : base(folder, name, contextSettings, contextOptions)
 		{
 		}
 
@@ -1238,7 +1238,7 @@ namespace OAuthClient
 		}
 	}
 
-	internal class CamlQueryTemplates : Qrv
+	internal class CamlQueryTemplates : QueryTemplateBase
 	{
 		private static string SelectColumnsKey = "SPSelectColumns";
 
@@ -1535,32 +1535,32 @@ namespace OAuthClient
 		{
 			if (forWriting)
 			{
-				return CreateSinkFromObject(source, bGD.Write);
+				return CreateSinkFromObject(source, StreamDirection.Write);
 			}
-			return CreateFromStream(source, bGD.Read, bufferSize);
+			return CreateFromStream(source, StreamDirection.Read, bufferSize);
 		}
 
-		public static IDataStream CreateFromStream(object source, bGD direction, int bufferSize)
+		public static IDataStream CreateFromStream(object source, StreamDirection direction, int bufferSize)
 		{
 			if (source == null)
 			{
 				return null;
 			}
-			if (source is Stream && direction == bGD.Read)
+			if (source is Stream && direction == StreamDirection.Read)
 			{
 				return new InputStreamSource(source as Stream);
 			}
 			return null;
 		}
 
-		public static IDataStream CreateSinkFromObject(object target, bGD direction)
+		public static IDataStream CreateSinkFromObject(object target, StreamDirection direction)
 		{
-			if (target != null && target is Stream && direction == bGD.Write)
+			if (target != null && target is Stream && direction == StreamDirection.Write)
 			{
 				return new OutputStreamSink(target as Stream);
 			}
 			// The memory direction ignores the target and collects output in a new in-memory sink.
-			if (direction == bGD.Memory)
+			if (direction == StreamDirection.Memory)
 			{
 				return new LogStreamSink();
 			}

@@ -2,14 +2,14 @@ namespace OAuthClient {
     using MelmeTro;
 
     /// <summary>
-    /// Asks the DTe source for a type first and uses the bQW lookup when there is no source or it
+    /// Asks the ITypeSource source for a type first and uses the ITypeLookup lookup when there is no source or it
     /// finds no type.
     /// </summary>
     sealed partial class TypeResolver : bQL {
-        private bQW fallback;
-        private DTe typeSource;
+        private ITypeLookup fallback;
+        private ITypeSource typeSource;
 
-        public TypeResolver(bQW state, DTe prop) {
+        public TypeResolver(ITypeLookup state, ITypeSource prop) {
             fallback = state;
             typeSource = prop;
         }

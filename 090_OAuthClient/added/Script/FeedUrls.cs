@@ -35,7 +35,7 @@ namespace OAuthClient
 		/// finds types through the settings first, logs to the host's log and queues its asynchronous calls on the
 		/// host's event queue.
 		/// </summary>
-		public MIRORELContext F(ResultSink sink, BinaryValue input, BinaryValue output, DTe settings, int mode)
+		public MIRORELContext F(ResultSink sink, BinaryValue input, BinaryValue output, ITypeSource settings, int mode)
 		{
 			ExecutionContext2 context = new ExecutionContext2(sink, null);
 			context.O = input;
@@ -136,7 +136,7 @@ namespace OAuthClient
 		private static readonly ArrayList handlers = new ArrayList();
 
 		/// <summary>The types of the loaded assemblies by full name, the lookup that TypeResolver falls back on.</summary>
-		private sealed class AssemblyTypes : bQW
+		private sealed class AssemblyTypes : ITypeLookup
 		{
 			public bQA hA(string name, int kind)
 			{
@@ -284,7 +284,7 @@ namespace OAuthClient
 		internal bXQ Queue;
 
 		/// <summary>The type source of the host context.</summary>
-		internal DTe Settings;
+		internal ITypeSource Settings;
 
 		/// <summary>Calls the feed asynchronously: it is queued on the host's event queue and its items go to the callback.</summary>
 		public void t(string name, Item input, MIRORELCallback callback, Item output, Item meta)

@@ -55,7 +55,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>A table name read from a tokenizer ("catalog.schema.table", "schema.table" or "table"), as the engine's grammar reads it.</summary>
-	internal static class XpQ
+	internal static class TableNameReader
 	{
 		public static SqlTable k(SqlTokenizer tokenizer) { return SqlFunctions.AliasHelper.ParseTableName(tokenizer, null); }
 	}

@@ -151,11 +151,11 @@ namespace OAuthClient
 	/// the operation needs is missing), after 089's QueryException (state, message, details): raised into the script
 	/// as a MIRORELException with the message as its code and the details as its text.
 	/// </summary>
-	internal class uf : MIRORELException
+	internal class QueryException : MIRORELException
 	{
 		private readonly string sqlState;
 
-		public uf(string sqlState, string message, string details) : base(message, details)
+		public QueryException(string sqlState, string message, string details) : base(message, details)
 		{
 			this.sqlState = sqlState;
 		}

@@ -112,7 +112,7 @@ namespace OAuthClient
 	}
 
 	// 088's KeySequence: a private key's specification
-	internal abstract class hmL
+	internal abstract class KeySequence
 	{
 		internal abstract AsymmetricKeyParameter Key();
 
@@ -120,21 +120,21 @@ namespace OAuthClient
 	}
 
 	// 088's RsaKeySequence: modulus, public and private exponent, primes, CRT exponents, coefficient
-	internal sealed class hme : hmL
+	internal sealed class RsaKeySequence : KeySequence
 	{
 		private readonly BigNumber2[] values;
 
-		public hme(BigNumber2 n, BigNumber2 e, BigNumber2 d, BigNumber2 p, BigNumber2 q, BigNumber2 dp, BigNumber2 dq, BigNumber2 qInv) { values = new[] { n, e, d, p, q, dp, dq, qInv }; }
+		public RsaKeySequence(BigNumber2 n, BigNumber2 e, BigNumber2 d, BigNumber2 p, BigNumber2 q, BigNumber2 dp, BigNumber2 dq, BigNumber2 qInv) { values = new[] { n, e, d, p, q, dp, dq, qInv }; }
 
 		internal override AsymmetricKeyParameter Key() { return new RsaPrivateCrtKeyParameters(Big(values[0]), Big(values[1]), Big(values[2]), Big(values[3]), Big(values[4]), Big(values[5]), Big(values[6]), Big(values[7])); }
 	}
 
 	// 088's DsaKeySequence: the private value and p, q, g
-	internal sealed class hmv : hmL
+	internal sealed class DsaKeySequence : KeySequence
 	{
 		private readonly BigNumber2 x, p, q, g;
 
-		public hmv(BigNumber2 x, BigNumber2 p, BigNumber2 q, BigNumber2 g) { this.x = x; this.p = p; this.q = q; this.g = g; }
+		public DsaKeySequence(BigNumber2 x, BigNumber2 p, BigNumber2 q, BigNumber2 g) { this.x = x; this.p = p; this.q = q; this.g = g; }
 
 		internal override AsymmetricKeyParameter Key() { return new DsaPrivateKeyParameters(Big(x), new DsaParameters(Big(p), Big(q), Big(g))); }
 	}
@@ -146,9 +146,9 @@ namespace OAuthClient
 
 		public KeySpecFactory(string algorithm) { this.algorithm = algorithm; }
 
-		public hmG Tb(hmL spec)
+		public hmG Tb(KeySequence spec)
 		{
-			if ((algorithm == "RSA" && spec is hme) || (algorithm == "DSA" && spec is hmv)) return new hmG(spec.Key());
+			if ((algorithm == "RSA" && spec is RsaKeySequence) || (algorithm == "DSA" && spec is DsaKeySequence)) return new hmG(spec.Key());
 			throw new CryptographicException("Inappropriate key specification for " + algorithm + ".");
 		}
 	}
@@ -238,7 +238,7 @@ namespace OAuthClient
 
 	// 088's PbeKeyDeriver: the PKCS#12 key derivation (RFC 7292, appendix B); S the salt, H the hash, g the password,
 	// H(iterations, bytes) the key (ID 1), g(iterations, bytes) the IV (ID 2)
-	internal sealed class hLW
+	internal sealed class PbeKeyDeriver
 	{
 		private byte[] salt = new byte[0];
 		private string hashName = "SHA1";
@@ -265,7 +265,7 @@ namespace OAuthClient
 	}
 
 	// 088's Rc4Cipher
-	internal static class hLL
+	internal static class Rc4Cipher
 	{
 		public static byte[] r(byte[] data, byte[] key)
 		{

@@ -230,7 +230,7 @@ namespace OAuthClient
 	}
 
 	// 088's PfxPdu: u the authenticated safe (a ContentInfo), then the MAC data, which is not checked
-	internal sealed class syp : AsnSequence
+	internal sealed class PfxPdu : AsnSequence
 	{
 		internal AsnInt Version = new AsnInt();
 		internal Inflater u = new Inflater();
@@ -243,7 +243,7 @@ namespace OAuthClient
 	internal sealed class syf : AsnList<Inflater> { public syf() : base(48) { } }
 
 	// 088's SafeContentsList: the SafeBags
-	internal sealed class syv : AsnList<syr> { public syv() : base(48) { } }
+	internal sealed class syv : AsnList<SafeBag> { public syv() : base(48) { } }
 
 	// 088's VersionedSequence (EncryptedData): w the encrypted content info
 	internal sealed class sDW : AsnSequence
@@ -264,23 +264,23 @@ namespace OAuthClient
 		protected override EncryptionParameters[] Fields() { return new EncryptionParameters[] { Type, q, w }; }
 	}
 
-	// 088's SafeBag: H holds keyBag (shs), pkcs8ShroudedKeyBag (shD), certBag (shX) or another bag as read; dql its attributes
-	internal sealed class syr : AsnSequence
+	// 088's SafeBag: H holds keyBag (PlainKeyBag), pkcs8ShroudedKeyBag (ShroudedKeyBag), certBag (CertBag) or another bag as read; dql its attributes
+	internal sealed class SafeBag : AsnSequence
 	{
 		internal AsnOid Id = new AsnOid();
 		internal AsnExplicit H;
-		internal AsnList<shy> dql = new AsnList<shy>(49) { Optional = true };
+		internal AsnList<BagAttribute> dql = new AsnList<BagAttribute>(49) { Optional = true };
 
-		public syr()
+		public SafeBag()
 		{
-			H = new AsnExplicit(() => Id.y == "1.2.840.113549.1.12.10.1.1" ? new shs() : Id.y == "1.2.840.113549.1.12.10.1.2" ? new shD() : Id.y == "1.2.840.113549.1.12.10.1.3" ? new shX() : new EncryptionParameters());
+			H = new AsnExplicit(() => Id.y == "1.2.840.113549.1.12.10.1.1" ? new PlainKeyBag() : Id.y == "1.2.840.113549.1.12.10.1.2" ? new ShroudedKeyBag() : Id.y == "1.2.840.113549.1.12.10.1.3" ? new CertBag() : new EncryptionParameters());
 		}
 
 		protected override EncryptionParameters[] Fields() { return new EncryptionParameters[] { Id, H, dql }; }
 	}
 
 	// 088's SecretBag (CertBag): H the certificate type, dqn its [0] value (shG)
-	internal sealed class shX : AsnSequence
+	internal sealed class CertBag : AsnSequence
 	{
 		internal AsnOid H = new AsnOid();
 		internal AsnExplicit dqn = new AsnExplicit(() => new shG());
@@ -289,7 +289,7 @@ namespace OAuthClient
 	}
 
 	// 088's ShroudedKeyBag (EncryptedPrivateKeyInfo): Q the encryption algorithm, S the encrypted key
-	internal partial class shD : AsnSequence
+	internal partial class ShroudedKeyBag : AsnSequence
 	{
 		internal AsnAlgorithm Q = new AsnAlgorithm();
 		internal EncryptionParameters S = new EncryptionParameters(4);
@@ -298,10 +298,10 @@ namespace OAuthClient
 	}
 
 	// 088's KeyBag: a plain PrivateKeyInfo
-	internal partial class shs : sQs { }
+	internal partial class PlainKeyBag : sQs { }
 
 	// 088's BagAttribute: H its type, d its SET of values
-	internal sealed class shy : AsnSequence
+	internal sealed class BagAttribute : AsnSequence
 	{
 		internal AsnOid H = new AsnOid();
 		internal AsnList<EncryptionParameters> d = new AsnList<EncryptionParameters>(49);
@@ -348,7 +348,7 @@ namespace OAuthClient
 	}
 
 	// 088's RsaPrivateKey (PKCS#1): the modulus (drj), exponents (y public, g private), primes (S, f), CRT exponents (O, e) and coefficient (i)
-	internal sealed class sQX : AsnSequence
+	internal sealed class RsaPrivateKey : AsnSequence
 	{
 		internal AsnInt Version = new AsnInt();
 		internal sQL drj = new sQL(), y = new sQL(), g = new sQL(), S = new sQL(), f = new sQL(), O = new sQL(), e = new sQL(), i = new sQL();
