@@ -29,7 +29,7 @@ namespace ODataProvider {
 
     /// <summary>The prefetching page reader that PagedResultProvider.RequestPages asks for as many pages as it has free
     /// slots (087's PrefetchingPageReader at the same place): i its MaxConcurrency, a its ActiveTokens.</summary>
-    internal abstract class QyA : PageReaderBase {
+    internal abstract class PrefetchingPageReader : PageReaderBase {
         public int i;
         public System.Collections.Generic.List<string> a = new System.Collections.Generic.List<string>();
     }

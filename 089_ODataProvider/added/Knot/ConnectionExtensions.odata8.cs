@@ -20,7 +20,7 @@ namespace ODataProvider {
 namespace ODataProvider {
     /// <summary>The table type extension a connection uses when it is given none (ODataConnection2.GetTableTypeExtension;
     /// 088's first-commit TableTypeProvider at the same place): tables are of type TABLE, views of type VIEW.</summary>
-    internal class QQm : ITableTypeExtension, ISupportConnection {
+    internal class TableTypeProvider : ITableTypeExtension, ISupportConnection {
         private IDataConnection connection;
 
         public void SetConnection(IDataConnection value) { connection = value; }

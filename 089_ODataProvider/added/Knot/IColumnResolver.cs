@@ -64,7 +64,7 @@ namespace ODataProvider {
 
         /// <summary>Over the columns of a GetSchema collection (AdoConnection): each by the system table column that the select
         /// list reads ("Source as Name"), its name as alias, and its data type, as AdoConnection.BuildResultSet describes them.</summary>
-        public ParameterBinder(PVr[] columns) : this(System.Array.ConvertAll(columns, c => (ColumnInfo)new MetaInfo(-1, "", "", "", "", c.Source, c.Name, c.DataType, 0, 2000, 0, 0, false, false, false, true, true, false, false, null, null, null))) {
+        public ParameterBinder(SchemaCollectionColumn[] columns) : this(System.Array.ConvertAll(columns, c => (ColumnInfo)new MetaInfo(-1, "", "", "", "", c.Source, c.Name, c.DataType, 0, 2000, 0, 0, false, false, false, true, true, false, false, null, null, null))) {
         }
 
         public ColumnInfo rq(SqlTable table, SqlColumn column) {

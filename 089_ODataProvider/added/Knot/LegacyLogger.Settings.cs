@@ -1,7 +1,7 @@
 // The settings that ODataConnection2.InitializeLogger gives the connection's logger, after their readable twins in 088
 // (ModuleLogger's LoggerAdapter, LogHandle and FileLogger, which ODataConnection2's twin ProviderConnection sets at the same
 // place): t the listener of each line (the ADO.NET connection, IStringWriter: its info messages, each line with its level),
-// i the custom log (CustomizedLog: PTd, 088's WriteLogProxy, calls the application's object's writeLog(int, string) by
+// i the custom log (CustomizedLog: WriteLogProxy, 088's WriteLogProxy, calls the application's object's writeLog(int, string) by
 // name, found without case), K the log modules kept (names separated by ';', none: all; a message without a module always
 // passes), E the prefix of each line. C (the log's name, "OData", which 088's sinks keep and never read) is not written.
 using System;
@@ -16,7 +16,7 @@ namespace ODataProvider {
             if (m != null) m.Listener = sink == null ? null : new Action<string, int>((line, level) => sink.WriteNamedInt(line, level));
         }
 
-        public void i(PTd custom) {
+        public void i(WriteLogProxy custom) {
             if (m != null) m.CustomWriter = custom == null ? null : new Action<int, string>(custom.WriteLog);
         }
 
@@ -39,11 +39,11 @@ namespace ODataProvider {
     }
 
     /// <summary>The application's custom log (088's WriteLogProxy): its writeLog(int level, string message), called by name.</summary>
-    internal sealed class PTd {
+    internal sealed class WriteLogProxy {
         private readonly object target;
         private readonly MethodInfo method;
 
-        public PTd(object target) {
+        public WriteLogProxy(object target) {
             this.target = target;
             foreach (MethodInfo candidate in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)) {
                 ParameterInfo[] parameters = candidate.GetParameters();

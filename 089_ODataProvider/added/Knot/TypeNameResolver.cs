@@ -13,7 +13,7 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
     /// <summary>A column of a schema collection: its name, the system table column it is read from, and its data type.</summary>
-    internal sealed class PVr {
+    internal sealed class SchemaCollectionColumn {
         public readonly string Name;
         public readonly string Source;
         public readonly int DataType;
@@ -21,26 +21,26 @@ namespace ODataProvider {
         public readonly string Label;
         public readonly object Formula;
 
-        public PVr(string name, string source, int dataType) {
+        public SchemaCollectionColumn(string name, string source, int dataType) {
             this.Name = name;
             this.Source = source;
             this.DataType = dataType;
         }
 
-        public PVr(string name, int dataType) : this(name, name, dataType) {
+        public SchemaCollectionColumn(string name, int dataType) : this(name, name, dataType) {
         }
     }
 
     /// <summary>A schema collection as MetaDataCollections lists it: its name, its restrictions and its number of restrictions.</summary>
-    internal sealed class PVP {
+    internal sealed class SchemaCollection {
         public readonly string Name;
-        public readonly PVQ[] Columns;
+        public readonly SchemaRestriction[] Columns;
         public readonly int ColumnCount;
 
-        public PVP(string name, PVQ[] restrictions) : this(name, restrictions, restrictions.Length) {
+        public SchemaCollection(string name, SchemaRestriction[] restrictions) : this(name, restrictions, restrictions.Length) {
         }
 
-        public PVP(string name, PVQ[] restrictions, int count) {
+        public SchemaCollection(string name, SchemaRestriction[] restrictions, int count) {
             this.Name = name;
             this.Columns = restrictions;
             this.ColumnCount = count;
@@ -48,12 +48,12 @@ namespace ODataProvider {
     }
 
     /// <summary>A restriction of a schema collection: its name, its default (none) and its number (from 1).</summary>
-    internal sealed class PVQ {
+    internal sealed class SchemaRestriction {
         public readonly string Name;
         public readonly string Alias;
         public readonly int Width;
 
-        public PVQ(string name, int index) {
+        public SchemaRestriction(string name, int index) {
             this.Name = name;
             this.Width = index + 1;
         }
@@ -65,84 +65,84 @@ namespace ODataProvider {
         private const int B = ColumnInfo.DATA_TYPE_BOOLEAN;
 
         /// <summary>Tables (sys_tables).</summary>
-        public static readonly PVr[] ikj = TableColumns();
+        public static readonly SchemaCollectionColumn[] ikj = TableColumns();
         /// <summary>Views (sys_tables, view types).</summary>
-        public static readonly PVr[] ikk = TableColumns();
+        public static readonly SchemaCollectionColumn[] ikk = TableColumns();
         /// <summary>Columns (sys_tablecolumns).</summary>
-        public static readonly PVr[] ikm = ColumnColumns();
+        public static readonly SchemaCollectionColumn[] ikm = ColumnColumns();
         /// <summary>ViewColumns (sys_tablecolumns).</summary>
-        public static readonly PVr[] ikt = ColumnColumns();
+        public static readonly SchemaCollectionColumn[] ikt = ColumnColumns();
 
         /// <summary>Procedures (sys_procedures).</summary>
-        public static readonly PVr[] ikn = {
-            new PVr("SPECIFIC_CATALOG", "CatalogName", S), new PVr("SPECIFIC_SCHEMA", "SchemaName", S), new PVr("SPECIFIC_NAME", "ProcedureName", S),
-            new PVr("ROUTINE_CATALOG", "CatalogName", S), new PVr("ROUTINE_SCHEMA", "SchemaName", S), new PVr("ROUTINE_NAME", "ProcedureName", S),
-            new PVr("ROUTINE_TYPE", "ProcedureType", S), new PVr("DESCRIPTION", "Description", S)
+        public static readonly SchemaCollectionColumn[] ikn = {
+            new SchemaCollectionColumn("SPECIFIC_CATALOG", "CatalogName", S), new SchemaCollectionColumn("SPECIFIC_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("SPECIFIC_NAME", "ProcedureName", S),
+            new SchemaCollectionColumn("ROUTINE_CATALOG", "CatalogName", S), new SchemaCollectionColumn("ROUTINE_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("ROUTINE_NAME", "ProcedureName", S),
+            new SchemaCollectionColumn("ROUTINE_TYPE", "ProcedureType", S), new SchemaCollectionColumn("DESCRIPTION", "Description", S)
         };
 
         /// <summary>ProcedureParameters (sys_procedureparameters).</summary>
-        public static readonly PVr[] G = {
-            new PVr("SPECIFIC_CATALOG", "CatalogName", S), new PVr("SPECIFIC_SCHEMA", "SchemaName", S), new PVr("SPECIFIC_NAME", "ProcedureName", S),
-            new PVr("ORDINAL_POSITION", "Ordinal", I), new PVr("PARAMETER_MODE", "Direction", S), new PVr("PARAMETER_NAME", "ColumnName", S),
-            new PVr("DATA_TYPE", "DataTypeName", S), new PVr("PROVIDER_DATA_TYPE", "DataType", I), new PVr("CHARACTER_MAXIMUM_LENGTH", "Length", I),
-            new PVr("NUMERIC_PRECISION", "NumericPrecision", I), new PVr("NUMERIC_SCALE", "NumericScale", I), new PVr("IS_NULLABLE", "IsNullable", B),
-            new PVr("DESCRIPTION", "Description", S)
+        public static readonly SchemaCollectionColumn[] G = {
+            new SchemaCollectionColumn("SPECIFIC_CATALOG", "CatalogName", S), new SchemaCollectionColumn("SPECIFIC_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("SPECIFIC_NAME", "ProcedureName", S),
+            new SchemaCollectionColumn("ORDINAL_POSITION", "Ordinal", I), new SchemaCollectionColumn("PARAMETER_MODE", "Direction", S), new SchemaCollectionColumn("PARAMETER_NAME", "ColumnName", S),
+            new SchemaCollectionColumn("DATA_TYPE", "DataTypeName", S), new SchemaCollectionColumn("PROVIDER_DATA_TYPE", "DataType", I), new SchemaCollectionColumn("CHARACTER_MAXIMUM_LENGTH", "Length", I),
+            new SchemaCollectionColumn("NUMERIC_PRECISION", "NumericPrecision", I), new SchemaCollectionColumn("NUMERIC_SCALE", "NumericScale", I), new SchemaCollectionColumn("IS_NULLABLE", "IsNullable", B),
+            new SchemaCollectionColumn("DESCRIPTION", "Description", S)
         };
 
         /// <summary>Indexes (sys_indexes).</summary>
-        public static readonly PVr[] b = {
-            new PVr("INDEX_CATALOG", "CatalogName", S), new PVr("INDEX_SCHEMA", "SchemaName", S), new PVr("TABLE_NAME", "TableName", S),
-            new PVr("INDEX_NAME", "IndexName", S), new PVr("IS_UNIQUE", "IsUnique", B), new PVr("IS_PRIMARY", "IsPrimary", B), new PVr("TYPE_DESC", "Type", S)
+        public static readonly SchemaCollectionColumn[] b = {
+            new SchemaCollectionColumn("INDEX_CATALOG", "CatalogName", S), new SchemaCollectionColumn("INDEX_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("TABLE_NAME", "TableName", S),
+            new SchemaCollectionColumn("INDEX_NAME", "IndexName", S), new SchemaCollectionColumn("IS_UNIQUE", "IsUnique", B), new SchemaCollectionColumn("IS_PRIMARY", "IsPrimary", B), new SchemaCollectionColumn("TYPE_DESC", "Type", S)
         };
 
         /// <summary>IndexColumns (sys_indexes).</summary>
-        public static readonly PVr[] iko = {
-            new PVr("INDEX_CATALOG", "CatalogName", S), new PVr("INDEX_SCHEMA", "SchemaName", S), new PVr("TABLE_NAME", "TableName", S),
-            new PVr("INDEX_NAME", "IndexName", S), new PVr("COLUMN_NAME", "ColumnName", S), new PVr("ORDINAL_POSITION", "Ordinal_Position", I),
-            new PVr("SORT_ORDER", "SortOrder", S)
+        public static readonly SchemaCollectionColumn[] iko = {
+            new SchemaCollectionColumn("INDEX_CATALOG", "CatalogName", S), new SchemaCollectionColumn("INDEX_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("TABLE_NAME", "TableName", S),
+            new SchemaCollectionColumn("INDEX_NAME", "IndexName", S), new SchemaCollectionColumn("COLUMN_NAME", "ColumnName", S), new SchemaCollectionColumn("ORDINAL_POSITION", "Ordinal_Position", I),
+            new SchemaCollectionColumn("SORT_ORDER", "SortOrder", S)
         };
 
         /// <summary>ForeignKeys (sys_foreignkeys).</summary>
-        public static readonly PVr[] ikp = {
-            new PVr("TABLE_CATALOG", "CatalogName", S), new PVr("TABLE_SCHEMA", "SchemaName", S), new PVr("TABLE_NAME", "TableName", S),
-            new PVr("CONSTRAINT_NAME", "ForeignKeyName", S), new PVr("COLUMN_NAME", "ColumnName", S), new PVr("PRIMARY_KEY_NAME", "PrimaryKeyName", S),
-            new PVr("REFERENCED_TABLE_CATALOG", "ReferencedCatalogName", S), new PVr("REFERENCED_TABLE_SCHEMA", "ReferencedSchemaName", S),
-            new PVr("REFERENCED_TABLE_NAME", "ReferencedTableName", S), new PVr("REFERENCED_COLUMN_NAME", "ReferencedColumnName", S),
-            new PVr("ORDINAL_POSITION", "KeySeq", I), new PVr("UPDATE_RULE", "UpdateRule", S), new PVr("DELETE_RULE", "DeleteRule", S)
+        public static readonly SchemaCollectionColumn[] ikp = {
+            new SchemaCollectionColumn("TABLE_CATALOG", "CatalogName", S), new SchemaCollectionColumn("TABLE_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("TABLE_NAME", "TableName", S),
+            new SchemaCollectionColumn("CONSTRAINT_NAME", "ForeignKeyName", S), new SchemaCollectionColumn("COLUMN_NAME", "ColumnName", S), new SchemaCollectionColumn("PRIMARY_KEY_NAME", "PrimaryKeyName", S),
+            new SchemaCollectionColumn("REFERENCED_TABLE_CATALOG", "ReferencedCatalogName", S), new SchemaCollectionColumn("REFERENCED_TABLE_SCHEMA", "ReferencedSchemaName", S),
+            new SchemaCollectionColumn("REFERENCED_TABLE_NAME", "ReferencedTableName", S), new SchemaCollectionColumn("REFERENCED_COLUMN_NAME", "ReferencedColumnName", S),
+            new SchemaCollectionColumn("ORDINAL_POSITION", "KeySeq", I), new SchemaCollectionColumn("UPDATE_RULE", "UpdateRule", S), new SchemaCollectionColumn("DELETE_RULE", "DeleteRule", S)
         };
 
         /// <summary>MetaDataCollections, the rows of GetMetadataCollectionRows.</summary>
-        public static readonly PVr[] J = { new PVr("CollectionName", S), new PVr("NumberOfRestrictions", S), new PVr("NumberOfIdentifierParts", S) };
+        public static readonly SchemaCollectionColumn[] J = { new SchemaCollectionColumn("CollectionName", S), new SchemaCollectionColumn("NumberOfRestrictions", S), new SchemaCollectionColumn("NumberOfIdentifierParts", S) };
 
         /// <summary>Restrictions, the rows of GetRestrictionRows.</summary>
-        public static readonly PVr[] ikq = { new PVr("CollectionName", S), new PVr("RestrictionName", S), new PVr("RestrictionDefault", S), new PVr("RestrictionNumber", S) };
+        public static readonly SchemaCollectionColumn[] ikq = { new SchemaCollectionColumn("CollectionName", S), new SchemaCollectionColumn("RestrictionName", S), new SchemaCollectionColumn("RestrictionDefault", S), new SchemaCollectionColumn("RestrictionNumber", S) };
 
         /// <summary>ReservedWords, one word a row.</summary>
-        public static readonly PVr[] ikr = { new PVr("ReservedWord", S) };
+        public static readonly SchemaCollectionColumn[] ikr = { new SchemaCollectionColumn("ReservedWord", S) };
 
         /// <summary>DataTypes, in the order of CreateDataTypeRow: the six type columns, then the flags in alphabetical order.</summary>
-        public static readonly PVr[] iks = {
-            new PVr("TypeName", S), new PVr("ProviderDbType", I), new PVr("ColumnSize", I), new PVr("CreateFormat", S), new PVr("CreateParameters", S),
-            new PVr("DataType", S), new PVr("IsAutoIncrementable", S), new PVr("IsBestMatch", S), new PVr("IsCaseSensitive", S),
-            new PVr("IsConcurrencyType", S), new PVr("IsFixedLength", S), new PVr("IsFixedPrecisionScale", S), new PVr("IsLiteralSupported", S),
-            new PVr("IsLong", S), new PVr("IsNullable", S), new PVr("IsSearchable", S), new PVr("IsSearchableWithLike", S), new PVr("IsUnsigned", S),
-            new PVr("LiteralPrefix", S), new PVr("LiteralSuffix", S), new PVr("MaximumScale", I), new PVr("MinimumScale", I)
+        public static readonly SchemaCollectionColumn[] iks = {
+            new SchemaCollectionColumn("TypeName", S), new SchemaCollectionColumn("ProviderDbType", I), new SchemaCollectionColumn("ColumnSize", I), new SchemaCollectionColumn("CreateFormat", S), new SchemaCollectionColumn("CreateParameters", S),
+            new SchemaCollectionColumn("DataType", S), new SchemaCollectionColumn("IsAutoIncrementable", S), new SchemaCollectionColumn("IsBestMatch", S), new SchemaCollectionColumn("IsCaseSensitive", S),
+            new SchemaCollectionColumn("IsConcurrencyType", S), new SchemaCollectionColumn("IsFixedLength", S), new SchemaCollectionColumn("IsFixedPrecisionScale", S), new SchemaCollectionColumn("IsLiteralSupported", S),
+            new SchemaCollectionColumn("IsLong", S), new SchemaCollectionColumn("IsNullable", S), new SchemaCollectionColumn("IsSearchable", S), new SchemaCollectionColumn("IsSearchableWithLike", S), new SchemaCollectionColumn("IsUnsigned", S),
+            new SchemaCollectionColumn("LiteralPrefix", S), new SchemaCollectionColumn("LiteralSuffix", S), new SchemaCollectionColumn("MaximumScale", I), new SchemaCollectionColumn("MinimumScale", I)
         };
 
-        private static PVr[] TableColumns() {
-            return new PVr[] {
-                new PVr("TABLE_CATALOG", "CatalogName", S), new PVr("TABLE_SCHEMA", "SchemaName", S), new PVr("TABLE_NAME", "TableName", S),
-                new PVr("TABLE_TYPE", "TableType", S), new PVr("DESCRIPTION", "Description", S), new PVr("IS_UPDATEABLE", "IsUpdateable", B)
+        private static SchemaCollectionColumn[] TableColumns() {
+            return new SchemaCollectionColumn[] {
+                new SchemaCollectionColumn("TABLE_CATALOG", "CatalogName", S), new SchemaCollectionColumn("TABLE_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("TABLE_NAME", "TableName", S),
+                new SchemaCollectionColumn("TABLE_TYPE", "TableType", S), new SchemaCollectionColumn("DESCRIPTION", "Description", S), new SchemaCollectionColumn("IS_UPDATEABLE", "IsUpdateable", B)
             };
         }
 
-        private static PVr[] ColumnColumns() {
-            return new PVr[] {
-                new PVr("TABLE_CATALOG", "CatalogName", S), new PVr("TABLE_SCHEMA", "SchemaName", S), new PVr("TABLE_NAME", "TableName", S),
-                new PVr("COLUMN_NAME", "ColumnName", S), new PVr("ORDINAL_POSITION", "Ordinal", I), new PVr("IS_NULLABLE", "IsNullable", B),
-                new PVr("DATA_TYPE", "DataTypeName", S), new PVr("PROVIDER_DATA_TYPE", "DataType", I), new PVr("CHARACTER_MAXIMUM_LENGTH", "Length", I),
-                new PVr("NUMERIC_PRECISION", "NumericPrecision", I), new PVr("NUMERIC_SCALE", "NumericScale", I), new PVr("IS_KEY", "IsKey", B),
-                new PVr("IS_AUTOINCREMENT", "IsAutoIncrement", B), new PVr("IS_READONLY", "IsReadOnly", B), new PVr("DESCRIPTION", "Description", S)
+        private static SchemaCollectionColumn[] ColumnColumns() {
+            return new SchemaCollectionColumn[] {
+                new SchemaCollectionColumn("TABLE_CATALOG", "CatalogName", S), new SchemaCollectionColumn("TABLE_SCHEMA", "SchemaName", S), new SchemaCollectionColumn("TABLE_NAME", "TableName", S),
+                new SchemaCollectionColumn("COLUMN_NAME", "ColumnName", S), new SchemaCollectionColumn("ORDINAL_POSITION", "Ordinal", I), new SchemaCollectionColumn("IS_NULLABLE", "IsNullable", B),
+                new SchemaCollectionColumn("DATA_TYPE", "DataTypeName", S), new SchemaCollectionColumn("PROVIDER_DATA_TYPE", "DataType", I), new SchemaCollectionColumn("CHARACTER_MAXIMUM_LENGTH", "Length", I),
+                new SchemaCollectionColumn("NUMERIC_PRECISION", "NumericPrecision", I), new SchemaCollectionColumn("NUMERIC_SCALE", "NumericScale", I), new SchemaCollectionColumn("IS_KEY", "IsKey", B),
+                new SchemaCollectionColumn("IS_AUTOINCREMENT", "IsAutoIncrement", B), new SchemaCollectionColumn("IS_READONLY", "IsReadOnly", B), new SchemaCollectionColumn("DESCRIPTION", "Description", S)
             };
         }
 

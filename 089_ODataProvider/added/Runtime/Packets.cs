@@ -57,7 +57,7 @@ namespace ODataProvider {
     /// implements): open or create a stream, move, delete, create a folder, the file's name and its
     /// last change.
     /// </summary>
-    internal interface mhO {
+    internal interface IFileAccess {
         System.IO.Stream OpenFile(string path, string mode, bool bReadOnly);
         void MoveFile(string oldPath, string newName);
         void DeleteFile(string path);

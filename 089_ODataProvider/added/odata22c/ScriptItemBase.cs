@@ -98,12 +98,12 @@ namespace ODataProvider {
     }
 
     // 087's IErrorSink (ErrorReporter.ReportError): zO reports an error of a run
-    internal interface mhn {
+    internal interface IErrorSink {
         void zO(Exception error);
     }
 
     // 087's ErrorReporter: the run's errors go to the logger the run was given ("logger", EntityProvider)
-    internal sealed class RunErrorLog : mhn {
+    internal sealed class RunErrorLog : IErrorSink {
         private readonly RequestContext context;
 
         public RunErrorLog(RequestContext context) { this.context = context; }

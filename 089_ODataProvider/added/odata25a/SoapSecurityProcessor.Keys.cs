@@ -144,7 +144,7 @@ namespace ODataProvider {
     }
 
     // 088's AesKeyWrap.n: AES key unwrap (RFC 3394) of count bytes from offset under the key-encryption key
-    internal sealed class APP {
+    internal sealed class AesKeyWrap {
         public byte[] u(byte[] kek, byte[] data, int offset, int count) {
             var engine = new AesWrapEngine();
             engine.Init(false, new KeyParameter(kek));
@@ -156,7 +156,7 @@ namespace ODataProvider {
     /// 088's CertificateStore as ValidateSignerChain uses it: K the trusted CA certificates, t the signer's chain built
     /// against them (the system's roots when there are none); 0 when it ends in a trusted root, 0x20 (the twin's untrusted bit) when not.
     /// </summary>
-    internal sealed class AhO {
+    internal sealed class CertificateStore {
         private ObjectList2 trusted = new ObjectList2();
 
         public void K(ObjectList2 certificates) { trusted = certificates; }

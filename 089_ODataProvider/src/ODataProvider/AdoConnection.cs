@@ -475,7 +475,7 @@ namespace ODataProvider
             return QueryTables(restrictions, TypeNameResolver.ikj, tableTypes);
         }
 
-        IResultSet QueryTables(string[] restrictions, PVr[] columns, ITableTypeExtension tableTypeExtension)
+        IResultSet QueryTables(string[] restrictions, SchemaCollectionColumn[] columns, ITableTypeExtension tableTypeExtension)
         {
             ItemList2<SqlConditionNode> conditions = new ItemList2<SqlConditionNode>();
             if (restrictions != null && restrictions.Length != 0)
@@ -724,7 +724,7 @@ namespace ODataProvider
             return new ResultFactory(ProviderConnection, null).H(resultSet.GetMetadata(), rows).W();
         }
 
-        IResultSet QuerySystemTable(string tableName, string[] columnNames, string[] restrictions, PVr[] columns)
+        IResultSet QuerySystemTable(string tableName, string[] columnNames, string[] restrictions, SchemaCollectionColumn[] columns)
         {
             QueryParameterCollection queryParameterCollection = new QueryParameterCollection();
             string text = "SELECT * FROM " + tableName + " ";
@@ -804,7 +804,7 @@ namespace ODataProvider
         /// Same as the overload above, except the filter comes in as a prebuilt condition tree
         /// instead of LIKE parameters. A null criteria means no WHERE clause.
         /// </summary>
-        IResultSet QuerySystemTable(string tableName, PVr[] columns, SqlConditionNode criteria)
+        IResultSet QuerySystemTable(string tableName, SchemaCollectionColumn[] columns, SqlConditionNode criteria)
         {
 
             string text2 = string.Concat(new string[]
@@ -876,7 +876,7 @@ namespace ODataProvider
             GetSchemaCollections();
             bool flag = false;
             int num = -1;
-            foreach (PVP pVP in schemaCollections)
+            foreach (SchemaCollection pVP in schemaCollections)
             {
                 if (StringUtil.TL(pVP.Name, collectionName))
                 {
@@ -1343,7 +1343,7 @@ namespace ODataProvider
         /// a statement shape for the column names. Each row must be an ObjectList whose values line
         /// up by position with columns.
         /// </summary>
-        IResultSet BuildResultSet(PVr[] columns, ObjectList rows)
+        IResultSet BuildResultSet(SchemaCollectionColumn[] columns, ObjectList rows)
         {
             try
             {
@@ -1392,10 +1392,10 @@ namespace ODataProvider
             return list;
         }
 
-        string BuildSelectList(PVr[] columns)
+        string BuildSelectList(SchemaCollectionColumn[] columns)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            foreach (PVr column in columns)
+            foreach (SchemaCollectionColumn column in columns)
             {
                 if (stringBuilder.Length != 0)
                 {
@@ -1420,7 +1420,7 @@ namespace ODataProvider
         /// StringUtil.TL, or to -1 when there is no match. When several columns match, the last
         /// index wins because the loop does not break.
         /// </summary>
-        int[] MapColumns(PVr[] columns, string[] columnNames)
+        int[] MapColumns(SchemaCollectionColumn[] columns, string[] columnNames)
         {
             int[] array = new int[columnNames.Length];
             for (int i = 0; i < columnNames.Length; i++)
@@ -1509,92 +1509,92 @@ namespace ODataProvider
             if (schemaCollections == null || !schemaCollectionsFromConnection)
             {
                 ObjectList collections = new ObjectList();
-                collections.Add(new PVP(SchemaCollections.w, new PVQ[0]));
-                collections.Add(new PVP(SchemaCollections.p, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.w, new SchemaRestriction[0]));
+                collections.Add(new SchemaCollection(SchemaCollections.p, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Table", 2),
-					new PVQ("TableType", 3)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Table", 2),
+					new SchemaRestriction("TableType", 3)
 				}, 3));
-                collections.Add(new PVP(SchemaCollections.K, new PVQ[0]));
-                collections.Add(new PVP(SchemaCollections.L, new PVQ[0]));
-                collections.Add(new PVP(SchemaCollections.h, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.K, new SchemaRestriction[0]));
+                collections.Add(new SchemaCollection(SchemaCollections.L, new SchemaRestriction[0]));
+                collections.Add(new SchemaCollection(SchemaCollections.h, new SchemaRestriction[]
 				{
-					new PVQ("Target", 0),
-					new PVQ("IncludeInVisible", 1)
+					new SchemaRestriction("Target", 0),
+					new SchemaRestriction("IncludeInVisible", 1)
 				}));
-                collections.Add(new PVP(SchemaCollections.q, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.q, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Table", 2),
-					new PVQ("Column", 3)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Table", 2),
+					new SchemaRestriction("Column", 3)
 				}));
-                collections.Add(new PVP(SchemaCollections.G, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.G, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Table", 2),
-					new PVQ("TableType", 3)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Table", 2),
+					new SchemaRestriction("TableType", 3)
 				}));
-                collections.Add(new PVP(SchemaCollections.A, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.A, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Table", 2),
-					new PVQ("Column", 3)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Table", 2),
+					new SchemaRestriction("Column", 3)
 				}));
-                collections.Add(new PVP(SchemaCollections.u, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.u, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Name", 2),
-					new PVQ("RoutineType", 3)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Name", 2),
+					new SchemaRestriction("RoutineType", 3)
 				}));
-                collections.Add(new PVP(SchemaCollections.T, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.T, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Name", 2),
-					new PVQ("ParameterName", 3)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Name", 2),
+					new SchemaRestriction("ParameterName", 3)
 				}));
-                collections.Add(new PVP(SchemaCollections.R, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.R, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Table", 2),
-					new PVQ("Name", 3)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Table", 2),
+					new SchemaRestriction("Name", 3)
 				}));
-                collections.Add(new PVP(SchemaCollections.J, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.J, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Table", 2),
-					new PVQ("TableUniqueKey", 3),
-					new PVQ("Name", 4)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Table", 2),
+					new SchemaRestriction("TableUniqueKey", 3),
+					new SchemaRestriction("Name", 4)
 				}));
-                collections.Add(new PVP(SchemaCollections.f, new PVQ[]
+                collections.Add(new SchemaCollection(SchemaCollections.f, new SchemaRestriction[]
 				{
-					new PVQ("Catalog", 0),
-					new PVQ("Schema", 1),
-					new PVQ("Table", 2),
-					new PVQ("TableForeignKey", 3),
-					new PVQ("ColumnName", 4)
+					new SchemaRestriction("Catalog", 0),
+					new SchemaRestriction("Schema", 1),
+					new SchemaRestriction("Table", 2),
+					new SchemaRestriction("TableForeignKey", 3),
+					new SchemaRestriction("ColumnName", 4)
 				}));
-                collections.Add(new PVP(SchemaCollections.s, new PVQ[0]));
-                collections.Add(new PVP(SchemaCollections.X, new PVQ[0]));
+                collections.Add(new SchemaCollection(SchemaCollections.s, new SchemaRestriction[0]));
+                collections.Add(new SchemaCollection(SchemaCollections.X, new SchemaRestriction[0]));
                 // This needs ProviderConnection. A list built before Open is rebuilt on later
                 // calls until one is made with a provider connection.
                 if (ProviderConnection != null && ProviderConnection.GetDataAccess() is IRelationalDataAccess)
                 {
-                    collections.Add(new PVP(SchemaCollections.O, new PVQ[]
+                    collections.Add(new SchemaCollection(SchemaCollections.O, new SchemaRestriction[]
 					{
-						new PVQ("Name", 0)
+						new SchemaRestriction("Name", 0)
 					}));
-                    collections.Add(new PVP(SchemaCollections.Y, new PVQ[]
+                    collections.Add(new SchemaCollection(SchemaCollections.Y, new SchemaRestriction[]
 					{
-						new PVQ("Name", 0)
+						new SchemaRestriction("Name", 0)
 					}));
                 }
                 schemaCollections = collections;
@@ -1607,7 +1607,7 @@ namespace ODataProvider
         {
             GetSchemaCollections();
             ObjectList rows = new ObjectList();
-            foreach (PVP pVP in schemaCollections)
+            foreach (SchemaCollection pVP in schemaCollections)
             {
                 rows.Add(ToList(new string[]
 				{
@@ -1625,10 +1625,10 @@ namespace ODataProvider
             // Each collection yields one row per restriction, in declaration order. Collections
             // with an empty restriction array add nothing here.
             ObjectList rows = new ObjectList();
-            foreach (PVP pVP in schemaCollections)
+            foreach (SchemaCollection pVP in schemaCollections)
             {
-                PVQ[] array = pVP.Columns;
-                foreach (PVQ pVQ in array)
+                SchemaRestriction[] array = pVP.Columns;
+                foreach (SchemaRestriction pVQ in array)
                 {
                     rows.Add(ToList(new string[]
 					{
@@ -1646,7 +1646,7 @@ namespace ODataProvider
         /// Returns an EmptyTransform as soon as any column has a Formula, and null otherwise.
         /// Because transform is never assigned, the null check in the loop is always true.
         /// </summary>
-        FormulaFactory CreateFormulaFactory(PVr[] columns)
+        FormulaFactory CreateFormulaFactory(SchemaCollectionColumn[] columns)
         {
             EmptyTransform transform = null;
             for (int i = 0; i < columns.Length; i++)

@@ -4,7 +4,7 @@ using System.Net;
 using System.IO.IsolatedStorage;
 
 namespace ODataProvider {
-  internal sealed class HttpFileProvider : mhO {
+  internal sealed class HttpFileProvider : IFileAccess {
     public Stream OpenFile(string path, string mode, bool bReadOnly) {
       if (mode.IndexOf('w') >= 0 && mode.IndexOf('r') >= 0)
         throw new NotSupportedException("Can't read and write to HTTP files at the same time");

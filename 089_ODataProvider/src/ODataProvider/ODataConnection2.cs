@@ -932,7 +932,7 @@ namespace ODataProvider {
             if (tableTypeExtension == null) {
                 tableTypeExtension = (EvdeFen.Sql.ITableTypeExtension)GetTypeValue(typeof(EvdeFen.Sql.ITableTypeExtension));
                 if (tableTypeExtension == null) {
-                    tableTypeExtension = new QQm();
+                    tableTypeExtension = new TableTypeProvider();
                 }
             }
             return tableTypeExtension;
@@ -2068,7 +2068,7 @@ namespace ODataProvider {
                 }
                 if (obj != null && !(obj is string)) {
                     c = "CUSTOM://";
-                    obj = new PTd(obj);
+                    obj = new WriteLogProxy(obj);
                 } else {
                     obj = null;
                 }
@@ -2084,7 +2084,7 @@ namespace ODataProvider {
                     var obj2 = new LegacyLogger(LogWriter.C(str2, c, aDocument, GetMaxLogFileSize(), GetMaxLogFileCount()), GetUserConnectionId() == null ? "NO_ID" : GetUserConnectionId());
                     obj2.C("OData");
                     obj2.t(logSink);
-                    obj2.i((PTd)obj);
+                    obj2.i((WriteLogProxy)obj);
                     obj2.K(str);
                     obj2.E(StringUtil.Nm(str2) ? null : str2);
                     logger = obj2;

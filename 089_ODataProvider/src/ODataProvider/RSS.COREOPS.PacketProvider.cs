@@ -219,9 +219,9 @@ namespace ODataProvider
 		private void RequestPages(PageReaderBase provider)
 		{
 			PageReaderBase current = provider;
-			if (current is QyA)
+			if (current is PrefetchingPageReader)
 			{
-				QyA reader = (QyA)provider;
+				PrefetchingPageReader reader = (PrefetchingPageReader)provider;
 				lock (reader)
 				{
 					int num = reader.i - reader.a.Count;

@@ -176,7 +176,7 @@ namespace ODataProvider {
           if (valueText == null && node != null) {
               IRequestBody stream2 = null;
               try {
-                  QET stream1 = new QET();
+                  OutputCapture stream1 = new OutputCapture();
                   stream2 = context.Qo();
                   context.ya(stream1);
                   KeyEnumerator children = node.Z().g();

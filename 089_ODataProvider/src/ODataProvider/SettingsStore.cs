@@ -74,7 +74,7 @@ namespace ODataProvider
               }                  
               
           } catch (System.Exception ee) {
-              ((mhn) context.yw("log.service")).zO(ee);
+              ((IErrorSink) context.yw("log.service")).zO(ee);
           }
           return produceNode;
       }

@@ -1158,7 +1158,7 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 		}
 		if (requireTrustedChain || trusted.Count > 0)
 		{
-			var validator = new AhO();
+			var validator = new CertificateStore();
 			validator.K(trusted);
 			int code = validator.t(GetSignerCertificate());
 			if (code != 0)
@@ -1387,7 +1387,7 @@ internal sealed partial class SoapSecurityProcessor : Buffers
 		var keyBytes = new ByteBuffer2();
 		if (IsKeyWrapAlgorithm(encryptedKey.A))
 		{
-			var unwrapper = new APP();
+			var unwrapper = new AesKeyWrap();
 			byte[] wrapped = StringHelper.l(encryptedKey.y);
 			try
 			{
