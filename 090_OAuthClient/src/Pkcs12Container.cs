@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 /// <summary>A class for storing certificate stores of the PKCS#12 type.</summary>
- internal sealed class Pkcs12Container : hvN
+ internal sealed class Pkcs12Container : TokenStoreProvider
  {
  /// <summary>Indicates whether the first key entry is used when no entry matches the requested local key id.</summary>
  public bool AllowFirstEntryFallback;
@@ -53,7 +53,7 @@ namespace OAuthClient
  {
  PfxPdu pfx = new PfxPdu();
  pfx.j(data);
- syf safes = new syf();
+ ContentInfoList safes = new ContentInfoList();
  if(pfx.u.Y.t is ssI)
  safes.j(((ssI) pfx.u.Y.t).n);
  for (int index = 0; index < safes.B(); index++)
@@ -64,9 +64,9 @@ namespace OAuthClient
  ParseSafeContents(((ssI) contentInfo.Y.t).n);
  continue;
  }
- if(contentInfo.Y.t is sDW)
+ if(contentInfo.Y.t is EncryptedData)
  {
- sDW encrypted = (sDW) contentInfo.Y.t;
+ EncryptedData encrypted = (EncryptedData) contentInfo.Y.t;
  string algorithm = encrypted.w.q.d.y;
  EncryptionParameters parameters = encrypted.w.q.dqq;
  byte[] decrypted = Decrypt(encrypted.w.w.n, algorithm, parameters);
@@ -77,7 +77,7 @@ namespace OAuthClient
 
  private void ParseSafeContents(byte[] data)
  {
- syv contents = new syv();
+ SafeContentsList contents = new SafeContentsList();
  contents.j(data);
  for (int index = 0; index < contents.B(); index++)
  {
@@ -149,13 +149,13 @@ namespace OAuthClient
  found = entry;
  else
  {
- if (JwtSigner.UD(hvN.yg(entry.W)).IndexOf(JwtSigner.UD(subject), System.StringComparison.Ordinal) > -1)
+ if (JwtSigner.UD(TokenStoreProvider.yg(entry.W)).IndexOf(JwtSigner.UD(subject), System.StringComparison.Ordinal) > -1)
  found = entry;
  }
  if (StringUtil.hG(match, g(entry.W)))
  found = entry;
  }
- return hvN.t(found.W);
+ return TokenStoreProvider.t(found.W);
  }
 
  private byte[] Decrypt(byte[] data, string algorithm, EncryptionParameters parameters)
@@ -248,7 +248,7 @@ namespace OAuthClient
  else if (algorithm.Equals("1.2.840.113549.1.12.1.6"))
  keyBits = 40;
  byte[] encodedParameters = parameters.N();
- shQ pbeParameters = new shQ();
+ Pkcs12PbeParams pbeParameters = new Pkcs12PbeParams();
  pbeParameters.j(encodedParameters);
  PbeKeyDeriver keyDerivation = new PbeKeyDeriver();
  keyDerivation.S(pbeParameters.H.n);
@@ -333,20 +333,20 @@ namespace OAuthClient
  private byte[] GetPrivateKeyInfo(ShroudedKeyBag bag)
  {
  byte[] decrypted = null;
- sQs keyInfo;
+ PrivateKeyInfo keyInfo;
  if(bag != null)
  {
  string algorithm = bag.Q.d.y;
  EncryptionParameters parameters = bag.Q.dqq;
  decrypted = Decrypt(bag.S.n, algorithm, parameters);
  }
- keyInfo = new sQs();
+ keyInfo = new PrivateKeyInfo();
  keyInfo.j(decrypted);
  keyAlgorithm = keyInfo.H.d.y;
  if (keyAlgorithm.Equals("1.2.840.113549.1.1.1"))
  {
  byte[] rsaKey = StringUtil.o(keyInfo.drg.n);
- keyInfo = new sQs();
+ keyInfo = new PrivateKeyInfo();
  keyInfo.F.y = 0;
  keyInfo.H.d.y = keyAlgorithm;
  keyInfo.drg.n = rsaKey;
@@ -355,7 +355,7 @@ namespace OAuthClient
  if (keyAlgorithm.Equals("1.2.840.10040.4.1"))
  {
  byte[] dsaKey = StringUtil.o(keyInfo.drg.n);
- sQs dsaInfo = new sQs();
+ PrivateKeyInfo dsaInfo = new PrivateKeyInfo();
  dsaInfo.F.y = 0;
  dsaInfo.H = keyInfo.H;
  dsaInfo.drg.n = dsaKey;
@@ -364,7 +364,7 @@ namespace OAuthClient
  if (keyAlgorithm.Equals("1.2.840.10045.2.1"))
  {
  byte[] ecKey = StringUtil.o(keyInfo.drg.n);
- sQs ecInfo = new sQs();
+ PrivateKeyInfo ecInfo = new PrivateKeyInfo();
  ecInfo.F.y = 0;
  ecInfo.H = keyInfo.H;
  ecInfo.drg.n = ecKey;
@@ -373,7 +373,7 @@ namespace OAuthClient
  if (keyAlgorithm.Equals("1.3.101.112") || keyAlgorithm.Equals("1.3.101.113"))
  {
  byte[] edKey = StringUtil.o(keyInfo.drg.n);
- sQs edInfo = new sQs();
+ PrivateKeyInfo edInfo = new PrivateKeyInfo();
  edInfo.F.y = 1;
  edInfo.H = keyInfo.H;
  edInfo.drg.n = edKey;
@@ -418,7 +418,7 @@ namespace OAuthClient
  string algorithm = bag.Q.d.y;
  EncryptionParameters parameters = bag.Q.dqq;
  decrypted = Decrypt(bag.S.n, algorithm, parameters);
- sQs keyInfo = new sQs();
+ PrivateKeyInfo keyInfo = new PrivateKeyInfo();
  keyInfo.j(decrypted);
  keyAlgorithm = keyInfo.H.d.y;
  if (keyAlgorithm.Equals("1.2.840.113549.1.1.1"))
@@ -442,7 +442,7 @@ namespace OAuthClient
  try
  {
  byte[] keyData = null;
- sQs keyInfo = null;
+ PrivateKeyInfo keyInfo = null;
  if (entry.CertificateBag != null)
  {
  string algorithm = entry.CertificateBag.Q.d.y;
@@ -455,7 +455,7 @@ namespace OAuthClient
  }
  if (keyInfo == null)
  {
- keyInfo = new sQs();
+ keyInfo = new PrivateKeyInfo();
  keyInfo.j(keyData);
  }
  keyAlgorithm = keyInfo.H.d.y;
@@ -476,7 +476,7 @@ namespace OAuthClient
  }
  if (keyAlgorithm.Equals("1.2.840.10040.4.1"))
  {
- sQI dsaDomain = new sQI();
+ DssParms dsaDomain = new DssParms();
  dsaDomain.j(keyInfo.H.dqq.N());
  sQL dsaKey = new sQL();
  dsaKey.j(keyInfo.drg.n);
@@ -513,7 +513,7 @@ namespace OAuthClient
  for (int index = 0; index < j.Count; index++)
  {
  sDy certificate = ((hvk) j[index]).W;
- context.r(StringUtil.hh(g(certificate), "CERTIFICATE"), hvN.yg(certificate), a(certificate), this.Z(certificate), this.HasPrivateKey(((hvk) j[index]).n));
+ context.r(StringUtil.hh(g(certificate), "CERTIFICATE"), TokenStoreProvider.yg(certificate), a(certificate), this.Z(certificate), this.HasPrivateKey(((hvk) j[index]).n));
  }
  }
 
@@ -530,7 +530,7 @@ namespace OAuthClient
  found = entry;
  else
  {
- if (hvN.yg(entry.W).IndexOf(pattern, System.StringComparison.Ordinal) > -1)
+ if (TokenStoreProvider.yg(entry.W).IndexOf(pattern, System.StringComparison.Ordinal) > -1)
  found = entry;
  }
  if (StringUtil.hG(match, g(entry.W)))

@@ -15,7 +15,7 @@ namespace OAuthClient
 	/// (a file name for type 2), N the store type, j the certificate entries (hvk), and a certificate's subject (yg), PEM (t),
 	/// DER (g), issuer (a), signature algorithm (Z) and public key (yq).
 	/// </summary>
-	internal abstract class hvN
+	internal abstract class TokenStoreProvider
 	{
 		protected internal string U = "";
 		protected internal byte[] x = new byte[0];

@@ -215,7 +215,7 @@ namespace OAuthClient
 	// 088's ZeroInteger: an INTEGER's bytes
 	internal sealed class sQL : EncryptionParameters { public sQL() : base(2) { } }
 
-	// 088's CertBundleBuilder (ContentInfo): Y holds data (ssI), encryptedData (sDW) or, for any other type, the value as read
+	// 088's CertBundleBuilder (ContentInfo): Y holds data (ssI), encryptedData (EncryptedData) or, for any other type, the value as read
 	internal sealed partial class Inflater : AsnSequence
 	{
 		internal AsnOid Id = new AsnOid();
@@ -223,7 +223,7 @@ namespace OAuthClient
 
 		public Inflater()
 		{
-			Y = new AsnExplicit(() => Id.y == "1.2.840.113549.1.7.1" ? new ssI() : Id.y == "1.2.840.113549.1.7.6" ? new sDW() : new EncryptionParameters());
+			Y = new AsnExplicit(() => Id.y == "1.2.840.113549.1.7.1" ? new ssI() : Id.y == "1.2.840.113549.1.7.6" ? new EncryptedData() : new EncryptionParameters());
 		}
 
 		protected override EncryptionParameters[] Fields() { return new EncryptionParameters[] { Id, Y }; }
@@ -240,13 +240,13 @@ namespace OAuthClient
 	}
 
 	// 088's ContentInfoList: the authenticated safe's ContentInfos
-	internal sealed class syf : AsnList<Inflater> { public syf() : base(48) { } }
+	internal sealed class ContentInfoList : AsnList<Inflater> { public ContentInfoList() : base(48) { } }
 
 	// 088's SafeContentsList: the SafeBags
-	internal sealed class syv : AsnList<SafeBag> { public syv() : base(48) { } }
+	internal sealed class SafeContentsList : AsnList<SafeBag> { public SafeContentsList() : base(48) { } }
 
 	// 088's VersionedSequence (EncryptedData): w the encrypted content info
-	internal sealed class sDW : AsnSequence
+	internal sealed class EncryptedData : AsnSequence
 	{
 		internal AsnInt Version = new AsnInt();
 		internal EncryptedContent w = new EncryptedContent();
@@ -298,7 +298,7 @@ namespace OAuthClient
 	}
 
 	// 088's KeyBag: a plain PrivateKeyInfo
-	internal partial class PlainKeyBag : sQs { }
+	internal partial class PlainKeyBag : PrivateKeyInfo { }
 
 	// 088's BagAttribute: H its type, d its SET of values
 	internal sealed class BagAttribute : AsnSequence
@@ -310,7 +310,7 @@ namespace OAuthClient
 	}
 
 	// 088's PrivateKeyInfo (pkcs-12PbeParams): H the salt, O the iteration count
-	internal sealed class shQ : AsnSequence
+	internal sealed class Pkcs12PbeParams : AsnSequence
 	{
 		internal EncryptionParameters H = new EncryptionParameters(4);
 		internal AsnInt O = new AsnInt();
@@ -320,7 +320,7 @@ namespace OAuthClient
 
 	// 088's SignedPayload (PKCS#8 PrivateKeyInfo / OneAsymmetricKey): F the version, H the key algorithm, drg the key, then
 	// the [0] attributes and dri, the bytes after them (the [1] public key)
-	internal class sQs : AsnSequence
+	internal class PrivateKeyInfo : AsnSequence
 	{
 		internal AsnInt F = new AsnInt();
 		internal AsnAlgorithm H = new AsnAlgorithm();
@@ -357,7 +357,7 @@ namespace OAuthClient
 	}
 
 	// 088's IntegerTriple (Dss-Parms): H p, y q, g g
-	internal sealed class sQI : AsnSequence
+	internal sealed class DssParms : AsnSequence
 	{
 		internal sQL H = new sQL(), y = new sQL(), g = new sQL();
 
