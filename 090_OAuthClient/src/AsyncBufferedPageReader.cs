@@ -11,7 +11,7 @@ namespace OAuthClient
 	internal sealed partial class AsyncBufferedPageReader : CursorPageSource, PageProvider2
 	{
 		private AsyncPageFetcher fetcher;
-		private Xjo pageBuffer;
+		private BoundedPageBuffer pageBuffer;
 		private RowSource2 currentPage;
 		private IConnection connection;
 		private SQLQuery sourceQuery;

@@ -21,7 +21,7 @@ namespace OAuthClient
 		private string lastToken;
 		private string[] columnNames;
 		private Thread fetchThread;
-		private Xjo pageBuffer;
+		private BoundedPageBuffer pageBuffer;
 		private IConnection connection;
 		private SQLQuery sourceQuery;
 		const string AffectRowsColumn           = "AffectRows";
@@ -32,7 +32,7 @@ namespace OAuthClient
 		{
 			sourceQuery    = sqlQuery;
 			connection     = dataConnection;
-			pageBuffer     = new Xjo(dataConnection.GetDbOptionNumber(DbOptions.PageBufferMaxPages, 15), dataConnection);
+			pageBuffer     = new BoundedPageBuffer(dataConnection.GetDbOptionNumber(DbOptions.PageBufferMaxPages, 15), dataConnection);
 			this.timeoutMs = StringUtil2.kW(dataConnection.GetConnectionProperty("Timeout"), -1) * 1000;
 			this.timeoutMs = this.timeoutMs <= 0 ? Timeout.Infinite : this.timeoutMs;
 
@@ -46,7 +46,7 @@ namespace OAuthClient
 			throw new MIRORELException("", ErrorFactory.c("Feature is not supported.", new object[]{}));
 		}
 
-		public Xjo GetPageBuffer()
+		public BoundedPageBuffer GetPageBuffer()
 		{
 			return pageBuffer;
 		}
@@ -212,9 +212,9 @@ namespace OAuthClient
 			return array;
 		}
 
-		private void WriteToBuffer(Xjo buffer, ItemList<MIRORELItem> items)
+		private void WriteToBuffer(BoundedPageBuffer buffer, ItemList<MIRORELItem> items)
 		{
-			XLQ writer = buffer.nmv();
+			PageWriter writer = buffer.nmv();
 			using (ItemEnumerator<MIRORELItem> enumerator = items.a())
 			{
 				while (enumerator.MoveNext())

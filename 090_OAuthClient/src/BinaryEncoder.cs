@@ -4,7 +4,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// Encodes bytes through DmW using format b, where format 10 also takes an HMAC key and
+	/// Encodes bytes through ByteEncoder using format b, where format 10 also takes an HMAC key and
 	/// algorithm.
 	/// </summary>
 	internal class BinaryEncoder
@@ -21,7 +21,7 @@ namespace OAuthClient
 			{
 				return a;
 			}
-			DmW i = new DmW();
+			ByteEncoder i = new ByteEncoder();
 			i.M("GUIAvailable=false");
 			if (b == 10)
 			{

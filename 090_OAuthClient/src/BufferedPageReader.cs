@@ -12,7 +12,7 @@ namespace OAuthClient
 	internal sealed partial class BufferedPageReader : CursorPageSource, PageProvider2
 	{
 		private bool firstPage           = true;
-		private XLA pageBuffer;
+		private IBoundedPageBuffer pageBuffer;
 		private SyncPageProvider pageSource;
 		private int timeoutMs;
 		private RowSource2 currentPage;
@@ -27,7 +27,7 @@ namespace OAuthClient
 			connection = dataConnection;
 			pageSource = new SyncPageProvider(dataAccess, dataConnection, mirorelContext, inputs, dataStatement, sqlQuery, stateObject, mode);
 			// The buffer keeps at most PageBufferMaxPages pages, 15 by default.
-			pageBuffer = new Xjo(dataConnection.GetDbOptionNumber(DbOptions.PageBufferMaxPages, 15), dataConnection);
+			pageBuffer = new BoundedPageBuffer(dataConnection.GetDbOptionNumber(DbOptions.PageBufferMaxPages, 15), dataConnection);
 
 			firstPage = true;
 			// Page stats are logged here instead, so the inner provider's logging is turned off.

@@ -3,9 +3,9 @@ namespace OAuthClient {
     using MelmeTro;
 
     internal sealed partial class ErrorLogger {
-        private bXQ sink;
+        private EventQueue sink;
 
-        internal ErrorLogger(bXQ sink) {
+        internal ErrorLogger(EventQueue sink) {
             this.sink = sink;
         }
 

@@ -170,7 +170,7 @@ namespace OAuthClient {
 			items.B((ICollection<MIRORELItem>)received);
 		}
 	}
-	internal class SliceColumnCriteria : XbZ {
+	internal class SliceColumnCriteria : SliceQueryEvaluator {
 		protected internal override object MatchSliceColumn(SqlCriteria s, SqlTable t, string c) {
 			TableInfo ti = ProviderUtilities.GetConnectionTables(this.GetConnection(), t.GetName(), true);
 			if (ti == null)

@@ -56,12 +56,12 @@ namespace OAuthClient {
                 // is loaded by name with the given encoding.
                 BinaryValue template = ctx == null ? null : ctx.S(fileName);
                 if (template != null) {
-                    loader = new bXL(fileName, new PathSeparatorHolder(fileName).V());
-                    ((bXL)loader).H(template);
+                    loader = new RichTemplate(fileName, new PathSeparatorHolder(fileName).V());
+                    ((RichTemplate)loader).H(template);
                     return;
                 }
-                loader = new bXL(fileName, encoding);
-                ((bXL)loader).H();
+                loader = new RichTemplate(fileName, encoding);
+                ((RichTemplate)loader).H();
                 return;
             }
             else if (!isResource) {

@@ -389,8 +389,8 @@ return ((Dmh )component).q(setting);}else if (component is MultipartReader ){
 return ((MultipartReader )component).u(setting);}else if (component is DmG ){
 return ((DmG )component).g(setting);}else if (component is Dmu ){
 return ((Dmu )component).l(setting);}else if (component is Dmm ){
-return ((Dmm )component).u(setting);}else if (component is DmW ){
-return ((DmW )component).M(setting);}else if (component is DmT ){
+return ((Dmm )component).u(setting);}else if (component is ByteEncoder ){
+return ((ByteEncoder )component).M(setting);}else if (component is DmT ){
 return ((DmT )component).Y(setting);}else if (component is Dmo ){
 return ((Dmo )component).g(setting);}else if (component is Dmk ){
 return ((Dmk )component).x(setting);}else if (component is Dmv ){

@@ -89,7 +89,7 @@ namespace OAuthClient
  {
  sDy certificate = new sDy();
  certificate.j(((shG) certBag.dqn.t).n);
- hvk entry = new hvk();
+ CertificateEntry entry = new CertificateEntry();
  entry.n = GetAttribute(bag.dql.R, "1.2.840.113549.1.9.21");
  entry.A = GetAttribute(bag.dql.R, "1.2.840.113549.1.9.20");
  entry.W = certificate;
@@ -141,10 +141,10 @@ namespace OAuthClient
  /// <summary>This method returns the name of the certificate in the store which matches the specified subject or encoded certificate.</summary>
  public override string FindCertificateName(string subject, byte[] match)
  {
- hvk found = null;
+ CertificateEntry found = null;
  for (int index = 0; index < j.Count; index++)
  {
- hvk entry = (hvk) j[index];
+ CertificateEntry entry = (CertificateEntry) j[index];
  if (subject.Equals("*"))
  found = entry;
  else
@@ -434,7 +434,7 @@ namespace OAuthClient
  }
 
  /// <summary>This method extracts the private key associated with the specified local key id and returns it as an asymmetric key.</summary>
- public override hmG GetAsymmetricKey(string localKeyId)
+ public override PrivateKeyObject GetAsymmetricKey(string localKeyId)
  {
  BagEntry entry = FindBagEntry(localKeyId);
  if (entry == null)
@@ -489,13 +489,13 @@ namespace OAuthClient
  }
  if (keyAlgorithm.Equals("1.2.840.10045.2.1"))
  {
- hjZ ecKey = new hjZ();
+ Pkcs8Key ecKey = new Pkcs8Key();
  JwtSigner.Z(ecKey, 3, keyData);
  return JwtSigner.rG(ecKey, e).r();
  }
  if (keyAlgorithm.Equals("1.3.101.112") || keyAlgorithm.Equals("1.3.101.113"))
  {
- hjZ edKey = new hjZ();
+ Pkcs8Key edKey = new Pkcs8Key();
  JwtSigner.Z(edKey, 4, keyData);
  return JwtSigner.rG(edKey, e).r();
  }
@@ -512,20 +512,20 @@ namespace OAuthClient
  {
  for (int index = 0; index < j.Count; index++)
  {
- sDy certificate = ((hvk) j[index]).W;
- context.r(StringUtil.hh(g(certificate), "CERTIFICATE"), TokenStoreProvider.yg(certificate), a(certificate), this.Z(certificate), this.HasPrivateKey(((hvk) j[index]).n));
+ sDy certificate = ((CertificateEntry) j[index]).W;
+ context.r(StringUtil.hh(g(certificate), "CERTIFICATE"), TokenStoreProvider.yg(certificate), a(certificate), this.Z(certificate), this.HasPrivateKey(((CertificateEntry) j[index]).n));
  }
  }
 
  /// <summary>This method returns the certificate from the store which matches the specified subject or encoded certificate.</summary>
- public override hmb FindCertificate(string subject, byte[] match)
+ public override PublicKeyObject FindCertificate(string subject, byte[] match)
  {
- hvk found = null;
+ CertificateEntry found = null;
  JwtSigner.FF(j);
  for (int index = 0; index < j.Count; index++)
  {
  string pattern = subject;
- hvk entry = (hvk) j[index];
+ CertificateEntry entry = (CertificateEntry) j[index];
  if (pattern.Equals("*"))
  found = entry;
  else

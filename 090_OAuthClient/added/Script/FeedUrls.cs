@@ -16,14 +16,14 @@ namespace OAuthClient
 	{
 		private readonly string dataPath;
 		private readonly string scriptExtension;
-		private readonly bXQ eventQueue;
+		private readonly EventQueue eventQueue;
 		private readonly ErrorLogger errorLogger;
 
 		public FeedUrls(string folder, string name)
 		{
 			this.dataPath = folder ?? "";
 			this.scriptExtension = name;
-			this.eventQueue = new bXQ(this);
+			this.eventQueue = new EventQueue(this);
 			this.errorLogger = new ErrorLogger(this.eventQueue);
 		}
 
@@ -193,13 +193,13 @@ namespace OAuthClient
 	/// entries sent to the log feed are queued and run one by one on a background thread, each in a new context of
 	/// the host. A failed event is logged to the log feed (FeedUrls.m) unless it is that feed's own.
 	/// </summary>
-	internal sealed class bXQ
+	internal sealed class EventQueue
 	{
 		private readonly FeedUrls host;
 		private readonly Queue queue = new Queue();
 		private Thread worker;
 
-		public bXQ(FeedUrls host)
+		public EventQueue(FeedUrls host)
 		{
 			this.host = host;
 		}
@@ -281,7 +281,7 @@ namespace OAuthClient
 	internal sealed partial class ExecutionContext2
 	{
 		/// <summary>The event queue of the host that made the context (null for a context made apart from a host).</summary>
-		internal bXQ Queue;
+		internal EventQueue Queue;
 
 		/// <summary>The type source of the host context.</summary>
 		internal ITypeSource Settings;

@@ -88,9 +88,9 @@ namespace OAuthClient
 	/// A template document (.xlsx/.xltx, template://) loaded as a script (087's RichTemplate): templates are not
 	/// supported in this edition; 087's twin refuses them with the same error.
 	/// </summary>
-	internal sealed class bXL : IScriptHandler
+	internal sealed class RichTemplate : IScriptHandler
 	{
-		public bXL(string name, string root)
+		public RichTemplate(string name, string root)
 		{
 			throw new MIRORELException("mirorel:rich_template", "Not supported in this edition.");
 		}

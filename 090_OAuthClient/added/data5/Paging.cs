@@ -112,12 +112,12 @@ namespace OAuthClient
 	}
 
 	/// <summary>The writer of one page of a page buffer: a new row (nnz), a cell's text (fh).</summary>
-	internal sealed class XLQ
+	internal sealed class PageWriter
 	{
 		private readonly int width;
 		internal readonly List<string[]> Rows = new List<string[]>();
 
-		public XLQ(int width)
+		public PageWriter(int width)
 		{
 			this.width = width;
 		}
@@ -128,13 +128,13 @@ namespace OAuthClient
 	}
 
 	/// <summary>A bounded buffer of text pages between the thread that fetches them and the reader.</summary>
-	internal interface XLA
+	internal interface IBoundedPageBuffer
 	{
 		void fI(int cells, string[] columnNames);
 
-		XLQ nmv();
+		PageWriter nmv();
 
-		void nmI(XLQ page);
+		void nmI(PageWriter page);
 
 		void q();
 
@@ -150,7 +150,7 @@ namespace OAuthClient
 	/// reader takes them in order, waiting up to its time-out; q marks the end of the writing, nms drops what is left.
 	/// The column names and the page size come from fI.
 	/// </summary>
-	internal sealed class Xjo : XLA
+	internal sealed class BoundedPageBuffer : IBoundedPageBuffer
 	{
 		private readonly int maxPages;
 		private readonly IConnection connection;
@@ -159,7 +159,7 @@ namespace OAuthClient
 		private bool finished;
 		private bool closed;
 
-		public Xjo(int maxPages, IConnection connection)
+		public BoundedPageBuffer(int maxPages, IConnection connection)
 		{
 			this.maxPages = maxPages < 1 ? 1 : maxPages;
 			this.connection = connection;
@@ -168,10 +168,10 @@ namespace OAuthClient
 		/// <summary>Sets the columns of the pages (the cells a page holds at most are not kept: a page takes the rows it is given).</summary>
 		public void fI(int cells, string[] columnNames) { this.columnNames = columnNames ?? new string[0]; }
 
-		public XLQ nmv() { return new XLQ(this.columnNames.Length); }
+		public PageWriter nmv() { return new PageWriter(this.columnNames.Length); }
 
 		/// <summary>Adds a written page, waiting while the buffer is full.</summary>
-		public void nmI(XLQ page)
+		public void nmI(PageWriter page)
 		{
 			lock (this.pages)
 			{

@@ -113,7 +113,7 @@ namespace OAuthClient
 	/// into one request per value), an answer that leaves it (DIRECT) leaves it to the engine. GetConnection gives the
 	/// connection as the driver's IConnection.
 	/// </summary>
-	internal abstract class XbZ : SqlQueryEvaluator
+	internal abstract class SliceQueryEvaluator : SqlQueryEvaluator
 	{
 		protected internal virtual object MatchSliceColumn(SqlCriteria criteria, SqlTable table, string column) { return null; }
 

@@ -163,7 +163,7 @@ namespace OAuthClient
 	/// UU-encoding (0). M takes a config setting ("HMACKey=", "HMACAlgorithm="...), j a file name and g whether it is
 	/// used (none of them change format 8).
 	/// </summary>
-	internal sealed class DmW
+	internal sealed class ByteEncoder
 	{
 		private byte[] data = new byte[0];
 		private byte[] encoded;

@@ -12,7 +12,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// 088's TokenStoreProvider as far as Pkcs12Container, its one subclass here, uses it: U the password, x the store's bytes
-	/// (a file name for type 2), N the store type, j the certificate entries (hvk), and a certificate's subject (yg), PEM (t),
+	/// (a file name for type 2), N the store type, j the certificate entries (CertificateEntry), and a certificate's subject (yg), PEM (t),
 	/// DER (g), issuer (a), signature algorithm (Z) and public key (yq).
 	/// </summary>
 	internal abstract class TokenStoreProvider
@@ -32,9 +32,9 @@ namespace OAuthClient
 		public abstract bool HasPrivateKey(string localKeyId);
 		public abstract string GetFriendlyName(string localKeyId);
 		public abstract int GetKeyAlgorithm();
-		public abstract hmG GetAsymmetricKey(string localKeyId);
+		public abstract PrivateKeyObject GetAsymmetricKey(string localKeyId);
 		public abstract void AddCertificatesTo(ValidationContext context);
-		public abstract hmb FindCertificate(string subject, byte[] match);
+		public abstract PublicKeyObject FindCertificate(string subject, byte[] match);
 		public abstract void SaveEncrypted(string subject, int keyType, int encryptionAlgorithm, int iterationCount, IProgressHandler certificate, hZh privateKey, DirEntryList chain, string friendlyName, int options, string macAlgorithm, string cipherName);
 
 		// 088's TokenStoreProvider.o
@@ -53,11 +53,11 @@ namespace OAuthClient
 		public string Z(sDy certificate) { return certificate.Certificate.SignatureAlgorithm.FriendlyName ?? certificate.Certificate.SignatureAlgorithm.Value; }
 
 		// 088's TokenStoreProvider.E
-		protected internal hmb yq(sDy certificate) { return new hmb(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.Encoded).GetPublicKey()); }
+		protected internal PublicKeyObject yq(sDy certificate) { return new PublicKeyObject(new Org.BouncyCastle.X509.X509CertificateParser().ReadCertificate(certificate.Encoded).GetPublicKey()); }
 	}
 
 	// 088's oER: a store's certificate entry, n its local key id, A its friendly name, W the certificate
-	internal sealed class hvk
+	internal sealed class CertificateEntry
 	{
 		public string n = "";
 		public string A = "";
@@ -96,19 +96,19 @@ namespace OAuthClient
 	internal partial class hZh { }
 
 	// 088's PublicKeyInfo: a private key object
-	internal class hmG
+	internal class PrivateKeyObject
 	{
 		internal readonly AsymmetricKeyParameter Key;
 
-		public hmG(AsymmetricKeyParameter key) { Key = key; }
+		public PrivateKeyObject(AsymmetricKeyParameter key) { Key = key; }
 	}
 
 	// 088's AsymmetricKey: a public key object
-	internal class hmb
+	internal class PublicKeyObject
 	{
 		internal readonly AsymmetricKeyParameter Key;
 
-		public hmb(AsymmetricKeyParameter key) { Key = key; }
+		public PublicKeyObject(AsymmetricKeyParameter key) { Key = key; }
 	}
 
 	// 088's KeySequence: a private key's specification
@@ -146,19 +146,19 @@ namespace OAuthClient
 
 		public KeySpecFactory(string algorithm) { this.algorithm = algorithm; }
 
-		public hmG Tb(KeySequence spec)
+		public PrivateKeyObject Tb(KeySequence spec)
 		{
-			if ((algorithm == "RSA" && spec is RsaKeySequence) || (algorithm == "DSA" && spec is DsaKeySequence)) return new hmG(spec.Key());
+			if ((algorithm == "RSA" && spec is RsaKeySequence) || (algorithm == "DSA" && spec is DsaKeySequence)) return new PrivateKeyObject(spec.Key());
 			throw new CryptographicException("Inappropriate key specification for " + algorithm + ".");
 		}
 	}
 
 	// 088's PublicKeyInfo2 with StoreKeyReader: a key read from PKCS#8 (JwtSigner.Z); r its private key object
-	internal sealed class hjZ
+	internal sealed class Pkcs8Key
 	{
 		internal AsymmetricKeyParameter PrivateKey;
 
-		public hmG r() { return new hmG(PrivateKey); }
+		public PrivateKeyObject r() { return new PrivateKeyObject(PrivateKey); }
 	}
 
 	/// <summary>088's Asn1Reader: reads the elements of DER content in turn, or writes elements (q) and gives them (gO).</summary>
@@ -304,16 +304,16 @@ namespace OAuthClient
 		public static KeySpecFactory pL(string algorithm) { return new KeySpecFactory(algorithm); }
 
 		// 088's CertificateHelper.U: a PKCS#8 private key read into the key (3 EC, 4 EdDSA)
-		public static void Z(hjZ key, int type, byte[] pkcs8) { key.PrivateKey = Org.BouncyCastle.Security.PrivateKeyFactory.CreateKey(pkcs8); }
+		public static void Z(Pkcs8Key key, int type, byte[] pkcs8) { key.PrivateKey = Org.BouncyCastle.Security.PrivateKeyFactory.CreateKey(pkcs8); }
 
 		// 088's CertificateHelper.bo: the key's reader, the key itself (the scratch buffer is not used)
-		public static hjZ rG(hjZ key, byte[] scratch) { return key; }
+		public static Pkcs8Key rG(Pkcs8Key key, byte[] scratch) { return key; }
 
 		// 088's CertificateHelper.jT: the entries in chain order, each after its issuer, so that the end-entity certificate comes last
 		public static void FF(DirEntryList entries)
 		{
-			List<hvk> pending = new List<hvk>();
-			foreach (hvk entry in entries) pending.Add(entry);
+			List<CertificateEntry> pending = new List<CertificateEntry>();
+			foreach (CertificateEntry entry in entries) pending.Add(entry);
 			entries.Clear();
 			while (pending.Count > 0)
 			{
