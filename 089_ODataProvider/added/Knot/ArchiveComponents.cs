@@ -4,7 +4,7 @@
 // current entry, C), t takes a setting (name=value: FilenamesCaseSensitive=false matches names ignoring
 // case; the reader hands data to its handler, writetoprogressevent=true, and writes no file,
 // WriteToFile=false, which is all the caller asks), K extracts the entries named in a "|" list,
-// telling the handler (mXk) of the extraction's start and of each file's start, data and end, or of
+// telling the handler (IExtractionHandler) of the extraction's start and of each file's start, data and end, or of
 // the error that stops a file. Over System.IO.Compression.
 using System;
 using System.Collections.Generic;
@@ -12,7 +12,7 @@ using System.IO;
 using System.IO.Compression;
 
 namespace ODataProvider {
-    internal interface mXk {
+    internal interface IExtractionHandler {
         void OnWriteData(byte[] data, string fileName, long position, int length);
         void OnError(string description, int errorCode, int fileIndex, string fileName, bool[] ignore);
         void OnExtractStart(string[] files, bool[] cancel);
@@ -20,14 +20,14 @@ namespace ODataProvider {
         void OnFileEnd(int fileIndex);
     }
 
-    internal sealed class mXS : IDisposable {
-        private readonly mXk handler;
+    internal sealed class ProfileZipReader : IDisposable {
+        private readonly IExtractionHandler handler;
         private readonly Dictionary<string, string> settings = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private ZipArchive archive;
         private List<ZipArchiveEntry> entries;
         private string current;
 
-        public mXS(mXk handler, object owner) {
+        public ProfileZipReader(IExtractionHandler handler, object owner) {
             this.handler = handler;
         }
 

@@ -1,8 +1,8 @@
 // The components that MelmeTro.COREOPS.JarProfile.cs (a signed profile archive) calls, under the short names it gives
-// them, after their readable twins at the same places of the other drivers' JarProfile: QkO the local file service that
+// them, after their readable twins at the same places of the other drivers' JarProfile: LocalFileService the local file service that
 // opens the archive (088's FileSystemOpener.OpenStream, 090's DefaultScriptLoader.Open: Mn(path, mode, truncate), only
-// reading is asked); mXy the digest of an archive entry (090's CheckDigest: H(0) SHA-1 and H(2) SHA-256 its SetAlgorithm,
-// R(data, offset, count) Input, C(bool) SetEncodeOutput, f() Compute, H() GetResult); mBE the certificate component
+// reading is asked); CheckDigest the digest of an archive entry (090's CheckDigest: H(0) SHA-1 and H(2) SHA-256 its SetAlgorithm,
+// R(data, offset, count) Input, C(bool) SetEncodeOutput, f() Compute, H() GetResult); CertificateManager the certificate component
 // (090's CertificateManager.Config and GetResult, 087's JUA): R("SignerCertsThumbprint=" + base64 block) gives the
 // thumbprints of the certificates of a PKCS #7 block, one a line; R("VerifyMessageSignature=" + base64 content + "," +
 // base64 block) checks the block's signature of the content (a failure throws, "Unable to verify signature: ", as JUA) and
@@ -14,8 +14,8 @@ using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ODataProvider {
-    internal sealed class QkO : QwA {
-        public QkO(object context) { }
+    internal sealed class LocalFileService : FileService {
+        public LocalFileService(object context) { }
 
         public Stream Mn(string path, string mode, bool truncate) {
             bool append = mode.IndexOf('+') >= 0;
@@ -24,7 +24,7 @@ namespace ODataProvider {
         }
     }
 
-    internal sealed class mXy {
+    internal sealed class CheckDigest {
         private HashAlgorithmName algorithm = HashAlgorithmName.SHA1;
         private readonly MemoryStream input = new MemoryStream();
         private bool encode;
@@ -48,7 +48,7 @@ namespace ODataProvider {
         public byte[] H() { return output; }
     }
 
-    internal sealed class mBE {
+    internal sealed class CertificateManager {
         private string result = "";
 
         public string R(string setting) {

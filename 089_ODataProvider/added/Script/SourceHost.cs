@@ -6,7 +6,7 @@
 // 087's Publish: refused without a sink, the item emptied after each push; La pushes it with "rss:title" and
 // "rss:description", 087's PublishWithTitle, 090's PushItem), the data item (pI, 087's output item, which the callers
 // fill as their request settings), the run's objects (DV and GetObject; LU sets one, 087's SetRawProperty) and services
-// (Dr: "file.service" the local file service QkO, "language.service" the run's items by name, ServiceContainer; 087
+// (Dr: "file.service" the local file service LocalFileService, "language.service" the run's items by name, ServiceContainer; 087
 // also gives a log service, which no operation of the driver asks for), a path given to the script made full (pz, 087's
 // ExpandValue: http and https kept; 087 reads a relative path from the running script's folder, which the interpreter
 // knows, here from the process's), and the run of another operation on an item (LO and ExecuteOperation, 087's
@@ -84,7 +84,7 @@ namespace ODataProvider {
                 return null;
             }
             if (name.Equals("file.service")) {
-                return new QkO(context);
+                return new LocalFileService(context);
             }
             if (name.Equals("language.service")) {
                 return new ServiceContainer(context);

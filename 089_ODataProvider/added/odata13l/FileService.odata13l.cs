@@ -2,14 +2,14 @@
 // 088's FileSystemOpener (IStorageProvider) at the same call sites: DF the file name of a path (GetFileName), nO whether a
 // file or folder exists (RecordExists), nr its kind "file", "dir" or "unknown" (ReadValue), na a folder made, its missing
 // parents only with 'f' (UpdateRecord), Yz a file or empty folder deleted (RemoveRecord), Jp a file copied, overwritten with
-// 'f' (InsertRecord), JD a folder's entries by mask and kind "file", "dir" or "all" (FetchRecords). QkX is an entry (088's
-// StoredRecord: a name, n kind, S full path). The operations hold the service QkO (added/Knot/JarComponents.cs) as QwA,
+// 'f' (InsertRecord), JD a folder's entries by mask and kind "file", "dir" or "all" (FetchRecords). FileEntry is an entry (088's
+// StoredRecord: a name, n kind, S full path). The operations hold the service LocalFileService (added/Knot/JarComponents.cs) as FileService,
 // its base (088's FileSystemOpener is its IStorageProvider).
 using System.Collections.Generic;
 using System.IO;
 
 namespace ODataProvider {
-    internal partial class QwA {
+    internal partial class FileService {
         public string DF(string path) { return Path.GetFileName(path); }
 
         public bool nO(string path, string key) { return File.Exists(path) || Directory.Exists(path); }
@@ -36,24 +36,24 @@ namespace ODataProvider {
             File.Copy(source, destination, flags != null && flags.IndexOf('f') >= 0);
         }
 
-        public QkX[] JD(string folder, string pattern, string kind) {
-            List<QkX> entries = new List<QkX>();
+        public FileEntry[] JD(string folder, string pattern, string kind) {
+            List<FileEntry> entries = new List<FileEntry>();
             if (string.IsNullOrEmpty(pattern)) pattern = "*";
             if (kind != "dir") {
-                foreach (FileInfo file in new DirectoryInfo(folder).GetFiles(pattern)) entries.Add(new QkX(file.Name, "file", file.FullName));
+                foreach (FileInfo file in new DirectoryInfo(folder).GetFiles(pattern)) entries.Add(new FileEntry(file.Name, "file", file.FullName));
             }
             if (kind != "file") {
-                foreach (DirectoryInfo directory in new DirectoryInfo(folder).GetDirectories(pattern)) entries.Add(new QkX(directory.Name, "dir", directory.FullName));
+                foreach (DirectoryInfo directory in new DirectoryInfo(folder).GetDirectories(pattern)) entries.Add(new FileEntry(directory.Name, "dir", directory.FullName));
             }
             return entries.ToArray();
         }
     }
 
-    internal sealed class QkX {
+    internal sealed class FileEntry {
         internal string a;
         internal string n;
         internal string S;
 
-        public QkX(string name, string kind, string path) { a = name; n = kind; S = path; }
+        public FileEntry(string name, string kind, string path) { a = name; n = kind; S = path; }
     }
 }

@@ -1,10 +1,10 @@
-// QwA.MT, the file service's stream to write a file, which FileCreateOperation calls (MT(file, flags, truncate): flags
+// FileService.MT, the file service's stream to write a file, which FileCreateOperation calls (MT(file, flags, truncate): flags
 // 'w', '+' to append, 'f' to make the missing folders, as its mirorel:info tells of force), after 088's
 // FileSystemOpener.OpenStream, which 088's twin FileCreateOperation calls at the same place.
 using System.IO;
 
 namespace ODataProvider {
-    internal partial class QwA {
+    internal partial class FileService {
         /// <summary>The file opened by mode: 'r' alone to read, else to write ('+' appends, else truncate replaces the
         /// file), with 'f' its missing folders made first (088's FileSystemOpener.OpenStream).</summary>
         public Stream MT(string path, string mode, bool truncate) {

@@ -85,7 +85,7 @@ namespace ODataProvider {
                 return null;
             }
             if (name.Equals("file.service")) {
-                return new QkO(this);
+                return new LocalFileService(this);
             }
             if (name.Equals("language.service")) {
                 return new ServiceContainer(this);

@@ -12,7 +12,7 @@ namespace ODataProvider {
     internal bool overwriteAllowed;
     internal bool recurseDirectories;
     internal IStreamContext operationResponse;
-    internal QwA fileService;
+    internal FileService fileService;
 
     #endregion
 
@@ -28,7 +28,7 @@ namespace ODataProvider {
       overwriteAllowed = ValueParser.ParseBool(context.pp("force"));
       recurseDirectories = ValueParser.ParseBool(context.pp("recurse"));
       String source, destination;
-      QwA service;
+      FileService service;
       try {
         source = FileOperationHelper.ReencodeText(context.pz(context.pp("source")), "utf-8");
         destination = FileOperationHelper.ReencodeText(context.pz(context.pp("destination")), "utf-8");
@@ -36,7 +36,7 @@ namespace ODataProvider {
         throw new ConnectorException("file:copy", FileOperationHelper.GetExceptionMessage(ex));
       }
       sourceMask = context.pp("mask");
-      service = (QkO)context.Dr("file.service");
+      service = (LocalFileService)context.Dr("file.service");
       fileService = service;
       if (source.Equals(destination)) {
         FileOperationHelper.ThrowFileError("The source path must be different from the destination.");
@@ -129,8 +129,8 @@ namespace ODataProvider {
     }
 
     private void CopyDirectory(String source, String destination) {
-      QkX[] entries = fileService.JD(source, "*", "all");
-      foreach (QkX entry in entries) {
+      FileEntry[] entries = fileService.JD(source, "*", "all");
+      foreach (FileEntry entry in entries) {
         string target = KeyFactory.nM(destination, entry.a);
         if (entry.n.Equals("dir")) {
           if (!(fileService.nO(target, ""))) {

@@ -19,7 +19,7 @@ namespace ODataProvider {
 
     public void Execute(IStreamContext context) {
       string file;
-      QwA service;
+      FileService service;
       String fileName, data, mode, encoding;
       bool truncate;
       String flags;
@@ -28,7 +28,7 @@ namespace ODataProvider {
       } catch (Exception ex) {
         throw new ConnectorException("file:create", FileOperationHelper.GetExceptionMessage(ex));
       }
-      service = (QkO)context.Dr("file.service");
+      service = (LocalFileService)context.Dr("file.service");
       try {
         fileName = service.DF(file);
       } catch (IOException ex) {

@@ -17,7 +17,7 @@ namespace ODataProvider {
 
     public void Execute(IStreamContext context) {
       operationContext = context;
-      QwA service = (QkO)context.Dr("file.service");
+      FileService service = (LocalFileService)context.Dr("file.service");
       String file, kind;
       try {
         file = FileOperationHelper.ReencodeText(context.pz(context.pp("file")), "utf-8");
@@ -59,10 +59,10 @@ namespace ODataProvider {
     #region Private Instance Methods
 
     private void DeleteDirectoryContents(String path) {
-      QwA service = (QkO)operationContext.Dr("file.service");
+      FileService service = (LocalFileService)operationContext.Dr("file.service");
       try {
         DeleteEntries(service.JD(path, "*", "file"));
-        foreach (QkX entry in service.JD(path, "*", "dir")) {
+        foreach (FileEntry entry in service.JD(path, "*", "dir")) {
           DeleteDirectoryContents(entry.S);
         }
         DeleteEntries(service.JD(path, "*", "dir"));
@@ -71,10 +71,10 @@ namespace ODataProvider {
       }
     }
 
-    private void DeleteEntries(QkX[] entries) {
-      QwA service = (QkO)operationContext.Dr("file.service");
+    private void DeleteEntries(FileEntry[] entries) {
+      FileService service = (LocalFileService)operationContext.Dr("file.service");
       for (int i = 0; i < entries.Length; i++) {
-        QkX entry = entries[i];
+        FileEntry entry = entries[i];
         bool isDirectory = entry.n.Equals("dir");
         try {
           service.Yz(entry.S, "");

@@ -413,17 +413,17 @@ namespace ODataProvider
 				}
 				text = this.downloadedPath;
 			}
-			return (IRequestBody)new QkO(null).Mn(text, "r", false);
+			return (IRequestBody)new LocalFileService(null).Mn(text, "r", false);
 		}
 
 		private string GetSignatureInfo(byte[] signedData, byte[] signature)
 		{
 			if (signedData == null)
 			{
-				mBE thumbprintReader = new mBE();
+				CertificateManager thumbprintReader = new CertificateManager();
 				return thumbprintReader.R("SignerCertsThumbprint=" + StringUtil.Id(signature));
 			}
-			mBE verifier = new mBE();
+			CertificateManager verifier = new CertificateManager();
 			verifier.R(string.Concat(new string[]
 			{
 				"VerifyMessageSignature=",
@@ -436,7 +436,7 @@ namespace ODataProvider
 
 		private bool VerifySignatureFile(byte[] signedData, byte[] signature)
 		{
-			mBE verifier = new mBE();
+			CertificateManager verifier = new CertificateManager();
 			verifier.R(string.Concat(new string[]
 			{
 				"VerifyMessageSignature=",
@@ -487,7 +487,7 @@ namespace ODataProvider
 
 		private bool VerifyDigest(JarProfile.DigestEntry entry, byte[] data)
 		{
-			mXy hash = new mXy();
+			CheckDigest hash = new CheckDigest();
 			if (StringUtil.TN(entry.Algorithm, "SHA1", true))
 			{
 				hash.H(0);
@@ -755,7 +755,7 @@ namespace ODataProvider
 			"Updated"
 		};
 
-		internal sealed class ArchiveReader : mXk
+		internal sealed class ArchiveReader : IExtractionHandler
 		{
 			private ItemList2<string> resourceFiles;
 
@@ -775,7 +775,7 @@ namespace ODataProvider
 
 			private IRequestBody stream;
 
-			private mXS zip;
+			private ProfileZipReader zip;
 
 			public ArchiveReader()
 			{
@@ -786,7 +786,7 @@ namespace ODataProvider
 			{
 				if (this.zip == null)
 				{
-					this.zip = new mXS(this, this);
+					this.zip = new ProfileZipReader(this, this);
 					this.zip.E((System.IO.Stream)source);
 					this.stream = source;
 				}
