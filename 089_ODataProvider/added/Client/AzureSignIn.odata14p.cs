@@ -1,7 +1,7 @@
 // What the Azure AD sign-in steps (AzureAuthenticatorBase, ServicePrincipalAuthenticator, AzureOAuthAuthenticator; reached
 // by ODataProvider.4.cs) and the JWT assertion of their sign-in (JwtAssertionBuilder, OAuthClient.2.cs) call and no part
 // holds, after their readable twins in 090 and 088 at the same places (AzureAuthBase, AzureAuthOperation, AzureAdOAuth; 088's
-// JwtAssertionBuilder): AudienceResolver is 090's AuthEndpoints, JwtBuilder its RsaSigner (088's RsaJwsSigner), mOc its
+// JwtAssertionBuilder): AudienceResolver is 090's AuthEndpoints, JwtBuilder its RsaSigner (088's RsaJwsSigner), SamlAssertionHelper its
 // SamlAssertionHelper (a stand-in, as there: the WS-Trust sign-in of a federated user, FederatedAuth in 090, is held by
 // no part; it answers no assertion, so AzurePassword goes on with the password grant and SAML_1 ends in the caller's
 // "Failed to get ws-trust assertion.").
@@ -196,7 +196,7 @@ namespace ODataProvider {
     }
 
     /// <summary>A stand-in (090's SamlAssertionHelper; see the top of this file): Q TryGetAssertion, y GetAssertion.</summary>
-    internal static class mOc {
+    internal static class SamlAssertionHelper {
         public static bool Q(DataRow2 requestSettings, DataRow2 assertionSettings, EvdeFen.Sql.IDataConnection connection) {
             return false;
         }

@@ -1,12 +1,12 @@
 // The primary key and index lists of ODataConnection2's listings (GetPrimaryKeyInfos, GetIndexInfos), after their
 // readable twins in 088 (PrimaryKeyInfoList, IndexInfoCollection): keys added by array (K) or one by one (g), kept
 // by the listing's catalog, schema and table filters (S, the field values by those names as the index list gives
-// them), and given as an array (Qyk.m, IndexListBuilder.N). The keys keep the order they came in (Compare 0, as 088's);
+// them), and given as an array (PrimaryKeyList.m, IndexListBuilder.N). The keys keep the order they came in (Compare 0, as 088's);
 // the indexes sort by catalog, schema, table and column name when the listing asks for it. Neither has item keys.
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    internal sealed class Qyk : ColumnInfoList<PrimaryKeyInfo> {
+    internal sealed class PrimaryKeyList : ColumnInfoList<PrimaryKeyInfo> {
         public override int Compare(PrimaryKeyInfo left, PrimaryKeyInfo right) { return 0; }
 
         protected internal override string GetKey(PrimaryKeyInfo key) { return null; }

@@ -3,7 +3,7 @@
 // and ReplicateBusyException, under the names its caller uses: TableLock.N(name, kind) (Create: kind 0 a lock within
 // the process, 1 not implemented, any other none), OUO(timeout) (Wait: the first waiter on a free name passes at once,
 // a later one waits until the name is freed or the time is out, and goes on either way), OVp() (Pulse: the name is
-// freed and one waiter woken), QBV (ReplicateBusyException: a wait that was interrupted, the cache table being locked).
+// freed and one waiter woken), ReplicateBusyException (a wait that was interrupted, the cache table being locked).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -57,7 +57,7 @@ namespace ODataProvider {
                 try {
                     Monitor.Wait(state, timeout);
                 } catch (Exception) {
-                    throw new QBV("Replicate is busy.");
+                    throw new ReplicateBusyException("Replicate is busy.");
                 }
             }
         }
@@ -75,8 +75,8 @@ namespace ODataProvider {
         }
     }
 
-    internal class QBV : Exception {
-        public QBV(string message) : base(message) {
+    internal class ReplicateBusyException : Exception {
+        public ReplicateBusyException(string message) : base(message) {
         }
     }
 }

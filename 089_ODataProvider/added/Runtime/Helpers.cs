@@ -89,10 +89,10 @@ namespace ODataProvider {
 
 namespace ODataProvider {
     /// <summary>The digits of a ScaledNumber: an unsigned whole number read from its digit string (written from its caller).</summary>
-    internal sealed class Qdl {
+    internal sealed class ScaledNumberDigits {
         private readonly System.Numerics.BigInteger value;
 
-        public Qdl(string digits) { value = System.Numerics.BigInteger.Parse(digits, System.Globalization.CultureInfo.InvariantCulture); }
+        public ScaledNumberDigits(string digits) { value = System.Numerics.BigInteger.Parse(digits, System.Globalization.CultureInfo.InvariantCulture); }
 
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
     }

@@ -1,6 +1,6 @@
 // Two metadata lists that ODataConnection2 makes, written from its calls (the other lists of the driver
 // are ColumnInfoList's subclasses in the first commit): CatalogList, the catalogs of a listing, found by
-// name (u, -1 when missing), added one by one (g) and given as an array (R); PGw, the foreign keys that
+// name (u, -1 when missing), added one by one (g) and given as an array (R); ForeignKeyList, the foreign keys that
 // a listing gathers (K adds an array, g one key, R gives them as an array).
 using EvdeFen.Sql;
 
@@ -20,7 +20,7 @@ namespace ODataProvider {
         public CatalogInfo[] R() { return O.ToArray(); }
     }
 
-    internal sealed class PGw : ColumnInfoList<ForeignKeyInfo> {
+    internal sealed class ForeignKeyList : ColumnInfoList<ForeignKeyInfo> {
         public override int Compare(ForeignKeyInfo left, ForeignKeyInfo right) {
             if (left == null) return right == null ? 0 : -1;
             if (right == null) return 1;

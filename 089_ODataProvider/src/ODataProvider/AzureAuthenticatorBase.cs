@@ -44,7 +44,7 @@ namespace ODataProvider {
         DataRow2 requestSettings = context.pI();
         HashUtil.g(requestSettings, connection);
         requestSettings.Lc("user", connection.GetConnectionProperty("user"));
-        if (mOc.Q(requestSettings, assertionSettings, connection)) {
+        if (SamlAssertionHelper.Q(requestSettings, assertionSettings, connection)) {
           settings.Lc("GrantType", "saml_1");
           StringUtil.NI(assertionSettings, settings, false);
         } else

@@ -3019,7 +3019,7 @@ namespace ODataProvider {
                 return new EvdeFen.Sql.PrimaryKeyInfo[0];
 
             var dataAccess = GetLayeredAccess();
-            var result = new Qyk();
+            var result = new PrimaryKeyList();
 
             ColumnSet cols = new ColumnSet();
             PGB patternCatalog = PGB.A(catalog, "CatalogName", pSP.IsSelected);
@@ -3169,14 +3169,14 @@ namespace ODataProvider {
                 var pks = GetKeyColumns(catalog, schema, table);
                 var tableInfos = GetTables(catalog, schema, null);
 
-                var fkList = new PGw();
+                var fkList = new ForeignKeyList();
 
                 foreach (var table2 in tableInfos) {
                     fkList.K(GetForeignKeysFromColumns(table2.GetCatalogName(), table2.GetSchemaName(), table2.GetTableName()));
                 }
 
                 var fks = fkList.R();
-                var exportedTableKeys = new PGw();
+                var exportedTableKeys = new ForeignKeyList();
                 foreach (var column in pks) {
                     foreach (var fk in fks) {
                         if (StringUtil.TL(column.GetColumnName(), fk.GetPkColumnName()) && StringUtil.TL(column.GetTableName(), fk.GetPkTableName())) {
@@ -3663,7 +3663,7 @@ namespace ODataProvider {
         private EvdeFen.Sql.ForeignKeyInfo[] GetForeignKeysFromColumns(string catalog, string schema, string table) {
             var cols = this.GetColumnSetFiltered(catalog, schema, table, true);
 
-            PGw fkeys = null; // don't just new it here, because we want to return an empty array if we don't get anything
+            ForeignKeyList fkeys = null; // don't just new it here, because we want to return an empty array if we don't get anything
 
             var namingTable = new ArgumentList();
             for (int i = 0; i < cols.t(); i++) {
@@ -3674,7 +3674,7 @@ namespace ODataProvider {
                     continue;
                 }
                 if (fkeys == null) {
-                    fkeys = new PGw();
+                    fkeys = new ForeignKeyList();
                 }
                 fkeys.K(HashUtil.ey(colEntry, namingTable));
             }

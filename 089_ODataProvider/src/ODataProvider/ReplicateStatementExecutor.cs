@@ -175,7 +175,7 @@ namespace ODataProvider
 							table_lock = AcquireTableLock(helper.GetCacheTable());
 							helper.ReplicateTable(guid, GetParameters2());
 						}
-						catch (QBV) // the table is locked when we try to acquire a lock.
+						catch (ReplicateBusyException) // the table is locked when we try to acquire a lock.
 						{
 							if (logger != null)
 							{

@@ -11,16 +11,16 @@ namespace ODataProvider {
 
         private int exponent;
         private bool positive;
-        private Qdl digits;
+        private ScaledNumberDigits digits;
         private string digitString;
 
-        public ScaledNumber(String s, int i, bool f) : this(new Qdl(s), i, f) {
+        public ScaledNumber(String s, int i, bool f) : this(new ScaledNumberDigits(s), i, f) {
         }
 
         //
         // Given the digits, an exponent, and the sign, construct the value.
         //
-        internal ScaledNumber(Qdl qdl, int i, bool f) {
+        internal ScaledNumber(ScaledNumberDigits qdl, int i, bool f) {
             this.digits = qdl;
             this.exponent = i;
             this.positive = f;

@@ -42,7 +42,7 @@ namespace ODataProvider {
           settings.Lc("user", connection.GetConnectionProperty("user"));
         if (StringUtil.Nm(settings.Dq("password")) && !StringUtil.Nm(connection.GetConnectionProperty("password")))
           settings.Lc("password", connection.GetConnectionProperty("password"));
-        string assertion = mOc.y(settings, settings, connection);
+        string assertion = SamlAssertionHelper.y(settings, settings, connection);
         if (StringUtil.Nm(assertion))
           throw new ConnectorException("WSTrustAuth", "Failed to get ws-trust assertion.");
         settings.Lc("verifier", StringUtil.IC(assertion));
