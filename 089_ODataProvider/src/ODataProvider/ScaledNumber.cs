@@ -20,8 +20,8 @@ namespace ODataProvider {
         //
         // Given the digits, an exponent, and the sign, construct the value.
         //
-        internal ScaledNumber(ScaledNumberDigits qdl, int i, bool f) {
-            this.digits = qdl;
+        internal ScaledNumber(ScaledNumberDigits digits, int i, bool f) {
+            this.digits = digits;
             this.exponent = i;
             this.positive = f;
         }
