@@ -14,16 +14,16 @@ namespace ODataProvider {
         private ScaledNumberDigits digits;
         private string digitString;
 
-        public ScaledNumber(String s, int i, bool f) : this(new ScaledNumberDigits(s), i, f) {
+        public ScaledNumber(String digits, int exponent, bool positive) : this(new ScaledNumberDigits(digits), exponent, positive) {
         }
 
         //
         // Given the digits, an exponent, and the sign, construct the value.
         //
-        internal ScaledNumber(ScaledNumberDigits digits, int i, bool f) {
+        internal ScaledNumber(ScaledNumberDigits digits, int exponent, bool positive) {
             this.digits = digits;
-            this.exponent = i;
-            this.positive = f;
+            this.exponent = exponent;
+            this.positive = positive;
         }
 
         private String getDigits() {
