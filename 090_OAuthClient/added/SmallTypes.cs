@@ -38,7 +38,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>The kind of content that Redactor hides values in.</summary>
-	internal enum QfQ
+	internal enum RedactionContentKind
 	{
 		PLAIN_TEXT,
 		TEXT,
@@ -48,7 +48,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>What a date-time text held once parsed (DateTimeFields.Kind).</summary>
-	internal enum kk
+	internal enum DateTimeTextKind
 	{
 		None,
 		Date,

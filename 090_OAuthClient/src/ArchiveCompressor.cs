@@ -7,7 +7,7 @@ namespace OAuthClient
     /// <summary>
     /// <para>Compresses data from a file or an in-memory stream into an archive.</para>
     /// </summary>
-    internal sealed class ArchiveCompressor : sru, IReadableBuffer
+    internal sealed class ArchiveCompressor : ArchiveProcessor, IReadableBuffer
     {
         /// <summary>
         /// The current file.
@@ -47,11 +47,11 @@ namespace OAuthClient
         /// </summary>
         public ArchiveCompressor(object source, object context) : base(context)
         {
-            // Only an sZr source is kept; any other source object is ignored and gny stays as it
+            // Only an IExtractionCallbacks source is kept; any other source object is ignored and gny stays as it
             // was.
-            if (source is sZr)
+            if (source is IExtractionCallbacks)
             {
-                gny = (sZr)source;
+                gny = (IExtractionCallbacks)source;
             }
         }
 
@@ -134,10 +134,10 @@ namespace OAuthClient
         {
             basePath = this.o(path);
             // Appends the separator unless the path already ends in '/' or '\'; for example "docs"
-            // becomes "docs" plus sru.n, while "docs/" is kept as is. An empty path adds nothing.
+            // becomes "docs" plus ArchiveProcessor.n, while "docs/" is kept as is. An empty path adds nothing.
             if (!path.Equals("") && !IsDirectory(path))
             {
-                basePath += sru.n.ToString();
+                basePath += ArchiveProcessor.n.ToString();
             }
         }
 

@@ -21,7 +21,7 @@ namespace OAuthClient
 
         public bool IsNegative;
 
-        public kk Kind;
+        public DateTimeTextKind Kind;
 
         /// <summary>
         /// Offset is in seconds and is only printed for the time-zone kind.

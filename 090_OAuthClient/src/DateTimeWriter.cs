@@ -53,14 +53,14 @@ namespace OAuthClient
             fields.Minute = (int)((hms >> 6) % 64);
             fields.Second = (int)(hms % 64);
             fields.Microseconds = GetFraction(packed);
-            fields.Kind = kk.Time;
+            fields.Kind = DateTimeTextKind.Time;
         }
 
 
         private static void DecodeDate(DateTimeFields fields, long packed)
         {
             DecodeDateTime(fields, packed);
-            fields.Kind = kk.Date;
+            fields.Kind = DateTimeTextKind.Date;
         }
 
 
@@ -87,7 +87,7 @@ namespace OAuthClient
             fields.Second = (int)(hms % 64);
             fields.Minute = (int)((hms >> 6) % 64);
             fields.Hour = (int)(hms >> 12);
-            fields.Kind = kk.DateTime;
+            fields.Kind = DateTimeTextKind.DateTime;
             fields.TimeZoneOffset = 0;
         }
 
@@ -110,18 +110,18 @@ namespace OAuthClient
         {
             switch (fields.Kind)
             {
-                case kk.DateTime:
-                case kk.DateTimeTz:
+                case DateTimeTextKind.DateTime:
+                case DateTimeTextKind.DateTimeTz:
                     WriteDateTime(fields, builder, fractionDigits);
                     break;
-                case kk.Date:
+                case DateTimeTextKind.Date:
                     WriteDate(fields, builder);
                     break;
-                case kk.Time:
+                case DateTimeTextKind.Time:
                     WriteTime(fields, builder, fractionDigits);
                     break;
-                case kk.None:
-                case kk.Error:
+                case DateTimeTextKind.None:
+                case DateTimeTextKind.Error:
                     builder.nwd('\0');
                     break;
             }
@@ -135,7 +135,7 @@ namespace OAuthClient
             {
                 WriteFraction(builder, fields.Microseconds, fractionDigits);
             }
-            if (fields.Kind == kk.DateTimeTz)
+            if (fields.Kind == DateTimeTextKind.DateTimeTz)
             {
                 int offset = fields.TimeZoneOffset;
                 // The hours part keeps its sign from integer division; the minutes part uses the

@@ -93,7 +93,7 @@ namespace OAuthClient
 		public HeaderCollection Headers = new HeaderCollection();
 		public string Text1;
 		public bool Flag1;
-		public bQL Mode;
+		public IRunTypeResolver Mode;
 		public string Text2;
 		public string Text3;
 		public string Text4;

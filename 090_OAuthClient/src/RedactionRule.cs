@@ -5,7 +5,7 @@ namespace OAuthClient
 	/// </summary>
 	internal sealed class RedactionRule
 	{
-		public RedactionRule(QfQ eType, string key) {
+		public RedactionRule(RedactionContentKind eType, string key) {
 			this._eType = eType;
 			_reg = null;
 			_rep = null;
@@ -14,19 +14,19 @@ namespace OAuthClient
 			string regularExpression = null;
 			string replacement = null;
 			switch (eType) {
-			case QfQ.JSON:
+			case RedactionContentKind.JSON:
 				regularExpression = "\"{1}%K%\"{1}\\s*:{1}\\s*\"{1}.+?\"{1}(?=\\s*[,}])";
 				replacement = "\"%K%\": \"******\"";
 				break;
-			case QfQ.XML:
+			case RedactionContentKind.XML:
 				regularExpression = "<([^>:]+:)?%K%([^>]*)>[^<]+</([^:>]+:)?%K%\\s*>";
 				replacement = "<$1%K%$2>******</$3%K%>";
 				break;
-			case QfQ.TEXT:
+			case RedactionContentKind.TEXT:
 				regularExpression = "((%K%=(\"){1})(.+?)(\"){1}(?=[,&])|(%K%=(.+?)(?=[&]))|(%K%[:=](.*(?:(\\r\\n)|(\\r)|(\\n)|$))))";
 				replacement = "%K%: ******\r\n";
 				break;
-			case QfQ.KEY_VALUE:
+			case RedactionContentKind.KEY_VALUE:
 				regularExpression = "((%K%=(\"){1})(.+?)(\"){1}(?=[,&])|(%K%=(.+?)(?=[&]))|(%K%[:=](.*(?:(\\r\\n)|(\\r)|(\\n)|$))))";
 				replacement = "%K%:******";
 				break;
@@ -39,7 +39,7 @@ namespace OAuthClient
 		}
 
 		public RedactionRule(string key, string value) {
-			this._eType = QfQ.PLAIN_TEXT;
+			this._eType = RedactionContentKind.PLAIN_TEXT;
 			this._reg = null;
 			this._rep = null;
 			this._key = key;
@@ -51,7 +51,7 @@ namespace OAuthClient
 		/// them.
 		/// </summary>
 		public string Apply(string input) {
-			if (_eType == QfQ.PLAIN_TEXT) {
+			if (_eType == RedactionContentKind.PLAIN_TEXT) {
 				int i = 0;
 				int len = _key.Length;
 				int valLen = _value.Length;
@@ -75,7 +75,7 @@ namespace OAuthClient
 				return System.Text.RegularExpressions.Regex.Replace(input, this._reg, this._rep, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 		}
 		
-		private readonly QfQ _eType;
+		private readonly RedactionContentKind _eType;
 		private string _reg;
 		private readonly string _rep;
 		private readonly string _key;
@@ -84,16 +84,16 @@ namespace OAuthClient
 		/// <summary>
 		/// The NUL separator keeps a content-type prefix from running into the key.
 		/// </summary>
-		public static string CacheKey(QfQ eType, string s) {
+		public static string CacheKey(RedactionContentKind eType, string s) {
 			switch (eType)
 			{
-			case QfQ.JSON:
+			case RedactionContentKind.JSON:
 				return "json\0" + s;
-			case QfQ.XML:
+			case RedactionContentKind.XML:
 				return "xml\0" + s;
-			case QfQ.TEXT:
+			case RedactionContentKind.TEXT:
 				return "header\0" + s;
-			case QfQ.KEY_VALUE:
+			case RedactionContentKind.KEY_VALUE:
 				return "keyvalue\0" + s;
 			default:
 				// Plain rules have no cache key; they are never looked up through the cache.

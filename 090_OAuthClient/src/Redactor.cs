@@ -30,7 +30,7 @@ namespace OAuthClient
 		}
 		 
 		// return the cached filter for the content type and key
-		private RedactionRule GetRule(QfQ ePattern, string s) {
+		private RedactionRule GetRule(RedactionContentKind ePattern, string s) {
 			string key = RedactionRule.CacheKey(ePattern, s);
 			if (!this._filterMap.ContainsKey(key)) {
 				RedactionRule reg = new RedactionRule(ePattern, s);
@@ -64,18 +64,18 @@ namespace OAuthClient
 			// selects JSON.
 			pattern = StringUtil2.nx(pattern);
 			
-			QfQ ePattern = QfQ.TEXT;
+			RedactionContentKind ePattern = RedactionContentKind.TEXT;
 			// An empty or unknown content type falls back to the line-oriented text rule.
 			if (!StringUtil2.Tk(pattern)) {
 				if (StringHelper.i(pattern, "key_value")) {
 					// application/x-www-form-urlencoded or query string
-					ePattern = QfQ.KEY_VALUE;
+					ePattern = RedactionContentKind.KEY_VALUE;
 				}
 				else if (pattern.Contains("json") || pattern.Contains("javascript")) {
-					ePattern = QfQ.JSON;
+					ePattern = RedactionContentKind.JSON;
 				}
 				else if (pattern.Contains("xml")) {
-					ePattern = QfQ.XML;
+					ePattern = RedactionContentKind.XML;
 				}
 			}
 

@@ -171,7 +171,7 @@ namespace OAuthClient
 		/// </summary>
 		public IScriptHandler LoadCompiledScript(string name, ExecutionContext2 context)
 		{
-			bQA entry = context.k().hv(name, 5);
+			ResolvedType entry = context.k().hv(name, 5);
 			if (entry == null || entry.E == null)
 			{
 				throw new MelmeTro.MIRORELException("mirorel:load_compiled_script", "The compiled script type '" + name + "' could not be found.");
@@ -187,8 +187,8 @@ namespace OAuthClient
 		/// </summary>
 		private object FindInstance(string name, int kind, ExecutionContext2 context)
 		{
-			bQA entry = null;
-			bQL registry = context.k();
+			ResolvedType entry = null;
+			IRunTypeResolver registry = context.k();
 			// Falls back to the raw name when no mapping exists.
 			string typeName = ResourceHelper.ToOpsName(name);
 			if (typeName == null)
@@ -251,7 +251,7 @@ namespace OAuthClient
 		/// kind than asked for is discarded and yields null, so the lookup moves on to the next
 		/// candidate.
 		/// </summary>
-		private object CreateInstance(bQA entry, int kind)
+		private object CreateInstance(ResolvedType entry, int kind)
 		{
 			if (entry == null)
 			{

@@ -5,7 +5,7 @@ namespace OAuthClient {
     /// Asks the ITypeSource source for a type first and uses the ITypeLookup lookup when there is no source or it
     /// finds no type.
     /// </summary>
-    sealed partial class TypeResolver : bQL {
+    sealed partial class TypeResolver : IRunTypeResolver {
         private ITypeLookup fallback;
         private ITypeSource typeSource;
 
@@ -19,11 +19,11 @@ namespace OAuthClient {
         /// </summary>
         public void OnDefine(string name, string className, string localClass) { }
 
-        public bQA Lookup(string path, int mode) {
+        public ResolvedType Lookup(string path, int mode) {
             if (typeSource != null) {
                 System.Type type = typeSource.zQ(StringUtil2.nZ(path));
                 if (type != null) {
-                    return new bQA {
+                    return new ResolvedType {
                         E = type
                     };
                 }

@@ -182,7 +182,7 @@ namespace OAuthClient
 		public IScriptHandler Ec(string name) { return new OperationLoader().LoadCompiledScript(name, this); }
 
 		/// <summary>The types known to the run, by name (the options' registry).</summary>
-		public bQL k() { return this.jrm.Mode; }
+		public IRunTypeResolver k() { return this.jrm.Mode; }
 
 		/// <summary>The options of the run, as the resource lookups read them.</summary>
 		public FeatureFlags cI() { return this.jrm; }

@@ -138,14 +138,14 @@ namespace OAuthClient
 		/// <summary>The types of the loaded assemblies by full name, the lookup that TypeResolver falls back on.</summary>
 		private sealed class AssemblyTypes : ITypeLookup
 		{
-			public bQA hA(string name, int kind)
+			public ResolvedType hA(string name, int kind)
 			{
 				foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
 				{
 					Type type = assembly.GetType(name, false, true);
 					if (type != null)
 					{
-						return new bQA { E = type };
+						return new ResolvedType { E = type };
 					}
 				}
 				return null;

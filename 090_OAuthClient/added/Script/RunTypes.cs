@@ -25,15 +25,15 @@ namespace OAuthClient
 	}
 
 	/// <summary>The types known to a run by name (TypeResolver): the type of a name and kind (5: a compiled script), and the import of a library under a namespace and prefix.</summary>
-	internal interface bQL
+	internal interface IRunTypeResolver
 	{
-		bQA hv(string name, int kind);
+		ResolvedType hv(string name, int kind);
 
 		void KQ(string library, string ns, string prefix);
 	}
 
-	/// <summary>A type found by name (bQL.hv).</summary>
-	internal sealed class bQA
+	/// <summary>A type found by name (IRunTypeResolver.hv).</summary>
+	internal sealed class ResolvedType
 	{
 		public System.Type E;
 	}

@@ -1,5 +1,5 @@
 namespace OAuthClient
 {
-	// TypeResolver (src/TypeResolver.cs) implements bQL under its own names.
-	internal sealed partial class TypeResolver { bQA bQL.hv(string name, int kind) { return this.Lookup(name, kind); } void bQL.KQ(string library, string ns, string prefix) { this.OnDefine(library, ns, prefix); } }
+	// TypeResolver (src/TypeResolver.cs) implements IRunTypeResolver under its own names.
+	internal sealed partial class TypeResolver { ResolvedType IRunTypeResolver.hv(string name, int kind) { return this.Lookup(name, kind); } void IRunTypeResolver.KQ(string library, string ns, string prefix) { this.OnDefine(library, ns, prefix); } }
 }

@@ -9,6 +9,6 @@ namespace OAuthClient
 	/// <summary>The lookup that TypeResolver falls back on: the type of a name and kind.</summary>
 	internal interface ITypeLookup
 	{
-		bQA hA(string name, int kind);
+		ResolvedType hA(string name, int kind);
 	}
 }

@@ -1,6 +1,6 @@
 // What src/ArchiveCompressor.cs (a BZip2 file's streams extracted one per call, 089's ArchiveExtractor) calls and no part of
-// 090 holds: its base sru (089's ArchiveProcessor, only the members ArchiveCompressor calls), its reader ArchiveInputReader (089's
-// ArchiveInputReader, BZip2 over BouncyCastle's CBZip2InputStream as 089's), its listener sZr and the file helpers.
+// 090 holds: its base ArchiveProcessor (089's ArchiveProcessor, only the members ArchiveCompressor calls), its reader ArchiveInputReader (089's
+// ArchiveInputReader, BZip2 over BouncyCastle's CBZip2InputStream as 089's), its listener IExtractionCallbacks and the file helpers.
 using System;
 using System.IO;
 using Org.BouncyCastle.Utilities.Bzip2;
@@ -9,12 +9,12 @@ namespace OAuthClient
 {
 	// 089's ExtractionCallbacksProvider (ICommandBase): the archive events are IFlagStore's (eT SetFlags, ka GetFlag,
 	// rY SetNamedFlags, en SetFlagList, GM StoreFlagBlock)
-	internal interface sZr : IFlagStore { }
+	internal interface IExtractionCallbacks : IFlagStore { }
 
-	internal abstract class sru
+	internal abstract class ArchiveProcessor
 	{
 		// 089's ArchiveProcessor.callbacks
-		internal sZr gny;
+		internal IExtractionCallbacks gny;
 		// 089's ArchiveProcessor.state: 2 and 3 busy
 		internal int q;
 		// 089's ArchiveProcessor.cancelled
@@ -34,7 +34,7 @@ namespace OAuthClient
 		private bool deleteOnAbort = true, writeToFile = true, preserveModifiedTime = true, overwriteReadOnly, streamEnabled;
 
 		// 089's ArchiveProcessor(owner)
-		protected sru(object owner) { }
+		protected ArchiveProcessor(object owner) { }
 
 		// 089's ArchiveProcessor.ReleaseResources
 		protected internal abstract void CloseWriter();

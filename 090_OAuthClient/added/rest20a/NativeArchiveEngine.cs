@@ -1,5 +1,5 @@
 // What src/JarArchiver.cs (090's jar writer, 088's JarOutputStream) calls and no part of 090 holds: its base NativeArchiveEngine
-// (088's ZipComponentWriter, on sru as 088's is on CompressorBase), its entry ZipEntryBase (088's ArchiveEntry),
+// (088's ZipComponentWriter, on ArchiveProcessor as 088's is on CompressorBase), its entry ZipEntryBase (088's ArchiveEntry),
 // the zip writer ZipOutput (088's ZipStreamWriter) behind IZipOutput/ZipEntryInfo (088's IChannelProxy/ChannelHandle), and the
 // reader gpw (088's ZipDirectory, over System.IO.Compression's ZipArchive), each with only what JarArchiver and its base call.
 using System;
@@ -11,10 +11,10 @@ using System.Text;
 
 namespace OAuthClient
 {
-	// 088's IJarEventSink: JarArchiver's listener, the archive events of sru's listener
-	internal interface IJarSource : sZr { }
+	// 088's IJarEventSink: JarArchiver's listener, the archive events of ArchiveProcessor's listener
+	internal interface IJarSource : IExtractionCallbacks { }
 
-	internal abstract class NativeArchiveEngine : sru
+	internal abstract class NativeArchiveEngine : ArchiveProcessor
 	{
 		// 088's ZipComponentWriter.entries (ZipEntryBase items)
 		internal ArrayList gnk = new ArrayList();
@@ -24,12 +24,12 @@ namespace OAuthClient
 		private string charset = "";
 
 		// 088's ZipComponentWriter(events, owner)
-		protected NativeArchiveEngine(object listener, object owner) : base(owner) { gny = listener as sZr; }
+		protected NativeArchiveEngine(object listener, object owner) : base(owner) { gny = listener as IExtractionCallbacks; }
 
 		// 088's ZipComponentWriter.SetEncoding
 		public void W(string value) { charset = value; }
 
-		// 088's CompressorBase.NormalizeName: the path in native separators (sru.o)
+		// 088's CompressorBase.NormalizeName: the path in native separators (ArchiveProcessor.o)
 		protected internal string LF(string path) { return o(path); }
 
 		// 088's ZipComponentWriter.AddNewEntry
