@@ -1,4 +1,4 @@
-// AppConfig.KD, the kinds of a value that IRowValue.GetKeyIndex gives, under the short names of its callers.
+// AppConfig.KeyKind, the kinds of a value that IRowValue.GetKeyIndex gives, under the short names of its callers.
 // Each kind's S() is the engine's data type code of the value's .NET type: the sum and count aggregates read
 // J, u and oz as byte, short and int (they widen them to int and long), the kind-widening rule maps 2 to 11
 // and 10 and 11 to 12, and X is the kind of no typed value (the object code). v, O, B and h are the other
@@ -9,19 +9,19 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
     internal static partial class AppConfig {
-        internal sealed class KD {
-            public static readonly KD X = new KD(ColumnInfo.DATA_TYPE_OBJECT);
-            public static readonly KD J = new KD(ColumnInfo.DATA_TYPE_TINYINT);
-            public static readonly KD u = new KD(ColumnInfo.DATA_TYPE_SMALLINT);
-            public static readonly KD oz = new KD(ColumnInfo.DATA_TYPE_INTEGER);
-            public static readonly KD v = new KD(ColumnInfo.DATA_TYPE_BIGINT);
-            public static readonly KD O = new KD(ColumnInfo.DATA_TYPE_DECIMAL);
-            public static readonly KD B = new KD(ColumnInfo.DATA_TYPE_DOUBLE);
-            public static readonly KD h = new KD(ColumnInfo.DATA_TYPE_FLOAT);
+        internal sealed class KeyKind {
+            public static readonly KeyKind X = new KeyKind(ColumnInfo.DATA_TYPE_OBJECT);
+            public static readonly KeyKind J = new KeyKind(ColumnInfo.DATA_TYPE_TINYINT);
+            public static readonly KeyKind u = new KeyKind(ColumnInfo.DATA_TYPE_SMALLINT);
+            public static readonly KeyKind oz = new KeyKind(ColumnInfo.DATA_TYPE_INTEGER);
+            public static readonly KeyKind v = new KeyKind(ColumnInfo.DATA_TYPE_BIGINT);
+            public static readonly KeyKind O = new KeyKind(ColumnInfo.DATA_TYPE_DECIMAL);
+            public static readonly KeyKind B = new KeyKind(ColumnInfo.DATA_TYPE_DOUBLE);
+            public static readonly KeyKind h = new KeyKind(ColumnInfo.DATA_TYPE_FLOAT);
 
             private readonly int code;
 
-            private KD(int code) {
+            private KeyKind(int code) {
                 this.code = code;
             }
 

@@ -28,7 +28,7 @@ namespace ODataProvider {
             return new ValueHolder(GetValue()).CompareTo(other, context);
         }
 
-        public int GetKeyIndex() { return AppConfig.KD.Of(GetValue()); }
+        public int GetKeyIndex() { return AppConfig.KeyKind.Of(GetValue()); }
 
         /// <summary>-99: a state carries no declared type, as a ValueHolder made from a value alone.</summary>
         public int GetSortIndex() { return -99; }

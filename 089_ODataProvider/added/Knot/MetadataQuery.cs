@@ -1,6 +1,6 @@
 // MetadataQuery, the metadata of a statement's tables and select-list columns, after 088's StatementAnalyzer (its
 // readable twin; 089's ColumnMetaReader is 088's ColumnMetaInfoProvider, IRelationVisitor its IColumnBinder and
-// ITableVisitor2 its ITableBinder): H sets the analysis flags (gC.X, NormalizeNames, which StatementBase sets under
+// ITableVisitor2 its ITableBinder): H sets the analysis flags (AnalysisFlags.X, NormalizeNames, which StatementBase sets under
 // SupportMetaQueryFilter: 088's twin passes schema and table names through a short-named helper that nothing
 // explains, so here the names go unchanged), S a child for a sub-query sharing the cached columns, N the statement
 // (dropping what was resolved for the last one); VisitColumn hands each column's metadata to the visitor (a wildcard
@@ -15,7 +15,7 @@ using EvdeFen.Sql;
 namespace ODataProvider {
     internal sealed class MetadataQuery {
         /// <summary>The analysis flags (088's AnalysisFlags).</summary>
-        public static class gC {
+        public static class AnalysisFlags {
             public static readonly int X = 4;
         }
 

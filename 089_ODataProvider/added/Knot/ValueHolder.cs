@@ -49,7 +49,7 @@ namespace ODataProvider {
         }
 
         public int GetKeyIndex() {
-            return AppConfig.KD.Of(value);
+            return AppConfig.KeyKind.Of(value);
         }
 
         public int GetSortIndex() {

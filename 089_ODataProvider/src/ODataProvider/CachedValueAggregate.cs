@@ -203,7 +203,7 @@ namespace ODataProvider
             if (firstCall && !value.IsNull())
             {
                 int kind = value.GetKeyIndex();
-                isTracked = kind == AppConfig.KD.v.S() || kind == AppConfig.KD.O.S() || kind == AppConfig.KD.B.S() || kind == AppConfig.KD.oz.S() || kind == AppConfig.KD.h.S() || kind == AppConfig.KD.J.S() || kind == AppConfig.KD.u.S();
+                isTracked = kind == AppConfig.KeyKind.v.S() || kind == AppConfig.KeyKind.O.S() || kind == AppConfig.KeyKind.B.S() || kind == AppConfig.KeyKind.oz.S() || kind == AppConfig.KeyKind.h.S() || kind == AppConfig.KeyKind.J.S() || kind == AppConfig.KeyKind.u.S();
                 firstCall = false;
             }
             if (isTracked)
@@ -474,15 +474,15 @@ namespace ODataProvider
             if (state.IsNull())
             {
                 object raw = value.GetValue();
-                if (value.GetKeyIndex() == AppConfig.KD.oz.S())
+                if (value.GetKeyIndex() == AppConfig.KeyKind.oz.S())
                 {
                     raw = (long)(int)raw;
                 }
-                else if (value.GetKeyIndex() == AppConfig.KD.u.S())
+                else if (value.GetKeyIndex() == AppConfig.KeyKind.u.S())
                 {
                     raw = (long)(short)raw;
                 }
-                else if (value.GetKeyIndex() == AppConfig.KD.J.S())
+                else if (value.GetKeyIndex() == AppConfig.KeyKind.J.S())
                 {
                     raw = (int)(byte)raw;
                 }

@@ -316,7 +316,7 @@ namespace ODataProvider {
 		}
 
 		public int GetKeyIndex() {
-			return AppConfig.KD.X.S();
+			return AppConfig.KeyKind.X.S();
 		}
 
 		public int GetSortIndex() {

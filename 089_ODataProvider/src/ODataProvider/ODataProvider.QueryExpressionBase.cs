@@ -468,7 +468,7 @@ namespace ODataProvider {
          if (current != null)
             return current.GetKeyIndex ();
 
-         return AppConfig.KD.X.S ();
+         return AppConfig.KeyKind.X.S ();
       }
 
       public virtual int GetSortIndex () {

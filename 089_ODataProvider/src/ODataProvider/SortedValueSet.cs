@@ -62,7 +62,7 @@ internal class SortedValueSet : FunctionMap<IRowValue, object>, IRowValue {
 		return 0;
 	}
 	public int GetKeyIndex() {
-		return AppConfig.KD.X.S();
+		return AppConfig.KeyKind.X.S();
 	}
 	public int GetSortIndex() {
 		return -99;

@@ -614,7 +614,7 @@ namespace ODataProvider
       {
         this.metaQuery = new MetadataQuery((IDataConnection) connection, (SqlStatement) null);
         if (this.ParentConnection.GetBoolOption(DbOptions.SupportMetaQueryFilter, false))
-          this.metaQuery.H(MetadataQuery.gC.X);
+          this.metaQuery.H(MetadataQuery.AnalysisFlags.X);
       }
       MetadataQuery query = this.metaQuery.S();
       query.N(statement);
