@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	// The types that the interfaces of OAuthClient.10.cs name in their signatures and that no part holds.
-	// No caller in the build names a member of them yet: each gets the members its callers use when they come in.
+	// No caller in the build names a member of them.
 
 	/// <summary>
 	/// A stream of the components (a block of a stored stream, OpenBlock/StreamOpenAt): read a byte (-1 at the end), a
