@@ -8,7 +8,7 @@
 // GetKind/GetTypeCode give the result's data type (088's GetResultType: RowIndexFunction's 11 and 12 and
 // DistributionFunction's 12 stand where 088's COUNT, COUNT_BIG and RANK give them); GetWidth and GetWidthRange are the
 // scale and precision (Ar reads them so), SupportsWindow 088's NeedsRowState, P the query context, R the OVER check's
-// refusal. Knot only.
+// refusal.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -1,7 +1,7 @@
 // AggregateFunction's (ColumnConstants') names L, H, A, X and b, read only by GroupedFormulaColumn.IsMerged: no twin
 // holds IsMerged, so they are read off CachedValueAggregate.cs, where exactly five accumulators refuse an OVER clause
 // without ORDER BY (AT.R), the functions whose rows are numbered in order: ROW_NUMBER, RANK, DENSE_RANK, NTILE and
-// PERCENT_RANK (in Ar.CreateNode's order). Knot only.
+// PERCENT_RANK (in Ar.CreateNode's order).
 namespace ODataProvider {
     internal partial class AggregateFunction {
         public static readonly string L = "ROW_NUMBER";

@@ -4,7 +4,7 @@
 // AP SumAccumulator (the running mean of VAR/STDEV beside the sum, K/B), AQ ConcatAccumulator (STRING_AGG, D) and AA
 // ValueListAccumulator (MEDIAN's values, S). The short names are the calls' places in 088's twins of those calls. A reset
 // (Ay.C, at a partition boundary) also clears the count of rows: NTILE, PERCENT_RANK and the rank counters read it as the
-// rows seen in the partition. Knot only.
+// rows seen in the partition.
 using System.Collections.Generic;
 using System.Text;
 

@@ -2,7 +2,7 @@
 // Q subtracts, w divides by a count, after 087's DataValue.Add/Subtract/Divide (088's ColumnValueHelper at the same places).
 // Two numbers add and subtract as .NET promotes them (int, long, float, double), a decimal on either side in decimal; two
 // texts concatenate; a null, or a pair that 087 does not reckon with (a text and a number, dates), gives null. w gives a
-// double, a decimal for a decimal, null for a null, a non-number or a zero count. Knot only.
+// double, a decimal for a decimal, null for a null, a non-number or a zero count.
 using System;
 
 namespace ODataProvider {

@@ -9,7 +9,7 @@
 // (the argument's value, the extra arguments' values, the peers' step, a new partition, the partition's size). A bare '*'
 // argument counts every row: it becomes the constant 1. Of AT it calls, besides the names 089's accumulators override
 // (ValidateArguments, SupportsWindow, GetKind, GetWidth, GetWidthRange), the twin's Initialize, Step, Finish and GetColumnSize,
-// which no 089 file names. Knot only.
+// which no 089 file names.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

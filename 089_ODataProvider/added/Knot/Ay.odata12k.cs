@@ -5,7 +5,6 @@
 // f gives the count (the divisor of CachedValueAggregate, RowIndexFunction's row number), N a copy for a new peer group
 // (GroupedFormulaColumn keeps the group's state and gives each row its copy; the count goes with it), C a reset at a partition boundary (what
 // it clears, the count among it, each state's OnReset says). Each state kind (US, AA, AU, Am, iO, iw, iG, AQ, AP) defines OnReset and Copy.
-// Knot only.
 namespace ODataProvider {
     internal abstract class Ay : IRowValue {
         private object value;

@@ -5,7 +5,6 @@
 // access's own transform events added to a cache statement's: none here, as 088's RealDbDataAccess.GetTransformEvents at
 // the same place (StatementFactory). ValidateReplication, the check that a table's changes can be captured (OracleConnector
 // picks LogMiner or Flashback in it; 087's ClearTableCache at the same place of OracleDatabase): nothing to check here.
-// Knot only.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

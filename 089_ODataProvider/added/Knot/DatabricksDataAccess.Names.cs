@@ -1,4 +1,4 @@
-// The names DatabricksDataAccess calls where 087's DatabricksDataAccess calls the readable ones (knot only): ScrubString of
+// The names DatabricksDataAccess calls where 087's DatabricksDataAccess calls the readable ones: ScrubString of
 // catalog, schema and table (087's GetHashSuffix, here GetTableIdentifier), GenerateTempTable (087's DropTable before its
 // CREATE ... AS, here DropTempTable), LoadTempTable (087's CreateTempTableAs, here CreateTempTable with a select) and
 // FormatValue (ConvertValue); and CData.AlterOption, the file's name of the engine's ALTER TABLE options (087 compares

@@ -1,6 +1,6 @@
 // HashUtil.m(criteria, column, allowPattern): the value a WHERE sets a column to (=, and LIKE too when a pattern is allowed),
 // a parameter or literal, found by l; LogMinerSourceBase binds its start SCN from it, where 087's twin calls
-// QueryRewriter.m(criteria, column, false) at the same place. Knot only.
+// QueryRewriter.m(criteria, column, false) at the same place.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -6,7 +6,7 @@
 // (090's CertificateManager.Config and GetResult, 087's JUA): R("SignerCertsThumbprint=" + base64 block) gives the
 // thumbprints of the certificates of a PKCS #7 block, one a line; R("VerifyMessageSignature=" + base64 content + "," +
 // base64 block) checks the block's signature of the content (a failure throws, "Unable to verify signature: ", as JUA) and
-// K() gives its signers' thumbprints. It needs the package System.Security.Cryptography.Pkcs when it comes in.
+// K() gives its signers' thumbprints. It uses the package System.Security.Cryptography.Pkcs.
 using System;
 using System.IO;
 using System.Security.Cryptography;

@@ -1,6 +1,6 @@
 // MetadataProvider.u(), the one-row result of the placeholder table #DUMMY (SqlQueryRewriter.GetKeyColumns reads its columns
 // as the dummy table's), 087's DummyResultSet.Create at the same place: a text column "id" of the table #DUMMY holding "1",
-// here an InMemoryResultSet. Knot only.
+// here an InMemoryResultSet.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -7,7 +7,7 @@
 // wildcards); Gf, a list of names as an array (LogMinerSourceBase's redo log files; 087's StringUtil2.Qg); SplitString with a
 // separator given as text (CDataODataAccess's key property list), Split, as EvdeFen.Sql's StringUtil2.SplitString takes it;
 // Normalize(text, builder), IG under the name the sys_foreignkeys table gives it (087's ForeignKeys calls Qk on its
-// ForeignKeyType filter at the same place). Knot only.
+// ForeignKeyType filter at the same place).
 namespace ODataProvider {
     public static partial class StringUtil {
         public static string Nr(string text, bool trim) { return SqlFunctions.StringUtil2.cR(text, trim); }

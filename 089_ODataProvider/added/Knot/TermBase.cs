@@ -7,7 +7,7 @@
 // GetValueFor (ResolveType to EvaluateNodes), GetRow to Evaluate to ComputeValue (ResolveTypeWith), FetchColumn to the
 // protected GetColumnInfo (BuildColumnInfo), A to CreateColumnInfo, Or to WriteValue (AddAttached), SetSizeHint to
 // SetPosition (087's SetLength: FunctionFormulaColumn and RowNumberWindow keep it only without a parent, as FormulaColumn
-// and RowNumberColumn do; the base ignores it). Knot only.
+// and RowNumberColumn do; the base ignores it).
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -3,7 +3,7 @@
 // so iT is that class under the names PivotColumn overrides and calls, one line each: Open is its Bind, InitializeSource its
 // ReadParameters, BuildColumnInfos its GetColumnInfo, GetResultSet its OpenResultSet, GetResultValue its CreateValue,
 // ReplaceChild the list's SetJoin; P the columns built (088's GetNullWeights), R the children's nodes (088's GetChildSources,
-// CompositeTerm's GetArray, which TableFunctionBase answers for its columns). Knot only.
+// CompositeTerm's GetArray, which TableFunctionBase answers for its columns).
 using EvdeFen.Sql;
 
 namespace ODataProvider {
