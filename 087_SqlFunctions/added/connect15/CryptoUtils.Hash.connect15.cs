@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Back in the build with PkceHelper.cs (connect15), moved unchanged out of added/knot/Knot.tidy11.out.cs.
+	// CryptoUtils' hash by algorithm name, which PkceHelper.cs calls.
 	internal static partial class CryptoUtils
 	{
 		/// <summary>The hash of the bytes by the algorithm's name (QueryRewriter.Mj: "SHA-256", PkceHelper's call).</summary>

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// What OAuthContext.GetSignatureInfo hands out (connect15): OAuthHelper tells it a step of the sign-in with the context
+	/// What OAuthContext.GetSignatureInfo hands out: OAuthHelper tells it a step of the sign-in with the context
 	/// (OnAuthStage(context, AuthStage.BeforeAccessToken)); 090's twin OAuthTokenCache.Update(settings, TokenCacheState) and
 	/// 088's IMergeHandler.Notify(settings, MergeTarget) at the same step. Nothing in 087 sets one, so nothing implements it.
 	/// </summary>

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// What PostgreSqlMetadataProvider lacks (connect15), after its in-build twin PostgreSqlProvider, which does the same at
+	/// What PostgreSqlMetadataProvider lacks, after its in-build twin PostgreSqlProvider, which does the same at
 	/// the same places: the constructor on the connection, the connected database as the one catalog (its databaseName) and
 	/// whether merges run as one statement (its useOnConflict), both set when the default connection opens.
 	/// </summary>
@@ -22,7 +22,7 @@ namespace SqlFunctions
 		public string GetLogContextId() { return this.GetUserConnectionId(); }
 	}
 
-	/// <summary>The provider type codes of PostgreSqlMetadataProvider's type names (connect15): PostgreSqlProvider gives the
+	/// <summary>The provider type codes of PostgreSqlMetadataProvider's type names: PostgreSqlProvider gives the
 	/// same names the same SP_ColumnType codes (int2 and smallint Int16, int4 and integer Int32, float4 Single, ...).</summary>
 	internal enum SqlTypeEF
 	{

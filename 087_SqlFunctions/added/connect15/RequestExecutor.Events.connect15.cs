@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The events of a request that TimedLogSink hands to its RequestExecutor (connect15): OfflineTestReplayer
+	/// The events of a request that TimedLogSink hands to its RequestExecutor: OfflineTestReplayer
 	/// (SqlFunctions.6.cs) replays a test file's exchange through the sink (the headers, cookies, status, start and end of a
 	/// transfer, the body, a disconnect), and the executor passes each to its listeners as Send passes the answer: the body
 	/// to the result listener (WriteChunk, the member of that shape) and all of them to the stream listener, IBulkWriter,
@@ -63,14 +63,14 @@ namespace SqlFunctions
 		public void OnKerberosEvent(int code, string first, string second) { streamListener?.WriteTagged(code, first, second); }
 	}
 
-	// Back in the build with SqlFunctions.6.cs (connect15), moved unchanged out of added/knot/Knot.tidy11.out.cs.
+	// JsonNavigator's child text, which OfflineTestReplayer reads.
 	internal partial class JsonNavigator
 	{
 		// the text of the current node's child at an index (OfflineTestReplayer reads a test file's verifier block so)
 		public string r(int index) { return this.tree.Current.Children[index].Text; }
 	}
 
-	/// <summary>OfflineTestReplayer's two StringUtil2 helpers (connect15), static extensions of EvdeFen.Sql's StringUtil2.</summary>
+	/// <summary>OfflineTestReplayer's two StringUtil2 helpers, static extensions of EvdeFen.Sql's StringUtil2.</summary>
 	internal static class StringUtil2Replay
 	{
 		extension(StringUtil2)

@@ -2,7 +2,7 @@ using System.Xml;
 
 namespace SqlFunctions
 {
-	// Back in the build with ResponseParser.cs (connect15), moved unchanged out of added/knot/Knot.tidy11.out.cs.
+	// IJsonNavigator's path test, which ResponseParser.cs calls.
 	internal partial class IJsonNavigator
 	{
 		/// <summary>Whether the path reaches a node (the current node stays).</summary>

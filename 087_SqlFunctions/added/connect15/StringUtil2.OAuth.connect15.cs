@@ -2,7 +2,7 @@ using System;
 
 namespace SqlFunctions
 {
-	/// <summary>OAuthContext's two helpers of EvdeFen.Sql's StringUtil2 (connect15), static extensions as 087 names DataRow2
+	/// <summary>OAuthContext's two helpers of EvdeFen.Sql's StringUtil2, static extensions as 087 names DataRow2
 	/// and SynchronizedHashtable's callers here.</summary>
 	internal static class StringUtil2OAuth
 	{

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// AlgorithmFactory's hashes as HashComputer asks for them by name and provider (connect16): .NET's algorithms for every
+	/// AlgorithmFactory's hashes as HashComputer asks for them by name and provider: .NET's algorithms for every
 	/// provider (1 managed, 2 FIPS, 3 the platform's: .NET has one implementation of each); SHA-3 as Sha3Hash, MD5SHA1 as
 	/// Md5Sha1Hash (088's twin); the names .NET does not give (sha224, SHA512/224, SHA512/256, md2, md4, ripemd160,
 	/// hmacsha224, hmacripemd160) raise AlgorithmException, which HashComputer reports as an unsupported algorithm.
@@ -61,7 +61,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>SHA-3 (FIPS 202) of 256, 384 or 512 bits over .NET's SHA3 classes (connect16), as HashComputer casts its
+	/// <summary>SHA-3 (FIPS 202) of 256, 384 or 512 bits over .NET's SHA3 classes, as HashComputer casts its
 	/// hasher for algorithms 17-20; SHA3-224, which .NET does not give, is not made.</summary>
 	internal sealed class Sha3Hash : HashAlgorithm
 	{

@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace SqlFunctions
 {
-	/// <summary>AlgorithmFactory's members that CryptoHelpers and RsaSigner call (connect16): .NET's algorithms by name.</summary>
+	/// <summary>AlgorithmFactory's members that CryptoHelpers and RsaSigner call: .NET's algorithms by name.</summary>
 	internal static partial class AlgorithmFactory
 	{
 		// CryptoHelpers.FillRandomBuffer: count cryptographically strong random bytes

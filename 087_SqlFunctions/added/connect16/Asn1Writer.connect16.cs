@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The encoder component that CryptoHelpers.ConvertEncoding re-encodes a buffer with (connect16, from that caller): the
+	/// The encoder component that CryptoHelpers.ConvertEncoding re-encodes a buffer with (from that caller): the
 	/// data (n), the format code (P), encode (L) and the encoded bytes (d). The caller settles the codes: its formats 1 and 2
 	/// give codes 1 and 8, and 8 is hex (ByteUtility's code, see there); 1, the other text form of binary output, is written
 	/// as Base64. The constructor takes the listener and the owner, as the other components; neither is used.

@@ -2,7 +2,7 @@ using System;
 
 namespace SqlFunctions
 {
-	/// <summary>ByteBuffer's byte setters and readers that CryptoHelpers and RsaSigner call (connect16, from the callers).</summary>
+	/// <summary>ByteBuffer's byte setters and readers that CryptoHelpers and RsaSigner call (from the callers).</summary>
 	internal sealed partial class ByteBuffer
 	{
 		// RsaSigner.SetSignature/SetInputData, CryptoHelpers.FillRandomBuffer's v(bytes): holds a copy of the bytes

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// ByteUtility's encoding helpers that CryptoHelpers calls (connect16). The encoding code 8 is hex, as the callers
+	/// ByteUtility's encoding helpers that CryptoHelpers calls. The encoding code 8 is hex, as the callers
 	/// settle it: RsaSigner and SymmetricCipher check IsHexString and an even length before H(8, ...), and CryptoHelpers maps
 	/// its second output format to it. Other codes are refused.
 	/// </summary>

@@ -7,11 +7,11 @@ using System.Security.Cryptography.X509Certificates;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// A certificate's RSA key loaded from a store (connect16), as RsaSigner's two callers give one: JwtAssertionBuilder a
+	/// A certificate's RSA key loaded from a store, as RsaSigner's two callers give one: JwtAssertionBuilder a
 	/// store type code, OAuthSession2 its name (StringUtil2.Qs's codes: 0 USER, 1 MACHINE system stores by name, 2 PFXFILE,
 	/// 3 PFXBLOB in Base64, 6 PEMKEY_FILE, 7 PEMKEY_BLOB, the PEM a private key as lfs220C.cs stores one, or encrypted with
 	/// the password), with its password and subject ("*" any certificate with a private key, else one whose subject holds
-	/// it). 088's CertificateHandle and connect15's HttpServer.v load the same stores.
+	/// it). 088's CertificateHandle and HttpServer.v load the same stores.
 	/// </summary>
 	internal sealed partial class Certificate
 	{
@@ -63,7 +63,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>RsaSigner's reader of a certificate's RSA parameters (connect16, from its caller, which casts the result).</summary>
+	/// <summary>RsaSigner's reader of a certificate's RSA parameters (from its caller, which casts the result).</summary>
 	internal static partial class CertificateFactory
 	{
 		// RsaSigner.GetCertificateParameters: the certificate's RSA parameters, the private ones too if asked

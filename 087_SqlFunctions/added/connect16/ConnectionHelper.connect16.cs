@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Back in the build with the three OAuth authenticators (connect16), moved unchanged out of added/knot/Knot.tidy11.out.cs.
+	// ConnectionHelper's app credentials and endpoints, which the three OAuth authenticators call.
 	internal static partial class ConnectionHelper
 	{
 		/// <summary>The app credentials and OAuth endpoints of a server version: the product's values are not in the

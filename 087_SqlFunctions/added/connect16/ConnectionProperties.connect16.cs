@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>ConnectionProperties' GetValue as JwtAssertionBuilder reads its settings by name (connect16).</summary>
+	/// <summary>ConnectionProperties' GetValue as JwtAssertionBuilder reads its settings by name.</summary>
 	internal partial interface ConnectionProperties
 	{
 		// JwtAssertionBuilder's "OAuthJWTIssuedAt"/"OAuthJWTExpiration": a named property as text, GetStringProperty (No)

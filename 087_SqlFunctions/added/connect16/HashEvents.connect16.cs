@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>HashComputer's listener (connect16, from its calls, as RsaSigner's SignerEvents): the error and the progress it reports.</summary>
+	/// <summary>HashComputer's listener (from its calls, as RsaSigner's SignerEvents): the error and the progress it reports.</summary>
 	internal interface HashEvents
 	{
 		// HashComputer's error: a code and message

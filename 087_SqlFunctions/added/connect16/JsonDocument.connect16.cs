@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// A file by its path, as CryptoHelpers (and TransferCore, SymmetricCipher) use it (connect16, from the callers): whether
+	/// A file by its path, as CryptoHelpers (and TransferCore, SymmetricCipher) use it (from the callers): whether
 	/// the output file exists before it is overwritten (u()) and the input file's size for the progress (P()).
 	/// </summary>
 	internal sealed partial class JsonDocument

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// Back in the build with OAuthHelper.cs (connect16), moved unchanged out of added/knot/Knot.tidy11.out.cs.
+	// DataRow2's members as OAuthHelper.cs calls them.
 	internal partial interface DataRow2
 	{
 		string[] GetMatchingKeys(string pattern) { return this.GetNames(pattern); }
@@ -10,7 +10,7 @@ namespace SqlFunctions
 		void SetValue(string key, string value) { this.SetText(key, value); }
 	}
 
-	/// <summary>ConnectionProperties' members as OAuthHelper calls them (connect16), after 090's twin OAuthSignatureBuilder,
+	/// <summary>ConnectionProperties' members as OAuthHelper calls them, after 090's twin OAuthSignatureBuilder,
 	/// which calls its script context at the same places.</summary>
 	internal partial interface ConnectionProperties
 	{
@@ -35,12 +35,12 @@ namespace SqlFunctions
 		public static LogChannel GetLogger(string target) { return Find(target); }
 	}
 
-	/// <summary>OAuthHelper's three StringUtil2 helpers (connect16), static extensions of EvdeFen.Sql's StringUtil2.</summary>
+	/// <summary>OAuthHelper's three StringUtil2 helpers, static extensions of EvdeFen.Sql's StringUtil2.</summary>
 	internal static class StringUtil2OAuthHelper
 	{
 		extension(StringUtil2)
 		{
-			// 090's StringUtil2.CollectAttrs: an item's "param:*" values by their names without the prefix (connect15's Qo)
+			// 090's StringUtil2.CollectAttrs: an item's "param:*" values by their names without the prefix (OAuthContext's Qo)
 			public static SynchronizedHashtable GetMatchingValues(DataRow2 item, string pattern)
 			{
 				return StringUtil2.Qo(item, pattern);

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// Back in the build with OAuthSession2.cs (connect16), moved unchanged out of added/knot/Knot.tidy11.out.cs.
+	// RequestExecutor's members as OAuthSession2.cs calls them.
 	internal partial class RequestExecutor
 	{
 		public void SetUrl(string value) { body = value; }
@@ -25,7 +25,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>OAuthSession2's three StringUtil2 helpers (connect16), static extensions of EvdeFen.Sql's StringUtil2.</summary>
+	/// <summary>OAuthSession2's three StringUtil2 helpers, static extensions of EvdeFen.Sql's StringUtil2.</summary>
 	internal static class StringUtil2Session
 	{
 		extension(StringUtil2)

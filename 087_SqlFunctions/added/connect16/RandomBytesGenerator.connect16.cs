@@ -3,13 +3,13 @@ using System.Security.Cryptography;
 
 namespace SqlFunctions
 {
-	/// <summary>RandomBytesGenerator's listener (connect16): the generator keeps it and calls nothing on it.</summary>
+	/// <summary>RandomBytesGenerator's listener: the generator keeps it and calls nothing on it.</summary>
 	internal interface RandomEvents
 	{
 	}
 
 	/// <summary>
-	/// RandomBytesGenerator's algorithm 0, a generator seeded by the key (connect16): no twin settles its algorithm, so it is
+	/// RandomBytesGenerator's algorithm 0, a generator seeded by the key: no twin settles its algorithm, so it is
 	/// the plainest deterministic one, SHA-256 of the seed and a block counter, the same bytes for the same key.
 	/// </summary>
 	internal sealed class SeededGenerator
@@ -39,7 +39,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>RandomBytesGenerator's algorithm 4 (connect16): RC4's keystream (088's Rc4Cipher runs the same two steps),
+	/// <summary>RandomBytesGenerator's algorithm 4: RC4's keystream (088's Rc4Cipher runs the same two steps),
 	/// and its state array that the "RC4SArray" setting shows.</summary>
 	internal sealed class Rc4Generator
 	{
@@ -83,7 +83,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>RandomBytesGenerator's algorithm 3 (connect16): the system's cryptographically strong generator.</summary>
+	/// <summary>RandomBytesGenerator's algorithm 3: the system's cryptographically strong generator.</summary>
 	internal sealed class SecureRandomSource
 	{
 		public void GetBytes(byte[] bytes)

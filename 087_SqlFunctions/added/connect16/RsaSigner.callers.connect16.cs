@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// RsaSigner's members as its two callers call them (connect16), which differ in shape: JwtAssertionBuilder (088's
+	/// RsaSigner's members as its two callers call them, which differ in shape: JwtAssertionBuilder (088's
 	/// RsaJwsSigner: SetCertificate from a store, SetInput, Sign, GetSignature) and OAuthSession2's RSA-SHA1 signature (no
 	/// twin writes its short names; 088's OAuthClient calls RsaJwsSigner in the same order: the text, the hash algorithm, a
 	/// call without arguments, the certificate's four settings, the signing, the signature). Both hash the text given and
@@ -97,7 +97,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>JwtAssertionBuilder's signer.Sign() (connect16): RsaSigner's own Sign is private (it signs a digest already
+	/// <summary>JwtAssertionBuilder's signer.Sign(): RsaSigner's own Sign is private (it signs a digest already
 	/// computed), so the caller's call reaches this one, which hashes the input and signs (Process).</summary>
 	internal static class RsaSignerCalls
 	{

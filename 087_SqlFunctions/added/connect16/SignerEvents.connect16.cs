@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>RsaSigner's listener (connect16, from its calls): the error and the progress it reports.</summary>
+	/// <summary>RsaSigner's listener (from its calls): the error and the progress it reports.</summary>
 	internal interface SignerEvents
 	{
 		// RsaSigner.OnProgressMessage: an error code and message

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace SqlFunctions
 {
-	/// <summary>IDataStream's whole-buffer read and long length that RsaSigner calls (connect16, from the caller).</summary>
+	/// <summary>IDataStream's whole-buffer read and long length that RsaSigner calls (from the caller).</summary>
 	internal abstract partial class IDataStream
 	{
 		// RsaSigner.HashInput: reads up to the buffer's length; 0 at the end
@@ -13,7 +13,7 @@ namespace SqlFunctions
 		public virtual long GetLength() { return Length(); }
 	}
 
-	/// <summary>RsaSigner's input from a file (connect16): the file's bytes, its length known.</summary>
+	/// <summary>RsaSigner's input from a file: the file's bytes, its length known.</summary>
 	internal sealed class FileReadStream : IDataStream
 	{
 		private readonly FileStream file;
@@ -29,7 +29,7 @@ namespace SqlFunctions
 		public override void Close() { this.file.Dispose(); }
 	}
 
-	/// <summary>RsaSigner's input from its data (connect16): the bytes given, its length known.</summary>
+	/// <summary>RsaSigner's input from its data: the bytes given, its length known.</summary>
 	internal sealed class MemoryReadStream : IDataStream
 	{
 		private readonly MemoryStream memory;
@@ -45,7 +45,7 @@ namespace SqlFunctions
 		public override void Close() { this.memory.Dispose(); }
 	}
 
-	/// <summary>RsaSigner's output to a file (connect16): created or overwritten on open; an output stream, not read.</summary>
+	/// <summary>RsaSigner's output to a file: created or overwritten on open; an output stream, not read.</summary>
 	internal partial class FileWriteStream : IDataStream
 	{
 		protected readonly Stream output;
@@ -61,7 +61,7 @@ namespace SqlFunctions
 		public override void Close() { this.output.Dispose(); }
 	}
 
-	/// <summary>RsaSigner's output in memory (connect16), which CloseStreams copies out by ToArray.</summary>
+	/// <summary>RsaSigner's output in memory, which CloseStreams copies out by ToArray.</summary>
 	internal sealed partial class MemoryWriteStream : FileWriteStream
 	{
 		public MemoryWriteStream() : base(new MemoryStream()) { }

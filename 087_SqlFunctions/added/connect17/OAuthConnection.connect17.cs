@@ -66,7 +66,7 @@ namespace SqlFunctions
 
 	internal partial class ProviderConnection2
 	{
-		// back from Knot.tidy11.out.cs (ProviderConnection2.names.cs): the token store, the timeout in seconds
+		// the token store, the timeout in seconds
 		public IConfigStore m() { return this.GetTokenStore(); }
 
 		public int vo() { return this.GetTimeoutSeconds(); }

@@ -87,7 +87,7 @@ namespace SqlFunctions
 		public static void E(this IPacketSink sink, ConnectionProperties properties) { sink.Send(properties); }
 	}
 
-	// Back from Knot.tidy11.out.cs (CoreInterfaces.knot.cs): JsonNestedRowReader holds back a row's values
+	// DataRow2's names as JsonNestedRowReader calls them: JsonNestedRowReader holds back a row's values
 	internal partial interface DataRow2
 	{
 		System.Collections.ArrayList gR() { return this.GetValueList(); }

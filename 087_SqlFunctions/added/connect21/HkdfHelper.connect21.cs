@@ -5,7 +5,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The TLS pseudo-random functions of TlsHandshakeState.ComputePrf (secret, label and seed together, length), 088's
-	/// PrfAlgorithms (ga14l): v SSL 3.0's key derivation (RFC 6101 6.2.2), G TLS 1.0/1.1's P_MD5 XOR P_SHA1 (RFC 2246 5), m and
+	/// PrfAlgorithms: v SSL 3.0's key derivation (RFC 6101 6.2.2), G TLS 1.0/1.1's P_MD5 XOR P_SHA1 (RFC 2246 5), m and
 	/// i TLS 1.2's P_SHA256 and P_SHA384 (RFC 5246 5).
 	/// </summary>
 	internal static partial class HkdfHelper

@@ -167,7 +167,7 @@ namespace SqlFunctions
 		}
 	}
 
-	// TlsHandshakeState's signatures and RSA encryption, after 088's CryptoFactory (ga14l, ga21e) and CryptoService: the data
+	// TlsHandshakeState's signatures and RSA encryption, after 088's CryptoFactory and CryptoService: the data
 	// signed or verified is a hash TlsHandshakeState already took; RSA under TLS 1.0/1.1 signs MD5+SHA-1 without a DigestInfo.
 	internal static partial class AlgorithmFactory
 	{

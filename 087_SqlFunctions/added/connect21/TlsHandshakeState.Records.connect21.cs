@@ -2,7 +2,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// One direction of a TLS connection's record protection (TlsHandshakeState's ReadState and WriteState), after 088's
-	/// CipherContext (ga21e; HandshakeContext's PrimaryCipher and SecondaryCipher): its suite state D and the keys the
+	/// CipherContext (HandshakeContext's PrimaryCipher and SecondaryCipher): its suite state D and the keys the
 	/// handshake gives it. The switch to the new keys and the record cipher come with TlsHandshake.cs (out).
 	/// </summary>
 	internal sealed partial class CipherContext
@@ -26,7 +26,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// A TLS cipher suite's state, after 088's CipherState (ga17c, ga21e), cut to what TlsHandshakeState calls: its id, its
+	/// A TLS cipher suite's state, after 088's CipherState, cut to what TlsHandshakeState calls: its id, its
 	/// MAC/PRF hash id (2 SHA-1, 3 SHA-256, 4 SHA-384), its flags (1 an export suite) and the keys CipherContext sets.
 	/// </summary>
 	internal sealed partial class CipherSuite
@@ -67,7 +67,7 @@ namespace SqlFunctions
 		public void SetImplicitIv(byte[] value) { implicitIv = value; }
 	}
 
-	/// <summary>A session kept for resumption (TlsHandshakeState.CreateConnectionSecrets), after 088's TlsSession (ga14c).</summary>
+	/// <summary>A session kept for resumption (TlsHandshakeState.CreateConnectionSecrets), after 088's TlsSession.</summary>
 	internal sealed partial class ConnectionSecrets
 	{
 		private readonly byte[] sessionId;
@@ -93,7 +93,7 @@ namespace SqlFunctions
 		public void a(byte[] bytes, int offset, int count) { data.Append(bytes, offset, count); }
 	}
 
-	/// <summary>A TLS key exchange (TlsHandshakeState.ExternalKeyProvider), after 088's KeyExchange (ga21e): its group's prime.</summary>
+	/// <summary>A TLS key exchange (TlsHandshakeState.ExternalKeyProvider), after 088's KeyExchange: its group's prime.</summary>
 	internal partial class KeyAgreement
 	{
 		protected PositiveInteger prime;

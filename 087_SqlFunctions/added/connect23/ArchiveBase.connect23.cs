@@ -1,6 +1,6 @@
 // What src/ArchiveExtractor.cs (the abstract extractor of the archive components; nothing in 087 derives from it yet) calls
 // and no part of 087 holds: its base ArchiveBase, after 089's ArchiveProcessor (over which 089's twin ArchiveExtractor2
-// builds; 090's rest18b ported a short form of it as sru), its item ArchiveItem (089's TarEntry) and the helpers.
+// builds; 090 holds a short form of it as sru), its item ArchiveItem (089's TarEntry) and the helpers.
 // ArchiveExtractor makes the same calls as ArchiveExtractor2 at the same places, which gives the names: Extract is
 // SetArchiveName, SetRecursive SetOverwriteAll, SetPreservePaths SetStreamEnabled, SetArchiveFile SetEncodingName,
 // OnBeforeItem/OnItemComplete RequestEntryDecision/NotifyEntryStarted, Initialize PrepareExtraction, ResetState Dispose.
@@ -34,7 +34,7 @@ namespace SqlFunctions
 		private bool overwriteAll, streamEnabled, deleteOnAbort = true, overwriteReadOnly, disposed, guiAvailable;
 		private string encoding = "";
 
-		// 089's ArchiveProcessor(owner), with ConnectionBase's GuiAvailable (odata14s: a synchronization context is there)
+		// 089's ArchiveProcessor(owner), with ConnectionBase's GuiAvailable (a synchronization context is there)
 		protected ArchiveBase(object owner) { guiAvailable = System.Threading.SynchronizationContext.Current != null; }
 
 		// 089's ArchiveProcessor.IsCaseSensitive at its default: paths are case-sensitive where '/' is the separator

@@ -1,5 +1,5 @@
 // What ParallelPageProvider and RetryingRequest (SqlWriteCommand.cs) call, after their readable twins 090's PagedQueryReader/
-// RetryExecutor (rest19b: JobQueue, PagedResultBuffer, ExecutionContext) and 089's ParallelPageReader/RetryingInvoker (odata22c).
+// RetryExecutor (JobQueue, PagedResultBuffer, ExecutionContext) and 089's ParallelPageReader/RetryingInvoker.
 // 087's WorkerPool is the job queue and PagePipeline the page buffer. The request's parameters that each job's RequestOptions
 // is bound with are the provider's own elapsedTicks (090's parameters), which hides the base's start time (base.elapsedTicks,
 // 090's startTime).

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace SqlFunctions
 {
-	/// <summary>The text and byte calls SymmetricCipher makes of its buffers (connect26).</summary>
+	/// <summary>The text and byte calls SymmetricCipher makes of its buffers.</summary>
 	internal sealed partial class ByteBuffer
 	{
 		// 090's ByteQueue set: the bytes replaced by value

@@ -49,7 +49,7 @@ namespace SqlFunctions
 	internal interface XtsStreamTransform { void w(int dataUnitLength); void L(long tweak); }
 
 	/// <summary>A SymmetricAlgorithm over a BouncyCastle engine (089's HashTransform.a / 090's CryptoAlgorithm, with their
-	/// key and block size tables), so that SymmetricCipher can set its mode, padding, sizes, key and IV (connect26).</summary>
+	/// key and block size tables), so that SymmetricCipher can set its mode, padding, sizes, key and IV.</summary>
 	internal class BcSymmetricAlgorithm : SymmetricAlgorithm, ITeaAlgorithm, IRoundsConfigurable, ISalsaAlgorithm, IInitialCounterAlgorithm
 	{
 		private readonly string name;

@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// and the run mode (8: no web host, RequestContext.IsMode(8)), over a RequestHost of that folder (RequestHost(null, path):
 	/// its second argument is the folder its AssemblyConnectorLoader reads). It keeps a first context (f), which the thread that
 	/// makes the engine takes (G) and then clears, and makes a new one for every other request (r): RequestHost.CreateRequest
-	/// with no callback and no payloads. Moved here from Shells.cs with EnvironmentName (connect10a).
+	/// with no callback and no payloads. Moved here from Shells.cs with EnvironmentName.
 	/// </summary>
 	internal partial class AppConstants
 	{
@@ -15,7 +15,7 @@ namespace SqlFunctions
 		public static string EnvironmentName;
 
 		/// <summary>The host, made once per process from the first caller's arguments (later ones are ignored), as 090's
-		/// twin BusContextBase keeps its FeedUrls (connect10c).</summary>
+		/// twin BusContextBase keeps its FeedUrls.</summary>
 		private static RequestHost host;
 		private readonly DataSource dataSource;
 		private readonly int mode;

@@ -8,7 +8,7 @@ namespace SqlFunctions
 	/// (common/LiteralNormalizer.knot.cs, one copy for 087 and 089, after their twin 088's SqlLiteralNormalizer) over this
 	/// driver's data context: its AllowNormalizeBitAsBool option, its provider options' culture (a data context of another
 	/// kind reads numbers invariantly), a table's columns as it prepares the statement, and f the columns whose types the
-	/// bit conversion reads (none given, no column is a bit column). In the build since bringin11.
+	/// bit conversion reads (none given, no column is a bit column).
 	/// </summary>
 	internal sealed class BitNormalizer : LiteralNormalizer
 	{

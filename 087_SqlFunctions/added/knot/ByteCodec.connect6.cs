@@ -7,7 +7,7 @@ namespace SqlFunctions
 	internal sealed partial class ByteCodec
 	{
 		/// <summary>Two names compared without case (EqualsIgnoreCase, ByteCodec's only member of two texts giving a flag), as
-		/// NameValuePair2.MatchesName compares its name (connect9).</summary>
+		/// NameValuePair2.MatchesName compares its name.</summary>
 		public static bool j(string a, string b) { return EqualsIgnoreCase(a, b); }
 
 		public static string r(byte[] buffer, int offset, int length) { return DecodeString(buffer, offset, length); }

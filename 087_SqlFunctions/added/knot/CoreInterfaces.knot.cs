@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>DataRow2's names written for the knot (in the build since bringin11).</summary>
+	/// <summary>DataRow2's names written for the knot.</summary>
 	internal partial interface DataRow2
 	{
 		void UF(bool vectorBased) { this.SetDirty(vectorBased); }
@@ -40,7 +40,7 @@ namespace SqlFunctions
 		void SetChild(DataRow2 source) { this.CopyFrom(source); }
 	}
 
-	/// <summary>ConnectionProperties's names written for the knot (in the build since bringin11).</summary>
+	/// <summary>ConnectionProperties's names written for the knot.</summary>
 	internal partial interface ConnectionProperties
 	{
 		DataRow2 Bq() { return this.CreateItem(); }
@@ -68,7 +68,7 @@ namespace SqlFunctions
 		DataRow2[] ho(string operation, DataRow2 inputItem, DataRow2 outputItem) { return this.QueryItemsWithInput(operation, inputItem, outputItem); }
 	}
 
-	/// <summary>IMarkupEventSink's names written for the knot (in the build since bringin11).</summary>
+	/// <summary>IMarkupEventSink's names written for the knot.</summary>
 	internal partial interface IMarkupEventSink
 	{
 		void Wp(string text) { this.Characters(text); }
@@ -96,7 +96,7 @@ namespace SqlFunctions
 		void xq(int code, string message) { this.Error(code, message); }
 	}
 
-	/// <summary>IComparableValue's members, written for the knot (in the build since bringin11): the value,
+	/// <summary>IComparableValue's members, written for the knot: the value,
 	/// its type and format codes, and nullness (DataValue, and the query nodes, row sets and row values that stand for one,
 	/// map these members to their own names in one line). Callers also use the other names mapped below.</summary>
 	internal partial interface IComparableValue
@@ -191,7 +191,7 @@ namespace SqlFunctions
 		void SetParent(ICondition parent);
 	}
 
-	/// <summary>DataRow2's members, written for the knot (in the build since bringin11): values by name or position,
+	/// <summary>DataRow2's members, written for the knot: values by name or position,
 	/// their counts, names, and settable text. Callers also use the short names and the property names mapped below.</summary>
 	internal partial interface DataRow2
 	{
@@ -451,7 +451,7 @@ namespace SqlFunctions
 	{
 	}
 
-	/// <summary>IRowIndex's members written for the knot (in the build since bringin11).</summary>
+	/// <summary>IRowIndex's members written for the knot.</summary>
 	internal partial interface IRowIndex<T, U>
 	{
 		void Clear();
@@ -465,13 +465,13 @@ namespace SqlFunctions
 	{
 	}
 
-	/// <summary>ResultVisitor's members written for the knot (in the build since bringin11).</summary>
+	/// <summary>ResultVisitor's members written for the knot.</summary>
 	internal partial interface ResultVisitor<TResult, TContext>
 	{
 		TResult Resolve(IChainLink<TContext> link, TContext context);
 	}
 
-	/// <summary>RowKey's members written for the knot (in the build since bringin11): the key's shell takes the values of a
+	/// <summary>RowKey's members written for the knot: the key's shell takes the values of a
 	/// row one by one (AddItem); equal keys of an ungrouped query keep their rows' order by GetMinimum, the first source row.</summary>
 	internal partial interface RowKey
 	{

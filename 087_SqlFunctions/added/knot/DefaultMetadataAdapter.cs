@@ -2,7 +2,7 @@ namespace SqlFunctions
 {
 	/// <summary>The type descriptor of a connection that names no other (ProviderConnection2.GetMetadataAdapter): the result
 	/// types' sizes from the connection's properties (DataTypeDescriptor), the precision, scale and display size of a type
-	/// from DataTypeSizing's defaults. Written on 2026-12-14 (connect8) for the knot.</summary>
+	/// from DataTypeSizing's defaults.</summary>
 	internal sealed class DefaultMetadataAdapter : DataTypeDescriptor
 	{
 		// The shared default result types (DataTypeDescriptor.Defaults): a descriptor built without a connection holds them.

@@ -6,7 +6,7 @@ using System.Net.Http;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect11a) for the knot, from the callers named on each member; in the build since bringin11.
+	// Members as the callers named on each member call them.
 
 	internal partial class AppConstants
 	{

@@ -61,7 +61,7 @@ namespace SqlFunctions
 		public abstract string P(string name);
 
 		/// <summary>The full path of the request: the requested path (i) followed by its extra path info, from which
-		/// flush_keywords' GetUserFromPath reads an "@user" step (connect9).</summary>
+		/// flush_keywords' GetUserFromPath reads an "@user" step.</summary>
 		public abstract string A();
 	}
 

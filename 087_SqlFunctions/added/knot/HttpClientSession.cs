@@ -54,7 +54,7 @@ namespace SqlFunctions
 		public void rp(string value) { service = value ?? ""; }
 		public void rs(string value) { region = value ?? ""; }
 		/// <summary>Whether the requests go over https (S3TokenStore sets it right after the bucket, as 090's S3 client takes
-		/// rG(ssl); c11a).</summary>
+		/// rG(ssl)).</summary>
 		public void j(bool ssl) { useSsl = ssl; }
 
 		/// <summary>A setting "Name=value" kept (a name alone reads its value back).</summary>

@@ -2,8 +2,8 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// IReplicator's yK and Mx (added/knot/Knot.connect8.cs) under LogMinerSourceBase's own names (connect8; in the build
-	// since bringin11; one file for each implementer).
+	// IReplicator's yK and Mx (added/knot/Knot.connect8.cs) under LogMinerSourceBase's own names
+	// (one file for each implementer).
 	internal abstract partial class LogMinerSourceBase
 	{
 		public IResultSet yK(IDataStatement statement, QueryParameterCollection parameters) { return this.CreateResultSet(statement, parameters); }

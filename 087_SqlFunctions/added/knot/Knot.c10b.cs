@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect10b) for the knot, from the callers named on each member; in the build since bringin11.
+	// Members as the callers named on each member call them.
 
 	internal sealed partial class ProviderOptions
 	{

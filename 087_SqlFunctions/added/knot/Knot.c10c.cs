@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect10c) for the knot, from the callers named on each member; in the build since bringin11.
+	// Members as the callers named on each member call them.
 
 	/// <summary>By: a request value by name (RequestContext.GetStringValue/GetStreamValue), LookupValue, the only member of
 	/// a name giving an object of CoreOpTypeResolver, DataSource's only implementer.</summary>

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect11b) for the knot, from the callers named on each member; in the build since bringin11.
+	// Members as the callers named on each member call them.
 
 	internal partial interface IQuerySettings
 	{

@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect11d) for CacheTableStatement.cs.
+	// ProviderConnection2's name that CacheTableStatement.cs calls.
 	internal partial class ProviderConnection2
 	{
 		/// <summary>The cache's data access, as CacheTableStatement runs its statement on it: pK(false) is, at the same call in

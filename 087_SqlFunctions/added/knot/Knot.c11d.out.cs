@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Moved unchanged out of Knot.c11d.cs (tidy11): only out-files call them.
+	// Only files out of the build call these.
 	/// <summary>
 	/// ConfigItem under the names that the toolkit components' ReadOrWriteProperty/HandleConfig read it by (UdpSocketChannel,
 	/// MimeParser, HttpClientCore, TransferCore, lfs220C, ...): each caller tests a name, then, when the item is no query,

@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect8) for the knot, from the callers named on each member; in the build since bringin11.
+	// Members as the callers named on each member call them.
 
 	internal partial interface IQuerySettings
 	{
@@ -177,7 +177,7 @@ namespace SqlFunctions
 		public static TValue T<TKey, TValue>(this TypedHashtable<TKey, TValue> table, TKey key) { return table.Get(key); }
 
 		/// <summary>The keys as a reader (GetKeyReader, the table's only member of no parameter that gives one), as
-		/// AdoConnectionBase.Open walks the connection's properties (connect9).</summary>
+		/// AdoConnectionBase.Open walks the connection's properties.</summary>
 		public static ItemEnumerator f<TKey, TValue>(this TypedHashtable<TKey, TValue> table) { return table.GetKeyReader(); }
 	}
 
@@ -187,7 +187,7 @@ namespace SqlFunctions
 		public static SchemaLocation m(this MetadataCacheManager manager, string path) { return manager.FindFile(path); }
 
 		/// <summary>A script run's context (BuildRequest, the manager's only member of two arguments giving one), as
-		/// SchemaConnection.TestConnection runs the connection's test operation in a context of no request (connect9).</summary>
+		/// SchemaConnection.TestConnection runs the connection's test operation in a context of no request.</summary>
 		public static ConnectionProperties j(this MetadataCacheManager manager, RequestOptions request, StatementCollector buffer) { return manager.BuildRequest(request, buffer); }
 	}
 
@@ -377,7 +377,7 @@ namespace SqlFunctions
 
 		/// <summary>The rows that an operation called by name gives for an input item (OperationContext.QueryItems, its only
 		/// member of a name and an item giving rows), as MirorelUtils.QueryDatabaseScript runs the host's internal database
-		/// operation (pp) (connect9).</summary>
+		/// operation (pp).</summary>
 		DataRow2[] QueryItems(string operation, DataRow2 inputItem);
 
 		DataRow2[] pp(string operation, DataRow2 inputItem) { return this.QueryItems(operation, inputItem); }

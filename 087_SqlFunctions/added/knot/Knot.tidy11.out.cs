@@ -1,4 +1,4 @@
-// Moved unchanged out of the added/knot files named below (tidy11): no file in the build calls them, only out-files do.
+// Members that no file in the build calls, only files out of the build do, each group under the added/knot file it stands by.
 using EvdeFen.Sql;
 using System.Collections.Generic;
 using System.Collections;

@@ -1,8 +1,7 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect10d) for the knot, in the build since bringin11, from the callers named on each member, under
-	// the lead's ruling that the licence pieces may be written so AS LONG AS the licence check stays in force: they hold no
-	// key and no verification material and make no machine id (090's LicenseKeyCodec.GetMachineId hashes the machine name
+	// Members as the callers named on each member call them. The licence check stays in force: the licence pieces here hold
+	// no key and no verification material and make no machine id (090's LicenseKeyCodec.GetMachineId hashes the machine name
 	// through its licence hash; that is not ported). LicenseValidator still refuses every runtime and OEM key; nothing here
 	// lets anything pass the check.
 

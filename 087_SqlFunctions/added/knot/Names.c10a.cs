@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect10a) for the knot: short names that one caller uses, mapped to the readable member of
+	// Short names that one caller uses, mapped to the readable member of
 	// the same class that the caller settles.
 
 	internal abstract partial class SqlStatementExecutor

@@ -1,7 +1,6 @@
 namespace SqlFunctions
 {
-	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under CacheTableCleaner's own names (connect8; in the build
-	// since bringin11).
+	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under CacheTableCleaner's own names.
 	internal sealed partial class CacheTableCleaner
 	{
 		public string gt() { return this.GetDescription(); }

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
-	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under SchemaScriptBase's own names (connect8; out of the build with
-	// the knot; one file for each implementer, so that the knot trial's file graph ties no two of them together).
+	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under SchemaScriptBase's own names
+	// (one file for each implementer, so that no two of them share a file).
 	internal abstract partial class SchemaScriptBase
 	{
 		public string gt() { return this.GetDescription(); }

@@ -5,7 +5,7 @@ namespace SqlFunctions
 	{
 		/// <summary>The cached metadata of a table dropped (its comment: "invalidate a schema object"; RegisterAlias, the
 		/// connection's only member of three texts and no result), as Statement.cs tells the connection of a table that a
-		/// template created (connect9).</summary>
+		/// template created.</summary>
 		public void JI(string catalog, string schema, string table) { this.RegisterAlias(catalog, schema, table); }
 
 		public bool yl(EvdeFen.Sql.DbOptions option, bool defaultValue) { return this.GetBoolOptionFor(option, defaultValue); }

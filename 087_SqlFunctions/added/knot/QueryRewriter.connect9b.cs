@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect9b) for the knot, from the caller named on the member.
+	// The member as the caller named on it calls it.
 	internal static partial class QueryRewriter
 	{
 		/// <summary>

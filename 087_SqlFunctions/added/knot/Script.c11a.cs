@@ -1,4 +1,4 @@
-// DynamicItem's name for the value source it shows as a script item (c11a).
+// DynamicItem's name for the value source it shows as a script item.
 global using JlI = SqlFunctions.IContextValue;
 using System;
 using System.Collections;
@@ -6,7 +6,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect11a) for the knot, from the callers named on each member; in the build since bringin11.
+	// Members as the callers named on each member call them.
 
 	/// <summary>A named set of values that a script run sees as an item (DynamicItem, its only reader: gN the item's name, BR
 	/// the values of a name, po a value set, gF the names), as 088's IAttributeStore and 090's PropertyProvider.</summary>

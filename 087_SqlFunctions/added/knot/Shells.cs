@@ -2,7 +2,7 @@ using System;
 using EvdeFen.Sql;
 
 // Types of the Connect driver's runtime that no part holds, declared with what the declarations of their callers
-// show (kind, base, constructors). In the build since bringin11; members follow from the
+// show (kind, base, constructors); members follow from the
 // bodies of their callers.
 namespace SqlFunctions
 {
