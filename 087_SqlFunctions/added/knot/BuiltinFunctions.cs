@@ -8,17 +8,17 @@ namespace SqlFunctions
 	/// their work, over 087's SqlFunctionBase and AggregateFunction; the boolean argument is the server-side flag of the
 	/// resolver's calls (for COUNT and BIG_COUNT: whether the statement has a table).
 	/// </summary>
-	internal sealed class yUC : SqlFunctionBase
+	internal sealed class CaseFunction : SqlFunctionBase
 	{
 		private static readonly ComparisonEvaluator comparer = new ComparisonEvaluator();
 
 		private readonly bool isServerSide;
 
-		public yUC() : this(false)
+		public CaseFunction() : this(false)
 		{
 		}
 
-		public yUC(bool serverSide) : base("CASE", -99, 1, 255)
+		public CaseFunction(bool serverSide) : base("CASE", -99, 1, 255)
 		{
 			this.isServerSide = serverSide;
 		}
@@ -106,15 +106,15 @@ namespace SqlFunctions
 	}
 
 	/// <summary>ISNULL(a, b): a unless it is null or empty, else b.</summary>
-	internal sealed class yUS : SqlFunctionBase
+	internal sealed class IsNullFunction2 : SqlFunctionBase
 	{
 		private readonly bool isServerSide;
 
-		public yUS() : this(false)
+		public IsNullFunction2() : this(false)
 		{
 		}
 
-		public yUS(bool serverSide) : base("ISNULL", -99, 2, 2)
+		public IsNullFunction2(bool serverSide) : base("ISNULL", -99, 2, 2)
 		{
 			this.isServerSide = serverSide;
 		}
@@ -150,9 +150,9 @@ namespace SqlFunctions
 	}
 
 	/// <summary>COUNT: each row counts 1, the aggregation adds them (an integer, type 11).</summary>
-	internal sealed class yUM : AggregateFunction
+	internal sealed class CountAggregateFunction : AggregateFunction
 	{
-		public yUM(bool serverSide) : base("COUNT", 11, serverSide)
+		public CountAggregateFunction(bool serverSide) : base("COUNT", 11, serverSide)
 		{
 		}
 
@@ -163,9 +163,9 @@ namespace SqlFunctions
 	}
 
 	/// <summary>COUNT_BIG: COUNT as a long (type 12).</summary>
-	internal sealed class yUx : AggregateFunction
+	internal sealed class CountBigAggregateFunction : AggregateFunction
 	{
-		public yUx(bool serverSide) : base("COUNT_BIG", 12, serverSide)
+		public CountBigAggregateFunction(bool serverSide) : base("COUNT_BIG", 12, serverSide)
 		{
 		}
 

@@ -77,9 +77,9 @@ namespace SqlFunctions
         public static void RegisterBuiltins()
         {
             builtinFunctions = FunctionRegistry.GetFunctions();
-            builtinFunctions.Jy("CASE", new yUC());
+            builtinFunctions.Jy("CASE", new CaseFunction());
             builtinFunctions.Jy("CAST", new CastFunction());
-            builtinFunctions.Jy("ISNULL", new yUS());
+            builtinFunctions.Jy("ISNULL", new IsNullFunction2());
             builtinFunctions.Jy("SCOPE_IDENTITY", new ScopeIdentityFunction());
             builtinFunctions.Jy("SYSTEM_VARIABLE", new RowCountFunction());
         }
@@ -523,19 +523,19 @@ namespace SqlFunctions
             }
             if (StringHelper.n(name, "CASE"))
             {
-                return new yUC();
+                return new CaseFunction();
             }
             if (StringHelper.n(name, "ISNULL"))
             {
-                return new yUS();
+                return new IsNullFunction2();
             }
             if (StringHelper.n(name, "COUNT"))
             {
-                return new yUM(!noTable);
+                return new CountAggregateFunction(!noTable);
             }
             if (StringHelper.n(name, "BIG_COUNT"))
             {
-                return new yUx(!noTable);
+                return new CountBigAggregateFunction(!noTable);
             }
             if (StringHelper.n(name, "SUM"))
             {
@@ -594,7 +594,7 @@ namespace SqlFunctions
             }
             else if (StringHelper.n(name, "CASE"))
             {
-                function = new yUC(true);
+                function = new CaseFunction(true);
             }
             else if (StringHelper.n(name, "CAST"))
             {
@@ -606,7 +606,7 @@ namespace SqlFunctions
             }
             else if (StringHelper.n(name, "ISNULL"))
             {
-                function = new yUS(true);
+                function = new IsNullFunction2(true);
             }
             else
             {
