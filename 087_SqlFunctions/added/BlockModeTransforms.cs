@@ -54,9 +54,9 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The encrypting transform of a block cipher: ProcessBlocks enciphers aoq.</summary>
-	internal abstract class EV : BlockModeTransformBase
+	internal abstract class EncryptingBlockTransform : BlockModeTransformBase
 	{
-		protected EV(byte[] iv, int blockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)
+		protected EncryptingBlockTransform(byte[] iv, int blockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)
 			: base(iv, blockSize, outputBlockSize, mode, padding, feedbackSize, true)
 		{
 		}
@@ -70,9 +70,9 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The decrypting transform of a block cipher: ProcessBlocksByMode deciphers aoq (enciphers it in CFB and OFB).</summary>
-	internal abstract class EA : BlockModeTransformBase
+	internal abstract class DecryptingBlockTransform : BlockModeTransformBase
 	{
-		protected EA(byte[] iv, int blockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)
+		protected DecryptingBlockTransform(byte[] iv, int blockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)
 			: base(iv, blockSize, outputBlockSize, mode, padding, feedbackSize, false)
 		{
 		}

@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 namespace SqlFunctions
 {
-	internal sealed class BlowfishEncryptTransform: EV
+	internal sealed class BlowfishEncryptTransform: EncryptingBlockTransform
 	{
 		/// <summary>
 		/// Blowfish's fixed layout is 18 subkeys and four 256-entry substitution boxes; the key
@@ -17,13 +17,13 @@ namespace SqlFunctions
 		/// </summary>
 		internal BlowfishEncryptTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int feedbackSize) :base(iv, 8, 8, mode, padding, feedbackSize)
 		{
-			EF.W(key, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+			BlowfishCore.ExpandKey(key, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 			this.aom = true;
 			this.aon = true;
 		}
 		protected override void ProcessBlocks()
 		{
-			EF.r(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+			BlowfishCore.Encipher(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 using System.Security.Cryptography;
 namespace SqlFunctions
 {
-	internal sealed class BlowfishModeTransform: EA
+	internal sealed class BlowfishModeTransform: DecryptingBlockTransform
 	{
 		private uint[] subkeys = new uint[18];
 		private uint[] sbox0 = new uint[256];
@@ -10,7 +10,7 @@ namespace SqlFunctions
 		private uint[] sbox3 = new uint[256];
 		internal BlowfishModeTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int feedbackSize) :base(iv, 8, 8, mode, padding, feedbackSize)
 		{
-			EF.W(key, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+			BlowfishCore.ExpandKey(key, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 			this.aom = true;
 			this.aon = true;
 		}
@@ -20,11 +20,11 @@ namespace SqlFunctions
 			// the encrypt transform's call.
 			if (this.aos == CipherMode.CFB || this.aos == CipherMode.OFB)
 			{
-				EF.r(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+				BlowfishCore.Encipher(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 				return;
 			}
 			// Every other mode, including ECB and CBC, takes the separate call instead.
-			EF.E(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+			BlowfishCore.Decipher(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 		}
 	}
 }
