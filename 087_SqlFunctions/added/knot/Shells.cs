@@ -230,19 +230,19 @@ namespace SqlFunctions
 	}
 
 	/// <summary>Which metadata the metadata cache keeps (MetadataTableCache.GetCacheConfig, from the connection's cache
-	/// options by CacheMetadataKind): catalogs W and schemas l (one switch), tables t and q (one switch; GetTables reads t),
-	/// columns S, procedures U, procedure parameters m, indexes d, foreign keys j.</summary>
-	internal class yVI
+	/// options by CacheMetadataKind): catalogs and schemas (one switch), tables and q (one switch; GetTables reads Tables),
+	/// columns, procedures, procedure parameters, indexes, foreign keys.</summary>
+	internal class MetadataCacheConfig
 	{
-		public bool W;
-		public bool l;
+		public bool Catalogs;
+		public bool Schemas;
 		public bool q;
-		public bool t;
-		public bool S;
-		public bool U;
-		public bool m;
-		public bool d;
-		public bool j;
+		public bool Tables;
+		public bool Columns;
+		public bool Procedures;
+		public bool ProcedureParameters;
+		public bool Indexes;
+		public bool ForeignKeys;
 	}
 
 	/// <summary>The version of the cache or replication database server (major.minor); D is the callers' name for Major.</summary>

@@ -21,7 +21,7 @@ namespace SqlFunctions
 		/// <summary>
 		/// The cache configuration for this connection
 		/// </summary>
-		private yVI m_config;
+		private MetadataCacheConfig m_config;
 
 		/// <summary>
 		/// The query cache identifier for this particular connection
@@ -245,7 +245,7 @@ namespace SqlFunctions
 			{
 				return new EvdeFen.Sql.CatalogInfo[0];
 			}
-			if (this.m_config.W)
+			if (this.m_config.Catalogs)
 			{
 				SchemaMetadataCache Cache = this.GetCache();
 				// This call is made before every cached lookup. The cache itself decides whether
@@ -308,7 +308,7 @@ namespace SqlFunctions
 				return new
 				  EvdeFen.Sql.SchemaInfo[0];
 			}
-			if (this.m_config.l)
+			if (this.m_config.Schemas)
 			{
 				SchemaMetadataCache Cache = this.GetCache();
 				Cache.ResetCaches();
@@ -388,7 +388,7 @@ namespace SqlFunctions
 				return new
 				  EvdeFen.Sql.TableInfo[0];
 			}
-			if (this.m_config.t)
+			if (this.m_config.Tables)
 			{
 				SchemaMetadataCache Cache = this.GetCache();
 				Cache.ResetCaches();
@@ -495,7 +495,7 @@ namespace SqlFunctions
 				return new
 				  EvdeFen.Sql.SpInfo[0];
 			}
-			if (this.m_config.U)
+			if (this.m_config.Procedures)
 			{
 				SchemaMetadataCache Cache = this.GetCache();
 				Cache.ResetCaches();
@@ -566,7 +566,7 @@ namespace SqlFunctions
 				return new
 				  EvdeFen.Sql.ColumnInfo[0];
 			}
-			if (this.m_config.S)
+			if (this.m_config.Columns)
 			{
 				SchemaMetadataCache Cache = this.GetCache();
 				Cache.ResetCaches();
@@ -709,7 +709,7 @@ namespace SqlFunctions
 				return new
 				  EvdeFen.Sql.IndexInfo[0];
 			}
-			if (this.m_config.d)
+			if (this.m_config.Indexes)
 			{
 				SchemaMetadataCache Cache = this.GetCache();
 				Cache.ResetCaches();
@@ -777,7 +777,7 @@ namespace SqlFunctions
 				return new
 				  EvdeFen.Sql.SpParameterInfo[0];
 			}
-			if (this.m_config.m)
+			if (this.m_config.ProcedureParameters)
 			{
 				SchemaMetadataCache Cache = this.GetCache();
 				Cache.ResetCaches();
@@ -1040,18 +1040,18 @@ namespace SqlFunctions
 		/// </summary>
 		/// <param name="connection">The input connection for the data access object</param>
 		/// <returns>The cache configuration for this connection</returns>
-		public static yVI GetCacheConfig(ProviderConnection2 connection)
+		public static MetadataCacheConfig GetCacheConfig(ProviderConnection2 connection)
 		{
-			yVI config = new yVI();
-			// Catalogs and schemas share one switch, and so do the two table flags. config.j is
+			MetadataCacheConfig config = new MetadataCacheConfig();
+			// Catalogs and schemas share one switch, and so do the two table flags. config.ForeignKeys is
 			// set for foreign keys, but IsCacheEnabled always gives false for them.
-			config.W = config.l = IsCacheEnabled(CacheMetadataKind.Schemas, connection);
-			config.q = config.t = IsCacheEnabled(CacheMetadataKind.Tables, connection);
-			config.S = IsCacheEnabled(CacheMetadataKind.Columns, connection);
-			config.U = IsCacheEnabled(CacheMetadataKind.Procedures, connection);
-			config.m = IsCacheEnabled(CacheMetadataKind.ProcedureParameters, connection);
-			config.d = IsCacheEnabled(CacheMetadataKind.Indexes, connection);
-			config.j = IsCacheEnabled(CacheMetadataKind.ForeignKeys, connection);
+			config.Catalogs = config.Schemas = IsCacheEnabled(CacheMetadataKind.Schemas, connection);
+			config.q = config.Tables = IsCacheEnabled(CacheMetadataKind.Tables, connection);
+			config.Columns = IsCacheEnabled(CacheMetadataKind.Columns, connection);
+			config.Procedures = IsCacheEnabled(CacheMetadataKind.Procedures, connection);
+			config.ProcedureParameters = IsCacheEnabled(CacheMetadataKind.ProcedureParameters, connection);
+			config.Indexes = IsCacheEnabled(CacheMetadataKind.Indexes, connection);
+			config.ForeignKeys = IsCacheEnabled(CacheMetadataKind.ForeignKeys, connection);
 			return config;
 		}
 
