@@ -149,9 +149,9 @@ namespace SqlFunctions
 	}
 
 	/// <summary>Where DiagnosticLog sends its lines when one is set.</summary>
-	internal interface gF
+	internal interface DiagnosticSink
 	{
-		void n(string message, object[] args);
+		void Write(string message, object[] args);
 	}
 
 	internal partial interface ResultListener

@@ -68,9 +68,9 @@ namespace SqlFunctions
 {
 	/// <summary>The wildcard match under the name that the TLS layer calls to match a host name with a certificate's name
 	/// (the name lowered, the host name as given: DNS names match case ignored, as the third argument asks).</summary>
-	internal static class Jqg
+	internal static class HostNameMatcher
 	{
-		public static bool v(string text, string pattern, bool ignoreCase)
+		public static bool Matches(string text, string pattern, bool ignoreCase)
 		{
 			if (ignoreCase && text != null && pattern != null)
 			{

@@ -49,12 +49,12 @@ namespace SqlFunctions
 		public ConnectionProperties r() { return host.CreateRequest(null, null, null, this.dataSource, this.mode); }
 	}
 
-	/// <summary>The listener of a try keyword's blocks, as ItemCollector.HandleItem calls it: c once before the first item
-	/// of a run, xh with each item that neither the list nor the sink takes.</summary>
-	internal interface hgx
+	/// <summary>The listener of a try keyword's blocks, as ItemCollector.HandleItem calls it: BeginRun once before the first item
+	/// of a run, OnUntakenItem with each item that neither the list nor the sink takes.</summary>
+	internal interface TryBlockListener
 	{
-		void c(RequestContext context);
+		void BeginRun(RequestContext context);
 
-		void xh(RequestContext context, AttributeItem item);
+		void OnUntakenItem(RequestContext context, AttributeItem item);
 	}
 }

@@ -10,7 +10,7 @@ namespace SqlFunctions
 	internal class DiagnosticLog
 	{
 
-		private static gF sink;
+		private static DiagnosticSink sink;
 
 		private static bool echoToConsole;
 
@@ -22,7 +22,7 @@ namespace SqlFunctions
 			}
 			if (DiagnosticLog.sink != null)
 			{
-				DiagnosticLog.sink.n(message, args);
+				DiagnosticLog.sink.Write(message, args);
 			}
 		}
 

@@ -291,7 +291,7 @@ namespace SqlFunctions
 				string text = ((string)list.s(i)).ToLower(global::System.Globalization.CultureInfo.InvariantCulture);
 				if (text.StartsWith("cn=", global::System.StringComparison.Ordinal))
 				{
-					return Jqg.v(hostName, ByteUtility.Qs(text, 3), true);
+					return HostNameMatcher.Matches(hostName, ByteUtility.Qs(text, 3), true);
 				}
 			}
 			return false;
@@ -307,7 +307,7 @@ namespace SqlFunctions
 			for (int i = 0; i < list.Y(); i++)
 			{
 				string text = ((string)list.s(i)).ToLower(global::System.Globalization.CultureInfo.InvariantCulture);
-				if ((text.StartsWith("dns:", global::System.StringComparison.Ordinal) && Jqg.v(hostName, ByteUtility.Qs(text, 4), true)) || (text.StartsWith("ip:", global::System.StringComparison.Ordinal) && Jqg.v(hostName, ByteUtility.Qs(text, 3), true)))
+				if ((text.StartsWith("dns:", global::System.StringComparison.Ordinal) && HostNameMatcher.Matches(hostName, ByteUtility.Qs(text, 4), true)) || (text.StartsWith("ip:", global::System.StringComparison.Ordinal) && HostNameMatcher.Matches(hostName, ByteUtility.Qs(text, 3), true)))
 				{
 					return true;
 				}

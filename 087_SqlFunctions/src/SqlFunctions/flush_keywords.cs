@@ -902,7 +902,7 @@ namespace SqlFunctions
 				if (this.listener != null)
 				{
 					this.initialized = true;
-					this.listener.c(A_0);
+					this.listener.BeginRun(A_0);
 				}
 			}
 			AttributeItem copy = null;
@@ -945,7 +945,7 @@ namespace SqlFunctions
 			}
 			if (this.listener != null)
 			{
-				this.listener.xh(A_0, A_1);
+				this.listener.OnUntakenItem(A_0, A_1);
 			}
 		}
 
@@ -957,7 +957,7 @@ namespace SqlFunctions
 
 		private bool initialized;
 
-		private hgx listener;
+		private TryBlockListener listener;
 
 		private ObjectList collected;
 
