@@ -1,9 +1,9 @@
 // The archive, signature and digest components of JarProfile.cs (the profile package of a connection: a signed JAR),
 // held by no part and written from their callers after the readable twins at the same places of 090's first-commit
-// src/JarProfile.cs: JoF is its JarArchiveReader (Open NF, Dispose, ReadDirectory Y, GetEntryCount j, GetEntryName NK,
-// GetCurrentFileName T, SetConfig ND, ExtractFiles Nt), Joo its CertificateManager (Config X(setting), GetResult X()),
-// JoC its HmacSigner (SetAlgorithm c, Input a, SetEncodeOutput T, Compute i, GetResult m), JlW its HttpFileService
-// (Open hl: the package at an http(s) Location); Jot is the archive's events that JarExtractor implements.
+// src/JarProfile.cs: JarArchiveReader as there (Open NF, Dispose, ReadDirectory Y, GetEntryCount j, GetEntryName NK,
+// GetCurrentFileName T, SetConfig ND, ExtractFiles Nt), CertificateManager as there (Config X(setting), GetResult X()),
+// DigestCalculator, its HmacSigner (SetAlgorithm c, Input a, SetEncodeOutput T, Compute i, GetResult m), HttpFileService as
+// there (Open hl: the package at an http(s) Location); JarArchiveEvents is the archive's events that JarExtractor implements.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -14,7 +14,7 @@ namespace SqlFunctions
 {
 	/// <summary>What the archive reader tells while it extracts: the files about to be extracted, each file's start, its
 	/// bytes (with writetoprogressevent), its end, and an error of a file.</summary>
-	internal interface Jot
+	internal interface JarArchiveEvents
 	{
 		void OnWriteData(byte[] buffer, string name, long offset, int updatecount);
 
@@ -35,18 +35,18 @@ namespace SqlFunctions
 	/// writetoprogressevent, WriteToFile (the files are not written to disk here: only false is taken) and
 	/// FilenamesCaseSensitive.
 	/// </summary>
-	internal class JoF : IDisposable
+	internal class JarArchiveReader : IDisposable
 	{
-		private readonly Jot events;
+		private readonly JarArchiveEvents events;
 		private ZipArchive archive;
 		private ZipArchiveEntry[] entries;
 		private string currentFile;
 		private bool writeToProgressEvent;
 		private bool caseSensitive = true;
 
-		public JoF(object owner, object listener)
+		public JarArchiveReader(object owner, object listener)
 		{
-			this.events = (listener as Jot) ?? (owner as Jot);
+			this.events = (listener as JarArchiveEvents) ?? (owner as JarArchiveEvents);
 		}
 
 		public void NF(DataStream source)
@@ -208,7 +208,7 @@ namespace SqlFunctions
 	/// signed file (.SF) in Base64 + "," + the block in Base64) verifies the detached signature of that file and throws
 	/// "Unable to verify signature: ..." when it does not verify; X() then gives the signer's thumbprint.
 	/// </summary>
-	internal sealed class Joo
+	internal sealed class CertificateManager
 	{
 		private string result = "";
 
@@ -279,7 +279,7 @@ namespace SqlFunctions
 	/// <summary>The digest of a JAR's entries: the algorithm (c: 0 SHA-1, 2 SHA-256, the two that JarProfile asks for, with
 	/// the codes of 087's readable HashComputer: 0 sha1, 2 sha256), the input (a), whether the result is encoded (T: Base64 when true; false at its caller), the computing (i) and the
 	/// result (m).</summary>
-	internal sealed class JoC
+	internal sealed class DigestCalculator
 	{
 		private int algorithm;
 		private byte[] input = new byte[0];
@@ -322,7 +322,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The file service of an http(s) location: the resource read with a GET (hl in read mode; it takes no writes).</summary>
-	internal sealed class JlW
+	internal sealed class HttpFileService
 	{
 		public Stream hl(string url, string mode, bool truncate)
 		{

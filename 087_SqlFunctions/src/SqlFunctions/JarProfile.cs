@@ -314,7 +314,7 @@ namespace SqlFunctions
                             DataStream stream = null;
                             try
                             {
-                                source = (DataStream)new JlW().hl(file, "r", false);
+                                source = (DataStream)new HttpFileService().hl(file, "r", false);
                                 stream = (DataStream)SecureFile.OpenFileForWrite(ProtectionContext.Disabled, caches, 2, true);
                                 int cnt;
                                 byte[] bytes = new byte[10 * 1024];
@@ -376,13 +376,13 @@ namespace SqlFunctions
             if (mfile == null)
             {
                 //verify general signature
-                Joo op = new Joo();
+                CertificateManager op = new CertificateManager();
                 return op.X("SignerCertsThumbprint=" + StringUtil2.oY(key));
             }
             else
             {
                 //verify profile signature
-                Joo op = new Joo();
+                CertificateManager op = new CertificateManager();
                 op.X("VerifyMessageSignature=" + StringUtil2.oY(mfile) + "," + StringUtil2.oY(key));
                 return op.X();
             }
@@ -393,7 +393,7 @@ namespace SqlFunctions
         /// </summary>
         private bool VerifySignatureFile(byte[] source, byte[] signature)
         {
-            Joo op = new Joo();
+            CertificateManager op = new CertificateManager();
             op.X("VerifyMessageSignature=" + StringUtil2.oY(source) + "," + StringUtil2.oY(signature));
             return true;
         }
@@ -444,7 +444,7 @@ namespace SqlFunctions
         /// </summary>
         private bool VerifyDigest(DigestEntry attribs, byte[] content)
         {
-            JoC digest = new JoC();
+            DigestCalculator digest = new DigestCalculator();
             /* Begin If Statement */
             if (StringUtil2.w(attribs.Algorithm, "SHA1", true))
             {
@@ -731,7 +731,7 @@ namespace SqlFunctions
         /// <summary>
         /// This class is a inner class used to read the data from a profile archive.
         /// </summary>
-        internal sealed class JarExtractor : Jot
+        internal sealed class JarExtractor : JarArchiveEvents
         {
             /// <summary>
             /// List of available profiles.
@@ -772,7 +772,7 @@ namespace SqlFunctions
             /// <summary>
             /// An instance of the toolkit.
             /// </summary>
-            private JoF toolkit;
+            private JarArchiveReader toolkit;
 
             /// <summary>
             /// Default constructor.
@@ -790,7 +790,7 @@ namespace SqlFunctions
                 /* Begin If Statement */
                 if (toolkit == null)
                 {
-                    toolkit = new JoF(this, this);
+                    toolkit = new JarArchiveReader(this, this);
                     toolkit.NF(o);
                     stream = o;
                 }
@@ -955,7 +955,7 @@ namespace SqlFunctions
                 return null;
             }
 
-            #region Jot
+            #region JarArchiveEvents
 
             /// <summary>
             /// Called by the archive toolkit.
