@@ -481,7 +481,7 @@ namespace SqlFunctions
 	internal partial class QueryNode2
 	{
 		/// <summary>The details a node copies from its source.</summary>
-		internal class fH
+		internal class NodeDetails
 		{
 		}
 	}

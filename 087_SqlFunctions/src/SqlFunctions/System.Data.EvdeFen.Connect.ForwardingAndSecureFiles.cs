@@ -948,7 +948,7 @@ namespace SqlFunctions {
     {
         protected internal object Value;
         private EvdeFen.Sql.ColumnInfo column;
-        private QueryNode2.fH details;
+        private QueryNode2.NodeDetails details;
         private ItemList<QueryNode2> children;
         internal QueryNode2(){}
         public virtual int Count(){ return this.children.CM(); }
