@@ -5,36 +5,36 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The block cipher transforms' common part under the names the Blowfish transforms use (aoq the working block that the cipher runs on in place, aos the mode, aom CanReuseTransform, aon CanTransformMultipleBlocks):
+	/// The block cipher transforms' common part under the names the Blowfish transforms use (the working block that the cipher runs on in place, the mode, and the flags of CanReuseTransform and CanTransformMultipleBlocks):
 	/// the modes and paddings are EvdeFen.Sql's BlockModeCipher, over the subclass's cipher.
 	/// </summary>
 	internal abstract class BlockModeTransformBase : ICryptoTransform
 	{
-		protected byte[] aoq;
-		protected CipherMode aos;
-		protected bool aom;
-		protected bool aon;
+		protected byte[] workingBlock;
+		protected CipherMode cipherMode;
+		protected bool canReuse;
+		protected bool canTransformMultiple;
 		private readonly BlockModeCipher cipher;
 		private readonly int outputBlockSize;
 
 		protected BlockModeTransformBase(byte[] iv, int blockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize, bool encrypting)
 		{
-			this.aoq = new byte[blockSize];
-			this.aos = mode;
+			this.workingBlock = new byte[blockSize];
+			this.cipherMode = mode;
 			this.outputBlockSize = outputBlockSize;
-			this.cipher = new BlockModeCipher(this.aoq, this.RunCipher, iv, mode, padding, feedbackSize, encrypting);
+			this.cipher = new BlockModeCipher(this.workingBlock, this.RunCipher, iv, mode, padding, feedbackSize, encrypting);
 		}
 
-		/// <summary>Runs the cipher on aoq in place.</summary>
+		/// <summary>Runs the cipher on workingBlock in place.</summary>
 		protected abstract void RunCipher();
 
-		public int InputBlockSize => this.aoq.Length;
+		public int InputBlockSize => this.workingBlock.Length;
 
 		public int OutputBlockSize => this.outputBlockSize;
 
-		public bool CanTransformMultipleBlocks => this.aon;
+		public bool CanTransformMultipleBlocks => this.canTransformMultiple;
 
-		public bool CanReuseTransform => this.aom;
+		public bool CanReuseTransform => this.canReuse;
 
 		public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset)
 		{
@@ -48,12 +48,12 @@ namespace SqlFunctions
 
 		public void Dispose()
 		{
-			Array.Clear(this.aoq);
+			Array.Clear(this.workingBlock);
 			this.cipher.Reset();
 		}
 	}
 
-	/// <summary>The encrypting transform of a block cipher: ProcessBlocks enciphers aoq.</summary>
+	/// <summary>The encrypting transform of a block cipher: ProcessBlocks enciphers workingBlock.</summary>
 	internal abstract class EncryptingBlockTransform : BlockModeTransformBase
 	{
 		protected EncryptingBlockTransform(byte[] iv, int blockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)
@@ -69,7 +69,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>The decrypting transform of a block cipher: ProcessBlocksByMode deciphers aoq (enciphers it in CFB and OFB).</summary>
+	/// <summary>The decrypting transform of a block cipher: ProcessBlocksByMode deciphers workingBlock (enciphers it in CFB and OFB).</summary>
 	internal abstract class DecryptingBlockTransform : BlockModeTransformBase
 	{
 		protected DecryptingBlockTransform(byte[] iv, int blockSize, int outputBlockSize, CipherMode mode, PaddingMode padding, int feedbackSize)

@@ -18,12 +18,12 @@ namespace SqlFunctions
 		internal BlowfishEncryptTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int feedbackSize) :base(iv, 8, 8, mode, padding, feedbackSize)
 		{
 			BlowfishCore.ExpandKey(key, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
-			this.aom = true;
-			this.aon = true;
+			this.canReuse = true;
+			this.canTransformMultiple = true;
 		}
 		protected override void ProcessBlocks()
 		{
-			BlowfishCore.Encipher(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+			BlowfishCore.Encipher(this.workingBlock, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 		}
 	}
 }

@@ -11,20 +11,20 @@ namespace SqlFunctions
 		internal BlowfishModeTransform(byte[] key, byte[] iv, CipherMode mode, PaddingMode padding, int feedbackSize) :base(iv, 8, 8, mode, padding, feedbackSize)
 		{
 			BlowfishCore.ExpandKey(key, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
-			this.aom = true;
-			this.aon = true;
+			this.canReuse = true;
+			this.canTransformMultiple = true;
 		}
 		protected override void ProcessBlocksByMode()
 		{
 			// CFB and OFB run the block cipher forward in both directions, so these modes share
 			// the encrypt transform's call.
-			if (this.aos == CipherMode.CFB || this.aos == CipherMode.OFB)
+			if (this.cipherMode == CipherMode.CFB || this.cipherMode == CipherMode.OFB)
 			{
-				BlowfishCore.Encipher(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+				BlowfishCore.Encipher(this.workingBlock, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 				return;
 			}
 			// Every other mode, including ECB and CBC, takes the separate call instead.
-			BlowfishCore.Decipher(this.aoq, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
+			BlowfishCore.Decipher(this.workingBlock, this.subkeys, this.sbox0, this.sbox1, this.sbox2, this.sbox3);
 		}
 	}
 }
