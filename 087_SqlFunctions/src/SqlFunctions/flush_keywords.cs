@@ -4,10 +4,10 @@ namespace SqlFunctions
 {
 	internal sealed class PrintKeyword : BaseTag
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
-		public PrintKeyword(ElementNode A_0)
+		public PrintKeyword(ElementNode element)
 		{
-			this.element = A_0;
-			this.keywordName = PrintKeyword.Definition.GetKeyFor(A_0);
+			this.element = element;
+			this.keywordName = PrintKeyword.Definition.GetKeyFor(element);
 			this.content.oS(this.element.S);
 			for (ItemEnumerator enumerator = this.element.ecv.k(); enumerator.lA(); )
 			{
@@ -29,58 +29,58 @@ namespace SqlFunctions
 			}
 		}
 
-		internal void AppendOutput(string A_0)
+		internal void AppendOutput(string text)
 		{
-			this.content.oS(A_0);
+			this.content.oS(text);
 		}
 
-		public void Execute(RequestContext A_0)
+		public void Execute(RequestContext context)
 		{
-			A_0.SetStage(this.element.p);
-			A_0.NotifyEnter(this);
+			context.SetStage(this.element.p);
+			context.NotifyEnter(this);
 			try
 			{
-				PrintKeyword.EmitOutput(this, A_0);
+				PrintKeyword.EmitOutput(this, context);
 			}
 			catch (ProviderException ex)
 			{
-				A_0.NotifyError(this, ex);
+				context.NotifyError(this, ex);
 				throw;
 			}
 			finally
 			{
-				A_0.NotifyExit(this);
+				context.NotifyExit(this);
 			}
 		}
 
-		public static void EmitOutput(PrintKeyword A_0, RequestContext A_1)
+		public static void EmitOutput(PrintKeyword keyword, RequestContext context)
 		{
 			try
 			{
-				byte[] array = PrintKeyword.GetOutputBytes(A_0, A_1, NullMarker.elk);
+				byte[] array = PrintKeyword.GetOutputBytes(keyword, context, NullMarker.elk);
 				if (array != null)
 				{
-					DataStream stream = A_1.GetInputStream();
+					DataStream stream = context.GetInputStream();
 					if (stream != null)
 					{
 						stream.WI(array);
 					}
-					if (A_0.printToFeed && A_1.inputStream != null)
+					if (keyword.printToFeed && context.inputStream != null)
 					{
-						A_1.inputStream.WI(array);
+						context.inputStream.WI(array);
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				throw new ScriptException(A_0.GetKeywordName(), ExceptionFormatter.H(ex), A_0.element);
+				throw new ScriptException(keyword.GetKeywordName(), ExceptionFormatter.H(ex), keyword.element);
 			}
 		}
 
-		internal static byte[] GetOutputBytes(PrintKeyword A_0, RequestContext A_1, bool A_2)
+		internal static byte[] GetOutputBytes(PrintKeyword keyword, RequestContext context, bool A_2)
 		{
 			byte[] array = null;
-			string text = PrintKeyword.GetOutputText(A_0, A_1);
+			string text = PrintKeyword.GetOutputText(keyword, context);
 			if (text != null)
 			{
 				if (A_2)
@@ -95,20 +95,20 @@ namespace SqlFunctions
 			return array;
 		}
 
-		internal static string GetOutputText(PrintKeyword A_0, RequestContext A_1)
+		internal static string GetOutputText(PrintKeyword keyword, RequestContext context)
 		{
 			string text = "";
-			if (A_0.isLiteral)
+			if (keyword.isLiteral)
 			{
-				text = A_0.content.ToString();
+				text = keyword.content.ToString();
 			}
 			else
 			{
-				if (A_0.template == null)
+				if (keyword.template == null)
 				{
-					A_0.template = new FormatTemplate(A_0.content.ToString(), A_0.element, false);
+					keyword.template = new FormatTemplate(keyword.content.ToString(), keyword.element, false);
 				}
-				text = A_0.template.Evaluate(A_1);
+				text = keyword.template.Evaluate(context);
 			}
 			return text;
 		}
@@ -118,19 +118,19 @@ namespace SqlFunctions
 			return this.keywordName;
 		}
 
-		public void GenerateCode(CodeBuilder A_0)
+		public void GenerateCode(CodeBuilder builder)
 		{
-			if (A_0 is DefaultCodeBuilder)
+			if (builder is DefaultCodeBuilder)
 			{
-				this.GenerateExec((DefaultCodeBuilder)A_0);
+				this.GenerateExec((DefaultCodeBuilder)builder);
 				return;
 			}
-			A_0.Unsupported(this.GetKeywordName());
+			builder.Unsupported(this.GetKeywordName());
 		}
 
-		private void GenerateExec(DefaultCodeBuilder A_0)
+		private void GenerateExec(DefaultCodeBuilder builder)
 		{
-			A_0.WriteComment(this.content.ToString()).NewLine();
+			builder.WriteComment(this.content.ToString()).NewLine();
 			TextBuilder text = this.content;
 			bool literal = this.isLiteral;
 			if (!literal)
@@ -138,40 +138,40 @@ namespace SqlFunctions
 				FormatTemplate formatTemplate = new FormatTemplate(text.ToString(), this.element, false);
 				if (!formatTemplate.HasFormatters())
 				{
-					A_0.WriteComment("No Dynamic content, the compiled code is optimized.").NewLine();
+					builder.WriteComment("No Dynamic content, the compiled code is optimized.").NewLine();
 					literal = true;
 					text = new TextBuilder(formatTemplate.Evaluate(null));
 				}
 			}
 			if (text.P() <= 32768)
 			{
-				A_0.Write("MIRORELPrintKeyWord.Exec(");
-				A_0.WriteConstructor("MIRORELPrintKeyWord", new object[]
+				builder.Write("MIRORELPrintKeyWord.Exec(");
+				builder.WriteConstructor("MIRORELPrintKeyWord", new object[]
 				{
 					this.GetKeywordName(),
 					text.ToString(),
 					this.printToFeed,
 					literal
 				}).Write(", ");
-				A_0.WriteContext().Write(")").EndStatement();
+				builder.WriteContext().Write(")").EndStatement();
 				return;
 			}
 			SessionState state = new SessionState();
-			state.Text = A_0.CreateVariable("buffer");
-			A_0.Write("String ").Write(state.Text).Write(" = \"\"").EndStatement();
+			state.Text = builder.CreateVariable("buffer");
+			builder.Write("String ").Write(state.Text).Write(" = \"\"").EndStatement();
 			for (int i = 0; i < text.P(); i += 32768)
 			{
-				A_0.Write(state.Text).Write(" += ").WriteQuoted(StringHelper.d(text, i, Math.Min(text.P(), i + 32768))).EndStatement();
+				builder.Write(state.Text).Write(" += ").WriteQuoted(StringHelper.d(text, i, Math.Min(text.P(), i + 32768))).EndStatement();
 			}
-			A_0.Write("MIRORELPrintKeyWord.Exec(");
-			A_0.WriteConstructor("MIRORELPrintKeyWord", new object[]
+			builder.Write("MIRORELPrintKeyWord.Exec(");
+			builder.WriteConstructor("MIRORELPrintKeyWord", new object[]
 			{
 				this.GetKeywordName(),
 				state,
 				this.printToFeed,
 				literal
 			}).Write(", ");
-			A_0.WriteContext().Write(")").EndStatement();
+			builder.WriteContext().Write(")").EndStatement();
 		}
 
 		internal static KeywordDescriptor Definition = new KeywordDescriptor("print", "mirorel:print", "api:print", "arc:print", new string[0]);
@@ -191,10 +191,10 @@ namespace SqlFunctions
 
 	internal sealed class PushKeyword : BaseTag
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
-		public PushKeyword(ElementNode A_0)
+		public PushKeyword(ElementNode element)
 		{
-			this.element = A_0;
-			this.keywordName = PushKeyword.Definition.GetKeyFor(A_0);
+			this.element = element;
+			this.keywordName = PushKeyword.Definition.GetKeyFor(element);
 			for (ItemEnumerator enumerator = this.element.ecv.k(); enumerator.lA(); )
 			{
 				ConfigAttribute attribute = (ConfigAttribute)enumerator.lV();
@@ -227,72 +227,72 @@ namespace SqlFunctions
 			}
 		}
 
-		public void Execute(RequestContext A_0)
+		public void Execute(RequestContext context)
 		{
-			A_0.SetStage(this.element.p);
-			A_0.NotifyEnter(this);
+			context.SetStage(this.element.p);
+			context.NotifyEnter(this);
 			try
 			{
-				PushKeyword.PushItem(this, A_0);
+				PushKeyword.PushItem(this, context);
 			}
 			catch (ProviderException ex)
 			{
-				A_0.NotifyError(this, ex);
+				context.NotifyError(this, ex);
 				throw;
 			}
 			finally
 			{
-				A_0.NotifyExit(this);
+				context.NotifyExit(this);
 			}
 		}
 
-		public static void PushItem(PushKeyword A_0, RequestContext A_1)
+		public static void PushItem(PushKeyword keyword, RequestContext context)
 		{
 			bool flag = false;
-			if (A_0.encoding != null && A_0.encoding.Evaluate(A_1).ToLower().Equals("evdefen"))
+			if (keyword.encoding != null && keyword.encoding.Evaluate(context).ToLower().Equals("evdefen"))
 			{
 				flag = true;
 			}
-			if (A_0.itemName != null)
+			if (keyword.itemName != null)
 			{
-				A_0.item = A_1.TryGetItem(A_0.itemName.Evaluate(A_1));
-				if (A_0.item == null)
+				keyword.item = context.TryGetItem(keyword.itemName.Evaluate(context));
+				if (keyword.item == null)
 				{
-					throw new ScriptException(A_0.GetKeywordName(), "No such item " + A_0.itemName.Evaluate(A_1), A_0.element);
+					throw new ScriptException(keyword.GetKeywordName(), "No such item " + keyword.itemName.Evaluate(context), keyword.element);
 				}
-				if (A_1.options.IsReadOnly && !ResourceSettings.GetFlag(40) && !ResourceSettings.GetFlag(41))
+				if (context.options.IsReadOnly && !ResourceSettings.GetFlag(40) && !ResourceSettings.GetFlag(41))
 				{
-					AttributeItem copy = AttributeItem.Duplicate(A_0.item, true);
-					A_0.item.RemoveAttributes("*");
-					A_0.item = copy;
+					AttributeItem copy = AttributeItem.Duplicate(keyword.item, true);
+					keyword.item.RemoveAttributes("*");
+					keyword.item = copy;
 				}
 			}
 			else
 			{
-				A_0.item = A_1.GetCurrentOutput();
+				keyword.item = context.GetCurrentOutput();
 			}
 			if (flag)
 			{
-				A_0.item.ReplaceAttribute("_evdefen_description", "true");
+				keyword.item.ReplaceAttribute("_evdefen_description", "true");
 			}
 			AttributeItem metaItem = null;
-			if (A_0.meta != null)
+			if (keyword.meta != null)
 			{
-				metaItem = A_1.TryGetItem(A_0.meta.Evaluate(A_1));
+				metaItem = context.TryGetItem(keyword.meta.Evaluate(context));
 			}
 			if (metaItem != null)
 			{
-				A_1.PushData(metaItem);
+				context.PushData(metaItem);
 			}
 			try
 			{
-				A_1.InvokeCurrentCallback(A_0.item);
+				context.InvokeCurrentCallback(keyword.item);
 			}
 			finally
 			{
 				if (metaItem != null)
 				{
-					A_1.PopData();
+					context.PopData();
 				}
 			}
 		}
@@ -302,24 +302,24 @@ namespace SqlFunctions
 			return this.keywordName;
 		}
 
-		public void GenerateCode(CodeBuilder A_0)
+		public void GenerateCode(CodeBuilder builder)
 		{
-			if (A_0 is DefaultCodeBuilder)
+			if (builder is DefaultCodeBuilder)
 			{
-				this.GenerateExec((DefaultCodeBuilder)A_0);
+				this.GenerateExec((DefaultCodeBuilder)builder);
 				return;
 			}
-			A_0.Unsupported(this.GetKeywordName());
+			builder.Unsupported(this.GetKeywordName());
 		}
 
-		private void GenerateExec(DefaultCodeBuilder A_0)
+		private void GenerateExec(DefaultCodeBuilder builder)
 		{
 			if (this.element != null)
 			{
-				A_0.WriteCommentRef(this.element).NewLine();
+				builder.WriteCommentRef(this.element).NewLine();
 			}
-			A_0.Write("MIRORELPushKeyWord.Exec(");
-			A_0.WriteConstructor("MIRORELPushKeyWord", new object[]
+			builder.Write("MIRORELPushKeyWord.Exec(");
+			builder.WriteConstructor("MIRORELPushKeyWord", new object[]
 			{
 				this.GetKeywordName(),
 				this.itemName,
@@ -331,26 +331,26 @@ namespace SqlFunctions
 			ObjectList children = this.element.w();
 			if (children.GetCount() > 0)
 			{
-				A_0.TrimTail(1).Write("/*@*/) {/*@*/").NewLine().Indent();
-				A_0.Write("/*@*/protected void execChildren/*@*//*#, delegate#*/(MIRORELIntContext ").Write(A_0.CreateContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
+				builder.TrimTail(1).Write("/*@*/) {/*@*/").NewLine().Indent();
+				builder.Write("/*@*/protected void execChildren/*@*//*#, delegate#*/(MIRORELIntContext ").Write(builder.CreateContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
 				for (ItemEnumerator enumerator = children.CreateReader(); enumerator.lA(); )
 				{
 					BaseTag child = (BaseTag)((ElementNode)enumerator.lV()).eda;
 					if (child != null)
 					{
-						child.WU(A_0);
+						child.WU(builder);
 					}
 				}
-				A_0.Outdent().Write("}").NewLine();
-				A_0.ReleaseContextVariable();
-				A_0.Outdent().Write("/*@*/}/*@*//*#)#*/");
+				builder.Outdent().Write("}").NewLine();
+				builder.ReleaseContextVariable();
+				builder.Outdent().Write("/*@*/}/*@*//*#)#*/");
 			}
 			else
 			{
-				A_0.TrimTail(1).Write("/*#, null#*/)");
+				builder.TrimTail(1).Write("/*#, null#*/)");
 			}
-			A_0.Write(", ");
-			A_0.WriteContext().Write(")").EndStatement();
+			builder.Write(", ");
+			builder.WriteContext().Write(")").EndStatement();
 		}
 
 		internal static KeywordDescriptor Definition = new KeywordDescriptor("push", "mirorel:push", "api:push", "arc:push", new string[0]);
@@ -374,13 +374,13 @@ namespace SqlFunctions
 
 	internal sealed partial class RenderKeyword : BaseTag, ICondition2, IFeedBase
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); } void IFeedBase.Process(RequestContext context, AttributeItem item) { this.HandleItem(context, item); }
-		public RenderKeyword(ElementNode A_0)
+		public RenderKeyword(ElementNode element)
 		{
-			this.element = A_0;
-			this.keywordName = RenderKeyword.Definition.GetKeyFor(A_0);
+			this.element = element;
+			this.keywordName = RenderKeyword.Definition.GetKeyFor(element);
 			this.workingDirectory = this.element.edb.ecr;
 			this.catchBlocks = new ObjectList();
-			for (ItemEnumerator enumerator = A_0.ecv.k(); enumerator.lA(); )
+			for (ItemEnumerator enumerator = element.ecv.k(); enumerator.lA(); )
 			{
 				ConfigAttribute attribute = (ConfigAttribute)enumerator.lV();
 				string text = attribute.f();
@@ -432,59 +432,59 @@ namespace SqlFunctions
 			}
 		}
 
-		public void Execute(RequestContext A_0)
+		public void Execute(RequestContext context)
 		{
-			A_0.SetStage(this.element.p);
-			A_0.NotifyEnter(this);
+			context.SetStage(this.element.p);
+			context.NotifyEnter(this);
 			try
 			{
-				RenderKeyword.RenderTemplate(this, A_0);
+				RenderKeyword.RenderTemplate(this, context);
 			}
 			catch (ProviderException ex)
 			{
-				A_0.NotifyError(this, ex);
+				context.NotifyError(this, ex);
 				throw;
 			}
 			finally
 			{
-				A_0.NotifyExit(this);
+				context.NotifyExit(this);
 			}
 		}
 
-		public static void RenderTemplate(RenderKeyword A_0, RequestContext A_1)
+		public static void RenderTemplate(RenderKeyword keyword, RequestContext context)
 		{
-			RequestContext parent = A_1;
+			RequestContext parent = context;
 			RequestContext child = null;
 			DataStream stream = null;
 			try
 			{
-				ContextLoader loader = A_0.LoadTemplate(A_1);
-				if (A_1.options.Segments.j() > 200)
+				ContextLoader loader = keyword.LoadTemplate(context);
+				if (context.options.Segments.j() > 200)
 				{
-					throw new ScriptException(A_0.GetKeywordName(), "Unable to render template because scripts circular references.", A_0.element);
+					throw new ScriptException(keyword.GetKeywordName(), "Unable to render template because scripts circular references.", keyword.element);
 				}
-				if (A_0.saveAs != null)
+				if (keyword.saveAs != null)
 				{
-					string text = A_0.workingDirectory;
-					string filepath = MirorelUtils.ResolveRelativePath(A_1, text, A_0.saveAs.Evaluate(A_1));
+					string text = keyword.workingDirectory;
+					string filepath = MirorelUtils.ResolveRelativePath(context, text, keyword.saveAs.Evaluate(context));
 					try
 					{
 						stream = new FileWriteStream2(filepath);
 					}
 					catch (FileNotFoundException ex)
 					{
-						throw new ScriptException(A_0.GetKeywordName(), "Unable to render template because: " + ex.Message + ".", A_0.element);
+						throw new ScriptException(keyword.GetKeywordName(), "Unable to render template because: " + ex.Message + ".", keyword.element);
 					}
-					child = A_1.CloneContext(A_0, null, stream);
+					child = context.CloneContext(keyword, null, stream);
 				}
-				else if (A_0.target != null || (A_0.onError != null && StringUtil2.cF(A_0.onError, "clear")))
+				else if (keyword.target != null || (keyword.onError != null && StringUtil2.cF(keyword.onError, "clear")))
 				{
 					stream = new OutputCapture();
-					child = A_1.CloneContext(A_0, null, stream);
+					child = context.CloneContext(keyword, null, stream);
 				}
 				else
 				{
-					child = A_1.CloneContext(A_0, null, parent.GetStoredStream());
+					child = context.CloneContext(keyword, null, parent.GetStoredStream());
 				}
 				child.options = parent.options;
 				child.variables = parent.variables;
@@ -497,30 +497,30 @@ namespace SqlFunctions
 					}
 				}
 				AttributeItem childInput = child.GetOrCreateInput("_input");
-				childInput.AddParent(A_0.inputItem);
-				if (A_0.input != null)
+				childInput.AddParent(keyword.inputItem);
+				if (keyword.input != null)
 				{
-					ObjectList inputNames = MirorelUtils.SplitTrimmed(StringUtil2.gI(A_0.input.Evaluate(A_1)), null);
+					ObjectList inputNames = MirorelUtils.SplitTrimmed(StringUtil2.gI(keyword.input.Evaluate(context)), null);
 					for (int j = 0; j < inputNames.GetCount(); j++)
 					{
-						AttributeItem inputSource = A_1.TryGetItem((string)inputNames.GetAt(j));
+						AttributeItem inputSource = context.TryGetItem((string)inputNames.GetAt(j));
 						if (inputSource == null)
 						{
-							throw new ScriptException(A_0.GetKeywordName(), "Item " + (string)inputNames.GetAt(j) + " used as an input item does not exist.", A_0.element);
+							throw new ScriptException(keyword.GetKeywordName(), "Item " + (string)inputNames.GetAt(j) + " used as an input item does not exist.", keyword.element);
 						}
 						childInput.AddParent(inputSource);
 					}
 				}
-				if (A_0.output != null)
+				if (keyword.output != null)
 				{
-					ObjectList outputNames = MirorelUtils.SplitTrimmed(StringUtil2.gI(A_0.output.Evaluate(A_1)), null);
+					ObjectList outputNames = MirorelUtils.SplitTrimmed(StringUtil2.gI(keyword.output.Evaluate(context)), null);
 					for (int k = 0; k < outputNames.GetCount(); k++)
 					{
 						AttributeItem outputItem = parent.GetOrCreateItem((string)outputNames.GetAt(k));
 						child.items.a(outputItem.Name, outputItem);
 					}
 				}
-				A_1.options.Segments.r(loader.lo());
+				context.options.Segments.r(loader.lo());
 				try
 				{
 					loader.WA(child);
@@ -531,23 +531,23 @@ namespace SqlFunctions
 						{
 							if (array != null && array.Length != 0)
 							{
-								if (A_0.target == null)
+								if (keyword.target == null)
 								{
 									parent.GetStoredStream().WI(array);
 								}
 								else
 								{
-									string text3 = A_0.target.Evaluate(A_1);
+									string text3 = keyword.target.Evaluate(context);
 									int num = text3.IndexOf('.');
 									AttributeItem targetItem = null;
 									if (num > 0)
 									{
-										targetItem = A_1.GetOrCreateItem(StringHelper.e(text3, 0, num));
+										targetItem = context.GetOrCreateItem(StringHelper.e(text3, 0, num));
 										text3 = StringHelper.Y(text3, num + 1);
 									}
 									else
 									{
-										targetItem = A_1.GetCurrentOutput();
+										targetItem = context.GetCurrentOutput();
 									}
 									targetItem.AddAttribute(text3, ByteCodec.i(array));
 								}
@@ -555,7 +555,7 @@ namespace SqlFunctions
 						}
 						catch (Exception ex2)
 						{
-							throw new ScriptException(A_0.GetKeywordName(), ExceptionFormatter.H(ex2), A_0.element);
+							throw new ScriptException(keyword.GetKeywordName(), ExceptionFormatter.H(ex2), keyword.element);
 						}
 					}
 				}
@@ -567,30 +567,30 @@ namespace SqlFunctions
 					bool flag = false;
 					try
 					{
-						flag = A_0.ExecuteCatches(ex3, A_1);
+						flag = keyword.ExecuteCatches(ex3, context);
 					}
 					catch (ProviderException caught)
 					{
-						A_0.pendingError = caught;
+						keyword.pendingError = caught;
 					}
 					if (!flag)
 					{
-						A_0.pendingError = ex3;
+						keyword.pendingError = ex3;
 					}
 				}
 				finally
 				{
-					A_1.options.Segments.O();
+					context.options.Segments.O();
 					try
 					{
-						A_0.ExecuteFinally(A_1);
+						keyword.ExecuteFinally(context);
 					}
 					finally
 					{
-						if (A_0.pendingError != null)
+						if (keyword.pendingError != null)
 						{
-							ProviderException error = A_0.pendingError;
-							A_0.pendingError = null;
+							ProviderException error = keyword.pendingError;
+							keyword.pendingError = null;
 							throw error;
 						}
 					}
@@ -611,30 +611,30 @@ namespace SqlFunctions
 			}
 		}
 
-		protected internal void ExecuteFinally(RequestContext A_0)
+		protected internal void ExecuteFinally(RequestContext context)
 		{
 			if (this.finallyHandler != null)
 			{
-				this.finallyHandler(A_0);
+				this.finallyHandler(context);
 				return;
 			}
 			if (this.finallyBlock != null)
 			{
-				this.finallyBlock.Execute(A_0);
+				this.finallyBlock.Execute(context);
 			}
 		}
 
-		protected internal bool ExecuteCatches(ProviderException A_0, RequestContext A_1)
+		protected internal bool ExecuteCatches(ProviderException error, RequestContext context)
 		{
 			if (this.catchHandler != null)
 			{
-				return this.catchHandler(A_0, A_1);
+				return this.catchHandler(error, context);
 			}
 			for (int i = 0; i < this.catchBlocks.GetCount(); i++)
 			{
 				ExceptionHandler handler = (ExceptionHandler)this.catchBlocks.GetAt(i);
-				handler.X(A_0);
-				handler.WN(A_1);
+				handler.X(error);
+				handler.WN(context);
 				if (handler.c())
 				{
 					return true;
@@ -643,12 +643,12 @@ namespace SqlFunctions
 			return false;
 		}
 
-		private ContextLoader LoadTemplate(RequestContext A_0)
+		private ContextLoader LoadTemplate(RequestContext context)
 		{
 			ContextLoader result;
 			if (this.templateData != null)
 			{
-				string str = this.templateData.Evaluate(A_0);
+				string str = this.templateData.Evaluate(context);
 				ContextLoader loader = new ScriptRunner(null);
 				((ScriptRunner)loader).ParseScript(this.workingDirectory, null, str, null, null);
 				result = loader;
@@ -657,7 +657,7 @@ namespace SqlFunctions
 			{
 				ContextLoader loader = null;
 				string text = this.workingDirectory;
-				string text2 = this.template.Evaluate(A_0);
+				string text2 = this.template.Evaluate(context);
 				bool flag = false;
 				if (text2.StartsWith("template://"))
 				{
@@ -676,11 +676,11 @@ namespace SqlFunctions
 				string text3 = text2;
 				if (text2.IndexOf('~') != -1)
 				{
-					text2 = MirorelUtils.ResolvePath(A_0, text2);
+					text2 = MirorelUtils.ResolvePath(context, text2);
 				}
 				else if (text != null)
 				{
-					text2 = MirorelUtils.ResolveRelativePath(A_0, text, text2);
+					text2 = MirorelUtils.ResolveRelativePath(context, text, text2);
 				}
 				if (!this.runLocal)
 				{
@@ -688,7 +688,7 @@ namespace SqlFunctions
 				}
 				if (flag)
 				{
-					DataStream stream = (A_0 == null) ? null : A_0.GetStreamValue(text2);
+					DataStream stream = (context == null) ? null : context.GetStreamValue(text2);
 					if (stream != null)
 					{
 						loader = new RichTemplate(text2, new FileEntry(text2).GetDirectory());
@@ -704,15 +704,15 @@ namespace SqlFunctions
 				{
 					if (ResourceSettings.GetFlag(1))
 					{
-						loader = MirorelUtils.OpenLocalFile(A_0, text2, text);
+						loader = MirorelUtils.OpenLocalFile(context, text2, text);
 					}
 					if (loader == null)
 					{
-						loader = MirorelUtils.TryLoadResource(A_0, text2, text, text2);
+						loader = MirorelUtils.TryLoadResource(context, text2, text, text2);
 					}
 					if (loader == null)
 					{
-						loader = MirorelUtils.OpenLocalFile(A_0, text2, text);
+						loader = MirorelUtils.OpenLocalFile(context, text2, text);
 					}
 					if (loader == null)
 					{
@@ -730,31 +730,31 @@ namespace SqlFunctions
 			return result;
 		}
 
-		public void AddChildScript(ElementNode A_0)
+		public void AddChildScript(ElementNode element)
 		{
-			if (A_0.eda is ExceptionHandler)
+			if (element.eda is ExceptionHandler)
 			{
-				this.element.i(A_0);
-				this.catchBlocks.Append(A_0.eda);
+				this.element.i(element);
+				this.catchBlocks.Append(element.eda);
 				return;
 			}
-			if (A_0.eda is FinallyElement)
+			if (element.eda is FinallyElement)
 			{
 				if (this.finallyBlock == null)
 				{
-					this.finallyBlock = (FinallyElement)A_0.eda;
+					this.finallyBlock = (FinallyElement)element.eda;
 				}
 				else
 				{
 					throw new ScriptException(KeywordDescriptor.QualifyKey(this.GetKeywordName(), "script"), KeywordDescriptor.QualifyKey(this.GetKeywordName(), "finally") + " can not be repeated within a " + KeywordDescriptor.QualifyKey(this.GetKeywordName(), "script") + " section.", this.element);
 				}
-				this.element.i(A_0);
+				this.element.i(element);
 				return;
 			}
 			this.parseError = "Only " + KeywordDescriptor.QualifyKey(this.GetKeywordName(), "catch") + " or " + KeywordDescriptor.QualifyKey(this.GetKeywordName(), "finally") + " may be used within " + this.GetKeywordName() + ".";
 		}
 
-		public void HandleItem(RequestContext A_0, AttributeItem A_1)
+		public void HandleItem(RequestContext context, AttributeItem item)
 		{
 		}
 
@@ -763,24 +763,24 @@ namespace SqlFunctions
 			return this.keywordName;
 		}
 
-		public void GenerateCode(CodeBuilder A_0)
+		public void GenerateCode(CodeBuilder builder)
 		{
-			if (A_0 is DefaultCodeBuilder)
+			if (builder is DefaultCodeBuilder)
 			{
-				this.GenerateExec((DefaultCodeBuilder)A_0);
+				this.GenerateExec((DefaultCodeBuilder)builder);
 				return;
 			}
-			A_0.Unsupported(this.GetKeywordName());
+			builder.Unsupported(this.GetKeywordName());
 		}
 
-		private void GenerateExec(DefaultCodeBuilder A_0)
+		private void GenerateExec(DefaultCodeBuilder builder)
 		{
 			if (this.element != null)
 			{
-				A_0.WriteCommentRef(this.element).NewLine();
+				builder.WriteCommentRef(this.element).NewLine();
 			}
-			A_0.Write("MIRORELRenderKeyWord.Exec(");
-			A_0.WriteConstructor("MIRORELRenderKeyWord", new object[]
+			builder.Write("MIRORELRenderKeyWord.Exec(");
+			builder.WriteConstructor("MIRORELRenderKeyWord", new object[]
 			{
 				this.GetKeywordName(),
 				this.template,
@@ -795,44 +795,44 @@ namespace SqlFunctions
 			});
 			if (this.finallyBlock == null && this.catchBlocks.GetCount() <= 0)
 			{
-				A_0.TrimTail(1).Write("/*#, null, null#*/)");
+				builder.TrimTail(1).Write("/*#, null, null#*/)");
 			}
 			else
 			{
-				A_0.TrimTail(1).Write("/*@*/) {/*@*/").NewLine().Indent();
+				builder.TrimTail(1).Write("/*@*/) {/*@*/").NewLine().Indent();
 				if (this.catchBlocks.GetCount() > 0)
 				{
-					A_0.Write("/*@*/protected boolean execCatches/*@*//*#, delegate#*/(MIRORELException " + A_0.CreateVariable("exr") + ", MIRORELIntContext ").Write(A_0.CreateContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-					A_0.Write("boolean ").Write(A_0.CreateVariable("caughtEx")).Write(" = false").EndStatement();
+					builder.Write("/*@*/protected boolean execCatches/*@*//*#, delegate#*/(MIRORELException " + builder.CreateVariable("exr") + ", MIRORELIntContext ").Write(builder.CreateContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
+					builder.Write("boolean ").Write(builder.CreateVariable("caughtEx")).Write(" = false").EndStatement();
 					for (int i = 0; i < this.catchBlocks.GetCount(); i++)
 					{
-						((ExceptionHandler)this.catchBlocks.GetAt(i)).WU(A_0);
+						((ExceptionHandler)this.catchBlocks.GetAt(i)).WU(builder);
 					}
-					A_0.Write("return ").Write(A_0.GetVariableName("caughtEx")).EndStatement();
-					A_0.Outdent().Write("}").NewLine();
-					A_0.ReleaseVariable("caughtEx");
-					A_0.ReleaseVariable("exr");
-					A_0.ReleaseContextVariable();
+					builder.Write("return ").Write(builder.GetVariableName("caughtEx")).EndStatement();
+					builder.Outdent().Write("}").NewLine();
+					builder.ReleaseVariable("caughtEx");
+					builder.ReleaseVariable("exr");
+					builder.ReleaseContextVariable();
 				}
 				else
 				{
-					A_0.Write("/*#, null#*/");
+					builder.Write("/*#, null#*/");
 				}
 				if (this.finallyBlock != null)
 				{
-					A_0.Write("/*@*/protected void execFinally/*@*//*#, delegate#*/(MIRORELIntContext ").Write(A_0.CreateContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
-					this.finallyBlock.Visit(A_0);
-					A_0.Outdent().Write("}").NewLine();
-					A_0.ReleaseContextVariable();
+					builder.Write("/*@*/protected void execFinally/*@*//*#, delegate#*/(MIRORELIntContext ").Write(builder.CreateContextVariable()).Write(") throws MIRORELException {").NewLine().Indent();
+					this.finallyBlock.Visit(builder);
+					builder.Outdent().Write("}").NewLine();
+					builder.ReleaseContextVariable();
 				}
 				else
 				{
-					A_0.Write("/*#, null#*/");
+					builder.Write("/*#, null#*/");
 				}
-				A_0.Outdent().Write("/*@*/}/*@*//*#)#*/");
+				builder.Outdent().Write("/*@*/}/*@*//*#)#*/");
 			}
-			A_0.Write(", ");
-			A_0.WriteContext().Write(")").EndStatement();
+			builder.Write(", ");
+			builder.WriteContext().Write(")").EndStatement();
 		}
 
 		internal static KeywordDescriptor Definition = new KeywordDescriptor("render", "mirorel:render", "api:render", "arc:render", new string[0]);
@@ -876,24 +876,24 @@ namespace SqlFunctions
 
 	internal sealed class ItemCollector : IFeedBase
 	{ void IFeedBase.Process(RequestContext context, AttributeItem item) { this.HandleItem(context, item); }
-		public ItemCollector(FeedSink A_0)
+		public ItemCollector(FeedSink sink)
 		{
-			this.feedSink = A_0;
+			this.feedSink = sink;
 		}
 
-		public void HandleItem(RequestContext A_0, AttributeItem A_1)
+		public void HandleItem(RequestContext context, AttributeItem item)
 		{
 			if (!this.initialized)
 			{
 				if (this.feedSink == null)
 				{
-					this.Initialize(A_0);
+					this.Initialize(context);
 				}
-				AttributeItem current = A_0.GetCurrentData();
+				AttributeItem current = context.GetCurrentData();
 				string text = current.TryGetValue("_opname", false);
 				if (text != null)
 				{
-					this.commandResult = (CommandResult)A_0.options.Properties.f(text);
+					this.commandResult = (CommandResult)context.options.Properties.f(text);
 				}
 				if (this.commandResult != null)
 				{
@@ -902,25 +902,25 @@ namespace SqlFunctions
 				if (this.listener != null)
 				{
 					this.initialized = true;
-					this.listener.BeginRun(A_0);
+					this.listener.BeginRun(context);
 				}
 			}
 			AttributeItem copy = null;
-			if (A_0.options.IsReadOnly)
+			if (context.options.IsReadOnly)
 			{
-				copy = AttributeItem.Duplicate(A_1, false);
-				A_1.RemoveAttributes("*");
+				copy = AttributeItem.Duplicate(item, false);
+				item.RemoveAttributes("*");
 			}
 			if (this.collected != null)
 			{
 				if (copy == null)
 				{
 					AttributeItem merged = new AttributeItem();
-					if (A_1.IsVectorBased())
+					if (item.IsVectorBased())
 					{
 						merged.SetHashBased(true);
 					}
-					merged.MergeFrom(A_1, false);
+					merged.MergeFrom(item, false);
 					MirorelItemAdapter adapter = new MirorelItemAdapter(merged);
 					this.collected.Add(adapter);
 				}
@@ -934,7 +934,7 @@ namespace SqlFunctions
 				MirorelItemAdapter adapter2 = null;
 				if (copy == null)
 				{
-					adapter2 = new MirorelItemAdapter(A_1);
+					adapter2 = new MirorelItemAdapter(item);
 				}
 				else
 				{
@@ -945,11 +945,11 @@ namespace SqlFunctions
 			}
 			if (this.listener != null)
 			{
-				this.listener.OnUntakenItem(A_0, A_1);
+				this.listener.OnUntakenItem(context, item);
 			}
 		}
 
-		private void Initialize(RequestContext A_0)
+		private void Initialize(RequestContext context)
 		{
 		}
 
@@ -966,10 +966,10 @@ namespace SqlFunctions
 
 	internal sealed partial class RestrictKeyword : BaseTag, ICondition2
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
-		public RestrictKeyword(ElementNode A_0)
+		public RestrictKeyword(ElementNode users)
 		{
-			this.element = A_0;
-			this.keywordName = RestrictKeyword.Definition.GetKeyFor(A_0);
+			this.element = users;
+			this.keywordName = RestrictKeyword.Definition.GetKeyFor(users);
 			this.scriptPath = this.element.edb.A;
 			this.elseBlock = null;
 			ObjectList children = this.element.w();
@@ -979,13 +979,13 @@ namespace SqlFunctions
 			}
 			if (this.NestingLevel == 0)
 			{
-				KeywordFactory.CreateKeyword(A_0.a());
-				if (!(A_0.a().eda is ScriptBlock))
+				KeywordFactory.CreateKeyword(users.a());
+				if (!(users.a().eda is ScriptBlock))
 				{
-					throw new ScriptException(this.GetKeywordName(), this.GetKeywordName() + " can only appear at the top of the script.", A_0);
+					throw new ScriptException(this.GetKeywordName(), this.GetKeywordName() + " can only appear at the top of the script.", users);
 				}
 			}
-			for (ItemEnumerator enumerator = A_0.ecv.k(); enumerator.lA(); )
+			for (ItemEnumerator enumerator = users.ecv.k(); enumerator.lA(); )
 			{
 				ConfigAttribute attribute = (ConfigAttribute)enumerator.lV();
 				string text = attribute.f();
@@ -1016,52 +1016,52 @@ namespace SqlFunctions
 				}
 				else
 				{
-					throw new ScriptException(this.GetKeywordName(), "Unknown attribute " + text + ".", A_0);
+					throw new ScriptException(this.GetKeywordName(), "Unknown attribute " + text + ".", users);
 				}
 			}
 		}
 
-		public RestrictKeyword(string A_0, string A_1, string A_2)
+		public RestrictKeyword(string users, string roles, string scriptPath)
 		{
-			if (!MirorelUtils.IsBlank(A_0))
+			if (!MirorelUtils.IsBlank(users))
 			{
-				this.users = new FormatTemplate(A_0, null);
+				this.users = new FormatTemplate(users, null);
 			}
-			if (!MirorelUtils.IsBlank(A_1))
+			if (!MirorelUtils.IsBlank(roles))
 			{
-				this.roles = new FormatTemplate(A_1, null);
+				this.roles = new FormatTemplate(roles, null);
 			}
-			this.scriptPath = A_2;
+			this.scriptPath = scriptPath;
 		}
 
-		public void Execute(RequestContext A_0)
+		public void Execute(RequestContext context)
 		{
 			if (this.NestingLevel == 1)
 			{
-				if (this.IsAuthorized(A_0))
+				if (this.IsAuthorized(context))
 				{
 					for (ItemEnumerator enumerator = this.element.w().CreateReader(); enumerator.lA(); )
 					{
 						BaseTag child = (BaseTag)((ElementNode)enumerator.lV()).eda;
 						if (child != null)
 						{
-							child.WN(A_0);
+							child.WN(context);
 						}
 					}
 					return;
 				}
 				if (this.elseBlock != null)
 				{
-					this.elseBlock.WN(A_0);
+					this.elseBlock.WN(context);
 				}
 			}
 		}
 
-		public bool IsAuthorized(RequestContext A_0)
+		public bool IsAuthorized(RequestContext context)
 		{
 			HttpContext httpContext = HostLocator.GetCurrentHost();
-			string opname_Pathname = (httpContext == null) ? A_0.GetDataAt().GetValue("") : httpContext.F().p();
-			string text = (this.methods == null) ? null : this.methods.Evaluate(A_0);
+			string opname_Pathname = (httpContext == null) ? context.GetDataAt().GetValue("") : httpContext.F().p();
+			string text = (this.methods == null) ? null : this.methods.Evaluate(context);
 			if (text != null)
 			{
 				bool flag = false;
@@ -1092,10 +1092,10 @@ namespace SqlFunctions
 				}
 			}
 			bool authorized = false;
-			string allowedUsers = (this.users == null) ? null : this.users.Evaluate(A_0);
-			string allowedRoles = (this.roles == null) ? null : this.roles.Evaluate(A_0);
+			string allowedUsers = (this.users == null) ? null : this.users.Evaluate(context);
+			string allowedRoles = (this.roles == null) ? null : this.roles.Evaluate(context);
 			string[] roleList = RestrictKeyword.SplitNames(allowedRoles);
-			string[] tokenList = (this.authTokens == null) ? null : StringUtil2.G(this.authTokens.Evaluate(A_0), true, new char[]
+			string[] tokenList = (this.authTokens == null) ? null : StringUtil2.G(this.authTokens.Evaluate(context), true, new char[]
 			{
 				',',
 				';',
@@ -1134,7 +1134,7 @@ namespace SqlFunctions
 			}
 			if (authToken == null)
 			{
-				authToken = A_0.options.Description;
+				authToken = context.options.Description;
 			}
 			if (allowedUsers != null && !MirorelUtils.IsBlank(user))
 			{
@@ -1164,12 +1164,12 @@ namespace SqlFunctions
 			}
 			if (!authorized)
 			{
-				RequestContext authContext = A_0.CloneContext(A_0.GetCurrentCallback(), A_0.inputStream, A_0.requestStream);
-				authContext.options = ResourceSettings.CloneSettings(A_0.options);
+				RequestContext authContext = context.CloneContext(context.GetCurrentCallback(), context.inputStream, context.requestStream);
+				authContext.options = ResourceSettings.CloneSettings(context.options);
 				authContext.options.ScriptText = null;
 				ConnectionProperties connection = new OperationContext(authContext);
 				string text2 = MirorelUtils.ToForwardSlashes(this.scriptPath);
-				string value3 = MirorelUtils.ToForwardSlashes(A_0.options.DefaultDirectory);
+				string value3 = MirorelUtils.ToForwardSlashes(context.options.DefaultDirectory);
 				if (text2.IndexOf(value3) != -1 && value3.Length < text2.Length)
 				{
 					text2 = StringHelper.Y(text2, value3.Length);
@@ -1217,7 +1217,7 @@ namespace SqlFunctions
 					string str = "";
 					if (httpContext != null)
 					{
-						string text4 = A_0.GetItemOrNull("").GetValue("Authorization");
+						string text4 = context.GetItemOrNull("").GetValue("Authorization");
 						if (text4 != null && text4.Length > 0)
 						{
 							string[] array5 = StringHelper.j(text4, " ");
@@ -1316,12 +1316,12 @@ namespace SqlFunctions
 			}
 			if (authorized && !MirorelUtils.IsBlank(user))
 			{
-				((MirorelItem)A_0.items.f("_mirorel")).AuthUser = user;
+				((MirorelItem)context.items.f("_mirorel")).AuthUser = user;
 			}
 			if (this.NestingLevel != 1 && !authorized && httpContext != null)
 			{
-				AttributeItem headers = A_0.GetItemOrNull("");
-				string text6 = (this.authScheme == null) ? "Basic" : this.authScheme.Evaluate(A_0);
+				AttributeItem headers = context.GetItemOrNull("");
+				string text6 = (this.authScheme == null) ? "Basic" : this.authScheme.Evaluate(context);
 				if (StringUtil2.cF(text6, "Basic"))
 				{
 					headers.AddAttribute("WWW-Authenticate", "Basic realm=\"EvdeFen Web Server\"");
@@ -1338,7 +1338,7 @@ namespace SqlFunctions
 				{
 					headers.AddAttribute("WWW-Authenticate", "Digest");
 				}
-				AttributeItem response = A_0.GetItemOrNull("_response");
+				AttributeItem response = context.GetItemOrNull("_response");
 				if (MirorelUtils.IsBlank(user))
 				{
 					response.AddAttribute("statuscode", "401");
@@ -1365,24 +1365,24 @@ namespace SqlFunctions
 			return this.errorCode;
 		}
 
-		public void AddChildScript(ElementNode A_0)
+		public void AddChildScript(ElementNode element)
 		{
-			if (A_0.eda is ChildElement)
+			if (element.eda is ChildElement)
 			{
-				this.element.i(A_0);
-				this.elseBlock = (ChildElement)A_0.eda;
+				this.element.i(element);
+				this.elseBlock = (ChildElement)element.eda;
 			}
 		}
 
-		public static string GetUserFromPath(HttpContext A_0)
+		public static string GetUserFromPath(HttpContext httpContext)
 		{
-			if (A_0 == null)
+			if (httpContext == null)
 			{
 				return null;
 			}
 			string result = null;
-			string text = A_0.F().A();
-			string text2 = A_0.F().i();
+			string text = httpContext.F().A();
+			string text2 = httpContext.F().i();
 			string text3 = StringHelper.Y(text, text2.Length);
 			if (text3.Length > 1)
 			{
@@ -1398,24 +1398,24 @@ namespace SqlFunctions
 			return result;
 		}
 
-		private static string[] SplitNames(string A_0)
+		private static string[] SplitNames(string names)
 		{
-			if (StringUtil2.ge(A_0))
+			if (StringUtil2.ge(names))
 			{
 				return null;
 			}
-			string[] array = StringUtil2.G(A_0, true, new char[]
+			string[] array = StringUtil2.G(names, true, new char[]
 			{
 				',',
 				';',
 				'\t',
 				'\n'
 			}, true, true);
-			if (A_0.IndexOf('\\') < 0)
+			if (names.IndexOf('\\') < 0)
 			{
 				return array;
 			}
-			string[] array2 = StringUtil2.P(A_0, true, new char[]
+			string[] array2 = StringUtil2.P(names, true, new char[]
 			{
 				',',
 				';',
@@ -1436,28 +1436,28 @@ namespace SqlFunctions
 			return this.keywordName;
 		}
 
-		public void GenerateCode(CodeBuilder A_0)
+		public void GenerateCode(CodeBuilder builder)
 		{
 			if (this.NestingLevel == 0)
 			{
 				throw new ProviderException(KeywordDescriptor.QualifyKey(this.GetKeywordName(), "compile"), "The file MIRORELRestrictKeyWord only should be compiled via MIRORELRootKeyWord.");
 			}
-			if (A_0 is DefaultCodeBuilder)
+			if (builder is DefaultCodeBuilder)
 			{
-				this.GenerateExec((DefaultCodeBuilder)A_0);
+				this.GenerateExec((DefaultCodeBuilder)builder);
 				return;
 			}
-			A_0.Unsupported(this.GetKeywordName());
+			builder.Unsupported(this.GetKeywordName());
 		}
 
-		private void GenerateExec(DefaultCodeBuilder A_0)
+		private void GenerateExec(DefaultCodeBuilder builder)
 		{
 			if (this.element != null)
 			{
-				A_0.WriteCommentRef(this.element).NewLine();
+				builder.WriteCommentRef(this.element).NewLine();
 			}
-			A_0.Write("if (");
-			A_0.WriteConstructor("MIRORELRestrictKeyWord", new object[]
+			builder.Write("if (");
+			builder.WriteConstructor("MIRORELRestrictKeyWord", new object[]
 			{
 				this.GetKeywordName(),
 				this.NestingLevel,
@@ -1469,44 +1469,44 @@ namespace SqlFunctions
 				this.methods,
 				"getFileBeingParsed()"
 			}).Write(".isAuthorized(");
-			A_0.WriteContext().Write(")) {").NewLine().Indent();
+			builder.WriteContext().Write(")) {").NewLine().Indent();
 			for (ItemEnumerator enumerator = this.element.w().CreateReader(); enumerator.lA(); )
 			{
 				BaseTag child = (BaseTag)((ElementNode)enumerator.lV()).eda;
 				if (child != null)
 				{
-					child.WU(A_0);
+					child.WU(builder);
 				}
 			}
 			if (this.elseBlock != null)
 			{
-				A_0.Outdent().Write("} else {").NewLine().Indent();
-				this.elseBlock.WU(A_0);
+				builder.Outdent().Write("} else {").NewLine().Indent();
+				this.elseBlock.WU(builder);
 			}
-			A_0.Outdent().Write("}").NewLine();
+			builder.Outdent().Write("}").NewLine();
 		}
 
-		public string CompileInline(CodeBuilder A_0)
+		public string CompileInline(CodeBuilder builder)
 		{
 			if (this.NestingLevel == 1)
 			{
 				throw new ProviderException(KeywordDescriptor.QualifyKey(this.GetKeywordName(), "compile"), "The block MIRORELRestrictKeyWord only should not be compiled via compileInit.");
 			}
-			if (A_0 is DefaultCodeBuilder)
+			if (builder is DefaultCodeBuilder)
 			{
-				return this.GenerateDeclaration((DefaultCodeBuilder)A_0);
+				return this.GenerateDeclaration((DefaultCodeBuilder)builder);
 			}
-			A_0.Unsupported(this.GetKeywordName());
+			builder.Unsupported(this.GetKeywordName());
 			return null;
 		}
 
-		private string GenerateDeclaration(DefaultCodeBuilder A_0)
+		private string GenerateDeclaration(DefaultCodeBuilder builder)
 		{
 			if (this.element != null)
 			{
-				A_0.WriteCommentRef(this.element).NewLine();
+				builder.WriteCommentRef(this.element).NewLine();
 			}
-			string result = A_0.DeclareVariable("MIRORELRestrictKeyWord", new object[]
+			string result = builder.DeclareVariable("MIRORELRestrictKeyWord", new object[]
 			{
 				this.GetKeywordName(),
 				this.NestingLevel,
@@ -1518,13 +1518,13 @@ namespace SqlFunctions
 				this.methods,
 				"getFileBeingParsed()"
 			});
-			A_0.EndStatement();
+			builder.EndStatement();
 			return result;
 		}
 
-		public void SetScriptPath(string A_0)
+		public void SetScriptPath(string scriptPath)
 		{
-			this.scriptPath = A_0;
+			this.scriptPath = scriptPath;
 		}
 
 		internal static KeywordDescriptor Definition = new KeywordDescriptor("restrict", "mirorel:restrict", "api:restrict", "arc:restrict", new string[0]);
