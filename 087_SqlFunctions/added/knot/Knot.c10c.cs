@@ -18,12 +18,12 @@ namespace SqlFunctions
 		public static string s() { return AppConstants.GetHostInfo(); }
 	}
 
-	/// <summary>elk: whether a print keyword's output is written in the default encoding (true) or as UTF-8 (false)
+	/// <summary>PrintsInDefaultEncoding: whether a print keyword's output is written in the default encoding (true) or as UTF-8 (false)
 	/// (PrintKeyword.EmitOutput, GetOutputBytes): a static flag, false and set by nothing, as elj; 090's BusContextBase
 	/// declares IsLoaded so after IsEnabled (elj's twin), and sets neither.</summary>
 	internal static partial class NullMarker
 	{
-		public static bool elk;
+		public static bool PrintsInDefaultEncoding;
 	}
 
 	/// <summary>StringUtil2.QP(context): the file service of a connection's request (OpenWriteStream opens the file through

@@ -57,7 +57,7 @@ namespace SqlFunctions
 		{
 			try
 			{
-				byte[] array = PrintKeyword.GetOutputBytes(keyword, context, NullMarker.elk);
+				byte[] array = PrintKeyword.GetOutputBytes(keyword, context, NullMarker.PrintsInDefaultEncoding);
 				if (array != null)
 				{
 					DataStream stream = context.GetInputStream();
@@ -77,13 +77,13 @@ namespace SqlFunctions
 			}
 		}
 
-		internal static byte[] GetOutputBytes(PrintKeyword keyword, RequestContext context, bool A_2)
+		internal static byte[] GetOutputBytes(PrintKeyword keyword, RequestContext context, bool useDefaultEncoding)
 		{
 			byte[] array = null;
 			string text = PrintKeyword.GetOutputText(keyword, context);
 			if (text != null)
 			{
-				if (A_2)
+				if (useDefaultEncoding)
 				{
 					array = ByteCodec.v(text);
 				}
