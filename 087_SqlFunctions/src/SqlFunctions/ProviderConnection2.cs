@@ -361,16 +361,16 @@ namespace SqlFunctions
         /// <para>Returns the list of suppoted drivers.</para>
         /// </summary>
         ///
-        /// <param name="p">Specifies the category of drivers, 'ado' by default.</param>
+        /// <param name="category">Specifies the category of drivers, 'ado' by default.</param>
         ///
         /// <returns>A list of OrderedEntry objects containing the drivers and their respective driver versions.</returns>
         ///
-        public static OrderedEntry[] GetDataSources(string p) {
+        public static OrderedEntry[] GetDataSources(string category) {
             // A null or empty category means "ado".
-            if (StringUtil2.ge(p)) {
-                p = "ado";
+            if (StringUtil2.ge(category)) {
+                category = "ado";
             }
-            RowSegmentReader t = ConnectionDefaults.f(p);
+            RowSegmentReader t = ConnectionDefaults.f(category);
             if (t == null) {
                 return new OrderedEntry[0];
             }
@@ -469,13 +469,13 @@ namespace SqlFunctions
         /// <para>Get a result set that contains the schemas in the specified catalog.</para>
         /// </summary>
         ///
-        /// <param name="p">Retrieve those schemas that have this catalog value.  Null can be passed to not filter by catalog.</param>
+        /// <param name="catalog">Retrieve those schemas that have this catalog value.  Null can be passed to not filter by catalog.</param>
         ///
         /// <exception cref="ProviderException">
         ///<para>If an error occurs while retrieving schema information.</para>
         /// </exception>
-        public SchemaInfo[] GetSchemas(string p) {
-            string z = p;
+        public SchemaInfo[] GetSchemas(string catalog) {
+            string z = catalog;
             // Without metadata-query filter support, a missing catalog argument is narrowed to the
             // current catalog. This happens only when a current catalog exists.
             if (!this.IsOptionEnabled(DbOptions.SupportMetaQueryFilter) && StringUtil2.ge(z) && !StringUtil2.ge(this.GetCatalogName())) {
@@ -538,14 +538,14 @@ namespace SqlFunctions
         /// <para>Get a result set that contains the tables and/or views in the specified catalog.</para>
         /// </summary>
         ///
-        /// <param name="p">Catalog Name</param>
+        /// <param name="catalog">Catalog Name</param>
         ///
-        /// <param name="t">Schema Name</param>
+        /// <param name="schema">Schema Name</param>
         ///
-        /// <param name="z">Table Name</param>
+        /// <param name="table">Table Name</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving table/view information.</exception>
-        public virtual TableInfo[] GetTables(string p, string t, string z) {
+        public virtual TableInfo[] GetTables(string catalog, string schema, string table) {
             // Tables and views share QueryTableInfos and differ only in the type list. These flags
             // keep the result unsorted and leave out only the hidden-entry filter (pattern 1001).
             ExecutionFlags aa = new ExecutionFlags();
@@ -554,42 +554,42 @@ namespace SqlFunctions
             aa.IsNew = false;
             aa.IsDeleted = false;
             ITableTypeExtension ab = this.GetTableTypeExtension();
-            return this.QueryTableInfos(p, t, z, ab.GetTableTypes(), aa);
+            return this.QueryTableInfos(catalog, schema, table, ab.GetTableTypes(), aa);
         }
 
         /// <summary>
         /// <para>Get a result set that contains the data views and/or views in the specified catalog.</para>
         /// </summary>
         ///
-        /// <param name="p">Catalog Name</param>
+        /// <param name="catalog">Catalog Name</param>
         ///
-        /// <param name="t">Schema Name</param>
+        /// <param name="schema">Schema Name</param>
         ///
-        /// <param name="z">View Name</param>
+        /// <param name="view">View Name</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving view information.</exception>
-        public virtual TableInfo[] GetViews(string p, string t, string z) {
+        public virtual TableInfo[] GetViews(string catalog, string schema, string view) {
             ExecutionFlags aa = new ExecutionFlags();
             aa.IsEnabled = false;
             aa.IsVisible = true;
             aa.IsNew = false;
             aa.IsDeleted = false;
             ITableTypeExtension ab = this.GetTableTypeExtension();
-            return this.QueryTableInfos(p, t, z, ab.GetViewTypes(), aa);
+            return this.QueryTableInfos(catalog, schema, view, ab.GetViewTypes(), aa);
         }
 
         /// <summary>
         /// <para>Get a result set that contains the columns for the specified tables and/or views.</para>
         /// </summary>
         ///
-        /// <param name="p">The catalog name.</param>
+        /// <param name="catalog">The catalog name.</param>
         ///
-        /// <param name="t">The schema name.</param>
+        /// <param name="schema">The schema name.</param>
         ///
-        /// <param name="z">The table name.</param>
+        /// <param name="table">The table name.</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving column information.</exception>
-        public virtual ColumnInfo[] GetColumns(string p, string t, string z) {
+        public virtual ColumnInfo[] GetColumns(string catalog, string schema, string table) {
             // Flags for the plain GetColumns path. There is no per-table expansion, and the hidden
             // and 1002 filters are left off.
             TransactionFlags aa = new TransactionFlags();
@@ -597,58 +597,58 @@ namespace SqlFunctions
             aa.IsReady = true;
             aa.IsActive = true;
             aa.IsPending = false;
-            return this.QueryColumns(p, t, z, aa);
+            return this.QueryColumns(catalog, schema, table, aa);
         }
 
         /// <summary>
         /// <para>Get a result set that contains the index information for the specified table and/or view.</para>
         /// </summary>
         ///
-        /// <param name="p">The catalog name.</param>
+        /// <param name="catalog">The catalog name.</param>
         ///
-        /// <param name="t">The schema name.</param>
+        /// <param name="schema">The schema name.</param>
         ///
-        /// <param name="z">The table name.</param>
+        /// <param name="table">The table name.</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving index information.</exception>
-        public virtual IndexInfo[] GetIndexes2(string p, string t, string z) {
+        public virtual IndexInfo[] GetIndexes2(string catalog, string schema, string table) {
             // All flags off: one direct index query, no per-table expansion, no sorting.
             SchemaFlags aa = new SchemaFlags();
             aa.IsNullable = false;
             aa.IsUnique = false;
             aa.IsSealed = false;
             aa.IsRequired = false;
-            return this.QueryIndexes(p, t, z, aa);
+            return this.QueryIndexes(catalog, schema, table, aa);
         }
 
         /// <summary>
         /// <para>Get a result set that contains the primary key columns for the specified table and/or view.</para>
         /// </summary>
         ///
-        /// <param name="p">The catalog name.</param>
+        /// <param name="catalog">The catalog name.</param>
         ///
-        /// <param name="t">The schema name.</param>
+        /// <param name="schema">The schema name.</param>
         ///
-        /// <param name="z">The table name.</param>
+        /// <param name="table">The table name.</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving primary key column information.</exception>
-        public virtual PrimaryKeyInfo[] GetPrimaryKeys(string p, string t, string z) {
+        public virtual PrimaryKeyInfo[] GetPrimaryKeys(string catalog, string schema, string table) {
             ValidationFlags aa = new ValidationFlags();
-            return this.QueryPrimaryKeys(p, t, z, aa);
+            return this.QueryPrimaryKeys(catalog, schema, table, aa);
         }
 
         /// <summary>
         /// <para>Get a result set that contains the procedures for the specified catlogs and/or schemas.</para>
         /// </summary>
         ///
-        /// <param name="p">The catalog name.</param>
+        /// <param name="catalog">The catalog name.</param>
         ///
-        /// <param name="t">The schema name.</param>
+        /// <param name="schema">The schema name.</param>
         ///
-        /// <param name="z">The stored procedure name.</param>
+        /// <param name="procedure">The stored procedure name.</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving stored procedure information.</exception>
-        public virtual SpInfo[] GetProcedures(string p, string t, string z) {
+        public virtual SpInfo[] GetProcedures(string catalog, string schema, string procedure) {
             // Single direct query with no per-schema expansion and no sort. UseIndex true means
             // hidden procedures are kept.
             CacheFlags aa = new CacheFlags();
@@ -656,21 +656,21 @@ namespace SqlFunctions
             aa.UseIndex = true;
             aa.IsFrozen = false;
             aa.IsShared = false;
-            return this.ReadProcedureInfos(p, t, z, aa);
+            return this.ReadProcedureInfos(catalog, schema, procedure, aa);
         }
 
         /// <summary>
         /// <para>Get a result set that contains the stored procedure parameter information for the specified procedures.</para>
         /// </summary>
         ///
-        /// <param name="p">The catalog name.</param>
+        /// <param name="catalog">The catalog name.</param>
         ///
-        /// <param name="t">The schema name.</param>
+        /// <param name="schema">The schema name.</param>
         ///
-        /// <param name="z">The stored procedure name.</param>
+        /// <param name="procedure">The stored procedure name.</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving stored procedure parameter information.</exception>
-        public virtual SpParameterInfo[] GetAllProcedureParameters(string p, string t, string z) {
+        public virtual SpParameterInfo[] GetAllProcedureParameters(string catalog, string schema, string procedure) {
             // IsCompressed true keeps the direction-6 parameters that GetProcedureParameters
             // filters out. Otherwise the two calls are the same.
             StorageFlags aa = new StorageFlags();
@@ -678,40 +678,40 @@ namespace SqlFunctions
             aa.IsValidated = true;
             aa.IsCompressed = true;
             aa.IsSigned = false;
-            return this.QueryProcedureParameters(p, t, z, aa);
+            return this.QueryProcedureParameters(catalog, schema, procedure, aa);
         }
 
         /// <summary>
         /// <para>Get a result set that contains the stored procedure parameter information for the specified procedures.</para>
         /// </summary>
         ///
-        /// <param name="p">The catalog name.</param>
+        /// <param name="catalog">The catalog name.</param>
         ///
-        /// <param name="t">The schema name.</param>
+        /// <param name="schema">The schema name.</param>
         ///
-        /// <param name="z">The stored procedure name.</param>
+        /// <param name="procedure">The stored procedure name.</param>
         ///
         /// <exception cref="System.SystemException">If an error occurs while retrieving stored procedure parameter information.</exception>
-        public virtual SpParameterInfo[] GetProcedureParameters(string p, string t, string z) {
+        public virtual SpParameterInfo[] GetProcedureParameters(string catalog, string schema, string procedure) {
             StorageFlags aa = new StorageFlags();
             aa.IsTracked = false;
             aa.IsValidated = true;
             aa.IsCompressed = false;
             aa.IsSigned = false;
-            return this.QueryProcedureParameters(p, t, z, aa);
+            return this.QueryProcedureParameters(catalog, schema, procedure, aa);
         }
 
         /// <summary>
         /// <para>Return all tables in the specified catalog and/or schema.</para>
         /// </summary>
         /// 
-        /// <param name="p">The name of the catalog for which to return the table metadata.</param>
+        /// <param name="catalog">The name of the catalog for which to return the table metadata.</param>
         /// 
-        /// <param name="t">The name of the schema for which to return the table metadata.</param>
+        /// <param name="schema">The name of the schema for which to return the table metadata.</param>
         /// 
         /// <returns>The tables in the catalog or schema.</returns>
-		public TableInfoCollection GetTableList(string p, string t, string z) {
-			return GetTableListFiltered(p, t, z, false);
+		public TableInfoCollection GetTableList(string catalog, string schema, string table) {
+			return GetTableListFiltered(catalog, schema, table, false);
 		}
 		
 		public TableInfoCollection GetTableListFiltered(string p, string t, string z, bool aa) {
@@ -734,13 +734,13 @@ namespace SqlFunctions
         /// <para>Return all views in the specified catalog and/or schema.</para>
         /// </summary>
         /// 
-        /// <param name="p">The name of the catalog for which to return the view metadata.</param>
+        /// <param name="catalog">The name of the catalog for which to return the view metadata.</param>
         /// 
-        /// <param name="t">The name of the schema for which to return the view metadata.</param>
+        /// <param name="schema">The name of the schema for which to return the view metadata.</param>
         /// 
         /// <returns>The views in the catalog or schema.</returns>
-		public TableInfoCollection GetViewList(string p, string t, string z) {
-			return GetViewListFiltered(p, t, z, false);
+		public TableInfoCollection GetViewList(string catalog, string schema, string view) {
+			return GetViewListFiltered(catalog, schema, view, false);
 		}
 		
 		public TableInfoCollection GetViewListFiltered(string p, string t, string z, bool aa) {
@@ -761,12 +761,12 @@ namespace SqlFunctions
         /// <para>Return all stored procedures in the specified catalog and/or schema.</para>
         /// </summary>
         /// 
-        /// <param name="p">The name of the catalog for which to return the procedure metadata.</param>
+        /// <param name="catalog">The name of the catalog for which to return the procedure metadata.</param>
         /// 
-        /// <param name="t">The name of the schema for which to return the procedure metadata.</param>
+        /// <param name="schema">The name of the schema for which to return the procedure metadata.</param>
         /// 
         /// <returns>The procedure parameters in the catalog or schema.</returns>
-		public ProcedureParameterCollection GetProcedureParameterList(string p, string t, string z) {
+		public ProcedureParameterCollection GetProcedureParameterList(string catalog, string schema, string procedure) {
 			// IsTracked allows expansion into one query per procedure when no procedure name is
 			// given. IsValidated false hides hidden procedures during that expansion.
 			StorageFlags aa = new StorageFlags();
@@ -774,7 +774,7 @@ namespace SqlFunctions
 			aa.IsValidated = false;
 			aa.IsCompressed = true;
 			try {
-				return new ProcedureParameterCollection(this.QueryProcedureParameters(p, t, z, aa));
+				return new ProcedureParameterCollection(this.QueryProcedureParameters(catalog, schema, procedure, aa));
 			}
 			catch (Exception ab) {
 				throw new ProviderException("ConnectionException", ProviderException2.GetExceptionMessage(ab), ab);
@@ -785,14 +785,14 @@ namespace SqlFunctions
         /// <para>Return all parameters in the specified stored procedures.</para>
         /// </summary>
         /// 
-        /// <param name="p">The name of the catalog for which to return the procedure parameter metadata.</param>
+        /// <param name="catalog">The name of the catalog for which to return the procedure parameter metadata.</param>
         /// 
-        /// <param name="t">The name of the schema for which to return the procedure parameter metadata.</param>
+        /// <param name="schema">The name of the schema for which to return the procedure parameter metadata.</param>
         /// 
-        /// <param name="z">The name of the stored procedure for which to return the procedure parameter metadata.</param>
+        /// <param name="procedure">The name of the stored procedure for which to return the procedure parameter metadata.</param>
         /// 
         /// <returns>The parameters in the specified stored procedures.</returns>
-		public ProcedureParameterCollection GetProcedureParameterListNoDirection(string p, string t, string z) {
+		public ProcedureParameterCollection GetProcedureParameterListNoDirection(string catalog, string schema, string procedure) {
 			// Same as GetProcedureParameterList, except that direction-6 parameters are filtered
 			// out.
 			StorageFlags aa = new StorageFlags();
@@ -800,7 +800,7 @@ namespace SqlFunctions
 			aa.IsValidated = false;
 			aa.IsCompressed = false;
 			try {
-				return new ProcedureParameterCollection(this.QueryProcedureParameters(p, t, z, aa));
+				return new ProcedureParameterCollection(this.QueryProcedureParameters(catalog, schema, procedure, aa));
 			}
 			catch (Exception ab) {
 				throw new ProviderException("ConnectionException", ProviderException2.GetExceptionMessage(ab), ab);
@@ -811,15 +811,15 @@ namespace SqlFunctions
         /// <para>Return columns in the specified tables and/or views.</para>
         /// </summary>
         /// 
-        /// <param name="p">The name of the catalog for which to return the column metadata.</param>
+        /// <param name="catalog">The name of the catalog for which to return the column metadata.</param>
         /// 
-        /// <param name="t">The name of the schema for which to return the column metadata.</param>
+        /// <param name="schema">The name of the schema for which to return the column metadata.</param>
         ///
-		/// <param name="z">The name of the table for which to return the column metadata.</param>
+		/// <param name="table">The name of the table for which to return the column metadata.</param>
         /// 
         /// <returns>The columns of the tables and/or views.</returns>        
-		public ColumnInfoCollection GetColumnInfoList(string p, string t, string z) {
-			return GetColumnListFiltered(p, t, z, true);
+		public ColumnInfoCollection GetColumnInfoList(string catalog, string schema, string table) {
+			return GetColumnListFiltered(catalog, schema, table, true);
 		}
 		
 		public ColumnInfoCollection GetColumnListFiltered(string p, string t, string z, bool aa) {
@@ -947,8 +947,8 @@ namespace SqlFunctions
         /// <para>Set a value for the specified connection property.</para>
         /// </summary>
         /// 
-        /// <param name="p">The name of the property to set.</param> 
-        /// <param name="t">The value to which the property is set.</param>
+        /// <param name="propertyName">The name of the property to set.</param> 
+        /// <param name="value">The value to which the property is set.</param>
         /// 
         /// <example>connection.SetConnectionProperty("propName", "propValue");</example>
         /// 
@@ -956,26 +956,26 @@ namespace SqlFunctions
         /// <para>A property value set with this method can be retrieved from the GetConnectionProperty method.  If the specified connection property has already been set, its value is overwritten.</para>
         /// </remarks>
         /// 
-		public void SetConnectionProperty(string p, string t) {
+		public void SetConnectionProperty(string propertyName, string value) {
 			// After Open, only names starting with "_" are accepted. Other changes are silently
-			// ignored so they cannot alter a live session. A null name reaches p.StartsWith and
+			// ignored so they cannot alter a live session. A null name reaches propertyName.StartsWith and
 			// throws.
-			if (this.IsOpen() && p != null && !p.StartsWith("_")) {
+			if (this.IsOpen() && propertyName != null && !propertyName.StartsWith("_")) {
 				return;
 			}
 			// "_modify_" lets a caller change a normal property on an open connection. The prefix
 			// is stripped before storing.
-			if (p.StartsWith("_modify_")) {
-				p = p.Substring("_modify_".Length);
+			if (propertyName.StartsWith("_modify_")) {
+				propertyName = propertyName.Substring("_modify_".Length);
 			}
-			this.StoreProperty(p, t);
+			this.StoreProperty(propertyName, value);
 		}
 
         /// <summary>
         /// <para>Get the value for the specified connection property.</para>
         /// </summary>
         /// 
-        /// <param name="p">The name of the property whose value should be returned.</param> 
+        /// <param name="propertyName">The name of the property whose value should be returned.</param> 
         /// 
         /// <returns>
         /// <para>The value for the named property as a string. Null is returned if the property has not been set in an explicit or implicit way.</para>
@@ -983,8 +983,8 @@ namespace SqlFunctions
         /// 
         /// <example>connection.GetConnectionProperty("propName");</example>
         /// 
-        public string GetConnectionProperty(string p) {
-            object r = this.GetPropertyWithDefaults(p);
+        public string GetConnectionProperty(string propertyName) {
+            object r = this.GetPropertyWithDefaults(propertyName);
             if (r is string) {
                 return (string)r;
             }
@@ -994,10 +994,10 @@ namespace SqlFunctions
         /// <summary>
         /// <para>Returns the value assigned to a connection attribute without setting a default value as a side effect.</para>
         /// </summary>
-        /// <param name="p">The name of the attribute.</param>
+        /// <param name="attributeName">The name of the attribute.</param>
         /// <returns>The value of the attribute as a string, or null if no string value has been assigned.</returns>
-        public string GetStringProperty(string p) {
-            object t = this.FindPropertyValue(p);
+        public string GetStringProperty(string attributeName) {
+            object t = this.FindPropertyValue(attributeName);
             if (t is string) {
                 return (string)t;
             }
@@ -1022,20 +1022,20 @@ namespace SqlFunctions
         /// <summary>
         /// <para>Returns the value assigned to a connection attribute, including implicit defaults.</para>
         /// </summary>
-        /// <param name="p">The name of the attribute.</param>
+        /// <param name="attributeName">The name of the attribute.</param>
         /// <returns>The value of the attribute encased in an appropriate Object or null if no value has been assigned.</returns>
-        public object GetPropertyWithDefaults(string p) {
-            string t = StringUtil2.gI(p);
+        public object GetPropertyWithDefaults(string attributeName) {
+            string t = StringUtil2.gI(attributeName);
             if (this.Properties.ContainsKey(t)) {
                 return this.Properties.Get(t);
             }
-            if (StringUtil2.cF("_userconnection", p)) {
+            if (StringUtil2.cF("_userconnection", attributeName)) {
                 return this.userConnectionId;
             }
             // "_defaultlocation" is derived on each call. It is the Location property, or the
             // directory of the default cache file when Location is empty. A failure there leaves
             // the empty value in place.
-            if (StringUtil2.cF("_defaultlocation", p)) {
+            if (StringUtil2.cF("_defaultlocation", attributeName)) {
                 string z = this.GetConnectionProperty("Location");
                 if (z == null || z.Length <= 0) {
                     try {
@@ -1055,16 +1055,16 @@ namespace SqlFunctions
         /// <summary>
         /// <para>Returns the boolean connection property for string specified.</para>
         /// </summary>
-        /// <param name="p">String value for the connection property</param>
-        /// <param name="t">default value for the connection property being looked up.</param>
+        /// <param name="propertyName">String value for the connection property</param>
+        /// <param name="defaultValue">default value for the connection property being looked up.</param>
         /// <returns>boolean value of the connection property.</returns>
-        public bool GetBoolOption(string p, bool t) {
+        public bool GetBoolOption(string propertyName, bool defaultValue) {
             // A value that does not parse falls back to the default instead of throwing.
             try {
-                return StringUtil2.cS(this.GetConnectionProperty(p), t);
+                return StringUtil2.cS(this.GetConnectionProperty(propertyName), defaultValue);
             }
             catch (ProviderException) {
-                return t;
+                return defaultValue;
             }
         }
 
@@ -1072,17 +1072,17 @@ namespace SqlFunctions
         /// <para>Returns the integer connection property for string specified.</para>
         /// </summary>
         /// 
-        /// <param name="p">String value for the connection property</param>
-        /// <param name="t">default value for the connection property being looked up.</param>
+        /// <param name="propertyName">String value for the connection property</param>
+        /// <param name="defaultValue">default value for the connection property being looked up.</param>
         /// 
         /// <returns>integer value of the connection property.</returns>
         /// 
-        public int GetIntOption(string p, int t) {
+        public int GetIntOption(string propertyName, int defaultValue) {
             try {
-                return StringUtil2.z(this.GetConnectionProperty(p), t);
+                return StringUtil2.z(this.GetConnectionProperty(propertyName), defaultValue);
             }
             catch (ProviderException) {
-                return t;
+                return defaultValue;
             }
         }
 
@@ -1166,16 +1166,16 @@ namespace SqlFunctions
         /// <para>Sets auto-commit to given value</para>
         /// </summary>
         /// 
-        /// <param name="p">True or false as to whether or not auto-commit should be set.</param>
+        /// <param name="autoCommit">True or false as to whether or not auto-commit should be set.</param>
         /// 
         /// <exception cref="ProviderException">
         /// <para>If a connection-related error occurs.</para>
         /// </exception>
         /// 
-        public void ApplyAutoCommit(bool p) {
+        public void ApplyAutoCommit(bool autoCommit) {
             IDataAccess t = this.GetReadAccess();
             try {
-                t.SetAutoCommit(p);
+                t.SetAutoCommit(autoCommit);
             }
             catch (Exception ex) {
                 throw new ProviderException("ConnectionException", ProviderException2.GetExceptionMessage(ex), ex);
@@ -1240,16 +1240,16 @@ namespace SqlFunctions
         /// <para>Sets the transaction isolation level</para>
         /// </summary>
         /// 
-        /// <param name="p">The isolation level; one of the TransactionIsolationLevel constants</param>
+        /// <param name="isolationLevel">The isolation level; one of the TransactionIsolationLevel constants</param>
         ///
         /// <exception cref="ProviderException">
         /// <para>If a connection-related error occurs.</para>
         /// </exception>
         /// 
-        public void SetIsolation(int p) {
+        public void SetIsolation(int isolationLevel) {
             IDataAccess t = this.GetReadAccess();
             try {
-                t.SetIsolationLevel(p);
+                t.SetIsolationLevel(isolationLevel);
             }
             catch (Exception ex) {
                 throw new ProviderException("ConnectionException", ProviderException2.GetExceptionMessage(ex), ex);
@@ -1461,9 +1461,9 @@ namespace SqlFunctions
         /// <para>Register an external function.</para>
         /// </summary>
         /// 
-        /// <param name="p">The function to be registered.</param>
-        public void RegisterFunction(IFunction p) {
-            this.functionResolver.RegisterLocalFunction(p);
+        /// <param name="function">The function to be registered.</param>
+        public void RegisterFunction(IFunction function) {
+            this.functionResolver.RegisterLocalFunction(function);
         }
 
         public EvdeFen.Sql.IQueryEvaluation GetQueryEvaluation() {
@@ -1719,28 +1719,28 @@ namespace SqlFunctions
         /// <summary>
         /// invalidate a schema object
         /// </summary>
-        public void RegisterAlias(string p, string t, string z) {
+        public void RegisterAlias(string catalog, string schema, string table) {
             // Empty names default to the current catalog and schema, so an unqualified table is
             // invalidated in the right place.
-            string aa = StringUtil2.ge(p) ? this.GetCatalogName() : p;
-            string ab = StringUtil2.ge(t) ? this.GetSchemaName() : t;
+            string aa = StringUtil2.ge(catalog) ? this.GetCatalogName() : catalog;
+            string ab = StringUtil2.ge(schema) ? this.GetSchemaName() : schema;
             if (this.GetBoolOption("cachemetadata", false)) {
                 if (this.GetBoolOption("UseNewMetadataCache", true)) {
                     ISchemaSink ac = this.GetMetadataCacheManager();
                     if (ac != null) {
-                        ac.AcceptTarget(new EvdeFen.Sql.SqlTable(aa, ab, z));
+                        ac.AcceptTarget(new EvdeFen.Sql.SqlTable(aa, ab, table));
                     }
                 }
                 else {
                     IDataAccess ac = this.GetMetadataAccess();
                     while (ac != null) {
                         if (ac is MetadataTableCache) {
-                            ((MetadataTableCache)ac).j(CacheMetadataKind.Columns, aa, ab, z);
-                            ((MetadataTableCache)ac).j(CacheMetadataKind.Indexes, aa, ab, z);
+                            ((MetadataTableCache)ac).j(CacheMetadataKind.Columns, aa, ab, table);
+                            ((MetadataTableCache)ac).j(CacheMetadataKind.Indexes, aa, ab, table);
                         }
                         else if (ac is MetaCacheDataAccess) {
-                            ((MetaCacheDataAccess)ac).ClearCacheEntries("sys_tablecolumns", aa, ab, z);
-                            ((MetaCacheDataAccess)ac).ClearCacheEntries("sys_indexes", aa, ab, z);
+                            ((MetaCacheDataAccess)ac).ClearCacheEntries("sys_tablecolumns", aa, ab, table);
+                            ((MetaCacheDataAccess)ac).ClearCacheEntries("sys_indexes", aa, ab, table);
                         }
                         // A failure to move along the chain ends the walk instead of aborting the
                         // invalidation.
@@ -1756,7 +1756,7 @@ namespace SqlFunctions
             else {
                 ISchemaSink ad = this.GetMetadataCacheManager();
                 if (ad != null) {
-                    ad.AcceptTarget(new EvdeFen.Sql.SqlTable(aa, ab, z));
+                    ad.AcceptTarget(new EvdeFen.Sql.SqlTable(aa, ab, table));
                 }
             }
         }
@@ -1908,11 +1908,11 @@ namespace SqlFunctions
         /// <para>Builds the connection string.</para>
         /// </summary>
         ///
-        /// <param name="p">The connection string to mask, or null for the connection properties.</param>
+        /// <param name="connectionString">The connection string to mask, or null for the connection properties.</param>
         ///
         /// <returns>The connection string from the connection properties.</returns>
         ///
-        public string BuildMaskedConnectionString(string p) {
+        public string BuildMaskedConnectionString(string connectionString) {
             // HideConnectionStringInLog overrides all masking and replaces the whole string.
             if (this.GetBoolOption("HideConnectionStringInLog", false)) {
                 return "***connection string masked***";
@@ -1929,11 +1929,11 @@ namespace SqlFunctions
                 z |= 4096;
             }
             ProviderConnection2.ConnectionStringBuilder aa;
-            if (p == null) {
+            if (connectionString == null) {
                 aa = new ProviderConnection2.ConnectionStringBuilder(this);
             }
             else {
-                aa = new ProviderConnection2.ConnectionStringBuilder(this, p);
+                aa = new ProviderConnection2.ConnectionStringBuilder(this, connectionString);
             }
             aa.SetOptions(z);
             return aa.Build2();
@@ -1982,22 +1982,22 @@ namespace SqlFunctions
         /// <para>This method is called to retrieve the value stored in a specified attribute as an Object.</para>
         /// </summary>
         /// 
-        /// <param name="p">The enumeration value that identifies the attribute to retrieve.</param> 
+        /// <param name="attribute">The enumeration value that identifies the attribute to retrieve.</param> 
         /// 
         /// <returns>
         /// <para>The value of the specified attribute as an object or null if the attribute has never been set.</para>
         /// </returns>
         /// 
-        public object GetDbOption(EvdeFen.Sql.DbOptions p) {
+        public object GetDbOption(EvdeFen.Sql.DbOptions attribute) {
             // A provider-options extension answers every option, returning null for any it does
             // not set. The global ConfigHost is consulted only when no extension is loaded.
             if (extensions != null) {
                 IProviderOptionsExtension z = extensions.ProviderOptionsExtension;
                 if (z != null) {
-                    return z.GetConfig(p);
+                    return z.GetConfig(attribute);
                 }
             }
-            return ConfigHost.b.GetConfigAsObject(p);
+            return ConfigHost.b.GetConfigAsObject(attribute);
         }
 
         public string GetOptionString(EvdeFen.Sql.DbOptions p) {
@@ -2091,12 +2091,12 @@ namespace SqlFunctions
         ///<para>Returns a batch operation executor for this connection.</para>
         ///</summary>
         ///
-        ///<param name="p">the SQL statement</param>
+        ///<param name="sql">the SQL statement</param>
         ///
         ///<returns>
         ///<para>A Batch operation executor.</para>
         ///</returns>
-        public IBatchOperationMgr CreateBatchOperation(EvdeFen.Sql.SqlStatement p) {
+        public IBatchOperationMgr CreateBatchOperation(EvdeFen.Sql.SqlStatement sql) {
             // readonly blocks every batch operation before any manager is built.
             if (this.GetBoolOption("readonly", false)) {
                 throw ErrorFactory2.d("ExecuteException", "The read-only data source supports only SELECT queries.", new object[0]);
@@ -2109,25 +2109,25 @@ namespace SqlFunctions
                 t = new BatchOperationManager(this);
             }
             else {
-                string[] z = this.GetBulkOperationKeywords(p);
+                string[] z = this.GetBulkOperationKeywords(sql);
                 bool aa = false;
                 if (z != null && z.Length > 0) {
-                    if (p is EvdeFen.Sql.SqlInsertStatement) {
+                    if (sql is EvdeFen.Sql.SqlInsertStatement) {
                         if (StringUtil2.cY(z, "BULK_INSERT")) {
                             aa = true;
                         }
                     }
-                    else if (p is EvdeFen.Sql.SqlUpdateStatement) {
+                    else if (sql is EvdeFen.Sql.SqlUpdateStatement) {
                         if (StringUtil2.cY(z, "BULK_UPDATE")) {
                             aa = true;
                         }
                     }
-                    else if (p is EvdeFen.Sql.SqlDeleteStatement) {
+                    else if (sql is EvdeFen.Sql.SqlDeleteStatement) {
                         if (StringUtil2.cY(z, "BULK_DELETE")) {
                             aa = true;
                         }
                     }
-                    else if (p is EvdeFen.Sql.SqlUpsertStatement && StringUtil2.cY(z, "BULK_UPSERT")) {
+                    else if (sql is EvdeFen.Sql.SqlUpsertStatement && StringUtil2.cY(z, "BULK_UPSERT")) {
                         aa = true;
                     }
                 }
@@ -2206,13 +2206,13 @@ namespace SqlFunctions
         /// <para>Checks if the provider has a specific permission.</para>
         /// </summary>
         ///
-        /// <param name="p">The codes for provider permissions to check against.</param>
+        /// <param name="permissionCodes">The codes for provider permissions to check against.</param>
         ///
         /// <returns> Returns true if the provider has a specific permission. Otherwise returns false.</returns>
         ///
-        public bool HasPermission(uint p) {
+        public bool HasPermission(uint permissionCodes) {
             // A check passes when any requested bit is set. It does not require all of them.
-            return (permissions & p) != 0L;
+            return (permissions & permissionCodes) != 0L;
         }
 
         /// <summary>
@@ -2276,18 +2276,18 @@ namespace SqlFunctions
         /// <summary>
         /// <para>Get a result set that contains the columns for the table/view specified.</para>
         /// </summary>
-        /// <param name="p">The catalog name.</param>
-        /// <param name="t">The schema name.</param>
-        /// <param name="z">The table name.</param>
+        /// <param name="catalog">The catalog name.</param>
+        /// <param name="schema">The schema name.</param>
+        /// <param name="table">The table name.</param>
         /// <param name="aa">If true addditional column attributes will be returned for Catalog, Schema and Table</param>
         /// <param name="ab">If true Catalog, Schema and Table plus addditional attributes will be return</param> 
-        internal ColumnInfoCollection QueryColumnSet(string p, string t, string z, bool aa, bool ab) {
+        internal ColumnInfoCollection QueryColumnSet(string catalog, string schema, string table, bool aa, bool ab) {
             TransactionFlags ac = new TransactionFlags();
             ac.IsValid = false;
             ac.IsReady = aa;
             ac.IsActive = ab;
             try {
-                return new ColumnInfoCollection(this.QueryColumns(p, t, z, ac));
+                return new ColumnInfoCollection(this.QueryColumns(catalog, schema, table, ac));
             }
             catch (Exception ad) {
                 throw new ProviderException("ConnectionException", ProviderException2.GetExceptionMessage(ad), ad);
@@ -2297,18 +2297,18 @@ namespace SqlFunctions
         /// <summary>
         /// <para>Get a result set that contains the procedures for the specified catlogs and/or schemas.</para>
         /// </summary>
-        /// <param name="p">The catalog name.</param>
-        /// <param name="t">The schema name.</param>
-        /// <param name="z">The stored procedure name.</param>
+        /// <param name="catalog">The catalog name.</param>
+        /// <param name="schema">The schema name.</param>
+        /// <param name="procedure">The stored procedure name.</param>
         /// <param name="aa">If true addditional attributes will be returned for Catalog, Schema and Procedure</param>
-        internal ProcedureInfoCollection QueryProcedures(string p, string t, string z, bool aa) {
+        internal ProcedureInfoCollection QueryProcedures(string catalog, string schema, string procedure, bool aa) {
             CacheFlags ab = new CacheFlags();
             ab.UseCache = false;
             ab.UseIndex = aa;
             // Sorting is decided by the global SortProcedures option.
             ab.IsFrozen = ConfigHost.b.GetConfigAsBoolean(EvdeFen.Sql.DbOptions.SortProcedures, true);
             try {
-                return new ProcedureInfoCollection(this.ReadProcedureInfos(p, t, z, ab));
+                return new ProcedureInfoCollection(this.ReadProcedureInfos(catalog, schema, procedure, ab));
             }
             catch (Exception ad) {
                 throw new ProviderException("ConnectionException", ProviderException2.GetExceptionMessage(ad), ad);
@@ -3306,22 +3306,22 @@ namespace SqlFunctions
         /// afterwards. Types listed in QueryFullMetadata are fetched with exact filters and then
         /// pattern-filtered. The rest are fetched per schema when expansion applies.
         /// </summary>
-        internal TableInfo[] QueryTableInfos(string p, string t, string z, string[] aa, ExecutionFlags ab) {
+        internal TableInfo[] QueryTableInfos(string catalog, string schema, string table, string[] aa, ExecutionFlags ab) {
             IDataAccess ac = this.GetMetadataAccess();
             TableInfoCollection ad = new TableInfoCollection();
             ItemList<LikePattern> ae = new ItemList<LikePattern>();
-            LikePattern af = LikePattern.Parse(p, "CatalogName", ab.IsDeleted);
-            LikePattern ag = LikePattern.Parse(t, "SchemaName", ab.IsDeleted);
-            LikePattern ah = LikePattern.Parse(z, "TableName", ab.IsDeleted);
+            LikePattern af = LikePattern.Parse(catalog, "CatalogName", ab.IsDeleted);
+            LikePattern ag = LikePattern.Parse(schema, "SchemaName", ab.IsDeleted);
+            LikePattern ah = LikePattern.Parse(table, "TableName", ab.IsDeleted);
             if (this.GetBoolOptionFor(EvdeFen.Sql.DbOptions.SupportMetaQueryFilter, false)) {
                 if (ab.IsDirty && !StringUtil2.ge(this.Settings.BrowsableSchemas)) {
                     string[] ai = StringUtil2.SG(this.Settings.BrowsableSchemas, ",");
                     for (int aj = 0; aj < ai.Length; aj = aj + 1) {
-                        ad.P(ac.GetTables(p, ai[aj], z, aa));
+                        ad.P(ac.GetTables(catalog, ai[aj], table, aa));
                     }
                 }
                 else {
-                    ad.P(ac.GetTables(p, t, z, aa));
+                    ad.P(ac.GetTables(catalog, schema, table, aa));
                 }
             }
             else {
@@ -3406,14 +3406,14 @@ namespace SqlFunctions
                     }
                     string[] at = am.n();
                     if (ab.IsDirty && !StringUtil2.ge(this.Settings.BrowsableSchemas)) {
-                        EvdeFen.Sql.SchemaInfo[] au = this.ResolveSchemas(p, t);
+                        EvdeFen.Sql.SchemaInfo[] au = this.ResolveSchemas(catalog, schema);
                         for (int av = 0; av < au.Length; av = av + 1) {
                             EvdeFen.Sql.SchemaInfo aw = au[av];
                             ad.P(ac.GetTables(aw.GetCatalogName(), aw.GetSchemaName(), ap, at));
                         }
                     }
                     else if (ab.IsEnabled) {
-                        EvdeFen.Sql.SchemaInfo[] au = this.ResolveSchemas(p, t);
+                        EvdeFen.Sql.SchemaInfo[] au = this.ResolveSchemas(catalog, schema);
                         for (int av = 0; av < au.Length; av = av + 1) {
                             EvdeFen.Sql.SchemaInfo aw = au[av];
                             ad.P(ac.GetTables(aw.GetCatalogName(), aw.GetSchemaName(), ap, at));
@@ -4523,7 +4523,7 @@ namespace SqlFunctions
             /// lacks. Without "*", only configured names are returned, using the source's row when
             /// one exists.
             /// </summary>
-            private TableInfo[] ApplyTableFilters(string p, string t, string z, string[] aa) {
+            private TableInfo[] ApplyTableFilters(string catalog, string schema, string table, string[] aa) {
                 this.connection.Settings.LoadSettings(this.connection);
                 ProviderConnection2.ConnectionSettings ab = this.connection.Settings;
                 string ac = null;
@@ -4544,13 +4544,13 @@ namespace SqlFunctions
                 TableInfoCollection ae = new TableInfoCollection();
                 IDataAccess af = this.GetNext();
                 if (StringUtil2.ge(ac) && StringUtil2.ge(ad)) {
-                    ae.P(af.GetTables(p, t, z, aa));
+                    ae.P(af.GetTables(catalog, schema, table, aa));
                 }
                 else {
                     if (!StringUtil2.ge(ac)) {
-                        TableInfoCollection ag = new TableInfoCollection(af.GetTables(p, t, z, this.connection.GetTableTypeExtension().GetTableTypes()));
+                        TableInfoCollection ag = new TableInfoCollection(af.GetTables(catalog, schema, table, this.connection.GetTableTypeExtension().GetTableTypes()));
                         TableInfoCollection ah = new TableInfoCollection();
-                        bool ai = this.AddConfiguredTables(ac, ah, true, p, t);
+                        bool ai = this.AddConfiguredTables(ac, ah, true, catalog, schema);
                         if (ai) {
                             ae.b(ag);
                         }
@@ -4576,9 +4576,9 @@ namespace SqlFunctions
                         }
                     }
                     if (!StringUtil2.ge(ad)) {
-                        TableInfoCollection ag = new TableInfoCollection(af.GetTables(p, t, z, this.connection.GetTableTypeExtension().GetViewTypes()));
+                        TableInfoCollection ag = new TableInfoCollection(af.GetTables(catalog, schema, table, this.connection.GetTableTypeExtension().GetViewTypes()));
                         TableInfoCollection ah = new TableInfoCollection();
-                        bool ai = this.AddConfiguredTables(ad, ah, false, p, t);
+                        bool ai = this.AddConfiguredTables(ad, ah, false, catalog, schema);
                         if (ai) {
                             ae.b(ag);
                         }
@@ -4640,7 +4640,7 @@ namespace SqlFunctions
                 // A request for only "TABLE" also pulls in views when they are returned as tables.
                 // The call recurses once with the view types.
                 if (ab.ReturnViewsAsTables && aa != null && aa.Length == 1 && StringUtil2.ch("TABLE", aa[0])) {
-                    ae.P(this.ApplyTableFilters(p, t, z, this.connection.GetTableTypeExtension().GetViewTypes()));
+                    ae.P(this.ApplyTableFilters(catalog, schema, table, this.connection.GetTableTypeExtension().GetViewTypes()));
                 }
                 return ae.GetAll();
             }
