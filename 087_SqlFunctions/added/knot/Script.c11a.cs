@@ -1,5 +1,3 @@
-// DynamicItem's name for the value source it shows as a script item.
-global using JlI = SqlFunctions.IContextValue;
 using System;
 using System.Collections;
 using EvdeFen.Sql;
@@ -8,17 +6,17 @@ namespace SqlFunctions
 {
 	// Members as the callers named on each member call them.
 
-	/// <summary>A named set of values that a script run sees as an item (DynamicItem, its only reader: gN the item's name, BR
-	/// the values of a name, po a value set, gF the names), as 088's IAttributeStore and 090's PropertyProvider.</summary>
+	/// <summary>A named set of values that a script run sees as an item (DynamicItem, its only reader: GetName the item's name, GetValues
+	/// the values of a name, SetValue a value set, GetNames the names), as 088's IAttributeStore and 090's PropertyProvider.</summary>
 	internal interface IContextValue
 	{
-		string gN();
+		string GetName();
 
-		ArrayList BR(string name);
+		ArrayList GetValues(string name);
 
-		string po(string name, string value);
+		string SetValue(string name, string value);
 
-		string[] gF();
+		string[] GetNames();
 	}
 
 	internal static partial class NullMarker
@@ -29,8 +27,8 @@ namespace SqlFunctions
 		{
 			foreach (IContextValue value in values)
 			{
-				context.options.Items.Add(value.gN());
-				context.items.Put(value.gN(), new DynamicItem(value));
+				context.options.Items.Add(value.GetName());
+				context.items.Put(value.GetName(), new DynamicItem(value));
 			}
 		}
 	}
@@ -44,15 +42,15 @@ namespace SqlFunctions
 
 		public ConnectionContextValue(ProviderConnection2 connection) { this.connection = connection; }
 
-		public string gN() { return "_connection"; }
+		public string GetName() { return "_connection"; }
 
-		public ArrayList BR(string name)
+		public ArrayList GetValues(string name)
 		{
 			string text = name.Equals("_hashcode") ? connection.GetHashCode().ToString(System.Globalization.CultureInfo.InvariantCulture) : connection.GetConnectionProperty(name);
 			return text == null ? null : new ObjectList { text };
 		}
 
-		public string po(string name, string value)
+		public string SetValue(string name, string value)
 		{
 			if (!name.StartsWith("_") || name.Equals("_hashcode"))
 			{
@@ -62,7 +60,7 @@ namespace SqlFunctions
 			return value;
 		}
 
-		public string[] gF()
+		public string[] GetNames()
 		{
 			ItemList<string> names = connection.ListConnectionPropertyNames();
 			string[] result = new string[names.Count];
@@ -87,13 +85,13 @@ namespace SqlFunctions
 			this.behavior = behavior;
 		}
 
-		public string gN() { return "_query"; }
+		public string GetName() { return "_query"; }
 
-		public string[] gF() { return Keys; }
+		public string[] GetNames() { return Keys; }
 
-		public string po(string name, string value) { return ""; }
+		public string SetValue(string name, string value) { return ""; }
 
-		public ArrayList BR(string name)
+		public ArrayList GetValues(string name)
 		{
 			try
 			{

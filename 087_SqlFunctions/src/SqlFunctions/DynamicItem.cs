@@ -12,17 +12,17 @@ namespace SqlFunctions
     {
         public string itemName = "_dyntemp";
 
-        internal JlI attributes;
+        internal IContextValue attributes;
         
-        public DynamicItem(JlI _ri)
+        public DynamicItem(IContextValue source)
         {
-            attributes = _ri;
-            itemName = _ri.gN();
+            attributes = source;
+            itemName = source.GetName();
         }
 
         private object FindValue(string key, int ind)
         {
-            ObjectList attr = ToObjectList(attributes.BR(key));
+            ObjectList attr = ToObjectList(attributes.GetValues(key));
 
             if (attr == null)
             {
@@ -77,7 +77,7 @@ namespace SqlFunctions
 
         public override int CountValuesIn(string attrname, bool useprivate)
         {
-            ArrayList attrvals = attributes.BR(attrname);
+            ArrayList attrvals = attributes.GetValues(attrname);
 
             if (attrvals != null)
             {
@@ -96,7 +96,7 @@ namespace SqlFunctions
         {
             try
             {
-                return ToObjectList(attributes.BR(attrname));
+                return ToObjectList(attributes.GetValues(attrname));
             }
             catch (ProviderException)
             {
@@ -113,7 +113,7 @@ namespace SqlFunctions
             {
                 try
                 {
-                    attributes.po(attrname, (String)values.GetAt(0));
+                    attributes.SetValue(attrname, (String)values.GetAt(0));
                 }
                 catch (ProviderException)
                 {
@@ -125,7 +125,7 @@ namespace SqlFunctions
         {
             try
             {
-                attributes.po(attrname, values);
+                attributes.SetValue(attrname, values);
             }
             catch (ProviderException)
             {
@@ -139,7 +139,7 @@ namespace SqlFunctions
                 prefix = "*";
             }
 
-            string[] rsp_attrs = attributes.gF();
+            string[] rsp_attrs = attributes.GetNames();
 
             ObjectList retnames = new ObjectList();
 
@@ -170,7 +170,7 @@ namespace SqlFunctions
         {
             try
             {
-                attributes.po(attrname, value);
+                attributes.SetValue(attrname, value);
                 return true;
             }
             catch (ProviderException)
@@ -181,7 +181,7 @@ namespace SqlFunctions
 
         public override void AddAttribute(string attrname, string value)
         {
-            attributes.po(attrname, value);
+            attributes.SetValue(attrname, value);
         }
 
         public override void SetAttribute(string attrname, string value)
@@ -199,7 +199,7 @@ namespace SqlFunctions
         /// </summary>
         public override void RemoveAttributes(string attrname)
         {
-            attributes.po(attrname, null);
+            attributes.SetValue(attrname, null);
         }
 
         public override SynchronizedHashtable GetNamespaces()
