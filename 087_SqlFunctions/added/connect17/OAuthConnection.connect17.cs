@@ -55,13 +55,13 @@ namespace SqlFunctions
 	internal interface IOAuthTokenSource
 	{
 		// 089's IsTokenAuth: whether the connection authenticates with OAuth tokens
-		bool F(ProviderConnection2 connection);
+		bool IsTokenAuth(ProviderConnection2 connection);
 
 		// 089's GetRequestCommand: the operation that gets a new token
-		OperationBase h();
+		OperationBase GetRequestCommand();
 
 		// 089's GetRefreshCommand: the operation that refreshes the token (null when there is none)
-		OperationBase i();
+		OperationBase GetRefreshCommand();
 	}
 
 	internal partial class ProviderConnection2

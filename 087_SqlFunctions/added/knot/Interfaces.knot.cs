@@ -460,16 +460,16 @@ namespace SqlFunctions
 
 namespace SqlFunctions
 {
-	/// <summary>What a request tells its listener as it runs a script: a keyword entered (R) and left (X), from its NotifyEnter
-	/// and NotifyExit. No part holds a listener; the names are the request's.</summary>
+	/// <summary>What a request tells its listener as it runs a script: a keyword entered (OnEnter) and left (OnExit), from its NotifyEnter
+	/// and NotifyExit. No part holds a listener.</summary>
 	internal partial interface IRequestListener
 	{
-		void R(RequestContext context, BaseTag tag);
+		void OnEnter(RequestContext context, BaseTag tag);
 
-		void X(RequestContext context, BaseTag tag);
+		void OnExit(RequestContext context, BaseTag tag);
 
-		/// <summary>A keyword's error told to the listener (RequestContext.NotifyError, beside NotifyEnter R and NotifyExit X).</summary>
-		void H(RequestContext context, BaseTag tag, ProviderException error);
+		/// <summary>A keyword's error told to the listener (RequestContext.NotifyError, beside NotifyEnter and NotifyExit).</summary>
+		void OnError(RequestContext context, BaseTag tag, ProviderException error);
 	}
 }
 

@@ -29,7 +29,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetAutoCommit());
@@ -52,7 +52,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					OAuthConnection.RetryActionAfterExpiry(() => this.SetAutoCommit(autoCommit));
@@ -76,7 +76,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					OAuthConnection.RetryActionAfterExpiry(() => this.BeginTransaction());
@@ -100,7 +100,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					OAuthConnection.RetryActionAfterExpiry(() => this.CommitTransaction());
@@ -124,7 +124,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					OAuthConnection.RetryActionAfterExpiry(() => this.RollbackTransaction());
@@ -148,7 +148,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetIsolationLevel());
@@ -171,7 +171,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					OAuthConnection.RetryActionAfterExpiry(() => this.SetIsolationLevel(level));
@@ -219,7 +219,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetTables(catalog, schema, tableName, types));
@@ -241,7 +241,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetColumns(catalog, schema, tableName));
@@ -266,7 +266,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetPrimaryKeys(catalog, schema, tableName));
@@ -288,7 +288,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetForeignKeys(catalog, schema, tableName, direction));
@@ -310,7 +310,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetIndexes(catalog, schema, tableName));
@@ -332,7 +332,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetProcedures(catalog, schema, procName));
@@ -354,7 +354,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.GetProcedureParameters(catalog, schema, procName));
@@ -380,7 +380,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					return OAuthConnection.RetryAfterExpiry(() => this.ExecuteQuery(statement, parameters, timeout));
@@ -402,7 +402,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					OAuthConnection.RetryActionAfterExpiry(() => this.TestConnection());
@@ -426,7 +426,7 @@ namespace SqlFunctions
 			}
 			catch (ProviderException e)
 			{
-				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.F(this.connection) && OAuthConnection.expiryRetryDepth == 0)
+				if (StringUtil2.QP(e, typeof(CredentialsExpiredException)) && this.credentialProvider.IsTokenAuth(this.connection) && OAuthConnection.expiryRetryDepth == 0)
 				{
 					this.connection.a("credentialsexpiresin", "1");
 					OAuthConnection.RetryActionAfterExpiry(() => this.Connect());
@@ -457,7 +457,7 @@ namespace SqlFunctions
 		public override void OnNextPage(object obj)
 		{
 			base.OnNextPage(obj);
-			if (this.credentialProvider.F(this.connection))
+			if (this.credentialProvider.IsTokenAuth(this.connection))
 			{
 				this.SyncCredentials();
 			}
@@ -480,7 +480,7 @@ namespace SqlFunctions
 
 		protected internal virtual bool UsesOAuth()
 		{
-			return this.credentialProvider.F(this.connection);
+			return this.credentialProvider.IsTokenAuth(this.connection);
 		}
 
 		/// <summary>
@@ -688,7 +688,7 @@ namespace SqlFunctions
 			}
 			else if (state == OAuthConnection.TokenState.Expired || state == OAuthConnection.TokenState.ExpiringSoon)
 			{
-				if (this.credentialProvider.i() != null)
+				if (this.credentialProvider.GetRefreshCommand() != null)
 				{
 					this.RefreshOrRenewToken();
 				}
@@ -768,12 +768,12 @@ namespace SqlFunctions
 
 		private void RequestNewToken()
 		{
-			this.ExecuteTokenOperation(this.credentialProvider.h());
+			this.ExecuteTokenOperation(this.credentialProvider.GetRequestCommand());
 		}
 
 		private void RefreshToken()
 		{
-			this.ExecuteTokenOperation(this.credentialProvider.i());
+			this.ExecuteTokenOperation(this.credentialProvider.GetRefreshCommand());
 		}
 
 		private void ExecuteTokenOperation(OperationBase operation)

@@ -295,19 +295,19 @@ namespace SqlFunctions {
     }
 	 public void NotifyEnter(BaseTag tag) {
 		 if (listener != null) {
-			 listener.R(this, tag);
+			 listener.OnEnter(this, tag);
 		 }
 	 }
 	 
 	 public void NotifyExit(BaseTag tag) {
 		 if (listener != null) {
-			 listener.X(this, tag);
+			 listener.OnExit(this, tag);
 		 }
 	 }
 	 
 	 public void NotifyError(BaseTag tag, ProviderException error) {
 		 if (listener != null) {
-			 listener.H(this, tag, error);
+			 listener.OnError(this, tag, error);
 		 }
 	 }
 	 

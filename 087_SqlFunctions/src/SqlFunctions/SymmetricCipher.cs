@@ -1926,7 +1926,7 @@ namespace SqlFunctions
 		{
 			if (progressListener != null)
 			{
-				progressListener.CA(code, message);
+				progressListener.OnError(code, message);
 			}
 		}
 		
@@ -1943,7 +1943,7 @@ namespace SqlFunctions
 		{
 			if (progressListener != null)
 			{
-				progressListener.CZ(length, percent);
+				progressListener.OnProgress(length, percent);
 			}
 		}
 	}
