@@ -251,12 +251,12 @@ namespace SqlFunctions
 
 	/// <summary>
 	/// A rewrite of the expressions of a query (SqlRewriteHelpers.RewriteExpression walks the tree):
-	/// xt tells whether an expression under its parent is to be rewritten, xF gives its replacement.
+	/// ShouldRewrite tells whether an expression under its parent is to be rewritten, Rewrite gives its replacement.
 	/// </summary>
 	internal interface ExpressionRewriter2
 	{
-		bool xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
+		bool ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
 
-		EvdeFen.Sql.SqlExpression xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
+		EvdeFen.Sql.SqlExpression Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent);
 	}
 }

@@ -107,8 +107,8 @@ namespace SqlFunctions
 		/// </summary>
 		internal sealed class AliasExpressionResolver : ExpressionRewriter2
 		{
-			bool ExpressionRewriter2.xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return MatchesAlias(expression, parent); }
-			EvdeFen.Sql.SqlExpression ExpressionRewriter2.xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ResolveAlias(expression, parent); }
+			bool ExpressionRewriter2.ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return MatchesAlias(expression, parent); }
+			EvdeFen.Sql.SqlExpression ExpressionRewriter2.Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ResolveAlias(expression, parent); }
 			private SqlCollection<SqlColumn> allColumnWithAlias;
 			private readonly CLAUSE_TYPE CLAUSE_TYPE;
 

@@ -13,8 +13,8 @@ namespace SqlFunctions
 	{
 		internal sealed class ColumnResolveState : ExpressionRewriter2
 		{
-			bool ExpressionRewriter2.xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ShouldResolve(expression, parent); }
-			EvdeFen.Sql.SqlExpression ExpressionRewriter2.xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ResolveColumn(expression, parent); }
+			bool ExpressionRewriter2.ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ShouldResolve(expression, parent); }
+			EvdeFen.Sql.SqlExpression ExpressionRewriter2.Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ResolveColumn(expression, parent); }
 			private SqlCollection<SqlTable> tables;
 
 			private SqlCollection<SqlColumn> outputColumns;

@@ -5,8 +5,8 @@ namespace SqlFunctions {
     /// holds state, so ForTable must be called before each use.
     /// </summary>
     internal sealed class ColumnTableQualifier : ExpressionRewriter2 {
-        bool ExpressionRewriter2.xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return CanQualify(expression, parent); }
-        EvdeFen.Sql.SqlExpression ExpressionRewriter2.xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Qualify(expression, parent); }
+        bool ExpressionRewriter2.ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return CanQualify(expression, parent); }
+        EvdeFen.Sql.SqlExpression ExpressionRewriter2.Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Qualify(expression, parent); }
         private SqlTable table;
 
         public ExpressionRewriter2 ForTable(SqlTable ctable) {

@@ -49,8 +49,8 @@ namespace SqlFunctions
 	/// </summary>
 	internal sealed class ConcatFormulaMatcher : ExpressionRewriter2
 	{
-		bool ExpressionRewriter2.xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return IsConcatTree(expression, parent); }
-		EvdeFen.Sql.SqlExpression ExpressionRewriter2.xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return RewriteToConcat(expression, parent); }
+		bool ExpressionRewriter2.ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return IsConcatTree(expression, parent); }
+		EvdeFen.Sql.SqlExpression ExpressionRewriter2.Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return RewriteToConcat(expression, parent); }
 		public bool IsConcatTree(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent)
 		{
 			return CollectConcatOperands(expression, null);

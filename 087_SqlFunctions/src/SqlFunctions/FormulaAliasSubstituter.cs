@@ -102,8 +102,8 @@ namespace SqlFunctions
 		/// </summary>
 		internal sealed class FormulaAliasMatcher : ExpressionRewriter2
 		{
-			bool ExpressionRewriter2.xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return MatchesFormula(expression, parent); }
-			EvdeFen.Sql.SqlExpression ExpressionRewriter2.xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ResolveFormula(expression, parent); }
+			bool ExpressionRewriter2.ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return MatchesFormula(expression, parent); }
+			EvdeFen.Sql.SqlExpression ExpressionRewriter2.Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return ResolveFormula(expression, parent); }
 			private SqlCollection<SqlColumn> allColumnWithAlias;
 			private IList<string> allColumnStringList;
 			private SqlBuilder sqlBuilder;

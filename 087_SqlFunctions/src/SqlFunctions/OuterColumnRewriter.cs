@@ -7,8 +7,8 @@ namespace SqlFunctions
 	/// </summary>
 	internal sealed class OuterColumnRewriter : ExpressionRewriter2
 	{
-		bool ExpressionRewriter2.xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Matches(expression, parent); }
-		EvdeFen.Sql.SqlExpression ExpressionRewriter2.xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Replace(expression, parent); }
+		bool ExpressionRewriter2.ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Matches(expression, parent); }
+		EvdeFen.Sql.SqlExpression ExpressionRewriter2.Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Replace(expression, parent); }
 		public OuterColumnRewriter(SqlTable a)
 		{
 			this.table = a;

@@ -73,8 +73,8 @@ namespace SqlFunctions
         /// </summary>
         public static SqlExpression RewriteExpression(SqlExpression expression, SqlExpression parent, ExpressionRewriter2 rewriter)
         {
-            if (rewriter.xt(expression, parent))
-                return rewriter.xF(expression, parent);
+            if (rewriter.ShouldRewrite(expression, parent))
+                return rewriter.Rewrite(expression, parent);
             if (expression is SqlCondition)
             {
                 SqlCondition condition = (SqlCondition)expression;
@@ -96,8 +96,8 @@ namespace SqlFunctions
             {
                 // Already rejected by the check at the top for this same node, so EXISTS
                 // subqueries are never descended into.
-                if (rewriter.xt(expression, parent))
-                    return rewriter.xF(expression, parent);
+                if (rewriter.ShouldRewrite(expression, parent))
+                    return rewriter.Rewrite(expression, parent);
             }
             else if (expression is SqlConditionNot)
             {

@@ -12,8 +12,8 @@ namespace SqlFunctions {
         private static ITableMatch tableMatcher = new TableMatcher(true);
 
         internal sealed class QualifierContext : ExpressionRewriter2 {
-            bool ExpressionRewriter2.xt(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return CanQualify(expression, parent); }
-            EvdeFen.Sql.SqlExpression ExpressionRewriter2.xF(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Qualify(expression, parent); }
+            bool ExpressionRewriter2.ShouldRewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return CanQualify(expression, parent); }
+            EvdeFen.Sql.SqlExpression ExpressionRewriter2.Rewrite(EvdeFen.Sql.SqlExpression expression, EvdeFen.Sql.SqlExpression parent) { return Qualify(expression, parent); }
             private readonly SqlCollection<SqlTable> tables;
             private readonly SqlCollection<SqlColumn> columns;
             private CLAUSE_TYPE clause;
