@@ -54,7 +54,7 @@ private TypeReference FindInLibraries(string name,int kind){
 #line 42 "MIRORELImportLibraryLoader.jul"
 for(int index=0;index<libraries.GetCount();index++){
 #line 44 "MIRORELImportLibraryLoader.jul"
- TypeReference reference=((ConfigurationSource)libraries.Fetch(index)).KI(name,kind);
+ TypeReference reference=((ConfigurationSource)libraries.Fetch(index)).FindType(name,kind);
 #line 45 "MIRORELImportLibraryLoader.jul"
  if(reference!=null)
 #line 46 "MIRORELImportLibraryLoader.jul"
@@ -120,7 +120,7 @@ for(int index=imports.GetCount()-1;index>=0;index--){
 #line 82 "MIRORELImportLibraryLoader.jul"
   string fullName=entry.namespaceName+"."+typeName;
 #line 83 "MIRORELImportLibraryLoader.jul"
-  TypeReference reference=entry.library.KI(fullName,kind);
+  TypeReference reference=entry.library.FindType(fullName,kind);
 #line 84 "MIRORELImportLibraryLoader.jul"
   if(reference!=null)
 #line 85 "MIRORELImportLibraryLoader.jul"

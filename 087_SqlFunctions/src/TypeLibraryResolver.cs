@@ -23,7 +23,7 @@ public TypeReference FindType(string name,int kind){
 #line 22 "MIRORELImportLibraryProvider.jul"
 if(dataSource!=null){
 #line 24 "MIRORELImportLibraryProvider.jul"
- System.Type type=dataSource.BJ(StringUtil2.gY(name));
+ System.Type type=dataSource.ResolveType(StringUtil2.gY(name));
 #line 25 "MIRORELImportLibraryProvider.jul"
  if(type!=null){
 #line 26 "MIRORELImportLibraryProvider.jul"
@@ -40,7 +40,7 @@ if(dataSource!=null){
 }
 #line hidden
 #line 32 "MIRORELImportLibraryProvider.jul"
-return source.KI(name,kind);
+return source.FindType(name,kind);
 #line hidden
 #line 33 "MIRORELImportLibraryProvider.jul"
 }

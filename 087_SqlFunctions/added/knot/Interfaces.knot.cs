@@ -447,14 +447,12 @@ namespace SqlFunctions
 namespace SqlFunctions
 {
 	/// <summary>A feed source or operation call that runs for a request (CachedFeedCall, ResourceOperation and OperationCall
-	/// call it Execute, FileFeedSource Load, mapped in one line); callers also name it Load and KJ.</summary>
+	/// call it Execute, FileFeedSource Load, mapped in one line); callers also name it Load.</summary>
 	internal partial interface ICallbackInvoker
 	{
 		void Execute(RequestContext context, bool b);
 
 		void Load(RequestContext context, bool b) { this.Execute(context, b); }
-
-		void KJ(RequestContext context, bool b) { this.Execute(context, b); }
 	}
 }
 

@@ -350,7 +350,7 @@ namespace SqlFunctions {
 						if (!keyword.suppressed) {
 							// Operation invocation is skipped when suppressed is set. Each result
 							// comes back through Process.
-							keyword.Operation.KJ(context, false);
+							keyword.Operation.Execute(context, false);
 						}
 					}
 				}
