@@ -26,22 +26,13 @@ namespace SqlFunctions
 
 		bool IsCaseInsensitive();
 
-		RowFilterBuilder SF() { return this.GetFilterBuilder(); }
-
 		System.Collections.Generic.HashSet<SqlTable> SK() { return this.GetVisitedTables(); }
 
-		bool SN() { return this.IsCaseInsensitive(); }
-
-		bool SD() { return this.IsMirorelTimeEnabled(); }
-
-		ConnectionTypeConverter Ch(bool bMasterGateway) { return this.GetFormatter(bMasterGateway); }
-
-		ConditionProcessor SS() { return this.GetOptions(); }
-
 		// QueryContext's other members (its only implementer), under the names the planners, readers and conditions call,
-		// each told by the type the caller takes: the key comparer of column references (St), the query plan (SC), the
-		// connection (SJ), the parameters (Sy) and one by name (GetParameter), the target table (Sp), the statement that a
-		// pushed-down query is compiled from (SR), the column metadata cache that conditions conjoin with (SM), the plan's
+		// each told by the type the caller takes: the key comparer of column references (GetExecutor), the query plan
+		// (GetContext), the connection (GetConnection), the parameters (GetParameters) and one by name (GetParameter), the
+		// target table (GetTable), the statement that a pushed-down query is compiled from (SR), the column metadata cache
+		// that conditions conjoin with (GetConfig), the plan's
 		// execution settings (GetExecSettings) and the value formatter (GetConverter).
 		ExecutionCache GetExecutor();
 
@@ -57,19 +48,7 @@ namespace SqlFunctions
 
 		QueryParameter FindParameter(string name);
 
-		ExecutionCache St() { return this.GetExecutor(); }
-
-		QueryPlan SC() { return this.GetContext(); }
-
-		IDataContext SJ() { return this.GetConnection(); }
-
-		QueryParameterCollection Sy() { return this.GetParameters(); }
-
-		SqlTable Sp() { return this.GetTable(); }
-
 		IDataStatement SR() { return this.GetStatement(); }
-
-		ColumnMetaCache SM() { return this.GetConfig(); }
 
 		ExecSettings GetExecSettings() { return this.GetProvider(); }
 

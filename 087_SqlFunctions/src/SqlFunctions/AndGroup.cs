@@ -79,7 +79,7 @@ namespace SqlFunctions
         others = new AndGroup();
       // Sorting here matters: the merge loop only compares each term with its neighbour in this
       // order.
-      standalone.RemoveDuplicates(settings.SF());
+      standalone.RemoveDuplicates(settings.GetFilterBuilder());
       if (standalone.CM() < 2) {
         using (ItemEnumerator2<CriteriaTerm> remaining = standalone.i()) {
           while (remaining.MoveNext()) {

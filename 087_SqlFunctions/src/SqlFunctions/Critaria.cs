@@ -1169,14 +1169,14 @@ namespace SqlFunctions
             }
             if (valueNode != null)
             {
-                CriteriaTerm term = new CriteriaTerm(new ColumnReference(valueNode, settings.St()), comparison, ColumnKind.VALUE);
+                CriteriaTerm term = new CriteriaTerm(new ColumnReference(valueNode, settings.GetExecutor()), comparison, ColumnKind.VALUE);
                 AndGroup terms = new AndGroup();
                 terms.Add(term);
                 if (columnMap != null && columnMap.ContainsKey(columnNode))
                 {
                     columnNode = columnMap.hM(columnNode);
                 }
-                return new OrGroup(new ColumnReference(columnNode, settings.St()), terms);
+                return new OrGroup(new ColumnReference(columnNode, settings.GetExecutor()), terms);
             }
             return null;
         }

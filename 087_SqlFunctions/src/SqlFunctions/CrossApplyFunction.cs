@@ -11,7 +11,7 @@ namespace SqlFunctions
     {
         public CrossApplyFunction(string name, ICondition parent,IQuerySettings settings):base(name,parent)
         {
-            context = settings.SJ();
+            context = settings.GetConnection();
             this.settings = settings;
             dataAccess = new CrossApplyDataAccess(context, new EmptyDataAccess());
         }
@@ -65,7 +65,7 @@ namespace SqlFunctions
 
         protected override void BeginOpen(IQueryContext queryContext)
         {
-            parameters = queryContext.GetOptions().Sy();
+            parameters = queryContext.GetOptions().GetParameters();
             int position = 0;
             IComparableValue columnCountValue = GetConstantArgument(position);
             columnCount = (int)columnCountValue.GetValue();
@@ -136,7 +136,7 @@ namespace SqlFunctions
         {
             // Each value is read with the data type given in the metadata.
             int dataType = resultSet.GetMetadata()[index].GetDataType();
-            return new DataValue2(resultSet.GetValue(index, dataType), dataType, settings.SD());
+            return new DataValue2(resultSet.GetValue(index, dataType), dataType, settings.IsMirorelTimeEnabled());
         }
 
         public static string FunctionName = "CA_TABLEVALUE";

@@ -222,9 +222,9 @@ namespace SqlFunctions
 
         public static IComparableValue GetDefaultValue(int type, IQuerySettings settings)
         {
-            // Type 2 has two defaults. With settings.SD() it is a zero time, otherwise a byte
+            // Type 2 has two defaults. With settings.IsMirorelTimeEnabled() it is a zero time, otherwise a byte
             // zero. So the target type chosen by ConvertToType for type 2 depends on the settings.
-            if (type == 2 && settings.SD()) return DefaultValues.ZeroTime;
+            if (type == 2 && settings.IsMirorelTimeEnabled()) return DefaultValues.ZeroTime;
             if (type == 2) return DefaultValues.Zero;
             if (type == 16) return DefaultValues.EmptyString;
             if (type == 11) return DefaultValues.ZeroInt;
@@ -380,7 +380,7 @@ namespace SqlFunctions
                 string text = System.Convert.ToString(value.GetValue());
                 // Every type other than 17 is parsed with kind 6. A null result from the parser
                 // becomes an exception, so callers never receive an empty DateTime.
-                DateValue date = (DateValue)(settings.Ch(true).i(text, (type == 17 ? 17 : 6), 0));
+                DateValue date = (DateValue)(settings.GetFormatter(true).i(text, (type == 17 ? 17 : 6), 0));
                 if (date == null) throw new System.Exception("Wrong date/time/timestamp literal.");
                 return date.GetDateTime();
             }
@@ -455,9 +455,9 @@ namespace SqlFunctions
 
             public override int Compare(IComparableValue left, IComparableValue right, IQuerySettings settings)
             {
-                // The comparison rule depends on settings.SN(). Convert below lowercases under the
+                // The comparison rule depends on settings.IsCaseInsensitive(). Convert below lowercases under the
                 // same setting, so stored keys and compared values follow one rule.
-                if (!settings.SN())
+                if (!settings.IsCaseInsensitive())
                 	return StringUtil.CompareValues((string)left.GetValue(), (string)right.GetValue());
                 return StringUtil.CompareNames((string)left.GetValue(), (string)right.GetValue());
             }
@@ -467,7 +467,7 @@ namespace SqlFunctions
                 string text = System.Convert.ToString(value.GetValue());
 				// ToLower uses the current culture, so the lowercased form can differ between
 				// cultures for some letters.
-				return new DataValue2(settings.SN() ? text.ToLower() : text);
+				return new DataValue2(settings.IsCaseInsensitive() ? text.ToLower() : text);
             }
 
             public static StringOperation Instance29 = new StringOperation();
@@ -3198,7 +3198,7 @@ namespace SqlFunctions
             protected TimeBase ParseTime(IComparableValue value, IQuerySettings settings)
             {
                 string text = System.Convert.ToString(value.GetValue());
-                DateValue date = (DateValue)(settings.Ch(true).i(text, 17, 0));
+                DateValue date = (DateValue)(settings.GetFormatter(true).i(text, 17, 0));
                 // A null parse result becomes an exception, so callers never compare against a
                 // missing time.
                 if (date == null) throw new System.Exception("Wrong time literal.");

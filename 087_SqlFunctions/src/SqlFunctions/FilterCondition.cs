@@ -170,7 +170,7 @@ namespace SqlFunctions
             // fully handled, and they share a column.
             if (combined == null && handled && group != null && other.group != null && group.HasSameColumn(other.group))
             {
-                optimized = group.Conjoin(other.group, ColumnKind.And, settings.SM(), settings);
+                optimized = group.Conjoin(other.group, ColumnKind.And, settings.GetConfig(), settings);
             }
             
             // Combine SQL

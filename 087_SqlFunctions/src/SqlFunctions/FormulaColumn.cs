@@ -163,7 +163,7 @@ namespace SqlFunctions
 				}
 				values.Add(raw);
 			}
-			return new SqlFunctions.DataValue2(_formula.GetFunction(_context).Evaluate(_functionContext, values.f(typeof(object))), _type, GetContext().SD());
+			return new SqlFunctions.DataValue2(_formula.GetFunction(_context).Evaluate(_functionContext, values.f(typeof(object))), _type, GetContext().IsMirorelTimeEnabled());
 		}
 
 		/// <summary>
@@ -194,7 +194,7 @@ namespace SqlFunctions
 					values.Add(null);
 				}
 			}
-			return new SqlFunctions.DataValue2(_formula.GetFunction(_context).Evaluate(_functionContext, values.f(typeof(object))), _type, GetContext().SD());
+			return new SqlFunctions.DataValue2(_formula.GetFunction(_context).Evaluate(_functionContext, values.f(typeof(object))), _type, GetContext().IsMirorelTimeEnabled());
 		}
 		
 		/// <summary>

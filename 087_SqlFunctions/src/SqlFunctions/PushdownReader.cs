@@ -230,7 +230,7 @@ namespace SqlFunctions
             {
                 if (behavior != (int)EvdeFen.Sql.BCmdBehavior.SCHEMA_ONLY)
                 {
-                    var pcap = appX.GetOptions().SC().CW(qtable);
+                    var pcap = appX.GetOptions().GetContext().CW(qtable);
                     if (pcap is ExpansionPlan && ((ExpansionPlan)pcap).IsMulti())
                     {
                         StatementGroup sc = new NumberedGroup(((ExpansionPlan)pcap).GetCount());
@@ -251,7 +251,7 @@ namespace SqlFunctions
                     }
                 }
 
-                IStatementContext pqreq = hostContext.Compile(appX.GetOptions().SR(), pushedqs[ 0 ], appX.GetOptions().SS());
+                IStatementContext pqreq = hostContext.Compile(appX.GetOptions().SR(), pushedqs[ 0 ], appX.GetOptions().GetOptions());
                 if (ExecModel.tracing)
                 {
                     SqlQueryStatement s = pushedqs[ 0 ].GetSelect();
@@ -300,7 +300,7 @@ namespace SqlFunctions
         private IResultSet ExecuteVerticallySliced(StatementGroup pq, QueryParameterCollection pqparams, int pqbehavior, IQueryContext appX, bool executeSync)
         {
             IStatementContext pqreq = hostContext.Compile(appX.GetOptions().SR(), new SqlParser(pq), null);
-            return appX.GetOptions().SC().D(pqreq, pqparams, pqbehavior, (EvdeFen.Sql.IDataAccess)hostContext, hostContext.GetContext());
+            return appX.GetOptions().GetContext().D(pqreq, pqparams, pqbehavior, (EvdeFen.Sql.IDataAccess)hostContext, hostContext.GetContext());
         }
 
         private ConditionProcessor CreateAppliedProcessor(SqlQueryStatement q, IQueryContext appX)

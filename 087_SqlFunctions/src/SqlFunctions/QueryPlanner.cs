@@ -75,7 +75,7 @@ namespace SqlFunctions
 									{
 										hashSet.Add(text);
 									}
-									else if (settings.SC().CW(sqlExpression) == DefaultHolder.Default && !hashSet.Contains(text))
+									else if (settings.GetContext().CW(sqlExpression) == DefaultHolder.Default && !hashSet.Contains(text))
 									{
 										current2.SetPseudo(true);
 									}
@@ -507,7 +507,7 @@ namespace SqlFunctions
 
 		private void ProcessConditions(ItemList<ICondition> nodes)
 		{
-			ConditionProcessor processor = settings.SS();
+			ConditionProcessor processor = settings.GetOptions();
 			if (processor != null)
 			{
 				processor.VisitAll(nodes);

@@ -237,7 +237,7 @@ namespace SqlFunctions
                         // copies are.
                         return;
                     }
-                    table = GetRoot().Sp();
+                    table = GetRoot().GetTable();
                     if (table == null)
                     {
                         ThrowAmbiguousColumn(name, null);
@@ -351,7 +351,7 @@ namespace SqlFunctions
                 }
                 else
                 {
-                    IDataContext context = GetRoot().SJ();
+                    IDataContext context = GetRoot().GetConnection();
                     IFunctionResolver resolver = context.GetFunctionResolver(GetStatement());
                     IFunction function = resolver.ResolveFunction(formula);
                     Assertions.Assert(function != null);

@@ -242,7 +242,7 @@ namespace SqlFunctions
 
             private IResultSet ExecuteSlice(SqlQueryStatement q, int slice)
             {
-                IStatementContext pqreq = hostContext.Compile(queryContext.GetOptions().SR(), new SqlParser(q), queryContext.GetOptions().SS());
+                IStatementContext pqreq = hostContext.Compile(queryContext.GetOptions().SR(), new SqlParser(q), queryContext.GetOptions().GetOptions());
                 EvdeFen.Sql.IResultSet pqresult;
                 try
                 {

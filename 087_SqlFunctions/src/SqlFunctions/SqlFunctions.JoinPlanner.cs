@@ -316,7 +316,7 @@ namespace SqlFunctions {
 		this.limit = limit;
 		this.offset = offset;
 		this.settings = settings;
-		queryPlan = settings.SC();
+		queryPlan = settings.GetContext();
 	}
 	private bool IsEquality(ComparisonType comparison) {
 		return comparison.Equals((object)ComparisonType.EQUAL);
@@ -652,7 +652,7 @@ namespace SqlFunctions {
 				if (criteria == null) {
 					criteria = new AndGroup();
 				}
-				criteria.Add(new CriteriaTerm(new ColumnReference((ColumnNode)term, settings.St()), comparison.GetComparison(), termKind));
+				criteria.Add(new CriteriaTerm(new ColumnReference((ColumnNode)term, settings.GetExecutor()), comparison.GetComparison(), termKind));
 			}
 		} finally {
 			if (termEnumerator != null) {
@@ -664,7 +664,7 @@ namespace SqlFunctions {
 		if (column == null || criteria == null) {
 			return null;
 		}
-		ColumnReference reference = new ColumnReference(column, settings.St());
+		ColumnReference reference = new ColumnReference(column, settings.GetExecutor());
 		OrGroup group = new OrGroup(reference, criteria);
 		return new JoinPlan(reference, group, settings);
 	}
@@ -906,7 +906,7 @@ namespace SqlFunctions {
 	}
 	internal partial class JoinPlan : FunctionTable<ColumnReference, OrGroup> {
 	private IQuerySettings settings;
-	public JoinPlan(ColumnReference column, OrGroup group, IQuerySettings settings) : base((IComparer<ColumnReference>)settings.St()) {
+	public JoinPlan(ColumnReference column, OrGroup group, IQuerySettings settings) : base((IComparer<ColumnReference>)settings.GetExecutor()) {
 		Jy(column, group);
 		this.settings = settings;
 	}
