@@ -198,15 +198,11 @@ namespace SqlFunctions
 	{
 		// 088's XmlTextParser handler events, in MarkupParser2's order
 		void KE(string text) { this.Characters(text); }
-		void hA(string prefix, string uri) { this.NamespaceDeclaration(prefix, uri); }
 		void KV(string uri) { this.NamespaceEnd(uri); }
 		void KA(string text) { this.TextNode(text); }
 		void hZ(string name, string[] value) { this.EntityReference(name, value); }
-		void JC(string namespaceUri, string localName, string rawName, bool isEmpty) { this.StartTag(namespaceUri, localName, rawName, isEmpty); }
-		void JS(string namespaceUri, string localName, string rawName, bool isEmpty) { this.EndTag(namespaceUri, localName, rawName, isEmpty); }
 		void KZ(string text) { this.XmlDeclaration(text); }
 		void DR(string text) { this.Comment(text); }
-		void CR(string name, string text) { this.Declaration(name, text); }
 		void DJ(string text) { this.DocType(text); }
 		void hK(int code, string message) { this.Error(code, message); }
 	}

@@ -71,27 +71,13 @@ namespace SqlFunctions
 	/// <summary>IMarkupEventSink's names written for the knot.</summary>
 	internal partial interface IMarkupEventSink
 	{
-		void Wp(string text) { this.Characters(text); }
-
-		void xl(string prefix, string uri) { this.NamespaceDeclaration(prefix, uri); }
-
-		void Wx(string uri) { this.NamespaceEnd(uri); }
-
-		void WK(string text) { this.TextNode(text); }
-
 		void xW(string name, string[] value) { this.EntityReference(name, value); }
 
 		void yE(string namespaceUri, string localName, string rawName, bool isEmpty) { this.StartTag(namespaceUri, localName, rawName, isEmpty); }
 
 		void yl(string namespaceUri, string localName, string rawName, bool isEmpty) { this.EndTag(namespaceUri, localName, rawName, isEmpty); }
 
-		void Wt(string text) { this.XmlDeclaration(text); }
-
-		void WM(string text) { this.Comment(text); }
-
 		void xo(string name, string text) { this.Declaration(name, text); }
-
-		void WD(string text) { this.DocType(text); }
 
 		void xq(int code, string message) { this.Error(code, message); }
 	}

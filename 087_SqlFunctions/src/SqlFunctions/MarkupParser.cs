@@ -2528,7 +2528,7 @@ namespace SqlFunctions {
 		/// <param name="u">The namespace URI</param>
 		public void NotifyPrefixMapping(string t, string u) {
 			if(this.handler != null) {
-				this.handler.hA(t, u);
+				this.handler.NamespaceDeclaration(t, u);
 			}
 		}
 
@@ -2574,7 +2574,7 @@ namespace SqlFunctions {
 		/// <param name="am">True for an empty element</param>
 		public void NotifyStartElement(string t, string u, string ak, bool am) {
 			if(this.handler != null) {
-				this.handler.JC(t, u, ak, am);
+				this.handler.StartTag(t, u, ak, am);
 			}
 		}
 		/// <summary>
@@ -2586,7 +2586,7 @@ namespace SqlFunctions {
 		/// <param name="am">True for an empty element</param>
 		public void NotifyEndElement(string t, string u, string ak, bool am) {
 			if(this.handler != null) {
-				this.handler.JS(t, u, ak, am);
+				this.handler.EndTag(t, u, ak, am);
 			}
 		}
 
@@ -2619,7 +2619,7 @@ namespace SqlFunctions {
 		/// </summary>
 		public void EmitDeclaration(string t, string u) {
 			if(this.handler != null) {
-				this.handler.CR(t, u);
+				this.handler.Declaration(t, u);
 			}
 		}
 		/// <summary>

@@ -1963,28 +1963,28 @@ namespace SqlFunctions
 		{
 			if (eventSink != null)
 			{
-				eventSink.Wp(text);
+				eventSink.Characters(text);
 			}
 		}
 		public void OnNamespaceDeclaration(string prefix,string uri)
 		{
 			if (eventSink != null)
 			{
-				eventSink.xl(prefix,uri);
+				eventSink.NamespaceDeclaration(prefix,uri);
 			}
 		}
 		public void OnNamespaceEnd(string uri)
 		{
 			if (eventSink != null)
 			{
-				eventSink.Wx(uri);
+				eventSink.NamespaceEnd(uri);
 			}
 		}
 		public void OnTextNode(string text)
 		{
 			if (eventSink != null)
 			{
-				eventSink.WK(text);
+				eventSink.TextNode(text);
 			}
 		}
 		public void OnEntityReference(string name,TextBuilder value)
@@ -2017,14 +2017,14 @@ namespace SqlFunctions
 		{
 			if (eventSink != null)
 			{
-				eventSink.Wt(text);
+				eventSink.XmlDeclaration(text);
 			}
 		}
 		public void OnComment(string text)
 		{
 			if (eventSink != null)
 			{
-				eventSink.WM(text);
+				eventSink.Comment(text);
 			}
 		}
 		public void OnDeclaration(string name,string text)
@@ -2038,7 +2038,7 @@ namespace SqlFunctions
 		{
 			if (eventSink != null)
 			{
-				eventSink.WD(text);
+				eventSink.DocType(text);
 			}
 		}
 		public override void OnError(int code, string message)
