@@ -26,7 +26,7 @@ namespace SqlFunctions
 			{
 				SynchronizedHashtable values = new SynchronizedHashtable();
 				string prefix = pattern.TrimEnd('*');
-				foreach (string name in item.UK(pattern))
+				foreach (string name in item.GetNames(pattern))
 				{
 					values.Put(name.Substring(prefix.Length), item.UM(name));
 				}

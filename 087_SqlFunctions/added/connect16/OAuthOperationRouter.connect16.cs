@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// so each is written from the router's call and the readers of the row it fills: the connection's OAuth properties
 	/// under their connection names (T), the client's parameters with a local callback URL (OAuthParameterBuilder), and the
 	/// operation's own input over them, mapped to the names OAuthContext.CreateFromSettings reads (OAuthConnectionMerger,
-	/// over OAuthHelper.CopyOAuthSettings and ApplyJwtSettings, which nothing else calls); pC runs an authenticator with
+	/// over OAuthHelper.CopyOAuthSettings and ApplyJwtSettings, which nothing else calls); InvokeWithItem runs an authenticator with
 	/// the row as its input (OperationContext.InvokeWithItem).
 	/// </summary>
 	internal static partial class QueryRewriter
@@ -69,6 +69,5 @@ namespace SqlFunctions
 		void InvokeWithItem(OperationBase operation, DataRow2 inputItem);
 
 		// OAuthOperationRouter: an authenticator run with the settings as its input item
-		void pC(OperationBase operation, DataRow2 inputItem) { this.InvokeWithItem(operation, inputItem); }
 	}
 }

@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>CsvRecordHandler's result-set calls, under the names 087's RowLoader uses for them (Bg, UF, UN, UU, BW).</summary>
+	/// <summary>CsvRecordHandler's result-set calls, under the names 087's RowLoader uses for them (Bg, SetDirty, SetAttributes, SetValues, BW).</summary>
 	internal partial interface ConnectionProperties
 	{
 		// 087's RowLoader session.Bg() (088's CacheContext.GetResultSink): the scratch item the rows go into
@@ -12,13 +12,13 @@ namespace SqlFunctions
 
 	internal partial interface DataRow2
 	{
-		// 087's RowLoader row.UF(true) (088's CsvResultSink.SetHasHeader)
+		// 087's RowLoader row.SetDirty(true) (088's CsvResultSink.SetHasHeader)
 		void SetHasHeader(bool vectorBased) { this.SetDirty(vectorBased); }
 
-		// 087's RowLoader row.UN(columnMap) (088's CsvResultSink.SetColumns)
+		// 087's RowLoader row.SetAttributes(columnMap) (088's CsvResultSink.SetColumns)
 		void SetColumnIndex(System.Collections.Hashtable indexes) { this.SetAttributes(indexes); }
 
-		// 087's RowLoader row.UU(Values) (088's CsvResultSink.AddRow)
+		// 087's RowLoader row.SetValues(Values) (088's CsvResultSink.AddRow)
 		void AddRow(System.Collections.ArrayList values) { this.SetValues(values); }
 	}
 

@@ -3,25 +3,17 @@ namespace SqlFunctions
 	/// <summary>DataRow2's names written for the knot.</summary>
 	internal partial interface DataRow2
 	{
-		void UF(bool vectorBased) { this.SetDirty(vectorBased); }
-
 		void SetFlattened(bool vectorBased) { this.SetDirty(vectorBased); }
 
 		void SetNewRowMode(bool vectorBased) { this.SetDirty(vectorBased); }
 
-		void UN(System.Collections.Hashtable indexes) { this.SetAttributes(indexes); }
-
 		void SetColumnIndexes(System.Collections.Hashtable indexes) { this.SetAttributes(indexes); }
-
-		void UU(System.Collections.ArrayList values) { this.SetValues(values); }
 
 		bool BA() { return this.IsRecord(); }
 
 		System.Collections.Hashtable BZ() { return this.GetAttributes(); }
 
 		string[] BV() { return this.GetNames(); }
-
-		string[] UK(string pattern) { return this.GetNames(pattern); }
 
 		string GetValue(string key) { return this.GetString(key); }
 
@@ -31,11 +23,7 @@ namespace SqlFunctions
 
 		void pg(string key, ObjectList values) { this.SetValues(key, values); }
 
-		void UD(string schemaName) { this.SetContext(schemaName); }
-
 		void SetTableName(string schemaName) { this.SetContext(schemaName); }
-
-		void Ut(DataRow2 source) { this.CopyFrom(source); }
 
 		void SetChild(DataRow2 source) { this.CopyFrom(source); }
 	}
@@ -46,8 +34,6 @@ namespace SqlFunctions
 		DataRow2 Bq() { return this.CreateItem(); }
 
 		DataRow2 BB() { return this.GetInputItem(); }
-
-		DataRow2 BI() { return this.GetOutputItem(); }
 
 		DataRow2 Bg() { return this.GetScratchItem(); }
 
@@ -64,8 +50,6 @@ namespace SqlFunctions
 
 		/// <summary>A value of the scratch item (SetProperty), which the next push carries ("@affectedrows").</summary>
 		void SetValue(string name, string value) { this.SetProperty(name, value); }
-
-		DataRow2[] ho(string operation, DataRow2 inputItem, DataRow2 outputItem) { return this.QueryItemsWithInput(operation, inputItem, outputItem); }
 	}
 
 	/// <summary>IMarkupEventSink's names written for the knot.</summary>
@@ -215,10 +199,10 @@ namespace SqlFunctions
 
 		// The row as the data accesses, the JSON readers and the commands fill it (MirorelItemAdapter's members): a row held
 		// by position (SetDirty(true): its values as one list, SetValues, with the column indexes by name, SetAttributes),
-		// or by name. Callers name these UF/SetFlattened/SetNewRowMode, UN/SetColumnIndexes, UU, gR, BA (by position?),
-		// BZ (the column indexes), BV/UK/GetMatchingKeys (the names, all or those matching a pattern), GetValue/SetValue/
-		// PutValue (a value by name), PutList/pg (the values of a name), UD/SetTableName (the row's schema, SetContext) and
-		// Ut/SetChild (the values of another row taken over, CopyFrom), as the pairs in JsonBase and SqlFunctions.7 show.
+		// or by name. Callers name these SetFlattened/SetNewRowMode, SetColumnIndexes, gR, BA (by position?),
+		// BZ (the column indexes), BV/GetMatchingKeys (the names, all or those matching a pattern), GetValue/SetValue/
+		// PutValue (a value by name), PutList/pg (the values of a name), SetTableName (the row's schema, SetContext) and
+		// SetChild (the values of another row taken over, CopyFrom), as the pairs in JsonBase and SqlFunctions.7 show.
 		void SetDirty(bool vectorBased);
 
 		bool IsRecord();
@@ -256,11 +240,9 @@ namespace SqlFunctions
 
 		object GetObject(string name) { return this.GetRawProperty(name); }
 
-		void pM(string name, object value) { this.SetRawProperty(name, value); }
-
-		// The operation's items (OperationContext): a new writable item (Bq, CreateRow), the input (BB), the output (BI), the
+		// The operation's items (OperationContext): a new writable item (Bq, CreateRow), the input (BB), the output (GetOutputItem), the
 		// scratch item that a pushed row is filled in (Bg, GetRow), its push to the caller's callback (BW, CommitRow, EmitRow:
-		// Publish, which clears the scratch), and the query of another operation with an input and an output item (ho).
+		// Publish, which clears the scratch), and the query of another operation with an input and an output item (QueryItemsWithInput).
 		DataRow2 CreateItem();
 
 		DataRow2 GetInputItem();

@@ -302,8 +302,6 @@ namespace SqlFunctions
 
 		// The cache element's short names: the kind of an entry ("dir" for a folder) and a folder's entries by pattern.
 		string KR(string path, string options) { return this.GetEntryType(path, options); }
-
-		CacheEntryInfo[] CV(string path, string pattern, string type) { return this.ListEntries(path, pattern, type); }
 	}
 
 	// A statement context is a data statement (its implementer WrappedStatement is one; callers hand it to the data accesses).
@@ -323,8 +321,6 @@ namespace SqlFunctions
 		EvdeFen.Sql.SqlTable GetTable();
 
 		ConditionProcessor GetConditionProcessor() { return this.GetOperations(); }
-
-		void hJ(ConditionProcessor b) { this.SetOperations(b); }
 
 		EvdeFen.Sql.SqlTable GetTargetTable() { return this.GetTable(); }
 	}

@@ -225,13 +225,11 @@ namespace SqlFunctions
 		ItemList<ColumnNode> Sg() { return this.AsNodeList(); }
 	}
 
-	/// <summary>The call keyword's names for a formatter's header (pK), its formatting of a record (UJ) and its footer (Bo),
+	/// <summary>The call keyword's names for a formatter's header (pK), its formatting of a record (FormatTable) and its footer (Bo),
 	/// as the keyword writes each to the response.</summary>
 	internal partial interface Formatter
 	{
 		string pK(DataRow2 row, string[] parameters) { return this.GetHeader(row, parameters); }
-
-		string UJ(DataRow2 row) { return this.FormatTable(row); }
 
 		string Bo() { return this.GetFooter(); }
 	}
@@ -263,12 +261,10 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The include keyword's script block (lo: GetResource, pushed on the segments) and its run in a request context
-	/// (WA: Apply).</summary>
+	/// (Apply).</summary>
 	internal partial interface ContextLoader
 	{
 		ScriptBlock lo() { return this.GetResource(); }
-
-		void WA(RequestContext context) { this.Apply(context); }
 	}
 
 	internal sealed partial class ByteCodec
@@ -321,14 +317,10 @@ namespace SqlFunctions
 	}
 
 	/// <summary>A column node's value as CriteriaTerm writes it back as a literal: whether it is SQL NULL (yy: IsNull), its type
-	/// code (yJ: GetTypeCode, the DbType code that SqlValue takes) and its value (JA: GetValue), a column node being a value.</summary>
+	/// code (GetTypeCode, the DbType code that SqlValue takes) and its value (GetValue), a column node being a value.</summary>
 	internal partial interface ColumnNode
 	{
 		bool yy() { return this.IsNull(); }
-
-		int yJ() { return this.GetTypeCode(); }
-
-		object JA() { return this.GetValue(); }
 	}
 
 	/// <summary>An operation a script calls (OperationCall): its description, which the call puts in its result when it has one
@@ -343,12 +335,10 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The table of the cache database (VirtualDataAccess, its implementer: FindTable), as the bulk rows' changes find
-	/// the table they apply to (IA).</summary>
+	/// the table they apply to.</summary>
 	internal partial interface CacheAccess
 	{
 		ColumnMap2 FindTable(SqlTable table);
-
-		ColumnMap2 IA(SqlTable table) { return this.FindTable(table); }
 	}
 
 	/// <summary>A change reader of a replication (change tracking, CDC, binlog, flashback): its changes for a statement (yK:
@@ -377,25 +367,20 @@ namespace SqlFunctions
 
 		/// <summary>The rows that an operation called by name gives for an input item (OperationContext.QueryItems, its only
 		/// member of a name and an item giving rows), as MirorelUtils.QueryDatabaseScript runs the host's internal database
-		/// operation (pp).</summary>
+		/// operation.</summary>
 		DataRow2[] QueryItems(string operation, DataRow2 inputItem);
-
-		DataRow2[] pp(string operation, DataRow2 inputItem) { return this.QueryItems(operation, inputItem); }
 	}
 
-	/// <summary>The listener of a script iterator's state (PageSlot, its implementer: OnStateChanged), told each new state (qJ).</summary>
+	/// <summary>The listener of a script iterator's state (PageSlot, its implementer: OnStateChanged), told each new state.</summary>
 	internal partial interface IPageEventSink
 	{
 		void OnStateChanged(int newState);
-
-		void qJ(int state) { this.OnStateChanged(state); }
 	}
 
 	/// <summary>A file opened for writing with a mode (OpenStreamWithMode, as the file cache opens its stream "wf"; hl is
-	/// OpenStream), as the secure file writer opens "fw" or "fw+" (hE).</summary>
+	/// OpenStream), as the secure file writer opens "fw" or "fw+".</summary>
 	internal partial interface IFileService
 	{
-		System.IO.Stream hE(string path, string mode, bool truncate) { return this.OpenStreamWithMode(path, mode, truncate); }
 	}
 
 	internal partial class ProviderConnection2

@@ -52,19 +52,13 @@ namespace SqlFunctions
 
 namespace SqlFunctions
 {
-	/// <summary>ColumnNode's names in the conditions and the distinct operator: its column name (CD: "*" for all), its table
-	/// (CK: whose alias the column equivalences compare), the expression it stands for (CF: the criteria's literal or column
+	/// <summary>ColumnNode's names in the conditions and the distinct operator: its column name (GetColumnName: "*" for all), its table
+	/// (GetTable2: whose alias the column equivalences compare), the expression it stands for (GetOriginalExpression: the criteria's literal or column
 	/// expression, the left side of a WHERE term) and its order against another value (K, CompareValue, which both
 	/// implementers hold).</summary>
 	internal partial interface ColumnNode
 	{
 		int CompareValue(IComparableValue other, IQuerySettings settings);
-
-		string CD() { return this.GetColumnName(); }
-
-		EvdeFen.Sql.SqlTable CK() { return this.GetTable2(); }
-
-		EvdeFen.Sql.SqlExpression CF() { return this.GetOriginalExpression(); }
 
 		int K(ColumnNode other, IQuerySettings settings) { return this.CompareValue((IComparableValue)other, settings); }
 	}

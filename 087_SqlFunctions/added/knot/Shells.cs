@@ -27,14 +27,12 @@ namespace SqlFunctions
 		void EmitCode(CodeBuilder builder) { this.WU(builder); }
 	}
 
-	/// <summary>The receiver of the rows and events that a script feed produces: Nq takes an item of output (the copy that
+	/// <summary>The receiver of the rows and events that a script feed produces: AddStatement takes an item of output (the copy that
 	/// a flush keyword or an escape-cache block hands it, marked writable so that it is written, not skipped), as
-	/// StatementCollector's AddStatement does.</summary>
+	/// StatementCollector's does.</summary>
 	internal interface FeedSink
 	{
 		void AddStatement(DataRow2 item);
-
-		void Nq(DataRow2 item) { this.AddStatement(item); }
 	}
 
 	/// <summary>A bulk transfer of rows into a cache or replication table: the rows of a result written to a table under

@@ -326,7 +326,7 @@ namespace SqlFunctions
 				// Directory
 				if (StringUtil2.cF(vfs.KR(scriptWatchFile, ""), "dir"))
 				{
-					CacheEntryInfo[] contents = vfs.CV(scriptWatchFile, "*", "");
+					CacheEntryInfo[] contents = vfs.ListEntries(scriptWatchFile, "*", "");
 					for (int j = 0; contents != null && j < contents.Length; j++)
 					{
 						string file = contents[j].FilePath;

@@ -18,7 +18,7 @@ namespace SqlFunctions
 				MirorelItemAdapter endBlock = new MirorelItemAdapter(mirorelBlock);
 				endBlock.SetWritable(true);
 				// <escape-cache> just acts as another <section-break> keyword.
-				sink.Nq(endBlock);
+				sink.AddStatement(endBlock);
 			}
 		}
 	}

@@ -602,7 +602,7 @@ namespace SqlFunctions {
 			if (Formatter != null && ResponseWriter != null) {
 				try {
 					// Formats a clone so the template cannot change the record that is then saved.
-					string formatted = Formatter.UJ(new SqlFunctions.MirorelItemAdapter(SqlFunctions.AttributeItem.Clone(Wj, false)));
+					string formatted = Formatter.FormatTable(new SqlFunctions.MirorelItemAdapter(SqlFunctions.AttributeItem.Clone(Wj, false)));
 					if (!SqlFunctions.MirorelUtils.IsBlank(formatted)) {
 						ResponseWriter.WI(SqlFunctions.ByteCodec.v(formatted));
 					}

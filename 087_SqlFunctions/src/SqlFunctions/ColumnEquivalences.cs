@@ -65,7 +65,7 @@ namespace SqlFunctions
           HashSet<ColumnReference> set = sets.Current;
           foreach (ColumnReference member in set) {
             ColumnNode candidate = member.b();
-            if (StringUtil.NamesEqual(candidate.CD(), node.CD()) && StringUtil.NamesEqual(candidate.CK().GetAlias(), node.CK().GetAlias())) {
+            if (StringUtil.NamesEqual(candidate.GetColumnName(), node.GetColumnName()) && StringUtil.NamesEqual(candidate.GetTable2().GetAlias(), node.GetTable2().GetAlias())) {
               matchSet = set;
               match = candidate;
               break;
@@ -77,7 +77,7 @@ namespace SqlFunctions
         return null;
       foreach (ColumnReference member in matchSet) {
         ColumnNode other = member.b();
-        if (match != other && StringUtil.NamesEqual(other.CK().GetAlias(), table.GetAlias()))
+        if (match != other && StringUtil.NamesEqual(other.GetTable2().GetAlias(), table.GetAlias()))
           return other;
       }
       return null;

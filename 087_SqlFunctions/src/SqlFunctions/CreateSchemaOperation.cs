@@ -109,7 +109,7 @@ namespace SqlFunctions
             DataRow2 attributes = properties.Bq();
             // Every "rsdattr:" input becomes a schema attribute with that prefix removed, e.g.
             // "rsdattr:foo" gives attribute "foo".
-            foreach (String key in properties.BB().UK("rsdattr:*"))
+            foreach (String key in properties.BB().GetNames("rsdattr:*"))
             {
                 attributes.pU(StringHelper.Y(key, "rsdattr:".Length), properties.No(key));
             }

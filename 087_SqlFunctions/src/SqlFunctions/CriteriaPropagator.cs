@@ -65,7 +65,7 @@ namespace SqlFunctions
               HashSet<ColumnReference> set = sets.Current;
               TextBuilder text = new TextBuilder();
               foreach (ColumnReference member in set) {
-                text.oS(member.GetAlias2()).oS(".").oS(member.b().CD()).oS(" : ");
+                text.oS(member.GetAlias2()).oS(".").oS(member.b().GetColumnName()).oS(" : ");
               }
               Console.Out.WriteLine(text);
             }

@@ -52,12 +52,12 @@ namespace SqlFunctions
         return null;
       // A ready-made expression from the node wins; otherwise a literal is built, with a SQL NULL
       // value when yy() is true.
-      EvdeFen.Sql.SqlExpression expression = node.CF();
+      EvdeFen.Sql.SqlExpression expression = node.GetOriginalExpression();
       if (expression != null)
         return expression;
       expression = node.yy()
           ? (EvdeFen.Sql.SqlExpression) new EvdeFen.Sql.SqlValueExpression(EvdeFen.Sql.SqlValue.GetNullValueInstance())
-          : (EvdeFen.Sql.SqlExpression) new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(node.yJ(), node.JA(), null));
+          : (EvdeFen.Sql.SqlExpression) new EvdeFen.Sql.SqlValueExpression(new EvdeFen.Sql.SqlValue(node.GetTypeCode(), node.GetValue(), null));
       return expression;
     }
     /// <summary>

@@ -21,7 +21,7 @@ namespace SqlFunctions
 
         public override void ReplaceTerm(ChildNode oldTerm, ChildNode newTerm)
         {
-            if (newTerm != null && newTerm is ColumnNode && StringUtil.NamesEqual(((ColumnNode)newTerm).CD(), "*"))
+            if (newTerm != null && newTerm is ColumnNode && StringUtil.NamesEqual(((ColumnNode)newTerm).GetColumnName(), "*"))
             {
                 throw new Exception("Incorrect syntax near '*': " + GetSourceName());
             }

@@ -545,9 +545,9 @@ namespace SqlFunctions {
                         }
                     }
                     DataRow2 row = SessionFactory.CreateSession();
-                    row.UF(true);    //Valid Row
-                    row.UN(cInfoIndex);
-                    row.UU(valParam);
+                    row.SetDirty(true);    //Valid Row
+                    row.SetAttributes(cInfoIndex);
+                    row.SetValues(valParam);
                     manager.InsertRows(table, row);
                 }
                 return ExecuteAndSumRows(SqlParser.Parse(BuildInsertSelectSql(columns, null)), null);

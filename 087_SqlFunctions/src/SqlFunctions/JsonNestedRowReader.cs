@@ -213,9 +213,9 @@ namespace SqlFunctions
 			{
 				this.EnsurePageRequested();
 				DataRow2 row = base.Context.Bg();
-				row.UF(true);
-				row.UU(this.ElementPath.a());
-				row.UN(this.ElementPath.w());
+				row.SetDirty(true);
+				row.SetValues(this.ElementPath.a());
+				row.SetAttributes(this.ElementPath.w());
 				if (this.indexMode == 2 && !StringUtil2.ge(this.outerPrefix) && (this.outerValueOrdinal < 0 || StringUtil2.ge(row.UM(this.outerValueOrdinal))))
 				{
 					outerValues = (row.gR() as ObjectList);
@@ -238,7 +238,7 @@ namespace SqlFunctions
 			if (!emitted && this.DocumentEnded && this.OuterValueEnabled)
 			{
 				DataRow2 outerRow = base.Context.Bg();
-				outerRow.UF(true);
+				outerRow.SetDirty(true);
 				if (outerValues != null)
 				{
 					SynchronizedHashtable columns = this.ElementPath.w();
@@ -261,15 +261,15 @@ namespace SqlFunctions
 						outerValues.Add(null);
 					}
 					outerValues.ReplaceAt(num, "true");
-					outerRow.UU(outerValues);
+					outerRow.SetValues(outerValues);
 				}
 				else
 				{
 					this.ElementPath.i("/json/@isoutervalue", "@isoutervalue", "true");
 					this.ElementPath.L();
-					outerRow.UU(this.ElementPath.a());
+					outerRow.SetValues(this.ElementPath.a());
 				}
-				outerRow.UN(this.ElementPath.w());
+				outerRow.SetAttributes(this.ElementPath.w());
 				if (this.ItemSink == null)
 				{
 					base.Context.BW();

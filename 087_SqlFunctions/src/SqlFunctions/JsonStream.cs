@@ -590,9 +590,9 @@ namespace SqlFunctions
 				// sees the first value before any rows.
 				EnsurePageRequested();
 				DataRow2 row = Context.Bg();
-				row.UF(true);
-				row.UU(ElementPath.DequeueRow());
-				row.UN(ElementPath.GetColumnMap());
+				row.SetDirty(true);
+				row.SetValues(ElementPath.DequeueRow());
+				row.SetAttributes(ElementPath.GetColumnMap());
 				used = true;
 				if (ItemSink == null)
 				{
@@ -612,9 +612,9 @@ namespace SqlFunctions
 				// The pop is forced so the root values become a dequeuable row, even though no
 				// element path was entered.
 				ElementPath.ForcePopPath();
-				row.UF(true);
-				row.UN(ElementPath.GetColumnMap());
-				row.UU(ElementPath.DequeueRow());
+				row.SetDirty(true);
+				row.SetAttributes(ElementPath.GetColumnMap());
+				row.SetValues(ElementPath.DequeueRow());
 				if (ItemSink == null)
 				{
 					Context.BW();

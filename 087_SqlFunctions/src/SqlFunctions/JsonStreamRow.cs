@@ -503,9 +503,9 @@ namespace SqlFunctions
 			while (RowStack.HasPendingRows())
 			{
 				DataRow2 row = Context.Bg();
-				row.UF(true);
-				row.UU(RowStack.DequeueRow());
-				row.UN(RowStack.GetColumnMap());
+				row.SetDirty(true);
+				row.SetValues(RowStack.DequeueRow());
+				row.SetAttributes(RowStack.GetColumnMap());
 				if (RowSink == null)
 				{
 					Context.BW();
@@ -524,8 +524,8 @@ namespace SqlFunctions
 				while (ColumnStack.HasPendingRows())
 				{
 					DataRow2 row = Context.Bg();
-					row.UF(true);
-					row.UU(ColumnStack.DequeueRow());
+					row.SetDirty(true);
+					row.SetValues(ColumnStack.DequeueRow());
 
 					// For end-state rows, the column map is rebuilt from the headers. Mapped names
 					// found in the row's own map are added only when the row has more columns than
@@ -558,11 +558,11 @@ namespace SqlFunctions
 							}
 						}
 
-						row.UN(cols);
+						row.SetAttributes(cols);
 						ColumnStack.SetColumnMap(cols);
 					}
 
-					row.UN(ColumnStack.GetColumnMap());
+					row.SetAttributes(ColumnStack.GetColumnMap());
 
 					if (RowSink == null)
 					{

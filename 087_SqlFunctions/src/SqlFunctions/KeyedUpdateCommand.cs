@@ -807,7 +807,7 @@ namespace SqlFunctions
 				{
 					rowValues.Clear();
 					DataRow2 row = SessionFactory.CreateSession();
-					row.UF(true);
+					row.SetDirty(true);
 
 					var values = (ObjectList)template.Clone();
 					for (var i = 0; i < keyRows.GetColumnCount(); i++)
@@ -819,8 +819,8 @@ namespace SqlFunctions
 						values.Add(value2);
 					}
 
-					row.UN(columnIndexes);
-					row.UU(values);
+					row.SetAttributes(columnIndexes);
+					row.SetValues(values);
 
 					updateTable.InsertRows(Table, row);
 					num++;
@@ -885,7 +885,7 @@ namespace SqlFunctions
 				{
 					rowValues.Clear();
 					var row = SessionFactory.CreateSession();
-					row.UF(true);
+					row.SetDirty(true);
 					var values = (ObjectList)template.Clone();
 					var slot = 0;
 					for (var i = 0; i < rows.GetColumnCount(); i++)
@@ -906,8 +906,8 @@ namespace SqlFunctions
 						values.ReplaceAt(slot, BatchValidator.ApplyNullPolicy(value2, GetNullValueCode()));
 						slot++;
 					}
-					row.UN(columnIndexes);
-					row.UU(values);
+					row.SetAttributes(columnIndexes);
+					row.SetValues(values);
 
 					updateTable.InsertRows(Table, row);
 					num++;

@@ -569,7 +569,7 @@ namespace SqlFunctions
 				DictionaryAccess.n(syncRoot);
 				if (stateListener != null)
 				{
-					stateListener.qJ(state);
+					stateListener.OnStateChanged(state);
 				}
 			}
 		}

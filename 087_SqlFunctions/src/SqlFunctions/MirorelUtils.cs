@@ -1048,7 +1048,7 @@ namespace SqlFunctions {
 				DataRow2 parameters = ((ConnectionProperties) context).Bq();
 				parameters.pU("type", "database");
 				parameters.pU("script", script);
-				DataRow2[] rows = ((ConnectionProperties) context).pp(RequestHost.internalValue, parameters);
+				DataRow2[] rows = ((ConnectionProperties) context).QueryItems(RequestHost.internalValue, parameters);
 				if (rows != null && rows.Length != 0 && rows[0] != null) {
 					return rows[0].UM("data");
 				}

@@ -26,7 +26,7 @@ namespace SqlFunctions
 			string operationName = properties.No("OperationName");
 			if (StringUtil2.co("GetOAuthAccessToken", operationName))
 			{
-				properties.pC(new OAuthAccessTokenAuthenticator(), settings);
+				properties.InvokeWithItem(new OAuthAccessTokenAuthenticator(), settings);
 				return;
 			}
 			if (StringUtil2.co("GetOAuthAuthorizationUrl", operationName))
@@ -50,7 +50,7 @@ namespace SqlFunctions
 						}
 					}
 				}
-				properties.pC(new OAuthAuthorizationUrlAuthenticator(), settings);
+				properties.InvokeWithItem(new OAuthAuthorizationUrlAuthenticator(), settings);
 				return;
 			}
 			if (!StringUtil2.co("RefreshOAuthAccessToken", operationName))
@@ -61,7 +61,7 @@ namespace SqlFunctions
 			{
 				settings.pU("oauthrefreshtoken", properties.No("oauthrefreshtoken"));
 			}
-			properties.pC(new OAuthRefreshTokenAuthenticator(), settings);
+			properties.InvokeWithItem(new OAuthRefreshTokenAuthenticator(), settings);
 		}
 
 		public string GetRedirectUrl()

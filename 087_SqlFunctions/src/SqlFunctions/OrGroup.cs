@@ -203,7 +203,7 @@ namespace SqlFunctions
     /// </summary>
     public string ToWhereText()
     {
-      EvdeFen.Sql.SqlExpression columnExpression = GetColumn().b().CF();
+      EvdeFen.Sql.SqlExpression columnExpression = GetColumn().b().GetOriginalExpression();
       EvdeFen.Sql.SqlConditionNode condition = null;
       EvdeFen.Sql.SqlConditionNode disjunction = null;
       using (ItemEnumerator2<AndGroup> groups = i()) {

@@ -33,7 +33,7 @@ namespace SqlFunctions {
 			this.finished = false;
 			this.startTime = SystemHelpers.NowUnixMillis();
 			this.pendingMessages = new Queue<string>();
-			this.services.pM("pageprovider", this);
+			this.services.SetRawProperty("pageprovider", this);
 		}
 		public ItemList<DataRow2> GetFailed() {
 			return this.schemaResult;

@@ -78,9 +78,9 @@ namespace SqlFunctions
             this.pageOffset = 0;
             this.pageSize = -1;
             this.dataProvider = data;
-            this.dataProvider.services.pM("pageprovider", this);
+            this.dataProvider.services.SetRawProperty("pageprovider", this);
             this.countProvider = count;
-            this.countProvider.services.pM("pageprovider", this);
+            this.countProvider.services.SetRawProperty("pageprovider", this);
             this.connection = conn;
             this.duplicateKeys = new TypedHashtable<string, string>();
             this.duplicateCheckCount = StringUtil2.z(this.connection.GetConnectionProperty("DUPLICATECHECKCOUNT"), MaxDuplicateCheckCount);

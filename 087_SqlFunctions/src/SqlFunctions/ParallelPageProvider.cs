@@ -171,8 +171,8 @@ namespace SqlFunctions
 			{
 				RequestOptions options = new RequestOptions(this.statement, context.Query, context.ElapsedTicks, context.Flags, context.State, context.Operation, context.Mode, null);
 				context.Services = context.Executor.j(options, null);
-				context.Services.pM("statestore", this.services.UR("statestore"));
-				context.Services.pM("pageprovider", this);
+				context.Services.SetRawProperty("statestore", this.services.UR("statestore"));
+				context.Services.SetRawProperty("pageprovider", this);
 			}
 			catch (ProviderException ex)
 			{

@@ -350,7 +350,7 @@ namespace SqlFunctions
                 ConditionProcessor dt = masterrow == null ? CreateAppliedProcessor(pq, appX) : CreateRowProcessor(pq, appX, masterrow);
                 if (dt != null)
                 {
-                    pqreq.hJ(dt);
+                    pqreq.SetOperations(dt);
                 }
                 asyncExec = true;
             }

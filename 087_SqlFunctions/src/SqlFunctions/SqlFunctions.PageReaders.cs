@@ -325,7 +325,7 @@ namespace SqlFunctions
       if (location != null)
       {
         ConnectionProperties request = manager.BuildRequest(options, null);
-        request.pM("statestore", base.services.UR("statestore"));
+        request.SetRawProperty("statestore", base.services.UR("statestore"));
         manager.ExecuteFileLoad(request, location);
       }
     }
@@ -705,7 +705,7 @@ namespace SqlFunctions
         if (location != null)
         {
           ConnectionProperties request = manager.BuildRequest(options, null);
-          request.pM("statestore", services.UR("statestore"));
+          request.SetRawProperty("statestore", services.UR("statestore"));
           manager.ExecuteFileLoad(request, location);
         }
       }
@@ -978,7 +978,7 @@ namespace SqlFunctions
       }
       // The page pool is published on the context under BufferName so the request side can fill
       // it.
-      context.pM(BufferName, pagePool);
+      context.SetRawProperty(BufferName, pagePool);
     }
 
     public IPositionTracker GetTracker()

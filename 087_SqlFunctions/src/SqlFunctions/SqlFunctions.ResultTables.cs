@@ -60,9 +60,9 @@ namespace SqlFunctions {
 				}
 				try {
 					DataRow2 row = session.Bg();
-					row.UF(true);
-					row.UN(columnMap);
-					row.UU(Values);
+					row.SetDirty(true);
+					row.SetAttributes(columnMap);
+					row.SetValues(Values);
 					session.BW();
 				} catch (ProviderException e) {
 					LastError = e;

@@ -378,13 +378,13 @@ namespace SqlFunctions
         }
         if (this.IsJsonOutput())
         {
-          elementRow.UF(true);
-          elementRow.UU((ObjectList) this.Records.Fetch(index));
-          elementRow.UN(columnMap);
+          elementRow.SetDirty(true);
+          elementRow.SetValues((ObjectList) this.Records.Fetch(index));
+          elementRow.SetAttributes(columnMap);
         }
         else
         {
-          elementRow.UD("*");
+          elementRow.SetContext("*");
           DataRow2 target = this.RecordSink.Bq();
           ItemEnumerator object1 = columnMap.GetKeyReader();
           ObjectList parent = (ObjectList) this.Records.Fetch(index);
@@ -401,7 +401,7 @@ namespace SqlFunctions
                 target.pU(key, (string) parent.Fetch(int32_1));
             }
           }
-          elementRow.Ut(target);
+          elementRow.CopyFrom(target);
         }
         if (this.ResultSink == null)
         {

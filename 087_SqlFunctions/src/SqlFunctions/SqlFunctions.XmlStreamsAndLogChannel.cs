@@ -860,10 +860,10 @@ namespace SqlFunctions {
 			while (ResultWriter.HasPendingRows()) {
 				DataRow2 row = EventPool.Bg();
 
-				row.UF(true);
+				row.SetDirty(true);
 
-				row.UU(ResultWriter.DequeueRow());
-				row.UN(ResultWriter.GetColumnMap());
+				row.SetValues(ResultWriter.DequeueRow());
+				row.SetAttributes(ResultWriter.GetColumnMap());
 
 				if (EventSink == null) {
 					EventPool.BW();

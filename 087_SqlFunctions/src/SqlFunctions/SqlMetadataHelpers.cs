@@ -1056,7 +1056,7 @@ namespace SqlFunctions {
 				
 				// The overrides form a flat list of name and value pairs. An attribute with
 				// several values is joined with commas.
-				string[] attributes = entry.UK("info:*");
+				string[] attributes = entry.GetNames("info:*");
 				
 				for (int attrIter = 0; attrIter < attributes.Length; attrIter++) {
 				
@@ -1085,7 +1085,7 @@ namespace SqlFunctions {
 					connectionPropertyOverrides.Add(value);
 				}
 				
-				string[] otherAttributes = entry.UK("other:*");
+				string[] otherAttributes = entry.GetNames("other:*");
 				
 				for (int otherAttrIter = 0; otherAttrIter < otherAttributes.Length; otherAttrIter++) {
 					connectionPropertyOverrides.Add(otherAttributes[otherAttrIter]);

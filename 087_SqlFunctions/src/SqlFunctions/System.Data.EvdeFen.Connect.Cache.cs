@@ -134,7 +134,7 @@ namespace SqlFunctions
 			if (location.Access is CacheAccess)
 			{
                 CacheAccess table2 = (CacheAccess)location.Access;
-				ColumnMap2 map = table2.IA(location.Table);
+				ColumnMap2 map = table2.FindTable(location.Table);
 				if (map == null)
 				{
 					throw new ProviderException("", ErrorFactory2.b("The table [{0}] does not exist.", new Object[] { table.GetName() }));
@@ -476,7 +476,7 @@ namespace SqlFunctions
 		private void InsertIntoVirtualTable(TableLocation location, DataRow2 row)
 		{
             CacheAccess table = (CacheAccess)location.Access;
-			ColumnMap2 map = table.IA(location.Table);
+			ColumnMap2 map = table.FindTable(location.Table);
 			if (map == null)
 			{
 				throw new ProviderException("", ErrorFactory2.b("The table [{0}] does not exist.", new Object[] { location.Table.GetName() }));

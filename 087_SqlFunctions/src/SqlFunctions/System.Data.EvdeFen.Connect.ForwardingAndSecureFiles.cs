@@ -559,7 +559,7 @@ namespace SqlFunctions {
                 string mode = parAppend ? "fw+" : "fw";
                 // When not appending, the last argument is true and the mode is "fw"; appending
                 // uses "fw+".
-                return WrapForWrite(file.hE(parFileName, mode, !parAppend), info, parLevel);
+                return WrapForWrite(file.OpenStreamWithMode(parFileName, mode, !parAppend), info, parLevel);
             }catch(ProviderException){
                 throw;
             }catch(System.Exception ex){

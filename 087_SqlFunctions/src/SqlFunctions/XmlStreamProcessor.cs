@@ -486,9 +486,9 @@ namespace SqlFunctions {
             while(this.xmlWriter.HasPendingRows()) {
                 this.BindPageProvider();
                 DataRow2 j = this.resultBuilder.Bg();
-                j.UF(true);
-                j.UU(this.xmlWriter.DequeueRow());
-                j.UN(this.xmlWriter.GetColumnMap());
+                j.SetDirty(true);
+                j.SetValues(this.xmlWriter.DequeueRow());
+                j.SetAttributes(this.xmlWriter.GetColumnMap());
                 i = true;
                 if(this.resultHandler == null) {
                     this.resultBuilder.BW();
@@ -500,9 +500,9 @@ namespace SqlFunctions {
                 DataRow2 k = this.resultBuilder.Bg();
                 this.xmlWriter.AddColumnValue("/@isoutervalue", "@isoutervalue", "true");
                 this.xmlWriter.ForcePopPath();
-                k.UF(true);
-                k.UN(this.xmlWriter.GetColumnMap());
-                k.UU(this.xmlWriter.DequeueRow());
+                k.SetDirty(true);
+                k.SetAttributes(this.xmlWriter.GetColumnMap());
+                k.SetValues(this.xmlWriter.DequeueRow());
                 if(this.resultHandler == null) {
                     this.resultBuilder.BW();
                 } else {

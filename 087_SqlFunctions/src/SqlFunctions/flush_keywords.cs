@@ -523,7 +523,7 @@ namespace SqlFunctions
 				context.options.Segments.r(loader.lo());
 				try
 				{
-					loader.WA(child);
+					loader.Apply(child);
 					if (stream is OutputCapture)
 					{
 						byte[] array = ((OutputCapture)stream).b();
@@ -940,7 +940,7 @@ namespace SqlFunctions
 				{
 					adapter2 = new MirorelItemAdapter(copy);
 				}
-				this.feedSink.Nq(adapter2);
+				this.feedSink.AddStatement(adapter2);
 				return;
 			}
 			if (this.listener != null)
@@ -1193,7 +1193,7 @@ namespace SqlFunctions
 					row.pU(AuthParameterNames.AllowedUsersKey, allowedUsers);
 					row.pU(AuthParameterNames.AllowedRolesKey, allowedRoles);
 					row.pU(AuthParameterNames.IsWebServerUserKey, "true");
-					DataRow2[] results = connection.ho(RequestHost.emptyValue, row, connection.BI());
+					DataRow2[] results = connection.QueryItemsWithInput(RequestHost.emptyValue, row, connection.GetOutputItem());
 					if (results != null && results.Length != 0)
 					{
 						DataRow2 first = results[0];
@@ -1253,7 +1253,7 @@ namespace SqlFunctions
 							loginRow.pU(AuthParameterNames.AuthMethodKey, str);
 							loginRow.pU(AuthParameterNames.AuthTokenKey, authToken);
 							loginRow.pU(AuthParameterNames.AuthTokenFromUrlKey, tokenFromUrl.ToString() ?? "");
-							DataRow2[] loginResults = connection.ho(RequestHost.fallbackValue, loginRow, connection.BI());
+							DataRow2[] loginResults = connection.QueryItemsWithInput(RequestHost.fallbackValue, loginRow, connection.GetOutputItem());
 							if (loginResults != null && loginResults.Length != 0)
 							{
 								DataRow2 loginResult = loginResults[0];
@@ -1298,7 +1298,7 @@ namespace SqlFunctions
 							checkRow.pU(AuthParameterNames.AllowedUsersKey, allowedUsers);
 							checkRow.pU(AuthParameterNames.AllowedRolesKey, allowedRoles);
 							checkRow.pU(AuthParameterNames.IsWebServerUserKey, "false");
-							DataRow2[] checkResults = connection.ho(RequestHost.emptyValue, checkRow, connection.BI());
+							DataRow2[] checkResults = connection.QueryItemsWithInput(RequestHost.emptyValue, checkRow, connection.GetOutputItem());
 							if (checkResults != null && checkResults.Length != 0)
 							{
 								DataRow2 checkResult = checkResults[0];
