@@ -6,7 +6,7 @@ namespace SqlFunctions
 
 	internal partial interface IQuerySettings
 	{
-		/// <summary>The plan's execution settings (GetProvider), under the S-names of the family (SF, SK, St, SC, ...), as 088's
+		/// <summary>The plan's execution settings (GetProvider), under a short S-name like SK and SR, as 088's
 		/// twin SelectRewriter2 asks GetJoinState() (a QueryOptionsBase) and 089's SqlQueryRewriter GetOrderBy() (a
 		/// QueryOptions) at the same places (Critaria.BuildColumnGroup, QueryPlanner.BuildParsers): ExecSettings' twins.</summary>
 		ExecSettings Sx() { return this.GetProvider(); }
