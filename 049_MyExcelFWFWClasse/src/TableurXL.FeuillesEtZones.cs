@@ -502,7 +502,7 @@ namespace MyExcel.FW.FW.Classe
 			return feuille;
 		}
 
-#if DOUBLON // the form that the class calls is TableurXL.14.cs's, which also filters out macro and hidden names
+#if DOUBLON // the form that the class calls is TableurXL.Enumerations.cs's, which also filters out macro and hidden names
 		IEnumerable<Excel.Name> EnumerateNames(string nomFeuille)
 		{
 			return nomFeuille.ExtendSelectNotNull(nomFeuille => ((ExcelWorksheetWrapper)GetFeuille(nomFeuille)).GetExcelWorksheet().Names.Cast<Excel.Name>());
