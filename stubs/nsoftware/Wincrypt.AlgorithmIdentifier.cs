@@ -1,6 +1,6 @@
 // Stand-in for a Win32 certificate structure of nsoftware.Sys.Internal.Public (wincrypt.h: CRYPT_ALGORITHM_IDENTIFIER,
 // an algorithm's object identifier and its parameters), which 088's native signing buffer (DataAccess.12.cs) embeds;
-// the fields in the native order, as Wincrypt.ga3.cs's.
+// the fields in the native order, as Wincrypt.cs's.
 using System;
 
 namespace nsoftware.Sys.Internal.Public
