@@ -466,7 +466,7 @@ namespace EvdeFen.Sql
 			return groups;
 		}
 
-		// Also SqlUtilities.CheckQuerySemantic's test of a WHERE clause (connect/SqlBuilder.c11b.knot.cs).
+		// Also SqlUtilities.CheckQuerySemantic's test of a WHERE clause (connect/SqlBuilder.CrossApply.cs).
 		internal static bool HasAggregate(SqlExpression e)
 		{
 			if (e is SqlFormulaColumn f)

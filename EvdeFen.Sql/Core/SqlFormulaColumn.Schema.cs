@@ -2,8 +2,8 @@ namespace EvdeFen.Sql
 {
 	public partial class SqlFormulaColumn
 	{
-		/// <summary>The schema written before the function's name (schema.name), else null (moved from connect/SqlFormulaColumn.connect7.knot.cs:
-		/// 088's ColumnOrderingModifier reads it in the build).</summary>
+		/// <summary>The schema written before the function's name (schema.name), else null
+		/// (088's ColumnOrderingModifier reads it).</summary>
 		public string GetSchema()
 		{
 			int dot = GetName() == null ? -1 : GetName().LastIndexOf('.');

@@ -1,6 +1,6 @@
 namespace EvdeFen.Sql
 {
-	/// <summary>SqlTable's constructors that 088's AliasLengthLimiter and DefaultSchemaQualifier (in the build) and the knots call.</summary>
+	/// <summary>SqlTable's constructors that 088's AliasLengthLimiter and DefaultSchemaQualifier call.</summary>
 	public partial class SqlTable
 	{
 		/// <summary>A derived table (a query standing as a table) under a name and an alias.</summary>
@@ -13,12 +13,12 @@ namespace EvdeFen.Sql
 		{
 		}
 
-		/// <summary>The same without CROSS APPLY and PIVOT (moved from connect/SqlEngine.connect8.knot.cs: DefaultSchemaQualifier).</summary>
+		/// <summary>The same without CROSS APPLY and PIVOT (DefaultSchemaQualifier).</summary>
 		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join, SqlTable nestedJoin, SqlQueryStatement query, SqlTableValues tableValueFunction) : this(catalog, schema, name, alias, join, nestedJoin, query, tableValueFunction, null, null)
 		{
 		}
 
-		/// <summary>A named table with the join that follows it (moved likewise).</summary>
+		/// <summary>A named table with the join that follows it (DefaultSchemaQualifier too).</summary>
 		public SqlTable(string catalog, string schema, string name, string alias, SqlJoin join) : this(catalog, schema, name, alias, join, null, null, null, null, null)
 		{
 		}
