@@ -10,7 +10,7 @@ namespace EvdeFen.Sql
 	/// double (8) or decimal (7) of its table is written in the connection's culture when that differs from the invariant
 	/// culture; with the connection's AllowNormalizeBitAsBool, a 0 or 1 compared with a bit column (3) of the columns given
 	/// becomes false or true. A node is rebuilt only when its text changes; parameters and NULL values stay. Each driver's
-	/// BitNormalizer gives its connection's answers (the four members below). In the build since bringin11.
+	/// BitNormalizer gives its connection's answers (the four members below).
 	/// </summary>
 	public abstract class LiteralNormalizer : SqlModifier
 	{

@@ -3,7 +3,7 @@ namespace EvdeFen.Sql
 	/// <summary>
 	/// USE name: the statement that 087's UseStatement and 088's StatementR run (088's DataAccess.7 picks its executor by
 	/// GetUseStatement), changing the catalog of a relational data access to the database named. The parser reads it
-	/// (ParseKnotStatement). In the build since bringin11.
+	/// (ParseKnotStatement).
 	/// </summary>
 	public class SqlUseStatement : SqlStatement
 	{

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect9) for the knot: 087's TableNormalizer flattens a FROM clause's joins with it.
+	// 087's TableNormalizer flattens a FROM clause's joins with it.
 	public static partial class AliasHelper
 	{
 		/// <summary>Adds to joins, in order, every join reached from a joined table: those inside its nested join, then its

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>DateValue's name for its formatting by a pattern that the Connect driver's knot calls (the information
-	/// tables' start, modification and run times); in the build since bringin11.</summary>
+	/// tables' start, modification and run times).</summary>
 	public partial class DateValue
 	{
 		public string Bl(string format)

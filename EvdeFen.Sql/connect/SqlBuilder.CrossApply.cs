@@ -3,7 +3,7 @@ using System.Text;
 
 namespace EvdeFen.Sql
 {
-	// Written on 2026-12-14 (connect11b) for the 087 knot, from the callers named on each member; in the build since bringin11.
+	// For the 087 knot's callers named on each member.
 	public partial class SqlBuilder
 	{
 		/// <summary>A CROSS APPLY chain as SQL, each apply with its own leading space: " CROSS APPLY f(args) WITH (col TYPE, ...) AS

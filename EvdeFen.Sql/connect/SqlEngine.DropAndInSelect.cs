@@ -1,4 +1,4 @@
-// Engine members that only 087's and 088's files call (the Connect cycle): in the build since bringin11.
+// Engine members that only 087's and 088's files call (the Connect cycle).
 namespace EvdeFen.Sql
 {
 	public partial class SqlDropStatement

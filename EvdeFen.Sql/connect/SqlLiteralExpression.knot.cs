@@ -1,8 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>A bare word that a function takes as an argument, as ODBC's interval names (SQL_TSI_FRAC_SECOND, ...) of
-	/// TIMESTAMPADD and TIMESTAMPDIFF: neither a column nor a string; its text is read as it stands (Connect driver, 087;
-	/// in the build since bringin11).</summary>
+	/// TIMESTAMPADD and TIMESTAMPDIFF: neither a column nor a string; its text is read as it stands (Connect driver, 087).</summary>
 	public class SqlLiteralExpression : SqlExpression
 	{
 		private string literal;

@@ -1,8 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>The actions of a MERGE (WHEN MATCHED THEN UPDATE SET ..., WHEN NOT MATCHED THEN INSERT ..., DELETE), in
-	/// their order; the clone keeps its own list of them (Connect driver, 087; in the build since
-	/// bringin11).</summary>
+	/// their order; the clone keeps its own list of them (Connect driver, 087).</summary>
 	public partial class SqlMergeStatement
 	{
 		private SqlCollection<SqlMergeOpSpec> mergeOpSpecs = new SqlCollection<SqlMergeOpSpec>();

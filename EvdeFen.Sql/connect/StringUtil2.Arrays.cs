@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect9) for the knot, from the callers named on each member.
+	// For the knot's callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>The texts of a list as an array (LogMinerSourceBase.GetRedoLogfileNames returns the redo log files so;

@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect9c) for the knot, from the callers named on each member.
+	// For the knot's callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>The first lines of the current call stack, which ProviderConnection2 logs when it connects (089's twin

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect8) for the knot, from the callers named on each member.
+	// For the knot's callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>An object of the type (its constructor without arguments), as SchemaConnection makes the test-connection

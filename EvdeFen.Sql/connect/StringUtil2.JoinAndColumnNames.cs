@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect10a) for the knot, from the callers and twins named on each member.
+	// For the knot's callers; each member names its callers and twins.
 	public static partial class StringUtil2
 	{
 		/// <summary>The values joined with the separator, a value that is itself a list giving its own values in place

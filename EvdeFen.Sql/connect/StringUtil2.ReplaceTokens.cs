@@ -7,7 +7,7 @@ using System.Text;
 
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect11a) for 087's knot, from the callers named on each member; in the build since bringin11.
+	// For 087's knot's callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>The text with each "{name}" replaced by the value of that name (ReplicateCommand.QueryMinDate: the

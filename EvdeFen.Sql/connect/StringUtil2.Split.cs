@@ -9,8 +9,7 @@ namespace SqlFunctions
 	/// list on any of its separators (G, as the REST driver's script keywords split their lists: parts trimmed, empty parts
 	/// dropped, a run of separators taken as one; P the same where a backslash escapes the next character; Q with one separator character, a with a separator text), a settings
 	/// name's normal form (Normalize, NormalizeName's lower case: "settings:OutputFormat" reads "outputformat") and the
-	/// lines of the calling stack that a failed query logs (GetStackTraceLines). In the build since
-	/// bringin11.
+	/// lines of the calling stack that a failed query logs (GetStackTraceLines).
 	/// </summary>
 	public static partial class StringUtil2
 	{

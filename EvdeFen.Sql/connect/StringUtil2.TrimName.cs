@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Written on 2026-12-14 (connect10c) for the knot, from the callers and twins named on each member.
+	// For the knot's callers; each member names its callers and twins.
 	public static partial class StringUtil2
 	{
 		/// <summary>A result column's or criteria's name trimmed when trim is set (QueryResultSet's column map, before the

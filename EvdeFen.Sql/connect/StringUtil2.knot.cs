@@ -16,7 +16,7 @@ namespace SqlFunctions
 	/// (Se: "@id" and "id" look up the same procedure parameter), an integer text (gP, IsInteger), the readable helpers
 	/// whose names say their work (SameText, ParseLong, NullToEmpty, DefaultIfNull, TrimChar, ToFloat, ToShort, ToLowerKey,
 	/// FormatOne, FormatMessage, RemoveDuplicates, Base64UrlEncode(String), UrlEncode, Now, AddSeconds, Compare, GetOSName).
-	/// In the build since bringin11, with SafeSubstring and the parameterless statement constructors below.
+	/// SafeSubstring and the parameterless statement constructors below go with them.
 	/// </summary>
 	public static partial class StringUtil2
 	{
