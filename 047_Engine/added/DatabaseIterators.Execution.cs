@@ -129,7 +129,7 @@ internal sealed partial class DatabaseIterators
     }
 
     /// <summary>The end of the run (also of one stopped before any database): it no longer runs, its subscribers are told.</summary>
-    private void io()
+    private void TerminerExecution()
     {
         isRunning = false;
         Finished?.Invoke(this, EventArgs.Empty);
@@ -139,7 +139,7 @@ internal sealed partial class DatabaseIterators
     /// The end of every run: a new table that received the rows replaces the destination (dropped, then the new table
     /// renamed), unless the run was cancelled or asked to stop.
     /// </summary>
-    private void acv()
+    private void FinaliserExecution()
     {
         if (isAborted && childTableName != tableName && !stopRequested && status != ProgressionState.Annuler)
         {
@@ -148,11 +148,11 @@ internal sealed partial class DatabaseIterators
             targetWriter.RenommerTable(childTableName, tableName);
         }
 
-        io();
+        TerminerExecution();
     }
 
     /// <summary>The run was cancelled.</summary>
-    private bool ada() => status == ProgressionState.Annuler;
+    private bool IsAnnule() => status == ProgressionState.Annuler;
 
     /// <summary>The databases of a connection, in their order.</summary>
     private IEnumerable<IReadOnlyBaseDeDonnee> il(ConnexionBaseDeDonnee connexion) => connexion.BaseDeDonnees;
@@ -228,7 +228,7 @@ internal sealed partial class DatabaseIterators
 
             rowIndex++;
             statistics.sp(statistics.sp() + 1);
-            if (ada())
+            if (IsAnnule())
             {
                 return new RetourAvecErreur(false, MyTranslation.FW.Traduction.rs_AnnulerETL, (string)null, false, (string)null);
             }

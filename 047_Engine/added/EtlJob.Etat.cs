@@ -37,11 +37,11 @@ internal sealed partial class EtlJob
 	/// <summary>Name of the step in the messages of an exception.</summary>
 	internal string Bon => RefModele.NomComplet;
 
-	internal Modele ade() => RefModele;
+	internal Modele GetModele() => RefModele;
 
-	internal EnumEtatProgression adf() => _EtatExecution;
+	internal EnumEtatProgression GetEtatExecution() => _EtatExecution;
 
-	internal List<EtlJob> adh() => ListePrecedents;
+	internal List<EtlJob> GetPrecedents() => ListePrecedents;
 
 	internal Chronometre ma() => Chronometre;
 

@@ -26,14 +26,14 @@ internal sealed partial class DatabaseIterators
         {
             return null;
         }
-        // A name rejected by this check ends the call through io() and returns null, so no
+        // A name rejected by this check ends the call through TerminerExecution() and returns null, so no
         // database is touched.
         if (!il(logContext.TableName))
         {
-            io();
+            TerminerExecution();
             return null;
         }
-        if (ada())
+        if (IsAnnule())
         {
             return null;
         }
@@ -73,7 +73,7 @@ internal sealed partial class DatabaseIterators
                                     {
                                         return null;
                                     }
-                                    if (ada())
+                                    if (IsAnnule())
                                     {
                                         return null;
                                     }
@@ -96,7 +96,7 @@ internal sealed partial class DatabaseIterators
                                     errorCount++;
                                 }
                             }
-                            if (ada())
+                            if (IsAnnule())
                             {
                                 return null;
                             }
@@ -123,7 +123,7 @@ internal sealed partial class DatabaseIterators
                                 return null;
                             }
                         }
-                        if (ada())
+                        if (IsAnnule())
                         {
                             return null;
                         }
@@ -143,7 +143,7 @@ internal sealed partial class DatabaseIterators
         finally
         {
             // Runs on every exit, including the early null returns inside the try block.
-            acv();
+            FinaliserExecution();
         }
         // Returns the shared counters on success and also when an exception was reported but did
         // not request a stop.
@@ -202,7 +202,7 @@ internal sealed partial class DatabaseIterators
                     // processed.
                     statistics.sp(statistics.sp() + 1);
                     il(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null), true);
-                    if (ada())
+                    if (IsAnnule())
                     {
                         return new RetourAvecErreur(false, Traduction.rs_AnnulerETL, (string)null, false, (string)null);
                     }
@@ -215,7 +215,7 @@ internal sealed partial class DatabaseIterators
         {
             // An exception raised during cancellation is reported as a cancellation instead of
             // being logged as a failure.
-            if (ada())
+            if (IsAnnule())
             {
                 return new RetourAvecErreur(false, Traduction.rs_AnnulerETL, (string)null, false, (string)null);
             }

@@ -133,7 +133,7 @@ public sealed class ETL : IETLSimple
     {
         // A job that already reached Termine is skipped, so launching again never reloads a
         // model that finished loading.
-        if (job.adf() == EnumEtatProgression.Termine)
+        if (job.GetEtatExecution() == EnumEtatProgression.Termine)
             return;
 
         _nbModelesEnCours++;
@@ -145,35 +145,35 @@ public sealed class ETL : IETLSimple
         if (_schedulesStartDateTime == null)
             _schedulesStartDateTime = _dateLancement;
 
-        var columns = job.ade().GetChampDestinationPourCreerDW();
+        var columns = job.GetModele().GetChampDestinationPourCreerDW();
         // Where filter built fresh and filled from the model; formulas must be generated on it
         // before the lookup tables are assigned below, because the assignment reads the generated
         // filters.
         var whereFilter = new FiltreGroupe("⌂", null);
 
-        job.ade().RemplirFiltreWherePourSelect(whereFilter, null, null, true, false);
-        var havingFilter = job.ade().FiltreHaving;
+        job.GetModele().RemplirFiltreWherePourSelect(whereFilter, null, null, true, false);
+        var havingFilter = job.GetModele().FiltreHaving;
 
         //Filtre de l'ETL :
-        var identifiantChamp = new ContainerGenerateurIdentifiantChamp(job.ade());
+        var identifiantChamp = new ContainerGenerateurIdentifiantChamp(job.GetModele());
         //#52579 VALIDATION ETL AVEC FILTRE SAISIE MANUELLE (NIVEAU 1) - Filtre de l'ETL
-        if (job.ade().ConfigurationETL.ModeInsertion.Valeur.ModeInsertion.IsIn(new[] { EnumModeInsertion.MiseAJourLigneInsertion, EnumModeInsertion.InsertUpdate }))
+        if (job.GetModele().ConfigurationETL.ModeInsertion.Valeur.ModeInsertion.IsIn(new[] { EnumModeInsertion.MiseAJourLigneInsertion, EnumModeInsertion.InsertUpdate }))
         {
-            Filtre z = job.ade().ConfigurationETL.ModeInsertion.Valeur.FiltreETL;
+            Filtre z = job.GetModele().ConfigurationETL.ModeInsertion.Valeur.FiltreETL;
             if (!string.IsNullOrEmpty((z.TexteFormuleTelbeZa).TexteOrigine))
             {
                 z.IsActif = true;
-                ExecutionHelper.GenererFormuleFiltre(z, identifiantChamp, job.ade(), _recuperateur, true, true, EnumTypeExecution.ETL);
+                ExecutionHelper.GenererFormuleFiltre(z, identifiantChamp, job.GetModele(), _recuperateur, true, true, EnumTypeExecution.ETL);
             }
         }
 
-        ConnexionBaseDeDonnee cbd = job.ade().GetConnexionBaseDeDonneeModele(EnumTypeExecution.ETL);
+        ConnexionBaseDeDonnee cbd = job.GetModele().GetConnexionBaseDeDonneeModele(EnumTypeExecution.ETL);
         // SQL translation is used only when the model's query connection exists and supports
         // translating functions; otherwise formulas are generated for local evaluation.
         bool isSqlPossbile = cbd != null && cbd.IsTraductionFonctionSQL;
-        ExecutionHelper.GenererFormuleFiltreGroupe(whereFilter, identifiantChamp, job.ade(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ETL);
+        ExecutionHelper.GenererFormuleFiltreGroupe(whereFilter, identifiantChamp, job.GetModele(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ETL);
         if (havingFilter != null)
-            ExecutionHelper.GenererFormuleFiltreGroupe(havingFilter, identifiantChamp, job.ade(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ETL);
+            ExecutionHelper.GenererFormuleFiltreGroupe(havingFilter, identifiantChamp, job.GetModele(), _recuperateur, true, isSqlPossbile, EnumTypeExecution.ETL);
 
         foreach (Champ ch in columns) {
             ExecutionHelper.GenererFormulesChampsCalculed(ch, true, true, false, _recuperateur, isSqlPossbile, EnumTypeExecution.ETL);
@@ -184,9 +184,9 @@ public sealed class ETL : IETLSimple
         // Source models of a conso model that are not read from the warehouse run their own query,
         // so their filters, computed fields and lookup tables must be prepared here with their own
         // SQL capability.
-        if (job.ade().GetTypeModele() == EnumTypeModele.Conso) {
-            foreach (TableDW t in job.ade().Tables.OfType<TableDW>()) {
-                if (!((ModeleConso)job.ade()).IsRequeterDW(t)) {
+        if (job.GetModele().GetTypeModele() == EnumTypeModele.Conso) {
+            foreach (TableDW t in job.GetModele().Tables.OfType<TableDW>()) {
+                if (!((ModeleConso)job.GetModele()).IsRequeterDW(t)) {
                     var tColumns = t.ModeleSource.GetChampDestinationPourCreerDW();
                     var tWhereFilter = new FiltreGroupe("⌂", null);
 
@@ -212,12 +212,12 @@ public sealed class ETL : IETLSimple
 
         #region Requeteur sur modèle
         var stopwatch = Stopwatch.StartNew();
-        var connexionParent = job.ade().GetConnexionBaseParent();
+        var connexionParent = job.GetModele().GetConnexionBaseParent();
         // Database connections are cloned for this model's query so parallel jobs do not share a
         // single connection object.
         if (connexionParent is { IsConnexionDatabase: true })
         {
-            connexionParent = ((ConnexionBaseDeDonnee)connexionParent).GetConnexionClonedPourRequeteETL(job.ade());
+            connexionParent = ((ConnexionBaseDeDonnee)connexionParent).GetConnexionClonedPourRequeteETL(job.GetModele());
         }
         stopwatch.Stop(); EnumLogHelper.Ecrire(EnumJournalDiagnostic.Performances, stopwatch, () => "SelectFirstColumnTest : CloneConnexionForEtl");
         // Waits synchronously for the async initialisation. Without a warehouse the job is not
@@ -270,7 +270,7 @@ public sealed class ETL : IETLSimple
             // are skipped, so they run once per load.
             if (_etatTraitement == EnumEtatTraitement.EnCours)
             {
-                foreach (var aLancerModele in _modeles.Where(x => x.adf() == EnumEtatProgression.EnPause))
+                foreach (var aLancerModele in _modeles.Where(x => x.GetEtatExecution() == EnumEtatProgression.EnPause))
                 {
                     aLancerModele.ma(true);
                 }
@@ -284,25 +284,25 @@ public sealed class ETL : IETLSimple
             // Contains checks keep each dependency listed once.
             foreach (var job in _modeles)
             {
-                foreach (TableDW table in job.ade().Tables.OfType<TableDW>())
+                foreach (TableDW table in job.GetModele().Tables.OfType<TableDW>())
                 {
-                    var dependance = _modeles.FirstOrDefault(x => x.ade() == table.ModeleSource);
-                    if (dependance != null && !job.adh().Contains(dependance))
+                    var dependance = _modeles.FirstOrDefault(x => x.GetModele() == table.ModeleSource);
+                    if (dependance != null && !job.GetPrecedents().Contains(dependance))
                     {
-                        job.adh().Add(dependance);
+                        job.GetPrecedents().Add(dependance);
                     }
-                    else if (job.ade().GetTypeModele() == EnumTypeModele.Conso && !((ModeleConso)job.ade()).IsRequeterDW(table))
+                    else if (job.GetModele().GetTypeModele() == EnumTypeModele.Conso && !((ModeleConso)job.GetModele()).IsRequeterDW(table))
                     {
                         foreach (TableDW tableSource in table.ModeleSource.Tables.OfType<TableDW>())
                         {
-                            var dependanceSource = _modeles.FirstOrDefault(x => x.ade() == tableSource.ModeleSource);
-                            if (dependanceSource != null && !job.adh().Contains(dependanceSource))
-                                job.adh().Add(dependanceSource);
+                            var dependanceSource = _modeles.FirstOrDefault(x => x.GetModele() == tableSource.ModeleSource);
+                            if (dependanceSource != null && !job.GetPrecedents().Contains(dependanceSource))
+                                job.GetPrecedents().Add(dependanceSource);
                         }
                     }
                 }
 
-                foreach (IChampQualite champQualite in job.ade().EnumererChampQualites)
+                foreach (IChampQualite champQualite in job.GetModele().EnumererChampQualites)
                 {
                     if (champQualite.QualiteIsDansPlage)
                     {
@@ -319,10 +319,10 @@ public sealed class ETL : IETLSimple
 
             // Ranks are computed over the selected models only, so a dependency outside the
             // selection never affects the order.
-            var calculateurRangModele = new CalculateurRangModele(_modeles.Select(x => x.ade()));
+            var calculateurRangModele = new CalculateurRangModele(_modeles.Select(x => x.GetModele()));
 
             //Trie
-            Comparer<EtlJob> modelecomparer = Comparer<EtlJob>.Create((x, y) => calculateurRangModele.DefinitionBToanB(x.ade(), y.ade()));
+            Comparer<EtlJob> modelecomparer = Comparer<EtlJob>.Create((x, y) => calculateurRangModele.DefinitionBToanB(x.GetModele(), y.GetModele()));
             // Parallelisation Sequentiel runs models one after another on this thread; Task hands them
             // to a task manager bounded by _nbThreadsPourETL. Any other value throws and is
             // returned to the caller as an error.
@@ -384,7 +384,7 @@ public sealed class ETL : IETLSimple
         foreach (var job in modelesTries)
             LancerModele(job);
         // Success only if every job, not only the sorted ones, ended in Termine.
-        return _modeles.All(y => y.adf() == EnumEtatProgression.Termine);
+        return _modeles.All(y => y.GetEtatExecution() == EnumEtatProgression.Termine);
     }
 
     private bool LancerModelesParallele(IComparer<EtlJob> comparer)
@@ -398,7 +398,7 @@ public sealed class ETL : IETLSimple
             // its job marked TermineAvecErreur. This assumes the task array is in the same order as
             // _modeles.
             Task.WaitAll(travaux);
-            return _modeles.All(y => y.adf() == EnumEtatProgression.Termine);
+            return _modeles.All(y => y.GetEtatExecution() == EnumEtatProgression.Termine);
         }
         catch (Exception)
         {
@@ -649,7 +649,7 @@ public sealed class ETL : IETLSimple
             // Pause and resume only act on jobs whose model has BlocageModelesParallele; other
             // jobs keep running.
             _etatTraitement = EnumEtatTraitement.EnPause;
-            foreach (var job in _modeles.Where(x => x.ade().BlocageModelesParallele))
+            foreach (var job in _modeles.Where(x => x.GetModele().BlocageModelesParallele))
             {
                 job.ma(false);
             }
@@ -669,7 +669,7 @@ public sealed class ETL : IETLSimple
         try
         {
             _etatTraitement = EnumEtatTraitement.EnCours;
-            foreach (var job in _modeles.Where(x => x.ade().BlocageModelesParallele))
+            foreach (var job in _modeles.Where(x => x.GetModele().BlocageModelesParallele))
             {
                 job.ma(true);
             }
@@ -688,7 +688,7 @@ public sealed class ETL : IETLSimple
         try
         {
             EnumLogHelper.Ecrire(EnumJournalDiagnostic.MethodeName, () => $"AnnulerETL({idETL})");
-            foreach (var job in _modeles.Where(x => x.ade().BlocageModelesParallele))
+            foreach (var job in _modeles.Where(x => x.GetModele().BlocageModelesParallele))
             {
                 job.adg();
             }
@@ -725,7 +725,7 @@ public sealed class ETL : IETLSimple
         var temp = new List<TacheEnCours>();
         foreach (var x in _modeles)
         {
-            temp.Add(new TacheEnCours(GetJeton(), _schedulesId, x.ade().NomComplet, _dateLancement, EnumTypeTache.Modele, x.adf(), GetIdEtl(), x.ade().Identifiant, _programId));
+            temp.Add(new TacheEnCours(GetJeton(), _schedulesId, x.GetModele().NomComplet, _dateLancement, EnumTypeTache.Modele, x.GetEtatExecution(), GetIdEtl(), x.GetModele().Identifiant, _programId));
         }
 
         // One entry per prepared job, all stamped with the same run date and schedule.
@@ -848,7 +848,7 @@ public sealed class ETL : IETLSimple
         //On récupere l'état de chaque modele
         foreach (var x in _modeles)
         {
-            switch (x.adf())
+            switch (x.GetEtatExecution())
             {
                 case EnumEtatProgression.Inconnu:
                     tres = EnumEtatProgression.EnCours;
