@@ -11,20 +11,20 @@ using VelmeRex.BI.Classe;
 internal sealed partial class DashboardEditVM
 {
     /// <summary>The name that the unique-name rule checks.</summary>
-    private string aew() => Nom;
+    private string NomPourRegleNomUnique() => Nom;
 
     /// <summary>The name that the file-name rule checks.</summary>
-    private string aex() => Nom;
+    private string NomPourRegleNomFichier() => Nom;
 
     /// <summary>The publication may not start after it ends.</summary>
-    private IRetourAvecErreur dsk()
+    private IRetourAvecErreur VerifierPeriodePublication()
         => DebutPublication.HasValue && FinPublication.HasValue && DebutPublication > FinPublication
             ? new RetourAvecErreur(false, Traduction.rs_DateDebutPublicationSupDateFin)
             : RetourAvecErreur.OperationReussie;
 
     private sealed partial class DashboardEditCache
     {
-        internal string afa(MyPage.RUI.VueModele.Interface.IDashboardBaseVM<DashboardBase> dashboard) => dashboard.Nom;
+        internal string GetNom(MyPage.RUI.VueModele.Interface.IDashboardBaseVM<DashboardBase> dashboard) => dashboard.Nom;
     }
 }
 

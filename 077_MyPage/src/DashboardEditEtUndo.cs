@@ -30,14 +30,14 @@ internal sealed partial class DashboardEditVM : MyKernel.RUI.VueModele.Propriete
             : dossier.Liste;
         // The sibling names are gathered once into a list, so names added later during the dialog
         // are not seen by the rule.
-        System.Collections.Generic.List<string> noms = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(dashboards, DashboardEditCache.NomSelector ?? (DashboardEditCache.NomSelector = DashboardEditCache.Instance.afa)));
+        System.Collections.Generic.List<string> noms = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(dashboards, DashboardEditCache.NomSelector ?? (DashboardEditCache.NomSelector = DashboardEditCache.Instance.GetNom)));
         // The validation rules are created after the initial property assignments, and the setters
         // use null-conditional calls, so seeding the values runs no validation.
-        _regleNomUnique = new MyKernel.RUI.Commun.Regle.NomUniqueDansListe((System.Func<string>)aew, (System.Collections.Generic.IEnumerable<string>)noms, null);
+        _regleNomUnique = new MyKernel.RUI.Commun.Regle.NomUniqueDansListe((System.Func<string>)NomPourRegleNomUnique, (System.Collections.Generic.IEnumerable<string>)noms, null);
         base.Regles.Add((MyKernel.RUI.VueModele.RegleBase)(object)_regleNomUnique);
-        _regleNomFichier = new MyKernel.RUI.Commun.Regle.NomFichierValide((System.Func<string>)aex, false);
+        _regleNomFichier = new MyKernel.RUI.Commun.Regle.NomFichierValide((System.Func<string>)NomPourRegleNomFichier, false);
         base.Regles.Add((MyKernel.RUI.VueModele.RegleBase)(object)_regleNomFichier);
-        _reglePublication = new MyKernel.RUI.VueModele.RegleLambda((System.Func<MyException.FW.Interface.IRetourAvecErreur>)dsk, default(MyKernel.RUI.VueModele.MyEnum.EnumRegleIcone));
+        _reglePublication = new MyKernel.RUI.VueModele.RegleLambda((System.Func<MyException.FW.Interface.IRetourAvecErreur>)VerifierPeriodePublication, default(MyKernel.RUI.VueModele.MyEnum.EnumRegleIcone));
         base.Regles.Add((MyKernel.RUI.VueModele.RegleBase)(object)_reglePublication);
     }
 
