@@ -6,20 +6,20 @@ using MyPersistance.FW.Persistance.Classe;
 namespace VelmeRex.BI.Classe
 {
     /// <summary>
-    /// The dashboard's steps after its load (bbe) and its copy (bbb): its reports keep their links as identifiers
+    /// The dashboard's steps after its load (ApresChargement) and its copy (ApresCopie): its reports keep their links as identifiers
     /// (saved, or carried by a copy), which are resolved on this dashboard, and each report then takes the
     /// conditions that hold it; after a load the theme also finds its selected palette again.
     /// </summary>
     public sealed partial class Dashboard
     {
-        private RetourAvecListErreur bbe(GroupePersistantDico groupe)
+        private RetourAvecListErreur ApresChargement(GroupePersistantDico groupe)
         {
             Theme.OwnerChargementFini(PalettesManager, _ThemeProjet);
             LierReports();
             return new RetourAvecListErreur();
         }
 
-        private void bbb()
+        private void ApresCopie()
         {
             LierReports();
         }

@@ -831,9 +831,9 @@ namespace VelmeRex.BI.Classe
 			this.IsExportAutorised = groupe.GetProprieteAndRemove(n.gb(-800131460), null, false, null);
 			this.IsConditionValider = groupe.GetProprieteAndRemove(n.gb(-800131563), null, false, null);
 			groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.PalettesManager, n.gb(-800131538), null);
-			// The theme must be loaded before bbe runs, which is the last step here.
+			// The theme must be loaded before ApresChargement runs, which is the last step here.
 			groupe.ChargerIEnregistrable(isChargerDepuisGray, args, this.Theme, n.gb(-800131240), null);
-			RetourAvecListErreur retourAvecListErreur3 = this.bbe(groupe);
+			RetourAvecListErreur retourAvecListErreur3 = this.ApresChargement(groupe);
 			if (!retourAvecListErreur3.IsOperationReussie)
 			{
 				retourAvecListErreur.AddRange(retourAvecListErreur3);
@@ -899,8 +899,8 @@ namespace VelmeRex.BI.Classe
 			this.IsConditionValider = dashboard.IsConditionValider;
 			this.PalettesManager.Copy(dashboard.PalettesManager, copyArgs);
 			this.Theme.Copy(dashboard.Theme, copyArgs);
-			// bbb runs only after every field and list has been copied.
-			this.bbb();
+			// ApresCopie runs only after every field and list has been copied.
+			this.ApresCopie();
 		}
 
 		/// <summary>
