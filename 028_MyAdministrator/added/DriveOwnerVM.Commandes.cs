@@ -51,7 +51,7 @@ internal sealed partial class DriveOwnerVM
     private bool CanTesterConnexionCommand() => Selecteur.SelectedItem != null;
 
     /// <summary>The entries' view, sorted by name.</summary>
-    internal ListCollectionView gaq() => _collectionView;
+    internal ListCollectionView GetCollectionView() => _collectionView;
 
     /// <summary>
     /// The project's drives that an apply replaces: those of the modified entries and those deleted.

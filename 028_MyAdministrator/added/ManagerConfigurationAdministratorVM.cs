@@ -29,7 +29,7 @@ namespace MyAdministrator.RUI.VueModele
         }
 
         /// <summary>The selected role changes what the lists offer: servers or projects.</summary>
-        internal void efo()
+        internal void OnRoleSelectionneChanged()
         {
             RaiseSourcesListsLibelles();
             OnTitreChanged();

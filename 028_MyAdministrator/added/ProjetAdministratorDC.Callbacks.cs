@@ -75,7 +75,7 @@ namespace MyAdministrator.RUI.VueModele
         /// Saves the project through its source's persistence; on failure the error is shown and the
         /// project stays modified.
         /// </summary>
-        internal void gmd()
+        internal void SauvegarderProjet()
         {
             try
             {

@@ -182,7 +182,7 @@ namespace App.Views
                 }
             }
 
-            parent.gaq().Refresh();
+            parent.GetCollectionView().Refresh();
         }
 
         public ICommand AideCommand => _aideCommand ?? (_aideCommand = new DelegateCommand(Aide));

@@ -143,7 +143,7 @@ namespace MyAdministrator.RUI.VueModele
 				OnPropertyChanged(IsAdministrateurSystemePropertyName);
 				// IsAdministrateurSysteme is derived from the selected role, so its change
 				// notification is raised here as well as the role's own.
-				ManagerConfigurationAdministratorVM.efo();
+				ManagerConfigurationAdministratorVM.OnRoleSelectionneChanged();
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace MyAdministrator.RUI.VueModele
 
 		private void EnregistrerProjetExecute()
 		{
-			SelectedProjet.gmd();
+			SelectedProjet.SauvegarderProjet();
 		}
 
 		#endregion EnregistrerProjet
