@@ -16,7 +16,7 @@ namespace App.Views
             set => SetValue(SelecteurProperty, value);
         }
 
-        internal void cbn(object selecteur) => Selecteur = selecteur;
+        internal void SetSelecteur(object selecteur) => Selecteur = selecteur;
 
         protected override Freezable CreateInstanceCore() => new LicenceSelectionHost();
     }

@@ -7,6 +7,6 @@ namespace MyAdministrator.RUI.VueModele
         /// <summary>The grid of the drives' tree, handed in by its control once this project is its data context.</summary>
         internal GridControl? GrilleDrives { get; private set; }
 
-        internal void eta(GridControl grille) => GrilleDrives = grille;
+        internal void SetGrilleDrives(GridControl grille) => GrilleDrives = grille;
     }
 }

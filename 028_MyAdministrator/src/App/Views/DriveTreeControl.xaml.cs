@@ -29,7 +29,7 @@ namespace App.Views
 
             if (viewModel != null)
             {
-                viewModel.eta(DriveGrid);
+                viewModel.SetGrilleDrives(DriveGrid);
             }
         }
 

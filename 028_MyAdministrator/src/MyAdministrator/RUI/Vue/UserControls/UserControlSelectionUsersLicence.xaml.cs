@@ -25,7 +25,7 @@ namespace MyAdministrator.RUI.Vue.UserControls
                     var vm = ((UserControlSelectionUsersLicence)e).DataContext as SelecteurLicencesVM;
                     if (vm is not null)
                     {
-                        host.cbn(vm.GetSelecteur());
+                        host.SetSelecteur(vm.GetSelecteur());
                     }
                 }
             };
