@@ -62,14 +62,14 @@ internal sealed partial class DatabaseIterators
 {
     private sealed partial class InsertLogContext
     {
-        internal string kb() => "ETL : insertion dans " + TableName;
+        internal string GetLibelleInsertion() => "ETL : insertion dans " + TableName;
     }
 
     private sealed partial class BulkCopyContext
     {
-        internal string jh() => "ETL : copie des enregistrements dans " + TargetTable;
+        internal string GetLibelleCopie() => "ETL : copie des enregistrements dans " + TargetTable;
 
-        internal string ji() => "ETL : copie en masse dans " + TargetTable;
+        internal string GetLibelleCopieEnMasse() => "ETL : copie en masse dans " + TargetTable;
     }
 
     private sealed partial class BulkCopyState
@@ -79,13 +79,13 @@ internal sealed partial class DatabaseIterators
         /// (SortieETLDatawarehouseBase and the connectors' BulkCopy) report the running count of the rows copied, and a
         /// last tick with the total, marked as the end (the flag of the tuple), which counts no row in error.
         /// </summary>
-        internal void jy(object sender, GalroVik.FW.Events.EventArgs<(int index, bool isEnErreur)> e)
+        internal void OnBulkCopyProgression(object sender, GalroVik.FW.Events.EventArgs<(int index, bool isEnErreur)> e)
         {
             Context.Parent.statistics.sp(ProcessedCount + e.Propriete.index);
         }
     }
 
-    private string adb() => "ETL : suppression puis insertion dans " + tableName;
+    private string GetLibelleSuppressionInsertion() => "ETL : suppression puis insertion dans " + tableName;
 
     /// <summary>
     /// Prepares the destination table: in SuppressionTable mode, or when the table is missing or no longer matches
@@ -93,7 +93,7 @@ internal sealed partial class DatabaseIterators
     /// writer can rename, else the destination dropped and created again); otherwise into the destination itself.
     /// False when the new table cannot be made (the error is reported).
     /// </summary>
-    private bool il(string nomTable)
+    private bool PreparerTableDestination(string nomTable)
     {
         tableName = nomTable;
         childTableName = nomTable;
@@ -121,7 +121,7 @@ internal sealed partial class DatabaseIterators
 
         if (!creation.IsOperationReussie)
         {
-            il(new RetourAvecListErreur(creation), 0, EnumEtatProgression.Erreur, false);
+            SignalerErreur(new RetourAvecListErreur(creation), 0, EnumEtatProgression.Erreur, false);
             return false;
         }
 
@@ -155,21 +155,21 @@ internal sealed partial class DatabaseIterators
     private bool IsAnnule() => status == ProgressionState.Annuler;
 
     /// <summary>The databases of a connection, in their order.</summary>
-    private IEnumerable<IReadOnlyBaseDeDonnee> il(ConnexionBaseDeDonnee connexion) => connexion.BaseDeDonnees;
+    private IEnumerable<IReadOnlyBaseDeDonnee> GetBasesDeDonnees(ConnexionBaseDeDonnee connexion) => connexion.BaseDeDonnees;
 
     /// <summary>Progress of a step.</summary>
-    private void il(MessageRessource message, bool isParLigne = false)
+    private void SignalerProgression(MessageRessource message, bool isParLigne = false)
     {
         ProgressChanged?.Invoke(this, new MessageProgressEventArgs(message, isParLigne ? rowIndex : 0, 0, 0, statistics.sp(), statistics.ss()));
     }
 
     /// <summary>Progress of a step begun or ended (the rows processed so far).</summary>
-    private void im(MessageRessource message) => il(message, true);
+    private void SignalerProgressionParLigne(MessageRessource message) => SignalerProgression(message, true);
 
     /// <summary>
     /// Reports an error at a row; an error that the destination does not tolerate asks the run to stop.
     /// </summary>
-    private void il(RetourAvecListErreur retour, int position, EnumEtatProgression etat, bool isTolere)
+    private void SignalerErreur(RetourAvecListErreur retour, int position, EnumEtatProgression etat, bool isTolere)
     {
         hasErrors = true;
         ErrorRaised?.Invoke(this, new ErreurETLEventArgs(retour, position, etat));
@@ -183,13 +183,13 @@ internal sealed partial class DatabaseIterators
     /// The records read that can be written: a read in error is reported and counted, and its row skipped; with a
     /// database name (a consolidation), the name the row comes from is added as its last value.
     /// </summary>
-    private IEnumerable<Enregistrement> il(IEnumerable<RetourAvecListErreur<Enregistrement>> lus, string nomBaseDeDonnee)
+    private IEnumerable<Enregistrement> FiltrerEnregistrementsLus(IEnumerable<RetourAvecListErreur<Enregistrement>> lus, string nomBaseDeDonnee)
     {
         foreach (RetourAvecListErreur<Enregistrement> lu in lus)
         {
             if (!lu.IsOperationReussie)
             {
-                il(lu, rowIndex, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
+                SignalerErreur(lu, rowIndex, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                 statistics.ss(statistics.ss() + 1);
                 continue;
             }
@@ -204,7 +204,7 @@ internal sealed partial class DatabaseIterators
     /// The in-place update of the main table (InsertUpdate): each row read is inserted, and a row the destination
     /// already holds is updated; a row that neither can write is reported as an error.
     /// </summary>
-    private IRetourAvecErreur acz(string nomTable, IReadOnlyBaseDeDonnee baseDeDonnee, IdentifiantConnexion identifiantConnexion)
+    private IRetourAvecErreur MettreAJourTablePrincipale(string nomTable, IReadOnlyBaseDeDonnee baseDeDonnee, IdentifiantConnexion identifiantConnexion)
     {
         RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> lecture = repository.GetItemEnregistrement(baseDeDonnee, identifiantConnexion);
         if (!lecture.IsOperationReussie)
@@ -212,7 +212,7 @@ internal sealed partial class DatabaseIterators
             return lecture;
         }
 
-        foreach (Enregistrement enregistrement in il(lecture.Retour, null))
+        foreach (Enregistrement enregistrement in FiltrerEnregistrementsLus(lecture.Retour, null))
         {
             IRetourAvecErreur ecriture = targetWriter.AjouterEnregistrement(nomTable, enregistrement);
             if (!ecriture.IsOperationReussie)
@@ -222,7 +222,7 @@ internal sealed partial class DatabaseIterators
 
             if (!ecriture.IsOperationReussie)
             {
-                il(new RetourAvecListErreur(ecriture), rowIndex, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
+                SignalerErreur(new RetourAvecListErreur(ecriture), rowIndex, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                 statistics.ss(statistics.ss() + 1);
             }
 

@@ -43,11 +43,11 @@ internal sealed partial class EtlJob
 
 	internal List<EtlJob> GetPrecedents() => ListePrecedents;
 
-	internal Chronometre ma() => Chronometre;
+	internal Chronometre GetChronometre() => Chronometre;
 
-	internal void ma(EnumEtatProgression etat, LogDetailErreur? logDetailErreur) => DefinirEtatExecution(etat, logDetailErreur);
+	internal void ChangerEtat(EnumEtatProgression etat, LogDetailErreur? logDetailErreur) => DefinirEtatExecution(etat, logDetailErreur);
 
-	internal void mb(EnumEtatProgression etat) => DefinirEtatExecution(etat, null);
+	internal void ChangerEtat(EnumEtatProgression etat) => DefinirEtatExecution(etat, null);
 
 	internal EnumEtatProgression DefinirEtatExecution() => _EtatExecution;
 
@@ -64,7 +64,7 @@ internal sealed partial class EtlJob
 	}
 
 	/// <summary>Pause (false) or resume (true) of the step.</summary>
-	internal void ma(bool isReprendre)
+	internal void PauseOuReprise(bool isReprendre)
 	{
 		if (isReprendre)
 		{
@@ -82,7 +82,7 @@ internal sealed partial class EtlJob
 	}
 
 	/// <summary>Cancel: the load stops at its next row and the step ends cancelled.</summary>
-	internal void adg()
+	internal void Annuler()
 	{
 		_IsAnnule = true;
 		_WorkItemATraiter?.Annuler();
@@ -121,7 +121,7 @@ internal sealed partial class EtlJob
 	}
 
 	/// <summary>The indexes of the model's warehouse table are dropped and made again from its fields.</summary>
-	internal void adk(ConnexionBaseDeDonnee datawarehouse)
+	internal void RecreerIndex(ConnexionBaseDeDonnee datawarehouse)
 	{
 		_Processus.NotifierMiseAJourIndex(RefModele.Nom);
 		string nomTable = ((DestinationETLDW)RefModele.ConfigurationETL.DestinationETL).NomTableSQL.Valeur;
@@ -248,7 +248,7 @@ internal sealed partial class DatabaseIterators
 		ErrorRaised?.Invoke(this, e);
 	}
 
-	internal void TraiterProgression(object sender, MessageRessource message) => il(message);
+	internal void TraiterProgression(object sender, MessageRessource message) => SignalerProgression(message);
 }
 
 internal sealed partial class MessageProgressEventArgs

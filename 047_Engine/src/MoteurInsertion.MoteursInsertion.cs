@@ -19,7 +19,7 @@ internal sealed partial class DatabaseIterators
         InsertLogContext logContext = new InsertLogContext();
         logContext.TableName = ImportName;
         logContext.Owner = this;
-        EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(logContext.kb));
+        EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(logContext.GetLibelleInsertion));
         // A load that has already been cancelled returns null without logging progress or clearing
         // rows.
         if (status == ProgressionState.Annuler)
@@ -28,7 +28,7 @@ internal sealed partial class DatabaseIterators
         }
         // A name rejected by this check ends the call through TerminerExecution() and returns null, so no
         // database is touched.
-        if (!il(logContext.TableName))
+        if (!PreparerTableDestination(logContext.TableName))
         {
             TerminerExecution();
             return null;
@@ -51,10 +51,10 @@ internal sealed partial class DatabaseIterators
                         // tableIndex counts databases that reached DeleteAndInsertAsync, and a
                         // connection check failure skips that increment. The first attempted
                         // database is treated as cumulative.
-                        foreach (IReadOnlyBaseDeDonnee currentDatabase in il((ConnexionBaseDeDonnee)Connection))
+                        foreach (IReadOnlyBaseDeDonnee currentDatabase in GetBasesDeDonnees((ConnexionBaseDeDonnee)Connection))
                         {
                             databaseCount++;
-                            im(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null));
+                            SignalerProgressionParLigne(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null));
                             // Databases of this type skip the connection check; their failures are
                             // counted after the insert attempt instead.
                             if (!(currentDatabase is BaseDeDonneeCDataBase))
@@ -68,7 +68,7 @@ internal sealed partial class DatabaseIterators
                                     // A failure is tolerated only when the connection is a
                                     // consolidation and the writer accepts errors.
                                     bool tolerated = ((ConnexionBaseDeDonnee)Connection).IsConsolidationDeConnexion && targetWriter.IsToleredErreurs();
-                                    il(new RetourAvecListErreur(new RetourAvecErreur(false, message, verification.DetailErreur, false, (string)null)), 0, EnumEtatProgression.Erreur, tolerated);
+                                    SignalerErreur(new RetourAvecListErreur(new RetourAvecErreur(false, message, verification.DetailErreur, false, (string)null)), 0, EnumEtatProgression.Erreur, tolerated);
                                     if (stopRequested)
                                     {
                                         return null;
@@ -84,7 +84,7 @@ internal sealed partial class DatabaseIterators
                             IRetourAvecErreur insertion = await DeleteAndInsertAsync(RecordCallback, currentDatabase, ConnectionId, tableIndex == 0);
                             if (!insertion.IsOperationReussie)
                             {
-                                il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
+                                SignalerErreur(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                                 if (stopRequested)
                                 {
                                     return null;
@@ -117,7 +117,7 @@ internal sealed partial class DatabaseIterators
                         IRetourAvecErreur insertion = await DeleteAndInsertAsync(RecordCallback, null, ConnectionId, true);
                         if (!insertion.IsOperationReussie)
                         {
-                            il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
+                            SignalerErreur(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(insertion)), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                             if (stopRequested)
                             {
                                 return null;
@@ -133,7 +133,7 @@ internal sealed partial class DatabaseIterators
             catch (Exception ex)
             {
                 Journal.EcrireException(ex, (string)null);
-                il(new RetourAvecListErreur(ex, true, (string)null), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
+                SignalerErreur(new RetourAvecListErreur(ex, true, (string)null), 0, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                 if (stopRequested)
                 {
                     return null;
@@ -157,7 +157,7 @@ internal sealed partial class DatabaseIterators
         context.Parent = this;
         try
         {
-            EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(context.jh));
+            EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(context.GetLibelleCopie));
             RetourAvecErreur<IEnumerable<RetourAvecListErreur<Enregistrement>>> lecture = repository.GetItemEnregistrement(Database, ConnectionId);
             if (!lecture.IsOperationReussie)
             {
@@ -171,16 +171,16 @@ internal sealed partial class DatabaseIterators
             }
             // A database name is passed only when the repository reports expiry; otherwise null is
             // passed.
-            IEnumerable<Enregistrement> enregistrements = il(lecture.Retour, repository.IsExpired() ? Database?.Nom : null);
+            IEnumerable<Enregistrement> enregistrements = FiltrerEnregistrementsLus(lecture.Retour, repository.IsExpired() ? Database?.Nom : null);
             if (targetWriter.IsSupporteBulkCopy())
             {
                 BulkCopyState state = new BulkCopyState();
                 state.Context = context;
-                EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(state.Context.ji));
+                EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(state.Context.GetLibelleCopieEnMasse));
                 // The bulk path updates the counters through the state's callback, while the row
                 // path below increments them itself.
                 state.ProcessedCount = statistics.sp();
-                await targetWriter.BulkCopyAsync(enregistrements, state.Context.TargetTable, new EventHandler<GalroVik.FW.Events.EventArgs<(int, bool)>>(state.jy));
+                await targetWriter.BulkCopyAsync(enregistrements, state.Context.TargetTable, new EventHandler<GalroVik.FW.Events.EventArgs<(int, bool)>>(state.OnBulkCopyProgression));
             }
             else
             {
@@ -191,7 +191,7 @@ internal sealed partial class DatabaseIterators
                     {
                         // rowIndex is not reset between databases, so the reported position is
                         // cumulative across the whole run.
-                        il(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(ajout)), rowIndex, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
+                        SignalerErreur(new RetourAvecListErreur(RetourAvecErreurHelper.ToRetourAvecErreur(ajout)), rowIndex, EnumEtatProgression.Erreur, targetWriter.IsToleredErreurs());
                         statistics.ss(statistics.ss() + 1);
                         // A row that failed on the target is offered to the mirror writer, when
                         // one is set, and its result is ignored.
@@ -201,13 +201,13 @@ internal sealed partial class DatabaseIterators
                     // The insertion counter also counts failed rows, so it is the number of rows
                     // processed.
                     statistics.sp(statistics.sp() + 1);
-                    il(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null), true);
+                    SignalerProgression(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null), true);
                     if (IsAnnule())
                     {
                         return new RetourAvecErreur(false, Traduction.rs_AnnulerETL, (string)null, false, (string)null);
                     }
                 }
-                im(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null));
+                SignalerProgressionParLigne(new MessageRessource(EnumMessageRessource.InsertionDonnee, (string[])null));
             }
             return RetourAvecErreur.OperationReussie;
         }
@@ -232,14 +232,14 @@ internal sealed partial class DatabaseIterators
 
     private async Task<IRetourAvecErreur> DeleteAndInsertAsync(Action<IReadOnlyBaseDeDonnee> Callback, IReadOnlyBaseDeDonnee Database, IdentifiantConnexion ConnectionId, bool IsCumulative)
     {
-        EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(adb));
+        EnumLogHelper.Ecrire(EnumJournalDiagnostic.ETLEngine, new Func<string>(GetLibelleSuppressionInsertion));
         Callback?.Invoke(Database);
         // When aborted, no deletion is done, and the rows are still copied below.
         if (!isAborted)
         {
             if (insertMode == EnumModeInsertion.MiseAJourLigneInsertion)
             {
-                il(new MessageRessource(EnumMessageRessource.SuppressionAncienEnregistrements, new string[] { tableName }));
+                SignalerProgression(new MessageRessource(EnumMessageRessource.SuppressionAncienEnregistrements, new string[] { tableName }));
                 // Execution mode prepares and then deletes rows in the target for every database,
                 // adding the deleted count to the counters.
                 RetourAvecErreur preparation = repository.PreparerSuppression(Database, ConnectionId);
@@ -256,7 +256,7 @@ internal sealed partial class DatabaseIterators
             }
             else if (insertMode == EnumModeInsertion.Cumul & IsCumulative)
             {
-                il(new MessageRessource(EnumMessageRessource.SuppressionAncienEnregistrements, new string[] { tableName }));
+                SignalerProgression(new MessageRessource(EnumMessageRessource.SuppressionAncienEnregistrements, new string[] { tableName }));
                 RetourAvecErreur<int> suppressionCumul = targetWriter.SupprimerEnregistrementsCumul(tableName);
                 if (!suppressionCumul.IsOperationReussie)
                 {
@@ -279,13 +279,13 @@ internal sealed partial class DatabaseIterators
         else
         {
             targetWriter.InitialiserUpdate(tableName, Database?.Nom);
-            IRetourAvecErreur miseAJour = acz(tableName, Database, ConnectionId);
+            IRetourAvecErreur miseAJour = MettreAJourTablePrincipale(tableName, Database, ConnectionId);
             if (!miseAJour.IsOperationReussie)
             {
                 return miseAJour;
             }
         }
-        il(new MessageRessource(EnumMessageRessource.ValidationTransaction, (string[])null));
+        SignalerProgression(new MessageRessource(EnumMessageRessource.ValidationTransaction, (string[])null));
         // The writer is finalised only after a successful copy or update; each early return skips
         // it.
         return targetWriter.Finaliser();

@@ -139,7 +139,7 @@ public sealed class ETL : IETLSimple
         _nbModelesEnCours++;
 
         var stopwatchModele = Stopwatch.StartNew();
-        job.ma(EnumEtatProgression.EnCours, null);
+        job.ChangerEtat(EnumEtatProgression.EnCours, null);
         ConnexionBaseDeDonnee datawarehouse = GetProjet().GetDatawarehouse();
         // With no schedule start date, the run date is used, so run logs always carry a date.
         if (_schedulesStartDateTime == null)
@@ -228,7 +228,7 @@ public sealed class ETL : IETLSimple
                     await job.Initialiser(datawarehouse, connexionParent);
             });
         stopwatchModele.Stop(); EnumLogHelper.Ecrire(EnumJournalDiagnostic.Performances, stopwatchModele, () => "SelectFirstColumnTest : Initialisation ModeleETL(await x.Initialiser + var connexionParent)");
-        job.ma().Stop();
+        job.GetChronometre().Stop();
         // Counters are updated without locking; in parallel mode the in-progress and finished
         // counts sent with notifications may be approximate.
         _nbModelesEnCours--; _nbModelesTermines++;
@@ -272,7 +272,7 @@ public sealed class ETL : IETLSimple
             {
                 foreach (var aLancerModele in _modeles.Where(x => x.GetEtatExecution() == EnumEtatProgression.EnPause))
                 {
-                    aLancerModele.ma(true);
+                    aLancerModele.PauseOuReprise(true);
                 }
                 return RetourAvecErreur.OperationReussie;
             }
@@ -366,7 +366,7 @@ public sealed class ETL : IETLSimple
             var cbdDW = GetProjet().GetDatawarehouse();
             // Only the first prepared job updates the index; an empty job list throws, and the
             // error is returned to the caller.
-            _modeles.First().adk(cbdDW);
+            _modeles.First().RecreerIndex(cbdDW);
 
             return RetourAvecErreur.OperationReussie;
         }
@@ -407,7 +407,7 @@ public sealed class ETL : IETLSimple
                 if (!travaux[i].IsFaulted) continue;
                 if (travaux[i].Exception != null)
                    Journal.EcrireException(travaux[i].Exception);
-                _modeles[i].mb(EnumEtatProgression.TermineAvecErreur);
+                _modeles[i].ChangerEtat(EnumEtatProgression.TermineAvecErreur);
             }
         }
 
@@ -651,7 +651,7 @@ public sealed class ETL : IETLSimple
             _etatTraitement = EnumEtatTraitement.EnPause;
             foreach (var job in _modeles.Where(x => x.GetModele().BlocageModelesParallele))
             {
-                job.ma(false);
+                job.PauseOuReprise(false);
             }
             return Task.Factory.StartNew(()=>RetourAvecErreur.OperationReussie);
 
@@ -671,7 +671,7 @@ public sealed class ETL : IETLSimple
             _etatTraitement = EnumEtatTraitement.EnCours;
             foreach (var job in _modeles.Where(x => x.GetModele().BlocageModelesParallele))
             {
-                job.ma(true);
+                job.PauseOuReprise(true);
             }
             return Task.Factory.StartNew(() => RetourAvecErreur.OperationReussie);
         }
@@ -690,7 +690,7 @@ public sealed class ETL : IETLSimple
             EnumLogHelper.Ecrire(EnumJournalDiagnostic.MethodeName, () => $"AnnulerETL({idETL})");
             foreach (var job in _modeles.Where(x => x.GetModele().BlocageModelesParallele))
             {
-                job.adg();
+                job.Annuler();
             }
 
             // Both branches return success; cancelling before launch only differs in how the
