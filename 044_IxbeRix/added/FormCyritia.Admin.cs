@@ -21,7 +21,7 @@ namespace IxbeRix.RUI.Vue.Fenetres
             /// <summary>
             /// Records that a window refused to close, which stops closing the others.
             /// </summary>
-            public void fq(object sender, CancelEventArgs e) => IsCancelled |= e.Cancel;
+            public void OnWindowClosing(object sender, CancelEventArgs e) => IsCancelled |= e.Cancel;
         }
     }
 }

@@ -6,5 +6,5 @@ internal sealed partial class ModelTreeBuilder
     /// <summary>
     /// Roots of the built tree, which the run screen lists as its model tree.
     /// </summary>
-    internal ObservableCollection<ArbreModeleVM> ef() => _racines;
+    internal ObservableCollection<ArbreModeleVM> GetRacines() => _racines;
 }

@@ -32,7 +32,7 @@ internal sealed partial class ModelTreeBuilder
             }
             if (ReferenceEquals(courant.Parent, null))
             {
-                ef().Add(vm);
+                GetRacines().Add(vm);
             }
             else
             {

@@ -286,7 +286,7 @@ namespace IxbeRix.RUI.VueModele
         {
             get
             {
-                return Arbre.ef();
+                return Arbre.GetRacines();
             }
         }
 

@@ -105,7 +105,7 @@ namespace IxbeRix.RUI.Vue.Fenetres
                 // One handler instance is created on the first window and reused for all. The loop
                 // stops at the first check that finds IsCancelled set; windows not yet reached
                 // stay open.
-                window.Closing += closeState.ClosingHandler ?? (closeState.ClosingHandler = closeState.fq);
+                window.Closing += closeState.ClosingHandler ?? (closeState.ClosingHandler = closeState.OnWindowClosing);
                 if (closeState.IsCancelled)
                 {
                     //The close operation was cancelled. Forget about closing the app and serve the form to the user
