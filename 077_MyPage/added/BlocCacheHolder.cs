@@ -15,7 +15,7 @@ namespace MyPage.RUI.VueModele
         internal static EnumEtatFusion aft(IEnumerable<IBlocVM> blocs)
         {
             List<IBlocVM> selection = blocs.ToList();
-            if (selection.Count > 1 && BlocCellExtensions.dsi(selection))
+            if (selection.Count > 1 && BlocCellExtensions.IsRectangleRempli(selection))
             {
                 return EnumEtatFusion.FusionPossible;
             }

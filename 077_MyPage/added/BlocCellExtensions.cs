@@ -14,7 +14,7 @@ internal static partial class BlocCellExtensions
         => new Bounds(blocs.Min(b => b.Colonne), blocs.Min(b => b.Ligne), blocs.Max(b => b.Colonne + b.ColonneSpan), blocs.Max(b => b.Ligne + b.LigneSpan));
 
     /// <summary>Whether the blocks cover their whole rectangle, each cell once.</summary>
-    internal static bool dsi(IEnumerable<IBlocVM> blocs)
+    internal static bool IsRectangleRempli(IEnumerable<IBlocVM> blocs)
     {
         if (!blocs.Any())
         {

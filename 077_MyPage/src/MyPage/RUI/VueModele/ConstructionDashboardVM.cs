@@ -321,7 +321,7 @@ namespace MyPage.RUI.VueModele
             // Deleting rows needs a selected page, a non-empty homogeneous block selection and at
             // least one row left afterwards; on a page of 4 rows a selection spanning 4 rows
             // cannot be deleted.
-            m_SupprimerLignePossible = m_SelecteurUniqueOnglets.SelectedItem is not null && m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && m_SelecteurUniqueOnglets.SelectedItem.Lignes > 1 && BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems) && BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems).GetLigneSpan() < m_SelecteurUniqueOnglets.SelectedItem.Lignes;
+            m_SupprimerLignePossible = m_SelecteurUniqueOnglets.SelectedItem is not null && m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && m_SelecteurUniqueOnglets.SelectedItem.Lignes > 1 && BlocCellExtensions.IsRectangleRempli(m_SelecteurMultipleBlocs.SelectedItems) && BlocCellExtensions.GetBounds(m_SelecteurMultipleBlocs.SelectedItems).GetLigneSpan() < m_SelecteurUniqueOnglets.SelectedItem.Lignes;
             OnPropertyChanged(PropertyNameToolTipIsSupprimerLignePossible);
         }
 
@@ -561,7 +561,7 @@ namespace MyPage.RUI.VueModele
 
         private bool GetIsSelectionBlocCelluleHomogeneSansReport()
         {
-            return m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems) && !m_SelecteurMultipleBlocs.SelectedItems.Any(bloc => bloc.HasReport);
+            return m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && BlocCellExtensions.IsRectangleRempli(m_SelecteurMultipleBlocs.SelectedItems) && !m_SelecteurMultipleBlocs.SelectedItems.Any(bloc => bloc.HasReport);
         }
         #endregion
 
@@ -576,7 +576,7 @@ namespace MyPage.RUI.VueModele
 
         private bool GetIsSelectionBlocCelluleHomogeneSansTexte()
         {
-            return m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems) && !m_SelecteurMultipleBlocs.SelectedItems.Any(bloc => bloc.HasTexte);
+            return m_SelecteurMultipleBlocs.SelectedItems.Count > 0 && BlocCellExtensions.IsRectangleRempli(m_SelecteurMultipleBlocs.SelectedItems) && !m_SelecteurMultipleBlocs.SelectedItems.Any(bloc => bloc.HasTexte);
         }
 
         private ICommand m_InsererEditerTexteCommand;
@@ -1581,7 +1581,7 @@ namespace MyPage.RUI.VueModele
             // A non-homogeneous selection is reduced to its first block, so insertion and paste
             // use just that cell.
             var copiesBlocsCelluleSelected = new List<IBlocVM>();
-            if (BlocCellExtensions.dsi(m_SelecteurMultipleBlocs.SelectedItems))
+            if (BlocCellExtensions.IsRectangleRempli(m_SelecteurMultipleBlocs.SelectedItems))
             {
                 copiesBlocsCelluleSelected.AddRange(m_SelecteurMultipleBlocs.SelectedItems);
             }
