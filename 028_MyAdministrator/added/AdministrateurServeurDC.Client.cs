@@ -5,6 +5,6 @@ namespace MyAdministrator.RUI.VueModele
     public sealed partial class AdministrateurServeurDC
     {
         /// <summary>The server's serialisation client, set by InitializeServices.</summary>
-        public ServiceSerialisationClient eqc => _serviceSerialisation;
+        public ServiceSerialisationClient ClientSerialisation => _serviceSerialisation;
     }
 }

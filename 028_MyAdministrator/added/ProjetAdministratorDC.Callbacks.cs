@@ -41,7 +41,7 @@ namespace MyAdministrator.RUI.VueModele
         }
 
         /// <summary>The source (server connection) the project was opened from.</summary>
-        public SourceProjetClient eqc => contexteProjet;
+        public SourceProjetClient SourceProjet => contexteProjet;
 
         public PersistanceProjetClient PersistanceProjet => contexteProjet.PersistanceProjet;
 

@@ -21,7 +21,7 @@ namespace MyAdministrator.RUI.VueModele
         }
 
         /// <summary>The server's serialisation client.</summary>
-        public ServiceSerialisationClient eqc => _client;
+        public ServiceSerialisationClient ClientSerialisation => _client;
 
         private NommableValeurVM<CategorieSysteme> _selectedTypeLicenceItemUtilisateurs;
         private NommableValeurVM<CategorieSysteme> _selectedTypeLicenceItemGroupesAD;

@@ -84,7 +84,7 @@ namespace App.Views
             }
 
             UtilisateurGroupeVM groupeVm = this.UtilisateurBaseVm as UtilisateurGroupeVM;
-            return groupeVm != null && ((this.ProjetAdministrator.ObjetBinded.GestionUtilisateurs.IsUtilisateurAdmin(this.ProjetAdministrator.eqc.UtilisateurLogged) && groupeVm.IsGroupeAdmin)
+            return groupeVm != null && ((this.ProjetAdministrator.ObjetBinded.GestionUtilisateurs.IsUtilisateurAdmin(this.ProjetAdministrator.SourceProjet.UtilisateurLogged) && groupeVm.IsGroupeAdmin)
                                              || !groupeVm.IsGroupeAdmin);
         }
 

@@ -250,20 +250,20 @@ namespace MyAdministrator.RUI.VueModele
 			{
 				if (SelectedProjet != null)
 				{
-					MyKernel.BI.BI.Classe.ConfigurationServeur configuration = SelectedProjet.eqc.Configuration;
+					MyKernel.BI.BI.Classe.ConfigurationServeur configuration = SelectedProjet.SourceProjet.Configuration;
 
-					MyKernel.BI.Securite.Classe.Utilisateur utilisateur = SelectedProjet.eqc.UtilisateurLogged;
+					MyKernel.BI.Securite.Classe.Utilisateur utilisateur = SelectedProjet.SourceProjet.UtilisateurLogged;
 
 					// The form is created with the logged user's admin flag and server
 					// configuration. Nothing further happens unless the dialog returns true.
-					FormChangerMotDePasse form = new FormChangerMotDePasse(SelectedProjet.eqc.IsUtilisateurLoggedAdmin, configuration);
+					FormChangerMotDePasse form = new FormChangerMotDePasse(SelectedProjet.SourceProjet.IsUtilisateurLoggedAdmin, configuration);
 					if (WindowManager.ShowWindow(form, form, true, true))
 					{
 						// The wait cursor is reset in the finally block, so every early return
 						// below still restores it.
 						WindowHelper.SetCursorWait();
 
-						MyKernel.BI.BI.Classe.SourceProjetClient source = SelectedProjet.eqc;
+						MyKernel.BI.BI.Classe.SourceProjetClient source = SelectedProjet.SourceProjet;
 						int accountId = source.LicenceLogged.AccountId;
 
 						string login = utilisateur.Login;
@@ -318,7 +318,7 @@ namespace MyAdministrator.RUI.VueModele
 		/// </summary>
 		private bool ChangerMotDePasseCanExecute()
 		{
-			MyKernel.BI.Securite.Classe.Utilisateur utilisateur = SelectedProjet?.eqc?.UtilisateurLogged;
+			MyKernel.BI.Securite.Classe.Utilisateur utilisateur = SelectedProjet?.SourceProjet?.UtilisateurLogged;
 			if (utilisateur == null)
 			{
 				return false;
@@ -407,17 +407,17 @@ namespace MyAdministrator.RUI.VueModele
 			{
 				if (projet != null)
 				{
-					projet.eqc.Dispose();
+					projet.SourceProjet.Dispose();
 				}
 
 				if (administrateurServeur != null)
 				{
-					administrateurServeur.eqc.Dispose();
+					administrateurServeur.ClientSerialisation.Dispose();
 				}
 
 				if (licences != null)
 				{
-					licences.eqc.Dispose();
+					licences.ClientSerialisation.Dispose();
 				}
 			});
 		}
