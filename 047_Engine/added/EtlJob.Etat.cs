@@ -35,7 +35,7 @@ internal sealed partial class EtlJob
 	internal List<EtlJob> ListePrecedents => _Precedent;
 
 	/// <summary>Name of the step in the messages of an exception.</summary>
-	internal string Bon => RefModele.NomComplet;
+	internal string NomEtape => RefModele.NomComplet;
 
 	internal Modele GetModele() => RefModele;
 

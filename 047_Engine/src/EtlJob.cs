@@ -278,7 +278,7 @@ internal sealed partial class EtlJob : IMyKeyedItem<Modele>, IWorkItem
 			Exception a = ex;
 			EnumLogHelper.Ecrire(EnumJournalDiagnostic.Information, () =>
 			{
-				return "\r\n" + MessageHelper.GetMessageExceptionPourInterface(this, ex, this.Bon, null, null);
+				return "\r\n" + MessageHelper.GetMessageExceptionPourInterface(this, ex, this.NomEtape, null, null);
 			});
 			RetourAvecErreur rt = new RetourAvecErreur(a, true, null);
 
