@@ -4,7 +4,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The engine's global option defaults (dialect, SQL support flags, replication settings): a connection
-	/// that registers no options of its own reads these (SqlFunctions.15.cs ResolveOptionBuilder).
+	/// that registers no options of its own reads these (SqlFunctions.QueryHandlers.cs ResolveOptionBuilder).
 	/// Callers name the same store ConfigSource, Source, Instance, Default, DefaultOptions or b.
 	/// </summary>
 	internal static partial class ConfigHost

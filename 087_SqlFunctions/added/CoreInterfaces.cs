@@ -2,7 +2,7 @@ namespace SqlFunctions
 {
 	/// <summary>A value that the engine compares, adds and converts under the query's settings (DataValue, and the query
 	/// nodes, row sets and row values that stand for one). Its members, which only files out of the build call, are in
-	/// added/knot/CoreInterfaces.knot.cs.</summary>
+	/// src/SqlFunctions/CoreShortNames.cs.</summary>
 	internal partial interface IComparableValue
 	{
 	}
@@ -22,7 +22,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>An item of a script (MirorelItemAdapter over an AttributeItem). Its members, which only files out of the
-	/// build call, are in added/knot/CoreInterfaces.knot.cs.</summary>
+	/// build call, are in src/SqlFunctions/CoreShortNames.cs.</summary>
 	internal partial interface DataRow2 : INamedText
 	{
 	}

@@ -7,7 +7,7 @@ namespace SqlFunctions
     /// its twin in the REST driver (090's OdbcProviderServices.GetTypeSizing with GetMaxLength, GetNormalizedSize and
     /// GetNormalizedScale): i gives {length, size, scale}, the column size, precision and scale that ColumnInfo takes.
     /// The members that only files out of the build call (GetPrecision, GetDefaultScale, v, Y, k, gh, and the other names
-    /// of them) are in added/knot/DataTypeSizing.names.cs; the other members that callers name (gp, the metadata columns'
+    /// of them) are in src/SqlFunctions/DataTypeSizing.names.cs; the other members that callers name (gp, the metadata columns'
     /// short names) are not settled by them.
     /// </summary>
     internal static partial class DataTypeSizing

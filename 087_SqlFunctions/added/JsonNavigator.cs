@@ -112,7 +112,7 @@ namespace SqlFunctions
 	/// The JSON reader as the functions, token stores and tests use it: G(text) reads a text (the path setter of
 	/// IJsonNavigator, which the callers reach through a cast, is hidden), d(path) and H(path) whether a path reaches a node (d also moves to it),
 	/// H() the current node's XPath, c(i) and r(i) the name and JSON text of its i-th child (from 0), e(build) SetBuildDom
-	/// (the navigation, the name stack getters, the piecewise Parse and Reset are in added/knot/JsonNavigator.tree.cs: only the
+	/// (the navigation, the name stack getters, the piecewise Parse and Reset are in src/SqlFunctions/JsonNavigator.tree.cs: only the
 	/// knot calls them).
 	/// </summary>
 	internal partial class JsonNavigator : IJsonNavigator

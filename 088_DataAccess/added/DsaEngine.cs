@@ -69,7 +69,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The base of the DSA providers (ManagedDsaProvider, NativeDsaAlgorithm over CNG); CryptoService calls its members by
-	/// short names (HZ, NN, Ny, ...) that each provider names otherwise, paired in added/knot/DsaProvider.ga14a.cs.
+	/// short names (HZ, NN, Ny, ...) that each provider names otherwise, paired in src/DsaProvider.cs.
 	/// </summary>
 	internal abstract partial class DsaProvider
 	{

@@ -11,7 +11,7 @@ namespace DataAccess
 	/// StartBody/EndBody), a property name before a nested value (WritePropertyName, WriteName) and a named value
 	/// (WriteValue, WriteHeader) of a kind: 2 a text, 3 a number, 4 a boolean (written as given), 5 null. GetText gives
 	/// what was written, and with clear starts over, so a reader can take the document part by part. Its reading side
-	/// (the DNS client's short names) is in added/knot/EdiWriter.Reading.ga14n.cs.
+	/// (the DNS client's short names) is in src/EdiWriter.Reading.cs.
 	/// </summary>
 	internal sealed partial class EdiWriter
 	{

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The check that the SQL functions in the build over FunctionBase call, as 087's SqlFunctionBase holds it under a readable
-	/// name (added/knot/FunctionBase.Checks.cs holds n, i, U and x): f ValidateArgCount (the number
+	/// name (src/FunctionBase.Checks.cs holds n, i, U and x): f ValidateArgCount (the number
 	/// of arguments against the function's minimum and maximum).
 	/// </summary>
 	internal abstract partial class FunctionBase

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	// The JSON parser's events (IChangeSink) under JsonStream's and JsonXmlWriter's names, one line each, paired in the order in which the
 	// receivers list them (value, start, end, prolog item, the two text events that JSON does not raise, document start
-	// and end); the other receivers' maps wait in added/knot/JsonSinks.Names.cs.
+	// and end); the other receivers' maps wait in src/JsonSinks.Names.cs.
 	internal partial class JsonStream
 	{
 		void IChangeSink.OnValue(string text) { SetValue(text); }

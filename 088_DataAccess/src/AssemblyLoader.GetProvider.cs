@@ -19,7 +19,7 @@ namespace DataAccess
 		public static AssemblyLoader Y(string name) { return Load(name); }
 	}
 
-	/// <summary>087's NamedGenericDialect under AssemblyLoader's names (see AssemblyLoader.ga13d.cs for the pairing by place).</summary>
+	/// <summary>087's NamedGenericDialect under AssemblyLoader's names (see AssemblyLoader.cs for the pairing by place).</summary>
 	internal class NamedGenericLoader : AssemblyLoader
 	{
 		private string providerName;

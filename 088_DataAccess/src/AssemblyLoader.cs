@@ -12,7 +12,7 @@ namespace DataAccess
 	/// DataProvider's members at the same places of 087's RealDbDataAccessBase and its subclasses: rQ and GetSqlDialect
 	/// GetDialect, rH/f Get/SetRebuildOptions, a SetFallbackProviders (the AltQueryProcessor list), XyG BuildSql, KL
 	/// BuildMergeSql, Xyu MinimumVersion. x CreateConnection2 and k ResolvedProviderName (over 087's
-	/// ProviderFactoryLoader), i a named object set on its connection. The registry (Load, Y: GetProvider) is in AssemblyLoader.ga14r.cs; XyQ and GetParameterMarkers in AssemblyLoader.ga15a.cs.
+	/// ProviderFactoryLoader), i a named object set on its connection. The registry (Load, Y: GetProvider) is in AssemblyLoader.GetProvider.cs; XyQ and GetParameterMarkers in AssemblyLoader.ParameterMarkers.cs.
 	/// </summary>
 	internal abstract partial class AssemblyLoader
 	{

@@ -102,7 +102,7 @@ namespace DataAccess
 	}
 	/// <summary>
 	/// The column nodes (QueryExpressionBase, FormulaColumnWrapper.cs's ColumnProvider family, now the same interface) map
-	/// them as 087's QueryNode map does for its twin (`087_SqlFunctions/added/knot/ICondition.maps.cs`): the constant
+	/// them as 087's QueryNode map does for its twin (`087_SqlFunctions/src/SqlFunctions/ICondition.maps.cs`): the constant
 	/// test is whether a value expression stands for the column, XK its value (LoadValue, 087's ResolveValue), F the row's
 	/// cell at its column (FindValue, 087's GetRowValue, read at the row index that A sets, as 087's SetColumnIndex), Xs its
 	/// name, I its binding (Resolve, 087's BindTo), Z its links, Xr its sources, Xj its parent source; the sort hint does

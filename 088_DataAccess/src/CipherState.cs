@@ -10,7 +10,7 @@ namespace DataAccess
 	// ChaCha20-Poly1305), hash id (3 SHA-256, 4 SHA-384), AEAD name and key bits; h sets the key, n(nonce, aad, tag) the
 	// nonce, associated data and (to decrypt) tag, n(data) seals (ciphertext and tag), l(data) opens; the statics are
 	// RFC 8446's HKDF-Extract (o), HKDF-Expand-Label (A) and Derive-Secret (a). The TLS 1.0-1.2 suites (CBC under h, n and
-	// l; hash id 2 SHA-1) are in CipherState.Tls12.ga21e.cs.
+	// l; hash id 2 SHA-1) are in CipherState.Tls12.cs.
 	internal sealed partial class CipherState
 	{
 		private readonly string name;

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// The mappings of the FTP client's and the async connector's events on the AS3 connectors and StatusClient, apart from
-	// ClientEventSink.ga17b.cs so that the interfaces, which FtpClient needs, build without these classes.
+	// ClientEventSink.cs so that the interfaces, which FtpClient needs, build without these classes.
 	// The FTP client's events on the AS3 connectors. The 3- and 2-argument yv are the connectors' ReportEvent/ForwardEvent
 	// and ReportEvent/ForwardWarning (SessionConnector names both ReportEvent, as FtpClient names both yv); tN is the other
 	// (code, message) event; QZ (FtpClient's OnStarted) and QP (OnFinished) are AsyncSessionConnector's ForwardProgressStart

@@ -6,7 +6,7 @@ namespace DataAccess
 	}
 
 	// The engine's IDataConnection gives the names as its ItemList; the wrappers keep their ItemList2 form and hand the engine
-	// a copy, as ProviderConnection and DataConnectionAdapter do (ConnectionPropertyNames.ga14b.cs).
+	// a copy, as ProviderConnection and DataConnectionAdapter do (ConnectionPropertyNames.cs).
 	internal partial class ClusterDataConnection
 	{
 		SqlFunctions.ItemList<string> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames() { return ConnectionPropertyNames.ToEngine(ListConnectionPropertyNames()); }
@@ -17,6 +17,6 @@ namespace DataAccess
 		SqlFunctions.ItemList<string> EvdeFen.Sql.IDataConnection.ListConnectionPropertyNames() { return ConnectionPropertyNames.ToEngine(ListConnectionPropertyNames()); }
 	}
 
-	// The inner host's names come back as the engine's list; the ItemList2 conversion (FunctionRegistry.ga15a.cs) makes the copy
+	// The inner host's names come back as the engine's list; the ItemList2 conversion (FunctionRegistry.cs) makes the copy
 	// the wrappers return.
 }

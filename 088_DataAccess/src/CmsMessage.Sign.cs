@@ -101,7 +101,7 @@ namespace DataAccess
 			StoreOutput(outputData);
 		}
 
-		// The stream and file forms and the hash algorithm, where OftpSession signs a file (CmsMessage.Oftp.ga21c.cs)
+		// The stream and file forms and the hash algorithm, where OftpSession signs a file (CmsMessage.Oftp.cs)
 		partial void SelectDigest(ref string digestOid);
 		partial void LoadInput(ref byte[] data);
 		partial void StoreOutput(byte[] data);

@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// ComponentBase's members that IdcrlClaimsProvider (and TransferClient) call beyond ComponentBase.Http.ga20a.cs (twin: 087's
+	// ComponentBase's members that IdcrlClaimsProvider (and TransferClient) call beyond ComponentBase.Http.cs (twin: 087's
 	// HttpClientCore): the capture of the request as sent, the follow-redirects setter and the cookies of the response
 	internal partial class ComponentBase
 	{

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
-	// ComponentBase's members that SoapClient (DataAccess.Soap.cs) and TransferClient call beyond ComponentBase.Http.ga20a.cs and
-	// ComponentBase.Clients.ga21a.cs (twin: 087's HttpClientCore)
+	// ComponentBase's members that SoapClient (DataAccess.Soap.cs) and TransferClient call beyond ComponentBase.Http.cs and
+	// ComponentBase.Clients.cs (twin: 087's HttpClientCore)
 	internal partial class ComponentBase
 	{
 		// SoapClient's action 0 (ChannelBase.uI's twin, 087's PerformAction(0)): interrupts the current action

@@ -41,7 +41,7 @@ namespace DataAccess
 namespace DataAccess
 {
 	/// <summary>The local access's table operations under the names the GoogleAnalytics insert/create/delete/drop handler calls,
-	/// each the one member of that shape (D, GetTable, stands in PseudoTableMetadataAccess.ga14i.cs; 087's MemoryBatchManager and insert path call the same operations on the batch
+	/// each the one member of that shape (D, GetTable, stands in PseudoTableMetadataAccess.TableRows.cs; 087's MemoryBatchManager and insert path call the same operations on the batch
 	/// scheduler's access).</summary>
 	partial class PseudoTableMetadataAccess
 	{

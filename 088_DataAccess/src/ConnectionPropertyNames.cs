@@ -3,7 +3,7 @@ namespace DataAccess
 	// The engine's IDataConnection (087's form, which EvdeFen.Sql compiles) gives the connection property names as its
 	// ItemList; the driver's connections keep them in an ItemList2 (their own ListConnectionPropertyNames, which
 	// RealDbDataAccess and ProviderHelpers walk by i()) and hand the engine a copy, as 089's connections do
-	// (089's added/Knot/DataConnection.PropertyNames.cs).
+	// (089's src/ODataProvider/DataConnection.PropertyNames.cs).
 
 	internal static class ConnectionPropertyNames
 	{

@@ -17,7 +17,7 @@ namespace DataAccess
 	/// <summary>
 	/// What IMergeHandler.MergeRows(OAuthSettings, MergeTarget) is told of with the settings (OAuthSettings.TokenProvider
 	/// hands the handler out): 090's twin OAuthTokenCache.Update(OAuthSettings, TokenCacheState) takes an enum of the moment
-	/// there (090's added/http5/OAuthSupport.cs); OAuthFlow tells it of Authorized (through IMergeHandler.Notify, OAuthEvent
+	/// there (090's src/OAuthSupport.cs); OAuthFlow tells it of Authorized (through IMergeHandler.Notify, OAuthEvent
 	/// its alias; 087's AuthStage.BeforeAccessToken at the same step).
 	/// </summary>
 	internal enum MergeTarget

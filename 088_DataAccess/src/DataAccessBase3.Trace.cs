@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The join engine's data access over another (TableFunctionAccess and ExtraInfoFormatter wrap one; 087's twin is
-	/// ExecModel, 087_SqlFunctions/src/SqlFunctions/ExecModel.cs). This file holds its trace (the data access itself: DataAccessBase3.ga16b.cs): the statics that the
+	/// ExecModel, 087_SqlFunctions/src/SqlFunctions/ExecModel.cs). This file holds its trace (the data access itself: DataAccessBase3.cs): the statics that the
 	/// engine's files read around each context (K/TraceEnabled/IsTraceEnabled whether it is on, b/Trace a context entered,
 	/// f a line, T/TraceResult the context left with its error or result), which are 087's ExecModel.tracing, TraceEnter,
 	/// TraceLine and TraceExit. DataAccess.cs writes the same trace through TraceLog, so these are TraceLog's.

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	// The date functions FormulaContext2 pre-evaluates beside CURRENT_TIMESTAMP/CURRENT_DATE/CURRENT_TIME, in the
 	// shape of CurrentTimestampFunction; 087's twins are SysDateTimeFunction, SysUtcDateTimeFunction (10.cs),
-	// GetDateFunction and GetUtcDateFunction, which FormulaContext's twin (SqlFunctions.12.cs) pre-evaluates the same way.
+	// GetDateFunction and GetUtcDateFunction, which FormulaContext's twin (SqlFunctions.FormulaContextAndLoggers.cs) pre-evaluates the same way.
 
 	// SYSDATETIME: the same value as CURRENT_TIMESTAMP (087's SysDateTimeFunction).
 	internal class SysDateTimeFunction : FunctionBase {

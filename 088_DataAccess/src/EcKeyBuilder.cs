@@ -7,7 +7,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The certificate reader of CertificateValidator and the EC key loader of JwtAssertionBuilder, ported from
-	/// its twin in 090 (added/http5/EcdsaKeyFactory.cs, whose CertificateValidator calls it at the same places under other
+	/// its twin in 090 (src/EcdsaKeyFactory.cs, whose CertificateValidator calls it at the same places under other
 	/// short names): a store of a type (U: 9 a certificate or public key blob, also PEM text; 2 a PFX file) given as bytes
 	/// (l) or text (k), listed (S) to the listener (f or the constructor, an IBatchWriter: WriteBatchFlagged with each
 	/// certificate's encoding, subject, issuer, status and whether it holds a private key); a certificate selected by its

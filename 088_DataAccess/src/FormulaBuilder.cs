@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	/// <summary>ColumnFunction's shared formula builder: 087's FormulaBuilder2.Instance at its twin's place (SqlFunctions.3.cs),
+	/// <summary>ColumnFunction's shared formula builder: 087's FormulaBuilder2.Instance at its twin's place (SqlFunctions.RewritersAndRowBuffers.cs),
 	/// whose 088 twin is FilterSpec.</summary>
 	internal static class FormulaBuilder
 	{

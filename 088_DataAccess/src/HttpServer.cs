@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The local callback server of OAuthRedirectHandler, held by no part: a SecureServer, as HttpGetHandler, the
-	/// callback listener of OAuthAuthorizer, is one, and as 087's OAuthCallbackListener (SqlFunctions.20.cs) drives its own
+	/// callback listener of OAuthAuthorizer, is one, and as 087's OAuthCallbackListener (SqlFunctions.OAuthCallback.cs) drives its own
 	/// in the same steps. Its names as OAuthRedirectHandler calls them: Y the TLS start mode (3 none, 1 implicit before the
 	/// certificate of an https callback URL is loaded; ChannelBase's nP), l the most bytes one delivery holds and C line
 	/// mode (HttpGetHandler's constructor sets Wt(65536) and nA(true)), D listening on or off, h stop listening, b one wait

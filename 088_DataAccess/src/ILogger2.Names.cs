@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// EncodedContentStream's log calls on ILogger2 under MessageCryptoProcessor's names (IsLoggingEnabled, WriteLogEntry;
-	// GetLogLevel is Logger2Names'), on ILogger2's members as ILogger2.ga17a.cs gives them (GI, Bt).
+	// GetLogLevel is Logger2Names'), on ILogger2's members as ILogger2.cs gives them (GI, Bt).
 	internal static class ILogger2Names
 	{
 		public static bool IsLoggingEnabled(this ILogger2 logger) { return logger.GI(); }

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The progress of RsaProcessor (RsaProcessor.cs): its status line (vc) and the bytes done with
-	/// their percent (vL), as 090's IProgressSink (OAuthClient.10.cs: ReportStep(code, description), ReportBytes(bytes,
+	/// their percent (vL), as 090's IProgressSink (OAuthClient.Interfaces.cs: ReportStep(code, description), ReportBytes(bytes,
 	/// percent)) holds them.
 	/// </summary>
 	internal interface IProgressSink

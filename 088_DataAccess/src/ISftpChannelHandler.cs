@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// The file system behind the server side of SftpChannel (its one caller, which takes the transport as its handler when it
 	/// is one, and then acts as server): one member per SFTP request, the signatures those of the calls; results and the
-	/// status code come back in the arrays. SftpSession implements it (added/knot/SftpSession.Handler.ga14f.cs).
+	/// status code come back in the arrays. SftpSession implements it (src/SftpSession.Handler.cs).
 	/// </summary>
 	internal interface ISftpChannelHandler
 	{

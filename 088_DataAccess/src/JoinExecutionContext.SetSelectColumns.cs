@@ -3,7 +3,7 @@ namespace DataAccess
 	internal partial interface JoinExecutionContext
 	{
 		void SetSelectColumns(EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> a);
-		// SelectRewriter2.SetSelectColumns, as 087's SqlFunctions.3.cs hands a snapshot's columns to its planner's SetColumns at CursorResultSet's place
+		// SelectRewriter2.SetSelectColumns, as 087's SqlFunctions.RewritersAndRowBuffers.cs hands a snapshot's columns to its planner's SetColumns at CursorResultSet's place
 		void AddColumns(EvdeFen.Sql.SqlCollection<EvdeFen.Sql.SqlColumn> a) => SetSelectColumns(a);
 		// The limit, which SelectBinder.ApplyLimitOffset hands to SetNestingLevel (087's SelectPlanner: SetDepth)
 		void SetLimit(int a) => SetNestingLevel(a);

@@ -4,7 +4,7 @@ namespace DataAccess
 	/// The S3/Google Storage component that LegacyAdapter derives from, held by no part: made with nothing or with
 	/// the listener of its events, which ObjectStoreConnector passes as itself (both interfaces are it), as 089's twin
 	/// StorageClient passes its IStorageCallbacks to its LegacyBase. Its settings and object calls (D, E, h, b, ..., Di)
-	/// are in added/knot/LegacyBase.Storage.ga14n.cs.
+	/// are in src/LegacyBase.Storage.cs.
 	/// </summary>
 	internal partial class LegacyBase
 	{

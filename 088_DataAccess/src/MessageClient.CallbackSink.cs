@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// ICallbackSink's members over MessageClient's methods of the same shape, as AS2Receiver.CallbackSink.ga21e.cs maps AS2Receiver's
+	// ICallbackSink's members over MessageClient's methods of the same shape, as AS2Receiver.CallbackSink.cs maps AS2Receiver's
 	internal partial class MessageClient
 	{
 		void ICallbackSink.Qd(string message) { OnError(message); }

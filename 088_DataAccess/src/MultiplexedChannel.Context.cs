@@ -7,7 +7,7 @@ namespace DataAccess
 	/// directory's start), XZ the status (ReportListEntry, as ScpTransferSession reports a file's or directory's end, direction
 	/// 1, local, remote, directory), Xe the end of a download (ReportFileOpened, as ScpTransferSession ends its download),
 	/// Xd the error (ReportDetailedError, the other 5-argument member that does not end the operation), eQ an entry (ReportEntry).
-	/// The other nine ends of operations (Xc, XW, Xu; NO, NX, Ny, NN; tI, tG) are in MultiplexedChannel.ga17f.cs; cL and yv
+	/// The other nine ends of operations (Xc, XW, Xu; NO, NX, Ny, NN; tI, tG) are in MultiplexedChannel.State.cs; cL and yv
 	/// come from the base.
 	/// </summary>
 	internal sealed partial class MultiplexedChannel

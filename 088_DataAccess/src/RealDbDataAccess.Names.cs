@@ -2,7 +2,7 @@ namespace DataAccess
 {
   /// <summary>
   /// RealDbDataAccess's log line under the short name that the back-ends call (message, level), one line; and
-  /// the level of their "Success buildColumnInfo" lines, infoLogLevel, as api (added/ga10d/RealDbDataAccess.Api.cs).
+  /// the level of their "Success buildColumnInfo" lines, infoLogLevel, as api (src/RealDbDataAccess.Api.cs).
   /// </summary>
   internal abstract partial class RealDbDataAccess
   {

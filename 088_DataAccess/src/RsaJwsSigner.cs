@@ -11,7 +11,7 @@ namespace DataAccess
 	/// algorithm 2, 3 or 4, as JwtAssertionBuilder names them; SHA-256 when none is set), and the signature is read back.
 	/// A certificate without a private key, or none loaded, cannot sign (CryptographicException). The first
 	/// constructor argument is the component's listener, which no caller gives; the second its owner, as the other
-	/// components take them. OAuthClient's short-named calls (M, D, f, g, V, w, Y, V()) are in RsaJwsSigner.ga16e.cs;
+	/// components take them. OAuthClient's short-named calls (M, D, f, g, V, w, Y, V()) are in RsaJwsSigner.RsaSha1.cs;
 	/// SslComponentAccessor's S is not written: no caller or twin shows it. Hash algorithm 0 is SHA-1 (OAuth's RSA-SHA1).
 	/// </summary>
 	internal sealed partial class RsaJwsSigner

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// An attribute of a script element (ParseNode.X): its local name, namespace, prefix and value. The twin is 090's
-	/// ScriptAttribute (090_OAuthClient/src/OAuthClient.7.cs); the keywords read it as Y (the local name) and q (the value),
+	/// ScriptAttribute (090_OAuthClient/src/OAuthClient.ScriptNodes.cs); the keywords read it as Y (the local name) and q (the value),
 	/// RelationalDataAccess as GetName and GetValue.
 	/// </summary>
 	internal sealed class AttributeEntry
@@ -34,7 +34,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The leave of a loop or call (mirorel:break): the enumerations and scripts catch it and stop there. The twin is 090's
-	/// BreakException (090_OAuthClient/src/OAuthClient.7.cs), with its code and message.
+	/// BreakException (090_OAuthClient/src/OAuthClient.ScriptNodes.cs), with its code and message.
 	/// </summary>
 	internal sealed class BreakException : FormatterError
 	{

@@ -9,7 +9,7 @@ namespace DataAccess
 			public static readonly ColumnValueHelper.DataTypeCodes Multiple = ColumnValueHelper.DataTypeCodes.Null;
 			// 087's QueryNode.GetNewId and SqlFunctions.Ensure: a list or an empty wrapper has the Null type code
 			public static readonly ColumnValueHelper.DataTypeCodes acm = ColumnValueHelper.DataTypeCodes.Null;
-			// 087's SqlFunctions.3.cs filter rows: the function applies to String boundary columns
+			// 087's SqlFunctions.RewritersAndRowBuffers.cs filter rows: the function applies to String boundary columns
 			public static readonly ColumnValueHelper.DataTypeCodes B = ColumnValueHelper.DataTypeCodes.Text;
 		}
 	}

@@ -8,7 +8,7 @@ namespace DataAccess
 		public static string ToLower(string text) => av(text);
 		// CacheSettings2: the cache file name joined to the cache location, as ResolveCacheFile joins them with o.
 		public static string R(string directory, string fileName) => o(directory, fileName);
-		// The criteria's column name trimmed before lookup: 087's twin (SqlFunctions.13.cs) calls StringUtil2.cR(name, true) at the same line.
+		// The criteria's column name trimmed before lookup: 087's twin (SqlFunctions.VirtualDataAccess.cs) calls StringUtil2.cR(name, true) at the same line.
 		public static string Ih(string text, bool trim) => SqlFunctions.StringUtil2.cR(text, trim);
 		// ReplicateStatusTable.BuildKey: "Names are lower-cased"; Normalize lower-cases one name.
 		public static string[] Normalize(string[] names)

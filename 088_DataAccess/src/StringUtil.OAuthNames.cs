@@ -5,7 +5,7 @@ namespace DataAccess
 	/// <summary>StringUtil's members under the short names that the OAuth, HTTP and connection files call.</summary>
 	internal static partial class StringUtil
 	{
-		// A name URI-encoded ("ENSURE URI-ENCODED NAMES"): 087's StringUtil2.gz at the same steps (QueryResultSet.cs:263 where ListResultSet calls aR, SqlFunctions.7.cs where XmlRecordParser does).
+		// A name URI-encoded ("ENSURE URI-ENCODED NAMES"): 087's StringUtil2.gz at the same steps (QueryResultSet.cs:263 where ListResultSet calls aR, SqlFunctions.XmlMapping.cs where XmlRecordParser does).
 		public static string aR(string name) { return name == null ? null : UrlEncode(name); }
 
 		// An OEM OAuth page given URL-encoded: 087's OAuthHelper.DecodeValue and MirorelUtils.DecodeText (gf, the URL decoding) at the same place.
@@ -19,7 +19,7 @@ namespace DataAccess
 			return sorted;
 		}
 
-		// A next-page token as the page log shows it: 087's twin of LogPageSuccess (SqlFunctions.14.cs) calls StringUtil2.QR there.
+		// A next-page token as the page log shows it: 087's twin of LogPageSuccess (SqlFunctions.PageReaders.cs) calls StringUtil2.QR there.
 		public static string ix(string token) { return SqlFunctions.StringUtil2.QR(token); }
 
 		// A certificate store type's number from its name (OAuthSettings.SetJwtCertStoreTypeName: -1 is invalid), in CertificateHelper's list; 090's ParseCertStoreType (Ix) reads an empty name as 0.
@@ -46,7 +46,7 @@ namespace DataAccess
 		// A test file's text in a charset: the twins read it there with StringUtil2.u(path, "utf-8") (087's db2.cs) and StringUtil.P (089's ResponseValidation).
 		public static string b(string path, string charset) { return ReadFile(path, charset); }
 
-		// A test file's lines: 087's twin (SqlFunctions.6.cs ProcessRequest) splits it with StringUtil2.a(content, false, separator, false).
+		// A test file's lines: 087's twin (SqlFunctions.OfflineTestReplay.cs ProcessRequest) splits it with StringUtil2.a(content, false, separator, false).
 		public static string[] SplitLines(string text, bool trim, string separator, bool skipEmpty) { return SqlFunctions.StringUtil2.a(text, trim, separator, skipEmpty); }
 
 		// A recorded request or response body in the test file's charset: 087's twin calls StringUtil2.QS(text, charset) at the same place.

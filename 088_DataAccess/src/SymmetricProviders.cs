@@ -15,7 +15,7 @@ namespace DataAccess
 	/// .NET's CipherMode, 6 counter mode as TlsHandshake's ticket cipher uses it with no padding in both directions and
 	/// TripleDesCipher builds it on ECB; options "FeedbackSize=n" the CFB/OFB segment in bits, as ValidateSymmetricAlgorithm
 	/// reads it), Xe and Xu encrypt and decrypt a piece (final ends the message and handles the padding). The AEAD calls
-	/// (SetSymmetricIv's NO, SymmetricEncryptFinal's Xc, SymmetricDecryptFinal's XW) are in SymmetricProvider.ga16e.cs.
+	/// (SetSymmetricIv's NO, SymmetricEncryptFinal's Xc, SymmetricDecryptFinal's XW) are in SymmetricProvider.cs.
 	/// </summary>
 	internal abstract partial class SymmetricProvider
 	{

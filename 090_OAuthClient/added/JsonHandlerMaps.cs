@@ -44,7 +44,7 @@ namespace OAuthClient
 
 namespace OAuthClient
 {
-	/// <summary>JsonStream's names of the events (src/jsonstream.cs; the class got the word partial): a value's text is its SetStringValue.</summary>
+	/// <summary>JsonStream's names of the events (src/JsonStream.cs; the class got the word partial): a value's text is its SetStringValue.</summary>
 	internal partial class JsonStream
 	{
 		void IJsonHandler2.StartDocument() { this.HandleStartDocument(); }

@@ -1,5 +1,5 @@
 // The event mode of the JSON reader, written from its callers: JsonExtractFormatter, ExtraInfoParser (as JsonParser)
-// and src/jsonstream.cs, Xor.cs (as FormattedFileParser with an IJsonHandler2) call the same reader under both names
+// and src/JsonStream.cs, Xor.cs (as FormattedFileParser with an IJsonHandler2) call the same reader under both names
 // (Xor.cs reads a token answer with JsonParser's B/E/x/OU/dp, FormattedFileParser's names), so JsonParser is the
 // reader made with a handler. The reader tells its handler of the document as elements: the start and end of the
 // document, a member by its name (start, value, end), an item of an array by its value and an end without a name,
@@ -135,7 +135,7 @@ namespace OAuthClient
 		/// <summary>The name of the element open at a depth (NameAt under the stream readers' other name).</summary>
 		public string V(int depth) { return this.NameAt(depth); }
 
-		// The readable names under which jsonstream.cs calls the same members.
+		// The readable names under which JsonStream.cs calls the same members.
 		public string Config(string setting) { return this.B(setting); }
 
 		public int Depth() { return this.H(); }

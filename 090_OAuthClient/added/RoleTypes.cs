@@ -2,13 +2,13 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	// The types that the interfaces of OAuthClient.10.cs name in their signatures and that no part holds.
+	// The types that the interfaces of OAuthClient.Interfaces.cs name in their signatures and that no part holds.
 	// No caller in the build names a member of them.
 
 	/// <summary>
 	/// A stream of the components (a block of a stored stream, OpenBlock/StreamOpenAt): read a byte (-1 at the end), a
 	/// buffer or a range (the count read), written whole or in part, under the names of ByteBufferStream, its first
-	/// implementer in the build (dwpF.cs's streams name the same reads ReadByte/Read/ReadRange; FileByteSink only writes).
+	/// implementer in the build (MicVerifyingStream.cs's streams name the same reads ReadByte/Read/ReadRange; FileByteSink only writes).
 	/// </summary>
 	internal abstract partial class DataStream
 	{

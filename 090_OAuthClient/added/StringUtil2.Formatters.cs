@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace OAuthClient
 {
-	/// <summary>The text helpers that the string, hash and HTML formatters (OAuthClient.4.cs) call.</summary>
+	/// <summary>The text helpers that the string, hash and HTML formatters (OAuthClient.HmacAndIsFormatters.cs) call.</summary>
 	public static partial class StringUtil2
 	{
 		public static string EscapeRegex(string s) { return Regex.Escape(s); }

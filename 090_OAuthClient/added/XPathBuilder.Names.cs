@@ -2,7 +2,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The names under which the JSON stream readers call src/XPathBuilder.cs's comparisons (the class got the word partial):
-	/// JsonStreamRow's i and jsonstream.cs's SamePath are PathEquals, g and MatchesWildcard are SameDepth (a LIKE match
+	/// JsonStreamRow's i and JsonStream.cs's SamePath are PathEquals, g and MatchesWildcard are SameDepth (a LIKE match
 	/// that keeps the number of steps), MatchesAny and q are ContainsPath, EndsWithIndex and S(path, escape) are EndsWithMarker, XmlStream's S(path, name, escape)
 	/// is ReplaceLast (the trailing % marker of a wildcard path replaced by the element's name).
 	/// </summary>

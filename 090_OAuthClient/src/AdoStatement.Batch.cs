@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>
-	/// StatementBatch's names (src/mscoree.d.dll.cs) for what a statement holds, as 087's MultiStatement reads its
+	/// StatementBatch's names (src/MultipleResultSet.cs) for what a statement holds, as 087's MultiStatement reads its
 	/// statements (GetExecutionMode, the parameters n): c/u the execution mode (the reader behaviour that RESTCommand sets
 	/// with r), D the parameters the statement runs with.
 	/// </summary>

@@ -1,7 +1,7 @@
 // What the script operations ArchiveListOperation and ArchiveExtractOperation (src/) call of the archive components and of
-// their base, held by no part, written from their calls; the components are those of added/store8/ArchiveReaders.cs
+// their base, held by no part, written from their calls; the components are those of src/ArchiveReaders.cs
 // (ArchiveWriter the zip, TarArchiveReader, GzipArchiveReader) and JarArchiveReader here, over System.IO.Compression and
-// System.Formats.Tar. The events are 090's IFlagStore (src/OAuthClient.10.cs), which both operations implement: JarProfile's
+// System.Formats.Tar. The events are 090's IFlagStore (src/OAuthClient.Interfaces.cs), which both operations implement: JarProfile's
 // JarExtractor (out) names the same five OnFileStart, OnFileEnd, OnExtractError, OnFileList and OnWriteData.
 using System;
 using System.Collections.Generic;

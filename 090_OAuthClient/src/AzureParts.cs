@@ -1,4 +1,4 @@
-// SamlAssertionHelper below is a plain stand-in pending FederatedAuth (src/OAuthClient.9.cs, out of the build), the product's
+// SamlAssertionHelper below is a plain stand-in pending FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs, out of the build), the product's
 // own WS-Trust sign-in: it answers no assertion, so the password grant goes on. The rest of this file is written from its
 // callers and does its work.
 using System;
@@ -43,7 +43,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// A plain stand-in pending FederatedAuth (src/OAuthClient.9.cs, out of the build: the product's own WS-Trust sign-in of a
+	/// A plain stand-in pending FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs, out of the build: the product's own WS-Trust sign-in of a
 	/// federated user, the AzurePassword and SAML_1 grants): it answers no assertion, so AzureAuthBase goes on with the password
 	/// grant and AzureAuthOperation refuses the SAML_1 grant with its own error ("Failed to get ws-trust assertion.").
 	/// </summary>

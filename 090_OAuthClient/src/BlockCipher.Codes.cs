@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The AES block cipher's other settings that Aes256Encryptor (src/mscoree.d.dll.cs) gives: u the key as bytes, N the IV,
+	/// The AES block cipher's other settings that Aes256Encryptor (src/MultipleResultSet.cs) gives: u the key as bytes, N the IV,
 	/// and its mode 3 with padding 1, which 087's SymmetricCipher reads as CFB with a feedback of one block and zeros
 	/// (CipherCodes, `EvdeFen.Sql/CipherCodes.cs`). The settings other than electronic codebook with PKCS #7 run there.
 	/// </summary>

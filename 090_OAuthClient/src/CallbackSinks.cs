@@ -69,7 +69,7 @@ namespace OAuthClient
 		EAI_SP_ONLINE
 	}
 
-	/// <summary>HttpResponseHandler's names for its own members (the storages' Close): j fireCancel; V, the local file's read, is in added/store8/HttpResponseHandler.Names.cs.</summary>
+	/// <summary>HttpResponseHandler's names for its own members (the storages' Close): j fireCancel; V, the local file's read, is in src/HttpResponseHandler.Names.cs.</summary>
 	internal partial class HttpResponseHandler
 	{
 		public void j() { this.fireCancel(); }

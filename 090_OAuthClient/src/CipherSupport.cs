@@ -12,7 +12,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// What CipherProcessor (src/OAuthClient.CipherProcessor.cs, 089's CipherProcessor) calls of its engine, after 088's
-	/// CryptoService and its managed symmetric provider (added/knot/SymmetricProviders.ga14a.cs, SymmetricProvider.ga16e.cs)
+	/// CryptoService and its managed symmetric provider (src/SymmetricProviders.cs, SymmetricProvider.cs)
 	/// over BouncyCastle: q(name, key, iv, decrypt, mode, padding, provider, options) sets the cipher up (.NET's CipherMode,
 	/// 6 counter mode; "FeedbackSize=n" the CFB/OFB segment), S and i encrypt and decrypt a piece (final ends the message),
 	/// a(iv, tag bytes, additional data) starts AES-GCM or ChaCha20-Poly1305, q and a (data) encrypt and decrypt their

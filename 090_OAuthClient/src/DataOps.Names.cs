@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	// For the data operations of DataAccessFactory's closure (src/OAuthClient.9.cs and the files it reaches):
+	// For the data operations of DataAccessFactory's closure (src/OAuthClient.ListViewsAndXPath.cs and the files it reaches):
 	// their names for what the classes hold, one line each; the names only out-of-build files call
 	// are in added/data5/knot/DataOps.knot.cs.
 

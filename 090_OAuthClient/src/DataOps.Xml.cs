@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	// The names of DataOps.Names.cs's types that XmlSchemaOperation, XmlGetOperation2, DkW, XMLGetOps and the CSV writers
-	// call (with src/OAuthClient.9.cs's closure).
+	// call (with src/OAuthClient.ListViewsAndXPath.cs's closure).
 	public static partial class StringUtil2
 	{
 		/// <summary>The text, or the default when it is null or empty (XmlGetOperation2's and XmlSchemaOperation's name of kq).</summary>

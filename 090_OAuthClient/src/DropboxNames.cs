@@ -4,7 +4,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The Dropbox and cloud-storage requests' names (src/OAuthClient.zz.cs, src/QoF.cs) for what RequestBase holds: k the
+	/// The Dropbox and cloud-storage requests' names (src/OAuthClient.Dropbox.cs, src/QoF.cs) for what RequestBase holds: k the
 	/// response text of a request of the method (GetText, UTF-8), E the kept response body as text (GetResponseText, the
 	/// error check's), nQy the client made with its body (InitializeClient, the second step of ConfigureRequest, H).
 	/// </summary>

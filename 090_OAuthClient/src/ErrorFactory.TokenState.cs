@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// CredentialAwareConnection.GetTokenState gives (no token, no lifetime or time stamp, valid, within the refresh
 	/// margin, past its lifetime; 087's OAuthManager.TokenState None, Unknown, Valid, ExpiringSoon, Expired), and the
 	/// names of its classes for their bases' slots, one line each. With the file,
-	/// added/rest19b/ErrorFactory.Parts.cs holds the classes' fields and constructors and ErrorFactory.Comparers.cs the
+	/// src/ErrorFactory.Parts.cs holds the classes' fields and constructors and ErrorFactory.Comparers.cs the
 	/// comparers' slots (IndexedList's Compare/GetKey/ThrowInvalidIndex/ThrowInvalidName on the file's sp/nnT/nns/nnf).
 	/// </summary>
 	internal enum ConnectionState2

@@ -44,7 +44,7 @@ namespace OAuthClient
 		{
 		}
 	}
-	namespace Mirorel { // the script engine's message table, beside 4291.cs's of the same name
+	namespace Mirorel { // the script engine's message table, beside ResponsePager.cs's of the same name
 	/// <summary>
 	/// Supplies Japanese text for the listed messages when the alternate culture is requested; any
 	/// other key or culture returns the English text unchanged.

@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// What FederatedAuth (src/OAuthClient.9.cs) calls: GetHostPart the host of a site's URL, DecodeValue a cookie's name or
+	/// What FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs) calls: GetHostPart the host of a site's URL, DecodeValue a cookie's name or
 	/// value percent-decoded, Send the form posted.
 	/// </summary>
 	public static partial class StringUtil2

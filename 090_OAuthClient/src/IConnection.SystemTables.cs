@@ -20,7 +20,7 @@ namespace OAuthClient
         // 087's ProviderConnection2.GetStringOption
         public string by(DbOptions option, string fallback) { return this.GetDbOptionText(option, fallback); }
 
-        // 087's ProviderConnection2.GetOptionString, as GetOptionText (added/data5/OAuthHandler.States.cs)
+        // 087's ProviderConnection2.GetOptionString, as GetOptionText (src/OAuthHandler.States.cs)
         public string Sc(DbOptions option) { return this.GetOptionText(option); }
 
         // 087's ProviderConnection2.GetStringArrayOption

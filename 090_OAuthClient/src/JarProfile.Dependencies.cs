@@ -1,5 +1,5 @@
 // What src/JarProfile.cs (the profile package of a connection: a signed JAR) calls and no part holds, written from its calls
-// after 087's twin of the same components, 087_SqlFunctions/added/knot/JarToolkit.cs (JoF the archive reader, Joo the
+// after 087's twin of the same components, 087_SqlFunctions/src/SqlFunctions/JarToolkit.cs (JoF the archive reader, Joo the
 // certificate manager, JoC the digest, JlW the http(s) file service), which was written from this file's readable names.
 using System;
 using System.IO;
@@ -18,8 +18,8 @@ namespace OAuthClient
 
 	internal partial class JarProfile
 	{
-		// IFlagStore (the archive reader's events, src/OAuthClient.10.cs) under JarExtractor's own names, one line each: each has
-		// the parameters of one of them, as the comment of added/rest11b/ArchiveOperations.Parts.cs pairs them.
+		// IFlagStore (the archive reader's events, src/OAuthClient.Interfaces.cs) under JarExtractor's own names, one line each: each has
+		// the parameters of one of them, as the comment of src/ArchiveOperations.Parts.cs pairs them.
 		internal sealed partial class JarExtractor
 		{
 			public void SetFlags(int index, bool[] skip) { this.OnFileStart(index, skip); }

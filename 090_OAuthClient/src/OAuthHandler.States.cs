@@ -26,7 +26,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// An AMQP message delivery as a session (ChannelState of src/System.Data.EvdeFen.REST.decompiled.cs) keeps it: its
+	/// An AMQP message delivery as a session (ChannelState of src/ChannelState.cs) keeps it: its
 	/// delivery id, which the session gives it when it is stored (u) and matches it by (x). The AMQP connection that makes
 	/// and sends them (src/AmqpConnection.cs) is out; no other member is called yet.
 	/// </summary>
@@ -44,7 +44,7 @@ namespace OAuthClient
 	/// callers give it: 1 its session's window (ChannelState.Tick when no frame is left: the session's available count
 	/// tells which), true when the link was held and nothing holds it any more (the connection then tells the link is
 	/// ready). Its session (Ef sets it, cR gives it) and alerts 2 and 3 (the socket that would block, written again) are
-	/// src/AmqpConnection.cs' (out): they wait with it in knot/OAuthHandler.States.knot.cs, so until it builds no link has
+	/// src/AmqpConnection.cs' (out): they wait with it in knot/OAuthHandler.AmqpLink.cs, so until it builds no link has
 	/// a session and En answers false.
 	/// </summary>
 	internal sealed partial class Consumer
@@ -77,7 +77,7 @@ namespace OAuthClient
 	/// needs to compile: Shutdown (in Stop) and GetTimeout. The owner is what ChannelSwitcher.CreateChannel makes (abstract:
 	/// no class of 090 implements it, so nothing in the build makes a RefreshScheduler; ChannelSwitcherTests' subclass
 	/// does). In 087's twin (FailoverController.CreateChannel, RetryBackoff) that owner is ITimer (Start, Stop,
-	/// ElapsedTicks); the first commit names it ChannelState, the AMQP session of src/System.Data.EvdeFen.REST.decompiled.cs
+	/// ElapsedTicks); the first commit names it ChannelState, the AMQP session of src/ChannelState.cs
 	/// (sealed, no clock), which only shares the name. Here Shutdown starts a clock kept beside the channel and GetTimeout
 	/// gives its ticks, -1 for a channel never started; unlike the twin's Stop, the owner's Reset (ChannelState's own,
 	/// called by Advance and ResetState) does not stop that clock.

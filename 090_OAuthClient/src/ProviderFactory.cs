@@ -7,7 +7,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The stores ProviderRegistry (src/Xor.cs) makes for a view's location, after their twin 089's StoreFactory
-	/// (added/Knot/StoreFactory.cs): none for an empty location, the process's named store for memory:// (PropertyStore),
+	/// (src/ODataProvider/StoreFactory.cs): none for an empty location, the process's named store for memory:// (PropertyStore),
 	/// CloudStorageProvider's for an s3:// or gs:// one, an error for externalToken://, else the file at the location.
 	/// </summary>
 	internal sealed class ProviderFactory

@@ -1,4 +1,4 @@
-// The S3 component that SslConfigurator (src/OAuthClient.5.cs) tests a component against and S3OperationBase configures
+// The S3 component that SslConfigurator (src/OAuthClient.SslValidation.cs) tests a component against and S3OperationBase configures
 // (its DAm: the setting dd, the certificate file dI, the server certificate wA) is this client.
 global using DAm = OAuthClient.ConnectionBase;
 

@@ -1,5 +1,5 @@
 // ServiceHeaderDocument's base and pieces, after its twins 088's ServiceHeaderSerializer (its RnifDocumentBase, 088's
-// src/kV3aBwLHK2amp4Vmhe.cs, and its sink ServiceHeaderForwarder) and 089's ServiceHeaderWriter (ServiceHeaderBase):
+// src/PgpMimeProcessor.cs, and its sink ServiceHeaderForwarder) and 089's ServiceHeaderWriter (ServiceHeaderBase):
 // the RNIF service header is written as indented XML into a ByteBuffer and read back through StreamClient's cursor by paths
 // relative to the selected element. The short names are the ones ServiceHeaderDocument calls.
 namespace OAuthClient {

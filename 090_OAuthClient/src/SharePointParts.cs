@@ -4,7 +4,7 @@ using System.Net;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The roles in which the SharePoint SOAP clients of src/OAuthClient.8.cs keep the operation that made them
+	/// The roles in which the SharePoint SOAP clients of src/OAuthClient.SharePointLists.cs keep the operation that made them
 	/// (ListItemsClient a ClientContext, PermissionsClient a ServiceContext, ListManagementClient a ListContext; the
 	/// operations implement them): no member is called through them.
 	/// </summary>

@@ -4,7 +4,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// StreamClient's cursor over the document it read, as the XPath walker of the XML DOM operations moves it
-	/// (XPathHelper of src/OAuthClient.9.cs, XmlHandles.SelectNodePaths): a path is absolute ("/a/b[2]/[1]/", from the
+	/// (XPathHelper of src/OAuthClient.ListViewsAndXPath.cs, XmlHandles.SelectNodePaths): a path is absolute ("/a/b[2]/[1]/", from the
 	/// document) or relative to the element selected ("[2]", "name", ".." its parent, "." itself); "/" is the document.
 	/// GetSender gives the path selected (as it was resolved, a trailing "/" kept), CursorSelect selects the element a
 	/// path names (StreamClient.SetTitle) or the document for "/".

@@ -136,7 +136,7 @@ namespace OAuthClient
 		public static bool g(char c) { return System.Xml.XmlConvert.IsNCNameChar(c); }
 	}
 
-	// DataStream.ms (a range written) and An (closed) are declared in added/rest17a/CipherSupport.cs
+	// DataStream.ms (a range written) and An (closed) are declared in src/CipherSupport.cs
 
 	// a stream written through another (XmlStreamWriter's output file)
 	internal sealed class DataStreamWrapper : DataStream

@@ -63,7 +63,7 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>The count of enclosing statements and the one at an index (0 the outermost, the nearest last), under the
-		/// names that 087's SqlFunctions.14.cs (i/Q), 088's (w/q) and 090's (P/u) LiteralParameterizer call.</summary>
+		/// names that 087's SqlFunctions.PageReaders.cs (i/Q), 088's (w/q) and 090's (P/u) LiteralParameterizer call.</summary>
 		public int i() { return Count; }
 		public int w() { return Count; }
 		public int P() { return Count; }

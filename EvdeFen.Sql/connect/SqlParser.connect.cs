@@ -37,7 +37,7 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>The normalizer of statements that the driver installs (087's Normalizer over its NormalizationPipeline,
-		/// added/knot/NormalizerInstaller.cs): it rewrites the statement in place and gives back the error it gathered, or null.
+		/// src/SqlFunctions/NormalizerInstaller.cs): it rewrites the statement in place and gives back the error it gathered, or null.
 		/// The engine holds no normalizer of its own.</summary>
 		public static System.Func<NormalizationOption, SqlStatement, IDataMetadata, System.Exception> Normalizer;
 

@@ -28,7 +28,7 @@ namespace SqlFunctions
 			return Join(items, separator, skipEmpty);
 		}
 
-		/// <summary>An element's name as a column name: URI-encoded as gz gives it (JsonBase; 087's SqlFunctions.7.cs calls gz
+		/// <summary>An element's name as a column name: URI-encoded as gz gives it (JsonBase; 087's SqlFunctions.XmlMapping.cs calls gz
 		/// and 089's RecordReader StringUtil.Ny at the same step, when names are not lower-cased).</summary>
 		public static string ToColumnName(string name) { return gz(name); }
 

@@ -35,7 +35,7 @@ public class FormatterTests
     [Fact]
     public void Le_formateur_FORMAT_du_registre_formate_une_date()
     {
-        // the registry named the SQL function FORMAT, which is no formatter (FormatFunction.2.cs's class is)
+        // the registry named the SQL function FORMAT, which is no formatter (FormatFunction.Formatter.cs's class is)
         var f = (TableLoader)Activator.CreateInstance(FunctionTypeRegistry.ResolveFunctionType("MELMETRO.FORMATTERS.FORMAT"))!;
         Assert.Equal("2024/03/05", Call(f, "2024-03-05", "yyyy'/'MM'/'dd"));
     }

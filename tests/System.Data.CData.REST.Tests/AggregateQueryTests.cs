@@ -4,7 +4,7 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// Which WHERE parts the CSV driver applies itself in AggregateFiles mode (dwo240S.cs's AggregateQueryValidator): a
+// Which WHERE parts the CSV driver applies itself in AggregateFiles mode (CsvProvider.cs's AggregateQueryValidator): a
 // filter on _ResourceURI (the file read) is its own when the resource columns are included, any other comparison is
 // left to the engine.
 public class AggregateQueryTests

@@ -58,7 +58,7 @@ public class JsonRowsTests
     }
 }
 
-// The JSON stream reader (JsonStream, src/jsonstream.cs, over the JSON reader's events): one item per element of the
+// The JSON stream reader (JsonStream, src/JsonStream.cs, over the JSON reader's events): one item per element of the
 // repeated path, with its members as attributes, a string's escapes undone, an array member as several values.
 public class JsonStreamTests
 {

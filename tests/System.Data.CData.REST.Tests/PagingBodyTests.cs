@@ -4,7 +4,7 @@ using Xunit;
 
 namespace System.Data.CData.REST.Tests;
 
-// The paging of a REST script (ResponsePager of 4291.cs), the JSON body edits it rests on (JsonBodyEditor), through the first commit's code on items made here.
+// The paging of a REST script (ResponsePager of ResponsePager.cs), the JSON body edits it rests on (JsonBodyEditor), through the first commit's code on items made here.
 public class PagingBodyTests
 {
     [Fact]

@@ -8,7 +8,7 @@ namespace System.Data.CData.REST.Tests;
 
 // The CSV driver reading statements as the engine's parser gives them: an UPDATE's columns carry their SET values
 // (SqlWriteOperation reads each column's value expression), and an IN criteria's list is its right side, a
-// SqlExpressionList (dwo240S.cs's AggregateQueryValidator applies a _ResourceURI IN (...) filter itself).
+// SqlExpressionList (CsvProvider.cs's AggregateQueryValidator applies a _ResourceURI IN (...) filter itself).
 public class ParsedStatementTests
 {
     [Fact]

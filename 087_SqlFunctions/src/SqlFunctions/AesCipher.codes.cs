@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The cipher of Aes256Provider by the component's integer codes, as 090's readable twin Aes256Encryptor (src/mscoree.d.dll.cs)
+	/// The cipher of Aes256Provider by the component's integer codes, as 090's readable twin Aes256Encryptor (src/MultipleResultSet.cs)
 	/// sets its BlockCipher in the same steps (B(1)/x(3) the padding and the mode, u/N key and IV, j the data, P/D the run,
 	/// c the result): w the padding code, P the mode code, e the data, H the decryption, d() the result; Encrypt asks d()
 	/// without a run, so d() encrypts the data when nothing ran on it. The codes read as 087's own SymmetricCipher maps them
@@ -37,7 +37,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The AES-256 key generator of Aes256KeyProvider, 090's KeyProvider (added/data5/KeyProvider.cs) under 087's names, after
+	/// The AES-256 key generator of Aes256KeyProvider, 090's KeyProvider (src/KeyProvider.cs) under 087's names, after
 	/// their readable twin 088's BlobCipher: m encrypts the data under a fresh random data key (iv | encrypted data key |
 	/// encrypted data), i takes that layout apart and decrypts; mode 3, padding 2.
 	/// </summary>

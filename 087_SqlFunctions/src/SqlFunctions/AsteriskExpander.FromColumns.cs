@@ -6,7 +6,7 @@ namespace SqlFunctions
 	{
 		/// <summary>r(parser, columns, executor, excludePseudoColumns): SELECT * spelled out from the columns already read,
 		/// as 088's readable twin WildcardExpander.ExpandSelect(parser, tableCache, executor, excludePseudoColumns) does
-		/// (its ExpandStatement, X's twin, passes true; its DataAccess.10.cs passes false where SqlFunctions.17.cs does).
+		/// (its ExpandStatement, X's twin, passes true; its DataAccess.DataAccessBase.cs passes false where SqlFunctions.DataAccessBase.cs does).
 		/// With the flag, X (087's WildcardExpander leaves pseudo columns out); without it the pseudo columns are spelled
 		/// out too: the expander is given each column without its IsPseudoColumn mark (it reads only the names).</summary>
 		public static SqlParser r(SqlParser parser, TypedHashtable<string, ColumnInfoCollection> tableColumns, SqlStatementExecutor executor, bool excludePseudoColumns)

@@ -121,7 +121,7 @@ namespace SqlFunctions
 	internal static class SqlParserCheckCacheNames
 	{
 		/// <summary>The CHECKCACHE statement of a parser, null for another kind, as SqlParser gives GetCache, GetReplicate and the
-		/// other statement kinds (088's twin at0yz.cs calls Parser.GetCheckCache() at the same place).</summary>
+		/// other statement kinds (088's twin CacheTableStatement.cs calls Parser.GetCheckCache() at the same place).</summary>
 		public static SqlCheckCacheStatement GetCheckCache(this SqlParser parser) { return parser.GetStatement() as SqlCheckCacheStatement; }
 	}
 

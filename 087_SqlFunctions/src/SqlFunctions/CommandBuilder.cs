@@ -6,7 +6,7 @@ namespace SqlFunctions
     /// <summary>
     /// The connection's parser factory (ProviderConnection2.GetParserFactory): the executor of a statement, by the kind
     /// of statement that the engine's parser made of the text: REPLICATE, KILL, RESET, USE and a statement on a cache table
-    /// (Orders#Cache) before CACHE and the DDL statements, as 088 (DataAccess.7.cs), each to its own executor (no
+    /// (Orders#Cache) before CACHE and the DDL statements, as 088 (DataAccess.AggregatesAndModifiers.cs), each to its own executor (no
     /// updategram: no parser makes a SqlXmlStatement, and 087 has no "allowupdategrams" setting, 088's condition for it); UPSERT, INSERT, UPDATE and DELETE to the keyed commands; a SELECT, and any other statement, to the cached query
     /// that sends it to the data access. The kind of a text is System.Data.CommandType: only Text (1), which every caller
     /// passes, is read.

@@ -6,7 +6,7 @@ namespace SqlFunctions
 {
 	// ResultSetReader's schema table (j) and value forms (gM a date or timestamp, gx a time, gK a GUID), ported from their
 	// readable twins in 090's first commit, OdbcProviderServices' BuildColumnsTable, ToDateTime, ToTimeSpan and ToGuid, which
-	// 088's ResultSetReader2 reads at the same places (088's added/ga12c/ColumnSizing.Reader.cs ports them too).
+	// 088's ResultSetReader2 reads at the same places (088's src/ColumnSizing.Reader.cs ports them too).
 	internal static partial class DataTypeSizing
 	{
 		private static readonly string[] SchemaColumns = { "Id", "ColumnName", "ColumnOrdinal", "Ordinal", "TableName", "BaseServerName",

@@ -8,7 +8,7 @@
 // DataSourceInfoSchemaColumns, RestrictionsSchemaColumns, IndexesSchemaColumns, IndexColumnsSchemaColumns,
 // ForeignKeysSchemaColumns, DataTypesSchemaColumns, ReservedWordsSchemaColumns, GetSupportedTypeCodes), which read the same
 // system tables: a spec is (output name, source column or expression, width, type code), and a formula column names the
-// formula that FormulaProvider makes (AdoConnectionBase writes it "Comment() as Name"; added/knot/MetadataFormulas.cs).
+// formula that FormulaProvider makes (AdoConnectionBase writes it "Comment() as Name"; src/SqlFunctions/MetadataFormulas.cs).
 namespace SqlFunctions
 {
 	internal static partial class DataTypeSizing

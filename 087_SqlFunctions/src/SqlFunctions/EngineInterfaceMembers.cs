@@ -186,7 +186,7 @@ namespace SqlFunctions
 
 		// The names that the callers call on a condition: those of ExpressionNode, which eight of the eleven
 		// implementers (ExpressionNode and its kin, ConditionalJoin, SortGroupClause, NotConditionNode) declare;
-		// QueryNode and ExpressionGroup map them to their own names (added/knot/ICondition.maps.cs).
+		// QueryNode and ExpressionGroup map them to their own names (src/SqlFunctions/ICondition.maps.cs).
 		ICondition GetParent();
 		ItemList<ChildNode> GetTerms();
 		ICondition[] GetChildren();

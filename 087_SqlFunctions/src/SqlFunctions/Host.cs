@@ -108,7 +108,7 @@ namespace SqlFunctions
 
 	internal partial class CacheManager
 	{
-		/// <summary>The folder of the connection's files (the sync status file: SqlFunctions.16.cs), its connection's working
+		/// <summary>The folder of the connection's files (the sync status file: SqlFunctions.SyncStatus.cs), its connection's working
 		/// directory (Location, else the process's), as 089's StatusTable reads connection.GetWorkingDirectoryPath() at the same place.</summary>
 		public string GetWorkingDirectory() { return this.connection.GetWorkingDirectoryPath(); }
 	}

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// IReplicator's yK and Mx (added/knot/Knot.connect8.cs) under MySqlCdcSource's own names
+	// IReplicator's yK and Mx (src/SqlFunctions/ShortNames.QueryPlan.cs) under MySqlCdcSource's own names
 	// (one file for each implementer).
 	internal partial class MySqlCdcSource
 	{

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// JsonStreamParser's DOM node, ported from its in-build twin JsonNode2 (System.Data.EvdeFen.Connect.6.cs, the node of 087's
+	/// JsonStreamParser's DOM node, ported from its in-build twin JsonNode2 (System.Data.EvdeFen.Connect.Json.cs, the node of 087's
 	/// JsonParser; 088's QueryNode is the same) under the parser's names: bgt/I/bgu the start, value start and end positions in
 	/// the buffer (startPosition, contentStart, endPosition), bgs the decoded text (valueBuilder), m/v the kind (SetKind and its
 	/// getter), i/k the name (SetName, Name), Q the parent, j a finished child (AppendChild), f a slash path (SelectNode: the

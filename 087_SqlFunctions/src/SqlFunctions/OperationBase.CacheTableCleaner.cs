@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under CacheTableCleaner's own names.
+	// OperationBase's gt and UZ (src/SqlFunctions/ShortNames.QueryPlan.cs) under CacheTableCleaner's own names.
 	internal sealed partial class CacheTableCleaner
 	{
 		public string gt() { return this.GetDescription(); }

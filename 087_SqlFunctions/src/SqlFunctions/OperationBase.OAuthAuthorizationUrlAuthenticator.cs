@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// OperationBase's gt and UZ (added/knot/Knot.connect8.cs) under OAuthAuthorizationUrlAuthenticator's own names
+	// OperationBase's gt and UZ (src/SqlFunctions/ShortNames.QueryPlan.cs) under OAuthAuthorizationUrlAuthenticator's own names
 	// (one file for each implementer, so that no two of them share a file).
 	internal partial class OAuthAuthorizationUrlAuthenticator
 	{

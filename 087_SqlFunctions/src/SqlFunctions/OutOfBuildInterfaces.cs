@@ -99,7 +99,7 @@ namespace SqlFunctions
 		public int yE(EvdeFen.Sql.DbOptions option, int defaultValue) { return this.GetIntOptionFor(option, defaultValue); }
 	}
 
-	// From Rows.connect6.cs:
+	// From Rows.cs:
 	internal partial interface IErrorSink
 	{
 		void ReportError(string message);

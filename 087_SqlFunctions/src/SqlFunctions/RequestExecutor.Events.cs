@@ -2,7 +2,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The events of a request that TimedLogSink hands to its RequestExecutor: OfflineTestReplayer
-	/// (SqlFunctions.6.cs) replays a test file's exchange through the sink (the headers, cookies, status, start and end of a
+	/// (SqlFunctions.OfflineTestReplay.cs) replays a test file's exchange through the sink (the headers, cookies, status, start and end of a
 	/// transfer, the body, a disconnect), and the executor passes each to its listeners as Send passes the answer: the body
 	/// to the result listener (WriteChunk, the member of that shape) and all of them to the stream listener, IBulkWriter,
 	/// each to its member of the same parameters, in the order that both TimedLogSink and IBulkWriter declare them where

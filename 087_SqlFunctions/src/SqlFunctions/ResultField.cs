@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>A field of a ResultSection (SqlFunctions.10.cs), which keeps them in a list; no caller reads a member of one.</summary>
+	/// <summary>A field of a ResultSection (SqlFunctions.ResultTables.cs), which keeps them in a list; no caller reads a member of one.</summary>
 	internal sealed class ResultField
 	{
 	}

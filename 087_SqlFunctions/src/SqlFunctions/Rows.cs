@@ -252,7 +252,7 @@ namespace SqlFunctions
 
 namespace SqlFunctions
 {
-	/// <summary>ConnectionProperties' item names (CoreInterfaces.knot.cs) on the class itself, for the callers that hold an
+	/// <summary>ConnectionProperties' item names (CoreShortNames.cs) on the class itself, for the callers that hold an
 	/// OperationContext: its input item (BB), its scratch item (Bg) and the publishing of its output (BW).</summary>
 	internal sealed partial class OperationContext
 	{

@@ -61,7 +61,7 @@ namespace SqlFunctions
 		/// <summary>Whether the cache connection is one of its own, which the command connects and disconnects
 		/// (ReplicateCommand.GetConnection and CloseStatement): 088's CacheReplicator reads GetCache().F at the same places,
 		/// the flag that 088's SqliteDataAccess clears first, where 087's SqliteDatabaseProvider clears IsEnabled; 087's own
-		/// status store (SqlFunctions.16.cs) opens a connection of its own when GetOptions().IsEnabled, else shares it.</summary>
+		/// status store (SqlFunctions.SyncStatus.cs) opens a connection of its own when GetOptions().IsEnabled, else shares it.</summary>
 		public bool IsStandalone { get { return this.IsEnabled; } }
 	}
 

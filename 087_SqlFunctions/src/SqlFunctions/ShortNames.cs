@@ -197,7 +197,7 @@ namespace SqlFunctions
 
 namespace SqlFunctions
 {
-	/// <summary>The mark stack of XPathBuilder (IntStack3 of SqlFunctions.9.cs): f(value) pushes, f() pops, P() is empty,
+	/// <summary>The mark stack of XPathBuilder (IntStack3 of SqlFunctions.LoggingAndExpressions.cs): f(value) pushes, f() pops, P() is empty,
 	/// O() clears, d() counts.</summary>
 	internal static class IntStackNames
 	{

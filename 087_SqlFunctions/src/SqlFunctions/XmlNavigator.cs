@@ -11,7 +11,7 @@ namespace SqlFunctions
 	/// n-th child element counted from 1, "name[n]" the n-th of that name, ".." the parent; Y the current path), and the
 	/// current element's name (Q), prefix (w), number of child elements (P), own text (c), attributes without the namespace declarations (b their
 	/// number, k the local name, G the prefix and L the value of the i-th from 0) and child elements (f the name and ta the text of the
-	/// i-th). The events that an owner given to the constructor receives while a text is read: XmlNavigator.c10a.cs.
+	/// i-th). The events that an owner given to the constructor receives while a text is read: XmlNavigator.Owners.cs.
 	/// </summary>
 	internal partial class XmlNavigator
 	{

@@ -1,5 +1,5 @@
 // What the Azure AD sign-in steps (AzureAuthenticatorBase, ServicePrincipalAuthenticator, AzureOAuthAuthenticator; reached
-// by ODataProvider.4.cs) and the JWT assertion of their sign-in (JwtAssertionBuilder, OAuthClient.2.cs) call and no part
+// by ODataProvider.OAuthSteps.cs) and the JWT assertion of their sign-in (JwtAssertionBuilder, OAuthClient.2.cs) call and no part
 // holds, after their readable twins in 090 and 088 at the same places (AzureAuthBase, AzureAuthOperation, AzureAdOAuth; 088's
 // JwtAssertionBuilder): AudienceResolver is 090's AuthEndpoints, JwtBuilder its RsaSigner (088's RsaJwsSigner), SamlAssertionHelper its
 // SamlAssertionHelper (a stand-in, as there: the WS-Trust sign-in of a federated user, FederatedAuth in 090, is held by

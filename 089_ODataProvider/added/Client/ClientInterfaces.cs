@@ -12,7 +12,7 @@ namespace ODataProvider {
     /// OnFormatDetected, Write, OnDocumentEnd; ServiceDocumentHandler SetCharset, WriteString (the version),
     /// SetIncludeHeaders, SetHeaderSource, SetMetadataUri, SetContentType, Write, OnFinish; ODataReader AppendText (the
     /// charset, to its parsers), Restart, SetHeadersPending, SetResponseInfo, SetBaseUrl, SetContentType,
-    /// ProcessChars, Finish. MetadataParser's are mapped in FeedSink.maps.odata12y.cs.</summary>
+    /// ProcessChars, Finish. MetadataParser's are mapped in FeedSink.MetadataParserMaps.cs.</summary>
     internal interface IFeedSink {
         void OGG(bool headers);
         void OGb(MetadataRequest request);
@@ -26,7 +26,7 @@ namespace ODataProvider {
 
     /// <summary>The events of a toolkit component (ComponentWrapper, XmppAgent, ProfileManager,
     /// SharePointSamlAuthenticator); the components hand themselves to XmlDocumentReader as its owner, which takes an
-    /// object; its members, the reader's events, are in IAuthEvents.odata13c.cs.</summary>
+    /// object; its members, the reader's events, are in IAuthEvents.cs.</summary>
     internal partial interface IAuthEvents {
     }
 

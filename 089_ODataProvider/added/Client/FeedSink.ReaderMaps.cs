@@ -1,6 +1,6 @@
 // IFeedSink's three notices (ODataClient.ExecuteRequest with addHeadersToOutput: the headers flag, the request, the url)
 // under the names FeedParser, ServiceDocumentHandler and ODataReader hold them by, same signatures in the same order
-// (as FeedSink.maps.odata12y.cs maps MetadataParser's); and ServiceDocumentHandler's notices of the JSON reader
+// (as FeedSink.MetadataParserMaps.cs maps MetadataParser's); and ServiceDocumentHandler's notices of the JSON reader
 // (IFeedFilter), which JsonParser tells it (its constructor gives itself to the parser by o).
 namespace ODataProvider {
     // FeedParser: the flag and the request are not read; the url is kept (Close names the set by its last segment).

@@ -1,4 +1,4 @@
-// XmlStream's IXmlSink notices, mapped as IXmlSink.odata13c.cs maps RecordReader's: XmlStream declares its twelve in
+// XmlStream's IXmlSink notices, mapped as IXmlSink.cs maps RecordReader's: XmlStream declares its twelve in
 // RecordReader's order with the same signatures (AppendText, StartElement, EndElement, the attribute text pair, then
 // OnComment, the (int, string) one, the (string, string[]) one, two one-text ones, the second pair, the last one-text).
 namespace ODataProvider {

@@ -10,7 +10,7 @@ namespace ODataProvider {
     /// as its PagedResultProvider, here IResultSet2, PageWriter and ITextWriter), written from PagedResultProvider's and
     /// ODataTableReader's calls: s the reader's script context (PagedResultProvider puts itself in it as
     /// "pageprovider", as 087 puts it in the provider's services), V its query (087's query), OaL its WriteTextLine.
-    /// Nothing in 089 makes a page reader; its one subclass is ParallelPageReader (added/odata22c/ParallelPageReader.Support.cs).</summary>
+    /// Nothing in 089 makes a page reader; its one subclass is ParallelPageReader (src/ODataProvider/ParallelPageReader.Support.cs).</summary>
     internal abstract partial class PageReaderBase : IResultSet2, PageWriter, ITextWriter {
         public IStreamContext s;
         public EvdeFen.Sql.SQLQuery V;

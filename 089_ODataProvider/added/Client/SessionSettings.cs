@@ -1,4 +1,4 @@
-// What ODataProvider.3.cs's OAuthHttpRequestBase (CookieLoginRequest, LogoutRequest) names of the request it sends:
+// What ODataProvider.OAuthTokenFetchers.cs's OAuthHttpRequestBase (CookieLoginRequest, LogoutRequest) names of the request it sends:
 // SessionSettings, the listener it hands the request with f((SessionSettings) this): of the seventeen notices it holds,
 // only OnResponseData is read (kind 1 the body, given to its feed reader when the status is 200), so the interface
 // holds that one; IResponseSink, which it also implements, names no member. CsrfTokenFetchOperation's C(): its fetch.

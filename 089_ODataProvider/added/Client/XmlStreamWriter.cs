@@ -32,7 +32,7 @@ namespace ODataProvider {
 
         private bool emptyAsNull = true;
 
-        // The start of an element (IXmlSink's GT, IXmlSink.odata13c.cs) reaches RecordReader's StartElement with
+        // The start of an element (IXmlSink's GT, IXmlSink.cs) reaches RecordReader's StartElement with
         // its emptiness only while S asks for it; the other notices stay RecordReader's.
         void IXmlSink.GT(string ns, string localName, string qualifiedName, bool isEmpty) { StartElement(ns, localName, qualifiedName, isEmpty && emptyAsNull); }
 

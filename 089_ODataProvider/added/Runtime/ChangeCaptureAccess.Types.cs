@@ -1,4 +1,4 @@
-// The type helpers of ChangeCaptureAccess that SqlTableHelper.ToColumnDefinition (b185076_19_QX.cs) calls,
+// The type helpers of ChangeCaptureAccess that SqlTableHelper.ToColumnDefinition (ReplicationOptions.cs) calls,
 // settled by its readable twin in 087 (TableOperations2.ToColumnDefinition with TableOperations.
 // PromoteUnsignedType): g(type, unsigned), the type that holds an unsigned value of the type (TINYINT in a
 // SMALLINT, SMALLINT in an INTEGER, INTEGER in a BIGINT; the type itself when it is signed), and KL(type), the

@@ -177,7 +177,7 @@ namespace ODataProvider {
             while (Count < size) Add(null);
         }
 
-        /// <summary>Makes the places up to capacity exist (null): its callers, the system tables of ODataProvider.7.cs, then Set each place by index.</summary>
+        /// <summary>Makes the places up to capacity exist (null): its callers, the system tables of ODataProvider.SystemTables.cs, then Set each place by index.</summary>
         public void EnsureCapacity(int capacity) {
             while (Count < capacity) Add(null);
         }

@@ -1,5 +1,5 @@
 namespace ODataProvider {
-    // The kinds of event sinks that the protocol components call back (System.Data.EvdeFen.OData.2.cs
+    // The kinds of event sinks that the protocol components call back (System.Data.EvdeFen.OData.Interfaces.cs
     // and the *Proxy/*Wrapper classes): no caller reaches a sink through these names, which only
     // group the event interfaces, so they hold no members.
 

@@ -32,7 +32,7 @@ namespace ODataProvider {
             return -1;
         }
 
-        // Written from InMemoryDataAccess, BatchOperationManager and CachedRowSource (ODataProvider.5.cs):
+        // Written from InMemoryDataAccess, BatchOperationManager and CachedRowSource (ODataProvider.BulkRowsAndCache.cs):
         // a column is registered by name (u) or from a statement's column (v) when the table has none of
         // that name, as text; H counts the columns, N gives them, W maps each name to its position (null
         // until the key columns are set by P), C gives the key columns; f adds a row, o drops every row.

@@ -1,4 +1,4 @@
-// The conversions that the change-log readers (Log.cs, lG.cs) call for a TIME and a GUID column beside the
+// The conversions that the change-log readers (Log.cs, PostgresCdcBase.cs) call for a TIME and a GUID column beside the
 // converter's GetValueAs* forms: K, the value as a time of day (a TimeSpan, which the engine's SqlValue writes as
 // a time; a date's time of day; a text read as "hh:mm:ss[.fffffff]" or as a date and time), else the default;
 // bU, the value as a Guid (a Guid, its 16 bytes or its text), null for none.

@@ -6,7 +6,7 @@
 // element), and "name[n]" is the n-th (from 1) element that the step matches; names are compared without case, as
 // XmlPathReader's base counts a row's column names. t() is the current node's text, Q() its number of child elements and
 // P(i) the name of the i-th (from 0), A() its number of attributes, d(i) the name of the i-th and f(i) its value. The event
-// mode (JK, ra/rO/hT, JE, mm, Ye) is in added/odata11c/XmlDocumentReader.Events.cs.
+// mode (JK, ra/rO/hT, JE, mm, Ye) is in src/ODataProvider/XmlDocumentReader.Events.cs.
 using System;
 using System.Collections.Generic;
 using System.Text;

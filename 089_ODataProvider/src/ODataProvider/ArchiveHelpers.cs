@@ -1,5 +1,5 @@
 // What LzwDecoder (a Unix compress .Z stream) and Pbkdf2Generator (JarEntry.cs) call, after their twins at the same places.
-// ICommandBase (added/Knot/Interfaces.odata12b.cs) got the word partial.
+// ICommandBase (src/ODataProvider/Interfaces.cs) got the word partial.
 namespace ODataProvider {
 	internal partial interface ICommandBase {
 		/// <summary>The progress of an archive operation: the bytes just written, the entry's name, the bytes read and the

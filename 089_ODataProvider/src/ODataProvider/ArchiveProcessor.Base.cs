@@ -152,9 +152,9 @@ namespace ODataProvider {
 
     /// <summary>The passthrough input of a compressed file (CompressedFileExtractor) and the reader of an archive's entries
     /// (ArchiveExtractor): CopyEntryData leaves them open for the next entry. No member is written for them here, as
-    /// ArchiveProcessor calls none (ArchiveInputReader's BZip2 reading for DeflateCompressor is in added/odata17/DeflateCompressor.Bzip2.cs,
-    /// its entries for ArchiveExtractor in added/odata18b/ArchiveExtractor.Reader.cs; IPassthroughStream's gzip reading for
-    /// CompressedFileExtractor is in added/odata18b/CompressedFileExtractor.Gzip.cs).</summary>
+    /// ArchiveProcessor calls none (ArchiveInputReader's BZip2 reading for DeflateCompressor is in src/ODataProvider/DeflateCompressor.Bzip2.cs,
+    /// its entries for ArchiveExtractor in src/ODataProvider/ArchiveExtractor.Reader.cs; IPassthroughStream's gzip reading for
+    /// CompressedFileExtractor is in src/ODataProvider/CompressedFileExtractor.Gzip.cs).</summary>
     internal sealed partial class IPassthroughStream : ByteSink {
     }
 

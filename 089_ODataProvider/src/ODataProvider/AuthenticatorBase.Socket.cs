@@ -1,8 +1,8 @@
 // AuthenticatorBase as a socket component, the members that WebSocketClient overrides and
 // calls. Their readable twins: 087's HttpClientCore (out of 087's build; an HTTP client over the component's own socket, whose
 // ResponseState T walks status line 0, headers 1, body 2, done 3, and which keeps the connection after a 101 upgrade),
-// 088's ComponentBase and ChannelBase members that 088's WebSocketClient calls at the same places (ComponentBase.Http.ga20a.cs,
-// ChannelBase.ga11.cs: Wd, vB, NF, cF, WW, cK, eG, ej, eP, vr, Qj, WZ, vZ, yZ, tL and the events XA, Xj, yA, yv, ye, Wy, yP, v;
+// 088's ComponentBase and ChannelBase members that 088's WebSocketClient calls at the same places (ComponentBase.Http.cs,
+// ChannelBase.SocketEngine.cs: Wd, vB, NF, cF, WW, cK, eG, ej, eP, vr, Qj, WZ, vZ, yZ, tL and the events XA, Xj, yA, yv, ye, Wy, yP, v;
 // eX the action, ab/am the parts of a status line, uj/rc the timeout, bh/ad the URL, iY a log line, E/J the start of an
 // awaited action and its kept error, uA a wait cycle, tW a send, U the close, eF the automatic receive, Vt the read size).
 // 088's ComponentBase sends over .NET's HttpClient, which keeps no connection after a 101: here the component opens its own

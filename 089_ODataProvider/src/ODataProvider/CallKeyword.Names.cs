@@ -6,7 +6,7 @@
 // is kept under its cache URI), y/d (AddParameter/RemoveParameter: a call's HTTP settings by operation name without
 // its query string) and X (ResolveService: a formatter by name through the engine's resolver of types, TypeResolver);
 // HttpSettings (FeedOptions: the call's user, password, token, method, auth scheme, headers, proxy and TLS protocols);
-// KeyFactory y (BuildQueryString; FeatureFlags.K, JB, rA, t and nF are in CallKeyword.Options.odata12m.cs)
+// KeyFactory y (BuildQueryString; FeatureFlags.K, JB, rA, t and nF are in CallKeyword.Options.cs)
 // and W (ResolveResource: a remote URL refused, any other name the operation of that name);
 // OperationHandle (087's OperationCall: the operation resolved by its type name through TypeResolver on its first run,
 // the query string's values as its inputs, whose parent is the caller's current input, run on the context with the

@@ -1,5 +1,5 @@
 // ChunkSink, the CMS filter OftpSession and OftpSession2 run a received file through, after its twin 088's CmsStreamFilter
-// (added/knot/CmsStreamFilter.Oftp.ga21c.cs): made with the log context, the lock and the stream the plain content goes
+// (src/CmsStreamFilter.Oftp.cs): made with the log context, the lock and the stream the plain content goes
 // to; the file's bytes come as blocks (ByteSinkStream's WriteChunk, the last with end set) or whole from a stream (u, whose
 // header names the content's type), and are decrypted, decompressed and verified, the reverse of OFTP's sign, compress,
 // encrypt (CmsEnvelope does the decryption and the verification, CompressedData the decompression).

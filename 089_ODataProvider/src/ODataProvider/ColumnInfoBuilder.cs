@@ -1,7 +1,7 @@
 // ColumnInfoBuilder as the column resolver of a wrapped result (SchemaTableSource's dual table, ScopeIdentityHandler):
 // the selected columns' metadata from the columns of a result already read, as ParameterBinder gives it (087's
 // AliasColumnResolver at the same places). Its static N, the columns of a table made from a script's schema rows
-// (rds240z-classes.cs), is in ColumnInfoBuilder.odata12h.cs.
+// (PagedResultSet.cs), is in ColumnInfoBuilder.Columns.cs.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -26,14 +26,14 @@ namespace ODataProvider {
     }
 
     internal partial class ODataEntryDocument {
-        /// <summary>The namespaces the item declares, by prefix (set by SetOperation's nc, RequestContext.Items.odata12e.cs).</summary>
+        /// <summary>The namespaces the item declares, by prefix (set by SetOperation's nc, RequestContext.Items.cs).</summary>
         private readonly Dictionary<string, string> namespaces = new Dictionary<string, string>();
 
         /// <summary>The prefixes of the namespaces the item declares (AdoConnection.GetSchemaValues: a key "prefix:name" also
         /// gives its short name when its prefix is one of them; 087's twin reads AttributeItem's namespace prefixes there).</summary>
         public ObjectList v() { return new ObjectList(namespaces.Keys); }
 
-        /// <summary>The values of the entry's positional row (ODataProvider.5.cs's ReadBytes reads a column's value by its
+        /// <summary>The values of the entry's positional row (ODataProvider.BulkRowsAndCache.cs's ReadBytes reads a column's value by its
         /// position there when the row has a column index, the row that ODataEntryReader(document, true) fills).</summary>
         public ObjectList N() { return Entry.pp(); }
     }

@@ -1,7 +1,7 @@
 // ConnectionBase derives from ProtocolEngine (: Buffers), as 088's SecureConnection derives from ChannelBase:
-// MllpServer.CreateConnection returns its MllpConnectionReceiver as a ProtocolEngine (added/odata22b/ConnectionBase.Socket.cs).
+// MllpServer.CreateConnection returns its MllpConnectionReceiver as a ProtocolEngine (src/ODataProvider/ConnectionBase.Socket.cs).
 // ConnectionBase as the component base between Buffers and the components, as its twin
-// 088's ConnectionBase (added/knot/ConnectionBase.ga11b.cs) stands between EmptyBytes and 088's components: AuthenticatorBase
+// 088's ConnectionBase (src/ConnectionBase.cs) stands between EmptyBytes and 088's components: AuthenticatorBase
 // derives from it, since OAuthClient casts itself to ConnectionBase for the milliseconds of a second (V) and reads the thread
 // its events are bound to (bro, 088's J), and its waits read the timeout Jc sets (ex).
 namespace ODataProvider {

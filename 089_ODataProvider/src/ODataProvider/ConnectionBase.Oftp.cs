@@ -1,6 +1,6 @@
 // The hooks OftpSession overrides on ConnectionBase, under its names for 088's SecureConnection/ChannelBase hooks that its
-// twin 088's OftpSession overrides (added/knot/SecureConnection.Oftp.ga21c.cs, SecureConnection.ga11.cs); OftpSession
-// (added/odata23a/OftpSession.Hooks.cs) routes the engine's events to them, so the other components keep theirs.
+// twin 088's OftpSession overrides (src/SecureConnection.Oftp.cs, SecureConnection.cs); OftpSession
+// (src/ODataProvider/OftpSession.Hooks.cs) routes the engine's events to them, so the other components keep theirs.
 using System.Net.Sockets;
 
 namespace ODataProvider {

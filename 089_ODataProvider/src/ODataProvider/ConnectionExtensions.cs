@@ -1,7 +1,7 @@
 // Pieces of ODataConnection2's opening written after their places in its readable twin, 088's ProviderConnection:
 // BaseColumnProvider, the update key columns a statement is given when the connection names no provider of its own
 // (UpdateQueryKeyColumnProvider; 088's KeyColumnProvider): the key columns of the statement's table, each by its name
-// as name and alias. (LogWriter.P, the kind of a log destination, is in added/Knot/LogWriter.Routing.cs.)
+// as name and alias. (LogWriter.P, the kind of a log destination, is in src/ODataProvider/LogWriter.Routing.cs.)
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -3,7 +3,7 @@
 // root ScriptBlock (087's, mirorel:script: its info, nested scripts, catch and finally children; its children run in
 // order), the info keyword InfoCommand (087's: the script's OperationDescriptor read from its attributes) and
 // PrintKeyword (087's, the text between elements); the sections and parents 089's keyword classes name stand in
-// Sections.odata12e.cs and ContainerRules.odata12e.cs. ContextValidator.S is the name 089's keywords call to build their
+// Sections.cs and ContainerRules.cs. ContextValidator.S is the name 089's keywords call to build their
 // parent's keyword first (CaseKeyword). It tests the keywords in 087's order; 087's others (setc, return, enum,
 // restrict, include, includec, map, cache, render, equals, exists, notexists, notequals, if, break, push alone,
 // match, switch, import and the aliases) have no class in 089 yet, so a script naming one is refused as unknown, as 087

@@ -3,7 +3,7 @@
 // token), written from them: each IDataAccess call goes to the next access unless the layer
 // overrides it (the engine's ProxyIDataAccess does that passing); the layer also hears when a
 // result proceeds to its next page, and runs the script queries of the connection
-// (ExecuteScriptQuery, added/odata13k/DataConnectionBase.Statement.cs).
+// (ExecuteScriptQuery, src/ODataProvider/DataConnectionBase.Statement.cs).
 using EvdeFen.Sql;
 
 namespace ODataProvider

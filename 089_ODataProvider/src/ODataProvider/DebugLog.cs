@@ -4,7 +4,7 @@
 // is 087's ExecModel (its static trace is Plain.cs's aax/d/Enter/Leave, now the same class), ported member by member
 // under 089's names: IDataSession is ExecutionScope, IStatementContext ExecutionRequest (WrappedDataStatement), QueryPlan
 // PushdownAnalyzer, ResultSetReader2 PagedResultSet2, PushdownReader PushedJoinResultSet, ExecSettings QueryOptions,
-// SelectSnapshot ColumnSelectStatement, UnionSelectReader UnionRowSource; RegisterFunctions: DebugLog.Functions.odata12g.cs.
+// SelectSnapshot ColumnSelectStatement, UnionSelectReader UnionRowSource; RegisterFunctions: DebugLog.Functions.cs.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

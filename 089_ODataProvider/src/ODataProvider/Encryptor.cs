@@ -1,6 +1,6 @@
 // The cipher of the stored OAuth settings (OAuthManager: "encrypted:<scheme>:<text>"), after its readable twin, 090's
-// Encryptor family of src/mscoree.d.dll.cs with CryptoHelper's password cipher and the components added for it there
-// (added/data5/KeyProvider.cs, CipherCodes; added/http5/CryptoComponents.cs, BlockCipher): N (Create) by the scheme's
+// Encryptor family of src/MultipleResultSet.cs with CryptoHelper's password cipher and the components added for it there
+// (src/KeyProvider.cs, CipherCodes; src/CryptoComponents.cs, BlockCipher): N (Create) by the scheme's
 // name, AES256 (a key and IV derived from the passphrase, 48 Latin-1 bytes padded with zeros; AES in CFB with zero
 // padding), AES256PK and AES256PKNEW (a 32-byte key, derived as AES256's or, for AES256PKNEW, read as base 64 when it
 // holds 32 bytes; each text under a fresh random data key: iv | data key under the key | data under the data key, AES

@@ -3,7 +3,7 @@
 // file or folder exists (RecordExists), nr its kind "file", "dir" or "unknown" (ReadValue), na a folder made, its missing
 // parents only with 'f' (UpdateRecord), Yz a file or empty folder deleted (RemoveRecord), Jp a file copied, overwritten with
 // 'f' (InsertRecord), JD a folder's entries by mask and kind "file", "dir" or "all" (FetchRecords). FileEntry is an entry (088's
-// StoredRecord: a name, n kind, S full path). The operations hold the service LocalFileService (added/Knot/JarComponents.cs) as FileService,
+// StoredRecord: a name, n kind, S full path). The operations hold the service LocalFileService (src/ODataProvider/JarComponents.cs) as FileService,
 // its base (088's FileSystemOpener is its IStorageProvider).
 using System.Collections.Generic;
 using System.IO;

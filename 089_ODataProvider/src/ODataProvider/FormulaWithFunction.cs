@@ -1,5 +1,5 @@
 // FormulaWithFunction, the formula that calls a SQL function over its argument formulas (the base of MOD,
-// CASE, ABS and POWER in ODataProvider.6.cs, and what WrapperResultSet asks a formula's function of),
+// CASE, ABS and POWER in ODataProvider.Formulas.cs, and what WrapperResultSet asks a formula's function of),
 // written from its callers after 087's readable twin FunctionFormula: the formula column H, the argument
 // count N() and the argument N(i); the function the context resolves for the column, evaluated over the
 // arguments' values in the connection's function context (ConnectionEvaluationContext), or read from the

@@ -1,5 +1,5 @@
 namespace ODataProvider {
-    // 088's IOftpEventSink (added/knot/IOftpEventSink.ga21c.cs) under 089's names: the events OftpSession2 raises on its owner
+    // 088's IOftpEventSink (src/IOftpEventSink.cs) under 089's names: the events OftpSession2 raises on its owner
     internal interface IOftpEventListener {
         // an end-to-end response (NotifyFileReceiving), 088's v
         void q(string fileName, string timestamp, string destination, string originator, string creator, int reasonCode, string reasonText, string[] payload, string secondaryPayload, int direction);

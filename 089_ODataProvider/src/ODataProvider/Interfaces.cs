@@ -1,9 +1,9 @@
-// The types that ODataProvider.8.cs's interfaces name in their
+// The types that ODataProvider.Interfaces.cs's interfaces name in their
 // signatures and no part holds, declared bare: no file of the knot calls a member on them (IStreamController.SetFilter,
 // IRecordWriter.WriteRecords, ICommand's and IChainedHandler's bases); the files that would (JarFile's IStreamFilter
 // entries "META-INF/", the archive engine's IBlockWriter2 and ICommandBase: ZipWriter, ArchiveExtractor,
 // CompressedFileExtractor, ArrayEventRelay, BinaryEventRelay) are out of the build with the archive engine.
-// IStreamFilter is now partial: its members, 088's ChannelHandle, are in added/odata21a/ZipBases.odata21a.cs,
+// IStreamFilter is now partial: its members, 088's ChannelHandle, are in src/ODataProvider/ZipBases.cs,
 // with which JarFile and ZipWriter build.
 namespace ODataProvider {
     internal partial class IStreamFilter { }

@@ -3,7 +3,7 @@ using System.IO;
 namespace ODataProvider {
     /// <summary>
     /// The JSON reader's stream side and file input, which only files out of the build call (JsonStream, JsonRowReader,
-    /// helpers.cs's UserDefinedViewReader, ResponseReader): the text in pieces of characters (X), the stack of the open
+    /// CloudStorageStore.cs's UserDefinedViewReader, ResponseReader): the text in pieces of characters (X), the stack of the open
     /// elements while the events are told (m its size, l(i) the name at i, "{" or "[" with FireEventsOnBrackets, v(i) the
     /// position from 0 of the child of entry i being read, JsonStream's "first item" being 0), a file's text (K, then H),
     /// forgetting (Dispose) and the current node's XPath (P: "/json/a/[2]").

@@ -1,5 +1,5 @@
 // JsonStream2 (src/ODataProvider/JsonStream2.cs; the class got the word partial) hears ComponentWrapper's notices of
-// IXmlSink under its own names, told apart as the other listeners' (added/Client/IXmlSink.odata13c.cs): the text
+// IXmlSink under its own names, told apart as the other listeners' (added/Client/IXmlSink.cs): the text
 // AppendText, the element events StartElement/EndElement, the (int, text) notice OnIgnorableWhitespace, the entity
 // OnDeclaration, the section whose text is added to the value AddAttribute (as RecordReader's AddAttributeText), the
 // other pair OnPreserveSpace, and the empty one-text notices pn, pT, br, pw, ps in the order the file lists them:

@@ -1,4 +1,4 @@
-// The verbosity levels that helpers.cs logs at by name, on the engine's int scale of a trace file's Verbosity:
+// The verbosity levels that CloudStorageStore.cs logs at by name, on the engine's int scale of a trace file's Verbosity:
 // Basic 1 (errors; 087's Error), Normal 2 (087's Info, 090's INFO), Verbose 3, Debug 5 (087's Debug).
 namespace ODataProvider {
     internal static class LoggingLevel {

@@ -1,5 +1,5 @@
 // The hooks OftpSession2 overrides on MailConnectionBase, under its names for 088's ChannelBase hooks that its twin 088's
-// OftpSession2 overrides (vr, vs, Qj, OnDataReceived, yA, OnStatusMessage, XA); OftpSession2 (added/odata23a/OftpSession2.Hooks.cs)
+// OftpSession2 overrides (vr, vs, Qj, OnDataReceived, yA, OnStatusMessage, XA); OftpSession2 (src/ODataProvider/OftpSession2.Hooks.cs)
 // routes the engine's hooks to them, so the other components keep theirs.
 namespace ODataProvider {
     internal partial class MailConnectionBase {
@@ -36,6 +36,6 @@ namespace ODataProvider {
         // 088's ChannelBase.WH: the bytes sent over the connection
         public void A(byte[] data) { Wo(data); }
 
-        // 088's ChannelBase.LengthOf (X) is ProtocolEngine's, as ConnectionBase's (added/odata23a/ConnectionBase.Oftp.cs)
+        // 088's ChannelBase.LengthOf (X) is ProtocolEngine's, as ConnectionBase's (src/ODataProvider/ConnectionBase.Oftp.cs)
     }
 }

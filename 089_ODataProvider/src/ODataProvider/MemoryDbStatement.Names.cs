@@ -1,5 +1,5 @@
 // What MemoryDbStatement (the statements on the in-memory temporary tables) calls under short names, after its twins
-// 087's Statement.cs and 088's System.Data.EvdeFen.GoogleAnalytics.4.cs at the same places. QueryRunner (added/Knot) got
+// 087's Statement.cs and 088's System.Data.EvdeFen.GoogleAnalytics.StatementHandlers.cs at the same places. QueryRunner (added/Knot) got
 // the word partial.
 using EvdeFen.Sql;
 

@@ -1,4 +1,4 @@
-// An element of a native certificate chain (NativeCertNode.Next in System.Data.EvdeFen.OData.2.cs
+// An element of a native certificate chain (NativeCertNode.Next in System.Data.EvdeFen.OData.Interfaces.cs
 // points to it): the layout of Win32's CERT_CHAIN_ELEMENT.
 namespace ODataProvider {
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]

@@ -157,7 +157,7 @@ namespace ODataProvider {
         public long f() { return (long)(value.ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds; }
     }
 
-    // The token cache file's writer (OAuthClient.WriteFile) is ZipEngine.odata21a.cs's FileStreamWriter, made over a path and a mode
+    // The token cache file's writer (OAuthClient.WriteFile) is ZipEngine.cs's FileStreamWriter, made over a path and a mode
 
     /// <summary>088's StringUtil2.xR at the same calls: a response body as text, one character a byte (Latin-1, as
     /// StringHelper.FromBytes).</summary>

@@ -1,5 +1,5 @@
 // The small helpers OftpSession and OftpSession2 call, each after the twin member its comment names (088's OftpSession,
-// OftpSession2 and added/knot/OftpSession.Names.ga21c.cs call the same at the same places).
+// OftpSession2 and src/OftpSession.Names.cs call the same at the same places).
 using System.IO;
 using System.Security.Cryptography;
 
@@ -71,7 +71,7 @@ namespace ODataProvider {
         }
     }
 
-    // 088's BufferedInputStream (added/knot/OftpSession.Names.ga21c.cs): the upload stream read one byte ahead, so a block
+    // 088's BufferedInputStream (src/OftpSession.Names.cs): the upload stream read one byte ahead, so a block
     // sent knows whether another follows (N)
     internal sealed class ChunkedReadStream : ByteSink {
         private readonly ByteSink source;

@@ -1,7 +1,7 @@
 // Pdn, the outer data access of the engine's chain that
 // CatalogQuerySource puts around DebugLog (new Pdn(wrapper, access)), from its readable twin 087's DataAccessWrapper:
 // every call goes to the next access; a SELECT is rewritten first (HAVING aliases, select-list aliases, functions the
-// source does not evaluate, empty columns: Pdn.Modifiers.odata12g.cs) and its result is read back through the
+// source does not evaluate, empty columns: Pdn.Modifiers.cs) and its result is read back through the
 // statement's columns (ResultFactory over WrapperResultSet); a SELECT of constants and no table is answered here, and a
 // UNION's result is given the columns it came with.
 using EvdeFen.Sql;

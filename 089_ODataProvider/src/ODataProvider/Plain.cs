@@ -15,7 +15,7 @@ namespace ODataProvider {
         public static bool IsEmpty(string s) { return P(s); }
     }
 
-    /// <summary>The planner's debug trace (written to the debug listeners only); the class is also the query executor (DebugLog.odata12g.cs).</summary>
+    /// <summary>The planner's debug trace (written to the debug listeners only); the class is also the query executor (DebugLog.cs).</summary>
     internal partial class DebugLog {
         public static void d(string message) { System.Diagnostics.Debug.WriteLine(message); }
 
@@ -59,7 +59,7 @@ namespace ODataProvider {
         public ValueMissingException(string message) : base("", message) { }
     }
 
-    /// <summary>An error that a retry may clear (the retrying executors of rds240z-classes.cs look for it
+    /// <summary>An error that a retry may clear (the retrying executors of PagedResultSet.cs look for it
     /// among an error's causes); a concurrency failure is one.</summary>
     internal class TransientException : ConnectorException {
         public TransientException(string code, string message) : base(code, message) { }

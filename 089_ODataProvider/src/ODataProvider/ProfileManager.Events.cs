@@ -1,5 +1,5 @@
 // ProfileManager's XML reader events under IAuthEvents' names, one line each: its twelve handlers stand in IAuthEvents'
-// order and shapes (qe text .. UM prefix), as 088's twin ProfileManager maps them onto IEdiWriter's (ProfileManager.Writer.ga14c.cs);
+// order and shapes (qe text .. UM prefix), as 088's twin ProfileManager maps them onto IEdiWriter's (ProfileManager.Writer.cs);
 // the error, ReportError, is the base's (Buffers.ReportError); the other eleven do nothing.
 namespace ODataProvider {
     internal sealed partial class ProfileManager {

@@ -1,6 +1,6 @@
 // What OftpSession (over ConnectionBase), OftpSession2 (over MailConnectionBase) and OftpHost (over ServerBase) call on the
-// engine, after their twin 088's ChannelBase (added/knot/ChannelBase.Twins.ga11.cs, ChannelBase.Settings.ga11.cs,
-// OftpSession.Names.ga21c.cs) and AmqpConnection's calls (ew/Jq its LogLevel, ek before an action).
+// engine, after their twin 088's ChannelBase (src/ChannelBase.Twins.cs, ChannelBase.Settings.cs,
+// OftpSession.Names.cs) and AmqpConnection's calls (ew/Jq its LogLevel, ek before an action).
 using System.Net.Security;
 
 namespace ODataProvider {

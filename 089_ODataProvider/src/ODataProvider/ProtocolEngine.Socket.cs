@@ -1,6 +1,6 @@
 // ProtocolEngine's socket engine as XmppAgent calls it, after
-// its readable twin 088's ChannelBase (added/knot/ChannelBase.ga11.cs, ChannelBase.Tls.ga11.cs, ChannelBase.Sasl.ga11f.cs,
-// ChannelBase.Gssapi.ga14c.cs): the remote host and port, a TCP connection opened and closed by d(open, wait), TLS put over it
+// its readable twin 088's ChannelBase (src/ChannelBase.SocketEngine.cs, ChannelBase.Tls.cs, ChannelBase.Sasl.cs,
+// ChannelBase.Gssapi.cs): the remote host and port, a TCP connection opened and closed by d(open, wait), TLS put over it
 // by NH (SslStream, the system's certificate check), bytes sent by Wo, and ha, one wait cycle: up to 20 ms for input, which
 // goes to OnDataReceived, then the error that ends the wait (YT) or, after Jc seconds without traffic, 201 "Timeout.".
 // The connection's events go to OnConnected/OnDisconnected (ProtocolEngine.Receiver.cs).

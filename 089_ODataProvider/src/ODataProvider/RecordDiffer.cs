@@ -4,7 +4,7 @@
 // pushes an output, the header as data, an input unless the header is skipped, and itself as the sink of the
 // operation, whose rows it keeps as copies; the header goes first. In merge mode the rows are kept once per rss:guid
 // (or rss:link with DeduplicateByLink): a row matching a key seen before it is dropped, a row without
-// either key is kept. The diff file's path is KeyFactory.nF's (CallKeyword.Options.odata12m.cs).
+// either key is kept. The diff file's path is KeyFactory.nF's (CallKeyword.Options.cs).
 using System;
 using System.IO;
 

@@ -10,7 +10,7 @@
 // with a one-comparison HAVING becomes a SELECT over a sub-select of COUNT(*), the HAVING a WHERE on that count) and
 // FallbackResultBuilder (088's DelegatingRewriter, last: the statement of the strategy of the analysis, run nested or
 // not as the strategy says). NestedResultBuilder (088's MinMaxRewriter) and TableChecker (CrossApplyRewriter) are in
-// NestedResultBuilder.odata12c.cs and TableChecker.odata12c.cs.
+// NestedResultBuilder.cs and TableChecker.cs.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

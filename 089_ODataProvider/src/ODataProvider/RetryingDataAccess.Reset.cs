@@ -1,5 +1,5 @@
 // RetryingDataAccess.X: ODataConnection2.CloseSession resets the first retrying layer of the chain (its Reset).
-// wZ and P: a concurrency failure (rds240z-classes.cs's retrying invokers) asks the retrying layer for a new token and signs
+// wZ and P: a concurrency failure (PagedResultSet.cs's retrying invokers) asks the retrying layer for a new token and signs
 // in again before the next attempt, as 087's twin does at the same place with RetryingDataAccess2.RequestRefresh and
 // Authenticate(ExecuteFlags.Refresh): wZ is OAuthManager.ForceRefresh2 (087's RequestRefresh), P(stage) AuthenticateWith.
 namespace ODataProvider {

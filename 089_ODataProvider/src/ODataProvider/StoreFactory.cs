@@ -1,4 +1,4 @@
-// The stores StoreRouter (helpers.cs) makes for a location of settings (OAuthSettingsLocation, CredentialsLocation,
+// The stores StoreRouter (CloudStorageStore.cs) makes for a location of settings (OAuthSettingsLocation, CredentialsLocation,
 // the custom token stores), after their readable twins 087's and 088's TokenStoreFactory: A(connection, name,
 // location) gives none for an empty location, the store shared in the process for a memory:// location (088's
 // SharedPropertyStore: the names' values kept in memory), CloudStorageStore's for an s3:// or gs:// one, an error for

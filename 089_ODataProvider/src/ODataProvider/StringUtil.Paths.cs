@@ -4,7 +4,7 @@ using System.IO;
 using EvdeFen.Sql;
 
 // StringUtil.Id(path, file): a path under the application's folder, a file path as it is, a folder only when it exists
-// (else empty): the cache file's default folders and the probe file beside the assembly (ODataProvider.5.cs's
+// (else empty): the cache file's default folders and the probe file beside the assembly (ODataProvider.BulkRowsAndCache.cs's
 // GetCacheFilePath), the metadata folder (EntityProvider) and a views file's lock key (ViewFile); 088's StringUtil.as
 // and 090's StringUtil2.EB at the same places (this is 090's form).
 // HashUtil.f(condition, column): the values a condition compares a column with ("column op value", the column on the

@@ -1,6 +1,6 @@
 // StringUtil's short names that 087's first-commit twins settle, each calling at the same place the EvdeFen.Sql StringUtil2
 // member written for it: Nr(text, trim), a name trimmed (ListResultSet and InMemoryDataAccess; 087's QueryResultSet and
-// SqlFunctions.13.cs call StringUtil2.cR(name, true)); Nr(values, separator, skipEmpty), the values joined, an inner list
+// SqlFunctions.VirtualDataAccess.cs call StringUtil2.cR(name, true)); Nr(values, separator, skipEmpty), the values joined, an inner list
 // giving its values in place (ODataProvider_sjccb's header and row lines; StringUtil2.oH); Ts(pattern, wildcards, escape),
 // a LIKE pattern's literal text, none when a wildcard is live, and IG(text, builder), whether there is none, else the text
 // appended (SystemTable's filter value; 087's MetadataTable writes StringUtil2.Qk(StringUtil2.or(...)) over the same

@@ -1,6 +1,6 @@
 // Three of the sys_* tables that SystemTableFactory makes and no file of 089 holds, written after their
 // readable twins, 088's InformationTable, OptionsTable and SchemaFilesTable (the other three it names
-// are in SystemTables.odata12b.cs).
+// are in SystemTables.Results.cs).
 // sys_information: one row of the provider's settings (Product, Version, Datasource, NodeId, HelpURL,
 // License, Location, Environment, DataSyncVersion, DataSyncCategory), each as ProviderInfo gives it;
 // sys_options: a Name/Value row per engine option (DbOptions) whose configured value is text, a

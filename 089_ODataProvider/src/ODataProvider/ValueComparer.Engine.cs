@@ -1,4 +1,4 @@
-// The engine's IValueComparer answers a comparison with a bool, where 089's ValueComparer (ODataProvider.6.cs,
+// The engine's IValueComparer answers a comparison with a bool, where 089's ValueComparer (ODataProvider.Formulas.cs,
 // given the word partial) answers true, false or null (unknown, a null operand): the engine takes an unknown
 // comparison as not met.
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// ViewReader (helpers.cs) hears the JSON reader's notices of IFeedFilter under its own names, in the order
+// ViewReader (CloudStorageStore.cs) hears the JSON reader's notices of IFeedFilter under its own names, in the order
 // Wal2JsonParser (Log.cs) declares the same eight: EndRow is OnElementEnd, SetError OnError, br OnComment,
 // bV OnEntity, Fk and Fp (the document's end and start) OnWhitespace() and OnEvdefen(), BeginRow OnElementStart.
 namespace ODataProvider {

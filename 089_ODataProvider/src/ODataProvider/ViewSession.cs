@@ -1,5 +1,5 @@
 // ViewSession, the lock that the user-defined views file of one path shares among its readers and its writer
-// (helpers.cs: ViewFile.LockView gives one per normalized path): a reader holds it from W to i (ViewReader.Load),
+// (CloudStorageStore.cs: ViewFile.LockView gives one per normalized path): a reader holds it from W to i (ViewReader.Load),
 // the writer from y to g (ViewWriter2.Open to Close, which may run on another thread, so no thread owns it);
 // readers share it, the writer holds it alone. The count given first is the number of holders at start (0).
 using System.Threading;

@@ -1,5 +1,5 @@
 // What WebSocketClient names beside its base, after their readable twins in 088:
-// WebSocketFrame is 088's WebSocketFrame (added/knot/WebSocketFrame.ga12a.cs, an RFC 6455 frame written from 088's
+// WebSocketFrame is 088's WebSocketFrame (src/WebSocketFrame.cs, an RFC 6455 frame written from 088's
 // WebSocketClient, whose calls stand where 089's do) under 089's names; InflateDecoder is 088's Inflater (raw inflate over
 // System.IO.Compression, the history kept between messages); WebSocketEvents is the owner's listener, written from the
 // events WebSocketClient raises on it (088's IWebSocketListener is named and not written).

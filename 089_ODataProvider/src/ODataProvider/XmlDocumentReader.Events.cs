@@ -13,7 +13,7 @@ namespace ODataProvider {
         private readonly Dictionary<string, string> started = new Dictionary<string, string>();
 
         /// <summary>The owner whose events the fed reader tells (ComponentWrapper, as IAuthEvents, see
-        /// added/Client/XmlDocumentReader.Feed.odata13c.cs) and the context the components are made with.</summary>
+        /// added/Client/XmlDocumentReader.Feed.cs) and the context the components are made with.</summary>
         private readonly object eventOwner;
 
         public XmlDocumentReader(object owner, object context) : this() {
@@ -22,7 +22,7 @@ namespace ODataProvider {
 
         public void mm(bool dom) { N(dom); }
 
-        /// <summary>The fed reader's part of Ye (added/Client/XmlDocumentReader.Feed.odata13c.cs, with the client knot).</summary>
+        /// <summary>The fed reader's part of Ye (added/Client/XmlDocumentReader.Feed.cs, with the client knot).</summary>
         partial void FinishFeed();
 
         public void Ye() {

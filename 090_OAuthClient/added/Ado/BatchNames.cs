@@ -4,7 +4,7 @@
 // time-out t, the parser j, close nQU, the connection P/F, the context variables x, the flags nQG
 // (4: a valid licence is needed), the date settings ips (irh: dates are sent as GMT), the open
 // check H and an engine option as a flag bJ. BatchPreparable, IBatchRunner and IBatchSink are the
-// interfaces that the batch managers (SqlBatchManager, _Dddg.cs's BatchOperationManager) declare;
+// interfaces that the batch managers (SqlBatchManager, BatchOperationManager.cs's BatchOperationManager) declare;
 // only ResetLoadState is called through them.
 using System.Data.CData.REST;
 using EvdeFen.Sql;

@@ -195,7 +195,7 @@ namespace OAuthClient
 	{
 	}
 
-	/// <summary>The statements of each kind that BatchOperationManager (src/_Dddg.cs) runs: bound by their caller like SelectQueryExecutor.</summary>
+	/// <summary>The statements of each kind that BatchOperationManager (src/BatchOperationManager.cs) runs: bound by their caller like SelectQueryExecutor.</summary>
 	internal class InsertExecutor : AdoStatement
 	{
 	}

@@ -5,7 +5,7 @@ using System.Globalization;
 namespace OAuthClient
 {
 	// The expression evaluator of the if keyword's exp attribute, ported from its twin in 087
-	// (src/SqlFunctions/SqlFunctions.9.cs: ExpressionParser, its nodes, ExpressionTokenizer and ExpressionException),
+	// (src/SqlFunctions/SqlFunctions.LoggingAndExpressions.cs: ExpressionParser, its nodes, ExpressionTokenizer and ExpressionException),
 	// with the names that this driver's callers use (r: parse, c: evaluate).
 	abstract class ExpressionParser
 	{
