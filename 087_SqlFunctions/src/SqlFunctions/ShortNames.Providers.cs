@@ -16,7 +16,7 @@ namespace SqlFunctions
 
 	/// <summary>The place of a text in a buffer (IndexOf2), under XPathBuilder.HasWildcard's name for it: 088's twin
 	/// PathBuilder.HasRootSegment asks buffer.IndexOf2(JsonStreamCore.WildcardSymbol) > 0 at the same place.</summary>
-	internal static class TextBuilderC10b
+	internal static class TextBuilderIndexOfShortName
 	{
 		public static int m(this TextBuilder b, string value) { return b.IndexOf2(value); }
 	}
