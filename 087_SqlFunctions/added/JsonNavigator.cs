@@ -113,7 +113,7 @@ namespace SqlFunctions
 	/// IJsonNavigator, which the callers reach through a cast, is hidden), d(path) and H(path) whether a path reaches a node (d also moves to it),
 	/// H() the current node's XPath, c(i) and r(i) the name and JSON text of its i-th child (from 0), e(build) SetBuildDom
 	/// (the navigation, the name stack getters, the piecewise Parse and Reset are in src/SqlFunctions/JsonNavigator.tree.cs: only the
-	/// knot calls them).
+	/// callers of their short names call them).
 	/// </summary>
 	internal partial class JsonNavigator : IJsonNavigator
 	{

@@ -2,8 +2,8 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// ChannelBase (added/ChannelBase.cs) with what its seven derived components (HashComputer, RandomBytesGenerator, RsaSigner,
-	/// SymmetricCipher, MarkupParser, MimeSecurityProcessor of JUA.cs, BufferedSocket) and their users call (out with
-	/// the knot): made with its owner, B the lock that BufferedSocket and TcpConnection take, X the CRLF that HttpClientCore ends each header
+	/// SymmetricCipher, MarkupParser, MimeSecurityProcessor of JUA.cs, BufferedSocket) and their users call:
+	/// made with its owner, B the lock that BufferedSocket and TcpConnection take, X the CRLF that HttpClientCore ends each header
 	/// line with; the process's FIPS-compliant mode (e, UseFips, FipsMode) that the base sets from "UseFIPSCompliantAPI", which
 	/// the components hand down ("if (ChannelBase.UseFips != item.GetBool()) { base.GetProperty(item); ...}"); O() whether
 	/// the platform is Windows ("UseICMPDLL is not supported on this operating system"); O(setting) a setting "Name=Value" or

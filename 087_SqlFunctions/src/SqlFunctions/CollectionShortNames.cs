@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>Short names of the engine's collections written for the knot (CollectionCalls holds the rest).</summary>
+	/// <summary>Short names of the engine's collections, for the callers that use them (CollectionCalls holds the rest).</summary>
 	internal static class CollectionKnotCalls
 	{
 		// ObjectStack holds two readers of an entry by index from the bottom, GetAt and ElementAt: T is the first, G the second.

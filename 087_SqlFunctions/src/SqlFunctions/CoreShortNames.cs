@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>DataRow2's names written for the knot.</summary>
+	/// <summary>DataRow2's short names, for the callers that use them.</summary>
 	internal partial interface DataRow2
 	{
 		void SetFlattened(bool vectorBased) { this.SetDirty(vectorBased); }
@@ -28,7 +28,7 @@ namespace SqlFunctions
 		void SetChild(DataRow2 source) { this.CopyFrom(source); }
 	}
 
-	/// <summary>ConnectionProperties's names written for the knot.</summary>
+	/// <summary>ConnectionProperties's short names, for the callers that use them.</summary>
 	internal partial interface ConnectionProperties
 	{
 		DataRow2 Bq() { return this.CreateItem(); }
@@ -52,7 +52,7 @@ namespace SqlFunctions
 		void SetValue(string name, string value) { this.SetProperty(name, value); }
 	}
 
-	/// <summary>IMarkupEventSink's names written for the knot.</summary>
+	/// <summary>IMarkupEventSink's short names, for the callers that use them.</summary>
 	internal partial interface IMarkupEventSink
 	{
 		void xW(string name, string[] value) { this.EntityReference(name, value); }
@@ -66,7 +66,7 @@ namespace SqlFunctions
 		void xq(int code, string message) { this.Error(code, message); }
 	}
 
-	/// <summary>IComparableValue's members, written for the knot: the value,
+	/// <summary>IComparableValue's members, for the callers of the short names: the value,
 	/// its type and format codes, and nullness (DataValue, and the query nodes, row sets and row values that stand for one,
 	/// map these members to their own names in one line). Callers also use the other names mapped below.</summary>
 	internal partial interface IComparableValue
@@ -161,7 +161,7 @@ namespace SqlFunctions
 		void SetParent(ICondition parent);
 	}
 
-	/// <summary>DataRow2's members, written for the knot: values by name or position,
+	/// <summary>DataRow2's members, for the callers of the short names: values by name or position,
 	/// their counts, names, and settable text. Callers also use the short names and the property names mapped below.</summary>
 	internal partial interface DataRow2
 	{
@@ -419,7 +419,7 @@ namespace SqlFunctions
 	{
 	}
 
-	/// <summary>IRowIndex's members written for the knot.</summary>
+	/// <summary>IRowIndex's members, for the callers that name them.</summary>
 	internal partial interface IRowIndex<T, U>
 	{
 		void Clear();
@@ -433,13 +433,13 @@ namespace SqlFunctions
 	{
 	}
 
-	/// <summary>ResultVisitor's members written for the knot.</summary>
+	/// <summary>ResultVisitor's members, for the callers that name them.</summary>
 	internal partial interface ResultVisitor<TResult, TContext>
 	{
 		TResult Resolve(IChainLink<TContext> link, TContext context);
 	}
 
-	/// <summary>RowKey's members written for the knot: the key's shell takes the values of a
+	/// <summary>RowKey's members, for the callers that name them: the key's shell takes the values of a
 	/// row one by one (AddItem); equal keys of an ungrouped query keep their rows' order by GetMinimum, the first source row.</summary>
 	internal partial interface RowKey
 	{

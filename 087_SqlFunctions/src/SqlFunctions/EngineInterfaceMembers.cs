@@ -4,8 +4,8 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// The members of the engine interfaces of CoreInterfaces.cs that every implementer in the knot declares under the same
-	// name and signature (they name types of the knot, so they stand here).
+	// The members of the engine interfaces of added/CoreInterfaces.cs that every implementer declares under the same
+	// name and signature (they name types of the engine code here in src/SqlFunctions, so they stand here).
 
 	/// <summary>The settings a query runs under: its statement, connection, value formatter and condition options.</summary>
 	internal partial interface IQuerySettings

@@ -11,8 +11,8 @@ using System.Threading;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The local callback server of OAuthCallbackListener, held by no part; 088's HttpServer (added/knot/
-	/// HttpServer.cs) is the same server of its twin OAuthRedirectHandler, driven in the same steps, and tells the
+	/// The local callback server of OAuthCallbackListener, held by no part; 088's HttpServer
+	/// (088_DataAccess/src/HttpServer.cs) is the same server of its twin OAuthRedirectHandler, driven in the same steps, and tells the
 	/// names: e the TLS start mode (3 none, 1 implicit, set before the certificate of an https callback is loaded), O the most
 	/// bytes one delivery holds and L line mode, n listening on or off, b stop listening, v() one wait cycle (OAuthHelper pumps
 	/// it while it waits for the browser), m(port)/G() the local port and j/i the local host (the callback URL is

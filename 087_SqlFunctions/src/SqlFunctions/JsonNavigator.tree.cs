@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
 	/// <summary>The JSON reader's navigation of its tree, name stack getters, piecewise parse and reset (added/JsonNavigator.cs
-	/// holds the rest), written for the knot (JsonExtractFunction2 hears the events only).</summary>
+	/// holds the rest), for the callers of their short names (JsonExtractFunction2 hears the events only).</summary>
 	internal partial class IJsonNavigator
 	{
 		/// <summary>Moves to the node of the path; a path that reaches none is refused.</summary>

@@ -1,4 +1,4 @@
-// Members that no file in the build calls, only files out of the build do, each group under the added/knot file it stands by.
+// Members that no file in the build calls, only files out of the build do, each group under the name of the file it stands by.
 using EvdeFen.Sql;
 using System.Collections.Generic;
 using System.Collections;

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	/// <summary>ProviderException's details under the names that only the knot calls (ProviderExceptionNames.G attaches them).</summary>
+	/// <summary>ProviderException's details under the names that only the callers of the short names use (ProviderExceptionNames.G attaches them).</summary>
 	internal static class ProviderExceptionKnotNames
 	{
 		/// <summary>The details attached to the exception (a script's error item keeps them as "_details"), null when none.</summary>

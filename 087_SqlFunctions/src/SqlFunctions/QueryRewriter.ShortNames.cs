@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// Query helpers that the knot's callers reach under short names, each as the twin line of the Google Analytics driver
+	/// Query helpers that their callers reach under short names, each as the twin line of the Google Analytics driver
 	/// (088's ProviderHelpers) does the same work under a readable name: the provider's default schema (Lv, "Connect" unless
 	/// CustomizedDefaultSchemaName names another), an environment variable (X), the pass-through and stored-procedure tests
 	/// of a query (CanRewrite/CanPushDown/Ml, HasClientSideParts/z), the statements that carry a SELECT (Lu), the query's

@@ -287,7 +287,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>The XML cursor of the XML column reader (SqlOrz's XmlColumnReader), from that reader's calls, over the
-	/// knot's XmlNavigator: i keeps the tree (SetBuildDom), X gives the text, b reads it; r moves to a path (refused when it
+	/// short names of XmlNavigator: i keeps the tree (SetBuildDom), X gives the text, b reads it; r moves to a path (refused when it
 	/// reaches none), P is the current path, H the current element's own text; j, d and f are the number, the names and the
 	/// values of its attributes.</summary>
 	internal class XmlPathCursor

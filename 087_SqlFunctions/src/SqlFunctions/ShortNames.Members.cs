@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// Small members that the knot's callers name and the classes hold under another name or through their base.
+	// Small members that their callers name and the classes hold under another name or through their base.
 	internal abstract partial class ComparableList<T>
 	{
 		/// <summary>The items as an array (the metadata providers hand a list over as TableInfo[]).</summary>

@@ -345,7 +345,7 @@ namespace SqlFunctions
 	/// the cache statement executor's change data capture) and its state reset when the connection closes (Mx). Each of its
 	/// six implementers names the two its own way (ExecuteChangeQuery/ResetState, ExecuteChanges/ResetState,
 	/// ExecuteCdcQuery/OnReplicationStopped, OpenCdcResultSet/Reset, QueryFlashback/Reset, CreateResultSet/Stop) and maps them in one line
-	/// (added/knot/IReplicator.&lt;class&gt;.cs).</summary>
+	/// (src/SqlFunctions/IReplicator.&lt;class&gt;.cs).</summary>
 	internal partial interface IReplicator
 	{
 		IResultSet yK(IDataStatement statement, QueryParameterCollection parameters);

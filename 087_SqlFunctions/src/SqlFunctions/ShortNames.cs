@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// One-line maps of the names that the knot's callers use for members that these classes hold under other names.
+	// One-line maps of the short names that callers use for members that these classes hold under other names.
 	internal partial class ColumnTypeInfo
 	{
 		/// <summary>The text after a literal of the type (the cache dialects set it beside Prefix).</summary>
