@@ -43,7 +43,7 @@ namespace EvdeFen.Sql
 			}
 		}
 
-		/// <summary>The statements that only the drivers' knots read (EvdeFen.Sql/common/*.knot.cs, out of the build): none here.</summary>
+		/// <summary>The statements that the parser reads only for the drivers (the USE statement of common/SqlUseStatement.cs): none here.</summary>
 		static partial void ParseKnotStatement(SqlToken t, SqlTokenizer tokenizer, Dialect dialect, ref SqlStatement s);
 
 		private static SqlStatement Parse(SqlTokenizer tokenizer, Dialect dialect)

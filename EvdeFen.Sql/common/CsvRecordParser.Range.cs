@@ -1,7 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// CsvRecordParser written to by a range of characters, as only the knots write it (087's CsvParser.CJ, 089's
+	/// CsvRecordParser written to by a range of characters, as only the drivers' short-name callers write it (087's CsvParser.CJ, 089's
 	/// CsvWriter.MD in src/ODataProvider/CsvWriter.Blocks.cs).
 	/// </summary>
 	public abstract partial class CsvRecordParser

@@ -4,9 +4,9 @@ using System.Text;
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// The drivers' CSV reader, once for 087 (CsvParser, in its knot) and 089 (CsvWriter), each a map of its callers' names and
+	/// The drivers' CSV reader, once for 087 (CsvParser, src/SqlFunctions/CsvParser.cs) and 089 (CsvWriter), each a map of its callers' names and
 	/// value sink onto it; a port of 090's first-commit src/CsvParser.cs (090 compiles its own), with what the callers reach
-	/// of it. It is written to (WriteString; the knots' WriteCharRange in common/CsvRecordParser.Range.cs; a record may run
+	/// of it. It is written to (WriteString; the drivers' WriteCharRange in common/CsvRecordParser.Range.cs; a record may run
 	/// over two pieces) and closed (CloseText: a
 	/// record under way is finished, a quote left open is an error); each value goes to OnValue, each record's end to
 	/// OnRowEnd. Values are separated by the field delimiter (any length, "," when none is given), records by the row

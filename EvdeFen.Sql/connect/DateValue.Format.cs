@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>DateValue's name for its formatting by a pattern that the Connect driver's knot calls (the information
+	/// <summary>DateValue's name for its formatting by a pattern that the Connect driver (087) calls (the information
 	/// tables' start, modification and run times).</summary>
 	public partial class DateValue
 	{

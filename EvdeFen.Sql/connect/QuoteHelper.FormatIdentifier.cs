@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// For the knot's caller named on the member.
+	// For the caller named on the member.
 	public static partial class QuoteHelper
 	{
 		/// <summary>A name with the close quote of the rebuild options doubled in it, before QuoteIdentifierWithDot quotes

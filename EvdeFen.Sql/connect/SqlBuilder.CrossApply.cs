@@ -3,7 +3,7 @@ using System.Text;
 
 namespace EvdeFen.Sql
 {
-	// For the 087 knot's callers named on each member.
+	// For 087's callers named on each member.
 	public partial class SqlBuilder
 	{
 		/// <summary>A CROSS APPLY chain as SQL, each apply with its own leading space: " CROSS APPLY f(args) WITH (col TYPE, ...) AS

@@ -275,7 +275,7 @@ namespace EvdeFen.Sql
 			return s;
 		}
 
-		/// <summary>The merge's other parts copied into its clone (its actions, where the knot's piece holds them).</summary>
+		/// <summary>The merge's other parts copied into its clone (its actions, where connect/SqlMergeStatement.cs holds them).</summary>
 		partial void CopyMergeParts(SqlMergeStatement clone);
 	}
 

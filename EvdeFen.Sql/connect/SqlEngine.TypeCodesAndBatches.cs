@@ -3,7 +3,7 @@ using System.Text;
 
 namespace EvdeFen.Sql
 {
-	/// <summary>Engine members that the Connect driver's knot calls, from their callers:
+	/// <summary>Engine members that the Connect driver (087) calls, from their callers:
 	/// the type code of a SQL type name (GetTypeCode, the reverse of GetSqlType), the anonymous
 	/// parameter "?" (IsAnonymousParameter) and the statements of a batch text, each parsed (ParseAll).</summary>
 	public static partial class SqlUtilities

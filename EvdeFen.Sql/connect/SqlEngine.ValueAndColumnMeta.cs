@@ -1,13 +1,13 @@
 namespace EvdeFen.Sql
 {
-	/// <summary>SqlValue's constructor that the knot calls.</summary>
+	/// <summary>SqlValue's constructor that the Connect driver (087) calls.</summary>
 	public partial class SqlValue
 	{
 		/// <summary>The same without the source's formats (a value of a row compared or passed on by the query engine).</summary>
 		public SqlValue(int dataType, object value) : this(dataType, value, null) { }
 	}
 
-	/// <summary>SqlColumnMeta's setter that the knot calls.</summary>
+	/// <summary>SqlColumnMeta's setter that the Connect driver (087) calls.</summary>
 	public partial class SqlColumnMeta
 	{
 		/// <summary>Replaces the column's metadata (a column marked as a pseudo column gets a rebuilt info).</summary>
@@ -17,7 +17,7 @@ namespace EvdeFen.Sql
 		}
 	}
 
-	/// <summary>SqlUtilities' member that the knot calls.</summary>
+	/// <summary>SqlUtilities' member that the Connect driver (087) calls.</summary>
 	public static partial class SqlUtilities
 	{
 		/// <summary>The parameters of a statement into any list (CollectParameters into a List, then added in their order).</summary>

@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// For the knot's callers named on each member.
+	// For the callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>The texts of a list as an array (LogMinerSourceBase.GetRedoLogfileNames returns the redo log files so;

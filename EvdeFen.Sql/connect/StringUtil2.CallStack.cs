@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// For the knot's callers named on each member.
+	// For the callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>The first lines of the current call stack, which ProviderConnection2 logs when it connects (089's twin

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace SqlFunctions
 {
-	// For the knot's callers named on each member.
+	// For the callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>An object of the type (its constructor without arguments), as SchemaConnection makes the test-connection

@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 
 namespace SqlFunctions
 {
-	// For the knot's callers; each member names its callers and twins.
+	// For the callers that each member names, with its twins.
 	public static partial class StringUtil2
 	{
 		/// <summary>The values joined with the separator, a value that is itself a list giving its own values in place

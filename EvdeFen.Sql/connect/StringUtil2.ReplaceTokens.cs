@@ -7,7 +7,7 @@ using System.Text;
 
 namespace SqlFunctions
 {
-	// For 087's knot's callers named on each member.
+	// For 087's callers named on each member.
 	public static partial class StringUtil2
 	{
 		/// <summary>The text with each "{name}" replaced by the value of that name (ReplicateCommand.QueryMinDate: the

@@ -5,7 +5,7 @@ using System.Text;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// More of the text helpers that the Connect driver's knot calls, from their callers and their twins: the split of a
+	/// More of the text helpers that the Connect driver (087) calls, from their callers and their twins: the split of a
 	/// list on any of its separators (G, as the REST driver's script keywords split their lists: parts trimmed, empty parts
 	/// dropped, a run of separators taken as one; P the same where a backslash escapes the next character; Q with one separator character, a with a separator text), a settings
 	/// name's normal form (Normalize, NormalizeName's lower case: "settings:OutputFormat" reads "outputformat") and the

@@ -6,7 +6,7 @@ using System.Text;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// String, path and encoding helpers that the Connect driver's knot calls, each from its callers: the UTF-8 text of
+	/// String, path and encoding helpers that the Connect driver (087) calls, each from its callers: the UTF-8 text of
 	/// bytes and back (Qh/Decode, QQ/ToBytes/StringToBytes: token salts, decrypted passwords, request bodies), Base64 of a
 	/// text and back (oI/oN: the base64encode/base64decode formatters, "Basic " credentials), the URL encoding of a name and
 	/// its decoding (gz: "ensure URI-encoded names" of request values and output columns; gf: the values of a token answer

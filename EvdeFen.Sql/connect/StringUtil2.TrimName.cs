@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	// For the knot's callers; each member names its callers and twins.
+	// For the callers that each member names, with its twins.
 	public static partial class StringUtil2
 	{
 		/// <summary>A result column's or criteria's name trimmed when trim is set (QueryResultSet's column map, before the

@@ -123,7 +123,7 @@ namespace SqlFunctions
 			return ToUpper(s);
 		}
 
-		// Names that the knot's callers (cache, replication, metadata and binlog code) use for helpers of this class.
+		// Names that the callers (cache, replication, metadata and binlog code) use for helpers of this class.
 		public static bool AreEqual(string a, string b) { return EqualsIgnoreCase(a, b); }
 
 		/// <summary>Whether the text begins with the prefix, with or without case; a null text or prefix does not.</summary>

@@ -1,9 +1,9 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// The engine members that 089's connection knot calls (SqlTableHelper2, the table builders of the cache writers;
-	/// EvdeFen.ADO.NET.OData.cs's CteInliner; EvdeFen.Sql.OperationPushdownImpl.cs; the Snowflake and Databricks accesses),
-	/// knot only: the DDL and INSERT statements made without a dialect and filled in by their setters, as the
+	/// The engine members that 089's connection code calls (SqlTableHelper2, the table builders of the cache writers;
+	/// EvdeFen.ADO.NET.OData.cs's CteInliner; EvdeFen.Sql.OperationPushdownImpl.cs; the Snowflake and Databricks accesses):
+	/// the DDL and INSERT statements made without a dialect and filled in by their setters, as the
 	/// ALTER TABLE statement put together in code is (base(null)).
 	/// </summary>
 	public partial class SqlCreateTableStatement

@@ -2,7 +2,7 @@ namespace EvdeFen.Sql
 {
 	/// <summary>The VALUES derived table as 088's and 089's UPDATE commands make it (UpdateCommand2, UpdateCommand: an IN list
 	/// of keys read as rows): its name and alias beside its rows and column names (the word partial on
-	/// connect/SqlDdlStatements.cs's class). Knot only: its one 089 caller is out.</summary>
+	/// connect/SqlDdlStatements.cs's class).</summary>
 	public partial class SqlTableValues
 	{
 		private readonly string name;
