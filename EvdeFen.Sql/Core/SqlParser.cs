@@ -44,7 +44,7 @@ namespace EvdeFen.Sql
 		}
 
 		/// <summary>The statements that the parser reads only for the drivers (the USE statement of common/SqlUseStatement.cs): none here.</summary>
-		static partial void ParseKnotStatement(SqlToken t, SqlTokenizer tokenizer, Dialect dialect, ref SqlStatement s);
+		static partial void ParseUseStatement(SqlToken t, SqlTokenizer tokenizer, Dialect dialect, ref SqlStatement s);
 
 		private static SqlStatement Parse(SqlTokenizer tokenizer, Dialect dialect)
 		{
@@ -74,7 +74,7 @@ namespace EvdeFen.Sql
 				}
 				else
 				{
-					ParseKnotStatement(t, tokenizer, dialect, ref s);
+					ParseUseStatement(t, tokenizer, dialect, ref s);
 					if (s == null)
 					{
 						throw tokenizer.MalformedSql("Unknown statement '" + (t.IsEmpty() ? "" : t.Value) + "'.");

@@ -1,9 +1,9 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// USE name: the statement that 087's UseStatement and 088's StatementR run (088's DataAccess.7 picks its executor by
+	/// USE name: the statement that 087's UseStatement and 088's StatementR run (088's DataAccess.AggregatesAndModifiers.cs picks its executor by
 	/// GetUseStatement), changing the catalog of a relational data access to the database named. The parser reads it
-	/// (ParseKnotStatement).
+	/// (ParseUseStatement).
 	/// </summary>
 	public class SqlUseStatement : SqlStatement
 	{
@@ -46,7 +46,7 @@ namespace EvdeFen.Sql
 			return statement as SqlUseStatement;
 		}
 
-		static partial void ParseKnotStatement(SqlToken t, SqlTokenizer tokenizer, Dialect dialect, ref SqlStatement s)
+		static partial void ParseUseStatement(SqlToken t, SqlTokenizer tokenizer, Dialect dialect, ref SqlStatement s)
 		{
 			if (t.Equals("USE"))
 			{

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>Short names of the engine's collections, for the callers that use them (CollectionCalls holds the rest).</summary>
-	internal static class CollectionKnotCalls
+	internal static class CollectionShortNameCalls
 	{
 		// ObjectStack holds two readers of an entry by index from the bottom, GetAt and ElementAt: T is the first, G the second.
 		public static object G(this ObjectStack s, int index) { return s.ElementAt(index); }

@@ -27,7 +27,7 @@ namespace SqlFunctions
 	/// <summary>GetTypeConverter: the converter with which UnionSelectReader turns a bottom row's values into the top
 	/// columns' types, as 088's twin UnionResultReader takes the query context's GetEvaluator(false) at the same place;
 	/// 087's QueryContext.GetFormatter(false) gives the connection's GetNamingRules.</summary>
-	internal static class DataContextKnotCalls
+	internal static class DataContextShortNameCalls
 	{
 		public static ConnectionTypeConverter GetTypeConverter(this IDataContext context) { return context.GetNamingRules(); }
 
