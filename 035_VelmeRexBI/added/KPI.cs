@@ -29,7 +29,7 @@ namespace VelmeRex.BI.Interface
 
 namespace VelmeRex.BI.MyEnum
 {
-    /// <summary>Type alias target of ReportCenter.2/ReportKPI.2 (BIConstante), which use no member of it.</summary>
+    /// <summary>Type alias target of ReportCenter.ReportsEtSesConditions/ReportKPI.EnumerationReports (BIConstante), which use no member of it.</summary>
     internal static class BIConstante
     {
     }

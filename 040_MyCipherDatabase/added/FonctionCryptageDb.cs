@@ -1,7 +1,7 @@
 namespace MyCipher.Database;
 
 /// <summary>
-/// Functions of the encrypted stores that their helpers import statically (057 SQLiteLicenceHelper.15); the licence
+/// Functions of the encrypted stores that their helpers import statically (057 SQLiteLicenceHelper.ProjectSessionCheck); the licence
 /// store's column cipher that those helpers call, MyCryptoHelper, is keyed by the store's own password and stands
 /// beside the store in 057.
 /// </summary>

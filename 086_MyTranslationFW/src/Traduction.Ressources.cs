@@ -5,7 +5,7 @@ namespace MyTranslation.FW;
 
 public static partial class Traduction {
     /// <summary>
-    /// Dictionary read by the parts that pass it (Traduction.17): the one GetRessource reads.
+    /// Dictionary read by the parts that pass it (Traduction.RechercherToRetrait): the one GetRessource reads.
     /// </summary>
     private static ResourceManager _resMan => ResourceStrings.GetDico();
 

@@ -1,7 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// CREATE SCHEMA or DROP SCHEMA, for 088's DataAccess.7, which picks CreateSchemaHandler by GetCreateSchema and
+	/// CREATE SCHEMA or DROP SCHEMA, for 088's DataAccess.AggregatesAndModifiers, which picks CreateSchemaHandler by GetCreateSchema and
 	/// DropSchemaHandler by GetDropSchema (089 keeps its own SqlCreateSchemaStatement, so the engine's takes another name).
 	/// The engine's grammar reads no DDL (as with CREATE TABLE): a dialect that parses one hands it over.
 	/// </summary>

@@ -202,7 +202,7 @@ namespace SqlFunctions
 		// or by name. Callers name these SetFlattened/SetNewRowMode, SetColumnIndexes, gR, BA (by position?),
 		// BZ (the column indexes), BV/GetMatchingKeys (the names, all or those matching a pattern), GetValue/SetValue/
 		// PutValue (a value by name), PutList/pg (the values of a name), SetTableName (the row's schema, SetContext) and
-		// SetChild (the values of another row taken over, CopyFrom), as the pairs in JsonBase and SqlFunctions.7 show.
+		// SetChild (the values of another row taken over, CopyFrom), as the pairs in JsonBase and SqlFunctions.XmlMapping show.
 		void SetDirty(bool vectorBased);
 
 		bool IsRecord();

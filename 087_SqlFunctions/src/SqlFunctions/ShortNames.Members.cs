@@ -80,7 +80,7 @@ namespace SqlFunctions
 	{
 		public sealed partial class ElementStack
 		{
-			/// <summary>The names that the XML stream writer (SqlFunctions.8) gives the repeat stack where XmlStreamAggregate
+			/// <summary>The names that the XML stream writer (SqlFunctions.XmlStreamsAndLogChannel) gives the repeat stack where XmlStreamAggregate
 			/// calls CountAt(Depth() - 2) and CurrentCount(): BV the count at a depth, e the depth, Y the current count.</summary>
 			public int BV(int depth) { return this.CountAt(depth); }
 
