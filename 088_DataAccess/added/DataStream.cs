@@ -54,7 +54,7 @@ namespace DataAccess
 		public virtual int NQ(byte[] a, int b, int c) { return Read(a, b, c); }
 		public virtual int rG(byte[] a) { return NQ(a, 0, a.Length); }
 
-		/// <summary>The rest of the stream read in blocks of blockSize into target (the knot's CMS, S/MIME and OFTP filters
+		/// <summary>The rest of the stream read in blocks of blockSize into target (the CMS, S/MIME and OFTP filters
 		/// read their whole input so).</summary>
 		internal void CopyToEnd(Stream target, int blockSize = 65536)
 		{

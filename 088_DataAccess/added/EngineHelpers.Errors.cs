@@ -13,7 +13,7 @@ namespace DataAccess
 namespace DataAccess
 {
 	/// <summary>
-	/// The quoting helpers under the names the knot's rewriters and back-ends call: i a name escaped for the quotes it is put
+	/// The quoting helpers under the short names the rewriters and back-ends call: i a name escaped for the quotes it is put
 	/// between (a close quote doubled: AppendQuoted and the UPDATE key clause put it in [ ]), Unquote a name without the
 	/// rebuild options' quotes; 087's QuoteHelper.d and QuoteHelper.Unquote.
 	/// </summary>

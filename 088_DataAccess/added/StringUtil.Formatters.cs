@@ -20,7 +20,7 @@ namespace DataAccess
 		/// <summary>A number as text (aJ).</summary>
 		public static string ToString(double value) { return aJ(value); }
 
-		// Moved from added/knot (StringUtil.Names.cs, StringUtil.Session.cs): a formatter's name in its documentation, a case-sensitive
+		// A formatter's name in its documentation, a case-sensitive
 		// equality, a number with a fallback, an integer test.
 		public static string Id(object formatter) { return iH(formatter); }
 		public static bool IsEqual(string a, string b) { return string.Equals(a, b); }

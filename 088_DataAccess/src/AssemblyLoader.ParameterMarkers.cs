@@ -6,7 +6,7 @@ namespace DataAccess
 		public string GetParameterMarkers() { return ParameterFormat(); }
 
 		// RowWriterBase's check of string values against the target column's size: 087's BulkTransferBase asks the same of its dialect (lS), which
-		// 087's knot reads as DataProvider.SupportsNamedParameters (true by default, false only for 087's SQLite dialect, of which 088 holds no descriptor)
+		// 087's short-name pieces read as DataProvider.SupportsNamedParameters (true by default, false only for 087's SQLite dialect, of which 088 holds no descriptor)
 		public virtual bool XyQ() { return true; }
 	}
 }

@@ -10,7 +10,7 @@ namespace DataAccess
 	/// QueryExpressionBase's parent flags run in the order of 087's QueryNode (IsAggregate, HasCorrelation, IsNested, ...,
 	/// IsJoined, HasOuterJoin, IsOrdered, ..., HasWhere), whose first two are the pairs that SelectBinder settles above
 	/// (IsRootSource, IsOuterJoinSource); its fifth and last are 087's IsJoined and HasWhere, the GROUP BY and the inside
-	/// of an aggregate (087's knot), here Xm and XN.
+	/// of an aggregate (in 087's short-name pieces), here Xm and XN.
 	/// </summary>
 	internal partial interface BoundaryEvaluator
 	{

@@ -2,8 +2,8 @@ using EvdeFen.Sql;
 
 namespace DataAccess
 {
-	// The engine's IDataAccess.GetColumns without a column name, through the four-argument call (as EngineFirstForms.cs;
-	// a file of its own, since this class is outside the knot).
+	// The engine's IDataAccess.GetColumns without a column name, through the four-argument call (as in EngineFirstForms.cs,
+	// here in a file of its own).
 	internal abstract partial class DataAccessBase2
 	{
 		public ColumnInfo[] GetColumns(string catalog, string schema, string table) { return GetColumns(catalog, schema, table, null); }

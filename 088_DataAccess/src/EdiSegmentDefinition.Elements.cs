@@ -6,7 +6,7 @@ namespace DataAccess
 	/// The element rules of a segment's schema, in order from 0: DxsStandard and EdifactStandard define their envelope
 	/// segments with Clear and AddElement(id, data type, min length, max length, optional, description); EdiTranslator's
 	/// AppendSegment reads E() rules through f(index), EdiSegment.GetElementRule one by position (null past the last);
-	/// composite rules are added in the knot (EdiSegmentDefinition.Composites.cs), as ComplexElementGroup is.
+	/// composite rules are added in src/EdiSegmentDefinition.Composites.cs, as ComplexElementGroup is.
 	/// </summary>
 	internal partial class EdiSegmentDefinition
 	{

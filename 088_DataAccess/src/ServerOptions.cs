@@ -33,7 +33,7 @@ namespace DataAccess
 		private ServerOptions serverOptions;
 
 		/// <summary>The session cache of the server that accepted the connection (SecureServer's CreateConnection), kept only,
-		/// as ChannelBase.Server.cs keeps the other server settings: the knot's TLS layer (SslStream) keeps its own.</summary>
+		/// as ChannelBase.Server.cs keeps the other server settings: the TLS layer (SslStream) keeps its own.</summary>
 		public void setOptions(ServerOptions options) { serverOptions = options; }
 	}
 }

@@ -159,7 +159,7 @@ namespace DataAccess
 	{
 	}
 
-	/// <summary>The CryptoAPI symmetric provider (provider type 1, OpenPgpUtil's legacy AES): the same ciphers; its padding helpers are in added/ga10b.</summary>
+	/// <summary>The CryptoAPI symmetric provider (provider type 1, OpenPgpUtil's legacy AES): the same ciphers; its padding helpers are in src/CapiSymmetricProvider.cs.</summary>
 	internal partial class CapiSymmetricProvider : ManagedSymmetricProvider
 	{
 	}
