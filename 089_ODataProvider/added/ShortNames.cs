@@ -1,4 +1,4 @@
-// Classes of the first commit that the knot's callers name by a short name: each alias is settled by
+// Classes of the first commit that their callers name by a short name: each alias is settled by
 // the constructor and the members the callers use.
 // POP (AdoConnection, SchemaTableSource, ODataConnection2): ProviderFormulaContext, the formula context
 // of a statement over a source's columns (connection, statement, metadata; SetOption).

@@ -1,4 +1,4 @@
-// Short names of the client knot that no twin in 087/088/090 names, each read from its only call sites.
+// Short names that the OData client classes call and that no twin in 087/088/090 names, each read from its only call sites.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

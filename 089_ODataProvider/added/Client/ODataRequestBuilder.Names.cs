@@ -1,4 +1,4 @@
-// The members that ODataRequestBuilder, EntitySetTableReader and ODataQueryProcessor (the client knot) call under short
+// The members that ODataRequestBuilder, EntitySetTableReader and ODataQueryProcessor (the OData client) call under short
 // names on existing 089 types, written from their call sites over the built helpers of the same work.
 using System.Globalization;
 using EvdeFen.Sql;

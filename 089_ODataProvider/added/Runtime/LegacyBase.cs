@@ -2,7 +2,7 @@
 // (CloudStorageStore.cs's CloudStorageStore, after its readable twins 087's S3TokenStore and 088's ObjectStoreConnector):
 // a component built with the listener of its events, IStorageCallbacks (its log lines and the check of a server
 // certificate, which CloudStorageStore answers). The listener's members, the component's keeping of it (Listen),
-// its settings and object calls, which only the connection knot's CloudStorageStore.cs calls, are in
+// its settings and object calls, which only CloudStorageStore.cs calls, are in
 // src/ODataProvider/LegacyBase.Storage.cs.
 namespace ODataProvider {
     internal partial interface IStorageCallbacks { }

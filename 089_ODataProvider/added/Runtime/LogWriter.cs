@@ -84,7 +84,7 @@ namespace ODataProvider {
             }
         }
 
-        /// <summary>Where the connection's logger sends a line instead of the file (src/ODataProvider/LogWriter.Routing.cs, with the knot).</summary>
+        /// <summary>Where the connection's logger sends a line instead of the file (src/ODataProvider/LogWriter.Routing.cs).</summary>
         partial void Route(int level, string message, ref bool routed);
     }
 }

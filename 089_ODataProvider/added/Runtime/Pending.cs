@@ -5,7 +5,7 @@
 // driver's scripts (EmptyFactory.Create gives none); IOperationListener: what listens to an
 // operation of the driver (its implementers are the request builders and PendingChangeSet; no
 // caller calls a member on it); ODataEntryReader: a row of the driver read from an OData entry
-// (it wraps the entry's document, ODataEntryDocument, which K gives back; in the knot the row is a view of
+// (it wraps the entry's document, ODataEntryDocument, which K gives back; the row is a view of
 // the entry, src/ODataProvider/Rows.Store.cs; OUz marks the row as
 // queued for a change, as PendingChangeSet.Enqueue does).
 namespace ODataProvider {

@@ -3,7 +3,7 @@
 // for the type's default. 088 (ColumnSizing.a, its caller CursorColumnAccessor's twin) and 087 make the
 // same call, and the REST driver's OdbcProviderServices (090) holds the same tables: the integer types
 // count a sign place in their length, not in their size; a size out of the type's range takes its maximum.
-// K and Resolve give the size alone, the precision of a reported column. The rest of TypeNameResolver waits with the connection knot (added/Knot/TypeNameResolver.cs).
+// K and Resolve give the size alone, the precision of a reported column. The rest of TypeNameResolver is in src/ODataProvider/TypeNameResolver.cs.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

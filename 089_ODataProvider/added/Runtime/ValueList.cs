@@ -1,5 +1,5 @@
-// A growing buffer of bytes (ResponseValidation.cs declares one); its members, called only by files of the
-// connection knot, are in src/ODataProvider/ValueList.Bytes.cs.
+// A growing buffer of bytes (ResponseValidation.cs declares one); its members are in
+// src/ODataProvider/ValueList.Bytes.cs.
 
 namespace ODataProvider {
     internal sealed partial class ValueList {

@@ -25,7 +25,7 @@ namespace ODataProvider {
         }
 
         /// <summary>Jc: the component's timeout, given at its making (ArchiveProcessor 0, XmppAgent 20), 088's RuntimeSettings.SetRetryCount
-        /// (the value that starts its timer); AuthenticatorBase's waits read it (ex, added/odata20b).</summary>
+        /// (the value that starts its timer); AuthenticatorBase's waits read it (ex, src/ODataProvider/ConnectionBase.Component.cs).</summary>
         internal void Jc(int value) {
             timeout = value;
         }

@@ -8,7 +8,6 @@ namespace ODataProvider
 	/// (common/LiteralNormalizer.cs, one copy for 087 and 089, after their twin 088's SqlLiteralNormalizer) over 089's
 	/// connection: its AllowNormalizeBitAsBool option, its options' culture, a table's columns read as 088 reads them
 	/// (PrepareStatement), and N the columns whose types the bit conversion reads (none given, no column is a bit column).
-	/// Out of the build with the knot.
 	/// </summary>
 	internal sealed class BitNormalizer : LiteralNormalizer
 	{

@@ -9,7 +9,7 @@ namespace ODataProvider {
         /// <summary>hdr: the process-wide FIPS switch (SecretKeyPacket refuses ElGamal while it is set), 088's EmptyBytes.hmp.</summary>
         public static bool hdr;
 
-        // 088's EmptyBytes.Qj: a setting asked ("Name") or set ("Name=value"); GetSetProperty (added/odata25a), then ApplyProperty (added/odata22d) knows them
+        // 088's EmptyBytes.Qj: a setting asked ("Name") or set ("Name=value"); GetSetProperty (SoapSecurityProcessor.Support.cs), then ApplyProperty (CipherProcessor.Base.cs) knows them
         protected internal virtual string FL(ArgumentReader request) {
             return GetSetProperty(request);
         }

@@ -1,4 +1,4 @@
-// The log levels under the readable names the cache data accesses of the knot log by, each at the level that 087's
+// The log levels under the readable names the cache data accesses log by, each at the level that 087's
 // twin (RealDbDataAccessBase's ErrorLogLevel 1, InfoLogLevel 2, DebugLogLevel 5) uses at the same place: the
 // "Invoking" traces at Debug (VerboseLevel, DebugLevel), failures at Error, the failed server-version read, the
 // identity that could not be encoded and the disabled column alterations at Info (WarningLevel, LogLevelInfo).

@@ -35,9 +35,9 @@ namespace ODataProvider {
         public bool p;
         /// <summary>087's IsStrict: DatabricksDataAccess sets ParameterMarker where 087's twin sets IsStrict; OracleDatabaseMetadata SupportsSynonyms where 087's OracleConnector does.</summary>
         public bool ParameterMarker;
-        /// <summary>087's EnableLogging (its knot's Y): Databricks and CDS set it after their base open as 087's Databricks twin does; read as b where 087 reads Y/EnableLogging (the dialect settings' keys).</summary>
+        /// <summary>087's EnableLogging (Y in its short-name pieces): Databricks and CDS set it after their base open as 087's Databricks twin does; read as b where 087 reads Y/EnableLogging (the dialect settings' keys).</summary>
         public bool RelaxInsertCast;
-        /// <summary>Whether the cache connection is one of its own (087's IsEnabled, true by default; ReplicateStatementExecutor reads I where 087's knot reads IsStandalone).</summary>
+        /// <summary>Whether the cache connection is one of its own (087's IsEnabled, true by default; ReplicateStatementExecutor reads I where 087's short-name pieces read IsStandalone).</summary>
         public bool I = true;
         /// <summary>Whether DDL runs inside a transaction (the table helper's X, 088's ass at the same place); no subclass sets it.</summary>
         public bool X;

@@ -1,4 +1,4 @@
-// CsvWriter.MD, the file body read in blocks by ODataProvider_sjccb.cs (in the knot): a record may run over two blocks.
+// CsvWriter.MD, the file body read in blocks by src/ODataProvider/ODataProvider_sjccb.cs: a record may run over two blocks.
 namespace ODataProvider {
     internal sealed partial class CsvWriter {
         /// <summary>Reads len characters of block from start.</summary>

@@ -1,5 +1,5 @@
 // The types that ODataProvider.Interfaces.cs's interfaces name in their
-// signatures and no part holds, declared bare: no file of the knot calls a member on them (IStreamController.SetFilter,
+// signatures and no part holds, declared bare: no file in the build calls a member on them (IStreamController.SetFilter,
 // IRecordWriter.WriteRecords, ICommand's and IChainedHandler's bases); the files that would (JarFile's IStreamFilter
 // entries "META-INF/", the archive engine's IBlockWriter2 and ICommandBase: ZipWriter, ArchiveExtractor,
 // CompressedFileExtractor, ArrayEventRelay, BinaryEventRelay) are out of the build with the archive engine.

@@ -1,4 +1,4 @@
-// What JsonSchemaReader calls under short names. ItemStack (added/Knot) and StandardProvider (added/Script) got the word partial.
+// What JsonSchemaReader calls under short names. ItemStack (src/ODataProvider/ItemStack.cs) and StandardProvider (added/Script/StandardProvider.cs) are declared partial for them.
 namespace ODataProvider {
 	internal partial class ItemStack<T> {
 		/// <summary>The item at an index from the bottom of the stack (JsonSchemaReader.ResolveReference: l(0), "the bottom of the stack").</summary>

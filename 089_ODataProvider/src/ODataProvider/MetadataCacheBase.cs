@@ -7,7 +7,7 @@
 // parameters, Va: clear, OOM: what the store holds, OOU/OOG: a connection takes and leaves the
 // store, which MetadataCache counts in ReleaseCache/RefreshCache). VisitEnd and VisitTable, which MetadataCache
 // leaves to its base, forget the connection's store and a table's entries. DbMetadataStorage, which names the same
-// members otherwise (InsertCatalogs, GetCached, PutCached, ...), overrides them under its names (added/odata14q).
+// members otherwise (InsertCatalogs, GetCached, PutCached, ...), overrides them under its names (src/ODataProvider/DbMetadataStorage.Names.cs).
 using System;
 using EvdeFen.Sql;
 

@@ -6,7 +6,7 @@ using System.Text;
 
 namespace ODataProvider {
     /// <summary>
-    /// A MIME part of a SOAP with Attachments message as SoapSecurityProcessor reads it, 088's MimePart (added/ga23a)
+    /// A MIME part of a SOAP with Attachments message as SoapSecurityProcessor reads it, 088's MimePart (088_DataAccess/src/MimePart.cs)
     /// under 089's short names: its headers (AddHeaderLine from XmlSignatureHelper.X; Sr the Content-Type, t the Content-ID
     /// test), its body written in blocks (S) into a MimePartData under the options' folder (S(folder)), marked read (C(true), K),
     /// and the SwA 1.1 steps over it: the attachment transform (m, v) and digest (B, u(digest, ...)), decryption (l the

@@ -1,4 +1,4 @@
-// Overloads that the connection knot's callers use beside the built ones:
+// Overloads that the connection's short-name callers use beside the built ones:
 // StringUtil.TE(object[], s): the index of s among an option list's items, ignoring case (InsertCommand's column
 // options ReadOnly, Nullable, NotExists), as TE over texts;
 // HashUtil.X and SqlCollection<SqlValueExpression>.Remove over a column's value (SqlColumn.GetValueExpr, an

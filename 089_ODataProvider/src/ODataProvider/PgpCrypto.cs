@@ -287,7 +287,7 @@ namespace ODataProvider {
             if (feedback.Length != engine.GetBlockSize()) throw new ProtocolException(new CryptographicException("Invalid IV size."));
         }
 
-        // 088's CryptoService.SymmetricEncrypt: CFB, the ciphertext fed back (the cipher a set up, added/odata22d, once one is)
+        // 088's CryptoService.SymmetricEncrypt: CFB, the ciphertext fed back (the cipher a set up, src/ODataProvider/CipherProcessor.Engine.cs, once one is)
         public byte[] f(byte[] data, int offset, int count, bool final) { return symmetric != null ? Symmetric(data, offset, count, final) : Cfb(data, offset, count, true); }
 
         // 088's CryptoService.SymmetricDecrypt

@@ -1,4 +1,4 @@
-// The short names that the knot's files call on IRequestBody, the driver's byte stream (System.IO.Stream
+// The short names that callers use on IRequestBody, the driver's byte stream (System.IO.Stream
 // under that name, added/Runtime/RequestBody.cs): d reads into a buffer (the count read, 0 or less at the
 // end), S writes from one, W reads what is left, OUV closes.
 namespace ODataProvider {

@@ -5,7 +5,7 @@
 // ExecutionScope, QueryExecutor2 is QueryResult; 088's CteStatementRewriter stands at the place of 089's
 // CteAwareQueryBuilder, and 089's TableChecker.u is 088's CrossApplyRewriter.HasSyntheticCrossApplyName):
 // QueryResult runs the rewritten request on the scope (088's QueryExecutor2: the query's text in the debug trace, the
-// scope's x with the row count and "evaluate" the inverse of the cached flag (x, as the sub-queries of the knot call it;
+// scope's x with the row count and "evaluate" the inverse of the cached flag (x, as the sub-queries call it;
 // EvdeFen.ADO.NET.OData.cs calls it Execute), PlainResultBuilder (088's CountSumRewriter, first in both lists: a single-table SELECT of only COUNT(*) or SUM(1)
 // with a one-comparison HAVING becomes a SELECT over a sub-select of COUNT(*), the HAVING a WHERE on that count) and
 // FallbackResultBuilder (088's DelegatingRewriter, last: the statement of the strategy of the analysis, run nested or

@@ -1,4 +1,4 @@
-// The knot's form of what a row of the driver holds (in place of added/Runtime/Rows.Fields.cs): one store of names,
+// The form of what a row of the driver holds: one store of names,
 // values and positional row, which a row over an entry (ODataEntryReader) shares with its entry's document
 // (ODataEntryDocument.Entry), as 087's MirorelItemAdapter reads and writes its AttributeItem: the script host
 // (added/Script/SourceHost.cs) writes an item through a row over it and reads the rows an operation gives out

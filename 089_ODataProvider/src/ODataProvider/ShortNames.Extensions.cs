@@ -1,4 +1,4 @@
-// Short names that the knot's files call on classes which declare the member under a readable name,
+// Short names that callers use on classes which declare the member under a readable name,
 // each settled by its arguments and what it gives: BulkRowsManager.S(name), the data access of a
 // temporary table (GetDataAccessByName), and S(), the columns of LastResultInfo (GetResultColumns);
 // AccessMode.E and v, the mode name of an insert and of an update (BatchWriteValidator reads

@@ -1,4 +1,4 @@
-// The helpers that the first-commit SqlTokenizer (src/ODataProvider/SqlTokenizer.cs, in the knot) calls: its parse errors
+// The helpers that the first-commit SqlTokenizer (src/ODataProvider/SqlTokenizer.cs) calls: its parse errors
 // (ErrorFactory3.Format, the message with its values put in, and CreateException, the driver's error of a code), and the
 // text tests StringUtil.Eq (the same text), InArray (a text among others, case ignored when asked), IsBlank (null or
 // empty, as 087's twin MirorelUtils.IsBlank), IsHexChar (a hexadecimal digit) and ParseDouble with the number format.

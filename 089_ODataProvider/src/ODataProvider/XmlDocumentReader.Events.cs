@@ -22,7 +22,7 @@ namespace ODataProvider {
 
         public void mm(bool dom) { N(dom); }
 
-        /// <summary>The fed reader's part of Ye (added/Client/XmlDocumentReader.Feed.cs, with the client knot).</summary>
+        /// <summary>The fed reader's part of Ye (added/Client/XmlDocumentReader.Feed.cs).</summary>
         partial void FinishFeed();
 
         public void Ye() {

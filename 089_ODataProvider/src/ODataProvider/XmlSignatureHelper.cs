@@ -17,7 +17,7 @@ using Org.BouncyCastle.X509;
 
 namespace ODataProvider {
     /// <summary>
-    /// The WS-Security and XML steps of SoapSecurityProcessor, 088's EbmsHelper (added/ga23a) under 089's short names:
+    /// The WS-Security and XML steps of SoapSecurityProcessor, 088's EbmsHelper (088_DataAccess/src/EbmsHelper.cs) under 089's short names:
     /// elements of the reader's DOM by local name and namespace, an element of a SOAP text canonicalized, digests, the
     /// XML-DSig signature, the XML-Enc key transport and data decryption, a MIME header block.
     /// </summary>

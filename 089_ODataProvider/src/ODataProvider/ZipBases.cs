@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 
 // The bases of ZipWriter and JarFile (src/ODataProvider), 089's twins of 088's ZipArchiveWriter and JarOutputStream
-// (JarOS.cs), whose bases ZipComponent and ZipComponentWriter are in 088_DataAccess/added/ga22c. 089 holds the
+// (JarOS.cs), whose bases ZipComponent and ZipComponentWriter are in 088_DataAccess/src/ZipComponents.cs. 089 holds the
 // readable form of these bases: ArchiveExtractor2 has the same steps under other names (its RunExtraction is ZipWriter's
 // UpdateEntries: BeginRun, PrepareOutput, the filtered selection, FinishRun; its abstract Test/BeginRun/PrepareOutput/
 // FinishRun/ExtractEntry and virtual ExtractAll/ExtractTo/ClearState are the members ZipWriter and JarFile override under
