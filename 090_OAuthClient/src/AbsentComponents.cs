@@ -1,7 +1,7 @@
 // The components that SslConfigurator (src/OAuthClient.SslValidation.cs) tests a component against, to set its config, its accepted server
 // certificate or its certificate store, and that no part of this build holds (the library's other protocol and
-// crypto components, 80 names: a type test against any of them is false here; added/store8 and added/rest11b write the
-// others it once held). DAm, the S3 component, is the S3 client ConnectionBase (src/S3ConnectionBase.cs).
+// crypto components, 80 names: a type test against any of them is false here).
+// DAm, the S3 component, is the S3 client ConnectionBase (src/S3ConnectionBase.cs).
 global using DmD = OAuthClient.AbsentComponent;
 global using DuZ = OAuthClient.AbsentComponent;
 global using DmC = OAuthClient.AbsentComponent;

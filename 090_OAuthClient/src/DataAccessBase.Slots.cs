@@ -7,8 +7,8 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	// The slots of 087's RealDbDataAccessBase that the data-access subclasses override, moved out of
-	// added/rest14/knot with 087's base bodies (each name chained to the next as the subclasses call them).
+	// The slots of 087's RealDbDataAccessBase that the data-access subclasses override, with
+	// 087's base bodies (each name chained to the next as the subclasses call them).
 	// SqlDialect is RedshiftMetadataConnector's and TeradataProvider's name of ReplicationBase, ColumnChangeResult
 	// MySqlDataAccess's, RedshiftMetadataConnector's and SynapseProvider's name of ReplicationResult.
 	// 087's DataRowCursor (RecordReader) as RedshiftMetadataConnector reads it.
@@ -250,7 +250,7 @@ namespace OAuthClient
 		// 087 GetSysConnectionInfo: the default catalog and schema when the settings include them (t), else none.
 		protected internal virtual string[] GetSupportedFeatures() => LO().t ? GetDefaultCatalogAndSchema() : new string[2];
 
-		// 087 CreateDialect (abstract there): the last names of the GetConnectionTarget chain (added/rest15a), which SqliteDataAccess,
+		// 087 CreateDialect (abstract there): the last names of the GetConnectionTarget chain (src/DataAccessBase.cs), which SqliteDataAccess,
 		// PostgreSqlProvider and AlloyDBDataAccess override.
 		protected internal virtual ConnectionTarget CreateConnection(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderInfo(provider, connectionString, properties);
 		protected internal virtual ConnectionTarget GetProviderInfo(string provider, string connectionString, VariableDictionary<string, string> properties) => throw new NotSupportedException(GetType().Name + " makes no dialect.");

@@ -1,5 +1,5 @@
 // 087's RealDbDataAccessBase (SqlFunctions/RealDbDataAccessBase.cs) and ReplicationDataAccess, ported under the names
-// the subclasses here call (added/rest14/knot/DataAccessBase.knot.cs maps them): the settings, the names and the opening
+// the subclasses here call (src/DataAccessBase.ShortNames.cs maps them): the settings, the names and the opening
 // and closing of the cache database's connection (the type mappings and the query modifier are in TypeMapping.cs). The
 // rest of 087's base (its statements, metadata readers and merges) comes as the subclasses that call it come in.
 using System;
@@ -74,7 +74,7 @@ namespace OAuthClient
 			return d;
 		}
 
-		// 087's RealDbDataAccessBase.CreateDialect (abstract there: each subclass gives it under one of these names or CreateConnection/GetProviderInfo, added/rest15d).
+		// 087's RealDbDataAccessBase.CreateDialect (abstract there: each subclass gives it under one of these names or CreateConnection/GetProviderInfo, src/DataAccessBase.Slots.cs).
 		protected internal virtual ConnectionTarget GetConnectionTarget(string provider, string connectionString, VariableDictionary<string, string> properties) => GetProviderType(provider, connectionString, properties);
 		protected internal virtual ConnectionTarget GetProviderType(string provider, string connectionString, VariableDictionary<string, string> properties) => CreateProviderName(provider, connectionString, properties);
 		protected internal virtual ConnectionTarget CreateProviderName(string provider, string connectionString, VariableDictionary<string, string> properties) => CreateConnection(provider, connectionString, properties);

@@ -5,8 +5,8 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	// For the data operations of DataAccessFactory's closure (src/OAuthClient.ListViewsAndXPath.cs and the files it reaches):
-	// their names for what the classes hold, one line each; the names only out-of-build files call
-	// are in added/data5/knot/DataOps.knot.cs.
+	// their names for what the classes hold, one line each; the names that the XML operations and the CSV
+	// writers call are in src/DataOps.Xml.cs.
 
 	/// <summary>The response headers and cookies a request captured (XmlGetOperation3: S the headers, l the cookies).</summary>
 	internal static class HeaderCapturingHandlerNames

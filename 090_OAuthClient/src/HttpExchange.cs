@@ -477,7 +477,7 @@ namespace OAuthClient
 
 		/// <summary>
 		/// A handler's proxy (the firewall when one is set: a tunnel as an HTTP proxy, SOCKS4 or SOCKS5; else the given proxy),
-		/// client certificate, server certificate check and local address: HttpExchange's and the protocol clients' (added/store8).
+		/// client certificate, server certificate check and local address: HttpExchange's and the protocol clients' (src/ProtocolClients.cs).
 		/// </summary>
 		internal static void SetHandler(SocketsHttpHandler handler, int firewallType, string firewallHost, int firewallPort, string firewallUser, string firewallPassword, IWebProxy proxy, X509Certificate2 clientCertificate, RemoteCertificateValidationCallback validate, string localHost)
 		{
