@@ -11,7 +11,7 @@ namespace DataAccess
 	internal static partial class CryptoFactory
 	{
 		// PacketCipher's AEAD by name: "aes-gcm" or "CHACHA20-POLY1305" (the caller settles it; the engines are
-		// BouncyCastle's, as in SymmetricProvider.ga16e)
+		// BouncyCastle's, as in SymmetricProvider.cs)
 		public static AesGcmTransformer Create(string name)
 		{
 			switch (name.ToLowerInvariant())

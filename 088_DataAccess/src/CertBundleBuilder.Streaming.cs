@@ -74,7 +74,7 @@ namespace DataAccess
 
 	internal static class Asn1ElementNames
 	{
-		// EncodedContentStream turns the compression algorithm's parameters off with g(false) (CmsElements.ga14a: "turns
+		// EncodedContentStream turns the compression algorithm's parameters off with g(false) (CmsElements.cs: "turns
 		// its parameters f off"): Asn1Element's SetEnabled
 		public static void g(this Asn1Element element, bool enabled) { element.SetEnabled(enabled); }
 	}

@@ -7,7 +7,7 @@ namespace DataAccess
 {
 	// The encrypting, decrypting and verifying side of CmsMessage as OftpSession (readable names) and OftpSession2 (short
 	// names, the same calls at the same places) use it for the OFTP 2 authentication challenge, the file's CMS layers and the
-	// signed EERP/NERP: data, stream or file in and out, over BouncyCastle's CMS, as the signing side (CmsMessage.Sign.ga17a).
+	// signed EERP/NERP: data, stream or file in and out, over BouncyCastle's CMS, as the signing side (CmsMessage.Sign.cs).
 	// OftpSession2's i("3DES") and bP(hash name) stand where OftpSession calls SetEncryptionAlgorithm and
 	// SetSignatureHashAlgorithm, so i and bP are these.
 	internal partial class CmsMessage

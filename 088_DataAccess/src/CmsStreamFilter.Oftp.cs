@@ -7,7 +7,7 @@ namespace DataAccess
 	// received file through it: made with the log context, the lock and the stream the plain content goes to; the file's
 	// bytes come as blocks (EngineOutputStream's f, the last with end set) or whole from a stream (ProcessHeader, whose header
 	// names the content's type), and are decrypted, decompressed and verified, in the reverse of OFTP's sign, compress,
-	// encrypt (CmsMessage.Oftp.ga21c does the decryption and the verification).
+	// encrypt (CmsMessage.Oftp.cs does the decryption and the verification).
 	internal partial class CmsStreamFilter
 	{
 		private readonly IProtocolContext context;

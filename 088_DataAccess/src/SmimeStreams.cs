@@ -15,7 +15,7 @@ using CmsTime = Org.BouncyCastle.Asn1.Cms.Time;
 namespace DataAccess
 {
 	// SmimeMessageBuilder's S/MIME layers and SignedDataStream's CMS SignedData, written from their calls over BouncyCastle's ASN.1
-	// and CMS (as CmsMessage.Sign.ga17a): SignedDataStream streams the signed content between a header and a trailer, so the
+	// and CMS (as CmsMessage.Sign.cs): SignedDataStream streams the signed content between a header and a trailer, so the
 	// SignedData is encoded with indefinite lengths (BER) and split where the content goes (SignedCms' ContentOffset).
 
 	// A value of an ASN.1 field the callers set by .Value (a content type's OID, a version)

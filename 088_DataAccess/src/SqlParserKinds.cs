@@ -19,7 +19,7 @@ namespace DataAccess
 		// StatementFactory's MERGE branch: the parsed statement as the engine's SqlMergeStatement, as GetDrop/GetCache read theirs.
 		public static EvdeFen.Sql.SqlMergeStatement GetMerge(this EvdeFen.Sql.SqlParser parser) => parser.GetStatement() as EvdeFen.Sql.SqlMergeStatement;
 
-		// StatementFactory and CacheTableStatement.cs's checker (087's CacheChecker.near14 reads it the same way).
+		// StatementFactory and CacheTableStatement.cs's checker (087's CacheChecker, 087_SqlFunctions/src/SqlFunctions/CacheChecker.Dependencies.cs, reads it the same way).
 		public static EvdeFen.Sql.SqlCheckCacheStatement GetCheckCache(this EvdeFen.Sql.SqlParser parser) => parser.GetStatement() as EvdeFen.Sql.SqlCheckCacheStatement;
 
 		// StatementFactory's COMMIT branch: the engine has no commit statement class, only the kind StatementType.COMMIT.
