@@ -8,7 +8,7 @@ namespace DataAccess
 	/// format 3), 6 MD5, 7 SHA-1, 8 lowercase hex, 14 base64url without padding, 15 SHA-256. CertificateHandle maps the
 	/// fingerprint names SHA1, SHA256 and MD5 to 7, 15 and 6; XmppClient's XEP-0078 digest is M(8, M(7, ...)), the hex of
 	/// the SHA-1, as its twin in 089 (StringHelper.d, which holds 7, 8 and 14) computes it; Pop3Client's APOP digest is
-	/// a(8, a(6, timestamp + password)); OAuthAuthorizer's JWT parts are q(14, json). M (in ga12c/MimeParts.cs) takes and gives bytes (a
+	/// a(8, a(6, timestamp + password)); OAuthAuthorizer's JWT parts are q(14, json). M (in src/MimeParts.cs) takes and gives bytes (a
 	/// digest its raw bytes, an encoding its ASCII text); q encodes a text's UTF-8 bytes (a JWT's JSON), a a text's Latin-1 bytes (so a
 	/// digest passed on as a string keeps its bytes, as Pop3Client's APOP does); V decodes (1, 3, 8, 14). h(bytes) and
 	/// C(text) are Base64 and back (the WebSocket key, the SOAP digests and nonces, CRAM-MD5's challenge and response);
