@@ -178,7 +178,8 @@ namespace DataAccess
 		public static byte[] Yu(string a, string b) { return Encoding.GetEncoding(b).GetBytes(a); }
 		public static string bf(byte[] a, int b, int c, string d) { return Encoding.GetEncoding(d).GetString(a, b, c); }
 
-		/// <summary>The name under which a formatter or function is called: its class name in lower case.</summary>
+		/// <summary>The name under which a formatter or function is called: its class name in lower case. The formatters that
+		/// report errors under it (Formatters.cs) keep their class names, which are their error codes.</summary>
 		public static string iH(object a) { return a.GetType().Name.ToLowerInvariant(); }
 		public static string GetFormatterName(object a) { return iH(a); }
 		public static string GetFunctionName(object a) { return iH(a); }

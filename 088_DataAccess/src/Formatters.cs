@@ -4,11 +4,11 @@ using System.Globalization;
 namespace DataAccess
 {
 	/// <summary>DATEADD2 (087's DateAddFunction).</summary>
-	internal class DateAddFunction2 : FunctionBase2, IFormatter
+	internal class gJc : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static DateAddFunction2() {
+		static gJc() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -128,11 +128,11 @@ namespace DataAccess
 	}
 
 	/// <summary>DATEDIFF2 (087's DateDiffFunction).</summary>
-	internal class DateDiffFunction2 : FunctionBase2, IFormatter
+	internal class gJR : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static DateDiffFunction2() {
+		static gJR() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -232,7 +232,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DATEFROMPARTS (087's DateFromPartsFunction).</summary>
-	internal class DateFromPartsFunction2 : FunctionBase2, IFormatter
+	internal class gJE : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
@@ -269,11 +269,11 @@ namespace DataAccess
 	}
 
 	/// <summary>DATENAME (087's DateNameFunction).</summary>
-	internal class DateNameFunction2 : FunctionBase2, IFormatter
+	internal class gJA : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static DateNameFunction2() {
+		static gJA() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -374,11 +374,11 @@ namespace DataAccess
 	}
 
 	/// <summary>DATEPART (087's DatePartFunction).</summary>
-	internal class DatePartFunction2 : FunctionBase2, IFormatter
+	internal class gJU : FunctionBase2, IFormatter
 	{
 		private static KeyValueMap<string, object> datePartIndexes;
 
-		static DatePartFunction2() {
+		static gJU() {
 			datePartIndexes = new KeyValueMap<string, object>();
 			datePartIndexes.x("year", (object) 0);
 			datePartIndexes.x("yy", (object) 0);
@@ -512,7 +512,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DATETIME2FROMPARTS (087's DateTime2FromPartsFunction).</summary>
-	internal class DateTime2FromPartsFunction2 : FunctionBase2, IFormatter
+	internal class gJz : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
@@ -600,7 +600,7 @@ namespace DataAccess
 	}
 
 	/// <summary>DATETIMEFROMPARTS (087's DateTimeFromPartsFunction).</summary>
-	internal class DateTimeFromPartsFunction2 : FunctionBase2, IFormatter
+	internal class gMn : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Evaluates the method with the specified arguments.
@@ -707,7 +707,7 @@ namespace DataAccess
 	}
 
 	/// <summary>EOMONTH (087's EomonthFunction).</summary>
-	internal class EoMonthFunction2 : FunctionBase2, IFormatter
+	internal class gMS : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -767,7 +767,7 @@ namespace DataAccess
 	}
 
 	/// <summary>ENDSWITH2 (087's EndsWithFunction).</summary>
-	internal class EndsWithFunction2 : FunctionBase2, IFormatter
+	internal class gMg : FunctionBase2, IFormatter
 	{
 		private static EndsWith endsWithFormatter = new EndsWith();
 
@@ -883,7 +883,7 @@ namespace DataAccess
 	}
 
 	/// <summary>FORMAT (087's FormatFunction).</summary>
-	internal class FormatFunction2 : FunctionBase2, IFormatter
+	internal class gMW : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -915,18 +915,18 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>GETDATE (087's GetDateFunction2).</summary>
-	internal class GetDateFunction2 : CurrentTimestampFunction2, IFormatter
+	/// <summary>GETDATE (087's gMX).</summary>
+	internal class gMX : CurrentTimestampFunction2, IFormatter
 	{
 	}
 
-	/// <summary>GETUTCDATE (087's GetUtcDateFunction2).</summary>
-	internal class GetUtcDateFunction2 : SysUtcDateTimeFunction2, IFormatter
+	/// <summary>GETUTCDATE (087's gMH).</summary>
+	internal class gMH : gcl, IFormatter
 	{
 	}
 
-	/// <summary>INDEXOF (087's IndexOfFunction2).</summary>
-	internal class IndexOfFunction2 : FunctionBase2, IFormatter
+	/// <summary>INDEXOF (087's gMt).</summary>
+	internal class gMt : FunctionBase2, IFormatter
 	{
 		private static IndexOfFormatter indexOfFormatter = new IndexOfFormatter();
 
@@ -957,8 +957,8 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>ISDATE (087's IsDateFunction2).</summary>
-	internal class IsDateFunction2 : FunctionBase2, IFormatter
+	/// <summary>ISDATE (087's gMb).</summary>
+	internal class gMb : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] args)
 		{
@@ -1056,7 +1056,7 @@ namespace DataAccess
 	}
 
 	/// <summary>LEN (087's LengthFunction).</summary>
-	internal class LenFunction2 : FunctionBase2, IFormatter
+	internal class gMA : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1066,7 +1066,7 @@ namespace DataAccess
 			}
 			// The formatter is shared static state, so its Format method must not keep data
 			// between calls.
-			return LenFunction2.lengthFormatter.Format(a[0], new string[0]);
+			return gMA.lengthFormatter.Format(a[0], new string[0]);
 		}
 
 		private static StringLength lengthFormatter = new StringLength();
@@ -1141,7 +1141,7 @@ namespace DataAccess
 	}
 
 	/// <summary>LTRIM (087's LeftTrimFunction).</summary>
-	internal class LTrimFunction2 : FunctionBase2, IFormatter
+	internal class gYo : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1150,7 +1150,7 @@ namespace DataAccess
 				throw ErrorFactory.U(StringUtil.iH(this), "You must set one parameter.");
 			}
 			// An empty option array is passed because the formatter takes no options here.
-			return LTrimFunction2.trimFormatter.Format(a[0], new string[0]);
+			return gYo.trimFormatter.Format(a[0], new string[0]);
 		}
 
 		private static TrimLeadingFormatter trimFormatter = new TrimLeadingFormatter();
@@ -1173,7 +1173,7 @@ namespace DataAccess
 	}
 
 	/// <summary>NCHAR (087's NcharFunction).</summary>
-	internal class NCharFunction2 : FunctionBase2, IFormatter
+	internal class gYg : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1314,8 +1314,8 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>QUOTENAME (087's QuoteNameFunction2).</summary>
-	internal class QuoteNameFunction2 : FunctionBase2, IFormatter
+	/// <summary>QUOTENAME (087's gYI).</summary>
+	internal class gYI : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Wraps an identifier in delimiters and doubles any closing delimiter that appears inside
@@ -1419,8 +1419,8 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>REPLACE2 (087's ReplaceFunction2).</summary>
-	internal class ReplaceFunction2 : FunctionBase2, IFormatter
+	/// <summary>REPLACE2 (087's gYP).</summary>
+	internal class gYP : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1435,7 +1435,7 @@ namespace DataAccess
 			}
 			// The pattern is passed first and the replacement second. Behaviour for an empty
 			// pattern is left to the formatter.
-			return ReplaceFunction2.replaceFormatter.Format(a[0], new string[]
+			return gYP.replaceFormatter.Format(a[0], new string[]
 			{
 				a[1],
 				a[2]
@@ -1445,8 +1445,8 @@ namespace DataAccess
 		private static ReplaceFormatter replaceFormatter = new ReplaceFormatter();
 	}
 
-	/// <summary>REPLICATE (087's ReplicateFunction2).</summary>
-	internal class ReplicateFunction2 : FunctionBase2, IFormatter
+	/// <summary>REPLICATE (087's gYX).</summary>
+	internal class gYX : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1604,7 +1604,7 @@ namespace DataAccess
 			{
 				// For example, with 3 decimals the format becomes "0.000", so "2.345" rounded to 2
 				// places prints as "2.350".
-				format = format + "." + new ReplicateFunction2().Evaluate(new string[]
+				format = format + "." + new gYX().Evaluate(new string[]
 				{
 					"0",
 					string.Concat(decimals)
@@ -1615,7 +1615,7 @@ namespace DataAccess
 	}
 
 	/// <summary>RTRIM (087's RightTrimFunction).</summary>
-	internal class RTrimFunction2 : FunctionBase2, IFormatter
+	internal class gYd : FunctionBase2, IFormatter
 	{
 		public override string Evaluate(string[] a)
 		{
@@ -1624,7 +1624,7 @@ namespace DataAccess
 				throw ErrorFactory.U(StringUtil.iH(this), "You must set one parameter.");
 			}
 			// Exactly one argument is accepted. An empty option array is passed to the formatter.
-			return RTrimFunction2.trimFormatter.Format(a[0], new string[0]);
+			return gYd.trimFormatter.Format(a[0], new string[0]);
 		}
 
 		private static TrimTrailingFormatter trimFormatter = new TrimTrailingFormatter();
@@ -1680,8 +1680,8 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>SMALLDATETIMEFROMPARTS (087's SmallDateTimeFromPartsFunction2).</summary>
-	internal class SmallDateTimeFromPartsFunction2 : FunctionBase2, IFormatter
+	/// <summary>SMALLDATETIMEFROMPARTS (087's gYM).</summary>
+	internal class gYM : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Builds a date and time to the minute from five integer parts, with seconds fixed at 0.
@@ -1745,8 +1745,8 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>SOUNDEX (087's SoundexFunction2).</summary>
-	internal class SoundexFunction2 : FunctionBase2, IFormatter
+	/// <summary>SOUNDEX (087's gYY).</summary>
+	internal class gYY : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Builds a four-character code: the first character as given, then digits for the letters
@@ -1819,8 +1819,8 @@ namespace DataAccess
 		}
 	}
 
-	/// <summary>SPACE (087's SpaceFunction2).</summary>
-	internal class SpaceFunction2 : FunctionBase2, IFormatter
+	/// <summary>SPACE (087's gYc).</summary>
+	internal class gYc : FunctionBase2, IFormatter
 	{
 		/// <summary>
 		/// Returns a string of spaces of the given length.
@@ -1904,7 +1904,7 @@ namespace DataAccess
 	}
 
 	/// <summary>STARTSWITH2 (087's StartsWithFormatter).</summary>
-	internal class StartsWithFunction2 : FunctionBase2, IFormatter
+	internal class gYA : FunctionBase2, IFormatter
 	{
     private static StartsWithFormatter2 startsWith=new StartsWithFormatter2();
     public override string Evaluate(string[] args)
@@ -2058,7 +2058,7 @@ namespace DataAccess
 	}
 
 	/// <summary>STUFF (087's StuffFormatter).</summary>
-	internal class StuffFunction2 : FunctionBase2, IFormatter
+	internal class gYz : FunctionBase2, IFormatter
 	{
     public override string Evaluate(string[] args)
     {
@@ -2106,7 +2106,7 @@ namespace DataAccess
 	}
 
 	/// <summary>SUBSTRING2 (087's SubstringFormatter).</summary>
-	internal class SubstringFunction2 : FunctionBase2, IFormatter
+	internal class gcn : FunctionBase2, IFormatter
 	{
     public override string Evaluate(string[] args)
     {
@@ -2157,12 +2157,12 @@ namespace DataAccess
 	}
 
 	/// <summary>SYSDATETIME (087's SysDateTimeFormatter).</summary>
-	internal class SysDateTimeFunction2 : CurrentTimestampFunction2, IFormatter
+	internal class gco : CurrentTimestampFunction2, IFormatter
 	{ 
 	}
 
 	/// <summary>SYSUTCDATETIME (087's SysUtcDateTimeFormatter).</summary>
-	internal class SysUtcDateTimeFunction2 : FunctionBase2, IFormatter
+	internal class gcl : FunctionBase2, IFormatter
 	{ 
     public override string Evaluate(string[] args)
     {
