@@ -66,8 +66,7 @@ namespace SqlFunctions
 
 	internal partial interface ConnectionProperties
 	{
-		void InvokeWithItem(OperationBase operation, DataRow2 inputItem);
-
 		// OAuthOperationRouter: an authenticator run with the settings as its input item
+		void InvokeWithItem(OperationBase operation, DataRow2 inputItem);
 	}
 }

@@ -377,12 +377,6 @@ namespace SqlFunctions
 		void OnStateChanged(int newState);
 	}
 
-	/// <summary>A file opened for writing with a mode (OpenStreamWithMode, as the file cache opens its stream "wf"; hl is
-	/// OpenStream), as the secure file writer opens "fw" or "fw+".</summary>
-	internal partial interface IFileService
-	{
-	}
-
 	internal partial class ProviderConnection2
 	{
 		/// <summary>The connection-wide function resolver (GetFunctionResolver of no statement), as a statement asks it whether
