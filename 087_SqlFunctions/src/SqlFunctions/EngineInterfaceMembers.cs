@@ -300,7 +300,7 @@ namespace SqlFunctions
 
 		long US(string path) { return this.GetFileSize(path); }
 
-		// The cache element's short names: the kind of an entry ("dir" for a folder) and a folder's entries by pattern.
+		// The cache element's short name for the kind of an entry ("dir" for a folder); it lists a folder's entries by pattern with ListEntries.
 		string KR(string path, string options) { return this.GetEntryType(path, options); }
 	}
 
@@ -313,7 +313,7 @@ namespace SqlFunctions
 		void SetTable(EvdeFen.Sql.SqlTable b);
 
 		// The operations applied to the rows and the target table (WrappedStatement, its implementer, calls them
-		// GetOperations/SetOperations and GetTable); the query context and the pushdown reader name them otherwise.
+		// GetOperations/SetOperations and GetTable); the query context names two of them otherwise (GetConditionProcessor, GetTargetTable).
 		ConditionProcessor GetOperations();
 
 		void SetOperations(ConditionProcessor b);

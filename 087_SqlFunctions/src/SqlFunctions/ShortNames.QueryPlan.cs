@@ -158,7 +158,7 @@ namespace SqlFunctions
 		public static byte[] Y(this ValueConverter converter, object value, byte[] defaultValue) { return converter.GetValueAsBinary(value, defaultValue); }
 	}
 
-	/// <summary>RequestContext's name for InsertCallback in D__1 (a collector of the statements a script runs put first among
+	/// <summary>RequestContext's name for InsertCallback in ResultSetsAndPageRequests.cs (a collector of the statements a script runs put first among
 	/// the callbacks, as MetadataCacheManager puts its ItemCollector with InsertCallback).</summary>
 	internal static class RequestContextNames
 	{
