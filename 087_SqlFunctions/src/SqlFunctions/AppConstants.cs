@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// and the run mode (8: no web host, RequestContext.IsMode(8)), over a RequestHost of that folder (RequestHost(null, path):
 	/// its second argument is the folder its AssemblyConnectorLoader reads). It keeps a first context (f), which the thread that
 	/// makes the engine takes (G) and then clears, and makes a new one for every other request (r): RequestHost.CreateRequest
-	/// with no callback and no payloads. Moved here from Shells.cs with EnvironmentName.
+	/// with no callback and no payloads.
 	/// </summary>
 	internal partial class AppConstants
 	{

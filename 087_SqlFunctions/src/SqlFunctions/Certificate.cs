@@ -11,7 +11,7 @@ namespace SqlFunctions
 	/// store type code, OAuthSession2 its name (StringUtil2.Qs's codes: 0 USER, 1 MACHINE system stores by name, 2 PFXFILE,
 	/// 3 PFXBLOB in Base64, 6 PEMKEY_FILE, 7 PEMKEY_BLOB, the PEM a private key as lfs220C.cs stores one, or encrypted with
 	/// the password), with its password and subject ("*" any certificate with a private key, else one whose subject holds
-	/// it). 088's CertificateHandle and HttpServer.v load the same stores.
+	/// it). 088's CertificateHandle and 087's HttpServer.v (HttpServer.cs) load the same stores.
 	/// </summary>
 	internal sealed partial class Certificate
 	{
