@@ -966,10 +966,10 @@ namespace SqlFunctions
 
 	internal sealed partial class RestrictKeyword : BaseTag, ICondition2
 	{ void BaseTag.WN(RequestContext context) { this.Execute(context); } void BaseTag.WU(CodeBuilder builder) { this.GenerateCode(builder); }
-		public RestrictKeyword(ElementNode users)
+		public RestrictKeyword(ElementNode node)
 		{
-			this.element = users;
-			this.keywordName = RestrictKeyword.Definition.GetKeyFor(users);
+			this.element = node;
+			this.keywordName = RestrictKeyword.Definition.GetKeyFor(node);
 			this.scriptPath = this.element.edb.A;
 			this.elseBlock = null;
 			ObjectList children = this.element.w();
@@ -979,13 +979,13 @@ namespace SqlFunctions
 			}
 			if (this.NestingLevel == 0)
 			{
-				KeywordFactory.CreateKeyword(users.a());
-				if (!(users.a().eda is ScriptBlock))
+				KeywordFactory.CreateKeyword(node.a());
+				if (!(node.a().eda is ScriptBlock))
 				{
-					throw new ScriptException(this.GetKeywordName(), this.GetKeywordName() + " can only appear at the top of the script.", users);
+					throw new ScriptException(this.GetKeywordName(), this.GetKeywordName() + " can only appear at the top of the script.", node);
 				}
 			}
-			for (ItemEnumerator enumerator = users.ecv.k(); enumerator.lA(); )
+			for (ItemEnumerator enumerator = node.ecv.k(); enumerator.lA(); )
 			{
 				ConfigAttribute attribute = (ConfigAttribute)enumerator.lV();
 				string text = attribute.f();
@@ -1016,7 +1016,7 @@ namespace SqlFunctions
 				}
 				else
 				{
-					throw new ScriptException(this.GetKeywordName(), "Unknown attribute " + text + ".", users);
+					throw new ScriptException(this.GetKeywordName(), "Unknown attribute " + text + ".", node);
 				}
 			}
 		}
