@@ -2,7 +2,7 @@
 // held by no part and written from their callers after the readable twins at the same places of 090's first-commit
 // src/JarProfile.cs: JarArchiveReader as there (Open NF, Dispose, ReadDirectory Y, GetEntryCount j, GetEntryName NK,
 // GetCurrentFileName T, SetConfig ND, ExtractFiles Nt), CertificateManager as there (Config X(setting), GetResult X()),
-// DigestCalculator, its HmacSigner (SetAlgorithm c, Input a, SetEncodeOutput T, Compute i, GetResult m), HttpFileService as
+// DigestCalculator is its HmacSigner (SetAlgorithm c, Input a, SetEncodeOutput T, Compute i, GetResult m), HttpFileService as
 // there (Open hl: the package at an http(s) Location); JarArchiveEvents is the archive's events that JarExtractor implements.
 using System;
 using System.IO;

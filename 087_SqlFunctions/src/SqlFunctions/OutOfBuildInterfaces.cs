@@ -93,13 +93,13 @@ namespace SqlFunctions
 		TResult GetContext();
 	}
 
-	// From ProviderConnection2.names.cs:
+	// Beside ProviderConnection2.names.cs:
 	internal partial class ProviderConnection2
 	{
 		public int yE(EvdeFen.Sql.DbOptions option, int defaultValue) { return this.GetIntOptionFor(option, defaultValue); }
 	}
 
-	// From Rows.cs:
+	// Beside Rows.cs:
 	internal partial interface IErrorSink
 	{
 		void ReportError(string message);
@@ -107,12 +107,12 @@ namespace SqlFunctions
 		void LogMessage(string level, string message);
 	}
 
-	// From Shells.cs:
+	// Beside Shells.cs:
 	internal class StringList
 	{
 	}
 
-	// From XmlNavigator.cs:
+	// Beside XmlNavigator.cs:
 	internal partial class XmlNavigator
 	{
 		public XmlNavigator(object owner, object context) : this(owner)
