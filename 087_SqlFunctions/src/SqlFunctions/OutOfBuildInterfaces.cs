@@ -99,7 +99,7 @@ namespace SqlFunctions
 		public int yE(EvdeFen.Sql.DbOptions option, int defaultValue) { return this.GetIntOptionFor(option, defaultValue); }
 	}
 
-	// Beside Rows.cs:
+	// Beside ShortNames.RowsAndKeywords.cs:
 	internal partial interface IErrorSink
 	{
 		void ReportError(string message);
