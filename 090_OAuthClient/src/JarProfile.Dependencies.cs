@@ -1,6 +1,6 @@
 // What src/JarProfile.cs (the profile package of a connection: a signed JAR) calls and no part holds, written from its calls
-// after 087's twin of the same components, 087_SqlFunctions/src/SqlFunctions/JarToolkit.cs (JoF the archive reader, Joo the
-// certificate manager, JoC the digest, JlW the http(s) file service), which was written from this file's readable names.
+// after 087's twin of the same components, 087_SqlFunctions/src/SqlFunctions/JarToolkit.cs (JarArchiveReader the archive
+// reader, CertificateManager, DigestCalculator the digest, HttpFileService), which was written from this file's readable names.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -44,7 +44,7 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>The jar component under JarProfile's names (087's JoF: Y ReadDirectory, T GetCurrentFileName, ND SetConfig, Nt ExtractFiles).</summary>
+	/// <summary>The jar component under JarProfile's names (087's JarArchiveReader: Y ReadDirectory, T GetCurrentFileName, ND SetConfig, Nt ExtractFiles).</summary>
 	internal sealed partial class JarArchiveReader
 	{
 		private string currentFile;
@@ -69,7 +69,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The PKCS #7 signature of a JAR (its .RSA or .DSA block) over BouncyCastle's CMS (087's Joo): Config("SignerCertsThumbprint="
+	/// The PKCS #7 signature of a JAR (its .RSA or .DSA block) over BouncyCastle's CMS (087's CertificateManager): Config("SignerCertsThumbprint="
 	/// + the block in Base64) gives the thumbprints (SHA-1, hex) of the certificates the block carries, one a line;
 	/// Config("VerifyMessageSignature=" + the .SF file in Base64 + "," + the block in Base64) verifies the detached signature and
 	/// throws "Unable to verify signature: ..." when it does not verify; GetResult then gives the signer's thumbprint.
@@ -137,7 +137,7 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>The file service of an http(s) location (087's JlW): the resource read with a GET; it takes no writes.</summary>
+	/// <summary>The file service of an http(s) location (087's HttpFileService): the resource read with a GET; it takes no writes.</summary>
 	internal sealed class HttpFileService
 	{
 		public Stream Open(string url, string mode, bool truncate)
@@ -154,7 +154,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>HmacSigner under JarProfile's names: the digest by 087's HashComputer codes (0 SHA-1, 2 SHA-256, the two JarProfile
-	/// asks for; 087's JoC), the input, whether the result is encoded, the computing and the result.</summary>
+	/// asks for; 087's DigestCalculator), the input, whether the result is encoded, the computing and the result.</summary>
 	internal static class HmacSignerDigestNames
 	{
 		public static void SetAlgorithm(this HmacSigner signer, int code)

@@ -45,15 +45,15 @@ namespace ODataProvider {
         }
     }
 
-    // 087's IOAuthTokenSource (F, h, i)
+    // 087's IOAuthTokenSource (IsTokenAuth, GetRequestCommand, GetRefreshCommand)
     internal interface ICredentialSource {
-        // 087's F: whether the connection authenticates with OAuth tokens
+        // whether the connection authenticates with OAuth tokens
         bool IsTokenAuth(IDataConnection connection);
 
-        // 087's h: the operation that gets a new token
+        // the operation that gets a new token
         CommandBase GetRequestCommand();
 
-        // 087's i: the operation that refreshes the token (null when there is none)
+        // the operation that refreshes the token (null when there is none)
         CommandBase GetRefreshCommand();
     }
 

@@ -4,9 +4,10 @@
 // (CriteriaTerm: a column or constant, its comparison and strength, and the rules that merge two range terms on one column),
 // ColumnRef (ColumnReference: a plan's column, hashed by table alias and column name), GroupingClause (ColumnKeyComparer:
 // constants by value, columns by name then alias) and JoinStrength (ColumnKind). The twins' names for the query context are
-// IQueryContext's here: GetGroupBy the column comparer (087's St), GetHaving the term comparer (SF), GetJoin the column
-// metadata (SM, PlanContext). 089's short names lead to them: JoinPlan N(other, ..) IntersectWith, C(other, ..) UnionWith,
-// N(strength) Prune, N(table, index) ShiftAliases; JoinSet T Conjoin, C(other) HasSameColumn, C() ToWhereText, d() IsEmpty.
+// IQueryContext's here: GetGroupBy the column comparer (087's GetExecutor), GetHaving the term comparer (GetFilterBuilder),
+// GetJoin the column metadata (GetConfig, PlanContext). 089's short names lead to them: JoinPlan N(other, ..) IntersectWith,
+// C(other, ..) UnionWith, N(strength) Prune, N(table, index) ShiftAliases; JoinSet T Conjoin, C(other) HasSameColumn,
+// C() ToWhereText, d() IsEmpty.
 using System;
 using System.Collections.Generic;
 using EvdeFen.Sql;
