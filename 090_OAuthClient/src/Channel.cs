@@ -1,6 +1,6 @@
 namespace OAuthClient {
   /// <summary>
-  /// The base of the SSH channels (OAuthClient.2.cs's SessionChannel, ShellChannel, ExecChannel and ScpCommand, all out), which
+  /// The base of the SSH channels (OAuthClient.SessionChannels.cs's SessionChannel, ShellChannel and ExecChannel; ScpCommand.cs's ScpCommand, out of the build), which
   /// ScpCommandHolder holds: 089's ChannelBase (088's SshChannel), made with its name. The rest of 089's ChannelBase (the
   /// connection, the sends, the hooks) comes with the first channel that calls it under 090's names.
   /// </summary>

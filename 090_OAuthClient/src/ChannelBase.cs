@@ -1,4 +1,4 @@
-// The rest of the SSH channels' base Channel (src/Channel.cs), as OAuthClient.2.cs's SessionChannel,
+// The rest of the SSH channels' base Channel (src/Channel.cs), as OAuthClient.SessionChannels.cs's SessionChannel,
 // ShellChannel and ExecChannel call it: 089's ChannelBase (088's SessionChannelBase over SshChannel) under 090's
 // short names. The connection a channel is started on, its run state and its sends; the hooks the connection calls as
 // messages arrive do nothing in the base, as in 089.

@@ -1,4 +1,4 @@
-// IChannelRequests: the SSH connection the session channels (OAuthClient.2.cs) are started on, 089's SshConnection
+// IChannelRequests: the SSH connection the session channels (OAuthClient.SessionChannels.cs) are started on, 089's SshConnection
 // (088's MultiplexedChannel over ChannelSession) under 090's short names. The channel requests (pty-req,
 // exec/shell) and the channel messages are built as 089 builds them; the transport under them (opening a channel, sending a
 // packet, a request and its reply, windowed data, the event pump, the connection state, the timeout and keep-alive

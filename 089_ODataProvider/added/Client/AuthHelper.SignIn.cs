@@ -111,7 +111,7 @@ namespace ODataProvider {
 
         /// <summary>Gets the access token (090's GetAccessToken): OAuth 1.0 for the verifier, signed with the request
         /// token; 2.0 by the grant (a code and its PKCE verifier, a refresh token, the client's credentials, a JWT
-        /// assertion of OAuthClient.2.cs's JwtAssertionBuilder, ...). The
+        /// assertion of OAuthClient.JwtAssertion.cs's JwtAssertionBuilder, ...). The
         /// token goes into the settings, the answer's other parameters into CustomParameters (an outside call writes them
         /// as the operation's row).</summary>
         public static void i(OAuthSettings settings, IStreamContext context, bool internalCall) {

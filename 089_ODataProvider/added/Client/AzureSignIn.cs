@@ -1,5 +1,5 @@
 // What the Azure AD sign-in steps (AzureAuthenticatorBase, ServicePrincipalAuthenticator, AzureOAuthAuthenticator; reached
-// by ODataProvider.OAuthSteps.cs) and the JWT assertion of their sign-in (JwtAssertionBuilder, OAuthClient.2.cs) call and no part
+// by ODataProvider.OAuthSteps.cs) and the JWT assertion of their sign-in (JwtAssertionBuilder, OAuthClient.JwtAssertion.cs) call and no part
 // holds, after their readable twins in 090 and 088 at the same places (AzureAuthBase, AzureAuthOperation, AzureAdOAuth; 088's
 // JwtAssertionBuilder): AudienceResolver is 090's AuthEndpoints, JwtBuilder its RsaSigner (088's RsaJwsSigner), SamlAssertionHelper its
 // SamlAssertionHelper (a stand-in, as there: the WS-Trust sign-in of a federated user, FederatedAuth in 090, is held by
@@ -39,7 +39,7 @@ namespace ODataProvider {
     }
 
     /// <summary>The certificate signer of a JWT (AzureAuthenticatorBase.GetCertificateThumbprint and JwtAssertionBuilder.SignRsa
-    /// of OAuthClient.2.cs; 090's RsaSigner, 088's RsaJwsSigner): i or SetCertificate(WithOptions) loads the certificate
+    /// of OAuthClient.JwtAssertion.cs; 090's RsaSigner, 088's RsaJwsSigner): i or SetCertificate(WithOptions) loads the certificate
     /// from the store of its type (user or machine store by subject, PFX file or blob, PEM file or text; 090's
     /// HttpExchange.LoadCertificate), A gives its SHA-1 thumbprint's hexadecimal text (090's GetThumbprint), Sign signs the
     /// input with its RSA key (PKCS#1 v1.5 over SHA-256, SHA-384 or SHA-512: SetAlgorithm 2, 3, 4, as JwtAssertionBuilder
@@ -135,7 +135,7 @@ namespace ODataProvider {
         }
     }
 
-    /// <summary>The HMAC of a JWT (JwtAssertionBuilder.SignHmac of OAuthClient.2.cs, its only caller): SetAlgorithm 13, 14, 15
+    /// <summary>The HMAC of a JWT (JwtAssertionBuilder.SignHmac of OAuthClient.JwtAssertion.cs, its only caller): SetAlgorithm 13, 14, 15
     /// are HS256, HS384, HS512 as its caller gives them; SetEncode(false), the caller's only call, keeps the hash as bytes.</summary>
     internal sealed class HmacSigner {
         private int algorithm = 13;

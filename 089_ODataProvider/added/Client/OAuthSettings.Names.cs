@@ -1,5 +1,5 @@
 // The names OAuthSettings (reached by ODataClient.ExecuteRequest's OAuth header) calls on built types, after its
-// twin 090's OAuthSettings/OAuthSupport (OAuthMessages is OAuthClient.2.cs's own).
+// twin 090's OAuthSettings/OAuthSupport (OAuthMessages is OAuthClient.JwtAssertion.cs's own).
 using System;
 
 namespace ODataProvider {
