@@ -4,7 +4,7 @@ namespace OAuthClient
 	/// A file storage of the provider (local files, FTP/SFTP, S3, Azure, Google, Dropbox, Box, OneDrive, SharePoint, HTTP,
 	/// and the wrappers that log, retry, recurse or filter): it reads an item into the response handler, lists a folder,
 	/// aborts the transfer, deletes (or checks) an item, copies, moves, uploads and closes. Each storage names these eight
-	/// calls in its own words (see StorageMaps.cs); callers reach them under any of those names.
+	/// calls in its own words (see the files of added/StorageMaps/); callers reach them under any of those names.
 	/// </summary>
 	internal abstract partial class StorageBase : IStorage
 	{

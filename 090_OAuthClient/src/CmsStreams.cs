@@ -1,13 +1,13 @@
 namespace OAuthClient
 {
   internal abstract partial class DataStream {
-    // 088's DataStream.ReadByte (dwpF's name of ReadNextByte)
+    // 088's DataStream.ReadByte (MicVerifyingStream.cs's name of ReadNextByte)
     public virtual int ReadByte() { return ReadNextByte(); }
 
-    // 088's DataStream.Read (dwpF's name of ReadBuffer)
+    // 088's DataStream.Read (MicVerifyingStream.cs's name of ReadBuffer)
     public virtual int Read(byte[] data) { return ReadBuffer(data); }
 
-    // 088's DataStream.ReadRange (dwpF's name of ReadBlock)
+    // 088's DataStream.ReadRange (MicVerifyingStream.cs's name of ReadBlock)
     public virtual int ReadRange(byte[] data, int offset, int count) { return ReadBlock(data, offset, count); }
 
     // 088's DataStream.Available: the bytes readable without waiting; the base knows none

@@ -129,7 +129,7 @@ namespace ODataProvider {
 
 namespace ODataProvider {
     internal static class ResultSetBase2Names {
-        /// <summary>The rows affected (rds240z's plain list result of a page without columns: -1, not known; 087's twin calls
+        /// <summary>The rows affected (PagedResultSet.cs's plain list result of a page without columns: -1, not known; 087's twin calls
         /// SetRowsAffected(-1) at the same place).</summary>
         public static void t(this ResultSetBase2 result, int count) { result.SetRowsAffected(count); }
     }
