@@ -8,7 +8,7 @@ namespace OAuthClient
 	{
 	}
 
-	internal static class QrvColonnes
+	internal static class QueryTemplateExtensions
 	{
 		/// <summary>The comma-joined names of the columns that the UPDATE statement sets to NULL: SharePointUpdateOperation
 		/// sends them with empty values, which reset a SharePoint field to its default.</summary>
