@@ -1,7 +1,7 @@
-// Out of the build, with the subclasses of DataAccessBase that are out of it (CsvDataAccess, SqliteDataAccess,
-// MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess, RedshiftMetadataConnector; DatabricksDataAccess,
-// SnowflakeDataProvider, SynapseProvider and TeradataProvider on DataAccessBase4). Their base members are in
-// DataAccessBase.Slots.cs, with the roles that 087's readable twin SqlFunctions/RealDbDataAccessBase.cs settles.
+// Out of the build (the csproj removes it; it declares no member). The subclasses of DataAccessBase (CsvDataAccess,
+// SqliteDataAccess, MySqlDataAccess, PostgreSqlProvider with AlloyDBDataAccess, RedshiftMetadataConnector; CdsDataAccess,
+// DatabricksDataAccess, SnowflakeDataProvider, SybaseProvider, SynapseProvider and TeradataProvider on DataAccessBase4) find
+// their base members in DataAccessBase.Slots.cs, with the roles that 087's readable twin SqlFunctions/RealDbDataAccessBase.cs settles.
 // The short names the subclasses call on the base, as their 087 twins call them line for line:
 //   Us EnsureConnected; Y(message, level) LogQuery; UA GetUserConnectionId; hL CreateException;
 //   amf DebugLogLevel, T InfoLogLevel, ame ErrorLogLevel;
