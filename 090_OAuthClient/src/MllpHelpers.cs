@@ -5,7 +5,7 @@ using System.Collections;
 using System.IO;
 
 namespace OAuthClient {
-  // 088's ByteBuffer (DigestState in 088's MllpConnection): a growing byte buffer, its store data
+  // 088's ByteBuffer (DigestState in 088's MllpConnection): a growing byte buffer, its store the field data (declared in PgpUtilities.cs)
   internal sealed partial class ByteQueue {
     // 088's ByteBuffer.Reset
     public void Clear() { data = new byte[0]; }

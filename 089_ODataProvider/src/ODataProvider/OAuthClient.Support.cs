@@ -316,7 +316,7 @@ namespace ODataProvider {
         // 088's TempFile.Y: the path
         public string K() { return path; }
 
-        // 088's TempFile.E, the file's modified time in milliseconds since 1970, is X
+        // 088's TempFile.E, the file's modified time in milliseconds since 1970, is SchemaPath.X (ZipBases.cs)
 
         // 088's TempFile.Ph: the file made, false when it was there (the lock file of the token cache)
         public bool R() {

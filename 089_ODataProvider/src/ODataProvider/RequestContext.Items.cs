@@ -3,7 +3,7 @@
 // (TryGetItem: an item by its name, made lower-case, or none), yU (GetOrCreateItem: made when missing; names starting
 // with '_' are the run's own), Z (GetItemOrNull), K (ClearItem: an item dropped, never one of the run's own), v
 // (GetCurrentOutput), S (GetCurrentInput), Qo/ya (GetStoredStream/SetRequestStream: the stream a print writes to,
-// which mirorel:set swaps for a OutputCapture, 087's OutputCapture, to take its children's text, TextUtil.g, as its value);
+// which mirorel:set swaps for an OutputCapture (087's twin of the same name) to take its children's text, TextUtil.g, as its value);
 // ODataEntryDocument WriteSetting (AddAttribute: the value set), DeleteSetting (RemoveAttributes), A (CountValues), i
 // (GetValue: the first value), nc/ne (AddNamespace/RemoveNamespace: a prefix, lower-case, and its URI), CopyItems
 // (MergeFrom: the other item's values added); NamespaceDeclaration (087's XmlNamespaceDeclaration: "xmlns:prefix=uri",
