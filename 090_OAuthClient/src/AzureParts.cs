@@ -1,6 +1,7 @@
-// SamlAssertionHelper below is a plain stand-in pending FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs, out of the build), the product's
-// own WS-Trust sign-in: it answers no assertion, so the password grant goes on. The rest of this file is written from its
-// callers and does its work.
+// SamlAssertionHelper below is a plain stand-in for the product's own WS-Trust sign-in: FederatedAuth
+// (src/OAuthClient.ListViewsAndXPath.cs, in the build) holds only the SAML token request of GetAuthCookieOperation
+// (RequestSamlToken), no assertion for the Azure grants, so the stand-in answers no assertion and the password grant goes on.
+// The rest of this file is written from its callers and does its work.
 using System;
 using System.Security.Cryptography.X509Certificates;
 using EvdeFen.Sql;
@@ -43,8 +44,8 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// A plain stand-in pending FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs, out of the build: the product's own WS-Trust sign-in of a
-	/// federated user, the AzurePassword and SAML_1 grants): it answers no assertion, so AzureAuthBase goes on with the password
+	/// A plain stand-in for the product's own WS-Trust sign-in of a federated user (the AzurePassword and SAML_1 grants), which
+	/// FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs, in the build) does not hold: it answers no assertion, so AzureAuthBase goes on with the password
 	/// grant and AzureAuthOperation refuses the SAML_1 grant with its own error ("Failed to get ws-trust assertion.").
 	/// </summary>
 	internal static class SamlAssertionHelper
