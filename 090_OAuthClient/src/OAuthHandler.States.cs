@@ -44,7 +44,7 @@ namespace OAuthClient
 	/// callers give it: 1 its session's window (ChannelState.Tick when no frame is left: the session's available count
 	/// tells which), true when the link was held and nothing holds it any more (the connection then tells the link is
 	/// ready). Its session (Ef sets it, cR gives it) and alerts 2 and 3 (the socket that would block, written again) are
-	/// src/AmqpConnection.cs' (out): they wait with it in src/OAuthHandler.AmqpLink.cs, so until it builds no link has
+	/// src/AmqpConnection.cs' (out): they wait with it in src/Consumer.AmqpLink.cs, so until it builds no link has
 	/// a session and En answers false.
 	/// </summary>
 	internal sealed partial class Consumer
