@@ -1,4 +1,4 @@
-// The members that src/ODataProvider/ODataFormatter.cs (out; ODataQueryBuilder and the metadata parser call it) calls
+// The members that src/ODataProvider/ODataFormatter.cs (ODataQueryBuilder and the metadata parser call it) calls
 // under short names on existing 089 types, written from its call sites and 088's ProviderHelpers.
 using System.Globalization;
 
