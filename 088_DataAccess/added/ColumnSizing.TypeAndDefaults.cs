@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// ColumnSizing's members that only files out of the build call (CoreTypeConverter, DbMetadataStorage, CastFunction, FunctionColumn).
+	// ColumnSizing's members under the names CoreTypeConverter, DbMetadataStorage, CastFunction and FunctionColumn call.
 	internal static partial class ColumnSizing
 	{
 		/// <summary>
