@@ -1,9 +1,9 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The check that the SQL functions in the build over FunctionBase call, as 087's SqlFunctionBase holds it under a readable
-	/// name (src/FunctionBase.Checks.cs holds n, i, U and x): f ValidateArgCount (the number
-	/// of arguments against the function's minimum and maximum).
+	/// The checks that the SQL functions in the build over FunctionBase call, as 087's SqlFunctionBase holds them under readable
+	/// names (src/FunctionBase.Checks.cs holds i, U and x): f ValidateArgCount (the number of arguments against the
+	/// function's minimum and maximum), and n IsNullValue (null or a SQL NULL).
 	/// </summary>
 	internal abstract partial class FunctionBase
 	{
