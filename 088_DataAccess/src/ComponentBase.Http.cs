@@ -41,7 +41,7 @@ namespace DataAccess
 		public virtual void vP(DataStream stream) { cjj = stream; }
 
 		// the rest of the request stream's bytes (none without one), read in blocks of the buffer size: eX's body when none is
-		// given, and the blob, bucket and WebDAV clients' upload (signed, hashed or wrapped before it is sent)
+		// given, and the blob, bucket, file share and WebDAV clients' upload (signed, hashed or wrapped before it is sent)
 		protected internal byte[] RequestStreamBytes()
 		{
 			return cjj == null ? System.Array.Empty<byte>() : cjj.ReadToEndBytes(bufferSize > 0 ? bufferSize : 8192);
