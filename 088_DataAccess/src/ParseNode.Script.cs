@@ -7,8 +7,8 @@ namespace DataAccess
 	/// parser that read it (jvf), its line (L: the keywords note it as the line being run), and the keyword made of it (jve). 090's twin is ElementNode
 	/// (090_OAuthClient/added/Script), member for member: x() H(), x(child) x, a(child) j, l() E(), w() c(), Y() r(), X jpm, L A,
 	/// jvf jps, jvb n, jve Q. RelationalDataAccess reads the same tree under plain names (GetChild, GetChildCount,
-	/// Element, Attributes). src/ParseNode.cs holds the MIME part MimeBodyPart, as this class has the name its script
-	/// callers give it.
+	/// Element, Attributes). src/ParseNode.cs, despite its name, holds the MIME part MimeBodyPart; this class has the name
+	/// its script callers give it.
 	/// </summary>
 	internal sealed class ParseNode
 	{
