@@ -2,8 +2,8 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The node id of this machine that the provider's "NodeId" setting (ProviderSettings.GetPropertyValue) and the licence
-	/// activation request (RegistrationActivator) read. Under the lead's ruling for 087's twin (Licence.cs: NodeInfo and
-	/// LicenseBase.GetNodeId) no machine id is made: unset, "". The licence check is untouched.
+	/// activation request (RegistrationActivator) read. As in 087's twin (Licence.cs: NodeInfo and
+	/// LicenseBase.GetNodeId), no machine id is made: unset, "". The licence check is untouched.
 	/// </summary>
 	internal static class NodeIdProvider
 	{

@@ -1,8 +1,8 @@
 namespace DataAccess
 {
 	// Written for ProviderSettings's "License" and "SNO" settings and GetLicenseStatus, as 090's LicenseManager (P, F, u;
-	// 090_OAuthClient/added/LicenseManager.cs) answers its ProviderInfo's, under the lead's ruling on the licence pieces: no
-	// key, no verification material; there is no licence in force and nothing here lets anything pass the check.
+	// 090_OAuthClient/added/LicenseManager.cs) answers its ProviderInfo's: no key, no
+	// verification material; there is no licence in force and nothing here lets anything pass the check.
 	internal static partial class LicenseValidator
 	{
 		// 090's LicenseManager.P: the licence text; none is in force
