@@ -3,7 +3,7 @@
 // start element, start of a prefix: 088's XmlTextParser raises them so). The names are those under which
 // SharePointSamlAuthenticator, an owner, holds them in that order (qe ... UM); the error, which it takes from its base,
 // under the name of ProfileManager's and MarkupParser's (ReportError). ComponentWrapper (now partial) tells each to
-// its own notice, one line each, as 088's ConnectionWrapper does (src/DataAccess.5.Events.cs).
+// its own notice, one line each, as 088's ConnectionWrapper does (src/DataAccess.Wrappers.Events.cs).
 namespace ODataProvider {
     internal partial interface IAuthEvents {
         void qe(string text);
