@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The checks that the SQL functions in the build over FunctionBase call, as 087's SqlFunctionBase holds them under readable
-	/// names (src/FunctionBase.Checks.cs holds i, U and x): f ValidateArgCount (the number of arguments against the
+	/// names (src/FunctionBase.ValueChecks.cs holds i, U and x): f ValidateArgCount (the number of arguments against the
 	/// function's minimum and maximum), and n IsNullValue (null or a SQL NULL).
 	/// </summary>
 	internal abstract partial class FunctionBase
