@@ -1,7 +1,7 @@
 namespace ODataProvider {
    sealed partial class ColumnSelectStatement {
       /// <summary>
-      /// Which clause the select's columns are kept for (written from the callers): the plain copy
+      /// Which clause the select's columns are kept for: the plain copy
       /// (Where), the columns of a HAVING, a PIVOT source, or none given (Default).
       /// </summary>
       public enum SelectModifier { Default, Where, Having, PIVOT }

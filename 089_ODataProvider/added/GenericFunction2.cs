@@ -3,7 +3,6 @@ namespace ODataProvider
     /// <summary>
     /// OCTET_LENGTH (registered by FunctionRegistry; CHAR_LENGTH passes it what is not a string): the
     /// number of bytes of its argument, a binary's length or the UTF-8 length of the value's text.
-    /// Written from its callers.
     /// </summary>
     internal class GenericFunction2 : SqlFunctionBase
     {

@@ -1,4 +1,4 @@
-// Designer attributes of the OData connection-string builder, written from its properties (the
+// Designer attributes of the OData connection-string builder, which its properties carry (the
 // Connect driver, 087, declares the same pair for its builder).
 using System;
 

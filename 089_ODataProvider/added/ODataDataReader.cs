@@ -1,6 +1,6 @@
-// The OData driver's public reader, written from the role that ADO.NET gives it over the engine's
-// result (EvdeFen.Sql.IResultSet; the command that will create it, ODataCommand, waits for
-// ODataConnection): forward only, null values as DBNull, columns found by name ignoring case, the
+// The OData driver's public reader, in the role that ADO.NET gives it over the engine's
+// result (EvdeFen.Sql.IResultSet; ODataCommand.ExecuteReader creates it): forward only, null
+// values as DBNull, columns found by name ignoring case, the
 // .NET type of each column from its engine data type; its schema table (the description that
 // 043's connectors read with CommandBehavior.KeyInfo) from the engine's column metadata.
 using System.Collections;

@@ -1,7 +1,7 @@
-// The OData driver's public exception and the mapper that turns the engine's errors into it,
-// written from the callers in ODataConnection and AdoConnection (ExceptionMapper.H: a new error of
-// a code, y: its message text, l/ConvertException: any exception as the driver's own) and from the
-// type's role, a DbException with the driver's ExceptionKind.
+// The OData driver's public exception, a DbException with the driver's ExceptionKind, and the
+// mapper that turns the engine's errors into it, which ODataConnection and AdoConnection call
+// (ExceptionMapper.H: a new error of a code, y: its message text, l/ConvertException: any
+// exception as the driver's own).
 using System.Data.Common;
 using ODataProvider;
 

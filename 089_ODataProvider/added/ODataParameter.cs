@@ -1,5 +1,5 @@
-// The OData driver's public parameter and parameter list, written from the role that ADO.NET gives
-// them (the command that will hold them, ODataCommand, waits for ODataConnection): a named value
+// The OData driver's public parameter and parameter list, in the role that ADO.NET gives
+// them (ODataCommand holds them): a named value
 // with its DbType, direction, size and source column; the list finds a parameter by name
 // ignoring case and an optional leading '@'.
 using System.Collections;

@@ -1,5 +1,5 @@
 // The field of PropertyComparer that its static constructor fills (the names of the property
-// columns), written from that constructor.
+// columns).
 namespace ODataProvider {
     internal partial class PropertyComparer {
         internal static string[] PropertyNames;

@@ -1,4 +1,4 @@
-// The kind of a Sentinel, written from its callers (only the default kind is used).
+// The kind of a Sentinel (its callers use only the default kind).
 namespace ODataProvider {
     internal partial class Sentinel {
         internal enum Kind {

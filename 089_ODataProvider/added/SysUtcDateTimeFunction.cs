@@ -2,7 +2,7 @@ namespace ODataProvider
 {
     /// <summary>
     /// SYSUTCDATETIME (registered by FunctionRegistry, called by GETUTCDATE and the formula context):
-    /// no arguments, the current date and time in UTC. Written from its callers, like CURRENT_TIMESTAMP.
+    /// no arguments, the current date and time in UTC, like CURRENT_TIMESTAMP.
     /// </summary>
     internal class SysUtcDateTimeFunction : SqlFunctionBase
     {

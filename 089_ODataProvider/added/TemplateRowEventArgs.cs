@@ -1,5 +1,5 @@
-// The RowUpdated/RowUpdating arguments of the OData data adapter, written from the delegates that
-// take them (TemplateRowUpdatedEventHandler, TemplateRowUpdatingEventHandler); the REST and Connect
+// The RowUpdated/RowUpdating arguments of the OData data adapter, taken by the delegates
+// (TemplateRowUpdatedEventHandler, TemplateRowUpdatingEventHandler); the REST and Connect
 // drivers declare the same pair.
 using System.Data.Common;
 

@@ -1,5 +1,5 @@
 // The sign-in steps of the OAuth operations (OAuthValidator, OAuthAuthorizer; AccessTokenFetcher and
-// LegacyAccessTokenFetcher of ODataProvider.OAuthTokenFetchers.cs), ported from their readable twin 090's OAuthSignatureBuilder, whose
+// LegacyAccessTokenFetcher of ODataProvider.OAuthTokenFetchers.cs); their readable twins are 090's OAuthSignatureBuilder, whose
 // operations call it at the same places (GetAuthorizationUrlOperation3: q/GetAuthorizationUrl, GetAccessTokenOperation:
 // u/MapJwtProperties, B/GetAccessToken, k/Authenticate), and its OAuth client 090's OAuthComponent (the requests:
 // 089's own OAuth client is OAuthClient.cs). The answers' parameters are the settings' CustomParameters, which

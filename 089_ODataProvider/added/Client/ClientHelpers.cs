@@ -1,4 +1,4 @@
-// Small types of the OData client that no part holds, written from their callers.
+// Small types of the OData client that no part holds.
 // ConnectionPropertyMapper throws ResourceResolver.CreateError("Connection", message) beside
 // LocalizedMessages.CreateError("Connection", message) in the same file: one factory under two names.
 global using ResourceResolver = ODataProvider.LocalizedMessages;

@@ -1,5 +1,5 @@
-// Types of the OData client that no part holds, written from their callers (ODataClient, ODataQueryBuilder and the
-// classes that implement them).
+// Types of the OData client that no part holds; ODataClient, ODataQueryBuilder and the classes that implement them
+// use them.
 namespace ODataProvider {
     /// <summary>The receiver of a response (MetadataParser, FeedParser, ServiceDocumentHandler, ODataReader), handed to
     /// ODataClient.ExecuteRequest; with addHeadersToOutput the client first tells it OGG(true), the request (OGb) and the

@@ -1,4 +1,4 @@
-// What FeedParser and ODataReader call on the driver's rows and the feed model, written from their calls:
+// What FeedParser and ODataReader call on the driver's rows and the feed model:
 // FeedProperty's Name and EdmType are the J and T the metadata parser fills (FeedParser builds the same schema
 // model from a feed: Close puts its properties in a type's Members and MemberMap), IsInferred marks one typed from
 // a JSON sample; DataRow2's De/FindNames, the names that match a wildcard pattern ("parentid:*", "name_*"), and

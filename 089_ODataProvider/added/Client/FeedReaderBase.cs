@@ -1,5 +1,5 @@
-// FeedReaderBase, held by no part: RecordReader's JSON counterpart (after 087's readable twin JsonBase, 088's
-// JsonPathReader and 090's JsonItemParser, under the names its callers give it: JsonFeedFilter and NextLinkTracker
+// FeedReaderBase, held by no part: RecordReader's JSON counterpart (its readable twins are 087's JsonBase, 088's
+// JsonPathReader and 090's JsonItemParser; its members bear the names its callers use: JsonFeedFilter and NextLinkTracker
 // derive from it, FeedParser, ODataReader, OAuthHttpRequestBase and ContentRowLoader call it). The JSON text is read by
 // the driver's JsonParser (FireEventsOnBrackets, the end told before the stack pops, escapes undone); the names of the
 // members form currentPath ("/json/d/__next"), the text of a value currentValue. An object standing at a root path

@@ -1,5 +1,5 @@
-// What FeedParser infers a JSON feed's property types with, written from its calls (after 090's TypeDetectionCache,
-// which plays the role there: a column's type guessed from its text values): JsonPropertyWriter keeps one sample value
+// What FeedParser infers a JSON feed's property types with (090's TypeDetectionCache
+// plays the same role there: a column's type guessed from its text values): JsonPropertyWriter keeps one sample value
 // per property (Put; FeedParser puts only single-valued ones), GetValue gives it back (null for none), and
 // EdmTypeMapper.GetTypeCode(sample) is the type code of that text (the codes FeedParser.ToEdmType turns into Edm names:
 // 3 boolean, 11/12 integer/long, 8 double, 17 time of day, 5 date, 6 date and time; text and no sample 16).

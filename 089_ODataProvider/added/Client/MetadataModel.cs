@@ -1,6 +1,6 @@
 // The service metadata model that the OData client's metadata parser (EvdeFen.DataServices.Parser.cs's MetadataParser)
-// fills from a $metadata document and that the request builder, schema builder and table writers read, written from
-// those callers: each field is named by the attribute the parser stores in it (comments give the element/attribute).
+// fills from a $metadata document and that the request builder, schema builder and table writers read.
+// Each field is named by the attribute the parser stores in it (comments give the element/attribute).
 // Three of them sort their own lists (entityType.Members.Sort(new FeedProperty()), ...): they compare by name, ordinally,
 // as ODataRequestBuilder sorts its key parts (StringComparer.Ordinal); no caller tells another order.
 using System;

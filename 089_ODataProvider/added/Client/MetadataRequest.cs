@@ -1,4 +1,4 @@
-// The HTTP exchange of the OData client (ODataClient.ExecuteRequest, AddRequestDigest), written from its callers over
+// The HTTP exchange of the OData client (ODataClient.ExecuteRequest, AddRequestDigest), over
 // System.Net.Http as MetadataRequest.Send.cs's y sends one: MetadataRequest's body C, send N(method), status y, response
 // headers P (names in lower case: ExecuteRequest reads "etag", "odata-entityid" and ToLower()'d names), response
 // Content-Type H and release d; for HttpGetOperation and HttpPostCommand its status text E, cookies f (Set-Cookie

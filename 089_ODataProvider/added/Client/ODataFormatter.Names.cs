@@ -1,5 +1,5 @@
 // The members that src/ODataProvider/ODataFormatter.cs (ODataQueryBuilder and the metadata parser call it) calls
-// under short names on existing 089 types, written from its call sites and 088's ProviderHelpers.
+// under short names on existing 089 types; 088's ProviderHelpers holds their readable twins.
 using System.Globalization;
 
 namespace ODataProvider {

@@ -1,5 +1,5 @@
 // The members that ODataRequestBuilder, EntitySetTableReader and ODataQueryProcessor (the OData client) call under short
-// names on existing 089 types, written from their call sites over the built helpers of the same work.
+// names on existing 089 types, over the helpers those types already hold.
 using System.Globalization;
 using EvdeFen.Sql;
 

@@ -1,4 +1,4 @@
-// ODataTableReader's and SqlBatchWriter's short names, written from their calls:
+// The short names that ODataTableReader and SqlBatchWriter call:
 // ODataQueryBuilder.N(select) is Build(select), the one member taking the query that fills the clauses the caller
 // reads next (BuildUrl, GetCountOption, GetSelectClause, GetOrderByClause, GetExpandClause), and K() its $select
 // text, GetSelectList (the caller sends it as "select"; GetSelectClause gives the $filter); the connection's

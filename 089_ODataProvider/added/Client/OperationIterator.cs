@@ -1,4 +1,4 @@
-// PagedSelectOperation's iterator, written from its calls, after 090's twin SelectOperation
+// PagedSelectOperation's iterator; its twin is 090's SelectOperation
 // (Context.Iterate, then SetQueueSize(PageSize * 5), SetOverflowPolicy(1), SetTimeout(Timeout), HasNext/Next):
 // ContinuationOperation is an inner operation that pages through an iterator when J says so (no operation of 089
 // declares it, so ODataTableReader, the inner operation here, runs without one); IStreamContext.LG(operation, input)

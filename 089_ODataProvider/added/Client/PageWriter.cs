@@ -7,8 +7,8 @@ namespace ODataProvider {
     }
 
     /// <summary>The base of the driver's page readers (087's PageProviderBase, which implements the same three interfaces
-    /// as its PagedResultProvider, here IResultSet2, PageWriter and ITextWriter), written from PagedResultProvider's and
-    /// ODataTableReader's calls: s the reader's script context (PagedResultProvider puts itself in it as
+    /// as its PagedResultProvider, here IResultSet2, PageWriter and ITextWriter). What PagedResultProvider and
+    /// ODataTableReader call on it: s the reader's script context (PagedResultProvider puts itself in it as
     /// "pageprovider", as 087 puts it in the provider's services), V its query (087's query), OaL its WriteTextLine.
     /// Nothing in 089 makes a page reader; its one subclass is ParallelPageReader (src/ODataProvider/ParallelPageReader.Support.cs).</summary>
     internal abstract partial class PageReaderBase : IResultSet2, PageWriter, ITextWriter {

@@ -1,6 +1,6 @@
 // The path that the JSON and XML stream readers build while they read (JsonStream, ColumnNameWriter, JsonFeedFilter,
-// XmlStream and the flatteners), written from its 089 callers after 088's readable twin src/PathBuilder.cs: one buffer
-// and a stack of segment starts, so m() undoes exactly the last append. The short names are read from the same
+// XmlStream and the flatteners); its readable twin is 088's src/PathBuilder.cs: one buffer
+// and a stack of segment starts, so m() undoes exactly the last append. The short names match the calls at the same
 // places in 088's JsonStream/JsonToXmlHandler (089's JsonStream/ColumnNameWriter).
 using System.Collections.Generic;
 

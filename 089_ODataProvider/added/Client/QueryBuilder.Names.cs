@@ -1,5 +1,5 @@
 // The members that ODataQueryBuilder and EvdeFen.DataServices.Parser call under short names on existing 089
-// types, written from their call sites; no twin in 087/088/090 holds the OData filter builder.
+// types; no twin in 087/088/090 holds the OData filter builder.
 using System.Globalization;
 
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// ODataReader's reader of an Atom/XML response, written from its calls: RecordReader (the XML feed reader FeedParser
+// ODataReader's reader of an Atom/XML response: RecordReader (the XML feed reader FeedParser
 // configures by readable names) under the short names ODataReader calls it by, the way NextLinkTracker is FeedReaderBase
 // with the page's next link and row count (kex, kez) on top. 090's XmlStreamWriter (src/XmlName.cs) is an XML writer,
 // another role under the same name.

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace ODataProvider {
     /// <summary>
-    /// The parsed text of EXPR('...') (written from ExpressionFunction's call): numbers, 'texts' or
+    /// The parsed text of EXPR('...') (ExpressionFunction calls it): numbers, 'texts' or
     /// "texts", true/false, parentheses, unary - and !, ** (power), * / %, + - (+ joins texts), the
     /// comparisons &lt; &lt;= &gt; &gt;= == !=, && and ||, from the tightest to the loosest. Evaluate gives a
     /// double, a text or a bool. A fault of syntax raises ExpressionSyntaxException at its position
