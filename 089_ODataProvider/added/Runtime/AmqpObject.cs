@@ -1,4 +1,4 @@
-// The cloneable base of the driver's small value classes, written from its subclasses: Clone gives
+// The cloneable base of the driver's small value classes: Clone gives
 // a member-wise copy unless a subclass copies more; Yz copies the base's state (it holds none).
 namespace ODataProvider {
     internal abstract class AmqpObject : System.ICloneable {

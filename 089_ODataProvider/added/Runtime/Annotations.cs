@@ -1,4 +1,4 @@
-// Small pieces of the OData driver's schema and rules, written from their callers:
+// Small pieces of the OData driver's schema and rules:
 // SchemaEntry2, an annotation of the service's metadata (its term, its other attributes and the
 // enum members it lists); IColumnRule, a rule that may replace a column of a statement by another
 // expression; IntervalValue, a time of day held in milliseconds; Localizer.Format, the text of an

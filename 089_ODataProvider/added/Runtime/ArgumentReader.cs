@@ -1,5 +1,5 @@
 // A configuration setting as the driver's components receive it ("Name=Value" sets, "Name" asks
-// for the current value; "Name[i]" addresses item i), written from its callers: pa(name) tells
+// for the current value; "Name[i]" addresses item i): pa(name) tells
 // whether the setting is that one (ignoring case), pJ gives its name, pb its index, pM whether it
 // only asks; pq/pc give the value as text, pe as a boolean, ph as an int, pL as a long.
 using System;

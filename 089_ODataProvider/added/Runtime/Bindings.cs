@@ -1,4 +1,4 @@
-// Bases of the driver's value bindings, written from their subclasses (DataBinding*, TimedBinding*,
+// Bases of the driver's value bindings, which their subclasses extend (DataBinding*, TimedBinding*,
 // SenderSettings): a binding holds the key that identifies its value, the value returned when no
 // value is associated with the key, and a number that the subclass gives it (na for
 // ValueHolderBase, u for CountedBase). A counted binding can be reset (Tk, ResetDefaults): the

@@ -1,4 +1,4 @@
-// The driver's growing byte buffer, written from its callers: H appends an array, Ma a part of
+// The driver's growing byte buffer: H appends an array, Ma a part of
 // one, K(data, length) the first length bytes of one, C(other) the bytes of another buffer; K()
 // and C() give a copy of what the buffer holds, VE(from) the bytes from a position on, E its
 // length; H(pattern, from) and MV(pattern, from, to) find a byte pattern (-1 when absent);

@@ -1,5 +1,5 @@
-// The driver's text and byte builder (log lines, messages, key material), written from its
-// callers: H replaces the content with a text (088's ByteBuffer2.M, at the same calls of the twins), N(text) and Z(char)
+// The driver's text and byte builder (log lines, messages, key material):
+// H replaces the content with a text (088's ByteBuffer2.M, at the same calls of the twins), N(text) and Z(char)
 // append text (UTF-8), E and y(bytes, count) append bytes; N() reads
 // what it holds as text, C/GetBytes as bytes, f/GetLength give its length in bytes, d/Clear empty it.
 namespace ODataProvider {

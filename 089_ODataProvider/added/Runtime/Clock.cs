@@ -1,4 +1,4 @@
-// Time and array helpers of the OData driver, written from their callers: the current time in
+// Time and array helpers of the OData driver: the current time in
 // milliseconds since 1970-01-01 UTC (t, CurrentTimeMillis) and the copy of part of an array into
 // another (g, A).
 using System;

@@ -1,7 +1,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    /// <summary>The join-chain checks of NestedJoinNormalizer (written from its callers, as 087's QueryAnalyzer).</summary>
+    /// <summary>The join-chain checks of NestedJoinNormalizer (their twin is 087's QueryAnalyzer).</summary>
     internal static partial class CollectionUtils {
         /// <summary>Whether the join chain of a table reaches a nested join (the right-hand chain only).</summary>
         public static bool E(SqlTable table) {

@@ -1,7 +1,7 @@
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    /// <summary>Checks on a statement's parts that the rewriters make (written from their callers).</summary>
+    /// <summary>Checks on a statement's parts that the rewriters make.</summary>
     internal static partial class CollectionUtils {
         /// <summary>Whether a column of the select list folds rows (an aggregate anywhere in its expression).</summary>
         public static bool j(SqlCollection<SqlColumn> columns) {

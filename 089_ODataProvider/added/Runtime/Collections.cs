@@ -1,4 +1,4 @@
-// Runtime collections of the OData driver, written from their callers: the driver calls them
+// Runtime collections of the OData driver: the driver calls them
 // by short names (Ux = count, VI = item at, ...), each mapped here onto the .NET collection.
 using System.Collections.Generic;
 

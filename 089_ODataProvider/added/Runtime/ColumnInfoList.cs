@@ -1,5 +1,5 @@
 // The base of the driver's metadata lists (procedures, procedure parameters, schemas) and of its
-// row comparers, written from its subclasses: the items by index (f) and by name (o), added one
+// row comparers: the items by index (f) and by name (o), added one
 // (g) or by array (K), the index of a name (u), sorted by the comparer (N), a comparer
 // of the items (Compare, which each subclass gives), and the hooks that the subclasses override,
 // each under the names they use.

@@ -1,4 +1,4 @@
-// The columns of a table or result as the OData driver keeps them, written from its callers: an
+// The columns of a table or result as the OData driver keeps them: an
 // ordered list of ColumnInfo found by position or by name (names compare ignoring case, as SQL
 // names do). t/Size count them, g adds one (g(i) gives the name of column i), K adds several,
 // S(i) and u(name) find one, y(name) tells whether one is there, d(name, alias) gives its position

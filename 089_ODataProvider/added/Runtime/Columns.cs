@@ -1,4 +1,4 @@
-// Column helpers of the OData driver, written from their callers: ChangeCaptureAccess.GetTypeName
+// Column helpers of the OData driver: ChangeCaptureAccess.GetTypeName
 // (the .NET type name of one of ColumnInfo's data types, the SystemDataType attribute of a
 // column), ConstantColumnChecker (the rule that tells constant select columns; OVw: whether a
 // constant stands for a parameter) and the byte and text helpers of the protocol code

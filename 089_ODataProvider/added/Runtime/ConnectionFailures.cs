@@ -1,4 +1,4 @@
-// The pieces of the driver's connection errors that no part holds, written from ConnectionErrors:
+// The pieces of the driver's connection errors that no part holds, as ConnectionErrors uses them:
 // FilterRule, the error thrown for a failed connection (the HTTP status code as text and the
 // message; a ConnectorException, as ResponseMatcher gives it back, see FilterRule.Retry.cs); HostEndpoint, the host (v) and port (R, -1 when the URL gives none) of a service URL;
 // ErrorCodeException.K, the code that GetErrorCode also gives.

@@ -1,4 +1,4 @@
-// Reading and writing connection strings, written from their callers: the parser gives the
+// Reading and writing connection strings: the parser gives the
 // name=value pairs one by one (H), the writer joins pairs back into one string (B adds, H gives
 // the text). Pairs are separated by ';' (or the separator set with S), values may be quoted with
 // ' or " (a doubled quote stands for itself); R(true) lets a pair be a bare name without a value.

@@ -3,8 +3,8 @@ using System.IO;
 
 namespace ODataProvider {
     /// <summary>
-    /// What FILESIZE and FILEMODIFIEDTIME read of the file that a URI names (written from their
-    /// calls): whether it exists and is a file, its length and its last change in milliseconds since
+    /// What FILESIZE and FILEMODIFIEDTIME read of the file that a URI names:
+    /// whether it exists and is a file, its length and its last change in milliseconds since
     /// 1970-01-01 UTC. Only file URIs are read; another scheme is refused when the inspector is made.
     /// </summary>
     internal partial class ContentInspector {

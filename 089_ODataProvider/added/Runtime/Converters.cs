@@ -1,4 +1,4 @@
-// Value conversion of the OData driver, written from its callers: ValueConverter2 reads a value
+// Value conversion of the OData driver: ValueConverter2 reads a value
 // as a given type (falling back to the default given when it cannot), the casts of the cache
 // (IValueConverter2) turn a value into what the cache database takes, under the cache options,
 // and ConverterEngine.CultureFormatter writes values as text in a culture.

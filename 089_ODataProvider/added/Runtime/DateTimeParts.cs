@@ -1,4 +1,4 @@
-// The driver's date and time value, written from its callers: a DateTime that the SQL functions
+// The driver's date and time value: a DateTime that the SQL functions
 // read by parts and move (P = year, j = month, K = day, C = add months, l = add years, W = add
 // days; a long is taken as ticks), with its kind (1 = date only, 2 = time only, 0 = date and time).
 using System;

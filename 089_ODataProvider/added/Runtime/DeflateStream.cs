@@ -1,4 +1,4 @@
-// The driver's deflate compressor, written from its callers (DeflateCodec compresses the messages
+// The driver's deflate compressor (DeflateCodec compresses the messages
 // of permessage-deflate with it, GzipTransform a whole stream): rL compresses bytes, IJ flushes
 // what is compressed so far (a sync flush, which ends on the four bytes 00 00 FF FF), hV ends the
 // stream and closes the output. The compression is System.IO.Compression's raw deflate.

@@ -1,5 +1,5 @@
 // Type names of the OData driver's schema definitions read as its type codes (the codes of
-// EvdeFen.Sql.ColumnInfo), written from its callers: m(name) is the inverse of
+// EvdeFen.Sql.ColumnInfo): m(name) is the inverse of
 // EdmTypeMapper2.GetSimpleTypeName, takes the usual SQL spellings too and reads Edm names through
 // EdmTypeMapper2.GetTypeCode; anything else is text (16).
 namespace ODataProvider {

@@ -1,5 +1,5 @@
-// Enumerations of the OData driver, written from their callers (member names as called; their
-// order is not known from the callers and carries no meaning there).
+// Enumerations of the OData driver (member names as the callers use them; their
+// order carries no meaning there).
 namespace ODataProvider {
     /// <summary>The stage of a connection that an action runs in (0: none yet).</summary>
     internal enum ConnectionStage {

@@ -1,4 +1,4 @@
-// Builds the driver's messages and errors, written from its callers: a message is first given to
+// Builds the driver's messages and errors: a message is first given to
 // the resolver of its part (which translates it for the Japanese locale only), then filled with its
 // values; errors are ConnectorExceptions carrying the code of their source.
 using System;

@@ -2,7 +2,7 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
     /// <summary>
-    /// The rewriters' tools over expressions, conditions and join chains (written from their callers):
+    /// The rewriters' tools over expressions, conditions and join chains:
     /// H(expression or condition, parent, matcher) puts the matcher's replacement for every part it
     /// matches (a matched part is not walked into; the parent of an operand is the formula, operation or
     /// condition that holds it, null for the expression given); H(left, right, kind, outer, each, condition) joins

@@ -1,4 +1,4 @@
-// Runtime collections of the OData driver, written from their callers.
+// Runtime collections of the OData driver.
 using System.Collections.Generic;
 
 namespace ODataProvider {

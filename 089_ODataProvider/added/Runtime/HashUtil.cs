@@ -1,4 +1,4 @@
-// Hashing and lookup helpers of the OData driver, written from their callers: ComputeHash gives the
+// Hashing and lookup helpers of the OData driver: ComputeHash gives the
 // digest of bytes by algorithm name; HashLink is the column mapping that IColumnMapper hands over.
 using System.Security.Cryptography;
 

@@ -1,4 +1,4 @@
-// Helpers of the OData driver, written from their callers: ExceptionFormatter (the text of an
+// Helpers of the OData driver: ExceptionFormatter (the text of an
 // exception, put into the driver's own errors: N, Format, GetMessage), CollectionHelper (d puts a
 // value under a key of a table, i reads it, null when missing) and ByteSink, the byte stream base
 // of the driver's buffers and codecs: it reads and writes through the stream it wraps, if any (a Stream cast to
@@ -88,7 +88,7 @@ namespace ODataProvider {
 }
 
 namespace ODataProvider {
-    /// <summary>The digits of a ScaledNumber: an unsigned whole number read from its digit string (written from its caller).</summary>
+    /// <summary>The digits of a ScaledNumber: an unsigned whole number read from its digit string.</summary>
     internal sealed class ScaledNumberDigits {
         private readonly System.Numerics.BigInteger value;
 
@@ -99,7 +99,7 @@ namespace ODataProvider {
 }
 
 namespace ODataProvider {
-    /// <summary>Checks on the parts of a statement (written from its callers; H: a name that is null or empty).</summary>
+    /// <summary>Checks on the parts of a statement (H: a name that is null or empty).</summary>
     internal static partial class ExpressionChecker {
         public static bool H(string name) { return string.IsNullOrEmpty(name); }
     }

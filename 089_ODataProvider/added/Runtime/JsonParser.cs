@@ -1,4 +1,4 @@
-// The driver's JSON reader, written from its callers (JsonReader, JsonPathReader, MetadataFormatter): a map onto
+// The driver's JSON reader, which JsonReader, JsonPathReader and MetadataFormatter call: a map onto
 // EvdeFen.Sql's JsonTree under the callers' names. The text is given by d (in pieces or whole: once the pieces hold a
 // whole value it is read) and H ends it (what is left must be a whole value, else the text is malformed). As a
 // document (X(true)): S(path) moves to a node, j(path) does so when the node exists; "$" is the root, "$.a.b" a

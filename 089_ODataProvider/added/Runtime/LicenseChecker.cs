@@ -1,4 +1,4 @@
-// The licence check of the OData provider, written from its callers (ODataConnection). A runtime key
+// The licence check of the OData provider, which ODataConnection calls. A runtime key
 // (RTK) or an OEM key is accepted only when it can be verified; this build holds no verification
 // material and no development licence, so every key is refused and opening a connection ends in a
 // LicenseException (the same check as the REST driver's LicenseManager).

@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
     /// <summary>
-    /// The base of the driver's logger (LegacyLogger, written from it and from the engine's ILogger):
+    /// The base of the driver's logger (LegacyLogger derives from it; it implements the engine's ILogger):
     /// a: the verbosity of its trace file, messages above it are dropped; m: the trace file it writes to; the category
     /// (the connection's id) tags each line. The forms by module go to the obsolete forms by code,
     /// which the logger writes; H is the hexadecimal digits of byte dumps and A the stack of an error.

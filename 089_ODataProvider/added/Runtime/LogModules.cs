@@ -1,4 +1,4 @@
-// The log modules of the OData driver, written from their callers: a LogModules value names the
+// The log modules of the OData driver: a LogModules value names the
 // source of a log message (the driver passes them as parameters of that type); H gives the module
 // for one connection, C a sub-module. The fields the driver calls by short names carry those names
 // as their text, since their original names are not known.

@@ -1,4 +1,4 @@
-// The driver's trace file, written from ODataConnection, which writes to the file that the
+// The driver's trace file; ODataConnection writes to the file that the
 // connection's "logfile" property names when a licence key it was given does not pass: one writer
 // a file, each line the time, the level and the message.
 using System.Collections.Generic;

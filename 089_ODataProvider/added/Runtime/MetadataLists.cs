@@ -1,5 +1,5 @@
-// Two metadata lists that ODataConnection2 makes, written from its calls (the other lists of the driver
-// are ColumnInfoList's subclasses in the first commit): CatalogList, the catalogs of a listing, found by
+// Two metadata lists that ODataConnection2 makes (the other lists of the driver
+// are ColumnInfoList's subclasses): CatalogList, the catalogs of a listing, found by
 // name (u, -1 when missing), added one by one (g) and given as an array (R); ForeignKeyList, the foreign keys that
 // a listing gathers (K adds an array, g one key, R gives them as an array).
 using EvdeFen.Sql;

@@ -1,4 +1,4 @@
-// The operation API of the OData driver, written from its callers: an operation (CommandBase)
+// The operation API of the OData driver: an operation (CommandBase)
 // runs against the context of a script call (IStreamContext), reading its input item and
 // writing output items. Only the members that the driver calls are declared.
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// Small bases and helpers of the driver's protocol code, written from their callers: Packet2, the
+// Small bases and helpers of the driver's protocol code: Packet2, the
 // base of the PGP packets (l sets the packet's tag, f reads it); ByteWriter, the growing byte
 // buffer that the block classes serialize into (Sp writes a 32-bit integer, Z a 16-bit one (the
 // names of AmqpBuffer, whose B reads it back), most significant byte first, C the bytes of an

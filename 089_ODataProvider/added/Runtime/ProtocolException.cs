@@ -1,5 +1,5 @@
-// The error of the driver's protocol components (HTTP, FTP, SSH, AMQP, PGP, zip, ...), written from
-// its callers: a numeric code and a message, optionally wrapping the exception that caused it.
+// The error of the driver's protocol components (HTTP, FTP, SSH, AMQP, PGP, zip, ...):
+// a numeric code and a message, optionally wrapping the exception that caused it.
 // m()/GetCode()/getErrorCode() read the code, l()/GetDescription()/getMessage() the message; the
 // static K/Describe give the message of any exception and X its code (-1 when it carries none).
 using System;

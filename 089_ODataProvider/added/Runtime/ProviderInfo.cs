@@ -1,4 +1,4 @@
-// What the OData driver knows of itself, written from its callers: its product and provider
+// What the OData driver knows of itself: its product and provider
 // names, and j(name), the provider settings (RealDB, Version, Edition, DefaultLocation, ...) that
 // the driver reads by name. No part holds the resource these settings came from: the table starts
 // empty, so each setting reads as null (its default) until the driver sets it.

@@ -1,5 +1,5 @@
 // Calls the methods of an object that the application hands over as a plain object (a token
-// store, its factory, a schema definition, a view store), written from its callers: each slot is
+// store, its factory, a schema definition, a view store): each slot is
 // bound once to a public method found by name (ignoring case, since the callers give the names in
 // camel case) and parameter types, and is then invoked with the arguments.
 using System;

@@ -1,5 +1,5 @@
 // A row of values made in code (a sys_* table's row, a row of an in-memory table, a page row of a
-// paged operation), written from its callers: the values in column order and the index of the
+// paged operation): the values in column order and the index of the
 // columns by name (RowDescriptor), the item document that carries it (ODataEntryDocument(name,
 // row)) and the driver's row read from it (ODataEntryReader(document, true)), which then reads its
 // values by position, as ListResultSet does with a row whose px() is true: pp() the values, pk() the

@@ -1,5 +1,5 @@
 // The driver's item of named values (a script row: each name holds one or more values), its
-// argument map and its text builder, written from their callers (Dq = first value of a name,
+// argument map and its text builder (short names: Dq = first value of a name,
 // Lc = set it, Le = add a value, OGI = append, ...).
 using System;
 using System.Collections;

@@ -1,4 +1,4 @@
-// The settings store behind the OData connection-string builder, written from its callers. It holds
+// The settings store behind the OData connection-string builder. It holds
 // each setting as a property under the name that ODataConnectionSettings uses (AuthScheme, ...) and
 // under the short name that the builder uses (H, ...); the builder also calls the store's by-name
 // methods by short names (np = get, nD = set, OUe = reset, ...). The subclasses implement the

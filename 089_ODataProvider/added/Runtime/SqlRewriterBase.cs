@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 
 namespace ODataProvider {
     /// <summary>
-    /// One rewriter of the driver's statement chain (written from its 17 subclasses): it rewrites a
+    /// One rewriter of the driver's statement chain (it has 17 subclasses): it rewrites a
     /// parsed statement in place against the metadata, the next link is the rewriter it was built
     /// with, and every link adds the errors it meets to the list shared by the chain (jiw). The
     /// sub-queries of a statement are rewritten through NormalizeStatement (SubQueryTraverser).

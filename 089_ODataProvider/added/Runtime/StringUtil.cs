@@ -1,4 +1,4 @@
-// Text helpers of the OData driver, written from their callers (the driver calls most of them by
+// Text helpers of the OData driver (the driver calls most of them by
 // short names: Nm = is null or empty, TL = equal ignoring case, ...).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Substring and comparison helpers of the OData driver, written from their callers (d = substring,
+// Substring and comparison helpers of the OData driver (d = substring,
 // f = equal ignoring case).
 using System;
 

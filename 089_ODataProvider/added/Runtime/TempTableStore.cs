@@ -1,5 +1,5 @@
-// A table that the OData driver holds in memory (temporary tables, results forwarded into one),
-// written from its callers: the table, its columns (m(column) adds one, R(name) gives the
+// A table that the OData driver holds in memory (temporary tables, results forwarded into one):
+// the table, its columns (m(column) adds one, R(name) gives the
 // position of one, -1 when missing) and its rows (m() lists them, d(values) adds a row of values).
 namespace ODataProvider {
     internal sealed class TempTableStore {
@@ -32,7 +32,7 @@ namespace ODataProvider {
             return -1;
         }
 
-        // Written from InMemoryDataAccess, BatchOperationManager and CachedRowSource (ODataProvider.BulkRowsAndCache.cs):
+        // What InMemoryDataAccess, BatchOperationManager and CachedRowSource (ODataProvider.BulkRowsAndCache.cs) call:
         // a column is registered by name (u) or from a statement's column (v) when the table has none of
         // that name, as text; H counts the columns, N gives them, W maps each name to its position (null
         // until the key columns are set by P), C gives the key columns; f adds a row, o drops every row.

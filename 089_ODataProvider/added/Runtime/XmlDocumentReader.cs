@@ -1,4 +1,4 @@
-// The driver's XML reader as a document walked by paths, written from its caller XmlPathReader (the CROSS APPLY reader of
+// The driver's XML reader as a document walked by paths, which XmlPathReader calls (the CROSS APPLY reader of
 // an XML column), the XML sibling of the JSON reader's document mode (JsonParser.X(true)/d/H/j/A/N/y, which JsonPathReader
 // calls at the same places): N(true) reads the text as a document, C gives the text (in pieces), u ends it (it is then
 // read; a malformed text throws). m(path) moves to a node when it exists: "/" starts at the document (its first step is

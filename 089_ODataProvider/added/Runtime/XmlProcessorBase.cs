@@ -1,5 +1,5 @@
 // The base of the driver's XML processors (the canonicalization and transform steps of XML
-// signatures and encryption), written from the members that its subclasses in the build call:
+// signatures and encryption). What its subclasses in the build call on it:
 // the owner and context it is made with, ResetBuffers (its state emptied), and P, the comparison of two texts character for
 // character (entity references such as "&#x", algorithm names such as "AES256GCM").
 namespace ODataProvider {
