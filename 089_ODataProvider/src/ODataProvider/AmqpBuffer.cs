@@ -1,7 +1,7 @@
 namespace ODataProvider {
     /// <summary>
     /// The protocol byte buffer of the driver's AMQP, SSH/SFTP and QUIC code (088's readable twin:
-    /// PacketBuffer3), written from what PayloadBlock calls: the buffer over a received array, B a
+    /// PacketBuffer3). What PayloadBlock calls: the buffer over a received array, B a
     /// 16-bit big-endian integer (AmqpFrame reads the frame's channel with it, QUIC a two-byte packet
     /// number, both masked with 65535) and Se the next count bytes; a read past the data is
     /// "Packet too short." as 089's PacketBuffer2 words it.

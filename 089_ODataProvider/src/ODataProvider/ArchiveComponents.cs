@@ -1,5 +1,5 @@
-// The zip reader of the profile archive (MelmeTro.COREOPS.JarProfile.cs: ArchiveReader), written from
-// it after the readable twin, 090's JarProfile.JarExtractor and its reader: E opens the archive's
+// The zip reader of the profile archive (MelmeTro.COREOPS.JarProfile.cs: ArchiveReader), whose readable
+// twin is 090's JarProfile.JarExtractor and its reader: E opens the archive's
 // stream, d reads its directory, N gives the entry count, i(index) an entry's name (which becomes the
 // current entry, C), t takes a setting (name=value: FilenamesCaseSensitive=false matches names ignoring
 // case; the reader hands data to its handler, writetoprogressevent=true, and writes no file,

@@ -1,7 +1,7 @@
 // What ArchiveProcessor (the shared state of the archive components) and ArchiveExtractor2 call on their base and
-// helpers, written from their calls and the other callers named on each member. ConnectionBase is the component base
+// helpers; the other callers are named on each member. ConnectionBase is the component base
 // that ArchiveProcessor, EdiProcessor and MllpConnectionReceiver derive from and OAuthClient casts to; it is held by no
-// part, and only what the archive components call is written here, after its readable twin, 088's RuntimeSettings (the
+// part, and only what the archive components call is here; its readable twin is 088's RuntimeSettings (the
 // base of 088's components: its timeout, set by a component at its making, its timer restarted at each step of work
 // (Tick), GuiAvailable, and the settings by name that a kind handles before the base), and 087's JsonReaderBase.
 using System;

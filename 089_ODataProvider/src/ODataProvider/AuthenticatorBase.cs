@@ -1,6 +1,6 @@
 // AuthenticatorBase, the base of the driver's HTTP components (MessageHandler, OAuthClient, GisbSender, SharePointSamlAuthenticator,
 // WebSocketClient), held by no part; 088's twin of MessageHandler is ServiceHeaderForwarder, over its ComponentBase.
-// Written from MessageHandler's calls (its ConnectionBase base and the HTTP client and socket
+// What MessageHandler calls (its ConnectionBase base and the HTTP client and socket
 // members that SharePointSamlAuthenticator, WebSocketClient and OAuthClient need are in src/ODataProvider/ConnectionBase.Component.cs, AuthenticatorBase.Http.cs and AuthenticatorBase.Socket.cs):
 // made with its owner and settings, Reset puts it back to its first state (ClearState), ReadArgument the settings hook, IA the
 // TransferredHeaders setting, and the three events its subclass forwards to its owner.

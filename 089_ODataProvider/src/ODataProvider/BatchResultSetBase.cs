@@ -1,6 +1,6 @@
 // BatchResultSetBase, the base of the driver's paged result sets (ResultSetBase2, WrapperResultSet,
-// CrossApplyResultSet, MetadataResultSet, PagingResultSet), written from their callers after 087's readable
-// twin PagedResultSetBase: the closed flag U, the connection M and its logger A, the columns K, the readers' converters p
+// CrossApplyResultSet, MetadataResultSet, PagingResultSet); its readable twin is
+// 087's PagedResultSetBase: the closed flag U, the connection M and its logger A, the columns K, the readers' converters p
 // built by N() once the columns are set (one reading converter of the connection per column, whose JG turns
 // a source text into a value of the asked type and scale), and the paging calls handed to the inner result;
 // jek, whether values are kept out of conversion errors (HideCustomerDataInExceptions, 087's

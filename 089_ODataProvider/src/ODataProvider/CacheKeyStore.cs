@@ -1,5 +1,5 @@
-// The register of the queries that run for a while (cache and replication statements), written from
-// its callers: N(statement, start) registers a query and gives its id, d(id, running) marks it running
+// The register of the queries that run for a while (cache and replication statements):
+// N(statement, start) registers a query and gives its id, d(id, running) marks it running
 // or, from KILL, stopped, N(id) tells whether it may go on (registered and not stopped: the page and row
 // loops throw "Operation interrupted." otherwise), f(id, rows) counts the rows it wrote, C(id) removes
 // it when it ends and C(connection, id) lists the registered queries for sys_querystats (null: any).

@@ -1,4 +1,4 @@
-// The kinds of cached metadata, written from their callers. MetadataCache names the item whose
+// The kinds of cached metadata. MetadataCache names the item whose
 // monitor it asks for (Root: the whole store, which MetadataCache2 gives as ExternalLock, the lock
 // that the forks of a store share; Catalog, Table, ...), MetadataCache2 the lists it keeps
 // (Catalogs, Sps for the procedures, SpCols for the functions, SpParameters and SpColumns for their

@@ -1,5 +1,5 @@
 // The options of a cache or replication statement (CacheStatementExecutor of QueryNormalization.cs,
-// ReplicateStatementExecutor, the cache writers and result sets), written from their callers, which
+// ReplicateStatementExecutor, the cache writers and result sets), whose callers
 // set and read them under these short names; 087's ParseOptions, set at the same places of 087's
 // CacheStatementExecutor, is their readable twin. What the statement is (a: 3 a query, 4 deleted rows,
 // 1 schema only, 0 other), the schema changes allowed (n: 1 drop the table first, 2|8|16|32 alter it),

@@ -1,5 +1,5 @@
 // The catalog tree of MetadataCache2 (catalogs, their schemas, the tables of each table type, the
-// procedures and functions of each schema), written from its callers after its readable twin, 087's
+// procedures and functions of each schema); its readable twin is 087's
 // CatalogManager, CatalogNode, SchemaNode and TableTypeNode (SchemaMetadataCache is MetadataCache2's
 // twin): W files an entry (AddCatalog), m answers a listing or null when the cache cannot (CollectResults),
 // t drops what a change makes stale (ApplyChange), Q tells whether the first load after a reset is older

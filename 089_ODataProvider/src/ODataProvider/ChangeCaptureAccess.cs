@@ -1,6 +1,6 @@
 // ChangeCaptureAccess, the base of the cache data accesses that ConnectionPool makes (Redshift, Vertica,
-// Oracle, Databricks, Snowflake, MySQL, ...): the driver's twin of 087's RealDbDataAccessBase, written from
-// its callers after that readable twin. It is the connection to the cache database (CacheConnection): an
+// Oracle, Databricks, Snowflake, MySQL, ...): the driver's twin of 087's readable
+// RealDbDataAccessBase. It is the connection to the cache database (CacheConnection): an
 // ADO.NET connection of the provider named by "providername" (else "cacheprovider") over "connectionstring"
 // (else "cacheconnection"), opened by Connect, with its transactions, its tables and columns read through
 // the connection's GetSchema collections, and its statements run as commands whose rows are read into an

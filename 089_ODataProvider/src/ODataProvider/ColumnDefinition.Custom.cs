@@ -1,5 +1,5 @@
 // A custom column of a sys_* table (the CustomizedSysTableOrViewColumns option, "Name = Source"),
-// written from SystemTable, its caller, after the readable twin, 087's ColumnDescriptor: K hands it the
+// which SystemTable calls; its readable twin is 087's ColumnDescriptor: K hands it the
 // table's options, A makes its column (text of 255 characters, named as the table's other columns
 // are, upper-cased with UpperCaseIdentifiers), t gives the source, the extra-info name whose value
 // each row shows in it (the source itself when the row has no extra info).

@@ -1,4 +1,4 @@
-// Helpers of the query expressions, written from their callers: ColumnResolver.B, whether a function
+// Helpers of the query expressions: ColumnResolver.B, whether a function
 // name is an aggregate (the aggregates that the driver's FunctionResolver makes: SUM, AVG, MIN, MAX,
 // COUNT, COUNT_BIG, STRING_AGG; EvdeFen.ADO.NET.OData.cs calls it IsAggregateFunction), the planner's helpers of 087's
 // SelectPlanner (Ox/ReportDuplicateColumn, u/IsPassThroughFunction, g, l: see each), and

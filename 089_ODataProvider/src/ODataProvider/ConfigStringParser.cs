@@ -1,5 +1,5 @@
-// The configuration command that ODataConnection.Config takes, written from its reader
-// AdoConnection.ConnectionProperty: "name=value" sets the property, "name" alone asks for its
+// The configuration command that ODataConnection.Config takes, which
+// AdoConnection.ConnectionProperty reads: "name=value" sets the property, "name" alone asks for its
 // value (y). l(name) tells whether the command is about that property (ignoring case), A gives the
 // name, P and m the value as text, Q the value as a boolean.
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// Written from the callers named on each member.
+// The callers of each member are named on it.
 using System.Collections.Generic;
 using System.Data.Common;
 

@@ -1,6 +1,6 @@
 // The base of the driver's data access layers that stand between the connection and the next
 // access (RdsConnection runs the script of a table, CredentialRetryConnection renews the access
-// token), written from them: each IDataAccess call goes to the next access unless the layer
+// token): each IDataAccess call goes to the next access unless the layer
 // overrides it (the engine's ProxyIDataAccess does that passing); the layer also hears when a
 // result proceeds to its next page, and runs the script queries of the connection
 // (ExecuteScriptQuery, src/ODataProvider/DataConnectionBase.Statement.cs).

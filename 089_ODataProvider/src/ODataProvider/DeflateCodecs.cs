@@ -1,4 +1,4 @@
-// The compressor and decompressor of XMPP stream compression, written from their one caller, DeflateCodec2 (XmppAgent
+// The compressor and decompressor of XMPP stream compression, whose one caller is DeflateCodec2 (XmppAgent
 // makes one after choosing the method "zlib"), over System.IO.Compression. DeflateWriter writes to a ByteSink: W(true)
 // as the first call, the stream zlib-wrapped (false: raw deflate), as the "zlib" method asks; i the compression level
 // (0-9, DeflateCodec2's 4), taken when the first bytes are written; Write compresses; IJ a sync flush, so that what was

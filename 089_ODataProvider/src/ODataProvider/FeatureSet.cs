@@ -1,5 +1,5 @@
 // FeatureSet, the connection's settings that a statement reads once and keeps (ODataConnection2.GetCommandState,
-// StatementBase.Features), written from its callers after 088's readable twin ConnectionSettings4, whose calls
+// StatementBase.Features); its readable twin is 088's ConnectionSettings4, whose calls
 // stand at the same places of 088's statement: N() the log verbosity (1 when unset or not a number), C() and j() the
 // QueryPassthrough setting (under the name the provider's QueryPassthroughAlternativeName option gives), d()
 // whether telemetry is disabled (DisableTelemetry, else the environment variable of that name), f() whether the

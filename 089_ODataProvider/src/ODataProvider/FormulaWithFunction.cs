@@ -1,6 +1,6 @@
 // FormulaWithFunction, the formula that calls a SQL function over its argument formulas (the base of MOD,
 // CASE, ABS and POWER in ODataProvider.Formulas.cs, and what WrapperResultSet asks a formula's function of),
-// written from its callers after 087's readable twin FunctionFormula: the formula column H, the argument
+// whose readable twin is 087's FunctionFormula: the formula column H, the argument
 // count N() and the argument N(i); the function the context resolves for the column, evaluated over the
 // arguments' values in the connection's function context (ConnectionEvaluationContext), or read from the
 // result when the source runs it; its result type is the function's (or, for an aggregate of no fixed type,

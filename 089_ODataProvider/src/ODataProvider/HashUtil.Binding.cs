@@ -1,5 +1,5 @@
-// HashUtil.g, the binding of a parsed statement's parameters, and eB, a digest of bytes, written from
-// their callers after the readable twin, 088's ProviderHelpers (BindParameters, ComputeHash): each
+// HashUtil.g, the binding of a parsed statement's parameters, and eB, a digest of bytes, whose
+// readable twin is 088's ProviderHelpers (BindParameters, ComputeHash): each
 // parameter that the statement names takes the value of the collection's parameter of that name, in
 // the source's date formats, and a name the collection does not hold stops the binding (those bound
 // before keep their values); the digest is the driver's ComputeHash, by the algorithm's name as the

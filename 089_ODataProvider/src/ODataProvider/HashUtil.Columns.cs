@@ -1,5 +1,5 @@
-// The columns of a table as the driver's files ask for them, written from their callers after the
-// readable twin, 088's ProviderHelpers (ListColumns, CreateColumnSet): HashUtil.o, the columns the
+// The columns of a table as the driver's files ask for them; their
+// readable twin is 088's ProviderHelpers (ListColumns, CreateColumnSet): HashUtil.o, the columns the
 // connection lists for a table (a failure of the listing is wrapped with its message, and no columns
 // at all is a table that is not there), and E, the same as a ColumnSet. Also the StringUtil and
 // DataRow2 members their callers settle: StringUtil.m(folder, name), a location combined with a file

@@ -1,5 +1,5 @@
 // HashUtil.eo and UsesExactFilter, whether the QueryFullMetadata option names a kind of metadata
-// (Tables, Columns, ...), written from the sys_* listings after the readable twin, 088's
+// (Tables, Columns, ...), which the sys_* listings call; the readable twin is 088's
 // ProviderHelpers.QueryFullMetadataContains, which the same listings call at the same places: names
 // compared ignoring case (StringUtil.TL, as ODataConnection2 reads the option); no option, no kind.
 using EvdeFen.Sql;

@@ -1,5 +1,5 @@
-// HashUtil.R, the indexes of a table whose data access reports none, written from ODataConnection2's
-// index listing after the readable twin, 088's ProviderHelpers.GetPrimaryKeyIndexes and GetIndexName:
+// HashUtil.R, the indexes of a table whose data access reports none, which ODataConnection2's
+// index listing calls; the readable twin is 088's ProviderHelpers.GetPrimaryKeyIndexes and GetIndexName:
 // the table's key columns make one unique primary index, named after the table (catalog_schema_table_
 // PRIMARYKEY_INDEX, upper case, dots made underscores), in ascending order, each column at its position
 // in the order the columns are listed.

@@ -1,5 +1,5 @@
-// The query trace of a statement (StatementBase, QueryNormalization), written from its callers after
-// the readable twin, 088's ProviderHelpers.LogExecutingQuery/LogExecutedQuery: o(session, query,
+// The query trace of a statement (StatementBase, QueryNormalization); its readable
+// twin is 088's ProviderHelpers.LogExecutingQuery/LogExecutedQuery: o(session, query,
 // behavior) logs "Executing query: [text]", m(session, parser, behavior, count, start) "Executed
 // query: [text]" with the rows of a SELECT (count >= 0) and the milliseconds since start, both at
 // level 2 in the execution module (K, as ReplicateStatementExecutor logs the same line) and with the

@@ -1,4 +1,4 @@
-// The bases of PagedResultSet.cs's RetryInvokerProvider, written from it: a provider of an invoker
+// The bases of PagedResultSet.cs's RetryInvokerProvider: a provider of an invoker
 // over a data access (a) and its connection (iwc), whose CreateInvoker sets the invoker (s), and the
 // invoker that calls a delegate (InvokeWithRetry). No other file names them.
 using System;

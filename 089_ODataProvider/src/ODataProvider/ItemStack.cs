@@ -1,4 +1,4 @@
-// The driver's stack, written from its callers (CrossApplyResultSet's pending and active readers, JsonSchemaReader's
+// The driver's stack (its callers: CrossApplyResultSet's pending and active readers, JsonSchemaReader's
 // open schemas, RecursiveCteValidation's states, which call it by the .NET names): H pushes, W pops, y peeks, i counts,
 // B tells whether it is empty, g empties it.
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// Roles of the join executor's row nodes and values, written from their callers (JoinExecutorBase, SqlQueryRewriter,
+// Roles of the join executor's row nodes and values (callers: JoinExecutorBase, SqlQueryRewriter,
 // RowValueLiteral; no part holds them and no twin names them), only the members called: IBindableStep, a node bound
 // to its group's row and absolute column before it is evaluated (r), OM whether that binding is an aggregate's (the
 // executor's aggregate-binding count), and kept whole when the rewriter flattens children; IJoinMarker, a node whose

@@ -1,6 +1,6 @@
 // The store of cached metadata that CachedMetadataProxy reads before the live source and fills
-// after it, written from its implementation MetadataCache (whose overrides name and define each
-// member) and from CachedMetadataProxy, which calls the members by short names; each short name is
+// after it; its implementation is MetadataCache (whose overrides name and define each
+// member), and CachedMetadataProxy calls the members by short names; each short name is
 // the member that the call's arguments and the kind it locks settle (bq: the lock of an item, bc:
 // the lock of its list, OOF/Ora: catalogs, OOz/IY: schemas, bO/VO: tables, Jc/bG: columns,
 // JL/bM: indexes, JJ/bV: procedures, Je/bb: their parameters, Jq/bU: functions, Jh/bF: their

@@ -1,4 +1,4 @@
-// An input, output or attribute that a script's info declares (OperationParameter), written from OperationDescriptor,
+// An input, output or attribute that a script's info declares (OperationParameter); OperationDescriptor is
 // its only user, which reads it from an element's attributes (the texts as given, the flags "true" without case,
 // validate "true"/other as 1/0 with -1 for not given) and writes it back as XML, JSON and usage text; 087's and 090's
 // info classes keep the same values for their parameters (CommandResult.Parameter, CacheInfo.Parameter). Its allowed

@@ -1,6 +1,6 @@
 // The operations a connection may be denied (the Permissions list that ODataConnection2 reads, a
 // comma list of names, "-name" taking one away), one bit each, and HashUtil.eX, the bit of a name,
-// written from their callers after the readable twin, 088's ProviderHelpers.ParseTypeCode, which
+// whose readable twin is 088's ProviderHelpers.ParseTypeCode, which
 // gives the names their bits in this order: ddl 1, insert 2, update 4, upsert 8, delete 16, execute 32,
 // replicate 64, cache 128, sysconnectionprops 256, selectinto 512, loggingtofile 1024, createschema
 // 2048, localviewddl 4096, diskio 8192, all every bit. The statements test the bit of what they do

@@ -1,5 +1,5 @@
-// The lists of the provider's resource that the connection reads through ProviderInfo, written from
-// their callers as 087's ConnectionDefaults (the same lists under its names: d/k/w/L, f() the SQL
+// The lists of the provider's resource that the connection reads through ProviderInfo, as
+// 087's ConnectionDefaults holds them (the same lists under its names: d/k/w/L, f() the SQL
 // capabilities, f(category) the connection properties, e() the usage reporter, H() FIPS mode). No
 // part holds that resource: the sensitive, masked and hidden-in-log lists (K, i, l) are the properties
 // that ODataConnectionStringBuilder marks [PasswordPropertyText(true)] (FirewallPassword, Password,

@@ -1,5 +1,5 @@
 // A pseudo column definition of the PseudoColumns connection property (response_base1.cs:
-// PseudoColumnSet), written from its callers: the table it applies to (T, null for any table) and
+// PseudoColumnSet): the table it applies to (T, null for any table) and
 // the column (J, null for any column of the table, "*" in the property).
 namespace ODataProvider {
     internal sealed class PseudoColumn {

@@ -3,7 +3,7 @@ using SqlFunctions;
 
 namespace ODataProvider {
     /// <summary>
-    /// What SqlQueryEvaluator finds of a query (the engine's IQueryEvaluationResult, written from it):
+    /// What SqlQueryEvaluator finds of a query (the engine's IQueryEvaluationResult):
     /// whether the service runs it whole (Complete), in part (Partial) or not at all (None). B only
     /// lowers the outcome (Complete, then Partial, then None); A keeps the parts the service does not
     /// support, u the properties the evaluation found and N the unsupported parts by rank (QueryExecutorBase records

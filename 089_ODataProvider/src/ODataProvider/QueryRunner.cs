@@ -1,5 +1,5 @@
 // The connection's statement factory (ODataConnection2.GetSession, AdoConnection.CreateCommandContext),
-// written from its callers after the readable twin, 087's CommandBuilder (087_SqlFunctions/src/SqlFunctions/CommandBuilder.cs):
+// whose readable twin is 087's CommandBuilder (087_SqlFunctions/src/SqlFunctions/CommandBuilder.cs):
 // the executor of a statement by the kind of statement that the engine's parser makes of the text.
 // The cache and replication statements, CREATE/DROP/ALTER TABLE, CREATE SCHEMA, RESET and a stored
 // procedure call go to 089's executors of those statements; UPSERT, INSERT, UPDATE and DELETE to the

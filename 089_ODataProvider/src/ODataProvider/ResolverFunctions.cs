@@ -3,8 +3,8 @@ using System;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    // The functions that FunctionResolver makes and FunctionRegistry does not hold (written from its
-    // calls, after the pattern of the functions of 087/088 that the engine shares): the aggregates,
+    // The functions that FunctionResolver makes and FunctionRegistry does not hold (in
+    // the pattern of the functions of 087/088 that the engine shares): the aggregates,
     // which the engine folds before it calls them, so each gives back the value it is handed (AVG as a
     // double); the functions passed on to the service; CASE, CAST and ISNULL. serverSide marks a
     // function that the service evaluates.

@@ -1,7 +1,7 @@
 // ResultFactory, the builder of a statement's result that the statements and AdoConnection make with their
 // connection and nothing to start from (null, cast to IAsyncExecutionHandler or IPropertyRetriever, names no
-// part holds and no caller reaches a member of: markers here), written from its callers after 087's readable
-// twin ResultSetBuilder: H(count), a result of that many affected rows; H(columns, rows) (also Create), the
+// part holds and no caller reaches a member of: markers here); its readable
+// twin is 087's ResultSetBuilder: H(count), a result of that many affected rows; H(columns, rows) (also Create), the
 // given rows under the given columns, f(columns, row) one row; H(formulas, resolver, statement, aliases), the result so far read
 // through the statement's columns (WrapperResultSet); W() (also ToResultSet), the result. N(columns, rows, table) and
 // W(parser, columns, rows, table): a script's rows read as a result under a table's columns (PagedResultSet.cs's paged

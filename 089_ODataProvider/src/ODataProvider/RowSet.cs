@@ -1,4 +1,4 @@
-// The row groups of a grouped query, written from their callers (JoinExecutorBase, GroupedFormulaColumn,
+// The row groups of a grouped query (callers: JoinExecutorBase, GroupedFormulaColumn,
 // AggregateColumn, ExpandableTerm): RowKeyGroup, the key of a group (a term of values, compared through the
 // query context), whose OI(first) walks its expansions as ExpandableTerm.Expand does (true starts over, null
 // ends); TrackedRow, a group's row with its "new" flag and its key (FlaggedRow); RowSet, the groups by key

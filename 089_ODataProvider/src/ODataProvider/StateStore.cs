@@ -1,5 +1,5 @@
 // The registry of named items that a connection (its file store) and a query context (its state
-// store) keep, written from their callers after the readable twin, 088's DisposableRegistry: Register
+// store) keep; its readable twin is 088's DisposableRegistry: Register
 // puts an item under a name, Resolve gives it (null when none), Unregister removes it, Clear releases
 // every item (ILifecycle.Initialize, which releases what it holds) and empties the registry; a failing
 // release is logged and does not stop the others.

@@ -1,6 +1,6 @@
 // The key of a text (a connection string for its metadata storage and its own printed form, the
-// location of a downloaded profile for its temporary file), written from its callers after the
-// readable twin, 090's StreamHasher (MurmurHash3, x64, 128 bits, seed 3782874213): H writes a text as
+// location of a downloaded profile for its temporary file); its
+// readable twin is 090's StreamHasher (MurmurHash3, x64, 128 bits, seed 3782874213): H writes a text as
 // UTF-8 (in chunks of 4096 bytes, each mixed with its own tail as the twin's encoder hands them over),
 // Q gives the two 64-bit halves as decimal digits one after the other.
 using System;

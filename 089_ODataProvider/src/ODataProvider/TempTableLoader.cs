@@ -1,5 +1,5 @@
 // TempTableLoader, the statement handle that the driver's statements hand to a data access's ExecuteQuery
-// (the engine's IDataStatement), written from its callers after 087's readable twin CachingStatement: its
+// (the engine's IDataStatement), whose readable twin is 087's CachingStatement: its
 // connection and query, a statement id from a process-wide counter, the parameters, time-out, threading flag
 // and the connection's QueryPassthrough; Attach gives it the driver statement that runs it (a procedure call
 // attaches itself), GetInnerStatement gives that statement back.

@@ -1,4 +1,4 @@
-// The base of the stream stages (CopyStage, GzipTransform, DeflateCompressor), written from their calls: 088's twin base,
+// The base of the stream stages (CopyStage, GzipTransform, DeflateCompressor); 088's twin base,
 // StreamOperation (of AlternateStreamCopy/ConditionalStreamCopy/PlainStreamCopy), is held by no part.
 using System.Collections.Generic;
 using System.IO.Compression;

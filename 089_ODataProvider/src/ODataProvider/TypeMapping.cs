@@ -2,7 +2,7 @@ namespace ODataProvider
 {
 	/// <summary>
 	/// A data type of a cache database (a row of the type maps that the cache data accesses build: Vertica, Redshift,
-	/// Oracle, SQL Server, MySQL, Databricks, Snowflake, ...), written from its callers after 087's ColumnTypeInfo and
+	/// Oracle, SQL Server, MySQL, Databricks, Snowflake, ...); its twins are 087's ColumnTypeInfo and
 	/// 088's DataTypeInfo2: D its native name, V the engine's data type code, U its largest size, W the format of its
 	/// column definition ("VARCHAR({0})"), J the parameters that format takes ("length"), H the engine's type name,
 	/// the flags A and Q (their meaning differs between back-ends), C and l the precision and scale texts, i the code

@@ -1,5 +1,5 @@
 // The columns of the schema collections that AdoConnection answers in GetSchema, and the engine
-// data types that its DataTypes collection lists, written from AdoConnection (GetSchema2, the
+// data types that its DataTypes collection lists, as AdoConnection uses them (GetSchema2, the
 // Get* collection readers, QuerySystemTable, BuildResultSet, CreateDataTypeRow,
 // GetSchemaCollections). The collections read the driver's system tables (sys_tables,
 // sys_tablecolumns, sys_procedures, sys_procedureparameters, sys_indexes, sys_foreignkeys, whose

@@ -1,4 +1,4 @@
-// ValueHolder, a value of a row as the query engine holds it (IRowValue), written from its callers: made
+// ValueHolder, a value of a row as the query engine holds it (IRowValue): made
 // with a value alone or with its data type and whether the query aggregates (ConstantValue calls the type
 // its sort index: GetSortIndex gives it back, -99 when none is given, as the other IRowValues answer), bound
 // anew by Bind/BindValue (ConstantValue keeps its shared value by overriding Bind), and compared with another

@@ -1,4 +1,4 @@
-// ValueList's members, written from their callers (the profile archive reader and the manifest parser of
+// ValueList's members (callers: the profile archive reader and the manifest parser of
 // MelmeTro.COREOPS.JarProfile.cs, the response buffers): i appends an array, y a byte, zc gives the count,
 // zq the bytes held (a copy), zJ empties it; kept in the driver's ByteBuffer.
 

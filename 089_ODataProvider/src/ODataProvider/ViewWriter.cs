@@ -1,5 +1,5 @@
 // The driver's files of plain text (user-defined views, runtime settings, CSV output, a downloaded
-// profile), written from their callers after the readable twin, 087's SecureFile and ProtectionContext:
+// profile); their readable twin is 087's SecureFile and ProtectionContext:
 // ViewFormat is the protection of a connection's files (the file store's "fileutil": the key that
 // OAuthEncryptKey gives and whether EncryptTempFiles is on; D, protection off), ViewWriter opens and
 // reads them at a protection level: E opens for reading (a file that starts with the protected

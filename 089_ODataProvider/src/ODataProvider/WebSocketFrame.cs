@@ -1,7 +1,7 @@
-// What WebSocketClient names beside its base, after their readable twins in 088:
-// WebSocketFrame is 088's WebSocketFrame (src/WebSocketFrame.cs, an RFC 6455 frame written from 088's
-// WebSocketClient, whose calls stand where 089's do) under 089's names; InflateDecoder is 088's Inflater (raw inflate over
-// System.IO.Compression, the history kept between messages); WebSocketEvents is the owner's listener, written from the
+// What WebSocketClient names beside its base; their readable twins are in 088:
+// WebSocketFrame is 088's WebSocketFrame (src/WebSocketFrame.cs, an RFC 6455 frame that 088's
+// WebSocketClient calls where 089's does) under 089's names; InflateDecoder is 088's Inflater (raw inflate over
+// System.IO.Compression, the history kept between messages); WebSocketEvents is the owner's listener, with the
 // events WebSocketClient raises on it (088's IWebSocketListener is named and not written).
 using System;
 using System.IO;

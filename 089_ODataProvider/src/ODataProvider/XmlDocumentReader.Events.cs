@@ -1,5 +1,5 @@
-// The event mode of the driver's XML reader, written from CodeFieldParser (the code lists of an EDI schema file) after its
-// readable twin, 088's XmlTextParser (which 088's SchemaParser, the twin of 089's, calls at the same places): JK is its
+// The event mode of the driver's XML reader, which CodeFieldParser (the code lists of an EDI schema file) calls; its
+// readable twin is 088's XmlTextParser (which 088's SchemaParser, the twin of 089's, calls at the same places): JK is its
 // ParseFile, telling each element's start (ra), end (rO, also right after the start of an empty element, isEmpty true, as
 // SchemaParser's depth count needs) and text (hT); JE is GetAttributeValue, an attribute of the element just started
 // (during the read), else of the document's current node, "" when it has none; mm is SetBuildDom, here N, whether the

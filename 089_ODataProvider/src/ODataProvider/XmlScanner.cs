@@ -1,5 +1,5 @@
-// The XML reader of the updategram parser (CloudStorageStore.cs: DefinitionXmlParser), written from it after the
-// readable twin, 087's XmlTextParser and XmlEventHandler (its handler methods under 089's names): the
+// The XML reader of the updategram parser (CloudStorageStore.cs: DefinitionXmlParser); its
+// readable twin is 087's XmlTextParser and XmlEventHandler (its handler methods under 089's names): the
 // scanner reads an XML text (d) and tells its handler of each element's start and end, text (CDATA
 // too, as text), whitespace, comments, processing instructions, entity references, the document type
 // and namespace declarations; while an element starts, A gives its attribute count, g(i) and X(i) an

@@ -4,7 +4,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Text;
 
-// The zip engine of ZipWriter and JarFile, ported from 088's (ZipEngine.cs, written from PKWARE's APPNOTE: local
+// The zip engine of ZipWriter and JarFile, as 088's (ZipEngine.cs, which follows PKWARE's APPNOTE: local
 // headers, stored or deflated data, the central directory and its end record; names in UTF-8; no ZIP64, no encryption
 // written) under 088's names: SeekableSource the archive read, ZipEntryHeader an entry's header, ZipDirectory the central
 // directory, ZipStreamWriter the writer, IWriterCallback/WriterCallback its callback, EntrySelection/IEntrySelection the chosen entries, Histogram the indexes of a list.

@@ -1,4 +1,4 @@
-// The OData driver's command, written from its callers (ODataConnection.CreateCommand makes it
+// The OData driver's command (ODataConnection.CreateCommand makes it
 // with the text and the connection; 043's ODataConnector and the data adapter run it) over the
 // connection's statements (AdoConnection.CreateCommandContext); the other drivers hold the same
 // class.

@@ -1,5 +1,5 @@
-// The OData driver's data adapter, written from its callers (043's ODataConnector fills tables
-// with it and builds its commands with ODataCommandBuilder) and from the delegates of
+// The OData driver's data adapter (043's ODataConnector fills tables
+// with it and builds its commands with ODataCommandBuilder), with the delegates of
 // src/System/Data/CData/OData (RowUpdated/RowUpdatingEventHandler); the other drivers hold the same
 // class.
 using System.Data.Common;

@@ -1,4 +1,4 @@
-// The OData driver's transaction, written from ODataConnection, which makes it (BeginTransaction,
+// The OData driver's transaction; ODataConnection makes it (BeginTransaction,
 // with an isolation level when the source supports transactions and without one when it does not)
 // and disposes it on Close; the Google Analytics driver (088) holds the same class.
 using System.Data.Common;
