@@ -1,5 +1,5 @@
 // AliasGenerator.m(names, table, name, maxLength, stripVowels): a result column's name shortened for the cache (QueryNormalization's
-// column transform, ShortenColumnNames/AliasUnique), ported from its readable twin, 087's ColumnNameNormalizer.Normalize, which
+// column transform, ShortenColumnNames/AliasUnique), whose readable twin is 087's ColumnNameNormalizer.Normalize, which
 // 087's CacheColumnTransformer calls at the same place: the vowels dropped when asked; with a maximum length (not -1) the name
 // cut to one less than it and, when another column of the same table already has that name (the names given so far, keyed
 // "table[column]"), the last character replaced by 0, 1, 2, ... while the digits fit, then a shorter stem; a name that

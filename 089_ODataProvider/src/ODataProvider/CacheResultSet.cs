@@ -1,5 +1,5 @@
 // CacheResultSet, the one-row result of a CACHE statement (QueryNormalization: the last record's time, the affected rows,
-// the last key, the error code and message), ported from its readable twin, 087's ValueResultSet, which 087's
+// the last key, the error code and message), whose readable twin is 087's ValueResultSet, which 087's
 // CacheStatementExecutor makes at the same place: rows of values under given columns, walked by Next and Previous; B
 // sets the rows affected, d readies the columns' converters (087's Release: BuildConverters); a value is given as it
 // stands, or converted to an asked type (decimals and floats at the column's scale), a conversion failure naming the

@@ -1,5 +1,5 @@
 // The merges of a change-capture staging table into its target (Manager.cs's CdcTransfer.MergeRows), 087's
-// RealDbDataAccessBase ported under the short names CdcTransfer calls where 087's CdcBulkTransfer calls the readable ones,
+// RealDbDataAccessBase's merges under the short names CdcTransfer calls where 087's CdcBulkTransfer calls the readable ones,
 // in the same order: n MergeUpdatedRows (the newest row of each key, by the operation column, merged), q
 // MergeInsertedAndUpdatedRows (the same among the rows not deleted) and d MergeDeletedRows (the target's rows of the
 // deleted keys flagged _cdatasync_deleted), f and g the same two from a source without an operation column. The key

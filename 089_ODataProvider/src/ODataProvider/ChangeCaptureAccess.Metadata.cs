@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's metadata readers, 087's RealDbDataAccessBase ported (ReadTableInfos, ReadTables, ReadColumns,
+// ChangeCaptureAccess's metadata readers, as 087's RealDbDataAccessBase has them (ReadTableInfos, ReadTables, ReadColumns,
 // ReadPrimaryKeys, ReadForeignKeys, ReadIndexInfo, ReadPrimaryKeyNames, ReadProcedures, ReadProcedureParameters, ReadCatalogs,
 // ReadSchemas and their row hooks), over the driver's RowReader (087's DataRowCursor). Each hook has several names in the
 // cache data accesses, each leading to the next, the last doing 087's work; the short names are those the subclasses call

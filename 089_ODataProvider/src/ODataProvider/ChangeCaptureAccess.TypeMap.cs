@@ -1,4 +1,4 @@
-// The choice of a cache column's type from ChangeCaptureAccess's type map, ported from 088's first-commit twin
+// The choice of a cache column's type from ChangeCaptureAccess's type map, whose twin is 088's first-commit
 // (RealDbDataAccess.FindDataType and GetTypeArguments, which 088's TableHelper calls where 089's SqlTableHelper2 calls
 // U and X): MapColumnType (U as SqlTableHelper2 names it), the type for a name, size, precision and scale; X, the type's
 // name with the arguments of its column definition (SplitTypeDefinition as SqlNameNormalizer calls it, with MapColumnType as

@@ -1,5 +1,5 @@
 // The result sets of the Oracle LogMiner change capture (LogMinerSourceBase.ReadChanges, ActiveFlagQueryBuilder.ReadChanges),
-// ported from their readable twins at the same places of 088's LogMinerReaderBase and LogMinerSyncReader:
+// whose readable twins stand at the same places of 088's LogMinerReaderBase and LogMinerSyncReader:
 // ChangeResultSet, 088's ColumnMappedResultSet: the query's columns under the replicated table's names, a column of the
 // table of the same name (without case) taking that column's metadata, _cdatasync_deleted read as a boolean (type 3), a
 // decimal of no precision as DECIMAL(38, 0); forward only. OperationResultSet, 088's SyncResultSet: the sync columns added

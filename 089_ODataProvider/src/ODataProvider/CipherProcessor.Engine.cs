@@ -9,7 +9,7 @@ using Org.BouncyCastle.Crypto.Paddings;
 using Org.BouncyCastle.Crypto.Parameters;
 
 namespace ODataProvider {
-    // What CipherProcessor calls of its engine, ported from its twin 090's CryptoAlgorithm (src/CipherSupport.cs,
+    // What CipherProcessor calls of its engine, whose twin is 090's CryptoAlgorithm (src/CipherSupport.cs,
     // 088's CryptoService over BouncyCastle) under 089's names: a sets the cipher up, f/g (PgpCrypto.cs, which hand over
     // to Symmetric once a ran) encrypt and decrypt a piece, E starts AES-GCM or ChaCha20-Poly1305 and y/Q run their pieces,
     // the key and block size tables and PBKDF2. XTS (mode 7) has no provider and is refused, as in 090.

@@ -1,5 +1,5 @@
 // ColumnResolver's instance side, the planner of one SELECT that PagedResultSet2 builds (new ColumnResolver(context, scope,
-// statement, parent), a StatementNode<IQueryContext>), ported from its twins 088's SelectBinder and 087's SelectPlanner (the
+// statement, parent), a StatementNode<IQueryContext>), whose twins are 088's SelectBinder and 087's SelectPlanner (the
 // same order of steps): the tables of the statement and of its joins registered (CollectTables), each expression of the select
 // list, the conditions, GROUP BY/ORDER BY and HAVING made into the driver's row nodes and each column bound to its table
 // (unqualified: the one table, else the context's table; a star over several tables once per source table), the limit and

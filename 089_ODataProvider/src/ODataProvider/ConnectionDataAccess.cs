@@ -1,4 +1,4 @@
-// ConnectionDataAccess, the data access that CrossApplyTableFunction runs its CROSS APPLY queries on, ported from its twins
+// ConnectionDataAccess, the data access that CrossApplyTableFunction runs its CROSS APPLY queries on, whose twins are
 // at the same place, 088's TableFunctionAccess (over the same NullDataAccess) and 087's CrossApplyDataAccess, with 089's own
 // pieces of the expansion: the query without its applies and with each apply's first argument as a column "__ca__N"
 // (CrossApplyRewriter.SimplifyQuery), one reader per apply of that column (JsonPathReader for JSONTABLE, XmlPathReader for

@@ -1,7 +1,7 @@
 // DebugLog as a data access, the engine's query executor that
 // the access chain holds (CatalogQuerySource's new DebugLog(wrapper, access), SupportsEnhancedSql's `is DebugLog`) and
 // that the sub-queries, pushed joins and result builders find along the chain as their ExecutionScope. Its readable twin
-// is 087's ExecModel (its static trace is Plain.cs's aax/d/Enter/Leave, now the same class), ported member by member
+// is 087's ExecModel (its static trace is Plain.cs's aax/d/Enter/Leave, here the same class), member by member
 // under 089's names: IDataSession is ExecutionScope, IStatementContext ExecutionRequest (WrappedDataStatement), QueryPlan
 // PushdownAnalyzer, ResultSetReader2 PagedResultSet2, PushdownReader PushedJoinResultSet, ExecSettings QueryOptions,
 // SelectSnapshot ColumnSelectStatement, UnionSelectReader UnionRowSource; RegisterFunctions: DebugLog.Functions.cs.

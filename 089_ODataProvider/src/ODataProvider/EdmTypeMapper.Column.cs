@@ -1,5 +1,5 @@
-// EdmTypeMapper.V: a column made from a declared column (InMemoryDataAccess's CREATE TABLE of an in-memory table), ported from
-// its readable twin, 087's SqlMetadataHelpers.CreateColumn (CreateColumnWithOptions without a udt or extra information), which
+// EdmTypeMapper.V: a column made from a declared column (InMemoryDataAccess's CREATE TABLE of an in-memory table), whose readable
+// twin is 087's SqlMetadataHelpers.CreateColumn (CreateColumnWithOptions without a udt or extra information), which
 // 087's in-memory table makes at the same place with the same arguments. The arguments keep 087's order; as 087's computation
 // reads them: the type code and binary kind of the type name (the engine's SqlTypeTable, names as written), the sizes of the
 // type from the size and scale texts (TypeNameResolver.A; the scale is given in the 13th place), a text key held to the

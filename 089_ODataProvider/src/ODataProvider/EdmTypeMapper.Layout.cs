@@ -1,5 +1,5 @@
 // EdmTypeMapper.i(rows, connection): the columns a script's layout rows describe (ODataConnection2's API-call columns, read
-// from sys_extensionColumns.rsd), ported from its readable twin, 087's SqlMetadataHelpers.ParseColumnInfos, at the same place
+// from sys_extensionColumns.rsd), whose readable twin is 087's SqlMetadataHelpers.ParseColumnInfos, at the same place
 // of its ProviderConnection2: SUMMARY rows and unknown info:type values are skipped, INPUT rows are pseudo columns
 // (IsPseudoColumn=true), OUTPUT and DATA rows columns; a column's type is its info:datatype ("string" when none; the
 // engine's SqlTypeTable, names as written), its sizes EdmTypeMapper.W's (a key or a column with references held to the key

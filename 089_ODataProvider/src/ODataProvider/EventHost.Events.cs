@@ -1,4 +1,4 @@
-// The run of a queued event by the script host (EventQueue, EventWorker), ported from their readable twins, 087's
+// The run of a queued event by the script host (EventQueue, EventWorker), whose readable twins are 087's
 // EventQueue/EventDispatcher (rb0.cs), and the part of 087's RequestHost, RequestContext and OperationContext that
 // they call (GetConfiguration, CreateRequest, ExecuteNamed, RunEvent) under the names EventWorker calls.
 using System;

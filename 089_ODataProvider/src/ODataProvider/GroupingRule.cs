@@ -1,5 +1,5 @@
-// The Grouping rule of PushdownStrategy.CreateStrategy, ported from its readable twin, 088's first-commit GroupByRewriter
-// (AggregateViewRule.cs, the rule 088's CreateRewriter gives the same rank), over the select-list helpers already ported for
+// The Grouping rule of PushdownStrategy.CreateStrategy, whose readable twin is 088's first-commit GroupByRewriter
+// (AggregateViewRule.cs, the rule 088's CreateRewriter gives the same rank), over the select-list helpers shared with
 // the Having and OrderBy rules (ColumnSplitter, OrderByRule.RewriteOrderBy): when every Grouping item is the evaluator's
 // marker (QueryExecutorBase.S, 088's SqlQueryEvaluator2.Sentinel), a one-table query is run as a nested query grouped as
 // written, whose aggregates the outer query combines by its GROUP BY (COUNT partials added up by SUM, SUM, MIN, MAX);

@@ -1,5 +1,5 @@
 // HashUtil.ey, the foreign keys that a column's reference names
-// (ODataConnection2.GetForeignKeysFromColumns), ported from the readable twins at the same place, 088's
+// (ODataConnection2.GetForeignKeysFromColumns), whose readable twins at the same place are 088's
 // ProviderHelpers.ParseForeignKeys and 090's ProviderUtilities.GetForeignKeys, with the key names of 087's
 // SqlMetadataHelpers (BuildPrimaryKeyName, BuildForeignKeyNameFull; 090's TimeConstants.l/E): comma-separated
 // references, each an optional "name =" and a dotted [[[catalog.]schema.]table.]column read from the right; a primary

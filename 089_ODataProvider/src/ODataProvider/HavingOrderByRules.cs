@@ -1,4 +1,4 @@
-// The Having and OrderBy rules of PushdownStrategy.CreateStrategy, ported from their readable twins, 088's first-commit
+// The Having and OrderBy rules of PushdownStrategy.CreateStrategy, whose readable twins are 088's first-commit
 // HavingRewriter and OrderByRewriter (AggregateViewRule.cs), with the select-list helpers of 088's PassThroughRewriter
 // they build on (ColumnSplitter: SubstituteColumns, FindMatchingColumn, ExpressionsEqual, CloneWithNewAlias, ProcessColumn,
 // ProcessSelectList, BuildColumnAliases). HavingRule: a one-table query runs without its HAVING, ORDER BY, OFFSET and LIMIT

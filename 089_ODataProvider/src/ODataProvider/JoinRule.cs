@@ -1,4 +1,4 @@
-// The Join rule of PushdownStrategy.CreateStrategy, ported from its readable twin, 088's first-commit JoinRewriter2 (the
+// The Join rule of PushdownStrategy.CreateStrategy, whose readable twin is 088's first-commit JoinRewriter2 (the
 // rule 088's CreateRewriter gives the same rank): the leading run of joins the service can run goes into a nested table,
 // the first join it cannot run and what follows stay outside, joined to it; a part of an INNER join's ON condition that
 // the service cannot run moves to WHERE. Under 089's names: the analyzer's GetStatement3 and GetRankedItems (088's

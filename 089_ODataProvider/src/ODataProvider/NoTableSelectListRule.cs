@@ -1,4 +1,4 @@
-// The NoTableSelectListItem rule of PushdownStrategy.CreateStrategy, ported from its readable twin, 088's first-commit
+// The NoTableSelectListItem rule of PushdownStrategy.CreateStrategy, whose readable twin is 088's first-commit
 // EmptySelectListRewriter (the rule 088's CreateRewriter gives the same rank): the select-list items the service can run
 // go into a nested query, the items it cannot run are added over it in the outer query; a nested query left with no
 // columns reads the key columns of its first source table (088's SelectRewriter2.GetKeyColumns: the key columns, else

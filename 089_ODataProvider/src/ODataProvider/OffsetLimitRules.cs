@@ -1,4 +1,4 @@
-// The Offset and Limit rules of PushdownStrategy.CreateStrategy, ported from their readable twins, 088's first-commit
+// The Offset and Limit rules of PushdownStrategy.CreateStrategy, whose readable twins are 088's first-commit
 // OffsetLimitRewriter and LimitAdjuster (AggregateViewRule.cs, the rules 088's CreateRewriter gives the same ranks):
 // OffsetRule sends the query without its LIMIT (and without its OFFSET, unless the service runs the offset) as a nested
 // query and applies them over it; LimitRule does the same and, when the service does not run the literal limit, asks

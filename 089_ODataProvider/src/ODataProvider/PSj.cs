@@ -1,5 +1,5 @@
 // PSj, the operation that TypeResolver registers for
-// MELMETRO.COREOPS.CLEARMETADATACACHE, ported from its readable twin at the same place of 087 and 088, CacheTableCleaner
+// MELMETRO.COREOPS.CLEARMETADATACACHE, whose readable twin, at the same place of 087 and 088, is CacheTableCleaner
 // (088's src/CacheTableCleaner.cs), under this driver's names: the connection's cache data access (GetTransaction, as
 // QueryCommandBase opens it), the input's CacheType and Name (pp), the metadata cache's log module (vc, as
 // CachedMetadataProxy logs the MetaCache).

@@ -1,4 +1,4 @@
-// Packet2's body machinery, ported from its readable twin 088's ContainedPacket (the base of 088's OnePassSignaturePacket) under
+// Packet2's body machinery, whose readable twin is 088's ContainedPacket (the base of 088's OnePassSignaturePacket) under
 // the names 089's packets call: the encoded body with its state (0 clean, 1 to encode, 2 to decode; a new tag (l) marks it to
 // encode), ReadBody/WriteBody (088's DecodeBody/EncodeBody), H() EnsureDecoded, E() MarkDirty, K ReadUnsignedInt, H(buffer)
 // ReadKeyId, bx WriteUnsignedInt, bD WriteKeyId, ftp the description that ToString builds (088's DescriptionBuffer, Describe);

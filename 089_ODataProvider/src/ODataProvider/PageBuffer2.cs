@@ -1,5 +1,5 @@
-// PageBuffer2, the block of rows JoinExecutorBase reads ahead from a joined table and replays per outer row, ported from its
-// readable twins 087's KeyedRowBuffer (SqlFunctions.RewritersAndRowBuffers.cs, JoinCursor's buffer at the same places) and 088's RowBuffer:
+// PageBuffer2, the block of rows JoinExecutorBase reads ahead from a joined table and replays per outer row, whose
+// readable twins are 087's KeyedRowBuffer (SqlFunctions.RewritersAndRowBuffers.cs, JoinCursor's buffer at the same places) and 088's RowBuffer:
 // without join keys a plain list read in order; with them (the table's JoinPlan) the rows grouped by their key values, an
 // outer row replaying only the group its own values select (C), and the groups' keys written as a filter for the next
 // query, "(outer columns) IN ((values), ...)" (P: none when the groups outnumber the limit given; the join hint names a

@@ -1,5 +1,5 @@
 // The four rewrites Pdn.RewriteQuery runs on a SELECT before it
-// goes down the chain, ported from their readable twins in 087 (HavingAliasModifier, ColumnAliasModifier,
+// goes down the chain, whose readable twins are in 087 (HavingAliasModifier, ColumnAliasModifier,
 // ServerFunctionModifier, EmptyColumnModifier, with the column mapping of 087's Normalizer.NormalizeColumn and its
 // ColumnMatcher/TableMatcher2, and 087's ColumnBuilder and ClauseAliasResolver where they rebuild a column without its
 // alias), which no 089 file holds. The engine's SqlModifier walks the clauses; each visit returns what it was given when

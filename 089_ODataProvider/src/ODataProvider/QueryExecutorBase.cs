@@ -1,5 +1,5 @@
 // The general query evaluation that ODataConnection2 uses when the configuration asks for it (NewGeneralEvaluation) and
-// that the driver's OData evaluator ODataQueryProcessor derives from, ported from its readable twin, 088's first-commit
+// that the driver's OData evaluator ODataQueryProcessor derives from, whose readable twin is 088's first-commit
 // SqlQueryEvaluator2, under the names ODataQueryProcessor and PushdownAnalyzer call: the statics a and S (the twin's
 // WhereMarker, recorded under the Where rank when a partial criteria capability records nothing more specific, and
 // Sentinel, an object used for its identity, which PushdownAnalyzer ranks as Grouping), the connection iyn, the result's

@@ -1,5 +1,5 @@
 // ReaderRequest, the query context of one run of the join engine (PagedResultSet2.Open makes it; IQueryContext's only
-// implementer), ported from its readable twin 088's QueryExecutionState (AggregateViewRule.cs; 087's QueryContext),
+// implementer), whose readable twin is 088's QueryExecutionState (AggregateViewRule.cs; 087's QueryContext),
 // under IQueryContext's names: GetSelectList the request (088's GetRootNode), GetFromClause its connection, GetWhere the
 // analysis (GetScope), GetScope and GetTable the request's condition visitor and table (GetAliasMap, GetCurrentTable: a
 // WrappedDataStatement's), GetJoin and GetOrderBy the analysis' column cache and options (GetResultSink, GetJoinState),

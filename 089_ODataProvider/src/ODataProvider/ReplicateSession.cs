@@ -1,5 +1,5 @@
 // ReplicateSession, what keeps REPLICATE's status table at its current layout (ReplicateStatementExecutor: the upgrade
-// statement and the refusal of a table of an older layout), ported from its readable twin 087's StatusTableManager with
+// statement and the refusal of a table of an older layout), whose readable twin is 087's StatusTableManager with
 // the layouts it knows (StatusTableVersion, StatusRow, StatusTableV1-V4) under the names its caller gives it: the
 // constructor (connection, status database, options), H NeedsUpgrade (a status table of a known but older layout),
 // S(statement, source, destination) UpdateStatus (an older table moved aside to EVDEFEN_SYNC_STATUS_BACKUP, the

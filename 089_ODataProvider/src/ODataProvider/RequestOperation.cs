@@ -56,7 +56,7 @@ namespace ODataProvider {
         public string[] GetItemNames() { return connection.ListConnectionPropertyNames().ToArray(); }
     }
 
-    /// <summary>The parts of the parsed query as the "_query" item, ported from 088's SqlQueryItem: Query the text as given,
+    /// <summary>The parts of the parsed query as the "_query" item, as 088's SqlQueryItem holds them: Query the text as given,
     /// the others built back from the statement (ResolvedCriteria with the parameters' values in place); a key that does
     /// not fit the statement, or no statement, gives ""; values are not set.</summary>
     internal sealed class ParameterOperation : RequestOperation {

@@ -1,5 +1,5 @@
 // ServerFunctionDataAccess, the data access that PushedJoinResultSet hands a table-valued function of the source to
-// (ExecSp, NativeQuery), ported from its twins 088's PassthroughDataAccess (IsFunctionTable is Supports here) and 087's
+// (ExecSp, NativeQuery), whose twins are 088's PassthroughDataAccess (IsFunctionTable is Supports here) and 087's
 // QueryRouterDataAccess: with QueryPassthrough set, or for NativeQuery, the query goes to the access under it unchanged;
 // ExecSp('procedure', arguments...) runs as a CALL of that procedure (088's ExecSpTableFunction; for a schema-only request
 // its columns are the procedure's result-column parameters, type 6, unless none is described and

@@ -1,5 +1,5 @@
-// SlicedResultSet, the united result of the pushed query slices that PushedJoinResultSet runs for one table, ported from
-// its twin, 088's PendingSliceResultSet (the same arguments at the same place: 088's DataAccess.cs builds it when there
+// SlicedResultSet, the united result of the pushed query slices that PushedJoinResultSet runs for one table, whose
+// twin is 088's PendingSliceResultSet (the same arguments at the same place: 088's DataAccess.cs builds it when there
 // is more than one parser or the context IsOrdered, here HasOffset), over 088's SlicedResultSet, here the nested Union.
 // A batch of slices is run; its rows are read; the next batch is asked of the context (Rewrite with true as its second
 // argument) only for a context that HasLimit (088's IsAggregate: the two stand at the same place, after AddSubQuery, in

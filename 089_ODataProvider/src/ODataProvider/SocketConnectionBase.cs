@@ -1,5 +1,5 @@
-// SocketConnectionBase: the buffered socket under TcpConnection, after its readable twin 088's BufferedSocketConnection (the
-// base of 088's TcpSocket), ported only as far as TcpConnection calls it: the engine (dsd) it reports to, the socket (Y), the
+// SocketConnectionBase: the buffered socket under TcpConnection, whose readable twin is 088's BufferedSocketConnection (the
+// base of 088's TcpSocket), holding only what TcpConnection calls: the engine (dsd) it reports to, the socket (Y), the
 // receive ring (dsi with read/scan/write positions dsk/dsl/dsm), the connection state (dsn: 0 none, 1 up, 2 closing), the
 // open/close (Fn), the delivery of buffered input in chunks (Ta) and the engine's events. Line mode and delimiters, which
 // nothing in 089 sets, are not ported.

@@ -1,6 +1,6 @@
 // SoftDeleteResultSet, the change-capture rows of a CACHE statement given a column of their own (QueryNormalization, when the
 // statement captures changes with CacheOptions o and aqq: the column CacheOptions.U names, the operation column that the
-// change-capture merge, Manager.cs's CdcTransfer, looks up among the staging columns), ported from its readable twin, 087's
+// change-capture merge, Manager.cs's CdcTransfer, looks up among the staging columns), whose readable twin is 087's
 // RowNumberResultSet, made at the same place of 087's CacheStatementExecutor: the source's columns and one more, an integer
 // key numbering the rows (1 for the first; the number goes up with each move), after the highest source ordinal.
 using EvdeFen.Sql;

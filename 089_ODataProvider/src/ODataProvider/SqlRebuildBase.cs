@@ -1,5 +1,5 @@
 // SqlRebuildBase, the ODBC cache data access that ConnectionPool makes for "System.Data.Odbc" (in its CACHE_AUTRES_PILOTES
-// branch) and SqlRebuildConfig refines, ported from its readable twin 087's OdbcDialect (088's OdbcProvider): no catalogs
+// branch) and SqlRebuildConfig refines, whose readable twin is 087's OdbcDialect (088's OdbcProvider): no catalogs
 // or schemas of its own, tables and views from the ODBC schema collections, paging written as OFFSET/FETCH after the built
 // SELECT, "?" parameters. Procedures and type names keep ChangeCaptureAccess's defaults.
 using EvdeFen.Sql;

@@ -1,4 +1,4 @@
-// SqlServerDataAccess's four change-capture sources (GetReplicationStrategy), ported from 090's readable twins (088's
+// SqlServerDataAccess's four change-capture sources (GetReplicationStrategy), whose readable twins are 090's (088's
 // CdcReplicatorBase.cs holds the same four): CdcStrategy is 090's CdcQueryBuilder (the latest change of each key with a
 // deleted flag), CdcBatchStrategy CdcTimestampedSource (every change with its operation, active flag and commit time, read
 // through ChangeRowSet, 090's CdcResultSet), both over SqlServerCdcBase (090's CdcTableBase: the capture instance, LSN range

@@ -1,5 +1,5 @@
 // StatementModifier, the normalizer of a cache statement's object names (QueryNormalization.ModifyCacheStatement),
-// 087's ObjectNameNormalizer ported (set up the same at the same place: the cache catalog and schema and the mask 7):
+// as 087's ObjectNameNormalizer (set up the same at the same place: the cache catalog and schema and the mask 7):
 // in the FROM clause a table without a catalog or a schema takes the default one (H the catalog, f the schema;
 // mask bit 4 keeps the catalog, bit 2 the schema, a part whose bit is off is dropped: S sets the mask); a table is
 // made anew only when a part changed, keeping its name as its alias; a scalar sub-query is normalized the same way.

@@ -1,5 +1,5 @@
 // StatusTable, the status rows of the REPLICATE jobs (the table EVDEFEN_SYNC_STATUS) that ReplicateStatementExecutor
-// and sys_syncstatus read and write, ported from its readable twin 087's SyncStatusStore (SqlFunctions.SyncStatus.cs) under the
+// and sys_syncstatus read and write, whose readable twin is 087's SyncStatusStore (SqlFunctions.SyncStatus.cs) under the
 // names its callers give it: S(connection, options) Create (the rows go to the cache database when no status provider
 // or connection is set, else to the status database, else each of the two taken from the cache's settings; with no
 // cache database a SQLite file evdefen_sync_status.db in the working directory), S(statement) LoadStatus (the rows of a

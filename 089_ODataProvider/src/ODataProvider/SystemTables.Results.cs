@@ -1,5 +1,5 @@
 // The three sys_* tables that SystemTableFactory makes and no
-// file of 089 holds, ported from their readable twins (087's LocalInfoConnect.cs IdentityTable and
+// file of 089 holds, whose readable twins are in 087 and 088 (087's LocalInfoConnect.cs IdentityTable and
 // ConnectionHierarchyTable, 088's ConnectionHierarchyTable.cs and LastResultInfoTable.cs) under this driver's names:
 // the connection's last statement is its QueryState (GetSchemaProvider, 087's ResultContext, 088's ResultSetState),
 // whose GetLastResults reads the LastResultInfo memory table when the statement kept no rows (087's IdentityTable

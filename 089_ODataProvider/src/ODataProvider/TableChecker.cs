@@ -1,4 +1,4 @@
-// TableChecker, the third builder that PushdownAnalyzer.CreateResultSet tries, ported from its readable twin, 088's
+// TableChecker, the third builder that PushdownAnalyzer.CreateResultSet tries, whose readable twin is 088's
 // first-commit CrossApplyRewriter (the third in 088's list, over the same base): each CROSS APPLY of a table-valued function
 // becomes an INNER JOIN of a one-column sub-select on a synthetic table (u tells its name, 088's
 // HasSyntheticCrossApplyName, as JoinExecutorBase asks it); with a WITH clause the column is the cross-apply function

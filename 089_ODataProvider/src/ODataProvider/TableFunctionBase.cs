@@ -1,4 +1,4 @@
-// TableFunctionBase, the row source over a result set that CrossApplyTableFunction derives from, ported from its twin, 087's
+// TableFunctionBase, the row source over a result set that CrossApplyTableFunction derives from, whose twin is 087's
 // ResultSetSource, on 089's twin of 087's ExpressionGroup, CompositeTerm (as RowValueTerm is 087's RowValue): bound, it reads
 // its parameters and its columns once; each row asked of it opens the result set when none is open and gives its next row,
 // and past the last one a row of nulls of the same width, closing the result set so that the next call opens it anew.

@@ -1,5 +1,5 @@
 // The lock of a cache table that REPLICATE takes before it copies into it (ReplicateStatementExecutor's
-// AcquireTableLock/ReleaseTableLock), ported from its readable twin, 087's first-commit NamedLock, MonitorNamedLock
+// AcquireTableLock/ReleaseTableLock), whose readable twin is 087's first-commit NamedLock, MonitorNamedLock
 // and ReplicateBusyException, under the names its caller uses: TableLock.N(name, kind) (Create: kind 0 a lock within
 // the process, 1 not implemented, any other none), OUO(timeout) (Wait: the first waiter on a free name passes at once,
 // a later one waits until the name is freed or the time is out, and goes on either way), OVp() (Pulse: the name is

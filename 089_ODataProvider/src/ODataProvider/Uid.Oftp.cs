@@ -1,4 +1,4 @@
-// The OFTP texts and helpers OftpSession and OftpSession2 call on Uid, ported from their twin 088's OftpMessages
+// The OFTP texts and helpers OftpSession and OftpSession2 call on Uid, whose twin is 088's OftpMessages
 // (src/OftpMessages.cs) under 089's names: C (FormatCodeChecked), d (ResolveReasonText), f (GetFileReasonText),
 // P (GetExtendedFileReasonText), A (GetDeliveryReasonText), H (GetCommandName), N (ReserveTempFile), C (ResolveBufferSize)
 // and E (DeleteFileQuietly).

@@ -1,5 +1,5 @@
 // UnionRowSource, the rows of a UNION that DebugLog.G gives the
-// join engine, ported from its readable twin 087's UnionSelectReader (System.Data.EvdeFen.Connect.cs) over 089's
+// join engine, whose readable twin is 087's UnionSelectReader (System.Data.EvdeFen.Connect.cs) over 089's
 // PushedJoinResultSet (087's PushdownReader), whose base JoinExecutorBase drops repeated rows itself when told so (its
 // distinct flag: UNION does, UNION ALL does not; 087's reader hashed the rows). The hooks under 089's names: CreateResult
 // OpenCursor, BuildColumns ResolveColumns, ReleaseResult CloseCursor, DisposeResult ResetCursor, PopulateColumnMap
