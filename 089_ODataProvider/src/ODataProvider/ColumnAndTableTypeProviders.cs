@@ -1,4 +1,4 @@
-// Pieces of ODataConnection2's opening written after their places in its readable twin, 088's ProviderConnection:
+// Pieces of ODataConnection2's opening, at the same places as in its readable twin, 088's ProviderConnection:
 // BaseColumnProvider, the update key columns a statement is given when the connection names no provider of its own
 // (UpdateQueryKeyColumnProvider; 088's KeyColumnProvider): the key columns of the statement's table, each by its name
 // as name and alias. (LogWriter.P, the kind of a log destination, is in src/ODataProvider/LogWriter.Routing.cs.)

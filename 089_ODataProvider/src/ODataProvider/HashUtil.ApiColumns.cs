@@ -1,6 +1,6 @@
 // HashUtil.A(query, columns), the query without the select-list columns that the connection adds
-// itself (its API-call columns), which SqlQueryEvaluator evaluates in its place, written after the
-// readable twin, 088's ProviderHelpers.RemoveKnownColumns: an asterisk query is kept; a copy is made
+// itself (its API-call columns), which SqlQueryEvaluator evaluates in its place; its
+// readable twin is 088's ProviderHelpers.RemoveKnownColumns: an asterisk query is kept; a copy is made
 // only when a column goes (names compared ignoring case), with the query's settings; and HashUtil.Wl,
 // the file protection that the connection registers in its file store ("fileutil"), protection off
 // when none is registered.

@@ -1,10 +1,10 @@
-// HttpSession, the HTTP component that ConnectionSession pools, held by no part of 089 and
-// written with the members ConnectionSession calls, after its readable twin 088's HttpDownloader (added/HttpDownloader.cs and
+// HttpSession, the HTTP component that ConnectionSession pools, held by no part of 089,
+// with the members ConnectionSession calls; its readable twin is 088's HttpDownloader (added/HttpDownloader.cs and
 // src/HttpDownloader.Session.cs), which 088's PersistentConnectionSession calls in the same steps: settings as
 // "Name=value" texts (Sm; a bare name reads one back, "ResetTransferredData" clears the data received), the URL, extra header
 // lines and options, the listener (S; 088's IHttpContext is SessionSettings here), the request line, status line, response
 // headers and data of the last exchange, and the resets of the request (P), of the response (TE) and of the connection (W).
-// ConnectionSession sends nothing through it, so no exchange is written here.
+// ConnectionSession sends nothing through it, so it holds no exchange.
 using System;
 using System.Collections.Generic;
 using System.Text;

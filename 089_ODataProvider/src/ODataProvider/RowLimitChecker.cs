@@ -1,5 +1,5 @@
 // RowLimitChecker, what StatementBase asks before it adds the MaxRows limit to a SELECT (W(): the limit may be
-// added), written after 088's readable twin CacheabilityChecker at the same place of 088's statement: a query
+// added); its readable twin is 088's CacheabilityChecker at the same place of 088's statement: a query
 // that reads a cache or temporary table, or aggregates, takes no limit. RowHelper.OOr, the statement's
 // behaviour flag that skips the binding of its parameter values, is 088's FlagTests.HasFlag2 at the same call.
 using EvdeFen.Sql;

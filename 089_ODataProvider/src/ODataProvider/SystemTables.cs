@@ -1,5 +1,5 @@
-// Three of the sys_* tables that SystemTableFactory makes and no file of 089 holds, written after their
-// readable twins, 088's InformationTable, OptionsTable and SchemaFilesTable (the other three it names
+// Three of the sys_* tables that SystemTableFactory makes and no file of 089 holds; their
+// readable twins are 088's InformationTable, OptionsTable and SchemaFilesTable (the other three it names
 // are in SystemTables.Results.cs).
 // sys_information: one row of the provider's settings (Product, Version, Datasource, NodeId, HelpURL,
 // License, Location, Environment, DataSyncVersion, DataSyncCategory), each as ProviderInfo gives it;
