@@ -1,5 +1,5 @@
-// Short names that ODataClient, ConnectionPropertyMapper and TestConnectionOperation call on built types, written
-// from their call sites (one line each where a twin is built).
+// Short names that ODataClient, ConnectionPropertyMapper and TestConnectionOperation call on built types
+// (one line each where a twin is built).
 using System.Globalization;
 using EvdeFen.Sql;
 

@@ -5,8 +5,8 @@ using System.Text.RegularExpressions;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    // The text functions of FunctionRegistry (J to Y) that have no class in the first commit, written
-    // after the pattern of the functions beside them: null in, null out; matches ignore case under the
+    // The text functions of FunctionRegistry (J to Y) that have no class in the first commit, in
+    // the pattern of the functions beside them: null in, null out; matches ignore case under the
     // current culture, as ENDSWITH and INDEXOF do; positions given to or returned by SQL count from 1.
 
     internal class UpperFunction : SqlFunctionBase {

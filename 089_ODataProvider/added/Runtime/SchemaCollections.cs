@@ -1,5 +1,5 @@
-// The names of the schema collections that the OData connection answers in GetSchema, written
-// from AdoConnection.GetSchema2, which reads each through the short name below (q: the columns it
+// The names of the schema collections that the OData connection answers in GetSchema;
+// AdoConnection.GetSchema2 reads each through the short name below (q: the columns it
 // lists with GetColumns, O: GetCatalogs, ...); the names are those of ADO.NET's
 // DbMetaDataCollectionNames and the driver's own (Catalogs, Users, ConnectionProperties, ...).
 namespace ODataProvider {

@@ -1,5 +1,5 @@
-// The Oracle flashback change captures that OracleConnector.CreateCaptureStrategy makes when LogMiner is not used, ported
-// from their readable twins at the same place of 088's OracleProvider (ActiveRowsFlashback(access, operations, full
+// The Oracle flashback change captures that OracleConnector.CreateCaptureStrategy makes when LogMiner is not used, whose
+// readable twins stand at the same place of 088's OracleProvider (ActiveRowsFlashback(access, operations, full
 // watch), DeletedRowsFlashback(access), over FlashbackProviderBase; 087's ActiveFlagFlashbackReader/DeleteFlagFlashbackReader
 // are the same): the replication SELECT of a table is rewritten as a VERSIONS BETWEEN SCN query over the table's SCN range
 // (read from the table's versions on first use, the lower bound raised to the "version" value the statement compares,

@@ -1,6 +1,6 @@
-// StringUtil's members that ODataConnection2 and the catalog source call and the helpers already written
-// do not hold, each settled by its call: d(folder, name, flag), the folder of a schema inside the location
-// folder (GetResolvedLocation, the folder and name joined by A; the flag, false at its one call, is not settled and not read); Nk(types), the
+// StringUtil's members that ODataConnection2 and the catalog source call and the other helpers
+// do not hold, each as its call uses it: d(folder, name, flag), the folder of a schema inside the location
+// folder (GetResolvedLocation, the folder and name joined by A; the flag, false at its one call, is not read); Nk(types), the
 // table types asked for as a set by upper-case name (null when none is asked, which reads as every type); and
 // TA(separator, values, flag), the values joined by the separator (the flag, true at its calls, is not read);
 // H(count), the first lines of the current call stack that a failed statement logs (088's GetCallStacks at the
