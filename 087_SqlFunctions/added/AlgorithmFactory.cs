@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The crypto layer's factory of algorithms by name. Written so far: the size of a hash, random bytes, the RSA parameters' lengths and an algorithm's key size.
+	/// The crypto layer's factory of algorithms by name: the size of a hash, random bytes, the RSA parameters' lengths and an algorithm's key size.
 	/// </summary>
 	internal static partial class AlgorithmFactory
 	{

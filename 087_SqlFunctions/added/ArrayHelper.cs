@@ -1,6 +1,6 @@
 namespace SqlFunctions
 {
-	/// <summary>Array helpers of the decoders. Written so far: the copy (overlapping ranges allowed) and the fill of a range.</summary>
+	/// <summary>Array helpers of the decoders: the copy (overlapping ranges allowed) and the fill of a range.</summary>
 	internal static partial class ArrayHelper
 	{
 		public static void Copy(System.Array source, int sourceIndex, System.Array destination, int destinationIndex, int length)

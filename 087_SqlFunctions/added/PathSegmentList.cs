@@ -2,7 +2,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// A growing list of items (the segments of a path that JsonPathCursor splits; MimeParser's parts and TlsHandshake's
-	/// versions, groups and key shares also hold one), written from its callers: Add, s the item at an index, Y the count.
+	/// versions, groups and key shares also hold one): Add, s the item at an index, Y the count.
 	/// </summary>
 	internal sealed partial class PathSegmentList
 	{

@@ -4,7 +4,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The crypto components' data buffer (RsaSigner's input data and digest, RandomBytesGenerator's output, CryptoHelpers'
-	/// ConvertEncoding source and target), written from its callers: bytes held in full, set, read and counted.
+	/// ConvertEncoding source and target): bytes held in full, set, read and counted.
 	/// </summary>
 	internal sealed partial class ChunkBuffer
 	{

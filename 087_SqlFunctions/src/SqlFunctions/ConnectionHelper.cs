@@ -10,7 +10,7 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The HTTP side of the Connect driver, written from its callers (BatchDataAccess and the OAuth steps): the server URL of
+	/// The HTTP side of the Connect driver, which BatchDataAccess and the OAuth steps call: the server URL of
 	/// the connection, its endpoint paths and query strings, the JSON parameter lists of the query, batch and exec bodies,
 	/// and the requests, whose JSON answers ({"columns":[{"name","dataType"}],"rows":[[...]],"affectedRows"}, or
 	/// {"error":{"message"}}) become result sets; an error answer ends in the driver's ProviderException. Requests carry

@@ -4,7 +4,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// What CsvDataProvider names and its twin 088's CsvDataAccess has from its base (the inner service V, the processor E, the
-	/// five keys), written from CsvDataProvider's calls: StoreValueAsCaseSensitive is, in this class, the inner access every call
+	/// five keys), as CsvDataProvider calls them: StoreValueAsCaseSensitive is, in this class, the inner access every call
 	/// is forwarded to (the base's flag of that name stays the base's), given to the constructor; queryExecutor the executor
 	/// made on first use; the five setting keys its static constructor assigns.
 	/// </summary>

@@ -1,5 +1,5 @@
 // The driver's CSV reader (SqlOrz, CsvValueCursor, CsvDataAccess) is EvdeFen.Sql's CsvRecordParser
-// (common/CsvRecordParser.cs, one copy with 089's CsvWriter, after their readable twin, 090's first-commit src/CsvParser.cs)
+// (common/CsvRecordParser.cs, one copy with 089's CsvWriter, as their readable twin, 090's src/CsvParser.cs)
 // under its callers' names: the constructor takes the IStatementSink (Execute a value, Finish a record's end), the field
 // delimiter, whether whitespace is stripped and the row delimiter (none: CR, LF or CRLF); m writes a text, CJ a range of
 // characters, gB ends the text.

@@ -1,5 +1,5 @@
 // The archive, signature and digest components of JarProfile.cs (the profile package of a connection: a signed JAR),
-// held by no part and written from their callers after the readable twins at the same places of 090's first-commit
+// held by no part; they follow the readable twins at the same places of 090's
 // src/JarProfile.cs: JarArchiveReader as there (Open NF, Dispose, ReadDirectory Y, GetEntryCount j, GetEntryName NK,
 // GetCurrentFileName T, SetConfig ND, ExtractFiles Nt), CertificateManager as there (Config X(setting), GetResult X()),
 // DigestCalculator is its HmacSigner (SetAlgorithm c, Input a, SetEncodeOutput T, Compute i, GetResult m), HttpFileService as

@@ -3,12 +3,12 @@ using System;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// JsonStreamParser's DOM node, ported from its in-build twin JsonNode2 (System.Data.EvdeFen.Connect.Json.cs, the node of 087's
+	/// JsonStreamParser's DOM node, matching its in-build twin JsonNode2 (System.Data.EvdeFen.Connect.Json.cs, the node of 087's
 	/// JsonParser; 088's QueryNode is the same) under the parser's names: bgt/I/bgu the start, value start and end positions in
 	/// the buffer (startPosition, contentStart, endPosition), bgs the decoded text (valueBuilder), m/v the kind (SetKind and its
 	/// getter), i/k the name (SetName, Name), Q the parent, j a finished child (AppendChild), f a slash path (SelectNode: the
 	/// parser hands its case flag where JsonNode2 takes a one-based flag) and v a JSONPath (SelectByPattern). G and vB (the
-	/// node's own path, its segments), which the twin lacks, are written from their callers: the path is rebuilt from the node
+	/// node's own path, its segments), which the twin lacks, give the path as its callers read it: built from the node
 	/// as JsonPathStack.GetPath writes it ("/json/name", "/[n]" for an unnamed item, counted from 1), or as "$.name[n]" from 0.
 	/// </summary>
 	internal sealed class JsonNode

@@ -6,7 +6,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// What OAuthConnection names and no part holds (its twins 089's CredentialRetryConnection and 090's CredentialAwareConnection
-	/// are out and name the same members unset), written from its calls: CredentialsExpiredException is ExpiredTokenException,
+	/// are out and name the same members unset), as its calls use them: CredentialsExpiredException is ExpiredTokenException,
 	/// which 087's in-build RetryingDataAccess2 tests at the same places; the credential provider (089's TokenSource) tells
 	/// whether the connection uses OAuth (IsTokenAuth; RetryingDataAccess2's GetOAuthMode() != 0 there) and gives the operations
 	/// that get a new token and refresh one (GetRequestCommand, GetRefreshCommand); the credential columns map each connection

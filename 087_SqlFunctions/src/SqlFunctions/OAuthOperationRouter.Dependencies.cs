@@ -3,8 +3,8 @@ using EvdeFen.Sql;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// What OAuthOperationRouter builds its authenticators' settings with: no part or twin holds these helpers,
-	/// so each is written from the router's call and the readers of the row it fills: the connection's OAuth properties
+	/// What OAuthOperationRouter builds its authenticators' settings with: no part or twin holds these helpers;
+	/// each matches the router's call and the readers of the row it fills: the connection's OAuth properties
 	/// under their connection names (T), the client's parameters with a local callback URL (OAuthParameterBuilder), and the
 	/// operation's own input over them, mapped to the names OAuthContext.CreateFromSettings reads (OAuthConnectionMerger,
 	/// over OAuthHelper.CopyOAuthSettings and ApplyJwtSettings, which nothing else calls); InvokeWithItem runs an authenticator with

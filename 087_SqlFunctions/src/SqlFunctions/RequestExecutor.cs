@@ -14,9 +14,9 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The HTTP request of a ConnectionSettings3 (held by no part), written from its callers RequestBase (Execute/Get: the
+	/// The HTTP request of a ConnectionSettings3 (held by no part), over .NET's HttpClient; its callers are RequestBase (Execute/Get: the
 	/// listener is set, Send(method), then taken off), PayloadListener and LifecycleListener (ytz.cs: the result and the
-	/// stream listener), OAuthSession2 and GoogleStorageTokenStore, over .NET's HttpClient: the settings' URL, headers
+	/// stream listener), OAuthSession2 and GoogleStorageTokenStore. It uses the settings' URL, headers
 	/// (BuildRequestHeaders: Authorization, User-Agent, Accept, Content-Type, ...) and time-out in seconds; the body is the
 	/// one set by SetUrl, which every caller passes a request body (OAuthSession2's form and OAuth 1.0 body, while the
 	/// URL goes to the settings' SetUrl), else the settings' post data. The answer's body goes to the result listener

@@ -12,7 +12,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The certificate reader of CertificateValidator (db2.cs), written from its calls after 090's twin EcdsaKeyFactory, which
+	/// The certificate reader of CertificateValidator (db2.cs), the twin of 090's EcdsaKeyFactory, which
 	/// OAuthClient.SslValidation.cs calls in the same steps: a store of a type (Q: 9 a certificate or public key blob, also PEM text; 2 a PFX
 	/// file; 99 any) given as bytes (T) or text (s), listed (f) to the sink (the constructor's or j) one certificate each; a
 	/// certificate selected by its encoding (n) tells its SHA-1 (H) and SHA-256 (m) fingerprints as hex, which the caller

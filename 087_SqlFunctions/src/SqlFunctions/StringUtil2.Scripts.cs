@@ -3,8 +3,8 @@ using System.IO;
 namespace SqlFunctions
 {
 	/// <summary>CachingDataAccess.RunSchemaScript's two names of EvdeFen.Sql's StringUtil2, static extensions.
-	/// No part or twin settles them (088's DataAccessBase2 calls StringUtil.Y/h, 090's DataAccessBase3 GetScriptPath/GetScriptName,
-	/// all unwritten): written from the call site, which looks the script up by the first and logs the second as the object name.</summary>
+	/// No part or twin defines them (088's DataAccessBase2 calls StringUtil.Y/h, 090's DataAccessBase3 GetScriptPath/GetScriptName,
+	/// none of them defined): the call site looks the script up by the first and logs the second as the object name.</summary>
 	internal static class StringUtil2Scripts
 	{
 		extension(StringUtil2)

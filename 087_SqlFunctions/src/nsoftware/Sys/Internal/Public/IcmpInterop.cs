@@ -1,5 +1,5 @@
-// IcmpNative.cs's native side: icmp.dll / iphlpapi.dll ICMP echo calls, local memory and last-error helpers, written from
-// the call sites and the Windows SDK signatures (they compile everywhere and run on Windows only).
+// IcmpNative.cs's native side: icmp.dll / iphlpapi.dll ICMP echo calls, local memory and last-error helpers, declared with
+// the Windows SDK signatures (they compile everywhere and run on Windows only).
 using System;
 using System.Runtime.InteropServices;
 

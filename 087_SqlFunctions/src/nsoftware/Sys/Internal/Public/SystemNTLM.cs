@@ -1,5 +1,5 @@
 // IcmpNative.cs's SSPI client: SecHandle and SystemNTLM's five calls over secur32.dll (Windows SDK sspi.h signatures);
-// no part holds SSPI code, so this is written from IcmpNative's call sites.
+// no other part holds SSPI code; IcmpNative is its caller.
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
