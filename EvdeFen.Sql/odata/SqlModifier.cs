@@ -1,7 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// A rewriter of parsed statements, written from the drivers' modifiers (OData 089, also named by
+	/// A rewriter of parsed statements, the base of the drivers' modifiers (OData 089, also named by
 	/// 087 and 088): Modify walks a statement clause by clause (table and joins, select list, WHERE,
 	/// GROUP BY, HAVING, ORDER BY), with _clause telling the clause and _statement the statement
 	/// being walked, and puts back whatever a Visit returns in place of what it was given. Sub-queries and both sides of a union

@@ -4,7 +4,7 @@ using System.Text;
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// Two queries joined by UNION, UNION ALL, EXCEPT or INTERSECT (written from the drivers' callers,
+	/// Two queries joined by UNION, UNION ALL, EXCEPT or INTERSECT (used by the drivers,
 	/// 087-089). A chain a UNION b UNION c is held from the left: ((a UNION b) UNION c). The ORDER BY,
 	/// LIMIT and OFFSET written after the last query belong to the whole union; its columns are those
 	/// of the left query.
