@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// Checks over parsed conditions, written from their callers (QueryAnalyzer): R accepts a single criteria that
+	/// Checks over parsed conditions that QueryAnalyzer calls: R accepts a single criteria that
 	/// compares two columns (the callers then read both sides as columns); C (AnonymousAliasAssigner) puts a join in
 	/// place of another in a join chain.
 	/// </summary>

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace DataAccess
 {
-	/// <summary>The numbers of the script's math functions (ABS, ACOS, ASIN, ATAN, ATN2, CEILING, COS, COT), written from them:
+	/// <summary>The numbers of the script's math functions (ABS, ACOS, ASIN, ATAN, ATN2, CEILING, COS, COT), which call them:
 	/// D (b for a float) reads an argument into values[0], l refuses an argument that is no number, E one out of the function's range, g rounds up.</summary>
 	internal static class NumericParser
 	{

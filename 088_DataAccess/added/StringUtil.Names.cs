@@ -5,7 +5,7 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// StringUtil's helpers under the short names that their callers use, each written from its callers (the readable twins are 087's
+	/// StringUtil's helpers under the short names that their callers use (the readable twins are 087's
 	/// StringUtil2 in EvdeFen.Sql/connect/StringUtil2.TextAndPaths.cs): the scheme of a location (in: "file", "http"; 087's Qe), a
 	/// location as a full path (ie; 087's QB), a path taken from the application's folder when relative (as(path, isFile);
 	/// 087's QD), a folder made (U), a SQL LIKE pattern as the glob that WildcardMatcher reads (aG, GetValueAsPattern; 087's

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// The listeners that the component wrappers of src/DataAccess.Wrappers.cs hand their events to, and the event
-	// interfaces that the components call on their owner: written from the calls (no implementer is in the repo;
+	// interfaces that the components call on their owner, with the members the calls name (no implementer is in the repo;
 	// where no caller names a member the interface stays empty).
 
 	/// <summary>Listener of ReceiverWrapper (the signature processor's events).</summary>

@@ -23,8 +23,8 @@ namespace DataAccess
 		}
 	}
 
-	// PacketCipher's AEAD cipher (AES-GCM here; ChaChaPolyTransformer for ChaCha20-Poly1305), written from PacketCipher's
-	// calls: key, nonce, tag size (bits), associated data and, to decrypt, the expected tag; CreateEncryptor/CreateDecryptor
+	// PacketCipher's AEAD cipher (AES-GCM here; ChaChaPolyTransformer for ChaCha20-Poly1305), as PacketCipher's
+	// calls use it: key, nonce, tag size (bits), associated data and, to decrypt, the expected tag; CreateEncryptor/CreateDecryptor
 	// give an AeadTransform whose TransformFinalBlock gives the ciphertext (GetTag the tag) or the checked plaintext.
 	internal partial class AesGcmTransformer : SymmetricAlgorithm
 	{

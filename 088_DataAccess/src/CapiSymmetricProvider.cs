@@ -4,9 +4,9 @@ using System.Security.Cryptography;
 namespace DataAccess
 {
 	/// <summary>
-	/// The symmetric provider over Windows CryptoAPI that CryptoService makes for provider type 1 (held by no part), written
-	/// from its callers so far: the block padding that the native ciphers add and remove (TripleDesCipher), after 087's
-	/// readable twin BCryptCipher's AddPadding and RemovePadding. Its instance side (t, Xe, ...) is not written.
+	/// The symmetric provider over Windows CryptoAPI that CryptoService makes for provider type 1 (held by no part):
+	/// the block padding that the native ciphers add and remove (TripleDesCipher), as 087's
+	/// readable twin BCryptCipher's AddPadding and RemovePadding. Its instance side (t, Xe, ...) is not defined here.
 	/// </summary>
 	internal partial class CapiSymmetricProvider
 	{

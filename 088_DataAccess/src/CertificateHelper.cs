@@ -6,7 +6,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The certificate helpers that the certificate, TLS, CMS, OCSP and OAuth components call, held by no part (no twin in
-	/// 087, 089 or 090): written from their callers over System.Security.Cryptography, the called members only. Where one
+	/// 087, 089 or 090), over System.Security.Cryptography; it holds only the members that callers call. Where one
 	/// helper has a short and a readable name, the short one leads to the readable one.
 	/// </summary>
 	internal static partial class CertificateHelper

@@ -1,9 +1,9 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ChannelBase's socket engine, written from the socket layer that calls it back (BufferedSocketConnection and
-	/// TcpSocket, whose readable names say what each call is) and from the protocol classes at the places where
-	/// StreamConnection and MailSession use readable names. The connection is a TcpSocket made at the first connect (U);
+	/// ChannelBase's socket engine, which the socket layer calls back (BufferedSocketConnection and
+	/// TcpSocket, whose readable names say what each call is), as do the protocol classes (StreamConnection and
+	/// MailSession use readable names at the same places). The connection is a TcpSocket made at the first connect (U);
 	/// its receive, connect and poll threads call back here: f(data, complete) hands received data to OnDataReceived,
 	/// Wj the connect result (null: connected), Wi the close, Wr an I/O error, rw "ready to send" (after the connect, and
 	/// after a write that would block), tH the bytes a send wrote (not for mode 1, as StreamConnection's WriteChunk counts

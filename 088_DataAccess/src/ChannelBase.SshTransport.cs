@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>The ChannelBase members SshTransport, ScpTransferClient and SftpFileSystem call (no twin holds SshTransport's
-	/// base; each is written from its call sites).</summary>
+	/// base).</summary>
 	internal partial class ChannelBase
 	{
 		private volatile bool lineWanted;

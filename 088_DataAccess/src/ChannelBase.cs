@@ -4,7 +4,7 @@ namespace DataAccess
 	/// ChannelBase (held by no part): the socket-component base of the protocol classes (StreamConnection, TcpListenerBase,
 	/// ...), an EmptyBytes component made with its owner, its socket (none, as StreamConnection's
 	/// two-argument constructor passes, until it connects) and its lock; Qj reads or sets
-	/// a setting through ReadProperty, the name XmppClient overrides. Written so far from its callers: the remote
+	/// a setting through ReadProperty, the name XmppClient overrides. It holds the remote
 	/// host (vX sets, GetRemoteHost and cm read) and port (SetRemotePort and WW set, GetRemotePort and VX read: XmppClient's
 	/// SetHost and SetPort, MailSession's and Pop3Client's default ports, Http3Connection's connect), the timeout in seconds
 	/// (setTimeout, StreamConnection's name, and rc, set to 60 by the same constructors; SecureServer gives a new connection
@@ -13,7 +13,7 @@ namespace DataAccess
 	/// waiting flag of a response wait (SecureServer copies the first three onto each connection), the TLS start
 	/// mode (nP sets, LP and GetSslStartMode read: 0 automatic by port, 1 implicit, 2 explicit, 3 none, as ImapClient,
 	/// XmppClient, FtpClient and MailSession branch on it) and the TLS certificate (es sets, KS reads: FtpClient hands its
-	/// own to its data channel). Its other members (nu, whose meaning no caller shows, the socket work, the events) are not written.
+	/// own to its data channel). Its other members (nu, whose meaning no caller shows, the socket work, the events) are not defined here.
 	/// </summary>
 	internal partial class ChannelBase : ConnectionBase
 	{

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// ChannelProxy's base, written from its calls (MultiplexedChannel.cs): the zip entry stream M it writes through, as 087's
+	/// ChannelProxy's base, called from MultiplexedChannel.cs: the zip entry stream M it writes through, as 087's
 	/// ZipOutputWrapper writes through its ZipOutputStream (Attach puts the next entry, Write writes its data, Notify sets
 	/// the comment, SetPosition the archive's offset), and the mark hlr to which Attach cuts back the archive file s and its
 	/// copy Y (FileWriter2.f sets a file's length) before the next entry, as 087's MarkRestore. No part holds a zip entry

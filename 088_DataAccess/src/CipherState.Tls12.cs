@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace DataAccess
 {
-	// CipherState's TLS 1.0-1.2 side, written from TlsHandshake's and HandshakeContext's (PortableCoreLib) calls (087's
+	// CipherState's TLS 1.0-1.2 side, which TlsHandshake and HandshakeContext (PortableCoreLib) call (087's
 	// CipherSuite, the twin, is out on the same members): the suite table (RFC 5246 A.5, RFC 4492/8422 ECDHE, RFC 5288/5289
 	// GCM, RFC 8446 B.4), the selection (H) and offer (Y) of suites, the CBC record cipher and the record MAC's key and
 	// hash. Key-exchange kinds (i): 0 TLS 1.3, 1 RSA, 7 DHE_RSA, 11 ECDHE_ECDSA, 12 ECDHE_RSA (the record layer's switch

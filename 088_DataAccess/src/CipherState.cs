@@ -5,8 +5,8 @@ using System.Numerics;
 
 namespace DataAccess
 {
-	// A TLS 1.3 cipher suite and its AEAD state, written from its callers (PacketProtectionKeys, TlsHandshake2,
-	// TlsHandshake; no twin in 087/089/090): the suite's name, id (4865 AES-128-GCM, 4866 AES-256-GCM, 4867
+	// A TLS 1.3 cipher suite and its AEAD state; its callers are PacketProtectionKeys, TlsHandshake2,
+	// TlsHandshake (no twin in 087/089/090). It gives the suite's name, id (4865 AES-128-GCM, 4866 AES-256-GCM, 4867
 	// ChaCha20-Poly1305), hash id (3 SHA-256, 4 SHA-384), AEAD name and key bits; h sets the key, n(nonce, aad, tag) the
 	// nonce, associated data and (to decrypt) tag, n(data) seals (ciphertext and tag), l(data) opens; the statics are
 	// RFC 8446's HKDF-Extract (o), HKDF-Expand-Label (A) and Derive-Secret (a). The TLS 1.0-1.2 suites (CBC under h, n and

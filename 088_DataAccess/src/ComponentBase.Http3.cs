@@ -2,7 +2,7 @@ using System;
 
 namespace DataAccess
 {
-	// ComponentBase's members that Http3Connection (its HTTP/3 transport) calls, written from those calls (090's twin
+	// ComponentBase's members that Http3Connection (its HTTP/3 transport) calls (090's twin
 	// Http3Connection.cs is out on the same ClientBase members): the URL's host and port, the request's header text, the log, and
 	// the response as it comes in (o), kept as eX keeps an HTTP/1.1 response.
 	internal partial class ComponentBase

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// The listeners of two component wrappers (ReceiptClient over AS2Receiver, DocumentClient over SessionConnector) and the
-	// event interface ReceiptClient is listed under, written from the calls as WrapperListeners.cs writes those of
+	// event interface ReceiptClient is listed under, with the members the calls name, as WrapperListeners.cs holds those of
 	// src/DataAccess.Wrappers.cs's wrappers (no implementer is in the repo; where no caller names a member the interface stays empty).
 
 	/// <summary>Events of the receipt wrapper ReceiptClient (no caller names them).</summary>

@@ -4,7 +4,7 @@ using System.IO.Compression;
 
 namespace DataAccess
 {
-	// FilteredWriter's base side, written from its calls: a FilterStreamBase made without the raw deflate of the other
+	// FilteredWriter's base side, as its calls use it: a FilterStreamBase made without the raw deflate of the other
 	// constructor, whose subclass writes through its own pipeline c to the output adapter R; C is set while it is open.
 	internal partial class FilterStreamBase
 	{

@@ -9,8 +9,8 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The base of the ADO.NET connection (GoogleAnalyticsConnection, GoogleAnalyticsDataAdapter's connection), written from
-	/// its callers after 087's readable twin AdoConnectionBase: it holds the connection string, the connection's properties
+	/// The base of the ADO.NET connection (GoogleAnalyticsConnection, GoogleAnalyticsDataAdapter's connection), the
+	/// twin of 087's readable AdoConnectionBase: it holds the connection string, the connection's properties
 	/// (PropertyManagerInternal, 087's connectionOptions) and its engine connection econ (087's innerConnection), which Open
 	/// takes from ConnectionPoolManager and Close gives back; it passes the engine's log lines to the Log handlers and its
 	/// schema transforms to the SyncTransformSchema handlers, and runs the commit, rollback, test and Config calls.

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
-	// Interfaces that no part declares, written from their callers and their implementers: each member is one that
-	// the callers call and that every implementing class of the first commit already has, with the same signature.
+	// Interfaces that no part declares, the types their callers and implementers name: each member is one that
+	// the callers call and that every implementing class has, with the same signature.
 	/// <summary>Implemented by LogicalCondition, ComparisonCondition, ValueList, AliasedCondition, NotCondition, OrderByClause, AggregatedColumn, FunctionColumn, ExpressionColumnBase, FormulaColumnBase2, AliasedColumn.</summary>
 	internal partial interface BoundaryEvaluator
 	{

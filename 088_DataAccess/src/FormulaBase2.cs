@@ -1,6 +1,6 @@
 // FormulaBase2, the formula that calls a SQL function over its operand formulas (the base of ABS, POWER, MOD and CASE,
-// JsonFormulaBuilder's JSON functions and its DummyFormula; WrapperResultSet asks it its function), written from its
-// callers after 087's readable twin FunctionFormula: the formula column Parent, the operand count GetOperandCount() and the
+// JsonFormulaBuilder's JSON functions and its DummyFormula; WrapperResultSet asks it its function), the
+// twin of 087's readable FunctionFormula: the formula column Parent, the operand count GetOperandCount() and the
 // operand Get(i); the function the context resolves for the column, evaluated over the operands' values in the driver's
 // function context (FormulaContext), or read from the result when the source runs it; its result type is the function's
 // (or, for an aggregate of no fixed type, its first typed operand's) with the default sizes of that type (ColumnSizing.a).

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace DataAccess
 {
-	// GzipStream's reader of a gzip member (RFC 1952), written from its calls: ReadHeader reads the header (file name and
+	// GzipStream's reader of a gzip member (RFC 1952): ReadHeader reads the header (file name and
 	// comment in the charset given, Latin-1 by default as the RFC has it), reads give the inflated data (the raw deflate of
 	// DecompressionDecoder, which GzipStream casts it to for IsFinished), GetBytesRead counts the compressed bytes read.
 	// One member is one entry: HasEntry is true until EndEntry. The trailer's CRC is not checked.

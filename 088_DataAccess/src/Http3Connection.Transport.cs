@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// Http3Connection's base (written from its calls: nothing else holds it): the QUIC connection it runs over (cgt).
+	// Http3Connection's base (nothing else holds it): the QUIC connection it runs over (cgt).
 	internal abstract class ConnectionEventSink
 	{
 		protected ConnectionCallbacks cgt;

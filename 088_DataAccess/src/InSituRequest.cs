@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// The Drummond InSitu test model that InSituTestRunner parses from a test request file and AS2Sender and AS2Receiver act on,
-	// written from their calls (InSituTestRunner sets the short names, the AS2 components read the long ones; each long name
+	// as their calls use it (InSituTestRunner sets the short names, the AS2 components read the long ones; each long name
 	// is the short one it stands for, by what the parser puts there)
 
 	/// <summary>

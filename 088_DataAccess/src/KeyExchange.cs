@@ -9,7 +9,7 @@ using Org.BouncyCastle.Utilities;
 
 namespace DataAccess
 {
-	// A TLS key exchange (HandshakeContext's KeyBitsProvider), written from TlsHandshake's calls (087's twin is out on the
+	// A TLS key exchange (HandshakeContext's KeyBitsProvider), which TlsHandshake calls (087's twin is out on the
 	// same type): finite-field Diffie-Hellman here (RFC 5246 8.1.2 and 7.4.3 for DHE, RFC 8446 4.2.8.1 and RFC 7919's
 	// ffdhe groups for TLS 1.3), elliptic curves in EcdhKeyExchange; BouncyCastle does the arithmetic.
 	internal class KeyExchange

@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// One file of an SFTP transfer (SftpFileSystem's download and upload loops; 089's FileTransfer at the same places, which
-	/// 089 lacks too, so each member is written from SftpFileSystem's calls): the remote path and handle, the local file or
+	/// 089 lacks too; each member is one SftpFileSystem calls): the remote path and handle, the local file or
 	/// stream, the offsets read/written and requested, the byte counts, the remote times, and gms, its requests in flight.
 	/// </summary>
 	internal sealed class LocalFileOpener

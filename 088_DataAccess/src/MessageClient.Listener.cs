@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// The listener of MessageClient (the AS2 sender's events, in MessageClient's order) and the event interface MessageClient is
-	// listed under, written from the calls as ComponentClients.cs writes ReceiptClient's (no implementer is in the repo;
+	// listed under, with the members the calls name, as ComponentClients.cs holds ReceiptClient's (no implementer is in the repo;
 	// no caller names a member of MessageClientBase, so it stays empty).
 	internal interface MessageClientBase
 	{

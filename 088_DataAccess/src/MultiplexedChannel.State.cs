@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// MultiplexedChannel's state and the names it reads from its bases, written from MultiplexedChannel.cs's calls: one default
+	/// MultiplexedChannel's state and the names it reads from its bases, as MultiplexedChannel.cs calls them: one default
 	/// channel per ChannelType (0 shell, 1 exec, 2 SCP, 3 SFTP, as GetChannelTypeName numbers them), the session's channel
 	/// table and counters under the short names OpenNewChannel uses where SftpFileSystem opens its channel with the long ones,
 	/// the listener V (the owner, as SftpFileSystem takes its IFileSystemEvents) and IChannelContext's nine ends of operations.
@@ -88,7 +88,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// MultiplexedChannel's listener, written from its calls of V (no part holds the type): the session's status,
+	/// MultiplexedChannel's listener V, with the members it calls (no part holds the type): the session's status,
 	/// disconnect and errors, a channel's stdout and stderr, directory entries, a transfer's start, progress and status,
 	/// and the end of each operation.
 	/// </summary>

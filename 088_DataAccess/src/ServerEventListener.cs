@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// ServerEventListener: SshServer's listener, the owner that takes its events (SshServer's constructor keeps the
-	/// owner when it implements it). Written from SshServer's 17 calls; each comment names the Notify/On method that makes the
+	/// owner when it implements it). Its members are SshServer's 17 calls; each comment names the Notify/On method that makes the
 	/// call, with SftpSubsystemServer's names for the arguments where it overrides that method.
 	/// </summary>
 	internal interface ServerEventListener
@@ -44,7 +44,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// TerminalOutputSink: TerminalShellChannel's owner, when it implements it; written from the channel's five calls
+	/// TerminalOutputSink: TerminalShellChannel's owner, when it implements it; its members are the channel's five calls
 	/// (its OnStatusChanged, OnDisconnected, ReportError, WriteErrorBytes and WriteOutputBytes).
 	/// </summary>
 	internal interface TerminalOutputSink

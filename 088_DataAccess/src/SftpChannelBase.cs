@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// SftpChannelBase: one connection of SshServer, the server side of SshTransport, written from its callers
+	/// SftpChannelBase: one connection of SshServer, the server side of SshTransport
 	/// (SshServer.CreateConnection makes it with (server, accepted socket, connection id) and sets it up with the
 	/// transport's setters; SftpSession derives from it). Its connection events reach the server as SecureConnection's do
 	/// (connect result, close, log line); the key exchange, service and user-authentication requests that

@@ -14,7 +14,7 @@ using CmsTime = Org.BouncyCastle.Asn1.Cms.Time;
 
 namespace DataAccess
 {
-	// SmimeMessageBuilder's S/MIME layers and SignedDataStream's CMS SignedData, written from their calls over BouncyCastle's ASN.1
+	// SmimeMessageBuilder's S/MIME layers and SignedDataStream's CMS SignedData, over BouncyCastle's ASN.1
 	// and CMS (as CmsMessage.Sign.cs): SignedDataStream streams the signed content between a header and a trailer, so the
 	// SignedData is encoded with indefinite lengths (BER) and split where the content goes (SignedCms' ContentOffset).
 

@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// WebSocketFrame (held by no part; 089's WebSocketClient names it too): an RFC 6455 frame of WebSocketClient,
-	/// written from its calls. Made to send: (13, the RFC 6455 version; opcode; masked, as a client's frames are; the
+	/// as its calls use it. Made to send: (13, the RFC 6455 version; opcode; masked, as a client's frames are; the
 	/// data; its offset and count; the largest frame or -1), the frame carrying at most that many bytes and Y(i) the i()
 	/// continuation frames after it (opcode 0, the last one final), which SendFrame sends after z(), the frame's bytes;
 	/// V sets RSV1 (a per-message-deflate message's first frame), D the final flag (a message sent in parts). J(13, code,
