@@ -1,4 +1,4 @@
-// ReplicationCDC's CdcInfo, written from its callers there (088's CdcReplicatorBase keeps the same values in a
+// ReplicationCDC's CdcInfo, used by its callers there (088's CdcReplicatorBase keeps the same values in a
 // ProviderInfo's slots): a table's SQL Server change-data-capture instance, its LSN range ("0x" and hex) and its key
 // and captured columns as sp_cdc_help_change_data_capture lists them.
 namespace EvdeFen.Sql

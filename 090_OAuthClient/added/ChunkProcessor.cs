@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// A reader of a byte stream by chunks of a length that the subclass's state machine asks for (written from
+	/// A reader of a byte stream by chunks of a length that the subclass's state machine asks for (its subclass is
 	/// ChunkHeaderDecoder): x(n) asks for the next n bytes, x(0) ends the reading; the bytes written are gathered
 	/// until the asked length is there, then given to ProcessChunk.
 	/// </summary>

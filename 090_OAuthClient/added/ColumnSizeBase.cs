@@ -1,8 +1,8 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// The sizes and precisions of the driver's column types (written from ColumnSizeRules, its subclass, and from
-	/// the twins' DataTypeDescriptor in 087/088): the connection's configured sizes, -1 when not set (date, time,
+	/// The sizes and precisions of the driver's column types (its subclass is ColumnSizeRules; the
+	/// twins' DataTypeDescriptor in 087/088 does the same): the connection's configured sizes, -1 when not set (date, time,
 	/// datetime, binary default and maximum), the key column limit, and the type rules that the subclass gives.
 	/// d is the rules without a connection.
 	/// </summary>

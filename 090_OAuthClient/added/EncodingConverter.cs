@@ -3,7 +3,7 @@ using System.Text;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The character set of a text file that the CSV and fixed-width writers and readers use (written from its callers):
+	/// The character set of a text file that the CSV and fixed-width writers and readers use:
 	/// made from the set's name (UTF-8, ISO-8859-1, windows-1252, ...), it turns text into bytes (u) and bytes into
 	/// characters (E); k gives the .NET encoding of a name.
 	/// </summary>

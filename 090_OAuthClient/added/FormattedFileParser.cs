@@ -8,7 +8,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>
-	/// A JSON document read whole and walked by paths, written from its callers (OAuthJwtSettingsReader, Dev and its
+	/// A JSON document read whole and walked by paths (its callers: OAuthJwtSettingsReader, Dev and its
 	/// JsonSource, CyberArkAuthenticator, CognitoAuthenticator): "/json" is the document, each further step a member
 	/// by name or an item by its position from 1 ("[2]", also ".[2]", which takes an object's second member), ".."
 	/// the parent; a path without a leading "/" starts at the selected node. Reading: strict (u/SetStrict: no trailing

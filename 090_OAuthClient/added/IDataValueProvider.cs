@@ -1,8 +1,8 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// A store of values by name that a connection keeps its OAuth tokens and credentials in, written from its
-	/// implementers and callers: the user-defined view stores (ProviderRegistry, src/Xor.cs), the in-memory named
+	/// A store of values by name that a connection keeps its OAuth tokens and credentials in; its
+	/// implementers and callers are the user-defined view stores (ProviderRegistry, src/Xor.cs), the in-memory named
 	/// stores (PropertyStore) and the program's token store (TokenStoreProxy over the ITokenStore of 021). Its five
 	/// slots are whether a name is held, read, write, take the name's lock for a time-out (a number) and give it
 	/// back; each implementer names them in its own words (ProviderRegistry: KeyExists, ReadValue, WriteValue,

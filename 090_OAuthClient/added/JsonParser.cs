@@ -1,4 +1,4 @@
-// The event mode of the JSON reader, written from its callers: JsonExtractFormatter, ExtraInfoParser (as JsonParser)
+// The event mode of the JSON reader. Its callers: JsonExtractFormatter, ExtraInfoParser (as JsonParser)
 // and src/JsonStream.cs, Xor.cs (as FormattedFileParser with an IJsonHandler2) call the same reader under both names
 // (Xor.cs reads a token answer with JsonParser's B/E/x/OU/dp, FormattedFileParser's names), so JsonParser is the
 // reader made with a handler. The reader tells its handler of the document as elements: the start and end of the

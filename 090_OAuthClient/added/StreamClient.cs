@@ -1,4 +1,4 @@
-// The XML reader of the stream readers, written from its callers (XmlStream, XmlPathBase; DOMSearch's XPathReader,
+// The XML reader of the stream readers, called by XmlStream and XmlPathBase (DOMSearch's XPathReader,
 // CredentialRequestBase, AmazonAdoUtilsV2 and FeedConfigReader name more of it): the XML twin of the
 // JSON reader (FormattedFileParser). It is fed text (Append) or characters (WriteChars); once the parts make a whole
 // document it reads it and tells its host (IParserHost; without one, the reader itself when it is one) of each element's start (with its attributes but the namespace

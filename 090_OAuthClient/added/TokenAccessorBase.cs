@@ -1,4 +1,4 @@
-// The refresh of an OAuth access token (written from its callers): the refresher that the program gives the process
+// The refresh of an OAuth access token: the refresher that the program gives the process
 // (RESTConnection.SetOAuthTokenRefresh: RefreshTokenAccessor, IConnection.M), read by OAuthHandler
 // (src/SharePoint_Online_List.cs).
 

@@ -1,5 +1,5 @@
 // What the script operations ArchiveListOperation and ArchiveExtractOperation (src/) call of the archive components and of
-// their base, held by no part, written from their calls; the components are those of src/ArchiveReaders.cs
+// their base, held by no part; the components are those of src/ArchiveReaders.cs
 // (ArchiveWriter the zip, TarArchiveReader, GzipArchiveReader) and JarArchiveReader here, over System.IO.Compression and
 // System.Formats.Tar. The events are 090's IFlagStore (src/OAuthClient.Interfaces.cs), which both operations implement: JarProfile's
 // JarExtractor (out) names the same five OnFileStart, OnFileEnd, OnExtractError, OnFileList and OnWriteData.

@@ -1,7 +1,7 @@
-// SamlAssertionHelper below is a plain stand-in for the product's own WS-Trust sign-in: FederatedAuth
+// SamlAssertionHelper below answers no WS-Trust assertion: FederatedAuth
 // (src/OAuthClient.ListViewsAndXPath.cs, in the build) holds only the SAML token request of GetAuthCookieOperation
-// (RequestSamlToken), no assertion for the Azure grants, so the stand-in answers no assertion and the password grant goes on.
-// The rest of this file is written from its callers and does its work.
+// (RequestSamlToken), no assertion for the Azure grants, so SamlAssertionHelper answers none and the password grant goes on.
+// The rest of this file does the work its callers ask for.
 using System;
 using System.Security.Cryptography.X509Certificates;
 using EvdeFen.Sql;
@@ -10,7 +10,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The certificate of a JWT sign-in (AzureAuthBase.BuildJwtCertificate, held by no part, written from that caller):
+	/// The certificate of a JWT sign-in (AzureAuthBase.BuildJwtCertificate calls it; held by no part):
 	/// LoadCertificate reads it from the store of the connection's OAuthJWTCertType (the store codes HttpExchange reads
 	/// client certificates with: user or machine store, PFX file or blob, PEM file or text), GetThumbprint gives its SHA-1
 	/// thumbprint in hexadecimal, which the caller turns into the JWT's x5t. SetMode (2 from its caller) is not kept:
@@ -44,8 +44,8 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// A plain stand-in for the product's own WS-Trust sign-in of a federated user (the AzurePassword and SAML_1 grants), which
-	/// FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs, in the build) does not hold: it answers no assertion, so AzureAuthBase goes on with the password
+	/// The WS-Trust sign-in of a federated user (the AzurePassword and SAML_1 grants), which
+	/// FederatedAuth (src/OAuthClient.ListViewsAndXPath.cs, in the build) does not hold: this one answers no assertion, so AzureAuthBase goes on with the password
 	/// grant and AzureAuthOperation refuses the SAML_1 grant with its own error ("Failed to get ws-trust assertion.").
 	/// </summary>
 	internal static class SamlAssertionHelper

@@ -1,4 +1,4 @@
-// Small members that the data access chain's files call, written from those callers: the request factories of
+// Small members that the data access chain's files call: the request factories of
 // DataAccessBase2 under their short names, the schema file lock's read and write sections (ProcessLock), a request of
 // a named script (MirorelCallBinder.Create), the last results of a statement (QueryResultState.AddResult), value
 // texts of the session's formats (SessionSettings), the query slicer's base, the empty query evaluation and the

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The pool of HTTP sessions of HttpRequestProcessor (held by no part, written from its caller): S(url, pool key,
+	/// The pool of HTTP sessions of HttpRequestProcessor (held by no part; HttpRequestProcessor is its caller): S(url, pool key,
 	/// client certificate, subject, security API flag) makes a session's key (the URL's scheme, host and port with the
 	/// rest); H(key, pooled) gives an idle session of that key when pooling, marked as reused, else a new one (a
 	/// session made without pooling keeps no connection alive); S(session) gives a session back, its last exchange

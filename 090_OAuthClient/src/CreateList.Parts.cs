@@ -1,4 +1,4 @@
-// What src/CreateListOperation.cs (SharePoint's CreateList) names and no part holds, written from its one call site each.
+// What src/CreateListOperation.cs (SharePoint's CreateList) names and no part holds; each has one call site there.
 using System;
 using System.Xml;
 using MelmeTro;

@@ -6,7 +6,7 @@ using System.Text;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The digest component of CryptoHelper and ProviderUtilities (held by no part, written from its callers) over
+	/// The digest component of CryptoHelper and ProviderUtilities (held by no part) over
 	/// .NET's hashes: the algorithm by name (g: MD5, SHA1, SHA224 is not held, SHA256, SHA384, SHA512, SHA3_256,
 	/// SHA3_384, SHA3_512, and HmacSHA1/HmacSHA256/HmacSHA384/HmacSHA512/HmacMD5), a key (H) that makes it an HMAC,
 	/// the input (c), the computing (g()) and the result (S); M whether the result is encoded (false at every caller:
@@ -96,7 +96,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The AES block cipher of CryptoHelper (held by no part, written from its callers): the key as bytes (t) or as
+	/// The AES block cipher of CryptoHelper (held by no part): the key as bytes (t) or as
 	/// text (D(string), UTF-8), the input (j), encrypting (P) or decrypting (D()) it into the output (c, bytes; as
 	/// text the caller decodes it). The cipher mode (x) and padding (B) are those CryptoHelper's comments name:
 	/// electronic codebook (1) with PKCS #7 padding (0).
@@ -136,7 +136,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The random bytes of ProviderUtilities.GenerateRandomBytes (held by no part, written from its caller): the
+	/// The random bytes of ProviderUtilities.GenerateRandomBytes (held by no part): the
 	/// length (SetLength), the filling from the system's cryptographic generator (Flush) and the bytes (GetBuffer);
 	/// SetPosition's value is kept and used by no caller; Peek takes a config setting and gives none back.
 	/// </summary>
@@ -157,7 +157,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The byte encoder of BinaryEncoder (held by no part, written from its callers): the data (V), the format (k),
+	/// The byte encoder of BinaryEncoder (held by no part): the data (V), the format (k),
 	/// the encoding (E) and its result (c). Its one caller, AwsSigner, asks for format 8, lowercase hexadecimal; the
 	/// HMAC format 10 and the others are not told by the callers and are refused, as BinaryEncoder itself refuses
 	/// UU-encoding (0). M takes a config setting ("HMACKey=", "HMACAlgorithm="...), j a file name and g whether it is

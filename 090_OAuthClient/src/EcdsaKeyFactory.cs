@@ -25,7 +25,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The certificate reader of CertificateValidator (held by no part, written from its callers) over .NET's X509
+	/// The certificate reader of CertificateValidator (held by no part) over .NET's X509
 	/// classes: a store of a type (P: 9 a certificate or public key blob, also PEM text; 2 a PFX file, 99 any file or
 	/// blob) given as bytes (M) or text (c), listed (B) to the callbacks (S or the constructor) one certificate each;
 	/// a certificate selected by its encoding (g) tells its subject (i), subject alternative names (M), issuer (F),

@@ -3,8 +3,8 @@ using System.IO;
 namespace OAuthClient
 {
 	/// <summary>
-	/// A file opened for random access (DelimitedFileProcessor reads the last byte of an output file; held by no part,
-	/// written from its caller): made with a path and a mode ("r" reads, others read and write), B its length, c a
+	/// A file opened for random access (DelimitedFileProcessor reads the last byte of an output file; held by no part):
+	/// made with a path and a mode ("r" reads, others read and write), B its length, c a
 	/// position, E reads into a buffer (the count read, -1 at the end), M sets its length, q closes it.
 	/// </summary>
 	internal sealed class FileHandle

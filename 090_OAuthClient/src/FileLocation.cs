@@ -5,7 +5,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// A document's place as the SharePoint document operations name it (AddDocument, CheckOutDocument, CopyDocument,
-	/// DeleteDocument, DiscardCheckOut, DownloadDocumentOperation, UploadFile; held by no part, written from its callers):
+	/// DeleteDocument, DiscardCheckOut, DownloadDocumentOperation, UploadFile; held by no part):
 	/// name the site URL, value the library (o, folder and library: the callers' names for it), kind the file's path in
 	/// the library. A path given as a full URL names its own site: it is cut at the library's name (CopyDocument asks for
 	/// the library when the new name is a URL of another site), the site before it, the path after it; an escaped URL

@@ -99,7 +99,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The base of EventAdapter and ReceiverAdapter (held by no part, written from their callers): a request run on an
+	/// The base of EventAdapter and ReceiverAdapter (held by no part): a request run on an
 	/// HttpRequestProcessor with the handler attached as its listener, the response body gathered and given back as
 	/// text in the response's charset (UTF-8 if it names none), or as bytes by D. Y posts, x gets, c, D and Send run the method named; H and g
 	/// give the body received so far as text and bytes (a handler set as a processor's listener gathers it too).

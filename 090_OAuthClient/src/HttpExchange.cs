@@ -18,7 +18,7 @@ using System.Threading;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The HTTP engine of the driver (held by no part, written from its callers HttpRequestProcessor, RequestSession,
+	/// The HTTP engine of the driver (held by no part; its callers are HttpRequestProcessor, RequestSession,
 	/// ValidationRecorder, AwsSigner and SslConfigurator) over .NET's HttpClient: one request/response exchange at a
 	/// time. The request is set member by member (URL rc, method Z, user rT, password rs, auth scheme o, authorization
 	/// H, accept r, content type V, referer ri, If-Modified-Since rr, cookies S, other header lines ro, body rQ or the

@@ -1,5 +1,5 @@
 // The members of IConnection that the layers of the data access chain call (src/Conn.cs, src/RsdConnection.cs,
-// src/ScriptDataAccess.cs and the page readers), written from those callers: engine options as flags, lists or
+// src/ScriptDataAccess.cs and the page readers): engine options as flags, lists or
 // objects (SH, IsDbOptionEnabled, SP, GetDbOptionOrDefault), the folder of the scripts (gC, GetResourceLocation:
 // Location), the column size rules (ya), the error log (bT, ReportError), upper-case identifiers (gm), the
 // driver-config-only mode (gv), query passthrough, the tables and views of the chain as lists (S, Y) and the

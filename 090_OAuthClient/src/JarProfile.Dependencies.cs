@@ -1,6 +1,6 @@
-// What src/JarProfile.cs (the profile package of a connection: a signed JAR) calls and no part holds, written from its calls
-// after 087's twin of the same components, 087_SqlFunctions/src/SqlFunctions/JarToolkit.cs (JarArchiveReader the archive
-// reader, CertificateManager, DigestCalculator the digest, HttpFileService), which was written from this file's readable names.
+// What src/JarProfile.cs (the profile package of a connection: a signed JAR) calls and no part holds,
+// as 087's twin of the same components, 087_SqlFunctions/src/SqlFunctions/JarToolkit.cs (JarArchiveReader the archive
+// reader, CertificateManager, DigestCalculator the digest, HttpFileService), which follows this file's readable names.
 using System;
 using System.IO;
 using System.IO.Compression;

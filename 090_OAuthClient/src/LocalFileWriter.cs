@@ -5,7 +5,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// A file's byte stream handed on as the provider's BinaryValue (IniFile.Load, FtpClient2's upload source; held
-	/// by no part, written from its callers): it reads through the stream it wraps and closes it with itself.
+	/// by no part): it reads through the stream it wraps and closes it with itself.
 	/// </summary>
 	internal sealed class LocalFileWriter : Stream
 	{

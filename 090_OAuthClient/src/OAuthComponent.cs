@@ -25,7 +25,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The OAuth client of OAuthSignatureBuilder (held by no part; written from its caller) over the driver's HTTP chain
+	/// The OAuth client of OAuthSignatureBuilder (held by no part) over the driver's HTTP chain
 	/// (HttpRequestProcessor): OAuth 1.0 (a request token, the authorization URL with it, the access token for the
 	/// verifier, each request signed by HMAC-SHA1, HMAC-SHA256 or PLAINTEXT under the client's and the token's secrets;
 	/// RSA-SHA1 is refused) and OAuth 2.0 (the authorization URL with the client id, callback, parameters and PKCE

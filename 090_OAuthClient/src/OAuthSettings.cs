@@ -3,7 +3,7 @@ using System;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The settings of an OAuth sign-in (held by no part of 090; written from its 22 callers after its readable twin, 088's
+	/// The settings of an OAuth sign-in (held by no part of 090; it has 22 callers, and its readable twin is 088's
 	/// OAuthSettings: the same fields, defaults and configuration names): each value is read by its name and set by the
 	/// same name with a value. CreateFromContext reads them from a script's inputs, CreateFromItem from an item's
 	/// attributes, under 088's names (access_token_url, client_id, callback_url, grant_type, jwt_*, proxy_*, firewall_*,

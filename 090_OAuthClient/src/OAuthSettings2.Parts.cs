@@ -1,6 +1,6 @@
 // What OAuthSettings2.cs calls, under 090's names: the log and error events it raises on its client (ClientBase.LI/nO/bs), the
 // SSLProvider setting (OAuthAuthorizer.xE/Pc), 088's FlaggedEntry setters on FormParam, a certificate store given as bytes, and
-// its RequestBuilder, the OAuth values of its client (no twin; written from its calls).
+// its RequestBuilder, the OAuth values of its client (no twin).
 namespace OAuthClient {
   internal abstract partial class ClientBase {
     // 088's ComponentBase.Ol as a hook: a log line of the component (OAuthSettings2 hands its authorizer's lines to its client)

@@ -4,7 +4,7 @@ using System.IO;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The bytes of the QUIC transport parameters (src/TransportParameters.cs; written from its caller after 088's PacketBuffer2,
+	/// The bytes of the QUIC transport parameters (src/TransportParameters.cs calls it; its twin is 088's PacketBuffer2,
 	/// 088_DataAccess/src/QuicLossDetectionAndFrames.cs, over the variable-length integers of RFC 9000, section 16: two high bits give a length of 1, 2, 4 or 8 bytes).
 	/// Written: M a variable-length integer, xx raw bytes, i bytes after their length, S(id, value) an integer parameter
 	/// (its id, the length of its value, the value), q the bytes written. Read: x the bytes left, S a variable-length

@@ -7,7 +7,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The base of the driver's result sets (BaseResultSet, PagedResultSet, MirorelMultiResultSet), written from them:
+	/// The base of the driver's result sets (BaseResultSet, PagedResultSet, MirorelMultiResultSet):
 	/// the session and its log, the columns of the result (ColumnInfos, or jev for a result that takes another's), a
 	/// converter per column from the source's text to the column's type (InitConverters), the types whose conversion
 	/// errors give null (SetIgnoreTypeErrors), and the paging calls, which a result without pages answers for its one

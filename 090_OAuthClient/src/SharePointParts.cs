@@ -51,8 +51,8 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// A column of a list that ListManagementClient adds, changes or deletes (UpdateList's Method elements), written from
-	/// its callers: the column operations (AddListColumnsOperation, UpdateListColumn, DeleteListColumn) call the
+	/// A column of a list that ListManagementClient adds, changes or deletes (UpdateList's Method elements).
+	/// Its callers: the column operations (AddListColumnsOperation, UpdateListColumn, DeleteListColumn) call the
 	/// client's setters with the inputs they name, so SetDescription takes the column type, SetRequired PrimaryKey,
 	/// SetHidden ReadOnly and SetChoice the action (0 new, 1 delete, 2 update, as BuildFieldsXml reads GetAction);
 	/// SetReadOnly (Required), SetOrder (MaxLength) and SetDefault (DefaultValue) keep nothing, since nothing reads them. ColumnHidden is set on its own, and

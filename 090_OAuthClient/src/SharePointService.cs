@@ -11,7 +11,7 @@ namespace OAuthClient
 
 	/// <summary>
 	/// The client of SharePoint's UserGroup web service (_vti_bin/UserGroup.asmx, the "directory/" namespace, as
-	/// PermissionsClient calls its Permissions service), held by no part, written from its callers, the group, role and user
+	/// PermissionsClient calls its Permissions service), held by no part; its callers are the group, role and user
 	/// operations. They build the entries to send by index and read them back by index; the operations that name the
 	/// steps in readable words (UpdateSiteGroup, UpdateRoleDefinition, UpdateUser) give the short names of the others:
 	/// a group Y()/GetContentType() added, F/SetGroupName, Y/SetGroupDescription, S/SetGroupOwnerLogin,

@@ -1,9 +1,9 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// The listener interfaces that CallbackSinkBase (src/REST_mpJ4.cs) implements and no part holds, written from their
-	/// callers: each protocol client calls its listener by the event's short name (Ub a log line: level, message, type;
-	/// dK the start of a body), as IOutputStream does for the HTTP engine. A member no caller names is not written.
+	/// The listener interfaces that CallbackSinkBase (src/REST_mpJ4.cs) implements and no part holds:
+	/// each protocol client calls its listener by the event's short name (Ub a log line: level, message, type;
+	/// dK the start of a body), as IOutputStream does for the HTTP engine. A member no caller names is not declared.
 	/// </summary>
 	internal interface IDetailSink
 	{

@@ -213,8 +213,8 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The XML document reader that SharePointOnlineClient reads a security token service's answer with (held by no part,
-	/// written from that caller), a StreamClient read as a document: SetHost gives the text, Execute reads it (SetEnabled
+	/// The XML document reader that SharePointOnlineClient reads a security token service's answer with (held by no part),
+	/// a StreamClient read as a document: SetHost gives the text, Execute reads it (SetEnabled
 	/// keeps the document), HasValue tells whether an element stands at a path "/Envelope/Body/..." of local names, SetKey
 	/// selects it and GetLastResponse gives the selected element as XML, which the caller puts into its next envelope.
 	/// Lookup is SslConfigurator's configuration call: this reader has no configuration setting and refuses it.

@@ -1,5 +1,5 @@
 // What the XML DOM operations' files name (XmlHandles.cs, DOMSearch.cs, and the XPath walker XPathHelper of
-// src/OAuthClient.ListViewsAndXPath.cs), written from their callers.
+// src/OAuthClient.ListViewsAndXPath.cs).
 using System.IO;
 using System.Text;
 using System.Xml;

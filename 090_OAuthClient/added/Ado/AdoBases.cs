@@ -1,14 +1,14 @@
-// The ADO.NET bases of the public REST classes, written from their callers (RESTConnection,
-// RESTCommand, RESTDataAdapter, RESTProviderFactory) after their twins in the other drivers:
+// The ADO.NET bases of the public REST classes, which RESTConnection, RESTCommand,
+// RESTDataAdapter and RESTProviderFactory derive from, as their twins in the other drivers:
 // 089's AdoConnection (ODataConnection's base), 087's DbCommandBase and 088's ProviderFactoryBase.
 // The short names are the callers': T the log handler, Q the custom logger, aii the transform
 // handler, y the pooled data connection, ail the connection string, aim the properties put on
 // the connection, ain the user's own properties; N refuses a change once open, u tests the
 // connection, H reads or sets a setting, CommitTransaction/RollbackTransaction end the
 // transaction of the access the data connection runs on (RESTTransaction's calls), B/D give the data connection and its statement factory.
-// x() gives the values of the last result. Not written yet (their callers are out): x(collection,
+// x() gives the values of the last result. Not defined here (their callers are out of the build): x(collection,
 // restrictions), the schema collections, and l,
-// a statement of the factory (AdoStatement/StatementFactory.Tm are empty role types so far).
+// a statement of the factory (AdoStatement/StatementFactory.Tm are empty role types).
 using System;
 using System.Collections;
 using System.Data;

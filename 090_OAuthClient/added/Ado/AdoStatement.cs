@@ -1,5 +1,5 @@
-// The statement runtime of the REST driver, written from its callers (RESTCommand, DataStatement, StatementBatch
-// and MetadataStatement of MultipleResultSet.cs/MetadataStatement.cs) after its twin 087's SqlStatementExecutor (and
+// The statement runtime of the REST driver, called by RESTCommand, DataStatement, StatementBatch
+// and MetadataStatement (MultipleResultSet.cs/MetadataStatement.cs); its twin is 087's SqlStatementExecutor (and
 // 088's Statements, 089's StatementBase): a statement holds its parser (w), the connection it runs on (irp), its
 // parameters (O), timeouts, behaviour and context variables, and runs its query through the data access of the
 // connection. The short names are RESTCommand's: t the query timeout, N/D the command timeout, r the reader

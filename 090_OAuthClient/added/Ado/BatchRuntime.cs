@@ -1,5 +1,5 @@
 // What SqlBatchManager (the manager of a batch that stages its rows in the memory tables of the
-// connection's bulk store) calls and no part holds, written from its calls and its readable twin
+// connection's bulk store) calls and no part holds, as in its readable twin
 // 087's MemoryBatchManager: the batch checks of BatchParameterHelper (087's BatchValidator: N, the
 // filter of a batched UPDATE/DELETE compares only key columns with "="; H, a value's null/empty
 // handling by the statement's flags), UpdateStatementRewriter (087's BatchSqlModifier: the filter

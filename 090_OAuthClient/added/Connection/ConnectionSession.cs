@@ -7,8 +7,8 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The pool and session side of the data connection, written from its callers (ConnectionPool2, PooledConnection,
-	/// BulkRowsManager, CacheConnectionManager, QueryResultState): the pool key (SO), the connection string with the engine options
+	/// The pool and session side of the data connection, called by ConnectionPool2, PooledConnection,
+	/// BulkRowsManager, CacheConnectionManager and QueryResultState: the pool key (SO), the connection string with the engine options
 	/// named in it (SS, LL), the context values shared by the connections of a pool (ContextValues, q), the driver-config-only
 	/// mode (yH), the check of a connection taken from the pool (g), the schema folder (gf), the date formats (TL), and
 	/// the stores of the session: the bulk-row tables (Tb/GetBulkRowsManager), the cache manager with its in-memory

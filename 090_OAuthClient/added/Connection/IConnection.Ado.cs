@@ -1,5 +1,5 @@
 // The members of IConnection that the ADO connection (RESTConnection over ConnectionBase2)
-// calls, written from those calls: the connection time-out gS (its Timeout property, 60 seconds
+// calls: the connection time-out gS (its Timeout property, 60 seconds
 // by default, as ProviderOperation reads it), an engine option as a flag bJ, a number property
 // with a fallback bb, the transactions W (isolation level) and u (begin) of the access the
 // connection runs on, the row limit Q (0: none), the schema definition Sn that the program

@@ -5,7 +5,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The info block of a script or operation (mirorel:info), written from its callers and its 089 twin
+	/// The info block of a script or operation (mirorel:info), as its 089 twin
 	/// OperationDescriptor: the title, description, methods, output prefix and strictness of the info element, and
 	/// its inputs (name, description, required, default, eligible values), outputs and data attributes. It reads the
 	/// info element of a script (the constructor) or an operation's info text (g), builds the parameters of a call

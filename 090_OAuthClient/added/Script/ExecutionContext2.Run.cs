@@ -3,7 +3,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The run-time side of a script context, written from its callers and from its twin in 087 (RequestContext,
+	/// The run-time side of a script context, as its twin in 087 (RequestContext,
 	/// whose members bear readable names): the options of the run (jrm), the streams read and written (O, jru),
 	/// the items kept by key (X), the session, the log (jrs), the sub-contexts of includes and feed calls (D,
 	/// CreateChild), the formatters, operations and compiled scripts found by name (OperationLoader) and the call

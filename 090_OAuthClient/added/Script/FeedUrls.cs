@@ -6,7 +6,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The host of the script engine, written from its callers and its 087 twin RequestHost: made once per process
+	/// The host of the script engine, as its 087 twin RequestHost: made once per process
 	/// from a data folder and a script extension (BusContextBase), it makes the script contexts (F) with its log and
 	/// event queue, fills a context's "_input" from request values (Apply) and holds the process-wide tables that the
 	/// keywords read: the alias keywords by name (N), the feeds named for the log (m), database scripts (b), access

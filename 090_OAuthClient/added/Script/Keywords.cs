@@ -3,7 +3,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-	// The keywords that ContextRegistry builds and that no part holds, written from their callers and from their
+	// The keywords that ContextRegistry builds and that no part holds, made like their
 	// sibling keywords (FinallyElement, FirstElement, IfElement, CaseKeyword, MatchKeyword): each takes its element,
 	// runs its children in the context (context.Ev/Y/W and context.c on an error, as the siblings do) and writes
 	// its code as FinallyElement does.
