@@ -8,7 +8,7 @@ namespace SqlFunctions
 	internal static partial class QueryRewriter
 	{
 		/// <summary>
-		/// The candidate time-check columns of a table, in order (CacheChecker takes the first the table has), ported from the
+		/// The candidate time-check columns of a table, in order (CacheChecker takes the first the table has), following the
 		/// readable twins at the same place, 088's ProviderHelpers.GetReplicationTimeCheckColumns and 090's
 		/// ProviderUtilities.GetReplicationCheckColumns: the connection's ReplicateTimeCheckColumns, then the
 		/// ReplicationTimeCheckColumns option (the connection's, else the process's), each a list of entries separated by ','

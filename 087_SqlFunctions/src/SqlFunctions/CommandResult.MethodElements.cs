@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>j(methods, element): the element of a script block kept under each method it answers, as ScriptBlock hands
-	/// the info its children's methods; ported from 089's readable twin OperationDescriptor.RegisterOperations, which its
+	/// the info its children's methods; following 089's readable twin OperationDescriptor.RegisterOperations, which its
 	/// script element calls at the same place (no methods or no element: nothing kept; each name normalised, the first
 	/// element of a name kept).</summary>
 	internal partial class CommandResult

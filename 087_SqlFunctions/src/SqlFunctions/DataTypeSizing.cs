@@ -4,8 +4,8 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// ResultSetReader's schema table (j) and value forms (gM a date or timestamp, gx a time, gK a GUID), ported from their
-	// readable twins in 090's first commit, OdbcProviderServices' BuildColumnsTable, ToDateTime, ToTimeSpan and ToGuid, which
+	// ResultSetReader's schema table (j) and value forms (gM a date or timestamp, gx a time, gK a GUID), following their
+	// readable twins in 090, OdbcProviderServices' BuildColumnsTable, ToDateTime, ToTimeSpan and ToGuid, which
 	// 088's ResultSetReader2 reads at the same places (088's src/ColumnSizing.Reader.cs ports them too).
 	internal static partial class DataTypeSizing
 	{

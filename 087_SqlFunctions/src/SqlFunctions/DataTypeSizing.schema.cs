@@ -2,8 +2,8 @@
 // the short names it reads them by (each name is settled by the collection method that passes it: h GetColumns, R GetTables,
 // dfm QueryViews, dfo GetProcedures, dfp GetProcedureParameters, N GetViewColumns, dfr GetMetadataCollections,
 // dfs GetRestrictions, p GetIndexes, M GetIndexColumns, dfq GetForeignKeys, F GetDataTypes, t GetReservedWords; It the type
-// codes of GetDataTypes when the connection has no data type extension). Their content is ported from the readable twins in
-// 090's first commit, src/OdbcProviderServices.cs's SchemaBuilder (ColumnsInfoSchemaColumns, TablesSchemaColumns,
+// codes of GetDataTypes when the connection has no data type extension). Their content follows the readable twins in
+// 090's src/OdbcProviderServices.cs's SchemaBuilder (ColumnsInfoSchemaColumns, TablesSchemaColumns,
 // ViewsSchemaColumns, RoutinesSchemaColumns, ProcedureParametersSchemaColumns, ViewColumnsSchemaColumns,
 // DataSourceInfoSchemaColumns, RestrictionsSchemaColumns, IndexesSchemaColumns, IndexColumnsSchemaColumns,
 // ForeignKeysSchemaColumns, DataTypesSchemaColumns, ReservedWordsSchemaColumns, GetSupportedTypeCodes), which read the same

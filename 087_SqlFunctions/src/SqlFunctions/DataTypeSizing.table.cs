@@ -5,7 +5,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// A GetSchema collection's result set as the DataTable that AdoConnectionBase.GetSchema2 returns (i(result, name)),
-	/// ported from its readable twin in 090's first commit, SchemaBuilder.ReadToDataTable (src/OdbcProviderServices.cs):
+	/// following its readable twin in 090, SchemaBuilder.ReadToDataTable (src/OdbcProviderServices.cs):
 	/// one column per result column under its alias, typed by its type code (gh); dates and timestamps (5, 6) as DateTime
 	/// and times (17) as TimeSpan, read from the engine's DateValue as 090 reads its DateParser; null stays null.
 	/// </summary>

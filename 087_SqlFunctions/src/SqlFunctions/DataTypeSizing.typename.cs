@@ -4,7 +4,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The type name of a column that the sys_tablecolumns rows show (MetadataTable's column rows, j(info, extension)),
-	/// ported from its readable twin in 090's first commit, SchemaBuilder.GetDataTypeName (src/OdbcProviderServices.cs): the
+	/// following its readable twin in 090, SchemaBuilder.GetDataTypeName (src/OdbcProviderServices.cs): the
 	/// data type extension's name first, then the column's own name, read again through its type code when it is one of
 	/// the engine's type names, and the name of the column's type code when it has none (gp, 087's names of the codes).
 	/// </summary>

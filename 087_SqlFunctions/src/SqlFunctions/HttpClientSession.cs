@@ -10,8 +10,8 @@ using Amazon.S3.Model;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// The object-storage client of the cloud token stores (S3TokenStore, GoogleStorageTokenStore), held by no part, ported
-	/// from 090's S3ConnectionBase and ProtocolClientBase (src/S3ConnectionBase.cs, src/ProtocolClients.cs) over the AWS SDK, under the names 087's
+	/// The object-storage client of the cloud token stores (S3TokenStore, GoogleStorageTokenStore), held by no part, following
+	/// 090's S3ConnectionBase and ProtocolClientBase (src/S3ConnectionBase.cs, src/ProtocolClients.cs) over the AWS SDK, under the names 087's
 	/// callers use: 090's Xor.cs (S3TokenStore's twin) calls the same client in the same steps (r/o the bucket, X/dv, s/i,
 	/// f/df, G/dA, H/ds the firewall, L/dh, O/dG, rt/rP, rr/ro, rv/dp, m/dX, rW/rH the proxy, rX/rV the time-out, rp/rm
 	/// the service, rq/dd a setting, j/hD the instance's region, rs the region, rH/rU and e/u a download, b/c and rG/ri an

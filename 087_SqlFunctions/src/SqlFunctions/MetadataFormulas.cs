@@ -1,5 +1,5 @@
 // The metadata formulas that FormulaProvider.cs makes by the name of a formula column (MODEFORMULA, TABLETYPEFORMULA,
-// METADATACOLUMNNUMERICPRECISION, ...): held by no file of 087; ported from their readable twins in 090's first commit
+// METADATACOLUMNNUMERICPRECISION, ...): held by no file of 087; following their readable twins in 090
 // (src/OdbcProviderServices.cs's ParameterModeFormula and TableTypeFormula, src/NumericPrecisionFormula.cs,
 // NumericScaleFormula.cs, DecimalScaleFormula.cs, PrecisionFormula.cs, ScaleFormula.cs, DecimalScaleDefaultFormula.cs,
 // LengthFormula.cs and UnicodeCharsetFormula.cs), each under the name that 090's SchemaBuilder gives its column

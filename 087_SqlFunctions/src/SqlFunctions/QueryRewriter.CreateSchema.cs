@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 
 namespace SqlFunctions
 {
-	// What CreateSchemaOperation.GenerateSchema calls: the table (O), its columns (i) and the schema text (t), ported from the
+	// What CreateSchemaOperation.GenerateSchema calls: the table (O), its columns (i) and the schema text (t), following the
 	// readable twins of the same members and arguments: 090's ProviderUtilities.FetchTables, FetchColumns and BuildSchemaScript
 	// (088's ProviderHelpers.ListTableInfo, ListColumns and CreateSchemaOperation.WriteBody do the same).
 	internal static partial class QueryRewriter

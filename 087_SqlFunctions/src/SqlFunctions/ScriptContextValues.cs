@@ -69,7 +69,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>The parts of the parsed query as the "_query" item of a run, ported from 088's SqlQueryItem: Query the text as
+	/// <summary>The parts of the parsed query as the "_query" item of a run, following 088's SqlQueryItem: Query the text as
 	/// given, the others built back from the statement (ResolvedCriteria with the parameters' values in place); a key that
 	/// does not fit the statement, or no statement, gives ""; values are not set.</summary>
 	internal sealed class QueryContextValue : IContextValue

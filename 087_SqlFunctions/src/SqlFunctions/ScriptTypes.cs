@@ -80,7 +80,7 @@ namespace SqlFunctions
 {
 	/// <summary>The column names of the DataSourceInformation collection that AdoConnectionBase fills, where the values it puts
 	/// in them show the ADO.NET common column (DbMetaDataColumnNames). The provider's own nineteen columns of that table (B, D,
-	/// t, m, R, i, K, a, z, XN, XX, Xc, XL, XW, Xh, Xo, Xy, XE, XV) take the names of 090's first-commit DataSourceInfoNames,
+	/// t, m, R, i, K, a, z, XN, XX, Xc, XL, XW, Xh, Xo, Xy, XE, XV) take the names of 090's DataSourceInfoNames,
 	/// which lists the same nineteen after the seventeen common ones: the two quote characters (D open, t close), the
 	/// parameter prefix "@" (R), the case "M" of stored quoted parts (XL) and the product name and version (XE, XV) by their
 	/// values, and the flags by their places between them (B beside the quotes, m before the prefix, i..Xc between the

@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	/// <summary>RequestContext's lookups of a script's components by name (ResolveService, ResolveTable, ResolveLoader,
-	/// ResolveCallback, ResolveContext), ported from 090's OperationLoader (System.Data.EvdeFen.REST.dll.cs), which its
+	/// ResolveCallback, ResolveContext), following 090's OperationLoader (System.Data.EvdeFen.REST.dll.cs), which its
 	/// ExecutionContext2 calls at the same places: the type found under the name in the request's library resolver
 	/// (GetReporter), made with its parameterless constructor and kept only when it is of the kind asked for (the kinds of
 	/// AssemblyRegistry: 1 OperationBase, 2 TableLoader, 3 FunctionLoader, 4 Formatter, 5 ContextLoader).</summary>

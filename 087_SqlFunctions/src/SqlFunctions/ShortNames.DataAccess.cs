@@ -39,7 +39,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>MT: the foreign keys that a column's reference names (ProviderConnection2.GetReferenceForeignKeys), ported from
+	/// <summary>MT: the foreign keys that a column's reference names (ProviderConnection2.GetReferenceForeignKeys), following
 	/// the readable twin at the same place, 088's ProviderHelpers.ParseForeignKeys (090's ProviderUtilities.GetForeignKeys is
 	/// the same): comma-separated references, each an optional "name =" and a dotted [[[catalog.]schema.]table.]column read
 	/// from the right; the key names by SqlMetadataHelpers' BuildPrimaryKeyName and BuildForeignKeyNameFull (the column's
