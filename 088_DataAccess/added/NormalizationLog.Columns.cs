@@ -7,7 +7,7 @@ namespace DataAccess
 		/// <summary>
 		/// Gives an alias to each unaliased formula column whose name occurs once among the formula columns of the list
 		/// (its own name; a formula of the "UDF" schema keeps its alias); names that repeat are left alone
-		/// (ColumnOrderingModifier's select list). Ported from 087's Normalizer.AliasAmbiguousFormulas, which 087's twin
+		/// (ColumnOrderingModifier's select list). It follows 087's Normalizer.AliasAmbiguousFormulas, which 087's twin
 		/// of the modifier calls at the same place.
 		/// </summary>
 		public static void x(SqlCollection<SqlColumn> list)

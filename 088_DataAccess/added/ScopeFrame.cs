@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// A frame of ScopeStack: builds one JSON value for a level of the stack (JsonXmlWriter's nested objects and arrays
-	/// kept as text columns), tracking the node being written to. Ported from its readable twin in 090, NodeFrame (with
+	/// kept as text columns), tracking the node being written to. It follows its readable twin in 090, NodeFrame (with
 	/// the node it builds, JsonStringValue there): a the frame's name, Y whether it is closed, f(key) opens an object,
 	/// V(key) an array, D and T step back to the parent (at the root they close the frame), f(name, value) adds a pair,
 	/// S closes the node, ToString the JSON text ("" for an empty object or array when empty ones are left out).

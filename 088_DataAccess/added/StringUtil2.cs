@@ -83,7 +83,7 @@ namespace DataAccess
 		public static byte[] xj(string a) { return Convert.FromHexString(a); }
 
 		/// <summary>Big-endian integers of c bytes read from offset b, and written.</summary>
-		public static int ReadBigEndian(byte[] a, int b, int c) { return (int) ga(a, b, c); } // its first-commit callers (DnsMxQuery, PacketBuffer) read <= 4 bytes as an int
+		public static int ReadBigEndian(byte[] a, int b, int c) { return (int) ga(a, b, c); } // its callers (DnsMxQuery, PacketBuffer) read <= 4 bytes as an int
 		public static long gg(byte[] a, int b, int c) { return h(a, b, c, true); } // little-endian: a CNG blob's ULONG (its Count is ga), LittleEndianCodec
 		public static long ga(byte[] a, int b, int c) { long v = 0; for (int i = 0; i < c; i++) v = (v << 8) | a[b + i]; return v; }
 		public static int C(byte[] a, int b, int c) { return (int) ReadBigEndian(a, b, c); }

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The restrict keyword (mirorel:restrict; ScriptElement keeps those of its top as its directives, ElseNode takes it as a
-	/// parent): a script or a block only for the users, roles or tokens named. Ported from 087's RestrictKeyword
+	/// parent): a script or a block only for the users, roles or tokens named. It follows 087's RestrictKeyword
 	/// (087_SqlFunctions/src/SqlFunctions/flush_keywords.cs), over the web host as 088's IDocumentContext gives it (ReadBody the
 	/// user, GetCursor the response, OpenSection the request, as ScriptElement.Run reads them). 087's role test, its request
 	/// headers and tokens and its auth operations (RequestHost's operation names, OperationContext) have no counterpart in 088,

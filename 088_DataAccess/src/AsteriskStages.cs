@@ -8,7 +8,7 @@ namespace DataAccess
 	/// The first stage of ExpandAsteriskRule and the semi-join rules (src/ExpandAsteriskRule.cs, SemiAntiJoinInRule.cs, NormalizationPipeline.cs),
 	/// which no part of 088 holds: a column qualified by a table alias (not by a schema or catalog) gets the table object
 	/// of the FROM list of that alias, in the select list, join conditions, WHERE, HAVING, GROUP BY and ORDER BY (in the
-	/// last three not a name that a select alias masks), inside EXISTS sub-queries and nested joins too. Ported from 087's
+	/// last three not a name that a select alias masks), inside EXISTS sub-queries and nested joins too. It follows 087's
 	/// readable twin SubQueryJoinNormalizer (087_SqlFunctions/src/SqlFunctions/SubQueryJoinNormalizer.cs) under 088's names
 	/// (NormalizationStage, TableAliasVisitor, TableSourceFilter for 087's TableMatcher, ExpressionVisitorBase with
 	/// CriteriaChecks.a and C for 087's RewriteExpression and ReplaceJoin).
@@ -222,7 +222,7 @@ namespace DataAccess
 	/// NormalizationPipeline.cs), which no part of 088 holds: * and t.* in a select list become the columns they stand for, those of a
 	/// derived table's select list (two of the same alias are ambiguous) or, when asked (the third argument), the source
 	/// table's columns from the metadata without its pseudo columns; a * over no table, and one that cannot be expanded,
-	/// stay. Ported from 087's readable twin WildcardExpander (087_SqlFunctions/src/SqlFunctions/WildcardExpander.cs).
+	/// stay. It follows 087's readable twin WildcardExpander (087_SqlFunctions/src/SqlFunctions/WildcardExpander.cs).
 	/// </summary>
 	internal sealed class ConditionWrapper : NormalizationStage
 	{

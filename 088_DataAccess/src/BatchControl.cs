@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// BatchControl: the bulk batch manager ProviderConnection.CreateBatchOperation makes when the statement's kind is
-	/// among the bulk modes. Ported from its readable twin 087's MemoryBatchManager (ProviderConnection2 makes it at the same
+	/// among the bulk modes. It follows its readable twin 087's MemoryBatchManager (ProviderConnection2 makes it at the same
 	/// place): each batched row is staged in a table of the connection's local access (PseudoTableMetadataAccess, 087's
 	/// VirtualDataAccess), one table per target table and statement kind; ExecuteBatch runs one INSERT/UPSERT/UPDATE/DELETE
 	/// ... SELECT per staged table and spreads the rows of the results table (BulkRowsTable.ResultsTable) over the operations.

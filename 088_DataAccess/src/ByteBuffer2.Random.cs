@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The random bytes of ProviderHelpers.GenerateRandomBytes under the names it calls, ported from 090's twin
+	/// The random bytes of ProviderHelpers.GenerateRandomBytes under the names it calls, following 090's twin
 	/// BufferAdapter at the same steps of its GenerateRandomBytes: q the length (zero bytes), o the position (3 at the one
 	/// caller, read by nothing, as the twin keeps it), i the fill from the system's cryptographic generator; Y gives them.
 	/// </summary>

@@ -4,7 +4,7 @@ namespace DataAccess
 	/// IDataSink (held by no part): the filter a socket hands its traffic to once it is attached
 	/// (BufferedSocketConnection.AttachDataSink), from its callers there and in TcpSocket: WK on attaching, XZ the data to
 	/// send, yN the bytes received, Ld the state kept when it is released, LZ its close, sO whether it reads from the socket
-	/// into the ring itself, yX that read. The first-commit TLS layer TlsHandshake declares it, under other member names.
+	/// into the ring itself, yX that read. The TLS layer TlsHandshake declares it, under other member names.
 	/// IConnection2 and IConnection, which the socket classes implement, are declared without members: their callers
 	/// (TlsHandshake and its adapters) are not written.
 	/// </summary>

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// ChannelSession: the SSH client base of SftpFileSystem, ScpTransferClient, SshTunnelSession, TerminalChannel and
-	/// MultiplexedChannel over SshTransport, ported from 089's SshClient (its readable twin over 089's SSH transport). It keeps
+	/// MultiplexedChannel over SshTransport, following 089's SshClient (its readable twin over 089's SSH transport). It keeps
 	/// the key exchange's values where SshTransport reads them (the abstract setters are 089's SetLocalDhKey, SetRemoteDhKey,
 	/// SetLocalPublicKeyBytes, ..., ComputeSharedSecret, SendNewKeys and ReceiveNewKeys), logs on (connect, handshake, user
 	/// authentication) and hands the transport's channel events to the hooks under the names each subclass overrides.

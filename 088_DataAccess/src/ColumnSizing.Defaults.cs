@@ -10,7 +10,7 @@ namespace DataAccess
 
 		private static readonly string[] EngineTypeNames = { "string", "longvarchar", "tinyint", "int", "integer", "int32", "long", "int64", "bigint", "short", "int16", "smallint", "bool", "boolean", "float", "real", "double", "decimal", "numeric", "datetime", "timestamp", "date", "time", "timespan", "binary", "varbinary", "longvarbinary", "uuid" };
 
-		/// <summary>ColumnTable's type name of a column, 087's DataTypeSizing.j at its twin's place (ported from 090's
+		/// <summary>ColumnTable's type name of a column, 087's DataTypeSizing.j at its twin's place (following 090's
 		/// SchemaBuilder.GetDataTypeName): the extension's name first, then the column's own, read again through its code
 		/// when it is one of the engine's type names, else the name of the column's type code (TypeNames.f).</summary>
 		public static string E(EvdeFen.Sql.ColumnInfo column, EvdeFen.Sql.IDataTypeExtension extension)

@@ -21,7 +21,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// ResultSetReader2's schema table (R), value forms (S a date or timestamp, T a GUID, V a time) and field types (M),
-	/// ported from their readable twins in 090's first commit, OdbcProviderServices' BuildColumnsTable, ToDateTime, ToGuid,
+	/// following their readable twins in 090, OdbcProviderServices' BuildColumnsTable, ToDateTime, ToGuid,
 	/// ToTimeSpan and MapToClrType, which 087's ResultSetReader calls at the same places (DataTypeSizing j, gM, gK, gx, gh).
 	/// </summary>
 	internal static partial class ColumnSizing

@@ -1,5 +1,5 @@
 // ColumnValueHelper, the base of the engine's row values (TypedValue, and so ConstantOperand and BoolValue) and their
-// arithmetic, comparison and conversion, held by no part of 088: ported from 087's readable twin DataValue.cs (the
+// arithmetic, comparison and conversion, held by no part of 088: following 087's readable twin DataValue.cs (the
 // base of DataValue2, which is TypedValue: a value with its type code, the 13x13 table of type-pair operations), under
 // 088's names: IComparableValue is IRowItem (GetTypeCode its GetHashPart, GetFormat its GetLength, UpdateValue its
 // SetValue2, StoreConverted its SetOriginalValue, Compare its CompareTo), IQuerySettings is IQueryContext (SN, case-blind

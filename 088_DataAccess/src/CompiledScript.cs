@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// The print keyword (mirorel:print; MirorelScriptRunner makes one for the text between elements and adds to it, ScriptElement
 	/// takes its text as a script language's code): its text, read through its [..] formatters unless literal, goes to the stream
-	/// the context writes to. Ported from 087's PrintKeyword (087_SqlFunctions/src/SqlFunctions/flush_keywords.cs) under the
+	/// the context writes to. It follows 087's PrintKeyword (087_SqlFunctions/src/SqlFunctions/flush_keywords.cs) under the
 	/// callers' names: i AppendOutput, f GetOutputText, K isLiteral; 088's context holds one stream (pY), so printtofeed is read
 	/// and, as there, the text also goes to that one stream only.
 	/// </summary>

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The stage of ConcatFlattenRule (src/ConcatFlattenRule.cs), which no part of 088 holds: in the select list, a chain
 	/// a || b || c becomes CONCAT(a, b, c) (a column keeps its alias; a chain with another operator is left as it is;
-	/// chains in the operands are flattened too); the sides of a UNION are treated alone. Ported from 087's readable
+	/// chains in the operands are flattened too); the sides of a UNION are treated alone. It follows 087's readable
 	/// twins ConcatColumnRewriter and ConcatFormulaMatcher (087_SqlFunctions/src/SqlFunctions/ConcatColumnRewriter.cs)
 	/// under 088's names (NormalizationStage; ExpressionVisitorBase with CriteriaChecks.a, 087's RewriteExpression).
 	/// </summary>

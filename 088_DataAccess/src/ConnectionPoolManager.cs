@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The pools of engine connections, one per connection string: GoogleAnalyticsConnection looks its pool up by its
 	/// string (GetPool, ConnString's builder), clears one or all, and DataConnectionBase takes and gives back its
-	/// connection through it. Ported from 087's twin ConnectionPoolManager over 088's ConnectionPool: a pool is made on the
+	/// connection through it. It follows 087's twin ConnectionPoolManager over 088's ConnectionPool: a pool is made on the
 	/// first open with the connection's properties Use Connection Pooling, Pool Min Size, Pool Max Size, Pool Idle Timeout,
 	/// Pool Wait Time and Connection Life Time (seconds); without pooling each open makes a connection of no pool, which
 	/// its close closes.

@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// CAST(value, type[, length[, scale]]) as a formula: FilterSpec builds it for CAST, and FormulaConstantFolder forces its
-	/// result type on the value it folds, as 087's SqlFunctions.PageReaders.cs does for its CastFormula. Ported from 087's CastFormula
+	/// result type on the value it folds, as 087's SqlFunctions.PageReaders.cs does for its CastFormula. It follows 087's CastFormula
 	/// (087_SqlFunctions/src/SqlFunctions/CastFormula.cs): the value goes through the CAST function as any function formula's
 	/// (FormulaBase2); the result type is the target type named by the second argument, its sizes from the third and fourth
 	/// (constants) by ColumnSizing.a.

@@ -10,7 +10,7 @@ using Amazon.S3.Model;
 namespace DataAccess
 {
 	/// <summary>
-	/// The S3 client of S3ObjectDownloader, held by no part, ported from 087's HttpClientSession (087_SqlFunctions/src/SqlFunctions/HttpClientSession.cs, the
+	/// The S3 client of S3ObjectDownloader, held by no part, following 087's HttpClientSession (087_SqlFunctions/src/SqlFunctions/HttpClientSession.cs, the
 	/// client of 087's S3TokenStore, S3ObjectDownloader's twin, which sets it in the same steps) over the AWS SDK, under
 	/// 088's names: D/r the bucket, E/j https, h/X, b/s, i/f, f/G, T/H the firewall, DD/L the proxy's auto-detection,
 	/// Du/O the proxy's auth scheme (set at the place where 087 sets ProxyAuthScheme), DG/rt the proxy's SSL type, Dx/rr,

@@ -5,8 +5,8 @@ namespace DataAccess
 	/// <summary>
 	/// DataAccessBase3 as a data access: the engine's query executor over the next access of the chain
 	/// (ExtraInfoFormatter's and TableFunctionAccess's new DataAccessBase3(connection, access), AppConfig.V), and the
-	/// QueryContext the sub-queries, pushed joins and sliced queries find along the chain. Ported from its readable
-	/// twin 087's ExecModel, in the shape 089's port DebugLog gives it, under 088's names: IDataSession is QueryContext,
+	/// QueryContext the sub-queries, pushed joins and sliced queries find along the chain. It follows its readable
+	/// twin 087's ExecModel, in the shape 089's twin DebugLog gives it, under 088's names: IDataSession is QueryContext,
 	/// IStatementContext/WrappedStatement FormulaQuery/WrappedStatement, QueryPlan StatementOperationAnalyzer,
 	/// ResultSetReader2 CursorResultSet, PushdownReader PushdownResultSetReader, UnionSelectReader UnionResultReader,
 	/// ReentryGuard CancelToken, ExecSettings QueryOptionsBase, SelectSnapshot TrackedSelectStatement.

@@ -11,7 +11,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// DnsClientBase (held by no part): the UDP component base of the DNS clients (DnsMxQuery, DnsClient), QUIC
-	/// (QuicConnection) and syslog (SyslogClient), ported from its readable twin, 087's UdpSocketChannel, under the names the
+	/// (QuicConnection) and syslog (SyslogClient), following its readable twin, 087's UdpSocketChannel, under the names the
 	/// subclasses call: DnsMxQuery's readable ones (SetActive, IsActive, Send, SetRemoteHost, Timeout, WaitSignal, ...) and the
 	/// short ones of the others (sB/WG the active state, J/b a send, Kg/KM the remote host and port, iq/iV their setters,
 	/// Kf/KV the local host and port, iY/iU theirs, uj/rc the timeout in seconds, dzx/uL the log level). The socket is bound

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The stage of DummyTableRule (src/DummyTableRule.cs), which no part of 088 holds: a SELECT without a FROM, and each
 	/// one nested in it, reads the placeholder table "#DUMMY" (SqlUtilities.IsDummyTable); the sides of a UNION are
-	/// treated alone. Ported from 087's readable twin DummyTableAdder (087_SqlFunctions/src/SqlFunctions/ConcatColumnRewriter.cs)
+	/// treated alone. It follows 087's readable twin DummyTableAdder (087_SqlFunctions/src/SqlFunctions/ConcatColumnRewriter.cs)
 	/// under 088's stage names (NormalizationStage, and TableAliasVisitor for the nested queries, as AnonymousAliasAssigner).
 	/// </summary>
 	internal sealed class DummyTableRewriter : NormalizationStage

@@ -6,7 +6,7 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// The certificate reader of CertificateValidator and the EC key loader of JwtAssertionBuilder, ported from
+	/// The certificate reader of CertificateValidator and the EC key loader of JwtAssertionBuilder, following
 	/// its twin in 090 (src/EcdsaKeyFactory.cs, whose CertificateValidator calls it at the same places under other
 	/// short names): a store of a type (U: 9 a certificate or public key blob, also PEM text; 2 a PFX file) given as bytes
 	/// (l) or text (k), listed (S) to the listener (f or the constructor, an IBatchWriter: WriteBatchFlagged with each

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The options of a script run (ExecutionContext.jxy and pp(): ScriptElement, MirorelIterator, EngineContext,
-	/// DataAccessBase2) and the engine's switches (S, V). Ported from 087's ResourceSettings
+	/// DataAccessBase2) and the engine's switches (S, V). It follows 087's ResourceSettings
 	/// (087_SqlFunctions/src/SqlFunctions/ResourceSettings.cs), which ScriptBlock and RequestContext read at the same places,
 	/// with the members 088's callers use: x the infos of the scripts by file name (Properties), C the command ("info"; 087's
 	/// options.e), K the output format ("iqy", "wsdl"), l the script's file (ResourceName, "_rsbfile"), f whether a script's

@@ -6,7 +6,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The info block of a script (mirorel:info; InfoProvider reads it, ScriptElement runs and describes the script with it,
-	/// RelationalDataAccess lists the script as a table or procedure, WsdlGenerator writes its WSDL). Ported from 087's
+	/// RelationalDataAccess lists the script as a table or procedure, WsdlGenerator writes its WSDL). It follows 087's
 	/// CommandResult (087_SqlFunctions/src/SqlFunctions/CommandResult*.cs, ScriptContextValues.cs: read from the info's text, u; the call's
 	/// input; the usage text of "info" mode, as 090's CacheInfo) under 088's names: jxg the file (eej), jxr made by
 	/// the script itself (eew), f()/a() the methods (s/m), q() the output prefix (f()), E an attribute (f(name, default)), j and

@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// Turns RSS or Atom markup into script items (FileFeedSource feeds it a file by chunks, Y, and reads its error, Y() and
 	/// i()): each item or entry element is flattened into the current output item and handed to the context, the other children
-	/// of the channel or feed go into the meta item (the feed's header). Ported from 087's FeedParser
+	/// of the channel or feed go into the meta item (the feed's header). It follows 087's FeedParser
 	/// (087_SqlFunctions/src/SqlFunctions/FeedParser.cs; 090's twin in 090_OAuthClient/src/FDN2_melmetro_Util.cs) over
 	/// ScriptParser, with 088's item calls: jt AddNamespace, AppendValue SetAttribute, SetValue ReplaceAttribute, XtL
 	/// RemoveAttributes, the context's C() output, xF callback and meta item.

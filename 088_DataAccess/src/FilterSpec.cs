@@ -1,7 +1,7 @@
 // FilterSpec, the driver's formula builder: ProviderConnection.GetFormulaBuilder gives its shared d, SelectBinder
 // its Instance, WrapperResultSet, StatementColumnResolver, ResultSetBuilder and AlterColumnDialect.cs build with one, and
-// JsonFormulaBuilder and MetadataFormulaFactory override its CreateFormula of a constant and of a function column. Ported
-// from 087's readable twin FormulaBuilder2: a parsed expression made a formula, each operand built before its parent, the
+// JsonFormulaBuilder and MetadataFormulaFactory override its CreateFormula of a constant and of a function column. It follows
+// 087's readable twin FormulaBuilder2: a parsed expression made a formula, each operand built before its parent, the
 // first matching kind winning. The functions are those that 088 holds formulas for, as 089's twin FormulaFactory builds the
 // same set: CASE as [operand, when1, then1, ..., else?] (CaseFormula with its WhenClauses), MOD, ABS and POWER, any other
 // name a formula of the function that the evaluation context resolves (FormulaBase2, 087's FunctionFormula); an interval

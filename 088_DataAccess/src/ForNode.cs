@@ -4,7 +4,7 @@ namespace DataAccess
 	/// The call keyword (mirorel:call; FirstElement, LastNode, ElseNode and FinallyElement take it as a parent, the keyword
 	/// factory ScriptExecutor makes it): runs a named operation with its in, out and meta items and, for each item the
 	/// operation gives out, runs its children between its first and last sections, else its else section when none came;
-	/// it can page the items, save them as a feed and write them through a feed formatter. Ported from 087's CallKeyword
+	/// it can page the items, save them as a feed and write them through a feed formatter. It follows 087's CallKeyword
 	/// (087_SqlFunctions/src/SqlFunctions/CallKeyword.cs; 090's CallKeyword the same steps) under 088's names, as 088's
 	/// enum keyword (EnumerateNode, 087's EnumerateKeyword) maps them: the operation is an IFeedSource that AttributeKeys.i
 	/// resolves (as RssFeedProcessor, 087's FeedCollector, resolves its own) and that gives its items to this keyword

@@ -74,7 +74,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// EXPR(expression) or EXPR(operator, left, right) (SqlFunctionResolver makes it where 087's FunctionResolver makes its
-	/// ExpressionFunction; ported from 087_SqlFunctions/src/SqlFunctions/ExpressionFunction.cs): an operator and two values
+	/// ExpressionFunction; following 087_SqlFunctions/src/SqlFunctions/ExpressionFunction.cs): an operator and two values
 	/// are combined as the engine combines an operation; else the text is evaluated as an expression (088's Expression).
 	/// </summary>
 	internal class ExprFunction : FunctionBase

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The proxy, firewall, timeout and retry options and the plain GET that VersionChecker's CheckRequest sets and sends on a
 	/// ProxyRequestBuilder, under the short names it calls: the same options in the same order as 087's HttpRequestBuilder
-	/// (Host.cs), which its twin reporter calls (XB/XX/d/XQ/XP/XF/s/i/z/XN/a/m/Xz/cX); ported from it.
+	/// (Host.cs), which its twin reporter calls (XB/XX/d/XQ/XP/XF/s/i/z/XN/a/m/Xz/cX).
 	/// </summary>
 	internal partial class HttpDownloader
 	{

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The pooled session's calls on its HTTP component, under the names HttpRequestConfig calls, ported from 090's
+	/// The pooled session's calls on its HTTP component, under the names HttpRequestConfig calls, following 090's
 	/// HttpExchange (D, o, q, Eq, P), which 089's ConnectionSession and 087's TestSession call in the same steps: f whether a
 	/// connection is held (an exchange went out on the shared client and it was not closed since), w whether no exchange is
 	/// running (Send runs to its end on the caller's thread, so between calls none is), U forgets the request (URL, options,

@@ -6,7 +6,7 @@ namespace DataAccess
 	/// same order: Xyc IsLatestVersion, XyF MatchesColumns (the table's columns are this layout's), Ks CreateVersion (the
 	/// handler of a table of this layout), XyL CreateTable, Xys DropTable, rL FindRow (the row of a REPLICATE statement and
 	/// its source and destination), XyA InsertRow, XyP UpdateRow. Its implementers StatusTableV1 to V4 and the row StatusRow
-	/// are ported from 087's in StatusTables.cs.
+	/// follow 087's in StatusTables.cs.
 	/// </summary>
 	internal interface IStatusTableVersion
 	{

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The match keyword (mirorel:match; ElseNode takes it as a parent): runs its children when its value matches its pattern,
-	/// exactly, as a glob ('*', '?') or as a regular expression found anywhere in the value, else its else branch. Ported from
+	/// exactly, as a glob ('*', '?') or as a regular expression found anywhere in the value, else its else branch. It follows
 	/// 087's MatchKeyword (087_SqlFunctions/src/MatchKeyword.cs), whose else branch is 088's ElseNode (087's ChildElement);
 	/// the glob is WildcardMatcher.MatchesCore.
 	/// </summary>

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The info keyword (mirorel:info; ScriptElement takes its FeedInfo, MirorelScriptRunner stops printing the text inside
-	/// it): ported from 087's InfoCommand (087_SqlFunctions/src/SqlFunctions/InfoCommand.cs): its known attributes and its
+	/// it): following 087's InfoCommand (087_SqlFunctions/src/SqlFunctions/InfoCommand.cs): its known attributes and its
 	/// inner text (the input, output and attr markup, text to the script parser) written back as the info's text that FeedInfo
 	/// reads; l its definition (Descriptor), f the info (GetOutput). It does nothing when run.
 	/// </summary>

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The stage of EquiJoinRule (src/EquiJoinRule.cs, which NormalizationPipeline.cs builds for FullOuterJoin), which no part of 088 holds:
 	/// A FULL JOIN B becomes SELECT * FROM ((A LEFT JOIN B) UNION (A RIGHT JOIN B)) q0, each branch with the query's
-	/// columns, filters and grouping, the outer query without them but with the order and paging of the union. Ported from 087's readable twin
+	/// columns, filters and grouping, the outer query without them but with the order and paging of the union. It follows 087's readable twin
 	/// FullJoinRewriter (087_SqlFunctions/src/SqlFunctions/ConcatColumnRewriter.cs) under 088's stage names
 	/// (NormalizationStage, TableAliasVisitor, CriteriaChecks.p: 087's SqlRewriteHelpers.AddJoin).
 	/// </summary>
@@ -79,7 +79,7 @@ namespace DataAccess
 	/// The stage of EquiInnerJoinRule (src/EquiInnerJoinRule.cs), which no part of 088 holds: in a chain of INNER or
 	/// NATURAL joins (no nested join), each equality of two columns of the WHERE clause that links a table to the first or
 	/// the previous one moves into that table's ON condition (used once); the other criteria stay in WHERE, those that
-	/// found no join after them. A WHERE with an OR keeps all its criteria. Ported from 087's readable twin
+	/// found no join after them. A WHERE with an OR keeps all its criteria. It follows 087's readable twin
 	/// JoinToConditionRewriter (087_SqlFunctions/src/SqlFunctions/ConcatColumnRewriter.cs) with SqlRewriteHelpers'
 	/// SplitCriteria and CombineConditions (087_SqlFunctions/src/SqlFunctions/SqlRewriteHelpers.cs), under 088's names.
 	/// </summary>

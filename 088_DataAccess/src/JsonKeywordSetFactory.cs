@@ -39,7 +39,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// An operation's context over a script run (the CacheContext that the engine hands out and casts to ListenerHost),
-	/// ported from 090's ScriptContext (OAuthClient.ScriptNodes.cs, 087's OperationContext): the run's current input, output and meta
+	/// following 090's ScriptContext (OAuthClient.ScriptNodes.cs, 087's OperationContext): the run's current input, output and meta
 	/// items when it is made; GetInputAt counts from 0 (AnalyticsRequestHandler reads the date ranges so); PushRow gives a copy
 	/// of the output item to the innermost receiver and empties the output; PutFlag and WriteLog push a row titled by the
 	/// name with the text as its description (090's PushItem(title, description): OAuthFlow's ERROR row, the file

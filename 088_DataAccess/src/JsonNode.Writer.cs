@@ -3,8 +3,8 @@ namespace DataAccess
 	partial class JsonNode
 	{
 		/// <summary>
-		/// Writes the node and its subtree as JSON text (JsonNodeTree.ToString: J("", buffer, indent) for each root); ported
-		/// from 089's readable twin JsonNode.WriteJson (its kinds Empty/Object/Array are ObjectNodeType/ArrayNodeType/
+		/// Writes the node and its subtree as JSON text (JsonNodeTree.ToString: J("", buffer, indent) for each root), following
+		/// 089's readable twin JsonNode.WriteJson (its kinds Empty/Object/Array are ObjectNodeType/ArrayNodeType/
 		/// StringNodeType here, as JsonNodeTree.SetIndexedNode reads them, and its parent is the annotation). An empty buffer
 		/// marks the root, written with no leading line break and no key.
 		/// </summary>

@@ -7,7 +7,7 @@ namespace DataAccess
 
 		/// <summary>
 		/// Sets the leaf at an XPath-like path ("a/b[2]/c", "/Row[n]" as "[n]" in row mode) to a value of a kind, making the
-		/// nodes on the way; ported from 089's readable twin XPathJsonBuilder.AddTypedValue (088's names: its RemovePath is
+		/// nodes on the way; following 089's readable twin XPathJsonBuilder.AddTypedValue (088's names: its RemovePath is
 		/// ClearPath, AddJsonValue AddDocumentNodes, AddIndexedNode SetIndexedNode, GetBaseName StripIndexer; its kinds
 		/// Empty/Object/Array are ObjectNodeType/ArrayNodeType/StringNodeType here, as SetIndexedNode reads them, and its
 		/// ParseJsonStrings and MergeDuplicates are keepEmpty and strictPaths, declared in the same order).

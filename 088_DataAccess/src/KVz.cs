@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The AutoCache rewrite of a query onto the cache tables' column names (QueryExecutionBase: o an alias rule, V a rename
-	/// rule, then Modify on the cloned parser). Ported from its twin 087's ColumnRuleModifier, which zJD runs at the same place
+	/// rule, then Modify on the cloned parser). It follows its twin 087's ColumnRuleModifier, which zJD runs at the same place
 	/// (AddAliasRule, AddRenameRule): each rule that matches a column where it stands rewrites it, in the order added.
 	/// </summary>
 	internal sealed class KVz : SqlModifier

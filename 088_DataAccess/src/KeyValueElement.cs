@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The include keyword (mirorel:include; ScriptElement reads a language include's language, b, and text, f): runs an
-	/// included script when no language is set, else gives the file's text. Ported from 087's IncludeTag
+	/// included script when no language is set, else gives the file's text. It follows 087's IncludeTag
 	/// (087_SqlFunctions/src/SqlFunctions/IncludeTag.cs); the script is read and parsed by MirorelScriptRunner (087's
 	/// ScriptRunner). 087's other two loaders are not had: a script kept in the request's data source (OpenLocalFile) and a
 	/// compiled script of the resource table (TryLoadResource), as 088's ExecutionContext holds neither; ParseNode has no

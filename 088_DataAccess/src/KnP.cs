@@ -5,7 +5,7 @@ namespace DataAccess
 	/// <summary>
 	/// The column metadata of a schema-only query, built one column at a time as the statement analyzer binds them
 	/// (QueryExecutionBase: new KnP(FlexibleSchema), l the join query's nullable override, n the PseudoColumns property, g the
-	/// first error, J the columns). Ported from its twin 087's ColumnMetaBuilder, which zJD runs at the same place: a pseudo or
+	/// first error, J the columns). It follows its twin 087's ColumnMetaBuilder, which zJD runs at the same place: a pseudo or
 	/// hidden column is dropped only when a wildcard brings it, a named column takes its alias; the pseudo columns listed for
 	/// the table are read with 088's PseudoColumnFilter (087's SqlMetadataHelpers.PseudoColumnsFor/MatchesPseudoColumn).
 	/// </summary>

@@ -21,7 +21,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The settings and object calls of the storage component, under the names ObjectStoreConnector and
-	/// GoogleStorageConnector call, ported from 089's twin (src/ODataProvider/LegacyBase.Storage.cs, over AWSSDK.S3) at the same
+	/// GoogleStorageConnector call, following 089's twin (src/ODataProvider/LegacyBase.Storage.cs, over AWSSDK.S3) at the same
 	/// steps of 087's S3TokenStore (HttpClientSession): D the bucket, E https, h/b/i/f/T the firewall (TUNNEL, SOCKS4,
 	/// SOCKS5), DD/Du/DG/Dx/Db/Dy/DK the proxy (its SSL type is .NET's own), Dh the time-out in milliseconds, DP the
 	/// service (AMAZON_S3 or GOOGLE_STORAGE), Df a setting "Name=value" (a name alone reads it back), q the EC2 instance's

@@ -7,7 +7,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// FileMaker over ODBC, which ConnectionFactory makes when MS.f(providerName) holds: 087's FileMakerDialect at
-	/// the same place of 087's DataAccessFactory, ported member for member over 088's ODBC back end (OdbcProvider, 087's
+	/// the same place of 087's DataAccessFactory, member for member, over 088's ODBC back end (OdbcProvider, 087's
 	/// OdbcDialect): column metadata comes from the FileMaker_Fields table instead of the ODBC catalog calls.
 	/// </summary>
 	internal class MS : OdbcProvider

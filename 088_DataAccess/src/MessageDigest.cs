@@ -4,8 +4,8 @@ using System.Text;
 namespace DataAccess
 {
 	/// <summary>
-	/// The digest component of ProviderHelpers.ComputeHash and the JAR profile's CheckDigest, held by no part, ported
-	/// from 090's twin HmacSigner (the same steps of ProviderUtilities.ComputeHash) over .NET's hashes: Pu the algorithm by
+	/// The digest component of ProviderHelpers.ComputeHash and the JAR profile's CheckDigest, held by no part, following
+	/// 090's twin HmacSigner (the same steps of ProviderUtilities.ComputeHash) over .NET's hashes: Pu the algorithm by
 	/// name (MD5, SHA1, SHA256, SHA384, SHA512, SHA3_256, SHA3_384, SHA3_512), Pe by code (0 SHA1 and 2 SHA-256, the two
 	/// codes CheckDigest gives for those names), Pc/U the input, PW whether the result is base64 text (false at every
 	/// caller), f the computing and S its result.

@@ -1,5 +1,5 @@
 // The ten metadata formulas MetadataFormulaFactory makes by the name of a formula column: 087's src/SqlFunctions/MetadataFormulas.cs
-// (ported there from 090's first-commit twins), under 088's names; sizes from 088's TypeNames as ModFormula takes them.
+// (following 090's twins there), under 088's names; sizes from 088's TypeNames as ModFormula takes them.
 using EvdeFen.Sql;
 
 namespace DataAccess

@@ -5,7 +5,7 @@ namespace DataAccess
 	/// <summary>
 	/// The SQLite back end over Microsoft.Data.Sqlite that ConnectionFactory makes when Mg.f(providerName) holds: 087's
 	/// SqliteDialect, at the same place of 087's DataAccessFactory (after SingleStore, before the C# SQLite client, 088's
-	/// SqliteProvider, from which it derives as 087's derives from SqliteDatabaseProvider), ported member for member.
+	/// SqliteProvider, from which it derives as 087's derives from SqliteDatabaseProvider), member for member.
 	/// </summary>
 	internal sealed class Mg : SqliteProvider
 	{

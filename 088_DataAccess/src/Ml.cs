@@ -6,7 +6,7 @@ namespace DataAccess
 	/// <summary>
 	/// DB2 over IBM's own ADO.NET provider (IBM.Data.DB2), which ConnectionFactory makes when Ml.w(providerName) holds: 087's
 	/// Db2MetadataAdapter, at the same place of 087's DataAccessFactory (right after the CData DB2 back-end, 088's
-	/// Db2Provider). Ported are the members that make it that back-end: the name check, the provider, its connection string,
+	/// Db2Provider). Held here are the members that make it that back-end: the name check, the provider, its connection string,
 	/// the INDEXOF rewrite, its capabilities and the single catalog named after the connected database; 088's base already
 	/// reads the identifier-case properties as the twin's CreateRebuildOptions does, and the metadata readers are the base's.
 	/// </summary>

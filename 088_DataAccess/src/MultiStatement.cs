@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// Several statements of one command text run one after the other (StatementFactory's CreateStatement when the text
-	/// parses to more than one statement): ported from 087's MultiStatement, under 088's QueryExecutor names (087's
+	/// parses to more than one statement): following 087's MultiStatement, under 088's QueryExecutor names (087's
 	/// ParseMode/GetCommandTimeout is 088's MaxRows/GetMaxRows, ExecutionMode/GetExecutionMode its Timeout/GetTimeout,
 	/// GetFetchSize the flags of GetDefaultTimeout, ExecuteQuery2 Execute, CloseStatement Close, CheckCancelled Cancelled).
 	/// The first statement runs on Execute; each NextResult of its result set closes the current one and runs the next.

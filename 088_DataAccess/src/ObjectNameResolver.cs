@@ -8,7 +8,7 @@ namespace DataAccess
 	/// The stage of ResolveObjectNamesRule (src/ResolveObjectNamesRule.cs), which no part of 088 holds: a table named
 	/// without its catalog or schema gets them from the metadata (its tables, else its views; a name found more than
 	/// once is ambiguous, one found nowhere stays as written), through unions, joins, nested joins, nested queries and the
-	/// SELECT of an INSERT, UPDATE or DELETE; without metadata nothing is filled in. Ported from 087's readable twin
+	/// SELECT of an INSERT, UPDATE or DELETE; without metadata nothing is filled in. It follows 087's readable twin
 	/// TableInfoResolver (087_SqlFunctions/src/SqlFunctions/TableInfoResolver.cs) under 088's names (NormalizationStage,
 	/// TableAliasVisitor, CriteriaChecks.C: 087's SqlRewriteHelpers.ReplaceJoin).
 	/// </summary>

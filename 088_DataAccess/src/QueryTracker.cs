@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The null and empty value handling of batched INSERT and UPDATE values, held by no part of 088: ported from its
+	/// The null and empty value handling of batched INSERT and UPDATE values, held by no part of 088: following its
 	/// readable twin 087's BatchValidator, whose GetBatchFlags and ApplyNullPolicy the callers use here in the same places
 	/// (087's ProviderConnection2 sets the bulk manager's page sizes 1 and 2 from GetBatchFlags as 088's ProviderConnection does
 	/// from Y; InsertCommand and KeyedUpdateCommand pass each value through ApplyNullPolicy as InsertCommand2 and UpdateCommand2

@@ -5,7 +5,7 @@ namespace DataAccess
 	/// <summary>
 	/// Vertica over its own ADO.NET provider (Vertica.Data.VerticaClient), which ConnectionFactory makes when Rt.f(providerName)
 	/// holds: 087's VerticaMetadataProvider, at the same place of 087's DataAccessFactory (after Synapse, before SQL Anywhere).
-	/// Ported are the members that make it that back-end: the name check, the provider, its quoting, the catalog and schema
+	/// Held here are the members that make it that back-end: the name check, the provider, its quoting, the catalog and schema
 	/// queries and the names they read; the metadata readers are the base's.
 	/// </summary>
 	internal class Rt : RealDbDataAccess

@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 namespace DataAccess {
   /// <summary>
   /// sys_identity (MetadataDataAccess.cs's system table lookup makes it as SEH): the rows the last insert, update, delete or upsert
-  /// reported, one Id, Batch, Operation and Message each. Ported from 087's IdentityTable (LocalInfoConnect.cs) in 088's
+  /// reported, one Id, Batch, Operation and Message each. It follows 087's IdentityTable (LocalInfoConnect.cs) in 088's
   /// names: 087's evaluator context is the connection's ResultSetState (GetEventHub: the table, parser, result name and
   /// results of the last statement), whose LoadLastResults reads the LastResultInfo table that 087 reads when it holds none.
   /// </summary>

@@ -5,7 +5,7 @@ namespace DataAccess
     /// <summary>
     /// sys_connection_props and sys_connection_properties (MetadataDataAccess.cs's system table lookup makes them as SEI): the
     /// connection properties of a platform's catalog (ProviderSettings.GetStoreHandle, "ado" by default) with their values,
-    /// sensitive ones masked. Ported from 087's ConnectionPropertiesTable (engine_metadata_tables.cs) under 088's names:
+    /// sensitive ones masked. It follows 087's ConnectionPropertiesTable (engine_metadata_tables.cs) under 088's names:
     /// IsLicenseProperty is IsInternalProperty (rtk, oemkey), the sensitive and masked lists are IsMaskedConnectionProperty's
     /// secret keys and IsEncryptedProperty's password keys, GetInValues is GetFilterValues.
     /// </summary>

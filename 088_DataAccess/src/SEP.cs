@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess {
   /// <summary>
   /// sys_querystats (MetadataDataAccess.cs's system table lookup makes it as SEP): the cache and replicate statements running on
-  /// the registry (TempTableManager, 087's ConnectionRegistry), filtered by Id and ConnectionId. Ported from 087's
+  /// the registry (TempTableManager, 087's ConnectionRegistry), filtered by Id and ConnectionId. It follows 087's
   /// QueryStatsTable (LocalInfoConnect.cs) in the names of 088's MetadataTable.
   /// </summary>
   internal sealed class SEP : MetadataTable {

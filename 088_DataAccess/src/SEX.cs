@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess {
   /// <summary>
   /// sys_syncstatus (MetadataDataAccess.cs's system table lookup makes it as SEX): the status rows of the REPLICATE statements, of
-  /// all or of the one a Query filter names. Ported from 087's SyncStatusTable (LocalInfoConnect.cs) over 088's
+  /// all or of the one a Query filter names. It follows 087's SyncStatusTable (LocalInfoConnect.cs) over 088's
   /// ReplicateStatusTable (087's SyncStatusStore, DataAccess.ReplicateStatus.cs); its rows are written by position, not by name.
   /// </summary>
   internal sealed class SEX : MetadataTable {

@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 namespace DataAccess {
   /// <summary>
   /// sys_sqlinfo (MetadataDataAccess.cs's system table lookup makes it as SEq): the SQL capabilities of the connection, one NAME and
-  /// VALUE row each, filtered by a single NAME or VALUE condition. Ported from 087's SqlInfoTable in the names of 088's
+  /// VALUE row each, filtered by a single NAME or VALUE condition. It follows 087's SqlInfoTable in the names of 088's
   /// MetadataTable and ProviderConnection (GetStringOption, GetBoolOption, GetDbOptionStringArray, IsFeatureEnabled).
   /// </summary>
   internal sealed class SEq : MetadataTable {

@@ -32,7 +32,7 @@ namespace DataAccess
 
 	internal static partial class TypeNames
 	{
-		/// <summary>A procedure parameter from its script row, ported from 087's SqlMetadataHelpers.CreateProcedureParameter
+		/// <summary>A procedure parameter from its script row, following 087's SqlMetadataHelpers.CreateProcedureParameter
 		/// at the same call: direction IN/INPUT 1, INOUT 2, OUT/OUTPUT 4, RESULT_COLUMN 6, else 0; a blank type is string.</summary>
 		public static EvdeFen.Sql.SpParameterInfo x(string catalog, string schema, string procedure, string name, string direction, bool isNullable, bool isRequired, string dataType, string columnSize, string scale, string description, int ordinal, ItemList2<string> extraInfo)
 		{
@@ -51,7 +51,7 @@ namespace DataAccess
 			return new EvdeFen.Sql.SpParameterInfo(ordinal, "[" + catalog + "][" + schema + "][" + procedure + "][@" + name + "]", catalog, schema, procedure, name, kind, code, sizes[0], sizes[1], sizes[2], isNullable, isRequired, f(code), description, extraInfo);
 		}
 
-		/// <summary>Whether a table's schema file must be generated, ported from 089's twin GetSchemaState: a table
+		/// <summary>Whether a table's schema file must be generated, following 089's twin GetSchemaState: a table
 		/// .rsd at the location or among the scripts is up to date, else the generic column or data script decides.</summary>
 		public static SchemaCheckResult b(string location, LookupCache scripts, string tableName)
 		{

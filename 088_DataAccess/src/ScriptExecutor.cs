@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// The keyword factory of the script engine (ScriptElement, ElseNode, FinallyElement, FirstElement, LastNode and
 	/// MirorelScriptRunner call b on a node, or on its parent before they check it): makes the keyword of a parsed element
-	/// and keeps it on the node (jve). Ported from 087's KeywordFactory.CreateKeyword (087_SqlFunctions/src/KeywordFactory.cs),
+	/// and keeps it on the node (jve). It follows 087's KeywordFactory.CreateKeyword (087_SqlFunctions/src/KeywordFactory.cs),
 	/// in its order, over the keywords 088 holds; a node that has its keyword already gives null, a name without the mirorel,
 	/// api or arc prefix or of no keyword held is refused, and a parent that takes children (IVisitor, 087's ICondition2) is
 	/// handed the node.

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The script parser (MirorelScriptRunner.ParseScript feeds it the script in parts, U, and reads its tree, J and jug):
 	/// reads a script as it is fed, builds its element tree (ParseNode, attributes as AttributeEntry) and tells its
-	/// handler (IScriptWriter) of each tag, text, comment and instruction. Ported from 090's ParseContext
+	/// handler (IScriptWriter) of each tag, text, comment and instruction. It follows 090's ParseContext
 	/// (090_OAuthClient/added/Script/ParseContext.cs), whose handler ScriptParserBase has IScriptWriter's members in the same
 	/// order and shapes (nyA AppendText, nys AppendLine, LQ AddColumn the end tag, nyf RemoveItem, Gs SetValueAt, Gf SetValues,
 	/// nyG ClearBuffer, nyh FlushWrites, nyX CommitChanges, GG RenameItem, Ln AddIndex the start tag, Gh SetOwner), under the

@@ -12,7 +12,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The case keyword (mirorel:case, a child of select only): matches the select's value exactly, as a glob or as a regular
-	/// expression, and runs its children. Ported from 087's CaseKeyword (087_SqlFunctions/src/SqlFunctions/CaseKeyword.cs)
+	/// expression, and runs its children. It follows 087's CaseKeyword (087_SqlFunctions/src/SqlFunctions/CaseKeyword.cs)
 	/// under 088's names as IfNode ports 087's MatchKeyword (the glob is WildcardMatcher.MatchesCore).
 	/// </summary>
 	internal sealed class CaseElement : IMatchCase
@@ -171,7 +171,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The default branch of a select (mirorel:default, a child of select only; the select takes it out of its children and
-	/// runs it when no case matched). Ported from 087's DefaultBlock (087_SqlFunctions/src/SqlFunctions/DefaultBlock.cs).
+	/// runs it when no case matched). It follows 087's DefaultBlock (087_SqlFunctions/src/SqlFunctions/DefaultBlock.cs).
 	/// </summary>
 	internal sealed class OtherwiseElement : IQueryHandler
 	{

@@ -10,7 +10,7 @@ namespace DataAccess
 	/// own, is folded into the outer SELECT when it can be (one table, no DISTINCT, window function or UNION, limits and
 	/// ORDER BY on one side only, ...), its select items put for the outer references to them, its WHERE, HAVING, GROUP BY,
 	/// ORDER BY and limits joined to the outer ones; a FROM sub-query that cannot be folded throws, a joined one is
-	/// skipped with its error kept. Ported from 087's readable twin QueryNormalizer (087_SqlFunctions/src/SqlFunctions/
+	/// skipped with its error kept. It follows 087's readable twin QueryNormalizer (087_SqlFunctions/src/SqlFunctions/
 	/// QueryNormalizer.cs) with its SubQueryColumnRewriter and OuterColumnRewriter, under 088's names (NormalizationStage,
 	/// TableAliasVisitor, CriteriaChecks a/C/p for RewriteExpression/ReplaceJoin/AddJoin, SqlNames.NamesEqual).
 	/// </summary>
@@ -412,7 +412,7 @@ namespace DataAccess
 	/// EXISTS (SELECT ...) conditions, under AND and a NOT of one, becomes joins of the main table with the sub-query's table
 	/// (LEFT SEMI for the semi/anti-join options, LEFT ANTI under NOT, INNER when both compared columns are the only key
 	/// of their tables or for CriteriaWithSubQuery), the sub-query's WHERE and limits taken over; a sub-query that
-	/// aggregates, groups or reads no source table throws. Ported from 087's readable twin SemiJoinNormalizer
+	/// aggregates, groups or reads no source table throws. It follows 087's readable twin SemiJoinNormalizer
 	/// (087_SqlFunctions/src/SqlFunctions/SemiJoinNormalizer.cs) with its ColumnTableQualifier and SqlRewriteHelpers'
 	/// CanJoinAll, under 088's names.
 	/// </summary>

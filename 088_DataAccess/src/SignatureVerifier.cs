@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The PKCS #7 signature of a JAR (its .RSA or .DSA block) over BouncyCastle's CMS (JarProfileReader.cs's GetSignerInfo
-	/// and VerifySignatureFile; ported from 087's CertificateManager, src/SqlFunctions/JarToolkit.cs, which 087's JarProfile calls at the same
+	/// and VerifySignatureFile; following 087's CertificateManager, src/SqlFunctions/JarToolkit.cs, which 087's JarProfile calls at the same
 	/// places): f("SignerCertsThumbprint=" + the block in Base64) gives the thumbprints (SHA-1, hex) of the certificates the
 	/// block carries, one a line; f("VerifyMessageSignature=" + the .SF file in Base64 + "," + the block in Base64) verifies
 	/// the detached signature of that file and throws when it does not verify; U() then gives the signer's thumbprint.

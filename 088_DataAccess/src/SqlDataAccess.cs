@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// SqlDataAccess: the outer data access of the engine's chain, put around DataAccessBase3 (ExtraInfoFormatter,
-	/// TableFunctionAccess, AppConfig.V). Ported from its readable twin 087's DataAccessWrapper (as 089's Pdn): every call
+	/// TableFunctionAccess, AppConfig.V). It follows its readable twin 087's DataAccessWrapper (as 089's Pdn): every call
 	/// goes to the next access; a SELECT is rewritten first (HAVING aliases, select-list aliases, functions the source does
 	/// not evaluate, empty columns: SqlDataAccess.Modifiers.cs) and its result is read back through the statement's
 	/// columns (ResultSetBuilder.ApplyFilter, 087's ApplyOrder); a SELECT of constants and no table is answered here, and a

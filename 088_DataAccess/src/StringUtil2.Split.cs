@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	internal static partial class StringUtil2
 	{
-		/// <summary>E(text, separators, trim, keepEmpty): the text split at any one character of separators, ported from
+		/// <summary>E(text, separators, trim, keepEmpty): the text split at any one character of separators, following
 		/// its readable twin, 087's StringHelper.Split(text, separators, trim, keepEmpty) (EvdeFen.Sql, internal there), which
 		/// its callers here call the same way (the TLS group lists at ",", trimmed, no empty pieces; SftpFileSystem an IPv6
 		/// address at ":" with its empty groups kept). Null or empty text gives none; a trailing separator gives no last empty

@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// sys_tableTypes (MetadataDataAccess.cs's system table lookup makes it as SEW): one row per table type and one per view type
-	/// of the connection's table type extension, TABLE and VIEW without one. Ported from 087's TableTypesTable
+	/// of the connection's table type extension, TABLE and VIEW without one. It follows 087's TableTypesTable
 	/// (engine_metadata_tables.cs), in the names of 088's MetadataTable (InitializeColumns, QueryRows, ...).
 	/// </summary>
 	internal sealed class SEW : MetadataTable

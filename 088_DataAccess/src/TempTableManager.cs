@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The registry of running cache and replicate statements, held by no part of 088: ported from its readable twin
+	/// The registry of running cache and replicate statements, held by no part of 088: following its readable twin
 	/// 087's ConnectionRegistry, which its callers use at the same places under readable names: CacheStatementExecutor and
 	/// ReplicateCommand take an id for their executor (GetOrRegisterId: 088's CreateName and f(executor, time)) and enable it
 	/// (SetEnabled(id, true): Register, Y), KillStatement disables it (SetEnabled(id, false): StatementR's CancelQuery), the

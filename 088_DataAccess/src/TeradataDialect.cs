@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
     /// <summary>
-    /// TeradataDataAccess's dialect, ported from 087's CustomSqlDialect (TeradataProvider builds its statements with it at
+    /// TeradataDataAccess's dialect, following 087's CustomSqlDialect (TeradataProvider builds its statements with it at
     /// the same place): double-quoted identifiers, its own RENAME TABLE, RENAME column, column definition and PRIMARY KEY text.
     /// </summary>
     internal class TeradataDialect : EvdeFen.Sql.Dialect

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The two numeric kinds of the engine's type codes that InsertCommand2's check of a number literal reads
-	/// together and SqlQueryEvaluator2's key literal reads alone, ported from 089's twin (EdmTypeMapper.g and X at the same
+	/// together and SqlQueryEvaluator2's key literal reads alone, following 089's twin (EdmTypeMapper.g and X at the same
 	/// check of its InsertCommand): b the integer types (Byte 2, Int16 10, Int32 11, Int64 12, SByte 14, UInt16 18,
 	/// UInt32 19, UInt64 20), J the other types that hold a number (Currency 4, Decimal 7, Double 8, Single 15, VarNumeric 21).
 	/// </summary>

@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The metadata helpers of the driver (type names and codes, the sys_ tables, the table kinds), held by no part of
-	/// 088: ported from 087's readable twin SqlMetadataHelpers, whose members its callers call at the same places
+	/// 088: following 087's readable twin SqlMetadataHelpers, whose members its callers call at the same places
 	/// (f/GetTypeName/GetName CodeToTypeName in the same messages and type listings, a TypeNameToCode after CAST's
 	/// normalisation, o GetBinaryTypeCode of a schema column, M GetBaseTableName, k IsConnectionSystemTable (088's schema
 	/// GoogleAnalytics where 087's has Connect) and IsSystemTable, i IsKnownSystemTable, g IsDualTable, O EmptyForeignKeys, jfs/BaseTimeTicks UnixEpochTicks, F CreateColumn).

@@ -7,7 +7,7 @@ namespace DataAccess
 	/// <summary>
 	/// The HTTP test log (OAuthFlow sends the OAuth verifier through it): one entry per exchange in the test file of a
 	/// ResponseValidationOptions, a header line of " | "-separated options and the text blocks that its line ranges point at.
-	/// Ported from 090's ValidationRecorder (090_OAuthClient/src/ValidationRecorder.cs; 087's ValidationLogBuilder the same
+	/// It follows 090's ValidationRecorder (090_OAuthClient/src/ValidationRecorder.cs; 087's ValidationLogBuilder the same
 	/// steps), whose TestOptions has 088's layout field for field: OptionalFlag(Two) expectSuccess/expectFailure, TestName
 	/// testFileSource, Note sourceUrl (the sent headers, 087's RequestBody, where 090 keeps its own t), ReservedSetting
 	/// testFileKey (the request text), ReservedSettingTwo testFileLabel (the received headers), Output extraOptions (the

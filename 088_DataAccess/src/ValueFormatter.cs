@@ -1,5 +1,5 @@
 // The default formatter libraries of the script language that FormatterCall (Values.cs) makes, held by no part of
-// 088: ported from 087's readable twins, AttributeFunction ([item.attr], the value of an attribute), ItemTableFormatter
+// 088: following 087's readable twins, AttributeFunction ([item.attr], the value of an attribute), ItemTableFormatter
 // ([_feed], the items of a feed as an HTML page of tables) and ItemAttributesFunction ([item.*], an item's attributes as an
 // HTML table), over MirorelItemView's names (GetNames, GetValue, GetValueCount, GetValueAt) and StringUtil.aL (XML
 // escape, SecurityElement.Escape) where 087 calls MirorelUtils.EscapeXml; 087's errors of the evaluation are

@@ -1,5 +1,5 @@
-// The formulas of a value, a column and a sub-query that FilterSpec builds, held by no part of 088: ported from
-// 087's readable twins ValueFormula.cs, ColumnFormula.cs and SubQueryFormula.cs (089's FormulaFactory ports the same), a
+// The formulas of a value, a column and a sub-query that FilterSpec builds, held by no part of 088: following
+// 087's readable twins ValueFormula.cs, ColumnFormula.cs and SubQueryFormula.cs (089's FormulaFactory holds the same), a
 // value's sizes by ColumnSizing.a as FormulaBase2 reads them.
 using EvdeFen.Sql;
 

@@ -1,5 +1,5 @@
 // XmlPathParser, the XML document that XmlPathEnumerator (DataAccess.CrossApply.cs, the CROSS APPLY reader of an XML column) walks by
-// paths, held by no part of 088: ported from 089's twin XmlDocumentReader (089's added/Runtime/XmlDocumentReader.cs,
+// paths, held by no part of 088: following 089's twin XmlDocumentReader (089's added/Runtime/XmlDocumentReader.cs,
 // written for 089's XmlPathReader, which calls it at the same places) under XmlPathEnumerator's names: f(true) reads the text
 // as a document, V gives the text, C() ends it (it is then read; a malformed text throws). M(path) moves to a node when it
 // exists: "/" starts at the document (its first step is the root element), a path without it is read from the current node;
