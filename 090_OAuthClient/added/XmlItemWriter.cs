@@ -1,5 +1,5 @@
 // XmlItemWriter, the XML writer of JsonItemParser (an element tree built from paths "a/b[1]/c@id" with values, written as XML),
-// held by no part of 090: ported from its readable twin 088's XPathXmlWriter (src/XPathXmlWriter.cs), with the short names
+// held by no part of 090: following its readable twin 088's XPathXmlWriter (src/XPathXmlWriter.cs), with the short names
 // JsonItemParser calls at the end (Y clears, j the XML declaration, o the Row mode, r adds a path and its value).
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Ported from 088's XmlElementNode (src/XmlElementNode.cs, DataAccess) under a name of its own (090's XmlElementNode is the path
+// It follows 088's XmlElementNode (src/XmlElementNode.cs, DataAccess) under a name of its own (090's XmlElementNode is the path
 // tree of XmlStreamFlatten), the element of the XML that XmlItemWriter builds (its JSON twin is EmptyMarker, whose empty-name marker it shares).
 using System;
 using System.Collections.Generic;

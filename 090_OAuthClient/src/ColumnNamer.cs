@@ -2,7 +2,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The local name of a JSON or XML path, for the key and id columns of the relational readers (JsonStreamIndexed;
-	/// ported from its readable twin, 088's PathNames, which 088's JsonToXmlHandler calls at the same places): the last
+	/// following its readable twin, 088's PathNames, which 088's JsonToXmlHandler calls at the same places): the last
 	/// step of the path; when that step is the wildcard of an array's items (JsonStreamCore.PercentMarker, "%") and
 	/// skipWildcard is set, the step before it, followed by separator + "child" when appendSuffix is set.
 	/// </summary>

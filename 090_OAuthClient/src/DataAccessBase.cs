@@ -1,7 +1,7 @@
-// 087's RealDbDataAccessBase (SqlFunctions/RealDbDataAccessBase.cs) and ReplicationDataAccess, ported under the names
+// 087's RealDbDataAccessBase (SqlFunctions/RealDbDataAccessBase.cs) and ReplicationDataAccess, under the names
 // the subclasses here call (src/DataAccessBase.ShortNames.cs maps them): the settings, the names and the opening
 // and closing of the cache database's connection (the type mappings and the query modifier are in TypeMapping.cs). The
-// rest of 087's base (its statements, metadata readers and merges) comes as the subclasses that call it come in.
+// rest of 087's base (its statements, metadata readers and merges) is not held here.
 using System;
 using System.Data;
 using System.Data.Common;

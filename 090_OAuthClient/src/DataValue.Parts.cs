@@ -5,7 +5,7 @@ using System;
 namespace OAuthClient
 {
 	// What src/DataValue.cs (the typed values of the driver's own comparisons and arithmetic) calls and no part holds,
-	// written after its readable twin 087's DataValue.cs with Critaria.cs: its date value DateTimeValue is the driver's
+	// following its readable twin 087's DataValue.cs with Critaria.cs: its date value DateTimeValue is the driver's
 	// DateParser (the same members: N the ticks, Ek the kind, 2 a time, EG/Et/EI/Eq the time of day), named by the alias
 	// above.
 

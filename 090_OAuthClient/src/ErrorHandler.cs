@@ -5,7 +5,7 @@ using System.Xml;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The error reader of an HTTP answer of 400 or more (held by no part; ported from its readable twin 087's
+	/// The error reader of an HTTP answer of 400 or more (held by no part; following its readable twin 087's
 	/// ResponseParser): made with the answer's content type (its charset; JSON or XML, any other form is not read)
 	/// and the request settings' error code paths, error message paths and retry rules. r takes the body as it comes
 	/// (the parts are joined until they make a whole document): the code paths' values go first as "[code] ", the

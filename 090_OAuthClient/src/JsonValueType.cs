@@ -3,7 +3,7 @@ using System.Collections;
 namespace OAuthClient
 {
 	/// <summary>
-	/// An element of the JSON tree that XPathTreeBuilder builds from paths (held by no part of 090; ported from its
+	/// An element of the JSON tree that XPathTreeBuilder builds from paths (held by no part of 090; following its
 	/// readable twin, 089's JsonElement, under XPathTreeBuilder's names): a name (q, E), a value (B, c), a kind (l, M:
 	/// v a string, written quoted and escaped, 0; r raw, 1; 2 text; w empty, 3, the default; t an object, 4; P an array,
 	/// 5) and children (N, u, S adds one, k drops them). Y writes it as JSON: the first element written into an empty

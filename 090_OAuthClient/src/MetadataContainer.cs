@@ -6,7 +6,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The metadata of one connection key that MemoryMetadataStorage keeps in memory, written after its readable twin, 087's
+	/// The metadata of one connection key that MemoryMetadataStorage keeps in memory, following its readable twin, 087's
 	/// SchemaMetadataCache (src/SqlFunctions/SchemaMetadataCache.cs), under the short names the storage calls. Catalogs,
 	/// schemas, tables, procedures and functions stand in the catalog tree (CatalogRouter, CatalogEntry, SchemaEntry and
 	/// TypeGroup, 087's CatalogManager, CatalogNode, SchemaNode and TableTypeNode; ConnectionSettings is 087's ObjectStates,

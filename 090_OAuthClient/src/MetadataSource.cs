@@ -8,7 +8,7 @@ namespace OAuthClient
 	/// <summary>
 	/// The scripts of a connection and their runs (the request context of DataAccessBase2, after 087's
 	/// MetadataCacheManager): a script is looked up by name (u) on disk in the connection's Location (ith), among the
-	/// driver's embedded scripts (l, ResourceProvider: the first commit holds none for REST) or on the server (x: a
+	/// driver's embedded scripts (l, ResourceProvider: the repo holds none for REST) or on the server (x: a
 	/// REST connection has no server-side scripts); the scripts are listed (r), parsed (t), described by their info block
 	/// (P), and run in a script context made for a request (CreateContext), which holds the connection, the data access,
 	/// the statement, the query and its parameters and the request's inputs, and gives its items to a ResultCollector.

@@ -61,7 +61,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The key names of the driver's metadata (ported from 087's SqlMetadataHelpers: BuildPrimaryKeyName,
+	/// The key names of the driver's metadata (following 087's SqlMetadataHelpers: BuildPrimaryKeyName,
 	/// BuildForeignKeyName, EmptyForeignKeys): d no foreign keys; l a primary key's name "PK[_catalog][_schema]_table_column";
 	/// E a foreign key's name "FK[_catalog][_schema]_table_column_REF[_catalog][_schema]_table_column" (catalogs and
 	/// schemas only when the engine options SupportsMultipleCatalogs/SupportsMultipleSchemas say so); a name of 128

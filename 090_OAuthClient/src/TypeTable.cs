@@ -171,7 +171,7 @@ namespace OAuthClient
 		public int Tn(int type, int size, bool key) { return this.GetColumnSize(type, size, key); }
 	}
 
-	/// <summary>The driver's embedded scripts for a schema (after 087's ScriptRegistry.ForConnection): the first commit holds none for REST.</summary>
+	/// <summary>The driver's embedded scripts for a schema (after 087's ScriptRegistry.ForConnection): the repo holds none for REST.</summary>
 	internal sealed partial class ResourceProvider
 	{
 		public static ResourceProvider Create(string schema) { return new ResourceProvider(); }

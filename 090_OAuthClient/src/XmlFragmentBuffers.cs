@@ -1,4 +1,4 @@
-// Ported from 088's ElementCursor and ElementStack (src/ElementCursor.cs, src/ElementStack.cs, DataAccess), the fragment
+// It follows 088's ElementCursor and ElementStack (src/ElementCursor.cs, src/ElementStack.cs, DataAccess), the fragment
 // builders of its XmlStreamAggregate; 090's XmlStreamAggregate calls them GroupTracker and NodeBuffer under short names
 // (the calls line up one for one with 088's: l IsEmpty/Reset, r ContainsName/IsTopEmpty, M Push/Count, ...).
 using System.Collections.Generic;

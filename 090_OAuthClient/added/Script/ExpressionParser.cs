@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace OAuthClient
 {
-	// The expression evaluator of the if keyword's exp attribute, ported from its twin in 087
+	// The expression evaluator of the if keyword's exp attribute, following its twin in 087
 	// (src/SqlFunctions/SqlFunctions.LoggingAndExpressions.cs: ExpressionParser, its nodes, ExpressionTokenizer and ExpressionException),
 	// with the names that this driver's callers use (r: parse, c: evaluate).
 	abstract class ExpressionParser

@@ -3,7 +3,7 @@ using MelmeTro;
 
 namespace OAuthClient
 {
-	// The set keywords that ContextRegistry builds and that no part of 090 holds, written after their twins of 087
+	// The set keywords that ContextRegistry builds and that no part of 090 holds, following their twins of 087
 	// (src/SqlFunctions/symbols.SetNode.cs and symbols.SetContextNode.cs), which 087's KeywordFactory tests in the
 	// same places: set (ScriptValueBlock) and setc (SetcKeyword).
 
