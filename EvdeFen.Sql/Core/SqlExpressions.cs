@@ -138,7 +138,7 @@ namespace EvdeFen.Sql
 	}
 
 	/// <summary>* or table.*: every column of the tables (or of the one table).</summary>
-	// a SqlGeneralColumn: the first-commit planners test for "*" inside their SqlGeneralColumn branch (087 SelectPlanner, 088 SelectBinder, 088's NormalizationPipeline.cs "is SqlGeneralColumn && !(is SqlWildcardColumn)")
+	// a SqlGeneralColumn: the planners test for "*" inside their SqlGeneralColumn branch (087 SelectPlanner, 088 SelectBinder, 088's NormalizationPipeline.cs "is SqlGeneralColumn && !(is SqlWildcardColumn)")
 	public class SqlWildcardColumn : SqlGeneralColumn
 	{
 		public SqlWildcardColumn() : base("*") { }

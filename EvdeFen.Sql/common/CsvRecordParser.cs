@@ -5,7 +5,7 @@ namespace EvdeFen.Sql
 {
 	/// <summary>
 	/// The drivers' CSV reader, once for 087 (CsvParser, src/SqlFunctions/CsvParser.cs) and 089 (CsvWriter), each a map of its callers' names and
-	/// value sink onto it; a port of 090's first-commit src/CsvParser.cs (090 compiles its own), with what the callers reach
+	/// value sink onto it; a counterpart of 090's src/CsvParser.cs (090 compiles its own), with what the callers reach
 	/// of it. It is written to (WriteString; the drivers' WriteCharRange in common/CsvRecordParser.Range.cs; a record may run
 	/// over two pieces) and closed (CloseText: a
 	/// record under way is finished, a quote left open is an error); each value goes to OnValue, each record's end to

@@ -4,7 +4,7 @@ using System.Data;
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// The drivers' type-name table, once for 088 (TypeNames) and 090 (TimeConstants), as 087's first-commit
+	/// The drivers' type-name table, once for 088 (TypeNames) and 090 (TimeConstants), as 087's
 	/// SqlMetadataHelpers holds it: a type name to the engine's type code (System.Data.DbType's) and back, the binary kind
 	/// of a type name, the known sys_ tables and a table's name without its #Cache/#Deleted/#Temp suffix. anyCase: names
 	/// compared without case (090), else as written (087, 088).

@@ -36,7 +36,7 @@ namespace EvdeFen.Sql
 	{
 		/// <summary>
 		/// A WITH clause as its common table expressions: 087 reads GetWithClause as the clause's tables, 088's and 089's
-		/// first-commit code (CteInliner, RecursiveCteValidation, StatementAnalyzer) as SqlCommonTableExpressions; a table of
+		/// code (CteInliner, RecursiveCteValidation, StatementAnalyzer) as SqlCommonTableExpressions; a table of
 		/// the clause is the same name over the same query. None stays none.
 		/// </summary>
 		public static implicit operator SqlCollection<SqlCommonTableExpression>(SqlCollection<T> items)

@@ -1,7 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// The token forms that 089's first-commit tokenizer (ODataProvider.SqlTokenizer) names: the value
+	/// The token forms that 089's tokenizer (ODataProvider.SqlTokenizer) names: the value
 	/// before the kind in its constructors, the anonymous parameter "?" (a parameter, as the engine's
 	/// tokenizer reads it), the ODBC escape's "{" and "}" under their own kinds, and the keyword test.
 	/// </summary>
