@@ -3,7 +3,7 @@ using MyPersistance.FW.Persistance.Classe;
 using MyPersistance.FW.Persistance.Interface;
 using VelmeRex.BI.Classe.DTO;
 
-// Persistence keys of the Center report DTOs, written from their callers: each property key is the ProprieteAutomatized
+// Persistence keys of the Center report DTOs: each property key is the ProprieteAutomatized
 // Cle of its property, each class key the Cle under which CenterReportBaseDTO.CreerAndChargerCenterReportDepuisCle
 // builds the report.
 namespace VelmeRex.BI.Classe.DTO

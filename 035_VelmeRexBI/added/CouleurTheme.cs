@@ -11,7 +11,7 @@ namespace VelmeRex.BI.Classe.Theme
 
     /// <summary>
     /// A colour of a theme (palette, trend, complementary or independent colour) with its number in its kind;
-    /// written from its callers (palettes, themes, swatches), saved and copied like CouleurNuancier.
+    /// used by palettes, themes and swatches, saved and copied like CouleurNuancier.
     /// </summary>
     [DebuggerDisplay("{TypeCouleur} {Numero} - {Couleur}")]
     public sealed class CouleurTheme : IEquatable<CouleurTheme>, ICopyable, IEnregistrable

@@ -1,4 +1,4 @@
-// Enums of the Center DTOs (namespace VelmeRex.BI.Classe.DTO.Enum), written from the DTOs that use them. Where the DTO enum
+// Enums of the Center DTOs (namespace VelmeRex.BI.Classe.DTO.Enum), as the DTOs that use them need them. Where the DTO enum
 // mirrors an enum of the BI (same member names in use), it takes that enum's members; otherwise only the members used.
 namespace VelmeRex.BI.Classe.DTO.Enum
 {

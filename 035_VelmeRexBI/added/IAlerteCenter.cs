@@ -5,8 +5,8 @@ using VelmeRex.BI.Classe.Theme.Nuancier;
 namespace VelmeRex.BI.Interface.Theme
 {
     /// <summary>
-    /// An alert of a dashboard field as the alert engine reads it (written from 037's MoteurAlertesCenter and from
-    /// AlerteCenter): its rule, its two thresholds, and its background and text colours taken from the theme's swatches.
+    /// An alert of a dashboard field as the alert engine (037's MoteurAlertesCenter) reads it and AlerteCenter
+    /// implements it: its rule, its two thresholds, and its background and text colours taken from the theme's swatches.
     /// </summary>
     public interface IAlerteCenter
     {
@@ -17,7 +17,7 @@ namespace VelmeRex.BI.Interface.Theme
         Color GetCouleurTexte(NuancierAlerte nuancier);
     }
 
-    /// <summary>A field with alerts as the alert engine reads it (written from 037's MoteurAlertesCenter): its position in the records and its alerts.</summary>
+    /// <summary>A field with alerts as the alert engine (037's MoteurAlertesCenter) reads it: its position in the records and its alerts.</summary>
     public interface IChampAlerte
     {
         int ID { get; }

@@ -7,8 +7,8 @@ using MyTableur.FW.FW.MyEnum;
 using VelmeRex.BI.Classe.Theme;
 using VelmeRex.BI.MyEnum.Theme;
 
-// The dashboard's KPI and title types that no part holds, written from their callers (ReportCenter, ReportKPI,
-// ReportTexte, Bloc, ReportCenterHelper, and the Page's view models, which read and set the same members).
+// The dashboard's KPI and title types that no part holds; their callers are ReportCenter, ReportKPI, ReportTexte, Bloc,
+// ReportCenterHelper, and the Page's view models, which read and set the same members.
 namespace VelmeRex.BI.Interface
 {
     /// <summary>A sub-report of a KPI tile (ReportCenter); the callers name no member.</summary>

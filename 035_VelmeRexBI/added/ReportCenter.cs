@@ -11,8 +11,8 @@ using MyPersistance.FW.Persistance.Interface;
 namespace VelmeRex.BI.Classe
 {
     /// <summary>
-    /// The members that ClasseAutomatized generates for ReportCenter (no part holds the generator), written from its
-    /// attributes: its properties' defaults, after which PostInitialiser runs; the load of each saved property under its
+    /// The members that ClasseAutomatized generates for ReportCenter (no part holds the generator), as its attributes
+    /// define them: its properties' defaults, after which PostInitialiser runs; the load of each saved property under its
     /// key (an empty key is the property's own class key), each under its condition (the chart settings for a pie,
     /// chart or waterfall, the listing settings for a listing, the map settings for a map, the trend for a KPI), then
     /// PostCharger; the save, after PreEnregistrer, under the same keys and conditions; and the copy, which accepts any

@@ -31,7 +31,7 @@ namespace VelmeRex.BI.Classe.DTO
     /// </summary>
     internal static class ValeurTypeeHelper
     {
-        /// <summary>Key of the kind; its own name, like the other keys written from their callers.</summary>
+        /// <summary>Key of the kind; its own name, like the other keys.</summary>
         public const string CLE_TYPE = nameof(CLE_TYPE);
 
         public static void AjouterValeurTypee(GroupePersistantDico groupe, object valeur, string cleValeur, string cleType)

@@ -10,8 +10,8 @@ using VelmeRex.BI.MyEnum.Theme;
 namespace VelmeRex.BI.Classe.Theme
 {
     /// <summary>
-    /// The members that ClasseAutomatized generates for ThemeGraphique (no part holds the generator), written from its
-    /// attributes: its key "Theme", its complementary colours (AdditionalColors) and its colour order (PaletteOrder)
+    /// The members that ClasseAutomatized generates for ThemeGraphique (no part holds the generator), as its attributes
+    /// define them: its key "Theme", its complementary colours (AdditionalColors) and its colour order (PaletteOrder)
     /// saved as lists, each new entry made by its attribute's default, and the TelbeZa palette's variation
     /// (VariationPaletteTelbeZa) when one is chosen.
     /// </summary>

@@ -7,8 +7,8 @@ using MyPersistance.FW.Persistance.Interface;
 namespace VelmeRex.BI.Classe.Theme
 {
     /// <summary>
-    /// The members that ClasseAutomatized generates for ThemeProjet (no part holds the generator), written from its
-    /// attributes: its key "ThemeProject", the chosen palette's identifier saved under "PaletteId" (default
+    /// The members that ClasseAutomatized generates for ThemeProjet (no part holds the generator), as its attributes
+    /// define them: its key "ThemeProject", the chosen palette's identifier saved under "PaletteId" (default
     /// "PaletteTelbeZa"), after its pre-save (SetPaletteId: the identifier of the selected palette); the selected palette
     /// itself is not saved (OwnerChargementFini finds it again) and is shared by a copy.
     /// </summary>

@@ -7,8 +7,8 @@ using MyPersistance.FW.Persistance.Interface;
 namespace VelmeRex.BI.Classe.Theme
 {
     /// <summary>
-    /// The members that ClasseAutomatized generates for ThemeWaterfall (no part holds the generator), written from its
-    /// attributes: its key "WaterfallTheme", its three colours saved under TotalColor, IncreaseColor and LoweringColor,
+    /// The members that ClasseAutomatized generates for ThemeWaterfall (no part holds the generator), as its attributes
+    /// define them: its key "WaterfallTheme", its three colours saved under TotalColor, IncreaseColor and LoweringColor,
     /// copied into the existing colours, initialised to clones of their defaults, and after loading its post-load check
     /// (VerifierCouleurTotalSelonPalette: a complementary total colour becomes palette colour 0).
     /// </summary>
