@@ -51,8 +51,8 @@ using MyTranslation.FW;
 namespace VelmeRex.Engine.Moteur
 {
 	/// <summary>
-	/// The Center's calls on the dashboard engine that its helpers (039) name and that no part holds, written from
-	/// those calls and the engine's other values.
+	/// The Center's calls on the dashboard engine that its helpers (039) name and that no part holds; they work
+	/// from the engine's other values.
 	/// </summary>
 	public sealed partial class MoteurDashboard
 	{

@@ -7,7 +7,7 @@ using VelmeRex.BI.Classe;
 namespace VelmeRex.Engine.Moteur
 {
     /// <summary>
-    /// Members of the dashboard engine that its calls name and that no part holds, written from those calls.
+    /// Members of the dashboard engine that its calls name and that no part holds.
     /// </summary>
     public sealed partial class MoteurDashboard
     {
