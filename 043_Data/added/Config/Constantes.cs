@@ -2,7 +2,7 @@ namespace MyDatabase.Data.Config;
 
 /// <summary>
 /// The keywords that the connectors put into their SQL and read from the connection settings
-/// (written from their callers: ConnecteurBase, SqliteConnector).
+/// (callers: ConnecteurBase, SqliteConnector).
 /// </summary>
 public static class Constantes
 {
