@@ -3,7 +3,7 @@ using MyKernel.BI.Execution.Helper;
 using MyKernel.BI.Moteur.MyEnum;
 
 /// <summary>
-/// The two members of CalculationPipeline that the snapshot does not hold (written from their callers): whether a field
+/// The two members of CalculationPipeline that the snapshot does not hold: whether a field
 /// is calculated in an ETL run (the kernel's rule, as the data product's ETL screens ask it), and the field whose
 /// aggregated type an aggregation group takes.
 /// </summary>

@@ -3,7 +3,7 @@ using MyKernel.BI.BI.MyEnum;
 namespace MyKernel.BI.BI.Classe
 {
 	/// <summary>
-	/// What the CSV writer of the ETL reads of a field (written from its caller FileTableWriter): its column name in the
+	/// What the CSV writer of the ETL (FileTableWriter) reads of a field: its column name in the
 	/// destination, the NomSQL under which the warehouse writers create and fill the field's column, and its type.
 	/// </summary>
 	internal static class ChampEtlHelper

@@ -14,7 +14,7 @@ using MyKernel.BI.Moteur.MyEnum;
 
 /// <summary>
 /// What the insertion run (MoteurInsertion.MoteursInsertion.cs) asks of the source it reads: the members it calls on
-/// its repository, which the interface's piece of the snapshot does not declare (written from those calls).
+/// its repository, which the interface's piece of the snapshot does not declare.
 /// </summary>
 internal partial interface ITimestamped
 {
@@ -54,7 +54,7 @@ internal sealed partial class CompteurContainer
 }
 
 /// <summary>
-/// The members of the insertion run that its piece calls and that are not in the snapshot, written from those calls:
+/// The members of the insertion run that its piece calls and that are not in the snapshot:
 /// the preparation of the destination table, the end of the run, the cancellation test, the databases of a
 /// connection, the progress and error notifications, the records read and the in-place update of the main table.
 /// </summary>

@@ -7,7 +7,7 @@ using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Execution.Classe;
 
 /// <summary>
-/// The flushes of the pending rows (pieces of EtlDatawarehouseOutput not in the snapshot, written from its calls): the
+/// The flushes of the pending rows (pieces of EtlDatawarehouseOutput not in the snapshot): the
 /// inserts copied in bulk where the connection copies in bulk, else inserted row by row; the updates and deletes row by
 /// row, by the primary key. A row-by-row flush runs in one transaction, its values as parameters.
 /// </summary>

@@ -20,7 +20,7 @@ using MyKernel.BI.Execution.Helper;
 using MyTranslation.FW;
 
 /// <summary>
-/// The rest of one model's ETL step, written from what ETL and TraiterAsync call: its model, state, timer and
+/// The rest of one model's ETL step, as ETL and TraiterAsync call it: its model, state, timer and
 /// predecessors, the start of its load (Initialiser), pause, resume and cancel, the index update, the writer chosen
 /// from the model's destination, the load itself and the notifications of its progress.
 /// </summary>

@@ -3,8 +3,8 @@ using MyFile.Data.Helper;
 using GalroVik.FW.Helper;
 
 /// <summary>
-/// The temporary-file pieces of the CSV writer that the snapshot does not hold (written from their callers
-/// RenommerTable and Dispose).
+/// The temporary-file pieces of the CSV writer that the snapshot does not hold; RenommerTable and Dispose call
+/// them.
 /// </summary>
 internal sealed partial class FileTableWriter
 {

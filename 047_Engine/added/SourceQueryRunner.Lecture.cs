@@ -9,8 +9,8 @@ using MyKernel.BI.Execution.Interface;
 using MyKernel.BI.Moteur.MyEnum;
 
 /// <summary>
-/// What the insertion run (DatabaseIterators) asks of its source and that this piece of the model's reader does not hold,
-/// written from those calls: the connection test of a database (the piece's TesterConnexion), the model's records read
+/// What the insertion run (DatabaseIterators) asks of its source and that this piece of the model's reader does not hold:
+/// the connection test of a database (the piece's TesterConnexion), the model's records read
 /// from a database through the ETL's SQL reader (GenerateurListeEnregistrementETL), and the records that the run deletes
 /// from the destination before it inserts them again (MiseAJourLigneInsertion).
 /// </summary>
