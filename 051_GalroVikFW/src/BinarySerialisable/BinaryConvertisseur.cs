@@ -6,7 +6,7 @@ namespace GalroVik.FW.BinarySerialisable
 {
     /// <summary>
     /// Forme d'appel en extension de <see cref="BinaryConvertisseur"/> (tableau.Serialiser(), chaine.Deserialiser(...)),
-    /// written from its caller in 031 (RetourTableauTableur).
+    /// called from 031 (RetourTableauTableur).
     /// </summary>
     public static class BinaryConvertisseurExtension
     {
