@@ -7,8 +7,8 @@ using MyTranslation.FW;
 
 namespace GalroVik.RUI.Vue.Converters
 {
-    // The converters that GalroVik.RUI.Vue.Resources.Converters holds and that no part wrote,
-    // each written from its name and its description there.
+    // The converters that GalroVik.RUI.Vue.Resources.Converters holds and that no other part defines;
+    // each does what its name and its description there say.
 
     /// <summary>The opposite of a boolean, both ways.</summary>
     public sealed class ConverterBoolToInverse : IValueConverter
