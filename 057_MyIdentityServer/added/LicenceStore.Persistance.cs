@@ -1,5 +1,5 @@
 // The members of SQLiteLicenceHelper and ProjectEntityMapper that PersistanceLicence calls and no piece of the helper
-// holds, written from its calls: each takes the store's lock and answers the store's own error when its file is missing.
+// holds: each takes the store's lock and answers the store's own error when its file is missing.
 using System.Security.Cryptography;
 using GalroVik.FW.Helper;
 using Microsoft.EntityFrameworkCore;
