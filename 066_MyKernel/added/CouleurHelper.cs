@@ -7,7 +7,7 @@ using MyTranslation.FW;
 namespace MyKernel.RUI.Vue.Helper
 {
     /// <summary>
-    /// The colours a colour picker offers (written from its callers, the format and chart settings):
+    /// The colours a colour picker offers (its callers are the format and chart settings):
     /// the theme colours then the standard ones, each named by its hexadecimal code and grouped by
     /// its category, chosen through the given selector.
     /// </summary>
