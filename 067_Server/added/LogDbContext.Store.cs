@@ -1,4 +1,4 @@
-// The members of the log store that LogHelper calls and no part holds, written from its calls.
+// The members of the log store that LogHelper calls and no part holds.
 using Microsoft.EntityFrameworkCore;
 using MyFile.Data.Helper;
 using MyKernel.Server.Log.Entity;

@@ -1,4 +1,4 @@
-// The conversions and names of the log store that LogHelper calls and no part holds, written from its calls.
+// The conversions and names of the log store that LogHelper calls and no part holds.
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
 using MyException.FW.Classe;
