@@ -1,7 +1,7 @@
 namespace MyMessenger.BI.BI
 {
     /// <summary>
-    /// Persistence keys of the messenger's objects (written from their callers: ServeurFTP.Cle).
+    /// Persistence keys of the messenger's objects (callers: ServeurFTP.Cle).
     /// </summary>
     public static class Constante
     {

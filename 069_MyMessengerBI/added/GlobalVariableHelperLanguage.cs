@@ -4,7 +4,7 @@ using MyTranslation.FW;
 namespace MyMessenger.BI.Languages
 {
     /// <summary>
-    /// Texts of the messenger read by their resource key (written from its callers: DiffusionGroupe.Copy).
+    /// Texts of the messenger read by their resource key (callers: DiffusionGroupe.Copy).
     /// </summary>
     public static class GlobalVariableHelperLanguage
     {
