@@ -10,7 +10,7 @@ using MyKernel.BI.Execution.Formule;
 namespace MyMessenger.Engine.Processus
 {
     /// <summary>
-    /// The attribute formulas that a report uses (written from ScanneurClasseur's export scan): those of its active WHERE and
+    /// The attribute formulas that a report uses (ScanneurClasseur's export scan reads them): those of its active WHERE and
     /// HAVING filters, its fields, its title and its sub-reports.
     /// </summary>
     internal static class AttributHelper

@@ -6,7 +6,7 @@ using MyMessenger.BI.BI.Classe;
 using MyMessenger.Engine.Processus;
 
 /// <summary>
-/// Members of the job that its other part calls and that the snapshot does not hold, written from their calls: the
+/// Members of the job that its other part calls and that the snapshot does not hold: the
 /// distribution, its progress states (the system's state for the whole send, the user's for the current step) and
 /// the end of the send that the expedition waits for.
 /// </summary>

@@ -21,7 +21,7 @@ using MyKernel.Engine.Moteur.Classe;
 using MyTranslation.FW;
 
 /// <summary>
-/// Members of the sender that its other part calls and that the snapshot does not hold, written from their calls: the
+/// Members of the sender that its other part calls and that the snapshot does not hold: the
 /// progress events, the send with its cancel timer, the files' levels and conditions, the recipients' file versions
 /// and the deliveries other than the folder and the Center.
 /// </summary>

@@ -7,7 +7,7 @@ using MyKernel.BI.BI.Classe;
 namespace MyMessenger.Engine.Processus
 {
     /// <summary>
-    /// What the scan of one diffused workbook found (written from ScanneurClasseur and DiffusionSender): whether it needs a
+    /// What the scan of one diffused workbook found (ScanneurClasseur and DiffusionSender use it): whether it needs a
     /// version per recipient (a report uses an attribute formula), its models with their fields, its obsolete elements, its
     /// extension errors and the attribute formulas that it uses.
     /// </summary>

@@ -10,7 +10,7 @@ namespace MyMessenger.Engine.Processus
 {
     /// <summary>
     /// The report manager of an expedition on the server: every report of a diffused workbook runs on the served project's source.
-    /// Written from its callers (ScanneurClasseur, 082's alert checks).
+    /// Its callers are ScanneurClasseur and 082's alert checks.
     /// </summary>
     public sealed class ManagerReportExpedition : IManagerReport
     {
