@@ -15,7 +15,7 @@ using MyKernel.BI.Service;
 using MyServer.RPC.ServiceProgrammation;
 using TelbeZa.RPC;
 
-// Written from the calls of ProgrammationScheduler and ServiceProgrammationServeur: the project of a source
+// What ProgrammationScheduler and ServiceProgrammationServeur call: the project of a source
 // loaded once with its ETL programmes, distributions and plannings, the plannings started, the subscribed
 // sessions told of each start and end, a command line run as a process, and the running plannings listed.
 internal static partial class ProgrammationScheduler

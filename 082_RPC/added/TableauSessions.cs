@@ -13,7 +13,7 @@ using MyException.FW.Classe;
 using MyKernel.BI.Moteur.MyEnum;
 using MyKernel.BI.Service;
 
-// Written from the calls of ServiceCreationTableauServeur and TableauSessionManager.CreerTableauAsync: a session
+// What ServiceCreationTableauServeur and TableauSessionManager.CreerTableauAsync call: a session
 // subscribes its callback stream (Abonner), then initialises its table creation, which each later call of the
 // session finds again; the creation is dropped when the subscription ends.
 

@@ -2,7 +2,7 @@ using MyException.FW.Classe;
 using MyKernel.BI.BI.Classe;
 
 /// <summary>
-/// The server's step on a project that it is about to serve (CreerProjetDistant), written from its call.
+/// The server's step on a project that it is about to serve (CreerProjetDistant).
 /// </summary>
 internal static class UtilitaireServeur
 {
