@@ -1,7 +1,7 @@
 namespace MyTableur.FW.FW.Interface
 {
 	/// <summary>
-	/// Champ segment (slicer) d'un tableau croisé dynamique (written from its callers: 030's ChampSegment implements it,
+	/// Champ segment (slicer) d'un tableau croisé dynamique (030's ChampSegment implements it,
 	/// the Excel writer reads it).
 	/// </summary>
 	public interface IChampSegment

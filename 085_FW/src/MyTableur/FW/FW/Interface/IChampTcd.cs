@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace MyTableur.FW.FW.Interface
 {
 	/// <summary>
-	/// Champ d'un tableau croisé dynamique (written from its callers: 030's ChampTcd implements it, the table of 030
+	/// Champ d'un tableau croisé dynamique (030's ChampTcd implements it, the table of 030
 	/// lists its row, column and indicator fields).
 	/// </summary>
 	public interface IChampTcd

@@ -16,7 +16,7 @@ namespace MyTableur.FW.FW.MyEnum
     }
 
     /// <summary>
-    /// The family of an alert type, read from EnumAlerteAvancedHelper's lists (written from the alert editor, which shows
+    /// The family of an alert type, read from EnumAlerteAvancedHelper's lists (the alert editor calls it and shows
     /// the range box and the icon options by family); a type in none of them is a highlight.
     /// </summary>
     public static class AlerteIconHelper

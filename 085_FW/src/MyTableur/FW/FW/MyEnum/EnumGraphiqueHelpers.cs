@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace MyTableur.FW.FW.MyEnum
 {
-    // The value lists and labels that the Builder's chart and gauge properties offer (written from their callers):
+    // The value lists and labels that the Builder's chart and gauge properties offer:
     // every distinct value of the enum in its order, labelled by its member name.
 
     public static class EnumPositionGraphiqueHelper

@@ -5,7 +5,7 @@ using System.Linq;
 namespace MyTableur.FW.FW.MyEnum
 {
     /// <summary>
-    /// Règles sur les types de graphique (written from its callers in 030 and in the Builder's chart gallery and type image).
+    /// Règles sur les types de graphique (its callers are in 030 and in the Builder's chart gallery and type image).
     /// </summary>
     public static partial class EnumTypeGraphiqueHelper
     {
