@@ -2,7 +2,7 @@ namespace MyTranslation.FW
 {
     /// <summary>
     /// Fragments of the multi-report screen's texts, read by their names in the translation resources as Traduction's
-    /// keys are (written from the Builder's multi-report editor).
+    /// keys are (the Builder's multi-report editor reads them).
     /// </summary>
     public static class Lexique
     {
