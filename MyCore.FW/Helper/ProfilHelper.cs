@@ -3,7 +3,7 @@ using MyCore.FW.Classe;
 namespace MyCore.FW.Helper
 {
     /// <summary>
-    /// Written from its caller (083 ServiceConsoleGRPC, through `using static`): the message of the
+    /// Used by 083 ServiceConsoleGRPC (through `using static`): the message of the
     /// internal error raised when a reply carries neither a value nor an error.
     /// </summary>
     public static partial class ProfilHelper
