@@ -4,7 +4,7 @@ namespace SqlFunctions
 	/// The base of the driver's toolkit components (the delimited writer, the JSON stream parser, the MIME parser, the UDP
 	/// channel): the text encoding (SetEncoding by name, UTF-8 first), the settings given
 	/// as "Name=Value" or "Name" (Config) that each kind handles in HandleConfig, a query giving the current value and a set
-	/// giving "", and the messages a component reports (OnMessage). The base handles no setting of its own yet: no caller
+	/// giving "", and the messages a component reports (OnMessage). The base handles no setting of its own: no caller
 	/// names one.
 	/// </summary>
 	internal abstract partial class JsonReaderBase
@@ -95,7 +95,7 @@ namespace SqlFunctions
 		void OnMessage(int code, string message);
 	}
 
-	/// <summary>The state of a writer between two documents; Reset starts it anew. No caller reads a part of it yet.</summary>
+	/// <summary>The state of a writer between two documents; Reset starts it anew. No caller reads a part of it.</summary>
 	internal sealed class WriterState
 	{
 		public void Reset()

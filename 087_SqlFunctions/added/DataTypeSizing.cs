@@ -3,12 +3,12 @@ using System;
 namespace SqlFunctions
 {
     /// <summary>
-    /// The sizes of a column of an engine type code (the System.Data.DbType value that ColumnInfo holds), written after
+    /// The sizes of a column of an engine type code (the System.Data.DbType value that ColumnInfo holds), like
     /// its twin in the REST driver (090's OdbcProviderServices.GetTypeSizing with GetMaxLength, GetNormalizedSize and
     /// GetNormalizedScale): i gives {length, size, scale}, the column size, precision and scale that ColumnInfo takes.
     /// The members that only files out of the build call (GetPrecision, GetDefaultScale, v, Y, k, gh, and the other names
     /// of them) are in src/SqlFunctions/DataTypeSizing.names.cs; the other members that callers name (gp, the metadata columns'
-    /// short names) are not settled by them.
+    /// short names) are not among them.
     /// </summary>
     internal static partial class DataTypeSizing
     {

@@ -4,7 +4,7 @@ using System.Data.CData.Connect;
 namespace SqlFunctions
 {
 	/// <summary>The errors that the dialects and statements throw by code, under the short names their callers use
-	/// (the builders of ErrorFactory): a code alone (its message is not in the snapshot), a code with its message,
+	/// (the builders of ErrorFactory): a code alone (its message is not in the code), a code with its message,
 	/// and an exception as the provider throws it.</summary>
 	internal static class DialectErrors
 	{

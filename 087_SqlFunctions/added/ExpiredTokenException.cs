@@ -3,7 +3,7 @@ using System;
 namespace SqlFunctions
 {
 	/// <summary>An error after which the request may be run again at once (the retrying commands look for one among an
-	/// error's causes). No code of the snapshot throws one yet; its callers test only its type.</summary>
+	/// error's causes). No code in the build throws one; its callers test only its type.</summary>
 	internal class TransientError : Exception
 	{
 		public TransientError(string message) : base(message)

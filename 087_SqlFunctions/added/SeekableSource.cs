@@ -3,7 +3,7 @@ using System.IO;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// Bytes of an archive read at any position (a file, bytes in memory or a transfer stream), after 088's SeekableSource,
+	/// Bytes of an archive read at any position (a file, bytes in memory or a transfer stream), like 088's SeekableSource,
 	/// under the names that ZipFile and SliceStream call: i(position) goes to an absolute position, i() tells it, c() the
 	/// length, d() reads a byte (-1 at the end), a() reads into a buffer (-1 at the end), r() closes.
 	/// </summary>

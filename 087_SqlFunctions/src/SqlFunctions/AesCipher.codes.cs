@@ -37,7 +37,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The AES-256 key generator of Aes256KeyProvider, 090's KeyProvider (src/KeyProvider.cs) under 087's names, after
+	/// The AES-256 key generator of Aes256KeyProvider, 090's KeyProvider (src/KeyProvider.cs) under 087's names, like
 	/// their readable twin 088's BlobCipher: m encrypts the data under a fresh random data key (iv | encrypted data key |
 	/// encrypted data), i takes that layout apart and decrypts; mode 3, padding 2.
 	/// </summary>

@@ -94,7 +94,7 @@ namespace SqlFunctions
 		protected override byte[] HashFinal() { return this.inner.GetHashAndReset(); }
 	}
 
-	/// <summary>MD5 and SHA-1 of the same data side by side, 36 bytes (088's Md5Sha1Hash, ported), HashComputer's "md5sha1".</summary>
+	/// <summary>MD5 and SHA-1 of the same data side by side, 36 bytes (as 088's Md5Sha1Hash), HashComputer's "md5sha1".</summary>
 	internal sealed class Md5Sha1Hash : HashAlgorithm
 	{
 		private readonly IncrementalHash md5 = IncrementalHash.CreateHash(HashAlgorithmName.MD5);

@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace SqlFunctions
 {
-	/// <summary>The symmetric calls SymmetricCipher makes of the factory (after 089's HashTransform.a and
+	/// <summary>The symmetric calls SymmetricCipher makes of the factory (like 089's HashTransform.a and
 	/// 090's CryptoAlgorithm.q: BouncyCastle engines by name).</summary>
 	internal static partial class AlgorithmFactory
 	{

@@ -1,5 +1,5 @@
-// What src/ArchiveExtractor.cs (the abstract extractor of the archive components; nothing in 087 derives from it yet) calls
-// and no part of 087 holds: its base ArchiveBase, after 089's ArchiveProcessor (over which 089's twin ArchiveExtractor2
+// What src/ArchiveExtractor.cs (the abstract extractor of the archive components; nothing in 087 derives from it) calls
+// and no part of 087 holds: its base ArchiveBase, like 089's ArchiveProcessor (over which 089's twin ArchiveExtractor2
 // builds; 090 holds a short form of it as sru), its item ArchiveItem (089's TarEntry) and the helpers.
 // ArchiveExtractor makes the same calls as ArchiveExtractor2 at the same places, which gives the names: Extract is
 // SetArchiveName, SetRecursive SetOverwriteAll, SetPreservePaths SetStreamEnabled, SetArchiveFile SetEncodingName,

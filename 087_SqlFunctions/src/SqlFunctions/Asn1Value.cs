@@ -5,7 +5,7 @@ using System.Text;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// A BER/DER tag-length-value (HashHelper's PKCS#12 and CMS structures derive from it), after 088's Asn1Element, whose
+	/// A BER/DER tag-length-value (HashHelper's PKCS#12 and CMS structures derive from it), like 088's Asn1Element, whose
 	/// subclasses 088's PfxPdu, SafeBag, AlgorithmIdentifier, ... make the same calls at the same places as HashHelper's.
 	/// The names map: Tag (ExpectedTag), ParsedTag (TagByte), ValueOffset (HeaderLength), Length (ContentLength),
 	/// IndefiniteLength (Indefinite), RawValue (Content), IsDecoded (Complete), SetTag/SetCheckTag/SetPresent/IsPresent
@@ -205,7 +205,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// A SET or SEQUENCE OF (tag 49 unless set), after 088's Asn1Constructed: its items in order, each made by CreateItem
+	/// A SET or SEQUENCE OF (tag 49 unless set), like 088's Asn1Constructed: its items in order, each made by CreateItem
 	/// (CreateChild), decoded with no tag check and written back under the tag read; an unfinished last item is resumed.
 	/// </summary>
 	internal abstract class Asn1Collection : Asn1Value
@@ -263,7 +263,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// Writes DER, after 088's Asn1Reader: each call appends one value (or encoded bytes) to the buffer, WrapWithTag puts
+	/// Writes DER, like 088's Asn1Reader: each call appends one value (or encoded bytes) to the buffer, WrapWithTag puts
 	/// all written so far under one constructed tag (WrapAsSequence under SEQUENCE), ToArray gives the bytes.
 	/// </summary>
 	internal sealed class AsnEncoder
@@ -374,7 +374,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>An OBJECT IDENTIFIER (tag 6) in its dotted form Oid, after 088's Asn1ObjectIdentifier.</summary>
+	/// <summary>An OBJECT IDENTIFIER (tag 6) in its dotted form Oid, like 088's Asn1ObjectIdentifier.</summary>
 	internal class EcPublicKeyParams : Asn1Value
 	{
 		internal string Oid;
@@ -428,7 +428,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>An OCTET STRING (tag 4), its bytes RawValue, after 088's Asn1OctetString.</summary>
+	/// <summary>An OCTET STRING (tag 4), its bytes RawValue, like 088's Asn1OctetString.</summary>
 	internal class DigestAttribute : Asn1Value
 	{
 		public DigestAttribute()
@@ -437,7 +437,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>An INTEGER (tag 2) kept as its raw bytes, so any length is written back as read; after 088's
+	/// <summary>An INTEGER (tag 2) kept as its raw bytes, so any length is written back as read; like 088's
 	/// Asn1BigInteger.</summary>
 	internal class Asn1OctetString : Asn1Value
 	{
@@ -447,7 +447,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>An INTEGER (tag 2) of 1 to 4 bytes read with its sign as Value, after 088's Asn1Integer.</summary>
+	/// <summary>An INTEGER (tag 2) of 1 to 4 bytes read with its sign as Value, like 088's Asn1Integer.</summary>
 	internal class Asn1Integer : Asn1Value
 	{
 		internal int Value;

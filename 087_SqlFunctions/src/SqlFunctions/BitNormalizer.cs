@@ -5,7 +5,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The rewrite that InsertCommand and zJD run before a statement goes out: EvdeFen.Sql's LiteralNormalizer
-	/// (common/LiteralNormalizer.cs, one copy for 087 and 089, after their twin 088's SqlLiteralNormalizer) over this
+	/// (common/LiteralNormalizer.cs, one copy for 087 and 089, like their twin 088's SqlLiteralNormalizer) over this
 	/// driver's data context: its AllowNormalizeBitAsBool option, its provider options' culture (a data context of another
 	/// kind reads numbers invariantly), a table's columns as it prepares the statement, and f the columns whose types the
 	/// bit conversion reads (none given, no column is a bit column).

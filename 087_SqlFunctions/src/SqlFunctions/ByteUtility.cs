@@ -9,8 +9,8 @@ namespace SqlFunctions
 	/// </summary>
 	internal static partial class ByteUtility
 	{
-		// CryptoHelpers.StoreEncodedBlock, HttpClientCore's request-body log: count bytes from offset as hex text; the flag is
-		// settled by no twin, and both callers pass true: true gives upper-case digits, false lower-case
+		// CryptoHelpers.StoreEncodedBlock, HttpClientCore's request-body log: count bytes from offset as hex text; no twin has
+		// the flag, and both callers pass true: true gives upper-case digits, false lower-case
 		public static byte[] X(int code, byte[] data, int offset, int count, bool upperCase)
 		{
 			CheckHex(code);

@@ -10,7 +10,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// A CMS ContentInfo (RFC 5652 3), after 088's CertBundleBuilder: the content type and the [0] EXPLICIT content, whose
+	/// A CMS ContentInfo (RFC 5652 3), like 088's CertBundleBuilder: the content type and the [0] EXPLICIT content, whose
 	/// value follows the type: data an OCTET STRING (DigestAttribute), envelopedData SignedDataInfo (HashHelper's
 	/// EnvelopedData: version, recipients, encrypted content info), any other a value of any tag. Made with a handler,
 	/// it hands the data content's bytes to it once read, and the enveloped content's encrypted bytes as they are read.
@@ -82,7 +82,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The [0] IMPLICIT encrypted content of an EncryptedContentInfo (HashHelper's SignerDigestInfo), after 088's
+	/// The [0] IMPLICIT encrypted content of an EncryptedContentInfo (HashHelper's SignerDigestInfo), like 088's
 	/// EncryptedContentChunks: primitive (one run of bytes) or constructed (OCTET STRING pieces); each byte read goes to
 	/// the handler at once and none is kept, so nothing is written back.
 	/// </summary>
@@ -143,7 +143,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>A PKCS#8 PrivateKeyInfo (PKCS#12's keyBag), after 088's SignedPayload (088's KeyBag): the version, the
+	/// <summary>A PKCS#8 PrivateKeyInfo (PKCS#12's keyBag), like 088's SignedPayload (088's KeyBag): the version, the
 	/// key's algorithm, the key's bytes and the optional [0] attributes; bytes after them are kept as they are.</summary>
 	internal class PrivateKeyInfo : Asn1Value
 	{
@@ -229,7 +229,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>A PKCS#8 EncryptedPrivateKeyInfo (PKCS#12's pkcs8ShroudedKeyBag), after 088's KeyIdentifierSequence (088's
+	/// <summary>A PKCS#8 EncryptedPrivateKeyInfo (PKCS#12's pkcs8ShroudedKeyBag), like 088's KeyIdentifierSequence (088's
 	/// ShroudedKeyBag): the encryption algorithm and the encrypted key's bytes.</summary>
 	internal class EncryptedPrivateKeyInfo : Asn1Value
 	{
@@ -267,7 +267,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>A DigestInfo (PKCS#12's MacData mac), after 088's llX: the digest algorithm and the digest.</summary>
+	/// <summary>A DigestInfo (PKCS#12's MacData mac), like 088's llX: the digest algorithm and the digest.</summary>
 	internal sealed class MacDigestInfo : Asn1Value
 	{
 		internal AlgorithmIdentifier DigestAlgorithm = new AlgorithmIdentifier();
@@ -304,7 +304,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>The mask generation algorithm of RSA OAEP and PSS (RFC 8017), after 088's loU: its OID and the hash
+	/// <summary>The mask generation algorithm of RSA OAEP and PSS (RFC 8017), like 088's loU: its OID and the hash
 	/// algorithm; MGF1 with SHA-1 by default.</summary>
 	internal sealed class MaskGenAlgorithm : Asn1Value
 	{
@@ -345,7 +345,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The RSASSA-PSS parameters (RFC 8017), after 088's loz: [0] the hash algorithm, [1] the mask generation algorithm,
+	/// The RSASSA-PSS parameters (RFC 8017), like 088's loz: [0] the hash algorithm, [1] the mask generation algorithm,
 	/// [2] the salt length and [3] the trailer field, each optional, SHA-1, MGF1-SHA-1, 20 and 1 by default.
 	/// </summary>
 	internal sealed class PssParameters : Asn1Value

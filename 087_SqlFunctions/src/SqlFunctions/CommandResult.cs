@@ -7,7 +7,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// The info block of a script or operation (the mirorel:info element, as InfoCommand writes it back into a text: its
 	/// title, description, keywords, url, properties, connection, restrictuser, restrictrole, other:* and validate
-	/// attributes, its inner input, output, attr and ns elements), after 090's CacheInfo (itself after 089's
+	/// attributes, its inner input, output, attr and ns elements), like 090's CacheInfo (itself like 089's
 	/// OperationDescriptor) under 087's names: made for a script or operation name and its file (O, a; eej the file, set by
 	/// the script when empty; eew, set for an info the script made itself), read from its text (u: the parts joined, the
 	/// text kept for G); the methods it answers (s, set by m), the prefix of its output (f()), an attribute (f(name,

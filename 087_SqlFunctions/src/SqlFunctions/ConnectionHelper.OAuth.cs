@@ -4,7 +4,7 @@ namespace SqlFunctions
 	internal static partial class ConnectionHelper
 	{
 		/// <summary>The app credentials and OAuth endpoints of a server version: the product's values are not in the
-		/// snapshot, so none is known (empty), and the OAuth steps ask for the connection's own.</summary>
+		/// code, so none is given (empty), and the OAuth steps ask for the connection's own.</summary>
 		public static string GetApiKey(string serverVersion)
 		{
 			return string.Empty;

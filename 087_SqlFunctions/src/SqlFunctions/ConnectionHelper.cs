@@ -105,7 +105,7 @@ namespace SqlFunctions
 			return statement.GetTable();
 		}
 
-		/// <summary>The parameters written in the statement itself: the engine's EXEC statement holds none yet, so none.</summary>
+		/// <summary>The parameters written in the statement itself: the engine's EXEC statement holds none, so none.</summary>
 		public static QueryParameterCollection GetInlineParameters(SqlParser parser, SqlTable table, IDataContext connection)
 		{
 			return new QueryParameterCollection();

@@ -9,7 +9,7 @@ namespace SqlFunctions
 	/// The TCP component base that ListenerBase derives from. No part holds it. It follows 088's ChannelBase, over which
 	/// 088's twin TcpListenerBase builds (ChannelBase's settings and EmptyBytes.Component), under the
 	/// names ListenerBase calls; a concrete partial class, since MessageDispatcher constructs one. K is the local host; the local port is kept here. bdr is the component's socket (088's
-	/// TraceSwitch; 087's TcpConnection, out of the build, implements ISocketConnection), which nothing makes yet.
+	/// TraceSwitch; 087's TcpConnection, out of the build, implements ISocketConnection), which nothing makes.
 	/// </summary>
 	internal partial class ConnectionHost : ChannelBase
 	{

@@ -1,5 +1,5 @@
 // The columns of the GetSchema collections that AdoConnectionBase queries from the system tables or builds from rows, under
-// the short names it reads them by (each name is settled by the collection method that passes it: h GetColumns, R GetTables,
+// the short names it reads them by (each name belongs to the collection method that passes it: h GetColumns, R GetTables,
 // dfm QueryViews, dfo GetProcedures, dfp GetProcedureParameters, N GetViewColumns, dfr GetMetadataCollections,
 // dfs GetRestrictions, p GetIndexes, M GetIndexColumns, dfq GetForeignKeys, F GetDataTypes, t GetReservedWords; It the type
 // codes of GetDataTypes when the connection has no data type extension). Their content follows the readable twins in

@@ -30,7 +30,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The HTTP request of the usage report (TelemetryReporter.ProxyCheckSender), over HttpClient, after 088's twin
+	/// The HTTP request of the usage report (TelemetryReporter.ProxyCheckSender), over HttpClient, like 088's twin
 	/// ProxyRequestBuilder (an HttpDownloader) that VersionChecker calls in the same steps: XB the time-out in seconds, XX the
 	/// retries, d the proxy server and port, XQ its scheme (0 basic, 1 digest, 2 proprietary, 3 none, 4 NTLM, 5 negotiate;
 	/// .NET answers the challenge with the credentials, none for 3), XP the proxy user on its first call and its password on a second (both twins pass the user, then the password), XF the proxy's SSL type (.NET tunnels https through the proxy itself), Xz a "Name=value" setting

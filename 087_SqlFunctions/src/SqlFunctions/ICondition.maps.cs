@@ -110,7 +110,7 @@ namespace SqlFunctions
 	/// <summary>The short names that QueryPlanner calls on a condition, one line each: Jt climbs to the root like
 	/// GetParent, o and C walk and replace the terms, JJ (the display name, see A) is compared with column aliases and JD names the value.
 	/// QueryNode's flags HasCorrelation, IsJoined, HasOuterJoin, IsOrdered and HasWhere, which it and SelectPlanner
-	/// call on conditions, are ICondition's defaults (EngineInterfaceMembers.cs, ShortNames.QueryPlan.cs; HasCorrelation after 089's twin).</summary>
+	/// call on conditions, are ICondition's defaults (EngineInterfaceMembers.cs, ShortNames.QueryPlan.cs; HasCorrelation like 089's twin).</summary>
 	internal static class ConditionNames
 	{
 		public static ICondition Jt(this ICondition condition) { return condition.GetParent(); }

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// JsonNestedRowReader's fields and constructor, which its file lacks, after the in-build twin 090's JsonStreamIndexed
+	/// JsonNestedRowReader's fields and constructor, which its file lacks, like the in-build twin 090's JsonStreamIndexed
 	/// (same handlers, same calls at the same places): valuePath and alternatePath are the row and id paths (RowPath,
 	/// IdPath), hasTrailingIndex/hasInnerIndex the bracketed and indexed value names (HasBracketedColumns,
 	/// HasIndexedColumns), trackIndexes builds the id columns (BuildRelations), indexMode their mode (RelationMode: 2

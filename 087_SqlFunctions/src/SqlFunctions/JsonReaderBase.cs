@@ -7,7 +7,7 @@ using System.Threading;
 namespace SqlFunctions
 {
 	/// <summary>
-	/// What UdpSocketChannel (and JsonStreamParser) call on the toolkit components' base, after its twin 088's RuntimeSettings over
+	/// What UdpSocketChannel (and JsonStreamParser) call on the toolkit components' base, like its twin 088's RuntimeSettings over
 	/// SettingsBase (compiled, the base of 088's JsonTokenizer; 088's DnsClientBase follows UdpSocketChannel and waits the
 	/// same way): B the lock (SettingsBase.R), Fp keeps the first error (h) and coo is it, MW one wait on the lock of at most 20 ms
 	/// that throws the kept error (WaitWithTimeout), DD an action's start that forgets the last error (DnsClientBase.uG), k a

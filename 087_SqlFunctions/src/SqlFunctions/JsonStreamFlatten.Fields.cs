@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// JsonStreamFlatten's fields and constructor, which its file lacks, after the in-build twin 090's JsonStreamFlatten
+	/// JsonStreamFlatten's fields and constructor, which its file lacks, like the in-build twin 090's JsonStreamFlatten
 	/// (same handlers, same calls at the same places): cxy is the path tracker (PathTracker), W records each tracked
 	/// path's kind (RecordTypes), C the array index limit (MaxDepth: 0 none, negative no limit), O flattens objects
 	/// (FlattenObjects), and Context, DefaultStartState and Options are the flattener's own structure stack

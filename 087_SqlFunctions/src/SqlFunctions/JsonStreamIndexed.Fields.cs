@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// JsonStreamIndexed's fields and constructor, which its file lacks, after the in-build twin 090's JsonStreamFlatten2 (a
+	/// JsonStreamIndexed's fields and constructor, which its file lacks, like the in-build twin 090's JsonStreamFlatten2 (a
 	/// JsonStreamIndexed there; the same handlers and calls at the same places): C is the node stack (nodeStack, 087's
 	/// ElementStack), U the last value (lastValue), b tracks the value names still unseen (trackKeys) and W holds them
 	/// (pendingKeys), n marks a first-value node (pageMarkerPending), M keeps collecting outside a row (hasPendingKey), K keeps

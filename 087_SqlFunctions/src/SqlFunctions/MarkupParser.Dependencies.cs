@@ -1,5 +1,5 @@
 // What src/MarkupParser.cs (the XMLParser component on ChannelBase; HttpClientCore, out, makes it) calls and no part of 087
-// holds, after its twin 088's XmlTextParser (the same calls at the same places, in 088's build). ParseHandler is
+// holds, like its twin 088's XmlTextParser (the same calls at the same places, in 088's build). ParseHandler is
 // IMarkupEventSink (the twelve events in the same order), PatternMatcher AttributeRegex and BlobWriter TextBuilder.
 global using PatternMatcher = SqlFunctions.AttributeRegex;
 global using ParseHandler = SqlFunctions.IMarkupEventSink;

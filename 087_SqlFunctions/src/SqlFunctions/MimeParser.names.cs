@@ -29,7 +29,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The codec's stream side that MimeParser decodes a part with, after 088's HexCodec (the same calls at the same places of
+	/// The codec's stream side that MimeParser decodes a part with, like 088's HexCodec (the same calls at the same places of
 	/// 088's MultipartMessage): the input bkh (v) is read whole and decoded into the output bki (ctl) by the part's transfer
 	/// encoding: gw quoted-printable (LP), aM Base64 (Lj), aH finds a uuencoded body's begin line (LV) and @as decodes its
 	/// lines (Li).

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// A part of a MIME message (MimeParser's main part and parts), under the names MimeParser reads it by; after 088's
+	/// A part of a MIME message (MimeParser's main part and parts), under the names MimeParser reads it by; like 088's
 	/// MimeEntity, whose fields and calls sit at the same places of 088's twin MultipartMessage. Only what MimeParser calls:
 	/// the body's offset and length in the message (a, e), the part's header-block offset and whole length (bkc, bkd), the
 	/// decoded bytes (bjz), the transfer encoding's index (i) and the decoded file's name (m). The header parse that sets
@@ -49,7 +49,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>MimeParser's listener, after 088's WriteListener: S a header parsed (the part's index, -1 the main part, its
+	/// <summary>MimeParser's listener, like 088's WriteListener: S a header parsed (the part's index, -1 the main part, its
 	/// name and value), L a decode's progress in percent.</summary>
 	internal interface IMimeListener
 	{

@@ -7,7 +7,7 @@ namespace SqlFunctions
 {
 	/// <summary>
 	/// The HTTP request of the DB2 test session (db2.cs's TestSession), the request log (ytz.cs's HandleResponse) and the
-	/// licence download (EvdeFen.Connect.jar.cs), held by no part, over .NET's HttpClient, after 090's HttpExchange
+	/// licence download (EvdeFen.Connect.jar.cs), held by no part, over .NET's HttpClient, like 090's HttpExchange
 	/// (src/HttpExchange.cs), which 090's RequestSession calls in the same steps as TestSession calls this one (Xz/re, v and m/D
 	/// and o, JP/ED, JG/Et, e/Z, XR/rc, Xa/rT, XJ/rs, X/N, u/S, XE/rP, XV/rb, G/q, Jn/Eq, P/P, XK/ry, Xi/rL). What each
 	/// value is follows 087's code where its readable names disagree: ConnectionBucket hands a pooled session's GetHeaders

@@ -10,7 +10,7 @@ namespace SqlFunctions
 		void SetValue(string key, string value) { this.SetText(key, value); }
 	}
 
-	/// <summary>ConnectionProperties' members as OAuthHelper calls them, after 090's twin OAuthSignatureBuilder,
+	/// <summary>ConnectionProperties' members as OAuthHelper calls them, like 090's twin OAuthSignatureBuilder,
 	/// which calls its script context at the same places.</summary>
 	internal partial interface ConnectionProperties
 	{

@@ -1,4 +1,4 @@
-// What ParallelPageProvider and RetryingRequest (SqlWriteCommand.cs) call, after their readable twins 090's PagedQueryReader/
+// What ParallelPageProvider and RetryingRequest (SqlWriteCommand.cs) call, like their readable twins 090's PagedQueryReader/
 // RetryExecutor (JobQueue, PagedResultBuffer, ExecutionContext) and 089's ParallelPageReader/RetryingInvoker.
 // 087's WorkerPool is the job queue and PagePipeline the page buffer. The request's parameters that each job's RequestOptions
 // is bound with are the provider's own elapsedTicks (090's parameters), which hides the base's start time (base.elapsedTicks,

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// What PostgreSqlMetadataProvider lacks, after its in-build twin PostgreSqlProvider, which does the same at
+	/// What PostgreSqlMetadataProvider lacks, like its in-build twin PostgreSqlProvider, which does the same at
 	/// the same places: the constructor on the connection, the connected database as the one catalog (its databaseName) and
 	/// whether merges run as one statement (its useOnConflict), both set when the default connection opens.
 	/// </summary>

@@ -4,7 +4,7 @@ namespace SqlFunctions
 	internal static partial class QueryRewriter
 	{
 		/// <summary>
-		/// The HTTP settings of a connection (GoogleStorageTokenStore's metadata requests), after the readable twins at the
+		/// The HTTP settings of a connection (GoogleStorageTokenStore's metadata requests), like the readable twins at the
 		/// same place, 088's ProviderHelpers.CreateHttpSettings (GoogleStorageConnector.Fetch) and 090's
 		/// ProviderUtilities.CreateHttpSettings (Xor.cs's FetchMetadata): keep-alive, time-out, proxy, firewall, SSL
 		/// certificates, local host and user agent from the connection properties, with the setters ConnectionSettings3

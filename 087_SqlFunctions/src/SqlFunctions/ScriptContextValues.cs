@@ -33,7 +33,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>The connection's properties as the "_connection" item of a run, after 090's ConnectionPropertyProvider:
+	/// <summary>The connection's properties as the "_connection" item of a run, like 090's ConnectionPropertyProvider:
 	/// "_hashcode" the connection's hash code, any other name its property (with the connection's own "_defaultlocation");
 	/// only a name starting with '_' (not "_hashcode") is set.</summary>
 	internal sealed class ConnectionContextValue : IContextValue
@@ -211,7 +211,7 @@ namespace SqlFunctions
 	{
 		/// <summary>The input of a data script's call (.rsd/.rsc with validate="true", ScriptBlock): its inputs as r takes them,
 		/// then its attributes (attr), each one value from the posted data (_postdata) else the given input; more than one
-		/// given value, or a value that is not one of the eligible ones, is refused. After 089's twin
+		/// given value, or a value that is not one of the eligible ones, is refused. Like 089's twin
 		/// OperationDescriptor.BuildRequestParameters, which reads a data table's attributes so.</summary>
 		public AttributeItem n(AttributeItem given, RequestContext context)
 		{

@@ -172,8 +172,8 @@ namespace SqlFunctions
 namespace SqlFunctions
 {
 	/// <summary>The value that stands for SQL NULL in the rows that the batch, cache and statement code fill and read back
-	/// (j; Value is the same marker, compared by reference). Its other short names (a, s, elj) are not settled by their
-	/// callers and are not written.</summary>
+	/// (j; Value is the same marker, compared by reference). Its other short names (a, s, elj) are not written; their
+	/// callers do not show what they are.</summary>
 	internal static partial class NullMarker
 	{
 		public static readonly object j = new object();

@@ -212,7 +212,7 @@ namespace SqlFunctions
 
 	/// <summary>A bulk copy into a table of the cache database, as the bulk and temp-table strategies use it when the data
 	/// access gives one (CreateCacheResult): its target table (C; b its name in the log line), its column mappings (m), the
-	/// transaction it joins (n) and the rows written (B). No data access of the snapshot gives one (the base and SQL Server
+	/// transaction it joins (n) and the rows written (B). No data access here gives one (the base and SQL Server
 	/// give null, and the strategies then insert row by row), so it stands here as the contract they call.</summary>
 	internal abstract class BulkCopier
 	{

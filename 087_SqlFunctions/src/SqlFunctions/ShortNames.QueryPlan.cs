@@ -234,7 +234,7 @@ namespace SqlFunctions
 		string Bo() { return this.GetFooter(); }
 	}
 
-	/// <summary>Names of one line each, settled by a member of the same receiver with the same parameters and result (the
+	/// <summary>Names of one line each, each the member of the same receiver with the same parameters and result (the
 	/// only one): ErrorLogger's line of a script's log (T: WriteLog, as ErrorReporter hands it the name, the level and the
 	/// message), a request run with a method (d: RequestBase.Execute, the token stores' GETs), a library loaded by name
 	/// (WZ: ConfigurationSource.LoadAssembly, the import resolver's), a value of a parsed item name (KS:

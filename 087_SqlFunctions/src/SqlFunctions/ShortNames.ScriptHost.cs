@@ -20,7 +20,7 @@ namespace SqlFunctions
 
 	/// <summary>PrintsInDefaultEncoding: whether a print keyword's output is written in the default encoding (true) or as UTF-8 (false)
 	/// (PrintKeyword.EmitOutput, GetOutputBytes): a static flag, false and set by nothing, as elj; 090's BusContextBase
-	/// declares IsLoaded so after IsEnabled (elj's twin), and sets neither.</summary>
+	/// declares IsLoaded like IsEnabled (elj's twin), and sets neither.</summary>
 	internal static partial class NullMarker
 	{
 		public static bool PrintsInDefaultEncoding;

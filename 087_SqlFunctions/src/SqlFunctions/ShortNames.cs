@@ -146,7 +146,7 @@ namespace SqlFunctions
 
 namespace SqlFunctions
 {
-	/// <summary>The short names that the iterators and parsers use for DictionaryAccess's members, one line each (settled by
+	/// <summary>The short names that the iterators and parsers use for DictionaryAccess's members, one line each (told apart by
 	/// their arguments: a lock to notify or wait on, a dictionary to read, write or count).</summary>
 	internal sealed partial class DictionaryAccess
 	{

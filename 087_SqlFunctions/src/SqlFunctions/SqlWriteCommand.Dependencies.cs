@@ -1,4 +1,4 @@
-// What ResourceHolder and RetryingRequest (SqlWriteCommand.cs) call on the job's script context, after 090's RetryExecutor and
+// What ResourceHolder and RetryingRequest (SqlWriteCommand.cs) call on the job's script context, like 090's RetryExecutor and
 // 089's ResourceHolder/RetryingInvoker. RetryingRequest reads the job's script or operation from JobContext.State (090's
 // ExecutionContext.d); JobContext.Operation is the request's operation number that OnStart binds.
 namespace SqlFunctions

@@ -51,7 +51,7 @@ namespace SqlFunctions
 		public PositiveInteger KU() { return GetSecondary(); }
 	}
 
-	/// <summary>DSA domain parameters, after 088's DsaParameterSet (uX p, uy g, uN q).</summary>
+	/// <summary>DSA domain parameters, like 088's DsaParameterSet (uX p, uy g, uN q).</summary>
 	internal sealed class DsaParameters : KeyParameters
 	{
 		private readonly PositiveInteger p;
@@ -75,7 +75,7 @@ namespace SqlFunctions
 		public PositiveInteger KV() { return q; }
 	}
 
-	/// <summary>A DSA public key, after 088's DsaKey (uK y, ut the parameters).</summary>
+	/// <summary>A DSA public key, like 088's DsaKey (uK y, ut the parameters).</summary>
 	internal sealed class DsaPublicKey : KeyParameters
 	{
 		private readonly PositiveInteger y;
@@ -94,7 +94,7 @@ namespace SqlFunctions
 		public DsaParameters KZ() { return parameters; }
 	}
 
-	/// <summary>A DSA private key, after 088's DsaPrivateKey (uB x, ut the parameters).</summary>
+	/// <summary>A DSA private key, like 088's DsaPrivateKey (uB x, ut the parameters).</summary>
 	internal sealed class DsaPrivateKey : KeyParameters
 	{
 		private readonly PositiveInteger x;
@@ -113,7 +113,7 @@ namespace SqlFunctions
 		public DsaParameters KZ() { return parameters; }
 	}
 
-	/// <summary>An elliptic-curve key (ECDSA's curve, point and scalar), after 088's SshKeyBlob as its CryptoFactory signs with it.</summary>
+	/// <summary>An elliptic-curve key (ECDSA's curve, point and scalar), like 088's SshKeyBlob as its CryptoFactory signs with it.</summary>
 	internal sealed partial class EccKeyData
 	{
 		public ECParameters Parameters;
@@ -167,7 +167,7 @@ namespace SqlFunctions
 		}
 	}
 
-	// TlsHandshakeState's signatures and RSA encryption, after 088's CryptoFactory and CryptoService: the data
+	// TlsHandshakeState's signatures and RSA encryption, like 088's CryptoFactory and CryptoService: the data
 	// signed or verified is a hash TlsHandshakeState already took; RSA under TLS 1.0/1.1 signs MD5+SHA-1 without a DigestInfo.
 	internal static partial class AlgorithmFactory
 	{

@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// One direction of a TLS connection's record protection (TlsHandshakeState's ReadState and WriteState), after 088's
+	/// One direction of a TLS connection's record protection (TlsHandshakeState's ReadState and WriteState), like 088's
 	/// CipherContext (HandshakeContext's PrimaryCipher and SecondaryCipher): its suite state D and the keys the
 	/// handshake gives it. The switch to the new keys and the record cipher come with TlsHandshake.cs (out).
 	/// </summary>
@@ -26,7 +26,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// A TLS cipher suite's state, after 088's CipherState, cut to what TlsHandshakeState calls: its id, its
+	/// A TLS cipher suite's state, like 088's CipherState, cut to what TlsHandshakeState calls: its id, its
 	/// MAC/PRF hash id (2 SHA-1, 3 SHA-256, 4 SHA-384), its flags (1 an export suite) and the keys CipherContext sets.
 	/// </summary>
 	internal sealed partial class CipherSuite
@@ -67,7 +67,7 @@ namespace SqlFunctions
 		public void SetImplicitIv(byte[] value) { implicitIv = value; }
 	}
 
-	/// <summary>A session kept for resumption (TlsHandshakeState.CreateConnectionSecrets), after 088's TlsSession.</summary>
+	/// <summary>A session kept for resumption (TlsHandshakeState.CreateConnectionSecrets), like 088's TlsSession.</summary>
 	internal sealed partial class ConnectionSecrets
 	{
 		private readonly byte[] sessionId;
@@ -81,7 +81,7 @@ namespace SqlFunctions
 		}
 	}
 
-	/// <summary>A handshake message being written (TlsHandshakeState.EncryptPreMasterSecret), after 088's PacketBuffer3.</summary>
+	/// <summary>A handshake message being written (TlsHandshakeState.EncryptPreMasterSecret), like 088's PacketBuffer3.</summary>
 	internal sealed partial class DataBuffer
 	{
 		private readonly ParameterSet2 data = new ParameterSet2();
@@ -93,7 +93,7 @@ namespace SqlFunctions
 		public void a(byte[] bytes, int offset, int count) { data.Append(bytes, offset, count); }
 	}
 
-	/// <summary>A TLS key exchange (TlsHandshakeState.ExternalKeyProvider), after 088's KeyExchange: its group's prime.</summary>
+	/// <summary>A TLS key exchange (TlsHandshakeState.ExternalKeyProvider), like 088's KeyExchange: its group's prime.</summary>
 	internal partial class KeyAgreement
 	{
 		protected PositiveInteger prime;

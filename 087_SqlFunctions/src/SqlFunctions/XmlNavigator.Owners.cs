@@ -16,7 +16,7 @@ namespace SqlFunctions
 	}
 
 	/// <summary>
-	/// The streaming side of XmlNavigator, after 088's readable twin ConnectionWrapper (src/DataAccess.Wrappers.cs: the XML component
+	/// The streaming side of XmlNavigator, like 088's readable twin ConnectionWrapper (src/DataAccess.Wrappers.cs: the XML component
 	/// over XmlTextParser that hands the parser's events to its handler; 088's XmlStream calls it at the same places as
 	/// XmlStreamProcessor): O(SetEnabledA: SetBuildDom) and Q(SetEnabledB: SetTrackElements) record the callers' wishes
 	/// (the text is read as it comes; XmlTextParser keeps no tree here), b the characters fed (FeedChars), L() the end of the

@@ -6,7 +6,7 @@ namespace SqlFunctions
 	/// <summary>
 	/// The rest of the XML reader's document accessors that XmlNavigator2 (SqlFunctions.XmlStreamsAndLogChannel.cs) reads, by their place in its list:
 	/// it lists them in the order of 088's readable twin ConnectionWrapper (src/DataAccess.Wrappers.cs) and its groups, alphabetical
-	/// within each, and its names already settled here fit that order (k, G, L; P, f, ta; Q, Y, w, c): an attribute's name (k),
+	/// within each, and its names here fit that order (k, G, L; P, f, ta; Q, Y, w, c): an attribute's name (k),
 	/// namespace URI (s), prefix (G) and value (L); a child element's name (f), namespace URI (z), prefix (tO) and text (ta);
 	/// the current element's name (Q), namespace URI (d), parent's name (m), path (Y), prefix (w), markup (X) and text (c);
 	/// the namespaces in scope at the current element (k() their number, a the prefix and v the URI of the i-th, innermost
