@@ -3,7 +3,7 @@ using System.Numerics;
 
 namespace DataAccess
 {
-	// The math formatters' operations of dao230b.cs (multiply, modulus, power, subtract), after their twins in 090 (GetMul, ModulusFormatter, PowerFormatter2, SubtractFormatter).
+	// The math formatters' operations of dao230b.cs (multiply, modulus, power, subtract), like their twins in 090 (GetMul, ModulusFormatter, PowerFormatter2, SubtractFormatter).
 	internal partial class BigNumber
 	{
 		/// <summary>A whole number (ValueOf).</summary>

@@ -3,7 +3,7 @@ using System.Numerics;
 
 namespace DataAccess
 {
-	// The math formatters' short names (Divide, Floor), after their twins in 090 (GetDiv, GetFloor: the parse default
+	// The math formatters' short names (Divide, Floor), like their twins in 090 (GetDiv, GetFloor: the parse default
 	// zero, a number of a long, the quotient at a scale, the number rounded to so many digits from its first integer digit).
 	internal partial class BigNumber
 	{

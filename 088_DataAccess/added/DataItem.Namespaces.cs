@@ -3,7 +3,7 @@ using System.Collections;
 namespace DataAccess
 {
 	// The item's namespace declarations (a prefix and its URI) and a value set by attribute index and position, as
-	// MirorelItemView, SetElement2 and ScriptElement call them; after 087's AttributeItem (GetNamespaceUri, AddNamespace,
+	// MirorelItemView, SetElement2 and ScriptElement call them; like 087's AttributeItem (GetNamespaceUri, AddNamespace,
 	// SetValueByIndexAt), the readable twin of this item.
 	internal partial class DataItem
 	{

@@ -144,7 +144,7 @@ namespace DataAccess
 		void Qd(string key, byte[] data);
 	}
 
-	/// <summary>A log of a component's messages and data (its members are not named by a compiled caller yet).</summary>
+	/// <summary>A log of a component's messages and data (its members are not named by a compiled caller).</summary>
 	internal partial interface ILogger2
 	{
 	}

@@ -2,7 +2,7 @@ namespace DataAccess
 {
 	// Types of the script engine and the session layer that no part holds, declared for the interfaces of DataAccess.StructsAndInterfaces.cs and
 	// DataAccess.DelegatesAndInterfaces.cs that name them (IDocumentContext, IQueryHandler, IResultApplier, ISessionOperations, ...): no file in the
-	// build calls a member of them yet, so they hold none (each is partial for the members their callers will need). Without
+	// build calls a member of them, so they hold none (each is partial). Without
 	// the first, the callers' ExecutionContext bound to System.Threading.ExecutionContext.
 
 	/// <summary>The run context of a script (the items, inputs and outputs of an operation being run).</summary>

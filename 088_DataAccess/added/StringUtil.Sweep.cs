@@ -37,7 +37,7 @@ namespace DataAccess
 
 		/// <summary>
 		/// The line with its arguments put in (Format): LoggerAdapter's and StreamLogger's name, as 089's FilteredLogger calls its
-		/// twin StringUtil.TZ; the flag, true at every call, is not settled by them and not read.
+		/// twin StringUtil.TZ; the flag, true at every call, is not read (the callers do not show what it means).
 		/// </summary>
 		public static string Ct(string format, bool flag, object[] args) { return Format(format, args); }
 

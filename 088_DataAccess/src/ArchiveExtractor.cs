@@ -27,7 +27,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The ZIP (JAR) archive of a connection's profile package, held by no part, following 087's JarArchiveReader (JarToolkit.cs,
-	/// the reader of 087's twin JarProfile.cs, itself after 090's JarArchiveReader) over System.IO.Compression, under the
+	/// the reader of 087's twin JarProfile.cs, itself like 090's JarArchiveReader) over System.IO.Compression, under the
 	/// names ProfileExtractor calls: q(stream) opens it, R reads its directory, x the entry count, Y an entry's name by index
 	/// (q() the name last asked for, the current file), i a setting "name=value" (writetoprogressevent, WriteToFile: the files
 	/// are not written to disk here, only false is taken, FilenamesCaseSensitive), U the extraction of the entries named in

@@ -108,7 +108,7 @@ namespace DataAccess
 	/// name, I its binding (Resolve, 087's BindTo), Z its links, Xr its sources, Xj its parent source; the sort hint does
 	/// nothing for a column (its Accept and 087's ApplyOptions are empty); and it takes every flag of the query from its
 	/// parent, as 087's map decides. Its own flag names (IsRootSource, IsOuterJoinSource, ...) and its SetPosition, which
-	/// stores the position on its parent (087's SetResultIndex, the SetLength of the other nodes), are not paired yet.
+	/// stores the position on its parent (087's SetResultIndex, the SetLength of the other nodes), are not paired with 087's.
 	/// </summary>
 	internal abstract partial class QueryExpressionBase
 	{

@@ -3,7 +3,7 @@ namespace DataAccess
 	/// <summary>
 	/// ChannelBase's settings that SecureServer.HandleAccepted copies from the server onto each connection it accepts,
 	/// each a value kept under the getter and setter names of that one caller (its types are the plausible ones: no other
-	/// caller reads them). Kept only, as ChannelBase.Settings.cs's TLS values are: no part reads them on the connection yet.
+	/// caller reads them). Kept only, as ChannelBase.Settings.cs's TLS values are: no part reads them on the connection.
 	/// </summary>
 	internal partial class ChannelBase
 	{

@@ -14,7 +14,7 @@ namespace DataAccess
 	/// does so from getLocale() and getLocales()), p the log file (FtpClient's data log; TcpSocket looks for it on error 303),
 	/// KY the TLS certificate (TcpListenerBase's SetActive requires KY() where SecureServer's requires getSSLCertificate()).
 	/// The UI culture and the log file are ConnectionBase's (U and E set them there).
-	/// The TLS values are kept only: no TLS layer reads them yet.
+	/// The TLS values are kept only: no TLS layer reads them.
 	/// </summary>
 	internal partial class ChannelBase
 	{

@@ -31,7 +31,7 @@ namespace DataAccess
 		}
 
 		// An int setting that XmppClient's Initialize and FTPServer's constructor set to 2 (089's XmppAgent sets its cfa there);
-		// the callers settle only its type, and nothing reads it yet.
+		// the callers show only its type, and nothing reads it.
 		protected internal int H;
 	}
 }

@@ -47,7 +47,7 @@ namespace DataAccess
 		public bool inactive() { return LP() == 1 || LP() == 0; }
 
 		/// <summary>The suspended flag, handed to the socket's flag of the same name (SecureServer keeps its own and copies
-		/// it onto each connection; nothing here reads it yet).</summary>
+		/// it onto each connection; nothing here reads it).</summary>
 		public virtual void setSuspended(bool value)
 		{
 			suspended = value;

@@ -23,7 +23,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The zip entry stream ChannelProxy forwards to, with the signatures of its calls (087's ZipOutputStream holds the
-	/// same role); no 088 class writes zip entries, so nothing implements it yet.
+	/// same role); no 088 class writes zip entries, so nothing implements it.
 	/// </summary>
 	internal partial interface IZipEntryStream
 	{

@@ -3,7 +3,7 @@ using Org.BouncyCastle.Crypto;
 
 namespace DataAccess
 {
-	// The signing side of CmsMessage as EnvelopeRecord signs an OFTP 2 EERP/NERP with it, after its twin 089's CmsEnvelope (the
+	// The signing side of CmsMessage as EnvelopeRecord signs an OFTP 2 EERP/NERP with it, like its twin 089's CmsEnvelope (the
 	// same calls: SetIncludeCertificate, Config, SetCertificate, SetInputData, SetDetachedSignature, Sign, GetOutputData), over
 	// BouncyCastle's CMS generator (EvdeFen.Sql's reference) where 089 uses .NET's SignedCms
 	internal partial class CmsMessage

@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The Windows CNG primitives (bcrypt.dll) of the native 3DES cipher (TripleDesCipher) and the Diffie-Hellman key
-	/// agreement (DiffieHellmanKeys), and the DSA key blobs of NativeDsaAlgorithm, under the names they call, after 087's readable twin BCryptNative. The calls give the
+	/// agreement (DiffieHellmanKeys), and the DSA key blobs of NativeDsaAlgorithm, under the names they call, like 087's readable twin BCryptNative. The calls give the
 	/// NTSTATUS, 0 on success; the three-argument a (a provider property that must take) throws.
 	/// </summary>
 	internal static class CngNativeMethods

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// The result of a cache write (the back-ends' MapRow and the row writers' batches), after 087's readable twin
+	/// The result of a cache write (the back-ends' MapRow and the row writers' batches), like 087's readable twin
 	/// ValidationResult: the rows written (l, AffectedRows) and the last error (s, Error); Y adds another result's
 	/// rows and takes its error when it has one, as ValidationResult.MergeFrom at the same calls.
 	/// </summary>

@@ -11,7 +11,7 @@ using EvdeFen.Sql;
 namespace DataAccess
 {
 	/// <summary>
-	/// The base of the provider's commands (GoogleAnalyticsCommand), after 087's readable twin DbCommandBase: the reader
+	/// The base of the provider's commands (GoogleAnalyticsCommand), like 087's readable twin DbCommandBase: the reader
 	/// last handed out, the parameters and parsed statements of the command text, its statement executor and context
 	/// variables, and a Dispose that closes the command (Close errors swallowed, the finalizer the same).
 	/// </summary>

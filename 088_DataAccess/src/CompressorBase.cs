@@ -43,8 +43,8 @@ namespace DataAccess
 		void CompressionOptions2.WriteBuffer(byte[] buffer, int offset, int count) { WriteData(buffer, offset, count); }
 	}
 
-	// The base of 088's archive components (GzipStream, Bzip2Compressor, JarOS's CompressedStream), held by no part: a port of
-	// 089's ArchiveProcessor, its readable twin, cut to what the three call. GzipStream and CompressedStream call it by readable
+	// The base of 088's archive components (GzipStream, Bzip2Compressor, JarOS's CompressedStream), held by no part: its readable
+	// twin is 089's ArchiveProcessor, cut to what the three call. GzipStream and CompressedStream call it by readable
 	// names, Bzip2Compressor by short ones; each short name below is the readable member its call stands for (same arguments
 	// at the same step as in 089's ArchiveProcessor and 090's ArchiveCompressor).
 	internal abstract class CompressorBase

@@ -3,7 +3,7 @@ using System.Collections;
 namespace DataAccess
 {
 	/// <summary>
-	/// The script host's statics that EngineContext, SettingsStore and the event queue read, after 087's readable RequestHost
+	/// The script host's statics that EngineContext, SettingsStore and the event queue read, like 087's readable RequestHost
 	/// (089's EventHost at EntityProvider's place): a (PopulateInput) puts a request's values into the run's "_input" item,
 	/// which it first empties: a text the value of its name, each text of a list a value of that name, a stream an object
 	/// "stream:name" of the run (087's ProcessInputParameters, the "@" commands, waits on the interpreter, as 089's port

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// DictionaryUtil's names of the servers and the SSH/FTP components, each settled by its callers: the remote
+	/// DictionaryUtil's names of the servers and the SSH/FTP components, each as its callers use it: the remote
 	/// address and port of an accepted socket (SecureServer's getHostAddress/getPort before OnAccepting, the FTP data
 	/// connections' J/f), get a table's value (SecureServer's connections by id, as Y), PulseAll waking a lock's waiters.
 	/// </summary>

@@ -5,7 +5,7 @@ namespace DataAccess
 	/// end of an element go to OnStartElement and OnEndElement, which build the segments; text, error, entity, whitespace,
 	/// section and namespace notices to the handlers of the same argument lists. The first commit leaves all handlers but the
 	/// two element ones empty, so which of OnDocumentStart, OnDocumentEnd, OnEvdefen and OnEntity takes which of the four
-	/// one-text notices (comment, end of prefix, doctype, processing instruction) is not settled and changes nothing.
+	/// one-text notices (comment, end of prefix, doctype, processing instruction) is not shown by the callers and changes nothing.
 	/// </summary>
 	internal sealed partial class EdiXmlWriter
 	{

@@ -5,7 +5,7 @@ using System.Data.Common;
 namespace DataAccess
 {
 	/// <summary>
-	/// The provider's errors with a numeric code (GoogleAnalyticsException: "[code] message"), after 087's readable twin
+	/// The provider's errors with a numeric code (GoogleAnalyticsException: "[code] message"), like 087's readable twin
 	/// ErrorFactory (ConnectException): an error of a code and message, with its cause when one is given; a code alone
 	/// (FromCode, or b without a message) takes the code's text, as 090's RestErrorMessages maps them (Text: the codes 088
 	/// throws so); the message of b is formatted with its values as ErrorFactory.a formats them. Wrap and

@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The script run's lookups that FormatterCall (Values.cs) makes: a value formatter (h) or an item formatter (xx) by
-	/// name, after 090's OperationLoader (LoadFormatter, LoadItemFormatter) over 088's resolver of the engine's types
+	/// name, like 090's OperationLoader (LoadFormatter, LoadItemFormatter) over 088's resolver of the engine's types
 	/// (CoreOperationResolver: "MELMETRO." + name, the name, then the core operations and FunctionTypeResolver's
 	/// MELMETRO.FORMATTERS.* table, whose keys are upper case); jxv, the run's variables (087's RequestContext.variables, the
 	/// feeds a call saved by URL); T, a static function of a class (087's RequestContext.HandleRequest, FormatterEvaluator's
@@ -12,7 +12,7 @@ namespace DataAccess
 	/// </summary>
 	internal partial class ExecutionContext
 	{
-		// 087's RequestContext.variables: nothing of 088 fills it yet (087's CallKeyword saves its feeds there)
+		// 087's RequestContext.variables: nothing of 088 fills it (087's CallKeyword saves its feeds there)
 		internal readonly VariableTable jxv = new VariableTable();
 
 		// 090's OperationLoader.LoadFormatter

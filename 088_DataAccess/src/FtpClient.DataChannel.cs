@@ -78,7 +78,7 @@ namespace DataAccess
 
 		// The TLS settings FtpClient copies from its control connection to its data channel (OpenDataChannel) that the server
 		// twin (089's SetupUDAHelper) does not name: each pair is one setting, kept and handed on; no caller reads them otherwise,
-		// so their meaning is not settled (yV/KM, C/S, nn/LV, ny/Le, nW/Lr, nt/Lw)
+		// so their meaning is not shown (yV/KM, C/S, nn/LV, ny/Le, nW/Lr, nt/Lw)
 		public int KM() { return tlsSettingKM; }
 
 		public void yV(int value) { tlsSettingKM = value; }

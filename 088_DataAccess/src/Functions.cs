@@ -28,14 +28,14 @@ namespace DataAccess
 	internal abstract partial class FunctionBase
 	{
 		/// <summary>Whether the function gives the same result for the same arguments: only CAST says so (it overrides this);
-		/// no caller reads it yet, so a function is not taken as deterministic unless it says it is.</summary>
+		/// no caller reads it, so a function is not taken as deterministic unless it says it is.</summary>
 		public virtual bool IsDeterministic() { return false; }
 
 		/// <summary>The types of the arguments by position, none when not given (DATEADD gives them): 087's twin
 		/// SqlFunctionBase.GetArgumentTypes.</summary>
 		public virtual int[] GetParameterCounts() { return null; }
 
-		/// <summary>Whether the function needs a GROUP BY: the aggregates say so (AggregateFunction.cs); no caller reads it yet.</summary>
+		/// <summary>Whether the function needs a GROUP BY: the aggregates say so (AggregateFunction.cs); no caller reads it.</summary>
 		public virtual bool IsGroupingRequired() { return false; }
 	}
 }

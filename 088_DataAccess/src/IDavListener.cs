@@ -1,6 +1,6 @@
 namespace DataAccess
 {
-	// the owner that DavRequest raises its events to (it takes its owner as one when it is one); each member is settled by its
+	// the owner that DavRequest raises its events to (it takes its owner as one when it is one); each member matches its
 	// one call in DavRequest: the transfer (NL, as 087's HttpClientCore.RaiseTransferData), the connection-status, start/end
 	// and error events, the header (QX), redirect (QN), status line (tF), log (tA), cookie (d), property names (Qy) and the
 	// resources of a multistatus response (Z)

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
-	// the owner that TransferClient raises its transfer events to (it takes its owner as one when it is one); each member is
-	// settled by its one call in TransferClient's On* hooks (087's TransferCore raises the same to its ITransferEvents)
+	// the owner that TransferClient raises its transfer events to (it takes its owner as one when it is one); each member
+	// matches its one call in TransferClient's On* hooks (087's TransferCore raises the same to its ITransferEvents)
 	internal partial interface IEventSource
 	{
 		void QP(int direction);

@@ -13,7 +13,7 @@ namespace DataAccess
 
 	internal partial class ProviderCapabilities
 	{
-		// MySqlDataAccess's GetCache: how the back-end compares identifiers (no reader yet; 0 as given by default)
+		// MySqlDataAccess's GetCache: how the back-end compares identifiers (nothing reads it; 0 as given by default)
 		public int CaseMode;
 
 		public const int CaseInsensitive = 1;

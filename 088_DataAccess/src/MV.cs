@@ -4,7 +4,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// Firebird over ODBC, which ConnectionFactory makes when MV.f(providerName) holds: 087's FirebirdDialect at the
-	/// same place of 087's DataAccessFactory, ported member for member over 088's ODBC back end (OdbcProvider, 087's
+	/// same place of 087's DataAccessFactory, matching it member for member over 088's ODBC back end (OdbcProvider, 087's
 	/// OdbcDialect): column and key metadata are read from the RDB$ system tables.
 	/// </summary>
 	internal class MV : OdbcProvider

@@ -4,7 +4,7 @@ using System.Text;
 
 namespace DataAccess
 {
-	/// <summary>The SMTP client's members that its file calls and no class holds, after 090's SmtpSession.</summary>
+	/// <summary>The SMTP client's members that its file calls and no class holds, like 090's SmtpSession.</summary>
 	internal partial class MailSession
 	{
 		// 090's SmtpSession OnStatusChange sets base.T (Pop3Client and ImapClient set ckf) when the AuthMechanism is 6,

@@ -5,7 +5,7 @@ namespace DataAccess
 {
 	/// <summary>
 	/// The Windows key storage calls (ncrypt.dll) of the native DSA key (NativeDsaAlgorithm), under the names it calls,
-	/// after 087's readable twin CngEccKey. The calls give the status, 0 on success.
+	/// like 087's readable twin CngEccKey. The calls give the status, 0 on success.
 	/// </summary>
 	internal static class NCryptNativeMethods
 	{

@@ -37,7 +37,7 @@ namespace DataAccess
 	{
 		/// <summary>The data to encode (g), the format (Lf: ProfileManager's 3, URL, as its comment tells: "%20", "%2a") and
 		/// the encoded data (D), as ProfileManager's EncodePartnerDirectory calls them; its SetFormat(2) between them is the
-		/// encode action (LD's 2), which HexCodec.Instance.cs's SetFormat, taken there for the format, does not run yet.</summary>
+		/// encode action (LD's 2), which HexCodec.Instance.cs's SetFormat, taken there for the format, does not run.</summary>
 		public void SetInput(byte[] data) { g(data); }
 
 		public void SetMode(int format) { Lf(format); }

@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 namespace DataAccess
 {
 	/// <summary>
-	/// OAuthClient's RSA-SHA1 calls of the signer, settled by the one caller and 087's twin (OAuthSession2 calls
+	/// OAuthClient's RSA-SHA1 calls of the signer, as the one caller and 087's twin make them (OAuthSession2 calls
 	/// RsaSigner's G, s, n, O, Q, a, k, X, i in the same order): M the text to sign (the signature base string), D the hash
 	/// algorithm (0, SHA-1), f() starts the certificate afresh, then four texts in LoadCertificate's order - f the store
 	/// type's name, g the store, V the password, w the subject ("*" when none is set, as a certificate subject defaults) -

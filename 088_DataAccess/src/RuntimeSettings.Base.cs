@@ -5,7 +5,7 @@ using System.Globalization;
 namespace DataAccess
 {
 	/// <summary>
-	/// The base of RuntimeSettings (and so of JsonTokenizer), after its readable twin 087's ProviderBase under SessionSettings
+	/// The base of RuntimeSettings (and so of JsonTokenizer), like its readable twin 087's ProviderBase under SessionSettings
 	/// (src/SqlFunctions/Source.cs): R the lock (syncRoot, never null), w whether the object is released (disposed), h keeps
 	/// the first error (SetError) and V throws it (ThrowPendingErrors), Xtm releases (ReleaseResources), XtF/Xyd the GUI flag
 	/// (SetTraceEnabled/HasPendingWork), b the text charset (SetCharset), XtI a "Name=value" setting (ApplyConfig: charset or
@@ -94,7 +94,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// A setting as XtI reads it, over SettingRequest ("Name", "Name=value"), after 087's ConfigEntry: D the name matched
+	/// A setting as XtI reads it, over SettingRequest ("Name", "Name=value"), like 087's ConfigEntry: D the name matched
 	/// without case, o whether the value is asked for, h the value as a boolean, b the value as written and J the value
 	/// (087's GetRawValue and GetValue, the same text).
 	/// </summary>
@@ -120,7 +120,7 @@ namespace DataAccess
 		public string J() { return request.p(); }
 	}
 
-	/// <summary>The text helpers of RuntimeSettings and JsonTokenizer, after 087's TextUtil at the same places: U SubstringFrom, f SubstringRange, J DecodeBytes (UTF-8), T EqualsIgnoreCase.</summary>
+	/// <summary>The text helpers of RuntimeSettings and JsonTokenizer, like 087's TextUtil at the same places: U SubstringFrom, f SubstringRange, J DecodeBytes (UTF-8), T EqualsIgnoreCase.</summary>
 	internal static class NodeNameMatcher
 	{
 		public static string U(string text, int start) { return StringSlicer.T(text, start); }
@@ -139,7 +139,7 @@ namespace DataAccess
 	}
 
 	/// <summary>
-	/// JsonTokenizer's sink, after 087's JsonParser's JsonHandler at the same places: f a name, X a text, o an error's code and message,
+	/// JsonTokenizer's sink, like 087's JsonParser's JsonHandler at the same places: f a name, X a text, o an error's code and message,
 	/// H a literal, M a marker.
 	/// </summary>
 	internal interface IJsonSink
@@ -155,7 +155,7 @@ namespace DataAccess
 		void M(string value);
 	}
 
-	/// <summary>JSON_COUNT's path helper (JSON_SUM, JSON_MAX and JSON_MIN call it), after 087's JsonCountFunction.NormalizePath.</summary>
+	/// <summary>JSON_COUNT's path helper (JSON_SUM, JSON_MAX and JSON_MIN call it), like 087's JsonCountFunction.NormalizePath.</summary>
 	internal static class JsonPathNormalizer
 	{
 		/// <summary>A path not starting with "$" or "/json": with a "/" it goes under "/json/", else under "$.".</summary>

@@ -4,7 +4,7 @@ namespace DataAccess
 	{
 		/// <summary>
 		/// The processor's one flag, false from its constructor on (ReceiverWrapper of DataAccess.Wrappers.cs sets it to false right
-		/// after making the processor, as the other wrappers there set their components' defaults); nothing reads it yet.
+		/// after making the processor, as the other wrappers there set their components' defaults); nothing reads it.
 		/// </summary>
 		public void S(bool value) { flag = value; }
 	}

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	// the owner that SoapClient forwards its XML parse and transfer events to (it takes its owner as one when it is one); each
-	// member is settled by its one call in SoapClient (DataAccess.Soap.cs), as IDavListener is by DavRequest's
+	// member matches its one call in SoapClient (DataAccess.Soap.cs), as IDavListener's match DavRequest's
 	internal interface SoapEventSink
 	{
 		void KG(int kind, string text);

@@ -1,6 +1,6 @@
 // SqlDataAccess's four rewrites, which SqlDataAccess.RewriteQuery runs on a SELECT before it goes down the chain:
 // 087's HavingAliasModifier, ColumnAliasModifier, ServerFunctionModifier and EmptyColumnModifier (with the column mapping of
-// 087's Normalizer.NormalizeColumn), which no 088 file holds, as 089's port of them (Pdn.Modifiers.cs) gives them over
+// 087's Normalizer.NormalizeColumn), which no 088 file holds, as 089's copy of them (Pdn.Modifiers.cs) gives them over
 // the shared engine's SqlModifier, names compared as 088 compares them (StringUtil.Iq).
 using EvdeFen.Sql;
 

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
 	/// <summary>
-	/// StringUtil2's names of the protocol components, each settled by its callers: U(separator, parts, start,
+	/// StringUtil2's names of the protocol components, each as its callers use it: U(separator, parts, start,
 	/// count) joins count parts (FtpClient an address's four numbers with ".", SshTransport two name parts with ""); xs a
 	/// number as hexadecimal (TlsHandshake logs "0x" + xs(value)); NewUniqueId a new unique text (AS2Sender's Message-ID
 	/// parts and MIC seed); GM the four-byte big-endian length at an offset (the SSH and SFTP packet length); Tx a number

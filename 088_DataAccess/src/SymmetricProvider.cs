@@ -7,7 +7,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 namespace DataAccess
 {
 	/// <summary>
-	/// The AEAD calls of CryptoService's symmetric providers, after 089's CipherProcessor, which sets its engine up
+	/// The AEAD calls of CryptoService's symmetric providers, like 089's CipherProcessor, which sets its engine up
 	/// (a, as t here) and then gives it the IV, the tag length in bytes and the additional data (E, CryptoService's
 	/// SetSymmetricIv NO), and encrypts or decrypts each piece with y or Q (SymmetricEncryptFinal Xc, SymmetricDecryptFinal
 	/// XW): the tag is appended at the end of encryption and read from the end of the data at the end of decryption.

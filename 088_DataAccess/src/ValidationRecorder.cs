@@ -11,7 +11,7 @@ namespace DataAccess
 	/// steps), whose TestOptions has 088's layout field for field: OptionalFlag(Two) expectSuccess/expectFailure, TestName
 	/// testFileSource, Note sourceUrl (the sent headers, 087's RequestBody, where 090 keeps its own t), ReservedSetting
 	/// testFileKey (the request text), ReservedSettingTwo testFileLabel (the received headers), Output extraOptions (the
-	/// response body). Written: the verifier request and the entry; the capture of a live exchange has no 088 caller yet.
+	/// response body). Implemented here: the verifier request and the entry; the capture of a live exchange has no 088 caller.
 	/// </summary>
 	internal class ValidationRecorder
 	{

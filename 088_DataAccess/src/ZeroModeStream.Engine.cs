@@ -31,7 +31,7 @@ namespace DataAccess
 
 	/// <summary>
 	/// The AES engine that BlockCipher wraps (algorithm 0 of AsymmetricKeyBase, the number 089's twin CipherProcessor gives
-	/// AES), under the names the wrapper calls, after 087's AesCipher (the same streams, "AES in CBC mode with PKCS7 padding,
+	/// AES), under the names the wrapper calls, like 087's AesCipher (the same streams, "AES in CBC mode with PKCS7 padding,
 	/// with the IV carried inside the data") and 089's CipherProcessor: D the mode and C the padding by the wrapper's codes
 	/// (089's MapCipherMode/MapPaddingMode; the modes .NET's Aes lacks are refused), a the key (Decrypting/EncryptingStream
 	/// pass the key through AppendData, as 087's streams call AesCipher.X), T the IV, Qj a "Name=value" setting (IncludeIV,

@@ -1,7 +1,7 @@
 namespace DataAccess
 {
-	// the owner that OAuthAuthorizer raises its events to (it takes its owner as one when it is one); each member is settled
-	// by its one call in OAuthAuthorizer's relays and On* overrides, which pass their arguments on unchanged
+	// the owner that OAuthAuthorizer raises its events to (it takes its owner as one when it is one); each member matches
+	// its one call in OAuthAuthorizer's relays and On* overrides, which pass their arguments on unchanged
 	internal interface oUU
 	{
 		void f(string path, string query, string[] headers, string[] body);
