@@ -1,4 +1,4 @@
-// Classes of the first commit that their callers name by a short name: each alias is settled by
+// Classes of src/ that their callers name by a short name: each alias matches its class by
 // the constructor and the members the callers use.
 // POP (AdoConnection, SchemaTableSource, ODataConnection2): ProviderFormulaContext, the formula context
 // of a statement over a source's columns (connection, statement, metadata; SetOption).

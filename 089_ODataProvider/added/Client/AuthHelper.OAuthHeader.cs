@@ -1,4 +1,4 @@
-// The OAuth header of ODataClient.ExecuteRequest (a token or OAuthAccessToken given), after 090's readable twin
+// The OAuth header of ODataClient.ExecuteRequest (a token or OAuthAccessToken given), like 090's readable twin
 // OAuthSignatureBuilder: A its MapConnectionProperties (the connection's OAuth properties under the names
 // OAuthSettings.FromConfig reads), y its GetAuthorizationString as 090's OAuthComponent makes it (OAuth 1.0: the
 // signed "OAuth ..." header; otherwise "Bearer" and the token). OAuthConnection: what OAuthSettings keeps and gives

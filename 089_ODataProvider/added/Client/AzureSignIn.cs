@@ -1,6 +1,6 @@
 // What the Azure AD sign-in steps (AzureAuthenticatorBase, ServicePrincipalAuthenticator, AzureOAuthAuthenticator; reached
 // by ODataProvider.OAuthSteps.cs) and the JWT assertion of their sign-in (JwtAssertionBuilder, OAuthClient.JwtAssertion.cs) call and no part
-// holds, after their readable twins in 090 and 088 at the same places (AzureAuthBase, AzureAuthOperation, AzureAdOAuth; 088's
+// holds, like their readable twins in 090 and 088 at the same places (AzureAuthBase, AzureAuthOperation, AzureAdOAuth; 088's
 // JwtAssertionBuilder): AudienceResolver is 090's AuthEndpoints, JwtBuilder its RsaSigner (088's RsaJwsSigner), and SamlAssertionHelper keeps the
 // name of 090's SamlAssertionHelper (a stand-in, as there: the WS-Trust sign-in of a federated user, FederatedAuth in 090, is held by
 // no part; it answers no assertion, so AzurePassword goes on with the password grant and SAML_1 ends in the caller's

@@ -65,7 +65,7 @@ namespace ODataProvider {
         public string N = "";
     }
 
-    /// <summary>The parts of a multipart ($batch) response, after 090's MultipartReader (090_OAuthClient/src/StorageSupport2.cs): Q takes its
+    /// <summary>The parts of a multipart ($batch) response, like 090's MultipartReader (090_OAuthClient/src/StorageSupport2.cs): Q takes its
     /// Content-Type header line, A its body, N a "Name=Value" setting (MaxParts, at most that many parts, -1 all), m
     /// splits the body at the boundary the header names; B counts the parts, R(i) gives a part's header lines, o(i) its
     /// Content-Type, d(i) its content (what follows its header lines, up to the line end before the next boundary, kept

@@ -1,4 +1,4 @@
-// What PkceHelper and OAuthRequestParams (ODataProvider.OAuthTokenFetchers.cs) call on the client's helpers, after the readable twins
+// What PkceHelper and OAuthRequestParams (ODataProvider.OAuthTokenFetchers.cs) call on the client's helpers, like the readable twins
 // at the same places: 088's PkceHelper (StringUtil.RandomString, GetBytes, CryptoHashing.ComputeHash) and 090's
 // OAuthConnectionHelper (StringUtil2.EL, Ek).
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// The row copies that RecordReader makes when its names are not lower-cased, after 088's XmlRecordParser at the same
+// The row copies that RecordReader makes when its names are not lower-cased, like 088's XmlRecordParser at the same
 // place (ConnectionProperties2's cv = SetValues and dI = CopyFrom).
 namespace ODataProvider {
     public partial class DataRow2 {

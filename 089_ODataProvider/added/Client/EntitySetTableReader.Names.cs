@@ -1,5 +1,5 @@
 // EntitySetTableReader's (and NavigationViewWriter's) short names: HashUtil.C(context), the entity sets listed only when
-// the listing asks tables (NavigationViewWriter's Z asks views at the same place), after 090's twin
+// the listing asks tables (NavigationViewWriter's Z asks views at the same place), like 090's twin
 // ProviderUtilities.IsTableType (a TableType input lists TABLE, case ignored, or there is no TableType input); and
 // StringUtil.Ns(name), a table's simple name under UseSimpleNames: letters, digits and '_' (087's src/SqlFunctions/ShortNames.QuerySettings.cs
 // reads its twin's simple names so).

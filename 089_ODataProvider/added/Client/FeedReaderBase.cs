@@ -75,7 +75,7 @@ namespace ODataProvider {
         public void SetNestingDepth(int value) { nestingDepth = value; }
         // y(J): the push mode (see J).
         public void y(string mode) { }
-        // Na(bool): ODataReader's prettyprintaggregates, as it gives the flattener's SetRootFlag; no aggregate is written yet.
+        // Na(bool): ODataReader's prettyprintaggregates, as it gives the flattener's SetRootFlag; no aggregate is written.
         public void Na(bool value) { }
         // ND(false), K(false): flags that ODataReader and OAuthHttpRequestBase turn off; no caller tells more.
         public void ND(bool value) { }
@@ -86,7 +86,7 @@ namespace ODataProvider {
         public void B(ItemList2<string> paths) {
             foreach (string path in paths) subPaths.Add(NormalizePath(path));
         }
-        // Nj(map): ODataReader's aggregate map (path -> collection name), as 090's SetValueMap; not read yet.
+        // Nj(map): ODataReader's aggregate map (path -> collection name), as 090's SetValueMap; not read.
         public void Nj(ArgumentList map) { }
 
         public void ConfigureReader(ArgumentList columnMap, ItemList2<string> roots, bool includeUnmapped) {

@@ -1,5 +1,5 @@
 // The names HttpOps, HttpGetOperation and HttpPostCommand (ConnectionPropertyMapper's SAP logon) call on built types,
-// after their twins in 090 (HttpGetOperation, HttpOperationHelper, StringUtil2): f is 090's V (on Google App Engine,
+// like their twins in 090 (HttpGetOperation, HttpOperationHelper, StringUtil2): f is 090's V (on Google App Engine,
 // which this driver never runs on), IT its Eh (readies the platform's HTTP client: System.Net.Http needs nothing),
 // NE the OAuth 1.0 escape of a form value (RFC 3986), Z a file's extension, CryptoUtil.N the MD5 digest that "rss:guid" is made of
 // (090's ToBase64), SchemaBuilder.N the info schema's namespace declaration of a prefix, as CommonSchema writes ssl's.

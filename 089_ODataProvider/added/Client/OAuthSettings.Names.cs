@@ -1,4 +1,4 @@
-// The names OAuthSettings (reached by ODataClient.ExecuteRequest's OAuth header) calls on built types, after its
+// The names OAuthSettings (reached by ODataClient.ExecuteRequest's OAuth header) calls on built types, like its
 // twin 090's OAuthSettings/OAuthSupport (OAuthMessages is OAuthClient.JwtAssertion.cs's own).
 using System;
 

@@ -1,4 +1,4 @@
-// XmlDocumentReader as ComponentWrapper reads it: an incremental XML reader, after 088's XmlTextParser, which 088's twin
+// XmlDocumentReader as ComponentWrapper reads it: an incremental XML reader, like 088's XmlTextParser, which 088's twin
 // ConnectionWrapper calls at the same places in the same order (ComponentWrapper's short names read so, one each):
 // mm SetBuildDom, mJ SetReportNewlines, mE SetTrackElements, mY ValidatePath, TL GetNamespaces, Ta GetAttributes,
 // TC GetSelectedNodes, TW GetDomName, TG GetDomNamespace, TS GetDomParentName, TV GetLastXPath, Tb GetDomLocalName,

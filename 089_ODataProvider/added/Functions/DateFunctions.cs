@@ -4,7 +4,7 @@ using System.Globalization;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    // The date functions of FunctionRegistry (J to Y) that have no class in the first commit, after
+    // The date functions of FunctionRegistry (J to Y) that have no class in src/, on
     // the pattern of DAY, HOUR, FDMONTH and DATEFROMPARTS: dates are DateTimeParts, read by the
     // converter; a null date gives null (the LD* functions take now, as their FD* twins do).
 

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using EvdeFen.Sql;
 
 namespace ODataProvider {
-    // The numeric functions of FunctionRegistry (J to Y) that have no class in the first commit, after
+    // The numeric functions of FunctionRegistry (J to Y) that have no class in src/, on
     // the pattern of ACOS, EXP and ABS: null in, null out; NaN and the infinities give null; ABS's
     // rule for the kinds whose type they keep (int, long, float, double, decimal, else double).
 

@@ -1,5 +1,5 @@
 // The type helpers of ChangeCaptureAccess that SqlTableHelper.ToColumnDefinition (ReplicationOptions.cs) calls,
-// settled by its readable twin in 087 (TableOperations2.ToColumnDefinition with TableOperations.
+// as its readable twin in 087 has them (TableOperations2.ToColumnDefinition with TableOperations.
 // PromoteUnsignedType): g(type, unsigned), the type that holds an unsigned value of the type (TINYINT in a
 // SMALLINT, SMALLINT in an INTEGER, INTEGER in a BIGINT; the type itself when it is signed), and KL(type), the
 // SQL type name of a column definition (the engine's SqlUtilities.GetSqlType). StringUtil.NV, an option value

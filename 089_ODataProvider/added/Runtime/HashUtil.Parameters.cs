@@ -1,4 +1,4 @@
-// HashUtil's statement helpers, after 088's ProviderHelpers (their readable twin): N, the parameter of a
+// HashUtil's statement helpers, like 088's ProviderHelpers (their readable twin): N, the parameter of a
 // name in a collection (a leading @ ignored on both sides, names compared ignoring case); X, the
 // parameter a parameter expression names (its leading @ skipped when something follows it); E, the text
 // of a statement for the log (the original SQL, else the statement written out); u, an environment

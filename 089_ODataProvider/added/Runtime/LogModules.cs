@@ -1,7 +1,7 @@
 // The log modules of the OData driver: a LogModules value names the
 // source of a log message (the driver passes them as parameters of that type); H gives the module
 // for one connection, C a sub-module. The fields the driver calls by short names carry those names
-// as their text, since their original names are not known.
+// as their text.
 using System.Text;
 using EvdeFen.Sql;
 

@@ -1,5 +1,5 @@
 // StringUtil's file and location helpers, under the short names ODataConnection2, EntityProvider and
-// the profile and cache code call them by, each settled by its callers: the protocol of a location
+// the profile and cache code call them by, each as its callers use it: the protocol of a location
 // (CL: "file", "http", ... or null for a plain path), the path of a file: URL (d), the folder of a path
 // (Ty), whether a path exists (TN) or is a folder (TE), whether it is absolute (NT), the files of a
 // folder that match a pattern (E), creating a folder (y), deleting a file (TH); a flag read from text

@@ -128,7 +128,7 @@ namespace ODataProvider {
         public static string rd(string format, params object[] args) { return args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args); }
         public static string rf(string format, object[] args) { return rd(format, args); }
         public static string Format(string format, object[] args) { return rd(format, args); }
-        /// <summary>FilteredLogger's name for rd (088's StreamLogger calls it StringUtil.Ct); its flag, true at every call, is not settled by them.</summary>
+        /// <summary>FilteredLogger's name for rd (088's StreamLogger calls it StringUtil.Ct); its flag, true at every call, is not shown by them.</summary>
         public static string TZ(string format, bool flag, object[] args) { return rd(format, args); }
 
         /// <summary>The message of an exception with those of its causes.</summary>

@@ -1,5 +1,5 @@
 // EdmTypeMapper.wR, whether a schema file's name is one of the engine's system tables, which EntityProvider leaves
-// out of the schemas it lists, after its readable twin, 087's SqlMetadataHelpers.IsSystemTable at the same place of
+// out of the schemas it lists, like its readable twin, 087's SqlMetadataHelpers.IsSystemTable at the same place of
 // MetadataCacheManager (IsSchemaFile): a name beginning with one of the table names (without case), or equal to one
 // of the others (without case), as 087 tests each; beside wS, the name of a sys_* table itself (IsKnownSystemTable).
 namespace ODataProvider {

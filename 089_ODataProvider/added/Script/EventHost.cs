@@ -1,4 +1,4 @@
-// EventHost.j, the request values put into a script run's input item, after its readable twin, 087's
+// EventHost.j, the request values put into a script run's input item, like its readable twin, 087's
 // RequestHost.PopulateInput (088's ContextBinder.a at the same place of its EngineContext): the "_input" item is
 // emptied, then a text value becomes the attribute of its name, each text of a list a value of "name#", and a stream
 // an object "stream:name" of the run. 087 also encodes a name that is not an item name and then reads the "@"

@@ -1,4 +1,4 @@
-// The options of a script run and the engine-wide feature flags, after their readable twin, 087's ResourceSettings
+// The options of a script run and the engine-wide feature flags, like their readable twin, 087's ResourceSettings
 // (the same static flags and the same two options that 087's MetadataCacheManager sets where 089's EntityProvider
 // sets these): C(flag) reads a flag, N(flag, value) sets it (087's GetFlag/SetFlag: flags 0 and 1 on unless set off,
 // the others off unless set on, 64 and above always off; 10, 2 and 3 set off when the class loads); jnl, whether the

@@ -1,5 +1,5 @@
 // The result stream of a script or operation that runs on a worker thread (EntityProvider's OpenResultStream and
-// OpenErrorStream, read by PagedResultSet.cs's page iterators), after its readable twin, 087's MirorelIterator:
+// OpenErrorStream, read by PagedResultSet.cs's page iterators), like its readable twin, 087's MirorelIterator:
 // S makes one over a context (SourceHost) for an operation (CommandBase) or a script (FileResource), with the request
 // values as the run's input and a sink that sees each row first, and starts the worker; the run goes on a child of
 // the context (its objects and options copied, the stream itself the run's sink) and puts each row it gives out in a

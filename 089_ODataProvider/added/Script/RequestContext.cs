@@ -1,4 +1,4 @@
-// The state of one script run, after its readable twin, 087's RequestContext: the objects that the caller of a
+// The state of one script run, like its readable twin, 087's RequestContext: the objects that the caller of a
 // script hands it by name (N, 087's SetObject: the connection, data access, logger, state store, query, parameters,
 // ...; names without case, null removes one, a null name is refused as 087's refuses it; GetObject reads them), the
 // items by name with the request's input item "_input", the meta item "_meta" and the output item "_output"

@@ -1,4 +1,4 @@
-// The scripts that the driver embeds for a schema, after its readable twins, 087's ScriptRegistry (Cache_DB.cs) and 088's
+// The scripts that the driver embeds for a schema, like its readable twins, 087's ScriptRegistry (Cache_DB.cs) and 088's
 // LookupCache (Y, whether a set is registered, where 089 calls t): t whether a set is held for the schema, u its manager
 // (an unknown schema's has no scripts), A a script's text by file name (without case), j the names held. The set "OData"
 // (the schema EntityProvider asks for) holds, in 087's script form, only the system scripts that 089's code asks for

@@ -1,4 +1,4 @@
-// The context an operation of the driver runs against (IStreamContext), after its readable twin, 087's
+// The context an operation of the driver runs against (IStreamContext), like its readable twin, 087's
 // OperationContext over a RequestContext: the run's current input item (pe; pp, GetParameter and GetProperty its first
 // value of a name, as 090's operations read the same names by GetInput; hD the value at a position from 0, pk how many
 // there are; GetParameters the item), the output item being written (ph; hz and SetOutput set a value, 087's

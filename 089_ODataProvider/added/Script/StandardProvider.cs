@@ -10,7 +10,7 @@ namespace ODataProvider {
         public IStreamContext Connection;
     }
 
-    /// <summary>The resolver of the operations' types that an engine is given (TypeResolver): no caller reaches it yet.</summary>
+    /// <summary>The resolver of the operations' types that an engine is given (TypeResolver): no caller reaches it.</summary>
     internal partial interface EventCallback {
     }
 

@@ -1,5 +1,5 @@
 // AT, the accumulator of an aggregate or window function (Ar makes one by the function's name, CachedValueAggregate.cs
-// and AggregateColumn.cs derive from it), after 088's FunctionColumn.Accumulator: Initialize binds the running state Ay
+// and AggregateColumn.cs derive from it), like 088's FunctionColumn.Accumulator: Initialize binds the running state Ay
 // that a row holds at the column's index (made anew when the row is shorter), Step folds a value into it (a null value
 // leaves it as it is, as SQL aggregates skip NULLs), Finish finishes the state of a row's group. 089's accumulators
 // override each role under one of two names, so each pair is one slot: CreateState/EvaluateNode make the state (088's

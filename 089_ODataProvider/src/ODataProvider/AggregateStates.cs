@@ -1,4 +1,4 @@
-// The running states Ay of the accumulators of CachedValueAggregate.cs, each after its 088 twin (088_DataAccess/src):
+// The running states Ay of the accumulators of CachedValueAggregate.cs, each like its 088 twin (088_DataAccess/src):
 // US CloneableValueNode (a value reset to its first one), AU RankAccumulator (NTILE's bucket, I), Am AverageAccumulator
 // (PERCENT_RANK, i), iO/iw/iG CountAccumulator/ConditionalCountAccumulator/AlwaysCountAccumulator (the rank counters, z),
 // AP SumAccumulator (the running mean of VAR/STDEV beside the sum, K/B), AQ ConcatAccumulator (STRING_AGG, D) and AA

@@ -1,5 +1,5 @@
 // AppConfig's value arithmetic as the aggregates of CachedValueAggregate.cs call it (SUM, AVG, VAR, STDEV, MEDIAN): A adds,
-// Q subtracts, w divides by a count, after 087's DataValue.Add/Subtract/Divide (088's ColumnValueHelper at the same places).
+// Q subtracts, w divides by a count, like 087's DataValue.Add/Subtract/Divide (088's ColumnValueHelper at the same places).
 // Two numbers add and subtract as .NET promotes them (int, long, float, double), a decimal on either side in decimal; two
 // texts concatenate; a null, or a pair that 087 does not reckon with (a text and a number, dates), gives null. w gives a
 // double, a decimal for a decimal, null for a null, a non-number or a zero count.

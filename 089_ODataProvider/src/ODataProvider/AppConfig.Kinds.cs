@@ -3,7 +3,7 @@
 // J, u and oz as byte, short and int (they widen them to int and long), the kind-widening rule maps 2 to 11
 // and 10 and 11 to 12, and X is the kind of no typed value (the object code). v, O, B and h are the other
 // numeric kinds that the MIN/MAX aggregate tracks with these; only their being numeric is read, so which
-// of long, decimal, double and float each one names is not settled by the callers and they are given in
+// of long, decimal, double and float each one names is not shown by the callers and they are given in
 // that order.
 using EvdeFen.Sql;
 

@@ -1,5 +1,5 @@
 // Ar, the column of an aggregate function call (ColumnResolver makes one for an aggregate without OVER; GroupedFormulaColumn,
-// the windowed one, and AggregateColumn, PIVOT's, derive from it), after 088's FunctionColumn on 089's QuerySource (088's
+// the windowed one, and AggregateColumn, PIVOT's, derive from it), like 088's FunctionColumn on 089's QuerySource (088's
 // FormulaColumnBase2): bound, it binds its argument and makes the accumulator AT by the function's name (CreateNode); each row
 // folds the argument's value into the running state Ay that the row holds at the column's index (FindRow, after r binds the
 // row); GetRow finishes that state. Its names are read off 089's own overrides and calls: SetJoin replaces or (old null)

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-// ArchiveExtractor's pieces, after its twin 088's Bzip2Compressor (RSSBridge.cs) and the BZip2 DecompressionReader it reads
+// ArchiveExtractor's pieces, like its twin 088's Bzip2Compressor (RSSBridge.cs) and the BZip2 DecompressionReader it reads
 // (088's src/GzipDecompressStream.cs): each BZip2 stream of a concatenated file is one entry.
 namespace ODataProvider {
     // 088's ProgressReporter (Bzip2Compressor's listener): the archive events ArchiveProcessor raises on its callbacks

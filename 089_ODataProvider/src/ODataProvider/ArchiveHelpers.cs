@@ -1,4 +1,4 @@
-// What LzwDecoder (a Unix compress .Z stream) and Pbkdf2Generator (JarEntry.cs) call, after their twins at the same places.
+// What LzwDecoder (a Unix compress .Z stream) and Pbkdf2Generator (JarEntry.cs) call, like their twins at the same places.
 // ICommandBase (src/ODataProvider/Interfaces.cs) got the word partial.
 namespace ODataProvider {
 	internal partial interface ICommandBase {

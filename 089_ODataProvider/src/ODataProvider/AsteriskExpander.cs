@@ -1,4 +1,4 @@
-// AsteriskExpander: * and table.* of a SELECT replaced by the columns of their tables, after 088's WildcardExpander
+// AsteriskExpander: * and table.* of a SELECT replaced by the columns of their tables, like 088's WildcardExpander
 // (ExpandStatement/ExpandSelect, its readable twin at the same call sites). i(parser, statement) takes the tables'
 // columns from the statement (GetResolvedSources, 088's executor.GetTableCache()); W(parser, columnSets, statement)
 // from the column sets given (keys: table names in lower case), else from the statement. Pseudo columns are left

@@ -1,9 +1,9 @@
 // The value of a keyword's attribute (AttributeValue, as 089's keyword classes make it: new AttributeValue(text, node),
-// Q(context) its value in a run, Q() whether it depends on the run), after its readable twin, 087's FormatTemplate, as
+// Q(context) its value in a run, Q() whether it depends on the run), like its readable twin, 087's FormatTemplate, as
 // 090's ValueExpression reads it: literal text with [name] parts, name an attribute of the run's current input item or
 // item.name an attribute of a named item of the run; '\' keeps the next character literal. A part with formatters
 // ([name | formatter(...)]) is refused: 087 finds a formatter through the run (ResolveTable/ResolveLoader), which 089's
-// RequestContext does not hold yet. 089's src/ODataProvider/AttributeValue.cs is an LDAP attribute of the same name
+// RequestContext does not hold. 089's src/ODataProvider/AttributeValue.cs is an LDAP attribute of the same name
 // that nothing calls; it stays out.
 using System.Collections.Generic;
 using System.Text;

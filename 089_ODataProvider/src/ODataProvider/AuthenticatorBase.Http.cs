@@ -1,5 +1,5 @@
 // AuthenticatorBase as an HTTP client component, the members that SharePointSamlAuthenticator
-// calls, after their readable twin 088's ComponentBase (src/ComponentBase.Http.cs and src/ComponentBase.Clients.cs, 087's
+// calls, like their readable twin 088's ComponentBase (src/ComponentBase.Http.cs and src/ComponentBase.Clients.cs, 087's
 // HttpClientCore), which 088's IdcrlClaimsProvider calls at the same places: the request body (aS), follow-redirects (OK),
 // the charset (EmptyBytes.a), the Authorization header (QA), the URL (rv), a GET (U), the cookies of the response (bx/Or),
 // the capture of the request headers (ai, cet), the status line (bT) and the body (bZ) of the response. 088's ComponentBase

@@ -1,4 +1,4 @@
-// The SASL response makers' base and SASL PLAIN, after their
+// The SASL response makers' base and SASL PLAIN, like their
 // readable twins 088's AuthenticatorBase and PlainAuth (src/AuthenticatorBase.cs). Authenticator is also the base
 // of DigestAuthenticator.cs's DigestAuthenticator, which reads H and overrides GenerateResponse; SmtpSession there makes
 // SaslPlainEncoder too. H is the encoding of a response (1 base64, -1 none), i sets it; Vr is GenerateResponse under XmppAgent's name.

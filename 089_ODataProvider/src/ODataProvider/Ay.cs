@@ -1,5 +1,5 @@
 // Ay, the running state of an aggregate or window function (AT's CreateState makes one, its Evaluate folds a row into it,
-// its Accumulate finishes it), after 088's SequenceCounter: a value, read and set as an IRowValue so the state stands in
+// its Accumulate finishes it), like 088's SequenceCounter: a value, read and set as an IRowValue so the state stands in
 // the row at the column's index, and a count of the rows seen. Its short names as CachedValueAggregate.cs and
 // GroupedFormulaColumn.cs call them: d adds a row to the count (TypedAggregate, RowIndexFunction, after each value),
 // f gives the count (the divisor of CachedValueAggregate, RowIndexFunction's row number), N a copy for a new peer group

@@ -5,7 +5,7 @@ namespace ODataProvider
 {
 	/// <summary>
 	/// The rewrite that InsertCommand runs before a statement goes out: EvdeFen.Sql's LiteralNormalizer
-	/// (common/LiteralNormalizer.cs, one copy for 087 and 089, after their twin 088's SqlLiteralNormalizer) over 089's
+	/// (common/LiteralNormalizer.cs, one copy for 087 and 089, like their twin 088's SqlLiteralNormalizer) over 089's
 	/// connection: its AllowNormalizeBitAsBool option, its options' culture, a table's columns read as 088 reads them
 	/// (PrepareStatement), and N the columns whose types the bit conversion reads (none given, no column is a bit column).
 	/// </summary>

@@ -1,5 +1,5 @@
 // Buffers as the base of the driver's protocol components (NtlmAuthenticator, CipherProcessor, CertificateConfig, JwtTokenProcessor,
-// ... are made over it with their settings object), after its readable twin 088's EmptyBytes (the base of 088's components).
+// ... are made over it with their settings object), like its readable twin 088's EmptyBytes (the base of 088's components).
 namespace ODataProvider {
     internal partial class Buffers {
         // 088's EmptyBytes(context): a component made with its settings object (no member of the base reads it)

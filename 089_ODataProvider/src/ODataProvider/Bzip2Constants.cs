@@ -1,4 +1,4 @@
-// What Bzip2InputStream (ODataProvider.Bzip2InputStream.cs) reads the bzip2 format with, under the names it calls, after 087's readable
+// What Bzip2InputStream (ODataProvider.Bzip2InputStream.cs) reads the bzip2 format with, under the names it calls, like 087's readable
 // twin (087_SqlFunctions/added/Bzip2Constants.cs, read by 087's Bzip2InputStream at the same places): the constants
 // (C MaxSelectors, E GroupCount, V MaxAlphaSize, U MaxCodeLength, i BaseBlockSize, Y GroupSize, t RunA, K RunB; a the
 // format's table of the randomised blocks, as libbz2 holds it) and Crc32Calculator, the block CRC-32 (polynomial

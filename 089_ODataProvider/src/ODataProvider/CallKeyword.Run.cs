@@ -8,7 +8,7 @@
 // i(name, flag) (TryGetValue), nq (MatchKeys), nM (FindValues), its (name, caseSensitive, hashBased) constructor (the
 // driver's items are lists without case, which 087 makes of false, false); ExecuteDelegate and ExceptionFilterDelegate
 // (SectionDelegate, ExceptionDelegate); StopProcessingException and SkipRecordException (BreakException and
-// StopException, which 087's break keyword throws; 089 holds none, so nothing throws them yet); TextUtil.W and
+// StopException, which 087's break keyword throws; 089 holds none, so nothing throws them); TextUtil.W and
 // Stream.OUY (ByteCodec.v and DataStream.WI: a text written to the response as UTF-8 bytes); KeyFactory m and rg
 // (ParseIntOrZero, IsInteger); FeatureFlags.S, the run's auth token (087's options.dzk, which an authtoken attribute
 // replaces for the call); DomNode.jrt, the parsed script an element stands in, with its folder jrg and name w (087's

@@ -1,5 +1,5 @@
 // CdcConnection, the PostgreSQL cache data access that AlloyDBDataAccess derives from (PostgresCdcBase.cs's logical-decoding readers
-// take it too), after 087's PostgreSqlMetadataProvider, only what its callers name: the constructor, and ProviderName and
+// take it too), like 087's PostgreSqlMetadataProvider, only what its callers name: the constructor, and ProviderName and
 // DataAccessName, AlloyDB's names of ChangeCaptureAccess's GetProviderName/GetDataAccessName, each leading to the next;
 // the name is 087's ("OfficialPostgreSQL"). 087's other PostgreSQL overrides have no caller here.
 using EvdeFen.Sql;

@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's statement text hook, after 087's RealDbDataAccessBase.BuildStatementText, which the subclasses name
+// ChangeCaptureAccess's statement text hook, like 087's RealDbDataAccessBase.BuildStatementText, which the subclasses name
 // BuildStatement (Redshift, Vertica, SingleStore), RewriteStatement (SQL Server, Databricks, Snowflake), BuildSqlText
 // (OracleDatabaseMetadata) or BuildSql (OracleConnector), each leading to the next: the statement parsed, rewritten by the query modifier b when there is one, and built for the cache database
 // with its dialect and rebuild options, LIMIT and OFFSET on (on a copy of the options, as 087 does).

@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's change capture, after 087's RealDbDataAccessBase.CreateCacheStatement: OM, the change-capture source
+// ChangeCaptureAccess's change capture, like 087's RealDbDataAccessBase.CreateCacheStatement: OM, the change-capture source
 // of the access (QueryNormalization asks it with the options' three flags), which the subclasses name GetDataAccessor
 // (DataAccessBase), CreateCaptureStrategy (OracleConnector) and GetReplicationStrategy (SqlServerDataAccess), each name
 // leading to the next; the last hands the call to the access this one delegates to, else none (087's GetParent). MG, the

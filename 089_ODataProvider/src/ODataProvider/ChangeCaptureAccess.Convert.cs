@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's value hooks, after 087's RealDbDataAccessBase, which the cache data accesses override and call the
+// ChangeCaptureAccess's value hooks, like 087's RealDbDataAccessBase, which the cache data accesses override and call the
 // base of: ConvertValue (087's ConvertValue: a parameter value for the cache database; a date-time given for a time column
 // (17) becomes its time of day in UTC, whole seconds; 089 holds no TimeBase, 087's other case), ReadValue (087's
 // ReadDataValue: a column's value as the reader gives it; 087 parses a time column's text into its TimeBase, which 089

@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's small hooks, after 087's RealDbDataAccessBase, which the cache data accesses override: the parameter
+// ChangeCaptureAccess's small hooks, like 087's RealDbDataAccessBase, which the cache data accesses override: the parameter
 // type a value is bound with (MapDbType, as given), the command time-out (SetCommandTimeout), the keyword of a temporary table
 // (087's GetTempTableKeyword, TEMPORARY; the subclasses name it GetTempTableKeyword, GetTemporaryKeyword or GetBatchPrefix:
 // OracleDatabaseMetadata's stands where 087's stands, between the temporary table's drop and the update join), the table locks

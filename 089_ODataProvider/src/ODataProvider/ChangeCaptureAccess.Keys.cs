@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's primary key list of a table, after 087's RealDbDataAccessBase.GetPrimaryKeyNames, which its column
+// ChangeCaptureAccess's primary key list of a table, like 087's RealDbDataAccessBase.GetPrimaryKeyNames, which its column
 // reader marks the key columns by (none in the base; the subclasses name the hook GetPrimaryKeyColumns or
 // GetPrimaryKeysInternal2, one leading to the other); and the source named in the errors of the cache table operations,
 // named GetDialectName or GetErrorSource, by default the provider name, which 087 names at the same throws.

@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's query log, after 087's RealDbDataAccessBase (GetProviderName, LogQuery, LogMessage, WriteLog), under
+// ChangeCaptureAccess's query log, like 087's RealDbDataAccessBase (GetProviderName, LogQuery, LogMessage, WriteLog), under
 // the short names the cache data accesses call: v (LogQuery), y (LogMessage; with a log module, the line written under it,
 // where 087's twin writes WriteLog with the same prefix), MY (EnsureConnected) and Ou (QuoteIdentifier); OracleDatabaseMetadata's
 // readable names Log (LogQuery; with the level first, as SqlServerDataAccess calls it, LogMessage), LogFormat (LogMessage, or

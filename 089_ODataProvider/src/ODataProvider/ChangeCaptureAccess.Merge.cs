@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's cache-table hooks, after 087's RealDbDataAccessBase, which cannot do them and says so (the cache data
+// ChangeCaptureAccess's cache-table hooks, like 087's RealDbDataAccessBase, which cannot do them and says so (the cache data
 // accesses that can override them): the merge of a staged table into its target (087's MergeRows; the subclasses name it
 // MergeTable or MergeTempTable), the merge by the key that keeps a history (087's MergeRowsByKey: SyncTable, SyncTables or
 // ReplaceTable) and the temporary table made after a table (087's CreateTempTable: CreateTempTable or CreateTempCopy); each

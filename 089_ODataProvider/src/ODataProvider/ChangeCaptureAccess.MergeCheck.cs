@@ -1,4 +1,4 @@
-// The merge check of the cache data accesses and the pieces of their dialects, after their readable twins:
+// The merge check of the cache data accesses and the pieces of their dialects, like their readable twins:
 // ChangeCaptureAccess.i(), 087's IsServerVersionCompatible, the guard that 087's MySqlDataAccess and OracleConnector ask
 // at the same places of MergeTable/MergeTempTable as DataAccessBase and OracleConnector ask i() (OracleDatabaseMetadata
 // names it SupportsMerge at the same place): merge is usable only when the dialect writes a MERGE and the server's

@@ -3,7 +3,7 @@
 // BuildTableName, vd TruncateTable, aof MaxIdentifierLength, aow RebuildOptions, m ExecuteNonQuery, vm ToBoolOrDefault, W
 // ToInt32OrDefault,
 // SchemaProvider the connection whose GetSchema collections they read (087: Connection.GetSchema at the same places),
-// and Z NormalizeIdentifier, OracleDatabaseMetadata's NormalizeName (ported: a name trimmed and upper- or lower-cased as the cache database stores names).
+// and Z NormalizeIdentifier, OracleDatabaseMetadata's NormalizeName (as there: a name trimmed and upper- or lower-cased as the cache database stores names).
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's capabilities, after 087's RealDbDataAccessBase (Capabilities, ConfigureSettings): mCapabilities,
+// ChangeCaptureAccess's capabilities, like 087's RealDbDataAccessBase (Capabilities, ConfigureSettings): mCapabilities,
 // made once with the defaults and then kept, which the subclasses set under four more names (any, rules, capabilities,
 // providerOptions: each reads `x = base.Hook(); x.Field = ...; return x;` where 087's twins read Capabilities); the hook
 // has five names in the subclasses, each maps to the next; Ma, the name the writers read it by.

@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's metadata query, 087's RealDbDataAccessBase.ExecuteSimpleQuery ported: a text run in the open
+// ChangeCaptureAccess's metadata query, as 087's RealDbDataAccessBase.ExecuteSimpleQuery: a text run in the open
 // transaction, with the command's BindByName set where the provider has it (Oracle's), the connection's time-out and the
 // parameters by name as ExecuteQuery binds them (the time-out through the hook SetCommandTimeout, as 087 sets it), its rows read through RowReader; under the names the cache data accesses
 // call it by, u and ExecuteMetadataQuery.

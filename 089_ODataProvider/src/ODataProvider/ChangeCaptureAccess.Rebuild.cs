@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's SQL dialect and rebuild options, after 087's RealDbDataAccessBase (SqlDialect, CreateDialect,
+// ChangeCaptureAccess's SQL dialect and rebuild options, like 087's RealDbDataAccessBase (SqlDialect, CreateDialect,
 // CreateRebuildOptions, GetConnectionProperty, BuildTableName, QuoteIdentifier, MaxIdentifierLength, TruncateName, TruncateTable,
 // CreateTypeMappings): aox, the dialect
 // that Connect asks the subclass for (its hook, CreateDialect in 087, has six names in the subclasses: each maps to the

@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's result and write hooks, 087's RealDbDataAccessBase ported, under the names the cache data accesses
+// ChangeCaptureAccess's result and write hooks, as 087's RealDbDataAccessBase has them, under the names the cache data accesses
 // override, each leading to the next: the columns of a reader (ReadColumnMetadata, BuildMetaInfos: 087's ReadSchemaMetaInfo,
 // from the reader's schema table, the statement's tables when it names as many columns), the merge by columns
 // (ExecuteMergeStatement, MergeByColumns, MergeColumns: refused, as 087's merges are where a data access gives none), and

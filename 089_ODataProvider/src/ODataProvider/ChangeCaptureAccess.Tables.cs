@@ -1,4 +1,4 @@
-// ChangeCaptureAccess's table and command hooks, 087's RealDbDataAccessBase ported, under the names the cache data accesses
+// ChangeCaptureAccess's table and command hooks, as 087's RealDbDataAccessBase has them, under the names the cache data accesses
 // override, each name leading to the next and the last doing 087's work: the text of a table's last identity
 // (BuildLastInsertIdSql, BuildMaxQuery, BuildMaxValueQuery: 087's GetIdentityValueSql, none), the flag update joined to a
 // query (BuildUpdateFlagSql, BuildUpdateJoinSql, BuildUpdateStatement: 087's BuildUpdateJoin), the table of deleted rows

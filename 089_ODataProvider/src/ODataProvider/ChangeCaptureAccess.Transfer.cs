@@ -1,5 +1,5 @@
 // ChangeCaptureAccess as the writer of a CACHE/REPLICATE result (IResultMapper, as 087's RealDbDataAccessBase is a
-// BulkTransfer: QueryNormalization casts the data access to it), after 087's ApplyColumnTypeChanges and CreateCacheHandler.
+// BulkTransfer: QueryNormalization casts the data access to it), like 087's ApplyColumnTypeChanges and CreateCacheHandler.
 // The subclasses name the write three ways (MapResult: DriverDataAccess, DatabricksDataAccess; ReadResult: DataAccessBase;
 // AlterColumn: RedshiftDataAccess, where 087's OracleConnector and 088's twins override ApplyColumnTypeChanges with the
 // same copy-and-downgrade of the options) and the writer's factory three ways (CreateLogger: DriverDataAccess, with its

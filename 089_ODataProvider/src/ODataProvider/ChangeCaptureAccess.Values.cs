@@ -1,5 +1,5 @@
 // A schema table's cell as a number or a flag, its default when the cell is null or DBNull (SqlServerDataAccess reads
-// the reader's column metadata so), after 088's RealDbDataAccess.ToInt32OrDefault/ToBooleanOrDefault, which 088's
+// the reader's column metadata so), like 088's RealDbDataAccess.ToInt32OrDefault/ToBooleanOrDefault, which 088's
 // OracleProvider calls at the same place.
 using System;
 

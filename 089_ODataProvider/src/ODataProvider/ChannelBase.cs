@@ -1,4 +1,4 @@
-// ChannelBase: the base of the SSH session channels (SessionChannel, ExecChannel, ShellChannel), after its readable twin
+// ChannelBase: the base of the SSH session channels (SessionChannel, ExecChannel, ShellChannel), like its readable twin
 // 088's SessionChannelBase over SshChannel, keeping the members the channels call: the connection that owns the channel,
 // its state (phase, error, non-blocking mode, operation id), the lock its waiters wait on, its sends (data, EOF, close)
 // and the hooks the connection calls as messages arrive, which do nothing in the base as in 088.

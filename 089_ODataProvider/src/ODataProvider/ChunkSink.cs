@@ -1,4 +1,4 @@
-// ChunkSink, the CMS filter OftpSession and OftpSession2 run a received file through, after its twin 088's CmsStreamFilter
+// ChunkSink, the CMS filter OftpSession and OftpSession2 run a received file through, like its twin 088's CmsStreamFilter
 // (src/CmsStreamFilter.Oftp.cs): made with the log context, the lock and the stream the plain content goes
 // to; the file's bytes come as blocks (ByteSinkStream's WriteChunk, the last with end set) or whole from a stream (u, whose
 // header names the content's type), and are decrypted, decompressed and verified, the reverse of OFTP's sign, compress,

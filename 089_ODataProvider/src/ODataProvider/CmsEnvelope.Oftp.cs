@@ -1,5 +1,5 @@
 // The encrypting, decrypting and verifying side of CmsEnvelope as OftpSession and OftpSession2 use it for the OFTP 2
-// authentication challenge, the file's CMS layers and the signed EERP/NERP, after its twin 088's CmsMessage
+// authentication challenge, the file's CMS layers and the signed EERP/NERP, like its twin 088's CmsMessage
 // (src/CmsMessage.Oftp.cs, there over BouncyCastle's CMS), here over .NET's EnvelopedCms and SignedCms: data,
 // stream or file in and out.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// CmsEnvelope, the driver's S/MIME (CMS) component, as VirtualFileRecord signs an OFTP 2 record with it, after its readable
+// CmsEnvelope, the driver's S/MIME (CMS) component, as VirtualFileRecord signs an OFTP 2 record with it, like its readable
 // twin 088's CmsMessage, which 088's EnvelopeRecord calls at the same places (SetIncludeCertificate, Config, SetCertificate,
 // SetInputData, SetDetachedSignature, Sign, GetOutputData), over .NET's SignedCms (System.Security.Cryptography.Pkcs).
 using System.Security.Cryptography.Pkcs;

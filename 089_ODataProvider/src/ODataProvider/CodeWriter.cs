@@ -1,4 +1,4 @@
-// The writers the keywords write a script's code to (EmitCode), after their readable twins in 087: CodeWriter (087's
+// The writers the keywords write a script's code to (EmitCode), like their readable twins in 087: CodeWriter (087's
 // CodeBuilder: the text, indentation, numbered variables ctx, ctx1, ...), CallCodeWriter (087's DefaultCodeBuilder: a
 // keyword's constructor call), CSharpCodeWriter and JavaScriptCodeWriter (087's AspxCodeBuilder and JspCodeBuilder, which
 // CallKeyword tests at the same places), and CodeVariable (087's SessionState: a value written as code). The short names

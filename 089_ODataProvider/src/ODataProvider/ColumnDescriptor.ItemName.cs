@@ -1,6 +1,6 @@
 // A script item's attribute name parsed ([@][namespace:]name[#n], "*" in a name or namespace), which ListResultSet
 // reads a script row's values by (KeyFactory.ry) and OperationDescriptor and CallKeyword test (ColumnDescriptor's
-// IsMulti, a "#" part, and IsWildcard, a "*"), after its readable twins, 087's MirorelUtils.ParseItemName/BuildItemName
+// IsMulti, a "#" part, and IsWildcard, a "*"), like its readable twins, 087's MirorelUtils.ParseItemName/BuildItemName
 // and ParsedItemName (the same grammar: names lower-cased, an "@" name kept as written, a second ":" kept in the name,
 // "#0", "#x", "x#" with a "*" or an empty name refused) and AttributeItem.GetParsedValue (ODataEntryDocument.nF: a
 // wildcard gives the count of the attributes it matches, "name#" the count of the values, "name#n" the n-th value from

@@ -1,5 +1,5 @@
 // ColumnInfoBuilder.N(connection, table, rows), the columns of a
-// result whose script wrote schema rows before its data rows (PagedResultSet, PagedResultSet.cs), after its readable twin
+// result whose script wrote schema rows before its data rows (PagedResultSet, PagedResultSet.cs), like its readable twin
 // at the same place of 087, AliasColumnResolver.LoadColumns: the table is the first row's TableName, else the given one;
 // the columns are RdsConnection.BuildColumnInfos's (089's copy of 087's SchemaConnection.BuildColumns, made the same way:
 // new RdsConnection(connection, null), hidden rows left out), each named by its row's BaseColumnName (else its own name)

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 
-// CompressedFileExtractor's gzip reader, after its twin 088's GzipStream (GzipStreams.cs), which calls its reader
+// CompressedFileExtractor's gzip reader, like its twin 088's GzipStream (GzipStreams.cs), which calls its reader
 // GzipDecompressStream (088's src/GzipDecompressStream.cs, over DecompressionDecoder's raw inflate) at the same
 // steps: the header is read (file name and comment in the charset given, Latin-1 by default as RFC 1952 has it), reads give
 // the inflated data, the compressed bytes read are counted. One member is one entry. The trailer's CRC is not checked.

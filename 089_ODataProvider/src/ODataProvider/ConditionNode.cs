@@ -1,4 +1,4 @@
-// ConditionNode, the base of the planner's condition nodes (CriteriaNode, a comparison; LogicalConditionNode, AND/OR), after
+// ConditionNode, the base of the planner's condition nodes (CriteriaNode, a comparison; LogicalConditionNode, AND/OR), like
 // 087's ConditionalJoin with the two bases under it that 089 holds no class of (087's BinaryNode and ExpressionBase; 089's
 // QuerySource is 087's ExpressionNode): the SQL condition it stands for, attached (UT; WriteValue is 087's AddAttached), its
 // two sides (N left, C right) with their list (GetChildren) and replacement (SetJoin, 087's ReplaceTerm), its value folded

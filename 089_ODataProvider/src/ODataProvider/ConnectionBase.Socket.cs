@@ -1,4 +1,4 @@
-// ConnectionBase as one accepted connection of a server (MllpConnectionReceiver), after its readable twins 088's
+// ConnectionBase as one accepted connection of a server (MllpConnectionReceiver), like its readable twins 088's
 // SecureConnection (over ChannelBase, 089's ProtocolEngine) and 090's SessionBase2 (src/MllpBases.cs): made with
 // its server, socket, the server's lock and its id; the socket read until the peer closes it, and sends over it.
 using System;

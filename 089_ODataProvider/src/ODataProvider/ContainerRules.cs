@@ -1,5 +1,5 @@
 // mirorel:select and mirorel:default, the parent and the fallback of 089's CaseKeyword (which names the select keyword
-// ContainerRules and tests its parent with ContainerRules.O), after their readable twins, 087's SelectBlock and
+// ContainerRules and tests its parent with ContainerRules.O), like their readable twins, 087's SelectBlock and
 // DefaultBlock: select takes a value or an attr (item.attr or an attribute of the current input), runs every case
 // child whose Matches accepts the value and, when none did, its default child. 087 also catches the break keyword's
 // exceptions there; 089 holds no break keyword, so nothing throws them.

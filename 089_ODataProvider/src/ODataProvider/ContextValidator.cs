@@ -1,4 +1,4 @@
-// What builds a script's keyword tree, after its readable twin, 087's KeywordFactory, with the keyword description
+// What builds a script's keyword tree, like its readable twin, 087's KeywordFactory, with the keyword description
 // KeywordDefinition (087's KeywordDescriptor) and the three keywords a compiled script needs itself (FileResource): the
 // root ScriptBlock (087's, mirorel:script: its info, nested scripts, catch and finally children; its children run in
 // order), the info keyword InfoCommand (087's: the script's OperationDescriptor read from its attributes) and
@@ -6,7 +6,7 @@
 // Sections.cs and ContainerRules.cs. ContextValidator.S is the name 089's keywords call to build their
 // parent's keyword first (CaseKeyword). It tests the keywords in 087's order; 087's others (setc, return, enum,
 // restrict, include, includec, map, cache, render, equals, exists, notexists, notequals, if, break, push alone,
-// match, switch, import and the aliases) have no class in 089 yet, so a script naming one is refused as unknown, as 087
+// match, switch, import and the aliases) have no class in 089, so a script naming one is refused as unknown, as 087
 // refuses a name it does not know.
 using System;
 

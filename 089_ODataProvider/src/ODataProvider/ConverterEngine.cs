@@ -1,4 +1,4 @@
-// The converter by which CrossApplyResultSet reads an apply's column text (p[column].T.C), after its twin, 087's
+// The converter by which CrossApplyResultSet reads an apply's column text (p[column].T.C), like its twin, 087's
 // CrossApplyResultSet (converters[index].p.v: ValueConverter2's source converter, ConnectionTypeConverter.ConvertByTypeCode):
 // T is the column's converter itself, which in 089 is already the one that reads the source's values (BatchResultSetBase.N);
 // C reads the text as Convert does, with the GMT reading of dates given by the caller (ConvertByTypeCode's useTimezone takes

@@ -1,4 +1,4 @@
-// What CredentialRetryConnection names and no part holds, after its readable twins 087's
+// What CredentialRetryConnection names and no part holds, like its readable twins 087's
 // OAuthConnection and 089's OAuthManager (the same token store, lease and log calls on the
 // driver connection). An expired token is the ConcurrencyException that ODataClient throws on a 401, as 089's
 // DelegatingDataAccess tests it at the same retry.

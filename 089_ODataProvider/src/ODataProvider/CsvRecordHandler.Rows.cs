@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Runtime.CompilerServices;
 
-// CsvRecordHandler's rows, after its twin 088's CsvRecordHandler and CsvResultSink (same calls on the context's row sink):
+// CsvRecordHandler's rows, like its twin 088's CsvRecordHandler and CsvResultSink (same calls on the context's row sink):
 // the header's columns (name to position) are kept, each row puts its values into the context's output item under the
 // column names, which the context's EmitRow then pushes. One writer per context.
 namespace ODataProvider {

@@ -2,7 +2,7 @@
 // .NET's RSAParameters and DSAParameters: ElGamalParameters is 088's ElGamalKey (W the secret x, the one member 089 names;
 // P, G, Y the public values), CurveKey 088's SshKeyBlob (x the raw secret of an Edwards or Montgomery key, J the scalar of a
 // Weierstrass one, Z() a Montgomery curve, Tr() an EdDSA curve: the members SecretKeyPacket calls; CurveId, PublicKey, PointX
-// and PointY, named by no 089 caller, after 088's bmw/bmu/f/L). Curve codes as 088's OpenPgpUtil: 0 P-256, 1 P-384, 2 P-521,
+// and PointY, named by no 089 caller, like 088's bmw/bmu/f/L). Curve codes as 088's OpenPgpUtil: 0 P-256, 1 P-384, 2 P-521,
 // 3 Ed25519, 4 Ed448, 5 Curve25519, 6 Curve448, 10 secp256k1, 14/16/17 brainpoolP256r1/P384r1/P512r1.
 using System;
 using System.Security.Cryptography;

@@ -1,5 +1,5 @@
 // The MySQL change-capture sources that DataAccessBase.GetDataAccessor
-// makes, after their readable twins at the same place of 088's MySqlDataAccess (BinlogCdcSource(access, connection) and
+// makes, like their readable twins at the same place of 088's MySqlDataAccess (BinlogCdcSource(access, connection) and
 // ExtendedCdcSource(access, connection, two flags), which adds the sync columns; 087's MySqlCdcSource and MetadataCdcSource).
 // Only rw is written, the rows of changes of a replication SELECT (CdcProviderBase's one member, the one QueryNormalization
 // calls). As the twins, it resolves the table (exactly one TABLE of that name), refuses a wildcard beside named columns and

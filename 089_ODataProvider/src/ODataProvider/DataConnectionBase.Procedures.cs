@@ -1,5 +1,5 @@
 // DataConnectionBase.BuildProcedureArguments, the arguments of a stored procedure call
-// that RdsConnection hands to sys_call.rsd, after its twin 088's DataAccess.BuildProcedureParameters: from a parsed EXEC
+// that RdsConnection hands to sys_call.rsd, like its twin 088's DataAccess.BuildProcedureParameters: from a parsed EXEC
 // (named arguments by name without '@', others by position) or CALL, else from the bound parameters ("ids#2", an item
 // of an array parameter, is looked up as "ids"); the procedure's parameters are read when the caller gives none.
 // Plainest form: values are written as text (088 also reformats date texts through its converters).

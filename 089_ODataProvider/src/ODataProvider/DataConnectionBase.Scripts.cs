@@ -1,4 +1,4 @@
-// The helpers of DataConnectionBase that RdsConnection calls, after its readable twin
+// The helpers of DataConnectionBase that RdsConnection calls, like its readable twin
 // 087's DataAccessBase (SchemaConnection's base): connection (its connection field), ExecuteScript (RunQuery, run as
 // 089's OAuthManager.ExecuteRequest runs a script), NormalizeCatalog/NormalizeSchema (ResolveCatalog/ResolveSchema),
 // GetSchemaLock (GetSchemaFileOptions), GetEntityProvider (GetQueryExecutor), GetScriptStore (GetSchemaSource: the
@@ -190,7 +190,7 @@ namespace ODataProvider
         }
     }
 
-    /// <summary>A lock by name shared by the processes of the machine (a named mutex), after 087's ReaderSession.</summary>
+    /// <summary>A lock by name shared by the processes of the machine (a named mutex), like 087's ReaderSession.</summary>
     internal sealed class SchemaLock
     {
         private readonly System.Threading.Mutex mutex;

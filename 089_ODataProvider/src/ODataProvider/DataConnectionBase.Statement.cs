@@ -1,10 +1,10 @@
 // The script query that RdsConnection.ExecuteQuery hands its base (sys_data.rsd for a
-// table, sys_call.rsd for a procedure), after its readable twin, 087's DataAccessBase.ExecuteStatement and
+// table, sys_call.rsd for a procedure), like its readable twin, 087's DataAccessBase.ExecuteStatement and
 // CreateResultSet (SqlFunctions.DataAccessBase.cs:441-700) in their plainest form: the statement's kind is the script's method (0 GET
 // for a SELECT or a procedure, 1 POST an INSERT or UPSERT, 2 MERGE an UPDATE or MERGE, 3 DELETE, 4 GETDELETED), the script
 // runs to its end (ExecuteScript), a first row holding "@affectedrows" is the count and no row; a SELECT's rows are read
 // under its columns (the tables' columns PrepareStatement gives, "*" expanded), another statement gives its count. 087's
-// query slicer, paged readers and GETDELETED's key columns are not ported: no caller of 089 sets a slicer or paging here.
+// query slicer, paged readers and GETDELETED's key columns are not held here: no caller of 089 sets a slicer or paging here.
 using EvdeFen.Sql;
 
 namespace ODataProvider

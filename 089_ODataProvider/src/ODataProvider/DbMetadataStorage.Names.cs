@@ -1,6 +1,6 @@
 // What src/ODataProvider/DbMetadataStorage.cs (the metadata cache kept in SQL tables of the cache database) needs of its
 // base and its connections. Its overrides name the members of MetadataCacheBase otherwise than MetadataCache
-// does; each pair is settled by the signature, the place in the list and what both do (087's MetaCache and its
+// does; each pair matches by the signature, the place in the list and what both do (087's MetaCache and its
 // DbMetadataStorage, the readable twins): CreateTables is the store's start when a connection takes it (ReleaseCache; 087's
 // ShutdownCache, whose base part CreateTables keeps here), CloseConnections its end (RefreshCache; 087's ReleaseCache),
 // DeleteMetadata ClearCachedObjects, ClearAll VisitStart (087's Commit: all of ROOT cleared), GetCacheTimestamp

@@ -1,5 +1,5 @@
 // The aggregates DebugLog registers on its connection when it is
-// made, after 087's ExecModel.RegisterFunctions and its eleven functions over CountMarker (NumericAggregateFunction for
+// made, like 087's ExecModel.RegisterFunctions and its eleven functions over CountMarker (NumericAggregateFunction for
 // AVG, STDEV, STDEVP, VAR, VARP and MEDIAN; SumFunction2, MaxFunction2, MinFunction2, CountFunction, CountBigFunction),
 // which no 089 file holds: declarations of server-side, row-dependent aggregates of one argument, whose value the source
 // gives (Evaluate gives none); the argument's column gives the result's metadata under the function's name (AVG and the

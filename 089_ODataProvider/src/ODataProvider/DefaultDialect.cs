@@ -1,4 +1,4 @@
-// DefaultDialect, the SQL Anywhere dialect that SqlAnywhereInfo hands out, after 087's SqlAnywhereDialect: r, its rebuild
+// DefaultDialect, the SQL Anywhere dialect that SqlAnywhereInfo hands out, like 087's SqlAnywhereDialect: r, its rebuild
 // options (identifiers in brackets, "?" parameters), ALTER/DROP/RENAME of one column and RENAME of a table as SQL Anywhere
 // writes them, and the row limit as TOP n [START AT offset+1] after SELECT.
 using System.Text;

@@ -5,7 +5,7 @@
 // written so far can be inflated (DeflateCodec2 hands out each call's bytes at once); hV ends the stream and closes the
 // sink. InflateReader reads a ByteSink that DeflateCodec2 keeps feeding: v the same wrapper flag; Read gives what the
 // input fed so far inflates to, 0 when it is used up (a later Read goes on with newly fed input); hV closes the input.
-// m(true), called once beside v(true), is settled by no call site: reading as fed is what that call needs, so it
+// m(true), called once beside v(true), is read at no call site: reading as fed is what that call needs, so it
 // switches nothing.
 using System.IO;
 using System.IO.Compression;

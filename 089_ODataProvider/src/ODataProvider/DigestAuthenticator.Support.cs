@@ -1,4 +1,4 @@
-// What DigestAuthenticator (SASL DIGEST-MD5, RFC 2831) calls besides TemplateWriter, after 090's DigestMd5Support.cs
+// What DigestAuthenticator (SASL DIGEST-MD5, RFC 2831) calls besides TemplateWriter, like 090's DigestMd5Support.cs
 // and their twin 088's DigestAuthenticator: the byte builder's charset texts, the charset helpers and the challenge's fields.
 using System;
 using System.Collections.Generic;

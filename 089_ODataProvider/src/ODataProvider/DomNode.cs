@@ -1,4 +1,4 @@
-// The element tree of a parsed script and what builds it, after their readable twins in 087: DomNode (087's
+// The element tree of a parsed script and what builds it, like their readable twins in 087: DomNode (087's
 // ElementNode: parent, children, attributes AttributeInfo, namespace declarations, text, the offsets and line the
 // parser records, the keyword made of it; a step path selected from it), ParserBase (087's MarkupReaderBase: the error
 // kept for the parser's thread), PathTokenizer (087's DelimitedTokenizer over the steps of a path) and PropertyAccessor

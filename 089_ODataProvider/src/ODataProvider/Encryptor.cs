@@ -1,4 +1,4 @@
-// The cipher of the stored OAuth settings (OAuthManager: "encrypted:<scheme>:<text>"), after its readable twin, 090's
+// The cipher of the stored OAuth settings (OAuthManager: "encrypted:<scheme>:<text>"), like its readable twin, 090's
 // Encryptor family of src/MultipleResultSet.cs with CryptoHelper's password cipher and the components added for it there
 // (src/KeyProvider.cs, CipherCodes; src/CryptoComponents.cs, BlockCipher): N (Create) by the scheme's
 // name, AES256 (a key and IV derived from the passphrase, 48 Latin-1 bytes padded with zeros; AES in CFB with zero

@@ -20,7 +20,7 @@ namespace ODataProvider {
         void SetScope(ConditionVisitor visitor);
     }
 
-    /// <summary>The short names the resolvers call them by, settled by their twin, 088's FormulaQuery, at the same places: Va
+    /// <summary>The short names the resolvers call them by, as their twin, 088's FormulaQuery, has them at the same places: Va
     /// the LIMIT set for a table (NestedQuerySlicer; 088's QuerySlicer reads GetExpression, the table's "LIMIT"), Vb the table
     /// attached before the result is made (TableAggregateResolver; 088's TableFunctionResolver calls SetTable).</summary>
     internal static class ExecutionRequestNames {

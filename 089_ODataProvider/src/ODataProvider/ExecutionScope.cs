@@ -2,7 +2,7 @@
 // look for along the chain and the pushed joins and result builders run on: 087's IDataSession (ssl.cs; its
 // implementer is 087's ExecModel, whose twin no part of 089 holds), under the names 089's callers give it:
 // GetConnection (087's GetContext), CreateStatement/U (Compile: the request of a parsed statement; the third
-// argument, null at every call, is not settled by any caller), Execute/x (ExecuteReader), G (CreateJoin: the rows
+// argument, null at every call, is not shown by any caller), Execute/x (ExecuteReader), G (CreateJoin: the rows
 // of one table of a statement), GetSemiJoinAccess/Vk (GetAccess), RegisterStatement (Submit) and Vx
 // (GetStatistics: its QueryOptions, 087's ExecSettings).
 using EvdeFen.Sql;

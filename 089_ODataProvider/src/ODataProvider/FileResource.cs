@@ -1,4 +1,4 @@
-// A compiled script of the driver (FileResource), after its readable twin, 087's ScriptRunner: made from a path
+// A compiled script of the driver (FileResource), like its readable twin, 087's ScriptRunner: made from a path
 // (the file is read by K) or from none (R parses a script given as text, with the folder and name it stands for and
 // an optional text before and after it), it builds the script's keyword tree from MarkupParser's events (each closed
 // element gets its keyword from ContextValidator.S; text between elements becomes print nodes, of which only the

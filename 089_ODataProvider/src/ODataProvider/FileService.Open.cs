@@ -1,5 +1,5 @@
 // FileService.MT, the file service's stream to write a file, which FileCreateOperation calls (MT(file, flags, truncate): flags
-// 'w', '+' to append, 'f' to make the missing folders, as its mirorel:info tells of force), after 088's
+// 'w', '+' to append, 'f' to make the missing folders, as its mirorel:info tells of force), like 088's
 // FileSystemOpener.OpenStream, which 088's twin FileCreateOperation calls at the same place.
 using System.IO;
 

@@ -1,4 +1,4 @@
-// The local file service's operations that FileCopyOperation and FileDeleteOperation call under their short names, after
+// The local file service's operations that FileCopyOperation and FileDeleteOperation call under their short names, like
 // 088's FileSystemOpener (IStorageProvider) at the same call sites: DF the file name of a path (GetFileName), nO whether a
 // file or folder exists (RecordExists), nr its kind "file", "dir" or "unknown" (ReadValue), na a folder made, its missing
 // parents only with 'f' (UpdateRecord), Yz a file or empty folder deleted (RemoveRecord), Jp a file copied, overwritten with

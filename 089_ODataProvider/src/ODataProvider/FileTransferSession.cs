@@ -1,4 +1,4 @@
-// FileTransferSession, an XMPP in-band file transfer (XEP-0047/0096) as XmppAgent keeps it, after its readable twin 088's FileTransfer (FileTransfer.cs) over ProgressTracker: V its
+// FileTransferSession, an XMPP in-band file transfer (XEP-0047/0096) as XmppAgent keeps it, like its readable twin 088's FileTransfer (FileTransfer.cs) over ProgressTracker: V its
 // direction (0 send, 1 receive), r the iq id and S the stream session id, p/h/P the file's name, date and size, dpj the bytes
 // transferred, dpk the next block's sequence number, dpl whether the stream is open, I the output and the input it reads.
 using System.IO;

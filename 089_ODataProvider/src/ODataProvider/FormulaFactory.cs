@@ -1,5 +1,5 @@
 // FormulaFactory, the connection's formula builder (ODataConnection2.GetFormulaBuilder gives B; WrapperResultSet
-// builds its computed columns with one), after 087's FormulaBuilder2, its readable twin: a parsed expression made a
+// builds its computed columns with one), like 087's FormulaBuilder2, its readable twin: a parsed expression made a
 // formula, each operand built before its parent, the first matching kind winning: a value (ValueFormula), an
 // arithmetic operation, a comparison (a FALSE one a constant; IN (...) one formula per item), a function column, a
 // column (ColumnFormula), a constant, an operation column (its inner expression), NOT, AND/OR, a scalar sub-query
@@ -7,7 +7,7 @@
 // none, any other kind is refused (the engine holds no literal-text expression, 087's SqlLiteralExpression). Functions: CASE as [operand, when1, then1, ..., else?] (CaseFormula with its
 // WhenClauses), MOD, ABS and POWER to their 089 formulas, any other name to a formula of the function that the
 // evaluation context resolves (087's FunctionFormula, this driver's FormulaWithFunction: CAST, ISNULL, GREATEST, the
-// aggregates, ... are functions of the driver's FunctionResolver). ValueFormula and ColumnFormula are 087's, ported.
+// aggregates, ... are functions of the driver's FunctionResolver). ValueFormula and ColumnFormula are as 087's.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -1,7 +1,7 @@
-// LIKE for the driver's value comparer and sys_ tables (ODataProvider.Formulas.cs's IsLike, the option rows' filter), after
+// LIKE for the driver's value comparer and sys_ tables (ODataProvider.Formulas.cs's IsLike, the option rows' filter), like
 // 088's ValueComparer.IsLike, its readable twin: StringUtil.Nd(pattern) turns the SQL pattern into a wildcard one
-// (% any run, _ one character; 088's StringUtil.GetValueAsPattern), GlobMatcher.N matches it without case (088's
-// WildcardMatcher.Matches, ported: * any run, ? one character, <a-f> a set of characters or ranges, in either order).
+// (% any run, _ one character; 088's StringUtil.GetValueAsPattern), GlobMatcher.N matches it without case (as 088's
+// WildcardMatcher.Matches: * any run, ? one character, <a-f> a set of characters or ranges, in either order).
 namespace ODataProvider {
     public static partial class StringUtil {
         public static string Nd(string pattern) {

@@ -1,5 +1,5 @@
 // HashUtil.X(connection, table, logger): the candidate time-check columns of a table that REPLICATE looks for, in order
-// (ReplicateStatementExecutor takes the first the table has), after its readable twin at the same place, 088's
+// (ReplicateStatementExecutor takes the first the table has), like its readable twin at the same place, 088's
 // ProviderHelpers.GetReplicationTimeCheckColumns with ParseColumnList: the connection's ReplicateTimeCheckColumns, then
 // the ReplicationTimeCheckColumns option (the connection's, else the process's), each a list of entries separated by ','
 // in connection-string form (088's ConnectionStringParser: a name may be quoted): "column" applies to every table, "[table]=col1;col2" to that table (looked up as

@@ -1,5 +1,5 @@
 // HashUtil.Z(context), NavigationViewWriter's check that the listing asks views (a
-// TableType input lists VIEW, case ignored, or there is no TableType input), after 090's twin ProviderUtilities.IsViewType;
+// TableType input lists VIEW, case ignored, or there is no TableType input), like 090's twin ProviderUtilities.IsViewType;
 // HashUtil.C asks tables so (added/Client/EntitySetTableReader.Names.cs).
 namespace ODataProvider {
     internal static partial class HashUtil {

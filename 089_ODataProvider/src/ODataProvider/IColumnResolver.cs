@@ -2,7 +2,7 @@
 // DefaultColumnResolver, the one it makes when none is set: the column of that name in the column set of the
 // column's (else the statement's) table, the sets keyed by lower-case table name as the listings give them;
 // with FlexibleSchema a column that no set holds is read as a text column of its own name; ParameterBinder,
-// the resolver over the columns of a result already read (AdoConnection's schema collections, after 087's
+// the resolver over the columns of a result already read (AdoConnection's schema collections, like 087's
 // AliasColumnResolver): the column of that name, of the column's table when it names one (alias or name),
 // else the first of that name.
 using EvdeFen.Sql;

@@ -1,5 +1,5 @@
 // InputArgumentBuilder, the input arguments of a query that RdsConnection hands to
-// sys_data.rsd when the connection asks for them (DbOptions.RequiresInputArgs), after its twin 087's ArgumentBuilder
+// sys_data.rsd when the connection asks for them (DbOptions.RequiresInputArgs), like its twin 087's ArgumentBuilder
 // (only Build, 087's BuildValues, and what it runs): a query of another command type than a stored procedure gives the
 // values of its statement's columns (INSERT/UPSERT 1, UPDATE 2, DELETE 3, GETDELETED 4) and of its criteria (only
 // equality criteria joined by AND; any equality found under a NOT, AND or OR with EnableLooseCriteriaEvaluation); a

@@ -1,5 +1,5 @@
 // The components that MelmeTro.COREOPS.JarProfile.cs (a signed profile archive) calls, under the short names it gives
-// them, after their readable twins at the same places of the other drivers' JarProfile: LocalFileService the local file service that
+// them, like their readable twins at the same places of the other drivers' JarProfile: LocalFileService the local file service that
 // opens the archive (088's FileSystemOpener.OpenStream, 090's DefaultScriptLoader.Open: Mn(path, mode, truncate), only
 // reading is asked); CheckDigest the digest of an archive entry (090's CheckDigest: H(0) SHA-1 and H(2) SHA-256 its SetAlgorithm,
 // R(data, offset, count) Input, C(bool) SetEncodeOutput, f() Compute, H() GetResult); CertificateManager the certificate component

@@ -1,4 +1,4 @@
-// The join planner's column equivalences (EvdeFen.Sql.OperationPushdownImpl.cs), after 087's CriteriaPropagator and
+// The join planner's column equivalences (EvdeFen.Sql.OperationPushdownImpl.cs), like 087's CriteriaPropagator and
 // ColumnEquivalences: JoinGraph gathers, over the tables of the FROM clause, the columns that "=" join terms make equal to a
 // key column of each table's plan at the merge level (JoinStrength.One); N gives them as a JoinContext, null when none,
 // whose C finds the column of another table equal to a given one and N(table) the table's columns among them. (087's trace of the sets is not written: 089's callers

@@ -1,5 +1,5 @@
 // The join planner's terms (EvdeFen.Sql.OperationPushdownImpl.cs, its ExpressionMap, CriteriaNode, SqlWhereOptimization1),
-// after their readable twins in 087: JoinPlan (087's JoinPlan: per key column of a table, the criteria other tables or
+// like their readable twins in 087: JoinPlan (087's JoinPlan: per key column of a table, the criteria other tables or
 // constants put on it), JoinSet (087's OrGroup: the OR of AND lists on one column), JoinTermList (AndGroup), WeightedJoinTerm
 // (CriteriaTerm: a column or constant, its comparison and strength, and the rules that merge two range terms on one column),
 // ColumnRef (ColumnReference: a plan's column, hashed by table alias and column name), GroupingClause (ColumnKeyComparer:

@@ -1,5 +1,5 @@
-// The rest of src/ODataProvider/JsonAggregatesFlattener.cs: its fields and constructor, which no file
-// held, and the short names it calls on ElementStack2. Settled by its readable twin, 090's XmlStreamAggregate (the
+// The rest of src/ODataProvider/JsonAggregatesFlattener.cs: its fields and constructor, which its file
+// lacks, and the short names it calls on ElementStack2. Its readable twin is 090's XmlStreamAggregate (the
 // same members in the same places; 090's NodeBuffer/GroupTracker are 089's ElementStack2/ElementFrame).
 namespace ODataProvider
 {

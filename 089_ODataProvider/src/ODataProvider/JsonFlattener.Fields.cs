@@ -1,6 +1,6 @@
-// The rest of src/ODataProvider/JsonFlattener.cs: its fields and constructor, which no file held, and the
-// short names it calls on 089's ElementStack (RecordFlattener's are in RecordFlattener.Names.cs). Settled by its
-// line-for-line readable twin, 090's JsonStreamFlatten (fields, constructor), and by the built 089 types of the same role.
+// The rest of src/ODataProvider/JsonFlattener.cs: its fields and constructor, which its file lacks, and the
+// short names it calls on 089's ElementStack (RecordFlattener's are in RecordFlattener.Names.cs). They match its
+// line-for-line readable twin, 090's JsonStreamFlatten (fields, constructor), and the built 089 types of the same role.
 namespace ODataProvider
 {
 	internal partial class JsonFlattener

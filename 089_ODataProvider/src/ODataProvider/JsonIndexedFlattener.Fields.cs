@@ -1,5 +1,5 @@
-// The rest of src/ODataProvider/JsonIndexedFlattener.cs: its fields and constructor, which no file held.
-// Settled by its readable twin, 090's XmlStreamIndexed (same members in the same places).
+// The rest of src/ODataProvider/JsonIndexedFlattener.cs: its fields and constructor, which its file lacks.
+// Its readable twin is 090's XmlStreamIndexed (same members in the same places).
 namespace ODataProvider
 {
 	internal partial class JsonIndexedFlattener

@@ -1,12 +1,12 @@
-// What JsonRowReader's XPathJsonBuilder (a row written back as JSON) calls under short names, after its twins at the
+// What JsonRowReader's XPathJsonBuilder (a row written back as JSON) calls under short names, like its twins at the
 // same places: 087's EvdeFen.Connect.cs (JsonBase.NormalizeRootPath, StringUtil2.v, JsonNavigator.f) and 090's
 // JsonPathWriter (JsonItemParser.NormalizeRootPath, StringUtil2.D).
 using System.Text;
 
 namespace ODataProvider {
 	internal partial class FeedReaderBase {
-		/// <summary>A JSONPath from "$" written with '/' ("$.a['b.c'][0]" gives "/a/b.c[0]"); other paths as they are. 087's
-		/// JsonBase.NormalizeRootPath (ConvertBracketPath without indexes of quoted names), ported.</summary>
+		/// <summary>A JSONPath from "$" written with '/' ("$.a['b.c'][0]" gives "/a/b.c[0]"); other paths as they are. As 087's
+		/// JsonBase.NormalizeRootPath (ConvertBracketPath without indexes of quoted names).</summary>
 		public static string Nv(string node) {
 			if (node.IndexOf('$') != 0) {
 				return node;

@@ -1,5 +1,5 @@
 // The encryptor and verifier bases of JwtTokenProcessor (LoggerForwarder : LogSinkBase, WriterForwarder : TraceSinkBase),
-// after their readable twins 088's JweEncryptor and JwsVerifier (the bases of 088's PrimaryLogForwarder/SecondaryLogForwarder,
+// like their readable twins 088's JweEncryptor and JwsVerifier (the bases of 088's PrimaryLogForwarder/SecondaryLogForwarder,
 // which 088's JwtProcessor calls at the same places): the settings the component hands on (FL), the header pieces and the
 // payload. JwtTokenProcessor asks neither to encrypt or verify, so that work is not here.
 using System;

@@ -1,5 +1,5 @@
 // The settings and object calls of the storage component (LegacyBase, added/Runtime/LegacyBase.cs) under the names
-// CloudStorageStore.cs's CloudStorageStore calls, after 090's S3 client over the AWS SDK (src/S3ConnectionBase.cs,
+// CloudStorageStore.cs's CloudStorageStore calls, like 090's S3 client over the AWS SDK (src/S3ConnectionBase.cs,
 // the package AWSSDK.S3 at the same version) and the places of the same calls in 087's S3TokenStore and 088's
 // ObjectStoreConnector: R the bucket, Z(true) the virtual-hosted addressing (090's rJ; the one value given is the
 // default, so the reading changes nothing), the firewall (g host, m its type TUNNEL/SOCKS4/SOCKS5, d user, X password,

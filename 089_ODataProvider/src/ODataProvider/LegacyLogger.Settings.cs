@@ -1,7 +1,7 @@
-// The settings that ODataConnection2.InitializeLogger gives the connection's logger, after their readable twins in 088
+// The settings that ODataConnection2.InitializeLogger gives the connection's logger, like their readable twins in 088
 // (ModuleLogger's LoggerAdapter, LogHandle and FileLogger, which ODataConnection2's twin ProviderConnection sets at the same
 // place): t the listener of each line (the ADO.NET connection, IStringWriter: its info messages, each line with its level),
-// i the custom log (CustomizedLog: WriteLogProxy, after 088's class of the same name, calls the application's object's writeLog(int, string) by
+// i the custom log (CustomizedLog: WriteLogProxy, like 088's class of the same name, calls the application's object's writeLog(int, string) by
 // name, found without case), K the log modules kept (names separated by ';', none: all; a message without a module always
 // passes), E the prefix of each line. C (the log's name, "OData", which 088's sinks keep and never read) is not written.
 using System;

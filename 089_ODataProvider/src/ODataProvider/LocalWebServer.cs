@@ -1,5 +1,5 @@
 // LocalWebServer, the local listener on which OAuthClient catches the browser's sign-in
-// redirect, after its readable twin 088's HttpGetHandler (a SecureServer there; here the built TcpServerBase, 089's listener):
+// redirect, like its readable twin 088's HttpGetHandler (a SecureServer there; here the built TcpServerBase, 089's listener):
 // a connection's request line "GET <path> HTTP/1.1" hands the path to OAuthClient.HandleRedirect while the server is enabled
 // (B), and OAuthClient writes its answer (m) and closes the connection (A). y/C start and shut it down (088's Start and
 // Shutdown), TG/He whether it serves HTTPS (088's Lc/nD; then the certificate Hr, 088's nZ, is required), ha one wait cycle.

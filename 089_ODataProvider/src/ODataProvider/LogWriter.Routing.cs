@@ -1,4 +1,4 @@
-// The destinations of the trace writer that the connection's logger builds (ODataConnection2's InitializeLogger, after
+// The destinations of the trace writer that the connection's logger builds (ODataConnection2's InitializeLogger, like
 // 088's LogHandle and FileLogger): a listener that hears each line with its level (the ADO.NET connection's info messages;
 // the line then goes without its time and level) and a writer of a custom log (LegacyLogger.Settings.cs sets them); the
 // destination's prefix chooses where lines go (P, 088's ParseSinkKind): SINKEVENT:// the listener alone, STDOUT:// the

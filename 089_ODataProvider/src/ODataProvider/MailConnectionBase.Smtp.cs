@@ -1,5 +1,5 @@
 // What DigestAuthenticator.cs's SmtpSession calls on MailConnectionBase (088's StreamConnection) besides XmppAgent's
-// members, after 090's FtpConnectionBase (FtpConnectionBase.cs and SmtpBase.cs) and 088's StreamConnection: the hooks
+// members, like 090's FtpConnectionBase (FtpConnectionBase.cs and SmtpBase.cs) and 088's StreamConnection: the hooks
 // under SmtpSession's names, the reply line read into J over ProtocolEngine's wait cycle (ha), the sends to the server or a
 // queue stream, the message body from a file or a stream, the progress trackers and the CRAM-MD5 response.
 using System;

@@ -1,5 +1,5 @@
 // MailConnectionBase, the base of the driver's stream components (XmppAgent, DigestAuthenticator.cs's SmtpSession;
-// OftpSession2), after its readable twin 088's StreamConnection over ChannelBase, with what XmppAgent calls (SmtpSession's
+// OftpSession2), like its readable twin 088's StreamConnection over ChannelBase, with what XmppAgent calls (SmtpSession's
 // in src/ODataProvider/MailConnectionBase.Smtp.cs): ResponseDecoder, the component's text codec (088's ConnectionBase.TextEncoder),
 // J the last line or stanza received (088's pendingLine), the owner and disposal hooks, the settings hook, the connect and
 // disconnect calls, and the connection's events under XmppAgent's names, each ending in a no-op as 088's chain does.

@@ -1,4 +1,4 @@
-// The helpers ManagedIdentityAuthenticator calls by short names, after its twin 090's ManagedIdentityTokenOperation:
+// The helpers ManagedIdentityAuthenticator calls by short names, like its twin 090's ManagedIdentityTokenOperation:
 // StringUtil.NI copies the input row's fields into the settings row (StringUtil2.CopyAttributes: a field is copied
 // with all its values when overwrite is asked or the settings row holds no value for it), HashUtil.WJ the logger of
 // the context's connection (ProviderUtilities.GetLogger) and HashUtil.m the query string "?name=value&..." with the

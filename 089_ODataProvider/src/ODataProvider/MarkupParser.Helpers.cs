@@ -1,4 +1,4 @@
-// The helpers 089's MarkupParser calls, after the places of the same calls in its readable twin, 087's MarkupParser2:
+// The helpers 089's MarkupParser calls, at the places of the same calls in its readable twin, 087's MarkupParser2:
 // TextUtil (a buffer's or text's part and character, a hexadecimal number: 087's StringHelper/ByteCodec), DictionaryHelper
 // (the name table's size, an entry read and written: 087's DictionaryAccess m/c/T) with StringUtil.Cx (its keys,
 // 087's StringUtil2.QI), RegexWrapper/RegexMatcher (the attributes of an XML declaration: 087's AttributeRegex and

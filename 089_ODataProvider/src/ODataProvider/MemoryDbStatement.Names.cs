@@ -1,4 +1,4 @@
-// What MemoryDbStatement (the statements on the in-memory temporary tables) calls under short names, after its twins
+// What MemoryDbStatement (the statements on the in-memory temporary tables) calls under short names, like its twins
 // 087's Statement.cs and 088's System.Data.EvdeFen.GoogleAnalytics.StatementHandlers.cs at the same places. QueryRunner (src/ODataProvider/QueryRunner.cs) is
 // declared partial for them.
 using EvdeFen.Sql;

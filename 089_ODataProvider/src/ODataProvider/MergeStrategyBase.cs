@@ -1,6 +1,6 @@
 // MergeStrategyBase, the writer of a CACHE/REPLICATE result into a table of the cache database (IResultMapper.MapResult,
 // which ChangeCaptureAccess hands it), whose twin is 087's BulkCacheWriter, with the pieces that 089's own classes shape
-// after 090's twin TableReplicator (its backups and transaction scopes take the statement's transaction mode, the size
+// like 090's twin TableReplicator (its backups and transaction scopes take the statement's transaction mode, the size
 // check a type mapping: GetMergeMode is 090's GetSizeChangeKind, which OracleMergeStrategy overrides as 087's ColumnSorter
 // overrides GetSizeChange). The table is made, emptied, backed up (RenameBackupStrategy, CopyBackupStrategy) or altered
 // to the result's columns as the statement's flags allow and the cache database can, then the rows are written by the

@@ -1,4 +1,4 @@
-// The primary key and index lists of ODataConnection2's listings (GetPrimaryKeyInfos, GetIndexInfos), after their
+// The primary key and index lists of ODataConnection2's listings (GetPrimaryKeyInfos, GetIndexInfos), like their
 // readable twins in 088 (PrimaryKeyInfoList, IndexInfoCollection): keys added by array (K) or one by one (g), kept
 // by the listing's catalog, schema and table filters (S, the field values by those names as the index list gives
 // them), and given as an array (PrimaryKeyList.m, IndexListBuilder.N). The keys keep the order they came in (Compare 0, as 088's);

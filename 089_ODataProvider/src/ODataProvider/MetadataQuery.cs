@@ -1,4 +1,4 @@
-// MetadataQuery, the metadata of a statement's tables and select-list columns, after 088's StatementAnalyzer (its
+// MetadataQuery, the metadata of a statement's tables and select-list columns, like 088's StatementAnalyzer (its
 // readable twin; 089's ColumnMetaReader is 088's ColumnMetaInfoProvider, IRelationVisitor its IColumnBinder and
 // ITableVisitor2 its ITableBinder): H sets the analysis flags (AnalysisFlags.X, NormalizeNames, which StatementBase sets under
 // SupportMetaQueryFilter: 088's twin passes schema and table names through a short-named helper that nothing

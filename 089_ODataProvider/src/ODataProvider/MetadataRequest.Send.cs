@@ -1,4 +1,4 @@
-// What GoogleStorageStore's MetadataTokenFetcher (CloudStorageStore.cs) asks the GCE metadata server with, after its readable
+// What GoogleStorageStore's MetadataTokenFetcher (CloudStorageStore.cs) asks the GCE metadata server with, like its readable
 // twin 088's GoogleStorageConnector and ProviderHelpers.CreateHttpSettings: HashUtil.WA, the HTTP settings of a
 // connection that the request reads (its time-out and logger; the metadata server is reached directly, no proxy); MetadataRequest, a request made
 // over those settings (the settings are read when it is sent, so a URL set afterwards counts); y, the request sent

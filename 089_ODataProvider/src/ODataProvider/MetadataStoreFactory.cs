@@ -1,4 +1,4 @@
-// The metadata store that CachedMetadataProxy.Connect takes (u), after 087's MetaCacheFactory.Create: the connection's
+// The metadata store that CachedMetadataProxy.Connect takes (u), like 087's MetaCacheFactory.Create: the connection's
 // in-memory store. 087 puts a database store under it when CacheMetadata is set (LayeredMetaCache over
 // DbMetadataStorage); 089 holds no layered store, so its DbMetadataStorage is not put under it.
 namespace ODataProvider {

@@ -1,4 +1,4 @@
-// NestedResultBuilder, the second builder that PushdownAnalyzer.CreateResultSet tries, after its readable twins 087's and
+// NestedResultBuilder, the second builder that PushdownAnalyzer.CreateResultSet tries, like its readable twins 087's and
 // 088's MinMaxRewriter (the second in their lists too): a one-table SELECT of only MIN(column) or MAX(column), the same
 // function on the same column for those the source does not run, becomes a MIN or MAX over a sub-select of that column
 // sorted ascending for MIN, descending for MAX, with LIMIT 1; it runs only when the source can run the query, and when

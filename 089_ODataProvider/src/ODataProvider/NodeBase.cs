@@ -1,5 +1,5 @@
-// NodeBase<T>, the base of StatementNode (ODataProvider.StatementNode.cs), held by no part: 088's twin DelegatingWrapper<T>
-// ported (the base of 088's StatementNode): the node above it (Vw, 088's GetInner), and rk, a converter applied to the node
+// NodeBase<T>, the base of StatementNode (ODataProvider.StatementNode.cs), held by no part, as 088's twin DelegatingWrapper<T>
+// (the base of 088's StatementNode): the node above it (Vw, 088's GetInner), and rk, a converter applied to the node
 // by its Traverse (088's Apply and ApplyCore; a null converter leaves the node as it is).
 namespace ODataProvider {
     internal abstract class NodeBase<T> : IChainNode<T> {

@@ -2,7 +2,7 @@
 // Normalizer over NormalizationPipeline). 089's statements reach it through SqlParser.Normalize (StatementBase.NormalizeParser,
 // NormalizeWith, Pdn.RewriteQuery); 089 holds no NormalizationPipeline, so a statement asked no normalization (the default
 // options, DEFAULT_NORMALIZATIONS, e.g. the sys_tables query of GetSchema) stays as it is; FixUniqueAlias (Pdn's) renames
-// repeated select-list aliases as 087's UniqueAliasFixer does (ported); another asked one is refused by name.
+// repeated select-list aliases as 087's UniqueAliasFixer does; another asked one is refused by name.
 using System;
 using System.Runtime.CompilerServices;
 using EvdeFen.Sql;

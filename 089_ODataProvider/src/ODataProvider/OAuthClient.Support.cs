@@ -1,4 +1,4 @@
-// What OAuthClient names beside what AuthenticatorBase already holds, after its readable
+// What OAuthClient names beside what AuthenticatorBase already holds, like its readable
 // twin 088's OAuthAuthorizer, whose calls stand at the same places: the request members of
 // 088's ComponentBase (aq the auth scheme, eN/ey the user and password, vc the Authorization, WP the reset, rr the
 // Content-Type, Ol a log line, EmptyBytes.S a number) and its events under OAuthClient's names; LocalWebServer is 088's

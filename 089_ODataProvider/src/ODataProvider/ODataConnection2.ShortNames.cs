@@ -1,5 +1,5 @@
 // The statements (InsertCommand, UpdateCommand, the DDL and cache statements, ...) call the connection
-// by short names where ODataConnection2 declares readable ones; each is settled by its arguments and
+// by short names where ODataConnection2 declares readable ones; each is known by its arguments and
 // what it gives, one member of ODataConnection2 having that signature: Vb/eB the boolean options, VG
 // the text-list option, eQ the text option, Vr a boolean connection property, JG the bulk rows
 // manager (GetConnectionSettings), Mk the schema provider's state, P the statement settings (FeatureSet),

@@ -5,7 +5,7 @@
 // the nested query for offset + limit rows so the outer offset can skip some (OFFSET 10 LIMIT 5: 15). In 088 both derive
 // from the grouping, HAVING and ORDER BY rewriters without calling them; here from the Where rule, RequiresClientEvaluation
 // (088's NeedsNestedQuery) false as 088's. 088's execution tip of a plain single-table query (its QuantifierState's fourth
-// mode, which hands the limit to the request's table) is not ported: 089's request gives a table's limit but takes none,
+// mode, which hands the limit to the request's table) is not held here: 089's request gives a table's limit but takes none,
 // so the limit applies over the nested query's rows.
 using EvdeFen.Sql;
 

@@ -1,4 +1,4 @@
-// The small helpers OftpSession and OftpSession2 call, each after the twin member its comment names (088's OftpSession,
+// The small helpers OftpSession and OftpSession2 call, each like the twin member its comment names (088's OftpSession,
 // OftpSession2 and src/OftpSession.Names.cs call the same at the same places).
 using System.IO;
 using System.Security.Cryptography;

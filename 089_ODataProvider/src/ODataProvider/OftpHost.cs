@@ -1,4 +1,4 @@
-// OftpHost, the OFTP server whose accepted connections are OftpSessions, with what OftpSession calls of it, after its
+// OftpHost, the OFTP server whose accepted connections are OftpSessions, with what OftpSession calls of it, like its
 // readable twin 088's OftpServer (src/OftpServer.cs, over SecureServer as OftpHost is over ServerBase): its settings at
 // their defaults (nothing in 089 sets them: OftpServer's setters and its config stay with 088), its certificate slots (none), and
 // the session's events raised on its owner when the owner takes them (IOftpHostListener, 088's OftpServer.EventSink).

@@ -1,5 +1,5 @@
 // OutgoingXmlStream, the reader of XmppAgent's two XML streams,
-// after its readable twin 088's StreamHandler over XmlTextParser: hY feeds text a character at a time, keeping it, so that each
+// like its readable twin 088's StreamHandler over XmlTextParser: hY feeds text a character at a time, keeping it, so that each
 // element event takes the text seen so far; for the incoming stream (made with the agent) the stream's open tag goes to
 // OnStreamOpened, each child of the stream, a stanza, to OnXmlReceived, and the close tag to OnStreamClosed. A tag that is not
 // the stream's where one must be is error 603. The events come from the fed reader (MarkupParser) to an IAuthEvents owner,

@@ -1,4 +1,4 @@
-// What ParallelPageReader and RetryingInvoker call, after their readable twins 087's ParallelPageProvider/PageProviderBase
+// What ParallelPageReader and RetryingInvoker call, like their readable twins 087's ParallelPageProvider/PageProviderBase
 // and 090's PagedQueryReader/RetryExecutor with its JobQueue and PagedResultBuffer. The five overrides are 087's
 // PageProviderBase hooks (IsFinished, GetName, FetchPage, Accept, Prepare) under ParallelPageReader's names, abstract here.
 // The job's state (PageJobContext) is 090's ExecutionContext: the request is StatementRequest (090's MirorelCallBinder, the

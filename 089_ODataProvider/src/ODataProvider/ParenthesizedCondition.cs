@@ -1,5 +1,5 @@
 // ParenthesizedCondition, the planner's NOT node (EvdeFen.Sql.OperationPushdownImpl.cs negates the pushdown of its one
-// operand), after 087's NotConditionNode with its base SourceWrapper: one inner node (its only child; SetJoin replaces it),
+// operand), like 087's NotConditionNode with its base SourceWrapper: one inner node (its only child; SetJoin replaces it),
 // constant when the inner one is, bound with it; its value three-valued NOT of the inner value (no value UNKNOWN, anything
 // but TRUE gives TRUE, TRUE gives FALSE); its column the inner one's, its alias that of its join's table.
 using EvdeFen.Sql;

@@ -1,4 +1,4 @@
-// The long names under which SecureBlackbox.cs (SignaturePacket, ValuePacket and the subpackets, after 088's dao230) calls
+// The long names under which SecureBlackbox.cs (SignaturePacket, ValuePacket and the subpackets, like 088's dao230) calls
 // Packet2 and the buffers, each the member of 088's ContainedPacket/ByteBuffer2 given in its comment; a subpacket is a packet
 // made with SetTag(tag, critical) (088's SetSubpacketTag). IssuerFingerprint is 088's IssuerFingerprintPacket; SignedSubject,
 // held by no part, the literal data packet (tag 11) whose data a signature of type 0 or 1 covers (RFC 4880 5.9).

@@ -1,5 +1,5 @@
 // The column metadata cache of a pushdown analysis (PushdownAnalyzer makes one per statement over its connection and gives
-// it out as GetResolverCache; the join planner of EvdeFen.Sql.OperationPushdownImpl.cs takes it), after its readable twin,
+// it out as GetResolverCache; the join planner of EvdeFen.Sql.OperationPushdownImpl.cs takes it), like its readable twin,
 // 088's ColumnMetaCache, which StatementOperationAnalyzer makes at the same place (GetAdapter): ResolveColumn (087's
 // ColumnMetaCache.ResolveColumn, which the join plan's column reads its type by), a column node's column read from the
 // connection's metadata, all of its table's columns kept by "table.column[@schema[@catalog]]" lower-cased.

@@ -1,4 +1,4 @@
-// PreEvaluator, the statement's pre-evaluation (StatementBase.PreEvaluate), after 087's FormulaConstantFolder, its
+// PreEvaluator, the statement's pre-evaluation (StatementBase.PreEvaluate), like 087's FormulaConstantFolder, its
 // readable twin at the same call: an expression whose value is constant is replaced by that value before the
 // statement goes to the service (a client-side, non-aggregate function with a constant result, or a constant
 // arithmetic operation; a function without arguments whose value the context already evaluated takes it), a select

@@ -1,4 +1,4 @@
-// The helpers' names that ProfileManager calls, after 088's twin (ProfileManager.Helpers.cs), one line each.
+// The helpers' names that ProfileManager calls, like 088's twin (ProfileManager.Helpers.cs), one line each.
 namespace ODataProvider {
     internal sealed partial class SchemaPath {
         // 088's TempFile.GetSeparator: the directory separator, as text (me.cfg and partner.cfg under the data directory)

@@ -1,5 +1,5 @@
 // What OftpSession (over ConnectionBase), OftpSession2 (over MailConnectionBase) and OftpHost (over ServerBase) call on the
-// engine, after their twin 088's ChannelBase (src/ChannelBase.Twins.cs, ChannelBase.Settings.cs,
+// engine, like their twin 088's ChannelBase (src/ChannelBase.Twins.cs, ChannelBase.Settings.cs,
 // OftpSession.Names.cs) and AmqpConnection's calls (ew/Jq its LogLevel, ek before an action).
 using System.Net.Security;
 

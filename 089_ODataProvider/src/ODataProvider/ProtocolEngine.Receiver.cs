@@ -1,4 +1,4 @@
-// What MllpClientReceiver calls on ProtocolEngine and its helpers, after its readable twin 088's MllpClient over 088's
+// What MllpClientReceiver calls on ProtocolEngine and its helpers, like its readable twin 088's MllpClient over 088's
 // ChannelBase: the settings hook under its name, the reset, the timer hook of a wait cycle, the connection's events (the
 // base does nothing with them, as 088's chain ends in no-ops), a send over the engine's socket, and the ten events of its
 // owner (088's MllpClientComponent).

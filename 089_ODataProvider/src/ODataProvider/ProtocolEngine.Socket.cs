@@ -1,4 +1,4 @@
-// ProtocolEngine's socket engine as XmppAgent calls it, after
+// ProtocolEngine's socket engine as XmppAgent calls it, like
 // its readable twin 088's ChannelBase (src/ChannelBase.SocketEngine.cs, ChannelBase.Tls.cs, ChannelBase.Sasl.cs,
 // ChannelBase.Gssapi.cs): the remote host and port, a TCP connection opened and closed by d(open, wait), TLS put over it
 // by NH (SslStream, the system's certificate check), bytes sent by Wo, and ha, one wait cycle: up to 20 ms for input, which

@@ -1,8 +1,8 @@
 // ProtocolEngine: the socket-component base of the driver's TCP components (TcpServerBase, MllpClientReceiver, MllpServer,
-// AmqpConnection, ...), after its readable twin 088's ChannelBase (the base of 088's TcpListenerBase, MllpClient, ...) as
+// AmqpConnection, ...), like its readable twin 088's ChannelBase (the base of 088's TcpListenerBase, MllpClient, ...) as
 // TcpServerBase calls it: made with its owner and settings object, the local host and port, IPv6, the TLS start mode
 // (0 automatic, 1 implicit, 2 explicit, 3 none), certificate, internal security API and enabled cipher suites, a wait
-// cycle on the component's lock and the error kept for it. As in 088, the TLS values are kept only: no TLS layer reads them yet.
+// cycle on the component's lock and the error kept for it. As in 088, the TLS values are kept only: no TLS layer reads them.
 using System;
 using System.Threading;
 

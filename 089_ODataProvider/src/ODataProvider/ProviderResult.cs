@@ -1,4 +1,4 @@
-// ProviderResult, the cache database's dialect that ChangeCaptureAccess asks its subclass for (aox), after 087's
+// ProviderResult, the cache database's dialect that ChangeCaptureAccess asks its subclass for (aox), like 087's
 // DataProvider: its abstract members in 087's order under the names SqlAnywhereInfo overrides (ProviderName, TinyInt-,
 // Bit-, Int-, BigInt-, FloatTypeName, MaxPrecision, Time-, DateTime-, TextTypeName, StringTypeName, SupportsIdentity,
 // IsUnicodeDefault, SupportsLastInsertId, RenameTableSql, CloneProvider), GetDialect and GetRebuildOptions (Je), and

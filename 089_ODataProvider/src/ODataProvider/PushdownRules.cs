@@ -1,11 +1,11 @@
-// The rules of PushdownStrategy.CreateStrategy that build no query of their own, after their readable twins, 088's
+// The rules of PushdownStrategy.CreateStrategy that build no query of their own, like their readable twins, 088's
 // QueryRewriter family at the same places of its CreateRewriter: DefaultRule (the strategy of the ranks with no case, 088's
 // PassThroughRewriter: on its own it builds no query, so the statement is not rewritten) and the four ranks 088 leaves to it
 // as well (SubSelect, Union, SelectListItem and Full: its PassRewriter, SelectRewriter, JoinRewriter and UnionRewriter).
 // The rewriting rules (NoTableSelectListItem, Where, Join, Grouping, Having, OrderBy, Offset, Limit: 088's
 // EmptySelectListRewriter, WhereRewriter, JoinRewriter2, GroupByRewriter, HavingRewriter, OrderByRewriter, LimitAdjuster and
 // OffsetLimitRewriter, which JoinRewriter2 roots under PassThroughRewriter) are in JoinRule.cs, NoTableSelectListRule.cs
-// OffsetLimitRules.cs and HavingOrderByRules.cs; Grouping is not written yet.
+// OffsetLimitRules.cs and HavingOrderByRules.cs; 089 holds no Grouping rule.
 using EvdeFen.Sql;
 
 namespace ODataProvider {

@@ -1,5 +1,5 @@
 // What PushedJoinResultSet.ExecutePushed
-// (EvdeFen.ADO.NET.OData.cs) calls and no part holds, each after the readable twin at the same place of 087's
+// (EvdeFen.ADO.NET.OData.cs) calls and no part holds, each like the readable twin at the same place of 087's
 // PushdownReader.ExecutePushed and 088's DataAccess.cs.
 using EvdeFen.Sql;
 

@@ -1,9 +1,9 @@
 // QPP, the data access of the driver's scripts, as 089 calls it
 // (ODataConnection2.GetConnectProperties reads sys_connect.rsd's rows with i, QueryCommandBase the columns of a table, and
-// AppConfig.H puts it under the query engine), after its readable twins 087's MetadataConnection and 088's
+// AppConfig.H puts it under the query engine), like its readable twins 087's MetadataConnection and 088's
 // RelationalDataAccess, built the same way (new X(connection, null)) at the same places. i is their X/FetchRecords (the
 // "@info" rows of a script, read as ODataConnection2.GetApiCallColumns reads sys_extensionColumns.rsd); GetColumns gives
-// a table's columns from its .rsd (EdmTypeMapper.i, 087's AddColumns ported) unless the script is internal or missing,
+// a table's columns from its .rsd (EdmTypeMapper.i, as 087's AddColumns) unless the script is internal or missing,
 // else the next access's. The other calls go to the next access (DataConnectionBase).
 using EvdeFen.Sql;
 

@@ -9,7 +9,7 @@
 // (IsOffsetSupported) and CanPushOrder (IsLimitSupported, with the LIMIT flag b); ExecuteStatement is the twin's
 // EvaluateStatement. The capabilities are the connection's feature flags (ODataConnection2.HasFeature, as 089's
 // SqlQueryEvaluator reads them); a statement's unsupported parts are recorded by rank (QueryEvaluationResult.N). Not
-// ported: the IN-list execution tips of ResolveCriterionValue, whose kinds (InSelect, InList) the twin's own
+// held here: the IN-list execution tips of ResolveCriterionValue, whose kinds (InSelect, InList) the twin's own
 // QuantifierState does not hold, so the SlicingSpec mode they would be here is not told: no tip is recorded.
 using System;
 using EvdeFen.Sql;

@@ -52,7 +52,7 @@ namespace ODataProvider {
 
     /// <summary>
     /// A statement that the data access answers with pages of rows (the SELECT and the schema-only
-    /// query), after the readable twin, 088's QueryExecutionBase: S sets its cache mode (1: rows from the
+    /// query), like the readable twin, 088's QueryExecutionBase: S sets its cache mode (1: rows from the
     /// source as they come, the mode the cache and replication statements set), ExecuteDirectQuery sends
     /// the parsed query to the data access, as 089's SchemaOnlyQueryHandler and 088's QueryExecutor3 do:
     /// a prepared statement of the same text is reused, else a statement is made with the query's

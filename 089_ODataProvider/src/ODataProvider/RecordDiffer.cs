@@ -1,4 +1,4 @@
-// The feed collector of CallKeyword's diff/return attribute, after 087's FeedCollector (CallKeyword.ExecuteOperation sets
+// The feed collector of CallKeyword's diff/return attribute, like 087's FeedCollector (CallKeyword.ExecuteOperation sets
 // the same fields at the same places): d/o the mode and current mode (h merge 0, A unused 1), V the title, u skip the
 // header, N(context) a run with an empty header item, C() the count and C(i) an entry (none out of range). A run
 // pushes an output, the header as data, an input unless the header is skipped, and itself as the sink of the

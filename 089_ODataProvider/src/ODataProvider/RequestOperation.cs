@@ -1,5 +1,5 @@
 // The value sets that EntityProvider hands a request's run
-// (ProviderBase2.RegisterEntries with a ConnectionOperation and a ParameterOperation), after the readable twins at the
+// (ProviderBase2.RegisterEntries with a ConnectionOperation and a ParameterOperation), like the readable twins at the
 // same place: 090's BusContextBase.RegisterOperations with ConnectionPropertyProvider and 088's EngineContext with
 // SqlQueryItem (087 names them NullMarker.a, ConnectionContextValue and QueryContextValue). Each set is an item of the
 // run under its name ("_connection", "_query"), which an operation reads as a row through the run's language service

@@ -1,4 +1,4 @@
-// The result builders that PushdownAnalyzer.CreateResultSet tries in turn, after their readable twins in 088, which
+// The result builders that PushdownAnalyzer.CreateResultSet tries in turn, like their readable twins in 088, which
 // StatementOperationAnalyzer.CreateResultSet tries in the same order over the same bases (088's FunctionResolverBase
 // and TableFunctionResolver are 089's AggregateResolverBase and TableAggregateResolver: ResolveAggregate/FindAggregate,
 // IsServerSideCall/IsServerAggregate, BuildCall/Execute; FormulaQuery is ExecutionRequest, EvaluationContext is

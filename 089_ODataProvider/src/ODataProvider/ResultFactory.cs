@@ -5,7 +5,7 @@
 // given rows under the given columns, f(columns, row) one row; H(formulas, resolver, statement, aliases), the result so far read
 // through the statement's columns (WrapperResultSet); W() (also ToResultSet), the result. N(columns, rows, table) and
 // W(parser, columns, rows, table): a script's rows read as a result under a table's columns (PagedResultSet.cs's paged
-// readers), after 087's CreateRowSetFromTable and CreateRowSetFromParser at the same places: a SELECT of the columns from the
+// readers), like 087's CreateRowSetFromTable and CreateRowSetFromParser at the same places: a SELECT of the columns from the
 // table (with a parser: its columns and table resolved against the parsed statement, and each selected column's metadata
 // the column of the same position) over the rows (ListResultSet); no column is an error.
 using EvdeFen.Sql;

@@ -1,6 +1,6 @@
 using EvdeFen.Sql;
 
-// RuleRegistry's rules, after its twin 087's NormalizationRegistry (4A48C65F-....cs), which lists NullIf, Coalesce,
+// RuleRegistry's rules, like its twin 087's NormalizationRegistry (4A48C65F-....cs), which lists NullIf, Coalesce,
 // SystemVariable, Iif and If rewrite rules in the same order (ConstantColumnChecker stands third, as SystemVariableRewriteRule, whose
 // rewrite it gets here):
 // each rewrites a formula column to the CASE form the engine evaluates (a leading null slot marks a searched CASE,

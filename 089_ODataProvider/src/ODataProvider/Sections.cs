@@ -1,5 +1,5 @@
 // The sections a try, call or script keyword takes from its children (TryOperation.AddChild and CallKeyword.RegisterChild
-// name them), after their readable twins in 087: CatchClause (087's ExceptionHandler, mirorel:catch: u hands it the
+// name them), like their readable twins in 087: CatchClause (087's ExceptionHandler, mirorel:catch: u hands it the
 // error, N tells whether it caught it) and FinallyClause (087's FinallyElement, mirorel:finally), both allowed under a
 // call, try or script element only (087 also allows render, a keyword 089 does not hold), and a call's first, last and
 // else sections (InitialSection, LastSection, ElseSection); ICallHandler, the keywords

@@ -1,4 +1,4 @@
-// What MllpServer calls on its base, after its readable twins 088's SecureServer (over TcpListenerBase, 089's TcpServerBase)
+// What MllpServer calls on its base, like its readable twins 088's SecureServer (over TcpListenerBase, 089's TcpServerBase)
 // and 090's OftpSessionBase (090_OAuthClient/src/MllpBases.cs): the accepted connections kept by id, each made by
 // CreateConnection and told as connected, committed and disconnected (no-ops in the base, as 088's chain ends).
 using System;

@@ -1,4 +1,4 @@
-// ServiceHeaderWriter's base and pieces, after its twin 088's ServiceHeaderSerializer and the RnifDocumentBase it stands on
+// ServiceHeaderWriter's base and pieces, like its twin 088's ServiceHeaderSerializer and the RnifDocumentBase it stands on
 // (088's src/PgpMimeProcessor.cs): the RNIF header is written as indented XML into a ByteBuffer2 and read back from the
 // reader's DOM (MarkupParser, fed with hw) by paths relative to the selected node. The short names are the base members
 // ServiceHeaderWriter calls, each the RnifDocumentBase member its call stands for.

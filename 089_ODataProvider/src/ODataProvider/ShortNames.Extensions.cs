@@ -1,5 +1,5 @@
 // Short names that callers use on classes which declare the member under a readable name,
-// each settled by its arguments and what it gives: BulkRowsManager.S(name), the data access of a
+// each known by its arguments and what it gives: BulkRowsManager.S(name), the data access of a
 // temporary table (GetDataAccessByName), and S(), the columns of LastResultInfo (GetResultColumns);
 // AccessMode.E and v, the mode name of an insert and of an update (BatchWriteValidator reads
 // the null and empty value modes of operation 1, INSERT, and 2, UPDATE, as IGNOREININSERT, ...); and

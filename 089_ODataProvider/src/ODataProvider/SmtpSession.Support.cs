@@ -1,4 +1,4 @@
-// What DigestAuthenticator.cs's SmtpSession calls besides its base, after 090's SmtpSupport/MailSupport (088's
+// What DigestAuthenticator.cs's SmtpSession calls besides its base, like 090's SmtpSupport/MailSupport (088's
 // MailSession): SmtpListener (the owner's events), Recipient, RecipientList (the recipients as headers),
 // the header folding of the charset codec, the header parser, the Message-ID and Date, SMTP's dot doubling and XOAUTH2.
 using System;

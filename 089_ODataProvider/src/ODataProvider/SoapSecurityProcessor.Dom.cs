@@ -1,4 +1,4 @@
-// What SoapSecurityProcessor reads of the parsed SOAP message, after its twin 088's SoapSecurityProcessor over XmlTextParser
+// What SoapSecurityProcessor reads of the parsed SOAP message, like its twin 088's SoapSecurityProcessor over XmlTextParser
 // and EdiDocumentNode: the reader's node at a path (mH), the text between two offsets (GJ), a text parsed (hY), the selected
 // node (TZ); a node's path (f), its element range (S, u), its parent (B), its name test (hD) and a child by name (Lb).
 namespace ODataProvider {

@@ -2,7 +2,7 @@
 // base of 088's TcpSocket), holding only what TcpConnection calls: the engine (dsd) it reports to, the socket (Y), the
 // receive ring (dsi with read/scan/write positions dsk/dsl/dsm), the connection state (dsn: 0 none, 1 up, 2 closing), the
 // open/close (Fn), the delivery of buffered input in chunks (Ta) and the engine's events. Line mode and delimiters, which
-// nothing in 089 sets, are not ported.
+// nothing in 089 sets, are not held here.
 using System;
 using System.Net.Sockets;
 using System.Threading;

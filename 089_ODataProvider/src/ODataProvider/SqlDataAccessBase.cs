@@ -1,5 +1,5 @@
 // SqlDataAccessBase, the data access of a cache database that has no dialect of its own here (SqlAnywhereProvider's base,
-// and ConnectionPool's last resort under CACHE_AUTRES_PILOTES), after 087's GenericMetaDataProvider, only what its subclass
+// and ConnectionPool's last resort under CACHE_AUTRES_PILOTES), like 087's GenericMetaDataProvider, only what its subclass
 // leaves to it: no catalogs, and the names of an index lookup normalized as the cache database stores them before the base's.
 using EvdeFen.Sql;
 

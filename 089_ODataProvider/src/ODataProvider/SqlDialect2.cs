@@ -1,4 +1,4 @@
-// SqlDialect2, 088's SqlServerDialect ported: brackets, and single-column ADD, ALTER COLUMN and DROP COLUMN built and parsed.
+// SqlDialect2, as 088's SqlServerDialect: brackets, and single-column ADD, ALTER COLUMN and DROP COLUMN built and parsed.
 using EvdeFen.Sql;
 using System;
 using System.Text;

@@ -4,7 +4,7 @@
 // through ChangeRowSet, 090's CdcResultSet), both over SqlServerCdcBase (090's CdcTableBase: the capture instance, LSN range
 // and captured columns of sys.sp_cdc_help_change_data_capture); TrackingStrategy is ChangeTrackingQueryBuilder and
 // TrackingBatchStrategy SyncChangeResultFactory, over SqlServerTrackingBase (090's ChangeTrackingBase: CHANGETABLE since a
-// version). rw is 090's ExecuteSelect. Only what rw reaches is ported; the LSN bounds and the version go as parameters.
+// version). rw is 090's ExecuteSelect. Only what rw reaches is here; the LSN bounds and the version go as parameters.
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,4 +1,4 @@
-// What the SSH session channels call of the driver's helpers under readable names, after 088's twins.
+// What the SSH session channels call of the driver's helpers under readable names, like 088's twins.
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -74,7 +74,7 @@ namespace ODataProvider {
     }
 
     // 088's EscapeSequenceFilter (Filter): a filter the shell's output goes through before it is matched and reported; the
-    // owner hands one in (SetOutputFilter), no kind of it is in 089's build yet
+    // owner hands one in (SetOutputFilter), no kind of it is in 089's build
     internal interface DataFilter {
         byte[] Apply(byte[] data);
     }

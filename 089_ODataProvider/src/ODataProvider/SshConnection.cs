@@ -1,4 +1,4 @@
-// SshConnection: the SSH connection the session channels (SessionChannel, ExecChannel, ShellChannel) run on, after its
+// SshConnection: the SSH connection the session channels (SessionChannel, ExecChannel, ShellChannel) run on, like its
 // readable twin 088's MultiplexedChannel over ChannelSession and SshTransport (gyp, the owner of 088's SessionChannelBase).
 // Only what the channels call is here: the channel requests (pty-req, exec/shell) and the channel messages are built as
 // 088's ChannelSession and SshChannel build them; the transport under them (opening a channel, sending a packet, the send

@@ -9,7 +9,7 @@
 // MD5 of the statement's SQLite text without its options (or its ReplicateId option) with the source's key properties
 // (DbOptions.KeyProperties) and the destination's (the cache database's provider and connection string: 087 asks its
 // cache access for its key properties, which 089's ChangeCaptureAccess does not name). 087's check of the cache
-// access's restriction list before it writes there is not ported: 089's cache accesses carry none.
+// access's restriction list before it writes there is not held here: 089's cache accesses carry none.
 using System;
 using System.IO;
 using EvdeFen.Sql;

@@ -1,5 +1,5 @@
 // The stores StoreRouter (CloudStorageStore.cs) makes for a location of settings (OAuthSettingsLocation, CredentialsLocation,
-// the custom token stores), after their readable twins 087's and 088's TokenStoreFactory: A(connection, name,
+// the custom token stores), like their readable twins 087's and 088's TokenStoreFactory: A(connection, name,
 // location) gives none for an empty location, the store shared in the process for a memory:// location (088's
 // SharedPropertyStore: the names' values kept in memory), CloudStorageStore's for an s3:// or gs:// one, an error for
 // externalToken:// (the application's store, given otherwise), else the file at the location as a full path (088's

@@ -47,7 +47,7 @@ namespace ODataProvider {
         /// <summary>A key name in a key predicate, escaped: Nw (ODataRequestBuilder writes Nw(keyName) + "=" + keyValue for keys of more than one part).</summary>
         public static string EncodeName(string name) { return Nw(name); }
 
-        /// <summary>The text lower-cased, as Normalize(key) (NU); the flag, true at its one call, is not settled by any caller and is not read.</summary>
+        /// <summary>The text lower-cased, as Normalize(key) (NU); the flag, true at its one call, is not shown by any caller and is not read.</summary>
         public static string Normalize(string text, bool flag) { return NU(text); }
 
         /// <summary>The items of a comma list, trimmed (NU(text, ","), as CheckPermission splits its list; ProcedureParameterWriter writes other:values comma-joined).</summary>

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 // StringUtil.CH(location): a location as a full path (the Location and CacheLocation properties, the default location):
-// environment variables and a leading "~" (the user's folder) expanded; a URL stays. After 088's StringUtil.ie.
+// environment variables and a leading "~" (the user's folder) expanded; a URL stays. Like 088's StringUtil.ie.
 namespace ODataProvider {
     public static partial class StringUtil {
         public static string CH(string location) {

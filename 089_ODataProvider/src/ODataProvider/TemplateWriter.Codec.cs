@@ -1,4 +1,4 @@
-// TemplateWriter's instance side, after its twin 088's HexCodec (HexCodec.Instance.cs): a component that encodes
+// TemplateWriter's instance side, like its twin 088's HexCodec (HexCodec.Instance.cs): a component that encodes
 // data in one format, made with its listener and its owner. ProfileManager.EncodeDirectoryName calls it as 088's
 // ProfileManager.EncodePartnerDirectory calls HexCodec: l the data (g), u the format (Lf: 1 Base64, 3 URL, 8 hex),
 // Qx the action (LD: 2 encodes), A the encoded data (D). Format 6 is the MD5 hash, 8 is written in lower case (as

@@ -1,4 +1,4 @@
-// What DigestAuthenticator.cs calls on TemplateWriter (088's HexCodec) besides ProfileManager's members, after 090's
+// What DigestAuthenticator.cs calls on TemplateWriter (088's HexCodec) besides ProfileManager's members, like 090's
 // CipherTransform (DigestMd5Support.cs), DigestMd5Session's twin codec: strict, line breaks, the encoded data set,
 // its decoding (1 Base64, 8 hexadecimal) and the decoded data.
 using System.Text;

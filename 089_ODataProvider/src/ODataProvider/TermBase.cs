@@ -1,5 +1,5 @@
 // TermBase, the base of the planner's computed terms (BinaryOperation, FormulaColumnBase and the window functions under it),
-// after 087's ExpressionBase over its ExpressionNode (089's QuerySource): a term's value is evaluated by the subclass, it
+// like 087's ExpressionBase over its ExpressionNode (089's QuerySource): a term's value is evaluated by the subclass, it
 // has no alias, its arity and depth are int.MaxValue, and it stands alone as its own array. Its implementers name the
 // members of QuerySource otherwise, so each name leads to the next: SetJoin to ReplaceChild (087's ReplaceTerm),
 // GetChildren to GetOutputColumns (GetTerms), IsLeaf to IsResolved to AllChildrenValid (IsConstant: FormulaColumnBase asks

@@ -1,4 +1,4 @@
-// VerticaDialect, the dialect VerticaDataAccess builds its statements and quotes its names with, after its twin at the
+// VerticaDialect, the dialect VerticaDataAccess builds its statements and quotes its names with, like its twin at the
 // same place of 087's VerticaMetadataProvider, which 087 reads as AnsiIdentifierDialect (087_SqlFunctions/src/
 // VerticaDialect.alias.cs): ANSI double-quoted names (a close quote inside a name doubled) and @ parameters; a column
 // definition as name, type with its size and scale, NOT NULL for a key or a column that takes no null, its auto-increment

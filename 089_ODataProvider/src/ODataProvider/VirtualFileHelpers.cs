@@ -1,4 +1,4 @@
-// What VirtualFileHeader (an OFTP virtual file's start record: names, stamps, sizes, security and its hash) calls, after
+// What VirtualFileHeader (an OFTP virtual file's start record: names, stamps, sizes, security and its hash) calls, like
 // its readable twin 088's VirtualFileHeader, which calls the same pieces as DateFormatter, HashComputer, StringUtil2 and
 // OftpMessages.ParseCertificateCommand. One difference: 088 writes the hash's text (GetContentText) as hex (ToHex), but
 // 089's j is base64 at its other call sites (the Sec-WebSocket-Key of 16 random bytes, its accepted SHA-1 and the XMPP
@@ -30,7 +30,7 @@ namespace ODataProvider {
         }
     }
 
-    /// <summary>A point in time (local) with its text forms, after 088's DateFormatter: S("") is the OFTP stamp
+    /// <summary>A point in time (local) with its text forms, like 088's DateFormatter: S("") is the OFTP stamp
     /// yyyyMMddHHmmssffff, another pattern a .NET format; R reads a text (the stamp's form, else any .NET reads).</summary>
     internal sealed class ModifiedTimeFormatter {
         private const string DefaultPattern = "yyyyMMddHHmmssffff";
@@ -56,7 +56,7 @@ namespace ODataProvider {
         }
     }
 
-    /// <summary>An incremental hash by name (sha1, sha256, sha512), after 088's HashComputer: P starts again, l adds
+    /// <summary>An incremental hash by name (sha1, sha256, sha512), like 088's HashComputer: P starts again, l adds
     /// bytes, i gives the hash. An unknown name fails when made (VirtualFileHeader reports it as a crypto error).</summary>
     internal sealed class HashEngine {
         private readonly IncrementalHash hash;

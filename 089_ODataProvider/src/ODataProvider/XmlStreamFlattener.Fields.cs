@@ -1,5 +1,5 @@
-// The rest of src/ODataProvider/XmlStreamFlattener.cs: its fields and constructor, which no file held,
-// and PathTree's public constructor. Settled by its readable twin, 090's XmlStreamFlatten (the same members in the
+// The rest of src/ODataProvider/XmlStreamFlattener.cs: its fields and constructor, which its file lacks,
+// and PathTree's public constructor. Its readable twin is 090's XmlStreamFlatten (the same members in the
 // same places, over 090's XmlElementNode as PathTree).
 namespace ODataProvider
 {

@@ -1,4 +1,4 @@
-// XmppAgent's small value types, after their readable twins in
+// XmppAgent's small value types, like their readable twins in
 // 088: XmppAddress is 088's Jid (src/Jid.cs), RosterItem 088's PresenceStatus (FileTransfer.cs), IqQueryEntry 088's KeyValue.
 namespace ODataProvider {
     // 088's Jid: an XMPP address split into node (N), domain (r) and resource (I), with its bare (J) and full (T) forms

@@ -1,4 +1,4 @@
-// The two types ZipFileExtractor names, after its readable twin 090's ArchiveExtractor (REST_EvdeFen.cs), which holds
+// The two types ZipFileExtractor names, like its readable twin 090's ArchiveExtractor (REST_EvdeFen.cs), which holds
 // them as IExtractorEvents and OutputWriter.
 namespace ODataProvider {
     // 090's IExtractorEvents: the owner that hears the extractor's events, those of ArchiveProcessor's callbacks (ICommandBase)
