@@ -155,7 +155,7 @@ namespace OAuthClient
 			}
 		}
 
-		// 087's RealDbDataAccessBase.lastModifiedTable: the table of the last write (no transaction is begun here yet).
+		// 087's RealDbDataAccessBase.lastModifiedTable: the table of the last write (no transaction is begun here).
 		private SqlTable lastModifiedTable;
 
 		// 087's RealDbDataAccessBase.GetLastIdentityResult: the identity of the last written table by the dialect's query

@@ -5,7 +5,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// A function's argument or result as the SQL engine binds it: its column (dynamic binding) and its value (static
-	/// binding). SqlFunctionBase.Prepare gives its result column so; after 088's CastFunctionArg.
+	/// binding). SqlFunctionBase.Prepare gives its result column so; like 088's CastFunctionArg.
 	/// </summary>
 	internal class FunctionArgument : IFunctionArg
 	{

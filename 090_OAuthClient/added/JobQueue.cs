@@ -4,7 +4,7 @@ using System.Threading;
 namespace OAuthClient
 {
 	/// <summary>
-	/// Told of each worker of a JobQueue and of each job it runs, after the readable twins 087's IExecutionListener and
+	/// Told of each worker of a JobQueue and of each job it runs, like the readable twins 087's IExecutionListener and
 	/// 088's ITransactionObserver (their WorkerPool): a worker made, on the queuing thread before its thread starts
 	/// (PagedQueryReader's StartQuery gives it there the state its jobs read), its thread begun, its thread ended; a job
 	/// started, completed, or failed (a failed job is told as failed only: the trackers count it there themselves). The
@@ -27,7 +27,7 @@ namespace OAuthClient
 
 	/// <summary>
 	/// A worker of a JobQueue, as its listener and its jobs see it: the state the listener gives it (nbn) and its jobs
-	/// read (nmX), after 087's WorkerPool.Worker (SetState, GetState).
+	/// read (nmX), like 087's WorkerPool.Worker (SetState, GetState).
 	/// </summary>
 	internal sealed class ExecutionContext
 	{

@@ -3,7 +3,7 @@ using System;
 namespace OAuthClient
 {
 	/// <summary>
-	/// A node of a JSON element tree (after 087's JsonNodeKind and 089's JsonNodeBase): its node kind (value, object,
+	/// A node of a JSON element tree (like 087's JsonNodeKind and 089's JsonNodeBase): its node kind (value, object,
 	/// array), name, value, value kind (raw, string, number, boolean, null), children and parent, under the names the
 	/// writers and readers of this driver call. Node kinds: iag value, iah object, b array; value kinds: iai raw,
 	/// F string, iaj number, A a number written with a local decimal mark, m boolean, iak null.
@@ -133,7 +133,7 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>The JSON element of this driver's writers (JsonPathWriter, JsonExtractFormatter), after 089's JsonNode.</summary>
+	/// <summary>The JSON element of this driver's writers (JsonPathWriter, JsonExtractFormatter), like 089's JsonNode.</summary>
 	internal class EmptyMarker : JsonNodeKind<EmptyMarker>
 	{
 		/// <summary>The name that marks a key empty on purpose; it is written as "".</summary>

@@ -4,7 +4,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The date, datetime and time formats of a session's writer and its reader's GMT flag, as DateTimeConverter sets them
-	/// on a copy (after 087's twin ConnectionTypeConverter: Clone, SetDateTimeFormat, SetDateFormat, SetTimeFormat,
+	/// on a copy (like 087's twin ConnectionTypeConverter: Clone, SetDateTimeFormat, SetDateFormat, SetTimeFormat,
 	/// SetReportGmtTime, GetTimeTicks, FormatWithPattern). No format set leaves Dy as it was.
 	/// </summary>
 	internal partial class SessionSettings

@@ -6,7 +6,7 @@ using System.Linq;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The connection settings behind RESTConnectionStringBuilder, after the readable twin 088's SyncStore: a base
+	/// The connection settings behind RESTConnectionStringBuilder, like the readable twin 088's SyncStore: a base
 	/// whose eight slots each platform's store gives (reset all to the defaults nwQ, the keywords nwn, reset one nwC,
 	/// known nwp, the keyword as shown nwI, read hh, set hX, copy into the connection's properties nwe); ConnectionSettings5
 	/// and ConnectionSettings6 override them under their own names (mapped one line each in their partial parts). H picks
@@ -386,7 +386,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// A platform's store before the standard one, after 088's CompositeSyncStore: a keyword goes to the first store
+	/// A platform's store before the standard one, like 088's CompositeSyncStore: a keyword goes to the first store
 	/// that knows it; the keyword as shown comes from the standard store when the first gives none.
 	/// </summary>
 	internal sealed class CompositeSettings : SettingsBase

@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// What src/BinlogReader.cs (a MySQL binary log read event by event, after 087's BinlogEventReader) calls: its
+	/// What src/BinlogReader.cs (a MySQL binary log read event by event, like 087's BinlogEventReader) calls: its
 	/// table map events by table id (KeyValueMap: N reads, default when absent, S writes), a JSON column's bytes as text
 	/// in a character set (StringDecoder.E, 087's LittleEndianReader.DecodeString), and a FLOAT or DOUBLE column's
 	/// little-endian value (ByteReader2.V and A, 087's ToSingle and ToDouble).

@@ -3,7 +3,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The info block of a table's script (a .rsd file) as the data access chain reads it, after 089's OperationDescriptor
+	/// The info block of a table's script (a .rsd file) as the data access chain reads it, like 089's OperationDescriptor
 	/// in summary mode: the operation's name (f), title (jqx), description (jra), properties (jrc) and its attributes of
 	/// the "other" prefix (jri, by local name); its description items (Describe): a summary item (info:type "summary",
 	/// its name, title, description, methods and other:* attributes), then one item per data attribute (attr: "data"),

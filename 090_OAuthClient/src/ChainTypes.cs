@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>
-	/// Why a request of the data access chain runs (after 087's ExecuteFlags): none, a read of metadata or rows, a paged
+	/// Why a request of the data access chain runs (like 087's ExecuteFlags): none, a read of metadata or rows, a paged
 	/// query, the open and close of the connection, a write, a call of a procedure, and the authentication modes that
 	/// the OAuth layer takes (Metadata and Query before a call, Schema skips the authentication, Refresh forces it,
 	/// qAg refreshes the token after a wrapped error, Internal for the driver's own calls).
@@ -26,7 +26,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// Where a script of the driver was found (after 087's SchemaLocation): its file name, its folder, its path on disk (d,
+	/// Where a script of the driver was found (like 087's SchemaLocation): its file name, its folder, its path on disk (d,
 	/// null when it was not read from disk), its text (b, when it came from the embedded scripts or the server) and the
 	/// source it came from (H: MetadataSource.ith the disk, l the embedded scripts, x the server).
 	/// </summary>
@@ -44,7 +44,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The arguments of one request of the chain (after 087's RequestOptions): the statement, the query and its
+	/// The arguments of one request of the chain (like 087's RequestOptions): the statement, the query and its
 	/// parameters, the behaviour, the script or operation asked for, the operation (0 GET, 1 POST, 2 MERGE, 3 DELETE,
 	/// 4 GETDELETED, -1 none), the access kind and the request's properties.
 	/// </summary>

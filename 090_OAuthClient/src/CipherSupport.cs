@@ -11,7 +11,7 @@ using Org.BouncyCastle.Crypto.Parameters;
 namespace OAuthClient
 {
 	/// <summary>
-	/// What CipherProcessor (src/OAuthClient.CipherProcessor.cs, 089's CipherProcessor) calls of its engine, after 088's
+	/// What CipherProcessor (src/OAuthClient.CipherProcessor.cs, 089's CipherProcessor) calls of its engine, like 088's
 	/// CryptoService and its managed symmetric provider (src/SymmetricProviders.cs, SymmetricProvider.cs)
 	/// over BouncyCastle: q(name, key, iv, decrypt, mode, padding, provider, options) sets the cipher up (.NET's CipherMode,
 	/// 6 counter mode; "FeedbackSize=n" the CFB/OFB segment), S and i encrypt and decrypt a piece (final ends the message),

@@ -1,4 +1,4 @@
-// ClientBase: the HTTP component base OAuthAuthorizer.cs stands on, after its readable twin 088's ComponentBase (ConnectionBase
+// ClientBase: the HTTP component base OAuthAuthorizer.cs stands on, like its readable twin 088's ComponentBase (ConnectionBase
 // and the HTTP members of src/ComponentBase.Http.cs and ComponentBase's OK and uA), with only what OAuthAuthorizer
 // calls, under 090's names. It is a ConfigBase (OAuthAuthorizer reads ((ConfigBase)this).j, the charset, and E, a number).
 // A request goes over .NET's HttpClient as 088's eX sends it; the events are hooks the component raises to its own owner.

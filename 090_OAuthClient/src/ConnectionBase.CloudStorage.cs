@@ -7,7 +7,7 @@ using Amazon.S3.Model;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The S3 client's calls that CloudStorageProvider (src/Xor.cs) makes, after their twin 089's LegacyBase
+	/// The S3 client's calls that CloudStorageProvider (src/Xor.cs) makes, like their twin 089's LegacyBase
 	/// (src/ODataProvider/LegacyBase.Storage.cs) under 090's names: rr virtual hosting (rJ), i the firewall's type by name, dh the
 	/// proxy's auto-detection, dG its scheme, rP its SSL type (which changes nothing, as dC), rm the service by name
 	/// (AMAZON_S3, GOOGLE_STORAGE), hD the default region, and the object read into u() and written from c(data) when the

@@ -1,5 +1,5 @@
 // 087's DataProvider (SqlFunctions/DataProvider.cs), the ADO.NET provider a cache database is reached through: its name
-// and the connection it makes. 087's registered dialects (SQL Server, SQLite, MySQL, Oracle, ...) are not ported: a name
+// and the connection it makes. 087's registered dialects (SQL Server, SQLite, MySQL, Oracle, ...) are not held here: a name
 // gives the named target of 087's NamedGenericDialect or ConfiguredNamedDialect.
 using System;
 using System.Data.Common;

@@ -7,7 +7,7 @@ namespace OAuthClient
 	internal partial class ConnectionSettings7
 	{
 		// 087's ProviderOptions.UseNativeParameters, AllowNullDates and LoadMode; U and I are the two load modes
-		// MySqlDataAccess and PostgreSqlProvider set (087's ModeSimple and ModeExtended; no ported code reads aps).
+		// MySqlDataAccess and PostgreSqlProvider set (087's ModeSimple and ModeExtended; no code here reads aps).
 		public bool B, R;
 		public int aps;
 		public static readonly int U = 1, I = 2;

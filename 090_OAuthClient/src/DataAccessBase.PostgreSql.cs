@@ -82,7 +82,7 @@ namespace OAuthClient
 
 	internal partial class ConnectionTarget
 	{
-		// 087's DataProvider.GetDialect: none for a named provider (087's registered dialects are not ported).
+		// 087's DataProvider.GetDialect: none for a named provider (087's registered dialects are not held here).
 		public virtual Dialect TT() => null;
 	}
 

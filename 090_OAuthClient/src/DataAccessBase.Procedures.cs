@@ -278,7 +278,7 @@ namespace OAuthClient
 		}
 
 		// 087's MultipleResultSet3.ConvertOutputValue: a date as 090's DateParser (087's DateValue); as given (-99), as text, else
-		// the text in the type (no rounding of a decimal: 087's default scale of a type is not ported).
+		// the text in the type (no rounding of a decimal: 087's default scale of a type is not held here).
 		private object ConvertOutputValue(object value, int type)
 		{
 			if (value is DateTime)

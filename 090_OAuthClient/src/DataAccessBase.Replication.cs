@@ -10,7 +10,7 @@ namespace OAuthClient
 		public bool apq;
 		// No 087 field (TableReplicator.AlterSchema): the provider adds all new columns in one statement.
 		public bool apu;
-		// No 087 fields: SynapseProvider clears S, DatabricksDataAccess and MySqlDataAccess set apt; no ported code reads them.
+		// No 087 fields: SynapseProvider clears S, DatabricksDataAccess and MySqlDataAccess set apt; no code here reads them.
 		public bool S = true, apt;
 	}
 

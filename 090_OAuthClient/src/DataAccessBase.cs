@@ -156,7 +156,7 @@ namespace OAuthClient
 			return options;
 		}
 
-		// 087's RealDbDataAccessBase.Disconnect (no transaction is begun here yet).
+		// 087's RealDbDataAccessBase.Disconnect (no transaction is begun here).
 		public virtual void Disconnect()
 		{
 			try

@@ -7,7 +7,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The OAuth layer of the chain (after 087's RetryingDataAccess2, which authenticates before each call and retries a
+	/// The OAuth layer of the chain (like 087's RetryingDataAccess2, which authenticates before each call and retries a
 	/// call that failed on an expired token): every call goes to the next access after the authentication of its kind
 	/// (i). The OAuth handler that gets and refreshes tokens, OAuthHandler of src/SharePoint_Online_List.cs, builds but is
 	/// not this layer (DataAccessFactory's OAuthPKCE line casts the layer to it): its AuthenticateWith runs the

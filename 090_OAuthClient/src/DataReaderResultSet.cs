@@ -1,7 +1,7 @@
 // 087's DataReaderResultSet (SqlFunctions/zendesk...SqlFunctions.cs): the forward-only result of a statement over the
 // ADO.NET reader of the cache database, its values in the driver's types; the text of a value converted by 090's
 // ColumnValueConverter in the place of 087's ConnectionTypeConverter (the two convert a text by the same type codes), a
-// value's text the invariant one (087's FormatObject writes it in the connection's formats, not ported).
+// value's text the invariant one (087's FormatObject writes it in the connection's formats, not here).
 using System;
 using System.Data;
 using System.Data.Common;

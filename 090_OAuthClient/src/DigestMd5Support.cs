@@ -1,4 +1,4 @@
-// What DigestMd5Session (SASL DIGEST-MD5, RFC 2831) calls and no part of 090 holds, after its readable twin 088's
+// What DigestMd5Session (SASL DIGEST-MD5, RFC 2831) calls and no part of 090 holds, like its readable twin 088's
 // DigestAuthenticator (GoogleAnalyticsConnectorBusinessObject.cs) over AuthenticatorBase, HexCodec, ByteBuilder and
 // OptionPair: the mechanism base, the encoder, the text and byte builders and the challenge's field list.
 using System;

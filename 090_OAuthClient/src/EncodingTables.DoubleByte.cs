@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// The tables of a double-byte encoding (MultiByteEncoding), after 087's readable twin EncodingTables
+	/// The tables of a double-byte encoding (MultiByteEncoding), like 087's readable twin EncodingTables
 	/// (src/SqlFunctions/JavaCollections.cs: IsHighSurrogate, IsLowSurrogate, Table, MaxIndex, BuildEncodeTable): D and u
 	/// tell a surrogate pair's halves, c is the decode row of a lead byte without one (every trail byte without a
 	/// character, k), kgt the highest single-byte code (a code above it is written as two bytes after a shift-out), and

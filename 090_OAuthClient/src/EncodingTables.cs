@@ -1,7 +1,7 @@
 namespace OAuthClient
 {
 	/// <summary>
-	/// The tables of a single-byte encoding (SingleByteEncoding, Jis0201Encoding), after 087's readable twin
+	/// The tables of a single-byte encoding (SingleByteEncoding, Jis0201Encoding), like 087's readable twin
 	/// EncodingTables.BuildDecodeTable (src/SqlFunctions/JavaCollections.cs): j fills the two-level table that maps a
 	/// character back to its byte: rowIndex, by the character's high byte, gives the start of a 256-slot block of
 	/// encodeMap, handed out in order of first use; each byte of the decode table (held from byte -128, so code i is

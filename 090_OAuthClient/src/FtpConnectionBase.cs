@@ -1,4 +1,4 @@
-// FtpConnectionBase: what Pop3Client calls on its base (SmtpBase.cs adds SmtpSession's), after 088's StreamConnection over ChannelBase (its short-name pieces: the line
+// FtpConnectionBase: what Pop3Client calls on its base (SmtpBase.cs adds SmtpSession's), like 088's StreamConnection over ChannelBase (its short-name pieces: the line
 // reply, the error kept and raised, the output file, the progress trackers, the TLS start, the SASL tokens). 088 reads the
 // socket on its own thread into OnDataReceived; here the reads are made by the waiting caller (k reads the reply line,
 // vO the next line for OnDataReceived), which is the order in which Pop3Client waits for them.

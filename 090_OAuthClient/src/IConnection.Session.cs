@@ -1,5 +1,5 @@
 // IConnection as the session of the data access chain (IDataSession of the hub: the layers of the chain take the
-// connection as one, DataAccessBase2(session, next)), written after the connection proxy of
+// connection as one, DataAccessBase2(session, next)), like the connection proxy of
 // src/ConnectionMetadataStatement.cs, which forwards the same members: the access chain (GetDataAccess, the chain that
 // DataAccessFactory.CreateDataAccess builds), the cache (none: GetDataAccessAlt/OpenSession), the options of the
 // connection string read as flags, numbers, texts and lists, with the process's (DataAccessFactory.GlobalConfig) when the

@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The AES-256 key generator of KeyPairEncryptor (src/MultipleResultSet.cs; held by no part), after its readable twin,
+	/// The AES-256 key generator of KeyPairEncryptor (src/MultipleResultSet.cs; held by no part), like its readable twin,
 	/// 088's BlobCipher (src/SqlModProcessors.cs): c encrypts the data under a fresh random data key and gives
 	/// iv(16) | the data key encrypted under the key with that IV (32) | the data encrypted under the data key with a zero
 	/// IV; E takes that layout apart and decrypts. Both steps run the AES cipher as the twin sets it up: cipher mode 3,

@@ -1,4 +1,4 @@
-// What Pop3Client calls besides its base, after 088's readable twins: TextCodec (088's), MailHeader (088's CommandLine2),
+// What Pop3Client calls besides its base, like 088's readable twins: TextCodec (088's), MailHeader (088's CommandLine2),
 // HeaderFormatter (088's HeaderParser2 w/D), PlainSasl and XOAuth2Sasl (088's PlainAuth, XOAuth2Auth), IPop3Events (088's
 // PopListener) and the small helpers.
 using System;

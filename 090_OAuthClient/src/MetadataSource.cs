@@ -6,7 +6,7 @@ using MelmeTro;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The scripts of a connection and their runs (the request context of DataAccessBase2, after 087's
+	/// The scripts of a connection and their runs (the request context of DataAccessBase2, like 087's
 	/// MetadataCacheManager): a script is looked up by name (u) on disk in the connection's Location (ith), among the
 	/// driver's embedded scripts (l, ResourceProvider: the repo holds none for REST) or on the server (x: a
 	/// REST connection has no server-side scripts); the scripts are listed (r), parsed (t), described by their info block

@@ -1,4 +1,4 @@
-// What MllpClient, MllpConnection and MllpServer call on their bases, after their readable twins in 088: DataConnectionBase
+// What MllpClient, MllpConnection and MllpServer call on their bases, like their readable twins in 088: DataConnectionBase
 // is 088's ChannelBase (089's ProtocolEngine), SessionBase2 is 088's SecureConnection, OftpSessionBase is 088's SecureServer.
 // Only what the three call: the settings hook, the reset, the timer hooks, the connection events (no-ops in the base, as
 // 088's chain ends), a send over the component's socket and the server's table of connections.

@@ -1,4 +1,4 @@
-// The helpers MllpClient and MllpConnection call and no part of 090 holds, after 088's (088_DataAccess/src/MllpClient.Owner.cs's ByteBuffer
+// The helpers MllpClient and MllpConnection call and no part of 090 holds, like 088's (088_DataAccess/src/MllpClient.Owner.cs's ByteBuffer
 // names, StringUtil2's SubArray/ToHex/BytesEqual; FileByteSink is src/CipherSupport.cs's) and the table walk of MllpServer.
 using System;
 using System.Collections;

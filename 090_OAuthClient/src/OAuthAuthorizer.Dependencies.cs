@@ -1,4 +1,4 @@
-// What OAuthAuthorizer.cs calls besides its base, its web server and its JSON reader, after 088's twins of the same calls in
+// What OAuthAuthorizer.cs calls besides its base, its web server and its JSON reader, like 088's twins of the same calls in
 // 088's OAuthAuthorizer.cs (oUU, FlaggedEntry, StringTokenizer, CertificateHandle, CertificateHelper, CryptoFactory,
 // StringUtil2, StringList, DateFormatter, TempFile, FileWriteStream, TextBuffer2, ByteBuffer2), under 090's names.
 using System;
@@ -10,7 +10,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 namespace OAuthClient {
-  // 088's oUU: the owner OAuthAuthorizer raises its events to; each member is settled by its one relay call
+  // 088's oUU: the owner OAuthAuthorizer raises its events to; each member matches its one relay call
   internal interface IAuthEventSink {
     void I(string path, string query, string[] headers, string[] body);
     void n(string[] urls, string[] commands);

@@ -28,7 +28,7 @@ namespace OAuthClient
 	/// <summary>
 	/// An AMQP message delivery as a session (ChannelState of src/ChannelState.cs) keeps it: its
 	/// delivery id, which the session gives it when it is stored (u) and matches it by (x). The AMQP connection that makes
-	/// and sends them (src/AmqpConnection.cs) is out; no other member is called yet.
+	/// and sends them (src/AmqpConnection.cs) is out; no other member is called.
 	/// </summary>
 	internal sealed class Delivery
 	{

@@ -6,7 +6,7 @@ using System.Threading;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The stores ProviderRegistry (src/Xor.cs) makes for a view's location, after their twin 089's StoreFactory
+	/// The stores ProviderRegistry (src/Xor.cs) makes for a view's location, like their twin 089's StoreFactory
 	/// (src/ODataProvider/StoreFactory.cs): none for an empty location, the process's named store for memory:// (PropertyStore),
 	/// CloudStorageProvider's for an s3:// or gs:// one, an error for externalToken://, else the file at the location.
 	/// </summary>

@@ -3,7 +3,7 @@ using System.Net.Http;
 
 namespace OAuthClient
 {
-	// What src/ProxyCredentials.cs (a proxy's host, port, credentials and bypass list) calls and no part holds, after its
+	// What src/ProxyCredentials.cs (a proxy's host, port, credentials and bypass list) calls and no part holds, like its
 	// readable twin 088's ProxyConfig (088_DataAccess/src/Pop3Client.cs) and WinHttpProxyResolver.
 
 	/// <summary>ProxyCredentials' text helpers: g a text or "" for none, hi the text from a position, c the text between two positions, l the Base64 of a text (the encoding 1 its one caller asks, for a Basic header).</summary>

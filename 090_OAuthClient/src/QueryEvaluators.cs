@@ -3,7 +3,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The query evaluation of the driver's operations, after 088's readable twins SqlQueryEvaluator and SqlQueryEvaluator2:
+	/// The query evaluation of the driver's operations, like 088's readable twins SqlQueryEvaluator and SqlQueryEvaluator2:
 	/// which parts of a SELECT the operation applies itself, the rest being left to the engine (a Partial result with the
 	/// parts left, by rank). The connection iyy, the query under evaluation iyz. The driver sets no capability (088 reads
 	/// them from the connection's options: none here), so grouping, HAVING, ordering, limits, DISTINCT, joins and unions
@@ -106,7 +106,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The query evaluation that DataAccessFactory gives the engine (QueryEvaluation: FileOps.cs' SliceColumnCriteria), after
+	/// The query evaluation that DataAccessFactory gives the engine (QueryEvaluation: FileOps.cs' SliceColumnCriteria), like
 	/// 088's SqlQueryEvaluator2.ResolveCriterionValue (the same three arguments, an object back): each comparison of the
 	/// WHERE clause on a column is offered to MatchSliceColumn with its table and column; an answer that converts it
 	/// (GI CONVERT) is the criterion's execution tip, the criterion being the operation's (the query slicer's column, cut

@@ -4,7 +4,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	/// <summary>
-	/// The inputs of a table's script for a statement, after 087's ArgumentBuilder (V): for an INSERT, UPDATE, UPSERT or
+	/// The inputs of a table's script for a statement, like 087's ArgumentBuilder (V): for an INSERT, UPDATE, UPSERT or
 	/// DELETE the values of its columns, and the values that its WHERE sets by equality (all its conditions joined by
 	/// AND; with EnableLooseCriteriaEvaluation every column compared to a value, whatever the operator), each under its
 	/// column's name as text (a parameter's value, a literal's text, a list as "(a,'b')"). A statement with no known

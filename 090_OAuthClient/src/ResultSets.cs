@@ -210,7 +210,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// Makes the result sets of the chain, after 087's ResultSetBuilder: paged over a page source (SetPageSource: the
+	/// Makes the result sets of the chain, like 087's ResultSetBuilder: paged over a page source (SetPageSource: the
 	/// result must be an item result set; its pages kept up to the count, -1 none), the count of rows a statement touched
 	/// (H(int)), rows of values of given columns (g(columns, rows)), and items as rows of given columns of a table
 	/// (g(columns, items, table) and g(parser, columns, items, table)); H()/Build give the result.
@@ -277,7 +277,7 @@ namespace OAuthClient
 		}
 	}
 
-	/// <summary>Rows of values of given columns, or only the count of rows a statement touched (after 087's ValueResultSet).</summary>
+	/// <summary>Rows of values of given columns, or only the count of rows a statement touched (like 087's ValueResultSet).</summary>
 	internal sealed class ValueResultSet : ResultSetBase2
 	{
 		private readonly ItemQueue<ItemList2> rows;

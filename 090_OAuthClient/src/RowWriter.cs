@@ -5,7 +5,7 @@ using EvdeFen.Sql;
 namespace OAuthClient
 {
 	// 087's BulkTransferBase: writes the rows of a result into a cache table, row by row through parameterised statements
-	// (087's ExecuteRow path; its DataAdapter batches, bulk copier and staging tables are not ported). c is SetOptions,
+	// (087's ExecuteRow path; its DataAdapter batches, bulk copier and staging tables are not held here). c is SetOptions,
 	// E the flag TableReplicator hands over (continue after a failed row), n Transfer, P GetPendingKeys.
 	internal abstract class RowWriter
 	{

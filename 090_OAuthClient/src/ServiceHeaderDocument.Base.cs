@@ -1,4 +1,4 @@
-// ServiceHeaderDocument's base and pieces, after its twins 088's ServiceHeaderSerializer (its RnifDocumentBase, 088's
+// ServiceHeaderDocument's base and pieces, like its twins 088's ServiceHeaderSerializer (its RnifDocumentBase, 088's
 // src/PgpMimeProcessor.cs, and its sink ServiceHeaderForwarder) and 089's ServiceHeaderWriter (ServiceHeaderBase):
 // the RNIF service header is written as indented XML into a ByteBuffer and read back through StreamClient's cursor by paths
 // relative to the selected element. The short names are the ones ServiceHeaderDocument calls.

@@ -1,4 +1,4 @@
-// What SmtpSession calls on FtpConnectionBase besides Pop3Client's members, after 088's StreamConnection (the sends to the
+// What SmtpSession calls on FtpConnectionBase besides Pop3Client's members, like 088's StreamConnection (the sends to the
 // socket or to a queue stream, the body from a file or stream) and MailSession's overrides under SmtpSession's names.
 using System;
 using System.IO;

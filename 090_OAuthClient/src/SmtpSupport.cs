@@ -1,4 +1,4 @@
-// What SmtpSession calls besides its base, after 088's MailSession and its short-name pieces: SmtpListener (MailSession's owner events),
+// What SmtpSession calls besides its base, like 088's MailSession and its short-name pieces: SmtpListener (MailSession's owner events),
 // the header folding of TextCodec, MessageIdGenerator (088's), DataEncoder (088's TextDecoder.Transform), the recipients.
 using System;
 using System.Collections;

@@ -148,7 +148,7 @@ namespace OAuthClient
 
 	/// <summary>
 	/// An error of an operation with its SQL state (GetRoleName, GetAttachments, GetViews: "07007" when an input that
-	/// the operation needs is missing), after 089's QueryException (state, message, details): raised into the script
+	/// the operation needs is missing), like 089's QueryException (state, message, details): raised into the script
 	/// as a MIRORELException with the message as its code and the details as its text.
 	/// </summary>
 	internal class QueryException : MIRORELException
@@ -163,7 +163,7 @@ namespace OAuthClient
 
 	/// <summary>
 	/// The tokens of a text one by one, any of the delimiter characters separating them (a run of delimiters gives no
-	/// empty token), after 088's StringTokenizer: HasMoreTokens and NextToken, the names SharePointClient and ListViewRequest
+	/// empty token), like 088's StringTokenizer: HasMoreTokens and NextToken, the names SharePointClient and ListViewRequest
 	/// give them; SharePointOnlineClient calls them E and j.
 	/// </summary>
 	internal class StringTokenizer

@@ -1,4 +1,4 @@
-// What the SSH session channels (OAuthClient.SessionChannels.cs) call of the driver's helpers, after 089's SshChannelHelpers.
+// What the SSH session channels (OAuthClient.SessionChannels.cs) call of the driver's helpers, like 089's SshChannelHelpers.
 using System.Text;
 using System.Text.RegularExpressions;
 

@@ -6,7 +6,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	// 087's ColumnTypeInfo; n and I are set by the subclasses here beside 087's fields (no ported code reads them yet).
+	// 087's ColumnTypeInfo; n and I are set by the subclasses here beside 087's fields (no code here reads them).
 	internal partial class TypeMapping
 	{
 		// 087's TypeName, ProviderDbType, ColumnSize, CreateFormat, CreateParameters, DataType.

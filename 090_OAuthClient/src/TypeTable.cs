@@ -6,7 +6,7 @@ using EvdeFen.Sql;
 
 namespace OAuthClient
 {
-	/// <summary>Whether a table's script exists (TimeConstants.r, after 087's ProbeResult).</summary>
+	/// <summary>Whether a table's script exists (TimeConstants.r, like 087's ProbeResult).</summary>
 	internal enum FileCheckResult
 	{
 		Exists,
@@ -15,7 +15,7 @@ namespace OAuthClient
 	}
 
 	/// <summary>
-	/// The driver's type table and metadata helpers, after 087's SqlMetadataHelpers: a type's name to the engine's type
+	/// The driver's type table and metadata helpers, like 087's SqlMetadataHelpers: a type's name to the engine's type
 	/// code (System.Data.DbType's, nbU) and back (nbR/GetTypeName), the binary kind of a type name (nbL), the system
 	/// tables and scripts (IsSystemTable, nbf), a table's name without its #Cache/#Deleted/#Temp suffix (nbs), a column
 	/// (E) and a procedure parameter (K) made from the texts of a script, and whether a table's script exists (r).
@@ -171,7 +171,7 @@ namespace OAuthClient
 		public int Tn(int type, int size, bool key) { return this.GetColumnSize(type, size, key); }
 	}
 
-	/// <summary>The driver's embedded scripts for a schema (after 087's ScriptRegistry.ForConnection): the repo holds none for REST.</summary>
+	/// <summary>The driver's embedded scripts for a schema (like 087's ScriptRegistry.ForConnection): the repo holds none for REST.</summary>
 	internal sealed partial class ResourceProvider
 	{
 		public static ResourceProvider Create(string schema) { return new ResourceProvider(); }

@@ -2,7 +2,7 @@
 // 088's PathTree and PathNode2 of FlattenedXmlWriter, under the short names XmlStreamFlatten calls): 090's first commit
 // names the tree XmlElementNode and its element occurrences NodeInfo (088's element writer of the same name is
 // added/XmlWriterNode.cs here). A repeated element's text is kept as an XML fragment through GroupTracker (090's
-// port of 088's ElementCursor).
+// counterpart of 088's ElementCursor).
 namespace OAuthClient
 {
 	internal class XmlElementNode

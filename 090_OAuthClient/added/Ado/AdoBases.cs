@@ -144,7 +144,7 @@ namespace OAuthClient
 		}
 
 		/// <summary>
-		/// The values of the last row of the last results, by name (after 089's GetSchemaValues): a
+		/// The values of the last row of the last results, by name (like 089's GetSchemaValues): a
 		/// name that appears once keeps its name, a repeated one gets "#1", "#2", ...; "p:name" is also
 		/// given as "name" when p is a namespace prefix of the row and the row has no "name" of its own.
 		/// Empty without a data connection or results.

@@ -1,4 +1,4 @@
-// A "name=value" setting that RESTConnection.Config reads or sets, after 087's ConfigEntry:
+// A "name=value" setting that RESTConnection.Config reads or sets, like 087's ConfigEntry:
 // a setting without "=" only reads; a value in quotes loses its quotes; a [qualifier] after the
 // name is taken off the name.
 namespace OAuthClient

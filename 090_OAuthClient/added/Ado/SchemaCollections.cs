@@ -1,5 +1,5 @@
 // The schema collections of the ADO connection (RESTConnection.GetSchema, the base's x(collection, restrictions)) and
-// its statements (l), written after 089's AdoConnection.GetSchema2: each collection is read from the metadata of the
+// its statements (l), like 089's AdoConnection.GetSchema2: each collection is read from the metadata of the
 // data access the connection runs on, filtered by the restrictions catalog, schema, name (and column), one row per
 // item. Written are the collections that the connection's metadata holds: MetaDataCollections, Databases, Tables,
 // Views, Columns, ViewColumns, Procedures, ProcedureParameters, Indexes, IndexColumns and ForeignKeys; the others of

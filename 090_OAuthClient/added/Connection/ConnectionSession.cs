@@ -127,7 +127,7 @@ namespace OAuthClient
 		public BulkRowsStore P() { return this.GetBulkStore(); }
 	}
 
-	/// <summary>Makes the statements of a pooled connection (PooledConnection.GetSessionOptions); no caller asks it for a statement yet.</summary>
+	/// <summary>Makes the statements of a pooled connection (PooledConnection.GetSessionOptions); no caller asks it for a statement.</summary>
 	internal sealed class QueryCommandFactory : StatementFactory
 	{
 	}

@@ -4,7 +4,7 @@ namespace OAuthClient
 {
 	/// <summary>
 	/// The enum loop (mirorel:enum; ContextRegistry tests it where 087's KeywordFactory tests EnumerateKeyword, and
-	/// the last keyword accepts it as its parent), after its 087 twin: it runs its children once per attribute of an
+	/// the last keyword accepts it as its parent), like its 087 twin: it runs its children once per attribute of an
 	/// item (item="...", "_" for the current input; attr="prefix*" or ns="..." to choose the attributes; expand="true"
 	/// to run once per value), once per value of one attribute (attr="name"), once per entry of a list
 	/// (list="..." separator="...") or once per step of a range (range="1..20", "a..z"). Each run sees a loop item
