@@ -5,8 +5,8 @@ namespace EvdeFen.Sql
 	/// the statement that 088's cache checker (AlterColumnDialect.cs, ExecuteCheckCache) and 087's CacheChecker run,
 	/// both reading the same parts: the cache table (the statement's table), the source table and the AGAINST table (a
 	/// nested query when the source is one), the date window and the REPAIR and SKIP flags. Held as SqlCacheStatement holds
-	/// its parts (connect/SqlDdlStatements.cs); the engine's parser knows the statement kind (StatementType.CHECKCACHE) and
-	/// makes none yet.
+	/// its parts (connect/SqlDdlStatements.cs); the engine's parser knows the statement kind (StatementType.CHECKCACHE) but
+	/// makes none.
 	/// </summary>
 	public class SqlCheckCacheStatement : SqlStatement
 	{

@@ -5,7 +5,7 @@ namespace EvdeFen.Sql
 {
 	/// <summary>
 	/// The literal values of a statement's select list and conditions written as the connection reads them, once for the
-	/// drivers' BitNormalizer (087's InsertCommand and zJD, 089's InsertCommand; after their common twin,
+	/// drivers' BitNormalizer (087's InsertCommand and zJD, 089's InsertCommand; like their common twin,
 	/// 088's SqlLiteralNormalizer of DataAccess/SqlModProcessors.cs): a number compared with or set into a column of type
 	/// double (8) or decimal (7) of its table is written in the connection's culture when that differs from the invariant
 	/// culture; with the connection's AllowNormalizeBitAsBool, a 0 or 1 compared with a bit column (3) of the columns given

@@ -261,7 +261,7 @@ namespace EvdeFen.Sql
 
 		public SqlMergeStatement(Dialect dialectProcessor) : base(dialectProcessor) { }
 
-		/// <summary>The table or query after USING (null while none is given: the parser reads no MERGE yet).</summary>
+		/// <summary>The table or query after USING (null while none is given: the parser reads no MERGE).</summary>
 		public SqlTable GetSourceTable() { return sourceTable; }
 
 		public void SetSourceTable(SqlTable table) { sourceTable = table; }

@@ -3,7 +3,7 @@ namespace SqlFunctions
 	public static partial class StringUtil2
 	{
 		/// <summary>The date-time form of a DateValue written in a log line of parameters, as the engine's values write theirs
-		/// by default (SqlValue.DEFAULTDATETIMEFORMATS, after 088's QueryParameter).</summary>
+		/// by default (SqlValue.DEFAULTDATETIMEFORMATS, like 088's QueryParameter).</summary>
 		public const string DefaultDateFormat = "yyyy-MM-dd HH:mm:ss";
 
 		/// <summary>A number as hexadecimal over its low bytes (two digits a byte, upper or lower case), as 090's

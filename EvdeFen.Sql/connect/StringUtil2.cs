@@ -33,7 +33,7 @@ namespace SqlFunctions
 		}
 
 		/// <summary>A number as the expression evaluator writes it: a whole number without decimals, another in its shortest
-		/// round-trip form (as 090's port of the evaluator, ExpressionText.FormatNumber).</summary>
+		/// round-trip form (as 090's copy of the evaluator, ExpressionText.FormatNumber).</summary>
 		public static string FormatNumber(double number)
 		{
 			if (number == System.Math.Floor(number) && System.Math.Abs(number) < 1e15)

@@ -1,7 +1,7 @@
 namespace EvdeFen.Sql
 {
 	/// <summary>
-	/// The rest of a prepared parameter that 089's ProcedureStatement reads (passthrough parameters), after 088's
+	/// The rest of a prepared parameter that 089's ProcedureStatement reads (passthrough parameters), like 088's
 	/// PreparedParameterInfo built from a name and a type: mode 1, size, precision and scale -1 (unknown), not nullable.
 	/// </summary>
 	public sealed partial class PreparedParameterInfo

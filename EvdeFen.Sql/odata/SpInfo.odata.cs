@@ -1,5 +1,5 @@
 // The later forms of the engine's procedure metadata and date formats that 089's connection (ODataConnection2) calls,
-// after 088's twins (088_DataAccess/src/EvdeFen/Sql): a procedure and a parameter made from another one with a specific
+// like 088's twins (088_DataAccess/src/EvdeFen/Sql): a procedure and a parameter made from another one with a specific
 // name, which 087's form holds as the "SpecificName" item of its extra information (089's GetSpecificName reads it there),
 // and the date-time format of query parameters beside the source's formats (QueryParameter.DEFAULTDATETIMEFORMATS:
 // "yyyy-MM-dd HH:mm:ss", the others unset, as 088's).

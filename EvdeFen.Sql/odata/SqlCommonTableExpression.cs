@@ -2,7 +2,7 @@ namespace EvdeFen.Sql
 {
 	/// <summary>
 	/// One named query of a WITH clause (a common table expression): the name that the statement's
-	/// tables use and the query it stands for. The parser does not read WITH yet.
+	/// tables use and the query it stands for. The parser does not read WITH.
 	/// </summary>
 	public class SqlCommonTableExpression : ISqlCloneable
 	{
