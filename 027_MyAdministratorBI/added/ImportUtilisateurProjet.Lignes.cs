@@ -7,7 +7,7 @@ using MyKernel.BI.Securite.Classe;
 namespace MyAdministrator.BI.Classe;
 
 /// <summary>
-/// The rows of a project users' import, written from their calls in ImportUtilisateurProjet: a row with a login is
+/// The rows of a project users' import in ImportUtilisateurProjet: a row with a login is
 /// matched by login (against the project's users and the account's licences), one without by e-mail; the row's
 /// user is the project's user when one matches, else a user made from the row.
 /// </summary>

@@ -1,8 +1,8 @@
 namespace MyAdministrator.BI.Classe
 {
     /// <summary>
-    /// Libellés des colonnes du CSV des utilisateurs d'un projet (StructureUtilisateurProjet), écrits d'après leurs
-    /// appelants : chaque libellé est son propre nom, comme ceux de MyResource.BI.Ressource.
+    /// Libellés des colonnes du CSV des utilisateurs d'un projet (StructureUtilisateurProjet) :
+    /// chaque libellé est son propre nom, comme ceux de MyResource.BI.Ressource.
     /// </summary>
     internal static class Langue
     {

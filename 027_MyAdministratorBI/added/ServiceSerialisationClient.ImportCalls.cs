@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace MyAdministrator.BI.Classe
 {
     /// <summary>
-    /// Les deux appels que les imports font au service et que le client n'avait pas (écrits d'après leurs appelants) :
+    /// Les deux appels que les imports font au service :
     /// l'ajout ou le retrait d'un utilisateur dans un groupe (ImportGroupeLicenceHelper) et la création des utilisateurs
     /// d'un fichier (ImportUsersLicence), qui met aussi à jour les existants quand l'import est une mise à jour.
     /// </summary>
