@@ -1,5 +1,5 @@
 /// <summary>
-/// The diffusion task's other half: the total of parents and the source row uid that its
+/// The diffusion task's ids: the total of parents and the source row uid that its
 /// constructor stores and its stop command sends to the Programmation client.
 /// </summary>
 internal sealed partial class DiffusionTask
