@@ -1,8 +1,7 @@
 namespace MyBuilder.BI.BI.Classe
 {
     /// <summary>
-    /// Members of the report source that its callers use: the report that a multi-report source
-    /// belongs to, and the identity of the underlying source, which tells whether two reports read the same source.
+    /// The report that a multi-report source belongs to, and the identity of the underlying source, which tells whether two reports read the same source.
     /// </summary>
     public abstract partial class SourceReportBase
     {

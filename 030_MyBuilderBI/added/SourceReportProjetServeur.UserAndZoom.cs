@@ -5,8 +5,7 @@ using MyKernel.BI.Securite.Classe;
 namespace MyBuilder.BI
 {
     /// <summary>
-    /// The members of the report source that this server-side piece does not
-    /// have: a project hosted on the server has no logged user, as it has no model
+    /// The logged user and the zoom of a report source on the server: a project hosted on the server has no logged user, as it has no model
     /// complement, and its records are not zoomed from there (the zoom of a project source, ExecutionZoomMySystem, is in
     /// no part).
     /// </summary>
