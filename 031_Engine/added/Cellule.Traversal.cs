@@ -9,7 +9,8 @@ using MyTableur.FW.FW.MyEnum;
 namespace MyBuilder.Engine.Moteur
 {
     /// <summary>
-    /// Membres de la cellule dont se servent ses appelants.
+    /// La disposition de la cellule, ses enregistrements de détail, le parcours de ses cellules filles, ses profondeurs
+    /// et ses valeurs de Jaccard.
     /// </summary>
     public sealed partial class Cellule
     {

@@ -12,8 +12,7 @@ using MyTableur.FW.FW.MyEnum;
 namespace MyBuilder.Engine.Moteur
 {
     /// <summary>
-    /// Le cœur des opérations d'indicateur (rang, cumul, différence, variation) sur les cellules d'un tableau, écrit
-    /// depuis ses appelants.
+    /// Le cœur des opérations d'indicateur (rang, cumul, différence, variation) sur les cellules d'un tableau.
     /// </summary>
     public static partial class MoteurOperation
     {

@@ -1,7 +1,7 @@
 namespace MyBuilder.Engine.Moteur
 {
     /// <summary>
-    /// Membre du tableau dont se servent ses appelants.
+    /// La profondeur « sparadrap » du tableau croisé.
     /// </summary>
     public sealed partial class Tableau
     {
