@@ -1,7 +1,7 @@
 namespace SqlFunctions
 {
 	/// <summary>
-	/// ChannelBase (added/ChannelBase.cs) with what its seven derived components (HashComputer, RandomBytesGenerator, RsaSigner,
+	/// ChannelBase (added/ChannelBase.EmptyBytes.cs) with what its seven derived components (HashComputer, RandomBytesGenerator, RsaSigner,
 	/// SymmetricCipher, MarkupParser, MimeSecurityProcessor of JUA.cs, BufferedSocket) and their users call:
 	/// made with its owner, B the lock that BufferedSocket and TcpConnection take, X the CRLF that HttpClientCore ends each header
 	/// line with; the process's FIPS-compliant mode (e, UseFips, FipsMode) that the base sets from "UseFIPSCompliantAPI", which
