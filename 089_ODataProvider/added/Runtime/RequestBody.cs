@@ -1,7 +1,7 @@
 // IRequestBody, the driver's byte stream (a request or response body, a user-defined views file, a
 // binary column's value), as 090's BinaryValue is: the file services hand out
 // plain streams that callers cast to it and back to Stream, so it is System.IO.Stream under that
-// name (its short names are in src/ODataProvider/RequestBody.cs).
+// name (its short names are in src/ODataProvider/RequestBodyNames.cs).
 // FileRequestBody, the body that RequestConfig.SetAttachFile sends: the file at a path, opened for
 // reading (a file that cannot be opened throws, which the caller reports).
 global using IRequestBody = System.IO.Stream;

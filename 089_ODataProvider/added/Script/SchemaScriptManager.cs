@@ -7,7 +7,7 @@
 // pushes its core twin); sys_tables, sys_tablecolumns and sys_data (087's form, without 087's "operation" input, which
 // only 087's one dispatching operation reads) push the OData client's operations by 089's names, "odataado" + the work
 // (EntitySetTableReader, ODataSchemaBuilder, PagedSelectOperation, InsertOperation, UpdateOperation, DeleteOperation),
-// which added/Client/AppConfig.cs registers in AppConfig.I. The procedure scripts (sys_sps, sys_spparams, sys_call) are
+// which added/Client/AppConfig.ClientOperations.cs registers in AppConfig.I. The procedure scripts (sys_sps, sys_spparams, sys_call) are
 // not held.
 namespace ODataProvider {
     internal sealed partial class SchemaScriptManager {
