@@ -3,7 +3,8 @@
 // stream, d reads its directory, N gives the entry count, i(index) an entry's name (which becomes the
 // current entry, C), t takes a setting (name=value: FilenamesCaseSensitive=false matches names ignoring
 // case; the reader hands data to its handler, writetoprogressevent=true, and writes no file,
-// WriteToFile=false, which is all the caller asks), K extracts the entries named in a "|" list,
+// WriteToFile=false, which is all the caller asks), K extracts the entries named in a "|" list (reading the directory
+// first when d has not, as GetConnectionValue without verification asks),
 // telling the handler (IExtractionHandler) of the extraction's start and of each file's start, data and end, or of
 // the error that stops a file. Over System.IO.Compression.
 using System;
@@ -54,6 +55,7 @@ namespace ODataProvider {
         }
 
         public void K(string files) {
+            if (entries == null) d();
             string[] names = files.Split('|');
             bool[] cancel = new bool[1];
             handler.OnExtractStart(names, cancel);
