@@ -238,7 +238,13 @@ namespace MyKernel.BI.BI.Helper
         {
             try
             {
-                if ((await IsFichierExisteAsync(path)).Retour)
+                var existe = await IsFichierExisteAsync(path);
+                if (!existe.IsOperationReussie)
+                {
+                    return existe;
+                }
+
+                if (existe.Retour)
                 {
                     var titre = PathHelper.GetNomFichier(path.GetPath(false), true);
                     var request = _service.Files.List();
@@ -496,7 +502,7 @@ namespace MyKernel.BI.BI.Helper
             }
             catch (GoogleApiException gex)
             {
-                return new RetourAvecErreur<string>(gex.Error.Message);
+                return new RetourAvecErreur<string>((string)null, false, gex.Error.Message);
 
             }
         }
