@@ -572,6 +572,8 @@ internal sealed class SftpSession : ServerSessionBase, ISftpHandler {
 
 		long bd=aa.Z();
 		int be=aa.l();
+		if (be<0 || be>MaxReadLength)
+			be=MaxReadLength;
 
 		int[] bg=new int[1];
 		var bh=new byte[be];
@@ -823,6 +825,11 @@ internal sealed class SftpSession : ServerSessionBase, ISftpHandler {
 
 				if (lengthRead>=4) {
 					packetLength=StringHelper.SX(lengthBuffer,0);
+
+					if (packetLength<0 || packetLength>MaxPacketLength) {
+						lengthRead=0;
+						throw new ProtocolException(1105,"Received invalid packet length from client.");
+					}
 
 					if (packetLength>packetData.Length)
 						packetData=new byte[packetLength];
@@ -1417,6 +1424,9 @@ internal sealed class SftpSession : ServerSessionBase, ISftpHandler {
 	internal void NotifyRemoveFile(string aa, string bb, string cc, bool dd, int[] ee) {
 		if (backend!=null) backend.re(aa,bb,cc,dd,ee);
 	}
+
+	const int MaxPacketLength=256*1024;
+	const int MaxReadLength=MaxPacketLength-1024;
 
 	ISftpBackend backend;
 
