@@ -66,7 +66,7 @@ internal sealed class RemoveValeurAttributUndo : MyKernel.RUI.UndoRedo.UndoRedoB
     protected override void InternalDo() {
         this.m_ProprieteAttributsVM.ObjetBinded.Attributs[this.m_AttributEtValeursVM.Cle].Clear();
         this.m_ProprieteAttributsVM.ObjetBinded.Attributs[this.m_AttributEtValeursVM.Cle].AddRange((System.Collections.Generic.IEnumerable<MyKernel.BI.BI.Classe.ValeurAttribut>)this.m_ValeursApres);
-        foreach (MyAdministrator.RUI.VueModele.ValeurAttributVM valeurAttributVm in System.Linq.Enumerable.ToList<MyAdministrator.RUI.VueModele.ValeurAttributVM>(System.Linq.Enumerable.Where<MyAdministrator.RUI.VueModele.ValeurAttributVM>(this.m_AttributEtValeursVM.Valeurs, (valeursV1i => this.m_ValeursApres.Contains(valeursV1i.Valeur))))) {
+        foreach (MyAdministrator.RUI.VueModele.ValeurAttributVM valeurAttributVm in System.Linq.Enumerable.ToList<MyAdministrator.RUI.VueModele.ValeurAttributVM>(System.Linq.Enumerable.Where<MyAdministrator.RUI.VueModele.ValeurAttributVM>(this.m_AttributEtValeursVM.Valeurs, (valeursV1i => this.m_ValeursPrecedentes.Contains(valeursV1i.Valeur))))) {
             MyAdministrator.RUI.VueModele.ValeurAttributVM attributVmDelete = valeurAttributVm;
             this.m_AttributEtValeursVM.Valeurs.Remove(attributVmDelete);
         }
