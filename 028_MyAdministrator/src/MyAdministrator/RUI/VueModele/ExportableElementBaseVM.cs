@@ -228,10 +228,10 @@ namespace MyAdministrator.RUI.VueModele
             ObjetBinded is Modele m ? MyKernel.BI.BI.MyEnum.EnumTypeModeleHelper.TypeModele(m) : null;
 
         /// <summary>
-        /// This getter reads itself, so calling it on a Modele never ends.
+        /// The loading type of a bound Modele; null for any other item.
         /// </summary>
         public EnumChargementETL? ModeleTypeChargement =>
-            ObjetBinded is Modele ? ModeleTypeChargement : null;
+            ObjetBinded is Modele m ? m.ChargementETL : null;
 
         public IEnumerable<IExtensionItemBaseVM> Enfants => new List<IExtensionItemBaseVM>();
         public abstract override string ToString();
