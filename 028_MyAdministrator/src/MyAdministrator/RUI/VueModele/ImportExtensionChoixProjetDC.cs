@@ -47,10 +47,10 @@ namespace MyAdministrator.RUI.VueModele
 		{
 			this.administratorDC = administratorDC;
 			this.fichier = fichier;
+			selecteurSource = new(string.Empty);
 			// Each source view model receives SelecteurSource, so selecting an item in the grid
 			// goes through the shared single selector.
 			Sources = new MyObservableCollectionSimple<NommableSourceServeurVM>(this.administratorDC.ManagerConfigurationAdministratorVM.ManagerConfigurationProjet.GetSources().Select(CreerSourceServeurVM));
-			selecteurSource = new(string.Empty);
 		}
 
 		#endregion Constructors
