@@ -48,9 +48,9 @@ namespace MyAdministrator.RUI.VueModele.Regles
 
          if (itemProjetTrouve != null)
          {
-            // Only an unlocked model replacing a locked item is refused; a locked model, or an
-            // unlocked model over an unlocked item, passes this check.
-            if (itemProjetAImporterAImporter.ItemProjetType == EnumItemProjetType.Modele && !itemProjetAImporterAImporter.IsVerrouilled && itemProjetTrouve.IsVerrouilled)
+            // Only a locked model replacing an unlocked item is refused; an unlocked model, or a
+            // locked model over a locked item, passes this check.
+            if (itemProjetAImporterAImporter.ItemProjetType == EnumItemProjetType.Modele && itemProjetAImporterAImporter.IsVerrouilled && !itemProjetTrouve.IsVerrouilled)
             {
                return new RetourAvecErreur(false, string.Format(Traduction.rs_ImportErreurModeleVerouilleRemplaceNonVerrouille, itemProjetAImporterAImporter.Nom));
             }
