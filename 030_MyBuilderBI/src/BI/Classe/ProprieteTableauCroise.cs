@@ -181,9 +181,9 @@ namespace MyBuilder.BI.BI.Classe
             switch (val)
             {
                 case "Pink_Bottom":
-                    return EnumPositionElement.Aucun;
-                case "Pink_Left":
                     return EnumPositionElement.Pied;
+                case "Pink_Left":
+                    return EnumPositionElement.Tete;
 #if AUTRE_VERSION_REPORT
                 case "Pink_Right":
                     return EnumPositionElement.Colonne;
