@@ -70,10 +70,8 @@ namespace MyBuilder.BI.BI.Classe
                 {
                     _dicoTableauCroise.Add(cle,ChargerFormatTableauCroise(cle));
                 }
+                return _dicoTableauCroise[cle];
             }
-            // Read outside the lock; it works because entries are only ever added, but the read
-            // can overlap another thread's Add.
-            return _dicoTableauCroise[cle];
         }
 
         public static FormatListing GetFormatListing(string cle)
@@ -84,10 +82,8 @@ namespace MyBuilder.BI.BI.Classe
                 {
                     _dicoFormatListing.Add(cle, ChargerFormatListing(cle));
                 }
+                return _dicoFormatListing[cle];
             }
-            // Read outside the lock; it works because entries are only ever added, but the read
-            // can overlap another thread's Add.
-            return _dicoFormatListing[cle];
         }
     }
 }
