@@ -230,14 +230,13 @@ public static class PersistanceReportHelper
     /// </summary>
     public static bool IsCommentaireIdentique(IPersistanceReport pf, GroupePersistantDico gp1, GroupePersistantDico gp2)
     {
-        // Removal acts on the caller's gp1 and gp2 themselves, before any copy is made, so both
-        // groups keep these keys removed after the call.
-        RemovePropertySpecifique(gp1);
-        RemovePropertySpecifique(gp2);
         // The copies keep only dictionary groups, lists and properties; any other kind of entry is
         // dropped and so cannot affect the result.
         gp1 = CreerCopieGroupeSansSet(gp1);
         gp2 = CreerCopieGroupeSansSet(gp2);
+        // Removal acts on the copies, so the caller's groups keep their keys.
+        RemovePropertySpecifique(gp1);
+        RemovePropertySpecifique(gp2);
         // Equality is by generated text, so two groups match exactly when GenererCommentaire
         // writes the same string for both.
         return pf.GenererCommentaire(gp1) == pf.GenererCommentaire(gp2);
