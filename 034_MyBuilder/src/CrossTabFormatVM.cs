@@ -55,19 +55,19 @@ internal sealed partial class CrossTabFormatVM : FormatBaseDC
         // for one choice.
         if (_SelectedNomFormatReport != value)
         {
-            // The default-area back colour is read before the template switch, so it is the colour
+            // The value-cell back colour is read before the template switch, so it is the colour
             // the outgoing template used; reading it after would hand the same colour twice.
-            Color colBack = Formats.First(i => Equals(i.Disposition, EnumDisposition.Defaut)).BackColor;
+            Color colBack = Formats.First(i => Equals(i.Disposition, EnumDisposition.IndicValeurEntete)).BackColor;
 
             base.SetSelectedNomFormatReport(value);
 
             // Read after the switch, so this is the incoming template's value-cell back colour;
             // both are passed so the colours can be moved from the old template to the new one.
-            Color choixBack = Formats.First(i => Equals(i.Disposition, EnumDisposition.IndicValeur)).BackColor;
+            Color choixBack = Formats.First(i => Equals(i.Disposition, EnumDisposition.IndicValeurEntete)).BackColor;
 
 
-            // Runs only on a real change; First throws if the collection has no Defaut or
-            // IndicValeur entry, so those dispositions must stay in the collection.
+            // Runs only on a real change; First throws if the collection has no IndicValeurEntete
+            // entry, so that disposition must stay in the collection.
             ParametreFormatVM.ReplaceBackColor(colBack,choixBack);
         }
     }
