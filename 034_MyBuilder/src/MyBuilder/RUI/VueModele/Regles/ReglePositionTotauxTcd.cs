@@ -42,9 +42,8 @@ public sealed class ReglePositionTotauxTcd:RegleBase
             }
             else
             {
-                // Both branches test the same condition, Haut. They differ only in the message,
-                // which depends on isPositionTotalPossible.
-                IsRespected = _proprieteSousTotalVM.PositionTotal != EnumPositionElement.Tete;
+                // Without a possible total position, the total may not be on the left.
+                IsRespected = _proprieteSousTotalVM.PositionTotal != EnumPositionElement.Gauche;
                 if (IsRespected == false)
                 {
                     Description = Traduction.rs_EnTCDTotalPasAGauche;
