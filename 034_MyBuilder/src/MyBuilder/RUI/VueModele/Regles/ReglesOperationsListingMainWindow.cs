@@ -90,10 +90,9 @@ public sealed class ReglesOperationsListingMainWindow : ReglesOperationsListingB
                 if (_ChampARemplacer is not null && vraimentLast is not null)
                     listeChamps.Remove(vraimentLast);
             }
-            // If _Champ is not among the active fields, noms stays empty and every calculated
-            // reference below is reported as broken.
-            noms.AddRange(listeChamps.Select(c => c.Identifiant));
         }
+        // If _Champ is not among the active fields, every active field stays a valid name.
+        noms.AddRange(listeChamps.Select(c => c.Identifiant));
 
         //verification de l'unicité
         foreach (var c in _Report.ListeChampsListing.GetActifs().Where(c => c.ObjetBinded.ChampSource != null))
