@@ -575,7 +575,7 @@ public partial class ReportVM : SelectedBaseVM<ReportExecutableBase>, INom, IIde
         isFiltreDeselectionSuspended = true;
         if (selecteurFiltreSecondaire.SelectedItem is FiltreVM filtreVM)
         {
-            RefreshSelecteur(filtreVM.ObjetBinded.Champ.Identifiant, true);
+            RefreshSelecteur(filtreVM.ObjetBinded.Champ?.Identifiant, true);
         }
 
         isFiltreDeselectionSuspended = false;
