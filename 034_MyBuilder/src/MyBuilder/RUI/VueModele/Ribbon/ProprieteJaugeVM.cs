@@ -232,16 +232,16 @@ namespace MyBuilder.RUI.VueModele.Ribbon
         /// <inheritdoc cref="ProprieteJauge.TitreGraphe"/>
         internal void SetTitreGraphe(string value)
         {
-            // The order matters. When the old title is empty, the position becomes PAS_DE_TITRE.
-            // When the new title is empty, DEFAUT then overrides it. For example, "" to "X" gives
-            // PAS_DE_TITRE, and "X" to "" gives DEFAUT.
+            // The order matters. When the old title is empty, the position becomes DEFAUT.
+            // When the new title is empty, PAS_DE_TITRE then overrides it. For example, "" to "X"
+            // gives DEFAUT, and "X" to "" gives PAS_DE_TITRE.
             if (string.IsNullOrEmpty(ObjetBinded.TitreGraphe))
             {
-                SetPositionTitre(EnumPositionTitreGraphique.PAS_DE_TITRE);
+                SetPositionTitre(EnumPositionTitreGraphique.DEFAUT);
             }
             if (string.IsNullOrEmpty(value))
             {
-                SetPositionTitre(EnumPositionTitreGraphique.DEFAUT);
+                SetPositionTitre(EnumPositionTitreGraphique.PAS_DE_TITRE);
             }
             ObjetBinded.TitreGraphe = value;
         }
