@@ -62,6 +62,17 @@ namespace VelmeRex.BI.Tests
         }
 
         [Fact]
+        public void ChampDeTableauCroiseEstEnregistreSousLaCleDeSaClasse()
+        {
+            var tableau = new CenterReportTableauCroiseDTO();
+            tableau.ChampsLigne.Add(new CenterChampTableauCroiseDTO { Nom = "Région" });
+            var groupe = new GroupePersistantDico(tableau.Cle);
+            tableau.Enregistrer(groupe, EnumEnregistrerArgs.Defaut);
+
+            Assert.Contains("\"CenterChampTableauCroise\"", ConvertisseurToXML.ToStringXML(groupe));
+        }
+
+        [Fact]
         public void CopieDUnChampDUnAutreGenreEstRefusee()
         {
             var champ = new CenterChampChartDTO();

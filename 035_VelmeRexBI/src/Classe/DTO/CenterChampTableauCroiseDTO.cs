@@ -141,6 +141,6 @@ namespace VelmeRex.BI.Classe.DTO
         }
 
         /// <inheritdoc cref="IEnregistrable.Cle"/>
-        public override string Cle => nameof(CenterChampTableauCroiseDTO);
+        public override string Cle => "CenterChampTableauCroise";
     }
 }
