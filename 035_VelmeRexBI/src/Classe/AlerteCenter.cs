@@ -153,11 +153,11 @@ namespace VelmeRex.BI.Classe
         private void TransformerTheme(GroupePersistantDico groupe)
         {
             // Legacy values are read as a colour index and wrapped as a trend-palette identifier;
-            // when a key is absent the shared default is passed, so the property is not left
-            // unset.
+            // when a key is absent a clone of the shared default is passed, so the property is not
+            // left unset.
 #if MIGRATION_COULEURS_V5 // the old colour index is read through GetProprieteIEnregistrableOuDefaut, in no part
-            CouleurTexte = groupe.GetProprieteIEnregistrableOuDefaut("ForegroundColorAlert", _CouleurTexteDefaut, c => new IdentifiantCouleur(EnumTypeCouleur.Tendance, c));
-            CouleurFond = groupe.GetProprieteIEnregistrableOuDefaut("BackgroundColorAlert", _CouleurFondDefaut, c => new IdentifiantCouleur(EnumTypeCouleur.Tendance, c));
+            CouleurTexte = groupe.GetProprieteIEnregistrableOuDefaut("ForegroundColorAlert", _CouleurTexteDefaut.Cloner(), c => new IdentifiantCouleur(EnumTypeCouleur.Tendance, c));
+            CouleurFond = groupe.GetProprieteIEnregistrableOuDefaut("BackgroundColorAlert", _CouleurFondDefaut.Cloner(), c => new IdentifiantCouleur(EnumTypeCouleur.Tendance, c));
 #endif
         }
 
