@@ -97,7 +97,7 @@ namespace VelmeRex.BI.Classe
     }
 
     /// <summary>
-    /// Unlike the attribute on Identifiant, this copies the identifier too, so the copy and the
+    /// Like the attribute on Identifiant (TypeDeBase), this copies the identifier too, so the copy and the
     /// source share one Id. The tab list is copied into a new list, so later edits to either list
     /// do not affect the other.
     /// </summary>
