@@ -16,6 +16,7 @@ using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.Helper;
 using MyKernel.BI.BI.MyEnum;
 using MyKernel.BI.Classe;
+using MyKernel.BI.Execution.Classe;
 using MyKernel.BI.Securite.Classe;
 using VelmeRex.BI.Classe;
 using VelmeRex.BI.Classe.Theme;
@@ -188,6 +189,20 @@ namespace VelmeRex.Engine.Tests
 
             Assert.True(retour.IsOperationReussie, retour.MessageErreur + retour.DetailErreur);
             Assert.Equal(new[] { "Nord", "Sud" }, retour.Retour.Item2.Select(e => e[0]).OfType<string>().Distinct().OrderBy(x => x));
+        }
+
+        [Fact]
+        public void UneConditionListeDecroissanteSauteLesEnregistrementsNuls()
+        {
+            var (modele, region, _) = Source();
+            var condition = FabriqueReportAndCo.Fabriquer<ReportCenter>(EnumCategorieReport.ReportCenter, new ManagerProjetBuilderPourCenter(null), string.Empty);
+            condition.TypeReport = EnumTypeReport.Liste;
+            condition.Modele = modele;
+            condition.ChampLignes.Add(ChampSur(condition, region, EnumFonction.Ligne));
+
+            var dto = VelmeRex.Engine.Helper.EngineToDTOHelper.ToConditionDTO(condition, [new Enregistrement(["Nord"]), null, new Enregistrement(["Sud"])], "r", true, VelmeRex.BI.Classe.DTO.Enum.EnumSorter.Desc, null, null);
+
+            Assert.Equal(new object[] { "Sud", "Nord" }, dto.Valeurs);
         }
 
         [Fact]

@@ -108,10 +108,9 @@ namespace VelmeRex.Engine.Helper
             
             object[] resultats;
 
-            // Descending reverses the incoming order and does not sort. Ascending also skips null
-            // records.
+            // Descending reverses the incoming order and does not sort. Both skip null records.
             if (sorter == BI.Classe.DTO.Enum.EnumSorter.Desc)
-                resultats = enregistrements.Select(enr => enr[champ.Index]).Reverse().ToArray();
+                resultats = enregistrements.Where(e => e != null).Select(enr => enr[champ.Index]).Reverse().ToArray();
             else
                 resultats = enregistrements.Where(e => e != null).Select(enr => enr[champ.Index]).ToArray();
 
