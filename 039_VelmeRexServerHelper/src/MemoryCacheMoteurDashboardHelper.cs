@@ -16,8 +16,8 @@ public sealed class MemoryCacheMoteurDashboardHelper :
     protected override CacheItemPriority Priorite => CacheItemPriority.Normal;
 
     /// <summary>
-    /// Null until the first add. It is a single field on the shared instance, so the last dashboard
-    /// added sets it for everyone.
+    /// Null until the first add. It is a single field on the shared instance, set by each add from
+    /// its dashboard just before the entry is stored.
     /// </summary>
     private TimeSpan? _expiration = null;
     protected override TimeSpan? Expiration => _expiration;
@@ -28,14 +28,13 @@ public sealed class MemoryCacheMoteurDashboardHelper :
     
     internal static void AddToMemoryCache(CleMemoryCacheMoteurDashboard cle, MoteurDashboard moteur)
     {
-        GetInstance().Ajouter(cle ,moteur);
-
         // Editable dashboards get two hours; read-only ones get five minutes.
         if (moteur.IsDashbaordModifiable())
             GetInstance()._expiration = new TimeSpan(hours: 2, minutes: 0, seconds: 0);
         else
             GetInstance()._expiration = new TimeSpan(hours: 0, minutes: 5, seconds: 0);
 
+        GetInstance().Ajouter(cle ,moteur);
     }
 
     /// <summary>
