@@ -86,9 +86,9 @@ public static class ControleurIdentityProvider
 
 	internal static void AttachCallBackWriter(CleSession cleSession, Grpc.Core.IServerStreamWriter<CallBackResponseChargementCacheIdentityProvider> streamWriter)
 	{
+		CacheLoadCallBackWriter writer = FindCallBack(cleSession);
 		lock (verrouCallBack)
 		{
-			CacheLoadCallBackWriter writer = FindCallBack(cleSession);
 			// A null stream is ignored here; clearing the stream goes through
 			// DetachCallBackWriter.
 			if (streamWriter != null && writer != null)
@@ -121,8 +121,8 @@ public static class ControleurIdentityProvider
 	}
 
 	/// <summary>
-	/// Lock order is verrouSessions then verrouCallBack. AttachCallBackWriter takes them in the
-	/// reverse order through FindCallBack, so changing either path needs care.
+	/// Lock order is verrouSessions then verrouCallBack. AttachCallBackWriter looks the session up
+	/// before taking verrouCallBack, so it never holds both.
 	/// </summary>
 	internal static void UnregisterCallBack(CleSession cleSession)
 	{
