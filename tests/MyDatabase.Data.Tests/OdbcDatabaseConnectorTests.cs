@@ -10,6 +10,7 @@ public class OdbcDatabaseConnectorTests
         public bool Systeme(DataTable schema, DataRow ligne) => IsTableSysteme(schema, ligne);
         public bool DansLaBase(DataTable schema, DataRow ligne, string database) => IsTableAppartientADatabase(schema, ligne, database);
         public MyException.FW.Classe.RetourAvecErreur<Dictionary<Tuple<string, string>, string>> Descriptions(List<string> tables) => GetDescriptions(new System.Data.Odbc.OdbcConnection(), tables);
+        public EnumChampDatabase TypeChamp(Type type) => GetTypeDbColumn(type, null);
     }
 
     private static (DataTable, DataRow) Table(string schema, string nom)
@@ -56,5 +57,14 @@ public class OdbcDatabaseConnectorTests
         var retour = sqlServer.Descriptions(new List<string> { "commandes", "ventes.clients" });
         Assert.False(retour.IsOperationReussie);
         Assert.False(sqlServer.Descriptions(new List<string> { "ventes.clients" }).IsOperationReussie);
+    }
+
+    [Fact]
+    public void Une_colonne_entiere_de_32_bits_est_un_entier_et_non_un_texte()
+    {
+        var connecteur = new Connecteur(EnumConnexion.ODBCPostgreSQL);
+
+        Assert.Equal(EnumChampDatabase.Entier, connecteur.TypeChamp(typeof(int)));
+        Assert.Equal(EnumChampDatabase.Texte, connecteur.TypeChamp(typeof(string)));
     }
 }

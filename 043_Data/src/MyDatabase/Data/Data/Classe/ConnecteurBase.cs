@@ -133,18 +133,18 @@ public abstract partial class ConnecteurBase : ConnecteurSimpleBase, IConnecteur
         {
             return EnumChampDatabase.Heure;
         }
-        // 8- to 32-bit integers and Char map to Texte, while 64-bit integers and floating types
-        // map to Numerique.
+        // Char maps to Texte, 8- to 32-bit integers to Entier, while 64-bit integers and floating
+        // types map to Decimal.
         return Type.GetTypeCode(dataType) switch
         {
             TypeCode.Boolean => EnumChampDatabase.Booleen,
             TypeCode.Char => EnumChampDatabase.Texte,
-            TypeCode.SByte => EnumChampDatabase.Texte,
-            TypeCode.Byte => EnumChampDatabase.Texte,
-            TypeCode.Int16 => EnumChampDatabase.Texte,
-            TypeCode.UInt16 => EnumChampDatabase.Texte,
-            TypeCode.Int32 => EnumChampDatabase.Texte,
-            TypeCode.UInt32 => EnumChampDatabase.Texte,
+            TypeCode.SByte => EnumChampDatabase.Entier,
+            TypeCode.Byte => EnumChampDatabase.Entier,
+            TypeCode.Int16 => EnumChampDatabase.Entier,
+            TypeCode.UInt16 => EnumChampDatabase.Entier,
+            TypeCode.Int32 => EnumChampDatabase.Entier,
+            TypeCode.UInt32 => EnumChampDatabase.Entier,
             TypeCode.Int64 => EnumChampDatabase.Decimal,
             TypeCode.UInt64 => EnumChampDatabase.Decimal,
             TypeCode.Single => EnumChampDatabase.Decimal,
