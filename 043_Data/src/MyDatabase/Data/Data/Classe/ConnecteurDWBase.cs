@@ -42,7 +42,7 @@ namespace MyDatabase.Data.Data.Classe
         {
             if (typeConnexion.IsIn(EnumConnexion.Oracle, EnumConnexion.OleDB))
             {
-                return $"ALTER TABLE {typeConnexion} MODIFY";
+                return $"ALTER TABLE {ancienneTable} RENAME TO {nouvelleTable}";
             }
 
             if (typeConnexion.IsIn(EnumConnexion.SQLServer))
@@ -52,7 +52,7 @@ namespace MyDatabase.Data.Data.Classe
 
             if (typeConnexion.IsIn(EnumConnexion.AccessOleDB))
             {
-                return $"SELECT * INTO {ancienneTable} FROM {nouvelleTable}";
+                return $"SELECT * INTO {nouvelleTable} FROM {ancienneTable}";
             }
 
             if (typeConnexion.IsIn(EnumConnexion.PostgreSQL))
