@@ -238,8 +238,8 @@ internal sealed partial class CellRangeWrapper : IMyRange
     /// <returns></returns>
     public IMyRange GetRange(int column, int row)
     {
-        // Arguments are swapped into CalculOffset's (row, column) order; size defaults to this
-        // range's own size.
+        // Arguments are swapped into CalculOffset's (column, row) order: callers give the row
+        // offset first. Size defaults to this range's own size.
         return CalculOffset(row, column, GetNbColonne(), GetNbLigne());
     }
 
@@ -506,7 +506,7 @@ internal sealed partial class CellRangeWrapper : IMyRange
         return TableurHelper.IsRangeInfini(Adresse);
     }
 
-    public IMyRange CalculOffset(int ligneOffset, int colonneOffset, int nbColonnes, int nbLignes)
+    public IMyRange CalculOffset(int colonneOffset, int ligneOffset, int nbColonnes, int nbLignes)
     {
         // The current one-based column and row are passed as the base for the offset.
         return RangeRegistry.Get(OffsetRange(range, ligneOffset, colonneOffset, Colonne, Ligne, nbColonnes, nbLignes), null);

@@ -52,4 +52,16 @@ public class TableurDEDSTests
         Assert.Equal(42d, tableur.GetRange(feuille, "A1").Valeur);
         Assert.Equal("42", tableur.GetRange(feuille, "A2").Valeur);
     }
+
+    [Fact]
+    public void UnDecalageDeLignePartVersLeBas()
+    {
+        using var tableur = NouveauClasseur();
+        var cellule = tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2");
+
+        var dessous = cellule.GetRange(1, 0);
+        Assert.Equal((3, 2), (dessous.Ligne, dessous.Colonne));
+        var droite = cellule.CalculOffset(1, 0, 1, 1);
+        Assert.Equal((2, 3), (droite.Ligne, droite.Colonne));
+    }
 }
