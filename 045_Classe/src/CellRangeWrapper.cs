@@ -265,9 +265,8 @@ internal sealed partial class CellRangeWrapper : IMyRange
 
     public IMyRange GetRangePremiereCellule()
     {
-        // DevExpress indexing is zero-based, so [1, 1] is the second row and second column of the
-        // range, not its top-left cell.
-        var cell = range[1, 1];
+        // DevExpress indexing is zero-based, so [0, 0] is the top-left cell of the range.
+        var cell = range[0, 0];
         return RangeRegistry.Get(cell, null);
     }
 

@@ -64,4 +64,12 @@ public class TableurDEDSTests
         var droite = cellule.CalculOffset(1, 0, 1, 1);
         Assert.Equal((2, 3), (droite.Ligne, droite.Colonne));
     }
+
+    [Fact]
+    public void LaPremiereCelluleDUnePlageEstSonCoinHautGauche()
+    {
+        using var tableur = NouveauClasseur();
+
+        Assert.Equal("B2", tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2:C3").GetRangePremiereCellule().Adresse.Replace("$", ""));
+    }
 }
