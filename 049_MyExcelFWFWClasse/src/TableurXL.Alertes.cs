@@ -48,10 +48,10 @@ public sealed partial class TableurXL : TableurBase
             case (int)EnumFormatPredefinie.Autre:
                formatCondition.Font.Color = -16383844;
                break;
-            case (int)EnumFormatPredefinie.VertClair:
+            case (int)EnumFormatPredefinie.JauneClair:
                formatCondition.Font.Color = -16751204;
                break;
-            case (int)EnumFormatPredefinie.JauneClair:
+            case (int)EnumFormatPredefinie.VertClair:
                formatCondition.Font.Color = -16752384;
                break;
          }
@@ -75,10 +75,10 @@ public sealed partial class TableurXL : TableurBase
             case (int)EnumFormatPredefinie.ImpressionAvecCouleur:
                formatCondition.Interior.Color = 13551615;
                break;
-            case (int)EnumFormatPredefinie.VertClair:
+            case (int)EnumFormatPredefinie.JauneClair:
                formatCondition.Interior.Color = 10284031;
                break;
-            case (int)EnumFormatPredefinie.JauneClair:
+            case (int)EnumFormatPredefinie.VertClair:
                formatCondition.Interior.Color = 13561798;
                break;
          }
@@ -222,10 +222,10 @@ public sealed partial class TableurXL : TableurBase
                case (int)EnumFormatPredefinie.Autre:
                   formatCondition.Font.Color = -16383844;
                   break;
-               case (int)EnumFormatPredefinie.VertClair:
+               case (int)EnumFormatPredefinie.JauneClair:
                   formatCondition.Font.Color = -16751204;
                   break;
-               case (int)EnumFormatPredefinie.JauneClair:
+               case (int)EnumFormatPredefinie.VertClair:
                   formatCondition.Font.Color = -16752384;
                   break;
             }
@@ -246,10 +246,10 @@ public sealed partial class TableurXL : TableurBase
                case (int)EnumFormatPredefinie.ImpressionAvecCouleur:
                   formatCondition.Interior.Color = 13551615;
                   break;
-               case (int)EnumFormatPredefinie.VertClair:
+               case (int)EnumFormatPredefinie.JauneClair:
                   formatCondition.Interior.Color = 10284031;
                   break;
-               case (int)EnumFormatPredefinie.JauneClair:
+               case (int)EnumFormatPredefinie.VertClair:
                   formatCondition.Interior.Color = 13561798;
                   break;
             }
@@ -300,10 +300,10 @@ public sealed partial class TableurXL : TableurBase
                case (int)EnumFormatPredefinie.Autre:
                   formatCondition.Font.Color = -16383844;
                   break;
-               case (int)EnumFormatPredefinie.VertClair:
+               case (int)EnumFormatPredefinie.JauneClair:
                   formatCondition.Font.Color = -16751204;
                   break;
-               case (int)EnumFormatPredefinie.JauneClair:
+               case (int)EnumFormatPredefinie.VertClair:
                   formatCondition.Font.Color = -16752384;
                   break;
             }
@@ -324,10 +324,10 @@ public sealed partial class TableurXL : TableurBase
                case (int)EnumFormatPredefinie.ImpressionAvecCouleur:
                   formatCondition.Interior.Color = 13551615;
                   break;
-               case (int)EnumFormatPredefinie.VertClair:
+               case (int)EnumFormatPredefinie.JauneClair:
                   formatCondition.Interior.Color = 10284031;
                   break;
-               case (int)EnumFormatPredefinie.JauneClair:
+               case (int)EnumFormatPredefinie.VertClair:
                   formatCondition.Interior.Color = 13561798;
                   break;
             }

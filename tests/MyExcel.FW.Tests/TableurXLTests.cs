@@ -116,4 +116,26 @@ public class TableurXLTests
 
         Assert.Empty(retour.Retour.GetRange(feuille, "E20:F30").GetValeurs(false, true, null));
     }
+
+    [Fact]
+    public void SetAlerteSurbrillance_GivesTheLightGreenPresetAGreenFillAndDarkGreenText()
+    {
+        var excel = DemarrerExcel();
+        TableurXL.Initialiser(false);
+        using var retour = FabriqueTableur.SeConnecter(EnumTableur.Excel, EnumFiger.NeRienFaire, false, false);
+        var tableur = retour.Retour;
+        Alerte.InitialiseFabrique();
+        var alerte = FabriqueAlerte.Fabriquer<Alerte>(MyBuilder.BI.BI.MyEnum.EnumCategorieTypeAlerte.AlerteReport);
+        alerte.TypeAlerteAvancee = EnumAlerteAvanced.Superieur;
+        alerte.AppliqueA = EnumAlerteAppliqueA.Valeurs;
+        alerte.FormatAvanced = (int)EnumFormatPredefinie.VertClair;
+        alerte.Detail1 = "10";
+
+        typeof(TableurXL).GetMethod("SetAlerteSurbrillance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .Invoke(tableur, new object[] { tableur.GetRange(tableur.GetFeuilleActive().Nom, "B2:B3")!, alerte });
+
+        Excel.FormatCondition condition = ((Excel.Worksheet)excel.ActiveSheet).Range["B2"].FormatConditions[1];
+        Assert.Equal(13561798, System.Convert.ToInt32(condition.Interior.Color));
+        Assert.Equal(-16752384, System.Convert.ToInt32(condition.Font.Color));
+    }
 }
