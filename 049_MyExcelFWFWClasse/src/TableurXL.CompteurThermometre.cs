@@ -383,10 +383,9 @@ namespace MyExcel.FW.FW.Classe
             int count3 = myPoints.Count;
             for (int index = 1; index <= count3; index++)
             {
-                // The same override is chosen on every pass: the last element-level one. Every
-                // point therefore gets that colour, and an override without a colour leaves all
-                // points unchanged.
-                ISurchargeSerie surcharge = surchargesElement.LastOrDefault(isSurchargeSerie => isSurchargeSerie.IsDetail);
+                // Each point takes the last element-level override of its own category; a point
+                // without one, or whose override has no colour, is left unchanged.
+                ISurchargeSerie surcharge = surchargesElement.LastOrDefault(isSurchargeSerie => isSurchargeSerie.Categorie == xValues.GetValue(xValues.GetLowerBound(0) + index - 1)?.ToString());
                 if (surcharge != null && surcharge.Couleur != null)
                 {
                     int num = ColorTranslator.ToOle(surcharge.Couleur.Value);

@@ -138,4 +138,25 @@ public class TableurXLTests
         Assert.Equal(13561798, System.Convert.ToInt32(condition.Interior.Color));
         Assert.Equal(-16752384, System.Convert.ToInt32(condition.Font.Color));
     }
+
+    [Fact]
+    public void ApplyPointColors_GivesEachCategoryTheColourOfItsOwnOverride()
+    {
+        var excel = DemarrerExcel();
+        var shape = ((Excel.Worksheet)excel.ActiveSheet).Shapes.AddChart();
+        Excel.Series serie = ((Excel.SeriesCollection)shape.Chart.SeriesCollection()).NewSeries();
+        serie.Values = new object[] { 12.5, 7.25 };
+        serie.XValues = new object[] { "Nord", "Sud" };
+        var surcharges = new List<ISurchargeSerie>
+        {
+            new SurchargeSerie { NomPoint = "Nord", Couleur = System.Drawing.Color.Red },
+            new SurchargeSerie { NomPoint = "Sud", Couleur = System.Drawing.Color.Blue },
+        };
+
+        typeof(TableurXL).GetMethod("ApplyPointColors", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
+            .Invoke(null, new object[] { shape, serie, surcharges });
+
+        Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), ((Excel.Point)serie.Points(1)).Format.Fill.ForeColor.RGB);
+        Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue), ((Excel.Point)serie.Points(2)).Format.Fill.ForeColor.RGB);
+    }
 }
