@@ -95,7 +95,7 @@ namespace MyExcel.FW.FW.Classe
                         // the range serves as scratch space so no cell of the rule's own range is
                         // changed.
                         ExcelRange rangeEntre = GetRangeBelow(new ExcelRange(excelRange, null));
-                        string formulaEntre = "=ET(" + adresse + " >= " + valeurDetail1 + ";" + adresse + " <= " + valeurDetail2 + ")";
+                        string formulaEntre = "=AND(" + adresse + " >= " + valeurDetail1 + "," + adresse + " <= " + valeurDetail2 + ")";
                         rangeEntre.GetRange().Formula = formulaEntre;
                         // Read FormulaLocal before clearing the cell; after the clear it no longer
                         // holds the formula.
@@ -113,7 +113,7 @@ namespace MyExcel.FW.FW.Classe
                         ExcelRange rangeCommencePar = GetRangeBelow(new ExcelRange(excelRange, null));
                         // The value is placed between quotes and is not escaped, so it must
                         // contain no double quote.
-                        string formulaCommencePar = "=CHERCHE(\"" + valeurDetail1 + "\";" + adresse + ")";
+                        string formulaCommencePar = "=SEARCH(\"" + valeurDetail1 + "\"," + adresse + ")";
                         rangeCommencePar.GetRange().Formula = formulaCommencePar;
                         object formulaToWriteCommencePar = rangeCommencePar.GetRange().FormulaLocal;
                         rangeCommencePar.GetRange().Formula = string.Empty;
@@ -123,7 +123,7 @@ namespace MyExcel.FW.FW.Classe
                         // Same helper-cell conversion. The result is true when the anchor is below
                         // the first bound or above the second.
                         ExcelRange rangeEnDehors = GetRangeBelow(new ExcelRange(excelRange, null));
-                        string formulaEnDehors = "=OU(" + adresse + " < " + valeurDetail1 + ";" + adresse + " > " + valeurDetail2 + ")";
+                        string formulaEnDehors = "=OR(" + adresse + " < " + valeurDetail1 + "," + adresse + " > " + valeurDetail2 + ")";
                         rangeEnDehors.GetRange().Formula = formulaEnDehors;
                         object formulaToWriteEnDehors = rangeEnDehors.GetRange().FormulaLocal;
                         rangeEnDehors.GetRange().Formula = string.Empty;
