@@ -491,7 +491,8 @@ namespace MyExcel.FW.FW.Classe
             List<ISurchargeSerie> surcharges = properties.SurchargeSeries.Where(new Func<ISurchargeSerie, bool>(isSurchargeSerie => String.Compare(isSurchargeSerie.NomSerie, serie.Identifiant, true) == 0)).ToList();
             List<ISurchargeSerie> surchargesTypees = surcharges.Where(new Func<ISurchargeSerie, bool>(isSurchargeSerie => isSurchargeSerie.Type != null)).ToList();
             // Where several overrides match, the last one in the list wins for type, axis and
-            // colour. Only overrides that set a type are looked at for these three settings.
+            // colour. Only overrides that set a type are looked at for these three settings, and
+            // only series-level ones for type and colour.
             ISurchargeSerie surchargeType = surchargesTypees.LastOrDefault(new Func<ISurchargeSerie, bool>(isSurchargeSerie => !isSurchargeSerie.IsDetail));
             SetChartType(shape, surchargeType != null ? ChartTypeMapper.ToXlChartType(surchargeType.Type) : typeParDefaut, series);
             ISurchargeSerie surchargeAxe = surchargesTypees.LastOrDefault(new Func<ISurchargeSerie, bool>(isSurchargeSerie => isSurchargeSerie.IsAxeSecondaire.HasValue));
@@ -500,7 +501,7 @@ namespace MyExcel.FW.FW.Classe
             // axis.
             SetSecondaryAxis(shape, series, ((surchargeAxe != null) && surchargeAxe.IsAxeSecondaire.GetValueOrDefault()));
             
-            ISurchargeSerie surchargeCouleur = surchargesTypees.LastOrDefault(new Func<ISurchargeSerie, bool>(isSurchargeSerie => isSurchargeSerie.Couleur != null));
+            ISurchargeSerie surchargeCouleur = surchargesTypees.LastOrDefault(new Func<ISurchargeSerie, bool>(isSurchargeSerie => !isSurchargeSerie.IsDetail && isSurchargeSerie.Couleur != null));
            
             if (surchargeCouleur != null) if(surchargeCouleur.Couleur != null) ApplySeriesColor(shape, series, (Color)surchargeCouleur.Couleur);
             // The element-level colours are applied from all name-matched overrides, including

@@ -159,4 +159,22 @@ public class TableurXLTests
         Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), ((Excel.Point)serie.Points(1)).Format.Fill.ForeColor.RGB);
         Assert.Equal(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Blue), ((Excel.Point)serie.Points(2)).Format.Fill.ForeColor.RGB);
     }
+
+    [Fact]
+    public void ConfigureSeries_LeavesTheSeriesColourToSeriesLevelOverrides()
+    {
+        var excel = DemarrerExcel();
+        var shape = ((Excel.Worksheet)excel.ActiveSheet).Shapes.AddChart();
+        Excel.Series serie = ((Excel.SeriesCollection)shape.Chart.SeriesCollection()).NewSeries();
+        serie.Values = new object[] { 12.5, 7.25 };
+        serie.XValues = new object[] { "Nord", "Sud" };
+        var surcharges = new List<ISurchargeSerie> { new SurchargeSerie { Nom = "Ventes", NomPoint = "Nord", Couleur = System.Drawing.Color.Red } };
+        var proprietes = new GraphiqueProperties(null, false, false, null, default, false, null, null, false, 0, 0, default, default, default, default, false, default, default, default, default, default,
+            surcharges, false, false, false, false, false, false, false, false, false, false, false, false, false, null, null, null, null, 0, null);
+
+        typeof(TableurXL).GetMethod("ConfigureSeries", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!
+            .Invoke(null, new object[] { proprietes, shape, Excel.XlChartType.xlColumnClustered, new GraphiqueSerie { Identifiant = "Ventes" }, serie });
+
+        Assert.NotEqual(System.Drawing.ColorTranslator.ToOle(System.Drawing.Color.Red), serie.Format.Fill.ForeColor.RGB);
+    }
 }
