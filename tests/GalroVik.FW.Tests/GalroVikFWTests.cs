@@ -131,4 +131,11 @@ public class GalroVikFWTests
             Directory.Delete(dossier, true);
         }
     }
+
+    [Fact]
+    public void IsNomSQLValide_AccepteUnNomAlphanumerique_EtRefuseUnEspace()
+    {
+        Assert.True(RegexHelper.IsNomSQLValide("CLIENT_NOM1"));
+        Assert.False(RegexHelper.IsNomSQLValide("CLIENT NOM"));
+    }
 }

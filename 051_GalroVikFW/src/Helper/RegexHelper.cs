@@ -400,13 +400,13 @@ namespace GalroVik.FW.Helper
         {
             if (RegexCompile)
             {
-                // True when the name contains a character outside letters, digits and . - _ #, so
-                // true means invalid, against the method name. Throws on null.
+                // False when the name contains a character outside letters, digits and . - _ #.
+                // Throws on null.
                 _regexSQLIdentifier ??= new Regex(@"^(.*)[^a-zA-Z0-9\.\-_#]");
-                return _regexSQLIdentifier.IsMatch(nom);
+                return !_regexSQLIdentifier.IsMatch(nom);
             }
 
-            return Regex.IsMatch(nom, @"^(.*)[^a-zA-Z0-9\.\-_#]");
+            return !Regex.IsMatch(nom, @"^(.*)[^a-zA-Z0-9\.\-_#]");
         }
         #endregion
 
