@@ -7,8 +7,8 @@ using System.Windows;
 namespace GalroVik.RUI.VueModele;
 
 /// <summary>
-/// BackgroundWorker registered with WorkerManager while running, whose thread can be stopped by
-/// force through Abort.
+/// BackgroundWorker registered with WorkerManager while running, which Abort marks as aborted when
+/// its window closes without waiting for it.
 /// </summary>
 public sealed partial class AbortableBackgroundWorker : BackgroundWorker
 {
@@ -79,11 +79,9 @@ public sealed partial class AbortableBackgroundWorker : BackgroundWorker
 		if (_thread != null)
 		{
 			SetIsAborted(isVal: true);
-			_thread.Abort();
 			_thread = null;
-			// Completion is raised by hand because the aborted work never reaches the normal
-			// completion path; this unregisters the worker and resets the cursor.
-			OnRunWorkerCompleted(new RunWorkerCompletedEventArgs(null, null, cancelled: true));
+			// The runtime cannot stop a thread by force, so the work runs to its end and its normal
+			// completion, raised once, unregisters the worker and resets the cursor.
 		}
 	}
 }

@@ -72,8 +72,7 @@ namespace GalroVik.RUI.VueModele
 
     private bool IsAttendreProcessus() => _backgroundWorkers.Any(p => p.IsBusy);
     private void FermerProcessus() {
-      // Walks backwards so a worker removing itself from the list during cancellation does not
-      // shift unvisited entries.
+      // Walks backwards; each worker stays in the list until its own work completes.
       for (var i = _backgroundWorkers.Count - 1; i >= 0; i--) {
         Journal.EcrireJournal("Arrêt Processus: " + _backgroundWorkers[i].GetDescriptionTache());
         _backgroundWorkers[i].Abort();
