@@ -11,8 +11,8 @@ namespace MyTableur.FW.FW.MyEnum
 		Gauche,
 		Aucun,
 		// The title states of the Builder's chart and gauge ribbons that the others do not hold: shown as set
-		// (Auto), forced on once a title is typed (Forcer, PAS_DE_TITRE), back to the default once it is
-		// emptied (DEFAUT).
+		// (Auto), forced on once a title is typed (Forcer in the gauge dialog, DEFAUT in the gauge ribbon),
+		// no title once it is emptied (PAS_DE_TITRE).
 		Auto,
 		Forcer,
 		PAS_DE_TITRE,
