@@ -602,7 +602,7 @@ namespace App.Views
                     foreach (DatabaseSettingsVM l_Item in BaseDeDonnees.ToList())
                     {
                         BaseDeDonnee l_BaseDeDonnee = BaseDeDonneeHelper.CreerBaseDeDonneeSelonTypeConnexion(l_Item.Nom, connexionType);
-                        l_Item.Variables.ForEach(p => l_BaseDeDonnee.Parametre.Add(p.Clef, p.Valeur));
+                        l_Item.Variables.ForEach(p => l_BaseDeDonnee.Variables.TryAdd(p.Clef, p.Valeur));
 
                         DatabaseSettingsVM l_NouvelleBdd = new DatabaseSettingsVM(l_BaseDeDonnee, this);
                         BaseDeDonnees.Remove(l_Item);
