@@ -43,7 +43,7 @@ namespace App.Views {
             MyKernel.RUI.VueModele.FormuleLightDC? v_formule = (MyKernel.RUI.VueModele.FormuleLightDC?) v_formule_edit.DataContext;
             // Finds the parameter whose formula is this editor's formula, searching plain,
             // authentication and token parameters in that order and taking the first match.
-            MyKernel.RUI.VueModele.ParametreWebServiceEditionVM? v_parametre_context = v_connexion.Parametres.Concat(v_connexion.ParametresAuthentification).Concat(v_connexion.ParametresToken).FirstOrDefault(e_0 => (((MyKernel.RUI.VueModele.FormuleModifierBaseDC) e_0.ValeurDC).Formule?.Equals(v_formule)).GetValueOrDefault());
+            MyKernel.RUI.VueModele.ParametreWebServiceEditionVM? v_parametre_context = v_connexion.Parametres.Concat(v_connexion.ParametresAuthentification).Concat(v_connexion.ParametresToken).FirstOrDefault(e_0 => e_0.ValeurDC == v_formule);
             // Nothing happens when the formula belongs to no parameter.
             if (v_parametre_context != null) {
                 v_parametre_context!.ObjetBinded.Valeur.SetTexteOrigine(((MyKernel.RUI.VueModele.FormuleModifierBaseDC) v_parametre_context!.ValeurDC).Formule, v_parametre_context!.ObjetBinded.Valeur.Langue);
