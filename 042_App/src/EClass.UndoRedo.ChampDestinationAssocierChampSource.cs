@@ -39,16 +39,16 @@ internal sealed class GroupDestinationChampsUndo : UndoRedoBase
         UndoRedoManager.Do(_ChampEmpilerUndoRedoBase);
     }
     /// <summary>
-    /// Undo order matches Do order: the prerequisite is undone first, then the grouping.
+    /// Undo order reverses Do order: the grouping is undone first, then the prerequisite.
     /// </summary>
     protected override void InternalUnDo()
     {
+        // Assumes InternalDo has run, since the grouping action is created there.
+        UndoRedoManager.UnDo(_ChampEmpilerUndoRedoBase!);
         if (_UndoRedoPrealable != null)
         {
             UndoRedoManager.UnDo(_UndoRedoPrealable);
         }
-        // Assumes InternalDo has run, since the grouping action is created there.
-        UndoRedoManager.UnDo(_ChampEmpilerUndoRedoBase!);
     }
     /// <summary>
     /// An empty field list makes the action useless, so nothing is recorded.
