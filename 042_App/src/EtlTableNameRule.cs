@@ -51,9 +51,8 @@ internal sealed partial class EtlTableNameRule : RegleBase
             }
 
             // The duplicate test runs only when the name is valid, and excludes this model's own
-            // table name so the model does not clash with itself; it uses the name captured at
-            // construction or last given by SetNomTableSQL.
-            if (IsRespected && EnumerableHelper.Sauf(projet.GetNomTableSQLUtilised(), modele.ConfigurationETL.GetNomTableSQL()).Contains(nomModeleEncoreMemeNom))
+            // table name so the model does not clash with itself; it compares the current name.
+            if (IsRespected && EnumerableHelper.Sauf(projet.GetNomTableSQLUtilised(), modele.ConfigurationETL.GetNomTableSQL()).Contains(nomTableSQL.Invoke()))
             {
                 IsRespected = false;
                 Description = Traduction.rs_LeNomSQLTableEstDejaUtilise;
