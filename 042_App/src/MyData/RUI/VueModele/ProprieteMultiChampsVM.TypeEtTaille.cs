@@ -194,10 +194,12 @@ namespace MyData.RUI.VueModele
 
                 if (value.HasValue)
                 {
-                    // BuildTailleChangeUndo returns null when the user cancels the prompt, and
-                    // that null is passed to AjouterEtDo here without a check, unlike the
-                    // custom-type setters.
-                    undoRedoManager.AjouterEtDo(BuildTailleChangeUndo(value.Value, GetChampsDestination()));
+                    var oCommande = BuildTailleChangeUndo(value.Value, GetChampsDestination());
+                    // A null command means the user cancelled the rebuild prompt.
+                    if (oCommande != null)
+                    {
+                        undoRedoManager.AjouterEtDo(oCommande);
+                    }
                 }
                 OnPropertyChanged(labelRow);
             }
