@@ -16,6 +16,7 @@ public sealed class RegleNomSQLValide : RegleBase
     private readonly Func<int> _getMaxCharLengthForNomSqlChamp;
     private readonly ChampDestinationVM _championDestination;
     private readonly ConstructionModeleVM _constructionModele;
+    private string? _nomSQLVerifie;
 
     internal RegleNomSQLValide(ChampDestinationVM championDestination, Func<int> getMaxCharLengthForNomSqlChamp, ConstructionModeleVM constructionModele)
     {
@@ -58,6 +59,18 @@ public sealed class RegleNomSQLValide : RegleBase
                 this.Description += string.Format(Traduction.rs_NomSQLChampXPeutPasEtreMotCleSQL, this._championDestination.Nom, this._championDestination.NomSQL);
             }
         }
+
+        // The fields that shared the name checked last time are checked again, so a field
+        // renamed away clears the error on its former twins.
+        string? nomSQLPrecedent = this._nomSQLVerifie;
+        this._nomSQLVerifie = this._championDestination.NomSQL;
+        if (nomSQLPrecedent != null && nomSQLPrecedent != this._nomSQLVerifie)
+        {
+            foreach (ChampDestinationVM champ in this._constructionModele.ChampsDestinations.EnumererArbreChamp().OfType<ChampDestinationVM>().Where(c => c.NomSQL == nomSQLPrecedent).ToList())
+            {
+                champ.RegleNomSQL.Verifier();
+            }
+        }
     }
 
     private void VerifierChampPresentPlusieurFois(bool afficherMessageChampsProblematiques)
@@ -79,8 +92,8 @@ public sealed class RegleNomSQLValide : RegleBase
             this.IsRespected = false;
             this.Description = string.Format(Traduction.rs_NomSQLChampsDoitEtreUnique, this._championDestination.Nom, this._championDestination.NomSQL);
             // The other duplicates are re-verified with the flag off, so they update their own
-            // state without cascading back. This is what lets renaming one field clear or raise
-            // the error on its twins.
+            // state without cascading back. This is what lets renaming one field raise the error
+            // on its new twins.
             if (afficherMessageChampsProblematiques)
             {
                 foreach (IChampAvecRegleNomSQLVM champDuMemeType in champsDuMemeType.Where(c => c.Identifiant != this._championDestination.Identifiant))
