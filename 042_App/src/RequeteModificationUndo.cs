@@ -25,7 +25,7 @@ internal sealed class RequeteModificationUndo : UndoRedoBase
         _ancienNom = requeteVM.Nom;
         _nouveauNom = modele.Nom;
         _anciennesTables = ((IEnumerable<Table>)((MyKernel.RUI.VueModele.VueModeleBase<MyKernel.BI.BI.Classe.Requete>)requeteVM).ObjetBinded.Tables).ToList();
-        _nouvellesTables = ((IEnumerable<TableVM>)modele.Tables).Where((TableVM l) => !l.IsArchived).Select((TableVM l) => (Table)l).ToList();
+        _nouvellesTables = ((IEnumerable<TableVM>)modele.Tables).Where((TableVM l) => l.IsSelected && !l.IsArchived).Select((TableVM l) => (Table)l).ToList();
     }
 
     protected override void InternalDo()
