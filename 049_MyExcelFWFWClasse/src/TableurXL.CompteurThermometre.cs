@@ -385,7 +385,8 @@ namespace MyExcel.FW.FW.Classe
             {
                 // Each point takes the last element-level override of its own category; a point
                 // without one, or whose override has no colour, is left unchanged.
-                ISurchargeSerie surcharge = surchargesElement.LastOrDefault(isSurchargeSerie => isSurchargeSerie.Categorie == xValues.GetValue(xValues.GetLowerBound(0) + index - 1)?.ToString());
+                string categorie = xValues.GetValue(xValues.GetLowerBound(0) + index - 1)?.ToString();
+                ISurchargeSerie surcharge = surchargesElement.LastOrDefault(isSurchargeSerie => isSurchargeSerie.Categorie == categorie);
                 if (surcharge != null && surcharge.Couleur != null)
                 {
                     int num = ColorTranslator.ToOle(surcharge.Couleur.Value);
