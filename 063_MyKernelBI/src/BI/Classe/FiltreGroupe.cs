@@ -167,10 +167,10 @@ public sealed partial class FiltreGroupe : FiltreBase, IFiltreGroupeExecution, I
             // or [either] alone gives SQL-only.
             if (hasSQL || (hasExecutionComplet && !hasTelbeZa))
                 return EnumCompatibiliteExecutionFiltre.ExecutableUniquementSQL;
-            else if (hasExecutionComplet)
-                return EnumCompatibiliteExecutionFiltre.ExecutableSoitSQLSoitTelbeZa;
             else if (hasTelbeZa)
                 return EnumCompatibiliteExecutionFiltre.ExecutableUniquementTelbeZa;
+            else if (hasExecutionComplet)
+                return EnumCompatibiliteExecutionFiltre.ExecutableSoitSQLSoitTelbeZa;
         }
         return EnumCompatibiliteExecutionFiltre.Aucun;
     }
