@@ -245,11 +245,11 @@ namespace MyKernel.BI.BI.Classe
             {
                 throw new InterneException("Le type de l'argument " + elementACopier.GetType() + " n'est pas de type " + this.GetType());
             }
-            // The heritable wrappers are assigned by reference, so source and copy share the same
-            // instances after copying.
-            IsNomTableSQLDynamique = etlDW.IsNomTableSQLDynamique;
-            NomTableSQL = etlDW.NomTableSQL;
-            IsConserverIndex = etlDW.IsConserverIndex;
+            // The heritable values are copied into the copy's own wrappers, so source and copy
+            // share no instance.
+            IsNomTableSQLDynamique.Copy(etlDW.IsNomTableSQLDynamique, copyArgs);
+            NomTableSQL.Copy(etlDW.NomTableSQL, copyArgs);
+            IsConserverIndex.Copy(etlDW.IsConserverIndex, copyArgs);
             NombreMultiLigne = etlDW.NombreMultiLigne;
         }
 
