@@ -136,9 +136,9 @@ public sealed class ConfigurationFichier : IHeritable, ICopyable, IEnregistrable
                 this.TypeAcces = EnumAcces.Fichier;
                 break;
             case EnumAcces.Drive:
-                // For Drive no access object is created, so AccesFichier keeps whatever it held
-                // before; after the default constructor that is null, and IsValide, saving or
-                // copying would then fail on it.
+                // A drive file is reached through a local access object, which carries the drive
+                // settings.
+                this.AccesFichier = new AccesLocal();
                 this.TypeAcces = EnumAcces.Drive;
                 break;
             case EnumAcces.WebService:
