@@ -712,11 +712,11 @@ namespace MyKernel.BI.BI.Classe
 			case "accessjdbc":
 				return EnumConnexion.AccessJDBC;
 			case "as400jdbc":
-				return EnumConnexion.Odata;
+				return EnumConnexion.AS400Jdbc;
 			case "as400odbc":
-				return EnumConnexion.ODB;
-			case "accessodbc":
 				return EnumConnexion.AS400Odbc;
+			case "accessodbc":
+				return EnumConnexion.AccessODBC;
 			case "db2odbc":
 				return EnumConnexion.DB2ODBC;
 			case "sqloledb":
