@@ -80,8 +80,9 @@ namespace MyKernel.BI.BI.Classe
             Initialiser();
             RetourAvecListErreur retourAvecList = new RetourAvecListErreur();
 
-            // The name and the system-table flag are read from the same key. Whichever of the two
-            // reads runs first removes that key, so the other gets its default.
+            // The name and the system-table flag are read from the same key. Each read takes and
+            // removes the first entry left under it, so the name and the flag come back in the
+            // order Enregistrer wrote them.
             Nom = groupe.GetProprieteAndRemove(ConstantePersistance.CleNomNMbreSizeTable, null, string.Empty);
             // An absent schema reads back as empty, the same as a schema that was never saved.
             _Schema = groupe.GetProprieteAndRemove(ConstantePersistance.CleSchemaSizeItem, null, string.Empty);
