@@ -487,8 +487,8 @@ namespace MyKernel.BI.BI.Classe
 		{
 			List<string> listeClefVariables = new List<string>();
 			// Upper-casing happens before the variable lookup, so keys are looked up in the
-			// changed case and the literal "{var:" becomes "{VAR:", which the case-sensitive
-			// Replace no longer matches.
+			// changed case and the literal "{var:" becomes "{VAR:"; the variable names and the
+			// replacement both ignore case, so such names are still replaced.
 			if (CasseChampsTables == EnumCasseTablesChamps.Majuscule)
 			{
 				nomTable = nomTable.ToUpper();
@@ -502,7 +502,7 @@ namespace MyKernel.BI.BI.Classe
 			{
 				if (baseDeDonnee.ReadOnlyVariables.TryGetValue(clef, out string value))
 				{
-					strSource = strSource.Replace("{var:" + clef + "}", value);
+					strSource = strSource.Remplacer("{var:" + clef + "}", value, StringComparison.OrdinalIgnoreCase);
 				}
 				return strSource;
 			});
