@@ -74,7 +74,7 @@ namespace MyKernel.BI.BI.Classe
         /// </summary>
         internal void InverserSensJointure()
         {
-            (Champ2, Champ1) = (Champ1, Champ2);
+            (_champ2, _champ1) = (_champ1, _champ2);
             (FormuleChamp1, this.FormuleChamp2) = (this.FormuleChamp2, this.FormuleChamp1);
             (FormulePersonnalised2, FormulePersonnalised1) = (FormulePersonnalised1, FormulePersonnalised2);
             (IsFormule2Perso, IsFormule1Perso) = (IsFormule1Perso, IsFormule2Perso);

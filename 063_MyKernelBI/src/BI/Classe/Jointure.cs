@@ -72,9 +72,9 @@ namespace MyKernel.BI.BI.Classe
         {
             // Fields, computed formulas, custom formula texts and their "custom" flags are swapped
             // together, so each flag stays with the formula it describes.
-            IChampSQL c = this.Champ2;
-            this.Champ2 = this.Champ1;
-            this.Champ1 = c;
+            IChampSQL c = this.m_champ2;
+            this.m_champ2 = this.m_champ1;
+            this.m_champ1 = c;
 
             string alias = this.m_idAliasTable2;
             this.m_idAliasTable2 = this.m_idAlias;
