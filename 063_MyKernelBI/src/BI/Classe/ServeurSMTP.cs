@@ -12,6 +12,7 @@ namespace MyKernel.BI.BI.Classe
 	using GalroVik.FW.Interface;
 	using MyKernel.BI.Attribut;
 	using MyKernel.BI.Authentification;
+	using MyKernel.BI.BI.Helper;
 	using MyKernel.BI.BI.Interface;
 	using MyPersistance.FW.Persistance.Classe;
 	using MyPersistance.FW.Persistance.Interface;
@@ -245,7 +246,7 @@ namespace MyKernel.BI.BI.Classe
 			if (!(elementACopier is ServeurSMTP serveur))
 				throw new InterneException(@"Impossible de copier : " + elementACopier.GetType() + " vers : " + GetType());
 			
-			AuthentificationParametres = serveur.AuthentificationParametres;
+			AuthentificationParametres = (IAuthentificationParametres)((ICopyable)serveur.AuthentificationParametres).Cloner(copyArgs);
 			NomExpediteur     = serveur.NomExpediteur;
 			EmailExpediteur   = serveur.EmailExpediteur;
 		}
