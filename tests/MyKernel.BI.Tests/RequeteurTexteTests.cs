@@ -5,6 +5,9 @@ using System.Linq;
 using MyIdentity.BI.MyEditeur.MyEnum;
 using MyKernel.BI.BI.Classe;
 using MyKernel.BI.BI.MyEnum;
+using MyKernel.BI.Service.Requeteur;
+using MyPersistance.FW.Persistance.Classe;
+using MyPersistance.FW.Persistance.Interface;
 using Xunit;
 
 namespace MyKernel.BI.Tests
@@ -112,6 +115,31 @@ namespace MyKernel.BI.Tests
             {
                 Assert.False(execution.LoadEnregistrements(modele, champs).IsOperationReussie);
             }
+        }
+
+        [Fact]
+        public void LesColonnesDuRequeteurSontLesEnTetesDuFichier()
+        {
+            string fichier = Path.Combine(_dossier, "ventes.csv");
+            File.WriteAllText(fichier, "Client;Montant\nDurand;120.5\n");
+            var configuration = new ConfigurationFichier(EnumStructure.Texte, EnumAcces.Fichier);
+            ((AccesLocal)configuration.AccesFichier).CheminFichier.StringToPath(fichier);
+            ((StructureTexte)configuration.StructureFichier).IsEntete = true;
+            var modele = new ModeleFichier("Ventes", null, configuration, EnumTypeModele.Texte, false);
+            var gestionnaire = GestionnaireFichierSource.Creer(null, modele).Retour;
+            // As in the Excel query's test: the hidden-string keys of the model can't be read back.
+            var gpModele = modele.Enregistrer(EnumEnregistrerArgs.EnregistrerIdEtPersistance).ToGroupePersistantDico();
+            gpModele.Remove("ExtensionManagerService");
+            gpModele.Remove(string.Empty);
+            var requeteur = new RequeteurTexte();
+
+            var ouverture = requeteur.InitialiserRequetePourConfiguration(gestionnaire.Enregistrer(EnumEnregistrerArgs.EnregistrerIdEtPersistance),
+                gpModele.ToGroupePersistantBinaire(), GroupePersistantBinaire.Empty, new List<GroupePersistantBinaire>());
+
+            Assert.True(ouverture.IsOperationReussie, ouverture.MessageErreur + ouverture.DetailErreur);
+            // The headers come first, then the source's file-name column.
+            Assert.Equal(new[] { "Client", "Montant" }, requeteur.Colonnes().Retour.Take(2));
+            requeteur.FermerConnexion();
         }
 
         [Fact]

@@ -210,8 +210,8 @@ namespace MyKernel.BI.Service.Requeteur
             try
             {
 
-                var result = this.traitementTexte!.GetJournal();
-                return RetourAvecErreurHelper.Create(result);
+                var result = this.traitementTexte!.LoadChamps(null);
+                return result.ToRetour(result.Retour?.Select(c => c.Nom).ToList());
             }
             catch (System.Exception ex)
             {
