@@ -278,7 +278,9 @@ namespace MyKernel.BI.Service.Requeteur
         {
             try
             {
-                return _requeteurKernel.GetJournal().Create();
+                RetourAvecErreur<List<Champ>> retour = _requeteurKernel.LoadChamps(null);
+
+                return retour.ToRetour(retour.Retour?.Select(c => c.Nom).ToList());
             }
             catch (Exception e)
             {
