@@ -23,5 +23,21 @@ namespace MyKernel.BI.Tests
 
             Assert.Equal(7m, retour[0]);
         }
+
+        [Fact]
+        public void Somme_CompteUneFoisUneLigneDupliqueeDeCle0MalgreUneLigneNormale()
+        {
+            var enregistrements = new List<Enregistrement>
+            {
+                new Enregistrement(new object[] { 1m }),
+                new Enregistrement(new object[] { 5m }, new[] { true }, new[] { 0 }, null),
+                new Enregistrement(new object[] { 5m }, new[] { true }, new[] { 0 }, null),
+            };
+            var indicateurs = new[] { ((ICalculExecution)new CalculExecution(EnumCalcul.SQL, EnumChamp.Decimal, EnumAgregation.Somme)).ToMyIndex(0) };
+
+            var retour = MoteurAgregation.AgregerGeneric(enregistrements, indicateurs, 1, false, e => e.GetEnregistrementsEnfants(), (e, i) => e.GetIsDupliqued(i));
+
+            Assert.Equal(6m, retour[0]);
+        }
     }
 }

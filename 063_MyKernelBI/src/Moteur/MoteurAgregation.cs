@@ -102,10 +102,10 @@ public static class MoteurAgregation
 
         if (enregistrementDupliqued.Count > 0)
         {
-            // Seeded with the keys taken as normal rows; a duplicated row whose key is already
-            // there is skipped. Two duplicated rows with key 7 and no normal row with key 7 give
-            // one value.
-            HashSet<int> indexEnregAjouteParDupliqued = new(enregistrementsTraites);
+            // A duplicated row whose key is already taken by another duplicated row is skipped;
+            // normal rows carry no key (0 when unmarked), so they block none. Two duplicated rows
+            // with key 7 give one value.
+            HashSet<int> indexEnregAjouteParDupliqued = new();
             foreach (var enregistrementCourant in enregistrementDupliqued)
             {
                 var (_, index2) = isDupliqued(enregistrementCourant, index);
