@@ -38,8 +38,7 @@ namespace MyKernel.RUI.Helper
       {
         if (versionService.Resultat == EnumRetour.AvecErreurs)
         {
-          // Blocking case: Yes keeps the current version, so the update runs only on the other
-          // answer.
+          // Blocking case: the message asks for the update, so the update runs on Yes.
           if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitNeVousPermetPasDeVousConnecterACeServeurDeProjet0VeuillezMettreAJour, produit, version), null, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.YesNo, null, null, false, null, null, Traduction.rs_ContinuerAvecMaVersion, Traduction.rs_MettreAJour) == EnumDialogResult.Yes)
           {
             var produitUpdater = EditeurRUI.Produit;
@@ -54,7 +53,7 @@ namespace MyKernel.RUI.Helper
         else
         {
           // Advisory case: here OK is the update button, so the update runs on OK.
-          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitEstDifferenteVersionDuServeurDeProjet0IlEstConseilleDeMaj1, produit, version), null, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.OKCancel, null, null, false, null, Traduction.rs_MettreAJour, null, Traduction.rs_ContinuerAvecMaVersion) == EnumDialogResult.Ok)
+          if (Prompt.ShowMessageAvecMessageExplicite(string.Format(Traduction.rs_VotreVersionDuProduitEstDifferenteVersionDuServeurDeProjet0IlEstConseilleDeMaj1, produit, version), null, EnumCustomDialogIcons.Warning, EnumBoutonsDialog.OKCancel, null, null, false, null, null, Traduction.rs_ContinuerAvecMaVersion, Traduction.rs_MettreAJour) == EnumDialogResult.Ok)
           {
             var produitUpdater = EditeurRUI.Produit;
             var resultat = UpdaterManagerCLIHelper.LancerMiseAJour(produitUpdater.ToString(), version, produit, serveur, compte, project);
