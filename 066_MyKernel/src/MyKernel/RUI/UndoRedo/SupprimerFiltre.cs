@@ -70,9 +70,9 @@ namespace MyKernel.RUI.UndoRedo
 
         protected override void InternalDo()
         {
-            // The impact callback is told Add when a filter is removed and Remove when it is
-            // restored, so it sees the opposite of the tree change.
-            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Ajout);
+            // The impact callback is told Remove while the filter is still in its group, and Add
+            // once undo has restored it.
+            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Suppression);
             _parent.RemoveFiltre(_filtre);
             // With one or no children left, the operator is forced back to Et; undo restores the
             // saved value.
@@ -96,7 +96,7 @@ namespace MyKernel.RUI.UndoRedo
             _parent.AjouterFiltre(_filtre, _index);
             _parent.SetOperateur(_operateur);
             MettreAJourFiltresGestions();
-            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Suppression);
+            _updateImpactEtDependance?.Invoke(_filtre.ObjetBinded, EnumActionDeMiseAJour.Ajout);
             ObservableCollection<RegleBase>? n = _reglesAVerifier;
             if (n == null)
             {
