@@ -547,9 +547,8 @@ namespace MyKernel.RUI.VueModele
                 if (!lInfo.IsOperationReussie)
                     return lInfo;
 
-                // When the suffix rule fails (empty suffix), no requester is built and the method
-                // still reports success. Callers that then use _Requeteur depend on a requester
-                // left over from an earlier call.
+                // When the suffix rule fails (empty suffix), no requester is built and the rule's
+                // message is returned as the error.
                 if (RegleSuffixeURLDonnees.IsRespected)
                 {
                     _Requeteur = new RequeteurClientWebService(_ConfigurationMySystem, _timeOut.TimeOut);
@@ -600,6 +599,8 @@ namespace MyKernel.RUI.VueModele
 
                     }
                 }
+                else
+                    return new RetourAvecErreur(false, RegleSuffixeURLDonnees.Description);
 
                 return RetourAvecErreur.OperationReussie;
             }
