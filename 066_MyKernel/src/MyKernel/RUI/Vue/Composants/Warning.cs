@@ -132,10 +132,10 @@ namespace MyKernel.RUI.Vue.Composants {
             }
         }
         /// <summary>
-        /// The value returned by Verifier is discarded here. The check runs only for its effect.
+        /// Checks the displayed rule again, which runs Verifier and takes its result.
         /// </summary>
-        private void OnReglesCollectionChanged(object sender, NotifyCollectionChangedEventArgs arg) => Verifier();
-        private void OnRegleItemPropertyChanged(object sender, PropertyChangedEventArgs arg) => Verifier();
+        private void OnReglesCollectionChanged(object sender, NotifyCollectionChangedEventArgs arg) => Regle.Verifier();
+        private void OnRegleItemPropertyChanged(object sender, PropertyChangedEventArgs arg) => Regle.Verifier();
         /// <summary>
         /// Builds the combined result. Any rule that is not respected fails the whole check, and
         /// the message concatenates each failing rule's description. With no rules, or with all rules
