@@ -124,13 +124,13 @@ public static class FournisseurImages
 			    url = RUI.Vue.Resources.Images.LogoIdentityNom;
 			    break;
 		    case EnumProduit.Uploader:
-			    url = RUI.Vue.Resources.Images.LogoUpdaterNom;
-			    break;
-		    case EnumProduit.Telechargements:
 			    url = RUI.Vue.Resources.Images.LogoUploaderNom;
 			    break;
-		    case EnumProduit.Updater:
+		    case EnumProduit.Telechargements:
 			    url = RUI.Vue.Resources.Images.LogoTelechargement;
+			    break;
+		    case EnumProduit.Updater:
+			    url = RUI.Vue.Resources.Images.LogoUpdaterNom;
 			    break;
 		    case EnumProduit.Edition:
 			    url = RUI.Vue.Resources.Images.LogoEditionNom;
