@@ -31,7 +31,7 @@ namespace MyKernel.RUI.VueModele
             // calls use ?. on them.
             if (isErreur)
             {
-                _RegleEmailDestinataire = new RegleEmailsMultiplesValides(() => EmailDestinataireUndoRedo, () => IsUtiliserEmailParDefaut);
+                _RegleEmailDestinataire = new RegleEmailsMultiplesValides(() => EmailDestinataireUndoRedo, () => ObjetBinded.IsEmailDestinataireMultipleAutorise);
                 // Checked once here so the view shows the right validation state before any edit.
                 RegleEmailDestinataire.Verifier();
 
