@@ -421,8 +421,8 @@ namespace MyKernel.RUI.VueModele
 
         /// <summary>
         /// The formula is rewritten before the fields are reassigned. For each destination field,
-        /// its own formula and name are updated before the reference is replaced, so the new field
-        /// carries the substituted formula.
+        /// the reference is replaced before its formula and name are updated, so the new field
+        /// carries the substituted formula and the replaced field is left as it was.
         /// </summary>
         public void SetChampSubstitution(Champ champOrigine, Champ champDeSubstitution)
         {
@@ -433,15 +433,15 @@ namespace MyKernel.RUI.VueModele
 
             if (champOrigine == ObjetBinded.ChampDest1)
             {
+                ObjetBinded.ChampDest1 = champDeSubstitution;
                 ObjetBinded.ChampDest1.TexteFormule.RemplacerChamp(champOrigine, champDeSubstitution);
                 ObjetBinded.ChampDest1.Nom = champDeSubstitution.Nom;
-                ObjetBinded.ChampDest1 = champDeSubstitution;
             }
             if (champOrigine == ObjetBinded.ChampDest2)
             {
+                ObjetBinded.ChampDest2 = champDeSubstitution;
                 ObjetBinded.ChampDest2.TexteFormule.RemplacerChamp(champOrigine, champDeSubstitution);
                 ObjetBinded.ChampDest2.Nom = champDeSubstitution.Nom;
-                ObjetBinded.ChampDest2 = champDeSubstitution;
             }
 
             // The header text and the display value are recalculated after all references have
