@@ -164,9 +164,9 @@ namespace MyKernel.RUI.VueModele
             SelectedJourSemaine = ListJourSemaine.First();
             SelectedPositionOrdinale = PositionsOrdinale.First();
 
-            // For a yearly schedule, the weekday of the start date (or of today, if no start date
+            // For a weekly schedule, the weekday of the start date (or of today, if no start date
             // is set) is selected; for example, a start on a Tuesday selects Tuesday.
-            if (_nommableFrequence.Valeur == EnumFrequenceMAJ.Annuelle)
+            if (_nommableFrequence.Valeur == EnumFrequenceMAJ.Hebdomadaire)
             {
                 DateTime date = ObjetBinded.DateDebut ?? DateTime.Now;
                 NommableValeurTraduisibleVM<DayOfWeek>? resultat = ListJourSemaine.FirstOrDefault(x => date.DayOfWeek == x.Valeur);
