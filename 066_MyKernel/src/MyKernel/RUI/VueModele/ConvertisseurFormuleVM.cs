@@ -143,8 +143,8 @@ namespace MyKernel.RUI.VueModele
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_reel, langue), gestionnaire, execution);
                             if (EnumFormule.Reel_vers_date == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Reel_vers_date, langue), string.Empty, gestionnaire, execution);
-                            // A date formula going to Reel is wrapped in Date_vers_entier.
-                            return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Date_vers_entier, langue), gestionnaire, execution);
+                            // A date formula going to Reel is wrapped in Date_vers_reel.
+                            return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Date_vers_reel, langue), gestionnaire, execution);
                         case EnumChamp.DateHeure:
                             if (EnumFormule.Fonction_vers_date == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), gestionnaire, execution);
@@ -182,8 +182,8 @@ namespace MyKernel.RUI.VueModele
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_reel, langue), gestionnaire, execution);
                             if (EnumFormule.Reel_vers_date == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Reel_vers_date, langue), string.Empty, gestionnaire, execution);
-                            // A date-time formula going to Reel is wrapped in Date_vers_entier.
-                            return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Date_vers_entier, langue), gestionnaire, execution);
+                            // A date-time formula going to Reel is wrapped in Date_vers_reel.
+                            return ModifierFormule(champ, string.Empty, FormuleBIHelper.GetNomFormule(EnumFormule.Date_vers_reel, langue), gestionnaire, execution);
                         case EnumChamp.Date:
                             if (EnumFormule.Fonction_vers_date_heure == formuleSrc.Formule)
                                 return ModifierFormule(champ, FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date_heure, langue), FormuleBIHelper.GetNomFormule(EnumFormule.Fonction_vers_date, langue), gestionnaire, execution);
